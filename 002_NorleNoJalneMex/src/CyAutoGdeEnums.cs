@@ -1,0 +1,41 @@
+using System;
+
+namespace NorleNo.JalneMex
+{
+    /// <summary>
+    /// Int has no stated size, unlike the sized members that follow it.
+    /// </summary>
+    public enum CyAutoGdeParamType
+    {
+        Int,
+        Int8,
+        Int16,
+        Int32,
+        UInt8,
+        UInt16,
+        UInt32,
+        Float,
+        String,
+        Error,
+        Enum,
+        Bool
+    }
+
+    public enum CyAutoParamValidatorType
+    {
+        ERROR,
+        WARNING,
+        INFO
+    }
+
+    /// <summary>
+    /// Levels go from NONE up to THREE.
+    /// </summary>
+    public enum CyAutoReportingLevel
+    {
+        NONE,
+        ONE,
+        TWO,
+        THREE
+    }
+}

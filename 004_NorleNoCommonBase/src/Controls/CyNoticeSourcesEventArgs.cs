@@ -1,0 +1,33 @@
+using System;
+using System.Collections.Generic;
+
+
+
+using NorleNo.Common.Src.Interfaces;
+
+
+
+namespace NorleNo.Common.Base.Controls
+{
+	/// <summary>
+	/// Carries the document locations tied to a set of notices.
+	/// </summary>
+	public class CyNoticeSourcesEventArgs : EventArgs
+	{
+		private List<CyDocLoc> m_errorSources;
+
+		public List<CyDocLoc> DocErrorSources
+		{
+			get
+			{
+				return m_errorSources;
+			}
+		}
+
+		public CyNoticeSourcesEventArgs(List<CyDocLoc> errorSources)
+		{
+			m_errorSources = errorSources;
+		}
+	}
+	
+}

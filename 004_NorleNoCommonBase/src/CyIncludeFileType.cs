@@ -1,0 +1,11 @@
+namespace NorleNo.Common.Base
+{
+    public enum CyIncludeFileType
+    {
+        C,
+        ASMKEIL,
+        ASMGNU,
+        ASMRV,
+        ASMIAR
+    };
+}

@@ -1,0 +1,8 @@
+namespace NorleNo.Common.Base
+{
+    public interface ICyFixtureInfo : ICySuiteInfo
+    {
+        string FixtureName { get; }
+        bool GatherMemoryUsage { get; }
+    }
+}

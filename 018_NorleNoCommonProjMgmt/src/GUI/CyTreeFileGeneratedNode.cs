@@ -1,0 +1,20 @@
+using System.Windows.Forms;
+using NorleNo.Common.Base;
+using NorleNo.Common.Db.DeviceDb.Catalog;
+using NorleNo.Common.ProjMgmt.Model;
+using NorleNo.Common.UI;
+
+namespace NorleNo.Common.ProjMgmt.GUI {
+    /// <summary>
+    /// A tree file node class specific to the "Generated" item.
+    /// </summary>
+    public class CyTreeFileGeneratedNode : CyTreeFileNode {
+        /// <summary>
+        /// Basic initialization.
+        /// </summary>
+        public CyTreeFileGeneratedNode(CyPrjMgmtItem item)
+            : base(item){
+            // Nothing more to do.
+        }
+    }
+}

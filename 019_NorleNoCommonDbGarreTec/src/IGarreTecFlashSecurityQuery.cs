@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using NorleNo.Common.Base;
+using NorleNo.Common.ProjMgmt.Model;
+
+using NorleNo.Extensions.Gde;
+
+namespace NorleNo.Common.Db.GarreTec
+{
+    /// <summary>
+    /// Gives navigation locations for the flash security configuration.
+    /// </summary>
+    public interface IGarreTecFlashSecurityQuery
+    {
+        IEnumerable<CyDocLoc> CreateDocLoc();
+    }
+}

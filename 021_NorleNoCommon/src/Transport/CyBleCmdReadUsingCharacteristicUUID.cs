@@ -1,0 +1,23 @@
+namespace NorleNo.Common.Transport
+{
+    /// <summary>
+    /// The UUID is sent between the connection handle and the handle range, which is a different
+    /// order from the constructor's parameter list.
+    /// </summary>
+    public class CyBleCmdReadUsingCharacteristicUUID : CyBleCommandPacket
+    {
+        public const ushort OPCODE = 65031;
+        public readonly ushort ConnectionHandle;
+        public readonly CyBlePacketParamUuid CharacteristicUUID;
+        public readonly ushort StartHandle;
+        public readonly ushort EndHandle;
+        public CyBleCmdReadUsingCharacteristicUUID(ushort connectionHandle, CyBlePacketParamUuid characteristicUUID, ushort startHandle, ushort endHandle)
+            : base(CyBleCommandCategory.GATT, 5000u, OPCODE, new CyBlePacketParamWord(connectionHandle), characteristicUUID, new CyBlePacketParamWord(startHandle), new CyBlePacketParamWord(endHandle))
+        {
+            this.ConnectionHandle = connectionHandle;
+            this.CharacteristicUUID = characteristicUUID;
+            this.StartHandle = startHandle;
+            this.EndHandle = endHandle;
+        }
+    }
+}

@@ -1,0 +1,23 @@
+namespace NorleNo.Common.Transport
+{
+    /// <summary>
+    /// Wire order is connection handle, attribute handle, offset, length word, then the bytes. The
+    /// length is cast to ushort.
+    /// </summary>
+    public class CyBleCmdWriteLongCharacteristicDescriptor : CyBleCommandPacket
+    {
+        public const ushort OPCODE = 65041;
+        public readonly ushort ConnectionHandle;
+        public readonly ushort AttributeHandle;
+        public readonly ushort Offset;
+        public readonly byte[] Values;
+        public CyBleCmdWriteLongCharacteristicDescriptor(ushort connectionHandle, ushort attributeHandle, ushort offset, byte[] values)
+            : base(CyBleCommandCategory.GATT, 5000u, OPCODE, GetParams(new CyBlePacketParamWord(connectionHandle), new CyBlePacketParamWord(attributeHandle), new CyBlePacketParamWord(offset), new CyBlePacketParamWord((ushort)values.Length), ConvertArray(values)))
+        {
+            this.ConnectionHandle = connectionHandle;
+            this.AttributeHandle = attributeHandle;
+            this.Offset = offset;
+            this.Values = values;
+        }
+    }
+}
