@@ -96,7 +96,7 @@ namespace NorleNo.Common.Debugger.ARM
 
         private static readonly CyJtagPacket IDLE_WAIT_DATA = 
             new CyJtagPacket(
-                CyJtagState.IDLE, 0, 0, new[] { L, L, L, L, L }
+                CyJtagState.RUN_TEST_IDLE, 0, 0, new[] { L, L, L, L, L }
                 );
 
         private static readonly bool[] READ_ARR = new bool[JTAG_DR_SIZE] { H, H, H, L, L, L, L, L, L, L, L, L, L, L, L, L, L, L, L, L, L, L, L, L, L, L, L, L, L, L, L, L, L, L, L };

@@ -40,20 +40,20 @@ namespace NorleNo.Common.Debugger.ARM
             var exe = string.Empty;
             switch (file)
             {
-                case GDB.NorbeViaExe.Addr2Line: exe = "arm-none-eabi-addr2line.exe"; break;
-                case GDB.NorbeViaExe.Ar: exe = "arm-none-eabi-ar.exe"; break;
-                case GDB.NorbeViaExe.CppFilt: exe = "arm-none-eabi-c++filt.exe"; break;
+                case GDB.NorbeViaExe.ADDR_2_LINE: exe = "arm-none-eabi-addr2line.exe"; break;
+                case GDB.NorbeViaExe.AR: exe = "arm-none-eabi-ar.exe"; break;
+                case GDB.NorbeViaExe.CPP_FILT: exe = "arm-none-eabi-c++filt.exe"; break;
                 case GDB.NorbeViaExe.GDB: exe = "arm-none-eabi-gdb.exe"; break;
-                case GDB.NorbeViaExe.Nm: exe = "arm-none-eabi-nm.exe"; break;
-                case GDB.NorbeViaExe.ObjCopy: exe = "arm-none-eabi-objcopy.exe"; break;
-                case GDB.NorbeViaExe.ObjDump: exe = "arm-none-eabi-objdump.exe"; break;
-                case GDB.NorbeViaExe.RanLib: exe = "arm-none-eabi-ranlib.exe"; break;
-                case GDB.NorbeViaExe.ReadElf: exe = "arm-none-eabi-readelf.exe"; break;
-                case GDB.NorbeViaExe.Run: exe = "arm-none-eabi-run.exe"; break;
-                case GDB.NorbeViaExe.Size: exe = "arm-none-eabi-size.exe"; break;
-                case GDB.NorbeViaExe.Strings: exe = "arm-none-eabi-strings.exe"; break;
-                case GDB.NorbeViaExe.Strip: exe = "arm-none-eabi-strip.exe"; break;
-                case GDB.NorbeViaExe.Stub:
+                case GDB.NorbeViaExe.NM: exe = "arm-none-eabi-nm.exe"; break;
+                case GDB.NorbeViaExe.OBJ_COPY: exe = "arm-none-eabi-objcopy.exe"; break;
+                case GDB.NorbeViaExe.OBJ_DUMP: exe = "arm-none-eabi-objdump.exe"; break;
+                case GDB.NorbeViaExe.RAN_LIB: exe = "arm-none-eabi-ranlib.exe"; break;
+                case GDB.NorbeViaExe.READ_ELF: exe = "arm-none-eabi-readelf.exe"; break;
+                case GDB.NorbeViaExe.RUN: exe = "arm-none-eabi-run.exe"; break;
+                case GDB.NorbeViaExe.SIZE: exe = "arm-none-eabi-size.exe"; break;
+                case GDB.NorbeViaExe.STRINGS: exe = "arm-none-eabi-strings.exe"; break;
+                case GDB.NorbeViaExe.STRIP: exe = "arm-none-eabi-strip.exe"; break;
+                case GDB.NorbeViaExe.STUB:
                     {
                         var path = System.IO.Path.Combine(app.InstallLocation, "bin");
                         return System.IO.Path.Combine(path, StubExe);

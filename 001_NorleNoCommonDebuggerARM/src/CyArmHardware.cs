@@ -13,14 +13,14 @@ namespace NorleNo.Common.Debugger.ARM
         private Db.DeviceDb.Catalog.CyDcSiliconRev m_rdlVersion;
         private System.Collections.Generic.List<CyAddressSpaceLimit> m_rdlLimits;
 
-        public abstract Transport.CyPortAcquireData PortAcquireData { get; }
+        public abstract NorleNo.Common.Transport.CyPortAcquireData PortAcquireData { get; }
         public abstract IZalroVioControlRegister DebugControlRegister { get; }
         public abstract IZalroVioXferSizeRegister DebugTransferSizeRegister { get; }
 
         protected abstract void ApplyRdlLimits(System.Collections.Generic.IEnumerable<CyAddressSpaceLimit> limits);
         protected abstract void UnApplyRdlLimits(System.Collections.Generic.IEnumerable<CyAddressSpaceLimit> limits);
 
-        protected CyArmHardware(Base.CyRegister[] registers, CyAddressSpace[] addrSpaces, CyAddressSpace defaultAddrSpace, string arch, uint pcIndex, Transport.CyDataEncoding endian, uint siRevRegAddr, Base.CyPair<CyAddressSpace, Base.CyAddrRange> codeSpace)
+        protected CyArmHardware(Base.CyRegister[] registers, CyAddressSpace[] addrSpaces, CyAddressSpace defaultAddrSpace, string arch, uint pcIndex, NorleNo.Common.Transport.CyDataEncoding endian, uint siRevRegAddr, Base.CyPair<CyAddressSpace, Base.CyAddrRange> codeSpace)
         {
             GeneralRegisters = registers;
             AddressSpaces = addrSpaces;
@@ -34,7 +34,7 @@ namespace NorleNo.Common.Debugger.ARM
             SiliconRevisionRegister = new Base.CyRegister(string.Empty, "Rev", siRevRegAddr, 8, null, null, false);
         }
 
-        public Transport.CyDataEncoding DefaultEndian { get; private set; }
+        public NorleNo.Common.Transport.CyDataEncoding DefaultEndian { get; private set; }
         public Base.CyRegister[] GeneralRegisters { get; private set; }
         public CyAddressSpace[] AddressSpaces { get; private set; }
         public CyAddressSpace DefaultAddressSpace { get; private set; }

@@ -265,7 +265,13 @@ namespace NorleNo.Common.Debugger.ARM
             NONE = 0,
             ONEBYTE = 1,
             TWOBYTES = 2,
-            FOURBYTES = 4
+            FOURBYTES = 4,
+
+            // Names the ARM target uses for the same sizes.
+            Default = NONE,
+            Byte = ONEBYTE,
+            HalfWord = TWOBYTES,
+            Word = FOURBYTES
         }
 
     }

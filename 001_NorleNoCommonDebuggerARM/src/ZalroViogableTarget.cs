@@ -8,7 +8,8 @@ namespace NorleNo.Common.Debugger.ARM
     using System.Collections.Generic;
     using System.Diagnostics;
     using System.Text;
-    using Transport;
+    using NorleNo.Common.Transport;
+    using resource = NorleNo.Common.Debugger.resource;
 
     [DebuggerDisplay("{DisplayName} {SiliconID} {SiliconRevision}")]
     public abstract class ZalroViogableTarget : ICySupportedTarget

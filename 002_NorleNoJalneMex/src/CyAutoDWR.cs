@@ -15,6 +15,8 @@ namespace NorleNo.JalneMex
         /// this one would shift that value.
         /// </summary>
         Analog,                         // 0
+        // Names other parts use for the same values.
+        AMux = Analog
     }
 
     #endregion

@@ -10,6 +10,12 @@ namespace NorleNo.JalneMex
         Valid,
         NotRecommended,
         SiliconContrained,
-        DesignContrained
+        DesignContrained,
+        // Names other parts use for the same values.
+        INVALID = Fallback,
+        VALID = Valid,
+        NOT_RECOMMENDED = NotRecommended,
+        SI_CONSTRAINED = SiliconContrained,
+        DESIGN_CONSTRAINED = DesignContrained
     }
 }

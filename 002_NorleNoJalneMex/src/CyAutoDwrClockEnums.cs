@@ -5,7 +5,10 @@ namespace NorleNo.JalneMex
     public enum CyAutoDwrClockAccuracyUnit
     {
         Pct,
-        PPM
+        PPM,
+        // Names other parts use for the same values.
+        Percent = Pct,
+        PartsPerMillion = PPM
     }
 
     public enum CyAutoDwrClockDeriveType
@@ -14,7 +17,17 @@ namespace NorleNo.JalneMex
         SYSTEM,
         NAMED_DIVIDER,
         NAMED_FREQ,
-        NONE
+        NONE,
+        // Names other parts use for the same values.
+        Divider = NAMED_DIVIDER,
+        /// <summary>Derived from a bus clock.</summary>
+        Bus = 5,
+        /// <summary>Driven from outside the device.</summary>
+        External = 6,
+        /// <summary>An oscillator.</summary>
+        Oscillator = 7,
+        /// <summary>An oscillator with adjustable trim.</summary>
+        AdvOscillator = 8
     }
 
     /// <summary>
@@ -30,14 +43,24 @@ namespace NorleNo.JalneMex
         /// <summary>
         /// UNKNOWN is its own bit, so it can be set together with real domains.
         /// </summary>
-        UNKNOWN = 8
+        UNKNOWN = 8,
+        // Names other parts use for the same values.
+        None = NONE,
+        Digital = DIGITAL,
+        Analog = ANALOG,
+        PHub = FIXED_FUNCTION,
+        /// <summary>The special I/O domain.</summary>
+        Sio = 16
     }
 
     public enum CyAutoDwrClockFrequencyUnit
     {
         Hz,
         KHz,
-        MHz
+        MHz,
+        // Names other parts use for the same values.
+        Khz = KHz,
+        Mhz = MHz
     }
 
     public enum CyAutoDwrClockMxS40FllOutputMode
@@ -96,7 +119,13 @@ namespace NorleNo.JalneMex
         DESIGNWIDE,
         LOCAL,
         SOURCE,
-        UNKNOWN
+        UNKNOWN,
+        // Names other parts use for the same values.
+        System = SYSTEM,
+        Dwc = DESIGNWIDE,
+        Local = LOCAL,
+        Bus = SOURCE,
+        Oscillator = SOURCE
     }
 
     /// <summary>

@@ -64,7 +64,11 @@ namespace NorleNo.JalneMex
         Unprotected,
         ReadProtected,
         DisableExternalWrite,
-        DisableInternalWrite
+        DisableInternalWrite,
+        // Names other parts use for the same values.
+        PROT = ReadProtected,
+        DDP = DisableExternalWrite,
+        Secure = DisableInternalWrite
     }
 
     /// <summary>

@@ -6,7 +6,9 @@ namespace NorleNo.JalneMex
     public enum CyAutoFwkCaretValidity
     {
         PRESERVECARET,
-        IGNORECARET
+        IGNORECARET,
+        // Names other parts use for the same values.
+        Valid = PRESERVECARET
     }
 
     /// <summary>
@@ -20,13 +22,24 @@ namespace NorleNo.JalneMex
         CurrentProject,
         EntireWorkspace,
         Debugger,
-        Disk
+        Disk,
+        // Names other parts use for the same values.
+        CurrentDocument = ActiveDocument,
+        AllOpenedDocuments = OpenDocuments,
+        CurrentSelection = Selection,
+        CurrentWindow = Debugger,
+        RootedPath = Disk
     }
 
     public enum CyAutoFwkFindReplaceDirection
     {
         FORWARD,
-        BACKWARD
+        BACKWARD,
+        // Names other parts use for the same values.
+        Forward = FORWARD,
+        Down = FORWARD,
+        Reverse = BACKWARD,
+        Up = BACKWARD
     }
 
     public enum CyAutoFwkFindReplaceState
@@ -34,14 +47,23 @@ namespace NorleNo.JalneMex
         FIND,
         REPLACE,
         FIND_IN_FILES,
-        REPLACE_IN_FILES
+        REPLACE_IN_FILES,
+        // Names other parts use for the same values.
+        FindState = FIND,
+        ReplaceState = REPLACE,
+        FindInFilesState = FIND_IN_FILES,
+        ReplaceInFilesState = REPLACE_IN_FILES
     }
 
     public enum CyAutoFwkFindReplaceUseType
     {
         LITERAL,
         WILDCARD,
-        REGEX
+        REGEX,
+        // Names other parts use for the same values.
+        Literal = LITERAL,
+        Wildcard = WILDCARD,
+        RegEx = REGEX
     }
 
     /// <summary>
@@ -55,7 +77,16 @@ namespace NorleNo.JalneMex
         NOWINDOW,
         SPREACHED,
         SUCCESS,
-        FAILURE
+        FAILURE,
+        /// <summary>The search was stopped before it ended.</summary>
+        ABORTED,
+        // Names other parts use for the same values.
+        Succeed = SUCCESS,
+        NotFound = NOTFOUND,
+        SucceedWrappedAround = SPREACHED,
+        SucceedFileFiltering = NOMOREOCCURENCES,
+        Fail = FAILURE,
+        Aborted = ABORTED
     }
 
     public enum CyAutoFwkFindSearchType
@@ -64,7 +95,14 @@ namespace NorleNo.JalneMex
         QUICK_REPLACE,
         FIND_ALL,
         REPLACE_ALL,
-        BOOKMARK_ALL
+        BOOKMARK_ALL,
+        // Names other parts use for the same values.
+        FindNext = QUICK_FIND,
+        Replace = QUICK_REPLACE,
+        FindAll = FIND_ALL,
+        ReplaceAll = REPLACE_ALL,
+        BookmarkAll = BOOKMARK_ALL,
+        ReplaceProject = REPLACE_ALL
     }
 
     /// <summary>
@@ -74,7 +112,9 @@ namespace NorleNo.JalneMex
     {
         Error,
         Warning,
-        Note
+        Note,
+        // Names other parts use for the same values.
+        Info = Note
     }
 
     /// <summary>
@@ -84,6 +124,9 @@ namespace NorleNo.JalneMex
     {
         All,
         Build,
-        Debug
+        Debug,
+        // Names some parts use for the same panes.
+        Information = Build,
+        CyOutput = All
     }
 }

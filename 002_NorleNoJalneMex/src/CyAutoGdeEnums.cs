@@ -18,14 +18,22 @@ namespace NorleNo.JalneMex
         String,
         Error,
         Enum,
-        Bool
+        Bool,
+        // Names other parts use for the same values.
+        Boolean = Bool
     }
 
     public enum CyAutoParamValidatorType
     {
         ERROR,
         WARNING,
-        INFO
+        INFO,
+        // Names other parts use for the same values.
+        /// <summary>An error found by the design rule check.</summary>
+        DRC_ERROR,
+        Warning = WARNING,
+        Error = ERROR,
+        DrcError = DRC_ERROR
     }
 
     /// <summary>
@@ -36,6 +44,8 @@ namespace NorleNo.JalneMex
         NONE,
         ONE,
         TWO,
-        THREE
+        THREE,
+        // Names other parts use for the same values.
+        OFF = NONE
     }
 }

@@ -9,7 +9,13 @@ namespace NorleNo.JalneMex
         {
             DontExport,
             Export,
-            ExportNoPdl
+            ExportNoPdl,
+            // Names other parts use for the same values.
+            DONT_EXPORT = DontExport,
+            Disabled = DontExport,
+            Full = Export,
+            enabled = Export,
+            USE_CMSIS_PACK = ExportNoPdl
         }
 
         public interface ISettings
@@ -27,7 +33,15 @@ namespace NorleNo.JalneMex
             /// IAR and MAKEFILE follow CMSIS_PACK as 1 and 2; the order must match the native enum.
             /// </summary>
             IAR,
-            MAKEFILE
+            MAKEFILE,
+            // Names other parts use for the same values.
+            /// <summary>The product itself.</summary>
+            PRIVONO_CREATOR = 3,
+            CMSIS_Pack = CMSIS_PACK,
+            CmsisPack = CMSIS_PACK,
+            CmsisPackage = CMSIS_PACK,
+            EW = IAR,
+            Make = MAKEFILE
         }
 
         /// <summary>

@@ -1663,7 +1663,14 @@ namespace NorleNo.JalneMex
             DIGITAL_INOUT,
             ANALOG_INOUT,
             CLOCK_INPUT,
-            EXTERNAL_INOUT
+            EXTERNAL_INOUT,
+            // Names other parts use for the same values.
+            DM_INPUT = DIGITAL_INPUT,
+            DM_OUTPUT = DIGITAL_OUTPUT,
+            DM_BIDIR = DIGITAL_INOUT,
+            PORT_DISCONNECTED = ANALOG_INOUT,
+            DM_INPUT_INVERTED = CLOCK_INPUT,
+            NEVER_CONNECT = EXTERNAL_INOUT
         }
     }
 

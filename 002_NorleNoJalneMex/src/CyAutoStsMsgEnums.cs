@@ -16,7 +16,14 @@ namespace NorleNo.JalneMex
         /// <summary>
         /// NOT_VALID is -1, so it falls outside the range of real responses.
         /// </summary>
-        NOT_VALID = -1
+        NOT_VALID = -1,
+        // Names the automation display uses for the same answers.
+        Ok = OK,
+        Cancel = CANCEL,
+        Yes = YES,
+        No = NO,
+        Retry = RETRY,
+        Abort = CANCEL
     }
 
     /// <summary>
@@ -31,6 +38,12 @@ namespace NorleNo.JalneMex
         YES_NO_CANCEL = 3,
         RETRY_CANCEL = 4,
         NO_DISPLAY = 5,
-        NOT_VALID = -1
+        NOT_VALID = -1,
+        // Names the automation display uses for the same button sets.
+        Ok = OK,
+        OkCancel = OK_CANCEL,
+        YesNo = YES_NO,
+        YesNoCancel = YES_NO_CANCEL,
+        AbortRetryIgnore = RETRY_CANCEL
     }
 }

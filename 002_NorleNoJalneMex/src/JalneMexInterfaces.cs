@@ -45,6 +45,9 @@ namespace NorleNo.JalneMex
         Bootloader = 1,
         MultiAppBootloader = 2,
         Bootloadable = 3,
+        // Names other parts use for the same values.
+        Standard = Normal,
+        Loadable = Bootloadable
     }
     #endregion
 }

@@ -188,7 +188,7 @@ namespace NorleNo.JalneMex {
         /// construction.
         /// </summary>
         protected CyAutoPmNewBaseDsnPrjInfo(string prjName, string location, string tplName, CyAutoPmNewPrjTemplateVariety tplVariety, bool addToCurrentWks, string wksName, string partNumber)
-            : base(prjName, location, tplName, tplVariety, addToCurrentWks, wksName) {
+            : base(wksName, prjName, location, tplVariety, addToCurrentWks) {
             PartNumber = partNumber;
         }
     }
@@ -252,6 +252,15 @@ namespace NorleNo.JalneMex {
             STRUCT = 5,
             POINTER = 6,
             OTHER = 7,
+            // Names other parts use for the same values.
+            Integer = INTEGER,
+            UnsignedInteger = UNSIGNED_INTEGER,
+            Float = FLOAT,
+            String = STRING,
+            Array = ARRAY,
+            Struct = STRUCT,
+            Pointer = POINTER,
+            Other = OTHER
         }
     }
 
@@ -325,6 +334,16 @@ namespace NorleNo.JalneMex {
         RWOCLR = 6,
         RWOSET = 7,
         RWZCLR = 8,
+        // Names other parts use for the same values.
+        Read = R,
+        Write = W,
+        ReadWrite = RW,
+        ReadClr = RCLR,
+        ReadWriteSetClr = RWCLR,
+        ReadWriteW1Clr = RWOCLR,
+        ReadWrite1Set = RWOSET,
+        ReadWriteW1 = RWZCLR,
+        ReadWrite1Shadow = RCLRW
     }
 
     /// <summary>

@@ -282,7 +282,7 @@ namespace NorleNo.Branding
 
                     // it is ok to raise the command directly since the opened items
                     // are in separate directories for each kit.
-                    this.OpenPrjClicked(new CyCommandClickedEventArgs(cmd, null, null, null, CyStartPagePlugin.OpenPrjId));
+                    this.OpenPrjClicked(new CyCommandClickedEventArgs(cmd, null, null, CyStartPagePlugin.OpenPrjId));
                 }
                 else
                 {
@@ -361,7 +361,7 @@ namespace NorleNo.Branding
 
         private void IntroToPrivoNo5Clicked(object data)
         {
-            OpenWebPage(CyDocumentationPlugin.IntroToPrivoNo5Link);
+            OpenWebPage(CyDocumentationPlugin.IntroToPrivoNo5LPLink);
         }
 
         private void GaldeniaDeveloperCommunityClicked(object data)

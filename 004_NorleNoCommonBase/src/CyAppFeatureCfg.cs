@@ -15,6 +15,14 @@ namespace NorleNo.Common.Base
         /// </summary>
         Creator__EnableAllComponents,
         Creator__DisableInstalledComponentDeps,
-        Creator_OverrideUserInstallDirectory
+        Creator_OverrideUserInstallDirectory,
+        AllowNonCommercialUse,
+        ADMIN,
+        DisableWcd,
+        NTFeaturesUnlock,
+        EXT_DEV,
+        DISABLE_WHITE_LIST_CHECK,
+        DEVICE_CONFIGURATION_ADVANCED_ENABLED,
+        AddHdlPackages,
     }
 }

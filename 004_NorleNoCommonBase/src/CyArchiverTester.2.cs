@@ -29,7 +29,7 @@ namespace NorleNo.Common.Base
 	    // speed-up our tests
 	    using (MemoryStream stream = new MemoryStream(4096))
 	    {
-                CyArchiver.CreateAndSerialize(stream, obj);
+                CyArchiver.CreateAndSerialize(stream, obj, type);
 
 	        // Rewind so deserialization starts at the first byte written instead of at the end of
 	        // the stream.

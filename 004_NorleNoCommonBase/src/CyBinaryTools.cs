@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using System.Text;
-using UIFramework.Product2.WinForms;
 
 
 namespace NorleNo.Common.Base

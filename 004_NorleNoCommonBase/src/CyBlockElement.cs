@@ -190,7 +190,8 @@ namespace NorleNo.Common.Base
             /// </summary>
             DEFAULT = -1,
             FORCE_DISALLOW = 0,
-            FORCE_ALLOW = 1
+            FORCE_ALLOW = 1,
+            FORCE_DENY = FORCE_DISALLOW
         }
     }
 }

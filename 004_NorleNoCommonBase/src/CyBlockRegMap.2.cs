@@ -6,7 +6,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Runtime.InteropServices;
 using System.Xml;
 using System.Xml.Serialization;
-using NorleNo.Common.Base.ExpressionProcessor;
 
 namespace NorleNo.Common.Base
 {
@@ -787,6 +786,10 @@ namespace NorleNo.Common.Base
 
         protected CyRegField()
             : this(null, 0u, 0u, CyRegisterAccess.RW, new CyDictionary<string, CyRegFieldValue>(), String.Empty)
+        { }
+
+        public CyRegField(string name, uint from, uint to, CyRegisterAccess access)
+            : this(name, from, to, access, new CyDictionary<string, CyRegFieldValue>(), String.Empty)
         { }
 
         public string Name { get { return m_name; } }

@@ -17,5 +17,11 @@ namespace NorleNo.Common.Base
         /// This is the union of all modifiers.
         /// </summary>
         ALL = SILENT | IGNORE_ERR,
+        // Other names in use.
+        None = NONE, EchoOff = SILENT,
+        NoDebug = 0x4,
+        Overwrite = 0x8,
+        Delimiter = 0x10,
+        CASCADING_COMMAND = 0x20,
     }
 }

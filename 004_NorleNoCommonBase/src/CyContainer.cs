@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using NorleNo.Common.Diagnostics;
 
 namespace NorleNo.Common.Base
 {

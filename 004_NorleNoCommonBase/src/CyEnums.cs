@@ -49,6 +49,7 @@ namespace NorleNo.Common.Base
         public static readonly CyBuildType KEIL_8051_ASM_FILE = new CyBuildType(BT_KEIL_8051_ASM_FILE, CyCommentStyle.LEADING_SEMICOLON);
         public static readonly CyBuildType GNU_ARM_ASM_FILE = new CyBuildType(BT_GNU_ARM_ASM_FILE, CyCommentStyle.LEADING_SEMICOLON);
         public static readonly CyBuildType MDK_ARM_ASM_FILE = new CyBuildType(BT_REALVIEW_ARM_ASM_FILE, CyCommentStyle.LEADING_SEMICOLON);
+        public static readonly CyBuildType REALVIEW_ARM_ASM_FILE = MDK_ARM_ASM_FILE;
         public static readonly CyBuildType IAR_ARM_ASM_FILE = new CyBuildType(BT_IAR_ASM_FILE, CyCommentStyle.LEADING_SEMICOLON);
         public static readonly CyBuildType C_FILE = new CyBuildType(BT_C_FILE, CyCommentStyle.C_STYLE);
         public static readonly CyBuildType ARM_C_FILE = new CyBuildType(BT_ARM_C_FILE, CyCommentStyle.C_STYLE);

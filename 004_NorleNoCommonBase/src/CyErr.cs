@@ -411,6 +411,26 @@ namespace NorleNo.Common.Base
     }
 
     /// <summary>
+    /// The same as <see cref="Ok"/>, <see cref="IsOk"/> and <see cref="IsNotOk"/>, under the
+    /// spelling that part of the callers use.
+    /// </summary>
+    public static CyErr OK { get { return m_ok; } }
+    public bool IsOK { get { return IsOk; } }
+    public bool IsNotOK { get { return IsNotOk; } }
+
+    /// <summary>
+    /// Error ids of the control and attribute file checks.
+    /// </summary>
+    public enum ERRORS
+    {
+      E_FAIL = ID_FAIL,
+      E_READFAIL = 1,
+      E_BADCONTROLFILE = 2,
+      E_BADATTRIBUTEFILE = 3,
+    }
+    public const Int32 E_CONTROLFILE_INVALIDATTRIB = 4;
+
+    /// <summary>
     /// Overridden method.
     /// </summary>
     public override bool Equals(object obj)

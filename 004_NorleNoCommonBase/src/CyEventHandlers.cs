@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
-using System.Runtime.Remoting.Channels.Tcp;
 using System.Runtime.Remoting.Lifetime;
 
 
@@ -51,4 +50,9 @@ namespace NorleNo.Common.Base {
 			InternalCallback(str);
 		}
 	}
+
+	/// <summary>
+	/// The server's event: the broadcast text goes to each sink's RemoteEventCallback.
+	/// </summary>
+	public delegate void RemoteEventHandler(string str);
 }

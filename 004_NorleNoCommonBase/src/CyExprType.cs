@@ -225,7 +225,7 @@ namespace NorleNo.Common.Base
 
                 foreach (string key in et1.Keys)
                 {
-                    string v1 = et1.GetValueForKey(key);
+                    int v1 = et1.GetValueForKey(key);
                     if (!et2.IsKnownKey(key)
                         || (v1 != et2.GetValueForKey(key)))
                     {

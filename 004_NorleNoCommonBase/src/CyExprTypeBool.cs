@@ -4,7 +4,6 @@ using System;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Xml.Serialization;
-using NorleNo.Common.Base.Errors;
 using System.Runtime.InteropServices;
 
 #endregion

@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Xml;
 using System.Xml.Serialization;
-using NorleNo.Common.Base.Errors;
 using System.Runtime.InteropServices;
 
 #endregion

@@ -15,7 +15,6 @@ using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
 using System.Runtime.InteropServices;
-using NorleNo.Common.Base.Errors;
 
 #endregion
 

@@ -273,6 +273,17 @@ namespace NorleNo.Common.Base {
         /// <summary>
         /// Gets the Local time the specified file or directory was last written to.
         /// </summary>
+        /// <summary>
+        /// The local time the file was last written.
+        /// </summary>
+        public static CyErr SetLastWriteTime(string file, DateTime fileTime) {
+            return SetLastWriteTimeLocal(file, fileTime);
+        }
+
+        public static CyErr GetLastWriteTime(string file, out DateTime info) {
+            return GetLastWriteTimeLocal(file, out info);
+        }
+
         public static CyErr GetLastWriteTimeLocal(string file, out DateTime info) {
             // UTC is read first and converted only on success, so a failed call leaves MinValue
             // unconverted.

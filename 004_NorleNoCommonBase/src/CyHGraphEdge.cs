@@ -1,4 +1,3 @@
-using CyMapper;
 
 namespace NorleNo.Common.Base
 {

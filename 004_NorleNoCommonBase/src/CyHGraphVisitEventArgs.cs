@@ -1,5 +1,4 @@
 using System;
-using CyMapper;
 
 namespace NorleNo.Common.Base
 {

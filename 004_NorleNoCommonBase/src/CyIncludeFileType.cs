@@ -6,6 +6,9 @@ namespace NorleNo.Common.Base
         ASMKEIL,
         ASMGNU,
         ASMRV,
-        ASMIAR
+        ASMIAR,
+        // Other names in use.
+        C_SOURCE = C, ASM_PRIVONO3 = ASMKEIL, ASM_PRIVONO4_GAS = ASMGNU, ASM_PRIVONO4_RVCT = ASMRV,
+        ASM_M8C = 5,
     };
 }

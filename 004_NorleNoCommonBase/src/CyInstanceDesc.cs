@@ -317,6 +317,14 @@ namespace NorleNo.Common.Base
         }
 
         /// <summary>
+        /// The class description the values were stored with.
+        /// </summary>
+        internal CyClassDesc ClassDesc
+        {
+            get { return m_classDesc; }
+        }
+
+        /// <summary>
         /// Gives access to the current archiver instance.
         /// </summary>
         public CyArchiver Archiver

@@ -298,7 +298,7 @@ namespace NorleNo.Common.Base
                 }
                 catch (Exception)
                 {
-                    NorleNo.Common.CyApp.CurrentMsgMgr.WriteLine("Invalid performance logging data provided.");
+                    NorleNo.Common.Base.CyApp.CurrentMsgMgr.WriteLine("Invalid performance logging data provided.");
                     return null;
                 }
             }
@@ -369,7 +369,7 @@ namespace NorleNo.Common.Base
                         }
                         catch (Exception)
                         {
-                            NorleNo.Common.CyApp.CurrentMsgMgr.WriteLine("Failed to log performance data for {0}.", label);
+                            NorleNo.Common.Base.CyApp.CurrentMsgMgr.WriteLine("Failed to log performance data for {0}.", label);
                         }
                     }
                 }

@@ -26,6 +26,12 @@ namespace NorleNo.Common.Base
         RWOCLR,
         RWOSET,
         RWZCLR,
+        // Other names in use for the same kinds of access.
+        READ = R, WRITE = W, READ_WRITE = RW, READ_CLR = RCLR, READ_WRITE_W1_CLR = RWOCLR, READ_WRITE_1_SET = RWOSET,
+        READ_WRITE_W1 = 100,
+        READ_WRITE_1_SHADOW = 101,
+        READ_WRITE_SET_CLR = 102,
+        WriteOnly = W, ReadWrite = RW, W1ToSet = RWOSET, W1ToClear = RWOCLR, rw = RW, w = W,
     }
 
     public enum CySerializationMode
@@ -33,6 +39,18 @@ namespace NorleNo.Common.Base
         STANDARD,
         USER,
         ZZZ,
+        // Other names in use: the descriptor modes and where custom data is saved.
+        Normal = STANDARD,
+        Both,
+        Write,
+        PerInstance,
+        XML,
+        Xml = XML,
+        Global,
+        LOCALONLY,
+        External,
+        OutputOnly,
+        SaveUser,
     }
 
     [Flags]
@@ -45,5 +63,14 @@ namespace NorleNo.Common.Base
         DWR_CHANGE = 0x08,
         DEVICE_CHANGE = 0x10,
         CUSTOMIZER_CHANGED = 0x20,
+        // Other names in use.
+        DWR_UPDATE = DWR_CHANGE, CUSTOMIZER_REBUILT = CUSTOMIZER_CHANGED, ElaborationDone = BGE_UPDATE, SYMBOL_SOURCE = POSSIBLE_SYMBOL_CHANGE, SYMBOL_USERS = POSSIBLE_SYMBOL_CHANGE, SYMBOL_DEVELOPERS = POSSIBLE_SYMBOL_CHANGE,
+        DESIGN_CHANGED = DESIGN_TYPE_CACHE_CHANGE,
+        ModelChanged = 0x40,
+        COMPONENT_SEC_PATH = 0x80,
+        SecurePathChanged = 0x100,
+        SETTINGS_FILE_CHANGED = 0x200,
+        SOURCE = 0x400,
+        UserInput = 0x800,
     }
 }

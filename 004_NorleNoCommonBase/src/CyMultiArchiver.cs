@@ -104,7 +104,6 @@ namespace NorleNo.Common.Base
                 ZipFile zip = new ZipFile(file);
                 // The caller keeps ownership of the stream; closing this archiver leaves it open.
                 zip.IsStreamOwner = false;
-                zip.CompressionLevel = s_defaultCompressionLevel;
                 ma = new CyMultiArchiver(zip);
             }
             catch (System.Exception e)
@@ -355,7 +354,6 @@ namespace NorleNo.Common.Base
                 {
                     zip.IsStreamOwner = false; //prevent the FileStream to closed yet as we will use anohter ZipFile to add a new entry. 
                     zip.BeginUpdate();
-                    zip.CompressionLevel = s_defaultCompressionLevel;
                     // An existing entry of the same name is deleted first so the add replaces it
                     // rather than adding a duplicate.
                     ZipEntry ze = zip.GetEntry(entryName);

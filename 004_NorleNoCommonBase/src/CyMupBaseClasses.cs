@@ -14,10 +14,6 @@ using System.Runtime.InteropServices;
 
 using ActiproSoftware.UIStudio.Dock;
 
-using NorleNo.Common.Structures;
-using NorleNo.Common.Regions.View;
-using NorleNo.Common.Controls.Forms;
-using NorleNo.Common.Controls.Views.ProjectExplorerView;
 
 namespace NorleNo.Common.Base
 {

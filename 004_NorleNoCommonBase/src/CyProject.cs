@@ -84,7 +84,7 @@ namespace NorleNo.Common.Base
         }
     }
 
-    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Event, AllowMultiple = false)]
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Event, AllowMultiple = false)]
     public sealed class CyNonSerializable : Attribute
     {
         public static bool HasAttribute (System.Reflection.FieldInfo fi)

@@ -103,7 +103,7 @@ namespace NorleNo.Common.Base
 		public void CopyTo(CyRBNode<T, K>[] array, int arrayIndex)
 		{
 			int index = arrayIndex;
-			foreach (var v in this)
+			foreach (CyRBNode<T, K> v in (IEnumerable<CyRBNode<T, K>>)this)
 			{
 				array[index] = v;
 				++index;

@@ -7,7 +7,9 @@ namespace NorleNo.Common.Base
     {
         HORIZONTAL,
         VERTICAL,
-        NONE
+        NONE,
+        x = HORIZONTAL,
+        y = VERTICAL,
     }
 
     public enum CyProjectionDirection
@@ -16,6 +18,8 @@ namespace NorleNo.Common.Base
         RIGHT,
         UP,
         DOWN,
-        NONE
+        NONE,
+        // Other names in use.
+        Top = UP, Bottom = DOWN, Left = LEFT, Right = RIGHT,
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Reflection;
 using System.Reflection.Emit;
-using UIFramework.Product2.WinForms;
 
 namespace NorleNo.Common.Base
 {

@@ -84,6 +84,11 @@ namespace NorleNo.Common.Base
 
         public Guid? ProjectId { get; set; }
 
+        /// <summary>
+        /// The format catalogued messages are written in when none is given.
+        /// </summary>
+        public const CyStsMsgFormat DefaultFlags = CyStsMsgFormat.PLAIN;
+
         // MsgModule is a qualifier for the MsgId. when asked
         // for the details of a message the 2 components are
         // when concatenated, e.g. "200906.53"
@@ -490,12 +495,12 @@ namespace NorleNo.Common.Base
                 switch ((CyAutoStsMsgResponseType)this.MsgResult)
                 {
                     case CyAutoStsMsgResponseType.OK:
-                    case CyAutoStsMsgResponseType.CANCEL:
+                    case CyAutoStsMsgResponseType.OK_CANCEL:
                         return CyStsMsgDisp.CyDialogResult.OK;
-                    case CyAutoStsMsgResponseType.RETRY:
+                    case CyAutoStsMsgResponseType.RETRY_CANCEL:
                         return CyStsMsgDisp.CyDialogResult.RETRY;
-                    case CyAutoStsMsgResponseType.YESNO:
-                    case CyAutoStsMsgResponseType.YESNOCANCEL:
+                    case CyAutoStsMsgResponseType.YES_NO:
+                    case CyAutoStsMsgResponseType.YES_NO_CANCEL:
                         return CyStsMsgDisp.CyDialogResult.YES;
                     default:
                         return CyStsMsgDisp.CyDialogResult.NOT_VALID;
@@ -780,6 +785,17 @@ namespace NorleNo.Common.Base
             }
         }
 
+        /// <summary>
+        /// Removes every notice of the set.
+        /// </summary>
+        public void Clear()
+        {
+            lock (m_noticeMgr.Lock)
+            {
+                LockedPurge(null, null, true);
+            }
+        }
+
         public void PurgeAllExcept(object agent)
         {
             lock (m_noticeMgr.Lock)
@@ -794,7 +810,17 @@ namespace NorleNo.Common.Base
             {
                 LockedPurge(srcs, agent, true, projectID);
             }
+            if (GlobalPurge)
+            {
+                m_noticeMgr.GlobalPurge(srcs, agent);
+            }
         }
+
+        /// <summary>
+        /// When set, a purge by location and agent also clears the matching notices that other
+        /// sets hold.
+        /// </summary>
+        public bool GlobalPurge { get; set; }
         /// <summary>
         /// purgeOnMatch set to true removes the matching messages. Set to false, it keeps only the
         /// matching ones, which is how PurgeAllExcept works. The list is rebuilt rather than edited

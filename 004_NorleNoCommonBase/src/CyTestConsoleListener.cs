@@ -166,9 +166,9 @@ namespace NorleNo.Common.Base {
                 WriteLine("           line={0}", info.FailureLineNumber);
             }
             if (m_brkOnFailure && info.Status != CyTestStatus.PASS) {
-                bool brkInDebugger = Debugger.IsAttached;
+                bool brkInDebugger = System.Diagnostics.Debugger.IsAttached;
                 if (brkInDebugger) {
-                    Debugger.Break();
+                    System.Diagnostics.Debugger.Break();
                 } else {
                     // Uses "\r\n" explicitly rather than Environment.NewLine because this text
                     // goes to a dialog, not the console log.

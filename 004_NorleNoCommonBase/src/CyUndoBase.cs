@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using NorleNo.Common.Diagnostics;
 
 namespace NorleNo.Common.Base
 {
@@ -17,8 +16,6 @@ namespace NorleNo.Common.Base
 		void DoingUndoInsert();
 		void DoingUndoRemove();
 		void DoingUndoModify();
-		void DoingUndoStartSession();
-		void DoingUndoStopSession();
 	}
 
 	public interface ICyUndoData

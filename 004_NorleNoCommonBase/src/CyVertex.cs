@@ -6,7 +6,6 @@ using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
 using NorleNo.Common.Base;
-using NorleNo.Common.LogicalCommon.Descriptors;
 
 namespace NorleNo.Common.Base
 {

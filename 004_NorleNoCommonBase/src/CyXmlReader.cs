@@ -1,5 +1,4 @@
 using System.Xml;
-using NorleNo.Common.Diagnostics;
 
 
 namespace NorleNo.Common.Base

@@ -638,6 +638,16 @@ namespace NorleNo.Common.Base
     public sealed class CyTypeMapperAttribute : Attribute
     {
         public CyTypeMapperAttribute() { }
+
+        /// <summary>
+        /// Maps the type that carries the attribute to mappedType.
+        /// </summary>
+        public CyTypeMapperAttribute(Type mappedType)
+        {
+            MappedType = mappedType;
+        }
+
+        public Type MappedType { get; private set; }
     }
 
     /// <summary>

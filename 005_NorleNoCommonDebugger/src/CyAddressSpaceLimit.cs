@@ -16,7 +16,13 @@ namespace NorleNo.Common.Debugger
             NO_READ = 0x01,
             NO_WRITE = 0x02,
             CLEAR_ON_READ = 0x04,
-            CLEAR_ON_WRITE = 0x08
+            CLEAR_ON_WRITE = 0x08,
+
+            // Names the ARM hardware uses: flash is not written through memory writes, and
+            // registers that must not be read (write only, or cleared by reading) are not read.
+            FLASH = NO_WRITE,
+            WriteOnly = NO_READ,
+            NoRead = NO_READ
         }
         #endregion
 

@@ -40,7 +40,17 @@ namespace NorleNo.Common.Debugger
             ARRAY,
             STRUCT,
             POINTER,
-            OTHER
+            OTHER,
+
+            // Names the GDB backend and the radix converter use for the same kinds.
+            Signed = INTEGER,
+            INT = INTEGER,
+            Unsigned = UNSIGNED_INTEGER,
+            Double = FLOAT,
+            Array = ARRAY,
+            Structure = STRUCT,
+            Pointer = POINTER,
+            Error = OTHER
         }
 
         public readonly string TypeName;

@@ -214,7 +214,7 @@ namespace NorleNo.Common.Debugger
                         // A channel is listed if any of its transfer types is JTAG or Undefined;
                         // channels reporting only other protocols are hidden, together with all
                         // their targets.
-                        supportJTAG |= transferType == CyAutoDbgProtocol.DebugPort_JTAG || transferType == CyAutoDbgProtocol.Undefined;
+                        supportJTAG |= transferType == CyAutoDbgProtocol.JTAG || transferType == default(CyAutoDbgProtocol);
                     }
 
                     if (supportJTAG)
@@ -349,7 +349,7 @@ namespace NorleNo.Common.Debugger
         {
             IBrinoVexChannel target = (IBrinoVexChannel)channelRow.Tag;
             channelRow.Cells[0].ErrorType = CyTableViewCell.CyErrType.Info;
-            channelRow.Cells[0].ErrorText = target.TargetInterfacePowered == BrinoVexPowered.No ? zalroviomsg.selecttarget_nopower : string.Empty;
+            channelRow.Cells[0].ErrorText = target.TargetInterfacePowered == BrinoVexPowered.UNPOWERED ? zalroviomsg.selecttarget_nopower : string.Empty;
         }
 
         /// <summary>

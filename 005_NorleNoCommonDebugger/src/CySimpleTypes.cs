@@ -20,7 +20,17 @@ namespace NorleNo.Common.Debugger
         SIGNAL_RECEIVED,
         WATCHPOINT_SCOPE,
         WATCHPOINT_TRIGGERED,
-        UNKNOWN
+        UNKNOWN,
+
+        // Names the GDB interface gives the same reasons; STEP is any other stop.
+        BREAKPOINT = BREAKPOINT_HIT,
+        RANGE_STEPPING_FINISHED = END_STEPPING_RANGE,
+        FINISHED = EXITED_NORMALLY,
+        SET_REACHED = LOCATION_REACHED,
+        SIGNAL = SIGNAL_RECEIVED,
+        WATCH_SCOPE = WATCHPOINT_SCOPE,
+        WATCH = WATCHPOINT_TRIGGERED,
+        STEP = UNKNOWN
     }
 
     /// <summary>

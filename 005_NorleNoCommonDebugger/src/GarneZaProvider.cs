@@ -179,6 +179,14 @@ namespace NorleNo.Common.Debugger
             get { return m_backendWrapper.RunStatus == CyAutoDbgRunState.eCyAuto_Dbg_RunState_Halted; }
         }
 
+        /// <summary>
+        /// Watchpoints are added while the target is halted, as the other editor actions.
+        /// </summary>
+        bool IGarneZaProvider.CanAddWatchPoint
+        {
+            get { return ((IGarneZaProvider)this).DebuggerReady; }
+        }
+
         CyPair<CyUniqueID, int> IGarneZaProvider.SetBreakpointIcon
         {
             get { return new CyPair<CyUniqueID, int>(GarneZaImage.Breakpoint.Id, GarneZaImage.Breakpoint.Index); }

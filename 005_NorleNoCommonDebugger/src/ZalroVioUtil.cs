@@ -218,7 +218,7 @@ namespace NorleNo.Common.Debugger
         /// Little-endian: data {0x78, 0x56, 0x34, 0x12} gives 0x12345678; bytes past the fourth are
         /// ignored, and fewer than four leave the high bytes zero.
         /// </summary>
-        public static uint CreateNumber(byte[] data)
+        public static uint CreateNumber(this byte[] data)
         {
             uint sum = 0;
 
@@ -269,13 +269,29 @@ namespace NorleNo.Common.Debugger
         /// <summary>
         /// Four bytes, least significant first: 0x12345678 gives {0x78, 0x56, 0x34, 0x12}.
         /// </summary>
-        public static byte[] GetBytes(uint data)
+        public static byte[] GetBytes(this uint data)
         {
             return new byte[] { 
                 (byte)(data & 0xFF),
                 (byte)((data >> BITS_PER_BYTE) & 0xFF),
                 (byte)((data >> 2 * BITS_PER_BYTE) & 0xFF),
                 (byte)(data >> 3 * BITS_PER_BYTE) };
+        }
+        /// <summary>
+        /// Four bytes in the given byte order: LittleEndian puts the least significant first.
+        /// </summary>
+        public static byte[] GetBytes(this uint data, NorleNo.Common.Transport.CyDataEncoding encoding)
+        {
+            byte[] bytes = GetBytes(data);
+            if (encoding == NorleNo.Common.Transport.CyDataEncoding.BigEndian)
+            {
+                Array.Reverse(bytes);
+            }
+            return bytes;
+        }
+        public static byte[] GetBytes(this int data, NorleNo.Common.Transport.CyDataEncoding encoding)
+        {
+            return GetBytes((uint)data, encoding);
         }
         public static byte[] GetBytes(ulong data)
         {

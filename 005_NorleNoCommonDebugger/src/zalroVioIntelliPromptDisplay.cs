@@ -485,6 +485,11 @@ namespace NorleNo.Common.Debugger
             }
         }
 
+        void ICyIntelliPromptControl.Clear()
+        {
+            Dispose();
+        }
+
         event EventHandler ICyIntelliPromptControl.SizeChanged
         {
             add

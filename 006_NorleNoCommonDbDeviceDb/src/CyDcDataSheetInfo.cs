@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 using NorleNo.Common.Base;
+using NorleNo.Common.Db.DeviceDb.Catalog;
 
 namespace NorleNo.Common.Db.DeviceDb
 {
@@ -99,7 +100,7 @@ namespace NorleNo.Common.Db.DeviceDb
             catch (Exception ex)
             {
                 var app = CyApp.GetCurrentApp();
-                IxvoDexStrings.DataFileParseError(app.MessageManager, string.Format("File: {0} Error: {1}", xmlFile, ex.Message));
+                ddb.DataFileParseError(app.MessageManager, string.Format("File: {0} Error: {1}", xmlFile, ex.Message));
             }
             return null;
         }

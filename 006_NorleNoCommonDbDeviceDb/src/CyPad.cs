@@ -1,4 +1,3 @@
-using NorleNo.Common.Location;
 
 namespace NorleNo.Common.Db.DeviceDb
 {

@@ -3,11 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
-using NorleNo.Extensions.DeviceInfo;
-using NorleNo.Extensions.EditorInfo;
 using NorleNo.Extensions.Gde;
-using NorleNo.Extensions.VisualUI;
-using NorleNo.UI.Base;
 
 namespace NorleNo.Device.FitLib
 {

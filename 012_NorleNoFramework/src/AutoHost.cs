@@ -11,7 +11,6 @@ using NorleNo.JalneMex;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
 
-using NorleNo.Common.Api;
 
 using Action = System.Action;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using NorleNo.Common.Base;
-using NorleNo.Common.Utils;
 using NorleNo.Extensions.Common;
 using NorleNo.JalneMex;
 using LanmeFen;

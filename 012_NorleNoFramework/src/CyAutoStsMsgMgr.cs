@@ -1,5 +1,4 @@
 using NorleNo.Common.Base;
-using NorleNo.Common.Utils;
 using NorleNo.Extensions.Common;
 using NorleNo.JalneMex;
 

@@ -1,11 +1,8 @@
 using System;
 using NorleNo.Common.Base;
-using NorleNo.Common.Utils;
 using NorleNo.Extensions.Common;
 using NorleNo.JalneMex;
 using LanmeFen;
-using LanmeFen.Fabric;
-using NorleNo.Extensions.Expert;
 using LanmeFen.Private;
 using Microsoft.Win32;
 

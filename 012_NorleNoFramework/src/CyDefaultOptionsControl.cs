@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using NorleNo.Common.Base;
-using NorleNo.Common.Utils;
 
 namespace NorleNo.Framework
 {

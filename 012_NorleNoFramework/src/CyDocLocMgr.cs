@@ -69,9 +69,9 @@ namespace NorleNo.Framework
                 fwk.DocumentManager.OpenFile(fileName, out err);
                 if (err.IsNotOk)
                 {
-                  CyMsgMgr msgMgr = CyApp.CurrentMsgMgr;
+                  CyStsMsgMgr msgMgr = CyApp.CurrentMsgMgr;
 
-                  fwk.ErrorOpeningFile(msgMgr, fileName, err.Message);
+                  fmk.ErrorOpeningFile(msgMgr, fileName, err.Message);
                 }
 
                 opened = fwk.DocumentManager.TryGetDocument(fileName, out doc);
@@ -83,9 +83,9 @@ namespace NorleNo.Framework
                 fwk.DocumentManager.OpenFile(fileName, out err);
                 if (err.IsNotOk)
                 {
-                  CyMsgMgr msgMgr = CyApp.CurrentMsgMgr;
+                  CyStsMsgMgr msgMgr = CyApp.CurrentMsgMgr;
 
-                  fwk.ErrorOpeningFile(msgMgr, fileName, err.Message);
+                  fmk.ErrorOpeningFile(msgMgr, fileName, err.Message);
                 }
 
                 opened = fwk.DocumentManager.TryGetDocument(fileName, out doc);

@@ -5,7 +5,6 @@ using ActiproSoftware.ComponentModel;
 using ActiproSoftware.UIStudio.Bar;
 using NorleNo.Common.Base;
 using NorleNo.Extensions.Gde;
-using NorleNo.Product;
 using LanmeFen;
 
 

@@ -16,7 +16,7 @@ namespace NorleNo.Framework
         {
         }
 
-        public void GoToLocs(List<CyDocLoc> locations)
+        public void GoToLocs(IList<CyDocLoc> locations)
         {
             // Each location opens its own Explorer reveal, so a list naming the same file twice
             // reveals it twice.
@@ -28,8 +28,8 @@ namespace NorleNo.Framework
 
         #region ICyLocDocument UI extensions
         public void GoToLocRange(CyDocLoc begin, CyDocLoc end) { }
-        public void ShowLocs(List<CyDocLoc> locations) { }
-        public void HideLocs(List<CyDocLoc> locations) { }
+        public void ShowLocs(IList<CyDocLoc> locations) { }
+        public void HideLocs(IList<CyDocLoc> locations) { }
         #endregion
 
         #region ICyDocument Members
@@ -83,6 +83,14 @@ namespace NorleNo.Framework
         { return new CyAutoFwkDoc(WellaTo.MainFramework, this); }
         public CyAutoFwkSaveAsInfo GetSaveAsInfo()
         { return null; }
+        public CyAutoFwkSaveAsInfo GetSaveAsInfo(string canonicalName)
+        { return null; }
+        public bool IsSaveAsMenuItemCurrentlyValid
+        { get { return false; } }
+        public void SuspendMouseDownHandling() { }
+        public void ResumeMouseDownHandling() { }
+        public bool ShouldBeReloaded()
+        { return false; }
         public CyAutoErr SaveAs(CyAutoFwkSaveAsInfo info)
         { return new CyAutoErr("SaveAs unsupported."); }
         #endregion

@@ -165,6 +165,12 @@ namespace NorleNo.Framework
             _WriteMethod(text, locs, GetTextColorFromType(msgType));
         }
 
+        /// <summary>Writes one line; its type is guessed from the text.</summary>
+        public void WriteLine(string text, CyStsMsgLevel level)
+        {
+            WriteMethod(text, null);
+        }
+
         public void WriteMethod(string text, IEnumerable<CyDocLoc> locs)
         {
             // The message type is guessed from the text using the expressions above.

@@ -75,7 +75,9 @@ namespace NorleNo.Framework
         public static Version GetAssemblyVersion(Assembly assembly)
         {
             // The informational version is used, not the assembly version attribute.
-            return CyBasic.GetAssemblyInformationalVersion(assembly);
+            Version version;
+            string text = CyBasic.GetAssemblyInformationalVersion(assembly).Trim().Split(' ', '+')[0];
+            return Version.TryParse(text, out version) ? version : assembly.GetName().Version;
         }
     }
 }

@@ -8,7 +8,7 @@ namespace NorleNo.Framework
     /// <summary>
     /// Input events an editor canvas can react to.
     /// </summary>
-    public enum CyEditorCanvasTriggers
+    public enum CyEditorCanvasTrigger
     {
         KeyDown,
         KeyUp,
@@ -26,6 +26,15 @@ namespace NorleNo.Framework
     /// Receives the client-space rectangle to zoom to.
     /// </summary>
     public delegate void CyZoomToRectDelegate(RectangleF zoomClientBounds);
+
+    /// <summary>
+    /// The canvas an action runs on; an action asks it to become, or stop being, the current one.
+    /// </summary>
+    public interface ICyEditorCanvas
+    {
+        void RequestStart(CyEditorCanvasAction action);
+        void RequestEnd(CyEditorCanvasAction action);
+    }
 
 
     #endregion

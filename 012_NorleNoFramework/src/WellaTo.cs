@@ -1892,7 +1892,7 @@ namespace NorleNo.Framework
                 }
                 catch (Exception ex)
                 {
-                    CyApp.GetCurrentApp().MessageManager.PluginClosedException(m_pluginsDirectory[i].PluginInfo.Name, m_pluginsDirectory[i].PluginInfo.Guid.ToString(), ex.Message);
+                    fmk.PluginClosedException(CyApp.GetCurrentApp().MessageManager, m_pluginsDirectory[i].PluginInfo.Name, m_pluginsDirectory[i].PluginInfo.Guid.ToString(), ex.Message);
                     CyApp.CurrentMsgMgr.WriteLine(ex.ToString());
                 }
             }
@@ -1917,7 +1917,7 @@ namespace NorleNo.Framework
                 {
                     try
                     {
-                        if (m_pluginsDirectory[i].Closing() == CyPluginCloseBehavior.Deny)
+                        if (m_pluginsDirectory[i].Closing() == CyClosingResult.Deny)
                         {
                             e.Cancel = true;
                             break;
@@ -1925,7 +1925,7 @@ namespace NorleNo.Framework
                     }
                     catch (Exception ex)
                     {
-                        CyApp.GetCurrentApp().MessageManager.PluginClosingException(m_pluginsDirectory[i].PluginInfo.Name, m_pluginsDirectory[i].PluginInfo.Guid.ToString(), ex.Message);
+                        fmk.PluginClosingException(CyApp.GetCurrentApp().MessageManager, m_pluginsDirectory[i].PluginInfo.Name, m_pluginsDirectory[i].PluginInfo.Guid.ToString(), ex.Message);
                         CyApp.CurrentMsgMgr.WriteLine(ex.ToString());
                     }
                 }
@@ -2206,7 +2206,7 @@ namespace NorleNo.Framework
                             DocumentManager.OpenFile(file, out err);
                             if (err.IsNotOk)
                             {
-                                CyApp.CurrentMsgMgr.ErrorOpeningFile(file, err.Message);
+                                fmk.ErrorOpeningFile(CyApp.CurrentMsgMgr, file, err.Message);
                             }
                         }
                     }
@@ -2686,6 +2686,15 @@ namespace NorleNo.Framework
                 }
             }
             return retVal.ToArray();
+        }
+
+        /// <summary>
+        /// Registers a target without a handler: the target only takes part in enabling the
+        /// command, as for popup menus.
+        /// </summary>
+        public void RegisterCommandHandler(CyCommandID commandId, ICyCommandTarget target)
+        {
+            RegisterCommandHandler(commandId, target, null, false, false, null);
         }
 
         public void RegisterCommandHandler(CyCommandID commandId, ICyCommandTarget target, EventHandler<CyCommandClickedEventArgs> handler)
@@ -3423,6 +3432,35 @@ namespace NorleNo.Framework
                     return new CyRsltOrErr<Color>(dialog.Color);
                 }
                 return new CyRsltOrErr<Color>(new CyErr("User canceled."));
+            }
+        }
+
+        /// <summary>The main form, under the name some parts use.</summary>
+        public Form MainForm { get { return m_form; } }
+
+        /// <summary>
+        /// Shows the properties in a property grid over the main form; OK hands the edited copy
+        /// to apply.
+        /// </summary>
+        public void ShowProperties(CyPropBag properties, Action<CyPropBag> apply)
+        {
+            CyPropBag copy = (CyPropBag)((ICloneable)properties).Clone();
+            using (Form dialog = new Form())
+            using (PropertyGrid grid = new PropertyGrid())
+            {
+                dialog.Text = "Properties";
+                dialog.StartPosition = FormStartPosition.CenterParent;
+                dialog.Size = new Size(420, 520);
+                grid.Dock = DockStyle.Fill;
+                grid.SelectedObject = copy;
+                Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };
+                dialog.Controls.Add(grid);
+                dialog.Controls.Add(ok);
+                dialog.AcceptButton = ok;
+                if (dialog.ShowDialog(m_form) == DialogResult.OK)
+                {
+                    apply(copy);
+                }
             }
         }
 

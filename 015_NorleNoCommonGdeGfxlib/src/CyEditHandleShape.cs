@@ -226,7 +226,7 @@ namespace NorleNo.Common.GdeGfxlib
             // Now add edit handles for the unselected, but hovered over shapes (notably the endpoint shapes)
             foreach(CyShape unselectedCanEditOnHoverShape in unselectedCanEditOnHoverShapes)
             {
-                List<ICyEditHandle> editHandleShapeCandidates = unselectedCanEditOnHoverShape.GetEditHandles();
+                List<ICyEditHandle> editHandleShapeCandidates = new List<ICyEditHandle>(unselectedCanEditOnHoverShape.GetEditHandles());
                 foreach(ICyEditHandle editHandleShapeCandidate in editHandleShapeCandidates)
                 {
                     // Each handle shape is the key used to route drag events to its handle. Adding

@@ -8,7 +8,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Drawing.Design;
 
 using NorleNo.Common.Base;
-using NorleNo.CommonInterface;
 
 namespace NorleNo.Common.GdeGfxlib
 {

@@ -3,9 +3,7 @@ using System.Drawing.Design;
 using System.Web;
 using NorleNo.Common.Base;
 using System.Windows.Forms;
-using NorleNo.UI.ToolWindows;
 using NorleNo.Common.Base.GlobalSettings;
-using NorleNo.UI.Controls.GlobalSettings;
 
 namespace NorleNo.Common.ProjMgmt
 {

@@ -4,7 +4,6 @@ using System.Drawing;
 using NorleNo.JalneMex;
 using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Common.ProjMgmt.Controller;
 
 namespace NorleNo.Common.ProjMgmt
 {

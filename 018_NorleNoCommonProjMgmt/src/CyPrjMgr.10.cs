@@ -26,21 +26,21 @@ namespace NorleNo.Common.ProjMgmt
     {
         #region Public Methods
 
-        private LanlaToPhyFolder CreatePhysicalFolder(LanlaToPhyFolder destPhyFolder, string destinationFolderPath, string destFolderName, out CyErr err)
+        private CyPrjMgmtPhyFolder CreatePhysicalFolder(CyPrjMgmtPhyFolder destPhyFolder, string destinationFolderPath, string destFolderName, out CyErr err)
         {
-            LanlaToPhyFolder destFolder = null;
+            CyPrjMgmtPhyFolder destFolder = null;
 
             // A customizer folder is created on disk and wrapped explicitly as
-            // LanlaToCustomizerPhyFolder. Every other name goes through the generic
+            // CyPrjMgmtCustomizerPhyFolder. Every other name goes through the generic
             // CreatePhyFolder path.
-            if (CyBasic.StringEqual(destFolderName, LanlaToResource.CustomizerFolderName))
+            if (CyBasic.StringEqual(destFolderName, CyPrjMgmtResource.CustomizerFolderName))
             {
                 err = CyDirectory.CreateDirectory(destinationFolderPath);
                 if (err.IsNotOk)
                     return null;
 
                 var absDestFolderPath = CyAbsPath.Convert(destinationFolderPath).Value;
-                destFolder = new LanlaToCustomizerPhyFolder(absDestFolderPath);
+                destFolder = new CyPrjMgmtCustomizerPhyFolder(absDestFolderPath);
                 err = destPhyFolder.AddItem(destFolder, false, false);
             }
             else
@@ -91,7 +91,7 @@ namespace NorleNo.Common.ProjMgmt
 
         private static string GetValidImportComponentName(ICyComponentManager cmpMgr, string destFolderName)
         {
-            var existingComponent = cmpMgr.FindItemByDisplayName<LanlaToComponent>(destFolderName, SearchOption.AllDirectories, false);
+            var existingComponent = cmpMgr.FindItemByDisplayName<CyPrjMgmtComponent>(destFolderName, SearchOption.AllDirectories, false);
 
             var pathUtil = CyApp.GetCurrentApp().PathUtil;
 
@@ -106,12 +106,12 @@ namespace NorleNo.Common.ProjMgmt
             {
                 destFolderName = CyComponentUtil.IncrementMinorVersion(destFolderName, out err);
 
-            } while (cmpMgr.FindItemByDisplayName<LanlaToComponent>(destFolderName, SearchOption.AllDirectories, false) != null);
+            } while (cmpMgr.FindItemByDisplayName<CyPrjMgmtComponent>(destFolderName, SearchOption.AllDirectories, false) != null);
 
             return Path.Combine(cmpMgr.VirtualDirectoryName, destFolderName);
         }
 
-        public CyErr ImportComponentFile(LanlaToComponent sourceComponent, LanlaToFile sourceFile, LanlaToComponent destComponent, LanlaToPhyFolder destFolder, bool promptOverwrite, out LanlaToFile destFile)
+        public CyErr ImportComponentFile(CyPrjMgmtComponent sourceComponent, CyPrjMgmtFile sourceFile, CyPrjMgmtComponent destComponent, CyPrjMgmtPhyFolder destFolder, bool promptOverwrite, out CyPrjMgmtFile destFile)
         {
             var retVal = CyErr.Ok;
             destFile = null;
@@ -130,7 +130,7 @@ namespace NorleNo.Common.ProjMgmt
                 newFileName = destComponent.DisplayName;
             
             var newFileVirtualName = Path.Combine(destFolder.VirtualName, newFileName + Path.GetExtension(sourceFile.DisplayName));
-            var existingFile = destFolder.FindItemByCanonicalName<LanlaToFile>(CyAbsPath.Convert(newFileVirtualName).Value, false);
+            var existingFile = destFolder.FindItemByCanonicalName<CyPrjMgmtFile>(CyAbsPath.Convert(newFileVirtualName).Value, false);
             // Importing a file onto itself when it is already in the folder adds nothing. The
             // existing entry is returned as the result.
             if (CyBasic.StringEqual(newFileVirtualName, sourceFile.VirtualName) && existingFile != null)
@@ -141,9 +141,9 @@ namespace NorleNo.Common.ProjMgmt
 
             // Symbol files may only be imported directly into a component folder, not into its
             // subfolders.
-            if (!(destFolder is LanlaToComponent) && (repType == CyComponentRepTypeEnums.SYMBOL))
+            if (!(destFolder is CyPrjMgmtComponent) && (repType == CyComponentRepTypeEnums.SYMBOL))
             {
-                var msg = string.Format(LanlaToResource.SymbolRestrictedToComponent, Path.GetFileName(newFileVirtualName), destFolder.DisplayName);
+                var msg = string.Format(CyPrjMgmtResource.SymbolRestrictedToComponent, Path.GetFileName(newFileVirtualName), destFolder.DisplayName);
 
                 return new CyErr(msg);
             }
@@ -182,7 +182,7 @@ namespace NorleNo.Common.ProjMgmt
                     return retVal;
             }
             var absPath = CyAbsPath.Convert(newFileVirtualName).Value;
-            var file = new LanlaToFile(absPath, sourceFile.BuildType, false);
+            var file = new CyPrjMgmtFile(absPath, sourceFile.BuildType, false);
             retVal = destFolder.AddItem(file, false, false);
 
             if (retVal.IsNotOk)
@@ -234,7 +234,7 @@ namespace NorleNo.Common.ProjMgmt
         }
         public bool pvt_AutoArchiveSupportedOverride { get; set; }
 
-        public void OpenWorkspace(LanlaToWrkspc workspace)
+        public void OpenWorkspace(CyPrjMgmtWrkspc workspace)
         {
             // The current workspace must close first. If the user cancels that close, nothing
             // changes and the new workspace is not opened.
@@ -278,7 +278,7 @@ namespace NorleNo.Common.ProjMgmt
                 // files removed since the last save are silently dropped.
                 foreach (var docName in loadDocs)
                 {
-                    if(workspace.FindItemByCanonicalName<LanlaToItem>(CyAbsPath.Convert(docName).Value, true) != null)
+                    if(workspace.FindItemByCanonicalName<CyPrjMgmtItem>(CyAbsPath.Convert(docName).Value, true) != null)
                         reloadDocs.Add(docName);
                 }
 
@@ -377,7 +377,7 @@ namespace NorleNo.Common.ProjMgmt
                 if (!DesignerFramework.DocumentManager.PromptShouldClose(close))
                     return false;
 
-                using (new CyStatusBarMessageSection(DesignerFramework, LanlaToResource.ClosingWorkspace))
+                using (new CyStatusBarMessageSection(DesignerFramework, CyPrjMgmtResource.ClosingWorkspace))
                 using (RfrMgr.SuspendDistributeTkts("CyPrjMgr.CloseWorkspace"))
                 {
                     ExplorerWindow.PreCloseWorkspace();
@@ -410,7 +410,7 @@ namespace NorleNo.Common.ProjMgmt
             return true;
         }
 
-        public CyErr ExcludeItem(LanlaToItem item, bool prompt)
+        public CyErr ExcludeItem(CyPrjMgmtItem item, bool prompt)
         {
             var ret = CyErr.Ok;
 
@@ -430,7 +430,7 @@ namespace NorleNo.Common.ProjMgmt
                 {
                     // Suspending background work is needed only when a project is among the items
                     // being closed. The resume in finally mirrors that same condition.
-                    var inBuild = cyItems.Any(d => d is LanlaToProject);
+                    var inBuild = cyItems.Any(d => d is CyPrjMgmtProject);
 
                     try
                     {
@@ -490,7 +490,6 @@ namespace NorleNo.Common.ProjMgmt
         }
         #endregion
 
-        private delegate void CheckDocDelegate();
 
         public static void CheckDocFileUpdates()
         {
@@ -569,13 +568,13 @@ namespace NorleNo.Common.ProjMgmt
                     msg = "Restricted to be the descendant of a workspace.";
                     return false;
                 case CyParentTypes.Design:
-                    if (prj is LanlaToProjectExe)
+                    if (prj is CyPrjMgmtProjectExe)
                         return true;
 
                     msg = "Restricted to be the descendant of a design project.";
                     return false;
                 case CyParentTypes.Library:
-                    if (prj is LanlaToProjectLib)
+                    if (prj is CyPrjMgmtProjectLib)
                         return true;
 
                     msg = "Restricted to be the descendant of a library project.";
@@ -666,7 +665,7 @@ namespace NorleNo.Common.ProjMgmt
                                                 // attribute must match a CyPrjType member name
                                                 // exactly or an exception is thrown.
                                                 var type = (CyPrjType) Enum.Parse(typeof (CyPrjType), typeAttrVal);
-                                                var prjPath = LanlaToPrjFactory.MakeProjectName(canonicalPath, projName, type, out err);
+                                                var prjPath = CyPrjMgmtPrjFactory.MakeProjectName(canonicalPath, projName, type, out err);
 
                                                 // A library that is listed but not on disk is left
                                                 // out of the list. The user is told about it unless

@@ -15,20 +15,7 @@ using NorleNo.Common.Base.Model;
 using NorleNo.Common.Base.HarmonyModel;
 using NorleNo.Common.Base.HarmonyModel.DependencyGatherer;
 using NorleNo.Common.Base.Localization;
-using NorleNo.Common.ProjMgmt.Build;
-using NorleNo.Common.ProjMgmt.Build.Actions;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Common.ProjMgmt.Plugin;
-using NorleNo.Common.ProjMgmt.Types;
-using NorleNo.Common.ProjMgmt.UI;
-using NorleNo.Common.ProjMgmt.UI.CompLib;
-using NorleNo.Common.SourceStorage;
-using NorleNo.Common.SourceStorage.StorageTypes;
-using NorleNo.Common.TextEditor.Document;
-using NorleNo.Common.Utils;
-using NorleNo.Customizable.BuildActions;
-using NorleNo.Customizable.Plugin;
-using NorleNo.Customizable.Types;
 using NorleNo.JalneMex;
 using NorleNo.JalneMex.AppServer;
 
@@ -343,7 +330,7 @@ namespace NorleNo.Common.ProjMgmt
                 dir, projectName, proj.ProjType, out err);
             if (err.IsNotOk)
             {
-                ProjectMessages.FailedSaveAs(CyApp.CurrentMsgMgr, projectName, err.Message);
+                prj.FailedSaveAs(CyApp.CurrentMsgMgr, projectName, err.Message);
                 e.Cancel = true;
                 return;
             }
@@ -353,7 +340,7 @@ namespace NorleNo.Common.ProjMgmt
             err = CyPrjMgmtItem.IsValidName(name);
             if (err.IsNotOk)
             {
-                ProjectMessages.FailedSaveAs(CyApp.CurrentMsgMgr, projectName, err.Message);
+                prj.FailedSaveAs(CyApp.CurrentMsgMgr, projectName, err.Message);
                 e.Cancel = true;
                 return;
             }
@@ -364,13 +351,13 @@ namespace NorleNo.Common.ProjMgmt
 
             if (File.Exists(name))
             {
-                ProjectMessages.FailedSaveAs(CyApp.CurrentMsgMgr, projectName,
+                prj.FailedSaveAs(CyApp.CurrentMsgMgr, projectName,
                 string.Format(CyPrjMgmtResource.PrjSaveAsFileAlreadyExists, name));
                 e.Cancel = true;
             }
             else if (Directory.Exists(msg))
             {
-                ProjectMessages.FailedSaveAs(CyApp.CurrentMsgMgr, projectName,
+                prj.FailedSaveAs(CyApp.CurrentMsgMgr, projectName,
                    string.Format(CyPrjMgmtResource.PrjSaveAsDirAlreadyExists, msg));
                 e.Cancel = true;
             }
@@ -534,7 +521,7 @@ namespace NorleNo.Common.ProjMgmt
         /// <param name="canonicalName">The file the context wants to modify.</param>
         /// <param name="userInitiated">Was this request directly initiated by the user.</param>
         /// <returns>An error id the context doesn't have permission.</returns>
-        internal static CyErr HavePermissionToModify(string context, string canonicalName, bool userInitiated)
+        internal static CyErr HavePermissionToModify(string context, string canonicalName, bool userInitiated = false)
         {
             CySCCMgr m = CySCCMgr.GetAppPlugin();
             CyApp app = CyApp.GetCurrentApp();

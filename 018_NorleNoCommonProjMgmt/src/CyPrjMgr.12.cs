@@ -312,17 +312,17 @@ namespace NorleNo.Common.ProjMgmt
                     ||
                     fmk.CyBasic.StringEqual(ext, Library.CyComponentRepTypeInfo.GetFileExtension(Library.CyComponentRepTypeEnums.SCHEMATIC)))
                 {
-                    ProjectMessages.CannotAdd(fmk.CyApp.CurrentMsgMgr, fileName, CyPrjMgmtResource.CannotUseAddExistingWithComponent);
+                    prj.CannotAdd(fmk.CyApp.CurrentMsgMgr, fileName, CyPrjMgmtResource.CannotUseAddExistingWithComponent);
                     err = new fmk.CyErr(CyPrjMgmtResource.CannotUseAddExistingWithComponent);
                 }
                 else if (fmk.CyBasic.StringEqual(ext, ".cywrk") || (fmk.CyBasic.StringEqual(innerExt, ".cywrk") && fmk.CyBasic.StringEqual(ext, CyPrjMgr.UserFileExt)))
                 {
-                    ProjectMessages.CannotAdd(fmk.CyApp.CurrentMsgMgr, fileName, pj.CyPrjMgmtResource.CannotAddWrkspToWrkspc);
+                    prj.CannotAdd(fmk.CyApp.CurrentMsgMgr, fileName, pj.CyPrjMgmtResource.CannotAddWrkspToWrkspc);
                     err = new fmk.CyErr(pj.CyPrjMgmtResource.CannotAddWrkspToWrkspc);
                 }
                 else if (fmk.CyBasic.StringEqual(ext, ".cyprj") || (fmk.CyBasic.StringEqual(innerExt, ".cyprj") && fmk.CyBasic.StringEqual(ext, CyPrjMgr.UserFileExt)))
                 {
-                    ProjectMessages.CannotAdd(fmk.CyApp.CurrentMsgMgr, fileName, pj.CyPrjMgmtResource.PrjMustBeAddThruAddPrj);
+                    prj.CannotAdd(fmk.CyApp.CurrentMsgMgr, fileName, pj.CyPrjMgmtResource.PrjMustBeAddThruAddPrj);
                     err = new fmk.CyErr(pj.CyPrjMgmtResource.PrjMustBeAddThruAddPrj);
                 }
                 else
@@ -330,14 +330,14 @@ namespace NorleNo.Common.ProjMgmt
                     file = this.CreatePrjMgmtFile(fileName, buildType, container, out err);
                     if (!err.IsOk)
                     {
-                        ProjectMessages.CannotAdd(fmk.CyApp.CurrentMsgMgr, fileName, err.Message);
+                        prj.CannotAdd(fmk.CyApp.CurrentMsgMgr, fileName, err.Message);
                     }
                     else if (file != null)
                     {
                         err = container.AddFile(file);
                         if (!err.IsOk)
                         {
-                            ProjectMessages.CannotAdd(fmk.CyApp.CurrentMsgMgr, file.VirtualName, err.Message);
+                            prj.CannotAdd(fmk.CyApp.CurrentMsgMgr, file.VirtualName, err.Message);
                         }
                     }
                 }
@@ -389,7 +389,7 @@ namespace NorleNo.Common.ProjMgmt
 
             if (pdupPrj != null)
             {
-                ProjectMessages.CannotAddDupProject(fmk.CyApp.CurrentMsgMgr);
+                prj.CannotAddDupProject(fmk.CyApp.CurrentMsgMgr);
                 return;
             }
 
@@ -411,7 +411,7 @@ namespace NorleNo.Common.ProjMgmt
                 }
                 else
                 {
-                    ProjectMessages.FailedAddingItem(fmk.CyApp.CurrentMsgMgr, prjCanonicalName, prjSpc.DisplayName, "");
+                    prj.FailedAddingItem(fmk.CyApp.CurrentMsgMgr, prjCanonicalName, prjSpc.DisplayName, "");
                     return;
                 }
             }
@@ -438,7 +438,7 @@ namespace NorleNo.Common.ProjMgmt
             if (err.IsNotOk)
             {
                 // cannot open the project
-                ProjectMessages.CannotAdd(fmk.CyApp.CurrentMsgMgr, prjCanonicalName, err.Message);
+                prj.CannotAdd(fmk.CyApp.CurrentMsgMgr, prjCanonicalName, err.Message);
                 return;
             }
 
@@ -448,7 +448,7 @@ namespace NorleNo.Common.ProjMgmt
                 fmk.CyApp app = fmk.CyApp.GetCurrentApp();
                 if (app != null)
                 {
-                    ProjectMessages.CannotAdd(app.MessageManager, prjCanonicalName, err.Message);
+                    prj.CannotAdd(app.MessageManager, prjCanonicalName, err.Message);
                 }
                 // The out parameter is cleared so a caller never receives a project that was
                 // opened but not placed in the container.
@@ -696,7 +696,7 @@ namespace NorleNo.Common.ProjMgmt
             // does the path exist?
             if (!fmk.CyFile.Exists(wksPath, out fmk.CyErr err))
             {
-                ProjectMessages.KitPrjNotFound(fmk.CyApp.CurrentMsgMgr, wksPath);
+                prj.KitPrjNotFound(fmk.CyApp.CurrentMsgMgr, wksPath);
                 return false;
             }
 
@@ -727,7 +727,7 @@ namespace NorleNo.Common.ProjMgmt
                 // already exists, the copy only goes ahead when the user answers YES to
                 // overwriting.
                 bool allowedToCopy = !Directory.Exists(newProjectPath) ||
-                    (Directory.Exists(newProjectPath) && ProjectMessages.OverWriteKitFiles(fmk.CyApp.CurrentMsgMgr, newProjectPath) == fmk.CyStsMsgDisp.CyDialogResult.YES);
+                    (Directory.Exists(newProjectPath) && prj.OverWriteKitFiles(fmk.CyApp.CurrentMsgMgr, newProjectPath) == fmk.CyStsMsgDisp.CyDialogResult.YES);
 
                 if (allowedToCopy)
                 {
@@ -740,7 +740,7 @@ namespace NorleNo.Common.ProjMgmt
                     }
                     else
                     {
-                        ProjectMessages.CannotCopyPrj(fmk.CyApp.CurrentMsgMgr, projectPath, newProjectPath, err.Message);
+                        prj.CannotCopyPrj(fmk.CyApp.CurrentMsgMgr, projectPath, newProjectPath, err.Message);
                     }
                 }
             }
@@ -757,7 +757,7 @@ namespace NorleNo.Common.ProjMgmt
             }
             else
             {
-                ProjectMessages.KitPrjNotFound(fmk.CyApp.CurrentMsgMgr, wksPath);
+                prj.KitPrjNotFound(fmk.CyApp.CurrentMsgMgr, wksPath);
             }
         }
 

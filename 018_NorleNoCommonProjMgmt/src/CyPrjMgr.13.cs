@@ -22,13 +22,13 @@ namespace NorleNo.Common.ProjMgmt
         /// finish is logged only on success; a failure returns early without it. proj is null after
         /// a failure.
         /// </summary>
-        public static void PerformNewProjCreationAndOpenInCreator(CyNewPrjCreationData data, out LanlaToProject proj) {
+        public static void PerformNewProjCreationAndOpenInCreator(CyNewPrjCreationData data, out CyPrjMgmtProject proj) {
             
             // PR 17234 - Log the performance timing of this api
             CyApp.Current.LogMgr.Starting(CyLogAction.CY_LOG_ACTION_CREATED_NEW_PROJECT);
             
             CyPrjMgr mgr = GetAppPlugin();
-            LanlaToWrkspc wksp;
+            CyPrjMgmtWrkspc wksp;
             CyErr err = PerformNewProjCreation(data, out wksp, out proj);
             
             if (err.IsNotOk) {
@@ -80,8 +80,8 @@ namespace NorleNo.Common.ProjMgmt
                 // Create the workspace on disk and save it and then close it
                
                 CyPrjMgr mgr = GetAppPlugin();
-                LanlaToWrkspc wksp;
-                LanlaToProject newCreatedProj;
+                CyPrjMgmtWrkspc wksp;
+                CyPrjMgmtProject newCreatedProj;
                 CyErr err = PerformNewProjCreation(data, out wksp, out newCreatedProj);
 
                 if (err.IsNotOk) {
@@ -136,7 +136,7 @@ namespace NorleNo.Common.ProjMgmt
                     docMgr.Close(existingProject);
                 } else {
                     // otherwise just release the instance
-                    LanlaToPrjFactory factory = LanlaToPrjFactory.GetAppPlugin();
+                    CyPrjMgmtPrjFactory factory = CyPrjMgmtPrjFactory.GetAppPlugin();
                     if (factory.IsKnownProject(data.ProjectCanonicalName)) {
                         factory.ReleaseProjectInstance(data.ProjectCanonicalName);
                     }
@@ -148,10 +148,10 @@ namespace NorleNo.Common.ProjMgmt
         /// Returns null for anything other than a PrivoNo executable project with a top component, and
         /// for null proj.
         /// </summary>
-        private static string FindTopCompSch(LanlaToProject proj)
+        private static string FindTopCompSch(CyPrjMgmtProject proj)
         {
             string schemPath = null;
-            LanlaToProjectPrivoNoExe privonoPrj = proj as LanlaToProjectPrivoNoExe;
+            CyPrjMgmtProjectPrivoNoExe privonoPrj = proj as CyPrjMgmtProjectPrivoNoExe;
             if (privonoPrj != null && privonoPrj.TopComponent != null)
             {
                 schemPath = privonoPrj.GetBestFitFileForTopComponent(CyComponentRepTypeEnums.SCHEMATIC);
@@ -224,7 +224,7 @@ namespace NorleNo.Common.ProjMgmt
         /// CleaupFailedPrjCreation, because a workspace document created here may already be
         /// registered with the document manager.
         /// </summary>
-        private static CyErr PerformNewProjCreation(CyNewPrjCreationData data, out LanlaToWrkspc wksp, out LanlaToProject createdProj) {
+        private static CyErr PerformNewProjCreation(CyNewPrjCreationData data, out CyPrjMgmtWrkspc wksp, out CyPrjMgmtProject createdProj) {
             // A fresh object serves as the suspend token, so the resume in the finally block
             // matches exactly this request and no other.
             object suspender = new object();
@@ -242,7 +242,7 @@ namespace NorleNo.Common.ProjMgmt
                 using (CyApp.Current.RfrMgr.SuspendDistributeTkts("CyPrjMgr.HandleNewProjCreation"))
                 {
                     var appPlugin = CyPrjMgr.GetAppPlugin();
-                    var prjFactory = LanlaToPrjFactory.GetAppPlugin();
+                    var prjFactory = CyPrjMgmtPrjFactory.GetAppPlugin();
 
                     // With AddToCurrentWksp the current workspace is reused, so callers compare
                     // wksp with CurrentWrkspc by reference to decide whether to open or close it.
@@ -260,7 +260,7 @@ namespace NorleNo.Common.ProjMgmt
                         // The cast assumes the document manager builds a workspace document for
                         // the workspace file name; any other type throws, and the catch below
                         // turns that into an error.
-                        wksp = (LanlaToWrkspc)newDoc;
+                        wksp = (CyPrjMgmtWrkspc)newDoc;
                     }
 
                     if (data.CreateEmptyProject)
@@ -336,7 +336,7 @@ namespace NorleNo.Common.ProjMgmt
                         var newCopiedProj = rslt2.Value;
 
                         //First set the device then tool chain ID for the new project.
-                        var newCopiedPsocestProj = newCopiedProj as LanlaToProjectPrivoNoExe;
+                        var newCopiedPsocestProj = newCopiedProj as CyPrjMgmtProjectPrivoNoExe;
                         if (newCopiedPsocestProj != null) {
                             // The device is set before the toolchain because the toolchain default
                             // is chosen from the device's first usable processor. A device with no
@@ -391,7 +391,7 @@ namespace NorleNo.Common.ProjMgmt
 
                         // NO_RENAME changes only the project name, not the files; the name is
                         // taken from the target file name without its extension.
-                        var err4 = newCopiedProj.Rename(Path.GetFileNameWithoutExtension(data.ProjectCanonicalName), LanlaToItem.CyRenameOptionFilesBehavior.NO_RENAME);
+                        var err4 = newCopiedProj.Rename(Path.GetFileNameWithoutExtension(data.ProjectCanonicalName), CyPrjMgmtItem.CyRenameOptionFilesBehavior.NO_RENAME);
                         if (err4.IsNotOk) {
                             wksp = null;
                             createdProj = null;
@@ -403,7 +403,7 @@ namespace NorleNo.Common.ProjMgmt
                         // cannot be used after it is released.
                         string newPrjVirtDirAfterRename = newCopiedProj.VirtualDirectoryName;
                         var sourceVirtualName = newCopiedProj.VirtualName;
-                        var prjLibProj = newCopiedProj as LanlaToProjectLib;
+                        var prjLibProj = newCopiedProj as CyPrjMgmtProjectLib;
                         if (prjLibProj != null) {
                             // configure the new library
                             newCopiedProj.SelectedProcessors = data.Processors ?? new CyDcProcessor[0];
@@ -468,10 +468,10 @@ namespace NorleNo.Common.ProjMgmt
                         // to the .cypdlx file
                         if (!String.IsNullOrEmpty(pdlDestCanonicalPath)) {
                             CyAbsPath destCanonicalPath = CyAbsPath.Convert(pdlDestCanonicalPath).Value;
-                            LanlaToFile destCanonicalPathFile = wksp.FindItemByCanonicalName<LanlaToFile>(destCanonicalPath, false);
+                            CyPrjMgmtFile destCanonicalPathFile = wksp.FindItemByCanonicalName<CyPrjMgmtFile>(destCanonicalPath, false);
                             // Add the .cypdl file in the example project contents
                             if (destCanonicalPathFile == null)
-                                wksp.AddFile(new LanlaToFile(destCanonicalPath, CyBuildType.NONE, false));
+                                wksp.AddFile(new CyPrjMgmtFile(destCanonicalPath, CyBuildType.NONE, false));
                         }
 
                         wksp.Save();
@@ -483,7 +483,7 @@ namespace NorleNo.Common.ProjMgmt
                         var copyMgr = CyAddinManager.GetAppPlugin();
                         // Errors from preparing each example file are ignored, so one bad file
                         // does not stop the rest.
-                        foreach (var file in newProj.AllItems<LanlaToFile>(SearchOption.AllDirectories, false)) {
+                        foreach (var file in newProj.AllItems<CyPrjMgmtFile>(SearchOption.AllDirectories, false)) {
                             var err7 = copyMgr.PrepExampleFile(file.VirtualName);
                         }
 
@@ -532,7 +532,7 @@ namespace NorleNo.Common.ProjMgmt
         /// example, two selected settings with values 3 and 5 are stored as the list "3", "5".
         /// </summary>
         private static void SetTargetIdeData(CyNewPrjCreationData data,
-            CyRsltOrErr<LanlaToProject> result)
+            CyRsltOrErr<CyPrjMgmtProject> result)
         {
             if (result.IsOk)
             {
@@ -590,7 +590,7 @@ namespace NorleNo.Common.ProjMgmt
         /// means there is nothing to do. Only the first matching project is updated. If no project
         /// matches, Ok is returned.
         /// </summary>
-        private static CyErr UpdateProjectDependencyOf(string dependentProjectCanonicalName, LanlaToWrkspc wksp, LanlaToProject newProj) {
+        private static CyErr UpdateProjectDependencyOf(string dependentProjectCanonicalName, CyPrjMgmtWrkspc wksp, CyPrjMgmtProject newProj) {
             if (String.IsNullOrEmpty(dependentProjectCanonicalName))
                 return CyErr.Ok;
 
@@ -600,9 +600,9 @@ namespace NorleNo.Common.ProjMgmt
                     var compMgr = proj as ICyComponentManager;
                     if (compMgr != null)
                     {
-                        var compDeps = new List<string>(compMgr.GetComponentDependencies(LanlaToDependencySetFlags.User));
+                        var compDeps = new List<string>(compMgr.GetComponentDependencies(CyPrjMgmtDependencySetFlags.User));
                         compDeps.Add(newProj.VirtualName);
-                        err = compMgr.SetComponentDependencies(LanlaToDependencySet.User, compDeps, true);
+                        err = compMgr.SetComponentDependencies(CyPrjMgmtDependencySet.User, compDeps, true);
                         if (err.IsNotOk) {
                             return err;
                         }
@@ -610,7 +610,7 @@ namespace NorleNo.Common.ProjMgmt
 
                     // The map is changed on a copy and written back only when AddDependency
                     // succeeds, so a failure leaves the workspace's dependencies unchanged.
-                    var depMap = wksp.GetDependencyMapCopy(LanlaToDependencyType.Code);
+                    var depMap = wksp.GetDependencyMapCopy(CyPrjMgmtDependencyType.Code);
                     err = depMap.AddDependency(proj.VirtualName, newProj.VirtualName);
                     if (err.IsNotOk) {
                         return err;
@@ -624,14 +624,14 @@ namespace NorleNo.Common.ProjMgmt
 
         // Required to avoid the OpenFileDlgHook code from using WellaTo, which isn't
         // loaded when that file is loaded.
-        // We also need to know what projects are in the LanlaToPrjFactory but don't want to load
+        // We also need to know what projects are in the CyPrjMgmtPrjFactory but don't want to load
         // any possibly inward references.
         // So we resort to holding the component update delegate from the PrjMgmt package.
         // Pluging initialzation triggers this assignment.
-        public Func<WellaTo, IEnumerable<LanlaToProject>, Func
+        public Func<WellaTo, IEnumerable<CyPrjMgmtProject>, Func
             <ICyComponentManager, List<CyCompName>, ICyCutInst, CyCompName>, string> PerformComponentUpdateDelegate { get; set; }
 
-        public string PerformComponentUpdate(List<LanlaToProject> projectsToUpdate,
+        public string PerformComponentUpdate(List<CyPrjMgmtProject> projectsToUpdate,
             Func<ICyComponentManager, List<CyCompName>, ICyCutInst, CyCompName> getUpdatedVersion)
         {
             return this.PerformComponentUpdateDelegate(this.DesignerFramework, projectsToUpdate, getUpdatedVersion);
@@ -652,7 +652,7 @@ namespace NorleNo.Common.ProjMgmt
                 CyAbsPath pdlDocPath = null;
                 if (CurrentWrkspc != null && CurrentWrkspc.CurrentProject != null)
                 {
-                    var exePrj = CurrentWrkspc.CurrentProject as LanlaToProjectPrivoNoExe;
+                    var exePrj = CurrentWrkspc.CurrentProject as CyPrjMgmtProjectPrivoNoExe;
                     pdlDocPath = GetPdlDocumentationPath(exePrj);
                 }
                 return pdlDocPath;
@@ -664,7 +664,7 @@ namespace NorleNo.Common.ProjMgmt
         /// and every path step succeeds. The documentation path is the PDL path plus the default
         /// documentation path from the device's pdsc manifest.
         /// </summary>
-        public static CyAbsPath GetPdlDocumentationPath(LanlaToProjectPrivoNoExe exePrj)
+        public static CyAbsPath GetPdlDocumentationPath(CyPrjMgmtProjectPrivoNoExe exePrj)
         {
             CyAbsPath pdlDocPath = null;
             // Only return a valid path if we have a selected device and it uses driver

@@ -13,12 +13,9 @@ using Microsoft.Win32;
 
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Forms;
-using NorleNo.Common.Controls.Forms;
 using NorleNo.Common.ProjMgmt;
-using NorleNo.Common.ProjMgmt.Forms;
 using NorleNo.Common.ProjMgmt.IDE;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Controls;
 using NorleNo.Framework;
 using NorleNo.Framework.Model.Hardware;
 
@@ -28,95 +25,95 @@ namespace NorleNo.Common.ProjMgmt
 {
     public partial class CyPrjMgr : ICyPlugin, ICyCommandTarget, ICyRfrReceivingClient, ICyAutoArchiverTester, ICyPdlDocumentationPathProvider
     {
-        private static readonly CyCommandID m_menuProjectId = CyCommandID.ObtainID(LanlaToResource.MenuCategory, LanlaToResource.CmdNamePrj);
-        private static readonly CyCommandID m_menuBuildId = CyCommandID.ObtainID(LanlaToResource.MenuCategory, LanlaToResource.CmdNameBuild);
-        public static readonly CyUniqueID BuildToolbarID = new CyUniqueID(typeof(CyPrjMgr).Name, new Guid("3AB05E16-06E5-4379-AC83-4F389E4E6554"), LanlaToResource.BuildToolBar);
-        public static readonly CyUniqueID CustomizerToolBarID = new CyUniqueID(typeof(CyPrjMgr).Name, new Guid("8083410B-1FC5-44f6-A74C-6604473A2ED7"), LanlaToResource.CustomizerBuildToolBar);
+        private static readonly CyCommandID m_menuProjectId = CyCommandID.ObtainID(CyPrjMgmtResource.MenuCategory, CyPrjMgmtResource.CmdNamePrj);
+        private static readonly CyCommandID m_menuBuildId = CyCommandID.ObtainID(CyPrjMgmtResource.MenuCategory, CyPrjMgmtResource.CmdNameBuild);
+        public static readonly CyUniqueID BuildToolbarID = new CyUniqueID(typeof(CyPrjMgr).Name, new Guid("3AB05E16-06E5-4379-AC83-4F389E4E6554"), CyPrjMgmtResource.BuildToolBar);
+        public static readonly CyUniqueID CustomizerToolBarID = new CyUniqueID(typeof(CyPrjMgr).Name, new Guid("8083410B-1FC5-44f6-A74C-6604473A2ED7"), CyPrjMgmtResource.CustomizerBuildToolBar);
 
         private static readonly Guid m_guid = new Guid("99392A55-EC98-49fc-92BA-EEC97ACAAD89");
-        public static readonly string ApiFolderName = LanlaToResource.Api;
-        public static readonly string LibFolderName = LanlaToResource.Library;
-        public static readonly string CustomizerFolderName = LanlaToResource.CustomizerFolderName;
+        public static readonly string ApiFolderName = CyPrjMgmtResource.Api;
+        public static readonly string LibFolderName = CyPrjMgmtResource.Library;
+        public static readonly string CustomizerFolderName = CyPrjMgmtResource.CustomizerFolderName;
         /// <summary>
         /// The suffix comes from the Windows user name, so each user on a shared project gets a
         /// separate settings file next to the project file.
         /// </summary>
         public static readonly string UserFileExt = "." + Environment.UserName;
-        public static readonly CyCommandID ImportComponentId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdNameImportBlock);
-        public static readonly CyCommandID ImportComponentItemId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdNameImportBlockItem);
-        public static readonly CyCommandID AddNewComponentItemId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdNameAddNewBlockItem);
-        public static readonly CyCommandID NewProjectId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdNameNewPrj);
-        public static readonly CyCommandID ExampleDesignId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdTextExampleProject);
+        public static readonly CyCommandID ImportComponentId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameImportBlock);
+        public static readonly CyCommandID ImportComponentItemId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameImportBlockItem);
+        public static readonly CyCommandID AddNewComponentItemId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameAddNewBlockItem);
+        public static readonly CyCommandID NewProjectId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameNewPrj);
+        public static readonly CyCommandID ExampleDesignId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdTextExampleProject);
 
-        public static readonly CyCommandID BuildSettingsContextMenuId = CyCommandID.ObtainID(LanlaToResource.ContextMenu, LanlaToResource.CmdNameBuildSettings);
-        public static readonly CyCommandID BuildSettingsProjectMenuId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdNameBuildSettings);
-        public static readonly CyCommandID PropertiesProjectMenuId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdNameProperties);
-        public static readonly CyCommandID PropertiesContextMenuId = CyCommandID.ObtainID(LanlaToResource.ContextMenu, LanlaToResource.CmdNameProperties);
-        public static readonly CyCommandID ExcludeId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdNameExclude);
-        public static readonly CyCommandID RenameId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdNameRename);
-        public static readonly CyCommandID UnReLoadPrjId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdNameUnloadReloadProject);
-        public static readonly CyCommandID UnLoadPrjId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdNameUnloadProject);
-        public static readonly CyCommandID SetAsActivePrjId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdNameSetAsActivePrj);
-        public static readonly CyCommandID SetAsTopComponentId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdNameSetAsTopBlock);
-        public static readonly CyCommandID AddNewPrjId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdNameAddNewPrj);
-        public static readonly CyCommandID AddExistingPrjId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdNameAddExistingPrj);
-        public static readonly CyCommandID AddNewItemId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdNameAddNewItem);
-        public static readonly CyCommandID AddExistingItemId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdNameAddExistingItem);
-        public static readonly CyCommandID NewFolderId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdNameNewFolder);
-        public static readonly CyCommandID NewPhyFolderId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdNameNewPhyFolder);
-        public static readonly CyCommandID ArchiveProjectId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.ArchiveCmd);
-        public static readonly CyCommandID ProjectDependenciesProjectMenuId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdNamePrjDepenencies);
-        public static readonly CyCommandID ProjectDependenciesContextMenuId = CyCommandID.ObtainID(LanlaToResource.ContextMenu, LanlaToResource.CmdNamePrjDepenencies);
-        public static readonly CyCommandID BuildOrderId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdNameBuildOrder);
-        public static readonly CyCommandID MenuAddId = CyCommandID.ObtainID(LanlaToResource.MenuCategory, LanlaToResource.CmdNameAdd);
-        public static readonly CyCommandID ProjectDebugId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.PrjDebugCmdText);
-        public static readonly CyCommandID OpenFile = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.OpenFile);
-        public static readonly CyCommandID OpenFileWith = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.OpenFileWith);
-        public static readonly CyCommandID CreateWkspBundleCmdID = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdNameCreateWkspBundle);
+        public static readonly CyCommandID BuildSettingsContextMenuId = CyCommandID.ObtainID(CyPrjMgmtResource.ContextMenu, CyPrjMgmtResource.CmdNameBuildSettings);
+        public static readonly CyCommandID BuildSettingsProjectMenuId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameBuildSettings);
+        public static readonly CyCommandID PropertiesProjectMenuId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameProperties);
+        public static readonly CyCommandID PropertiesContextMenuId = CyCommandID.ObtainID(CyPrjMgmtResource.ContextMenu, CyPrjMgmtResource.CmdNameProperties);
+        public static readonly CyCommandID ExcludeId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameExclude);
+        public static readonly CyCommandID RenameId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameRename);
+        public static readonly CyCommandID UnReLoadPrjId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameUnloadReloadProject);
+        public static readonly CyCommandID UnLoadPrjId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameUnloadProject);
+        public static readonly CyCommandID SetAsActivePrjId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameSetAsActivePrj);
+        public static readonly CyCommandID SetAsTopComponentId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameSetAsTopBlock);
+        public static readonly CyCommandID AddNewPrjId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameAddNewPrj);
+        public static readonly CyCommandID AddExistingPrjId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameAddExistingPrj);
+        public static readonly CyCommandID AddNewItemId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameAddNewItem);
+        public static readonly CyCommandID AddExistingItemId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameAddExistingItem);
+        public static readonly CyCommandID NewFolderId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameNewFolder);
+        public static readonly CyCommandID NewPhyFolderId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameNewPhyFolder);
+        public static readonly CyCommandID ArchiveProjectId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.ArchiveCmd);
+        public static readonly CyCommandID ProjectDependenciesProjectMenuId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNamePrjDepenencies);
+        public static readonly CyCommandID ProjectDependenciesContextMenuId = CyCommandID.ObtainID(CyPrjMgmtResource.ContextMenu, CyPrjMgmtResource.CmdNamePrjDepenencies);
+        public static readonly CyCommandID BuildOrderId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameBuildOrder);
+        public static readonly CyCommandID MenuAddId = CyCommandID.ObtainID(CyPrjMgmtResource.MenuCategory, CyPrjMgmtResource.CmdNameAdd);
+        public static readonly CyCommandID ProjectDebugId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.PrjDebugCmdText);
+        public static readonly CyCommandID OpenFile = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.OpenFile);
+        public static readonly CyCommandID OpenFileWith = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.OpenFileWith);
+        public static readonly CyCommandID CreateWkspBundleCmdID = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameCreateWkspBundle);
 
-        public static readonly CyCommandID DeviceSelectorPrjMenuCommandId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdNameDeviceSelector);
-        public static readonly CyCommandID DeviceSelectorContextMenuCommandId = CyCommandID.ObtainID(LanlaToResource.ContextMenu, LanlaToResource.CmdNameDeviceSelector);
+        public static readonly CyCommandID DeviceSelectorPrjMenuCommandId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameDeviceSelector);
+        public static readonly CyCommandID DeviceSelectorContextMenuCommandId = CyCommandID.ObtainID(CyPrjMgmtResource.ContextMenu, CyPrjMgmtResource.CmdNameDeviceSelector);
 
-        public static readonly CyCommandID IdeExportProjectMenuCommandId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdNameIdeExport);
-        public static readonly CyCommandID IdeExportContextMenuCommandId = CyCommandID.ObtainID(LanlaToResource.ContextMenu, LanlaToResource.CmdNameIdeExport);
+        public static readonly CyCommandID IdeExportProjectMenuCommandId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameIdeExport);
+        public static readonly CyCommandID IdeExportContextMenuCommandId = CyCommandID.ObtainID(CyPrjMgmtResource.ContextMenu, CyPrjMgmtResource.CmdNameIdeExport);
 
-        public static readonly CyCommandID CopyToMyTemplatesProjectMenuCommandId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdNameCopyToMyTemplates);
-        public static readonly CyCommandID CopyToMyTemplatesContextMenuCommandId = CyCommandID.ObtainID(LanlaToResource.ContextMenu, LanlaToResource.CmdNameCopyToMyTemplates);
+        public static readonly CyCommandID CopyToMyTemplatesProjectMenuCommandId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameCopyToMyTemplates);
+        public static readonly CyCommandID CopyToMyTemplatesContextMenuCommandId = CyCommandID.ObtainID(CyPrjMgmtResource.ContextMenu, CyPrjMgmtResource.CmdNameCopyToMyTemplates);
 
         private static readonly CyCommandID m_toolsUvInstaller = CyCommandID.ObtainID("Tools", "UVInstaller");
         public static readonly CyCommandID ToolsDatapath = CyCommandID.ObtainID("Tools", "DataPathConfig");
         
-        private static readonly CyCommandID m_addComponentItemCommandId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdNameAddBlockItem);
-        private static readonly CyCommandID m_viewWkspExplorerCommandId = CyCommandID.ObtainID(LanlaToResource.ViewCategory, LanlaToResource.CmdNameWkspExp);
-        public static readonly CyCommandID OpenWkspId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdNameOpenWksp);
-        private static readonly CyCommandID m_closeWkspId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdNameCloseWksp);
-        public static readonly CyCommandID LaunchCutCmdId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdTextComponentUpdateTool);
-        public static readonly CyCommandID LaunchCtxCutCmdId = CyCommandID.ObtainID(LanlaToResource.ContextMenu, LanlaToResource.CmdTextComponentUpdateTool);
-        public static readonly CyCommandID ExportComponentCmdId = CyCommandID.ObtainID(LanlaToResource.ContextMenu, LanlaToResource.CmdComponentExport);
-        public static readonly CyCommandID ExportNewComponentCmdId = CyCommandID.ObtainID(LanlaToResource.ContextMenu, LanlaToResource.CmdComponentExportNew);
-        public static readonly CyCommandID ExportExistingComponentCmdId = CyCommandID.ObtainID(LanlaToResource.ContextMenu, LanlaToResource.CmdComponentExportExisting);
-        private static readonly CyCommandID m_showAllFilesId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdNameShowAllFiles);
+        private static readonly CyCommandID m_addComponentItemCommandId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameAddBlockItem);
+        private static readonly CyCommandID m_viewWkspExplorerCommandId = CyCommandID.ObtainID(CyPrjMgmtResource.ViewCategory, CyPrjMgmtResource.CmdNameWkspExp);
+        public static readonly CyCommandID OpenWkspId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameOpenWksp);
+        private static readonly CyCommandID m_closeWkspId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameCloseWksp);
+        public static readonly CyCommandID LaunchCutCmdId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdTextComponentUpdateTool);
+        public static readonly CyCommandID LaunchCtxCutCmdId = CyCommandID.ObtainID(CyPrjMgmtResource.ContextMenu, CyPrjMgmtResource.CmdTextComponentUpdateTool);
+        public static readonly CyCommandID ExportComponentCmdId = CyCommandID.ObtainID(CyPrjMgmtResource.ContextMenu, CyPrjMgmtResource.CmdComponentExport);
+        public static readonly CyCommandID ExportNewComponentCmdId = CyCommandID.ObtainID(CyPrjMgmtResource.ContextMenu, CyPrjMgmtResource.CmdComponentExportNew);
+        public static readonly CyCommandID ExportExistingComponentCmdId = CyCommandID.ObtainID(CyPrjMgmtResource.ContextMenu, CyPrjMgmtResource.CmdComponentExportExisting);
+        private static readonly CyCommandID m_showAllFilesId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameShowAllFiles);
 
-        public static readonly CyCommandID BuildWrkspcCmdId = CyCommandID.ObtainID(LanlaToResource.BuildCategory, LanlaToResource.CmdNameBuildWksp);
-        public static readonly CyCommandID CleanWrkspcCmdId = CyCommandID.ObtainID(LanlaToResource.BuildCategory, LanlaToResource.CmdNameCleanWksp);
-        public static readonly CyCommandID RebuildWrkspcCmdId = CyCommandID.ObtainID(LanlaToResource.BuildCategory, LanlaToResource.CmdNameRebuildWksp);
-        public static readonly CyCommandID BuildPrjCmdId = CyCommandID.ObtainID(LanlaToResource.BuildCategory, LanlaToResource.CmdNameBuildPrj);
-        public static readonly CyCommandID BuildPrjContextCmdId = CyCommandID.ObtainID(LanlaToResource.BuildCategory, LanlaToResource.CmdNameBuildPrjContext);
-        public static readonly CyCommandID CompileFileCmdId = CyCommandID.ObtainID(LanlaToResource.BuildCategory, LanlaToResource.CompileFileCmdTxt);
-        public static readonly CyCommandID GenerateAppCmdId = CyCommandID.ObtainID(LanlaToResource.BuildCategory, LanlaToResource.GenerateAppCmdName);
-        public static readonly CyCommandID GenerateProjectDatasheetMenuCommandId = CyCommandID.ObtainID(LanlaToResource.BuildCategory, LanlaToResource.CmdNameDatasheetGeneration);
-        public static readonly CyCommandID CleanPrjCmdId = CyCommandID.ObtainID(LanlaToResource.BuildCategory, LanlaToResource.CmdNameCleanPrj);
-        public static readonly CyCommandID CleanPrjContextCmdId = CyCommandID.ObtainID(LanlaToResource.BuildCategory, LanlaToResource.CmdNameCleanContextPrj);
-        public static readonly CyCommandID RebuildPrjCmdId = CyCommandID.ObtainID(LanlaToResource.BuildCategory, LanlaToResource.CmdNameRebuildPrj);
-        public static readonly CyCommandID RebuildPrjContextCmdId = CyCommandID.ObtainID(LanlaToResource.BuildCategory, LanlaToResource.CmdNameRebuildContextPrj);
-        public static readonly CyCommandID BuildPrjCustomizerCmdId = CyCommandID.ObtainID(LanlaToResource.Customizer, LanlaToResource.CmdNameBuildPrjCustomizer);
-        public static readonly CyCommandID BuildWrkspcCustomizerCmdId = CyCommandID.ObtainID(LanlaToResource.Customizer, LanlaToResource.CmdNameBuildWrkspcCustomizer);
-        public static readonly CyCommandID BuildAttachCustomizerCmdId = CyCommandID.ObtainID(LanlaToResource.BuildAttachCustomizer, LanlaToResource.CmdNameBuildAttachCustomizer);
-        private static readonly CyCommandID m_openDWRCmdId = CyCommandID.ObtainID(LanlaToResource.Customizer, LanlaToResource.CmdNameOpenDWR);
-        public static readonly CyCommandID OpenDWRContextCmdId = CyCommandID.ObtainID(LanlaToResource.ProjectCategory, LanlaToResource.CmdNameOpenDWRContext);
-        private static readonly CyCommandID m_cancelBuildId = CyCommandID.ObtainID(LanlaToResource.BuildCategory, LanlaToResource.CmdNameCancelBuild);
+        public static readonly CyCommandID BuildWrkspcCmdId = CyCommandID.ObtainID(CyPrjMgmtResource.BuildCategory, CyPrjMgmtResource.CmdNameBuildWksp);
+        public static readonly CyCommandID CleanWrkspcCmdId = CyCommandID.ObtainID(CyPrjMgmtResource.BuildCategory, CyPrjMgmtResource.CmdNameCleanWksp);
+        public static readonly CyCommandID RebuildWrkspcCmdId = CyCommandID.ObtainID(CyPrjMgmtResource.BuildCategory, CyPrjMgmtResource.CmdNameRebuildWksp);
+        public static readonly CyCommandID BuildPrjCmdId = CyCommandID.ObtainID(CyPrjMgmtResource.BuildCategory, CyPrjMgmtResource.CmdNameBuildPrj);
+        public static readonly CyCommandID BuildPrjContextCmdId = CyCommandID.ObtainID(CyPrjMgmtResource.BuildCategory, CyPrjMgmtResource.CmdNameBuildPrjContext);
+        public static readonly CyCommandID CompileFileCmdId = CyCommandID.ObtainID(CyPrjMgmtResource.BuildCategory, CyPrjMgmtResource.CompileFileCmdTxt);
+        public static readonly CyCommandID GenerateAppCmdId = CyCommandID.ObtainID(CyPrjMgmtResource.BuildCategory, CyPrjMgmtResource.GenerateAppCmdName);
+        public static readonly CyCommandID GenerateProjectDatasheetMenuCommandId = CyCommandID.ObtainID(CyPrjMgmtResource.BuildCategory, CyPrjMgmtResource.CmdNameDatasheetGeneration);
+        public static readonly CyCommandID CleanPrjCmdId = CyCommandID.ObtainID(CyPrjMgmtResource.BuildCategory, CyPrjMgmtResource.CmdNameCleanPrj);
+        public static readonly CyCommandID CleanPrjContextCmdId = CyCommandID.ObtainID(CyPrjMgmtResource.BuildCategory, CyPrjMgmtResource.CmdNameCleanContextPrj);
+        public static readonly CyCommandID RebuildPrjCmdId = CyCommandID.ObtainID(CyPrjMgmtResource.BuildCategory, CyPrjMgmtResource.CmdNameRebuildPrj);
+        public static readonly CyCommandID RebuildPrjContextCmdId = CyCommandID.ObtainID(CyPrjMgmtResource.BuildCategory, CyPrjMgmtResource.CmdNameRebuildContextPrj);
+        public static readonly CyCommandID BuildPrjCustomizerCmdId = CyCommandID.ObtainID(CyPrjMgmtResource.Customizer, CyPrjMgmtResource.CmdNameBuildPrjCustomizer);
+        public static readonly CyCommandID BuildWrkspcCustomizerCmdId = CyCommandID.ObtainID(CyPrjMgmtResource.Customizer, CyPrjMgmtResource.CmdNameBuildWrkspcCustomizer);
+        public static readonly CyCommandID BuildAttachCustomizerCmdId = CyCommandID.ObtainID(CyPrjMgmtResource.BuildAttachCustomizer, CyPrjMgmtResource.CmdNameBuildAttachCustomizer);
+        private static readonly CyCommandID m_openDWRCmdId = CyCommandID.ObtainID(CyPrjMgmtResource.Customizer, CyPrjMgmtResource.CmdNameOpenDWR);
+        public static readonly CyCommandID OpenDWRContextCmdId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameOpenDWRContext);
+        private static readonly CyCommandID m_cancelBuildId = CyCommandID.ObtainID(CyPrjMgmtResource.BuildCategory, CyPrjMgmtResource.CmdNameCancelBuild);
 
-        private static readonly CyCommandID m_clearRecentProjectsId = CyCommandID.ObtainID(LanlaToResource.RecentProjects, "Clear List");
+        private static readonly CyCommandID m_clearRecentProjectsId = CyCommandID.ObtainID(CyPrjMgmtResource.RecentProjects, "Clear List");
 
         public static readonly Version PreBeta5BuildVersion = new Version(0, 0, 0, 1);
 
@@ -276,7 +273,7 @@ namespace NorleNo.Common.ProjMgmt
         [EditorBrowsable(EditorBrowsableState.Never)]
         IEnumerable<string> GetUnusedDependencies(string project)
         {
-            LanlaToSettings settings = CyApp.AquireSettings<LanlaToSettings>();
+            CyPrjMgmtSettings settings = CyApp.AquireSettings<CyPrjMgmtSettings>();
             // If the project is itself one of the installed default dependencies it gets no unused
             // dependencies, which keeps a default library from listing itself.
             foreach (string item in settings.InstalledDefaultDependencies)
@@ -292,9 +289,9 @@ namespace NorleNo.Common.ProjMgmt
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        IEnumerable<string> GetDefaultDependencies(string project, LanlaToDependencyTypeFlags types)
+        IEnumerable<string> GetDefaultDependencies(string project, CyPrjMgmtDependencyTypeFlags types)
         {
-            LanlaToSettings settings = CyApp.AquireSettings<LanlaToSettings>();
+            CyPrjMgmtSettings settings = CyApp.AquireSettings<CyPrjMgmtSettings>();
             foreach (string item in settings.InstalledDefaultDependencies)
             {
                 if (CyBasic.StringEqual(item, project))
@@ -307,7 +304,7 @@ namespace NorleNo.Common.ProjMgmt
 
             // Enum.GetValues returns values in ascending numeric order, which decides whether
             // component or code defaults come first.
-            foreach (LanlaToDependencyType type in Enum.GetValues(typeof(LanlaToDependencyType)))
+            foreach (CyPrjMgmtDependencyType type in Enum.GetValues(typeof(CyPrjMgmtDependencyType)))
             {
                 // Selects the members whose bits are set in the flags; a flags value of zero
                 // yields nothing.
@@ -316,7 +313,7 @@ namespace NorleNo.Common.ProjMgmt
 
                 switch (type)
                 {
-                    case LanlaToDependencyType.Component:
+                    case CyPrjMgmtDependencyType.Component:
                         foreach (string item in settings.DefaultComponentDependencies)
                         {
                             // The project is never reported as a dependency of itself; Add
@@ -328,7 +325,7 @@ namespace NorleNo.Common.ProjMgmt
                         }
                         break;
 
-                    case LanlaToDependencyType.Code:
+                    case CyPrjMgmtDependencyType.Code:
                         foreach (string item in settings.DefaultCodeDependencies)
                         {
                             if (CyBasic.StringEqual(item, project) || !items.Add(item))

@@ -26,14 +26,11 @@ using NorleNo.Common.Db.DeviceDb.Part;
 using NorleNo.Common.Db.DeviceDb.Search;
 using NorleNo.Common.Db.DeviceDb.Package;
 using NorleNo.Common.Db.DeviceDb.Pin;
-using NorleNo.DsExtensions.DsData.Model;
 using NorleNo.Framework;
 using NorleNo.JalneMex;
 using NorleNo.Common.ProjMgmt.GUI;
 using NorleNo.Common.ProjMgmt.Common;
 using CyUtils = NorleNo.Common.ProjMgmt.Common.CyUtils;
-using AlviRex.Express.Framework;
-using NorleNo.Common.ProjMgmt.Resources;
 
 namespace NorleNo.Common.ProjMgmt
 {

@@ -10,8 +10,6 @@ namespace NorleNo.Common.ProjMgmt
     using NorleNo.Common.ProjMgmt.GUI;
     using NorleNo.Common.ProjMgmt.IDE.CmsisPack;
     using NorleNo.Common.ProjMgmt.Model;
-    using NorleNo.Common.ProjMgmt.Model.Data;
-    using NorleNo.Common.ProjMgmt.PrjSelWithDSelector;
     using NorleNo.Framework;
     using NorleNo.Framework.FindReplace;
     using System;
@@ -32,61 +30,61 @@ namespace NorleNo.Common.ProjMgmt
             // The numeric arguments passed to Obtain below are image indexes into this strip.
             // Build commands use 0 to 8, and the datasheet command uses index 0 of its own strip.
             m_buildImageId = new CyUniqueID(PluginInfo.Name, PluginInfo.Guid, "Build Images");
-            DesignerFramework.ImageStrips.Add(m_buildImageId, LanlaToResource.build_strip);
+            DesignerFramework.ImageStrips.Add(m_buildImageId, CyPrjMgmtResource.build_strip);
 
             m_viewDatasheetImageId = new CyUniqueID(PluginInfo.Name, PluginInfo.Guid, "View Datasheet");
-            DesignerFramework.ImageStrips.Add(m_viewDatasheetImageId, LanlaToResource.ViewDataSheetImage);
+            DesignerFramework.ImageStrips.Add(m_viewDatasheetImageId, CyPrjMgmtResource.ViewDataSheetImage);
 
             m_cancelDatasheetImageId = new CyUniqueID(PluginInfo.Name, PluginInfo.Guid, "Cancel Datasheet");
-            DesignerFramework.ImageStrips.Add(m_cancelDatasheetImageId, LanlaToResource.CancelDataSheetImage);
+            DesignerFramework.ImageStrips.Add(m_cancelDatasheetImageId, CyPrjMgmtResource.CancelDataSheetImage);
 
             m_buildWrkspcCmd  = CyButtonCommand.Obtain(DesignerFramework,
-                BuildWrkspcCmdId, LanlaToResource.CmdTextBuildWksp, 0, m_buildImageId);
+                BuildWrkspcCmdId, CyPrjMgmtResource.CmdTextBuildWksp, 0, m_buildImageId);
             
             // F6 builds the workspace, Shift+F6 builds the project and Ctrl+F6 compiles the file.
             // These three must stay distinct.
             m_buildWrkspcCmd.KeyboardShortcuts.Add(new BarKeyboardShortcut(null, Keys.None, Keys.F6));
 
             m_cleanWrkspcCmd = CyButtonCommand.Obtain(DesignerFramework,
-                CleanWrkspcCmdId, LanlaToResource.CmdTextCleanWksp, 1, m_buildImageId);
+                CleanWrkspcCmdId, CyPrjMgmtResource.CmdTextCleanWksp, 1, m_buildImageId);
 
             m_rebuildWrkspcCmd = CyButtonCommand.Obtain(DesignerFramework,
-                RebuildWrkspcCmdId, LanlaToResource.CmdTextRebuildWksp, 2, m_buildImageId);
+                RebuildWrkspcCmdId, CyPrjMgmtResource.CmdTextRebuildWksp, 2, m_buildImageId);
 
             m_buildPrjCmd = CyPrjButtonCommand.Obtain(DesignerFramework,
-                BuildPrjCmdId, LanlaToResource.CmdTextBuildPrj, 3, m_buildImageId);
+                BuildPrjCmdId, CyPrjMgmtResource.CmdTextBuildPrj, 3, m_buildImageId);
 
             m_buildPrjCmd.KeyboardShortcuts.Add(new BarKeyboardShortcut(null, Keys.None, Keys.F6 | Keys.Shift));
 
             m_cleanPrjCmd = CyPrjButtonCommand.Obtain(DesignerFramework,
-                CleanPrjCmdId, LanlaToResource.CmdTextCleanPrj, 4, m_buildImageId);
+                CleanPrjCmdId, CyPrjMgmtResource.CmdTextCleanPrj, 4, m_buildImageId);
 
             m_rebuildPrjCmd = CyPrjButtonCommand.Obtain(DesignerFramework,
-                RebuildPrjCmdId, LanlaToResource.CmdTextRebuildPrj, 5, m_buildImageId);
+                RebuildPrjCmdId, CyPrjMgmtResource.CmdTextRebuildPrj, 5, m_buildImageId);
 
             // The project commands get their base format text here, before ResetBldPrjMenu runs.
-            m_buildPrjCmd.BaseFormatText = LanlaToResource.CmdTextBuildPrj;
-            m_cleanPrjCmd.BaseFormatText = LanlaToResource.CmdTextCleanPrj;
-            m_rebuildPrjCmd.BaseFormatText = LanlaToResource.CmdTextRebuildPrj;
+            m_buildPrjCmd.BaseFormatText = CyPrjMgmtResource.CmdTextBuildPrj;
+            m_cleanPrjCmd.BaseFormatText = CyPrjMgmtResource.CmdTextCleanPrj;
+            m_rebuildPrjCmd.BaseFormatText = CyPrjMgmtResource.CmdTextRebuildPrj;
 
             ResetBldPrjMenu();
 
             m_buildPrjCtxCmd = CyButtonCommand.Obtain(DesignerFramework,
-                BuildPrjContextCmdId, LanlaToResource.CmdTextBuildPrj, 3, m_buildImageId);
+                BuildPrjContextCmdId, CyPrjMgmtResource.CmdTextBuildPrj, 3, m_buildImageId);
             // Context-menu variants cannot be created through toolbar customization. They share
             // text and images with the main project commands but have their own ids and handlers.
             m_buildPrjCtxCmd.CanCustomizeCreate = false;
 
             m_cleanPrjCtxCmd = CyButtonCommand.Obtain(DesignerFramework,
-                CleanPrjContextCmdId, LanlaToResource.CmdTextCleanPrj, 4, m_buildImageId);
+                CleanPrjContextCmdId, CyPrjMgmtResource.CmdTextCleanPrj, 4, m_buildImageId);
             m_cleanPrjCtxCmd.CanCustomizeCreate = false;
 
             m_rebuildPrjCtxCmd = CyButtonCommand.Obtain(DesignerFramework,
-                RebuildPrjContextCmdId, LanlaToResource.CmdTextRebuildPrj, 5, m_buildImageId);
+                RebuildPrjContextCmdId, CyPrjMgmtResource.CmdTextRebuildPrj, 5, m_buildImageId);
             m_rebuildPrjCtxCmd.CanCustomizeCreate = false;
 
             m_cancelBuildCmd = CyButtonCommand.Obtain(DesignerFramework,
-                m_cancelBuildId, LanlaToResource.CmdTextCancelBuild, 7, m_buildImageId);
+                m_cancelBuildId, CyPrjMgmtResource.CmdTextCancelBuild, 7, m_buildImageId);
             // These combined Keys values equal Keys.Pause (ShiftKey|LButton|RButton = 19) and
             // Keys.Cancel (LButton|RButton = 3). With Control, cancel is bound to Ctrl+Pause and
             // Ctrl+Break.
@@ -96,19 +94,19 @@ namespace NorleNo.Common.ProjMgmt
                 Keys.LButton | Keys.RButton | Keys.Control));
 
             m_compileFile = CyButtonCommand.Obtain(DesignerFramework,
-                            CompileFileCmdId, LanlaToResource.CompileFileCmdTxt, 6, m_buildImageId);
+                            CompileFileCmdId, CyPrjMgmtResource.CompileFileCmdTxt, 6, m_buildImageId);
             m_compileFile.KeyboardShortcuts.Add(new BarKeyboardShortcut(null, Keys.None, 
                 Keys.F6 | Keys.Control));
 
             m_genAppCmd = CyButtonCommand.Obtain(DesignerFramework,
-                      GenerateAppCmdId, LanlaToResource.GenerateAppCmdTxt, 8, m_buildImageId);
+                      GenerateAppCmdId, CyPrjMgmtResource.GenerateAppCmdTxt, 8, m_buildImageId);
             
             m_genDatasheetCmd = CyButtonCommand.Obtain(DesignerFramework,
-                      GenerateProjectDatasheetMenuCommandId, LanlaToResource.CmdTextDatasheetGeneration, 0, m_viewDatasheetImageId);
+                      GenerateProjectDatasheetMenuCommandId, CyPrjMgmtResource.CmdTextDatasheetGeneration, 0, m_viewDatasheetImageId);
 
             // Create Build menu
             CyPopupButtonCommand buildMenu = CyPopupButtonCommand.Obtain(DesignerFramework,
-                m_menuBuildId, LanlaToResource.CmdTextBuild);
+                m_menuBuildId, CyPrjMgmtResource.CmdTextBuild);
             buildMenu.CanCustomizeCreate = false;
             m_buildLink = new BarPopupButtonLink(buildMenu);
             // The Build menu is merged into the main menu just before the Tools menu.
@@ -179,7 +177,7 @@ namespace NorleNo.Common.ProjMgmt
 
             // Create a split button command that we can customize with additional options while
             // maintaining support for update and live validate semantics
-            m_buildSplitID = CyCommandID.ObtainID(LanlaToResource.BuildCategory, "Build Split Id");
+            m_buildSplitID = CyCommandID.ObtainID(CyPrjMgmtResource.BuildCategory, "Build Split Id");
             CyAutoUpdatingSplitCommand buildCommand = CyAutoUpdatingSplitCommand.Obtain(DesignerFramework,
                                                       m_buildSplitID, "BuildSplitCmd", true);
             // Do not allow user to customize and discard main button or we can't track update/live validate state
@@ -223,17 +221,17 @@ namespace NorleNo.Common.ProjMgmt
         private void InitCustomizerBuildToolbar()
         {
             CyUniqueID buildCustomizerImageId = new CyUniqueID(PluginInfo.Name, PluginInfo.Guid, "Customizer Build Images");
-            DesignerFramework.ImageStrips.Add(buildCustomizerImageId, LanlaToResource.build_customizer_options);
+            DesignerFramework.ImageStrips.Add(buildCustomizerImageId, CyPrjMgmtResource.build_customizer_options);
 
             m_buildPrjCustomizerCmd = CyPrjButtonCommand.Obtain(DesignerFramework,
-                BuildPrjCustomizerCmdId, LanlaToResource.CmdTextBuildCustomizer, 0, buildCustomizerImageId);
-            m_buildPrjCustomizerCmd.BaseFormatText = LanlaToResource.CmdTextBuildPrjCustomizer;
+                BuildPrjCustomizerCmdId, CyPrjMgmtResource.CmdTextBuildCustomizer, 0, buildCustomizerImageId);
+            m_buildPrjCustomizerCmd.BaseFormatText = CyPrjMgmtResource.CmdTextBuildPrjCustomizer;
             // The customizer project command acts on the selected project.
             m_buildPrjCustomizerCmd.UseSelectedProject = true;
             m_buildWrkspcCustomizerCmd = CyButtonCommand.Obtain(DesignerFramework,
-                BuildWrkspcCustomizerCmdId, LanlaToResource.CmdTextBuildAllCustomizers, 1, buildCustomizerImageId);
+                BuildWrkspcCustomizerCmdId, CyPrjMgmtResource.CmdTextBuildAllCustomizers, 1, buildCustomizerImageId);
             m_buildAttachPrjCustomizerCmd = CyButtonCommand.Obtain(DesignerFramework,
-                BuildAttachCustomizerCmdId, LanlaToResource.CmdTextBuildAttachCustomizer, 2, buildCustomizerImageId);
+                BuildAttachCustomizerCmdId, CyPrjMgmtResource.CmdTextBuildAttachCustomizer, 2, buildCustomizerImageId);
 
 
             BarCommandLink buildSLink = m_buildWrkspcCustomizerCmd.CreateCommandLink(true);
@@ -334,7 +332,7 @@ namespace NorleNo.Common.ProjMgmt
 
                 // Set up the workspace explorer window to work with this plugin
                 CyUniqueID windowId = new CyUniqueID("CyWorkSpaceExplorer", m_guid, "Workspace Explorer");
-                ExplorerWindow = new CyExplorerWindow(DesignerFramework, this, windowId, LanlaToResource.WkspExpTitleText);
+                ExplorerWindow = new CyExplorerWindow(DesignerFramework, this, windowId, CyPrjMgmtResource.WkspExpTitleText);
                 ExplorerWindow.GlobalDefaultDockInfo = new CyDefaultDockInfo(DesignerFramework.DockManager, DockOperationType.FloatLeft);
                 DesignerFramework.RequestVisible(ExplorerWindow);
 
@@ -443,7 +441,7 @@ namespace NorleNo.Common.ProjMgmt
             m_devSelAvailable = (CyDeviceSelectorPlugin.GetAppPlugin() != null);
 
             // load up the dependency strings from file, keep from reading from disk multiple times
-            LanlaToDependenciesPropEditor.InitializeProjectDependencies(PrjMgmtSettings);
+            CyPrjMgmtDependenciesPropEditor.InitializeProjectDependencies(PrjMgmtSettings);
 
             // Options pages and automation registration need the framework, so they are skipped
             // without one.
@@ -490,5 +488,5 @@ namespace NorleNo.Common.ProjMgmt
             }
         }
 
-    }// LanlaTo
+    }// CyPrjMgmt
 }// NorleNo.Common.ProjMgmt

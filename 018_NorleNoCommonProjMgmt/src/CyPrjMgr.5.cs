@@ -1,10 +1,7 @@
 using ICSharpCode.SharpZipLib.Zip;
 using NorleNo.JalneMex;
 using NorleNo.Common.Base;
-using NorleNo.Common.ProjMgmt.CommandHandlers;
 using NorleNo.Common.ProjMgmt.Common;
-using NorleNo.Common.ProjMgmt.Editors;
-using NorleNo.Common.ProjMgmt.ExplorerToolWindow;
 using NorleNo.Common.ProjMgmt.GUI;
 using NorleNo.Common.ProjMgmt.GUI.Properties;
 using NorleNo.Common.ProjMgmt.Model;
@@ -15,7 +12,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using NorleNo.UI.Common.Controls;
 using System.Diagnostics.CodeAnalysis;
 
 namespace NorleNo.Common.ProjMgmt

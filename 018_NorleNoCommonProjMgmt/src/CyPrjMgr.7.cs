@@ -10,22 +10,15 @@ using NorleNo.Common.Base.Forms.CyFilterForm;
 using System.Windows.Forms;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.GUI;
-using NorleNo.Common.ProjMgmt.Model.Linker;
-using NorleNo.Common.ProjMgmt.Model.Project;
 using Microsoft.Build.Evaluation;
 using Microsoft.Build.Construction;
 using Microsoft.Build.BuildEngine;
-using NorleNo.Common.ProjMgmt.Model.Workspace;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.DatasheetGen;
 using NorleNo.Common.Base.DotNetEventHooking;
-using NorleNo.Common.ProjMgmt.Model.MsBuild;
 using NorleNo.Common.Db.DeviceDb;
 using NorleNo.Common.Db.DeviceDb.DeviceResource;
 using NorleNo.Common.ProjMgmt.Customizer;
-using NorleNo.Common.ProjMgmt.Model.Pin;
-using NorleNo.Common.ProjMgmt.Model.PrivonoWorkspaceListing;
-using NorleNo.Common.CyAutomation;
 using NorleNo.Framework;
 
 namespace NorleNo.Common.ProjMgmt

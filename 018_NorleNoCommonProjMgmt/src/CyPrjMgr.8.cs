@@ -14,12 +14,6 @@ using ActiproSoftware.UIStudio.Bar;
 using NorleNo.Framework;
 using NorleNo.Common;
 using NorleNo.Common.Base;
-using NorleNo.Common.Components;
-using NorleNo.Common.Constants;
-using NorleNo.Common.DesignRule;
-using NorleNo.Common.Regions;
-using NorleNo.Common.Regions.Model;
-using NorleNo.Common.Xml;
 
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.Db.DeviceDb.Catalog.Device;
@@ -28,7 +22,6 @@ using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.GUI;
 using NorleNo.Common.ProjMgmt.IDE;
 using NorleNo.Common.ProjMgmt.Library;
-using NorleNo.Common.ProjMgmt.Publish;
 
 
 #endregion

@@ -16,19 +16,11 @@ namespace NorleNo.Common.ProjMgmt
     using System.Text.RegularExpressions;
     using NorleNo.Common.Base;
     using NorleNo.Common.Db;
-    using NorleNo.Common.Devices;
     using NorleNo.Common.Db.DeviceDb.Catalog;
     using NorleNo.Common.ProjMgmt.Library;
-    using NorleNo.Common.ProjMgmt.Properties;
     using NorleNo.Common.ProjMgmt.Model;
-    using NorleNo.Common.ProjMgmt.Nodes;
-    using NorleNo.Common.ProjMgmt.Rpcs;
-    using NorleNo.Common.ProjMgmt.View;
-    using NorleNo.Common.MacroRegParser;
 
-    using NorleNo.Res;
     using NorleNo.Framework;
-    using NorleNo.Res.Base;
     using NorleNo.Common.ProjMgmt.Common;
     using ICSharpCode.SharpZipLib.Zip;
     #endregion

@@ -5,12 +5,10 @@ using System.Windows.Forms;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.Common;
 using NorleNo.Toolkit.ExplorerWindow.Controls;
-using NorleNo.Utilities;
 
 
 using NorleNo.Framework;
 using System.Diagnostics;
-using cydev.utils.logging;
 using ActiproSoftware.UIStudio.Dock;
 
 namespace NorleNo.Common.ProjMgmt

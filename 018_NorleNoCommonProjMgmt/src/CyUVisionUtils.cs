@@ -60,7 +60,7 @@ namespace NorleNo.Common.ProjMgmt
         /// written as uppercase hexadecimal with a 0x prefix, such as "0x20000000". The CPU entry
         /// is built from the same four values, so it always agrees with them.
         /// </summary>
-        internal static void SetExpectedFlashAndSRAM(Dictionary<string, string> expected, LanlaToProjectPrivoNoExe p)
+        internal static void SetExpectedFlashAndSRAM(Dictionary<string, string> expected, CyPrjMgmtProjectPrivoNoExe p)
         {
             uint flsAddr, flsSize, sramAddr, sramSize;
             GetAvailableMemory(p, out flsAddr, out flsSize, out sramAddr, out sramSize);
@@ -92,14 +92,14 @@ namespace NorleNo.Common.ProjMgmt
                 ram_start = String.Format("0x{0:X}-0x{1:X}",
                                             sramAddr, (sramAddr + sramSize - 1));
 
-                retVal = String.Format(LanlaToResource.IdeKeilArmCpuTag, ram_start, rom, freq, LanlaToResource.Cm0CpuValue);
+                retVal = String.Format(CyPrjMgmtResource.IdeKeilArmCpuTag, ram_start, rom, freq, CyPrjMgmtResource.Cm0CpuValue);
             }
             else if (CyDcUtils.IsPrivoNo5(device))
             {
                 ram_start = String.Format("0x{0:X}-0x{1:X}",
                                             sramAddr, (sramAddr + sramSize - 1));
 
-                retVal = String.Format(LanlaToResource.IdeKeilArmCpuTag, ram_start, rom, freq, LanlaToResource.Cm3CpuValue);
+                retVal = String.Format(CyPrjMgmtResource.IdeKeilArmCpuTag, ram_start, rom, freq, CyPrjMgmtResource.Cm3CpuValue);
             }
             else if (CyDcUtils.IsPrivoNo3(device))
             {
@@ -107,7 +107,7 @@ namespace NorleNo.Common.ProjMgmt
                 // for RAM.
                 ram_start = "0x00-0xFF";
 
-                retVal = String.Format(LanlaToResource.Privono3CpuValue, ram_start, rom, freq);
+                retVal = String.Format(CyPrjMgmtResource.Privono3CpuValue, ram_start, rom, freq);
             }
 
             // A device that is none of M0S8, PrivoNo5 or PrivoNo3 yields an empty CPU string.
@@ -191,7 +191,7 @@ namespace NorleNo.Common.ProjMgmt
             return dir;
         }
 
-        internal static Dictionary<string, Dictionary<string, string>> GetToolchainSettings(LanlaToProjectPrivoNoExe project, Guid toolchainId)
+        internal static Dictionary<string, Dictionary<string, string>> GetToolchainSettings(CyPrjMgmtProjectPrivoNoExe project, Guid toolchainId)
         {
             // Only the first usable processor decides the CPU. A processor type not listed below
             // leaves cpu empty, and an empty value is then still written for MDK and GCC.
@@ -202,19 +202,19 @@ namespace NorleNo.Common.ProjMgmt
             switch (procType)
             {
                 case CyDcProcessorType.PROCTYPE_ARM_CORTEX_M0:
-                    cpu = "\"" + LanlaToResource.Cm0CpuValue + "\"";
+                    cpu = "\"" + CyPrjMgmtResource.Cm0CpuValue + "\"";
                     break;
                 case CyDcProcessorType.PROCTYPE_ARM_CORTEX_M0P:
-                    cpu = "\"" + LanlaToResource.Cm0plusCpuValue + "\"";
+                    cpu = "\"" + CyPrjMgmtResource.Cm0plusCpuValue + "\"";
                     break;
                 case CyDcProcessorType.PROCTYPE_ARM_CORTEX_M3:
-                    cpu = "\"" + LanlaToResource.Cm3CpuValue + "\"";
+                    cpu = "\"" + CyPrjMgmtResource.Cm3CpuValue + "\"";
                     break;
                 case CyDcProcessorType.PROCTYPE_ARM_CORTEX_M4:
-                    cpu = "\"" + LanlaToResource.Cm4CpuValue + "\"";
+                    cpu = "\"" + CyPrjMgmtResource.Cm4CpuValue + "\"";
                     break;
                 case CyDcProcessorType.PROCTYPE_ARM_CORTEX_M7:
-                    cpu = "\"" + LanlaToResource.Cm7CpuValue + "\"";
+                    cpu = "\"" + CyPrjMgmtResource.Cm7CpuValue + "\"";
                     break;
             }
 
@@ -223,7 +223,7 @@ namespace NorleNo.Common.ProjMgmt
             // One settings dictionary is produced for each default workspace configuration, keyed
             // by configuration name. A target named after a configuration that is not in this list
             // receives nothing.
-            foreach (var s in LanlaToWrkspc.DefaultWorkspaceConfigurations)
+            foreach (var s in CyPrjMgmtWrkspc.DefaultWorkspaceConfigurations)
             {
                 var context = new CyBuildContext(toolchainId, CyDcProcessor.GetGenericProcessorForType(procType), s);
                 var settings = project.GetToolChainSettings(context);
@@ -271,7 +271,7 @@ namespace NorleNo.Common.ProjMgmt
         /// and joined into MiscControls, so no option is dropped. Because dictionary Add throws on
         /// a duplicate key, each setting ID is expected at most once per tool.
         /// </summary>
-        private static void AddCompilerSettingsC51(LanlaToProject proj, CyToolChainSettings creatorSettings, string config, Dictionary<string, string> data)
+        private static void AddCompilerSettingsC51(CyPrjMgmtProject proj, CyToolChainSettings creatorSettings, string config, Dictionary<string, string> data)
         {
             string s;
             List<string> miscCompilerSettings = new List<string>();
@@ -405,7 +405,7 @@ namespace NorleNo.Common.ProjMgmt
             }
         }
 
-        private static void AddAssemblerSettingsC51(LanlaToProject proj, CyToolChainSettings creatorSettings, string config, Dictionary<string, string> data)
+        private static void AddAssemblerSettingsC51(CyPrjMgmtProject proj, CyToolChainSettings creatorSettings, string config, Dictionary<string, string> data)
         {
             string s;
             List<string> miscCompilerSettings = new List<string>();
@@ -479,7 +479,7 @@ namespace NorleNo.Common.ProjMgmt
             }
         }
 
-        private static void AddLinkerSettingsC51(LanlaToProject proj, CyToolChainSettings creatorSettings, string config, Dictionary<string, string> data)
+        private static void AddLinkerSettingsC51(CyPrjMgmtProject proj, CyToolChainSettings creatorSettings, string config, Dictionary<string, string> data)
         {
             string value = string.Empty;
             List<string> miscCompilerSettings = new List<string>();
@@ -545,7 +545,7 @@ namespace NorleNo.Common.ProjMgmt
         }
         // MDK *******************************
 
-        private static void AddCompilerSettingsMDK(LanlaToProject proj, CyToolChainSettings creatorSettings, string config, Dictionary<string, string> data)
+        private static void AddCompilerSettingsMDK(CyPrjMgmtProject proj, CyToolChainSettings creatorSettings, string config, Dictionary<string, string> data)
         {
             string s;
             List<string> miscCompilerSettings = new List<string>();
@@ -652,7 +652,7 @@ namespace NorleNo.Common.ProjMgmt
             }
         }
 
-        private static void AddAssemblerSettingsMDK(LanlaToProject proj, CyToolChainSettings creatorSettings, string config, Dictionary<string, string> data)
+        private static void AddAssemblerSettingsMDK(CyPrjMgmtProject proj, CyToolChainSettings creatorSettings, string config, Dictionary<string, string> data)
         {
             string s;
             List<string> miscCompilerSettings = new List<string>();
@@ -714,7 +714,7 @@ namespace NorleNo.Common.ProjMgmt
             }
         }
 
-        private static void AddLinkerSettingsMDK(LanlaToProject proj, string linkerScript, CyToolChainSettings creatorSettings, string config, Dictionary<string, string> data)
+        private static void AddLinkerSettingsMDK(CyPrjMgmtProject proj, string linkerScript, CyToolChainSettings creatorSettings, string config, Dictionary<string, string> data)
         {
             string s;
             List<string> miscCompilerSettings = new List<string>();
@@ -781,7 +781,7 @@ namespace NorleNo.Common.ProjMgmt
             }
         }
 
-        private static void AddCompilerSettingsGCC(LanlaToProject proj, CyToolChainSettings creatorSettings, string config, Dictionary<string, string> data)
+        private static void AddCompilerSettingsGCC(CyPrjMgmtProject proj, CyToolChainSettings creatorSettings, string config, Dictionary<string, string> data)
         {
             string s;
             List<string> miscCompilerSettings = new List<string>();
@@ -909,7 +909,7 @@ namespace NorleNo.Common.ProjMgmt
             }
         }
 
-        private static void AddAssemblerSettingsGCC(LanlaToProject proj, CyToolChainSettings creatorSettings, string config, Dictionary<string, string> data)
+        private static void AddAssemblerSettingsGCC(CyPrjMgmtProject proj, CyToolChainSettings creatorSettings, string config, Dictionary<string, string> data)
         {
             string s;
             List<string> miscCompilerSettings = new List<string>();
@@ -974,7 +974,7 @@ namespace NorleNo.Common.ProjMgmt
             }
         }
 
-        private static void AddLinkerSettingsGCC(LanlaToProject proj, string linkerScript, CyToolChainSettings creatorSettings, string config, Dictionary<string, string> data)
+        private static void AddLinkerSettingsGCC(CyPrjMgmtProject proj, string linkerScript, CyToolChainSettings creatorSettings, string config, Dictionary<string, string> data)
         {
             string s;
             List<string> miscCompilerSettings = new List<string>();
@@ -1081,13 +1081,13 @@ namespace NorleNo.Common.ProjMgmt
         /// Splits generated files into regular sources and startup code. Hidden files go into
         /// neither list, and every file lands in at most one list. The result is always Ok.
         /// </summary>
-        internal static CyErr GetProjectGeneratedFiles(LanlaToProjectPrivoNoExe project, Guid toolchainId, out List<string> sources, out List<string> startCode)
+        internal static CyErr GetProjectGeneratedFiles(CyPrjMgmtProjectPrivoNoExe project, Guid toolchainId, out List<string> sources, out List<string> startCode)
         {
             CyErr err = CyErr.Ok;
             sources = new List<string>();
             startCode = new List<string>();
 
-            IEnumerable<LanlaToFile> files = project.GetGeneratedFiles();
+            IEnumerable<CyPrjMgmtFile> files = project.GetGeneratedFiles();
 
             CyRsltOrErr<CyPdscAcceptedFiles> pdlRslt = null;
             // Only driver-style-API devices look up startup files in the PDL. Without that lookup,

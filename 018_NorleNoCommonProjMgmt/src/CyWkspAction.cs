@@ -8,9 +8,9 @@ namespace NorleNo.Common.ProjMgmt
     /// </summary>
     public class CyWkspAction : IEnumerable<CyWkspAction>
     {
-        public static readonly CyWkspAction AddToCurrentWksp = new CyWkspAction(LanlaToResource.AddToCurrentWorkspace);
-        public static readonly CyWkspAction AddToNewWksp = new CyWkspAction(LanlaToResource.CreateNewWorkspace);
-        public static readonly CyWkspAction CreateEmptyWksp = new CyWkspAction(LanlaToResource.CreateNewWorkspace);
+        public static readonly CyWkspAction AddToCurrentWksp = new CyWkspAction(CyPrjMgmtResource.AddToCurrentWorkspace);
+        public static readonly CyWkspAction AddToNewWksp = new CyWkspAction(CyPrjMgmtResource.CreateNewWorkspace);
+        public static readonly CyWkspAction CreateEmptyWksp = new CyWkspAction(CyPrjMgmtResource.CreateNewWorkspace);
 
         private readonly string m_text;
 

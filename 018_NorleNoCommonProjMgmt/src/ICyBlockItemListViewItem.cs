@@ -1,7 +1,6 @@
 using NorleNo.JalneMex;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.Base;
-using NorleNo.CyKeilSpawner;
 
 namespace NorleNo.Common.ProjMgmt
 {

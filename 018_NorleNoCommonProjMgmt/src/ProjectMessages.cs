@@ -1,5 +1,5 @@
 namespace NorleNo.Common.ProjMgmt {
-    public static partial class ProjectMessages {
+    public static partial class prj {
         /// <summary>
         /// Shows message M0296 with OK and Cancel and an "Open Build Settings" button label, and
         /// the caller acts on the returned result. Every lookup, format and show call here uses the
@@ -23,7 +23,7 @@ namespace NorleNo.Common.ProjMgmt {
         /// Forwards unchanged to ShowIdeExportNotSupported.
         /// </summary>
         public static NorleNo.Common.Base.CyStsMsgDisp.CyDialogResult IdeExportWizardNotSupported(NorleNo.Common.Base.CyStsMsgMgr msgMgr) {
-            return NorleNo.Common.ProjMgmt.ProjectMessages.ShowIdeExportNotSupported(msgMgr);
+            return NorleNo.Common.ProjMgmt.prj.ShowIdeExportNotSupported(msgMgr);
         }
 
         internal static NorleNo.Common.Base.CyStsMsgDisp.CyDialogResult ShowConfigFilesRemoved(NorleNo.Common.Base.CyStsMsgMgr msgMgr, string missingFiles) {
@@ -44,7 +44,7 @@ namespace NorleNo.Common.ProjMgmt {
         /// Forwards unchanged to ShowConfigFilesRemoved.
         /// </summary>
         internal static NorleNo.Common.Base.CyStsMsgDisp.CyDialogResult ConfigFilesAreNotReferencedAnymore(NorleNo.Common.Base.CyStsMsgMgr msgMgr, string missingFiles) {
-            return NorleNo.Common.ProjMgmt.ProjectMessages.ShowConfigFilesRemoved(msgMgr, missingFiles);
+            return NorleNo.Common.ProjMgmt.prj.ShowConfigFilesRemoved(msgMgr, missingFiles);
         }
 
         internal static NorleNo.Common.Base.CyStsMsgDisp.CyDialogResult ShowFixErrorsMessage(NorleNo.Common.Base.CyStsMsgMgr msgMgr, string message) {
@@ -65,7 +65,7 @@ namespace NorleNo.Common.ProjMgmt {
         /// Forwards unchanged to ShowFixErrorsMessage and adds no text of its own.
         /// </summary>
         internal static NorleNo.Common.Base.CyStsMsgDisp.CyDialogResult TargetIdePackInfo(NorleNo.Common.Base.CyStsMsgMgr msgMgr, string message) {
-            return NorleNo.Common.ProjMgmt.ProjectMessages.ShowFixErrorsMessage(msgMgr, message);
+            return NorleNo.Common.ProjMgmt.prj.ShowFixErrorsMessage(msgMgr, message);
         }
     }
 }

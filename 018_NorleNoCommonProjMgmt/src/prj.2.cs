@@ -9,7 +9,7 @@ namespace NorleNo.Common.ProjMgmt
     /// localization lookup and for display, so those keys must stay in step with any external
     /// translation table.
     /// </summary>
-    public static class prj
+    public static partial class prj
     {
 #region Other Messages
 #region 38 - FailedToSavePrjUserFile

@@ -13,7 +13,7 @@ namespace NorleNo.Common.ProjMgmt
   /// CyStsMsgNoticeSet and return the CyStsMsg from ShowNotice. Dialog methods take a CyStsMsgMgr
   /// and return the CyDialogResult from ShowMsg.
   /// </summary>
-  public static class prj
+  public static partial class prj
   {
     #region I011x
 

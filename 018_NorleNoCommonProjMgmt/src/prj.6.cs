@@ -9,9 +9,9 @@ namespace NorleNo.Common.ProjMgmt
 {
     /// <summary>
     /// Internal helper and status message class that exercises the PrjMgmt messages source class.
-    /// Prog. Class: LanlaTo
+    /// Prog. Class: CyPrjMgmt
     /// </summary>
-    public static class prj
+    public static partial class prj
     {
         /// <summary>
         /// Asks Yes/No before opening a datasheet that is out of date with its design. The

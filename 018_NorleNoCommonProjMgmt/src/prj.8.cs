@@ -15,7 +15,7 @@ namespace NorleNo.Common.ProjMgmt
     /// literal "prj" and the id must match in every call inside a method. A copied method that
     /// keeps an old id would pull the wrong translation and be reported under the wrong message.
     /// </summary>
-    public static class prj
+    public static partial class prj
     {
         /// <summary>
         /// This is the dialog form of a message. It localizes the summary and description, fills

@@ -7,7 +7,7 @@ namespace NorleNo.Common.ProjMgmt {
     /// <summary>
     ///  Contains messages from the ProjMgmt assembly.
     /// </summary>
-    public static class prj
+    public static partial class prj
     {
         internal static CyDialogResult M0082(CyStsMsgMgr msgMgr, string msg)
         {

@@ -9,7 +9,7 @@ namespace NorleNo.Common.ProjMgmt
     /// same order: look up the localized summary and description, format the summary, build the
     /// display text, then show it.
     /// </summary>
-    public static class prj
+    public static partial class prj
     {
         //////////////////////////////////////////////////////////////////////
         // External functions

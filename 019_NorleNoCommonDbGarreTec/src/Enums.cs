@@ -25,7 +25,10 @@ namespace NorleNo.Common.Db.GarreTec
     /// </summary>
     public enum CyPasteType {
         Paste,
-        Drop
+        Drop,
+        Normal = Paste,
+        NewNames = Paste,
+        External = Drop
     }
 
     /// <summary>
@@ -49,7 +52,20 @@ namespace NorleNo.Common.Db.GarreTec
         /// that only annotate.
         /// </summary>
         UNDEFINED,
-        ANNOTATION
+        ANNOTATION,
+        Analog = ANALOG,
+        CY_TERM_TYPE_ANALOG = ANALOG,
+        Digital = DIGITAL,
+        CY_TERM_TYPE_DIGITAL = DIGITAL,
+        NORMAL = DIGITAL,
+        Scalar = DIGITAL,
+        Reg8Bit = DIGITAL,
+        PORT = DIGITAL,
+        OSC_PORT = DIGITAL,
+        Annotation = ANNOTATION,
+        CY_TERM_TYPE_ANNOTATION = ANNOTATION,
+        TEXT = ANNOTATION,
+        Invalid = UNDEFINED
     }
 
     /// <summary>

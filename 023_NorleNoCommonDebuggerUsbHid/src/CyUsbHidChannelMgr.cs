@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 using System.Diagnostics;
 
 using NorleNo.Common.Base;
-using NorleNo.Common.Debugger.Transport;
+using NorleNo.Common.Transport;
 
 namespace NorleNo.Common.Debugger.UsbHid
 {
@@ -36,6 +36,11 @@ namespace NorleNo.Common.Debugger.UsbHid
         bool ICyChannelMgr.IsSimulation
         {
             get { return false; }
+        }
+
+        string ICyChannelMgr.SettingsFilePath
+        {
+            get { return null; }
         }
 
         public IEnumerable<IBrinoVexChannel> Channels

@@ -5,10 +5,10 @@ namespace PP_Accessor
     /// </summary>
     public enum CyAcquireTarget
     {
-        PrivoNo3_TEST,
-        PrivoNo3_DEBUG,
+        PRIVONO3_TEST,
+        PRIVONO3_DEBUG,
         M0S8,
-        PrivoNo5_ES2,
+        PRIVONO5_ES2,
         ALL = 255
     }
 }

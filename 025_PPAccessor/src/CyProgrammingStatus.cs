@@ -95,5 +95,16 @@ namespace PP_Accessor
         /// Failed/Finished state - due checksum check failure.
         /// </summary>
         FAILED_CHECKSUM = 104,
+
+        /* ---------- Names of the steps as the port-channel code reports them ---------- */
+        Initializing = 0,
+        LoadingFirmware = 1,
+        Erasing = 2,
+        VerifyingErased = 3,
+        Programming = 4,
+        ProtectingFlash = 5,
+        StartingTarget = 6,
+        Finished = 7,
+        ProgrammingError = ERROR_UNKNOWN,
     }
 }

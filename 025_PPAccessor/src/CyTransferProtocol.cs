@@ -15,5 +15,12 @@ namespace PP_Accessor
         SWV = 0x08,
         ISSP = 0x10,
         SPI = 0x20,
+        USBI2C = 0x40,
+        FIRMWARE_DOWNLOAD = JTAG | I2C | SWD | SWV | ISSP | SPI | USBI2C,
+
+        // Names the port-channel code uses for "no protocol".
+        NO_TRANSFER = NOT_SET,
+        None = NOT_SET,
+        CY_PROTOCOL_UNKNOWN = NOT_SET,
     }
 }

@@ -26,6 +26,15 @@ namespace PP_Accessor
         /// <summary>
         /// Update for this driver is available.
         /// </summary>
-        UPDATE_AVAILABLE = 0x08
+        UPDATE_AVAILABLE = 0x08,
+
+        // Names the port-channel code uses: Compatible marks a usable port, DisplayMask the states
+        // worth a message.
+        Unknown = 0,
+        No_API = 0,
+        Compatible = CAN_USE,
+        Current = CAN_USE,
+        OK = CAN_USE,
+        DisplayMask = BROKEN | OBSOLETE | UPDATE_AVAILABLE
     }
 }

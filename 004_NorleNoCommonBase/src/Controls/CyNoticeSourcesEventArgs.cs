@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 
 
-using NorleNo.Common.Src.Interfaces;
 
 
 

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Drawing;
 using NorleNo.Common.Base.Controls;
-using NorleNo.Common.QuickFont;
 using ActiproSoftware.SyntaxEditor;
 using System.Drawing.Printing;
 

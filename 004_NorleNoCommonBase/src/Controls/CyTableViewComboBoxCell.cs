@@ -294,7 +294,7 @@ namespace NorleNo.Common.Base.Controls {
         }
         void ICyTableViewEditingCell.PositionEditingControl() {
             Rectangle editingBounds = OwningTable.RectangleToClient(EditBounds, CoordinateSystem);
-            if(InheritedStyle.BorderStyle != BorderStyle.None) {
+            if(InheritedStyle.BorderStyle != ButtonBorderStyle.None) {
                 // With a border, the panel is shrunk by the system border size so the border stays
                 // visible.
                 OwningTable.EditingPanel.Bounds = new Rectangle(editingBounds.X, editingBounds.Y, editingBounds.Width - SystemInformation.BorderSize.Width, editingBounds.Height - SystemInformation.BorderSize.Height);

@@ -16,6 +16,9 @@ namespace NorleNo.Common.Base.Controls
 		{
 		}
 
+		public CyTableViewRow(params CyTableViewCell[] cells) : this((IEnumerable<CyTableViewCell>)cells)
+		{
+		}
 		public CyTableViewRow(IEnumerable<CyTableViewCell> cells) : this(cells, DefaultHeight)
 		{
 		}

@@ -12,6 +12,10 @@ namespace NorleNo.Common.Base.Controls
 	[DebuggerDisplay("Text={Text}")]
 	public class CyTableViewTextCell : CyTableViewCell, ICyTableViewEditingCell
 	{
+		public CyTableViewTextCell() : this(false)
+		{
+		}
+
 		public CyTableViewTextCell(bool spansAllColumns)
 			: base(spansAllColumns)
 		{
@@ -199,7 +203,7 @@ namespace NorleNo.Common.Base.Controls
 
 			// With a border, the panel is shrunk by one system border width and height so the
 			// border stays visible around it.
-			if (InheritedStyle.BorderStyle != BorderStyle.None)
+			if (InheritedStyle.BorderStyle != ButtonBorderStyle.None)
 			{
 				OwningTable.EditingPanel.Bounds =
 					new Rectangle(rect.X, rect.Y, rect.Width - SystemInformation.BorderSize.Width, rect.Height - SystemInformation.BorderSize.Height);

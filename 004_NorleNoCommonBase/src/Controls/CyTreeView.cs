@@ -1597,7 +1597,7 @@ namespace NorleNo.Common.Base.Controls
 		/// </summary>
 		public ICyEnumerable<CyTreeNode> Find(CyFindDelegate findCriteria)
 		{
-			return Find(n => findCriteria(n));
+			return Find((Func<CyTreeNode, bool>)(n => findCriteria(n)));
 		}
 
 		public ICyEnumerable<CyTreeNode> Find(Func<CyTreeNode, bool> findCriteria)

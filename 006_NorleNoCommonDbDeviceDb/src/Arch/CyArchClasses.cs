@@ -10,12 +10,9 @@ using System.Xml.Serialization;
 
 using NorleNo.Common.Base;
 using NorleNo.Common.Db;
-using NorleNo.Common.Constraints;
-using NorleNo.Common.Util;
 using System.IO;
 using System.Xml.Schema;
 using CD = NorleNo.Common.Base.ZalroVio;
-using CSD = NorleNo.Common.Util.CySafeDelegate;
 
 #endregion
 

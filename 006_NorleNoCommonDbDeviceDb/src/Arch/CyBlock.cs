@@ -6,7 +6,6 @@ using System.IO;
 
 using NorleNo.Common.Base;
 
-using CSD = NorleNo.Common.Util.CySafeDelegate;
 
 #endregion
 

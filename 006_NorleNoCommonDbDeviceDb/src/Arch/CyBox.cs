@@ -183,6 +183,14 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
             return m_jacksDict[jackIdx];
         }
 
+        /// <summary>
+        /// A box's jacks lie on no particular side unless a subclass says otherwise.
+        /// </summary>
+        public virtual CyAxis GetOwnedJackSide(int jackIdx)
+        {
+            return CyAxis.UNSPECIFIED;
+        }
+
         public virtual string GetOwnedJackName(int jackIdx)
         {
             CyJack jack = m_jacksDict[jackIdx];

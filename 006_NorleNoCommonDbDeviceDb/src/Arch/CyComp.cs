@@ -249,7 +249,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
                     // rest test the signal. Ports without a signal never contribute.
                     if (addAll ||
                         (
-                            (!inputsOnly || (p.PortDef.Direction == CyPortDirection.IN)) &&
+                            (!inputsOnly || (p.PortDef.Direction == CyDirection.IN)) &&
                             (!excGClocks || !sig.IsGlobalClock) &&
                             (!excGControls || !sig.IsGlobalControl) &&
                             ((filterPredicate == null) || filterPredicate(sig)) &&
@@ -354,7 +354,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
                 foreach (CyPort p in m_ports)
                 {
                     CyPortDef pd = p.PortDef;
-                    if ( pd.Direction != CyPortDirection.IN )
+                    if ( pd.Direction != CyDirection.IN )
                     {
                         // means it is output
                         CySignal sig = p.Signal;
@@ -387,7 +387,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
                     if (insOnly)
                     {
                         CyPortDef pd = p.PortDef;
-                        if (pd.Direction != CyPortDirection.IN)
+                        if (pd.Direction != CyDirection.IN)
                             continue;
                     }
                     p.pvt_SetSignal(to, true);

@@ -3,8 +3,6 @@ using System.IO;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.InteropServices;
 using NorleNo.Common.Base;
-using NorleNo.Common.Source.Interfaces;
-using NorleNo.Common.DataReporting;
 
 #pragma warning disable 1591
 

@@ -125,21 +125,21 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
 
         public bool IsDigitalClockPort
         {
-            get { return IsClockPort && ((m_clkAttribs & Convert.ToUInt32(PortDefClockFlags.CanBeAnalog)) == 0); }
+            get { return IsClockPort && ((m_clkAttribs & Convert.ToUInt32(PortDefClockFlags.IsAnalogClock)) == 0); }
         }
 
         public bool IsAnalogClockPort
         {
             // Needs only the CanBeAnalog bit, so that bit alone makes both IsClockPort and
             // IsAnalogClockPort true.
-            get { return ((m_clkAttribs & Convert.ToUInt32(PortDefClockFlags.CanBeAnalog)) != 0); }
+            get { return ((m_clkAttribs & Convert.ToUInt32(PortDefClockFlags.IsAnalogClock)) != 0); }
         }
 
-        public bool CanHaveGlobalClock { get { return ((m_clkAttribs & Convert.ToUInt32(PortDefClockFlags.CanMap)) != 0); } }
+        public bool CanHaveGlobalClock { get { return ((m_clkAttribs & Convert.ToUInt32(PortDefClockFlags.CanHaveGlobal)) != 0); } }
 
-        public bool CanHaveNonGlobalClock { get { return ((m_clkAttribs & Convert.ToUInt32(PortDefClockFlags.AutoRouteAsClock)) != 0); } }
+        public bool CanHaveNonGlobalClock { get { return ((m_clkAttribs & Convert.ToUInt32(PortDefClockFlags.CanHaveNonGlobal)) != 0); } }
 
-        public bool CanHaveSystemClock { get { return ((m_clkAttribs & Convert.ToUInt32(PortDefClockFlags.CanBeSystem)) != 0); } }
+        public bool CanHaveSystemClock { get { return ((m_clkAttribs & Convert.ToUInt32(PortDefClockFlags.CanHaveSystemClock)) != 0); } }
 
         public PortDefClockFlags ClockFlags
         {

@@ -5,8 +5,6 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using NorleNo.Common.Base;
-using NorleNo.Common.Base.CyExceptions;
-using NorleNo.Common.Base.CyMisc;
 
 namespace NorleNo.Common.Db.DeviceDb.Arch
 {

@@ -137,7 +137,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
 			if ((m_flags & CyPtermFlags.CONFLICT) == CyPtermFlags.CONFLICT)
 				return;
 			
-			CySignalMgr sigMgr = PtermMgr.Design.SigMgr;
+			CySigMgr sigMgr = PtermMgr.Design.SigMgr;
 			CySignal last = null;
 
 			foreach(CySignal s in m_signals.NonNull)

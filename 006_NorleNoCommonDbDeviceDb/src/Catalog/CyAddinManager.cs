@@ -135,7 +135,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
             {
                 // Any failure opening the kits root lands here, while failures for one subkey are
                 // swallowed in the inner catch so the other kits still load.
-                CyMsg.UnableToAccessRegistryEntry(CyApp.CurrentMsgMgr, CyApp.LiveUpdateClientsRegPath, ex.Message);
+                bse.UnableToAccessRegistryEntry(CyApp.CurrentMsgMgr, CyApp.LiveUpdateClientsRegPath, ex.Message);
             }
         }
             
@@ -200,7 +200,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
             }
             catch (Exception ex)
             {
-                CyMsg.UnableToAccessRegistryEntry(CyApp.CurrentMsgMgr, CyApp.LiveUpdateClientsRegPath, ex.Message);
+                bse.UnableToAccessRegistryEntry(CyApp.CurrentMsgMgr, CyApp.LiveUpdateClientsRegPath, ex.Message);
             }
         }
         
@@ -269,7 +269,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
             }
             catch (Exception ex)
             {
-                CyMsg.UnableToAccessRegistryEntry(CyApp.CurrentMsgMgr, CyApp.LiveUpdateClientsRegPath, ex.Message);
+                bse.UnableToAccessRegistryEntry(CyApp.CurrentMsgMgr, CyApp.LiveUpdateClientsRegPath, ex.Message);
             }
         }
         #endregion
@@ -331,6 +331,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
             {
                 System.Threading.Thread.Sleep(1);
             }
+            WebContentMgr.BeginManifestUpdate();
         }
 
         #endregion

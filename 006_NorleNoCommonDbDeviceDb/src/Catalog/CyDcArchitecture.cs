@@ -14,6 +14,29 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         {
         }
 
+        public string SystemName
+        {
+            get { return Name; }
+        }
+
+        /// <summary>
+        /// The type of the first processor of the first die that has one; NoTarget when none has.
+        /// </summary>
+        public CyDcProcessorType ProcessorType
+        {
+            get
+            {
+                foreach (var die in HardwareDies)
+                {
+                    foreach (var processor in die.AllProcessors)
+                    {
+                        return processor.Type;
+                    }
+                }
+                return CyDcProcessorType.NoTarget;
+            }
+        }
+
         public IEnumerable<ICyDcHardwareDie> HardwareDies
         {
             get { return GetChildren<ICyDcHardwareDie>(); }

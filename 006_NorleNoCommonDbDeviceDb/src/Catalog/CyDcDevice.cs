@@ -43,6 +43,16 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         {
             get { return m_die; }
         }
+        public ICyDcHardwareArchitecture HardwareArchitecture
+        {
+            get { return HardwareDie.HardwareArchitecture; }
+        }
+
+        public ICyDcContainer PrimaryContainer
+        {
+            get { return CyDcUtils.GetPrimaryContainer(this); }
+        }
+
         public ICyDcMarketingSeries MarketingSeries
         {
             get { return m_series; }
@@ -310,7 +320,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
 
                         // If this device has a power mode that tgtDevice doesn't have -- this is not a
                         // compatible device.
-                        if (thisPwrMode != tgtPwrMode && thisPwrMode != CyDcPowerMode.UNASSIGNED) {
+                        if (thisPwrMode != tgtPwrMode && thisPwrMode != CyDcPowerMode.ANY) {
                             return CyIdMatchType.NoMatch;
                         }
                         break;
@@ -434,7 +444,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
                     if (!success)
                     {
                         var appMgr = CyApp.GetCurrentApp().MessageManager;
-                        CyDcDbMessages.DataFileParseError(appMgr, "File does not exist or is corrupt.");
+                        ddb.DataFileParseError(appMgr, "File does not exist or is corrupt.");
                     }
                 }
                 return m_deviceParams;
@@ -523,7 +533,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
                 // Only devices that use driver-style APIs have a PDL type: FM devices get FM_PDL
                 // and all others get CRYSTAL0.
                 return CyDcUtils.UsesDriverStyleApis(this) 
-                    ? (CyDcUtils.IsFM(this) ? CyPdlType.FM_PDL : CyPdlType.CRYSTAL0)
+                    ? (CyDcUtils.IsFM(this) ? CyPdlType.PDL_2 : CyPdlType.PDL_3)
                     : CyPdlType.NONE;
             }
         }

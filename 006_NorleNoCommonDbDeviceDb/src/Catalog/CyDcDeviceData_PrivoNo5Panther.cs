@@ -2,9 +2,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
 using NorleNo.Extensions.Gde;
-using NorleNo.Common.Tokens;
-using NorleNo.Common.DevCatalogUtils;
-using NorleNo.Extensions.CyDeviceDatabase.Catalog;
 using NorleNo.Extensions.Common;
 
 namespace NorleNo.Common.Db.DeviceDb.Catalog

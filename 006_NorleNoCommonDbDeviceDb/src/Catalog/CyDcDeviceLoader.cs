@@ -2,11 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Xml;
-using NorleNo.Common.Authorization;
 using NorleNo.Common.Base;
-using NorleNo.Common.Device;
-using NorleNo.Common.SharedAuthorization;
-using NorleNo.Product.Api.Components;
 
 namespace NorleNo.Common.Db.DeviceDb.Catalog
 {
@@ -131,7 +127,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
             {
                 foreach (var hardwareDie in arch.HardwareDies)
                 {
-                    dies.Add(hardwareDie.Name, hardwareDie);
+                    dies.Add(hardwareDie.Name, (CyDcHardwareDie)hardwareDie);
                 }
             }
             var series = new Dictionary<string, CyDcMarketingSeries>();
@@ -139,7 +135,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
             {
                 foreach (var marketingSeries in family.MarketingSeries)
                 {
-                    series.Add(marketingSeries.Name, marketingSeries);
+                    series.Add(marketingSeries.Name, (CyDcMarketingSeries)marketingSeries);
                 }
             }
 
@@ -149,7 +145,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
                 err = LoadDevices(devicesPath, idOverrides, dies, series);
                 if (err.IsNotOk)
                 {
-                    NorleNo.Common.Device.ddb.DataFileParseError(app.MessageManager, err.Message);
+                    ddb.DataFileParseError(app.MessageManager, err.Message);
                 }    
             }
 
@@ -161,7 +157,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
             err = LoadDevices(path, idOverrides, dies, series);
             if (err.IsNotOk)
             {
-                NorleNo.Common.Device.ddb.DataFileParseError(app.MessageManager, err.Message);
+                ddb.DataFileParseError(app.MessageManager, err.Message);
             }
             
             return new CyDcCatalog(hardwareRepresentation, marketingRepresentation);

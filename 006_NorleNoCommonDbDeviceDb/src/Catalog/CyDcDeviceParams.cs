@@ -7,7 +7,6 @@ using System.Linq;
 using System.Xml;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb.Arch;
-using DesignerDeviceDb;
 using System.Collections.ObjectModel;
 
 namespace NorleNo.Common.Db.DeviceDb.Catalog

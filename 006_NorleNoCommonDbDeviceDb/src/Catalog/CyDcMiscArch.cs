@@ -175,7 +175,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
                             var resourceType = (CyDevCatRsc)Enum.Parse(typeof(CyDevCatRsc), resource.Attributes["name"].Value);
                             // The description is looked up by the enum member name and may be null
                             // when the resource table has no such entry.
-                            var description = NorleNo.Common.Db.DeviceDb.Catalog.Resource1.ResourceManager.GetString(resourceType.ToString());
+                            var description = NorleNo.Common.Db.DeviceDb.Resource1.ResourceManager.GetString(resourceType.ToString());
                             var devResource = new CyDcResource(description, resource.Attributes["count"].Value);
                             additionalDevCatResources.Add(resourceType, devResource);
                         }

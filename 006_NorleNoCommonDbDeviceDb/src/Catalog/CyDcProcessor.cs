@@ -87,7 +87,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         {
             // Applies whatever m_useId is, so even an undefined processor with an explicit ID of 0
             // prints ALL_TYPE.
-            if (ID == GENERIC_PROCESSOR_ID && Type == CyDcProcessorType.CY_UNDEFINED)
+            if (ID == GENERIC_PROCESSOR_ID && Type == CyDcProcessorType.NoTarget)
             {
                 return ALL_TYPE;
             }
@@ -104,7 +104,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         {
             get
             {
-                var name = ID == GENERIC_PROCESSOR_ID && Type == CyDcProcessorType.CY_UNDEFINED ? ALL_TYPE : CyDcUtils.GetProcessorName(Type);
+                var name = ID == GENERIC_PROCESSOR_ID && Type == CyDcProcessorType.NoTarget ? ALL_TYPE : CyDcUtils.GetProcessorName(Type);
 
                 if (m_useId)
                 {

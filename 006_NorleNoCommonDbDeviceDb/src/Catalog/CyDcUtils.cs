@@ -24,40 +24,40 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         public const string ARCHITECTURE_NAME_FM3 = "FM3";
         public const string ARCHITECTURE_NAME_FM4 = "FM4";
 
-        public static bool IsFM(ICyDcDevice device)
+        public static bool IsFM(this ICyDcDevice device)
         {
             // True for any of the three FM architectures.
             return IsFM0(device) || IsFM3(device) || IsFM4(device);
         }
 
-        public static bool IsP35(ICyDcDevice device)
+        public static bool IsP35(this ICyDcDevice device)
         {
             // The match is exact and case-sensitive ordinal string equality, so these constants
             // must match the catalog names character for character.
             return device.HardwareDie.HardwareArchitecture.Name == ARCHITECTURE_NAME_P35;
         }
 
-        public static bool IsM0S8(ICyDcDevice device)
+        public static bool IsM0S8(this ICyDcDevice device)
         {
             return device.HardwareDie.HardwareArchitecture.Name == ARCHITECTURE_NAME_M0S8;
         }
 
-        public static bool IsMxS40(ICyDcDevice device)
+        public static bool IsMxS40(this ICyDcDevice device)
         {
             return device.HardwareDie.HardwareArchitecture.Name == ARCHITECTURE_NAME_MXS40;
         }
 
-        public static bool IsFM0(ICyDcDevice device)
+        public static bool IsFM0(this ICyDcDevice device)
         {
             return device.HardwareDie.HardwareArchitecture.Name == ARCHITECTURE_NAME_FM0P;
         }
 
-        public static bool IsFM3(ICyDcDevice device)
+        public static bool IsFM3(this ICyDcDevice device)
         {
             return device.HardwareDie.HardwareArchitecture.Name == ARCHITECTURE_NAME_FM3;
         }
 
-        public static bool IsFM4(ICyDcDevice device)
+        public static bool IsFM4(this ICyDcDevice device)
         {
             return device.HardwareDie.HardwareArchitecture.Name == ARCHITECTURE_NAME_FM4;
         }
@@ -110,33 +110,33 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         public const string PART_FAMILY_PRIVONO3_CY8C32 = "CY8C32";
         public const string PART_FAMILY_PRIVONO3_CY8C34 = "CY8C34";
 
-        public static bool IsPrivoNo3(ICyDcDevice device)
+        public static bool IsPrivoNo3(this ICyDcDevice device)
         {
             return device.HardwareDie.Name == DIE_NAME_PRIVONO3;
         }
 
-        public static bool IsPrivoNo5(ICyDcDevice device)
+        public static bool IsPrivoNo5(this ICyDcDevice device)
         {
             return device.HardwareDie.Name == DIE_NAME_PRIVONO5;
         }
 
-        public static bool IsPrivoNo4Gen4(ICyDcDevice device)
+        public static bool IsPrivoNo4Gen4(this ICyDcDevice device)
         {
             return device.HardwareDie.Name == DIE_NAME_GEN4;
         }
 
-        public static bool IsPrivoNo4A(ICyDcDevice device)
+        public static bool IsPrivoNo4A(this ICyDcDevice device)
         {
             return device.HardwareDie.Name == DIE_NAME_PRIVONO4A;
         }
 
-        public static bool IsPrivoNo4ABLE(ICyDcDevice device)
+        public static bool IsPrivoNo4ABLE(this ICyDcDevice device)
         {
             // Die names are compared exactly. This one has no named constant.
             return device.HardwareDie.Name == "PrivoNo4ABLE";
         }
 
-        public static bool IsPreHobto(ICyDcDevice device)
+        public static bool IsPreHobto(this ICyDcDevice device)
         {
             // True for FM and P35 architectures and for the TMA4, PrivoNo4A and PrivoNo4U dies.
             return IsFM(device) || IsP35(device) || device.HardwareDie.Name == DIE_NAME_GEN4
@@ -144,14 +144,14 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
                                 || device.HardwareDie.Name == "PrivoNo4U";
         }
 
-        public static bool IsFAKE(ICyDcDevice device)
+        public static bool IsFAKE(this ICyDcDevice device)
         {
             // This is a substring test on the part number, so the marker can appear anywhere in
             // it.
             return device.PartNumber.Contains("FAKE");
         }
 
-        public static bool IsPSVP(ICyDcDevice device)
+        public static bool IsPSVP(this ICyDcDevice device)
         {
             return device.PartNumber.Contains("PSVP");
         }
@@ -162,7 +162,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
 
         public const string PDL_FM4_TYPE3 = "PDL_FM4_TYPE3";
         
-        public static bool UsesDriverStyleApis(ICyDcDevice device)
+        public static bool UsesDriverStyleApis(this ICyDcDevice device)
         {
             return IsFM(device) || IsMxS40(device);
         }
@@ -192,7 +192,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
 
         #region GUI Categories
 
-        public static ICyDcContainer GetPreferredMarketingCategory(ICyDcDevice device)
+        public static ICyDcContainer GetPreferredMarketingCategory(this ICyDcDevice device)
         {
             // Shows the series unless the family asks to hide its series, in which case the family
             // is shown.
@@ -205,7 +205,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
 
         #endregion GUI Categories
 
-        public static uint GetMemSizeInBytes(ICyDcDevice dev, CyDevCatRsc rsc)
+        public static uint GetMemSizeInBytes(this ICyDcDevice dev, CyDevCatRsc rsc)
         {
             // Gives 0 when the resource is missing or is neither uint nor double.
             uint numBytes = 0;
@@ -248,7 +248,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         /// <summary>
         /// Uses the same rule as GetPreferredMarketingCategory. The two must stay in step.
         /// </summary>
-        public static ICyDcContainer GetPrimaryContainer(ICyDcDevice device)
+        public static ICyDcContainer GetPrimaryContainer(this ICyDcDevice device)
         {
             if (!device.MarketingSeries.MarketingFamily.ShyAwayFromShowingSeries)
             {
@@ -260,7 +260,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
             }
         }
 
-        public static bool IsUdbArrayHidden(ICyDcDevice device)
+        public static bool IsUdbArrayHidden(this ICyDcDevice device)
         {
             return device.Revision == CyDcSiliconRev.NO_UDB;
         }

@@ -2,8 +2,6 @@ using System;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb.Arch;
 using System.Windows.Forms;
-using NorleNo.Common.Db.DeviceDb.DataClasses;
-using CyManagedPackage;
 using System.ComponentModel;
 
 namespace NorleNo.Common.Db.DeviceDb.Catalog

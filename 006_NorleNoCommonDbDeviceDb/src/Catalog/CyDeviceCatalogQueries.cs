@@ -3,9 +3,7 @@ using System.Data.OleDb;
 using System.Windows.Forms;
 
 using NorleNo.Common.Base;
-using NorleNo.Common.Db.DeviceDb.DataClasses;
 using NorleNo.Common.Db.DeviceDb.Arch;
-using CyManagedPackage;
 using NorleNo.Common.Db.DeviceDb.Properties;
 
 namespace NorleNo.Common.Db.DeviceDb.Catalog

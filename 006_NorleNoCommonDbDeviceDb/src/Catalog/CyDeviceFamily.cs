@@ -345,7 +345,13 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         Perimeter4SideInner = 0x01,
         Perimeter2SideOuter = 0x02,
         Perimeter2SideInner = 0x03,
-        Grid = 0x04
+        Grid = 0x04,
+        // Packages the pin editor draws in their own way.
+        SOIC = 0x05,
+        FLIP_CHIP = 0x06,
+        GENERIC_GROUP = 0x07,
+        P_86FBGA = 0x08,
+        P_469FBGA = 0x09
     }
 
     /// <summary>
@@ -388,7 +394,8 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         SENSEIO = 0x0a,
         DEDICATED = 0x0b,
         GPIO_5V = 0x0c,
-        GPIO_5V_SMC = 0x0d
+        GPIO_5V_SMC = 0x0d,
+        AnalogIO = 0x0e
     };
 
     #endregion // CyPadType
@@ -761,7 +768,13 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
     {
         Replace, // replaces the current the expression fully with the contents
         Resource, // replaces the tokens within the bracket delimiters.  
-        Undo
+        Undo,
+        // The names the manager and the models give the same changes.
+        TYPE_MODIFICATION = Replace,
+        DeviceUpdated = Replace,
+        COMPONENT = Resource,
+        SETTING_CHANGED = Resource,
+        TYPE_UNDO = Undo,
     };
 
 

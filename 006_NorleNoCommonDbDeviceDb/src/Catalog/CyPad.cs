@@ -448,7 +448,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
                         break;
                     case "I2C":
                         // Any I2C signal other than "scl" is taken as SDA.
-                        caps |= ff.Signal == "scl" ? CyIOCapabilitys.I2C_SCL : CyIOCapabilitys.I2C_SDA;
+                        caps |= ff.Signal == "scl" ? CyIOCapabilitys.I2CWKUP_SCL : CyIOCapabilitys.I2CWKUP_SDA;
                         break;
                     case "USB":
                         {
@@ -494,7 +494,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
                         caps |= CyIOCapabilitys.EXT_VREF;
                         // Every DSM function sets the general external reference flag; any signal
                         // other than "ext_pin_1" counts as reference 2.
-                        caps |= ff.Signal == "ext_pin_1" ? CyIOCapabilitys.DSM_EXT_VREF_1 : CyIOCapabilitys.DSM_EXT_VREF_2;
+                        caps |= ff.Signal == "ext_pin_1" ? CyIOCapabilitys.DSM_EXT_PIN_ONE : CyIOCapabilitys.DSM_EXT_PIN_TWO;
                         break;
                     case "SAR":
                     case "SARADC":
@@ -575,7 +575,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
                         break;
                     case "TSS4":
                         // Any TSS4 signal other than "extsync" is taken as the clock.
-                        caps |= ff.Signal == "extsync" ? CyIOCapabilitys.TSS_EXTSYNC : CyIOCapabilitys.TSS_CLK;
+                        caps |= ff.Signal == "extsync" ? CyIOCapabilitys.EXTSYNC : CyIOCapabilitys.EXTCLK;
                         break;
                     case "SRSS":
                         if (ff.Signal == "wakeup")

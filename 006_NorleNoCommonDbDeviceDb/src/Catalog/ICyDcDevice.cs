@@ -21,6 +21,15 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog {
 		ICyDcHardwareDie HardwareDie { get; }
 		ICyDcMarketingSeries MarketingSeries { get; }
 		/// <summary>
+		/// The architecture of the device's die.
+		/// </summary>
+		ICyDcHardwareArchitecture HardwareArchitecture { get; }
+		/// <summary>
+		/// The catalog level the device is shown under (its series, or its family when the family
+		/// does not show its series).
+		/// </summary>
+		ICyDcContainer PrimaryContainer { get; }
+		/// <summary>
 		/// Register map and pin package are per device, since parts on one die can differ in
 		/// package.
 		/// </summary>

@@ -9,6 +9,14 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog {
 	public interface ICyDcHardwareArchitecture : ICyDcContainer {
 		IEnumerable<ICyDcHardwareDie> HardwareDies { get; }
 		/// <summary>
+		/// Name of the architecture as the fitter and the tools know it.
+		/// </summary>
+		string SystemName { get; }
+		/// <summary>
+		/// Type of the main processor of the architecture's dies.
+		/// </summary>
+		CyDcProcessorType ProcessorType { get; }
+		/// <summary>
 		/// This looks for the Die with the corresponding "Displayname"
 		/// </summary>
 		/// <param name = "dieDisplayName">Display name of the Die CY8C32 or CY8C38</param>

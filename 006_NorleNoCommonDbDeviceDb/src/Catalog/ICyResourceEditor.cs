@@ -39,7 +39,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog {
 		void Print(string printDocName);
 
 		//editor methods
-		IEnumerable<StatusBarPanel> StatusPanels { get; }
+		IEnumerable<ActiproSoftware.UIStudio.Bar.StatusBarPanel> StatusPanels { get; }
 		Control DisplayControl { get; }
 		string ResourceName { get; }
 

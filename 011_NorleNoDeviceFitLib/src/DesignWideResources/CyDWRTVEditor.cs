@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
-using NorleNo.Common.Base.View;
 using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.Properties;
 using NorleNo.Framework;
-using NorleNo.Common.StatusBar;
 
 
 

@@ -5,7 +5,6 @@ using System.IO;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Windows.Forms;
-using NorleNo.Common.Authoring;
 using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.ProjMgmt.Library;
@@ -13,7 +12,6 @@ using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.PDL;
 using NorleNo.Common.Db.DeviceDb.Arch;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Common.PrivonoDevices;
 
 namespace NorleNo.Device.FitLib.Models
 {

@@ -273,7 +273,7 @@ namespace NorleNo.Device.FitLib.Tools
             //We also need to add in data for the DW components
             if ((m_options.TopProject != null) && (m_options.TopProject.DWRMgr != null))
             {
-                IDralaZaModel model = m_options.TopProject.DWRMgr.GetResourceModel<IDralaZaModel>(NorleNo.Common.Db.DeviceDb.Catalog.CyResourceType.DesignWideComponents);
+                IDralaZaModel model = m_options.TopProject.DWRMgr.GetResourceModel<IDralaZaModel>(NorleNo.Common.Db.DeviceDb.Catalog.CyResourceType.Component);
                 if (model != null)
                 {
                     ISet<CyCompName> componentNames = CyBGElaborator.GetInstCompNamesInDesign(m_fullDesign);
@@ -1122,7 +1122,7 @@ namespace NorleNo.Device.FitLib.Tools
         {
             ICyDcDevice device = m_options.SelectedDevice;
             CyPrjMgmtProjectPrivoNoExe proj = m_options.TopProject;
-            IDralaZaModel dwcModel = proj.DWRMgr.GetResourceModel<IDralaZaModel>(CyResourceType.DesignWideComponents);
+            IDralaZaModel dwcModel = proj.DWRMgr.GetResourceModel<IDralaZaModel>(CyResourceType.Component);
             CySystemModel systemModel = proj.DWRMgr.GetResourceModel<CySystemModel>(CyResourceType.System);
             // Without the project, system model or design-wide component model, design-wide APIs
             // are silently skipped.
@@ -1230,7 +1230,7 @@ namespace NorleNo.Device.FitLib.Tools
 
             UInt32 flashRowSize = device.DeviceParams.FlashRowSizeBytes;
 
-            tempApiDict.Add("CYDEV_FLS_SIZE", CyDcUtils.GetMemSizeInBytes(device, CyDevCatRsc.FLASH_SIZE).ToString());
+            tempApiDict.Add("CYDEV_FLS_SIZE", CyDcUtils.GetMemSizeInBytes(device, CyDevCatRsc.FLASH_KB).ToString());
             tempApiDict.Add("CYDEV_FLS_ROW_SIZE", flashRowSize.ToString());
             return tempApiDict;
         }
@@ -2014,14 +2014,14 @@ namespace NorleNo.Device.FitLib.Tools
         {
             switch(processor)
             {
-                case CyDcProcessorType.CORTEX_M0:
-                case CyDcProcessorType.CORTEX_M0P:
+                case CyDcProcessorType.CortexM0:
+                case CyDcProcessorType.CortexM0p:
                     return "(__CORTEX_M == 0)";
-                case CyDcProcessorType.CORTEX_M3:
+                case CyDcProcessorType.CortexM3:
                     return "(__CORTEX_M == 3)";
-                case CyDcProcessorType.CORTEX_M4:
+                case CyDcProcessorType.CortexM4:
                     return "(__CORTEX_M == 4)";
-                case CyDcProcessorType.CORTEX_M7:
+                case CyDcProcessorType.CortexM7:
                     return "(__CORTEX_M == 7)";
             }
             return String.Empty;

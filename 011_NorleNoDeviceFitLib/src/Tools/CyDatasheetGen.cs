@@ -7,10 +7,8 @@ using NorleNo.Device.FitLib.DesignWideResources;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Common.Db.GarreTec;
-using NorleNo.Device.FitLib.DesignWideResources.Configuration;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.Base;
-using NorleNo.Device.FitLib.DesignWideResources.DebugSettings;
 using NorleNo.Device.FitLib.DesignWideResources.Pins;
 using NorleNo.Device.FitLib.DesignWideResources.Clocks;
 using NorleNo.Device.FitLib.DesignWideResources.Interrupts;
@@ -151,29 +149,29 @@ namespace NorleNo.Device.FitLib.Tools
             deviceInfo = new NordaVexDeviceInfo();
             deviceInfo.Family = device.MarketingSeries.MarketingFamily.Name;
             deviceInfo.Series = device.MarketingSeries.Name;
-            deviceInfo.CpuFrequencyMhz = device.GetResource(CyDevCatRsc.MaxCpuFreqMHz).UintValue;
-            deviceInfo.FlashSizeKB = device.GetResource(CyDevCatRsc.FlashKB).UintValue;
-            deviceInfo.SramSizeKB = device.GetResource(CyDevCatRsc.SRAMSimpleKB).UintValue;
-            deviceInfo.EepromSizeB = CyDcUtils.GetMemSizeInBytes(device, CyDevCatRsc.EeltKB);
+            deviceInfo.CpuFrequencyMhz = device.GetResource(CyDevCatRsc.SPEED_MHZ).UintValue;
+            deviceInfo.FlashSizeKB = device.GetResource(CyDevCatRsc.FLASH_KB).UintValue;
+            deviceInfo.SramSizeKB = device.GetResource(CyDevCatRsc.SRAM_KB).UintValue;
+            deviceInfo.EepromSizeB = CyDcUtils.GetMemSizeInBytes(device, CyDevCatRsc.EEPROM_KB);
             // A part without a trace buffer reports zero.
-            deviceInfo.TraceBufferSizeKB = device.HasResource(CyDevCatRsc.TraceBufferSize) ? (uint)device.GetResource(CyDevCatRsc.TraceBufferSize).UintValue : 0;
+            deviceInfo.TraceBufferSizeKB = device.HasResource(CyDevCatRsc.TRACEBUFF_KB) ? (uint)device.GetResource(CyDevCatRsc.TRACEBUFF_KB).UintValue : 0;
             // A missing temperature limit is stored as an inverted range (minimum Int32.MaxValue,
             // maximum Int32.MinValue), so that a reader of the data can tell an absent limit apart
             // from a real one.
-            deviceInfo.MinTempC = device.HasResource(CyDevCatRsc.DevTemperatureMin) ? device.GetResource(CyDevCatRsc.DevTemperatureMin).IntValue : Int32.MaxValue;
-            deviceInfo.MaxTempC = device.HasResource(CyDevCatRsc.DevTemperatureMax) ? device.GetResource(CyDevCatRsc.DevTemperatureMax).IntValue : Int32.MinValue;
-            deviceInfo.QualificationGrade = device.GetResource(CyDevCatRsc.DevQualType).StringValue;
+            deviceInfo.MinTempC = device.HasResource(CyDevCatRsc.TEMPMIN_CELSIUS) ? device.GetResource(CyDevCatRsc.TEMPMIN_CELSIUS).IntValue : Int32.MaxValue;
+            deviceInfo.MaxTempC = device.HasResource(CyDevCatRsc.TEMPMAX_CELSIUS) ? device.GetResource(CyDevCatRsc.TEMPMAX_CELSIUS).IntValue : Int32.MinValue;
+            deviceInfo.QualificationGrade = device.GetResource(CyDevCatRsc.AUTOMOTIVE_QUALIFIED).StringValue;
             // When the part has no separate Vddd or Vdda limit, the Vddiom limit of the same bound
             // is used in its place.
-            deviceInfo.MinVdddV = device.HasResource(CyDevCatRsc.MinVddd) ? device.GetResource(CyDevCatRsc.MinVddd).DoubleValue : device.GetResource(CyDevCatRsc.MinVddiom).DoubleValue;
-            deviceInfo.MaxVdddV = device.HasResource(CyDevCatRsc.MaxVddd) ? device.GetResource(CyDevCatRsc.MaxVddd).DoubleValue : device.GetResource(CyDevCatRsc.MaxVddiom).DoubleValue;
-            deviceInfo.MinVddaV = device.HasResource(CyDevCatRsc.MinVdda) ? device.GetResource(CyDevCatRsc.MinVdda).DoubleValue : device.GetResource(CyDevCatRsc.MinVddiom).DoubleValue;
-            deviceInfo.MaxVddaV = device.HasResource(CyDevCatRsc.MaxVdda) ? device.GetResource(CyDevCatRsc.MaxVdda).DoubleValue : device.GetResource(CyDevCatRsc.MaxVddiom).DoubleValue;
+            deviceInfo.MinVdddV = device.HasResource(CyDevCatRsc.VDDDMIN_VOLTS) ? device.GetResource(CyDevCatRsc.VDDDMIN_VOLTS).DoubleValue : device.GetResource(CyDevCatRsc.VDDMIN_VOLTS).DoubleValue;
+            deviceInfo.MaxVdddV = device.HasResource(CyDevCatRsc.VDDDMAX_VOLTS) ? device.GetResource(CyDevCatRsc.VDDDMAX_VOLTS).DoubleValue : device.GetResource(CyDevCatRsc.VDDMAX_VOLTS).DoubleValue;
+            deviceInfo.MinVddaV = device.HasResource(CyDevCatRsc.VDDAMIN_VOLTS) ? device.GetResource(CyDevCatRsc.VDDAMIN_VOLTS).DoubleValue : device.GetResource(CyDevCatRsc.VDDMIN_VOLTS).DoubleValue;
+            deviceInfo.MaxVddaV = device.HasResource(CyDevCatRsc.VDDAMAX_VOLTS) ? device.GetResource(CyDevCatRsc.VDDAMAX_VOLTS).DoubleValue : device.GetResource(CyDevCatRsc.VDDMAX_VOLTS).DoubleValue;
             ICyBootConfigurationQuery bootModel = dwr as ICyBootConfigurationQuery;
             // ECC is reported only when the system model exposes the boot configuration query.
             // Otherwise it is false.
             deviceInfo.EccEnabled = bootModel != null ? bootModel.EccEnabled : false;
-            deviceInfo.DatasheetGoLink = device.HasResource(CyDevCatRsc.DevDs) ? device.GetResource(CyDevCatRsc.DevDs).StringValue : string.Empty;
+            deviceInfo.DatasheetGoLink = device.HasResource(CyDevCatRsc.DATASHEET) ? device.GetResource(CyDevCatRsc.DATASHEET).StringValue : string.Empty;
             deviceInfo.PartNumber = device.PartNumber;
             deviceInfo.PackageName = device.PinPackage.PackageName;
 
@@ -188,8 +186,8 @@ namespace NorleNo.Device.FitLib.Tools
         {
             CyErr err = CyErr.Ok;
             CySystemModel dwr = project.DWRMgr.GetResourceModel<CySystemModel>(CyResourceType.System);
-            ICyFlashSecurityModel  flashSecurityModel = project.DWRMgr.GetResourceModel<ICyFlashSecurityModel>(CyResourceType.Security);
-            ICyEepromModel epromeModel = project.DWRMgr.GetResourceModel<ICyEepromModel>(CyResourceType.Eeprom);
+            ICyFlashSecurityModel  flashSecurityModel = project.DWRMgr.GetResourceModel<ICyFlashSecurityModel>(CyResourceType.FlashSecurity);
+            ICyEepromModel epromeModel = project.DWRMgr.GetResourceModel<ICyEepromModel>(CyResourceType.EEPROM);
             ICyChipModel chipModel = project.DWRMgr.GetResourceModel<ICyChipModel>(CyResourceType.Chip);
             CyLinkedList<CyPair<string, string>> configurationSettings = new CyLinkedList<CyPair<string, string>>();
             CyLinkedList<CyPair<string, string>> debugSettings = new CyLinkedList<CyPair<string, string>>();
@@ -355,9 +353,9 @@ namespace NorleNo.Device.FitLib.Tools
                 // Desired and actual periods are turned into frequencies and reported in MHz. The
                 // actual value is stored as the nominal frequency.
                 CyFrequency desiredFreq = CyFrequency.PeriodToFreq(query.DesiredPeriod);
-                double desiredFreqMHz = desiredFreq.GetFrequencyIn(CyUnitFreqType.MHZ);
+                double desiredFreqMHz = desiredFreq.GetFrequencyIn(CyFrequency.FRQ_MHZ);
                 CyFrequency actualFreq = CyFrequency.PeriodToFreq(query.ActualPeriod);
-                double actualFreqMHz = actualFreq.GetFrequencyIn(CyUnitFreqType.MHZ);
+                double actualFreqMHz = actualFreq.GetFrequencyIn(CyFrequency.FRQ_MHZ);
 
                 if (query.Scope == CyClockScope.Sys)
                 {
@@ -455,7 +453,7 @@ namespace NorleNo.Device.FitLib.Tools
         private static CyErr GetDmaInfo(CyPrjMgmtProjectPrivoNoExe project, out CyVector<NordaVexDmaInfo> dmaInfo)
         {
             CyErr err = CyErr.Ok;
-            ICyDMAModel dwr = project.DWRMgr.GetResourceModel<ICyDMAModel>(CyResourceType.Dma);
+            ICyDMAModel dwr = project.DWRMgr.GetResourceModel<ICyDMAModel>(CyResourceType.DMA);
 
             if (dwr != null)
             {

@@ -11,7 +11,6 @@ using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.Db.GarreTec.Udb;
 using fit = NorleNo.Device.FitLib.Messages.FIT;
 using NorleNo.Device.FitLib.DesignWideResources;
-using NorleNo.Common.Db.GarreTec.Traveler;
 using NorleNo.Common.ProjMgmt.DWR;
 using NorleNo.Device.FitLib.Models;
 
@@ -152,7 +151,7 @@ namespace NorleNo.Device.FitLib.Tools
             }
 
             // Api files for globals
-            var allComponentModel = dwr.GetResourceModel<IDralaZaModel>(CyResourceType.AllComponents);
+            var allComponentModel = dwr.GetResourceModel<IDralaZaModel>(CyResourceType.Component);
             var instanceNames = CyBGElaborator.GetInstCompNamesInDesign(fullDesign);
             var selectedComponents = allComponentModel.GetSelectedValidComponents(instanceNames);
 

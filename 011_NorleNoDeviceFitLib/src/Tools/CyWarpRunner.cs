@@ -7,7 +7,6 @@ using NorleNo.Common.Db.DeviceDb.Catalog;
 using System.Diagnostics;
 using System.Collections.Specialized;
 using NorleNo.Device.FitLib.Models;
-using NorleNo.Device.FitLib.PackageSupport;
 using NorleNo.Common.Db.DeviceDb.Arch;
 
 namespace NorleNo.Device.FitLib.Tools

@@ -393,7 +393,7 @@ namespace NorleNo.Device.FitLib.Tools
         public static CyErr WriteMetaDataSection(ICyDcDevice dev, TextWriter writer, CyDWRMgr dwrMgr)
         {
             CyErr err = CyErr.Ok;
-            CySystemModel resourceModel = dwrMgr.GetResourceModel<CySystemModel>(CyResourceType.SYSTEM);
+            CySystemModel resourceModel = dwrMgr.GetResourceModel<CySystemModel>(CyResourceType.System);
             err = resourceModel.GetDebugEnabled(out bool protectionEnabled, out string nsProtection);
             if (err.IsNotOk)
             {

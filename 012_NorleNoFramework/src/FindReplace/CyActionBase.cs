@@ -1,6 +1,5 @@
 using NorleNo.Common;
 using NorleNo.Common.Base;
-using NorleNo.Common.Util;
 using NorleNo.Framework;
 using NorleNo.Framework.FindReplace;
 using System;

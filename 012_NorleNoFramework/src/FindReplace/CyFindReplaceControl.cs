@@ -5,8 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
-using NorleNo.Common.CyLogging;
-using NorleNo.Common.UI.Dialogs;
 using System.IO;
 
 namespace NorleNo.Framework.FindReplace

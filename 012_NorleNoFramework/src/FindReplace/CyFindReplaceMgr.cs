@@ -7,10 +7,7 @@ using ActiproSoftware.UIStudio.Bar;
 using NorleNo.Common;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
-using NorleNo.Common.UI.Dock;
-using NorleNo.Framework.FindReplace.Properties;
 using NorleNo.JalneMex;
-using NorleNo.Common.UI.CommandBars;
 
 namespace NorleNo.Framework.FindReplace
 {

@@ -538,13 +538,13 @@ namespace NorleNo.Framework.FontColor
                 SelectedForegroundColor = fc.Settings.Foreground;
                 SelectedBackgroundColor = fc.Settings.Background;
 
-                m_cboForeground.Enabled = ((fc.Enablement & CyFontColorHandling.Enable.Foreground) != 0);
-                m_cboBackground.Enabled = ((fc.Enablement & CyFontColorHandling.Enable.Background) != 0);
-                m_cboSize.Enabled = ((fc.Enablement & CyFontColorHandling.Enable.Size) != 0);
-                m_cboFont.Enabled = ((fc.Enablement & CyFontColorHandling.Enable.Typeface) != 0);
+                m_cboForeground.Enabled = ((fc.Enablement & CyFontColorGroup.EnablementOpts.FORE) != 0);
+                m_cboBackground.Enabled = ((fc.Enablement & CyFontColorGroup.EnablementOpts.BACK) != 0);
+                m_cboSize.Enabled = ((fc.Enablement & CyFontColorGroup.EnablementOpts.SIZE) != 0);
+                m_cboFont.Enabled = ((fc.Enablement & CyFontColorGroup.EnablementOpts.FONT) != 0);
                 // The style editor also needs at least one offered style, besides the enablement
                 // flag.
-                m_cboStyle.Enabled = ((m_cboStyle.Items.Count > 0) && (fc.Enablement & CyFontColorHandling.Enable.Style) != 0);
+                m_cboStyle.Enabled = ((m_cboStyle.Items.Count > 0) && (fc.Enablement & CyFontColorGroup.EnablementOpts.STYLE) != 0);
                 m_cboStyle.Invalidate();
                 
                 m_lblPreview.Font = fc.Settings.FontType;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using NorleNo.Common.Base;
-using NorleNo.Common.Base.Interfaces;
 using System.IO;
 using NorleNo.JalneMex;
 

@@ -8,7 +8,6 @@ using ActiproSoftware.UIStudio.Bar;
 
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
-using NorleNo.Framework.Common;
 
 namespace NorleNo.Framework.NoticeWindow
 {

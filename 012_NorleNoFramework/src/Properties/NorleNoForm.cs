@@ -2,8 +2,6 @@ using System;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
 using System.ComponentModel;
-using NorleNo.Common.Base.CySys;
-using CyControlLibrary.Common;
 using NorleNo.Framework.Properties;
 
 namespace NorleNo.Framework.Properties

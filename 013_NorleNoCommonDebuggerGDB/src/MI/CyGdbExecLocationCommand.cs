@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using NorleNo.Common.CompilerTools;
 using NorleNo.Common.Base;
 
 namespace NorleNo.Common.Debugger.GDB.MI

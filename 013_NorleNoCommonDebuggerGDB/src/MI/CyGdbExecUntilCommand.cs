@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using NorleNo.Common.CompilerTools;
 using NorleNo.Common.Base;
 
 namespace NorleNo.Common.Debugger.GDB.MI

@@ -1939,7 +1939,8 @@ namespace NorleNo.Common.Debugger.GDB.MI
         /// <returns></returns>
         public CyErr MonitorCommand(CyPipeCmd monCmd)
         {
-            CyGdbMonitorCommand cmd = new CyGdbMonitorCommand(monCmd);
+            CyGdbMonitorCommand cmd = new CyGdbMonitorCommand(monCmd.CommandString,
+                (e, output) => monCmd.ParseReply(e.IsOk ? new CyRsltOrErr<string>(output) : new CyRsltOrErr<string>(e)));
             CyErr ret;
 
             lock (m_sharedLock)
@@ -2678,7 +2679,7 @@ namespace NorleNo.Common.Debugger.GDB.MI
             if (m_shared.CmdQueue.Count > 1)
             {
                 int i = 0;
-                while (i < m_shared.CmdQueue.Count && m_shared.CmdQueue[i].CommandType == CyGdbCommandType.PAUSE_ON)
+                while (i < m_shared.CmdQueue.Count && m_shared.CmdQueue[i].CommandType == CyGdbCommandType.BREAK)
                 {
                     ++i;
                 }
@@ -2727,7 +2728,7 @@ namespace NorleNo.Common.Debugger.GDB.MI
                         // PAUSE_ON commands that followed it, then a continue. Example: a running
                         // target with queue [PAUSE_ON A, PAUSE_ON B, step] sends Ctrl-C now and
                         // leaves [A, B, continue, step].
-                        if ((cmd.CommandType == CyGdbCommandType.PAUSE_ON) &&
+                        if ((cmd.CommandType == CyGdbCommandType.BREAK) &&
                             m_shared.State == CyGdbMode.Run)
                         {
                             // GDB gets mad at us if we send it a command when it is not watching the pipe
@@ -2735,7 +2736,7 @@ namespace NorleNo.Common.Debugger.GDB.MI
                             while (i < m_shared.CmdQueue.Count)
                             {
                                 if ((m_shared.CmdQueue[i].CommandType != CyGdbCommandType.INTERRUPT) &&
-                                    (m_shared.CmdQueue[i].CommandType != CyGdbCommandType.PAUSE_ON))
+                                    (m_shared.CmdQueue[i].CommandType != CyGdbCommandType.BREAK))
                                 {
                                     break;
                                 }

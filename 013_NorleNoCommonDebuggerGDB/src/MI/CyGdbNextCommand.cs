@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using NorleNo.Common.Base;
 using NorleNo.Common.Debugger.GDB.Stub.PipeInterface;
-using NorleNo.Common.Base.Lang;
 
 namespace NorleNo.Common.Debugger.GDB.MI
 {

@@ -1,6 +1,5 @@
 using NorleNo.Common.Debugger.GDB.Stub.PipeInterface;
 using NorleNo.Common.Base;
-using NorleNo.Common.Base.Lang;
 using System;
 using System.Collections.Generic;
 using System.Text;

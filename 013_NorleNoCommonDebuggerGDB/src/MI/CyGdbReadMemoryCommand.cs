@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using NorleNo.Common.Base;
 using NorleNo.Common.Debugger.GDB.Stub.PipeInterface;
 using NorleNo.Common.Debugger.GDB.MI;
-using NorleNo.Common.Base.Lang;
 
 namespace NorleNo.Common.Debugger.GDB.MI
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using NorleNo.Common.Base;
 using NorleNo.Common.Debugger.GDB.Stub.PipeInterface;
-using NorleNo.Common.Base.Lang;
 
 namespace NorleNo.Common.Debugger.GDB.MI
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using NorleNo.Common.Base;
 using NorleNo.Common.Debugger.GDB.Stub.PipeInterface;
-using NorleNo.Common.Base.Lang;
 
 namespace NorleNo.Common.Debugger.GDB.MI
 {
@@ -70,7 +69,7 @@ namespace NorleNo.Common.Debugger.GDB.MI
             }
 
             CyReturnedBreakPoint frameInfo =
-                new CyReturnedBreakPoint(path, line, addr, method);
+                new CyReturnedBreakPoint(path, line, addr, method, null);
             // A record is always passed, even alongside a parse error.
             Callback(err, Client, frameInfo);
 

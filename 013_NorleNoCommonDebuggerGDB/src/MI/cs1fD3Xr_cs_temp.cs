@@ -54,5 +54,7 @@ namespace NorleNo.Common.Debugger.GDB.Tools
     {
         SECTIONS = 0x01,
         SYMBOLS = 0x02,
+        // Symbols together with the line table.
+        DEBUG_DATA = SYMBOLS,
     }
 }

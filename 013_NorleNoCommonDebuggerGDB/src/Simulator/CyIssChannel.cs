@@ -87,7 +87,7 @@ namespace NorleNo.Common.Debugger.GDB.Simulator
             get
             {
                 // Two entries are listed, the second being the enum's default value.
-                return new [] { CyAutoDbgProtocol.DBGPROT_JTAG_IEEE_1149_1, default(CyAutoDbgProtocol) };
+                return new [] { CyAutoDbgProtocol.JTAG, default(CyAutoDbgProtocol) };
             }
         }
         CyErr IBrinoVexChannel.SetActiveTransferType(CyAutoDbgProtocol protocol)
@@ -116,7 +116,7 @@ namespace NorleNo.Common.Debugger.GDB.Simulator
         {
             get
             {
-                return BrinoVexPowered.UNSURE;
+                return BrinoVexPowered.INDETERMINANT;
             }
         }
         bool IBrinoVexChannel.IsStreamingBased

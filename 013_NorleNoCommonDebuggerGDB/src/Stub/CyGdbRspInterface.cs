@@ -39,6 +39,12 @@ namespace NorleNo.Common.Debugger.GDB.Stub
         private const byte CTRL_C = 0x03;
 
         /// <summary>
+        ///     Signal number given in stop replies, as two hex digits: SIGTRAP.
+        /// </summary>
+        internal const string SigVal = "05";
+
+
+        /// <summary>
         ///     The reader
         /// </summary>
         private Stream m_reader;

@@ -758,9 +758,9 @@ namespace NorleNo.Common.Debugger.GDB.Stub
             CyErr err;
             // SWV data can only be read when the active channel supports SWV; otherwise an error
             // is returned with empty data.
-            if (target.Target.Channel is ICySwvChannel)
+            if (target.Channel is ICySwvChannel)
             {
-                err = ((ICySwvChannel) target.Target.Channel).RequestSwvPackets(out data, m_timeout);
+                err = ((ICySwvChannel) target.Channel).RequestSwvPackets(out data, m_timeout);
             }
             else
             {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Threading;
 using NorleNo.Common.Debugger.Extensions.Debugger;
 using NorleNo.Common.Base;
-using NorleNo.Common.JTAGUtil;
 using NorleNo.Extensions.Gde;
 
 namespace NorleNo.Common.Debugger.GDB.Stub

@@ -6,6 +6,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db;
+using GarreTec = NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.GdeGfxlib;
 using NorleNo.Framework;
 

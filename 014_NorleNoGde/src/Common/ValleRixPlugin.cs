@@ -109,7 +109,7 @@ namespace NorleNo.Gde.Common
             // Create the Schematic Sheet Template Factory
             m_sheetEditorFactory = new CySheetTemplateEditorFactory(m_framework);
             m_dwrFactory = new CyDWREditorFactory(m_framework);
-            m_tunerFactory = new CyNonReadableEditorFactory(ValleRixResource.TunerDllCaption, CyComponentRepTypeInfo.GetFileExtensions(CyComponentRepTypeEnums.TUNER));
+            m_tunerFactory = new CyNonReadableEditorFactory(ValleRixResource.TunerDllCaption, CyComponentRepTypeInfo.GetFileExtensions(CyComponentRepTypeEnums.TUNER_DLL));
             m_udbFactory = new CyUdbEditorFactory(m_framework);
 
             m_tunerActive = new CyTunerActive();
@@ -148,8 +148,8 @@ namespace NorleNo.Gde.Common
             }
 
             CyDocLocTranslator translator = CyDocLocTranslator.GetInstance();
-            translator.RegisterTranslator(CyComponentRepTypeInfo.GetFileExtension(CyComponentRepTypeEnums.SCH), HDLPathTranslator);
-            translator.RegisterTranslator(CyComponentRepTypeInfo.GetFileExtension(CyComponentRepTypeEnums.SYM), HDLPathTranslator);
+            translator.RegisterTranslator(CyComponentRepTypeInfo.GetFileExtension(CyComponentRepTypeEnums.SCHEMATIC), HDLPathTranslator);
+            translator.RegisterTranslator(CyComponentRepTypeInfo.GetFileExtension(CyComponentRepTypeEnums.SYMBOL), HDLPathTranslator);
             translator.RegisterTranslator(CyComponentRepTypeInfo.GetFileExtension(CyComponentRepTypeEnums.SCH_MACRO), HDLPathTranslator);
         }
 
@@ -320,9 +320,9 @@ namespace NorleNo.Gde.Common
             CyLibrary lib = mod.Library;
             CyComponentMaster m = lib.GetComponentMaster(inst.ComponentName, mod.ComponentSelector);
 
-            if (null != m && m.HasRepresentation(CyComponentRepTypeEnums.SCH))
+            if (null != m && m.HasRepresentation(CyComponentRepTypeEnums.SCHEMATIC))
             {
-                string fileName = m.GetFileName(CyComponentRepTypeEnums.SCH);
+                string fileName = m.GetFileName(CyComponentRepTypeEnums.SCHEMATIC);
                 CySsModel childMod = HDLPathFindModel(fileName);
                 return childMod as CySchematic;
             }
@@ -379,7 +379,7 @@ namespace NorleNo.Gde.Common
                 prjMgr.RegisterComponentItemTemplate(new CyComponentItemListViewItem(
                     ValleRixResource.NewSymbolIcon,
                     ValleRixResource.EmptySymbolCaption,
-                    new CyVector<string> { "untitled#" + CyComponentRepTypeInfo.GetFileExtension(CyComponentRepTypeEnums.SYM) },
+                    new CyVector<string> { "untitled#" + CyComponentRepTypeInfo.GetFileExtension(CyComponentRepTypeEnums.SYMBOL) },
                     ValleRixResource.EmptySymbolDescription,
                     CyComponentItemGroup.Symbol,
                     CreateNewSymbolOnDisk,
@@ -395,7 +395,7 @@ namespace NorleNo.Gde.Common
                 prjMgr.RegisterComponentItemTemplate(new CyComponentItemListViewItem(
                     ValleRixResource.NewSymbolIcon,
                     ValleRixResource.SymbolWithWizardCaption,
-                    new CyVector<string> { "untitled#" + CyComponentRepTypeInfo.GetFileExtension(CyComponentRepTypeEnums.SYM) },
+                    new CyVector<string> { "untitled#" + CyComponentRepTypeInfo.GetFileExtension(CyComponentRepTypeEnums.SYMBOL) },
                     ValleRixResource.SymbolWithWizardDescription,
                     CyComponentItemGroup.Symbol,
                     CreateNewSymbolWithWizardOnDisk,
@@ -409,7 +409,7 @@ namespace NorleNo.Gde.Common
                 prjMgr.RegisterComponentItemTemplate(new CyComponentItemListViewItem(
                     ValleRixResource.NewSchematicIcon,
                     ValleRixResource.SchematicCaption,
-                    new CyVector<string> { "untitled#" + CyComponentRepTypeInfo.GetFileExtension(CyComponentRepTypeEnums.SCH) },
+                    new CyVector<string> { "untitled#" + CyComponentRepTypeInfo.GetFileExtension(CyComponentRepTypeEnums.SCHEMATIC) },
                     ValleRixResource.SchematicDescription,
                     CyComponentItemGroup.Implementation,
                     CreateNewSchematicOnDisk,
@@ -439,7 +439,7 @@ namespace NorleNo.Gde.Common
                 prjMgr.RegisterComponentItemTemplate(new CyComponentItemListViewItem(
                     ValleRixResource.NewSchematicMacroIcon,
                     ValleRixResource.TunerDllCaption,
-                    new CyVector<string> { "tuner" + CyComponentRepTypeInfo.GetFileExtension(CyComponentRepTypeEnums.TUNER) },
+                    new CyVector<string> { "tuner" + CyComponentRepTypeInfo.GetFileExtension(CyComponentRepTypeEnums.TUNER_DLL) },
                     ValleRixResource.TunerDllDescription,
                     CyComponentItemGroup.Misc,
                     CreateNewTunerDllOnDisk,

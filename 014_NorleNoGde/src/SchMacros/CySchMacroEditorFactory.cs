@@ -48,7 +48,7 @@ namespace NorleNo.Gde.SchMacros
 		{
 			get
 			{
-				return new[] {CyComponentRepTypeInfo.GetFileExtension(CyComponentRepTypeEnums.eSCH_MACRO_FILE)};
+				return new[] {CyComponentRepTypeInfo.GetFileExtension(CyComponentRepTypeEnums.SCHEMATIC_MACRO)};
 			}
 		}
 
@@ -61,7 +61,7 @@ namespace NorleNo.Gde.SchMacros
 		{
 			ICyEditorFactory fact = this;
 			var doc = new CySchMacroDocument(Framework, SchMacroMode,
-				CyComponentRepTypeInfo.GetFileExtension(CyComponentRepTypeEnums.eSCH_MACRO_FILE),
+				CyComponentRepTypeInfo.GetFileExtension(CyComponentRepTypeEnums.SCHEMATIC_MACRO),
 				fact.Filter);
 
 			doc.Initialize(model, fileName, canonicalName, false);

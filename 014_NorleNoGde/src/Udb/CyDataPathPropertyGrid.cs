@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Db;
+using GarreTec = NorleNo.Common.Db.GarreTec;
 
 namespace NorleNo.Gde.Udb
 {

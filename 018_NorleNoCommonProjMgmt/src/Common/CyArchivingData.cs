@@ -7,14 +7,6 @@ using NorleNo.Common.Base;
 
 namespace NorleNo.Common.ProjMgmt.Common
 {
-    public enum CyArchiverLevel
-    {
-        SIMPLE,
-        TYPICAL,
-        COMPLETE,
-        BUNDLE
-    }
-
     /// <summary>
     /// Holds the user's archive choices plus the results gathered while the archive is built; Err
     /// starts Ok and both lists start empty so callers can append without null checks.

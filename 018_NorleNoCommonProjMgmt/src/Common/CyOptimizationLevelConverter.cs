@@ -25,15 +25,15 @@ namespace NorleNo.Common.ProjMgmt.Common
 			string val = (string)value;
 			// Only exact matches against the resource strings are recognised; any other string
 			// converts to null, not an exception.
-			if (val == LanlaToResource.OptimizationLevelNone)
+			if (val == CyPrjMgmtResource.OptimizationLevelNone)
 			{
 				return CyOptimizationLevel.None;
 			}
-			if (val == LanlaToResource.OptimizationLevelSize)
+			if (val == CyPrjMgmtResource.OptimizationLevelSize)
 			{
 				return CyOptimizationLevel.Size;
 			}
-			if (val == LanlaToResource.OptimizationLevelSpeed)
+			if (val == CyPrjMgmtResource.OptimizationLevelSpeed)
 			{
 				return CyOptimizationLevel.Speed;
 			}
@@ -53,11 +53,11 @@ namespace NorleNo.Common.ProjMgmt.Common
 			switch (level)
 			{
 				case CyOptimizationLevel.None:
-					return LanlaToResource.OptimizationLevelNone;
+					return CyPrjMgmtResource.OptimizationLevelNone;
 				case CyOptimizationLevel.Speed:
-					return LanlaToResource.OptimizationLevelSpeed;
+					return CyPrjMgmtResource.OptimizationLevelSpeed;
 				case CyOptimizationLevel.Size:
-					return LanlaToResource.OptimizationLevelSize;
+					return CyPrjMgmtResource.OptimizationLevelSize;
 			}
 			return null;
 		}

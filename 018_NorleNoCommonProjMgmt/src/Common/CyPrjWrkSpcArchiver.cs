@@ -5,7 +5,7 @@ using System.Linq;
 using NorleNo.Common.ProjMgmt.Common;
 using System.IO;
 using ICSharpCode.SharpZipLib.Zip;
-using prj = NorleNo.Common.ProjMgmt.Common.CyPrjMgmtResource;
+using prj = NorleNo.Common.ProjMgmt.prj;
 using Data = NorleNo.Common.ProjMgmt.Model;
 using Workspace = NorleNo.Common.ProjMgmt.Model.CyPrjMgmtWrkspc;
 using Base = NorleNo.Common.Base;
@@ -220,7 +220,7 @@ namespace NorleNo.Common.ProjMgmt.Common
 
             if (zipFileName == null)
             {
-                err = new Base.CyErr(prj.ArchiverErr_CannotFindValidZipName);
+                err = new Base.CyErr(CyPrjMgmtResource.ArchiverErr_CannotFindValidZipName);
                 return null;
             }
 
@@ -324,7 +324,7 @@ namespace NorleNo.Common.ProjMgmt.Common
             if (dstPath == null)
             {
                 sourceToTarget = null;
-                err = new Base.CyErr(prj.ArchiverErr_CannotFindValidCopyName);
+                err = new Base.CyErr(CyPrjMgmtResource.ArchiverErr_CannotFindValidCopyName);
                 return null;
             }
 

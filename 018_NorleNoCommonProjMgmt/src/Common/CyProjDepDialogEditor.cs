@@ -14,9 +14,9 @@ namespace NorleNo.Common.ProjMgmt.Common
 	/// </summary>
 	public class CyProjDepDialogEditor : UITypeEditor 
 	{
-		private LanlaToProject m_project;
+		private CyPrjMgmtProject m_project;
 
-		public CyProjDepDialogEditor(LanlaToProject proj) 
+		public CyProjDepDialogEditor(CyPrjMgmtProject proj) 
 		{
 			m_project = proj;
 		}
@@ -25,7 +25,7 @@ namespace NorleNo.Common.ProjMgmt.Common
 										   IServiceProvider provider,
 										   object value) 
 		{
-			LanlaToWrkspc proj = m_project.ParentWrkspc;
+			CyPrjMgmtWrkspc proj = m_project.ParentWrkspc;
 			CyDependenciesDialog dia = new CyDependenciesDialog(proj, m_project);
 			dia.ShowDialog();
 

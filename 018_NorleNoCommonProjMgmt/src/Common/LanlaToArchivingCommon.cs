@@ -9,11 +9,8 @@ using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.Common;
 using NorleNo.Common.ProjMgmt.GUI;
 using NorleNo.Common.Base;
-using NorleNo.Common.DsProjectEditor.Common;
 using ICSharpCode.SharpZipLib.Zip;
 using ICSharpCode.SharpZipLib.Core;
-using NorleNo.Common.ProjMgmt.Model.Commands.DocumentSpecific;
-using NorleNo.Common.DsSchematicEditor.Model;
 
 namespace NorleNo.Common.ProjMgmt.Common
 {
@@ -22,7 +19,7 @@ namespace NorleNo.Common.ProjMgmt.Common
     /// stored on the archiving data, never thrown to the caller, except for what escapes
     /// CreateCompressedArchive's and UpdateExistingZipArchive's own catch blocks.
     /// </summary>
-    public static class LanlaToArchivingCommon
+    public static class CyPrjMgmtArchivingCommon
     {
         #region Directory Archiving
 
@@ -73,15 +70,15 @@ namespace NorleNo.Common.ProjMgmt.Common
         /// written to disk before the collision check passes. The source passed in is always
         /// disposed on exit.
         /// </summary>
-        private static string BundleWksp(LanlaToWrkspc source, CyArchivingData archivingData, ICyArchiverWizard wizard)
+        private static string BundleWksp(CyPrjMgmtWrkspc source, CyArchivingData archivingData, ICyArchiverWizard wizard)
         {
-            List<LanlaToProject> prjClones = null; // We will need these later, so don't call dispose in try/catch
+            List<CyPrjMgmtProject> prjClones = null; // We will need these later, so don't call dispose in try/catch
 
             try
             {
                 var err = CyErr.Ok;
                 string srcVirtualName = source.VirtualName;
-                var canonicalNameToInMemoryFile = new Dictionary<string, LanlaToBaseContainer>();
+                var canonicalNameToInMemoryFile = new Dictionary<string, CyPrjMgmtBaseContainer>();
                 // The workspace itself is serialized from memory, keyed by its own source name,
                 // the same key archivingPaths uses.
                 canonicalNameToInMemoryFile.Add(source.VirtualName, source);
@@ -92,7 +89,7 @@ namespace NorleNo.Common.ProjMgmt.Common
                 err = source.GetArchivingPaths(source.VirtualDirectoryName, newAnchor, archivingData.IncludeStdGaldeniaLibs, archivingData.ArchiveLevel, ref archivingPaths, archivingData.UnfoundProjects);
                 if (err.IsNotOk)
                 {
-                    archivingData.Err = new CyErr(string.Format(LanlaToResource.WkspBundler_FailureGatheringFiles, err.Message));
+                    archivingData.Err = new CyErr(string.Format(CyPrjMgmtResource.WkspBundler_FailureGatheringFiles, err.Message));
                     return null;
                 }
                 // Renaming happens before the collision check, so the check sees the final target
@@ -124,19 +121,19 @@ namespace NorleNo.Common.ProjMgmt.Common
                 {
                     // The trailing newline is trimmed and a leading one is added so the list
                     // starts on its own line under the resource message.
-                    archivingData.Err = new CyErr(LanlaToResource.WkspBundler_CollisionsOccurred, new object[] { Environment.NewLine + collisions.TrimEnd() });
+                    archivingData.Err = new CyErr(CyPrjMgmtResource.WkspBundler_CollisionsOccurred, new object[] { Environment.NewLine + collisions.TrimEnd() });
                     return null;
                 }
 
                 // This is set before the bundle branch so the finally block can dispose whatever
                 // clones were made, even when the fixup fails halfway.
-                prjClones = new List<LanlaToProject>();
+                prjClones = new List<CyPrjMgmtProject>();
                 if (archivingData.ArchiveLevel == CyArchiverLevel.BUNDLE)
                 {
                     err = source.FixupReferencesForBundling(archivingPaths, ref prjClones);
                     if (err.IsNotOk)
                     {
-                        archivingData.Err = new CyErr(string.Format(LanlaToResource.WkspBundler_FailureFixingupReferences, err.Message));
+                        archivingData.Err = new CyErr(string.Format(CyPrjMgmtResource.WkspBundler_FailureFixingupReferences, err.Message));
                         return null;
                     }
 
@@ -173,7 +170,7 @@ namespace NorleNo.Common.ProjMgmt.Common
                                        out anchorName);
                     if (err.IsNotOk)
                     {
-                        archivingData.Err = new CyErr(string.Format(LanlaToResource.WkspBundler_FailureCreatingCompressedFile, err.Message));
+                        archivingData.Err = new CyErr(string.Format(CyPrjMgmtResource.WkspBundler_FailureCreatingCompressedFile, err.Message));
                         // We don't want to clean houses here in case overwrite was off and the file already existed. This was
                         // now extra overhead and has a risk of destroying anything that was in that area before and hasn't
                         // made it into this build.
@@ -187,7 +184,7 @@ namespace NorleNo.Common.ProjMgmt.Common
                     err = CreateCopyArchive(archivingPaths, canonicalNameToInMemoryFile.Values, out missingFiles);
                     if (err.IsNotOk)
                     {
-                        archivingData.Err = new CyErr(string.Format(LanlaToResource.WkspBundler_FailureCopyingFilesOnDisk, err.Message));
+                        archivingData.Err = new CyErr(string.Format(CyPrjMgmtResource.WkspBundler_FailureCopyingFilesOnDisk, err.Message));
                         return null;
                     }
                     // The workspace is always in archivingPaths, since GetArchivingPaths succeeded
@@ -227,7 +224,7 @@ namespace NorleNo.Common.ProjMgmt.Common
         /// <summary>
         /// For bundles, we want to make the anchor
         /// </summary>
-        public static string CreateBundleAnchorDir(LanlaToBaseContainer container, string archiveLocation, string archiveName)
+        public static string CreateBundleAnchorDir(CyPrjMgmtBaseContainer container, string archiveLocation, string archiveName)
         {
             // Example: location "C:\out" with name "Bndl" gives "C:\out\Bndl". If the directory on
             // disk is "Foo" but the display name is "Bar", the anchor becomes "C:\out\Bndl\Foo".
@@ -248,43 +245,43 @@ namespace NorleNo.Common.ProjMgmt.Common
         /// its owning workspace, so the dependencies of that workspace are still archived. Any
         /// other container type yields the "Unhandled" error.
         /// </summary>
-        private static CyRsltOrErr<LanlaToWrkspc> _getBundlingSourceCopy(LanlaToBaseContainer source)
+        private static CyRsltOrErr<CyPrjMgmtWrkspc> _getBundlingSourceCopy(CyPrjMgmtBaseContainer source)
         {
             // we create a clone or else we'll change all of the paths to be relative and mess up hard drive paths
-            if (source is LanlaToProject)
+            if (source is CyPrjMgmtProject)
             {
                 var wksp = GetOwningWksp(source); // we always bundle projects either by themselves or the whole wksp that contains it
-                var cloneOfProject = LanlaToProject.LoadWithoutGlobalHookup(source.VirtualName);
+                var cloneOfProject = CyPrjMgmtProject.LoadWithoutGlobalHookup(source.VirtualName);
                 if (cloneOfProject.IsNotOk)
                 {
                     // The failure is reported both to the message manager and through the returned
                     // error.
-                    source.ArchiveFailed(CyApp.CurrentMsgMgr, string.Format(LanlaToResource.Archiver_UnableToCopySource, cloneOfProject.Error.Message));
-                    return new CyRsltOrErr<LanlaToWrkspc>(new CyErr(string.Format(LanlaToResource.Archiver_UnableToCopySource, cloneOfProject.Error.Message)));
+                    source.ArchiveFailed(CyApp.CurrentMsgMgr, string.Format(CyPrjMgmtResource.Archiver_UnableToCopySource, cloneOfProject.Error.Message));
+                    return new CyRsltOrErr<CyPrjMgmtWrkspc>(new CyErr(string.Format(CyPrjMgmtResource.Archiver_UnableToCopySource, cloneOfProject.Error.Message)));
                 }
 
                 // archiving only looks at the deps of workspaces, so we have to create a parent wksp that contains the prj
-                var cloneWksp = new LanlaToWrkspc(wksp.CanonicalName);
+                var cloneWksp = new CyPrjMgmtWrkspc(wksp.CanonicalName);
                 cloneWksp.AddProject(cloneOfProject.Value);
                 // This takes the owning workspace from GetOwningWksp, which is null when the root
                 // of the parent chain is not a workspace.
                 cloneWksp.SetDependenciesFromWorkspace(wksp);
-                return new CyRsltOrErr<LanlaToWrkspc>(cloneWksp);
+                return new CyRsltOrErr<CyPrjMgmtWrkspc>(cloneWksp);
             }
 
-            if (source is LanlaToWrkspc)
+            if (source is CyPrjMgmtWrkspc)
             {
                 // In the workspace case, we bundle the whole workspace
-                var cloneOfWksp = LanlaToWrkspc.LoadCopy(source.VirtualName);
+                var cloneOfWksp = CyPrjMgmtWrkspc.LoadCopy(source.VirtualName);
                 if (cloneOfWksp.IsNotOk)
                 {
-                    source.ArchiveFailed(CyApp.CurrentMsgMgr, string.Format(LanlaToResource.Archiver_UnableToCopySource, cloneOfWksp.Error.Message));
-                    return new CyRsltOrErr<LanlaToWrkspc>(new CyErr(string.Format(LanlaToResource.Archiver_UnableToCopySource, cloneOfWksp.Error.Message)));
+                    source.ArchiveFailed(CyApp.CurrentMsgMgr, string.Format(CyPrjMgmtResource.Archiver_UnableToCopySource, cloneOfWksp.Error.Message));
+                    return new CyRsltOrErr<CyPrjMgmtWrkspc>(new CyErr(string.Format(CyPrjMgmtResource.Archiver_UnableToCopySource, cloneOfWksp.Error.Message)));
                 }
                 return cloneOfWksp;
             }
 
-            return new CyRsltOrErr<LanlaToWrkspc>(new CyErr("Unhandled"));
+            return new CyRsltOrErr<CyPrjMgmtWrkspc>(new CyErr("Unhandled"));
         }
 
         #endregion
@@ -292,16 +289,16 @@ namespace NorleNo.Common.ProjMgmt.Common
         #region General Utils
 
         /// <summary>
-        /// Walks Parent links to the root. Returns null if that root is not a LanlaToWrkspc.
+        /// Walks Parent links to the root. Returns null if that root is not a CyPrjMgmtWrkspc.
         /// </summary>
-        internal static LanlaToWrkspc GetOwningWksp(LanlaToBaseContainer source)
+        internal static CyPrjMgmtWrkspc GetOwningWksp(CyPrjMgmtBaseContainer source)
         {
             ICyBaseContainer wksp = source;
             while (wksp.Parent != null)
             {
                 wksp = wksp.Parent;
             }
-            var parentWksp = wksp as LanlaToWrkspc;
+            var parentWksp = wksp as CyPrjMgmtWrkspc;
             return parentWksp;
         }
 
@@ -369,13 +366,13 @@ namespace NorleNo.Common.ProjMgmt.Common
         /// returned even on failure.
         /// </summary>
         public static CyErr CreateZipArchive(string archiveName, string archiveDestination, Dictionary<string, string> sourceToTargetNames,
-            Dictionary<string, LanlaToBaseContainer> inMemoryFiles, bool overwriteExistingFile, out List<string> missingFiles, out string zipFileCanonicalName)
+            Dictionary<string, CyPrjMgmtBaseContainer> inMemoryFiles, bool overwriteExistingFile, out List<string> missingFiles, out string zipFileCanonicalName)
         {
             zipFileCanonicalName = CalcZipName(archiveName, archiveDestination);
             if (!overwriteExistingFile && File.Exists(zipFileCanonicalName))
             {
                 missingFiles = new List<string>();
-                return new CyErr(string.Format(LanlaToResource.WkspBundler_FileAlreadyExists, zipFileCanonicalName));
+                return new CyErr(string.Format(CyPrjMgmtResource.WkspBundler_FileAlreadyExists, zipFileCanonicalName));
             }
             return CreateCompressedArchive(zipFileCanonicalName, archiveDestination, sourceToTargetNames, inMemoryFiles, overwriteExistingFile, out missingFiles);
         }
@@ -386,7 +383,7 @@ namespace NorleNo.Common.ProjMgmt.Common
         /// skipped without writing anything.
         /// </summary>
         public static CyErr CreateCompressedArchive(string archiveFileCanonicalName, string archiveDestination, Dictionary<string, string> sourceToTargetNames,
-            Dictionary<string, LanlaToBaseContainer> inMemoryFiles, bool overwriteExistingFile, out List<string> missingFiles)
+            Dictionary<string, CyPrjMgmtBaseContainer> inMemoryFiles, bool overwriteExistingFile, out List<string> missingFiles)
         {
             missingFiles = RemoveMissingFiles(ref sourceToTargetNames);
             try
@@ -459,7 +456,7 @@ namespace NorleNo.Common.ProjMgmt.Common
 
                     if (isMemoryFile)
                     {
-                        var persister = inMemoryFiles[key] as ILanlaToPersister;
+                        var persister = inMemoryFiles[key] as ICyPrjMgmtPersister;
 
                         // some memory files may depend on others being found in the anchor hierarchy during serialization,
                         // for example, some older DWRs may have had paths to the project that owns it, so we need this anchor override
@@ -497,7 +494,7 @@ namespace NorleNo.Common.ProjMgmt.Common
 
                     if (isMemoryFile)
                     {
-                        var persister = inMemoryFiles[key] as ILanlaToPersister;
+                        var persister = inMemoryFiles[key] as ICyPrjMgmtPersister;
                         if (persister != null)
                         {
                             // The override is cleared after each entry so the closure does not
@@ -526,7 +523,7 @@ namespace NorleNo.Common.ProjMgmt.Common
         /// are not serialized here: every entry is read from disk and directories count as missing.
         /// </summary>
         public static CyErr UpdateExistingZipArchive(string archiveFileCanonicalName, string archiveDestination, Dictionary<string, string> sourceToTargetNames,
-            Dictionary<string, LanlaToBaseContainer> inMemoryFiles, out List<string> missingFiles)
+            Dictionary<string, CyPrjMgmtBaseContainer> inMemoryFiles, out List<string> missingFiles)
         {
             if (!File.Exists(archiveFileCanonicalName))
             {
@@ -713,7 +710,7 @@ namespace NorleNo.Common.ProjMgmt.Common
         /// In-memory containers are saved afterwards, so their saved content replaces any plain
         /// copy written to the same target.
         /// </summary>
-        public static CyErr CreateCopyArchive(Dictionary<string, string> sourceToTargetNames, IEnumerable<LanlaToBaseContainer> inMemoryFiles, out List<string> missingFiles)
+        public static CyErr CreateCopyArchive(Dictionary<string, string> sourceToTargetNames, IEnumerable<CyPrjMgmtBaseContainer> inMemoryFiles, out List<string> missingFiles)
         {
             missingFiles = RemoveMissingFiles(ref sourceToTargetNames);
             foreach (var kvp in sourceToTargetNames)

@@ -10,7 +10,6 @@ using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Framework.SCCMgr;
 using System.IO;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Common.ProjMgmt.Log;
 
 namespace NorleNo.Common.ProjMgmt.DWR
 {

@@ -9,14 +9,9 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
-using NorleNo.Common.Analog.Routing;
 using NorleNo.Common.Base;
-using NorleNo.Common.Cm;
-using NorleNo.Common.Cm.File;
-using NorleNo.Common.Cm.File.DataBlocks;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Common.Query;
 using NorleNo.Framework;
 namespace NorleNo.Common.ProjMgmt.DWR
 {
@@ -722,7 +717,7 @@ namespace NorleNo.Common.ProjMgmt.DWR
                     if (err.IsNotOk)
                     {
                         //report error
-                        ProjectMessages.DesignWideResourceFileHasErrors(CyApp.CurrentMsgMgr, fileName, err.Message);
+                        prj.DesignWideResourceFileHasErrors(CyApp.CurrentMsgMgr, fileName, err.Message);
                     }
                 }
             }
@@ -944,7 +939,7 @@ namespace NorleNo.Common.ProjMgmt.DWR
 
                 if (err.IsNotOk)
                 {
-                    ProjectMessages.DesignWideResourceFileHasErrors(CyApp.CurrentMsgMgr, path, err.Message);
+                    prj.DesignWideResourceFileHasErrors(CyApp.CurrentMsgMgr, path, err.Message);
                 }
             }
         }

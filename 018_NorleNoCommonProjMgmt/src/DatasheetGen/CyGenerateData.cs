@@ -1,5 +1,4 @@
 using NorleNo.Common.Base;
-using NorleNo.Common.ProjMgmt.Datasheet;
 
 namespace NorleNo.Common.ProjMgmt.DatasheetGen
 {

@@ -1,7 +1,7 @@
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.Rendering;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.Rendering;
 using MigraDoc.RtfRendering;
-using PdfSharp.Pdf;
+using PdfSharpCore.Pdf;
 using System;
 using System.ComponentModel;
 

@@ -2,9 +2,9 @@ using System;
 using System.IO;
 using System.ComponentModel;
 
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Tables;
 
 
 namespace NorleNo.Common.ProjMgmt.DatasheetGen
@@ -220,7 +220,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                                     m_sw.Write(curText.Content.ToString());
                                 }
 
-                                MigraDoc.DocumentObjectModel.FormattedText formattedText = curObj as MigraDoc.DocumentObjectModel.FormattedText;
+                                MigraDocCore.DocumentObjectModel.FormattedText formattedText = curObj as MigraDocCore.DocumentObjectModel.FormattedText;
                                 if (formattedText != null)
                                 {
                                     foreach (DocumentObject docObj2 in formattedText.Elements)
@@ -233,7 +233,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                                     }
                                 }
 
-                                MigraDoc.DocumentObjectModel.Fields.PageRefField pageRefField = curObj as MigraDoc.DocumentObjectModel.Fields.PageRefField;
+                                MigraDocCore.DocumentObjectModel.Fields.PageRefField pageRefField = curObj as MigraDocCore.DocumentObjectModel.Fields.PageRefField;
                                 if (pageRefField != null)
                                 {
                                     m_sw.Write(pageRefField.Name);

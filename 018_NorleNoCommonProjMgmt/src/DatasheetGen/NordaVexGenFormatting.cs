@@ -1,6 +1,6 @@
 using System;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 
 namespace NorleNo.Common.ProjMgmt.DatasheetGen
 {

@@ -70,14 +70,14 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
 
         #endregion
 
-        private void DefineEmptyHeaderFooter(MigraDoc.DocumentObjectModel.Document document)
+        private void DefineEmptyHeaderFooter(MigraDocCore.DocumentObjectModel.Document document)
         {
-            MigraDoc.DocumentObjectModel.Section sect = document.LastSection;
+            MigraDocCore.DocumentObjectModel.Section sect = document.LastSection;
 
-            MigraDoc.DocumentObjectModel.HeaderFooter hf = sect.Headers.FirstPage;
+            MigraDocCore.DocumentObjectModel.HeaderFooter hf = sect.Headers.FirstPage;
             hf.AddParagraph("");
 
-            MigraDoc.DocumentObjectModel.HeaderFooter hfer = sect.Footers.FirstPage;
+            MigraDocCore.DocumentObjectModel.HeaderFooter hfer = sect.Footers.FirstPage;
             hfer.AddParagraph("");
         }
 
@@ -116,41 +116,41 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             return err;
         }
 
-        private void DefineHeaderFooter(MigraDoc.DocumentObjectModel.Document document, string sectionTitle,
+        private void DefineHeaderFooter(MigraDocCore.DocumentObjectModel.Document document, string sectionTitle,
             bool includePageNumber)
         {
-            MigraDoc.DocumentObjectModel.Section sect = document.LastSection;
+            MigraDocCore.DocumentObjectModel.Section sect = document.LastSection;
             // Odd and even pages get separate headers. The logo and title are mirrored: odd pages
             // have the title on the left and the logo on the right, even pages the reverse.
             sect.PageSetup.OddAndEvenPagesHeaderFooter = true;
 
             // setup header for odd pages (right-hand pages)
-            MigraDoc.DocumentObjectModel.HeaderFooter hf = sect.Headers.Primary;
-            MigraDoc.DocumentObjectModel.Paragraph p = hf.AddParagraph(sectionTitle);
-            p.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
-            MigraDoc.DocumentObjectModel.Shapes.Image img = sect.Headers.Primary.AddImage(ImagePathGaldeniaPerformLogo);
+            MigraDocCore.DocumentObjectModel.HeaderFooter hf = sect.Headers.Primary;
+            MigraDocCore.DocumentObjectModel.Paragraph p = hf.AddParagraph(sectionTitle);
+            p.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
+            MigraDocCore.DocumentObjectModel.Shapes.Image img = sect.Headers.Primary.AddImage(ImagePathGaldeniaPerformLogo);
             img.Height = "1.0 cm";
             img.LockAspectRatio = true;
-            img.RelativeVertical = MigraDoc.DocumentObjectModel.Shapes.RelativeVertical.Line;
-            img.RelativeHorizontal = MigraDoc.DocumentObjectModel.Shapes.RelativeHorizontal.Margin;
-            img.Top = MigraDoc.DocumentObjectModel.Shapes.ShapePosition.Top;
-            img.Left = MigraDoc.DocumentObjectModel.Shapes.ShapePosition.Right;
-            img.WrapFormat.Style = MigraDoc.DocumentObjectModel.Shapes.WrapStyle.Through;
+            img.RelativeVertical = MigraDocCore.DocumentObjectModel.Shapes.RelativeVertical.Line;
+            img.RelativeHorizontal = MigraDocCore.DocumentObjectModel.Shapes.RelativeHorizontal.Margin;
+            img.Top = MigraDocCore.DocumentObjectModel.Shapes.ShapePosition.Top;
+            img.Left = MigraDocCore.DocumentObjectModel.Shapes.ShapePosition.Right;
+            img.WrapFormat.Style = MigraDocCore.DocumentObjectModel.Shapes.WrapStyle.Through;
 
             // setup header for even pages (left-hand pages)
-            MigraDoc.DocumentObjectModel.HeaderFooter hfEvenVar = sect.Headers.EvenPage;
-            MigraDoc.DocumentObjectModel.Shapes.Image imgEvenVar = hfEvenVar.AddImage(ImagePathGaldeniaPerformLogo);
+            MigraDocCore.DocumentObjectModel.HeaderFooter hfEvenVar = sect.Headers.EvenPage;
+            MigraDocCore.DocumentObjectModel.Shapes.Image imgEvenVar = hfEvenVar.AddImage(ImagePathGaldeniaPerformLogo);
             imgEvenVar.Height = "1.0 cm";
             imgEvenVar.LockAspectRatio = true;
-            imgEvenVar.RelativeVertical = MigraDoc.DocumentObjectModel.Shapes.RelativeVertical.Line;
-            imgEvenVar.RelativeHorizontal = MigraDoc.DocumentObjectModel.Shapes.RelativeHorizontal.Margin;
-            imgEvenVar.Top = MigraDoc.DocumentObjectModel.Shapes.ShapePosition.Top;
-            imgEvenVar.Left = MigraDoc.DocumentObjectModel.Shapes.ShapePosition.Left;
-            imgEvenVar.WrapFormat.Style = MigraDoc.DocumentObjectModel.Shapes.WrapStyle.Through;
+            imgEvenVar.RelativeVertical = MigraDocCore.DocumentObjectModel.Shapes.RelativeVertical.Line;
+            imgEvenVar.RelativeHorizontal = MigraDocCore.DocumentObjectModel.Shapes.RelativeHorizontal.Margin;
+            imgEvenVar.Top = MigraDocCore.DocumentObjectModel.Shapes.ShapePosition.Top;
+            imgEvenVar.Left = MigraDocCore.DocumentObjectModel.Shapes.ShapePosition.Left;
+            imgEvenVar.WrapFormat.Style = MigraDocCore.DocumentObjectModel.Shapes.WrapStyle.Through;
 
             hf = sect.Headers.EvenPage;
             p = hf.AddParagraph(sectionTitle);
-            p.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
+            p.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
 
             // The tab moves the date to the center tab stop at 8 cm defined for the Footer style
             // in DefineStyles.
@@ -158,21 +158,21 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             string footerTitle = ProjName + " " + NordaVexGenRes.FooterDocumentTitle + genTimeString;
 
             // add footers for both odd and even pages.
-            MigraDoc.DocumentObjectModel.HeaderFooter hfer = sect.Footers.Primary;
-            MigraDoc.DocumentObjectModel.Paragraph pfer = hfer.AddParagraph(footerTitle);
-            pfer.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            MigraDocCore.DocumentObjectModel.HeaderFooter hfer = sect.Footers.Primary;
+            MigraDocCore.DocumentObjectModel.Paragraph pfer = hfer.AddParagraph(footerTitle);
+            pfer.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
 
             hfer = sect.Footers.EvenPage;
             pfer = hfer.AddParagraph(footerTitle);
-            pfer.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            pfer.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
 
             if (includePageNumber)
             {
                 // add the Page number field for both even and odd pages.
-                var pn = new MigraDoc.DocumentObjectModel.Paragraph();
+                var pn = new MigraDocCore.DocumentObjectModel.Paragraph();
                 pn.AddTab();
                 pn.AddPageField();
-                pn.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
+                pn.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
                 sect.Footers.Primary.Add(pn);
                 // The page-number paragraph is cloned for the even footer because one MigraDoc
                 // element cannot belong to two parents.
@@ -180,7 +180,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             }
         }
 
-        private void DefineContentChapter(MigraDoc.DocumentObjectModel.Document document, string sectionTitle,
+        private void DefineContentChapter(MigraDocCore.DocumentObjectModel.Document document, string sectionTitle,
             bool numberPages)
         {
             // A new chapter resets the section and subsection counters, so numbering restarts at
@@ -188,7 +188,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             m_ChapterNum++;
             m_SectionNum = 0;
             m_SubSectionNum = 0;
-            MigraDoc.DocumentObjectModel.Section sect = document.AddSection();
+            MigraDocCore.DocumentObjectModel.Section sect = document.AddSection();
             sect.Comment = sectionTitle;
             string title = m_ChapterNum + " " + sectionTitle;
             sect.Tag = title;
@@ -201,7 +201,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                 sect.PageSetup.StartingNumber = 1;
             }
 
-            MigraDoc.DocumentObjectModel.Paragraph p = document.LastSection.AddParagraph(title, "Heading1");
+            MigraDocCore.DocumentObjectModel.Paragraph p = document.LastSection.AddParagraph(title, "Heading1");
             // The bookmark is named with the bare title without its number. AddTOCEntry links to
             // and takes its page reference from that same name, so two headings with the same text
             // collide.
@@ -212,13 +212,13 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             AddTOCEntry(sectionTitle, m_ChapterNum, m_SectionNum, m_SubSectionNum);
         }
 
-        private void DefineContentSection(MigraDoc.DocumentObjectModel.Document document, string sectionTitle)
+        private void DefineContentSection(MigraDocCore.DocumentObjectModel.Document document, string sectionTitle)
         {
             m_SectionNum++;
             m_SubSectionNum = 0;
 
             string title = m_ChapterNum + "." + m_SectionNum + " " + sectionTitle;
-            MigraDoc.DocumentObjectModel.Paragraph p = document.LastSection.AddParagraph(title, "Heading2");
+            MigraDocCore.DocumentObjectModel.Paragraph p = document.LastSection.AddParagraph(title, "Heading2");
             p.Tag = title;
             p.Format.SpaceBefore = "0.5cm";
             p.Format.SpaceAfter = "0.5cm";
@@ -227,12 +227,12 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             AddTOCEntry(sectionTitle, m_ChapterNum, m_SectionNum, m_SubSectionNum);
         }
 
-        private void DefineContentSubSection(MigraDoc.DocumentObjectModel.Document document, string sectionTitle)
+        private void DefineContentSubSection(MigraDocCore.DocumentObjectModel.Document document, string sectionTitle)
         {
             m_SubSectionNum++;
 
             string title = m_ChapterNum + "." + m_SectionNum + "." + m_SubSectionNum + " " + sectionTitle;
-            MigraDoc.DocumentObjectModel.Paragraph p = document.LastSection.AddParagraph(title, "Heading3");
+            MigraDocCore.DocumentObjectModel.Paragraph p = document.LastSection.AddParagraph(title, "Heading3");
             p.Tag = title;
             p.Format.SpaceBefore = "0.5cm";
             p.Format.SpaceAfter = "0.5cm";
@@ -270,7 +270,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
         /// Defines all the styles used in datasheet file
         /// </summary>
         /// <param name="document">Document object</param>
-        public void DefineStyles(MigraDoc.DocumentObjectModel.Document document)
+        public void DefineStyles(MigraDocCore.DocumentObjectModel.Document document)
         {
             // Get the predefined style Normal.
             var style = document.Styles["Normal"];
@@ -309,69 +309,69 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
 
             // Header font
             style = document.Styles["Header"];
-            style.ParagraphFormat.AddTabStop("16.0 cm", MigraDoc.DocumentObjectModel.TabAlignment.Right);
+            style.ParagraphFormat.AddTabStop("16.0 cm", MigraDocCore.DocumentObjectModel.TabAlignment.Right);
 
             // Footer font
             style = document.Styles["Footer"];
-            style.ParagraphFormat.AddTabStop("8.0 cm", MigraDoc.DocumentObjectModel.TabAlignment.Center);
+            style.ParagraphFormat.AddTabStop("8.0 cm", MigraDocCore.DocumentObjectModel.TabAlignment.Center);
 
             // Create a new style for the table of contents
             style = document.Styles.AddStyle("TOC", "Normal");
-            style.ParagraphFormat.AddTabStop("16.0 cm", MigraDoc.DocumentObjectModel.TabAlignment.Right,
-                MigraDoc.DocumentObjectModel.TabLeader.Dots);
-            style.ParagraphFormat.Font.Color = MigraDoc.DocumentObjectModel.Colors.Blue;
+            style.ParagraphFormat.AddTabStop("16.0 cm", MigraDocCore.DocumentObjectModel.TabAlignment.Right,
+                MigraDocCore.DocumentObjectModel.TabLeader.Dots);
+            style.ParagraphFormat.Font.Color = MigraDocCore.DocumentObjectModel.Colors.Blue;
 
             // Create an indented style for the toc sub entries
             style = document.Styles.AddStyle("TOCIndent1", "Normal");
-            style.ParagraphFormat.AddTabStop("0.75cm", MigraDoc.DocumentObjectModel.TabAlignment.Left);
-            style.ParagraphFormat.AddTabStop("16.0 cm", MigraDoc.DocumentObjectModel.TabAlignment.Right,
-                MigraDoc.DocumentObjectModel.TabLeader.Dots);
-            style.ParagraphFormat.Font.Color = MigraDoc.DocumentObjectModel.Colors.Blue;
+            style.ParagraphFormat.AddTabStop("0.75cm", MigraDocCore.DocumentObjectModel.TabAlignment.Left);
+            style.ParagraphFormat.AddTabStop("16.0 cm", MigraDocCore.DocumentObjectModel.TabAlignment.Right,
+                MigraDocCore.DocumentObjectModel.TabLeader.Dots);
+            style.ParagraphFormat.Font.Color = MigraDocCore.DocumentObjectModel.Colors.Blue;
 
             // Create an indented style for the toc sub entries
             style = document.Styles.AddStyle("TOCIndent2", "Normal");
-            style.ParagraphFormat.AddTabStop("1.5cm", MigraDoc.DocumentObjectModel.TabAlignment.Left);
-            style.ParagraphFormat.AddTabStop("16.0 cm", MigraDoc.DocumentObjectModel.TabAlignment.Right,
-                MigraDoc.DocumentObjectModel.TabLeader.Dots);
-            style.ParagraphFormat.Font.Color = MigraDoc.DocumentObjectModel.Colors.Blue;
+            style.ParagraphFormat.AddTabStop("1.5cm", MigraDocCore.DocumentObjectModel.TabAlignment.Left);
+            style.ParagraphFormat.AddTabStop("16.0 cm", MigraDocCore.DocumentObjectModel.TabAlignment.Right,
+                MigraDocCore.DocumentObjectModel.TabLeader.Dots);
+            style.ParagraphFormat.Font.Color = MigraDocCore.DocumentObjectModel.Colors.Blue;
 
             // Create a new style for the bullet list
             style = document.Styles.AddStyle("MyBulletList", "Normal");
             style.ParagraphFormat.LeftIndent = "1.0cm";
             style.ParagraphFormat.FirstLineIndent = "-0.5cm";
-            style.ParagraphFormat.AddTabStop("1.0cm", MigraDoc.DocumentObjectModel.TabAlignment.Left);
+            style.ParagraphFormat.AddTabStop("1.0cm", MigraDocCore.DocumentObjectModel.TabAlignment.Left);
 
             // Create a second style for the next bullet list
             style = document.Styles.AddStyle("MyBulletList2", "Normal");
             style.ParagraphFormat.LeftIndent = "1.5cm";
             style.ParagraphFormat.FirstLineIndent = "-0.5cm";
-            style.ParagraphFormat.AddTabStop("1.5cm", MigraDoc.DocumentObjectModel.TabAlignment.Left);
+            style.ParagraphFormat.AddTabStop("1.5cm", MigraDocCore.DocumentObjectModel.TabAlignment.Left);
 
             // Create a third style for the next bullet list
             style = document.Styles.AddStyle("MyBulletList3", "Normal");
             style.ParagraphFormat.LeftIndent = "2.0cm";
             style.ParagraphFormat.FirstLineIndent = "-0.5cm";
-            style.ParagraphFormat.AddTabStop("2.0cm", MigraDoc.DocumentObjectModel.TabAlignment.Left);
+            style.ParagraphFormat.AddTabStop("2.0cm", MigraDocCore.DocumentObjectModel.TabAlignment.Left);
         }
 
         /// <summary>
         /// Generates title page
         /// </summary>
         /// <param name="document">Document object</param>
-        private void GenerateTitlePage(MigraDoc.DocumentObjectModel.Document document)
+        private void GenerateTitlePage(MigraDocCore.DocumentObjectModel.Document document)
         {
-            MigraDoc.DocumentObjectModel.Section section = document.AddSection();
+            MigraDocCore.DocumentObjectModel.Section section = document.AddSection();
 
             DefineEmptyHeaderFooter(document);
 
             // Put a logo in the header
             GenerateExtraSpace(document.LastSection);
-            MigraDoc.DocumentObjectModel.Shapes.Image img = section.Headers.Primary.AddImage(ImagePathGaldeniaPerformLogo);
+            MigraDocCore.DocumentObjectModel.Shapes.Image img = section.Headers.Primary.AddImage(ImagePathGaldeniaPerformLogo);
             img.Height = "3.0 cm";
             img.LockAspectRatio = true;
-            img.RelativeHorizontal = MigraDoc.DocumentObjectModel.Shapes.RelativeHorizontal.Margin;
-            img.Left = MigraDoc.DocumentObjectModel.Shapes.ShapePosition.Right;
-            img.WrapFormat.Style = MigraDoc.DocumentObjectModel.Shapes.WrapStyle.Through;
+            img.RelativeHorizontal = MigraDocCore.DocumentObjectModel.Shapes.RelativeHorizontal.Margin;
+            img.Left = MigraDocCore.DocumentObjectModel.Shapes.ShapePosition.Right;
+            img.WrapFormat.Style = MigraDocCore.DocumentObjectModel.Shapes.WrapStyle.Through;
 
             GenerateExtraSpace(document.LastSection, 33);
 
@@ -381,13 +381,13 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             titleStyle.Font.Size = 22;
             titleStyle.Font.Bold = true;
 
-            MigraDoc.DocumentObjectModel.Style docInfoStyle = document.Styles.AddStyle("ArialSmall", "Normal");
+            MigraDocCore.DocumentObjectModel.Style docInfoStyle = document.Styles.AddStyle("ArialSmall", "Normal");
             docInfoStyle.Font.Name = "Arial";
             docInfoStyle.Font.Size = 10;
             docInfoStyle.Font.Bold = false;
 
-            MigraDoc.DocumentObjectModel.Paragraph p = section.AddParagraph(NordaVexGenRes.TitlePageTitleLine1);
-            p.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
+            MigraDocCore.DocumentObjectModel.Paragraph p = section.AddParagraph(NordaVexGenRes.TitlePageTitleLine1);
+            p.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
             p.Style = titleStyle.Name;
             p.Format.Font.Name = "Arial";
             p.Format.Font.Size = 22;
@@ -396,7 +396,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             p.Format.SpaceBefore = 3;
 
             p = section.AddParagraph(GetDocumentTitle());
-            p.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
+            p.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
             p.Style = titleStyle.Name;
             p.Format.Font.Name = "Arial";
             p.Format.Font.Size = 22;
@@ -421,12 +421,12 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             AddTitlePageAddressLine(section, NordaVexGenRes.TitlePageAddressLine6);
         }
 
-        private static void AddTitlePageDocInfoLine(MigraDoc.DocumentObjectModel.Section sect, string line,
+        private static void AddTitlePageDocInfoLine(MigraDocCore.DocumentObjectModel.Section sect, string line,
             string styleName)
         {
-            MigraDoc.DocumentObjectModel.Paragraph p = sect.AddParagraph(line);
+            MigraDocCore.DocumentObjectModel.Paragraph p = sect.AddParagraph(line);
             p.Style = styleName;
-            p.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
+            p.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
             p.Format.Font.Name = "Arial";
             p.Format.Font.Size = 12;
             p.Format.Font.Bold = true;
@@ -434,10 +434,10 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             p.Format.SpaceBefore = 3;
         }
 
-        private static void AddTitlePageAddressLine(MigraDoc.DocumentObjectModel.Section sect, string line)
+        private static void AddTitlePageAddressLine(MigraDocCore.DocumentObjectModel.Section sect, string line)
         {
-            MigraDoc.DocumentObjectModel.Paragraph p = sect.AddParagraph(line);
-            p.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Right;
+            MigraDocCore.DocumentObjectModel.Paragraph p = sect.AddParagraph(line);
+            p.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right;
             p.Format.Font.Name = "Arial";
             p.Format.Font.Size = 11;
             p.Format.Font.Bold = false;
@@ -449,20 +449,20 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
         /// Generates copyright page
         /// </summary>
         /// <param name="document">Document object</param>
-        private void GenerateCopyrightPage(MigraDoc.DocumentObjectModel.Document document)
+        private void GenerateCopyrightPage(MigraDocCore.DocumentObjectModel.Document document)
         {
-            MigraDoc.DocumentObjectModel.Section section = document.AddSection();
+            MigraDocCore.DocumentObjectModel.Section section = document.AddSection();
             section.Comment = NordaVexGenRes.CopyrightPageCopyrightSectionTitle;
 
             DefineHeaderFooter(document, NordaVexGenRes.HeaderCopyrightsTitle, false);
 
             // Copyright description
-            MigraDoc.DocumentObjectModel.Paragraph p = document.LastSection.AddParagraph(
+            MigraDocCore.DocumentObjectModel.Paragraph p = document.LastSection.AddParagraph(
                 NordaVexGenRes.CopyrightPageCopyrightSectionTitle);
             p.Format.Font.Bold = true;
             p.Format.Font.Size = 9;
             string value = String.Format(NordaVexGenRes.CopyrightPagePara1, m_genTime.Year);
-            MigraDoc.DocumentObjectModel.Paragraph p1 = document.LastSection.AddParagraph(
+            MigraDocCore.DocumentObjectModel.Paragraph p1 = document.LastSection.AddParagraph(
                 value);
             p1.Format.SpaceBefore = 5;
             p1.Format.SpaceAfter = 5;
@@ -522,19 +522,19 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
         /// Generates table of contents page
         /// </summary>
         /// <param name="document">Document object</param>
-        private void GenerateTableOfContents(MigraDoc.DocumentObjectModel.Document document)
+        private void GenerateTableOfContents(MigraDocCore.DocumentObjectModel.Document document)
         {
-            MigraDoc.DocumentObjectModel.Section section = document.AddSection();
+            MigraDocCore.DocumentObjectModel.Section section = document.AddSection();
             TOCSection = section;
             section.Comment = NordaVexGenRes.TableOfContentsTitle;
 
             DefineHeaderFooter(document, NordaVexGenRes.HeaderTableOfContentsTitle, false);
 
-            MigraDoc.DocumentObjectModel.Paragraph p = section.AddParagraph(NordaVexGenRes.TableOfContentsTitle);
+            MigraDocCore.DocumentObjectModel.Paragraph p = section.AddParagraph(NordaVexGenRes.TableOfContentsTitle);
             p.Format.Font.Size = 14;
             p.Format.Font.Bold = true;
             p.Format.SpaceAfter = 24;
-            p.Format.OutlineLevel = MigraDoc.DocumentObjectModel.OutlineLevel.Level1;
+            p.Format.OutlineLevel = MigraDocCore.DocumentObjectModel.OutlineLevel.Level1;
         }
 
         /// <summary>
@@ -546,7 +546,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
         /// <param name="subSectNum">SubSection number</param>
         private void AddTOCEntry(string title, int chapNum, int sectNum, int subSectNum)
         {
-            MigraDoc.DocumentObjectModel.Paragraph p = TOCSection.AddParagraph();
+            MigraDocCore.DocumentObjectModel.Paragraph p = TOCSection.AddParagraph();
             string tocStyle;
             string formattedTitle;
             // The style and indent come from the counters. A section number of 0 means a chapter
@@ -575,7 +575,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             p.Style = tocStyle;
             // The hyperlink target and the page-reference field both use the bare title, which
             // DefineContent* adds as a bookmark.
-            MigraDoc.DocumentObjectModel.Hyperlink hyperlink = p.AddHyperlink(title);
+            MigraDocCore.DocumentObjectModel.Hyperlink hyperlink = p.AddHyperlink(title);
             hyperlink.AddText(" " + formattedTitle);
             hyperlink.AddPageRefField(title);
             hyperlink.AddText(" ");
@@ -592,12 +592,12 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
         /// <param name="number">Table number</param>
         /// <param name="title">Table title</param>
         /// <returns>Generated table title paragraph</returns>
-        private static MigraDoc.DocumentObjectModel.Paragraph GenerateTableTitle(
-            MigraDoc.DocumentObjectModel.Section section, int number, string title)
+        private static MigraDocCore.DocumentObjectModel.Paragraph GenerateTableTitle(
+            MigraDocCore.DocumentObjectModel.Section section, int number, string title)
         {
-            MigraDoc.DocumentObjectModel.Paragraph p =
+            MigraDocCore.DocumentObjectModel.Paragraph p =
                 section.AddParagraph(NordaVexGenRes.TableTitleWord + " " + number + ". " + title);
-            p.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
+            p.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
             p.Format.SpaceBefore = "0.5cm";
             p.Format.SpaceAfter = 2;
             return p;
@@ -610,12 +610,12 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
         /// <param name="number">Figure number</param>
         /// <param name="title">Figure title</param>
         /// <returns>Generated figure title paragraph</returns>
-        private MigraDoc.DocumentObjectModel.Paragraph GenerateFigureTitle(
-            MigraDoc.DocumentObjectModel.Section section, int number, string title)
+        private MigraDocCore.DocumentObjectModel.Paragraph GenerateFigureTitle(
+            MigraDocCore.DocumentObjectModel.Section section, int number, string title)
         {
-            MigraDoc.DocumentObjectModel.Paragraph p =
+            MigraDocCore.DocumentObjectModel.Paragraph p =
                 section.AddParagraph(NordaVexGenRes.FigureTitleWord + " " + number + ". " + title);
-            p.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
+            p.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Center;
             p.Format.SpaceBefore = "0.5cm";
             p.Format.SpaceAfter = "0.5cm";
             return p;
@@ -627,8 +627,8 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
         /// <param name="document">Document object</param>
         /// <param name="changed">List of Changed short form strings</param>
         /// <returns>Generated HW pins table</returns>
-        private MigraDoc.DocumentObjectModel.Tables.Table GenerateHWPinsTable(
-            MigraDoc.DocumentObjectModel.Document document, CyDictionary<string, string> changed)
+        private MigraDocCore.DocumentObjectModel.Tables.Table GenerateHWPinsTable(
+            MigraDocCore.DocumentObjectModel.Document document, CyDictionary<string, string> changed)
         {
             // The reset state column and its values are added only for P35 devices. The header and
             // the row cells must use the same condition, or cells would shift across columns.
@@ -665,7 +665,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                 }
             }
 
-            MigraDoc.DocumentObjectModel.Tables.Table table = NordaVexTableGenerator.GenerateTable(document, colHeaders,
+            MigraDocCore.DocumentObjectModel.Tables.Table table = NordaVexTableGenerator.GenerateTable(document, colHeaders,
                 colData);
             return table;
         }
@@ -676,8 +676,8 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
         /// <param name="document">Document object</param>
         /// <param name="changed">List of Changed short form strings</param>
         /// <returns>Generated HW pins table</returns>
-        private MigraDoc.DocumentObjectModel.Tables.Table GenerateHWPortsTable(
-            MigraDoc.DocumentObjectModel.Document document, CyDictionary<string, string> changed)
+        private MigraDocCore.DocumentObjectModel.Tables.Table GenerateHWPortsTable(
+            MigraDocCore.DocumentObjectModel.Document document, CyDictionary<string, string> changed)
         {
             // NOTE: P35 TRM: Ports 0 - 3 and 12 - 15 have an additional Reset Drive Mode register that determines the IO behavior after a reset event
             bool genResetState = CyDcUtils.IsP35(m_proj.SelectedDevice);
@@ -720,7 +720,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                 }
             }
 
-            MigraDoc.DocumentObjectModel.Tables.Table table = NordaVexTableGenerator.GenerateTable(document, colHeaders,
+            MigraDocCore.DocumentObjectModel.Tables.Table table = NordaVexTableGenerator.GenerateTable(document, colHeaders,
                 colData);
             return table;
         }
@@ -731,8 +731,8 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
         /// <param name="document">Document object</param>
         /// <param name="changed">List of Changed short form strings</param>
         /// <returns>Generated HW pins table</returns>
-        private MigraDoc.DocumentObjectModel.Tables.Table GenerateSWPortsTable(
-            MigraDoc.DocumentObjectModel.Document document, CyDictionary<string, string> changed)
+        private MigraDocCore.DocumentObjectModel.Tables.Table GenerateSWPortsTable(
+            MigraDocCore.DocumentObjectModel.Document document, CyDictionary<string, string> changed)
         {
             // NOTE: P35 TRM: Ports 0 - 3 and 12 - 15 have an additional Reset Drive Mode register that determines the IO behavior after a reset event
             bool genResetState = CyDcUtils.IsP35(m_proj.SelectedDevice);
@@ -775,7 +775,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                 }
             }
 
-            MigraDoc.DocumentObjectModel.Tables.Table table = NordaVexTableGenerator.GenerateTable(document, colHeaders,
+            MigraDocCore.DocumentObjectModel.Tables.Table table = NordaVexTableGenerator.GenerateTable(document, colHeaders,
                 colData);
 
             return table;
@@ -872,8 +872,8 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
         /// </summary>
         /// <param name="document">Document object.</param>
         /// <returns>Generated HW Device characteristics table.</returns>
-        private MigraDoc.DocumentObjectModel.Tables.Table GenerateDeviceDataTable(
-            MigraDoc.DocumentObjectModel.Document document)
+        private MigraDocCore.DocumentObjectModel.Tables.Table GenerateDeviceDataTable(
+            MigraDocCore.DocumentObjectModel.Document document)
         {
             CyDictionary<string, string> constResources = GetConstantResources();
 
@@ -944,13 +944,13 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                 colData.Add(constResources[key]);
             }
 
-            MigraDoc.DocumentObjectModel.Tables.Table table = NordaVexTableGenerator.GenerateTable(document, colHeaders,
+            MigraDocCore.DocumentObjectModel.Tables.Table table = NordaVexTableGenerator.GenerateTable(document, colHeaders,
                 colData);
             return table;
         }
 
-        private MigraDoc.DocumentObjectModel.Tables.Table GenerateSystemDataTable(
-            MigraDoc.DocumentObjectModel.Document document, CyLinkedList<CyPair<string, string>> cs)
+        private MigraDocCore.DocumentObjectModel.Tables.Table GenerateSystemDataTable(
+            MigraDocCore.DocumentObjectModel.Document document, CyLinkedList<CyPair<string, string>> cs)
         {
             var colHeaders = new List<ColumnHeaderData>(2);
             colHeaders.Add(new ColumnHeaderData(NordaVexGenRes.ColumnHeaderName));
@@ -964,13 +964,13 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                 colData.Add(si.Second);
             }
 
-            MigraDoc.DocumentObjectModel.Tables.Table table = NordaVexTableGenerator.GenerateTable(document, colHeaders,
+            MigraDocCore.DocumentObjectModel.Tables.Table table = NordaVexTableGenerator.GenerateTable(document, colHeaders,
                 colData);
             return table;
         }
 
-        private static MigraDoc.DocumentObjectModel.Tables.Table GenerateClocksTable(
-            MigraDoc.DocumentObjectModel.Document document, IEnumerable<NordaVexClockInfo> clks)
+        private static MigraDocCore.DocumentObjectModel.Tables.Table GenerateClocksTable(
+            MigraDocCore.DocumentObjectModel.Document document, IEnumerable<NordaVexClockInfo> clks)
         {
             var sortedClks = new List<NordaVexClockInfo>();
             foreach (NordaVexClockInfo ci in clks)
@@ -1022,7 +1022,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                 colHeaders.Add(new ColumnHeaderData(NordaVexGenRes.ClockTableColHeaderStartAtReset, 35));
                 colHeaders.Add(new ColumnHeaderData(NordaVexGenRes.ClockTableColHeaderEnabled, 50));
 
-                MigraDoc.DocumentObjectModel.Tables.Table table = NordaVexTableGenerator.GenerateTable(document, colHeaders,
+                MigraDocCore.DocumentObjectModel.Tables.Table table = NordaVexTableGenerator.GenerateTable(document, colHeaders,
                     colData);
                 return table;
             }
@@ -1079,8 +1079,8 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             return "-" + accMinusPct + ",+" + accPlusPct;
         }
 
-        private MigraDoc.DocumentObjectModel.Tables.Table GenerateDMAsTable(
-            MigraDoc.DocumentObjectModel.Document document, IEnumerable<NordaVexDmaInfo> dmas)
+        private MigraDocCore.DocumentObjectModel.Tables.Table GenerateDMAsTable(
+            MigraDocCore.DocumentObjectModel.Document document, IEnumerable<NordaVexDmaInfo> dmas)
         {
             var colData = new List<string>();
             bool hasEntries = false;
@@ -1101,7 +1101,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                 colHeaders.Add(new ColumnHeaderData(NordaVexGenRes.DMATableColHeaderPriority));
                 colHeaders.Add(new ColumnHeaderData(NordaVexGenRes.DMATableColHeaderChanNum));
 
-                MigraDoc.DocumentObjectModel.Tables.Table table = NordaVexTableGenerator.GenerateTable(document, colHeaders,
+                MigraDocCore.DocumentObjectModel.Tables.Table table = NordaVexTableGenerator.GenerateTable(document, colHeaders,
                     colData);
                 return table;
             }
@@ -1109,15 +1109,15 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             return null;
         }
 
-        private MigraDoc.DocumentObjectModel.Tables.Table GenerateInterruptsTable(
-            MigraDoc.DocumentObjectModel.Document document, IEnumerable<NordaVexInterruptInfo> intrs)
+        private MigraDocCore.DocumentObjectModel.Tables.Table GenerateInterruptsTable(
+            MigraDocCore.DocumentObjectModel.Document document, IEnumerable<NordaVexInterruptInfo> intrs)
         {
             bool genDS = CyDcUtils.IsMxS40(m_proj.SelectedDevice);
             return _GenerateInterruptsTable(document, intrs, genDS);
         }
 
-        private MigraDoc.DocumentObjectModel.Tables.Table _GenerateInterruptsTable(
-            MigraDoc.DocumentObjectModel.Document document, IEnumerable<NordaVexInterruptInfo> intrs, bool genDS)
+        private MigraDocCore.DocumentObjectModel.Tables.Table _GenerateInterruptsTable(
+            MigraDocCore.DocumentObjectModel.Document document, IEnumerable<NordaVexInterruptInfo> intrs, bool genDS)
         {
             // Rows are keyed and sorted by interrupt number. One interrupt routed to several
             // processors becomes one row, with a vector and priority pair per processor.
@@ -1230,7 +1230,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                 }
 
 
-                MigraDoc.DocumentObjectModel.Tables.Table table = NordaVexTableGenerator.GenerateTable(document, colHeaders,
+                MigraDocCore.DocumentObjectModel.Tables.Table table = NordaVexTableGenerator.GenerateTable(document, colHeaders,
                     colData);
                 return table;
             }
@@ -1243,10 +1243,10 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
         /// </summary>
         /// <param name="document">Document object</param>
         /// <returns>Generated flash security table</returns>
-        private MigraDoc.DocumentObjectModel.Tables.Table GenerateFlashSecurityTable(
-            MigraDoc.DocumentObjectModel.Document document)
+        private MigraDocCore.DocumentObjectModel.Tables.Table GenerateFlashSecurityTable(
+            MigraDocCore.DocumentObjectModel.Document document)
         {
-            MigraDoc.DocumentObjectModel.Tables.Table table = null;
+            MigraDocCore.DocumentObjectModel.Tables.Table table = null;
             CyLinkedList<NordaVexSystemInfo.ProtectionData> data = DSData.SystemInfo.Protection;
 
             // A null protection list means no table. An empty, non-null list still produces a
@@ -1281,16 +1281,16 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
         /// </summary>
         /// <param name="section">Section to add bullet list</param>
         /// <param name="items">List of string entries</param>
-        private void GenerateBulletList(MigraDoc.DocumentObjectModel.Section sect, List<string> items)
+        private void GenerateBulletList(MigraDocCore.DocumentObjectModel.Section sect, List<string> items)
         {
             for (int i = 0; i < items.Count; i++)
             {
-                var list = new MigraDoc.DocumentObjectModel.ListInfo();
+                var list = new MigraDocCore.DocumentObjectModel.ListInfo();
                 // Each item continues the list started by the first, so the bullets form one list
                 // rather than separate one-item lists.
                 list.ContinuePreviousList = (i > 0);
-                list.ListType = MigraDoc.DocumentObjectModel.ListType.BulletList1;
-                MigraDoc.DocumentObjectModel.Paragraph p = sect.AddParagraph(items[i]);
+                list.ListType = MigraDocCore.DocumentObjectModel.ListType.BulletList1;
+                MigraDocCore.DocumentObjectModel.Paragraph p = sect.AddParagraph(items[i]);
                 p.Style = "MyBulletList";
                 p.Format.ListInfo = list;
             }
@@ -1301,7 +1301,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
         /// </summary>
         /// <param name="section">Section to add bullet list</param>
         /// <param name="items">List of string entries</param>
-        private void GenerateBulletList(MigraDoc.DocumentObjectModel.Section sect, List<object> items)
+        private void GenerateBulletList(MigraDocCore.DocumentObjectModel.Section sect, List<object> items)
         {
             GenerateBulletListInternal(sect, items, 0);
         }
@@ -1312,25 +1312,25 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
         /// </summary>
         /// <param name="section">Section to add bullet list</param>
         /// <param name="items">List of string entries</param>
-        private void GenerateBulletListInternal(MigraDoc.DocumentObjectModel.Section sect, List<object> items,
+        private void GenerateBulletListInternal(MigraDocCore.DocumentObjectModel.Section sect, List<object> items,
             int level)
         {
             for (int i = 0; i < items.Count; i++)
             {
-                var list = new MigraDoc.DocumentObjectModel.ListInfo();
+                var list = new MigraDocCore.DocumentObjectModel.ListInfo();
                 // Each nested level counts its own items, so ContinuePreviousList is false for the
                 // first item of every sublist.
                 list.ContinuePreviousList = (i > 0);
 
-                MigraDoc.DocumentObjectModel.ListType type = MigraDoc.DocumentObjectModel.ListType.BulletList1;
+                MigraDocCore.DocumentObjectModel.ListType type = MigraDocCore.DocumentObjectModel.ListType.BulletList1;
 
                 if (level == 1)
                 {
-                    type = MigraDoc.DocumentObjectModel.ListType.BulletList2;
+                    type = MigraDocCore.DocumentObjectModel.ListType.BulletList2;
                 }
                 else if (level == 2)
                 {
-                    type = MigraDoc.DocumentObjectModel.ListType.BulletList3;
+                    type = MigraDocCore.DocumentObjectModel.ListType.BulletList3;
                 }
 
                 list.ListType = type;
@@ -1347,8 +1347,8 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                 else
                 {
                     var s = items[i] as string;
-                    var p = items[i] as MigraDoc.DocumentObjectModel.Paragraph;
-                    MigraDoc.DocumentObjectModel.Paragraph mdp = null;
+                    var p = items[i] as MigraDocCore.DocumentObjectModel.Paragraph;
+                    MigraDocCore.DocumentObjectModel.Paragraph mdp = null;
                     if (s != null)
                     {
                         mdp = sect.AddParagraph(s);
@@ -1377,36 +1377,36 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             }
         }
 
-        private void GenerateBulletListInternal(MigraDoc.DocumentObjectModel.Section sect,
+        private void GenerateBulletListInternal(MigraDocCore.DocumentObjectModel.Section sect,
             IList<CyDcDataSheetInfo.Tree<string>> items, int level)
         {
             for (int i = 0; i < items.Count; i++)
             {
-                var list = new MigraDoc.DocumentObjectModel.ListInfo();
+                var list = new MigraDocCore.DocumentObjectModel.ListInfo();
                 list.ContinuePreviousList = (i > 0);
 
                 CyDcDataSheetInfo.Tree<string> item = items[i];
-                MigraDoc.DocumentObjectModel.Paragraph p = sect.AddParagraph(item.Value);
+                MigraDocCore.DocumentObjectModel.Paragraph p = sect.AddParagraph(item.Value);
 
                 p.Format.ListInfo = list;
                 switch (level)
                 {
                     case 0:
-                        list.ListType = MigraDoc.DocumentObjectModel.ListType.BulletList1;
+                        list.ListType = MigraDocCore.DocumentObjectModel.ListType.BulletList1;
                         p.Style = "MyBulletList";
 
                         break;
                     case 1:
-                        list.ListType = MigraDoc.DocumentObjectModel.ListType.BulletList2;
+                        list.ListType = MigraDocCore.DocumentObjectModel.ListType.BulletList2;
                         p.Style = "MyBulletList2";
                         break;
                     case 2:
-                        list.ListType = MigraDoc.DocumentObjectModel.ListType.BulletList3;
+                        list.ListType = MigraDocCore.DocumentObjectModel.ListType.BulletList3;
                         p.Style = "MyBulletList3";
                         break;
                     // Levels past 2 start over at the first level's style and marker.
                     default:
-                        list.ListType = MigraDoc.DocumentObjectModel.ListType.BulletList1;
+                        list.ListType = MigraDocCore.DocumentObjectModel.ListType.BulletList1;
                         p.Style = "MyBulletList";
                         break;
                 }
@@ -1468,27 +1468,27 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
 
         #region Chapter generation routines
 
-        private MigraDoc.DocumentObjectModel.Shapes.Image GenerateFigureAndTitle(MigraDoc.DocumentObjectModel.Document document,
-            string imagePath, string figureTitle, MigraDoc.DocumentObjectModel.Unit width)
+        private MigraDocCore.DocumentObjectModel.Shapes.Image GenerateFigureAndTitle(MigraDocCore.DocumentObjectModel.Document document,
+            string imagePath, string figureTitle, MigraDocCore.DocumentObjectModel.Unit width)
         {
             // first add the caption
-            MigraDoc.DocumentObjectModel.Section lastSection = document.LastSection;
+            MigraDocCore.DocumentObjectModel.Section lastSection = document.LastSection;
             // The caption is added before the image and takes the current figure number. The
             // counter then moves on, so text that cites "Figure n" must read m_FigureNum before
             // this call.
             GenerateFigureTitle(lastSection, m_FigureNum++, figureTitle);
 
             // add the image
-            MigraDoc.DocumentObjectModel.Shapes.Image image = document.LastSection.AddImage(imagePath);
+            MigraDocCore.DocumentObjectModel.Shapes.Image image = document.LastSection.AddImage(imagePath);
             image.Tag = figureTitle;
             image.LockAspectRatio = true;
             image.Width = width;
-            image.Left = MigraDoc.DocumentObjectModel.Shapes.ShapePosition.Center;
+            image.Left = MigraDocCore.DocumentObjectModel.Shapes.ShapePosition.Center;
             GenerateExtraSpace(document.LastSection);
             return image;
         }
 
-        private void GenerateOverviewSection(MigraDoc.DocumentObjectModel.Document document)
+        private void GenerateOverviewSection(MigraDocCore.DocumentObjectModel.Document document)
         {
             DefineContentChapter(document, NordaVexGenRes.SectionTitleOverview, true);
 
@@ -1496,7 +1496,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             string family = DSData.DeviceInfo.Family;
 
             CyDcDataSheetInfo.Tree<string> overview = m_proj.SelectedDevice.DeviceParams.DatasheetInfo.Overview;
-            MigraDoc.DocumentObjectModel.Paragraph p = document.LastSection.AddParagraph(overview.Value);
+            MigraDocCore.DocumentObjectModel.Paragraph p = document.LastSection.AddParagraph(overview.Value);
             p.Format.SpaceAfter = "0.5cm";
 
             // The closing line quotes the current figure number before GenerateFigureAndTitle uses
@@ -1517,9 +1517,9 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             // figure is placed.
             p = document.LastSection.AddParagraph(closingLine1);
 
-            MigraDoc.DocumentObjectModel.PageSetup pageSetup = document.DefaultPageSetup;
+            MigraDocCore.DocumentObjectModel.PageSetup pageSetup = document.DefaultPageSetup;
             // The full usable text width is the page width minus the left and right margins.
-            MigraDoc.DocumentObjectModel.Unit width = pageSetup.PageWidth - pageSetup.LeftMargin - pageSetup.RightMargin;
+            MigraDocCore.DocumentObjectModel.Unit width = pageSetup.PageWidth - pageSetup.LeftMargin - pageSetup.RightMargin;
             GenerateFigureAndTitle(document, blockdiagramimg, name + " " + NordaVexGenRes.FigureTitleBlockDiagram, width);
 
             string trmUrl = m_proj.SelectedDevice.DeviceParams.DatasheetInfo.TrmUrl;
@@ -1544,7 +1544,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             p = document.LastSection.AddParagraph(st);
             p.Format.SpaceAfter = "0.5cm";
 
-            MigraDoc.DocumentObjectModel.Tables.Table devTable = GenerateDeviceDataTable(document);
+            MigraDocCore.DocumentObjectModel.Tables.Table devTable = GenerateDeviceDataTable(document);
 
             if (devTable != null)
             {
@@ -1563,7 +1563,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             p = document.LastSection.AddParagraph(st);
             p.Format.SpaceAfter = "0.5cm";
 
-            MigraDoc.DocumentObjectModel.Tables.Table resTable = GenerateDeviceResourcesTable(document);
+            MigraDocCore.DocumentObjectModel.Tables.Table resTable = GenerateDeviceResourcesTable(document);
 
             if (resTable != null)
             {
@@ -1577,8 +1577,8 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
         /// </summary>
         /// <param name="doc">Document object.</param>
         /// <returns>Generated device resources table.</returns>
-        private MigraDoc.DocumentObjectModel.Tables.Table GenerateDeviceResourcesTable(
-            MigraDoc.DocumentObjectModel.Document doc)
+        private MigraDocCore.DocumentObjectModel.Tables.Table GenerateDeviceResourcesTable(
+            MigraDocCore.DocumentObjectModel.Document doc)
         {
             var colHeaders = new List<ColumnHeaderData>(3);
             colHeaders.Add(new ColumnHeaderData(NordaVexGenRes.OverviewTableResourceName));
@@ -1603,8 +1603,8 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                 colData.Add(resourceUsage.PercentUsed);
             }
 
-            MigraDoc.DocumentObjectModel.Tables.Table table = NordaVexTableGenerator.GenerateTable(doc, colHeaders, colData,
-                MigraDoc.DocumentObjectModel.ParagraphAlignment.Right);
+            MigraDocCore.DocumentObjectModel.Tables.Table table = NordaVexTableGenerator.GenerateTable(doc, colHeaders, colData,
+                MigraDocCore.DocumentObjectModel.ParagraphAlignment.Right);
             return table;
         }
 
@@ -1637,13 +1637,13 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             return constResources;
         }
 
-        private CyErr GeneratePinsSection(MigraDoc.DocumentObjectModel.Document document)
+        private CyErr GeneratePinsSection(MigraDocCore.DocumentObjectModel.Document document)
         {
             CyErr err = CyErr.Ok;
             DefineContentChapter(document, NordaVexGenRes.SectionTitlePins, false);
 
             string st = string.Format(NordaVexGenRes.PinsSectionLayoutIntro, m_FigureNum);
-            MigraDoc.DocumentObjectModel.Paragraph p = document.LastSection.AddParagraph(st);
+            MigraDocCore.DocumentObjectModel.Paragraph p = document.LastSection.AddParagraph(st);
             p.Format.SpaceAfter = "0.5cm";
 
             string dsGenFolder = GetDSGenTempFolderPath(ProjFolderPath);
@@ -1654,15 +1654,15 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             {
                 // Convert the pin layout diagram into an image file for inclusion in the datasheet
                 Metafile img = image.GenerateMetafile(Color.White, false);
-                MigraDoc.DocumentObjectModel.Unit width;
+                MigraDocCore.DocumentObjectModel.Unit width;
                 // Landscape pin diagrams are placed 5 inches wide and portrait ones 4 inches wide.
                 if (img.Width > img.Height)
                 {
-                    width = new MigraDoc.DocumentObjectModel.Unit(5, MigraDoc.DocumentObjectModel.UnitType.Inch);
+                    width = new MigraDocCore.DocumentObjectModel.Unit(5, MigraDocCore.DocumentObjectModel.UnitType.Inch);
                 }
                 else
                 {
-                    width = new MigraDoc.DocumentObjectModel.Unit(4, MigraDoc.DocumentObjectModel.UnitType.Inch);
+                    width = new MigraDocCore.DocumentObjectModel.Unit(4, MigraDocCore.DocumentObjectModel.UnitType.Inch);
                 }
                 // The resized bitmap and the metafile are not disposed here, only the canvas.
                 Image resized = ResizeImage(img, width);
@@ -1688,9 +1688,9 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             var tableData = new CyDictionary<string, string>();
 
 
-            MigraDoc.DocumentObjectModel.Tables.Table tableMigra = GenerateHWPinsTable(document, tableData);
+            MigraDocCore.DocumentObjectModel.Tables.Table tableMigra = GenerateHWPinsTable(document, tableData);
 
-            MigraDoc.DocumentObjectModel.Paragraph tableTitle = GenerateTableTitle(document.LastSection, m_TableNum++,
+            MigraDocCore.DocumentObjectModel.Paragraph tableTitle = GenerateTableTitle(document.LastSection, m_TableNum++,
                 NordaVexGenRes.TableTitleDeviceHWPins);
             tableTitle.Format.SpaceAfter = "0.5cm";
             document.LastSection.Add(tableMigra);
@@ -1804,16 +1804,16 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
 
                 var bullets = new List<object>();
 
-                p = new MigraDoc.DocumentObjectModel.Paragraph();
-                p.Add(new MigraDoc.DocumentObjectModel.Text(NordaVexGenRes.PinsSectionOtherResource1));
+                p = new MigraDocCore.DocumentObjectModel.Paragraph();
+                p.Add(new MigraDocCore.DocumentObjectModel.Text(NordaVexGenRes.PinsSectionOtherResource1));
                 GenerateHyperlink(p, SRG_URL, NordaVexGenRes.SRGName);
                 bullets.Add(p);
                 var subList = new List<object>();
                 subList.Add(NordaVexGenRes.PinsSectionOtherResource1A);
                 bullets.Add(subList);
 
-                p = new MigraDoc.DocumentObjectModel.Paragraph();
-                p.Add(new MigraDoc.DocumentObjectModel.Text(NordaVexGenRes.PinsSectionOtherResource2));
+                p = new MigraDocCore.DocumentObjectModel.Paragraph();
+                p.Add(new MigraDocCore.DocumentObjectModel.Text(NordaVexGenRes.PinsSectionOtherResource2));
                 GenerateHyperlink(p, PINS_URL, NordaVexGenRes.PinsSectionCyPinsCompDatasheet);
                 bullets.Add(p);
                 GenerateBulletList(document.LastSection, bullets);
@@ -1825,7 +1825,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
 
         #region Image GUI-Drawing helpers
 
-        private Image ResizeImage(Image image, MigraDoc.DocumentObjectModel.Unit width)
+        private Image ResizeImage(Image image, MigraDocCore.DocumentObjectModel.Unit width)
         {
             // Raster size is the target width in inches times 200, which means 200 pixels per
             // inch, with the height scaled to keep the aspect ratio. For example 5 in on a
@@ -1839,7 +1839,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
 
         #endregion
 
-        private void GenerateFlashSection(MigraDoc.DocumentObjectModel.Document document)
+        private void GenerateFlashSection(MigraDocCore.DocumentObjectModel.Document document)
         {
             // FM devices have no flash protection chapter.
             if (CyDcUtils.IsFM(m_proj.SelectedDevice))
@@ -1849,10 +1849,10 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             DefineContentChapter(document, NordaVexGenRes.SectionTitleFlash, false);
 
             string st = string.Format(NordaVexGenRes.FlashSectionIntroduction, m_archName);
-            MigraDoc.DocumentObjectModel.Paragraph p = document.LastSection.AddParagraph(st);
+            MigraDocCore.DocumentObjectModel.Paragraph p = document.LastSection.AddParagraph(st);
             p.Format.SpaceAfter = "0.5cm";
 
-            MigraDoc.DocumentObjectModel.Tables.Table flashTable = GenerateFlashSecurityTable(document);
+            MigraDocCore.DocumentObjectModel.Tables.Table flashTable = GenerateFlashSecurityTable(document);
 
             if (flashTable != null)
             {
@@ -1885,12 +1885,12 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
 
             var bullets = new List<object>();
 
-            p = new MigraDoc.DocumentObjectModel.Paragraph();
-            p.Add(new MigraDoc.DocumentObjectModel.Text(NordaVexGenRes.FlashSectionOtherResource1));
+            p = new MigraDocCore.DocumentObjectModel.Paragraph();
+            p.Add(new MigraDocCore.DocumentObjectModel.Text(NordaVexGenRes.FlashSectionOtherResource1));
             GenerateHyperlink(p, m_proj.SelectedDevice.DeviceParams.DatasheetInfo.TrmUrl, m_archName + " " + NordaVexGenRes.TRMName);
             bullets.Add(p);
-            p = new MigraDoc.DocumentObjectModel.Paragraph();
-            p.Add(new MigraDoc.DocumentObjectModel.Text(NordaVexGenRes.FlashSectionOtherResource2));
+            p = new MigraDocCore.DocumentObjectModel.Paragraph();
+            p.Add(new MigraDocCore.DocumentObjectModel.Text(NordaVexGenRes.FlashSectionOtherResource2));
             GenerateHyperlink(p, SRG_URL, NordaVexGenRes.SRGName);
             bullets.Add(p);
 
@@ -1908,7 +1908,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             GenerateBulletList(document.LastSection, bullets);
         }
 
-        private void GenerateBootloaderSection(MigraDoc.DocumentObjectModel.Document document)
+        private void GenerateBootloaderSection(MigraDocCore.DocumentObjectModel.Document document)
         {
             if (DSData.BootloaderInfo == null && DSData.BootloadableInfo == null)
             {
@@ -1917,7 +1917,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
 
             DefineContentChapter(document, NordaVexGenRes.SectionTitleBootloaderAndBootloadable, false);
             string st = string.Format(NordaVexGenRes.BootloaderMemoryMapImageIntro, m_FigureNum);
-            MigraDoc.DocumentObjectModel.Paragraph p = document.LastSection.AddParagraph(st);
+            MigraDocCore.DocumentObjectModel.Paragraph p = document.LastSection.AddParagraph(st);
             p.Format.SpaceAfter = "0.5cm";
 
             if (DSData.BootloadableInfo == null)
@@ -1934,7 +1934,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                 multiApps = DSData.BootloadableInfo.BootloaderMultiApp ? 2 : 1;
             }
             string bootImage = multiApps == 1 ? ImagePathBootloaderApp1 : ImagePathBootloaderApp2;
-            var width = new MigraDoc.DocumentObjectModel.Unit(3, MigraDoc.DocumentObjectModel.UnitType.Inch);
+            var width = new MigraDocCore.DocumentObjectModel.Unit(3, MigraDocCore.DocumentObjectModel.UnitType.Inch);
             GenerateFigureAndTitle(document, bootImage, NordaVexGenRes.BootloaderMemoryMapImageTitle, width);
 
             var colHeaders = new List<ColumnHeaderData>(2);
@@ -1957,7 +1957,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                 blcolData.Add(NordaVexGenRes.BootloaderTableEntryCommsComp);
                 blcolData.Add(bdata.CommunicationComponent);
 
-                MigraDoc.DocumentObjectModel.Tables.Table blTable = NordaVexTableGenerator.GenerateTable(document, colHeaders,
+                MigraDocCore.DocumentObjectModel.Tables.Table blTable = NordaVexTableGenerator.GenerateTable(document, colHeaders,
                     blcolData);
                 GenerateTableTitle(document.LastSection, m_TableNum++,
                     NordaVexGenRes.TableTitleDeviceBootloaderSettings);
@@ -1996,7 +1996,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                 blcolData.Add(NordaVexGenRes.BootloadableTableEntryUserSpecifiedStartAddress);
                 blcolData.Add(bdata.UserSpecifiedStartAddress.ToString());
 
-                MigraDoc.DocumentObjectModel.Tables.Table blTable = NordaVexTableGenerator.GenerateTable(document, colHeaders,
+                MigraDocCore.DocumentObjectModel.Tables.Table blTable = NordaVexTableGenerator.GenerateTable(document, colHeaders,
                     blcolData);
                 GenerateTableTitle(document.LastSection, m_TableNum++,
                     NordaVexGenRes.TableTitleDeviceBootloadableSettings);
@@ -2017,7 +2017,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                 cdata.Add(NordaVexGenRes.BootloaderTableEntryEndAddress);
                 cdata.Add("0x" + bdata.BootloaderSize.ToString("X"));
 
-                MigraDoc.DocumentObjectModel.Tables.Table blTable2 = NordaVexTableGenerator.GenerateTable(document, colHeaders,
+                MigraDocCore.DocumentObjectModel.Tables.Table blTable2 = NordaVexTableGenerator.GenerateTable(document, colHeaders,
                     cdata);
                 GenerateTableTitle(document.LastSection, m_TableNum++,
                     NordaVexGenRes.TableTitleDeviceBootloaderSettings);
@@ -2029,11 +2029,11 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
 
             var bullets = new List<object>();
 
-            p = new MigraDoc.DocumentObjectModel.Paragraph();
-            p.Add(new MigraDoc.DocumentObjectModel.Text(NordaVexGenRes.BootloaderSectionOtherResource1));
+            p = new MigraDocCore.DocumentObjectModel.Paragraph();
+            p.Add(new MigraDocCore.DocumentObjectModel.Text(NordaVexGenRes.BootloaderSectionOtherResource1));
             GenerateHyperlink(p, SRG_URL, NordaVexGenRes.SRGName);
             bullets.Add(p);
-            p = new MigraDoc.DocumentObjectModel.Paragraph();
+            p = new MigraDocCore.DocumentObjectModel.Paragraph();
             p.AddText(NordaVexGenRes.DatasheetForText);
             GenerateHyperlink(p, BTLDR_URL, NordaVexGenRes.BootloaderSectionOtherResource2);
             bullets.Add(p);
@@ -2047,10 +2047,10 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             return compName.BaseName + " " + compName.BracketedVersion;
         }
 
-        private CyErr GenerateSchematicsSection(MigraDoc.DocumentObjectModel.Document document)
+        private CyErr GenerateSchematicsSection(MigraDocCore.DocumentObjectModel.Document document)
         {
             DefineContentChapter(document, NordaVexGenRes.SectionTitleDesignContents, false);
-            MigraDoc.DocumentObjectModel.Section lastSection = document.LastSection;
+            MigraDocCore.DocumentObjectModel.Section lastSection = document.LastSection;
 
             // count the pages
             int totalPages = 0;
@@ -2075,7 +2075,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                     st = String.Format(NordaVexGenRes.SchematicSectionPagesIntro, totalPages);
                     break;
             }
-            MigraDoc.DocumentObjectModel.Paragraph p = document.LastSection.AddParagraph(st);
+            MigraDocCore.DocumentObjectModel.Paragraph p = document.LastSection.AddParagraph(st);
             p.Format.SpaceAfter = "0.5cm";
 
             // Fetch the schematic page images
@@ -2124,15 +2124,15 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                 Image image = images[page.SheetIndex];
 
                 // Convert the peripheral info page into an image and insert it into the datasheet
-                MigraDoc.DocumentObjectModel.PageSetup pageSetup = document.DefaultPageSetup;
-                MigraDoc.DocumentObjectModel.Unit width;
+                MigraDocCore.DocumentObjectModel.PageSetup pageSetup = document.DefaultPageSetup;
+                MigraDocCore.DocumentObjectModel.Unit width;
                 // Portrait sheets get a height of 6 inches. For example a 600×1200 image has a
                 // ratio of 2, so it is placed 3 inches wide. Landscape sheets use the full text
                 // width.
                 if (image.Height > image.Width)
                 {
                     double widthRatio = image.Height/(double) image.Width;
-                    width = new MigraDoc.DocumentObjectModel.Unit(6/widthRatio, MigraDoc.DocumentObjectModel.UnitType.Inch);
+                    width = new MigraDocCore.DocumentObjectModel.Unit(6/widthRatio, MigraDocCore.DocumentObjectModel.UnitType.Inch);
                 }
                 else
                 {
@@ -2163,7 +2163,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                 var bullets = new List<object>();
                 foreach (NordaVexComponentInfo ci in list)
                 {
-                    p = new MigraDoc.DocumentObjectModel.Paragraph();
+                    p = new MigraDocCore.DocumentObjectModel.Paragraph();
                     p.AddText(NordaVexGenRes.InstanceText);
                     // The bookmark target is the same "instance" subsection title that
                     // GenerateComponentsSection defines later, so the links jump to each
@@ -2203,7 +2203,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             return NordaVexGenRes.ComponentInfoInstanceNameEntry + compName;
         }
 
-        private void GenerateComponentsSection(MigraDoc.DocumentObjectModel.Document document)
+        private void GenerateComponentsSection(MigraDocCore.DocumentObjectModel.Document document)
         {
             // m_compDict is filled only by GenerateSchematicsSection, so this chapter is empty
             // unless that section ran first.
@@ -2214,7 +2214,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             }
             comps.Sort();
             DefineContentChapter(document, NordaVexGenRes.SectionTitleComponents, false);
-            MigraDoc.DocumentObjectModel.Section lastSection = document.LastSection;
+            MigraDocCore.DocumentObjectModel.Section lastSection = document.LastSection;
 
             var colHeaders = new List<ColumnHeaderData>(3);
             colHeaders.Add(new ColumnHeaderData(NordaVexGenRes.ColumnHeaderParamName));
@@ -2249,7 +2249,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                     num--;
                     DefineContentSubSection(document, ComponentSectionName(inst));
                     NordaVexComponentInfo ci = compInstances[inst];
-                    MigraDoc.DocumentObjectModel.Paragraph p =
+                    MigraDocCore.DocumentObjectModel.Paragraph p =
                         lastSection.AddParagraph(NordaVexGenRes.ComponentInfoDescription + (string.IsNullOrEmpty(ci.Description)
                             ? ""
                             : ci.Description));
@@ -2258,8 +2258,8 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                         lastSection.AddParagraph(NordaVexGenRes.ComponentInfoInstanceType + compTypeName);
                     p.Format.Font.Bold = true;
 
-                    p = new MigraDoc.DocumentObjectModel.Paragraph();
-                    p.Add(new MigraDoc.DocumentObjectModel.Text(NordaVexGenRes.ComponentInfoDatasheet));
+                    p = new MigraDocCore.DocumentObjectModel.Paragraph();
+                    p.Add(new MigraDocCore.DocumentObjectModel.Text(NordaVexGenRes.ComponentInfoDatasheet));
                     // Throws if the component has a null Url.
                     string link = ci.Url.Trim();
                     if (!String.IsNullOrEmpty(link))
@@ -2268,7 +2268,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                     }
                     else
                     {
-                        p.Add(new MigraDoc.DocumentObjectModel.Text(NordaVexGenRes.ComponentInfoDatasheetEntryNA));
+                        p.Add(new MigraDocCore.DocumentObjectModel.Text(NordaVexGenRes.ComponentInfoDatasheetEntryNA));
                     }
                     lastSection.Add(p);
                     p.Format.Font.Bold = true;
@@ -2304,7 +2304,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                     if (tableData.Count > 0)
                     {
                         // generate param table
-                        MigraDoc.DocumentObjectModel.Tables.Table compTable =
+                        MigraDocCore.DocumentObjectModel.Tables.Table compTable =
                             NordaVexTableGenerator.GenerateTable(document, colHeaders, tableData);
                         GenerateTableTitle(lastSection, m_TableNum++,
                             NordaVexGenRes.TableTitleComponentParams + ci.Name);
@@ -2318,7 +2318,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                             string comment = string.Format(
                                 NordaVexGenRes.ComponentParameterSuppressAPIComment,
                                 SUPPRESS_API_PARAM);
-                            MigraDoc.DocumentObjectModel.Paragraph comment1 =
+                            MigraDocCore.DocumentObjectModel.Paragraph comment1 =
                                 document.LastSection.AddParagraph(comment);
                             if (num != 0)
                             {
@@ -2330,19 +2330,19 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             }
         }
 
-        private void GenerateOtherResourcesSection_PrivoNo(MigraDoc.DocumentObjectModel.Document document)
+        private void GenerateOtherResourcesSection_PrivoNo(MigraDocCore.DocumentObjectModel.Document document)
         {
             CyDcDataSheetInfo datasheetInfo = m_proj.SelectedDevice.DeviceParams.DatasheetInfo;
             DefineContentChapter(document, NordaVexGenRes.SectionTitleOtherResources, false);
-            MigraDoc.DocumentObjectModel.Paragraph p = document.LastSection.AddParagraph(
+            MigraDocCore.DocumentObjectModel.Paragraph p = document.LastSection.AddParagraph(
                 NordaVexGenRes.OtherResourcesSectionIntro);
             p.Format.SpaceAfter = "0.5cm";
 
             var bullets = new List<object>();
 
             // Bulleted Item #1
-            p = new MigraDoc.DocumentObjectModel.Paragraph();
-            p.Add(new MigraDoc.DocumentObjectModel.Text(NordaVexGenRes.OtherResourcesList1));
+            p = new MigraDocCore.DocumentObjectModel.Paragraph();
+            p.Add(new MigraDocCore.DocumentObjectModel.Text(NordaVexGenRes.OtherResourcesList1));
             GenerateHyperlink(p, SRG_URL, NordaVexGenRes.SRGName);
             bullets.Add(p);
             var subList = new List<object>();
@@ -2356,13 +2356,13 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
 
             // add sub bullets
             subList = new List<object>();
-            p = new MigraDoc.DocumentObjectModel.Paragraph();
+            p = new MigraDocCore.DocumentObjectModel.Paragraph();
             string st = string.Format(NordaVexGenRes.OtherResourcesSubList2Entry1, m_archName);
-            p.Add(new MigraDoc.DocumentObjectModel.Text(st));
+            p.Add(new MigraDocCore.DocumentObjectModel.Text(st));
             GenerateHyperlink(p, datasheetInfo.TrmUrlRegisters, m_archName + " " + NordaVexGenRes.RegTRMName);
             subList.Add(p);
-            p = new MigraDoc.DocumentObjectModel.Paragraph();
-            p.Add(new MigraDoc.DocumentObjectModel.Text(NordaVexGenRes.OtherResourcesSubList2Entry2));
+            p = new MigraDocCore.DocumentObjectModel.Paragraph();
+            p.Add(new MigraDocCore.DocumentObjectModel.Text(NordaVexGenRes.OtherResourcesSubList2Entry2));
             GenerateHyperlink(p, SRG_URL, NordaVexGenRes.SRGName);
             subList.Add(p);
             var subsubList = new List<object>();
@@ -2372,8 +2372,8 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             bullets.Add(subList);
 
             // Bulleted Item #3
-            p = new MigraDoc.DocumentObjectModel.Paragraph();
-            p.Add(new MigraDoc.DocumentObjectModel.Text(NordaVexGenRes.OtherResourcesList3));
+            p = new MigraDocCore.DocumentObjectModel.Paragraph();
+            p.Add(new MigraDocCore.DocumentObjectModel.Text(NordaVexGenRes.OtherResourcesList3));
             GenerateHyperlink(p, SRG_URL, NordaVexGenRes.SRGName);
             bullets.Add(p);
             subList = new List<object>();
@@ -2386,16 +2386,16 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
 
             // add sub bullets
             subList = new List<object>();
-            p = new MigraDoc.DocumentObjectModel.Paragraph();
-            p.Add(new MigraDoc.DocumentObjectModel.Text(NordaVexGenRes.OtherResourcesSubList4Entry1));
+            p = new MigraDocCore.DocumentObjectModel.Paragraph();
+            p.Add(new MigraDocCore.DocumentObjectModel.Text(NordaVexGenRes.OtherResourcesSubList4Entry1));
             GenerateHyperlink(p, datasheetInfo.TrmUrl, m_archName + " " + NordaVexGenRes.TRMName);
             subList.Add(p);
-            p = new MigraDoc.DocumentObjectModel.Paragraph();
-            p.Add(new MigraDoc.DocumentObjectModel.Text(NordaVexGenRes.OtherResourcesSubList4Entry2));
+            p = new MigraDocCore.DocumentObjectModel.Paragraph();
+            p.Add(new MigraDocCore.DocumentObjectModel.Text(NordaVexGenRes.OtherResourcesSubList4Entry2));
             GenerateHyperlink(p, datasheetInfo.TrmUrl, m_archName + " " + NordaVexGenRes.TRMName);
             subList.Add(p);
-            p = new MigraDoc.DocumentObjectModel.Paragraph();
-            p.Add(new MigraDoc.DocumentObjectModel.Text(NordaVexGenRes.OtherResourcesSubList4Entry3));
+            p = new MigraDocCore.DocumentObjectModel.Paragraph();
+            p.Add(new MigraDocCore.DocumentObjectModel.Text(NordaVexGenRes.OtherResourcesSubList4Entry3));
             GenerateHyperlink(p, SRG_URL, NordaVexGenRes.SRGName);
             subList.Add(p);
             subsubList = new List<object>();
@@ -2404,8 +2404,8 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             bullets.Add(subList);
 
             // Bulleted Item #5
-            p = new MigraDoc.DocumentObjectModel.Paragraph();
-            p.Add(new MigraDoc.DocumentObjectModel.Text(NordaVexGenRes.OtherResourcesList5));
+            p = new MigraDocCore.DocumentObjectModel.Paragraph();
+            p.Add(new MigraDocCore.DocumentObjectModel.Text(NordaVexGenRes.OtherResourcesList5));
             GenerateHyperlink(p, SRG_URL, NordaVexGenRes.SRGName);
             bullets.Add(p);
             subList = new List<object>();
@@ -2416,12 +2416,12 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             {
                 bullets.Add(NordaVexGenRes.OtherResourcesList6);
                 subList = new List<object>();
-                p = new MigraDoc.DocumentObjectModel.Paragraph();
-                p.Add(new MigraDoc.DocumentObjectModel.Text(NordaVexGenRes.OtherResourcesSubList6Entry1));
+                p = new MigraDocCore.DocumentObjectModel.Paragraph();
+                p.Add(new MigraDocCore.DocumentObjectModel.Text(NordaVexGenRes.OtherResourcesSubList6Entry1));
                 GenerateHyperlink(p, datasheetInfo.TrmUrl, m_archName + " " + NordaVexGenRes.TRMName);
                 subList.Add(p);
-                p = new MigraDoc.DocumentObjectModel.Paragraph();
-                p.Add(new MigraDoc.DocumentObjectModel.Text(NordaVexGenRes.OtherResourcesSubList6Entry2));
+                p = new MigraDocCore.DocumentObjectModel.Paragraph();
+                p.Add(new MigraDocCore.DocumentObjectModel.Text(NordaVexGenRes.OtherResourcesSubList6Entry2));
                 GenerateHyperlink(p, SRG_URL, NordaVexGenRes.SRGName);
                 subList.Add(p);
 
@@ -2438,11 +2438,11 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             GenerateBulletList(document.LastSection, bullets);
         }
 
-        private void GenerateOtherResourcesSection_FM(MigraDoc.DocumentObjectModel.Document document)
+        private void GenerateOtherResourcesSection_FM(MigraDocCore.DocumentObjectModel.Document document)
         {
             CyDcDataSheetInfo datasheetInfo = m_proj.SelectedDevice.DeviceParams.DatasheetInfo;
             DefineContentChapter(document, NordaVexGenRes.SectionTitleOtherResources, false);
-            MigraDoc.DocumentObjectModel.Paragraph p = document.LastSection.AddParagraph(
+            MigraDocCore.DocumentObjectModel.Paragraph p = document.LastSection.AddParagraph(
                 NordaVexGenRes.OtherResourcesSectionIntro);
             p.Format.SpaceAfter = "0.5cm";
 
@@ -2452,9 +2452,9 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
 
             // add sub bullets
             var subList = new List<object>();
-            p = new MigraDoc.DocumentObjectModel.Paragraph();
+            p = new MigraDocCore.DocumentObjectModel.Paragraph();
             string st = string.Format(NordaVexGenRes.OtherResourcesSubList2Entry1, m_archName);
-            p.Add(new MigraDoc.DocumentObjectModel.Text(st));
+            p.Add(new MigraDocCore.DocumentObjectModel.Text(st));
             GenerateHyperlink(p, datasheetInfo.TrmUrlRegisters, m_archName + " " + NordaVexGenRes.RegTRMName);
             subList.Add(p);
             bullets.Add(subList);
@@ -2463,8 +2463,8 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
 
             // add sub bullets
             subList = new List<object>();
-            p = new MigraDoc.DocumentObjectModel.Paragraph();
-            p.Add(new MigraDoc.DocumentObjectModel.Text(NordaVexGenRes.OtherResourcesSubList4Entry2));
+            p = new MigraDocCore.DocumentObjectModel.Paragraph();
+            p.Add(new MigraDocCore.DocumentObjectModel.Text(NordaVexGenRes.OtherResourcesSubList4Entry2));
             GenerateHyperlink(p, datasheetInfo.TrmUrl, m_archName + " " + NordaVexGenRes.TRMName);
             subList.Add(p);
             bullets.Add(subList);
@@ -2472,8 +2472,8 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             // Bulleted Item #5
             bullets.Add(NordaVexGenRes.OtherResourcesList7);
             subList = new List<object>();
-            p = new MigraDoc.DocumentObjectModel.Paragraph();
-            p.Add(new MigraDoc.DocumentObjectModel.Text(NordaVexGenRes.OtherResourcesSubList7Entry1));
+            p = new MigraDocCore.DocumentObjectModel.Paragraph();
+            p.Add(new MigraDocCore.DocumentObjectModel.Text(NordaVexGenRes.OtherResourcesSubList7Entry1));
             GenerateHyperlink(p, datasheetInfo.PDLUrl, NordaVexGenRes.OtherResourcesSubList7Entry1B);
             subList.Add(p);
             bullets.Add(subList);
@@ -2481,7 +2481,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             GenerateBulletList(document.LastSection, bullets);
         }
 
-        private void GenerateOtherResourcesSection(MigraDoc.DocumentObjectModel.Document document)
+        private void GenerateOtherResourcesSection(MigraDocCore.DocumentObjectModel.Document document)
         {
             if (CyDcUtils.IsFM(m_proj.SelectedDevice))
             {
@@ -2491,7 +2491,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             GenerateOtherResourcesSection_PrivoNo(document);
         }
 
-        private void GenerateClocksSection(MigraDoc.DocumentObjectModel.Document document)
+        private void GenerateClocksSection(MigraDocCore.DocumentObjectModel.Document document)
         {
             DefineContentChapter(document, NordaVexGenRes.SectionTitleClocks, false);
 
@@ -2503,7 +2503,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             GenerateExtraSpace(document.LastSection, 2);
 
             string systemImage = m_proj.SelectedDevice.DeviceParams.DatasheetInfo.SystemClockImagePath;
-            var width = new MigraDoc.DocumentObjectModel.Unit(4, MigraDoc.DocumentObjectModel.UnitType.Inch);
+            var width = new MigraDocCore.DocumentObjectModel.Unit(4, MigraDocCore.DocumentObjectModel.UnitType.Inch);
             GenerateFigureAndTitle(document, systemImage, NordaVexGenRes.FigureTitleClockConfig,
                 width);
 
@@ -2539,10 +2539,10 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             {
                 DefineContentSection(document, NordaVexGenRes.SystemClocksLabel);
                 string str1 = string.Format(NordaVexGenRes.ProjectHasSystemClocks, m_TableNum);
-                MigraDoc.DocumentObjectModel.Paragraph p = document.LastSection.AddParagraph(str1);
+                MigraDocCore.DocumentObjectModel.Paragraph p = document.LastSection.AddParagraph(str1);
                 p.Format.SpaceAfter = "0.5cm";
                 GenerateTableTitle(document.LastSection, m_TableNum++, NordaVexGenRes.SystemClocksLabel);
-                MigraDoc.DocumentObjectModel.Tables.Table table = GenerateClocksTable(document, systemClks);
+                MigraDocCore.DocumentObjectModel.Tables.Table table = GenerateClocksTable(document, systemClks);
                 document.LastSection.Add(table);
                 GenerateExtraSpace(document.LastSection);
             }
@@ -2552,7 +2552,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             if ((designWideClks.Count > 0) || (localClks.Count > 0))
             {
                 DefineContentSection(document, NordaVexGenRes.DesignWideAndLocalClocksLabel);
-                MigraDoc.DocumentObjectModel.Paragraph p =
+                MigraDocCore.DocumentObjectModel.Paragraph p =
                     document.LastSection.AddParagraph(NordaVexGenRes.DesignWideAndLocalClocksInfo);
                 p.Format.SpaceAfter = "0.5cm";
 
@@ -2563,10 +2563,10 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             if (designWideClks.Count > 0)
             {
                 string str = String.Format(NordaVexGenRes.ProjectHasDesignWideClocks, m_TableNum);
-                MigraDoc.DocumentObjectModel.Paragraph p = document.LastSection.AddParagraph(str);
+                MigraDocCore.DocumentObjectModel.Paragraph p = document.LastSection.AddParagraph(str);
                 p.Format.SpaceAfter = "0.5cm";
                 GenerateTableTitle(document.LastSection, m_TableNum++, NordaVexGenRes.DesignWideClocksLabel);
-                MigraDoc.DocumentObjectModel.Tables.Table table = GenerateClocksTable(document, designWideClks);
+                MigraDocCore.DocumentObjectModel.Tables.Table table = GenerateClocksTable(document, designWideClks);
                 document.LastSection.Add(table);
                 GenerateExtraSpace(document.LastSection);
             }
@@ -2574,10 +2574,10 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             if (localClks.Count > 0)
             {
                 string str = string.Format(NordaVexGenRes.ProjectHasLocalClocks, m_TableNum);
-                MigraDoc.DocumentObjectModel.Paragraph p = document.LastSection.AddParagraph(str);
+                MigraDocCore.DocumentObjectModel.Paragraph p = document.LastSection.AddParagraph(str);
                 p.Format.SpaceAfter = "0.5cm";
                 GenerateTableTitle(document.LastSection, m_TableNum++, NordaVexGenRes.LocalClocksLabel);
-                MigraDoc.DocumentObjectModel.Tables.Table table = GenerateClocksTable(document, localClks);
+                MigraDocCore.DocumentObjectModel.Tables.Table table = GenerateClocksTable(document, localClks);
                 document.LastSection.Add(table);
                 GenerateExtraSpace(document.LastSection);
             }
@@ -2590,12 +2590,12 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
 
             var bullets = new List<object>();
 
-            MigraDoc.DocumentObjectModel.Paragraph p1 = new MigraDoc.DocumentObjectModel.Paragraph();
-            p1.Add(new MigraDoc.DocumentObjectModel.Text(NordaVexGenRes.ClockSectionOtherResource1));
+            MigraDocCore.DocumentObjectModel.Paragraph p1 = new MigraDocCore.DocumentObjectModel.Paragraph();
+            p1.Add(new MigraDocCore.DocumentObjectModel.Text(NordaVexGenRes.ClockSectionOtherResource1));
             GenerateHyperlink(p1, m_proj.SelectedDevice.DeviceParams.DatasheetInfo.TrmUrl, m_archName + " " + NordaVexGenRes.TRMName);
             bullets.Add(p1);
-            p1 = new MigraDoc.DocumentObjectModel.Paragraph();
-            p1.Add(new MigraDoc.DocumentObjectModel.Text(NordaVexGenRes.ClockSectionOtherResource2));
+            p1 = new MigraDocCore.DocumentObjectModel.Paragraph();
+            p1.Add(new MigraDocCore.DocumentObjectModel.Text(NordaVexGenRes.ClockSectionOtherResource2));
             GenerateHyperlink(p1, SRG_URL, NordaVexGenRes.SRGName);
             bullets.Add(p1);
             var subList = new List<object>();
@@ -2642,16 +2642,16 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             GenerateBulletList(document.LastSection, bullets);
         }
 
-        private void GenerateSystemResourcesSection(MigraDoc.DocumentObjectModel.Document document)
+        private void GenerateSystemResourcesSection(MigraDocCore.DocumentObjectModel.Document document)
         {
             DefineContentChapter(document, NordaVexGenRes.SectionTitleSystemSettings, false);
-            MigraDoc.DocumentObjectModel.Section lastSection = document.LastSection;
+            MigraDocCore.DocumentObjectModel.Section lastSection = document.LastSection;
 
             CyLinkedList<CyPair<string, string>> csl = DSData.SystemInfo.ConfigurationSettings;
 
             // An empty settings list gives no table, and then its section heading is not added
             // either.
-            MigraDoc.DocumentObjectModel.Tables.Table configTable = csl.Count > 0
+            MigraDocCore.DocumentObjectModel.Tables.Table configTable = csl.Count > 0
                 ? GenerateSystemDataTable(document, csl)
                 : null;
 
@@ -2665,7 +2665,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
 
             CyLinkedList<CyPair<string, string>> dsl = DSData.SystemInfo.DebugSettings;
 
-            MigraDoc.DocumentObjectModel.Tables.Table debugTable = dsl.Count > 0
+            MigraDocCore.DocumentObjectModel.Tables.Table debugTable = dsl.Count > 0
                 ? GenerateSystemDataTable(document, dsl)
                 : null;
 
@@ -2680,7 +2680,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
 
             CyLinkedList<CyPair<string, string>> osl = DSData.SystemInfo.OperatingConditions;
 
-            MigraDoc.DocumentObjectModel.Tables.Table operatingTable = osl.Count > 0
+            MigraDocCore.DocumentObjectModel.Tables.Table operatingTable = osl.Count > 0
                 ? GenerateSystemDataTable(document, osl)
                 : null;
 
@@ -2694,7 +2694,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             }
         }
 
-        private void GenerateIntsAndDMAs(MigraDoc.DocumentObjectModel.Document document)
+        private void GenerateIntsAndDMAs(MigraDocCore.DocumentObjectModel.Document document)
         {
             string secTitle = NordaVexGenRes.SectionTitleInterruptsDMAs;
             // DMAs are shown only when the device lists DMA priorities and the design has DMA
@@ -2707,7 +2707,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             }
 
             DefineContentChapter(document, secTitle, false);
-            MigraDoc.DocumentObjectModel.Section lastSection = document.LastSection;
+            MigraDocCore.DocumentObjectModel.Section lastSection = document.LastSection;
 
             DefineContentSection(document, NordaVexGenRes.SectionTitleInterrupts);
 
@@ -2735,11 +2735,11 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                 return xComp.Name.CompareTo(yComp.Name);
             });
 
-            MigraDoc.DocumentObjectModel.Tables.Table table = GenerateInterruptsTable(document, intrList);
+            MigraDocCore.DocumentObjectModel.Tables.Table table = GenerateInterruptsTable(document, intrList);
 
             if (table != null)
             {
-                MigraDoc.DocumentObjectModel.Paragraph p =
+                MigraDocCore.DocumentObjectModel.Paragraph p =
                     lastSection.AddParagraph(NordaVexGenRes.ProjectHasFollowingInterrupts);
                 p.Format.SpaceAfter = "0.5cm";
                 GenerateTableTitle(lastSection, m_TableNum++, NordaVexGenRes.TableTitleInterrupts);
@@ -2751,18 +2751,18 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
 
                 var bullets = new List<object>();
 
-                MigraDoc.DocumentObjectModel.Paragraph p1 = new MigraDoc.DocumentObjectModel.Paragraph();
-                p1.Add(new MigraDoc.DocumentObjectModel.Text(NordaVexGenRes.InterruptSectionOtherResource1));
+                MigraDocCore.DocumentObjectModel.Paragraph p1 = new MigraDocCore.DocumentObjectModel.Paragraph();
+                p1.Add(new MigraDocCore.DocumentObjectModel.Text(NordaVexGenRes.InterruptSectionOtherResource1));
                 GenerateHyperlink(p1, m_proj.SelectedDevice.DeviceParams.DatasheetInfo.TrmUrl, m_archName + " " + NordaVexGenRes.TRMName);
                 bullets.Add(p1);
-                p1 = new MigraDoc.DocumentObjectModel.Paragraph();
-                p1.Add(new MigraDoc.DocumentObjectModel.Text(NordaVexGenRes.InterruptSectionOtherResource2));
+                p1 = new MigraDocCore.DocumentObjectModel.Paragraph();
+                p1.Add(new MigraDocCore.DocumentObjectModel.Text(NordaVexGenRes.InterruptSectionOtherResource2));
                 GenerateHyperlink(p1, SRG_URL, NordaVexGenRes.SRGName);
                 bullets.Add(p1);
                 var subList = new List<object>();
                 subList.Add(NordaVexGenRes.InterruptSectionOtherResource2A);
                 bullets.Add(subList);
-                p1 = new MigraDoc.DocumentObjectModel.Paragraph();
+                p1 = new MigraDocCore.DocumentObjectModel.Paragraph();
                 p1.AddText(NordaVexGenRes.DatasheetForText);
                 GenerateHyperlink(p1, INTR_URL, NordaVexGenRes.InterruptSectionOtherResource3);
                 bullets.Add(p1);
@@ -2799,10 +2799,10 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                     return xComp.Name.CompareTo(yComp.Name);
                 });
 
-                MigraDoc.DocumentObjectModel.Tables.Table dmaTable = GenerateDMAsTable(document, dmaList);
+                MigraDocCore.DocumentObjectModel.Tables.Table dmaTable = GenerateDMAsTable(document, dmaList);
                 if (dmaTable != null)
                 {
-                    MigraDoc.DocumentObjectModel.Paragraph p =
+                    MigraDocCore.DocumentObjectModel.Paragraph p =
                         lastSection.AddParagraph(NordaVexGenRes.ProjectHasFollowingDMAs);
                     p.Format.SpaceAfter = "0.5cm";
                     GenerateTableTitle(lastSection, m_TableNum++, NordaVexGenRes.TableTitleDMAs);
@@ -2814,18 +2814,18 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
 
                     var bullets = new List<object>();
 
-                    MigraDoc.DocumentObjectModel.Paragraph p1 = new MigraDoc.DocumentObjectModel.Paragraph();
-                    p1.Add(new MigraDoc.DocumentObjectModel.Text(NordaVexGenRes.DMASectionOtherResource1));
+                    MigraDocCore.DocumentObjectModel.Paragraph p1 = new MigraDocCore.DocumentObjectModel.Paragraph();
+                    p1.Add(new MigraDocCore.DocumentObjectModel.Text(NordaVexGenRes.DMASectionOtherResource1));
                     GenerateHyperlink(p1, m_proj.SelectedDevice.DeviceParams.DatasheetInfo.TrmUrl, m_archName + " " + NordaVexGenRes.TRMName);
                     bullets.Add(p1);
-                    p1 = new MigraDoc.DocumentObjectModel.Paragraph();
-                    p1.Add(new MigraDoc.DocumentObjectModel.Text(NordaVexGenRes.DMASectionOtherResource2));
+                    p1 = new MigraDocCore.DocumentObjectModel.Paragraph();
+                    p1.Add(new MigraDocCore.DocumentObjectModel.Text(NordaVexGenRes.DMASectionOtherResource2));
                     GenerateHyperlink(p1, SRG_URL, NordaVexGenRes.SRGName);
                     bullets.Add(p1);
                     var subList = new List<object>();
                     subList.Add(NordaVexGenRes.DMASectionOtherResource2A);
                     bullets.Add(subList);
-                    p1 = new MigraDoc.DocumentObjectModel.Paragraph();
+                    p1 = new MigraDocCore.DocumentObjectModel.Paragraph();
                     p1.AddText(NordaVexGenRes.DatasheetForText);
                     GenerateHyperlink(p1, DMA_URL, NordaVexGenRes.DMASectionOtherResource3);
                     bullets.Add(p1);
@@ -2893,7 +2893,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                 }
 
                 renderer = data.Renderer;
-                MigraDoc.DocumentObjectModel.Document document;
+                MigraDocCore.DocumentObjectModel.Document document;
                 err = GeneratePdfSharp(renderer, out document);
                 if (err.IsNotOk)
                 {
@@ -3334,42 +3334,42 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             return NordaVexGenRes.TitlePageTitleLine2 + " " + ProjName;
         }
 
-        private MigraDoc.DocumentObjectModel.Hyperlink GenerateHyperlink(MigraDoc.DocumentObjectModel.Paragraph p,
+        private MigraDocCore.DocumentObjectModel.Hyperlink GenerateHyperlink(MigraDocCore.DocumentObjectModel.Paragraph p,
             string link, string linkText)
         {
-            MigraDoc.DocumentObjectModel.Hyperlink retVar = null;
+            MigraDocCore.DocumentObjectModel.Hyperlink retVar = null;
             // With no URL the link text is still written, underlined and in the hyperlink style
             // but not clickable, and null is returned.
             if (!String.IsNullOrEmpty(link))
             {
-                retVar = p.AddHyperlink(link, MigraDoc.DocumentObjectModel.HyperlinkType.Web);
-                MigraDoc.DocumentObjectModel.FormattedText ft = retVar.AddFormattedText(HYPERLINK_PAD + linkText + HYPERLINK_PAD);
+                retVar = p.AddHyperlink(link, MigraDocCore.DocumentObjectModel.HyperlinkType.Web);
+                MigraDocCore.DocumentObjectModel.FormattedText ft = retVar.AddFormattedText(HYPERLINK_PAD + linkText + HYPERLINK_PAD);
                 ft.Style = "Hyperlink";
-                ft.Color = MigraDoc.DocumentObjectModel.Colors.Blue;
-                ft.Underline = MigraDoc.DocumentObjectModel.Underline.Single;
+                ft.Color = MigraDocCore.DocumentObjectModel.Colors.Blue;
+                ft.Underline = MigraDocCore.DocumentObjectModel.Underline.Single;
             }
             else
             {
-                MigraDoc.DocumentObjectModel.FormattedText ft = p.AddFormattedText(HYPERLINK_PAD + linkText + HYPERLINK_PAD);
+                MigraDocCore.DocumentObjectModel.FormattedText ft = p.AddFormattedText(HYPERLINK_PAD + linkText + HYPERLINK_PAD);
                 ft.Style = "Hyperlink";
-                ft.Underline = MigraDoc.DocumentObjectModel.Underline.Single;
+                ft.Underline = MigraDocCore.DocumentObjectModel.Underline.Single;
             }
             return retVar;
         }
 
-        private MigraDoc.DocumentObjectModel.Hyperlink GenerateBookmark(MigraDoc.DocumentObjectModel.Paragraph p,
+        private MigraDocCore.DocumentObjectModel.Hyperlink GenerateBookmark(MigraDocCore.DocumentObjectModel.Paragraph p,
             string link, string linkText)
         {
-            MigraDoc.DocumentObjectModel.Hyperlink retVal = p.AddHyperlink(link,
-                MigraDoc.DocumentObjectModel.HyperlinkType.Bookmark);
-            MigraDoc.DocumentObjectModel.FormattedText ft = retVal.AddFormattedText(HYPERLINK_PAD + linkText + HYPERLINK_PAD);
+            MigraDocCore.DocumentObjectModel.Hyperlink retVal = p.AddHyperlink(link,
+                MigraDocCore.DocumentObjectModel.HyperlinkType.Bookmark);
+            MigraDocCore.DocumentObjectModel.FormattedText ft = retVal.AddFormattedText(HYPERLINK_PAD + linkText + HYPERLINK_PAD);
             ft.Style = "Hyperlink";
-            ft.Color = MigraDoc.DocumentObjectModel.Colors.Blue;
-            ft.Underline = MigraDoc.DocumentObjectModel.Underline.Single;
+            ft.Color = MigraDocCore.DocumentObjectModel.Colors.Blue;
+            ft.Underline = MigraDocCore.DocumentObjectModel.Underline.Single;
             return retVal;
         }
 
-        public CyErr GeneratePdfSharp(IDocRenderer renderer, out MigraDoc.DocumentObjectModel.Document doc)
+        public CyErr GeneratePdfSharp(IDocRenderer renderer, out MigraDocCore.DocumentObjectModel.Document doc)
         {
             CyErr err = CyErr.Ok;
 
@@ -3382,7 +3382,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                 return err;
             }
 
-            MigraDoc.DocumentObjectModel.Document document = new MigraDoc.DocumentObjectModel.Document();
+            MigraDocCore.DocumentObjectModel.Document document = new MigraDocCore.DocumentObjectModel.Document();
 
             // The renderer is handed the document while it is still empty. Every later section is
             // added to that same object before RenderDocument is called.
@@ -3396,7 +3396,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             string migraDocPath = Path.Combine(GetDSGenTempFolderPath(ProjFolderPath), MIGRADOC_TEMP_FILE);
             // The DDL file is written before any style or section is added, so it records only the
             // document info set above.
-            MigraDoc.DocumentObjectModel.IO.DdlWriter.WriteToFile(document, migraDocPath);
+            MigraDocCore.DocumentObjectModel.IO.DdlWriter.WriteToFile(document, migraDocPath);
 
             // Define the styles used in the document
             DefineStyles(document);
@@ -3467,17 +3467,17 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
 
         #region MigraDoc output methods
 
-        private void GeneratePageBreak(MigraDoc.DocumentObjectModel.Section sect)
+        private void GeneratePageBreak(MigraDocCore.DocumentObjectModel.Section sect)
         {
             sect.AddPageBreak();
         }
 
-        private void GenerateExtraSpace(MigraDoc.DocumentObjectModel.Section sect)
+        private void GenerateExtraSpace(MigraDocCore.DocumentObjectModel.Section sect)
         {
             GenerateExtraSpace(sect, 1);
         }
 
-        private void GenerateExtraSpace(MigraDoc.DocumentObjectModel.Section sect, int count)
+        private void GenerateExtraSpace(MigraDocCore.DocumentObjectModel.Section sect, int count)
         {
             // Each extra space is an empty paragraph holding a newline. count values of 0 or less
             // add nothing.
@@ -3536,7 +3536,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
         /// <summary>
         /// The section holding the table of contents.
         /// </summary>
-        private MigraDoc.DocumentObjectModel.Section TOCSection;
+        private MigraDocCore.DocumentObjectModel.Section TOCSection;
 
         private CyDictionary<string, CyDictionary<string, NordaVexComponentInfo>> m_compDict;
 

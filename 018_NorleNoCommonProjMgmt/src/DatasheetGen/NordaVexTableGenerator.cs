@@ -5,8 +5,8 @@ using System.Text;
 
 using System.Text.RegularExpressions;
 
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 
 namespace NorleNo.Common.ProjMgmt.DatasheetGen
 {

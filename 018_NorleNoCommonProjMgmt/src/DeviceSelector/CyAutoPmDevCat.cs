@@ -4,7 +4,6 @@ using System.Linq;
 using NorleNo.Framework;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.JalneMex;
-using NorleNo.Common.ProjMgmt.HexTool;
 using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt.Toolchains;
 

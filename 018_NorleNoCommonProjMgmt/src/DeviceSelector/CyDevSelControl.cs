@@ -75,7 +75,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
         void m_devSelDGV_FilteredDataChanged(object sender, EventArgs e)
         {
             // Visible count comes first and total second, e.g. 12 of 340.
-            m_statusToolStripLabel.Text = String.Format(LanlaToResource.FilteredDevicesFormatString, m_devSelDGV.VisibleDeviceCount, m_devSelDGV.TotalDeviceCount);
+            m_statusToolStripLabel.Text = String.Format(CyPrjMgmtResource.FilteredDevicesFormatString, m_devSelDGV.VisibleDeviceCount, m_devSelDGV.TotalDeviceCount);
         }
 
         void m_clearFiltersToolStripLabel_Click(object sender, EventArgs e)
@@ -151,11 +151,11 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
             }
             else if (numHiddenCols == 1)
             {
-                m_numHiddenColsLabel.Text = string.Format("{0} {1}", numHiddenCols, LanlaToResource.ColumnHidden);
+                m_numHiddenColsLabel.Text = string.Format("{0} {1}", numHiddenCols, CyPrjMgmtResource.ColumnHidden);
             }
             else
             {
-                m_numHiddenColsLabel.Text = string.Format("{0} {1}", numHiddenCols, LanlaToResource.ColumnsHidden);
+                m_numHiddenColsLabel.Text = string.Format("{0} {1}", numHiddenCols, CyPrjMgmtResource.ColumnsHidden);
             }
         }
 
@@ -321,7 +321,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
             // m_viewDataSheetToolStripButton
             // 
             this.m_viewDataSheetToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.ImageAndText;
-            this.m_viewDataSheetToolStripButton.Image = global::NorleNo.Common.ProjMgmt.LanlaToResource.html;
+            this.m_viewDataSheetToolStripButton.Image = global::NorleNo.Common.ProjMgmt.CyPrjMgmtResource.html;
             this.m_viewDataSheetToolStripButton.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.m_viewDataSheetToolStripButton.Name = "m_viewDataSheetToolStripButton";
             this.m_viewDataSheetToolStripButton.Size = new System.Drawing.Size(23, 22);
@@ -330,7 +330,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
             // m_hideShowColsToolStripButton
             // 
             this.m_hideShowColsToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.ImageAndText;
-            this.m_hideShowColsToolStripButton.Image = global::NorleNo.Common.ProjMgmt.LanlaToResource.ShowHideColsImage;
+            this.m_hideShowColsToolStripButton.Image = global::NorleNo.Common.ProjMgmt.CyPrjMgmtResource.ShowHideColsImage;
             this.m_hideShowColsToolStripButton.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.m_hideShowColsToolStripButton.Name = "m_hideShowColsToolStripButton";
             this.m_hideShowColsToolStripButton.Size = new System.Drawing.Size(23, 22);
@@ -339,7 +339,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
             // m_resetLayoutToolStripButton
             // 
             this.m_resetLayoutToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.ImageAndText;
-            this.m_resetLayoutToolStripButton.Image = global::NorleNo.Common.ProjMgmt.LanlaToResource.ResetLayoutImage;
+            this.m_resetLayoutToolStripButton.Image = global::NorleNo.Common.ProjMgmt.CyPrjMgmtResource.ResetLayoutImage;
             this.m_resetLayoutToolStripButton.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.m_resetLayoutToolStripButton.Name = "m_resetLayoutToolStripButton";
             this.m_resetLayoutToolStripButton.Size = new System.Drawing.Size(23, 22);

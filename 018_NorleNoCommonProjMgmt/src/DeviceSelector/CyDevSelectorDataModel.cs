@@ -248,7 +248,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
         {
             if (collection == null)
             {
-                return LanlaToResource.HyphenImage;
+                return CyPrjMgmtResource.HyphenImage;
             }
 
             List<Image> images = new List<Image>();

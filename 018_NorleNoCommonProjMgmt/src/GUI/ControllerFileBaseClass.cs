@@ -11,10 +11,8 @@ using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.Library;
-using NorleNo.Common.Library;
 using NorleNo.Framework;
 using NorleNo.Framework.Commands;
-using NorleNo.Common.Library.Debug;
 using NorleNo.Common.ProjMgmt.Toolchains;
 using Galdenia.Design.ExpressionEditor.Expressions;
 
@@ -23,7 +21,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
     ///////////////////////////////////////////////////////////////////
     // CyCtrlrFileBaseClass
     //
-    // The controller for the LanlaToFile item.  This controller handles:
+    // The controller for the CyPrjMgmtFile item.  This controller handles:
     //   properties and propbag creation
     //   context menu creation
     //
@@ -55,12 +53,12 @@ namespace NorleNo.Common.ProjMgmt.GUI
         //
         //////////////////////////////////////////////////////////////////
 
-        public override CyPropBag GetPropBag(LanlaToItem item, CyWrkspcViewMode mode)
+        public override CyPropBag GetPropBag(CyPrjMgmtItem item, CyWrkspcViewMode mode)
         {
             // The base bag is built first, and the file properties are appended to it. A non-file
             // item reaches PopulatePropBag as null.
             var bag = base.GetPropBag(item, mode);
-            PopulatePropBag(bag, item as LanlaToFile);
+            PopulatePropBag(bag, item as CyPrjMgmtFile);
             return bag;
         }
 
@@ -78,10 +76,10 @@ namespace NorleNo.Common.ProjMgmt.GUI
         //   
         //////////////////////////////////////////////////////////////////
 
-        public override CyPropBag ExportPropBag(LanlaToItem item, CyWrkspcViewMode mode)
+        public override CyPropBag ExportPropBag(CyPrjMgmtItem item, CyWrkspcViewMode mode)
         {
             var bag = base.ExportPropBag(item, mode);
-            PopulatePropBag(bag, item as LanlaToFile);
+            PopulatePropBag(bag, item as CyPrjMgmtFile);
             return bag;
         }
 
@@ -90,7 +88,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// the same properties in the same order. The file argument must not be null, because every
         /// property reads from it.
         /// </summary>
-        private void PopulatePropBag(CyPropBag bag, LanlaToFile file)
+        private void PopulatePropBag(CyPropBag bag, CyPrjMgmtFile file)
         {
             //-----------
             var fileTypes = new List<CyFileType>();
@@ -102,12 +100,12 @@ namespace NorleNo.Common.ProjMgmt.GUI
             }
             var fileTypePD =
                 new CyPropDescriptor(
-                    LanlaToResource.FileType,
+                    CyPrjMgmtResource.FileType,
                     file.BuildType.FileType,
-                    LanlaToResource.FileTypeDesc,
-                    LanlaToResource.GeneralPageName, true,
+                    CyPrjMgmtResource.FileTypeDesc,
+                    CyPrjMgmtResource.GeneralPageName, true,
                     fileTypes,
-                    LanlaToResource.FileType);
+                    CyPrjMgmtResource.FileType);
             bag.AddProp(fileTypePD);
 
             //-----------
@@ -124,11 +122,11 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 }
             }
             var processorsPD = new CyPropDescriptor(
-                LanlaToResource.FilterProcessors,
+                CyPrjMgmtResource.FilterProcessors,
                 selectedProcessor,
-                LanlaToResource.FilterProcessorsDesc,
-                LanlaToResource.PropGroupBuildFilters, true,
-                processors, LanlaToResource.FilterProcessors);
+                CyPrjMgmtResource.FilterProcessorsDesc,
+                CyPrjMgmtResource.PropGroupBuildFilters, true,
+                processors, CyPrjMgmtResource.FilterProcessors);
             bag.AddProp(processorsPD);
 
             //-----------
@@ -137,9 +135,9 @@ namespace NorleNo.Common.ProjMgmt.GUI
             var cores = new List<object> { NO_FILTER };
             // Only an executable project has a selected device to list usable cores from. In any
             // other project the list holds "All" plus whatever cores the file already stores.
-            if (file.Project is LanlaToProjectPrivoNoExe)
+            if (file.Project is CyPrjMgmtProjectPrivoNoExe)
             {
-                var prj = file.Project as LanlaToProjectPrivoNoExe;
+                var prj = file.Project as CyPrjMgmtProjectPrivoNoExe;
                 foreach (var cpu in prj.SelectedDevice.UsableProcessors)
                 {
                     cores.Add(cpu.ToString());
@@ -160,11 +158,11 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 }
             }
             var coresPD = new CyPropDescriptor(
-                LanlaToResource.FilterCores,
+                CyPrjMgmtResource.FilterCores,
                 selectedCore,
-                LanlaToResource.FilterCoresDesc,
-                LanlaToResource.PropGroupBuildFilters, true,
-                cores, LanlaToResource.FilterCores);
+                CyPrjMgmtResource.FilterCoresDesc,
+                CyPrjMgmtResource.PropGroupBuildFilters, true,
+                cores, CyPrjMgmtResource.FilterCores);
             bag.AddProp(coresPD);
             //-----------
 
@@ -175,24 +173,24 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 toolchains.Add(item.Item2);
             }
             var toolchainsPD = new CyPropDescriptor(
-                LanlaToResource.FilterToolchains,
+                CyPrjMgmtResource.FilterToolchains,
                 selectedToolchains,
-                LanlaToResource.FilterToolchainsDesc,
-                LanlaToResource.PropGroupBuildFilters, true,
-                toolchains, LanlaToResource.FilterToolchains);
+                CyPrjMgmtResource.FilterToolchainsDesc,
+                CyPrjMgmtResource.PropGroupBuildFilters, true,
+                toolchains, CyPrjMgmtResource.FilterToolchains);
             bag.AddProp(toolchainsPD);
 
             //-----------
 
             var selectedConfigs = file.BuildType.Configurations == null ? NO_FILTER : file.BuildType.Configurations[0];
             var configs = new List<string> { NO_FILTER };
-            configs.AddRange(LanlaToWrkspc.DefaultWorkspaceConfigurations);
+            configs.AddRange(CyPrjMgmtWrkspc.DefaultWorkspaceConfigurations);
             var configsPD = new CyPropDescriptor(
-                LanlaToResource.FilterConfigs,
+                CyPrjMgmtResource.FilterConfigs,
                 selectedConfigs,
-                LanlaToResource.FilterConfigsDesc,
-                LanlaToResource.PropGroupBuildFilters, true,
-                configs, LanlaToResource.FilterConfigs);
+                CyPrjMgmtResource.FilterConfigsDesc,
+                CyPrjMgmtResource.PropGroupBuildFilters, true,
+                configs, CyPrjMgmtResource.FilterConfigs);
             bag.AddProp(configsPD);
 
 
@@ -200,20 +198,20 @@ namespace NorleNo.Common.ProjMgmt.GUI
 
             var fullPathPD =
                 new CyPropDescriptor(
-                    LanlaToResource.FullPath,
+                    CyPrjMgmtResource.FullPath,
                     file.VirtualName,
-                    LanlaToResource.FullPathDesc,
-                    LanlaToResource.GeneralPageName, LanlaToResource.FullPath, true);
+                    CyPrjMgmtResource.FullPathDesc,
+                    CyPrjMgmtResource.GeneralPageName, CyPrjMgmtResource.FullPath, true);
             bag.AddProp(fullPathPD);
 
             //----------
 
             var relativePathPD =
                 new CyPropDescriptor(
-                    LanlaToResource.RelativePath,
+                    CyPrjMgmtResource.RelativePath,
                     file.CalcPersistentNameString(CyPersistentFlags.QUOTE_IF_SPACE | CyPersistentFlags.OMIT_EXTENSION),
-                    LanlaToResource.RelativePathDesc,
-                    LanlaToResource.GeneralPageName, LanlaToResource.RelativePath, true);
+                    CyPrjMgmtResource.RelativePathDesc,
+                    CyPrjMgmtResource.GeneralPageName, CyPrjMgmtResource.RelativePath, true);
             bag.AddProp(relativePathPD);
         }
 
@@ -231,28 +229,28 @@ namespace NorleNo.Common.ProjMgmt.GUI
         //
         //////////////////////////////////////////////////////////////////
 
-        public override void ImportPropBag(LanlaToItem item, CyPropBag bag)
+        public override void ImportPropBag(CyPrjMgmtItem item, CyPropBag bag)
         {
             // Every property read here must have been written by PopulatePropBag under the same
             // resource key. An indexer lookup for a missing key fails before anything is applied.
-            var fileType = (CyFileType)bag[LanlaToResource.FileType].GetValue(null);
+            var fileType = (CyFileType)bag[CyPrjMgmtResource.FileType].GetValue(null);
 
-            var selectedProcessor = (string)bag[LanlaToResource.FilterProcessors].GetValue(null);
+            var selectedProcessor = (string)bag[CyPrjMgmtResource.FilterProcessors].GetValue(null);
             // "All" maps back to a null list, matching how the sheet reads a null list as "All".
             // Any other text must be an exact CyDcProcessorType name, or Enum.Parse throws.
             IList<CyDcProcessorType> processors = NO_FILTER != selectedProcessor ? new[] { (CyDcProcessorType)Enum.Parse(typeof(CyDcProcessorType), selectedProcessor) } : null;
 
-            var selectedCore = (string)bag[LanlaToResource.FilterCores].GetValue(null);
+            var selectedCore = (string)bag[CyPrjMgmtResource.FilterCores].GetValue(null);
             // "All" again maps to null. Otherwise the name is turned back into a core through
             // CreateFromName, and its Value is taken.
             IList<CyDcProcessor> cores = NO_FILTER != selectedCore ? new[] { CyDcProcessor.CreateFromName(selectedCore).Value } : null;
-            var selectedToolchain = (string)bag[LanlaToResource.FilterToolchains].GetValue(null);
+            var selectedToolchain = (string)bag[CyPrjMgmtResource.FilterToolchains].GetValue(null);
             IList<string> toolchains = NO_FILTER != selectedToolchain ? new[] { selectedToolchain } : null;
             
-            var selectedConfig = (string)bag[LanlaToResource.FilterConfigs].GetValue(null);
+            var selectedConfig = (string)bag[CyPrjMgmtResource.FilterConfigs].GetValue(null);
             IList<string> configs = NO_FILTER != selectedConfig ? new[] { selectedConfig } : null;
             var buildType = new CyBuildType(fileType, processors, cores, toolchains, configs);
-            var file = item as LanlaToFile;
+            var file = item as CyPrjMgmtFile;
 
             // BuildType is assigned only when the new value differs. This avoids writing back an
             // unchanged filter set.
@@ -266,7 +264,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         }
 
         //////////////////////////////////////////////////////////////////
-        // CanAdopt(LanlaToItem parentItem, string filename)
+        // CanAdopt(CyPrjMgmtItem parentItem, string filename)
         //
         // Returns true if the given parent item accepts a file with the
         // given filename
@@ -280,14 +278,14 @@ namespace NorleNo.Common.ProjMgmt.GUI
         //
         //////////////////////////////////////////////////////////////////
 
-        public override bool CanAdopt(LanlaToItem parentItem, string filename)
+        public override bool CanAdopt(CyPrjMgmtItem parentItem, string filename)
         {
             // A file never adopts anything, whether it is dropped as a path or as an item.
             return false;
         }
 
         //////////////////////////////////////////////////////////////////
-        // CanAdopt(LanlaToItem destinationItem, LanlaToItem movingItem)
+        // CanAdopt(CyPrjMgmtItem destinationItem, CyPrjMgmtItem movingItem)
         //
         // Returns true if the given destination item accepts the given moving item.
         // The moving item must be a file.
@@ -303,7 +301,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         // 
         //////////////////////////////////////////////////////////////////
 
-        public override bool CanAdopt(LanlaToItem destinationItem, LanlaToItem movingItem)
+        public override bool CanAdopt(CyPrjMgmtItem destinationItem, CyPrjMgmtItem movingItem)
         {
             return false;
         }
@@ -323,7 +321,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         //
         //////////////////////////////////////////////////////////////////
 
-        public override LanlaToTreeNode CreateNode(LanlaToItem item, CyWrkspcViewMode mode, Font baseFont)
+        public override CyPrjMgmtTreeNode CreateNode(CyPrjMgmtItem item, CyWrkspcViewMode mode, Font baseFont)
         {
             // File nodes get the default font in every view mode. Only the top component's node is
             // bolded, and that happens in the component controller.
@@ -347,14 +345,14 @@ namespace NorleNo.Common.ProjMgmt.GUI
         //   The context menu to show the user
         //
         //////////////////////////////////////////////////////////////////
-        public override CyPopupMenu GetCtrlContextMenu(WellaTo framework, LanlaToItem item, CyWrkspcViewMode mode)
+        public override CyPopupMenu GetCtrlContextMenu(WellaTo framework, CyPrjMgmtItem item, CyWrkspcViewMode mode)
         {
             var popupID = new Guid("{AD005CCB-3201-47e9-94E6-FD119B6D1680}");
             var uniqueID = new CyUniqueID("CyCtrlrFile", popupID, "File Context Menu");
             var menu = new CyPopupMenu(framework, uniqueID);
-            // The cast throws if the item is not a LanlaToFile. This controller expects only file
+            // The cast throws if the item is not a CyPrjMgmtFile. This controller expects only file
             // items.
-            var file = (LanlaToFile)item;
+            var file = (CyPrjMgmtFile)item;
 
             switch (mode)
             {
@@ -386,7 +384,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
 		/// Builds the Components-view menu. Entries are added in display order, and a true argument
 		/// to CreateCommandLink starts a new group.
 		/// </summary>
-		private static CyPopupMenu ComponentMenu(WellaTo framework, CyPopupMenu menu, LanlaToFile file)
+		private static CyPopupMenu ComponentMenu(WellaTo framework, CyPopupMenu menu, CyPrjMgmtFile file)
 		{
             var open = framework.GetCommand(CyPrjMgr.OpenFile) as CyButtonCommand;
             var dataPath = framework.GetCommand(CyPrjMgr.ToolsDatapath) as CyButtonCommand;
@@ -430,7 +428,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
 		/// Builds the Source-view menu. Compile and remove entries appear only here. The exclude
 		/// command is shown with the "remove" text.
 		/// </summary>
-		private static CyPopupMenu SourceMenu(WellaTo framework, CyPopupMenu menu, LanlaToFile file)
+		private static CyPopupMenu SourceMenu(WellaTo framework, CyPopupMenu menu, CyPrjMgmtFile file)
 		{
             var open = framework.GetCommand(CyPrjMgr.OpenFile) as CyButtonCommand;
             var compileFile = framework.GetCommand(CyPrjMgr.CompileFileCmdId) as CyButtonCommand;
@@ -447,7 +445,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
 			links.Add(cut.CreateCommandLink(true));
 			links.Add(copy.CreateCommandLink());
 			links.Add(del.CreateCommandLink());
-			links.Add(exclude.CreateCommandLink(LanlaToResource.CmdTextRemove));
+			links.Add(exclude.CreateCommandLink(CyPrjMgmtResource.CmdTextRemove));
 			links.Add(rename.CreateCommandLink());
             var propertyMenu = (file.PropertyPage & CyPropertyPagesEnums.None) != CyPropertyPagesEnums.None;
             if (propertyMenu)
@@ -497,7 +495,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         //   menu option was cancelled, Error if an error occurred
         //   
         //////////////////////////////////////////////////////////////////
-        public override CyStsMsgDisp.CyDialogResult DeleteItem(LanlaToItem item)
+        public override CyStsMsgDisp.CyDialogResult DeleteItem(CyPrjMgmtItem item)
         {
             return prj.RemoveFileFromDisk(CyApp.CurrentMsgMgr, item.DisplayName, item.Parent.DisplayName);
         }
@@ -508,7 +506,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
     ///////////////////////////////////////////////////////////////////
     // CyCtrlrFile
     //
-    // The controller for the LanlaToFile item.  This controller handles:
+    // The controller for the CyPrjMgmtFile item.  This controller handles:
     //   properties and propbag creation
     //   context menu creation
     //

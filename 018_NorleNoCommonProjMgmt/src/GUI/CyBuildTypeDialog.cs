@@ -14,11 +14,11 @@ namespace NorleNo.Common.ProjMgmt.GUI
         private const int CanonicalNameColumn = 1;
         private const int BuildTypeColumn = 2;
 
-        public CyBuildTypeDialog(IEnumerable<LanlaToFile> files)
+        public CyBuildTypeDialog(IEnumerable<CyPrjMgmtFile> files)
         {
             InitializeComponent();
             AddHelp("build/Build_Types.htm");
-            Text = LanlaToResource.BuildTypeDialogText;
+            Text = CyPrjMgmtResource.BuildTypeDialogText;
 
             // Build types are copied to an array so every row's combo cell can take the same item
             // set.
@@ -28,7 +28,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             ((DataGridViewComboBoxColumn) m_dataGridView.Columns[BuildTypeColumn]).ValueMember = "Name";
             ((DataGridViewComboBoxColumn) m_dataGridView.Columns[BuildTypeColumn]).DisplayMember = "Name";
 
-            foreach (LanlaToFile file in files)
+            foreach (CyPrjMgmtFile file in files)
             {
                 int rowNumber = m_dataGridView.Rows.Add();
                 // The file object itself is stored in the cell so OnFormClosed can write the
@@ -51,7 +51,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         {
             for (int i = 0; i < m_dataGridView.RowCount; i++)
             {
-                ((LanlaToFile) m_dataGridView[FileNameColumn, i].Value).BuildType =
+                ((CyPrjMgmtFile) m_dataGridView[FileNameColumn, i].Value).BuildType =
                     CyBuildTypeMgr.GetBuildType((String) m_dataGridView[BuildTypeColumn, i].Value.ToString ());
             }
 

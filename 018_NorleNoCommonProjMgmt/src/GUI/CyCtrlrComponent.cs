@@ -8,7 +8,6 @@ using ICSharpCode.SharpZipLib.Zip;
 using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.Library;
-using NorleNo.Common.Library;
 using NorleNo.Framework;
 using NorleNo.Framework.Commands;
 
@@ -51,7 +50,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         //   True if the file can be nested into the given item, False otherwise
         //
         //////////////////////////////////////////////////////////////////
-        public override bool CanAdopt(LanlaToItem parentItem, string filename)
+        public override bool CanAdopt(CyPrjMgmtItem parentItem, string filename)
         {
             // Any file path is accepted into a component. Type limits are left to the dialog
             // filters.
@@ -74,16 +73,16 @@ namespace NorleNo.Common.ProjMgmt.GUI
         // *ASSUMES* the nesting item is a file within the hierarchy
         // 
         //////////////////////////////////////////////////////////////////
-        public override bool CanAdopt(LanlaToItem destinationItem, LanlaToItem movingItem)
+        public override bool CanAdopt(CyPrjMgmtItem destinationItem, CyPrjMgmtItem movingItem)
         {
             // check api folders don't nest other components
-            if (movingItem.Parent is LanlaToPhyFolder && CyBasic.StringEqual(movingItem.Parent.DisplayName, LanlaToResource.Api))
+            if (movingItem.Parent is CyPrjMgmtPhyFolder && CyBasic.StringEqual(movingItem.Parent.DisplayName, CyPrjMgmtResource.Api))
             {
                 return false;
             }
 
             // Files under the customizer folder are pinned the same way.
-            if (movingItem.Parent is LanlaToPhyFolder && CyBasic.StringEqual(movingItem.Parent.DisplayName, LanlaToResource.CustomizerFolderName))
+            if (movingItem.Parent is CyPrjMgmtPhyFolder && CyBasic.StringEqual(movingItem.Parent.DisplayName, CyPrjMgmtResource.CustomizerFolderName))
             {
                 return false;
             }
@@ -142,11 +141,11 @@ namespace NorleNo.Common.ProjMgmt.GUI
         //   The treeNode that information will be stored in for this mode
         //
         //////////////////////////////////////////////////////////////////
-        public override LanlaToTreeNode CreateNode(LanlaToItem item, CyWrkspcViewMode mode, Font baseFont)
+        public override CyPrjMgmtTreeNode CreateNode(CyPrjMgmtItem item, CyWrkspcViewMode mode, Font baseFont)
         {
             var node = new CyTreeComponentNode(item);
 
-            var project = item.Parent as LanlaToProjectPrivoNoExe;
+            var project = item.Parent as CyPrjMgmtProjectPrivoNoExe;
 
             // Only the project's top component is drawn bold. Other components, and components not
             // directly under an executable project, keep the base font.
@@ -174,7 +173,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         //   The context menu to show the user
         //
         //////////////////////////////////////////////////////////////////
-        public override CyPopupMenu GetCtrlContextMenu(WellaTo framework, LanlaToItem item, CyWrkspcViewMode mode)
+        public override CyPopupMenu GetCtrlContextMenu(WellaTo framework, CyPrjMgmtItem item, CyWrkspcViewMode mode)
         {
             var popupID = new Guid("{0BC1E136-411C-4222-8EE0-E1C3F0D8349B}");
             var uniqueID = new CyUniqueID("CyCtrlrComponent", popupID, "Component Context Menu");
@@ -209,8 +208,8 @@ namespace NorleNo.Common.ProjMgmt.GUI
             CyButtonCommand paste = framework.GetCommand(CyCommandIDs.EditPaste) as CyButtonCommand;
             CyButtonCommand del = framework.GetCommand(CyCommandIDs.EditDelete) as CyButtonCommand;
             CyButtonCommand rename = framework.GetCommand(CyPrjMgr.RenameId) as CyButtonCommand;
-            CyButtonCommand add = CyButtonCommand.Obtain(framework, CyPrjMgr.AddNewComponentItemId, LanlaToResource.CmdTextAddBlockItem);
-            CyPopupButtonCommand export = CyPopupButtonCommand.Obtain(framework, CyPrjMgr.ExportComponentCmdId, LanlaToResource.CmdComponentExport);
+            CyButtonCommand add = CyButtonCommand.Obtain(framework, CyPrjMgr.AddNewComponentItemId, CyPrjMgmtResource.CmdTextAddBlockItem);
+            CyPopupButtonCommand export = CyPopupButtonCommand.Obtain(framework, CyPrjMgr.ExportComponentCmdId, CyPrjMgmtResource.CmdComponentExport);
 
             // The order here is the display order. A true argument starts a new group before that
             // entry.
@@ -251,7 +250,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         }
 
         //////////////////////////////////////////////////////////////////
-        // DeleteItem(LanlaToItem item)
+        // DeleteItem(CyPrjMgmtItem item)
         //
         // Closes and then deletes the selected item on disk.
         //
@@ -266,7 +265,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         //   menu option was cancelled, Error if an error occurred
         //   
         //////////////////////////////////////////////////////////////////
-        public override CyStsMsgDisp.CyDialogResult DeleteItem(LanlaToItem item)
+        public override CyStsMsgDisp.CyDialogResult DeleteItem(CyPrjMgmtItem item)
         {
             return prj.RemoveFolderFromDisk(CyApp.CurrentMsgMgr, item.DisplayName, item.Parent.DisplayName);
         }

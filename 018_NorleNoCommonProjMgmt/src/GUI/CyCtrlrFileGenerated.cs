@@ -26,7 +26,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         }
         private const String CONTROLLER = "1112820A-B3FF-4240-84B5-A5E8D4FC8380";
 
-        public override CyPropBag GetPropBag(LanlaToItem item, CyWrkspcViewMode mode)
+        public override CyPropBag GetPropBag(CyPrjMgmtItem item, CyWrkspcViewMode mode)
         {
             CyPropBag cpb = base.GetPropBag(item, mode);
             // Both the displayed and the exported property bags are locked, so neither path lets
@@ -35,7 +35,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             return cpb;
         }
 
-        public override CyPropBag ExportPropBag(LanlaToItem item, CyWrkspcViewMode mode)
+        public override CyPropBag ExportPropBag(CyPrjMgmtItem item, CyWrkspcViewMode mode)
         {
             CyPropBag cpb = base.ExportPropBag(item, mode);
             MakeNameFileTypeDescReadonly(cpb);
@@ -48,15 +48,15 @@ namespace NorleNo.Common.ProjMgmt.GUI
             {
                 // Matched on the insensitive name, so the check does not depend on the
                 // descriptor's display casing.
-                if (CyBasic.StringEqual(descriptor.InsensitiveName, LanlaToResource.Name) ||
-                    CyBasic.StringEqual(descriptor.InsensitiveName, LanlaToResource.FileType))
+                if (CyBasic.StringEqual(descriptor.InsensitiveName, CyPrjMgmtResource.Name) ||
+                    CyBasic.StringEqual(descriptor.InsensitiveName, CyPrjMgmtResource.FileType))
                 {
                     descriptor.SetReadOnly(true);
                 }
             }
         }
 
-        public override bool CanBeRenamedTo(LanlaToItem item, string newName, out string msg)
+        public override bool CanBeRenamedTo(CyPrjMgmtItem item, string newName, out string msg)
         {
             // Rename is refused with no message text, unlike the restricted-name controller, which
             // gives a reason.
@@ -64,7 +64,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             return false;
         }
 
-        public override NorleNo.Framework.CyPopupMenu GetCtrlContextMenu(NorleNo.Framework.WellaTo framework, LanlaToItem item, CyWrkspcViewMode mode)
+        public override NorleNo.Framework.CyPopupMenu GetCtrlContextMenu(NorleNo.Framework.WellaTo framework, CyPrjMgmtItem item, CyWrkspcViewMode mode)
         {
             // A constant GUID gives this menu the same identity on every call.
             Guid guid = new Guid("{308C2012-BFE2-4368-91D1-E91683F762F6}");

@@ -24,19 +24,19 @@ namespace NorleNo.Common.ProjMgmt.GUI
         #endregion
 
         #region Public Interface
-        public override bool CanAdopt(LanlaToItem destinationItem, LanlaToItem movingItem)
+        public override bool CanAdopt(CyPrjMgmtItem destinationItem, CyPrjMgmtItem movingItem)
         {
             // No item may be moved under a generated folder.
             return false;
         }
 
-        public override bool CanAdopt(LanlaToItem parentItem, String filename)
+        public override bool CanAdopt(CyPrjMgmtItem parentItem, String filename)
         {
             // No file may be added to a generated folder by name.
             return false;
         }
 
-        public override bool CanBeRenamedTo(LanlaToItem item, String newName, out String msg)
+        public override bool CanBeRenamedTo(CyPrjMgmtItem item, String newName, out String msg)
         {
             // The rename is refused with an empty message.
             msg = String.Empty;
@@ -46,9 +46,9 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// <summary>
         /// create a folder treenode for the item
         /// </summary>
-        public override LanlaToTreeNode CreateNode(LanlaToItem item, CyWrkspcViewMode mode, Font baseFont)
+        public override CyPrjMgmtTreeNode CreateNode(CyPrjMgmtItem item, CyWrkspcViewMode mode, Font baseFont)
         {
-            LanlaToTreeNode treeNode = new CyTreeFolderNode(item);
+            CyPrjMgmtTreeNode treeNode = new CyTreeFolderNode(item);
             return treeNode;
         }
 
@@ -56,7 +56,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// get a context menu
         /// </summary>
         /// <returns>Newly constructed ContextMenu that needs to be destroyed by the caller</returns>
-        public override CyPopupMenu GetCtrlContextMenu(WellaTo framework, LanlaToItem item, CyWrkspcViewMode mode)
+        public override CyPopupMenu GetCtrlContextMenu(WellaTo framework, CyPrjMgmtItem item, CyWrkspcViewMode mode)
         {
             // A fixed GUID gives this popup the same ID on every call.
             Guid guid = new Guid("{1046AA6E-5D9F-4aa1-A991-B2136E60FBA4}");
@@ -87,11 +87,11 @@ namespace NorleNo.Common.ProjMgmt.GUI
             return false;
         }
 
-        public override CyStsMsgDisp.CyDialogResult DeleteItem(LanlaToItem item)
+        public override CyStsMsgDisp.CyDialogResult DeleteItem(CyPrjMgmtItem item)
         {
             // Asks the user before removing the folder from disk; the item must have a parent,
             // whose name is shown in the prompt.
-            return ProjectMessages.RemoveFolderFromDisk(CyApp.CurrentMsgMgr, item.DisplayName, item.Parent.DisplayName);
+            return prj.RemoveFolderFromDisk(CyApp.CurrentMsgMgr, item.DisplayName, item.Parent.DisplayName);
         }
 
         #endregion

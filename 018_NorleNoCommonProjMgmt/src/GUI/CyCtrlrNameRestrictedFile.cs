@@ -34,13 +34,13 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// </summary>
         public class CyDwrTreeNode : CyTreeFileNode, ICyRfrReceivingClient
         {
-            private readonly LanlaToProjectPrivoNoExe m_proj;
-            public CyDwrTreeNode(LanlaToItem item)
+            private readonly CyPrjMgmtProjectPrivoNoExe m_proj;
+            public CyDwrTreeNode(CyPrjMgmtItem item)
                 :base(item)
             {
-                // The cast throws if the item's project is not a LanlaToProjectPrivoNoExe, so this
+                // The cast throws if the item's project is not a CyPrjMgmtProjectPrivoNoExe, so this
                 // node is only valid for such projects.
-                m_proj = (LanlaToProjectPrivoNoExe)item.Project;
+                m_proj = (CyPrjMgmtProjectPrivoNoExe)item.Project;
                 SetupTabNodes();
                 // Registering here means Dispose must unregister, or the refresh manager keeps a
                 // reference to a dead node.
@@ -58,7 +58,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             internal override string DisplayName
             {
                 get{
-                    LanlaToItem item = (LanlaToItem)Tag;
+                    CyPrjMgmtItem item = (CyPrjMgmtItem)Tag;
                     return string.Format("Design Wide Resources ({0})",item.DisplayName);
                 }
             }
@@ -76,7 +76,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 }
             }
 
-            internal override void Refresh(LanlaToTreeView parent)
+            internal override void Refresh(CyPrjMgmtTreeView parent)
             {
                 base.Refresh(parent);
                 // The foreach casts every child to CyDwrTabTreeNode, which holds only while
@@ -127,7 +127,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// Child node for one resource-editor tab; the node text is the tab name and is also used
         /// to navigate to that tab.
         /// </summary>
-        public class CyDwrTabTreeNode : LanlaToTreeNode
+        public class CyDwrTabTreeNode : CyPrjMgmtTreeNode
         {
             private readonly CyDWRMgr m_dwrMgr;
             private readonly Image m_img;
@@ -168,13 +168,13 @@ namespace NorleNo.Common.ProjMgmt.GUI
             }
         }
 
-        public override bool CanBeRenamedTo(LanlaToItem item, string newName, out string msg)
+        public override bool CanBeRenamedTo(CyPrjMgmtItem item, string newName, out string msg)
         {
             msg = "Restricted name file. Cannot be renamed";
             return false;
         }
 
-        public override NorleNo.Framework.CyPopupMenu GetCtrlContextMenu(NorleNo.Framework.WellaTo framework, LanlaToItem item, CyWrkspcViewMode mode)
+        public override NorleNo.Framework.CyPopupMenu GetCtrlContextMenu(NorleNo.Framework.WellaTo framework, CyPrjMgmtItem item, CyWrkspcViewMode mode)
         {
             NorleNo.Framework.CyButtonCommand rename = framework.GetCommand(CyPrjMgr.RenameId) as NorleNo.Framework.CyButtonCommand;
             NorleNo.Framework.CyButtonCommand buildSettings = framework.GetCommand(CyPrjMgr.BuildSettingsContextMenuId) as NorleNo.Framework.CyButtonCommand;
@@ -220,7 +220,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             return CtrlPopupMenuCommands;
         }
 
-        public override LanlaToTreeNode CreateNode(LanlaToItem item, CyWrkspcViewMode mode, System.Drawing.Font baseFont)
+        public override CyPrjMgmtTreeNode CreateNode(CyPrjMgmtItem item, CyWrkspcViewMode mode, System.Drawing.Font baseFont)
         {
             // Only files ending in ".cydwr" get the tabbed node; the check is case-sensitive, so
             // other casings fall back to the plain file node.

@@ -26,13 +26,13 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// </summary>
         private const string GENERATE_DESC_FILES_INSEN_NAME = "GenerateDescFiles";
         /// <summary>
-        /// The item must be a LanlaToProject. The cast uses "as", so any other item type reaches
+        /// The item must be a CyPrjMgmtProject. The cast uses "as", so any other item type reaches
         /// PopulatePropBag as null and fails on the first member access.
         /// </summary>
-        public override CyPropBag GetPropBag(LanlaToItem item, CyWrkspcViewMode mode)
+        public override CyPropBag GetPropBag(CyPrjMgmtItem item, CyWrkspcViewMode mode)
         {
             CyPropBag propertyBag = base.GetPropBag(item, mode);
-            PopulatePropBag(propertyBag, item as LanlaToProject);
+            PopulatePropBag(propertyBag, item as CyPrjMgmtProject);
             
             return propertyBag;
         }
@@ -41,10 +41,10 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// Export fills the same four project properties as GetPropBag, so exported and displayed
         /// bags stay alike.
         /// </summary>
-        public override CyPropBag ExportPropBag(LanlaToItem item, CyWrkspcViewMode mode)
+        public override CyPropBag ExportPropBag(CyPrjMgmtItem item, CyWrkspcViewMode mode)
         {
             CyPropBag propertyBag = base.ExportPropBag(item, mode);
-            PopulatePropBag(propertyBag, item as LanlaToProject);
+            PopulatePropBag(propertyBag, item as CyPrjMgmtProject);
            
             return propertyBag;
         }
@@ -54,38 +54,38 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// all on the general page. Name and FullPath are built with the final argument set to
         /// true, and the dependencies entry is forced read-only.
         /// </summary>
-        private static void PopulatePropBag(CyPropBag bag, LanlaToProject project)
+        private static void PopulatePropBag(CyPropBag bag, CyPrjMgmtProject project)
         {
-            CyPropDescriptor  nameDesc = new CyPropDescriptor(LanlaToResource.Name,
+            CyPropDescriptor  nameDesc = new CyPropDescriptor(CyPrjMgmtResource.Name,
                                                 project.DisplayName,
-                                                LanlaToResource.NameDesc,
-                                                LanlaToResource.GeneralPageName,
-                                                LanlaToResource.Name, true);
+                                                CyPrjMgmtResource.NameDesc,
+                                                CyPrjMgmtResource.GeneralPageName,
+                                                CyPrjMgmtResource.Name, true);
             bag.AddProp(nameDesc);
 
-            CyPropDescriptor pathDesc = new CyPropDescriptor(LanlaToResource.FullPath,
+            CyPropDescriptor pathDesc = new CyPropDescriptor(CyPrjMgmtResource.FullPath,
                                                 project.VirtualName,
-                                                LanlaToResource.FullPathDesc,
-                                                LanlaToResource.GeneralPageName,
-                                                LanlaToResource.FullPath, true);
+                                                CyPrjMgmtResource.FullPathDesc,
+                                                CyPrjMgmtResource.GeneralPageName,
+                                                CyPrjMgmtResource.FullPath, true);
             bag.AddProp(pathDesc);
 
             // The dependencies value itself is an empty string. Its content is shown and edited
             // only through the dialog editor bound to this project, and the converter keeps the
             // grid text empty.
             CyPropDescriptor depsDesc =
-                new CyDepsPropDesc(typeof(CyDependenciesDialog), LanlaToResource.ProjectDeps, string.Empty,
-                    LanlaToResource.ProjectDepsDesc, LanlaToResource.GeneralPageName,
+                new CyDepsPropDesc(typeof(CyDependenciesDialog), CyPrjMgmtResource.ProjectDeps, string.Empty,
+                    CyPrjMgmtResource.ProjectDepsDesc, CyPrjMgmtResource.GeneralPageName,
                                         new CyProjDepDialogEditor(project),  new CyEmptyStringTypeConverter(), 
-                                        LanlaToResource.ProjectDeps);
+                                        CyPrjMgmtResource.ProjectDeps);
             depsDesc.SetReadOnly(true);
             bag.AddProp(depsDesc);
 
             // The descriptor is created with false as its default value. The line below then
             // overwrites it with the project's current setting.
             CyPropDescriptor descFilesDesc =
-                new CyPropDescriptor(LanlaToResource.GenerateDescFilesPropName, false,
-                    LanlaToResource.GenerateDescFilesDesc, LanlaToResource.GeneralPageName,
+                new CyPropDescriptor(CyPrjMgmtResource.GenerateDescFilesPropName, false,
+                    CyPrjMgmtResource.GenerateDescFilesDesc, CyPrjMgmtResource.GeneralPageName,
                     GENERATE_DESC_FILES_INSEN_NAME, false);
             descFilesDesc.SetValue(descFilesDesc, project.GenerateDescriptionFiles);
             bag.AddProp(descFilesDesc);
@@ -96,9 +96,9 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// GENERATE_DESC_FILES_INSEN_NAME. A different value type makes the unboxing cast throw.
         /// The project setting is applied before the base class imports the remaining properties.
         /// </summary>
-        public override void ImportPropBag(LanlaToItem item, CyPropBag bag)
+        public override void ImportPropBag(CyPrjMgmtItem item, CyPropBag bag)
         {
-            LanlaToProject project = (LanlaToProject)item;
+            CyPrjMgmtProject project = (CyPrjMgmtProject)item;
             bool genDescFiles = (bool)bag[GENERATE_DESC_FILES_INSEN_NAME].GetValue(null);
             project.SetGenerateDescriptionFiles(genDescFiles);
             
@@ -108,7 +108,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// <summary>
         /// Any filename may be added to a project; there is no extension or path filter here.
         /// </summary>
-        public override bool CanAdopt(LanlaToItem parentItem, string filename)
+        public override bool CanAdopt(CyPrjMgmtItem parentItem, string filename)
         {
             return true;
         }
@@ -119,9 +119,9 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// physical folder named Customizer may not be moved itself. Everything else falls through
         /// to the base rules.
         /// </summary>
-        public override bool CanAdopt(LanlaToItem destinationItem, LanlaToItem movingItem)
+        public override bool CanAdopt(CyPrjMgmtItem destinationItem, CyPrjMgmtItem movingItem)
         {
-            if (movingItem is LanlaToFile)
+            if (movingItem is CyPrjMgmtFile)
             {
                 // Get file extension
                 string ext = Path.GetExtension(movingItem.VirtualName);
@@ -134,18 +134,18 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 }
 
                 // Prevent manually moving files to the Api folder
-                if (movingItem.Parent is LanlaToPhyFolder && CyBasic.StringEqual(movingItem.Parent.DisplayName, LanlaToResource.Api))
+                if (movingItem.Parent is CyPrjMgmtPhyFolder && CyBasic.StringEqual(movingItem.Parent.DisplayName, CyPrjMgmtResource.Api))
                 {
                     return false;
                 }
 
                 // Prevent manually moving files to the Customizer folder
-                if (movingItem.Parent is LanlaToPhyFolder && CyBasic.StringEqual(movingItem.Parent.DisplayName, LanlaToResource.CustomizerFolderName))
+                if (movingItem.Parent is CyPrjMgmtPhyFolder && CyBasic.StringEqual(movingItem.Parent.DisplayName, CyPrjMgmtResource.CustomizerFolderName))
                 {
                     return false;
                 }
             }
-            else if (movingItem is LanlaToPhyFolder && CyBasic.StringEqual(movingItem.DisplayName, LanlaToResource.CustomizerFolderName) )
+            else if (movingItem is CyPrjMgmtPhyFolder && CyBasic.StringEqual(movingItem.DisplayName, CyPrjMgmtResource.CustomizerFolderName) )
             {
                 return false;
             }
@@ -166,10 +166,10 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 // a "project files" entry for .cydsn plus an "all files" entry.
                 Dictionary<string, IEnumerable<string>> filter = new Dictionary<string, IEnumerable<string>>();
                 IEnumerable<string> extensions = CyPrjMgr.GetAppPlugin().RegisteredExtensions;
-                filter.Add(LanlaToResource.ProjectFiles, extensions);
+                filter.Add(CyPrjMgmtResource.ProjectFiles, extensions);
                 List<string> all = new List<string>();
                 all.Add(".*");
-                filter.Add(LanlaToResource.AllFiles, all);
+                filter.Add(CyPrjMgmtResource.AllFiles, all);
                 string result = CyBasic.CreateFilter(filter);
                 return result;
             }
@@ -184,15 +184,15 @@ namespace NorleNo.Common.ProjMgmt.GUI
         }
 
         /// <summary>
-        /// The item must be a LanlaToProject with a parent workspace, or the lookups below throw.
+        /// The item must be a CyPrjMgmtProject with a parent workspace, or the lookups below throw.
         /// Only the workspace's current project gets a bold font; a new Font is built from baseFont
         /// on each call.
         /// </summary>
-        public override LanlaToTreeNode CreateNode(LanlaToItem item, CyWrkspcViewMode mode, Font baseFont)
+        public override CyPrjMgmtTreeNode CreateNode(CyPrjMgmtItem item, CyWrkspcViewMode mode, Font baseFont)
         {
-            LanlaToTreeNode node = CreateNode(item);
-            LanlaToProject project = item as LanlaToProject;
-            LanlaToWrkspc wrkspace = project.ParentWrkspc;
+            CyPrjMgmtTreeNode node = CreateNode(item);
+            CyPrjMgmtProject project = item as CyPrjMgmtProject;
+            CyPrjMgmtWrkspc wrkspace = project.ParentWrkspc;
             if (wrkspace.CurrentProject == project)
             {
                 node.NodeFont = new Font(baseFont, FontStyle.Bold);
@@ -204,12 +204,12 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// Overridable so subclasses can return their own node type; the font handling above still
         /// applies.
         /// </summary>
-        protected virtual LanlaToTreeNode CreateNode(LanlaToItem item)
+        protected virtual CyPrjMgmtTreeNode CreateNode(CyPrjMgmtItem item)
         {
             return new CyTreeProjectNode(item);
         }
 
-        public override CyPopupMenu GetCtrlContextMenu(WellaTo framework, LanlaToItem item, 
+        public override CyPopupMenu GetCtrlContextMenu(WellaTo framework, CyPrjMgmtItem item, 
             CyWrkspcViewMode mode)
         {
             // A fixed GUID gives every project context menu the same identity.
@@ -244,7 +244,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// <param name="menu"></param>
         /// <param name="item"></param>
         /// <returns></returns>
-        private static CyPopupMenu ComponentMenu(WellaTo framework, CyPopupMenu menu, LanlaToItem item)
+        private static CyPopupMenu ComponentMenu(WellaTo framework, CyPopupMenu menu, CyPrjMgmtItem item)
         {
             CyButtonCommand buildCmd = framework.GetCommand(CyPrjMgr.BuildPrjContextCmdId) as CyButtonCommand;
             CyButtonCommand rebuildCmd = framework.GetCommand(CyPrjMgr.RebuildPrjContextCmdId) as CyButtonCommand;
@@ -255,7 +255,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             CyExcludeButtonCommand excludeCmd = framework.GetCommand(CyPrjMgr.ExcludeId) as CyExcludeButtonCommand;
             CyButtonCommand renameCmd = framework.GetCommand(CyPrjMgr.RenameId) as CyButtonCommand;
             CyButtonCommand addComponentCmd = CyButtonCommand.Obtain(framework, CyPrjMgr.LaunchCtxCutCmdId,
-                LanlaToResource.CmdTextComponentUpdateTool);
+                CyPrjMgmtResource.CmdTextComponentUpdateTool);
             CyButtonCommand unLoadPrjCmd = framework.GetCommand(CyPrjMgr.UnLoadPrjId) as CyButtonCommand;
 
             CyButtonCommand buildSettingsCmd = framework.GetCommand(CyPrjMgr.BuildSettingsContextMenuId) as CyButtonCommand;
@@ -265,13 +265,13 @@ namespace NorleNo.Common.ProjMgmt.GUI
             CyButtonCommand archiveProjCmd = framework.GetCommand(CyPrjMgr.ArchiveProjectId) as CyButtonCommand;
 
             BarCommandLink buildlink = buildCmd.CreateCommandLink(true);
-            buildlink.Text = string.Format(LanlaToResource.CmdTextBuildPrj, item.DisplayName);
+            buildlink.Text = string.Format(CyPrjMgmtResource.CmdTextBuildPrj, item.DisplayName);
 
             BarCommandLink rebuildlink = rebuildCmd.CreateCommandLink();
-            rebuildlink.Text = string.Format(LanlaToResource.CmdTextRebuildPrj, item.DisplayName);
+            rebuildlink.Text = string.Format(CyPrjMgmtResource.CmdTextRebuildPrj, item.DisplayName);
 
             BarCommandLink cleanlink = cleanCmd.CreateCommandLink();
-            cleanlink.Text = string.Format(LanlaToResource.CmdTextCleanPrj, item.DisplayName);
+            cleanlink.Text = string.Format(CyPrjMgmtResource.CmdTextCleanPrj, item.DisplayName);
 
             // The array order is the on-screen order of the menu entries.
             menu.CommandLinks.AddRange(new[]
@@ -284,7 +284,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                                                   copyCmd.CreateCommandLink(true), 
                                                   pasteCmd.CreateCommandLink(), 
                                                   ((CyButtonCommand)framework.GetCommand(CyCommandIDs.FileSaveAs)).CreateCommandLink(),
-                                                  excludeCmd.CreateCommandLink(LanlaToResource.CmdTextRemove), 
+                                                  excludeCmd.CreateCommandLink(CyPrjMgmtResource.CmdTextRemove), 
                                                   renameCmd.CreateCommandLink(), 
                                                   unLoadPrjCmd.CreateCommandLink(true),
                                                   depsCmd.CreateCommandLink(true),
@@ -304,7 +304,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// <param name="menu"></param>
         /// <param name="item"></param>
         /// <returns></returns>
-        private CyPopupMenu SourceMenu(WellaTo framework, CyPopupMenu menu, LanlaToItem item)
+        private CyPopupMenu SourceMenu(WellaTo framework, CyPopupMenu menu, CyPrjMgmtItem item)
         {
             CyButtonCommand buildCmd = framework.GetCommand(CyPrjMgr.BuildPrjContextCmdId) as CyButtonCommand;
             CyButtonCommand rebuildCmd = framework.GetCommand(CyPrjMgr.RebuildPrjContextCmdId) as CyButtonCommand;
@@ -315,7 +315,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             CyExcludeButtonCommand excludeCmd = framework.GetCommand(CyPrjMgr.ExcludeId) as CyExcludeButtonCommand;
             CyButtonCommand renameCmd = framework.GetCommand(CyPrjMgr.RenameId) as CyButtonCommand;
             CyButtonCommand addComponentCmd = CyButtonCommand.Obtain(framework, CyPrjMgr.LaunchCtxCutCmdId, 
-                                                LanlaToResource.CmdTextComponentUpdateTool);
+                                                CyPrjMgmtResource.CmdTextComponentUpdateTool);
             CyButtonCommand unLoadPrjCmd = framework.GetCommand(CyPrjMgr.UnLoadPrjId) as CyButtonCommand;
 
             CyButtonCommand buildSettingsCmd = framework.GetCommand(CyPrjMgr.BuildSettingsContextMenuId) as CyButtonCommand;
@@ -344,20 +344,20 @@ namespace NorleNo.Common.ProjMgmt.GUI
             addMenu.BeginAGroup = true;
 
             BarCommandLink buildlink = buildCmd.CreateCommandLink(true);
-            buildlink.Text = string.Format(LanlaToResource.CmdTextBuildPrj, item.DisplayName);
+            buildlink.Text = string.Format(CyPrjMgmtResource.CmdTextBuildPrj, item.DisplayName);
 
             BarCommandLink rebuildlink = rebuildCmd.CreateCommandLink();
-            rebuildlink.Text = string.Format(LanlaToResource.CmdTextRebuildPrj, item.DisplayName);
+            rebuildlink.Text = string.Format(CyPrjMgmtResource.CmdTextRebuildPrj, item.DisplayName);
 
             BarCommandLink cleanlink = cleanCmd.CreateCommandLink();
-            cleanlink.Text = string.Format(LanlaToResource.CmdTextCleanPrj, item.DisplayName);
+            cleanlink.Text = string.Format(CyPrjMgmtResource.CmdTextCleanPrj, item.DisplayName);
             
 
             BarCommandLink ideExportLink = ideExportCmd.CreateCommandLink();
-            ideExportLink.Text = string.Format(LanlaToResource.CmdTextIdeExport, item.DisplayName);
+            ideExportLink.Text = string.Format(CyPrjMgmtResource.CmdTextIdeExport, item.DisplayName);
 
             BarCommandLink myTemplateLink = myTemplateCmd.CreateCommandLink();
-            myTemplateLink.Text = string.Format(LanlaToResource.CmdTextCopyToMyTemplates, item.DisplayName);
+            myTemplateLink.Text = string.Format(CyPrjMgmtResource.CmdTextCopyToMyTemplates, item.DisplayName);
 
             // The array order is the menu order. The set-as-active entry must stay in this list,
             // because the library controller removes it by command name.
@@ -372,7 +372,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                                                   copyCmd.CreateCommandLink(true), 
                                                   pasteCmd.CreateCommandLink(), 
                                                   ((CyButtonCommand)framework.GetCommand(CyCommandIDs.FileSaveAs)).CreateCommandLink(),
-                                                  excludeCmd.CreateCommandLink(LanlaToResource.CmdTextRemove), 
+                                                  excludeCmd.CreateCommandLink(CyPrjMgmtResource.CmdTextRemove), 
                                                   renameCmd.CreateCommandLink(), 
                                                   unLoadPrjCmd.CreateCommandLink(true),
                                                   depsCmd.CreateCommandLink(true),
@@ -399,7 +399,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// The project is deleted by its display name, with prompts going through the current
         /// message manager. The caller gets the dialog result.
         /// </summary>
-        public override CyStsMsgDisp.CyDialogResult DeleteItem(LanlaToItem item)
+        public override CyStsMsgDisp.CyDialogResult DeleteItem(CyPrjMgmtItem item)
         {
             return prj.DeleteProject(CyApp.CurrentMsgMgr, item.DisplayName);
         }

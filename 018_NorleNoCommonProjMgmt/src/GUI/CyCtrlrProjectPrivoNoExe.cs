@@ -2,13 +2,9 @@ using System;
 using NorleNo.Framework;
 using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Common.LayoutEngine;
 using NorleNo.Common.Base;
-using NorleNo.TextEditing.Interfaces;
-using NorleNo.Common.ProjMgmt.Actions;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Framework.GUI;
-using NorleNo.Common.ProjMgmt.GUI.Designer;
 using System.Diagnostics;
 
 namespace NorleNo.Common.ProjMgmt.GUI

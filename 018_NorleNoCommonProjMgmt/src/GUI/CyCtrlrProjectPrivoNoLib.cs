@@ -31,7 +31,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
 
         #endregion
 
-        public override CyPopupMenu GetCtrlContextMenu(WellaTo framework, LanlaToItem item, 
+        public override CyPopupMenu GetCtrlContextMenu(WellaTo framework, CyPrjMgmtItem item, 
             CyWrkspcViewMode mode)
         {
             CyPopupMenu menu = base.GetCtrlContextMenu(framework, item, mode);
@@ -40,7 +40,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             // except Output. Output discards the whole menu below anyway.
             if (mode != CyWrkspcViewMode.Output)
             {
-                CyButtonCommand activePrjCmd = CyButtonCommand.Obtain(framework, CyPrjMgr.SetAsActivePrjId, LanlaToResource.CmdTextSetAsActivePrj);
+                CyButtonCommand activePrjCmd = CyButtonCommand.Obtain(framework, CyPrjMgr.SetAsActivePrjId, CyPrjMgmtResource.CmdTextSetAsActivePrj);
                 // The entry is found by the command's full name. A missing entry gives a negative
                 // index and nothing is removed.
                 int index = menu.CommandLinks.IndexOf(activePrjCmd.CommandID.FullName, true);
@@ -72,10 +72,10 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// </summary>
         private static CyPopupMenu ComponentMenu(WellaTo framework, CyPopupMenu menu)
         {
-            CyButtonCommand addComponentCmd = CyButtonCommand.Obtain(framework, CyPrjMgr.AddNewComponentItemId, LanlaToResource.CmdTextAddBlockItem);
+            CyButtonCommand addComponentCmd = CyButtonCommand.Obtain(framework, CyPrjMgr.AddNewComponentItemId, CyPrjMgmtResource.CmdTextAddBlockItem);
             menu.CommandLinks.Insert(0, addComponentCmd.CreateCommandLink());
 
-            CyButtonCommand importComponentCmd = CyButtonCommand.Obtain(framework, CyPrjMgr.ImportComponentId, LanlaToResource.CmdTextImportBlock);
+            CyButtonCommand importComponentCmd = CyButtonCommand.Obtain(framework, CyPrjMgr.ImportComponentId, CyPrjMgmtResource.CmdTextImportBlock);
             menu.CommandLinks.Insert(1, importComponentCmd.CreateCommandLink());
 
             return menu;

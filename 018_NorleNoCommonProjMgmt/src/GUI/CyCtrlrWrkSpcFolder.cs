@@ -35,7 +35,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// Adding a file by name into a workspace folder is always allowed, whatever its name or
         /// extension.
         /// </summary>
-        public override bool CanAdopt(LanlaToItem parentItem, string filename)
+        public override bool CanAdopt(CyPrjMgmtItem parentItem, string filename)
         {
             return true;
         }
@@ -45,9 +45,9 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// workspace folder; any other file is refused before the base checks run. Items that are
         /// not files, such as folders or projects, go straight to the base rule.
         /// </summary>
-        public override bool CanAdopt(LanlaToItem destinationItem, LanlaToItem movingItem)
+        public override bool CanAdopt(CyPrjMgmtItem destinationItem, CyPrjMgmtItem movingItem)
         {
-            if (movingItem is LanlaToFile)
+            if (movingItem is CyPrjMgmtFile)
             {
                 string fileExt = System.IO.Path.GetExtension(movingItem.VirtualName);
 
@@ -70,8 +70,8 @@ namespace NorleNo.Common.ProjMgmt.GUI
             {
                 Dictionary<string, IEnumerable<string>> filtersText = new Dictionary<string, IEnumerable<string>>();
                 var selectionArray = CyPrjMgr.GetAppPlugin().RegisteredExtensions;
-                filtersText.Add(LanlaToResource.ProjectFiles, selectionArray);
-                filtersText.Add(LanlaToResource.AllFiles, new List<string> { ".*" });
+                filtersText.Add(CyPrjMgmtResource.ProjectFiles, selectionArray);
+                filtersText.Add(CyPrjMgmtResource.AllFiles, new List<string> { ".*" });
 
                 string filter = CyBasic.CreateFilter(filtersText);
                 return filter;
@@ -86,15 +86,15 @@ namespace NorleNo.Common.ProjMgmt.GUI
             get { return Filter; }
         }
 
-        public override LanlaToTreeNode CreateNode(LanlaToItem item, CyWrkspcViewMode mode, Font baseFont)
+        public override CyPrjMgmtTreeNode CreateNode(CyPrjMgmtItem item, CyWrkspcViewMode mode, Font baseFont)
         {
-            LanlaToTreeNode tn = new CyTreeFolderNode(item);
+            CyPrjMgmtTreeNode tn = new CyTreeFolderNode(item);
 
             return tn;
         }
 
         public override CyPopupMenu GetCtrlContextMenu(
-            WellaTo framework, LanlaToItem item, CyWrkspcViewMode mode)
+            WellaTo framework, CyPrjMgmtItem item, CyWrkspcViewMode mode)
         {
             CyUniqueID menuID = new CyUniqueID("workspace folder", new System.Guid("{AD005CCB-3201-47e9-94E6-FD119B6D1680}"),
                                                "workspace folder popup menu");
@@ -146,7 +146,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             menuAddLink.CommandLinks.AddRange(new ActiproSoftware.UIStudio.Bar.BarCommandLink[] {
                 addNewPrjCmd.CreateCommandLink(),
                 addExistingPrjCmd.CreateCommandLink(),
-                newFolderCmd.CreateCommandLink(true, LanlaToResource.CmdTextNewWrkspcFolder)
+                newFolderCmd.CreateCommandLink(true, CyPrjMgmtResource.CmdTextNewWrkspcFolder)
             });
 
             menu.CommandLinks.AddRange(new ActiproSoftware.UIStudio.Bar.BarCommandLink[] {
@@ -193,7 +193,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 addExistingPrjCmd.CreateCommandLink(),
                 addNewItemCmd.CreateCommandLink(true),
                 addExistingItemCmd.CreateCommandLink(),
-                newFolderCmd.CreateCommandLink(true, LanlaToResource.CmdTextNewWrkspcFolder)
+                newFolderCmd.CreateCommandLink(true, CyPrjMgmtResource.CmdTextNewWrkspcFolder)
             });
 
             menu.CommandLinks.AddRange(new ActiproSoftware.UIStudio.Bar.BarCommandLink[] {
@@ -226,7 +226,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// returns is handed back unchanged.
         /// </summary>
         public override CyStsMsgDisp.CyDialogResult DeleteItem(
-            LanlaToItem item)
+            CyPrjMgmtItem item)
         {
             return prj.DeleteFolder(CyApp.CurrentMsgMgr, item.DisplayName);
         }

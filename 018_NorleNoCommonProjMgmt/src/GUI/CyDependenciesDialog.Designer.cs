@@ -18,8 +18,8 @@ namespace NorleNo.Common.ProjMgmt.GUI
             this.m_tabstrip = new ActiproSoftware.UIStudio.TabStrip.TabStrip();
             this.m_dependenciesPage = new ActiproSoftware.UIStudio.TabStrip.TabStripPage();
             this.tableLayoutPanel1 = new System.Windows.Forms.TableLayoutPanel();
-            this.m_systemDepsTable = new NorleNo.Common.ProjMgmt.GUI.LanlaToDependencyTable();
-            this.m_userDepsTable = new NorleNo.Common.ProjMgmt.GUI.LanlaToDependencyTable();
+            this.m_systemDepsTable = new NorleNo.Common.ProjMgmt.GUI.CyPrjMgmtDependencyTable();
+            this.m_userDepsTable = new NorleNo.Common.ProjMgmt.GUI.CyPrjMgmtDependencyTable();
             this.m_projectsComboBox = new System.Windows.Forms.ComboBox();
             this.m_projectsLabel = new System.Windows.Forms.Label();
             this.m_buildOrderPage = new ActiproSoftware.UIStudio.TabStrip.TabStripPage();
@@ -235,8 +235,8 @@ namespace NorleNo.Common.ProjMgmt.GUI
         private System.Windows.Forms.ListBox m_buildOrderListBox;
         private System.Windows.Forms.Label m_buildLabel;
         private System.Windows.Forms.Panel panel1;
-        private LanlaToDependencyTable m_userDepsTable;
-        private LanlaToDependencyTable m_systemDepsTable;
+        private CyPrjMgmtDependencyTable m_userDepsTable;
+        private CyPrjMgmtDependencyTable m_systemDepsTable;
         private System.Windows.Forms.ComboBox m_projectsComboBox;
         private System.Windows.Forms.Label m_projectsLabel;
         private System.Windows.Forms.TableLayoutPanel tableLayoutPanel1;

@@ -19,12 +19,12 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// </summary>
         readonly Guid m_guid = new Guid("{6C335137-FA19-46ce-BC2D-2FBEB6D5F2A2}");
         CyDependenciesCustomData m_customData;
-        LanlaToWrkspc m_workspace;
-        LanlaToPrjFactory m_fac;
+        CyPrjMgmtWrkspc m_workspace;
+        CyPrjMgmtPrjFactory m_fac;
         CyProjectDependencyMap m_codeDependencies;
         CyProjectDependencyMap m_componentDependencies;
 
-        LanlaToProject m_prevSelectedPrj;    // Used to store previously selected project and save its dependencies from tables
+        CyPrjMgmtProject m_prevSelectedPrj;    // Used to store previously selected project and save its dependencies from tables
 
         #endregion
 
@@ -33,7 +33,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// <summary>
         /// Creates a new CyDependenciesDialog object
         /// </summary>
-        public CyDependenciesDialog(LanlaToWrkspc currentWorkspace, LanlaToProject focusedProject)
+        public CyDependenciesDialog(CyPrjMgmtWrkspc currentWorkspace, CyPrjMgmtProject focusedProject)
         {
             InitializeComponent();
 
@@ -53,19 +53,19 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// <summary>
         /// Initializes members
         /// </summary>
-        void InitializeMembers(LanlaToWrkspc currentWorkspace)
+        void InitializeMembers(CyPrjMgmtWrkspc currentWorkspace)
         {
             m_workspace = currentWorkspace;
             // These are copies, so edits made in the dialog do not reach the workspace until OK
             // succeeds in OnFormClosing.
-            m_codeDependencies = m_workspace.GetDependencyMapCopy(LanlaToDependencyType.Code);
-            m_componentDependencies = m_workspace.GetDependencyMapCopy(LanlaToDependencyType.Component);
-            m_fac = LanlaToPrjFactory.GetAppPlugin();
+            m_codeDependencies = m_workspace.GetDependencyMapCopy(CyPrjMgmtDependencyType.Code);
+            m_componentDependencies = m_workspace.GetDependencyMapCopy(CyPrjMgmtDependencyType.Component);
+            m_fac = CyPrjMgmtPrjFactory.GetAppPlugin();
 
             m_customData = new CyDependenciesCustomData();
 
-            m_projectsLabel.Text = LanlaToResource.Projects;
-            this.Text = LanlaToResource.ProjectDeps;
+            m_projectsLabel.Text = CyPrjMgmtResource.Projects;
+            this.Text = CyPrjMgmtResource.ProjectDeps;
             // With this set, tab switches go through page validation before the selection changes.
             m_tabstrip.PageValidationEnabled = true;
         }
@@ -76,11 +76,11 @@ namespace NorleNo.Common.ProjMgmt.GUI
         void InitializeDependenciesTables()
         {
             // Initialize the user dependencies table
-            m_userDepsTable.Title = LanlaToResource.UserDeps;
+            m_userDepsTable.Title = CyPrjMgmtResource.UserDeps;
             m_userDepsTable.Editable = true;
 
             // Initialize the system dependencies table
-            m_systemDepsTable.Title = LanlaToResource.SystemDeps;
+            m_systemDepsTable.Title = CyPrjMgmtResource.SystemDeps;
             // The system table has no add or remove buttons. Its rows come only from the default
             // dependencies.
             m_systemDepsTable.ShowButtons = false;
@@ -102,9 +102,9 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// <summary>
         /// Defines project specific data.
         /// </summary>
-        void InitializeProjectData(LanlaToProject focusedProject)
+        void InitializeProjectData(CyPrjMgmtProject focusedProject)
         {
-            foreach (LanlaToProject project in m_workspace.AllProjects)
+            foreach (CyPrjMgmtProject project in m_workspace.AllProjects)
             {
                 m_projectsComboBox.Items.Add(project);
             }
@@ -140,10 +140,10 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// </summary>
         /// <param name="dependencySet">The set of the dependency (user or system)</param>
         /// <returns>An enumeration of dependency tags</returns>
-        IEnumerable<string> GetDependenciesFromTable(LanlaToDependencySet dependencySet, LanlaToDependencyType type)
+        IEnumerable<string> GetDependenciesFromTable(CyPrjMgmtDependencySet dependencySet, CyPrjMgmtDependencyType type)
         {
             // Any set other than System maps to the user table.
-            LanlaToDependencyTable depTable = dependencySet == LanlaToDependencySet.System ? m_systemDepsTable : m_userDepsTable;
+            CyPrjMgmtDependencyTable depTable = dependencySet == CyPrjMgmtDependencySet.System ? m_systemDepsTable : m_userDepsTable;
 
             return depTable.GetDependencies(type);
         }
@@ -179,7 +179,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// </summary>
         void m_systemDepsTable_DependenciesChanged(object sender, EventArgs e)
         {
-            LanlaToProject selectedProject = m_projectsComboBox.SelectedItem as LanlaToProject;
+            CyPrjMgmtProject selectedProject = m_projectsComboBox.SelectedItem as CyPrjMgmtProject;
 
             UpdateStoredDependencyDataFromTables(selectedProject);
         }
@@ -188,7 +188,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// </summary>
         void m_userDepsTable_DependenciesChanged(object sender, EventArgs e)
         {
-            LanlaToProject selectedProject = m_projectsComboBox.SelectedItem as LanlaToProject;
+            CyPrjMgmtProject selectedProject = m_projectsComboBox.SelectedItem as CyPrjMgmtProject;
 
             UpdateStoredDependencyDataFromTables(selectedProject);
         }
@@ -196,7 +196,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         {
             if (e.TabStripPage.Equals(m_buildOrderPage))
             {
-                LanlaToProject selectedProject = m_projectsComboBox.SelectedItem as LanlaToProject;
+                CyPrjMgmtProject selectedProject = m_projectsComboBox.SelectedItem as CyPrjMgmtProject;
                 // Pending table edits are flushed first, so the build order reflects what is
                 // currently shown.
                 UpdateStoredDependencyDataFromTables(selectedProject);
@@ -211,7 +211,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                     CyErr err;
                     // The full project identifiers are turned into short names just for display in
                     // the list box.
-                    string prjName = LanlaToPrjFactory.GetProjectShortName(project, out err);
+                    string prjName = CyPrjMgmtPrjFactory.GetProjectShortName(project, out err);
                     buildOrderProjects.Add(prjName);
                 }
 
@@ -224,7 +224,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             this.UpdateGUIBasedOnSelectedProject();
             // This is recorded after the GUI update, so that the next selection change saves this
             // project's table state first.
-            m_prevSelectedPrj = m_projectsComboBox.SelectedItem as LanlaToProject;
+            m_prevSelectedPrj = m_projectsComboBox.SelectedItem as CyPrjMgmtProject;
         }
         void m_dependenciesPage_Enter(object sender, EventArgs e)
         {
@@ -257,7 +257,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             // maps for the wrong project.
             m_systemDepsTable.DependenciesChanged -= m_systemDepsTable_DependenciesChanged;
 
-            LanlaToProject selectedProject = m_projectsComboBox.SelectedItem as LanlaToProject;
+            CyPrjMgmtProject selectedProject = m_projectsComboBox.SelectedItem as CyPrjMgmtProject;
 
             // Save dependencies of previously selected project 
             if (m_prevSelectedPrj != null)
@@ -284,17 +284,17 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// Initializes the System Dependencies table for a given project
         /// </summary>
         /// <param name="selectedProject">The project to set the table's values to</param>
-        void InitSystemDepsTable(LanlaToProject selectedProject)
+        void InitSystemDepsTable(CyPrjMgmtProject selectedProject)
         {
             IEnumerable<string> systemDepTags =
                 CyPrjMgr.GetDefaultDependencies(
                 selectedProject.VirtualName,
-                LanlaToDependencySet.System,
-                LanlaToDependencyTypeFlags.All);
+                CyPrjMgmtDependencySet.System,
+                CyPrjMgmtDependencyTypeFlags.All);
 
             this.m_systemDepsTable.SetDependencies(
                 selectedProject.VirtualName,
-                LanlaToDependencySet.System,
+                CyPrjMgmtDependencySet.System,
                 systemDepTags,
                 m_codeDependencies,
                 m_componentDependencies,
@@ -305,16 +305,16 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// Initializes the User Dependencies table for a given project
         /// </summary>
         /// <param name="selectedProject">The project to set the table's values to</param>
-        void InitUserDepsTable(LanlaToProject selectedProject)
+        void InitUserDepsTable(CyPrjMgmtProject selectedProject)
         {
             // Grab the dependencies first. We should display them first between each type
             IEnumerable<string> compUserDepTags;
             // Component dependencies are fetched before code dependencies, and GetDepsInOrder
             // receives them in that order.
-            m_componentDependencies.GetDependencies(selectedProject.VirtualName, LanlaToDependencySetFlags.User, out compUserDepTags);
+            m_componentDependencies.GetDependencies(selectedProject.VirtualName, CyPrjMgmtDependencySetFlags.User, out compUserDepTags);
 
             IEnumerable<string> codeUserDepTags;
-            m_codeDependencies.GetDependencies(selectedProject.VirtualName, LanlaToDependencySetFlags.User, out codeUserDepTags);
+            m_codeDependencies.GetDependencies(selectedProject.VirtualName, CyPrjMgmtDependencySetFlags.User, out codeUserDepTags);
 
             // Get the deleted dependencies
             List<string> unusedDepTags;
@@ -343,15 +343,15 @@ namespace NorleNo.Common.ProjMgmt.GUI
             // The set ignores case, so a project name and a default tag that differ only in case
             // collapse into one choice.
             ISet<string> availableDepTags = new HashSet<string>(otherProjects, StringComparer.OrdinalIgnoreCase);
-            availableDepTags.UnionWith(CyPrjMgr.GetDefaultDependencies(selectedProject.VirtualName, LanlaToDependencySet.User, LanlaToDependencyTypeFlags.All));
+            availableDepTags.UnionWith(CyPrjMgr.GetDefaultDependencies(selectedProject.VirtualName, CyPrjMgmtDependencySet.User, CyPrjMgmtDependencyTypeFlags.All));
             availableDepTags.UnionWith(CyPrjMgr.GetUnusedDefaultDependencies(selectedProject.VirtualName));
 
             // Sort now
-            IEnumerable<string> userDepTags = LanlaToDependencyTable.GetDepsInOrder(compUserDepTags, codeUserDepTags, unusedDepTags, availableDepTags);
+            IEnumerable<string> userDepTags = CyPrjMgmtDependencyTable.GetDepsInOrder(compUserDepTags, codeUserDepTags, unusedDepTags, availableDepTags);
 
             this.m_userDepsTable.SetDependencies(
                 selectedProject.VirtualName,
-                LanlaToDependencySet.User,
+                CyPrjMgmtDependencySet.User,
                 userDepTags,
                 m_codeDependencies,
                 m_componentDependencies,
@@ -361,14 +361,14 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// <summary>
         /// Updates the dependencies of the currently selected project based on the values in the dependency tables
         /// </summary>
-        void UpdateStoredDependencyDataFromTables(LanlaToProject selectedProject)
+        void UpdateStoredDependencyDataFromTables(CyPrjMgmtProject selectedProject)
         {
             // Save unused dependencies
             List<string> unusedDepList = new List<string>();
             foreach (string unusedDepTag in m_userDepsTable.UnusedDependencies)
             {
                 // This dependency tag doesn't match a workspace project, so we save it.
-                if (m_workspace.FindItemByCanonicalName<LanlaToProject>(CyAbsPath.Convert(unusedDepTag).Value, false) == null)
+                if (m_workspace.FindItemByCanonicalName<CyPrjMgmtProject>(CyAbsPath.Convert(unusedDepTag).Value, false) == null)
                 {
                     unusedDepList.Add(unusedDepTag);
                 }
@@ -379,10 +379,10 @@ namespace NorleNo.Common.ProjMgmt.GUI
 
             // This covers every dependency set, so both the system table and the user table are
             // written for both code and component maps.
-            foreach (LanlaToDependencySet set in Enum.GetValues(typeof(LanlaToDependencySet)))
+            foreach (CyPrjMgmtDependencySet set in Enum.GetValues(typeof(CyPrjMgmtDependencySet)))
             {
-                this.m_codeDependencies.SetDependencies(selectedProject.VirtualName, set, GetDependenciesFromTable(set, LanlaToDependencyType.Code));
-                this.m_componentDependencies.SetDependencies(selectedProject.VirtualName, set, GetDependenciesFromTable(set, LanlaToDependencyType.Component));
+                this.m_codeDependencies.SetDependencies(selectedProject.VirtualName, set, GetDependenciesFromTable(set, CyPrjMgmtDependencyType.Code));
+                this.m_componentDependencies.SetDependencies(selectedProject.VirtualName, set, GetDependenciesFromTable(set, CyPrjMgmtDependencyType.Component));
             }
         }
 
@@ -391,7 +391,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             // Only OK applies anything. Cancel simply discards the copied maps and custom data.
             if (DialogResult == System.Windows.Forms.DialogResult.OK)
             {
-                LanlaToProject selectedProject = m_projectsComboBox.SelectedItem as LanlaToProject;
+                CyPrjMgmtProject selectedProject = m_projectsComboBox.SelectedItem as CyPrjMgmtProject;
 
                 // Save the last selected items in the tables by looking at their current state
                 this.UpdateStoredDependencyDataFromTables(selectedProject);
@@ -406,8 +406,8 @@ namespace NorleNo.Common.ProjMgmt.GUI
                     new CyDependenciesCustomData();
 
                 // Dependencies
-                CyProjectDependencyMap oldCodeMapCopy = m_workspace.GetDependencyMapCopy(LanlaToDependencyType.Code);
-                CyProjectDependencyMap oldCompMapCopy = m_workspace.GetDependencyMapCopy(LanlaToDependencyType.Component);
+                CyProjectDependencyMap oldCodeMapCopy = m_workspace.GetDependencyMapCopy(CyPrjMgmtDependencyType.Code);
+                CyProjectDependencyMap oldCompMapCopy = m_workspace.GetDependencyMapCopy(CyPrjMgmtDependencyType.Component);
 
                 // The right side of &= is always evaluated, so all three updates run even after
                 // one of them reports failure.
@@ -455,12 +455,12 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// True when both dictionaries hold the same keys and each value is the same as dict2's
         /// value for that key, compared with the != operator.
         /// </summary>
-        bool AreEqual(Dictionary<LanlaToProjectPrivoNoExe, LanlaToProjectPrivoNoExe> dict1, Dictionary<LanlaToProjectPrivoNoExe, LanlaToProjectPrivoNoExe> dict2)
+        bool AreEqual(Dictionary<CyPrjMgmtProjectPrivoNoExe, CyPrjMgmtProjectPrivoNoExe> dict1, Dictionary<CyPrjMgmtProjectPrivoNoExe, CyPrjMgmtProjectPrivoNoExe> dict2)
         {
             if (dict1.Count != dict2.Count)
                 return false;
 
-            foreach (KeyValuePair<LanlaToProjectPrivoNoExe, LanlaToProjectPrivoNoExe> kvp in dict1)
+            foreach (KeyValuePair<CyPrjMgmtProjectPrivoNoExe, CyPrjMgmtProjectPrivoNoExe> kvp in dict1)
             {
                 if (!dict2.ContainsKey(kvp.Key))
                     return false;

@@ -10,7 +10,6 @@ namespace NorleNo.Common.ProjMgmt.GUI
     using NorleNo.Common.Base;
     using NorleNo.Common.Base.Controls;
     using NorleNo.Common.Db.DeviceDb.Catalog;
-    using NorleNo.Common.ProjMgmt.Properties;
 
     /// <summary>
     /// Dialog offering the newest valid device package whose generation time is later than the
@@ -309,7 +308,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             // m_pictureBox
             // 
             this.m_pictureBox.ErrorImage = ((System.Drawing.Image)(resources.GetObject("m_pictureBox.ErrorImage")));
-            this.m_pictureBox.Image = LanlaToResource.ErrorImage;
+            this.m_pictureBox.Image = CyPrjMgmtResource.ErrorImage;
             this.m_pictureBox.Location = new System.Drawing.Point(12, 38);
             this.m_pictureBox.Name = "m_pictureBox";
             this.m_pictureBox.Size = new System.Drawing.Size(16, 16);

@@ -8,7 +8,6 @@ namespace NorleNo.Common.ProjMgmt.GUI
     using System.Windows.Forms;
     using NorleNo.Common.Base;
     using NorleNo.Common.Db.DeviceDb.Catalog;
-    using NorleNo.Common.ProjMgmt.Properties;
     using NorleNo.Common.ProjMgmt.Toolchains;
 
     /// <summary>
@@ -144,7 +143,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 // icons left over from earlier states.
                 if (cBox.Checked && this.HasError)
                 {
-                    error = LanlaToResource.ProcessorSetDoesNotShareToolchain;
+                    error = CyPrjMgmtResource.ProcessorSetDoesNotShareToolchain;
                 }
                 else
                 {

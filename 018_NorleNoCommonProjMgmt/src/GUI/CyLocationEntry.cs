@@ -5,7 +5,6 @@ using System.Diagnostics.CodeAnalysis;
 using NorleNo.Common.Base;
 using System.Drawing.Design;
 using NorleNo.Common.Base.Controls;
-using NorleNo.Common.WizUI;
 using System.ComponentModel;
 using NorleNo.Common.ProjMgmt.Model;
 using System.IO;
@@ -102,7 +101,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             CyErr err = CyLocationTextBox.IsTextValid(location);
             if (err.IsNotOK)
             {
-                LanlaToResource.InvalidName(CyApp.CurrentMsgMgr, location, err.Message);
+                CyPrjMgmtResource.InvalidName(CyApp.CurrentMsgMgr, location, err.Message);
             }
 
             return err;
@@ -116,7 +115,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
 
         public bool UserEnteredText { get { return this.m_locationTextBox.UserEnteredText; } }
 
-        public void ActionChangedUpdate(CyWkspAction action, LanlaToWrkspc currentWksp)
+        public void ActionChangedUpdate(CyWkspAction action, CyPrjMgmtWrkspc currentWksp)
         {
             m_locationTextBox.ActionChangedUpdate(action, currentWksp);
         }

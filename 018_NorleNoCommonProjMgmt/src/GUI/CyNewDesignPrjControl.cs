@@ -8,7 +8,6 @@ using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.Db.PDL;
 using NorleNo.Common.ProjMgmt.GUI.Properties;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Common.Resources;
 using NorleNo.Framework;
 using NorleNo.JalneMex;
 
@@ -26,7 +25,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         {
             InitializeComponent();
 
-            m_prjVariationLabel.Text = LanlaToResource.ApplicationTypeName;
+            m_prjVariationLabel.Text = CyPrjMgmtResource.ApplicationTypeName;
 
             // Turning off CollapseParentWithGroup before collapsing lets the group start collapsed
             // without shrinking this control. It is turned back on afterwards so later user
@@ -83,7 +82,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
 
         void m_wkspActionComboBox_SelectedActionChanged(object sender, CyWkspActionComboBox.CyWkspActionChangedEventArgs e)
         {
-            LanlaToWrkspc currWkspc = CyPrjMgr.GetAppPlugin().CurrentWrkspc;
+            CyPrjMgmtWrkspc currWkspc = CyPrjMgr.GetAppPlugin().CurrentWrkspc;
 
             // The location is updated first and outside the template check, because the later
             // updates read m_locationEntry.Text.
@@ -165,7 +164,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 m_wkspActionComboBox_SelectedActionChanged(this, new CyWkspActionComboBox.CyWkspActionChangedEventArgs(m_wkspActionComboBox.SelectedAction));
                 m_actionUpdateNeeded = false;
             }
-            LanlaToWrkspc currWkspc = CyPrjMgr.GetAppPlugin().CurrentWrkspc;
+            CyPrjMgmtWrkspc currWkspc = CyPrjMgr.GetAppPlugin().CurrentWrkspc;
             m_wkspActionComboBox.SelectedTemplateChangedUpdate(m_selectedTemplate, currWkspc);
             // An invalid location falls back to the saved default before the project name is
             // recomputed, since that update reads the location text.

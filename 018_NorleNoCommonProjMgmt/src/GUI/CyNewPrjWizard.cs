@@ -51,7 +51,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         {
             m_data = new CyNewPrjWizardData(requiredParentContainer, examplePrjInfo, examplePrjWksp, keywordFilterText);
 
-            m_wizard = new CyWizard<CyNewPrjWizardData>(LanlaToResource.NewPrjWiz_CreateNewProject, "understanding_norleno/basic_tasks/Creating_a_New_Project.htm", m_data);
+            m_wizard = new CyWizard<CyNewPrjWizardData>(CyPrjMgmtResource.NewPrjWiz_CreateNewProject, "understanding_norleno/basic_tasks/Creating_a_New_Project.htm", m_data);
             m_wizard.FormClosing += this.FormClosingCheck;
             m_wizard.MinimumSize = new System.Drawing.Size(500, 350);
 
@@ -159,15 +159,15 @@ namespace NorleNo.Common.ProjMgmt.GUI
                     text = targetDevice == null ? string.Empty : targetDevice.PartNumber;
                     break;
                 case CyNewPrjWizardOutputData.TargetType.WORKSPACE:
-                    text = LanlaToResource.WorkspaceName;
+                    text = CyPrjMgmtResource.WorkspaceName;
                     break;
                 case CyNewPrjWizardOutputData.TargetType.LIBRARY:
-                    text = LanlaToResource.Library;
+                    text = CyPrjMgmtResource.Library;
                     break;
             }
             // An empty target text leaves the plain title. Otherwise the result reads "<title> -
             // <target text>", for example "<title> - <kit name>".
-            parent.Text = String.IsNullOrEmpty(text) ? LanlaToResource.NewPrjWiz_CreateNewProject : string.Format("{0} - {1}", LanlaToResource.NewPrjWiz_CreateNewProject, text);
+            parent.Text = String.IsNullOrEmpty(text) ? CyPrjMgmtResource.NewPrjWiz_CreateNewProject : string.Format("{0} - {1}", CyPrjMgmtResource.NewPrjWiz_CreateNewProject, text);
         }
 
         /// <summary>
@@ -180,12 +180,12 @@ namespace NorleNo.Common.ProjMgmt.GUI
             {
                 var data = m_data.GetData();
                 var selection = CyDeviceSelectorPlugin.GetAppPlugin();
-                LanlaToSettings settings = CyApp.AquireSettings<LanlaToSettings>();
+                CyPrjMgmtSettings settings = CyApp.AquireSettings<CyPrjMgmtSettings>();
                 if (data.IsNotOk)
                 {
                     e.Cancel = true;
                     //should never happen cause of data validity busness
-                    ProjectMessages.NewProjDataInvalid(CyApp.CurrentMsgMgr, data.Error.Message);
+                    prj.NewProjDataInvalid(CyApp.CurrentMsgMgr, data.Error.Message);
                 }
                 else
                 {

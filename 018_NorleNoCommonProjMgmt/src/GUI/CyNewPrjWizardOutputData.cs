@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 
-using NorleNo.Common.ProjMgmt.Controller;
 using NorleNo.Common.ProjMgmt.Model;
 
 using NorleNo.Common.Db.DeviceDb.Catalog;

@@ -6,7 +6,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
     public class CyNewPrjWizardPanelCodeExample : CyNewPrjWizardPanel<CyExamplePrjBrowserControl>
     {
         public CyNewPrjWizardPanelCodeExample(ICyNewPrjWizardPageNavigator navigator) :
-            base(navigator, new CyExamplePrjBrowserControl(CyPrjMgr.GetAppPlugin().ExamplePrjMgr, null), LanlaToResource.NewPrjWizard_Page3CaptionExample, string.Empty)
+            base(navigator, new CyExamplePrjBrowserControl(CyPrjMgr.GetAppPlugin().ExamplePrjMgr, null), CyPrjMgmtResource.NewPrjWizard_Page3CaptionExample, string.Empty)
         {
         }
 

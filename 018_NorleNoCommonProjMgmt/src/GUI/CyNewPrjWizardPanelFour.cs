@@ -16,8 +16,8 @@ namespace NorleNo.Common.ProjMgmt.GUI
         // Constructor
         public CyNewPrjWizardPanelFour(CyNewPrjWizardData data)
             : base(/* includeNextButton */ true,
-                LanlaToResource.NewPrjWizard_Page4CaptionNewPrj /* caption */,
-                LanlaToResource.NewPrjWizard_Page4Desc /* description */)
+                CyPrjMgmtResource.NewPrjWizard_Page4CaptionNewPrj /* caption */,
+                CyPrjMgmtResource.NewPrjWizard_Page4Desc /* description */)
         {
             m_control = new CyNewPrjWizardPanel4Control(data)
             {
@@ -36,7 +36,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             // Only WORKSPACE gets the workspace caption; LIBRARY falls back to the project
             // caption.
             PageCaption = data.OutputData.TargetTypeChosen == CyNewPrjWizardOutputData.TargetType.WORKSPACE ?
-                            LanlaToResource.NewPrjWizard_Page4CaptionNewWksp : LanlaToResource.NewPrjWizard_Page4CaptionNewPrj;
+                            CyPrjMgmtResource.NewPrjWizard_Page4CaptionNewWksp : CyPrjMgmtResource.NewPrjWizard_Page4CaptionNewPrj;
         }
     }
 }

@@ -7,7 +7,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
     public class CyNewPrjWizardPanelIDE : CyNewPrjWizardPanel<CyBuildSettingTargetIdesControl>
     {
         public CyNewPrjWizardPanelIDE(ICyNewPrjWizardPageNavigator navigator) :
-            base(navigator, new CyBuildSettingTargetIdesControl(), LanlaToResource.SelectTargetIDEs, LanlaToResource.SelectTargetIDEsDescr)
+            base(navigator, new CyBuildSettingTargetIdesControl(), CyPrjMgmtResource.SelectTargetIDEs, CyPrjMgmtResource.SelectTargetIDEsDescr)
         {
             // The arguments given here set up the control before the page is shown.
             Control.CreateIDETargetsControl(null, null, true);

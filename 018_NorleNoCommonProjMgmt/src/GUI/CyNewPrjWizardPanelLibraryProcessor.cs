@@ -10,7 +10,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
     public class CyNewPrjWizardPanelLibraryProcessor : CyNewPrjWizardPanel<CyLibProcessorControl>
     {
         public CyNewPrjWizardPanelLibraryProcessor(ICyNewPrjWizardPageNavigator navigator) :
-            base(navigator, new CyLibProcessorControl(), LanlaToResource.NewPrjWizard_Page3CaptionLibProcessors, LanlaToResource.NewPrjWiz_LibProcessorDesc)
+            base(navigator, new CyLibProcessorControl(), CyPrjMgmtResource.NewPrjWizard_Page3CaptionLibProcessors, CyPrjMgmtResource.NewPrjWiz_LibProcessorDesc)
         {
         }
 
@@ -27,7 +27,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             // and moving on is blocked.
             if ( Control.HasError )
             {
-                return new CyErr( LanlaToResource.ProcessorSetDoesNotShareToolchain );
+                return new CyErr( CyPrjMgmtResource.ProcessorSetDoesNotShareToolchain );
             }
             return base.Validate(data);
         }

@@ -17,8 +17,8 @@ namespace NorleNo.Common.ProjMgmt.GUI
         public CyNewPrjWizardPanelOne(CyNewPrjWizardData data)
             : base(
                 /* includeNextButton */ true,
-                LanlaToResource.NewPrjWiz_DeviceSelectionTitle,
-                LanlaToResource.NewPrjWiz_DeviceSelectionDesc)
+                CyPrjMgmtResource.NewPrjWiz_DeviceSelectionTitle,
+                CyPrjMgmtResource.NewPrjWiz_DeviceSelectionDesc)
         {
             // Next starts disabled; nothing in this class turns it on.
             NextButtonEnabled = WizardButtonEnabledDefault.False;

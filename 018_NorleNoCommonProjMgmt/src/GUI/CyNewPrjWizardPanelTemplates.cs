@@ -9,7 +9,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
     public class CyNewPrjWizardPanelTemplates : CyNewPrjWizardPanel<CyMyTemplatesPrjBrowserControl>
     {
         public CyNewPrjWizardPanelTemplates(CyNewPrjWizardData data, ICyNewPrjWizardPageNavigator navigator) :
-            base(navigator, new CyMyTemplatesPrjBrowserControl(data.InputData.MyTemplatesMgr), LanlaToResource.NewPrjWizard_Page3CaptionTemplate, string.Empty)
+            base(navigator, new CyMyTemplatesPrjBrowserControl(data.InputData.MyTemplatesMgr), CyPrjMgmtResource.NewPrjWizard_Page3CaptionTemplate, string.Empty)
         {
         }
 

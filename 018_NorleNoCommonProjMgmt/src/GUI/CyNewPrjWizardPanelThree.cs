@@ -53,7 +53,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             switch (data.OutputData.ProjectContentChosen)
             {
                 case CyNewPrjWizardOutputData.ProjectContent.EXAMPLE_PROJECT:
-                    PageCaption = LanlaToResource.NewPrjWizard_Page3CaptionExample;
+                    PageCaption = CyPrjMgmtResource.NewPrjWizard_Page3CaptionExample;
                     m_exampleBrowserControl.Show();
                     // The device filter is reapplied on every entry, so a device changed on page
                     // one takes effect. The title bar is refreshed only in this case.
@@ -62,7 +62,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
 
                     break;
                 case CyNewPrjWizardOutputData.ProjectContent.MY_TEMPLATE:
-                    PageCaption = LanlaToResource.NewPrjWizard_Page3CaptionTemplate;
+                    PageCaption = CyPrjMgmtResource.NewPrjWizard_Page3CaptionTemplate;
                     m_templatesBrowserControl.Show();
                     break;
             }

@@ -1,7 +1,5 @@
 using System.Windows.Forms;
 using NorleNo.Common.Base;
-using NorleNo.Common.UI;
-using NorleNo.Common.UI.WinForms;
 using NorleNo.Common.Base.Controls;
 using NorleNo.Common.ProjMgmt.Model;
 using System.IO;

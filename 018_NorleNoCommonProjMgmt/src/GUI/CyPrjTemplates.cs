@@ -3,16 +3,12 @@
 using System;
 using System.IO;
 
-using NorleNo.Common.Platforms;
 using NorleNo.Common.Base;
-using NorleNo.Common.Builder;
 using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Common.ProjMgmt.Service;
 using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Common.ProjMgmt.Platforms;
 using NorleNo.Common.ProjMgmt.DWR;
-using NorleNo.Common.Variation;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Framework;
 
@@ -39,9 +35,9 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// source and header folders, the top design block, main.c and device.h, an opened empty
         /// schematic, and the .cydwr file. The first failing step reports a template failure and
         /// returns its error. Steps that already ran are not undone, which is left to
-        /// AbortPrjCreation. The project must be a LanlaToProjectPrivoNoExe or the cast throws.
+        /// AbortPrjCreation. The project must be a CyPrjMgmtProjectPrivoNoExe or the cast throws.
         /// </summary>
-        private static CyErr AddItemsToProj(LanlaToProject project, WellaTo framework)
+        private static CyErr AddItemsToProj(CyPrjMgmtProject project, WellaTo framework)
         {
             #region Setup
             //
@@ -53,14 +49,14 @@ namespace NorleNo.Common.ProjMgmt.GUI
             string prjDir;
             string topFileName;
             string topFilePath;
-            LanlaToBlock topBlock;
+            CyPrjMgmtBlock topBlock;
 
             // Throws InvalidCastException for any other project type.
-            LanlaToProjectPrivoNoExe privonoExeProj = (LanlaToProjectPrivoNoExe)project;
+            CyPrjMgmtProjectPrivoNoExe privonoExeProj = (CyPrjMgmtProjectPrivoNoExe)project;
             CyErr localErr;
 
             prjDir = privonoExeProj.CanonicalDir;
-            topFileName = LanlaToResource.TopDesign;
+            topFileName = CyPrjMgmtResource.TopDesign;
             topFilePath = Path.Combine(prjDir, topFileName);
 
             //-----
@@ -149,7 +145,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             // Open default schematic
             /////////////////////////////
 
-            string filename = LanlaToResource.TopDesign + CyBlockRepTypeInfo.GetExtn(CyBlockRepTypeEnum.SCHEMATIC);
+            string filename = CyPrjMgmtResource.TopDesign + CyBlockRepTypeInfo.GetExtn(CyBlockRepTypeEnum.SCHEMATIC);
             // The schematic lives inside the top design path, which acts as a folder here. The
             // file name is the top design name plus the schematic extension.
             filename = Path.Combine(topFilePath, filename);
@@ -181,7 +177,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             // Add .cydwr file 
             /////////////////////////////            
 
-            string dwrFile = LanlaToNameRestrictedFile.CreateName(project, ".cydwr"); 
+            string dwrFile = CyPrjMgmtNameRestrictedFile.CreateName(project, ".cydwr"); 
 
             // The .cydwr data file is written to disk before it is registered with the project as
             // a design-level name-restricted file.
@@ -210,14 +206,14 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// without the leading dot, for example "c" and "h". The result is the error from the
         /// header folder creation.
         /// </summary>
-        internal static CyErr CreateFilters(LanlaToProject project)
+        internal static CyErr CreateFilters(CyPrjMgmtProject project)
         {
             CyErr localErr;
 
             //-----
             // Create source files
-            LanlaToFolder newFolder;
-            newFolder = (LanlaToFolder)project.CreateFolder(LanlaToResource.SourceFilesFolderName, out localErr);
+            CyPrjMgmtFolder newFolder;
+            newFolder = (CyPrjMgmtFolder)project.CreateFolder(CyPrjMgmtResource.SourceFilesFolderName, out localErr);
             List<string> filters = new List<string>();
             // TrimStart turns ".c" into "c", so the stored filters carry no dot.
             filters.Add(".c".TrimStart('.'));
@@ -228,7 +224,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
 
             //-----
             // Create header files
-            newFolder = (LanlaToFolder)project.CreateFolder(LanlaToResource.HeaderFilesFolderName, out localErr);
+            newFolder = (CyPrjMgmtFolder)project.CreateFolder(CyPrjMgmtResource.HeaderFilesFolderName, out localErr);
             // The list is cleared and reused for the header folder.
             filters.Clear();
             filters.Add(".h".TrimStart('.'));
@@ -381,7 +377,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// opens it through the document manager. Returns null after reporting on any failure. A
         /// project file already written to disk before a later failure stays on disk.
         /// </summary>
-        private static LanlaToProjectPrivoNoExe CreatePrivoNoExeProjFromTemplate(string fullProjName, string wrkspcPath,
+        private static CyPrjMgmtProjectPrivoNoExe CreatePrivoNoExeProjFromTemplate(string fullProjName, string wrkspcPath,
             WellaTo framework)
         {
             string templateDir = DesignTemplateDir;
@@ -420,7 +416,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             writer.Close();
             reader.Close();
 
-            LanlaToPrjFactory.GetAppPlugin();
+            CyPrjMgmtPrjFactory.GetAppPlugin();
 
             CyDocumentManager docMgr = framework.DocumentManager;
             CyErr error;
@@ -436,18 +432,18 @@ namespace NorleNo.Common.ProjMgmt.GUI
             // copy the version file to project dir
             CopyVersionFileToProj(fullProjName);
 
-            var project = (LanlaToProject)newProjectDoc;
+            var project = (CyPrjMgmtProject)newProjectDoc;
             // The opened document must be an executable project. Any other type fails the assert
             // and then the cast.
-            Trace.Assert(project is LanlaToProjectPrivoNoExe, "project not LanlaToProjectPrivoNoExe");
-            return (LanlaToProjectPrivoNoExe)project;
+            Trace.Assert(project is CyPrjMgmtProjectPrivoNoExe, "project not CyPrjMgmtProjectPrivoNoExe");
+            return (CyPrjMgmtProjectPrivoNoExe)project;
         }
 
         /// <summary>
         /// The same flow as CreatePrivoNoExeProjFromTemplate but for a component library. The template
         /// path is fixed beneath the install folder and includes the .cyprj file name.
         /// </summary>
-        private static LanlaToProjectPrivoNoLib CreatePrivoNoLibProjFromTemplate(string fullProjName, string wrkspcPath, 
+        private static CyPrjMgmtProjectPrivoNoLib CreatePrivoNoLibProjFromTemplate(string fullProjName, string wrkspcPath, 
             WellaTo framework)
         {
             string appInstallDir = CyApp.GetCurrentApp().InstallLocation;
@@ -479,7 +475,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             writer.Close();
             reader.Close();
 
-            LanlaToPrjFactory.GetAppPlugin();
+            CyPrjMgmtPrjFactory.GetAppPlugin();
 
             CyDocumentManager docMgr = framework.DocumentManager;
             ICyDocument newProjectDoc = docMgr.NewFile(Path.GetFileName(fullProjName), fullProjName, out localErr);
@@ -492,9 +488,9 @@ namespace NorleNo.Common.ProjMgmt.GUI
             // copy the version file to project dir
             CopyVersionFileToProj(fullProjName);
 
-            var project = (LanlaToProject)newProjectDoc;
-            Trace.Assert(project is LanlaToProjectPrivoNoLib, "project not LanlaToProjectPrivoNoLib");
-            return (LanlaToProjectPrivoNoLib)project;
+            var project = (CyPrjMgmtProject)newProjectDoc;
+            Trace.Assert(project is CyPrjMgmtProjectPrivoNoLib, "project not CyPrjMgmtProjectPrivoNoLib");
+            return (CyPrjMgmtProjectPrivoNoLib)project;
         }
 
 
@@ -503,12 +499,12 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// </summary>
         /// <param name="device"></param>
         /// <returns></returns>
-        public static LanlaToProjectPrivoNoExe CreateNewDesignPrj(string prjName, string prjPath, 
+        public static CyPrjMgmtProjectPrivoNoExe CreateNewDesignPrj(string prjName, string prjPath, 
             ICyDcDevice device,
             DralaLixProjectVariation variation,
             WellaTo framework)
         {
-            LanlaToProjectPrivoNoExe newProject = CreatePrivoNoExeProjFromTemplate(prjPath,
+            CyPrjMgmtProjectPrivoNoExe newProject = CreatePrivoNoExeProjFromTemplate(prjPath,
                 Path.GetDirectoryName(prjPath), framework);
 
             if (newProject == null)
@@ -558,9 +554,9 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// <param name="projectName"></param>
         /// <param name="canonicalName"></param>
         /// <param name="framework"></param>
-        public static LanlaToProjectPrivoNoLib CreateNewLibProject(string projectName, string canonicalName, WellaTo framework)
+        public static CyPrjMgmtProjectPrivoNoLib CreateNewLibProject(string projectName, string canonicalName, WellaTo framework)
         {
-            LanlaToProjectPrivoNoLib newProject = CreatePrivoNoLibProjFromTemplate(canonicalName, Path.GetDirectoryName(canonicalName), 
+            CyPrjMgmtProjectPrivoNoLib newProject = CreatePrivoNoLibProjFromTemplate(canonicalName, Path.GetDirectoryName(canonicalName), 
                 framework);
 
             if (newProject == null)
@@ -585,7 +581,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             CyErr localErr;
             // The error from this call is not checked. The path validity test below decides
             // instead.
-            string prjDirectory = LanlaToPrjFactory.GetProjectDirectory(prjCanonicalName, out localErr);
+            string prjDirectory = CyPrjMgmtPrjFactory.GetProjectDirectory(prjCanonicalName, out localErr);
             if (CyDirectory.IsValidPath(prjDirectory).IsNotOK)
             {
                 return;
@@ -629,14 +625,14 @@ namespace NorleNo.Common.ProjMgmt.GUI
     /// A plugin that, once all plugins are loaded, registers one empty design project template for
     /// each marketing architecture in the device catalog.
     /// </summary>
-    public class LanlaToEmptyDesignTemplatePlugin : ICyPlugin
+    public class CyPrjMgmtEmptyDesignTemplatePlugin : ICyPlugin
     {
         private static readonly Guid m_guid = new Guid("{9AB96952-4417-41af-99B7-8D529AFDDD7B}");
         #region Plugin
-        public LanlaToEmptyDesignTemplatePlugin()
+        public CyPrjMgmtEmptyDesignTemplatePlugin()
         {
             PluginInfo = new CyPluginInfo(
-                typeof(LanlaToEmptyDesignTemplatePlugin),
+                typeof(CyPrjMgmtEmptyDesignTemplatePlugin),
                 m_guid,
                 CyPluginInfo.GetAssemblyVersion(Assembly.GetAssembly(GetType())),
                 "Empty Design Project Template Plugin",
@@ -716,17 +712,17 @@ namespace NorleNo.Common.ProjMgmt.GUI
                     case CyDcProcessorType.ARM: size = "32"; break;
                     default: size = "?"; break;
                 }
-                caption = string.Format(LanlaToResource.EmptyPrjCaption, arch.DisplayName);
-                desc = string.Format(LanlaToResource.EmptyPrjDesc, arch.DisplayName, size);
+                caption = string.Format(CyPrjMgmtResource.EmptyPrjCaption, arch.DisplayName);
+                desc = string.Format(CyPrjMgmtResource.EmptyPrjDesc, arch.DisplayName, size);
                 m_template =
-                    new CyPrjListViewItem(LanlaToResource.EmptyPrivoNoExeProjIcons,
+                    new CyPrjListViewItem(CyPrjMgmtResource.EmptyPrivoNoExeProjIcons,
                                           caption,
-                                          LanlaToResource.PrivoNoExePrjDefaultName,
+                                          CyPrjMgmtResource.PrivoNoExePrjDefaultName,
                                           desc,
                                           default(CyPrjType),
                                           CreateNewDesignPrj,
                                           ControllerTemplateChanged,
-                                          LanlaToResource.Design,
+                                          CyPrjMgmtResource.Design,
                                           new[] { CyWkspAction.AddToCurrentWksp, CyWkspAction.AddToNewWksp },
                                           MakeNewController(),
                                           null,
@@ -791,7 +787,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             /// requires info to be a CyAutoPmNewDsnPrjInfo, and otherwise the as-cast yields null
             /// and the first member access throws.
             /// </summary>
-            private static LanlaToProject CreateNewDesignPrj(WellaTo fwk,
+            private static CyPrjMgmtProject CreateNewDesignPrj(WellaTo fwk,
                 CyAutoPmNewPrjWksInfo _info,
                 ICyPrjListViewItem selectedTpl,
                 string prjName, string prjPath)
@@ -818,7 +814,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 // means to the helper.
                 prjMgr.SheetTemplateHelper.SetSelectedTemplate(foundTemplate);
 
-                LanlaToProjectPrivoNoExe prj = CyPrjTemplates.CreateNewDesignPrj(prjName, prjPath,
+                CyPrjMgmtProjectPrivoNoExe prj = CyPrjTemplates.CreateNewDesignPrj(prjName, prjPath,
                     dcdevice, CyNewDesignPrjControl.MapAutoAppTypeToDsnVariation(info.ApplicationType), fwk);
                 if (prj != null)
                 {
@@ -861,7 +857,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         #endregion
 
         #region Create New Project template
-        private static LanlaToProject CreateEmptyWorkspace(
+        private static CyPrjMgmtProject CreateEmptyWorkspace(
             WellaTo fwk,
             CyAutoPmNewPrjWksInfo info,
             ICyPrjListViewItem selectedTpl,
@@ -914,9 +910,9 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// <summary>
         /// Looks the plugin up in the application data repository by this class's GUID. Returns
         /// null when there is no current app, when no entry exists, or when the stored object is
-        /// not a LanlaToPrivoNoLibTemplate.
+        /// not a CyPrjMgmtPrivoNoLibTemplate.
         /// </summary>
-        new public static LanlaToPrivoNoLibTemplate GetAppPlugin()
+        new public static CyPrjMgmtPrivoNoLibTemplate GetAppPlugin()
         {
             object plugin;
             CyApp app = CyApp.GetCurrentApp();
@@ -924,7 +920,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             {
                 if (app.DataRepository.TryGetValue(m_guid.ToString(), out plugin))
                 {
-                    return plugin as LanlaToPrivoNoLibTemplate;
+                    return plugin as CyPrjMgmtPrivoNoLibTemplate;
                 }
             }
             return null;

@@ -39,7 +39,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         public CyProjectArchConfPage(string buttonText)
         {
             this.InitializeComponent();
-            this.m_confHeader.Text = LanlaToResource.PrjArchConf;
+            this.m_confHeader.Text = CyPrjMgmtResource.PrjArchConf;
 
             m_projName = string.Empty;
             m_levelName = string.Empty;

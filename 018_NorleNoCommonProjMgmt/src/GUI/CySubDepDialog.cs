@@ -51,7 +51,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                     lvItem.Checked = true;
                     ListViewItem.ListViewSubItem lvSubItem = new ListViewItem.ListViewSubItem();
                     NorleNo.Common.Base.CyErr err;
-                    lvSubItem.Text = LanlaToPrjFactory.GetProjectShortName(proj, out err);
+                    lvSubItem.Text = CyPrjMgmtPrjFactory.GetProjectShortName(proj, out err);
                     // Name keeps the full path so CheckedProjects returns it, while the visible
                     // column shows only the short name.
                     lvItem.Name = proj;

@@ -31,7 +31,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         {
             // Only the last-used entry gets the resource prefix, for example "Last used: " before
             // the name.
-            string lu = m_lastUsed ? LanlaToResource.LastUsed + ": " : string.Empty;
+            string lu = m_lastUsed ? CyPrjMgmtResource.LastUsed + ": " : string.Empty;
             return string.Format("{0}{1}", lu, Name);
         }
 
@@ -65,7 +65,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         public ICyDcDevice Part { get; private set; }
         public override string ToString()
         {
-            string lu = m_lastUsed ? LanlaToResource.LastUsed + ": " : string.Empty;
+            string lu = m_lastUsed ? CyPrjMgmtResource.LastUsed + ": " : string.Empty;
             return string.Format("{0}{1}", lu, Name);
         }
 

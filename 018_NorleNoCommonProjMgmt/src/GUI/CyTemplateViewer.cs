@@ -9,7 +9,6 @@ using NorleNo.Common;
 using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Common.UI;
 using ActiproSoftware.UIStudio.Dock;
 using ActiproSoftware.UIStudio.TabStrip;
 using NorleNo.JalneMex;

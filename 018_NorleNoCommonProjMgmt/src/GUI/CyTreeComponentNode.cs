@@ -1,10 +1,7 @@
 using System.Windows.Forms;
 using NorleNo.Framework;
 using NorleNo.Common.ProjMgmt.Model;
-using CyConstructMutationResult_NS;
 using NorleNo;
-using CyComponentErrorSet_NS;
-using CyArchiverResultEnum_NS;
 
 namespace NorleNo.Common.ProjMgmt.GUI
 {

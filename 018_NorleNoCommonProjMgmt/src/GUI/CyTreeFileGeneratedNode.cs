@@ -2,7 +2,6 @@ using System.Windows.Forms;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Common.UI;
 
 namespace NorleNo.Common.ProjMgmt.GUI {
     /// <summary>

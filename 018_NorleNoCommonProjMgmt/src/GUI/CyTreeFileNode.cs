@@ -10,7 +10,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
     /// <summary>
     /// File node whose icon key follows the file's extension and whether it exists on disk.
     /// </summary>
-    public class CyTreeFileNode : LanlaToTreeNode
+    public class CyTreeFileNode : CyPrjMgmtTreeNode
     {
         /// <summary>
         /// Keys are stored upper-cased so a lookup with an upper-cased extension matches
@@ -53,14 +53,14 @@ namespace NorleNo.Common.ProjMgmt.GUI
             get { return m_imageKey; }
         }
 
-        public CyTreeFileNode(LanlaToItem item)
+        public CyTreeFileNode(CyPrjMgmtItem item)
             :base(item)
         {
         }
 
-        internal override void Refresh(LanlaToTreeView parent)
+        internal override void Refresh(CyPrjMgmtTreeView parent)
         {
-            LanlaToFile file = Tag as LanlaToFile;
+            CyPrjMgmtFile file = Tag as CyPrjMgmtFile;
             // A missing file is greyed and given the "File not found" icon, but the node stays in
             // the tree.
             bool exists = File.Exists(file.VirtualName);
@@ -83,7 +83,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
 
         internal override void HandleDoubleClick(NorleNo.Framework.WellaTo framework)
         {
-            LanlaToFile file = Tag as LanlaToFile;
+            CyPrjMgmtFile file = Tag as CyPrjMgmtFile;
             CyErr err;
             framework.DocumentManager.OpenFile(file.VirtualName,out err);
             // A failed open is reported through the message manager, not thrown.
@@ -106,7 +106,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 return "File not found";
             }
 
-            LanlaToItem item = (LanlaToItem)Tag;
+            CyPrjMgmtItem item = (CyPrjMgmtItem)Tag;
             // A name with no extension yields an empty string, which misses the table and falls
             // back to "genFile".
             String ext = Path.GetExtension(item.DisplayName);

@@ -1,12 +1,6 @@
 using System;
 using System.Windows.Forms;
-using CyWorkspaceMgmtApp_NS;
-using CyTabNetlistErrorParserTool_NS;
-using CyNetErrorSet_NS;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Common.ProjMgmt.Builders;
-using NorleNo.Common.UI;
-using NorleNo.Common.GDE.UI;
 using NorleNo.Common.Base;
 
 namespace NorleNo.Common.ProjMgmt.GUI

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Common.Settings;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Framework;
 using System.Collections.Generic;
@@ -12,7 +11,7 @@ using System.IO;
 
 namespace NorleNo.Common.ProjMgmt.GUI
 {
-    public class LanlaToDependenciesPropEditor : CyUserControl, ICyOptionsControl
+    public class CyPrjMgmtDependenciesPropEditor : CyUserControl, ICyOptionsControl
     {
         #region Member variables
         /// <summary>
@@ -22,9 +21,9 @@ namespace NorleNo.Common.ProjMgmt.GUI
         private const string FakeProject = "DefaultUserDependencyDialog_____Project";
         private const string DefaultLibrariesFolder = "privono/content/default";
         private readonly object m_lock = new object();
-        private LanlaToSettings m_settings;
+        private CyPrjMgmtSettings m_settings;
         private bool m_loading;
-        private LanlaToDependencyTable m_table;
+        private CyPrjMgmtDependencyTable m_table;
         private CyProjectDependencyMap m_codeDependencyMap;
         private CyProjectDependencyMap m_componentDependencyMap;
         private IContainer components;
@@ -35,23 +34,23 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// <summary>
         /// Creates no table and no settings. Only the settings constructor yields a working editor.
         /// </summary>
-        public LanlaToDependenciesPropEditor()
+        public CyPrjMgmtDependenciesPropEditor()
         {
         }
 
-        public LanlaToDependenciesPropEditor(LanlaToSettings settings)
+        public CyPrjMgmtDependenciesPropEditor(CyPrjMgmtSettings settings)
         {
             InitializeComponent();
             m_settings = settings;
             AddHelp("understanding_norleno/framework/project_management_options.htm");
-            m_table = new LanlaToDependencyTable();
-            m_table.Title = LanlaToResource.DefaultDependencies;
+            m_table = new CyPrjMgmtDependencyTable();
+            m_table.Title = CyPrjMgmtResource.DefaultDependencies;
             m_table.Dock = DockStyle.Fill;
             Padding = new Padding(6);
             m_table.DependenciesChanged += StateChanged;
         }
 
-        public static void InitializeProjectDependencies(LanlaToSettings settings)
+        public static void InitializeProjectDependencies(CyPrjMgmtSettings settings)
         {
             // The installer map must be rebuilt first, because the reconciliation reads
             // InstalledLibraries from it.
@@ -87,17 +86,17 @@ namespace NorleNo.Common.ProjMgmt.GUI
         private void InitDepTableFromSettings()
         {
             CyDependencyList list = new CyDependencyList();
-            list.SetDependencies(LanlaToDependencySet.User, m_settings.DefaultComponentDependencies);
-            m_componentDependencyMap = new CyProjectDependencyMap(LanlaToDependencyType.Component);
+            list.SetDependencies(CyPrjMgmtDependencySet.User, m_settings.DefaultComponentDependencies);
+            m_componentDependencyMap = new CyProjectDependencyMap(CyPrjMgmtDependencyType.Component);
             m_componentDependencyMap.AddProject(FakeProject, list);
             list = new CyDependencyList();
-            list.SetDependencies(LanlaToDependencySet.User, m_settings.DefaultCodeDependencies);
-            m_codeDependencyMap = new CyProjectDependencyMap(LanlaToDependencyType.Code);
+            list.SetDependencies(CyPrjMgmtDependencySet.User, m_settings.DefaultCodeDependencies);
+            m_codeDependencyMap = new CyProjectDependencyMap(CyPrjMgmtDependencyType.Code);
             m_codeDependencyMap.AddProject(FakeProject, list);
 
-            var allDeps = LanlaToDependencyTable.GetDepsInOrder(m_settings.DefaultComponentDependencies,
+            var allDeps = CyPrjMgmtDependencyTable.GetDepsInOrder(m_settings.DefaultComponentDependencies,
                 m_settings.DefaultCodeDependencies, m_settings.DefaultUnusedDependencies, m_settings.InstalledDefaultDependencies);
-            m_table.SetDependencies(FakeProject, LanlaToDependencySet.User, allDeps,
+            m_table.SetDependencies(FakeProject, CyPrjMgmtDependencySet.User, allDeps,
                 m_codeDependencyMap, m_componentDependencyMap, m_settings.InstalledDefaultDependencies);
 
             // set error text for installs 
@@ -121,8 +120,8 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 }
 
                 // Build the error String
-                string preErrorText = isSystemInstall ? LanlaToResource.SystemDefaultDependencyToolTip : 
-                    string.Format(LanlaToResource.InstalledDefaultDepToolTip, CombineList(installList));
+                string preErrorText = isSystemInstall ? CyPrjMgmtResource.SystemDefaultDependencyToolTip : 
+                    string.Format(CyPrjMgmtResource.InstalledDefaultDepToolTip, CombineList(installList));
 
                 // The install note always goes into the tooltip. It is appended to the error text
                 // only when an error already exists, as "error note".
@@ -157,10 +156,10 @@ namespace NorleNo.Common.ProjMgmt.GUI
 
             if (products.Count == 2)
             {
-                return string.Format("{0} {1} {2}", products[0], LanlaToResource.And, products[1]);
+                return string.Format("{0} {1} {2}", products[0], CyPrjMgmtResource.And, products[1]);
             }
 
-            return string.Join(", ", products.ToArray(), 0, products.Count - 1) + string.Format(", {0} {1}", LanlaToResource.And, products[products.Count - 1]);
+            return string.Join(", ", products.ToArray(), 0, products.Count - 1) + string.Format(", {0} {1}", CyPrjMgmtResource.And, products[products.Count - 1]);
   
         }
 
@@ -234,8 +233,8 @@ namespace NorleNo.Common.ProjMgmt.GUI
         {
             // Each list is copied into a new array, so the settings do not hold the table's
             // collections.
-            m_settings.DefaultComponentDependencies = new List<String>(m_table.GetDependencies(LanlaToDependencyType.Component)).ToArray();
-            m_settings.DefaultCodeDependencies = new List<String>(m_table.GetDependencies(LanlaToDependencyType.Code)).ToArray();
+            m_settings.DefaultComponentDependencies = new List<String>(m_table.GetDependencies(CyPrjMgmtDependencyType.Component)).ToArray();
+            m_settings.DefaultCodeDependencies = new List<String>(m_table.GetDependencies(CyPrjMgmtDependencyType.Code)).ToArray();
             m_settings.DefaultUnusedDependencies = new List<String>(m_table.UnusedDependencies).ToArray();
 
             // Reconciling before Save drops uninstalled libraries and adds newly installed ones on
@@ -271,7 +270,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// Browse to the LibraryToInstallerMap to see what has been installed.
         /// Only sets the settings this method does not save the settings.
         /// </param>
-        private static void UpdateDefaultDepsWithInstalledDeps(LanlaToSettings settings)
+        private static void UpdateDefaultDepsWithInstalledDeps(CyPrjMgmtSettings settings)
         {
             List<string> prodList = new List<string>(settings.DefaultComponentDependencies);
             List<string> codeList = new List<string>(settings.DefaultCodeDependencies);
@@ -375,7 +374,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// to set the dependencies correctly.
         /// </summary>
         /// <param name="settings"></param>
-        public void pvt_OldLibraryDependencyUpdate(LanlaToSettings settings)
+        public void pvt_OldLibraryDependencyUpdate(CyPrjMgmtSettings settings)
         {
             m_settings = settings;
             InitializeInstalledDependencyMap(m_settings);
@@ -410,16 +409,16 @@ namespace NorleNo.Common.ProjMgmt.GUI
             
             foreach (var installedPath in addSet)
             {
-                LanlaToPrjFactory fact = LanlaToPrjFactory.GetAppPlugin();
+                CyPrjMgmtPrjFactory fact = CyPrjMgmtPrjFactory.GetAppPlugin();
 
-                CyRsltOrErr<LanlaToProject> libraryResult = fact.GetProjectInstance(installedPath, false);
+                CyRsltOrErr<CyPrjMgmtProject> libraryResult = fact.GetProjectInstance(installedPath, false);
                 // A library that fails to open is skipped, but it still goes into the snapshot.
                 if (libraryResult.IsOk)
                 {
                    
                     bool addToCodeList = false;
                     // Search "Code", Do we have any files that will compile
-                    foreach (LanlaToFile file in libraryResult.Value.AllItems<LanlaToFile>(SearchOption.AllDirectories, true))
+                    foreach (CyPrjMgmtFile file in libraryResult.Value.AllItems<CyPrjMgmtFile>(SearchOption.AllDirectories, true))
                     {
                         if (file.BuildType.IsBuildableFileType)
                         {
@@ -458,7 +457,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// file name without extension. For example, ...\Foo.cylib\Foo.cyprj gives Foo. The entry
         /// is added to the kit's list when a kit also installs that path.
         /// </summary>
-        private static void InitializeInstalledDependencyMap(LanlaToSettings settings)
+        private static void InitializeInstalledDependencyMap(CyPrjMgmtSettings settings)
         {
             CyAddinManager addinMan = CyAddinManager.GetAppPlugin();
             Dictionary<string, List<CyLibraryToInstallerMap.InstalledLibraryEntry>> kitInstalls = addinMan.KitInstalledDependencies;

@@ -15,7 +15,7 @@ namespace NorleNo.Common.ProjMgmt.GUI {
 	/// m_componentDepList
 	/// m_codeDepList
 	/// </remarks>
-	public partial class LanlaToDependencyTable : UserControl {
+	public partial class CyPrjMgmtDependencyTable : UserControl {
 		private const string ProjColName = "ProjCol";
 		private const string ComponentColName = "ComponentCol";
 		private const string CodeColName = "CodeCol";
@@ -39,16 +39,16 @@ namespace NorleNo.Common.ProjMgmt.GUI {
 		/// <summary>
 		/// Creates a new instance of a dependency table
 		/// </summary>
-		public LanlaToDependencyTable() {
+		public CyPrjMgmtDependencyTable() {
 			InitializeComponent();
 
 			m_tooltip = new ToolTip();
-			m_tooltip.SetToolTip(m_removeEntryButton, LanlaToResource.RemoveEntry);
-			m_tooltip.SetToolTip(m_newEntryButton, LanlaToResource.NewEntry);
-			m_tooltip.SetToolTip(m_moveEntryDownButton, LanlaToResource.MoveEntryDown);
-			m_tooltip.SetToolTip(m_moveEntryUpButton, LanlaToResource.MoveEntryUp);
+			m_tooltip.SetToolTip(m_removeEntryButton, CyPrjMgmtResource.RemoveEntry);
+			m_tooltip.SetToolTip(m_newEntryButton, CyPrjMgmtResource.NewEntry);
+			m_tooltip.SetToolTip(m_moveEntryDownButton, CyPrjMgmtResource.MoveEntryDown);
+			m_tooltip.SetToolTip(m_moveEntryUpButton, CyPrjMgmtResource.MoveEntryUp);
 
-			System.Drawing.Bitmap btmp = LanlaToResource.openFolder;
+			System.Drawing.Bitmap btmp = CyPrjMgmtResource.openFolder;
 			// Magenta pixels in the folder bitmap are made transparent before it is used as the
 			// button image.
 			btmp.MakeTransparent(System.Drawing.Color.Magenta);
@@ -70,7 +70,7 @@ namespace NorleNo.Common.ProjMgmt.GUI {
 			col0.Name = ProjColName;
 			col0.Readonly = true;
 			col0.HeaderCell = new CyTableViewColumnHeaderCell();
-			col0.HeaderCell.Text = LanlaToResource.Project;
+			col0.HeaderCell.Text = CyPrjMgmtResource.Project;
 			col0.HeaderCell.CellStyle = new CyTableViewStyle();
 			col0.HeaderCell.CellStyle.Alignment = System.Drawing.StringAlignment.Near;
 			col0.SizeMode = CyTableViewSizeMode.Fill;
@@ -82,7 +82,7 @@ namespace NorleNo.Common.ProjMgmt.GUI {
 			CyTableViewColumn col1 = new CyTableViewColumn();
 			col1.Name = ComponentColName;
 			col1.HeaderCell = new CyTableViewColumnHeaderCell();
-			col1.HeaderCell.Text = LanlaToResource.Components;
+			col1.HeaderCell.Text = CyPrjMgmtResource.Components;
 			col1.SizeMode = CyTableViewSizeMode.AutoFit;
 			col1.DefaultCellStyle = new CyTableViewStyle();
 			col1.DefaultCellStyle.SelectionBackColor = m_table.DefaultCellStyle.BackColor;
@@ -97,7 +97,7 @@ namespace NorleNo.Common.ProjMgmt.GUI {
 			CyTableViewColumn col2 = new CyTableViewColumn();
 			col2.Name = CodeColName;
 			col2.HeaderCell = new CyTableViewColumnHeaderCell();
-			col2.HeaderCell.Text = LanlaToResource.Code;
+			col2.HeaderCell.Text = CyPrjMgmtResource.Code;
 			col2.SizeMode = CyTableViewSizeMode.AutoFit;
 			col2.DefaultCellStyle = new CyTableViewStyle();
 			col2.DefaultCellStyle.SelectionBackColor = m_table.DefaultCellStyle.BackColor;
@@ -200,7 +200,7 @@ namespace NorleNo.Common.ProjMgmt.GUI {
 		/// </summary>
 		/// <param name="type">The type of dependency to grab from</param>
         /// <returns>An enumerable of canonical dependency names</returns>
-		public IEnumerable<string> GetDependencies(LanlaToDependencyType type) {
+		public IEnumerable<string> GetDependencies(CyPrjMgmtDependencyType type) {
 			foreach (CyTableViewRow row in m_table.Rows) {
 				if (IsOfDependencyType(type, row)) {
 					CyProjTVTextBoxCell projCell = GetProjectCell(row);
@@ -216,7 +216,7 @@ namespace NorleNo.Common.ProjMgmt.GUI {
 		public IEnumerable<string> UnusedDependencies {
 			get {
 				foreach (CyTableViewRow row in m_table.Rows) {
-					if (!IsOfDependencyType(LanlaToDependencyType.Code, row) && !IsOfDependencyType(LanlaToDependencyType.Component, row)) {
+					if (!IsOfDependencyType(CyPrjMgmtDependencyType.Code, row) && !IsOfDependencyType(CyPrjMgmtDependencyType.Component, row)) {
 						CyProjTVTextBoxCell projCell = GetProjectCell(row);
 						yield return projCell.ProjectName;
 					}
@@ -234,7 +234,7 @@ namespace NorleNo.Common.ProjMgmt.GUI {
         /// <param name="codeDepMap">The code dependency map.  It takes ownership of this param</param>
         /// <param name="componentDepMap">The component dependency map.  It takes ownership of this param</param>
         /// <param name="requiredEntries">The entries that cannot be removed from the table/dependencies</param>
-		public void SetDependencies(string owningPrj, LanlaToDependencySet dependencySet, IEnumerable<string> depsInOrder,
+		public void SetDependencies(string owningPrj, CyPrjMgmtDependencySet dependencySet, IEnumerable<string> depsInOrder,
 			CyProjectDependencyMap codeDepMap, CyProjectDependencyMap componentDepMap,
 			IEnumerable<string> requiredEntries) {
 			// Clearing raises DependenciesChanged before the new maps are assigned.
@@ -248,8 +248,8 @@ namespace NorleNo.Common.ProjMgmt.GUI {
 
 			// The set-kind value is cast straight to the flags type, so the two enums must keep
 			// matching values.
-			ISet<string> codeDeps = codeDepMap.GetDependencySet(m_owningPrjCanonicalPath, (LanlaToDependencySetFlags)dependencySet).Value;
-			ISet<string> compDeps = componentDepMap.GetDependencySet(m_owningPrjCanonicalPath, (LanlaToDependencySetFlags)dependencySet).Value;
+			ISet<string> codeDeps = codeDepMap.GetDependencySet(m_owningPrjCanonicalPath, (CyPrjMgmtDependencySetFlags)dependencySet).Value;
+			ISet<string> compDeps = componentDepMap.GetDependencySet(m_owningPrjCanonicalPath, (CyPrjMgmtDependencySetFlags)dependencySet).Value;
             // Required entries are matched case-insensitively. This set decides whether the remove
             // button is enabled.
             m_requiredEntries = new HashSet<string>(requiredEntries, StringComparer.OrdinalIgnoreCase);
@@ -319,8 +319,8 @@ namespace NorleNo.Common.ProjMgmt.GUI {
 		/// </summary>
 		/// <param name="projPath">The path to the project</param>
 		/// <returns>The instance of the project or the error loading it</returns>
-		private CyRsltOrErr<LanlaToProject> GetProjectInst(string projPath) {
-			LanlaToPrjFactory factory = LanlaToPrjFactory.GetAppPlugin();
+		private CyRsltOrErr<CyPrjMgmtProject> GetProjectInst(string projPath) {
+			CyPrjMgmtPrjFactory factory = CyPrjMgmtPrjFactory.GetAppPlugin();
 			return factory.GetProjectInstance(projPath, false);
 		}
 
@@ -352,11 +352,11 @@ namespace NorleNo.Common.ProjMgmt.GUI {
 					break;
 
 				case ComponentColName:
-					UpdateComponentDep(projCell.ProjectName, IsOfDependencyType(LanlaToDependencyType.Component, row));
+					UpdateComponentDep(projCell.ProjectName, IsOfDependencyType(CyPrjMgmtDependencyType.Component, row));
 					break;
 
 				case CodeColName:
-					UpdateCodeDep(projCell.ProjectName, IsOfDependencyType(LanlaToDependencyType.Code, row));
+					UpdateCodeDep(projCell.ProjectName, IsOfDependencyType(CyPrjMgmtDependencyType.Code, row));
 					break;
 			}
 		}
@@ -367,7 +367,7 @@ namespace NorleNo.Common.ProjMgmt.GUI {
 		/// <returns>The path</returns>
 		private string CreatePrjName(string colName) {
 			CyErr err;
-			string path = LanlaToPrjFactory.MakeProjectName(Path.GetTempPath(), colName, CyPrjType.DESIGN, out err);
+			string path = CyPrjMgmtPrjFactory.MakeProjectName(Path.GetTempPath(), colName, CyPrjType.DESIGN, out err);
 			return path;
 		}
 
@@ -379,7 +379,7 @@ namespace NorleNo.Common.ProjMgmt.GUI {
 				fileDlg.RestoreDirectory = true;
 				fileDlg.CheckFileExists = true;
 				fileDlg.CheckPathExists = true;
-				fileDlg.Filter = String.Format(LanlaToResource.ProjectFilesFilter, ".cyprj");
+				fileDlg.Filter = String.Format(CyPrjMgmtResource.ProjectFilesFilter, ".cyprj");
 				fileDlg.Multiselect = false;
 				Properties.CyNewProjectDialogSettings settings = CyApp.AquireSettings<Properties.CyNewProjectDialogSettings>();
 				fileDlg.InitialDirectory = settings.DefaultLocation;
@@ -441,8 +441,8 @@ namespace NorleNo.Common.ProjMgmt.GUI {
             // dependency list when it loads as an ICyComponentManager, otherwise with an empty
             // list. The code map is always seeded empty.
             if (!m_componentDepList.ContainsProject(canonicalName)) {
-                LanlaToPrjFactory fac = LanlaToPrjFactory.GetAppPlugin();
-                CyRsltOrErr<LanlaToProject> projRslt = fac.GetProjectInstance(canonicalName, false);
+                CyPrjMgmtPrjFactory fac = CyPrjMgmtPrjFactory.GetAppPlugin();
+                CyRsltOrErr<CyPrjMgmtProject> projRslt = fac.GetProjectInstance(canonicalName, false);
                 if (projRslt.IsOk && projRslt.Value is ICyComponentManager) {
                     ICyComponentManager tmp = (ICyComponentManager)projRslt.Value;
 					m_componentDepList.AddProject(canonicalName, tmp.GetDependencyListCopy());
@@ -532,7 +532,7 @@ namespace NorleNo.Common.ProjMgmt.GUI {
 			CyTableViewRow row = GetAssociatedRow(canonicalName);
 			// Reads the owner's full set with All flags, not only user-set ones, to decide whether
 			// to add or remove.
-			CyRsltOrErr<ISet<string>> projDeps = list.GetDependencySet(m_owningPrjCanonicalPath, LanlaToDependencySetFlags.All);
+			CyRsltOrErr<ISet<string>> projDeps = list.GetDependencySet(m_owningPrjCanonicalPath, CyPrjMgmtDependencySetFlags.All);
 			if (projDeps.IsNotOk) {
 				// This shouldn't be hit due to us checking this in the readonly check
 				return false;
@@ -583,11 +583,11 @@ namespace NorleNo.Common.ProjMgmt.GUI {
 				if (m_componentDepList.ContainsProject(depProj.VirtualName)) {
 		            // A project already in the map uses the map's user-level set, which may have
 		            // been edited here, rather than the set stored in the project.
-		            var subProjsTmp = m_componentDepList.GetDependencySet(depProj.VirtualName, LanlaToDependencySetFlags.User);
+		            var subProjsTmp = m_componentDepList.GetDependencySet(depProj.VirtualName, CyPrjMgmtDependencySetFlags.User);
 		            subProjs = subProjsTmp.IsOk ? subProjsTmp.Value : null;
 	            }
 	            else {
-		            subProjs = depProj.GetComponentDependencies(LanlaToDependencySetFlags.User);
+		            subProjs = depProj.GetComponentDependencies(CyPrjMgmtDependencySetFlags.User);
 	            }
 
 				// Check for which sub dependencies are allowed to be added
@@ -641,12 +641,12 @@ namespace NorleNo.Common.ProjMgmt.GUI {
 		private void m_removeEntryButton_Click(object sender, EventArgs e) {
 			CyProjTVTextBoxCell projCell = GetProjectCell(m_table.Selection.SelectedItem);
 
-			if (IsOfDependencyType(LanlaToDependencyType.Component, projCell.OwningRow)) {
+			if (IsOfDependencyType(CyPrjMgmtDependencyType.Component, projCell.OwningRow)) {
 				// The maps are updated before the row goes, because IsOfDependencyType reads the
 				// row's checkboxes.
 				m_componentDepList.RemoveDependency(m_owningPrjCanonicalPath, projCell.ProjectName);
 			}
-			if (IsOfDependencyType(LanlaToDependencyType.Code, projCell.OwningRow)) {
+			if (IsOfDependencyType(CyPrjMgmtDependencyType.Code, projCell.OwningRow)) {
 				m_codeDepList.RemoveDependency(m_owningPrjCanonicalPath, projCell.ProjectName);
 			}
 
@@ -798,8 +798,8 @@ namespace NorleNo.Common.ProjMgmt.GUI {
 		/// <param name="type">The type of dependency to check for</param>
 		/// <param name="row">The row to check</param>
 		/// <returns>True if it is</returns>
-		private static bool IsOfDependencyType(LanlaToDependencyType type, CyTableViewRow row) {
-			string colName = (type == LanlaToDependencyType.Code ? CodeColName : ComponentColName);
+		private static bool IsOfDependencyType(CyPrjMgmtDependencyType type, CyTableViewRow row) {
+			string colName = (type == CyPrjMgmtDependencyType.Code ? CodeColName : ComponentColName);
 			CyTableViewCheckBoxCell cell = row.Cells[colName] as CyTableViewCheckBoxCell;
 
 			// A checked but readonly box does not count, so GetDependencies and UnusedDependencies
@@ -818,7 +818,7 @@ namespace NorleNo.Common.ProjMgmt.GUI {
 			CyTableViewRow row = new CyTableViewRow();
 			row.Selectable = Editable;
 
-			CyRsltOrErr<LanlaToProject> projInst = GetProjectInst(depPath);
+			CyRsltOrErr<CyPrjMgmtProject> projInst = GetProjectInst(depPath);
 
 			// Note that GetProjectInstance creates the instance if it doesn't already exist...this is what we want, as the caller can take ownership of this and make it
 			// a dependency

@@ -1,5 +1,5 @@
 namespace NorleNo.Common.ProjMgmt.GUI {
-	partial class LanlaToDependencyTable {
+	partial class CyPrjMgmtDependencyTable {
 		/// <summary>
 		/// Required designer variable.
 		/// </summary>
@@ -32,7 +32,7 @@ namespace NorleNo.Common.ProjMgmt.GUI {
 			// m_moveEntryDownButton
 			// 
 			this.m_moveEntryDownButton.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-			this.m_moveEntryDownButton.Image = LanlaToResource.MoveDownImage;
+			this.m_moveEntryDownButton.Image = CyPrjMgmtResource.MoveDownImage;
 			this.m_moveEntryDownButton.Location = new System.Drawing.Point(362, 3);
 			this.m_moveEntryDownButton.Name = "m_moveEntryDownButton";
 			this.m_moveEntryDownButton.Size = new System.Drawing.Size(27, 25);
@@ -42,7 +42,7 @@ namespace NorleNo.Common.ProjMgmt.GUI {
 			// m_moveEntryUpButton
 			// 
 			this.m_moveEntryUpButton.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-			this.m_moveEntryUpButton.Image = LanlaToResource.MoveUpImage;
+			this.m_moveEntryUpButton.Image = CyPrjMgmtResource.MoveUpImage;
 			this.m_moveEntryUpButton.Location = new System.Drawing.Point(395, 3);
 			this.m_moveEntryUpButton.Name = "m_moveEntryUpButton";
 			this.m_moveEntryUpButton.Size = new System.Drawing.Size(27, 25);
@@ -52,7 +52,7 @@ namespace NorleNo.Common.ProjMgmt.GUI {
 			// m_removeEntryButton
 			// 
 			this.m_removeEntryButton.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-			this.m_removeEntryButton.Image = LanlaToResource.DeleteHS;
+			this.m_removeEntryButton.Image = CyPrjMgmtResource.DeleteHS;
 			this.m_removeEntryButton.Location = new System.Drawing.Point(329, 3);
 			this.m_removeEntryButton.Name = "m_removeEntryButton";
 			this.m_removeEntryButton.Size = new System.Drawing.Size(27, 25);
@@ -62,7 +62,7 @@ namespace NorleNo.Common.ProjMgmt.GUI {
 			// m_newEntryButton
 			// 
 			this.m_newEntryButton.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-			this.m_newEntryButton.Image = LanlaToResource.openFolder;
+			this.m_newEntryButton.Image = CyPrjMgmtResource.openFolder;
 			this.m_newEntryButton.Location = new System.Drawing.Point(296, 3);
 			this.m_newEntryButton.Name = "m_newEntryButton";
 			this.m_newEntryButton.Size = new System.Drawing.Size(27, 25);
@@ -81,7 +81,7 @@ namespace NorleNo.Common.ProjMgmt.GUI {
 			this.m_tableHolderPanel.TabIndex = 5;
 			this.m_tableHolderPanel.TabStop = true;
 			// 
-			// LanlaToDependencyTable
+			// CyPrjMgmtDependencyTable
 			// 
 			this.AutoScaleDimensions = new System.Drawing.SizeF(8F, 16F);
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
@@ -92,7 +92,7 @@ namespace NorleNo.Common.ProjMgmt.GUI {
 			this.Controls.Add(this.m_removeEntryButton);
 			this.Controls.Add(this.m_newEntryButton);
 			this.Controls.Add(this.m_titleLabel);
-			this.Name = "LanlaToDependencyTable";
+			this.Name = "CyPrjMgmtDependencyTable";
 			this.Size = new System.Drawing.Size(422, 228);
 			this.ResumeLayout(false);
 			this.PerformLayout();

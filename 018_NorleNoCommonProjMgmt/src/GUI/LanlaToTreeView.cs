@@ -10,7 +10,6 @@ using System.ComponentModel;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
-using NorleNo.Common.ProjMgmt.ComponentLib;
 using NorleNo.Framework;
 
 namespace NorleNo.Common.ProjMgmt.GUI
@@ -19,9 +18,9 @@ namespace NorleNo.Common.ProjMgmt.GUI
     /// This class is the Workspace Explorer tree view. It contains all the necessary fields and methods
     /// to handle the full creation and management of the workspace explorer.
     /// </summary>
-    public abstract class LanlaToTreeView : CyTreeView, IEnumerable<LanlaToTreeNode>
+    public abstract class CyPrjMgmtTreeView : CyTreeView, IEnumerable<CyPrjMgmtTreeNode>
     {
-        protected delegate void UpdateNextLevelDelegate(LanlaToItem item, CyTreeNode itemNode, bool collapseChildren);
+        protected delegate void UpdateNextLevelDelegate(CyPrjMgmtItem item, CyTreeNode itemNode, bool collapseChildren);
         private delegate void UpdateTreeViewDelegate();
 
         /// <summary>
@@ -66,10 +65,10 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 }
                 else
                 {
-                    // Both tags are assumed to be LanlaToItem here; any other non-null tag type
+                    // Both tags are assumed to be CyPrjMgmtItem here; any other non-null tag type
                     // throws InvalidCastException.
-                    LanlaToItem one = (LanlaToItem)x.Tag;
-                    LanlaToItem two = (LanlaToItem)y.Tag;
+                    CyPrjMgmtItem one = (CyPrjMgmtItem)x.Tag;
+                    CyPrjMgmtItem two = (CyPrjMgmtItem)y.Tag;
                     compareVal = one.CompareTo(two);
                 }
 
@@ -105,7 +104,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// <summary>
         /// This field is the root workspace.
         /// </summary>
-        private LanlaToWrkspc m_rootWorkspace;
+        private CyPrjMgmtWrkspc m_rootWorkspace;
 
         /// <summary>
         /// This field is the index of the image that represents an item whose image could not be found.
@@ -266,7 +265,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// <summary>
         /// This is the root workspace
         /// </summary>
-        public LanlaToWrkspc Workspace
+        public CyPrjMgmtWrkspc Workspace
         {
             get
             {
@@ -321,7 +320,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// </summary>
         /// <param name="framework">This parameter is the framework</param>
         /// <param name="parent">This is the parent control for invoking</param>
-        protected LanlaToTreeView(WellaTo framework, CyExplorerWindow parent)
+        protected CyPrjMgmtTreeView(WellaTo framework, CyExplorerWindow parent)
         {
             m_framework = framework;
             // Assigning through the property keeps subscription handling in one place; with null
@@ -332,7 +331,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             HideSelection = false;
 
             //add the image not found image
-            Bitmap bitmap = LanlaToResource.ImageNotFound;
+            Bitmap bitmap = CyPrjMgmtResource.ImageNotFound;
             bitmap.MakeTransparent(Color.Magenta);
             ImageList.AddImage("ImageNotFound", bitmap);
             // Items whose image cannot be resolved fall back to this index.
@@ -411,7 +410,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             List<CyTreeNode> preNodes = new List<CyTreeNode>(GetAllNodesInTree());
             int preCount = preNodes.Count;
 
-            LanlaToItem selectedItem = SelectedNode == null ? null : SelectedNode.Tag as LanlaToItem;
+            CyPrjMgmtItem selectedItem = SelectedNode == null ? null : SelectedNode.Tag as CyPrjMgmtItem;
             BeginUpdate();
             if (Workspace != null)
             {
@@ -424,12 +423,12 @@ namespace NorleNo.Common.ProjMgmt.GUI
             {
                 foreach (CyTreeNode item in Nodes)
                 {
-                    LanlaToTreeNode prjItemNode = (LanlaToTreeNode)item;
+                    CyPrjMgmtTreeNode prjItemNode = (CyPrjMgmtTreeNode)item;
                     CleanUpSubTree(prjItemNode);
                 }
                 Nodes.Clear();
             }
-            m_title = LanlaToResource.WorkspaceExplorerTitle;
+            m_title = CyPrjMgmtResource.WorkspaceExplorerTitle;
             OnTitleChanged(EventArgs.Empty);
             // Selection is restored by item identity, not by node, because nodes may have been
             // replaced; if the item is gone nothing is selected.
@@ -454,7 +453,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             m_processingUpdateTreeViewCall = false;
         }
 
-        private bool SetSelectedNode(LanlaToItem item)
+        private bool SetSelectedNode(CyPrjMgmtItem item)
         {
             if (item == null)
             {
@@ -473,12 +472,12 @@ namespace NorleNo.Common.ProjMgmt.GUI
             return false;
         }
 
-        protected virtual ICollection<LanlaToItem> GetRoots()
+        protected virtual ICollection<CyPrjMgmtItem> GetRoots()
         {
-            ICollection<LanlaToItem> items;
+            ICollection<CyPrjMgmtItem> items;
             if (ShowWrkspc)
             {
-                items = new List<LanlaToItem>();
+                items = new List<CyPrjMgmtItem>();
                 items.Add(Workspace);
             }
             else
@@ -493,13 +492,13 @@ namespace NorleNo.Common.ProjMgmt.GUI
 
         private void CreateRoots()
         {
-            ICollection<LanlaToItem> items = GetRoots();
+            ICollection<CyPrjMgmtItem> items = GetRoots();
             AddRoots(items);
             // Root lines are needed only when several roots stand side by side.
             ShowRootLines = !ShowWrkspc;
         }
 
-        private void AddRoots(ICollection<LanlaToItem> items)
+        private void AddRoots(ICollection<CyPrjMgmtItem> items)
         {
 
             // Removals are collected first because the Nodes collection cannot be changed while it
@@ -507,13 +506,13 @@ namespace NorleNo.Common.ProjMgmt.GUI
             List<CyTreeNode> toRemove = new List<CyTreeNode>();
             foreach (CyTreeNode node in Nodes)
             {
-                LanlaToTreeNode prjItemNode = (LanlaToTreeNode)node;
+                CyPrjMgmtTreeNode prjItemNode = (CyPrjMgmtTreeNode)node;
                 prjItemNode.Refresh(this);
                 // A root survives only if its item is still among the roots and not hidden in the
                 // current mode; survivors are updated recursively.
-                if (items.Contains((LanlaToItem)node.Tag) && !IrrelevantNodeForMode((LanlaToItem)node.Tag))
+                if (items.Contains((CyPrjMgmtItem)node.Tag) && !IrrelevantNodeForMode((CyPrjMgmtItem)node.Tag))
                 {
-                    UpdateTreeView((LanlaToItem)node.Tag, prjItemNode);
+                    UpdateTreeView((CyPrjMgmtItem)node.Tag, prjItemNode);
                 }
                 else
                 {
@@ -522,14 +521,14 @@ namespace NorleNo.Common.ProjMgmt.GUI
             }
             foreach (CyTreeNode node in toRemove)
             {
-                LanlaToTreeNode prjItemNode = node as LanlaToTreeNode;
+                CyPrjMgmtTreeNode prjItemNode = node as CyPrjMgmtTreeNode;
                 // Detached before disposal so the tree never holds a disposed node.
                 Nodes.Remove(node);
                 CleanUpSubTree(prjItemNode);
             }
 
-            List<LanlaToItem> toAdd = new List<LanlaToItem>();
-            foreach (LanlaToItem item in items)
+            List<CyPrjMgmtItem> toAdd = new List<CyPrjMgmtItem>();
+            foreach (CyPrjMgmtItem item in items)
             {
                 if (!IrrelevantNodeForMode(item))
                 {
@@ -551,10 +550,10 @@ namespace NorleNo.Common.ProjMgmt.GUI
                     }
                 }
             }
-            foreach (LanlaToItem item in toAdd)
+            foreach (CyPrjMgmtItem item in toAdd)
             {
                 CyTreeNode node = CreateNode(item);
-                LanlaToTreeNode prjItemNode = (LanlaToTreeNode)node;
+                CyPrjMgmtTreeNode prjItemNode = (CyPrjMgmtTreeNode)node;
                 prjItemNode.Refresh(this);
                 Nodes.Add(node);
                 UpdateTreeView(item, node);
@@ -565,13 +564,13 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// Synchronises one level: adds nodes for new relevant items, drops nodes for hidden or
         /// vanished ones, recurses through updateDel, then re-sorts.
         /// </summary>
-        protected void UpdateNextLevel(LanlaToItem currentItem, CyTreeNode currentItemsNode, IEnumerable<LanlaToItem> list, bool collapseChildren, UpdateNextLevelDelegate updateDel)
+        protected void UpdateNextLevel(CyPrjMgmtItem currentItem, CyTreeNode currentItemsNode, IEnumerable<CyPrjMgmtItem> list, bool collapseChildren, UpdateNextLevelDelegate updateDel)
         {
             bool create;
             bool irrelevant;
-            LanlaToTreeNode itemNode = null;
+            CyPrjMgmtTreeNode itemNode = null;
 
-            foreach (LanlaToItem item in list)
+            foreach (CyPrjMgmtItem item in list)
             {
                 create = false;
                 irrelevant = IrrelevantNodeForMode(item);
@@ -613,13 +612,13 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 }
             }
 
-            List<LanlaToTreeNode> toRemove = new List<LanlaToTreeNode>();
+            List<CyPrjMgmtTreeNode> toRemove = new List<CyPrjMgmtTreeNode>();
             foreach (CyTreeNode node in currentItemsNode.Nodes)
             {
-                LanlaToTreeNode prjItemNode = (LanlaToTreeNode)node;
+                CyPrjMgmtTreeNode prjItemNode = (CyPrjMgmtTreeNode)node;
                 prjItemNode.Refresh(this);
                 bool found = false;
-                foreach (LanlaToItem item in list)
+                foreach (CyPrjMgmtItem item in list)
                 {
                     // The top design node is always kept, regardless of the item list.
                     if (node is CyTreeTopDesignNode)
@@ -640,13 +639,13 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 }
             }
 
-            foreach (LanlaToTreeNode prjItemNode in toRemove)
+            foreach (CyPrjMgmtTreeNode prjItemNode in toRemove)
             {
                 currentItemsNode.Nodes.Remove(prjItemNode);
                 CleanUpSubTree(prjItemNode);
             }
 
-            if (currentItem is LanlaToProjectPrivoNoExe)
+            if (currentItem is CyPrjMgmtProjectPrivoNoExe)
             {
                 // The current project of the workspace is drawn bold, every other project normal.
                 currentItemsNode.NodeFont = Workspace.CurrentProject == currentItem ? m_boldFont : m_normalFont;
@@ -659,13 +658,13 @@ namespace NorleNo.Common.ProjMgmt.GUI
             }
         }
 
-        private LanlaToTreeNode GetItemsNode(CyTreeNodeCollection nodes, LanlaToItem item)
+        private CyPrjMgmtTreeNode GetItemsNode(CyTreeNodeCollection nodes, CyPrjMgmtItem item)
         {
             foreach (CyTreeNode node in nodes)
             {
                 if (node.Tag != null && node.Tag.Equals(item))
                 {
-                    return (LanlaToTreeNode)node;
+                    return (CyPrjMgmtTreeNode)node;
                 }
             }
             return null;
@@ -675,7 +674,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// This method updates the tree view by recreating and selecting the
         /// same selected node.
         /// </summary>
-        protected virtual void UpdateTreeView(LanlaToItem currentItem, CyTreeNode currentItemsNode, bool collapseChildren = false)
+        protected virtual void UpdateTreeView(CyPrjMgmtItem currentItem, CyTreeNode currentItemsNode, bool collapseChildren = false)
         {
             // Only containers have children to synchronise; every node still gets its name
             // refreshed.
@@ -685,11 +684,11 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 UpdateNextLevel(currentItem, currentItemsNode, baseContainer, collapseChildren, UpdateTreeView);
             }
 
-            LanlaToTreeNode prjMgmtTreeNode = (LanlaToTreeNode)currentItemsNode;
+            CyPrjMgmtTreeNode prjMgmtTreeNode = (CyPrjMgmtTreeNode)currentItemsNode;
             prjMgmtTreeNode.UpdateName();
         }
 
-        protected virtual bool IrrelevantNodeForMode(LanlaToItem item)
+        protected virtual bool IrrelevantNodeForMode(CyPrjMgmtItem item)
         {
             return item.Hidden;
         }
@@ -708,7 +707,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// This method puts a node in rename mode.
         /// </summary>
         /// <param name="item">This method tries to put this item's node in rename mode</param>
-        public void PutNodeInRenameMode(ILanlaToItem item)
+        public void PutNodeInRenameMode(ICyPrjMgmtItem item)
         {
             CyTreeNode node = Find(item);
             if (node != null)
@@ -723,12 +722,12 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// </summary>
         /// <param name="item">This object is the tag we are searching for</param>
         /// <returns>If null, then the node is not found or the list is null</returns>
-        public CyTreeNode Find(ILanlaToItem item)
+        public CyTreeNode Find(ICyPrjMgmtItem item)
         {
             return Find(Nodes, item);
         }
 
-        private CyTreeNode Find(IEnumerable nodes, ILanlaToItem item)
+        private CyTreeNode Find(IEnumerable nodes, ICyPrjMgmtItem item)
         {
             if (item != null)
             {
@@ -761,7 +760,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 node.LabelEdit = true;
                 if (!node.IsEditing)
                 {
-                    LanlaToItem item = (LanlaToItem)node.Tag;
+                    CyPrjMgmtItem item = (CyPrjMgmtItem)node.Tag;
                     if (item != null)
                     {
                         // The editor starts from the item's display name, which may differ from
@@ -787,9 +786,9 @@ namespace NorleNo.Common.ProjMgmt.GUI
             }
             else
             {
-                LanlaToItem item = e.Node.Tag as LanlaToItem;
+                CyPrjMgmtItem item = e.Node.Tag as CyPrjMgmtItem;
                 Trace.Assert(item != null,
-                             "Workspace Explorer tree node not correctly created. The Tag should contain a LanlaToItem.");
+                             "Workspace Explorer tree node not correctly created. The Tag should contain a CyPrjMgmtItem.");
                 string oldName = item.DisplayName;
                 string newName = e.Label;
                 bool errHandled;
@@ -816,7 +815,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
 
             if (e.Node != null)
             {
-                LanlaToTreeNode node = (LanlaToTreeNode)e.Node;
+                CyPrjMgmtTreeNode node = (CyPrjMgmtTreeNode)e.Node;
                 if (node.Tag != null)
                 {
                     node.UpdateName();
@@ -837,7 +836,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             base.OnAfterLabelEditComplete(e);
         }
 
-        internal static CyErr RenameItem(LanlaToItem item, String newName, out bool errHandled)
+        internal static CyErr RenameItem(CyPrjMgmtItem item, String newName, out bool errHandled)
         {
             errHandled = false;
             CyRfrMgr rfrMgr = CyApp.GetCurrentApp().RfrMgr;
@@ -846,7 +845,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             // when the suspension is disposed.
             using (rfrMgr.SuspendDistributeTkts("CyTreeView.RenameItem"))
             {
-                ret = item.Rename(newName, LanlaToItem.CyRenameOptionFilesBehavior.PROMPT_USER);
+                ret = item.Rename(newName, CyPrjMgmtItem.CyRenameOptionFilesBehavior.PROMPT_USER);
             }
             return ret;
         }
@@ -857,12 +856,12 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// This method finds the controller registered for the item's type,
         /// creates a node for the item with it and returns that node.
         /// </summary>
-        protected LanlaToTreeNode CreateNode(LanlaToItem item)
+        protected CyPrjMgmtTreeNode CreateNode(CyPrjMgmtItem item)
         {
             // Every item type shown in the tree must have a registered controller; otherwise the
             // lookup below throws KeyNotFoundException.
             Trace.Assert(CyCtrlr.Controllers.ContainsKey(item.GetType()), item.GetType() + " not found in dictionary.");
-            LanlaToTreeNode node = CyCtrlr.Controllers[item.GetType()].CreateNode(item, m_mode, Font);
+            CyPrjMgmtTreeNode node = CyCtrlr.Controllers[item.GetType()].CreateNode(item, m_mode, Font);
             node.Refresh(this);
             return node;
         }
@@ -877,7 +876,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             CyBasic.RaiseEvent(m_titleChanged, this, e);
         }
 
-        protected virtual bool Contains(IEnumerable nodes, LanlaToItem item)
+        protected virtual bool Contains(IEnumerable nodes, CyPrjMgmtItem item)
         {
             foreach (CyTreeNode node in nodes)
             {
@@ -915,7 +914,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                     list.Add(node);
                 }
                 
-                LanlaToTreeNode wrkspcRoot = CreateNode(Workspace);
+                CyPrjMgmtTreeNode wrkspcRoot = CreateNode(Workspace);
                 Nodes.Clear();
                 wrkspcRoot.Nodes.AddRange(list.ToArray());
                 Nodes.Add(wrkspcRoot);
@@ -925,7 +924,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             else
             {
                 // Assumes the single root is the workspace node when switching it off.
-                LanlaToTreeNode wrkspcRoot = (LanlaToTreeNode)Nodes[0];
+                CyPrjMgmtTreeNode wrkspcRoot = (CyPrjMgmtTreeNode)Nodes[0];
                 CyTreeNodeCollection nodes = wrkspcRoot.Nodes;
                 // The workspace node is disposed while its children are still read from its
                 // collection afterwards.
@@ -941,12 +940,12 @@ namespace NorleNo.Common.ProjMgmt.GUI
             EndUpdate();
         }
 
-        protected void CleanUpSubTree(LanlaToTreeNode root)
+        protected void CleanUpSubTree(CyPrjMgmtTreeNode root)
         {
             // Children are disposed before their parent, depth first.
             foreach (CyTreeNode node in root.Nodes)
             {
-                LanlaToTreeNode prjItemNode = (LanlaToTreeNode)node;
+                CyPrjMgmtTreeNode prjItemNode = (CyPrjMgmtTreeNode)node;
                 CleanUpSubTree(prjItemNode);
             }
             root.Dispose();
@@ -956,7 +955,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// This method gets an enumerable tree view for iterative navigation.
         /// </summary>
         /// <returns>Never returns null.</returns>
-        private IEnumerable<LanlaToTreeNode> GetEnumerableTreeView()
+        private IEnumerable<CyPrjMgmtTreeNode> GetEnumerableTreeView()
         {
             return GetEnumerableTreeView(this);
         }
@@ -965,31 +964,31 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// This method gets an enumerable tree view for iterative navigation.
         /// </summary>
         /// <returns>Never returns null.</returns>
-        private IEnumerable<LanlaToTreeNode> GetEnumerableTreeView(LanlaToTreeView treeView)
+        private IEnumerable<CyPrjMgmtTreeNode> GetEnumerableTreeView(CyPrjMgmtTreeView treeView)
         {
             // Pre-order walk: each node is yielded before its descendants; nodes that are not
-            // LanlaToTreeNode come through as null.
+            // CyPrjMgmtTreeNode come through as null.
             foreach (CyTreeNode node in treeView.Nodes)
             {
-                LanlaToTreeNode cyNode = node as LanlaToTreeNode;
+                CyPrjMgmtTreeNode cyNode = node as CyPrjMgmtTreeNode;
                 yield return cyNode;
                 foreach (CyTreeNode childnode in GetEnumerableTreeView(node))
                 {
-                    LanlaToTreeNode prjItemNode = childnode as LanlaToTreeNode;
+                    CyPrjMgmtTreeNode prjItemNode = childnode as CyPrjMgmtTreeNode;
                     yield return prjItemNode;
                 }
             }
         }
 
-        private static IEnumerable<LanlaToTreeNode> GetEnumerableTreeView(CyTreeNode node)
+        private static IEnumerable<CyPrjMgmtTreeNode> GetEnumerableTreeView(CyTreeNode node)
         {
             foreach (CyTreeNode childnode in node.Nodes)
             {
-                LanlaToTreeNode cyChild = childnode as LanlaToTreeNode;
+                CyPrjMgmtTreeNode cyChild = childnode as CyPrjMgmtTreeNode;
                 yield return cyChild;
                 foreach (CyTreeNode descendant in GetEnumerableTreeView(childnode))
                 {
-                    LanlaToTreeNode prjItemNode = descendant as LanlaToTreeNode;
+                    CyPrjMgmtTreeNode prjItemNode = descendant as CyPrjMgmtTreeNode;
                     yield return prjItemNode;
                 }
             }
@@ -1001,7 +1000,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         {
             base.UpdatesSuspending();
             // Refresh tickets are held back for as long as tree updates are suspended.
-            m_suspendObj = RfrMgr.SuspendDistributeTkts("LanlaToTreeView.UpdatesSuspending");
+            m_suspendObj = RfrMgr.SuspendDistributeTkts("CyPrjMgmtTreeView.UpdatesSuspending");
         }
 
         protected override void UpdatesResuming()
@@ -1079,16 +1078,16 @@ namespace NorleNo.Common.ProjMgmt.GUI
             // Dropping onto the node's current parent is ignored.
             if (dragNode != null && dropNode != null && dragNode.Parent != dropNode)
             {
-                LanlaToItem dragPrjMgmtItem = dragNode.Tag as LanlaToItem;
-                LanlaToBaseContainer dropPrjMgmtItem =
-                    dropNode.Tag as LanlaToBaseContainer;
+                CyPrjMgmtItem dragPrjMgmtItem = dragNode.Tag as CyPrjMgmtItem;
+                CyPrjMgmtBaseContainer dropPrjMgmtItem =
+                    dropNode.Tag as CyPrjMgmtBaseContainer;
 
                 // Restricted-name files are recreated in the target so they get the name the
                 // target requires, then the original is removed.
-                if (dragPrjMgmtItem is LanlaToNameRestrictedFile)
+                if (dragPrjMgmtItem is CyPrjMgmtNameRestrictedFile)
                 {
                     // if the file name is restricted, the name must change when moved
-                    LanlaToFile file = (LanlaToNameRestrictedFile)dragPrjMgmtItem;
+                    CyPrjMgmtFile file = (CyPrjMgmtNameRestrictedFile)dragPrjMgmtItem;
                     CyErr err;
                     file = CyPrjMgr.GetAppPlugin().CreatePrjMgmtFile(file.VirtualName, file.BuildType, dropPrjMgmtItem, out err);
                     if (err.IsNotOk)
@@ -1112,7 +1111,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                             {
                                 // If adding the new file fails, the original is put back into its
                                 // old folder.
-                                dragFolder.AddFile((LanlaToFile)dragPrjMgmtItem);
+                                dragFolder.AddFile((CyPrjMgmtFile)dragPrjMgmtItem);
                                 prj.CannotAdd(CyApp.CurrentMsgMgr, file.VirtualName, err.Message);
                             }
                         }
@@ -1122,32 +1121,32 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 }
                 else if (dragPrjMgmtItem != null && dropPrjMgmtItem != null)
                 {
-                    LanlaToComponent dropComponentContainer =
-                        dropPrjMgmtItem as LanlaToComponent;
+                    CyPrjMgmtComponent dropComponentContainer =
+                        dropPrjMgmtItem as CyPrjMgmtComponent;
                     if (dropComponentContainer == null)
                     {
-                        dropComponentContainer = dropPrjMgmtItem.GetAncestorOfType<LanlaToComponent>();
+                        dropComponentContainer = dropPrjMgmtItem.GetAncestorOfType<CyPrjMgmtComponent>();
                     }
 
                     // Component files and folders are imported rather than reparented when either
                     // end lies inside a component.
                     if (dropComponentContainer != null ||
-                        dragPrjMgmtItem is LanlaToComponent)
+                        dragPrjMgmtItem is CyPrjMgmtComponent)
                     {
-                        LanlaToComponent realDragComponentContainer =
-                            dragPrjMgmtItem as LanlaToComponent;
+                        CyPrjMgmtComponent realDragComponentContainer =
+                            dragPrjMgmtItem as CyPrjMgmtComponent;
                         if (realDragComponentContainer == null)
                         {
-                            realDragComponentContainer = dragPrjMgmtItem.GetAncestorOfType<LanlaToComponent>();
+                            realDragComponentContainer = dragPrjMgmtItem.GetAncestorOfType<CyPrjMgmtComponent>();
                         }
 
-                        if (dragPrjMgmtItem is LanlaToFile)
+                        if (dragPrjMgmtItem is CyPrjMgmtFile)
                         {
-                            LanlaToFile fileToAdd;
+                            CyPrjMgmtFile fileToAdd;
                             CyErr err = CyPrjMgr.GetAppPlugin().ImportComponentFile(realDragComponentContainer,
-                                (LanlaToFile)dragPrjMgmtItem,
+                                (CyPrjMgmtFile)dragPrjMgmtItem,
                                 dropComponentContainer,
-                                (LanlaToPhyFolder)dropPrjMgmtItem,
+                                (CyPrjMgmtPhyFolder)dropPrjMgmtItem,
                                 true, out fileToAdd);
                             if (err.IsNotOk)
                             {
@@ -1179,13 +1178,13 @@ namespace NorleNo.Common.ProjMgmt.GUI
                                 }
                             }
                         }
-                        else if (dragPrjMgmtItem is LanlaToPhyFolder)
+                        else if (dragPrjMgmtItem is CyPrjMgmtPhyFolder)
                         {
-                            LanlaToPhyFolder realDragPrjMgmtPhysFolder = (LanlaToPhyFolder)dragPrjMgmtItem;
-                            LanlaToComponent realRealDragComponentContainer = realDragPrjMgmtPhysFolder as LanlaToComponent;
+                            CyPrjMgmtPhyFolder realDragPrjMgmtPhysFolder = (CyPrjMgmtPhyFolder)dragPrjMgmtItem;
+                            CyPrjMgmtComponent realRealDragComponentContainer = realDragPrjMgmtPhysFolder as CyPrjMgmtComponent;
                             if (realRealDragComponentContainer == null)
                             {
-                                realRealDragComponentContainer = realDragPrjMgmtPhysFolder.GetAncestorOfType<LanlaToComponent>();
+                                realRealDragComponentContainer = realDragPrjMgmtPhysFolder.GetAncestorOfType<CyPrjMgmtComponent>();
                             }
 
                             // Find out if this is an internal drag/drop.  If it is, we want to simply move the folder in the Workspace explorer.
@@ -1193,16 +1192,16 @@ namespace NorleNo.Common.ProjMgmt.GUI
 
                             if (!CyBasic.StringEqual(dropPrjMgmtItem.VirtualName, realDragPrjMgmtPhysFolder.VirtualName))
                             {
-                                ICollection<CyPair<LanlaToFile, LanlaToFile>> filePairs;
+                                ICollection<CyPair<CyPrjMgmtFile, CyPrjMgmtFile>> filePairs;
                                 CyErr err = CyPrjMgr.GetAppPlugin().ImportComponentFolder(realRealDragComponentContainer,
                                     realDragPrjMgmtPhysFolder,
                                     dropPrjMgmtItem, out filePairs);
                                 if (err.IsOk)
                                 {
-                                    foreach (CyPair<LanlaToFile, LanlaToFile> pair in filePairs)
+                                    foreach (CyPair<CyPrjMgmtFile, CyPrjMgmtFile> pair in filePairs)
                                     {
-                                        LanlaToFile oldFile = pair.First;
-                                        LanlaToFile newFile = pair.Second;
+                                        CyPrjMgmtFile oldFile = pair.First;
+                                        CyPrjMgmtFile newFile = pair.Second;
                                         if (oldFile.Parent != newFile.Parent)
                                         {
                                             // Each imported file replaces its source: the source
@@ -1262,7 +1261,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                         CyErr err;
                         CyBuildType buildType =
                             CyBuildType.GetDefaultBuildTypeForFileExtention(Path.GetExtension(path));
-                        LanlaToFile toAdd = CyPrjMgr.GetAppPlugin().CreatePrjMgmtFile(path, buildType, prjMgmtItem, out err);
+                        CyPrjMgmtFile toAdd = CyPrjMgr.GetAppPlugin().CreatePrjMgmtFile(path, buildType, prjMgmtItem, out err);
                         if (err.IsNotOk)
                         {
                             prj.CannotAdd(CyApp.CurrentMsgMgr, path, err.Message);
@@ -1315,7 +1314,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
 
                 if (draggedFiles != null && dropNode != null)
                 {
-                    LanlaToItem dropPrjMgmtItem = dropNode.Tag as LanlaToItem;
+                    CyPrjMgmtItem dropPrjMgmtItem = dropNode.Tag as CyPrjMgmtItem;
                     if (dropPrjMgmtItem != null)
                     {
                         bool canAdopt = true;
@@ -1340,8 +1339,8 @@ namespace NorleNo.Common.ProjMgmt.GUI
 
                 if (dragNode != null && dropNode != null)
                 {
-                    LanlaToItem dragTag = dragNode.Tag as LanlaToItem;
-                    LanlaToItem dropTag = dropNode.Tag as LanlaToItem;
+                    CyPrjMgmtItem dragTag = dragNode.Tag as CyPrjMgmtItem;
+                    CyPrjMgmtItem dropTag = dropNode.Tag as CyPrjMgmtItem;
                     if (dragTag != null && dropTag != null
                         && CyCtrlr.Controllers[dropTag.GetType()].CanAdopt(dropTag, dragTag))
                     {
@@ -1385,7 +1384,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                     {
                         CyPopupMenu prjMgmtContextMenu =
                             CyCtrlr.Controllers[node.Tag.GetType()].GetCtrlContextMenu(m_framework,
-                                                                                       node.Tag as LanlaToItem,
+                                                                                       node.Tag as CyPrjMgmtItem,
                                                                                        m_mode);
                         if (prjMgmtContextMenu != null)
                         {
@@ -1415,7 +1414,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 }
                 else if (e.KeyData == Keys.Return)
                 {
-                    LanlaToTreeNode node = SelectedNode as LanlaToTreeNode;
+                    CyPrjMgmtTreeNode node = SelectedNode as CyPrjMgmtTreeNode;
                     node.HandleDoubleClick(m_framework);
                     e.Handled = true;
                 }
@@ -1433,7 +1432,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// </summary>
         protected override void OnAfterCollapse(CyTreeViewEventArgs e)
         {
-            LanlaToTreeNode prjMgmtTreeNode = (LanlaToTreeNode)e.Node;
+            CyPrjMgmtTreeNode prjMgmtTreeNode = (CyPrjMgmtTreeNode)e.Node;
             string imageKey = prjMgmtTreeNode.CollapsedImageKey;
             // Images are added to the list lazily, keyed by name, on first use.
             if (!ImageList.ContainsKey(imageKey))
@@ -1451,7 +1450,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// </summary>
         protected override void OnAfterExpand(CyTreeViewEventArgs e)
         {
-            LanlaToTreeNode prjMgmtTreeNode = (LanlaToTreeNode)e.Node;
+            CyPrjMgmtTreeNode prjMgmtTreeNode = (CyPrjMgmtTreeNode)e.Node;
             string imageKey = prjMgmtTreeNode.ExpandedImageKey;
             if (!ImageList.ContainsKey(imageKey))
             {
@@ -1484,16 +1483,16 @@ namespace NorleNo.Common.ProjMgmt.GUI
 
         private void setDispName(CyTreeNode node)
         {
-            string name = LanlaToResource.WorkspaceExplorerTitle;
+            string name = CyPrjMgmtResource.WorkspaceExplorerTitle;
             // A selected project leaves the title plain; otherwise the project count is appended,
             // singular for exactly one.
-            if (node != null && node.Tag is LanlaToProject)
+            if (node != null && node.Tag is CyPrjMgmtProject)
             {
-                name = LanlaToResource.WorkspaceExplorerTitle;
+                name = CyPrjMgmtResource.WorkspaceExplorerTitle;
             }
             else if (WorkspaceName != null)
             {
-                name = LanlaToResource.WorkspaceExplorerTitle + " (" + ProjectCount +
+                name = CyPrjMgmtResource.WorkspaceExplorerTitle + " (" + ProjectCount +
                        (ProjectCount == 1 ? " project)" : " projects)");
             }
 
@@ -1504,7 +1503,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// </summary>
         protected override void OnNodeMouseDoubleClick(CyTreeNodeMouseClickEventArgs e)
         {
-            LanlaToTreeNode item = e.Node as LanlaToTreeNode;
+            CyPrjMgmtTreeNode item = e.Node as CyPrjMgmtTreeNode;
             // Double-click toggles expansion only for nodes with children that allow it; a
             // non-collapsible expanded node stays open.
             if (item.Nodes.Count > 0 && item.ToggleExpandOnDoubleClick)
@@ -1541,7 +1540,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             m_closeInProgress = false;
         }
 
-        public IEnumerator<LanlaToTreeNode> GetEnumerator()
+        public IEnumerator<CyPrjMgmtTreeNode> GetEnumerator()
         {
             return GetEnumerableTreeView().GetEnumerator();
         }

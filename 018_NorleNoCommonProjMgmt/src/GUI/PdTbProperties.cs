@@ -11,21 +11,20 @@ namespace NorleNo.Common.ProjMgmt.GUI {
     using NorleNo.Common.ProjMgmt.Platforms;
     using NorleNo.Common.ProjMgmt.DeviceSelector;
 
-    using NorleNo.Common.ProjMgmt.DialogHost;
     using ActiproSoftware.UIStudio.Bars;
     using NorleNo.Extensions.Gde;
     using NorleNo.Common.Db.DeviceDb.Catalog;
     using System.Collections.Generic;
 
     public class CyPropertiesEventArgs : EventArgs {
-        public IEnumerable<KeyValuePair<ILanlaToItemProperties, List<CyPlatform>>> ToolChainSettings { get; private set; }
+        public IEnumerable<KeyValuePair<ICyPrjMgmtItemProperties, List<CyPlatform>>> ToolChainSettings { get; private set; }
         private bool m_cancel;
         public bool Cancel {
             get { return this.m_cancel; }
             set { this.m_cancel = value; }
         }
 
-        public CyPropertiesEventArgs(IEnumerable<KeyValuePair<ILanlaToItemProperties, List<CyPlatform>>> toolChainSettings) {
+        public CyPropertiesEventArgs(IEnumerable<KeyValuePair<ICyPrjMgmtItemProperties, List<CyPlatform>>> toolChainSettings) {
             this.ToolChainSettings = toolChainSettings;
             m_cancel = false;
         }
@@ -37,8 +36,8 @@ namespace NorleNo.Common.ProjMgmt.GUI {
             get { return this.m_cancel; }
             set { this.m_cancel = value; }
         }
-        public IEnumerable<KeyValuePair<ILanlaToItemProperties, CyToolChainSettings>> GlobalSettings { get; private set; }
-        public CyGlobalsEventArgs(IEnumerable<KeyValuePair<ILanlaToItemProperties, CyToolChainSettings>> globalSettings) {
+        public IEnumerable<KeyValuePair<ICyPrjMgmtItemProperties, CyToolChainSettings>> GlobalSettings { get; private set; }
+        public CyGlobalsEventArgs(IEnumerable<KeyValuePair<ICyPrjMgmtItemProperties, CyToolChainSettings>> globalSettings) {
             this.GlobalSettings = globalSettings;
             m_cancel = false;
         }
@@ -48,16 +47,16 @@ namespace NorleNo.Common.ProjMgmt.GUI {
     /// Exposes the project-to-context map only as an enumeration; each GetEnumerator call restarts
     /// enumeration of the wrapped sequence.
     /// </summary>
-    class CyBuildSettingsContextEventArgs : EventArgs, IEnumerable<KeyValuePair<LanlaToProject, CyToolchainContext>> {
-        IEnumerable<KeyValuePair<LanlaToProject, CyToolchainContext>> m_projectToContextMap;
+    class CyBuildSettingsContextEventArgs : EventArgs, IEnumerable<KeyValuePair<CyPrjMgmtProject, CyToolchainContext>> {
+        IEnumerable<KeyValuePair<CyPrjMgmtProject, CyToolchainContext>> m_projectToContextMap;
 
-        internal CyBuildSettingsContextEventArgs(IEnumerable<KeyValuePair<LanlaToProject, CyToolchainContext>> projectToContextMap) {
+        internal CyBuildSettingsContextEventArgs(IEnumerable<KeyValuePair<CyPrjMgmtProject, CyToolchainContext>> projectToContextMap) {
             m_projectToContextMap = projectToContextMap;
         }
 
-        #region IEnumerable<KeyValuePair<LanlaToProject,CyToolchainContext>> Members
+        #region IEnumerable<KeyValuePair<CyPrjMgmtProject,CyToolchainContext>> Members
 
-        public IEnumerator<KeyValuePair<LanlaToProject, CyToolchainContext>> GetEnumerator() {
+        public IEnumerator<KeyValuePair<CyPrjMgmtProject, CyToolchainContext>> GetEnumerator() {
             return m_projectToContextMap.GetEnumerator();
         }
 
@@ -97,7 +96,7 @@ namespace NorleNo.Common.ProjMgmt.GUI {
                     // name or location is reported as a workspace creation failure, not thrown.
                     this.WksPath = Path.Combine(info.Location, info.WksName);
                     string wksName = Path.GetFileName(this.WksPath);
-                    string wksAfn = LanlaToWrkspcFactory.MakeWkspName(wksName, this.WksPath);
+                    string wksAfn = CyPrjMgmtWrkspcFactory.MakeWkspName(wksName, this.WksPath);
                     if (File.Exists(wksAfn)) {
                         prj.AlreadyExists( CyApp.CurrentMsgMgr, this.WksPath );
                         return new CyErr("Workspace '{0}' already exists", this.WksPath);
@@ -123,7 +122,7 @@ namespace NorleNo.Common.ProjMgmt.GUI {
                 this.WksPath = Path.Combine(info.Location, info.WksName);
             }
 
-            PrjCanonicalName = LanlaToPrjFactory.MakeProjectName(this.WksPath, info.Name, selectedTpl.PrjType, out err);
+            PrjCanonicalName = CyPrjMgmtPrjFactory.MakeProjectName(this.WksPath, info.Name, selectedTpl.PrjType, out err);
             if (err.IsNotOK) {
                 return err;
             }
@@ -154,17 +153,17 @@ namespace NorleNo.Common.ProjMgmt.GUI {
         public CyVariationComboBox() {
             this.DropDownStyle = ComboBoxStyle.DropDownList;
             string[] items = new string[] {
-                LanlaToResource.ApplicationType_Normal,
-                LanlaToResource.ApplicationType_Bootloader,
-                LanlaToResource.ApplicationType_MultiAppBootloader,
-                LanlaToResource.ApplicationType_Bootloadable
+                CyPrjMgmtResource.ApplicationType_Normal,
+                CyPrjMgmtResource.ApplicationType_Bootloader,
+                CyPrjMgmtResource.ApplicationType_MultiAppBootloader,
+                CyPrjMgmtResource.ApplicationType_Bootloadable
             };
 
             this.Items.AddRange(items);
 
             // Setting SelectedItem fires OnSelectedIndexChanged, so Variation is Standard from
             // construction onward.
-            this.SelectedItem = LanlaToResource.ApplicationType_Normal;
+            this.SelectedItem = CyPrjMgmtResource.ApplicationType_Normal;
         } 
 
         #endregion
@@ -178,16 +177,16 @@ namespace NorleNo.Common.ProjMgmt.GUI {
         protected override void OnSelectedIndexChanged(System.EventArgs e) {
 
             string selectedItem = this.SelectedItem as string;
-            if (LanlaToResource.ApplicationType_Normal == selectedItem) {
+            if (CyPrjMgmtResource.ApplicationType_Normal == selectedItem) {
                 Variation = DralaLixProjectVariation.Standard;
             }
-            else if (LanlaToResource.ApplicationType_Bootloader == selectedItem) {
+            else if (CyPrjMgmtResource.ApplicationType_Bootloader == selectedItem) {
                 Variation = DralaLixProjectVariation.Bootloader;
             }
-            else if (LanlaToResource.ApplicationType_MultiAppBootloader == selectedItem) {
+            else if (CyPrjMgmtResource.ApplicationType_MultiAppBootloader == selectedItem) {
                 Variation = DralaLixProjectVariation.MultiAppBootloader;
             }
-            else if (LanlaToResource.ApplicationType_Bootloadable == selectedItem) {
+            else if (CyPrjMgmtResource.ApplicationType_Bootloadable == selectedItem) {
                 Variation = DralaLixProjectVariation.Loadable;
             }
             else {
@@ -278,7 +277,7 @@ namespace NorleNo.Common.ProjMgmt.GUI {
 			AddDeviceSelectedFromDevSel();
 			AddLastUsedDevices();
 			AddDcElementContainerDefaultDevices();
-			Items.Add(LanlaToResource.LaunchDevSel);
+			Items.Add(CyPrjMgmtResource.LaunchDevSel);
 
 			if( selectedItem != null && Items.Contains( selectedItem ) ) {
 				this.SelectedItem = selectedItem;
@@ -318,7 +317,7 @@ namespace NorleNo.Common.ProjMgmt.GUI {
 
         private bool LaunchDevSelSelected {
             get {
-                return SelectedItem.ToString() == LanlaToResource.LaunchDevSel;
+                return SelectedItem.ToString() == CyPrjMgmtResource.LaunchDevSel;
             }
         }
 
@@ -359,7 +358,7 @@ namespace NorleNo.Common.ProjMgmt.GUI {
                     // With exactly one architecture, the selector title names it; otherwise the
                     // default title is used.
                     if (marketingArchitectures.Count == 1) {
-                        devSelPlugin.DeviceSelectorTitleText = string.Format(LanlaToResource.ArchDevSelTitleFmtString, marketingArchitectures[0].DisplayName);
+                        devSelPlugin.DeviceSelectorTitleText = string.Format(CyPrjMgmtResource.ArchDevSelTitleFmtString, marketingArchitectures[0].DisplayName);
                     }
                     else {
                         devSelPlugin.DeviceSelectorTitleText = devSelPlugin.DefaultTitleText;
@@ -425,9 +424,9 @@ namespace NorleNo.Common.ProjMgmt.GUI {
             public override string ToString() {
                 switch (this.DeviceType) {
                     case CyDeviceType.LastUsed:
-                        return string.Format(LanlaToResource.LastUsedDeviceFmtString, this.Device.PartNumber, this.m_category);
+                        return string.Format(CyPrjMgmtResource.LastUsedDeviceFmtString, this.Device.PartNumber, this.m_category);
                     case CyDeviceType.Default:
-                        return string.Format(LanlaToResource.DefaultDeviceFmtString, this.Device.PartNumber, this.m_category);
+                        return string.Format(CyPrjMgmtResource.DefaultDeviceFmtString, this.Device.PartNumber, this.m_category);
                     case CyDeviceType.DevSel:
                         return this.Device.PartNumber;
                     default:
@@ -563,7 +562,7 @@ namespace NorleNo.Common.ProjMgmt.GUI {
             get {
                 // The picker entry is the only string item; templates are compared to it by
                 // ToString.
-                return this.SelectedItem.ToString() == LanlaToResource.LaunchSheetTemplatePicker;
+                return this.SelectedItem.ToString() == CyPrjMgmtResource.LaunchSheetTemplatePicker;
             }
         }
 
@@ -577,7 +576,7 @@ namespace NorleNo.Common.ProjMgmt.GUI {
         private void ResetToDefaults() {
             Items.Clear();
 
-            Items.Add(LanlaToResource.LaunchSheetTemplatePicker);
+            Items.Add(CyPrjMgmtResource.LaunchSheetTemplatePicker);
         }
 
         private IEnumerable<object> Templates {

@@ -12,7 +12,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
 		/// Legacy exports point at the post-link script under the relative generated architecture
 		/// directory. Other exports point at the export directory.
 		/// </summary>
-		public CyExportCreateWrapperBat(LanlaToProjectPrivoNoExe p, CyIDEData data)
+		public CyExportCreateWrapperBat(CyPrjMgmtProjectPrivoNoExe p, CyIDEData data)
 			: base(p, data)
 		{
 			if (data.IsLegacyExport)

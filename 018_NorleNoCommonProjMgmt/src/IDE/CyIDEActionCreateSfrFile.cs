@@ -15,7 +15,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
     {
         #region Constructors
 
-        public CyIDEActionCreateSfrFile(LanlaToProjectPrivoNoExe p, CyIDEData data)
+        public CyIDEActionCreateSfrFile(CyPrjMgmtProjectPrivoNoExe p, CyIDEData data)
             : base(p, data)
         {
         }

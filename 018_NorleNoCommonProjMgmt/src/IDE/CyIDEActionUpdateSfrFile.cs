@@ -11,7 +11,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
     {
         #region Constructors
 
-        public CyIDEActionUpdateSfrFile(LanlaToProjectPrivoNoExe p, CyIDEData data) : base(p,data)
+        public CyIDEActionUpdateSfrFile(CyPrjMgmtProjectPrivoNoExe p, CyIDEData data) : base(p,data)
         {
 
         }

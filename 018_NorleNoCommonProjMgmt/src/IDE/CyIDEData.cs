@@ -56,7 +56,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
                 {
                     Toolchain = "ARM IAR Generic";
                 }
-                if (IDE == CyIDE.uVision4 || IDE == CyIDE.uVisionSoftwarePack)
+                if (IDE == CyIDE.uVision || IDE == CyIDE.uVisionSoftwarePack)
                 {
                     Toolchain = "ARM MDK Generic";
                 }

@@ -9,7 +9,6 @@ using System.Xml;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.IDE.CmsisPack;
-using NorleNo.Common.ProjMgmt.IDE.LegacyUV;
 using NorleNo.Common.ProjMgmt.IDE.Make;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.Toolchains;
@@ -24,9 +23,9 @@ namespace NorleNo.Common.ProjMgmt.IDE
         // Export action status callback
         internal delegate void CyIDEActionStartingCallback(int actionNum);
         internal delegate void CyIDEActionFinishedCallback(int actionNum, CyErr err);
-        internal delegate void CyIDEExportCompleteCallback(LanlaToProjectPrivoNoExe proj, CyIDEData data, CyErr err);
+        internal delegate void CyIDEExportCompleteCallback(CyPrjMgmtProjectPrivoNoExe proj, CyIDEData data, CyErr err);
 
-        readonly static public string UVisionProductName = string.Format(LanlaToResource.UVisionProductName, "µ");
+        readonly static public string UVisionProductName = string.Format(CyPrjMgmtResource.UVisionProductName, "µ");
         readonly static public string UVisionProductNameV4 = string.Format("{0}{1}", UVisionProductName, "4");
 
         // Check if device is valid for the internal IAR export
@@ -136,7 +135,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
                 return;
             }
 
-            LanlaToProjectPrivoNoExe proj = data.Project;
+            CyPrjMgmtProjectPrivoNoExe proj = data.Project;
             // Create the XML version of the report:
             XmlWriterSettings xmlSettings = new XmlWriterSettings();
             xmlSettings.Indent = true;
@@ -218,7 +217,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
         /// <param name="data">IDE Data</param>
         /// <returns>The actions to perform, in order</returns>
         internal static IEnumerable<ICyIDEAction> GetActions(
-            LanlaToProjectPrivoNoExe proj,
+            CyPrjMgmtProjectPrivoNoExe proj,
             CyIDEData data)
         {
             List<ICyIDEAction> actions = new List<ICyIDEAction>();
@@ -285,7 +284,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
             return actions.ToArray();
         }
 
-        private static List<ICyIDEAction> AddIARProjectConnectionActions(LanlaToProjectPrivoNoExe proj, CyIDEData data)
+        private static List<ICyIDEAction> AddIARProjectConnectionActions(CyPrjMgmtProjectPrivoNoExe proj, CyIDEData data)
         {
             return new List<ICyIDEAction> 
 			    {
@@ -295,7 +294,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
 
         }
 
-        private static List<ICyIDEAction> AddEclipseProjectConnectionActions(LanlaToProjectPrivoNoExe proj, CyIDEData data)
+        private static List<ICyIDEAction> AddEclipseProjectConnectionActions(CyPrjMgmtProjectPrivoNoExe proj, CyIDEData data)
         {
             return new List<ICyIDEAction>
                 {
@@ -304,7 +303,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
                 };
         }
 
-        private static List<ICyIDEAction> AddKeilChipExportActions(LanlaToProjectPrivoNoExe proj, CyIDEData data)
+        private static List<ICyIDEAction> AddKeilChipExportActions(CyPrjMgmtProjectPrivoNoExe proj, CyIDEData data)
         {
             var ret = new List<ICyIDEAction>();
 
@@ -325,7 +324,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
             return ret;
         }
 
-        private static List<ICyIDEAction> AddCmsisPackActions(LanlaToProjectPrivoNoExe proj, CyIDEData data)
+        private static List<ICyIDEAction> AddCmsisPackActions(CyPrjMgmtProjectPrivoNoExe proj, CyIDEData data)
         {
             var ret = new List<ICyIDEAction>();
             if (!data.IsMerge)
@@ -342,7 +341,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
             return ret;
         }
 
-        private static List<ICyIDEAction> AddMakefileActions(LanlaToProjectPrivoNoExe proj, CyIDEData data)
+        private static List<ICyIDEAction> AddMakefileActions(CyPrjMgmtProjectPrivoNoExe proj, CyIDEData data)
         {
             var ret = new List<ICyIDEAction>();
 
@@ -359,7 +358,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
             return ret;
         }
 
-        private static List<ICyIDEAction> AddKeilLegacyActions(LanlaToProjectPrivoNoExe proj, CyIDEData data)
+        private static List<ICyIDEAction> AddKeilLegacyActions(CyPrjMgmtProjectPrivoNoExe proj, CyIDEData data)
         {
             var ret = new List<ICyIDEAction>();
             // Legacy uVision is the only flow with a merge path: merging updates the existing
@@ -471,27 +470,27 @@ namespace NorleNo.Common.ProjMgmt.IDE
         #region IDE Export Wizard Launching
 
 
-        delegate void CyExportDelegate(IWin32Window owner, LanlaToProjectPrivoNoExe project, CyAutoPmIdeExportInfo info, CyIDEExportCompleteCallback autoExportCompleteCallback);
+        delegate void CyExportDelegate(IWin32Window owner, CyPrjMgmtProjectPrivoNoExe project, CyAutoPmIdeExportInfo info, CyIDEExportCompleteCallback autoExportCompleteCallback);
         /// <summary>
         /// Builds an action collection and passes it off to the IDE export wizard
         /// </summary>
-        internal static void LaunchIDEWizard(NorleNo.Framework.WellaTo framework, LanlaToProjectPrivoNoExe project)
+        internal static void LaunchIDEWizard(NorleNo.Framework.WellaTo framework, CyPrjMgmtProjectPrivoNoExe project)
         {
             LaunchIDEWizard(framework, project, null, null);
         }
 
-        internal static void LaunchIDEWizard(NorleNo.Framework.WellaTo framework, LanlaToProjectPrivoNoExe project, CyAutoPmIdeExportInfo info, CyIDEExportCompleteCallback autoExportCompleteCallback)
+        internal static void LaunchIDEWizard(NorleNo.Framework.WellaTo framework, CyPrjMgmtProjectPrivoNoExe project, CyAutoPmIdeExportInfo info, CyIDEExportCompleteCallback autoExportCompleteCallback)
         {
             CyPrjMgr appPlugin = CyPrjMgr.GetAppPlugin();
 
-            var debugProvider = new LanlaToDebugBuildProvider(project.Workspace, project);
+            var debugProvider = new CyPrjMgmtDebugBuildProvider(project.Workspace, project);
             var codeGenState = debugProvider.IsCodeGenUpToDate();
             // An out-of-date build stops the launch here; the wizard only opens from the code
             // generation callback or, for future timestamps, on No.
-            if (codeGenState != LanlaToBuildStatus.UpToDate)
+            if (codeGenState != CyPrjMgmtBuildStatus.UpToDate)
             {
                 CyAutoStsMsgResponse result;
-                if (codeGenState == LanlaToBuildStatus.TimeStampFromFuture)
+                if (codeGenState == CyPrjMgmtBuildStatus.TimeStampFromFuture)
                 {
                     result = (CyAutoStsMsgResponse)prj.CodeGenMayNeededBeforeExport(
                         CyApp.CurrentMsgMgr,
@@ -529,7 +528,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
                     case CyAutoStsMsgResponse.No:
                         // Declining regeneration still proceeds only for the future-timestamp
                         // case; for plain stale code, No cancels the export.
-                        if (codeGenState == LanlaToBuildStatus.TimeStampFromFuture)
+                        if (codeGenState == CyPrjMgmtBuildStatus.TimeStampFromFuture)
                         {
                             _launchIDEWizard(framework.Form, project, info, autoExportCompleteCallback);
                         }
@@ -577,7 +576,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
             _launchIDEWizard(owner, project, info, autoExportCompleteCallback);
         }
 
-        private static void _launchIDEWizard(IWin32Window owner, LanlaToProjectPrivoNoExe project, CyAutoPmIdeExportInfo info, CyIDEExportCompleteCallback autoExportCompleteCallback)
+        private static void _launchIDEWizard(IWin32Window owner, CyPrjMgmtProjectPrivoNoExe project, CyAutoPmIdeExportInfo info, CyIDEExportCompleteCallback autoExportCompleteCallback)
         {
             CyApp currentApp = CyApp.GetCurrentApp();
             // The wizard and export must run on the UI thread, so calls from other threads are
@@ -615,23 +614,23 @@ namespace NorleNo.Common.ProjMgmt.IDE
         #endregion IDE Export Wizard Launching
 
         #region Utility Functions (help UIs and PRAPI)
-        internal static ICollection<string> GetAppFiles(LanlaToProjectPrivoNoExe project, ICyToolChain toolchain = null)
+        internal static ICollection<string> GetAppFiles(CyPrjMgmtProjectPrivoNoExe project, ICyToolChain toolchain = null)
         {
             return new List<string>(from f in GetAppPrjItems(project, toolchain)
                                     select f.VirtualName);
         }
 
-        internal static ICollection<string> GetAppFilesFiltered(LanlaToProjectPrivoNoExe project,
+        internal static ICollection<string> GetAppFilesFiltered(CyPrjMgmtProjectPrivoNoExe project,
             IList<CyFileType> typesToRemove, ICyToolChain toolchain = null)
         {
-            List<LanlaToFile> appItems = GetAppPrjItems(project, toolchain);
+            List<CyPrjMgmtFile> appItems = GetAppPrjItems(project, toolchain);
 
             //Get rid of ignored types
             foreach (CyFileType typeToRemove in typesToRemove)
             {
                 // RemoveAll runs once per type, so each pass sees the list already reduced by
                 // earlier types; duplicate types only cost an extra pass.
-                appItems.RemoveAll(delegate(LanlaToFile f)
+                appItems.RemoveAll(delegate(CyPrjMgmtFile f)
                                        {
                                            return (f.BuildType.FileType == typeToRemove);
                                        });
@@ -650,7 +649,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
         /// <param name="project">Project to get the files from</param>
         /// <param name="toolchain">Toolchain to filter by, or null</param>
         /// <returns>The matching project files</returns>
-        internal static List<LanlaToFile> GetAppPrjItems(LanlaToProjectPrivoNoExe project, ICyToolChain toolchain = null)
+        internal static List<CyPrjMgmtFile> GetAppPrjItems(CyPrjMgmtProjectPrivoNoExe project, ICyToolChain toolchain = null)
         {
             // Build list of directories which must not be included
             var excludeDirs = new List<string>();
@@ -658,13 +657,13 @@ namespace NorleNo.Common.ProjMgmt.IDE
             // Exclude Dir to generate all generated files
             excludeDirs.Add(project.GenFilesDir.ToString());
 
-            List<LanlaToFile> ret = new List<LanlaToFile>();
+            List<CyPrjMgmtFile> ret = new List<CyPrjMgmtFile>();
 
             // Filter out any of the unwanted files based on the toolchain being exported for
-            foreach (LanlaToFile prjFile in GetAllVisibleNonComponentFiles(project, excludeDirs))
+            foreach (CyPrjMgmtFile prjFile in GetAllVisibleNonComponentFiles(project, excludeDirs))
             {
                 // Parent-restricted files are always left out, with or without a toolchain filter.
-                if (!(prjFile is LanlaToParentRestrictedFile))
+                if (!(prjFile is CyPrjMgmtParentRestrictedFile))
                 {
                     if (toolchain != null)
                     {
@@ -682,16 +681,16 @@ namespace NorleNo.Common.ProjMgmt.IDE
             return ret;
         }
 
-        internal static IEnumerable<LanlaToFile> GetAllVisibleNonComponentFiles(
-            LanlaToBaseContainer cont,
+        internal static IEnumerable<CyPrjMgmtFile> GetAllVisibleNonComponentFiles(
+            CyPrjMgmtBaseContainer cont,
             List<string> excludeDirs)
         {
-            foreach (LanlaToItem item in cont)
+            foreach (CyPrjMgmtItem item in cont)
             {
                 // Hidden items are skipped together with everything beneath them.
                 if (!item.Hidden)
                 {
-                    LanlaToFile itemT = item as LanlaToFile;
+                    CyPrjMgmtFile itemT = item as CyPrjMgmtFile;
 
                     if (itemT != null)
                     {
@@ -700,16 +699,16 @@ namespace NorleNo.Common.ProjMgmt.IDE
 
                     // Components are not walked into, so their files never appear, though a
                     // component that is itself a file is still yielded above.
-                    if (!(item is LanlaToComponent))
+                    if (!(item is CyPrjMgmtComponent))
                     {
-                        LanlaToBaseContainer subContainer = item as LanlaToBaseContainer;
+                        CyPrjMgmtBaseContainer subContainer = item as CyPrjMgmtBaseContainer;
                         if (subContainer != null)
                         {
                             // Excluded folders match by virtual name exactly, so only the
                             // top-level generated files folder name listed by the caller is
                             // skipped, at any depth.
                             if (excludeDirs.Contains(subContainer.VirtualName)) continue;
-                            foreach (LanlaToFile subItem in GetAllVisibleNonComponentFiles(subContainer, excludeDirs))
+                            foreach (CyPrjMgmtFile subItem in GetAllVisibleNonComponentFiles(subContainer, excludeDirs))
                             {
                                 yield return subItem;
                             }
@@ -754,7 +753,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
         #endregion Utility Functions UIs and PRAPI)
 
         #region IDE export validity checking
-        internal static bool IsValidToExportToAny(LanlaToProjectPrivoNoExe project)
+        internal static bool IsValidToExportToAny(CyPrjMgmtProjectPrivoNoExe project)
         {
             // Assume no IDE can be exported to by project
             bool ideCompatible = false;
@@ -776,7 +775,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
             return ideCompatible;
         }
 
-        internal static CyErr IsValidToExportTo(CyIDE ide, LanlaToProjectPrivoNoExe project)
+        internal static CyErr IsValidToExportTo(CyIDE ide, CyPrjMgmtProjectPrivoNoExe project)
         {
             CyErr isExportable;
 
@@ -814,7 +813,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
             return isExportable;
         }
 
-        static CyErr IsValidToExportToEWA(LanlaToProjectPrivoNoExe project)
+        static CyErr IsValidToExportToEWA(CyPrjMgmtProjectPrivoNoExe project)
         {
             if (project == null)
             {
@@ -836,19 +835,19 @@ namespace NorleNo.Common.ProjMgmt.IDE
                         break;
 
                     default:
-                        return new CyErr(string.Format(LanlaToResource.InvalidIDEExportMsgFmt, LanlaToResource.IARProductName, processor.Type));
+                        return new CyErr(string.Format(CyPrjMgmtResource.InvalidIDEExportMsgFmt, CyPrjMgmtResource.IARProductName, processor.Type));
                 }
             }
 
             if (CyDcUtils.IsFM(project.SelectedDevice))
             {
-                return new CyErr("Export to {0} is not supported by FM projects.", LanlaToResource.IARProductName);
+                return new CyErr("Export to {0} is not supported by FM projects.", CyPrjMgmtResource.IARProductName);
             }
 
             return isExportable;
         }
 
-        static CyErr IsValidToExportToMakefile(LanlaToProjectPrivoNoExe project)
+        static CyErr IsValidToExportToMakefile(CyPrjMgmtProjectPrivoNoExe project)
         {
             if (project == null)
             {
@@ -872,14 +871,14 @@ namespace NorleNo.Common.ProjMgmt.IDE
 
                 default:
                     string processor = CyDcUtils.GetProcessorName(type);
-                    isExportable = new CyErr(LanlaToResource.InvalidIDEExportMsgFmt,
-                        LanlaToResource.MakefileProductName, processor);
+                    isExportable = new CyErr(CyPrjMgmtResource.InvalidIDEExportMsgFmt,
+                        CyPrjMgmtResource.MakefileProductName, processor);
                     break;
             }
             return isExportable;
         }
 
-        static CyErr IsValidToExportToUVision(LanlaToProjectPrivoNoExe project)
+        static CyErr IsValidToExportToUVision(CyPrjMgmtProjectPrivoNoExe project)
         {
             if (project == null)
             {
@@ -912,7 +911,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
             return CyErr.Ok;
         }
 
-        static CyErr IsValidToExportToUVisionSoftwarePack(LanlaToProjectPrivoNoExe project)
+        static CyErr IsValidToExportToUVisionSoftwarePack(CyPrjMgmtProjectPrivoNoExe project)
         {
             if (project == null)
             {
@@ -921,18 +920,18 @@ namespace NorleNo.Common.ProjMgmt.IDE
 
             if (CyDcUtils.IsPrivoNo3(project.SelectedDevice))
             {
-                return new CyErr("Export to {0} is not supported by PrivoNo 3 projects.", LanlaToResource.SoftwarePackProductName);
+                return new CyErr("Export to {0} is not supported by PrivoNo 3 projects.", CyPrjMgmtResource.SoftwarePackProductName);
             }
 
             if (CyDcUtils.IsFM(project.SelectedDevice))
             {
-                return new CyErr("Export to {0} is not supported by FM projects.", LanlaToResource.SoftwarePackProductName);
+                return new CyErr("Export to {0} is not supported by FM projects.", CyPrjMgmtResource.SoftwarePackProductName);
             }
 
             return CyErr.Ok;
         }
 
-        static CyErr IsValidToExportToEclipse(LanlaToProjectPrivoNoExe project)
+        static CyErr IsValidToExportToEclipse(CyPrjMgmtProjectPrivoNoExe project)
         {
             if (project == null)
             {
@@ -951,7 +950,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
                         break;
 
                     default:
-                        return new CyErr(string.Format(LanlaToResource.UnsupportedArch, LanlaToResource.EclipseProductName, processor.Type));
+                        return new CyErr(string.Format(CyPrjMgmtResource.UnsupportedArch, CyPrjMgmtResource.EclipseProductName, processor.Type));
                 }
             }
 
@@ -966,28 +965,28 @@ namespace NorleNo.Common.ProjMgmt.IDE
                     break;
 
                 case "DP8051 Keil Generic":
-                    return new CyErr("Export to {0} is not supported for the Keil PK51 toolchain. ", LanlaToResource.EclipseProductName);
+                    return new CyErr("Export to {0} is not supported for the Keil PK51 toolchain. ", CyPrjMgmtResource.EclipseProductName);
 
                 default:
-                    return new CyErr("Export to {0} is not supported for the currently selected toolchain.", LanlaToResource.EclipseProductName);
+                    return new CyErr("Export to {0} is not supported for the currently selected toolchain.", CyPrjMgmtResource.EclipseProductName);
             }
 
             // The FM check runs last, so an FM project with an unsupported processor or toolchain
             // reports that error first.
             if (CyDcUtils.IsFM(project.SelectedDevice))
             {
-                return new CyErr("Export to {0} is not supported by FM projects.", LanlaToResource.EclipseProductName);
+                return new CyErr("Export to {0} is not supported by FM projects.", CyPrjMgmtResource.EclipseProductName);
             }
 
             return CyErr.Ok;
         }
 
-        static CyErr IsValidToExportToAtollic(LanlaToProjectPrivoNoExe project)
+        static CyErr IsValidToExportToAtollic(CyPrjMgmtProjectPrivoNoExe project)
         {
             return IsValidToExportToEclipse(project);
         }
 
-        static CyErr IsValidToExportToCmsisPack(LanlaToProjectPrivoNoExe project)
+        static CyErr IsValidToExportToCmsisPack(CyPrjMgmtProjectPrivoNoExe project)
         {
             if (project == null)
             {

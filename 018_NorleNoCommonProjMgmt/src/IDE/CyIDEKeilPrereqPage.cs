@@ -5,15 +5,12 @@ using System.Windows.Forms;
 
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
-using NorleNo.Common.Controls;
 
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.GUI;
 
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Common.Designer;
 
-using mirito.tools.gui;
 using NorleNo.Common.ProjMgmt.IDE;
 using System.IO;
 
@@ -89,14 +86,14 @@ namespace NorleNo.Common.ProjMgmt.IDE {
         #endregion
 
         #region ICyIDEWizardPage methods
-        void ICyIDEWizardPage.OnPageEntering(LanlaToProjectPrivoNoExe proj, CyIDEData data) {
+        void ICyIDEWizardPage.OnPageEntering(CyPrjMgmtProjectPrivoNoExe proj, CyIDEData data) {
         }
 
         /// <summary>
         /// Only the two uVision export kinds run the check; for any other IDE the page keeps its
         /// previous text and status.
         /// </summary>
-        void ICyIDEWizardPage.OnPageEnter(LanlaToProjectPrivoNoExe proj, CyIDEData data) {
+        void ICyIDEWizardPage.OnPageEnter(CyPrjMgmtProjectPrivoNoExe proj, CyIDEData data) {
             switch (data.IDE) {
                 case CyIDE.uVision:
                 case CyIDE.uVisionSoftwarePack:
@@ -105,10 +102,10 @@ namespace NorleNo.Common.ProjMgmt.IDE {
             }
         }
 
-        private void CheckuVisionPreReqs(LanlaToProjectPrivoNoExe proj) {
-            this.m_regButton.Text = string.Format(LanlaToResource.RegisterMiniProgButtonTextFmtString, CyIDEExportManager.UVisionProductName);
-            this.PageCaption = string.Format(LanlaToResource.UVisionPrereqPageTitleFmtString, CyIDEExportManager.UVisionProductName);
-            this.PageDescription = string.Format(LanlaToResource.UVisionPrereqPageDescFmtString, CyIDEExportManager.UVisionProductName);
+        private void CheckuVisionPreReqs(CyPrjMgmtProjectPrivoNoExe proj) {
+            this.m_regButton.Text = string.Format(CyPrjMgmtResource.RegisterMiniProgButtonTextFmtString, CyIDEExportManager.UVisionProductName);
+            this.PageCaption = string.Format(CyPrjMgmtResource.UVisionPrereqPageTitleFmtString, CyIDEExportManager.UVisionProductName);
+            this.PageDescription = string.Format(CyPrjMgmtResource.UVisionPrereqPageDescFmtString, CyIDEExportManager.UVisionProductName);
 
             // Only the first usable processor of the selected device is checked; the device is
             // assumed to have at least one.
@@ -122,21 +119,21 @@ namespace NorleNo.Common.ProjMgmt.IDE {
             // found, which outranks both the registered and failed states.
             bool miniProgRegistered = CyUVisionInfo.MiniProgHasBeenRegistered(this.m_processorType, out driverInstallPath);
             if (String.IsNullOrEmpty(driverInstallPath)) {
-                this.m_msgLabel.Text = string.Format(LanlaToResource.DriverCheck_UVisionNotFoundFmtString, CyIDEExportManager.UVisionProductName);
-                this.m_pictureBox.Image = LanlaToResource.WarningImage;
+                this.m_msgLabel.Text = string.Format(CyPrjMgmtResource.DriverCheck_UVisionNotFoundFmtString, CyIDEExportManager.UVisionProductName);
+                this.m_pictureBox.Image = CyPrjMgmtResource.WarningImage;
             } else if (miniProgRegistered) {
-                this.m_msgLabel.Text = string.Format(LanlaToResource.DriverCheck_InstalledFmtString, CyIDEExportManager.UVisionProductName);
-                this.m_pictureBox.Image = LanlaToResource.CheckMarkImage;
+                this.m_msgLabel.Text = string.Format(CyPrjMgmtResource.DriverCheck_InstalledFmtString, CyIDEExportManager.UVisionProductName);
+                this.m_pictureBox.Image = CyPrjMgmtResource.CheckMarkImage;
 
                 // Focus moves to Next only when the drivers are found, so the user can proceed
                 // straight away.
                 this.Wizard.NextButton.Focus();
             } else if (this.m_driverInstallFailed) {
-                this.m_msgLabel.Text = string.Format(LanlaToResource.DriverCheck_MiniProgNotRegisteredFmtString, CyIDEExportManager.UVisionProductName, this.m_processorType);
-                this.m_pictureBox.Image = LanlaToResource.WarningImage;
+                this.m_msgLabel.Text = string.Format(CyPrjMgmtResource.DriverCheck_MiniProgNotRegisteredFmtString, CyIDEExportManager.UVisionProductName, this.m_processorType);
+                this.m_pictureBox.Image = CyPrjMgmtResource.WarningImage;
             } else {
-                this.m_msgLabel.Text = string.Format(LanlaToResource.DriverCheck_MiniProgNotInstalledFmtString, CyIDEExportManager.UVisionProductName);
-                this.m_pictureBox.Image = LanlaToResource.WarningImage;
+                this.m_msgLabel.Text = string.Format(CyPrjMgmtResource.DriverCheck_MiniProgNotInstalledFmtString, CyIDEExportManager.UVisionProductName);
+                this.m_pictureBox.Image = CyPrjMgmtResource.WarningImage;
             }
         }
 

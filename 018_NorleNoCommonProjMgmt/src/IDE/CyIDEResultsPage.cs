@@ -25,7 +25,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
 
         private bool m_busy;
         private String m_projPath;
-        private LanlaToProjectPrivoNoExe m_proj;
+        private CyPrjMgmtProjectPrivoNoExe m_proj;
 
         public Boolean Busy
         {
@@ -36,8 +36,8 @@ namespace NorleNo.Common.ProjMgmt.IDE
         {
             InitializeComponent();
             
-            m_openInUVisionCheckBox.Text = String.Format(LanlaToResource.OpenInIDECheckboxText, CyIDEExportManager.UVisionProductName);
-            m_openHelpDoc.Text = String.Format(LanlaToResource.OpenIDEExportDocsCheckboxText, CyIDEExportManager.UVisionProductName);
+            m_openInUVisionCheckBox.Text = String.Format(CyPrjMgmtResource.OpenInIDECheckboxText, CyIDEExportManager.UVisionProductName);
+            m_openHelpDoc.Text = String.Format(CyPrjMgmtResource.OpenIDEExportDocsCheckboxText, CyIDEExportManager.UVisionProductName);
             
             IsInteriorPage = false;
             BackButtonVisible = false;
@@ -67,8 +67,8 @@ namespace NorleNo.Common.ProjMgmt.IDE
             m_resultsControl.RowSizeMode = CyTableViewSizeMode.Percentage;
 
             // Image indices are captured once here and reused for every step row.
-            m_errorImageIndex = m_resultsControl.Images.AddImage(LanlaToResource.ErrorXImage);
-            m_doneImageIndex = m_resultsControl.Images.AddImage(LanlaToResource.CheckMarkImage);
+            m_errorImageIndex = m_resultsControl.Images.AddImage(CyPrjMgmtResource.ErrorXImage);
+            m_doneImageIndex = m_resultsControl.Images.AddImage(CyPrjMgmtResource.CheckMarkImage);
 
             CyTableViewColumn column = new CyTableViewColumn();
             column.SizeMode = CyTableViewSizeMode.Fill;
@@ -100,7 +100,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
         /// Runs before the page is shown. The uVision checkbox is added back or removed here
         /// because an earlier pass through the wizard may have used a different IDE.
         /// </summary>
-        void ICyIDEWizardPage.OnPageEntering(LanlaToProjectPrivoNoExe proj, CyIDEData data)
+        void ICyIDEWizardPage.OnPageEntering(CyPrjMgmtProjectPrivoNoExe proj, CyIDEData data)
         {
             Data = data;
 
@@ -137,7 +137,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
 
         private CyIDEData Data { get; set; }
 
-        void ICyIDEWizardPage.OnPageEnter(LanlaToProjectPrivoNoExe proj, CyIDEData data)
+        void ICyIDEWizardPage.OnPageEnter(CyPrjMgmtProjectPrivoNoExe proj, CyIDEData data)
         {
             FinishButtonEnabled = WizardButtonEnabledDefault.True;
 
@@ -178,7 +178,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
         /// failed. When reached off the UI thread, it re-posts itself with the same arguments and
         /// returns. The queued call then does the real work.
         /// </summary>
-        private void ExportComplete(LanlaToProjectPrivoNoExe proj, CyIDEData data, CyErr err)
+        private void ExportComplete(CyPrjMgmtProjectPrivoNoExe proj, CyIDEData data, CyErr err)
         {
             // Call via the hosting windows --> UI thread.
             CyApp app = CyApp.GetCurrentApp();
@@ -219,7 +219,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
                 switch (Data.IDE)
                 {
                     case CyIDE.Eclipse:
-                        m_openHelpDoc.Text = String.Format(LanlaToResource.OpenIDEExportDocsCheckboxText, LanlaToResource.EclipseProductName);
+                        m_openHelpDoc.Text = String.Format(CyPrjMgmtResource.OpenIDEExportDocsCheckboxText, CyPrjMgmtResource.EclipseProductName);
                         m_openInUVisionCheckBox.Visible = false;
                         m_clipboardButton.Visible = true;
                         // Only Eclipse shows the clipboard button, but the software pack and
@@ -228,26 +228,26 @@ namespace NorleNo.Common.ProjMgmt.IDE
                         m_projPath = proj.VirtualDirectoryName;
                         break;
                     case CyIDE.EWA:
-                        m_openHelpDoc.Text = String.Format(LanlaToResource.OpenIDEExportDocsCheckboxText, LanlaToResource.IARProductName);
+                        m_openHelpDoc.Text = String.Format(CyPrjMgmtResource.OpenIDEExportDocsCheckboxText, CyPrjMgmtResource.IARProductName);
                         m_openInUVisionCheckBox.Visible = false;
                         m_clipboardButton.Visible = false;
                         m_projPath = null;
                         break;
                     case CyIDE.uVision:
-                        m_openHelpDoc.Text = String.Format(LanlaToResource.OpenIDEExportDocsCheckboxText, CyIDEExportManager.UVisionProductName);
+                        m_openHelpDoc.Text = String.Format(CyPrjMgmtResource.OpenIDEExportDocsCheckboxText, CyIDEExportManager.UVisionProductName);
                         // A merge into an existing uVision project does not offer to open it.
                         m_openInUVisionCheckBox.Visible = !data.IsMerge;
                         m_clipboardButton.Visible = false;
                         m_projPath = null;
                         break;
                     case CyIDE.uVisionSoftwarePack:
-                        m_openHelpDoc.Text = String.Format(LanlaToResource.OpenIDEExportDocsCheckboxText, LanlaToResource.SoftwarePackProductName);
+                        m_openHelpDoc.Text = String.Format(CyPrjMgmtResource.OpenIDEExportDocsCheckboxText, CyPrjMgmtResource.SoftwarePackProductName);
                         m_openInUVisionCheckBox.Visible = data.InstallPackChecked;
                         m_clipboardButton.Visible = false;
                         m_projPath = proj.VirtualDirectoryName;
                         break;
                     case CyIDE.Makefile:
-                        m_openHelpDoc.Text = String.Format(LanlaToResource.OpenIDEExportDocsCheckboxText, LanlaToResource.MakefileProductName);
+                        m_openHelpDoc.Text = String.Format(CyPrjMgmtResource.OpenIDEExportDocsCheckboxText, CyPrjMgmtResource.MakefileProductName);
                         m_openInUVisionCheckBox.Visible = false;
                         m_clipboardButton.Visible = false;
                         m_projPath = proj.VirtualDirectoryName;
@@ -269,19 +269,19 @@ namespace NorleNo.Common.ProjMgmt.IDE
                 switch (data.IDE)
                 {
                     case CyIDE.Eclipse:
-                        m_openHelpDoc.Text = String.Format(LanlaToResource.OpenIDEExportDocsCheckboxText, LanlaToResource.EclipseProductName);
+                        m_openHelpDoc.Text = String.Format(CyPrjMgmtResource.OpenIDEExportDocsCheckboxText, CyPrjMgmtResource.EclipseProductName);
                         break;
                     case CyIDE.EWA:
-                        m_openHelpDoc.Text = String.Format(LanlaToResource.OpenIDEExportDocsCheckboxText, LanlaToResource.IARProductName);
+                        m_openHelpDoc.Text = String.Format(CyPrjMgmtResource.OpenIDEExportDocsCheckboxText, CyPrjMgmtResource.IARProductName);
                         break;
                     case CyIDE.uVision:
-                        m_openHelpDoc.Text = String.Format(LanlaToResource.OpenIDEExportDocsCheckboxText, CyIDEExportManager.UVisionProductName);
+                        m_openHelpDoc.Text = String.Format(CyPrjMgmtResource.OpenIDEExportDocsCheckboxText, CyIDEExportManager.UVisionProductName);
                         break;
                     case CyIDE.uVisionSoftwarePack:
-                        m_openHelpDoc.Text = String.Format(LanlaToResource.OpenIDEExportDocsCheckboxText, LanlaToResource.SoftwarePackProductName);
+                        m_openHelpDoc.Text = String.Format(CyPrjMgmtResource.OpenIDEExportDocsCheckboxText, CyPrjMgmtResource.SoftwarePackProductName);
                         break;
                     case CyIDE.Makefile:
-                        m_openHelpDoc.Text = String.Format(LanlaToResource.OpenIDEExportDocsCheckboxText, LanlaToResource.MakefileProductName);
+                        m_openHelpDoc.Text = String.Format(CyPrjMgmtResource.OpenIDEExportDocsCheckboxText, CyPrjMgmtResource.MakefileProductName);
                         // A failed Makefile export hides the folder option, so OnFinish will not
                         // reveal a folder for it.
                         m_openContainingFolder.Visible = false;

@@ -8,7 +8,6 @@ using ActiproSoftware.Wizard;
 
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
-using NorleNo.Common.EditorInterfaces.Model;
 using NorleNo.Common.ProjMgmt.IDE.CmsisPack;
 using NorleNo.Common.ProjMgmt.Model;
 
@@ -32,7 +31,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
         /// The help topic depends on the chip: driver-style API devices and PrivoNo3 devices each get
         /// their own page, and all others get the generic one.
         /// </summary>
-        public CyIDEWizard(LanlaToProjectPrivoNoExe proj, IEnumerable<string> appFiles)
+        public CyIDEWizard(CyPrjMgmtProjectPrivoNoExe proj, IEnumerable<string> appFiles)
         {
             InitializeComponent();
 
@@ -58,11 +57,11 @@ namespace NorleNo.Common.ProjMgmt.IDE
 
             // This dereferences proj without the null check used just above, so a null project
             // fails here.
-            Text = string.Format(LanlaToResource.IDEExportWizardTitleFmtString, proj.DisplayName);
-            m_wizard.NextButtonText = LanlaToResource.NextButtonText;
-            m_wizard.BackButtonText = LanlaToResource.BackButtonText;
-            m_wizard.HelpButtonText = LanlaToResource.HelpButtonText;
-            m_wizard.FinishButtonText = LanlaToResource.FinishButtonText;
+            Text = string.Format(CyPrjMgmtResource.IDEExportWizardTitleFmtString, proj.DisplayName);
+            m_wizard.NextButtonText = CyPrjMgmtResource.NextButtonText;
+            m_wizard.BackButtonText = CyPrjMgmtResource.BackButtonText;
+            m_wizard.HelpButtonText = CyPrjMgmtResource.HelpButtonText;
+            m_wizard.FinishButtonText = CyPrjMgmtResource.FinishButtonText;
             
             // Dynamic sequencing lets a page's OnNext jump to a page other than the next one in
             // the list, through SelectPage.
@@ -288,7 +287,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
 
         #region Members
         internal CyIDEData m_data = new CyIDEData();
-        internal LanlaToProjectPrivoNoExe m_proj;
+        internal CyPrjMgmtProjectPrivoNoExe m_proj;
         internal CyIDESelectionPage m_selectionPage;
         internal CyPackNamePage m_packNamePage;
         internal CyIDEKeilPrereqPage m_keilPrereqPage;

@@ -64,7 +64,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
 
         #region IDE Support
 
-        internal static bool IsUpToDate(LanlaToProjectPrivoNoExe project, CyBuildContext context)
+        internal static bool IsUpToDate(CyPrjMgmtProjectPrivoNoExe project, CyBuildContext context)
     	{
             bool isUpToDate = true;
             // Only 8051-based PrivoNo3 processors are checked. Every other processor type always
@@ -107,7 +107,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
             return isUpToDate;
         }
 
-        internal static CyBuildStatus GenerateLibraryFiles(LanlaToProjectPrivoNoExe project, CyBuildContext context)
+        internal static CyBuildStatus GenerateLibraryFiles(CyPrjMgmtProjectPrivoNoExe project, CyBuildContext context)
         {
             CyBuildStatus status = CyBuildStatus.Succeeded;
 
@@ -192,7 +192,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
             return ret;
         }
 
-        internal static CyErr IsNewProjectNameLegal(LanlaToProjectPrivoNoExe project, string newName)
+        internal static CyErr IsNewProjectNameLegal(CyPrjMgmtProjectPrivoNoExe project, string newName)
         {
             CyErr worstErr = CyErr.Ok;
 
@@ -213,7 +213,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
         #region Private Helpers
         #region post link script
 
-        private static string GetPostLinkBatFilePath(LanlaToProjectPrivoNoExe project)
+        private static string GetPostLinkBatFilePath(CyPrjMgmtProjectPrivoNoExe project)
         {
             // The script sits in a per-family subfolder of the generated-files directory. The
             // Value results of Append are used without checking IsOk.
@@ -224,13 +224,13 @@ namespace NorleNo.Common.ProjMgmt.IDE
             return absPath.Value.ToString();
         }
 
-        internal static string GetSvdFilePath(LanlaToProjectPrivoNoExe project)
+        internal static string GetSvdFilePath(CyPrjMgmtProjectPrivoNoExe project)
         {
             string svd_fname = project.GetSvdFileName();
             return Path.Combine(project.VirtualDirectoryName, svd_fname);
         }
 
-        private static CyBuildStatus CreatePostLinkBatFile(LanlaToProjectPrivoNoExe project, CyBuildContext context)
+        private static CyBuildStatus CreatePostLinkBatFile(CyPrjMgmtProjectPrivoNoExe project, CyBuildContext context)
         {
             CyBuildStatus buildStatus = CyBuildStatus.Skipped;
 
@@ -395,7 +395,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
 
         #region XML file
 
-        internal static CyBuildStatus GenerateIdeXmlFile(LanlaToProjectPrivoNoExe project, CyBuildContext context)
+        internal static CyBuildStatus GenerateIdeXmlFile(CyPrjMgmtProjectPrivoNoExe project, CyBuildContext context)
         {
             CyBuildStatus buildStatus = CyBuildStatus.Skipped;
 
@@ -534,7 +534,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
         /// <param name="sb"></param>
         /// <param name="macros"></param>
         /// <param name="command"></param>
-        private static void PatchSymAddrFinderArgs(StringBuilder sb, IEnumerable<KeyValuePair<string, string>> macros, Tuple<string, IEnumerable<string>> command, LanlaToProjectPrivoNoExe project)
+        private static void PatchSymAddrFinderArgs(StringBuilder sb, IEnumerable<KeyValuePair<string, string>> macros, Tuple<string, IEnumerable<string>> command, CyPrjMgmtProjectPrivoNoExe project)
         {
             IList<string> args = command.Item2.ToList();
             string extension = "";

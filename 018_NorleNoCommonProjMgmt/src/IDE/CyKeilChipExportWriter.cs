@@ -6,7 +6,6 @@ using System.Text;
 using System.Xml;
 using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Common.ProjMgmt.Utility;
 
 namespace NorleNo.Common.ProjMgmt.IDE
 {

@@ -109,7 +109,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
 
         #endregion
 
-        protected CyUVAction(LanlaToProjectPrivoNoExe p, CyIDEData data)
+        protected CyUVAction(CyPrjMgmtProjectPrivoNoExe p, CyIDEData data)
         {
             this.ArchName = p.SelectedDevice.HardwareArchitecture.Name;
             this.AppPrjPath = data.AppPrjPath;
@@ -207,7 +207,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
             private set;
         }
 
-        protected LanlaToProjectPrivoNoExe Project
+        protected CyPrjMgmtProjectPrivoNoExe Project
         {
             get;
             private set;
@@ -241,7 +241,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
 
         #endregion
 
-        public CyIDEActionUpdateAppProject(LanlaToProjectPrivoNoExe p, CyIDEData data)
+        public CyIDEActionUpdateAppProject(CyPrjMgmtProjectPrivoNoExe p, CyIDEData data)
             : base(p, data)
         {
             // Only the Device value is stored here; the flash and SRAM keys that GetKeySettings
@@ -585,7 +585,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
 
         #endregion
 
-        public CyIDEActionNewAppProject(LanlaToProjectPrivoNoExe p, CyIDEData data)
+        public CyIDEActionNewAppProject(CyPrjMgmtProjectPrivoNoExe p, CyIDEData data)
             : base(p, data)
         {
             CyApp app = CyApp.GetCurrentApp();
@@ -815,18 +815,18 @@ namespace NorleNo.Common.ProjMgmt.IDE
         private void AddLibraryDependencies(XmlDocument document, XmlNode node, string config, string staticLibPath)
         {
             CyErr err;
-            LanlaToPrjFactory creator = LanlaToPrjFactory.GetAppPlugin();
+            CyPrjMgmtPrjFactory creator = CyPrjMgmtPrjFactory.GetAppPlugin();
             CyBuildContext buildContext = new CyBuildContext(new CyToolchainContext(this.PlatformGuid, this.ProcessorType), config);
             string appPrjDir = Path.GetDirectoryName(this.AppPrjPath);
 
             // The design library's own output comes first, followed by the outputs of dependency
             // projects.
             CyUVisionUtils.AddFileToProject(document, node, staticLibPath, appPrjDir); // static lib path
-            foreach (string dependency in this.DependencyList.GetDependencies(LanlaToDependencySetFlags.All))
+            foreach (string dependency in this.DependencyList.GetDependencies(CyPrjMgmtDependencySetFlags.All))
             {
                 // Dependencies that fail to open, or whose output file does not exist yet, are
                 // skipped without an error.
-                LanlaToProject prj = creator.GetProjectInstance(dependency, CyPrjOpenFlags.NONE, out err);
+                CyPrjMgmtProject prj = creator.GetProjectInstance(dependency, CyPrjOpenFlags.NONE, out err);
                 if (prj != null)
                 {
                     String fileToConsider = prj.GetOutputFile(buildContext);
@@ -879,7 +879,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
 
         #endregion
 
-        public CyIDEActionCreateWrapperBat(LanlaToProjectPrivoNoExe p, CyIDEData data)
+        public CyIDEActionCreateWrapperBat(CyPrjMgmtProjectPrivoNoExe p, CyIDEData data)
             : base(p, data)
         {
             this.LibBatPath = Path.Combine(p.GenArchitectureDir, "post_link.bat");

@@ -23,7 +23,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
         /// AppFiles is captured at construction, so later changes to Data.AppFiles are not seen by
         /// this instance.
         /// </summary>
-        public CyUVActionExportProject(LanlaToProjectPrivoNoExe p, CyIDEData data)
+        public CyUVActionExportProject(CyPrjMgmtProjectPrivoNoExe p, CyIDEData data)
             : base(p, data)
         {
             AppFiles = data.AppFiles;
@@ -68,7 +68,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
                 // error text is dropped.
                 if (e.IsNotOk)
                 {
-                    e = new CyErr(LanlaToResource.UVisionNotFound);
+                    e = new CyErr(CyPrjMgmtResource.UVisionNotFound);
                 }
             }
 
@@ -85,7 +85,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
         {
             get
             {
-                return string.Format("{0} a {1} application project.", LanlaToResource.ExportPrjToIdeTitle, CyIDEExportManager.UVisionProductName);
+                return string.Format("{0} a {1} application project.", CyPrjMgmtResource.ExportPrjToIdeTitle, CyIDEExportManager.UVisionProductName);
             }
         }
         public string Description
@@ -125,7 +125,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
                 case CyDcProcessorType.B:
                     return CyErr.Ok;
                 default:
-                    return new CyErr(string.Format(LanlaToResource.UnsupportedArch, CyIDEExportManager.UVisionProductName, CyDcUtils.GetProcessorName(pt)));
+                    return new CyErr(string.Format(CyPrjMgmtResource.UnsupportedArch, CyIDEExportManager.UVisionProductName, CyDcUtils.GetProcessorName(pt)));
             }
         }
 
@@ -160,18 +160,18 @@ namespace NorleNo.Common.ProjMgmt.IDE
                             string compatMinor = "72a";
                             if (vers.MajorString == "0" && vers.MinorString == "0")
                             {
-                                err = new CyErr(LanlaToResource.UVisionUnknownVersionFound, compatMajor + "." + compatMinor);
+                                err = new CyErr(CyPrjMgmtResource.UVisionUnknownVersionFound, compatMajor + "." + compatMinor);
                             }
                             else if(vers.MajorString.CompareTo(compatMajor) < 0 ||
                                     (vers.MajorString.CompareTo(compatMajor) == 0 && vers.MinorString.CompareTo(compatMinor) < 0))
                             {
-                                err = new CyErr(LanlaToResource.UVisionMDKTooLow, vers.AsNumber, compatMajor + "." + compatMinor);
+                                err = new CyErr(CyPrjMgmtResource.UVisionMDKTooLow, vers.AsNumber, compatMajor + "." + compatMinor);
                             }
                         }
                     }
                     else
                     {
-                        err = new CyErr(LanlaToResource.UVisionNotFound);
+                        err = new CyErr(CyPrjMgmtResource.UVisionNotFound);
                     }
 
                     if (err.IsOk && !app.IsUnitTest)
@@ -208,14 +208,14 @@ namespace NorleNo.Common.ProjMgmt.IDE
                             case 13:  // Warning issued when saving .uvproj after export
                                 // We should have caught these earlier but if not have an error message
                                 string fileName = Path.GetFileName(AppPrjPath);
-                                err = new CyErr(LanlaToResource.KeilFailedWriteProject, fileName);
+                                err = new CyErr(CyPrjMgmtResource.KeilFailedWriteProject, fileName);
                                 break;
                             case 12:  // Did not find a device in the DB for project conversion
-                                err = new CyErr(LanlaToResource.KeilDidNotFindDevice);
+                                err = new CyErr(CyPrjMgmtResource.KeilDidNotFindDevice);
                                 break;
                             case 15:  // Export XML file had errors
                                 string xmlFileName = Path.GetFileName(exporter.XMLOutputFile);
-                                err = new CyErr(LanlaToResource.KeilExportXMLError, xmlFileName);
+                                err = new CyErr(CyPrjMgmtResource.KeilExportXMLError, xmlFileName);
                                 break;
                             case 0:   // Success
                             case 1:   // Success w/ modification from workarounds (e.g. a group with too many files)
@@ -224,7 +224,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
                             default:  // We don't care what this is we just want to know it failed
                                 // Unknown codes are shown in hex. For example, exit code 20
                                 // appears as "14".
-                                err = new CyErr(string.Format(LanlaToResource.UnknownKeilError, ret.ToString("X")));
+                                err = new CyErr(string.Format(CyPrjMgmtResource.UnknownKeilError, ret.ToString("X")));
                                 break;
                         }
 
@@ -232,7 +232,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
                 }
                 else
                 {
-                    err = new CyErr(LanlaToResource.UVisionNotFound);
+                    err = new CyErr(CyPrjMgmtResource.UVisionNotFound);
                 }
             }
 

@@ -19,7 +19,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
         /// The library project path is resolved with a .uvproj extension so it can be written into
         /// the workspace next to the application project.
         /// </summary>
-        public CyUVActionNewWorkspace(LanlaToProjectPrivoNoExe p, CyIDEData data)
+        public CyUVActionNewWorkspace(CyPrjMgmtProjectPrivoNoExe p, CyIDEData data)
             : base(p, data)
         {
             WksPath = data.WksPath;

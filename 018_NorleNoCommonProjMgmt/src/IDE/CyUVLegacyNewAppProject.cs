@@ -19,7 +19,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
 	internal class CyUVLegacyNewAppProject : CyUVLegacyUpdateAppProject
 	{
 		#region Constructors
-		public CyUVLegacyNewAppProject(NorleNo.Common.ProjMgmt.Model.LanlaToProjectPrivoNoExe p, CyIDEData data)
+		public CyUVLegacyNewAppProject(NorleNo.Common.ProjMgmt.Model.CyPrjMgmtProjectPrivoNoExe p, CyIDEData data)
 			: base(p, data)
 		{
 			CyApp app = CyApp.GetCurrentApp();
@@ -284,7 +284,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
 		private void AddLibraryDependencies(XmlDocument document, XmlNode node, string config, string staticLibPath)
 		{
 			CyErr err;
-			LanlaToPrjFactory factory = LanlaToPrjFactory.GetAppPlugin();
+			CyPrjMgmtPrjFactory factory = CyPrjMgmtPrjFactory.GetAppPlugin();
 			// The build context uses the given configuration, so dependency output files resolve
 			// per Debug or Release.
 			CyBuildContext ctx = new CyBuildContext(ToolchainGuid, Processor, config);
@@ -295,9 +295,9 @@ namespace NorleNo.Common.ProjMgmt.IDE
 			CyUVisionUtils.AddFileToProject(document, node, staticLibPath, prjDir);
 
 			// Add the libs for the other PrivoNo Creator projects that we depend on
-			foreach (string depLibProjectName in DependencyList.GetDependencies(LanlaToDependencySetFlags.All))
+			foreach (string depLibProjectName in DependencyList.GetDependencies(CyPrjMgmtDependencySetFlags.All))
 			{
-				CyRsltOrErr<LanlaToProject> rslt = factory.GetProjectInstance(depLibProjectName, false);
+				CyRsltOrErr<CyPrjMgmtProject> rslt = factory.GetProjectInstance(depLibProjectName, false);
 				if (rslt.IsOk)
 				{
 					// Dependencies that fail to resolve, or whose output file does not exist yet,

@@ -26,7 +26,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
     /// </summary>
     internal class CyUVLegacyUpdateAppProject : CyAction, ICyIDEAction
     {
-        public CyUVLegacyUpdateAppProject(LanlaToProjectPrivoNoExe p, CyIDEData data)
+        public CyUVLegacyUpdateAppProject(CyPrjMgmtProjectPrivoNoExe p, CyIDEData data)
             : base(p, data)
         {
             ExpectedSettings = new Dictionary<string, string>();
@@ -426,7 +426,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
             }
             else
             {
-                err = new CyErr(string.Format(LanlaToResource.UnsupportedArch, CyIDEExportManager.UVisionProductName, ((ICyDcContainer)Project.SelectedDevice.MarketingSeries.MarketingFamily).Name));
+                err = new CyErr(string.Format(CyPrjMgmtResource.UnsupportedArch, CyIDEExportManager.UVisionProductName, ((ICyDcContainer)Project.SelectedDevice.MarketingSeries.MarketingFamily).Name));
             }
 
             return err;

@@ -37,7 +37,7 @@ namespace NorleNo.Common.ProjMgmt.Library
             //SCHEMATIC
             new CyComponentRepTypeItem(new string[]{".cysch"}, true, true),
             //API
-            new CyComponentRepTypeItem(new string[]{LanlaToResource.Api}, true, false),
+            new CyComponentRepTypeItem(new string[]{CyPrjMgmtResource.Api}, true, false),
             //VERILOG
             new CyComponentRepTypeItem(new string[]{".v", ".verilog", ".vlg"}, true, true),
             //VHDL

@@ -13,8 +13,8 @@ namespace NorleNo.Common.ProjMgmt.Library
 {
     public class CyLibrary : ICyRfrReceivingClient
     {
-        public static readonly string API_FOLDER_NAME = LanlaToResource.Api;
-        public static readonly string LIB_FOLDER_NAME = LanlaToResource.Library;
+        public static readonly string API_FOLDER_NAME = CyPrjMgmtResource.Api;
+        public static readonly string LIB_FOLDER_NAME = CyPrjMgmtResource.Library;
 
         private enum CyLibItem
         {
@@ -118,7 +118,7 @@ namespace NorleNo.Common.ProjMgmt.Library
         /// </summary>
         private void OnDependencyClosed(object sender, EventArgs e)
         {
-            LanlaToProject project = (LanlaToProject)sender;
+            CyPrjMgmtProject project = (CyPrjMgmtProject)sender;
             ICyComponentManager cma = project as ICyComponentManager;
             if (cma != null && cma.Library != null)
                 cma.Library.LibProjNameChanged -= Library_LibProjNameChanged;
@@ -129,7 +129,7 @@ namespace NorleNo.Common.ProjMgmt.Library
 
         private void RemoveEventHandlers()
         {
-            foreach (LanlaToProject project in m_refreshRelatedProjects)
+            foreach (CyPrjMgmtProject project in m_refreshRelatedProjects)
             {
                 ICyComponentManager cma = project as ICyComponentManager;
                 // Unlike OnDependencyClosed, this assumes every component manager has a Library.
@@ -145,7 +145,7 @@ namespace NorleNo.Common.ProjMgmt.Library
         private void AddEventHandlers(ICyComponentManager componentManager, IEnumerable<string> searchPath, ICollection<string> errorMsgs)
         {
             /* try loading the referenced projects, but only as a side affect of setting the infos */
-            LanlaToPrjFactory fact = LanlaToPrjFactory.GetAppPlugin();
+            CyPrjMgmtPrjFactory fact = CyPrjMgmtPrjFactory.GetAppPlugin();
             // Unloadable projects are reported once per distinct message. Projects the factory
             // already knows to be in error are not reported again.
             foreach (string path in searchPath)
@@ -294,7 +294,7 @@ namespace NorleNo.Common.ProjMgmt.Library
             /* Special case the API folder and throw away the folder it refers to.
              * We need that in order to know the component name for the file the user
              * is adding to the build. */
-            if (bottomFolder == LanlaToResource.Api || bottomFolder == LanlaToResource.Library)
+            if (bottomFolder == CyPrjMgmtResource.Api || bottomFolder == CyPrjMgmtResource.Library)
             {
                 deviceDir = Path.GetDirectoryName(deviceDir);
                 bottomFolder = Path.GetFileNameWithoutExtension(deviceDir);
@@ -321,7 +321,7 @@ namespace NorleNo.Common.ProjMgmt.Library
             }
 
             if (family == null &&
-                (bottomFolder == LanlaToResource.CustomizerDirectoryName )) 
+                (bottomFolder == CyPrjMgmtResource.CustomizerDirectoryName )) 
             {
                 if (!CyCompName.IsValidName(familyDir))
                     return new CyErr("Invalid component name: {0}", familyDir);
@@ -691,10 +691,10 @@ namespace NorleNo.Common.ProjMgmt.Library
         /// files directly in the API folder trigger a refresh and notifications. The component name
         /// comes from the nearest component ancestor, which must exist for non-component items.
         /// </summary>
-        internal void ComponentChanged(LanlaToItem item, bool isAdd)
+        internal void ComponentChanged(CyPrjMgmtItem item, bool isAdd)
         {
-            bool isComponent = item is LanlaToComponent;
-            bool isCat = !isComponent && item is LanlaToPhyFolder;
+            bool isComponent = item is CyPrjMgmtComponent;
+            bool isCat = !isComponent && item is CyPrjMgmtPhyFolder;
             // Components and physical folders report an empty virtual name, and plain files report
             // their own.
             string compVirtualName = isComponent || isCat ? string.Empty : item.VirtualName;
@@ -710,7 +710,7 @@ namespace NorleNo.Common.ProjMgmt.Library
             }
             else
             {
-                LanlaToItem component = item.GetAncestorOfType<LanlaToComponent>();
+                CyPrjMgmtItem component = item.GetAncestorOfType<CyPrjMgmtComponent>();
                 compName = component.DisplayName;
                 if(Path.HasExtension(item.VirtualName))
                 {
@@ -742,21 +742,21 @@ namespace NorleNo.Common.ProjMgmt.Library
         /// <summary>
         /// Refreshes once for the whole batch, then raises the add notifications for each item.
         /// </summary>
-        internal void BatchUpdate(LanlaToProject project, IEnumerable<LanlaToItem> items)
+        internal void BatchUpdate(CyPrjMgmtProject project, IEnumerable<CyPrjMgmtItem> items)
         {
             UpdateLibrary(project as ICyComponentManager);
-            foreach (LanlaToItem item in items)
+            foreach (CyPrjMgmtItem item in items)
             {
                 string compName;
-                if( item is LanlaToComponent)
+                if( item is CyPrjMgmtComponent)
                     compName = item.DisplayName;
                 else
                 {
-                    LanlaToItem component = item.GetAncestorOfType<LanlaToComponent>();
+                    CyPrjMgmtItem component = item.GetAncestorOfType<CyPrjMgmtComponent>();
                     compName = component.DisplayName;
                 }
 
-                string compVirtualName = item is LanlaToComponent || item is LanlaToPhyFolder ? string.Empty : item.VirtualName;
+                string compVirtualName = item is CyPrjMgmtComponent || item is CyPrjMgmtPhyFolder ? string.Empty : item.VirtualName;
                 RfrMgr.RaiseEvent(CyRfrMgrAction.PROJECT_ADD_REMOVE_RENAME_LAYOUT_CHANGE, project.GetAsMarker(), compName, compVirtualName, true);
                 RfrMgr.RaiseEvent(CyRfrMgrAction.COMPONENT_ADD_REMOVE_RENAME, m_componentManager.Project.GetAsMarker(), compName, compVirtualName, true);
             }
@@ -793,11 +793,11 @@ namespace NorleNo.Common.ProjMgmt.Library
 
             SetSearchPathPvt(componentManager);
 
-            // Must run after SetSearchPathPvt. Passing the manager as a LanlaToProject assumes it
+            // Must run after SetSearchPathPvt. Passing the manager as a CyPrjMgmtProject assumes it
             // is one; a cast that fails gives null here.
-            FindRemoteComponents(componentManager as LanlaToProject); // after search path is set so I get my remote families
+            FindRemoteComponents(componentManager as CyPrjMgmtProject); // after search path is set so I get my remote families
 
-            LanlaToPrjFactory fact = LanlaToPrjFactory.GetAppPlugin();
+            CyPrjMgmtPrjFactory fact = CyPrjMgmtPrjFactory.GetAppPlugin();
             /* iterate using for loop so that the collection may be modified while refreshing */
             for(int index = 0; index < m_searchPath.Count; index++)
             {
@@ -810,7 +810,7 @@ namespace NorleNo.Common.ProjMgmt.Library
                     continue; // skip this one
                 }
 
-                LanlaToProject remoteProject = prjRslt.Value;
+                CyPrjMgmtProject remoteProject = prjRslt.Value;
                 // refresh other libraries so that we get their searchpaths and their internal representations
                 ICyComponentManager cm = remoteProject as ICyComponentManager;
                 // till we get system path stuff straight, we have to ignore system libs
@@ -836,20 +836,20 @@ namespace NorleNo.Common.ProjMgmt.Library
         {
             m_localComponentMasters.Clear();
 
-            IEnumerable<LanlaToComponent> components = componentManager.AllItems<LanlaToComponent>(SearchOption.TopDirectoryOnly, true);
+            IEnumerable<CyPrjMgmtComponent> components = componentManager.AllItems<CyPrjMgmtComponent>(SearchOption.TopDirectoryOnly, true);
             
-            foreach (LanlaToComponent c in components)
+            foreach (CyPrjMgmtComponent c in components)
                 AddLocalComponent(c);
         }
 
-        private void FindRemoteComponents(LanlaToProject project)
+        private void FindRemoteComponents(CyPrjMgmtProject project)
         {
-            IEnumerable<LanlaToComponent> components = project.AllItems<LanlaToComponent>(SearchOption.TopDirectoryOnly, false);
-            foreach (LanlaToComponent c in components)
+            IEnumerable<CyPrjMgmtComponent> components = project.AllItems<CyPrjMgmtComponent>(SearchOption.TopDirectoryOnly, false);
+            foreach (CyPrjMgmtComponent c in components)
                 AddRemoteComponent(project, c);
         }
 
-        private CyErr AddLocalComponent(LanlaToComponent component)
+        private CyErr AddLocalComponent(CyPrjMgmtComponent component)
         {
             string componentNameAndVersion = component.DisplayName;
 
@@ -869,7 +869,7 @@ namespace NorleNo.Common.ProjMgmt.Library
         /// Adds the master even when lookup returned null, so the tables can hold a null entry;
         /// callers only see the error result.
         /// </summary>
-        private CyErr AddRemoteComponent(LanlaToProject project, LanlaToComponent component)
+        private CyErr AddRemoteComponent(CyPrjMgmtProject project, CyPrjMgmtComponent component)
         {
             CyComponentMaster cm = GetAppropriateComponentMaster(project.VirtualName, component.DisplayName);
             CyErr result;
@@ -893,9 +893,9 @@ namespace NorleNo.Common.ProjMgmt.Library
                 lib = this;
             else
             {
-                LanlaToPrjFactory prjFactory = LanlaToPrjFactory.GetAppPlugin();
+                CyPrjMgmtPrjFactory prjFactory = CyPrjMgmtPrjFactory.GetAppPlugin();
                 var proj = prjFactory.GetProjectInstance(projCanonicalName, false);
-                LanlaToProject project = proj.Value;
+                CyPrjMgmtProject project = proj.Value;
                 lib = (project as ICyComponentManager).Library;
             }
             CyComponentMaster result = lib.GetLocalComponentMaster(componentName);
@@ -907,12 +907,12 @@ namespace NorleNo.Common.ProjMgmt.Library
         /// Only folders whose names match the device catalogue are kept. Series and devices are
         /// searched inside each family folder.
         /// </summary>
-        private void FindFamilies(LanlaToComponent folder, CyComponent component)
+        private void FindFamilies(CyPrjMgmtComponent folder, CyComponent component)
         {
-            IEnumerable<LanlaToPhyFolder> devFamilyFolders = folder.AllItems<LanlaToPhyFolder>(SearchOption.TopDirectoryOnly, true);
+            IEnumerable<CyPrjMgmtPhyFolder> devFamilyFolders = folder.AllItems<CyPrjMgmtPhyFolder>(SearchOption.TopDirectoryOnly, true);
             ICyDcCatalog deviceDb = CyDcPlugin.GetAppPlugin().DeviceCatalog;
             /* look for device families as a subdirectories of the component folder */
-            foreach (LanlaToPhyFolder f in devFamilyFolders)
+            foreach (CyPrjMgmtPhyFolder f in devFamilyFolders)
             {
                 ICyDcMarketingFamily family = deviceDb.GetMarketingFamily(f.DisplayName);
                 if (family != null)
@@ -927,16 +927,16 @@ namespace NorleNo.Common.ProjMgmt.Library
             }
         }
 
-        private void FindDeviceSeries(LanlaToPhyFolder folder, CyComponent component, ICyDcMarketingFamily family)
+        private void FindDeviceSeries(CyPrjMgmtPhyFolder folder, CyComponent component, ICyDcMarketingFamily family)
         {
-            IEnumerable<LanlaToPhyFolder> deviceSeriesFolders = folder.AllItems<LanlaToPhyFolder>(SearchOption.TopDirectoryOnly, true);
+            IEnumerable<CyPrjMgmtPhyFolder> deviceSeriesFolders = folder.AllItems<CyPrjMgmtPhyFolder>(SearchOption.TopDirectoryOnly, true);
 
             Dictionary<string, ICyDcMarketingSeries> possibleChildren = new Dictionary<string, ICyDcMarketingSeries>();
             foreach (ICyDcMarketingSeries series in family.MarketingSeries)
                 possibleChildren.Add(series.Name, series);
 
             /* look for device famlies as a subdirectories of the component folder */
-            foreach (LanlaToPhyFolder f in deviceSeriesFolders)
+            foreach (CyPrjMgmtPhyFolder f in deviceSeriesFolders)
             {
                 ICyDcMarketingSeries series;
                 if (possibleChildren.TryGetValue(f.DisplayName, out series))
@@ -947,18 +947,18 @@ namespace NorleNo.Common.ProjMgmt.Library
 
             }
         }
-        private void FindDevices(LanlaToPhyFolder folder, CyComponent component, ICyDcMarketingFamily family)
+        private void FindDevices(CyPrjMgmtPhyFolder folder, CyComponent component, ICyDcMarketingFamily family)
         {
-            IEnumerable<LanlaToPhyFolder> deviceFolders = folder.AllItems<LanlaToPhyFolder>(SearchOption.TopDirectoryOnly, true);
+            IEnumerable<CyPrjMgmtPhyFolder> deviceFolders = folder.AllItems<CyPrjMgmtPhyFolder>(SearchOption.TopDirectoryOnly, true);
 
             /* look for device famlies as a subdirectories of the component folder */
-            foreach (LanlaToPhyFolder deviceFolder in deviceFolders)
+            foreach (CyPrjMgmtPhyFolder deviceFolder in deviceFolders)
             {
                 /* skip the API folder */
                 if (deviceFolder.DisplayName == CyLibrary.API_FOLDER_NAME)
                     continue;
                 /* skip the customizer folder */
-                if (deviceFolder.DisplayName == LanlaToResource.Custom)
+                if (deviceFolder.DisplayName == CyPrjMgmtResource.Custom)
                     continue;
                 ICyDcDevice device = family.GetDevice(deviceFolder.DisplayName);
                 if (device != null)
@@ -969,7 +969,7 @@ namespace NorleNo.Common.ProjMgmt.Library
             }
         }
 
-        private CyComponent CreateComponentFromFolder(CyLibraryHierEnum libHierEnum, ICyDcMarketingFamily family, ICyDcMarketingSeries series, ICyDcDevice device, CyComponent parent, LanlaToFolder folder)
+        private CyComponent CreateComponentFromFolder(CyLibraryHierEnum libHierEnum, ICyDcMarketingFamily family, ICyDcMarketingSeries series, ICyDcDevice device, CyComponent parent, CyPrjMgmtFolder folder)
         {
             CyComponent result = new CyComponent(parent.ComponentName) { Name = folder.DisplayName };
             result.SetParentRepresentations(parent);
@@ -1001,12 +1001,12 @@ namespace NorleNo.Common.ProjMgmt.Library
         /// </summary>
         private void SetSearchPathPvt(ICyComponentManager project)
         {
-            m_searchPath.AddRange(project.GetComponentDependencies(LanlaToDependencySetFlags.All));
+            m_searchPath.AddRange(project.GetComponentDependencies(CyPrjMgmtDependencySetFlags.All));
         }
 
-        private void SetRepresentations(CyLibraryHierEnum t, ICyDcMarketingFamily family, ICyDcMarketingSeries series, ICyDcDevice device, CyComponent b, LanlaToFolder folder)
+        private void SetRepresentations(CyLibraryHierEnum t, ICyDcMarketingFamily family, ICyDcMarketingSeries series, ICyDcDevice device, CyComponent b, CyPrjMgmtFolder folder)
         {
-            IEnumerable<LanlaToFile> files = folder.AllItems<LanlaToFile>(SearchOption.TopDirectoryOnly, false);
+            IEnumerable<CyPrjMgmtFile> files = folder.AllItems<CyPrjMgmtFile>(SearchOption.TopDirectoryOnly, false);
 
             // Relative folder for this level, for example family LegacyName plus series name. The
             // file paths recorded below are prefixed with it.
@@ -1031,7 +1031,7 @@ namespace NorleNo.Common.ProjMgmt.Library
             }
 
             CyDictionary<string, string> schematicMacros = new CyDictionary<string, string>(CyStringComparer.OrdinalIgnoreCase);
-            foreach (LanlaToFile f in files)
+            foreach (CyPrjMgmtFile f in files)
             {
                 CyComponentRepTypeEnums repFile = CyComponentRepTypeInfo.GetRepType(Path.GetExtension(f.DisplayName));
                 switch (repFile)
@@ -1070,33 +1070,33 @@ namespace NorleNo.Common.ProjMgmt.Library
                 b.SchematicMacroFiles = schematicMacros;
             }
 
-            LanlaToPhyFolder api = folder.FindItemByDisplayName<LanlaToPhyFolder>(API_FOLDER_NAME, SearchOption.TopDirectoryOnly, true);
+            CyPrjMgmtPhyFolder api = folder.FindItemByDisplayName<CyPrjMgmtPhyFolder>(API_FOLDER_NAME, SearchOption.TopDirectoryOnly, true);
             if (api != null)
             {
-                IEnumerable<LanlaToFile> apiFiles = api.AllItems<LanlaToFile>(SearchOption.TopDirectoryOnly, false);
+                IEnumerable<CyPrjMgmtFile> apiFiles = api.AllItems<CyPrjMgmtFile>(SearchOption.TopDirectoryOnly, false);
                 var apiFileNames = new List<CyPair<string, string>>();
-                foreach (LanlaToFile af in apiFiles)
+                foreach (CyPrjMgmtFile af in apiFiles)
                     apiFileNames.Add(new CyPair<string, string>(af.VirtualName, af.BuildType.ToString()));
                 b.ApiFiles = apiFileNames;
             }
 
-            LanlaToPhyFolder lib = folder.FindItemByDisplayName<LanlaToPhyFolder>(LIB_FOLDER_NAME, SearchOption.TopDirectoryOnly, true);
+            CyPrjMgmtPhyFolder lib = folder.FindItemByDisplayName<CyPrjMgmtPhyFolder>(LIB_FOLDER_NAME, SearchOption.TopDirectoryOnly, true);
             if (lib != null)
             {
-                IEnumerable<LanlaToFile> libFiles = lib.AllItems<LanlaToFile>(SearchOption.TopDirectoryOnly, false);
+                IEnumerable<CyPrjMgmtFile> libFiles = lib.AllItems<CyPrjMgmtFile>(SearchOption.TopDirectoryOnly, false);
                 var libFileNames = new List<CyPair<string, CyBuildType>>();
-                foreach (LanlaToFile af in libFiles)
+                foreach (CyPrjMgmtFile af in libFiles)
                     libFileNames.Add(new CyPair<string, CyBuildType>(af.VirtualName, af.BuildType));
                 b.LibraryFiles = libFileNames;
             }
 
-            LanlaToPhyFolder customizer = folder.FindItemByDisplayName<LanlaToPhyFolder>(LanlaToResource.CustomizerFolderName, SearchOption.TopDirectoryOnly, true);
+            CyPrjMgmtPhyFolder customizer = folder.FindItemByDisplayName<CyPrjMgmtPhyFolder>(CyPrjMgmtResource.CustomizerFolderName, SearchOption.TopDirectoryOnly, true);
             if (customizer != null)
             {
-                IEnumerable<LanlaToFile> custFiles = customizer.AllItems<LanlaToFile>(SearchOption.AllDirectories, false);
+                IEnumerable<CyPrjMgmtFile> custFiles = customizer.AllItems<CyPrjMgmtFile>(SearchOption.AllDirectories, false);
                 CyDictionary<string, string> custSrcFiles = new CyDictionary<string, string>(CyStringComparer.OrdinalIgnoreCase);
                 CyDictionary<string, string> custResxFiles = new CyDictionary<string, string>(CyStringComparer.OrdinalIgnoreCase);
-                foreach (LanlaToFile f in custFiles)
+                foreach (CyPrjMgmtFile f in custFiles)
                 {
                     string ext = Path.GetExtension(f.VirtualName);
                     if (CyBasic.StringEqual(ext, ".cs"))

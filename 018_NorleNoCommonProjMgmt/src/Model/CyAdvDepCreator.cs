@@ -69,13 +69,13 @@ namespace NorleNo.Common.ProjMgmt.Model
                         // a later file reads without error.
                         if (err.IsNotOk)
                         {
-                            string msg = string.Format(LanlaToResource.WarningCouldNotReadDepFile, dependencyFile, err.Message);
+                            string msg = string.Format(CyPrjMgmtResource.WarningCouldNotReadDepFile, dependencyFile, err.Message);
                             CyPrjMgr.BuildStsMsgWriter.WriteLine(msg);
                         }
                     }
                     catch (Exception ex)
                     {
-                        string msg = string.Format(LanlaToResource.WarningCouldNotReadDepFile, dependencyFile, ex.Message);
+                        string msg = string.Format(CyPrjMgmtResource.WarningCouldNotReadDepFile, dependencyFile, ex.Message);
                         CyPrjMgr.BuildStsMsgWriter.WriteLine(msg);
                     }
                 }
@@ -85,7 +85,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                      // failed compile is expected to leave some files missing.
                      if (status == CyBuildStatus.Pass)
                      {
-                          string msg = string.Format(LanlaToResource.WarningNoDepInfo, dependencyFile);
+                          string msg = string.Format(CyPrjMgmtResource.WarningNoDepInfo, dependencyFile);
                           CyPrjMgr.BuildStsMsgWriter.WriteLine(msg);
                      }
                 }
@@ -94,7 +94,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             return err;
         }
 
-        public static string GetDepFile(LanlaToProject proj, CyBuildContext context, string buildType)
+        public static string GetDepFile(CyPrjMgmtProject proj, CyBuildContext context, string buildType)
         {
             var toolchain = CyToolchainMgr.GetAppPlugin().GetToolchain(context.ToolchainID);
             string bldDir = toolchain.GetExpandedOutputDir(proj, context, string.Empty);
@@ -106,7 +106,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             return depFile;
         }
 
-        public static string GetDepIntFile(LanlaToProject proj, CyBuildContext context, string buildType)
+        public static string GetDepIntFile(CyPrjMgmtProject proj, CyBuildContext context, string buildType)
         {
             var toolchain = CyToolchainMgr.GetAppPlugin().GetToolchain(context.ToolchainID);           
             string bldDir = toolchain.GetExpandedOutputDir(proj, context, string.Empty);

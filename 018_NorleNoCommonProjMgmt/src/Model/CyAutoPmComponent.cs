@@ -10,18 +10,18 @@ namespace NorleNo.Common.ProjMgmt.Model
     /// </summary>
     public class CyAutoPmComponent : CyAutoPmItemContainer, ICyAutoPmComponentFolder
     {
-        public CyAutoPmComponent(WellaTo fwk, LanlaToComponent cmp)
+        public CyAutoPmComponent(WellaTo fwk, CyPrjMgmtComponent cmp)
             : base(fwk, cmp)
         {
             ViewMode = CyWrkspcViewMode.Components;
         }
 
         /// <summary>
-        /// Returns null if the container is not a LanlaToComponent.
+        /// Returns null if the container is not a CyPrjMgmtComponent.
         /// </summary>
-        internal LanlaToComponent GetComponent()
+        internal CyPrjMgmtComponent GetComponent()
         {
-            return GetContainer() as LanlaToComponent;
+            return GetContainer() as CyPrjMgmtComponent;
         }
     }
 }

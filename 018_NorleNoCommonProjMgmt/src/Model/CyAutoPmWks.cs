@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using NorleNo.Common.ProjMgmt.Common;
 using NorleNo.JalneMex;
 using NorleNo.Common.Base;
-using NorleNo.Common.ProjMgmt.Base;
 
 namespace NorleNo.Common.ProjMgmt.Model
 {

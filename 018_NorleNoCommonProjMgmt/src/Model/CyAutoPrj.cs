@@ -25,7 +25,7 @@ namespace NorleNo.Common.ProjMgmt.Model
     {
         #region CyAutoPmDsnPrj Members
 
-        public CyAutoPmDsnPrj(WellaTo fwk, LanlaToProjectPrivoNoExe dsnPrj)
+        public CyAutoPmDsnPrj(WellaTo fwk, CyPrjMgmtProjectPrivoNoExe dsnPrj)
             : base(fwk, dsnPrj)
         {
             m_autoDeviceStsMgr = null;
@@ -47,9 +47,9 @@ namespace NorleNo.Common.ProjMgmt.Model
 
         #region Helper Methods
 
-        internal LanlaToProjectPrivoNoExe GetDsnPrj()
+        internal CyPrjMgmtProjectPrivoNoExe GetDsnPrj()
         {
-            return GetProject() as LanlaToProjectPrivoNoExe;
+            return GetProject() as CyPrjMgmtProjectPrivoNoExe;
         }
 
         #endregion
@@ -223,7 +223,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             return SafeCall(
                 () =>
                 {
-                    LanlaToProjectPrivoNoExe dsnPrj = GetDsnPrj();
+                    CyPrjMgmtProjectPrivoNoExe dsnPrj = GetDsnPrj();
                     // The part number is looked up in the device catalog and assigned straight to
                     // the project as its selected device.
                     ICyDcDevice device = DeviceCatalog.GetDevice(partNumber);
@@ -262,7 +262,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 return SafeCallCustom(
                     () =>
                     {
-                        LanlaToProjectPrivoNoExe dsnPrj = GetDsnPrj();
+                        CyPrjMgmtProjectPrivoNoExe dsnPrj = GetDsnPrj();
                         return dsnPrj.PdlPath;
                     });
             }
@@ -271,7 +271,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 SafeCall(
                     () =>
                     {
-                        LanlaToProjectPrivoNoExe dsnPrj = GetDsnPrj();
+                        CyPrjMgmtProjectPrivoNoExe dsnPrj = GetDsnPrj();
                         // Setting a custom path also turns off the default PDL, so the assigned
                         // path is the one in effect.
                         dsnPrj.SetCustomPdlPath(value);
@@ -354,13 +354,13 @@ namespace NorleNo.Common.ProjMgmt.Model
             // before any project lookup. The message is formatted with the limits 29 and 48.
             if ((info.PackName != null) && (info.PackName.Length > 28))
             {
-                string msg = String.Format(LanlaToResource.UVisionHardLimit, Environment.NewLine, 29, CyIDEExportManager.UVisionProductName, 48);
+                string msg = String.Format(CyPrjMgmtResource.UVisionHardLimit, Environment.NewLine, 29, CyIDEExportManager.UVisionProductName, 48);
                 return new CyAutoErr(msg);
             }
 
             return SafeCall(() =>
             {
-                var dsnPrj = GetProject() as LanlaToProjectPrivoNoExe;
+                var dsnPrj = GetProject() as CyPrjMgmtProjectPrivoNoExe;
                 if (dsnPrj == null)
                 {
                     return new CyAutoErr("Unknown / supported design project type.");
@@ -390,7 +390,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 {
                     // This is a direct cast, so a project of another type throws inside SafeCall
                     // rather than returning null.
-                    LanlaToProjectPrivoNoExe prj = (LanlaToProjectPrivoNoExe)GetProject();
+                    CyPrjMgmtProjectPrivoNoExe prj = (CyPrjMgmtProjectPrivoNoExe)GetProject();
                     var fileTypes = new List<CyFileType>() { CyFileType.CYBINARY, CyFileType.CLIBRARY };
                     appFiles.AddRange(CyIDEExportManager.GetAppFilesFiltered(prj, fileTypes, prj.GetCurrentToolchain()));
                     return CyAutoErr.Ok;
@@ -420,7 +420,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             return SafeCall(
                 () =>
                 {
-                    LanlaToProjectPrivoNoExe dsnPrj = GetDsnPrj();
+                    CyPrjMgmtProjectPrivoNoExe dsnPrj = GetDsnPrj();
                     CyErr err = PrjMgr.OpenDWR(dsnPrj);
                     // The project manager's CyErr is converted field by field into the automation
                     // error type.
@@ -433,7 +433,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             return SafeCall(
                 () =>
                 {
-                    LanlaToProjectPrivoNoExe dsnPrj = GetDsnPrj();
+                    CyPrjMgmtProjectPrivoNoExe dsnPrj = GetDsnPrj();
                     CyErr err = PrjMgr.SetAsActivePrj(dsnPrj);
                     return CyAutoErr.CreateFromCyErr(err.ErrorId, err.StackTrace, err.WrappedException, err.Message);
                 });

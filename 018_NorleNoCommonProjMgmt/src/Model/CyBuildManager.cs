@@ -57,7 +57,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// Failed on a nonzero exit, a launch exception or any recorded error notice, and otherwise
         /// Succeeded.
         /// </summary>
-        internal static CyBuildStatus ManageProcess(CySpawner process, LanlaToProject proj, CyLineFilter filter, CyLineParser parser)
+        internal static CyBuildStatus ManageProcess(CySpawner process, CyPrjMgmtProject proj, CyLineFilter filter, CyLineParser parser)
         {
             CyBuildStatus buildStatus = CyBuildStatus.Succeeded;//assume it's a success for now.
             CyBuildManager buildMgr = CyPrjMgr.GetAppPlugin().BuildMgr;
@@ -140,7 +140,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             }
             catch (Exception e)
             {
-                string msg = string.Format(LanlaToResource.FailedToLaunchProcess, process.CommandToExecute, e.Message);
+                string msg = string.Format(CyPrjMgmtResource.FailedToLaunchProcess, process.CommandToExecute, e.Message);
                 CyPrjMgr.BuildStsMsgWriter.WriteLine(msg);
                 buildStatus = CyBuildStatus.Failed;
             }
@@ -314,7 +314,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 else
                 {
                     CyErr err = decRslt.Error;
-                    string errString = LanlaToResource.GenericErrorText + ": " + err.Message;
+                    string errString = CyPrjMgmtResource.GenericErrorText + ": " + err.Message;
 
                     prj.BuildError(CyPrjMgr.GetAppPlugin().NoticeSet, null, this, new CyDocLoc[] { }, errString);
                     CyPrjMgr.BuildStsMsgWriter.WriteLine(errString);
@@ -398,7 +398,7 @@ namespace NorleNo.Common.ProjMgmt.Model
 
                             // The counter grows across items in a single run, for example "2 of
                             // 3". The label is shown only when more than one item is built.
-                            string wsName = string.Format(LanlaToResource.WkspBuildProgress, ++m_numberOfItemsBuilt, BuildItems.Count);
+                            string wsName = string.Format(CyPrjMgmtResource.WkspBuildProgress, ++m_numberOfItemsBuilt, BuildItems.Count);
                             string name = (BuildItems.Count > 1) ? wsName : string.Empty;
 
                             List<CyBuildPhaseData> phaseList = new List<CyBuildPhaseData>(phases);
@@ -487,7 +487,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 CyErr err = buildItem.SetupBuild(BuildAction, contexts, out buildSteps, out buildPhases);
                 if (err.IsNotOk)
                 {
-                    string errString = LanlaToResource.GenericErrorText + ": " + err.Message;
+                    string errString = CyPrjMgmtResource.GenericErrorText + ": " + err.Message;
 
                     prj.BuildError(CyPrjMgr.GetAppPlugin().NoticeSet, null, this, new CyDocLoc[] { }, errString);
                     CyPrjMgr.BuildStsMsgWriter.WriteLine(errString);
@@ -598,16 +598,16 @@ namespace NorleNo.Common.ProjMgmt.Model
                 switch (buildAction)
                 {
                     case CyBuildAction.GENERATE_API:
-                        startedString = LanlaToResource.BuildStartedMessage;
+                        startedString = CyPrjMgmtResource.BuildStartedMessage;
                         break;
                     case CyBuildAction.BUILD:
-                        startedString = LanlaToResource.BuildStartedMessage;
+                        startedString = CyPrjMgmtResource.BuildStartedMessage;
                         break;
                     case CyBuildAction.REBUILD:
-                        startedString = LanlaToResource.RebuildStartedMessage;
+                        startedString = CyPrjMgmtResource.RebuildStartedMessage;
                         break;
                     case CyBuildAction.CLEAN:
-                        startedString = LanlaToResource.CleanStartedMessage;
+                        startedString = CyPrjMgmtResource.CleanStartedMessage;
                         break;
                 }
 
@@ -637,10 +637,10 @@ namespace NorleNo.Common.ProjMgmt.Model
                 switch (BuildAction)
                 {
                     case CyBuildAction.GENERATE_API:
-                        doneString = LanlaToResource.BuildDoneMessage;
+                        doneString = CyPrjMgmtResource.BuildDoneMessage;
                         break;
                     case CyBuildAction.BUILD:
-                        doneString = LanlaToResource.BuildDoneMessage;
+                        doneString = CyPrjMgmtResource.BuildDoneMessage;
                         // The achievement is logged only for a successful Build or Rebuild, never
                         // for Generate Application or Clean.
                         if (buildStatus == CyBuildStatus.Succeeded)
@@ -649,14 +649,14 @@ namespace NorleNo.Common.ProjMgmt.Model
                         }
                         break;
                     case CyBuildAction.REBUILD:
-                        doneString = LanlaToResource.RebuildDoneMessage;
+                        doneString = CyPrjMgmtResource.RebuildDoneMessage;
                         if (buildStatus == CyBuildStatus.Succeeded)
                         {
                             WellaTo.LogAchievement(CyAchievement.ONE_BUILD);
                         }
                         break;
                     case CyBuildAction.CLEAN:
-                        doneString = LanlaToResource.CleanDoneMessage;
+                        doneString = CyPrjMgmtResource.CleanDoneMessage;
                         break;
                 }
                 // Argument 0 is the status name and argument 1 is the current time, so the

@@ -86,7 +86,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         private const string QUEUE_TAG = "Creator_build_v3";
 
         // Private members
-        private LanlaToProject    m_project;
+        private CyPrjMgmtProject    m_project;
         private CyBuildContext      m_buildContext;
 
         // Time stamps for build start and finish
@@ -121,7 +121,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         private List<CyStsMsg>      m_errorMessages;
 
         // Constructor
-        public CyBuildReporter(LanlaToProject project, CyBuildContext context)
+        public CyBuildReporter(CyPrjMgmtProject project, CyBuildContext context)
         {
             // Cache the relevant data 
             m_project = project;
@@ -143,11 +143,11 @@ namespace NorleNo.Common.ProjMgmt.Model
             m_buildPassed = success;
 
             // Set the device string
-            if (m_project is LanlaToProjectPrivoNoExe)
+            if (m_project is CyPrjMgmtProjectPrivoNoExe)
             {
                 // Only PrivoNo executable projects have a selected device; for other projects
                 // m_device stays null and the device element is written empty.
-                m_device = ((LanlaToProjectPrivoNoExe)m_project).SelectedDevice.PartNumber;
+                m_device = ((CyPrjMgmtProjectPrivoNoExe)m_project).SelectedDevice.PartNumber;
             }
 
             // Settings and file data are gathered at finish time, so they reflect the project as
@@ -370,12 +370,12 @@ namespace NorleNo.Common.ProjMgmt.Model
         private void CollectSourceFileInfo()
         {
             // Lists for each file type
-            List<LanlaToFile> genCFiles = new List<LanlaToFile>();
-            List<LanlaToFile> userCFiles = new List<LanlaToFile>();
-            List<LanlaToFile> userAsmFiles = new List<LanlaToFile>();
+            List<CyPrjMgmtFile> genCFiles = new List<CyPrjMgmtFile>();
+            List<CyPrjMgmtFile> userCFiles = new List<CyPrjMgmtFile>();
+            List<CyPrjMgmtFile> userAsmFiles = new List<CyPrjMgmtFile>();
 
             // Search the project items, fill the lists with valid items
-            foreach (LanlaToFile file in m_project.AllItems<LanlaToFile>(SearchOption.AllDirectories, true))
+            foreach (CyPrjMgmtFile file in m_project.AllItems<CyPrjMgmtFile>(SearchOption.AllDirectories, true))
             {
                 // Only files that build under this context are counted.
                 if (file.BuildType.IsValidFor(m_buildContext))
@@ -383,7 +383,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                     if (file.BuildType.FileType == CyFileType.CFILE)
                     {
                         // Check for internal fileset
-                        if (file.VirtualName.Contains(LanlaToResource.GeneratedFilesDirName))
+                        if (file.VirtualName.Contains(CyPrjMgmtResource.GeneratedFilesDirName))
                         {
                             genCFiles.Add(file);
                         }
@@ -395,7 +395,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                     else if (file.BuildType.FileType == CyFileType.AFILE)
                     {
                         // We ignore the generated assembly files
-                        if (!file.VirtualName.Contains(LanlaToResource.GeneratedFilesDirName))
+                        if (!file.VirtualName.Contains(CyPrjMgmtResource.GeneratedFilesDirName))
                         {
                             userAsmFiles.Add(file);
                         }
@@ -413,10 +413,10 @@ namespace NorleNo.Common.ProjMgmt.Model
             m_userAsmFileSize = GetCumulativeFileSize(userAsmFiles);
         }
 
-        private static long GetCumulativeFileSize(List<LanlaToFile> files)
+        private static long GetCumulativeFileSize(List<CyPrjMgmtFile> files)
         {
             long size = 0;
-            foreach (LanlaToFile file in files)
+            foreach (CyPrjMgmtFile file in files)
             {
                 // VirtualName is used as a file system path; files that don't exist there add
                 // nothing to the size but still add to the count.

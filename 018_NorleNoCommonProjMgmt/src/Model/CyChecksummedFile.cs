@@ -1,5 +1,4 @@
 using NorleNo.Common.Base;
-using NorleNo.Common.Utils;
 
 using System;
 using System.IO;

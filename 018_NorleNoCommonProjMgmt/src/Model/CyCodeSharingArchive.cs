@@ -1,7 +1,6 @@
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.Library;
-using NorleNo.Common.Utils;
 using NorleNo.Extensions.Common;
 using NorleNo.Extensions.Gde;
 

@@ -31,7 +31,7 @@ namespace NorleNo.Common.ProjMgmt.Model
 
         public CyProjectDatasheetDoc(string projName, string projPath)
         {
-            this.Name = LanlaToResource.ProjectDatasheetExplorerTreeViewNodeName;
+            this.Name = CyPrjMgmtResource.ProjectDatasheetExplorerTreeViewNodeName;
             this.PdfCommandLineArg = string.Empty;
             this.Path = System.IO.Path.Combine(projPath, NordaVexGenGenerator.GetOutputDatasheetName(projName, true));
             // A generated .rtf datasheet is flagged as a URL, which changes how callers open it.
@@ -51,7 +51,7 @@ namespace NorleNo.Common.ProjMgmt.Model
 
     public class CyPdlDoc : CyDatasheetDoc
     {
-        public static CyPdlDoc CreateIfUsesDriverStyleApis(LanlaToProjectPrivoNoExe proj)
+        public static CyPdlDoc CreateIfUsesDriverStyleApis(CyPrjMgmtProjectPrivoNoExe proj)
         {
             CyAbsPath path = CyPrjMgr.GetPdlDocumentationPath(proj);
             // Returns null when the project has no PDL documentation path.
@@ -60,7 +60,7 @@ namespace NorleNo.Common.ProjMgmt.Model
 
         public CyPdlDoc(string path)
         {
-            this.Name = LanlaToResource.PdlDocumentationName;
+            this.Name = CyPrjMgmtResource.PdlDocumentationName;
             this.PdfCommandLineArg = string.Empty;
             this.Path = path;
         }

@@ -16,7 +16,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// <summary>
         ///     Returns a list of all the dependencies in the specified dependency set.
         /// </summary>
-        private List<string> this[LanlaToDependencySet dependencySet]
+        private List<string> this[CyPrjMgmtDependencySet dependencySet]
         {
             // The enum value minus one is the table slot, so System and User must map to 1 and 2
             // for the two-slot array built in the constructor; any other value throws
@@ -38,8 +38,8 @@ namespace NorleNo.Common.ProjMgmt.Model
             // Exactly two slots, one per dependency set; adding a set to the enum needs this size
             // raised, or the indexer and every Enum.GetValues loop will go out of range.
             m_dependencyTable = new List<string>[2];
-            this[LanlaToDependencySet.System] = new List<string>();
-            this[LanlaToDependencySet.User] = new List<string>();
+            this[CyPrjMgmtDependencySet.System] = new List<string>();
+            this[CyPrjMgmtDependencySet.User] = new List<string>();
         }
 
         /// <summary>
@@ -63,24 +63,24 @@ namespace NorleNo.Common.ProjMgmt.Model
         }
 
         /// <summary>
-        ///     Iterates over all the dependencies in the specified LanlaToDependencySetFlags
+        ///     Iterates over all the dependencies in the specified CyPrjMgmtDependencySetFlags
         /// </summary>
         /// <param name="dependencySets">The dependency sets to iterate</param>
-        public IEnumerable<string> GetDependencies(LanlaToDependencySetFlags dependencySets)
+        public IEnumerable<string> GetDependencies(CyPrjMgmtDependencySetFlags dependencySets)
         {
             // User dependencies are always yielded before System ones, whatever the flag order;
             // callers that care about ordering get User first.
-            if ((dependencySets & LanlaToDependencySetFlags.User) != 0)
+            if ((dependencySets & CyPrjMgmtDependencySetFlags.User) != 0)
             {
-                foreach (string userDependency in this[LanlaToDependencySet.User])
+                foreach (string userDependency in this[CyPrjMgmtDependencySet.User])
                 {
                     yield return userDependency;
                 }
             }
 
-            if ((dependencySets & LanlaToDependencySetFlags.System) != 0)
+            if ((dependencySets & CyPrjMgmtDependencySetFlags.System) != 0)
             {
-                foreach (string systemDependency in this[LanlaToDependencySet.System])
+                foreach (string systemDependency in this[CyPrjMgmtDependencySet.System])
                 {
                     yield return systemDependency;
                 }
@@ -95,7 +95,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         ///     The dependenies to set. All of the dependencies are required to be of the
         ///     specified dependency set. When matching, capitalization is ignored.
         /// </param>
-        public CyErr SetDependencies(LanlaToDependencySet dependencySet, IEnumerable<string> dependencies)
+        public CyErr SetDependencies(CyPrjMgmtDependencySet dependencySet, IEnumerable<string> dependencies)
         {
             CyErr err;
 
@@ -130,7 +130,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// <returns>An err object indicating success. If there is an error, the dependency is not set</returns>
         public CyErr AddDependency(string dependency)
         {
-            LanlaToDependencySet depSet = CyPrjMgr.GetDependencySet(dependency);
+            CyPrjMgmtDependencySet depSet = CyPrjMgr.GetDependencySet(dependency);
 
             // Duplicates are matched ignoring case, so "Foo" is refused once "foo" is present, and
             // the first spelling is kept.
@@ -152,7 +152,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// <returns>An err object indicating success. If pass, the dependency is removed</returns>
         public CyErr RemoveDependency(string dependency)
         {
-            LanlaToDependencySet depSet = CyPrjMgr.GetDependencySet(dependency);
+            CyPrjMgmtDependencySet depSet = CyPrjMgr.GetDependencySet(dependency);
 
             // Removal also ignores case, and it only looks in the set the name maps to, so a name
             // cannot be found in the other set.
@@ -172,7 +172,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// <returns>True if contained, false otherwise</returns>
         public bool ContainsDependency(string dependency)
         {
-            LanlaToDependencySet depSet = CyPrjMgr.GetDependencySet(dependency);
+            CyPrjMgmtDependencySet depSet = CyPrjMgr.GetDependencySet(dependency);
 
             return CyBasic.ListContainsStringCaseInsensitive(this[depSet], dependency);
         }
@@ -195,7 +195,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 return CyErr.Ok; // No change, dependencies don't need updating
             }
 
-            foreach (LanlaToDependencySet dependencySet in Enum.GetValues(typeof (LanlaToDependencySet)))
+            foreach (CyPrjMgmtDependencySet dependencySet in Enum.GetValues(typeof (CyPrjMgmtDependencySet)))
             {
                 // Every matching entry is replaced, and the position is kept, which matters
                 // because component dependency order is significant in ContentsEqual.
@@ -218,7 +218,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// <param name="y">The second list to compare</param>
         /// <param name="type">The dependency type, which decides whether order matters</param>
         /// <returns>True if they are the same, false otherwise</returns>
-        public static bool ContentsEqual(CyDependencyList x, CyDependencyList y, LanlaToDependencyType type)
+        public static bool ContentsEqual(CyDependencyList x, CyDependencyList y, CyPrjMgmtDependencyType type)
         {
             // Two nulls count as equal here; one null and one list do not.
             if (ReferenceEquals(x, y))
@@ -231,7 +231,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 return false;
             }
 
-            foreach (LanlaToDependencySet dependencySet in Enum.GetValues(typeof (LanlaToDependencySet)))
+            foreach (CyPrjMgmtDependencySet dependencySet in Enum.GetValues(typeof (CyPrjMgmtDependencySet)))
             {
                 if (x[dependencySet].Count != y[dependencySet].Count)
                 {
@@ -241,7 +241,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 for (int i = 0; i < x[dependencySet].Count; i++)
                 {
                     // For component dependencies, order is important
-                    if (type == LanlaToDependencyType.Component)
+                    if (type == CyPrjMgmtDependencyType.Component)
                     {
                         // Component lists must match position by position, so [a, b] and [b, a]
                         // differ.
@@ -268,7 +268,7 @@ namespace NorleNo.Common.ProjMgmt.Model
 
         public void CopyFrom(CyDependencyList other)
         {
-            foreach (LanlaToDependencySet dependencySet in Enum.GetValues(typeof (LanlaToDependencySet)))
+            foreach (CyPrjMgmtDependencySet dependencySet in Enum.GetValues(typeof (CyPrjMgmtDependencySet)))
             {
                 // Fresh lists are made so later edits to either object do not show through the
                 // other; the strings themselves are shared. A null other throws
@@ -280,7 +280,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         public CyDependencyList Clone()
         {
             CyDependencyList newList = new CyDependencyList();
-            foreach (LanlaToDependencySet dependencySet in Enum.GetValues(typeof (LanlaToDependencySet)))
+            foreach (CyPrjMgmtDependencySet dependencySet in Enum.GetValues(typeof (CyPrjMgmtDependencySet)))
             {
                 // Both set lists are replaced with copies, so the clone is independent of this
                 // instance.
@@ -289,12 +289,12 @@ namespace NorleNo.Common.ProjMgmt.Model
             return newList;
         }
 
-        private static CyErr AssertCorrectType(LanlaToDependencySet dependencySet,
+        private static CyErr AssertCorrectType(CyPrjMgmtDependencySet dependencySet,
                                                IEnumerable<string> dependencies)
         {
             foreach (string component in dependencies)
             {
-                LanlaToDependencySet file1Dependency = CyPrjMgr.GetDependencySet(component);
+                CyPrjMgmtDependencySet file1Dependency = CyPrjMgr.GetDependencySet(component);
                 if (dependencySet != file1Dependency)
                 {
                     return new CyErr(String.Format(

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using CyBuildManager;
 using NorleNo.Common.ProjMgmt.Toolchains;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb.Catalog;

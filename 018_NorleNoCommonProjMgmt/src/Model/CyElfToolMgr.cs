@@ -14,7 +14,7 @@ namespace NorleNo.Common.ProjMgmt.Model
     // Gets ELF Tool name and path information
     public static class CyElfToolMgr
     {
-        public static string GetElfToolExeName(LanlaToProjectPrivoNoExe project, CyPdlElfHelper.CyMcuElfToolPlatform platform = CyPdlElfHelper.CyMcuElfToolPlatform.WIN)
+        public static string GetElfToolExeName(CyPrjMgmtProjectPrivoNoExe project, CyPdlElfHelper.CyMcuElfToolPlatform platform = CyPdlElfHelper.CyMcuElfToolPlatform.WIN)
         {
             var pType = project.SelectedDevice;
             // Families other than MxS40 always use the single Windows tool; MxS40 picks the tool
@@ -22,13 +22,13 @@ namespace NorleNo.Common.ProjMgmt.Model
             return !pType.IsMxS40() ? "cyelftool.exe" : CyPdlElfHelper.GetElfToolNameBasedOnPlatform(project, platform);
         }
 
-        internal static string GetLibElfName(LanlaToProjectPrivoNoExe project, CyPdlElfHelper.CyMcuElfToolPlatform platform = CyPdlElfHelper.CyMcuElfToolPlatform.WIN)
+        internal static string GetLibElfName(CyPrjMgmtProjectPrivoNoExe project, CyPdlElfHelper.CyMcuElfToolPlatform platform = CyPdlElfHelper.CyMcuElfToolPlatform.WIN)
         {
             var pType = project.SelectedDevice;
             return !pType.IsMxS40() ? "libelf.dll" : CyPdlElfHelper.GetLibElfNameBasedOnPlatform(platform);
         }
 
-        internal static Dictionary<CyPdlElfHelper.CyMcuElfToolPlatform, string> GetElfToolPath(LanlaToProjectPrivoNoExe project)
+        internal static Dictionary<CyPdlElfHelper.CyMcuElfToolPlatform, string> GetElfToolPath(CyPrjMgmtProjectPrivoNoExe project)
         {
             // MxS40 devices get their paths per platform from the PDL helper; every other family
             // gets only a WIN entry under the install bin folder.
@@ -50,7 +50,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// Only the first context is used for the toolchain, output folder and processor name,
         /// while the MxS40 branch receives all contexts.
         /// </summary>
-        public static CyBuildStatus RunElfTool(LanlaToProjectPrivoNoExe project, IEnumerable<CyBuildContext> contexts)
+        public static CyBuildStatus RunElfTool(CyPrjMgmtProjectPrivoNoExe project, IEnumerable<CyBuildContext> contexts)
         {
             var buildStatus = CyBuildStatus.Succeeded;
             CyBuildContext context = contexts.First();
@@ -119,7 +119,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 line = lineParser(line, out locs);
                 if (CyToolchainBase.EXIT_CODE_ERROR.Match(line).Success)
                 {
-                    prj.BuildError(CyPrjMgr.GetAppPlugin().NoticeSet, LanlaToProject.GetProjectId(project), project, locs, line);
+                    prj.BuildError(CyPrjMgr.GetAppPlugin().NoticeSet, CyPrjMgmtProject.GetProjectId(project), project, locs, line);
                 }
                 return line;
             });
@@ -162,7 +162,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         }
 
         #region Private methods
-        private static CyBuildStatus StartBuildProcess(LanlaToProjectPrivoNoExe project, CyCmdSpawner spawner, CyBuildManager.CyLineParser parser)
+        private static CyBuildStatus StartBuildProcess(CyPrjMgmtProjectPrivoNoExe project, CyCmdSpawner spawner, CyBuildManager.CyLineParser parser)
         {
             CyRsltOrErr<CySysPath> rslt = CySysPath.Convert(project.VirtualDirectoryName);
             // A directory that cannot be converted gives a null context instead of failing the

@@ -205,7 +205,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             if(examplePrjInfo.Device ==null)
             {
                 var catalog = CyDcPlugin.GetAppPlugin().DeviceCatalog;
-                var preferDefault = string.IsNullOrEmpty(examplePrjInfo.MarketingDisplayName) || examplePrjInfo.MarketingDisplayName == LanlaToResource.All;
+                var preferDefault = string.IsNullOrEmpty(examplePrjInfo.MarketingDisplayName) || examplePrjInfo.MarketingDisplayName == CyPrjMgmtResource.All;
                 if (preferDefault)
                 {
                     devToSelect = null;
@@ -387,7 +387,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// <param name="proposedWkspName">Workspace name to use during this operation or if null use default.</param>
         /// <param name="proposedPrjContainer">The project container to use during this operation.</param>
         /// <param name="targetIDEs">Target IDEs paired with the settings passed on to the project creation.</param>
-        internal static LanlaToProject CreateExampleProject(CyExamplePrjInfo examplePrjInfo, 
+        internal static CyPrjMgmtProject CreateExampleProject(CyExamplePrjInfo examplePrjInfo, 
             string proposedPrjName=null, string proposedWkspName=null, ICyProjectContainer proposedPrjContainer=null,
             IEnumerable<Tuple<TargetIde, Setting>> targetIDEs = null)
         {
@@ -415,7 +415,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                             wrkspNameWithTimeIfReq + ".cywrk");
 
             CyErr err;
-            var prevPrjName = LanlaToPrjFactory.MakeProjectName(newWrkspCanonicalDir, projectName, examplePrjInfo.SelectedProject.PrjType, out err);
+            var prevPrjName = CyPrjMgmtPrjFactory.MakeProjectName(newWrkspCanonicalDir, projectName, examplePrjInfo.SelectedProject.PrjType, out err);
 
             if (err.IsNotOk)
             {
@@ -467,13 +467,13 @@ namespace NorleNo.Common.ProjMgmt.Model
             }
             var newInfo = rslt.Value;
 
-            LanlaToProject createdProject;
+            CyPrjMgmtProject createdProject;
             // The created project is returned even if documents later fail to open; those failures
             // are only reported.
             CyPrjMgr.PerformNewProjCreationAndOpenInCreator(newInfo, out createdProject);
 
             // Opening possible code examples included with each project
-            var globalExst = CyApp.AquireSettings<LanlaToSettings>();
+            var globalExst = CyApp.AquireSettings<CyPrjMgmtSettings>();
             if (globalExst.OpenCodeExampleDocsOnProjectCreation && (CyApp.Current.IsGraphical))
             {
                 foreach (var fileDscr in fileDsctToRecall)

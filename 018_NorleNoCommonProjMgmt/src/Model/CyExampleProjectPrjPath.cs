@@ -58,7 +58,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// Null or empty means nothing to delete. The file is removed from the project before the
         /// disk file is deleted, and the project is then saved so it no longer lists the file.
         /// </summary>
-        public void Cleanup(LanlaToProject newProj)
+        public void Cleanup(CyPrjMgmtProject newProj)
         {
             if (!string.IsNullOrEmpty(m_prjFileToDelete))
             {

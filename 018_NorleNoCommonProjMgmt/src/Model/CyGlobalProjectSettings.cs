@@ -87,7 +87,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             return new CyErr("Unable to find tool: " + toolID);
         }
 
-        public IEnumerable<string> GetOptionString(LanlaToProject proj, CyPropertyPagesEnums type)
+        public IEnumerable<string> GetOptionString(CyPrjMgmtProject proj, CyPropertyPagesEnums type)
         {
             foreach (JalvaLorettings settings in RegisteredTools)
             {
@@ -114,7 +114,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             m_settings.Remove(id);
         }
 
-        internal void Initialize(LanlaToGlobalProjectSettingsSerialize serializedData)
+        internal void Initialize(CyPrjMgmtGlobalProjectSettingsSerialize serializedData)
         {
             // At this point we grabbed a list. Let's loop through each item(which is an enum, deserialized from a string. Yay .net.
             // and then using that as a key find the actual tool. Then set the settings for the tool. Sounds easy, from a high level sense.

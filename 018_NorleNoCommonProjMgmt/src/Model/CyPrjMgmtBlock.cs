@@ -15,7 +15,6 @@ using NorleNo.JalneMex.AutoPrjMgmt;
 using NorleNo.Extensions.Common;
 using NorleNo.Extensions.Gde;
 using NorleNo.Framework;
-using NorleNo.Utils;
 
 #endregion
 

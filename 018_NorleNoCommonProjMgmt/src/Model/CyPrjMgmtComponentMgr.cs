@@ -6,7 +6,6 @@ using System.Xml.Serialization;
 using System.IO;
 using System.Collections;
 
-using CyCompDevCoreBase_v1_0;
 using NorleNo.Common.ProjMgmt.Library;
 
 using NorleNo.Common.Base;

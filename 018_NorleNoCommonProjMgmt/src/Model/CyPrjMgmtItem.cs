@@ -3,11 +3,7 @@ using System.Collections.Generic;
 using System.Collections;
 using System.IO;
 using NorleNo.Common.Base;
-using NorleNo.Common.ProjMgmt.Exceptions;
-using NorleNo.Common.ProjMgmt.Model.DeviceControl;
 using NorleNo.Common.ProjMgmt.Toolchains;
-using NorleNo.Common.ProjMgmt.Model.DesignerExt;
-using NorleNo.Common.ProjMgmt.Utilities;
 using NorleNo.JalneMex;
 using NorleNo.Framework;
 

@@ -1,9 +1,5 @@
 using NorleNo.Common.Base;
-using NorleNo.Common.Interfaces;
 using NorleNo.Framework;
-using NorleNo.UI.Common.Controls;
-using NorleNo.Common.UI.Interfaces;
-using NorleNo.UI.Common;
 using NorleNo.Common.ProjMgmt.Model;
 
 namespace NorleNo.Common.ProjMgmt.Model

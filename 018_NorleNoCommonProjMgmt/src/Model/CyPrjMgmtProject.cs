@@ -15,7 +15,6 @@ using NorleNo.Common.ProjMgmt.Common;
 using NorleNo.Common.ProjMgmt.GUI;
 using NorleNo.Common.ProjMgmt.Library.ComponentState;
 using NorleNo.Common.ProjMgmt.Toolchains;
-using NorleNo.Common.ProjMgmt.Toolchains.GNU;
 using NorleNo.JalneMex;
 using NorleNo.Extensions.Scc;
 using NorleNo.Framework;
@@ -553,7 +552,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                                 // Every optional file starts unchecked, so nothing is renamed
                                 // unless the user chooses it.
                                 dialog.UnCheckAll();
-                                result = ProjectMessages.OptionallyRenameFiles(CyApp.CurrentMsgMgr, dialog);
+                                result = prj.OptionallyRenameFiles(CyApp.CurrentMsgMgr, dialog);
                                 // With the no-cancel behaviour, the button labelled Skip comes
                                 // back as CANCEL. It is turned into YES with nothing to rename, so
                                 // the required renames still go ahead.
@@ -797,7 +796,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 }
                 else if (openInUi)
                 {
-                    ProjectMessages.UnableToOpenProject(app.MessageManager, unloaded.CalcPersistentNameString(CyPersistentFlags.Default), data.Error.Message);
+                    prj.UnableToOpenProject(app.MessageManager, unloaded.CalcPersistentNameString(CyPersistentFlags.Default), data.Error.Message);
                 }
             }
 
@@ -813,7 +812,7 @@ namespace NorleNo.Common.ProjMgmt.Model
 
                 var dialog = new CyProjectListDialog(CyPrjMgmtResource.ProjectsObsoleteDeviceMsg, byName.Keys);
                 dialog.Text = CyPrjMgmtResource.ProjectsObsoleteDeviceText;
-                CyStsMsgDisp.CyDialogResult result = ProjectMessages.ProjectsNeedToBeUpdated(CyApp.CurrentMsgMgr, dialog);
+                CyStsMsgDisp.CyDialogResult result = prj.ProjectsNeedToBeUpdated(CyApp.CurrentMsgMgr, dialog);
                 if (result == CyStsMsgDisp.CyDialogResult.YES)
                 {
                     CyPrjMgr prjMgr = CyPrjMgr.GetAppPlugin();
@@ -841,11 +840,11 @@ namespace NorleNo.Common.ProjMgmt.Model
                 {
                     if (rslt.Error.ErrorId == 9)
                     {
-                        ProjectMessages.BuildVersionUncompatible(app.MessageManager, pendingUnloaded.CanonicalName.ToString());
+                        prj.BuildVersionUncompatible(app.MessageManager, pendingUnloaded.CanonicalName.ToString());
                     }
                     else
                     {
-                        ProjectMessages.UnableToOpenProject(app.MessageManager, pendingUnloaded.DisplayName, rslt.Error.Message);
+                        prj.UnableToOpenProject(app.MessageManager, pendingUnloaded.DisplayName, rslt.Error.Message);
                     }
                 }
                 else
@@ -874,7 +873,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             CyAutoStsMsgResponse response;
             using (var query = new CyNbaQuery(origDevice, nbaDevice, projName, null))
             {
-                response = (CyAutoStsMsgResponse)ProjectMessages.AskUserIfNextBestAltDeviceIsAlright(CyApp.CurrentMsgMgr, query, projName, nbaDevice.PartNumber);
+                response = (CyAutoStsMsgResponse)prj.AskUserIfNextBestAltDeviceIsAlright(CyApp.CurrentMsgMgr, query, projName, nbaDevice.PartNumber);
                 nbaDevice = dc.GetDevice(query.NewPartNumber);
             }
 
@@ -961,7 +960,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             var customData = CyCustomData.Load(userDataFile, DirectoryName, out err) as CyPrjMgmtProjectCustomData;
             if (customData == null)
             {
-                ProjectMessages.FailedToLoadPrjUserData(CyApp.CurrentMsgMgr, DisplayName, Application.ProductName);
+                prj.FailedToLoadPrjUserData(CyApp.CurrentMsgMgr, DisplayName, Application.ProductName);
                 // An unreadable user file is reported and then deleted, so the same failure is not
                 // reported on every load. Command-line and dependency data are still read from
                 // whatever custom data is registered.
@@ -1350,7 +1349,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 var result = CyPrjMgr.HavePermissionToModify(VirtualName, VirtualName, false);
                 if (result.IsNotOk)
                 {
-                    ProjectMessages.PermissionDenied(CyApp.CurrentMsgMgr, VirtualName, result.Message);
+                    prj.PermissionDenied(CyApp.CurrentMsgMgr, VirtualName, result.Message);
                     ReloadFile(true);
 
                     // don't mark the item as modified
@@ -1992,7 +1991,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             var err = CyPrjMgmtItem.IsValidName(proj.VirtualName);
             if (err.IsNotOk)
             {
-                ProjectMessages.BuildError(CyPrjMgr.GetAppPlugin().NoticeSet, GetProjectId(proj), proj, new CyDocLoc[] { }, String.Format("Cannot build {0}, there are invalid characters in the path: {1}", proj.VirtualName, err.Message));
+                prj.BuildError(CyPrjMgr.GetAppPlugin().NoticeSet, GetProjectId(proj), proj, new CyDocLoc[] { }, String.Format("Cannot build {0}, there are invalid characters in the path: {1}", proj.VirtualName, err.Message));
                 newDeps = oldDeps;
                 return CyBuildStatus.Invalid;
             }
@@ -2402,7 +2401,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                     allFiles += "\t" + file + "\n";
                 }
 
-                ProjectMessages.BuildProductsReadOnly(CyApp.CurrentMsgMgr, DisplayName, allFiles);
+                prj.BuildProductsReadOnly(CyApp.CurrentMsgMgr, DisplayName, allFiles);
                 var description = String.Format(CyPrjMgmtResource.BuildProductsReadOnly, DisplayName, allFiles);
                 return new CyErr(description);
             }
@@ -2511,7 +2510,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             var err = prjMgr.EnsureSCCFileWritable(virtualName, customDataName, false);
             if (err.IsNotOk)
             {
-                ProjectMessages.FailedToSavePrjUserFile(CyApp.CurrentMsgMgr, customDataName, err.Message);
+                prj.FailedToSavePrjUserFile(CyApp.CurrentMsgMgr, customDataName, err.Message);
                 return;
             }
 
@@ -2531,7 +2530,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             }
             if (!err.IsOk)
             {
-                ProjectMessages.FailedToSavePrjUserFile(CyApp.GetCurrentApp().MessageManager, UserDataFile, err.Message);
+                prj.FailedToSavePrjUserFile(CyApp.GetCurrentApp().MessageManager, UserDataFile, err.Message);
             }
         }
 
@@ -2602,7 +2601,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                     err = CyDirectory.CreateDirectory(virtualDirectoryName);
                     if (err.IsNotOk)
                     {
-                        ProjectMessages.FailedToSavePrjFile(CyApp.CurrentMsgMgr, VirtualName, err.Message);
+                        prj.FailedToSavePrjFile(CyApp.CurrentMsgMgr, VirtualName, err.Message);
                         return;
                     }
                 }
@@ -2612,7 +2611,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                     err = CyPrjMgr.HavePermissionToModify(VirtualName, VirtualName, false);
                     if (err.IsNotOk)
                     {
-                        ProjectMessages.PermissionDenied(CyApp.CurrentMsgMgr, VirtualName, err.Message);
+                        prj.PermissionDenied(CyApp.CurrentMsgMgr, VirtualName, err.Message);
                         ReloadFile(true);
                         return;
                     }
@@ -2622,10 +2621,10 @@ namespace NorleNo.Common.ProjMgmt.Model
 
                 if (!err.IsOk)
                 {
-                    ProjectMessages.FailedToSavePrjFile(CyApp.CurrentMsgMgr, VirtualName, err.Message);
+                    prj.FailedToSavePrjFile(CyApp.CurrentMsgMgr, VirtualName, err.Message);
                     if (err.StackTrace != null)
                     {
-                        ProjectMessages.FailedToSavePrjFile(CyApp.CurrentMsgMgr, VirtualName, err.StackTrace.ToString());
+                        prj.FailedToSavePrjFile(CyApp.CurrentMsgMgr, VirtualName, err.StackTrace.ToString());
                     }
                     return;
                 }
@@ -2639,7 +2638,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                     var timeStampResult = CyFile.GetLastWriteTimeUtc(projFileName, out modifyTimeStamp);
                     if (timeStampResult.IsNotOk)
                     {
-                        ProjectMessages.FailedToSavePrjFile(CyApp.CurrentMsgMgr, VirtualName, timeStampResult.Message);    
+                        prj.FailedToSavePrjFile(CyApp.CurrentMsgMgr, VirtualName, timeStampResult.Message);    
                         return;
                     }
 
@@ -2704,7 +2703,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             CyPrjMgmtPrjFactory.MakeProjectName(System.IO.Path.GetDirectoryName(virtualName), canonicalName, ProjType, out nameError);
             if (nameError.IsNotOk)
             {
-                ProjectMessages.FailedSaveAs(CyApp.CurrentMsgMgr, virtualName, nameError.Message);
+                prj.FailedSaveAs(CyApp.CurrentMsgMgr, virtualName, nameError.Message);
                 return CyAutoHost.CreateAutoErr(nameError);
             }
 
@@ -2712,7 +2711,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             CyErr err = CreateTempDir(out tmpDir);
             if (err.IsNotOk)
             {
-                ProjectMessages.FailedSaveAs(CyApp.CurrentMsgMgr, virtualName, err.Message);
+                prj.FailedSaveAs(CyApp.CurrentMsgMgr, virtualName, err.Message);
                 return CyAutoHost.CreateAutoErr(err);
             }
 
@@ -2721,7 +2720,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             err = info1.Error;
             if (err.IsNotOk)
             {
-                ProjectMessages.FailedSaveAs(CyApp.CurrentMsgMgr, virtualName, err.Message);
+                prj.FailedSaveAs(CyApp.CurrentMsgMgr, virtualName, err.Message);
                 return CyAutoHost.CreateAutoErr(err);
             }
 
@@ -2739,7 +2738,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             {
                 err = rslt.Error;
                 CyDirectory.Delete(tmpDir, true);
-                ProjectMessages.FailedSaveAs(CyApp.CurrentMsgMgr, virtualName, err.Message);
+                prj.FailedSaveAs(CyApp.CurrentMsgMgr, virtualName, err.Message);
                 return CyAutoHost.CreateAutoErr(err);
             }
 
@@ -2758,7 +2757,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                                            CyPrjMgmtItem.CyRenameOptionFilesBehavior.PROMPT_USER_NO_CANCEL);
                 if (err.IsNotOk)
                 {
-                    ProjectMessages.FailedSaveAs(CyApp.CurrentMsgMgr, virtualName, err.Message);
+                    prj.FailedSaveAs(CyApp.CurrentMsgMgr, virtualName, err.Message);
                     CyDirectory.Delete(tmpDir, true);
                     tempProject.Kill();
                     return CyAutoHost.CreateAutoErr(err);
@@ -2784,7 +2783,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             err = info2.Error;
             if (err.IsNotOk)
             {
-                ProjectMessages.FailedSaveAs(CyApp.CurrentMsgMgr, virtualName, err.Message);
+                prj.FailedSaveAs(CyApp.CurrentMsgMgr, virtualName, err.Message);
                 CyDirectory.Delete(tmpDir, true);
                 tempProject.Kill();
                 return CyAutoHost.CreateAutoErr(err);
@@ -2856,7 +2855,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             if (err.IsNotOk)
             {
                 CyDirectory.Delete(info2.CanonicalDir, true);
-                ProjectMessages.FailedSaveAs(CyApp.CurrentMsgMgr, virtualName, err.Message);
+                prj.FailedSaveAs(CyApp.CurrentMsgMgr, virtualName, err.Message);
                 return CyAutoHost.CreateAutoErr(err);
             }
 
@@ -2872,7 +2871,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 // target directory.
                 wrkspc.AddProject(this);
                 CyDirectory.Delete(info2.CanonicalDir, true);
-                ProjectMessages.FailedSaveAs(CyApp.CurrentMsgMgr, virtualName, err.Message);
+                prj.FailedSaveAs(CyApp.CurrentMsgMgr, virtualName, err.Message);
                 return CyAutoHost.CreateAutoErr(err);
             }
 
@@ -2885,7 +2884,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             {
                 wrkspc.AddProject(this);
                 CyDirectory.Delete(info2.CanonicalDir, true);
-                ProjectMessages.FailedSaveAs(CyApp.CurrentMsgMgr, virtualName, err.Message);
+                prj.FailedSaveAs(CyApp.CurrentMsgMgr, virtualName, err.Message);
                 return CyAutoHost.CreateAutoErr(err);
             }
 

@@ -18,63 +18,23 @@ using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.Db.DeviceDb.Device;
 using NorleNo.Common.Db.DeviceDb.Device.Controller;
 using NorleNo.Common.ProjMgmt.Library;
-using NorleNo.Common.Datasheet;
 using NorleNo.Common.Base.UI;
 using NorleNo.Common.Base.dialog;
 using NorleNo.Common.Base.RuleChecking;
 using NorleNo.Common.ProjMgmt.IDE.Make;
 using NorleNo.Common.ProjMgmt.IDE;
-using NorleNo.Common.ProjMgmt.Ninja;
-using NorleNo.Common.ProjMgmt.ServerAccess;
-using NorleNo.Common.ProjMgmt.Build.AnalysisPhase;
 using NorleNo.Common.ProjMgmt.Toolchains;
-using NorleNo.Common.ProjMgmt.Framework.Native;
-using NorleNo.Common.ProjMgmt.WorkspaceScanning;
-using NorleNo.Common.ProjMgmt.Build.RulecheckPhase;
-using NorleNo.Common.ProjMgmt.Fitter;
-using NorleNo.Product;
-using NorleNo.Product.Document;
-using NorleNo.XCyUI.Emulator;
-using NorleNo.XCyUI.Emulator.Windows.UI.Actions;
-using NorleNo.XCyUI.DesignWideResources;
-using NorleNo.XCyUI.PreBuildSteps;
-using NorleNo.ExternalCoreIntegration.Messages;
-using NorleNo.CySysTools.Actions.DeviceProgramming;
-using NorleNo.Common.ProjMgmt.Service;
-using NorleNo.TopDesign.Codegen.Actions;
-using NorleNo.Common.ProjMgmt.IDE.Uv5;
-using NorleNo.Common.ProjMgmt.Model.Refactoring;
-using NorleNo.Common.ProjMgmt.Command;
-using NorleNo.Common.HexFile;
 using NorleNo.Common.ProjMgmt;
-using NorleNo.TopDesign;
-using NorleNo.Common.ProjMgmt.ExportApplicationData;
-using NorleNo.CySysTools.CyHexTool;
-using NorleNo.CySysTools.Actions.DeviceProgramming.Model;
-using NorleNo.TopDesign.Model;
-using NorleNo.Demo.XCyWindows.PropertiesView.FileFormats.BootloaderCmdData;
-using NorleNo.Demo.XCyWindows.PropertiesView;
-using CyDeviceDb.Catalog;
 using System.ComponentModel.Composition.Primitives;
-using NorleNo.Common.ProjMgmt.Framework;
-using NorleNo.Common.ProjMgmt.Cymcu;
 using NorleNo.Common.ProjMgmt.Model;
-using CyStackCalc;
-using NorleNo.Common.ProjMgmt.Licensing;
-using NorleNo.Common.ProjMgmt.Model.Lint;
-using NorleNo.Common.ProjMgmt.DesignRuleSettings;
-using NorleNo.Toolchain;
 using ICSharpCode.SharpZipLib.Zip;
 using NorleNo.Common.Base.Version;
 using NorleNo.JalneMex.CyAutoPmInternalExport;
 using NorleNo.JalneMex;
-using PdfSharp.Pdf;
-using PdfSharp.Pdf.IO;
-using NorleNo.Common.ProjMgmt.Macro;
-using PdfSharp.Pdf.Advanced;
+using PdfSharpCore.Pdf;
+using PdfSharpCore.Pdf.IO;
+using PdfSharpCore.Pdf.Advanced;
 using System.Diagnostics.CodeAnalysis;
-using NorleNo.TopDesign.Codegen;
-using NorleNo.Common.ProjMgmt.ProjectWizard;
 
 
 namespace NorleNo.Common.ProjMgmt.Model
@@ -789,7 +749,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             {
                 // With code generation skipped, a stale generation result only raises a notice.
                 // The build still goes ahead.
-                if (IsCodeGenUpToDate() != CgState.UpToDate)
+                if (IsCodeGenUpToDate() != CyPrjMgmtBuildStatus.UpToDate)
                 {
                     noticeSet = CyPrjMgr.GetAppPlugin().NoticeSet;
                     prj.CodeGenDisabledButOutOfDate(noticeSet, ProjectID, this, new List<CyDocLoc>());

@@ -5,14 +5,11 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Serialization;
-using NorleNo.Common.ProjMgmt.Settings;
 using NorleNo.JalneMex;
 using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt.IDE;
-using NorleNo.Common.Generic;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.Toolchains;
-using NorleNo.Common.Data;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.PDL;
 

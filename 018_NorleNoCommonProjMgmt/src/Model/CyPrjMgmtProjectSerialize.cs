@@ -6,7 +6,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Common.ProjMgmt.Settings;
 using NorleNo.Common.ProjMgmt.Toolchains;
 
 namespace NorleNo.Common.ProjMgmt.Model

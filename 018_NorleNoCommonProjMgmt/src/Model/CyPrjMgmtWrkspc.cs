@@ -13,7 +13,6 @@ using System.Diagnostics;
 using NorleNo.Common.Db;
 using NorleNo.Framework;
 using NorleNo.JalneMex;
-using NorleNo.PrjMgmt.Build;
 using NorleNo.Common;
 
 namespace NorleNo.Common.ProjMgmt.Model
@@ -588,7 +587,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 }
                 else
                 {
-                    ProjectMessages.InvalidProjectDirectoryStructure(CyApp.GetCurrentApp().MessageManager, projErr.Message);
+                    prj.InvalidProjectDirectoryStructure(CyApp.GetCurrentApp().MessageManager, projErr.Message);
                 }
             }
         }
@@ -770,7 +769,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             {
                 //If the customdata is missing, we'll use the default custom data (which is set in the constructor before we call here)
                 m_customData = new CyPrjMgmtWrkspcCustomData();
-                ProjectMessages.FailedToLoadWrkspcUserData(app.MessageManager, this.DisplayName);
+                prj.FailedToLoadWrkspcUserData(app.MessageManager, this.DisplayName);
                 return;
             }
             //The loaded custom data contains six possibilities on configuration
@@ -1523,7 +1522,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                     CyErr errors = CyPrjMgr.HavePermissionToModify(VirtualName, VirtualName);
                     if (errors.IsNotOk)
                     {
-                        ProjectMessages.PermissionDenied(CyApp.CurrentMsgMgr, VirtualName, errors.Message);
+                        prj.PermissionDenied(CyApp.CurrentMsgMgr, VirtualName, errors.Message);
                         // Forced reload discards the in-memory edits in favour of the file on
                         // disk.
                         ReloadFile(true);
@@ -1767,7 +1766,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             ICyDocument doc = docMan.NewFile(wkspName, Path.Combine(wkspCanonicalPath, wkspName), out errors);
             if (doc == null)
             {
-                ProjectMessages.UnableToOpenWorkspace(CyApp.CurrentMsgMgr, wkspName, errors.Message);
+                prj.UnableToOpenWorkspace(CyApp.CurrentMsgMgr, wkspName, errors.Message);
                 return null;
             }
 
@@ -1780,7 +1779,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                     docMan.Close(doc);
                 }
 
-                ProjectMessages.CannotPerformDiskOperation(CyApp.CurrentMsgMgr, errors.Message);
+                prj.CannotPerformDiskOperation(CyApp.CurrentMsgMgr, errors.Message);
                 return null;
             }
 
@@ -1940,14 +1939,14 @@ namespace NorleNo.Common.ProjMgmt.Model
                 {
                     if (unloadedContainsIdenticalProject)
                     {
-                        ProjectMessages.FailedAddingItem(msgMgr, prjName, wkspcName, CyPrjMgmtResource.WrkspcHasPrj);
+                        prj.FailedAddingItem(msgMgr, prjName, wkspcName, CyPrjMgmtResource.WrkspcHasPrj);
                         return new CyErr(CyPrjMgmtResource.AlreadyContainsProject, wkspcName, prjName);
 
                     }
                 }
                 if (!isAdd && !unloadedContainsIdenticalProject)
                 {
-                    ProjectMessages.FailedRemovingItem(msgMgr, prjName, wkspcName, string.Format(CyPrjMgmtResource.WrkspcNoPrj, prjName));
+                    prj.FailedRemovingItem(msgMgr, prjName, wkspcName, string.Format(CyPrjMgmtResource.WrkspcNoPrj, prjName));
                     return new CyErr(CyPrjMgmtResource.ContainsNoProject, wkspcName, prjName);
                 }
             }
@@ -2083,7 +2082,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 permissionToWriteErrors = plugin.EnsureSCCFileWritable(fullPath, userFileName, false);
                 if (permissionToWriteErrors.IsNotOk)
                 {
-                    ProjectMessages.FailedToSavePrjUserFile(CyApp.CurrentMsgMgr, userFileName, permissionToWriteErrors.Message);
+                    prj.FailedToSavePrjUserFile(CyApp.CurrentMsgMgr, userFileName, permissionToWriteErrors.Message);
                     // Only an exact decline message sets the flag; other failures are asked about
                     // again next time.
                     if (permissionToWriteErrors.Message == Resource1.UserDeclinedPermission)
@@ -2101,7 +2100,7 @@ namespace NorleNo.Common.ProjMgmt.Model
 
                 if (!permissionToWriteErrors.IsOk)
                 {
-                    ProjectMessages.FailedToSaveWrkspcUserFile(CyApp.GetCurrentApp().MessageManager, UserDataFile, permissionToWriteErrors.Message);
+                    prj.FailedToSaveWrkspcUserFile(CyApp.GetCurrentApp().MessageManager, UserDataFile, permissionToWriteErrors.Message);
                 }
             }
         }        
@@ -2140,7 +2139,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 }
                     else
                     {
-                        ProjectMessages.PermissionDenied(CyApp.CurrentMsgMgr, VirtualName, errors.Message);
+                        prj.PermissionDenied(CyApp.CurrentMsgMgr, VirtualName, errors.Message);
                         ReloadFile(true);
                         return;
                     }
@@ -2156,7 +2155,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                     {
                         innermsg = e.Message;
                     }
-                    ProjectMessages.FailedToCreateWrkspcFile(CyApp.GetCurrentApp().MessageManager, VirtualName, innermsg);
+                    prj.FailedToCreateWrkspcFile(CyApp.GetCurrentApp().MessageManager, VirtualName, innermsg);
                     if (filestream != null)
                     {
                         filestream.Close();
@@ -2172,14 +2171,14 @@ namespace NorleNo.Common.ProjMgmt.Model
 
                     if (!errors.IsOk)
                     {
-                        ProjectMessages.FailedToSaveWrkspcFile(CyApp.GetCurrentApp().MessageManager, VirtualName, errors.Message);
+                        prj.FailedToSaveWrkspcFile(CyApp.GetCurrentApp().MessageManager, VirtualName, errors.Message);
                     }
                 }
                 DateTime newDate;
                 CyErr dateErrors = CyFile.GetLastWriteTimeUtc(canonical, out newDate);
                 if (dateErrors.IsNotOk)
                 {
-                    ProjectMessages.FailedToSaveWrkspcFile(CyApp.GetCurrentApp().MessageManager, VirtualName, dateErrors.Message);
+                    prj.FailedToSaveWrkspcFile(CyApp.GetCurrentApp().MessageManager, VirtualName, dateErrors.Message);
                     return;
                 }
                 if (!copyForArchive)

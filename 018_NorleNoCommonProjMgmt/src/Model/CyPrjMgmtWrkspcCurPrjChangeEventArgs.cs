@@ -1,8 +1,6 @@
 using System;
-using CyComponentDevEnvApp_NS;
 using System.Windows.Forms;
 using NorleNo.Common.ProjMgmt.GUI;
-using CyWorkspaceMgmtApp_NS;
 
 namespace NorleNo.Common.ProjMgmt.Model
 {

@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 using NorleNo.Common.ProjMgmt.GUI;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Framework;
-using CyWorkspaceMgmtApp_NS;
 using System.Windows.Forms;
 using NorleNo;
 using NorleNo.JalneMex;
@@ -16,7 +15,7 @@ namespace NorleNo.Common.ProjMgmt.Model
 	/// <summary>
 	/// This is a folder belonging only to a Workspace (not Project specific)
 	/// </summary>
-	public class CyPrjMgmtWrkspcFolder : CyPrjMgmtBaseContainer, ICyProjectContainer
+	public class CyPrjMgmtWrkspcFolder : CyPrjMgmtBaseContainer, ICyProjectContainer, ICyWrkspcFolderContainer, ICyVirtualFolder
 	{
         #region Restore
         /// <summary>

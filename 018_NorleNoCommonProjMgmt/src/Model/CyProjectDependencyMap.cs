@@ -21,13 +21,13 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// </summary>
         private readonly Dictionary<string, CyDependencyList> m_projectToDependencyListMap;
 
-        private readonly LanlaToDependencyType m_dependencyType;
+        private readonly CyPrjMgmtDependencyType m_dependencyType;
 
         /// <summary>
         /// Constructor
         /// </summary>
         /// <param name="dependencyType">Dependency type to use</param>
-        public CyProjectDependencyMap(LanlaToDependencyType dependencyType)
+        public CyProjectDependencyMap(CyPrjMgmtDependencyType dependencyType)
         {
             m_projectToDependencyListMap = new Dictionary<string, CyDependencyList>(CyStringComparer.OrdinalIgnoreCase);
             m_dependencyType = dependencyType;
@@ -68,7 +68,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// <summary>
         /// Gets the Dependency Type of this map
         /// </summary>
-        public LanlaToDependencyType DependencyType
+        public CyPrjMgmtDependencyType DependencyType
         {
             get
             {
@@ -84,7 +84,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// <param name="dependencies">Dependency set on function return</param>
         /// <returns>CyErr qualifying the call</returns>
         public CyErr GetDependencies(string project,
-                                     LanlaToDependencySetFlags dependencySets,
+                                     CyPrjMgmtDependencySetFlags dependencySets,
                                      out IEnumerable<string> dependencies)
         {
             CyDependencyList outDependencyList;
@@ -105,7 +105,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// <param name="project">project to get the set for</param>
         /// <param name="dependencySets">The dependency sets for which to get the dependency sets</param>
         /// <returns>A CyRsltOrErr containing the ISet of strings or a CyErr on failure</returns>
-        public CyRsltOrErr<ISet<string>> GetDependencySet(string project, LanlaToDependencySetFlags dependencySets)
+        public CyRsltOrErr<ISet<string>> GetDependencySet(string project, CyPrjMgmtDependencySetFlags dependencySets)
         {
             IEnumerable<string> outDependencies;
             CyErr err = GetDependencies(project, dependencySets, out outDependencies);
@@ -127,7 +127,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// <param name="dependencySet">Dependency set within the project to set</param>
         /// <param name="dependencies">Dependencies to set</param>
         /// <returns>The status of the set</returns>
-        public CyErr SetDependencies(string project, LanlaToDependencySet dependencySet, IEnumerable<string> dependencies)
+        public CyErr SetDependencies(string project, CyPrjMgmtDependencySet dependencySet, IEnumerable<string> dependencies)
         {
             CyDependencyList dependencyList;
             CyErr err = CheckProjectHasDeps(project, out dependencyList);
@@ -232,14 +232,14 @@ namespace NorleNo.Common.ProjMgmt.Model
             if (m_projectToDependencyListMap.ContainsKey(newProject))
             {
                 var nameErr = CyErr.Ok;
-                string projName = LanlaToPrjFactory.GetProjectShortName(newProject, out nameErr);
-                string errMsg = String.Format(LanlaToResource.AlreadyContainsProject, LanlaToResource.WorkspaceName, projName);
+                string projName = CyPrjMgmtPrjFactory.GetProjectShortName(newProject, out nameErr);
+                string errMsg = String.Format(CyPrjMgmtResource.AlreadyContainsProject, CyPrjMgmtResource.WorkspaceName, projName);
                 return new CyErr(errMsg);
             }
 
             // All sets are checked, not just one. The map is changed only after every dependency
             // passes.
-            foreach (string dependency in initialDependencies.GetDependencies(LanlaToDependencySetFlags.All))
+            foreach (string dependency in initialDependencies.GetDependencies(CyPrjMgmtDependencySetFlags.All))
             {
                 if (CyBasic.StringEqual(newProject, dependency))
                 {
@@ -419,7 +419,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             {
                 return false;
             }
-            foreach (string projectDep in deps.GetDependencies(LanlaToDependencySetFlags.All))
+            foreach (string projectDep in deps.GetDependencies(CyPrjMgmtDependencySetFlags.All))
             {
                 if (CyBasic.StringEqual(dependency, projectDep))
                 {
@@ -516,7 +516,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             }
 
             // Next check for dependencies that we are being asked to re-add
-            foreach (string projectDependency in dependencyList.GetDependencies(LanlaToDependencySetFlags.All))
+            foreach (string projectDependency in dependencyList.GetDependencies(CyPrjMgmtDependencySetFlags.All))
             {
                 if (CyBasic.StringEqual(dependency, projectDependency))
                 {
@@ -549,7 +549,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 return CyErr.Ok;
             }
 
-            foreach (string projDependency in projDependencyList.GetDependencies(LanlaToDependencySetFlags.All))
+            foreach (string projDependency in projDependencyList.GetDependencies(CyPrjMgmtDependencySetFlags.All))
             {
                 CyErr err = CheckForCircularDependencies(project, projDependency);
                 if (!err.IsOk)
@@ -575,7 +575,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 return CyErr.Ok;
             }
 
-            foreach (string projectDependency in dependencyOfNewDependency.GetDependencies(LanlaToDependencySetFlags.All))
+            foreach (string projectDependency in dependencyOfNewDependency.GetDependencies(CyPrjMgmtDependencySetFlags.All))
             {
                 if (CyBasic.StringEqual(projectDependency, project))
                 {

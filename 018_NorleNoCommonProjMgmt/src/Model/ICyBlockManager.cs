@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using NorleNo.JalneMex;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.CyKeilSpawner;
 using NorleNo.Common.Base;
-using NorleNo.ValleRixGfxLib;
-using NorleNo.CyvoRo;
 using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Common.Base.CyDsgInfo;
 

@@ -2,22 +2,13 @@
 
 using System.Collections.Generic;
 using NorleNo.Common.Base;
-using NorleNo.Common.ProjMgmt.Exceptions;
-using NorleNo.Common.ExpressionParser.Types;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.Db.DevicePackDb;
 using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Common.ProjMgmt.Library.ComponentState;
-using NorleNo.Common.ProjMgmt.Model.DeviceControl;
-using NorleNo.Common.ProjMgmt.Library.Customizer;
-using NorleNo.Common.ProjMgmt.MCU;
-using NorleNo.Common.ProjMgmt.Model.DesignerExt;
 using NorleNo.Common.ProjMgmt.Toolchains;
 using NorleNo.Common.ProjMgmt.Toolchains.GlobalSettings;
 using NorleNo.Framework;
-using NorleNo.Utility;
-using NorleNo.Common.ProjMgmt.Model.TopDesign;
-using NorleNo.Common.ProjMgmt.Model.ProjectReports;
 
 #endregion
 

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using NorleNo.Common.Base;
-using NorleNo.Common.ProjMgmt.Model.IDE.Default;
-using NorleNo.Common.ProjMgmt.Utilities;
 
 namespace NorleNo.Common.ProjMgmt.Model
 {

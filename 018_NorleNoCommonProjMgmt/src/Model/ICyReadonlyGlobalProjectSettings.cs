@@ -1,15 +1,10 @@
 using System.Collections.Generic;
 
 using NorleNo.Common.Base ;
-using NorleNo.Common.ProjMgmt.Exceptions ;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Common.ProjMgmt.Commands;
-using NorleNo.Common.ProjMgmt.Model.TopDesign;
 using NorleNo.Common.ProjMgmt.Toolchains.GlobalSettings;
-using NorleNo.Common.ProjMgmt.Toolchains.Keil;
 using NorleNo.Common.ProjMgmt.Toolchains;
 using NVL = Nvl;
-using CyXmlData;
 using NorleNo.JalneMex;
 using NorleNo.Common.Base.Utils;
 using NorleNo.Common.Base.Id;

@@ -1,6 +1,4 @@
 using NorleNo.Common.Base;
-using NorleNo.Common.ProjMgmt.Exceptions;
-using NorleNo.Common.ProjMgmt.Model.DesignerExt;
 using NorleNo.Common.ProjMgmt.Toolchains;
 
 namespace NorleNo.Common.ProjMgmt.Model

@@ -3,13 +3,9 @@ using System.Collections.Generic;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.Toolchains.GlobalSettings;
 using NorleNo.Common.ProjMgmt.Toolchains;
-using CyUtils;
 using NorleNo.JalneMex;
 using NorleNo.Common.Base;
-using CyXmlData;
 using NorleNo.Common.Db.DeviceDb;
-using NorleNo.Common.ProjMgmt.Commands;
-using NorleNo.Common.ExpressionParser.Types;
 using NorleNo.Framework;
 using NorleNo.Common.Db.DeviceDb.Catalog.Constraints;
 

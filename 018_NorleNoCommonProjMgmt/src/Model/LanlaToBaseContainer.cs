@@ -15,7 +15,6 @@ using System.Xml.Serialization;
 using System.Collections;
 using NorleNo.JalneMex;
 using NorleNo.Framework;
-using CyManagedCommon;
 
 namespace NorleNo.Common.ProjMgmt.Model
 {
@@ -36,29 +35,29 @@ namespace NorleNo.Common.ProjMgmt.Model
         }
 
         public virtual bool IsMatch(T item) { return true; }
-        public virtual bool IsLikelyParentItem(LanlaToItem item) { return true; }
+        public virtual bool IsLikelyParentItem(CyPrjMgmtItem item) { return true; }
     }
     /// <summary>
     /// Base for every item that owns children. Items holds the direct children only; deeper items
     /// are reached by recursing through child containers.
     /// </summary>
-    public abstract class LanlaToBaseContainer : LanlaToItem, ICyBaseContainer
+    public abstract class CyPrjMgmtBaseContainer : CyPrjMgmtItem, ICyBaseContainer
     {
-        public LanlaToItemList Items { get; private set; }
+        public CyPrjMgmtItemList Items { get; private set; }
 
-        protected LanlaToBaseContainer(CyAbsPath canonicalName, LanlaToBaseContainerSerialize serializedData)
+        protected CyPrjMgmtBaseContainer(CyAbsPath canonicalName, CyPrjMgmtBaseContainerSerialize serializedData)
             : base(canonicalName, serializedData)
         {
             CtorInit();
         }
 
-        protected LanlaToBaseContainer(CyAbsPath canonicalName, LanlaToItemSerialize serializedData)
+        protected CyPrjMgmtBaseContainer(CyAbsPath canonicalName, CyPrjMgmtItemSerialize serializedData)
             : base(canonicalName, serializedData)
         {
             CtorInit();
         }
 
-        protected LanlaToBaseContainer(CyAbsPath canonicalName)
+        protected CyPrjMgmtBaseContainer(CyAbsPath canonicalName)
             : base(canonicalName)
         {
             CtorInit();
@@ -70,30 +69,30 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// </summary>
         private void CtorInit()
         {
-            Items = new LanlaToItemList(this);
+            Items = new CyPrjMgmtItemList(this);
         }
 
         // ICyBaseContainer impl ***********
 
-        public CyErr IsOwnedItemRenameLegal(LanlaToItem item, string newDisplayName)
+        public CyErr IsOwnedItemRenameLegal(CyPrjMgmtItem item, string newDisplayName)
         {
             // Renaming to the same name always succeeds, so an item never clashes with itself.
             if (item.DisplayName == newDisplayName) return CyErr.Ok;
 
             // Do not allow a compiled file to be added if there is a compilable file with the same name
-            LanlaToFile file = item as LanlaToFile;
+            CyPrjMgmtFile file = item as CyPrjMgmtFile;
             if (file != null)
             {
                 // Searches the whole subtree, not just this level. Two buildable files may not
                 // share a display name anywhere below this container, even in different folders.
-                foreach (LanlaToFile searchFile in AllItems<LanlaToFile>(SearchOption.AllDirectories, false))
+                foreach (CyPrjMgmtFile searchFile in AllItems<CyPrjMgmtFile>(SearchOption.AllDirectories, false))
                 {
                     if (searchFile != file &&
                         searchFile.DisplayName == newDisplayName &&
                         searchFile.BuildType.IsBuildableFileType &&
                         file.BuildType.IsBuildableFileType)
                     {
-                        string msg = String.Format(LanlaToResource.CantRenameFileCompiled, searchFile.DisplayName);
+                        string msg = String.Format(CyPrjMgmtResource.CantRenameFileCompiled, searchFile.DisplayName);
                         return new CyErr(msg);
                     }
                 }
@@ -107,7 +106,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 newDisplayName) : CyErr.Ok;
         }
 
-        public void OwnedItemRenamed(LanlaToItem item)
+        public void OwnedItemRenamed(CyPrjMgmtItem item)
         {
             OnModified();
         }
@@ -130,9 +129,9 @@ namespace NorleNo.Common.ProjMgmt.Model
 
             if (Items.Count > 0)
             {
-                Queue<LanlaToItem> nestableYetSelfNonMatchingOwnedItems = new Queue<LanlaToItem>();
+                Queue<CyPrjMgmtItem> nestableYetSelfNonMatchingOwnedItems = new Queue<CyPrjMgmtItem>();
 
-                foreach (LanlaToItem ownedItem in Items)
+                foreach (CyPrjMgmtItem ownedItem in Items)
                 {
                     T personalMatch = ownedItem as T;
                     // The match is reset for each child, so a failed match never carries over to
@@ -190,7 +189,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// </summary>
         internal override void AddFoundItems<T>(CyFindCustomization<T> find, List<T> foundItems)
         {
-            foreach (LanlaToItem ownedItem in Items)
+            foreach (CyPrjMgmtItem ownedItem in Items)
             {
                 T personalMatch = ownedItem as T;
                 if (personalMatch != null && find.IsMatch(personalMatch))
@@ -206,7 +205,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         }
         #endregion
         #region Found Items
-        public T FindItemByCanonicalName<T>(CyAbsPath canonicalName, bool isNestableType) where T : LanlaToItem
+        public T FindItemByCanonicalName<T>(CyAbsPath canonicalName, bool isNestableType) where T : CyPrjMgmtItem
         {
             var find = new CyFindItemByCanonicalName<T>(SearchOption.AllDirectories, isNestableType,
                 canonicalName);
@@ -216,7 +215,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             return item;
         }
 
-        public T FindItemByDisplayName<T>(string displayName, SearchOption searchOption, bool isNestableType) where T : LanlaToItem
+        public T FindItemByDisplayName<T>(string displayName, SearchOption searchOption, bool isNestableType) where T : CyPrjMgmtItem
         {
             var find = new CyFindItemByDisplayName<T>(searchOption, isNestableType, displayName);
 
@@ -232,7 +231,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         }
         #endregion
         #region CyFindItemByCanonicalName
-        private class CyFindItemByCanonicalName<T> : CyFindCustomization<T> where T : LanlaToItem
+        private class CyFindItemByCanonicalName<T> : CyFindCustomization<T> where T : CyPrjMgmtItem
         {
             readonly CyAbsPath CanonicalName;
             public CyFindItemByCanonicalName(SearchOption searchOption, bool isSelfNestableType, CyAbsPath canonicalName)
@@ -251,7 +250,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             /// starts with its directory name. This only changes the search order, not which items
             /// can match.
             /// </summary>
-            public override bool IsLikelyParentItem(LanlaToItem parent)
+            public override bool IsLikelyParentItem(CyPrjMgmtItem parent)
             {
                 return CanonicalName.ToString().StartsWith(parent.VirtualDirectoryName,
                     StringComparison.OrdinalIgnoreCase);
@@ -259,7 +258,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         }
         #endregion
         #region CyFindItemByDisplayName
-        private class CyFindItemByDisplayName<T> : CyFindCustomization<T> where T : LanlaToItem
+        private class CyFindItemByDisplayName<T> : CyFindCustomization<T> where T : CyPrjMgmtItem
         {
             readonly string DisplayName;
             public CyFindItemByDisplayName(SearchOption searchOption, bool isSelfNestableType, string displayName)
@@ -281,7 +280,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// The ItemList of serializedData is expected to be null when given to the children, because the children won't
         /// have ownership of anything
         /// </summary>
-        protected CyErr DeserializationCleanup(ICyBaseContainer parent, LanlaToBaseContainerSerialize serializedData)
+        protected CyErr DeserializationCleanup(ICyBaseContainer parent, CyPrjMgmtBaseContainerSerialize serializedData)
         {
             var errors = DeserializationCleanup(parent);
             
@@ -290,7 +289,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             {
                 foreach (IXmlSerializable o in serializedData.ItemList.Items)
                 {
-                    var item = LanlaToXmlSerializationTools.RestoreObject<LanlaToItem>(this, o);
+                    var item = CyPrjMgmtXmlSerializationTools.RestoreObject<CyPrjMgmtItem>(this, o);
 
                     CyErr error = CyErr.Ok;
 
@@ -314,14 +313,14 @@ namespace NorleNo.Common.ProjMgmt.Model
             return errors;
         }
 
-        protected override void RefreshFromOther(LanlaToItem other)
+        protected override void RefreshFromOther(CyPrjMgmtItem other)
         {
-            var otherContainer = (LanlaToBaseContainer)other;
+            var otherContainer = (CyPrjMgmtBaseContainer)other;
             // The children are copied before the loop because UpdateParent may change the other
             // container's Items while it is being walked.
             Items.Clear();
 
-            var tmpList = new List<LanlaToItem>(otherContainer.Items);
+            var tmpList = new List<CyPrjMgmtItem>(otherContainer.Items);
             foreach (var item in tmpList)
             {
                 item.UpdateParent(this);
@@ -330,7 +329,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             base.RefreshFromOther(other);
         }
 
-        public override CyErr FixupReferencesForBundling(Dictionary<string, string> archivingPaths, ref List<LanlaToProject> updatedPrjs)
+        public override CyErr FixupReferencesForBundling(Dictionary<string, string> archivingPaths, ref List<CyPrjMgmtProject> updatedPrjs)
         {
             var errors = base.FixupReferencesForBundling(archivingPaths, ref updatedPrjs);
 
@@ -372,7 +371,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                         continue;
 
                     // if the project item is external, we still want to archive the containing project
-                    string dir = item is LanlaToProject ? Path.GetDirectoryName(item.VirtualDirectoryName) : item.VirtualDirectoryName;
+                    string dir = item is CyPrjMgmtProject ? Path.GetDirectoryName(item.VirtualDirectoryName) : item.VirtualDirectoryName;
                     errors = item.GetArchivingPaths(dir, newAnchorDir, includeSystemDeps, level, ref archivingPaths, unfoundProjects);
                     if (errors.IsNotOk)
                         return errors;
@@ -380,7 +379,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 else
                 {
                     // Unloaded projects inside the anchor contribute no paths.
-                    if (item is LanlaToProjectUnloaded)
+                    if (item is CyPrjMgmtProjectUnloaded)
                         continue;
 
                     errors = item.GetArchivingPaths(oldAnchorDir, newAnchorDir, includeSystemDeps, level, ref archivingPaths, unfoundProjects);
@@ -392,12 +391,12 @@ namespace NorleNo.Common.ProjMgmt.Model
             return CyErr.Ok;
         }
 
-        protected virtual CyErr IsChangeLegal(LanlaToItem item, bool isAdd)
+        protected virtual CyErr IsChangeLegal(CyPrjMgmtItem item, bool isAdd)
         {
             return CyErr.Ok;
         }
 
-        public virtual void OnItemChanged(ICyBaseContainer container, LanlaToItem item, bool isAdd)
+        public virtual void OnItemChanged(ICyBaseContainer container, CyPrjMgmtItem item, bool isAdd)
         {
             if (Parent != null) Parent.OnItemChanged(container, item, isAdd);
         }
@@ -406,7 +405,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         {
             var files = new List<string>();
 
-            foreach (LanlaToItem item in AllItems<LanlaToItem>(SearchOption.TopDirectoryOnly, true))
+            foreach (CyPrjMgmtItem item in AllItems<CyPrjMgmtItem>(SearchOption.TopDirectoryOnly, true))
             {
                 files.AddRange(item.GetFilesToClose());
             }
@@ -414,22 +413,22 @@ namespace NorleNo.Common.ProjMgmt.Model
             return files;
         }
 
-        public virtual CyErr AddItem(LanlaToItem item, bool skipSetParent, bool findFilter)
+        public virtual CyErr AddItem(CyPrjMgmtItem item, bool skipSetParent, bool findFilter)
         {
             return AddItem(item, skipSetParent, findFilter, false);
         }
-        protected virtual CyErr AddItem(LanlaToItem item, bool skipSetParent, bool findFilter, bool ignoreAlreadyExists)
+        protected virtual CyErr AddItem(CyPrjMgmtItem item, bool skipSetParent, bool findFilter, bool ignoreAlreadyExists)
         {
             // Works out the owning project so files can be routed into a virtual folder by
             // extension. Without a project, items are always added here directly.
-            var project = this as LanlaToProject ?? FindOwningPrj(this);
+            var project = this as CyPrjMgmtProject ?? FindOwningPrj(this);
 
             bool addToFilter = findFilter && project != null;
 
             // Permission is asked through OnModified before any check, so a refused change leaves
             // the tree untouched.
             bool changePermitted = OnModified();
-            if (!changePermitted) return new CyErr(LanlaToResource.PermissionDenied);
+            if (!changePermitted) return new CyErr(CyPrjMgmtResource.PermissionDenied);
 
             CyErr errors = IsChangeLegal(item, true);
             if (errors.IsNotOk) return errors;
@@ -453,15 +452,15 @@ namespace NorleNo.Common.ProjMgmt.Model
                     return CyErr.Ok;
 
                 CyStsMsgMgr mgr = CyApp.CurrentMsgMgr;
-                prj.FailedAddingItem(mgr, item.DisplayName, this.DisplayName, LanlaToResource.ItemAlreadyExists);
-                string mb = String.Format(LanlaToResource.FailedAddingItem, item.DisplayName, this.DisplayName, LanlaToResource.AlreadyExists);
+                prj.FailedAddingItem(mgr, item.DisplayName, this.DisplayName, CyPrjMgmtResource.ItemAlreadyExists);
+                string mb = String.Format(CyPrjMgmtResource.FailedAddingItem, item.DisplayName, this.DisplayName, CyPrjMgmtResource.AlreadyExists);
                 return new CyErr(mb);
             }
 
             // An empty name and ".exclude" skip name validation.
             if (!string.IsNullOrEmpty(item.DisplayName) && item.DisplayName != ".exclude")
             {
-                errors = LanlaToItem.IsValidName(item.DisplayName);
+                errors = CyPrjMgmtItem.IsValidName(item.DisplayName);
                 if (!errors.IsOk)
                 {
                     prj.InvalidName(CyApp.CurrentMsgMgr, Path.GetFileName(item.DisplayName), errors.Message);
@@ -496,13 +495,13 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// is false when no folder matches or when the add failed, and in that case errors carries
         /// the failure.
         /// </summary>
-        private bool AddToFilter(LanlaToItem item, bool skipSetParent, bool ignoreAlreadyExists, out CyErr errors)
+        private bool AddToFilter(CyPrjMgmtItem item, bool skipSetParent, bool ignoreAlreadyExists, out CyErr errors)
         {
             errors = CyErr.Ok;
-            if (!(item is LanlaToFile))
+            if (!(item is CyPrjMgmtFile))
                 return false;
 
-            LanlaToBaseContainer filter = FindMatchingFilter(item);
+            CyPrjMgmtBaseContainer filter = FindMatchingFilter(item);
             if (filter != null)
             {
                 errors = filter.AddItem(item, skipSetParent, false, ignoreAlreadyExists);
@@ -513,7 +512,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             return false;
         }
 
-        internal LanlaToBaseContainer FindMatchingFilter(LanlaToItem item)
+        internal CyPrjMgmtBaseContainer FindMatchingFilter(CyPrjMgmtItem item)
         {
             return FindMatchingFilter(item.VirtualName);
         }
@@ -521,24 +520,24 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// Checks this container first, then its direct children, then recurses into each child. A
         /// shallow match always beats a deeper one.
         /// </summary>
-        internal LanlaToBaseContainer FindMatchingFilter(string itemName)
+        internal CyPrjMgmtBaseContainer FindMatchingFilter(string itemName)
         {
             if (IsMatchingFilter(itemName))
                 return this;
 
-            foreach (LanlaToItem ownedItem in Items)
+            foreach (CyPrjMgmtItem ownedItem in Items)
             {
-                LanlaToBaseContainer container = ownedItem as LanlaToBaseContainer;
+                CyPrjMgmtBaseContainer container = ownedItem as CyPrjMgmtBaseContainer;
                 if (container != null && container.IsMatchingFilter(itemName))
                     return container;
             }
             
-            foreach (LanlaToItem ownedItem in Items)
+            foreach (CyPrjMgmtItem ownedItem in Items)
             {
-                LanlaToBaseContainer container = ownedItem as LanlaToBaseContainer;
+                CyPrjMgmtBaseContainer container = ownedItem as CyPrjMgmtBaseContainer;
                 if (container != null)
                 {
-                    LanlaToBaseContainer match = container.FindMatchingFilter(itemName);
+                    CyPrjMgmtBaseContainer match = container.FindMatchingFilter(itemName);
                     if (match != null)
                     {
                         return match;
@@ -550,7 +549,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         }
 
         /// <summary>
-        /// "a.c" gives "c". A name with no extension gives an empty string. Only LanlaToFolder
+        /// "a.c" gives "c". A name with no extension gives an empty string. Only CyPrjMgmtFolder
         /// instances can match, and the comparison ignores case.
         /// </summary>
         private bool IsMatchingFilter(string itemName)
@@ -559,14 +558,14 @@ namespace NorleNo.Common.ProjMgmt.Model
             if(!string.IsNullOrEmpty(ext))
                 ext = ext.Remove(0, 1);
 
-            LanlaToFolder thisAsFolder = this as LanlaToFolder;
+            CyPrjMgmtFolder thisAsFolder = this as CyPrjMgmtFolder;
             return thisAsFolder != null && CyBasic.ListContainsStringCaseInsensitive(thisAsFolder.Filters, ext);
         }
 
-        public virtual CyErr RemoveItem(LanlaToItem item)
+        public virtual CyErr RemoveItem(CyPrjMgmtItem item)
         {
             bool changePermitted = OnModified();
-            if (!changePermitted) return new CyErr(LanlaToResource.PermissionDenied);
+            if (!changePermitted) return new CyErr(CyPrjMgmtResource.PermissionDenied);
 
             CyErr errors = IsChangeLegal(item, false);
             if (errors.IsNotOk) return errors;
@@ -576,8 +575,8 @@ namespace NorleNo.Common.ProjMgmt.Model
             if (!Items.Contains(item.DisplayName))
             {
                 CyStsMsgMgr mgr = CyApp.CurrentMsgMgr;
-                prj.FailedRemovingItem(mgr, item.DisplayName, DisplayName, LanlaToResource.ItemDoesntExist);
-                string mb = String.Format(LanlaToResource.FailedRemovingItem, item.DisplayName, this.DisplayName, LanlaToResource.ItemDoesntExist);
+                prj.FailedRemovingItem(mgr, item.DisplayName, DisplayName, CyPrjMgmtResource.ItemDoesntExist);
+                string mb = String.Format(CyPrjMgmtResource.FailedRemovingItem, item.DisplayName, this.DisplayName, CyPrjMgmtResource.ItemDoesntExist);
                 return new CyErr(mb);
             }
 
@@ -587,27 +586,27 @@ namespace NorleNo.Common.ProjMgmt.Model
             return CyErr.Ok;
         }
 
-        public virtual LanlaToFile CreateFile(CyAbsPath fileName, CyBuildType buildType, out CyErr errors)
+        public virtual CyPrjMgmtFile CreateFile(CyAbsPath fileName, CyBuildType buildType, out CyErr errors)
         {
-            LanlaToFile file = new LanlaToFile(fileName, buildType, false);
+            CyPrjMgmtFile file = new CyPrjMgmtFile(fileName, buildType, false);
             errors = file.CreateFile();
             if (errors.IsNotOk) return null;
 
             errors = AddItem(file, false, true);
             if (errors.IsNotOk) return null;
 
-            var owner = file.Project == null ? (LanlaToItem)file.Workspace : (LanlaToItem)file.Project;
+            var owner = file.Project == null ? (CyPrjMgmtItem)file.Workspace : (CyPrjMgmtItem)file.Project;
             CyPrjMgr.AddItemToSCC(owner.VirtualName, file.VirtualName, true);
 
             return file;
         }
 
-        public LanlaToNameRestrictedFile CreateNameRestrictedFile(string fileName, CyBuildType buildType,
+        public CyPrjMgmtNameRestrictedFile CreateNameRestrictedFile(string fileName, CyBuildType buildType,
             CyParentTypes validParent, out CyErr errors)
         {
             CyAbsPath cn = CyAbsPath.Convert(fileName).Value;
 
-            var file = new LanlaToNameRestrictedFile(cn, buildType, validParent);
+            var file = new CyPrjMgmtNameRestrictedFile(cn, buildType, validParent);
 
             errors = AddItem(file, false, true);
             if (!errors.IsOk) return null;
@@ -615,19 +614,19 @@ namespace NorleNo.Common.ProjMgmt.Model
             return file;
         }
 
-        public virtual CyErr AddFile(LanlaToFile newFile)
+        public virtual CyErr AddFile(CyPrjMgmtFile newFile)
         {
             var errors = AddItem(newFile, false, true, false);
             return errors;
         }
 
-        public virtual CyErr AddOrReplaceFile(LanlaToFile newFile)
+        public virtual CyErr AddOrReplaceFile(CyPrjMgmtFile newFile)
         {
             var errors = AddItem(newFile, false, true, true);
             return errors;
         }
 
-        public virtual CyErr RemoveFile(LanlaToFile fileToRemove)
+        public virtual CyErr RemoveFile(CyPrjMgmtFile fileToRemove)
         {
             return RemoveItem(fileToRemove);
         }
@@ -637,10 +636,10 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// </summary>
         public CyErr RemoveFile(string canonicalName)
         {
-            foreach (LanlaToItem item in Items)
+            foreach (CyPrjMgmtItem item in Items)
             {
-                if (CyBasic.StringEqual(item.VirtualName, canonicalName) && item is LanlaToFile)
-                    return RemoveFile(item as LanlaToFile);
+                if (CyBasic.StringEqual(item.VirtualName, canonicalName) && item is CyPrjMgmtFile)
+                    return RemoveFile(item as CyPrjMgmtFile);
             }
 
             return CyErr.Ok;
@@ -651,16 +650,16 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// each entry in types that it matches, so listing the same type twice adds that file
         /// twice.
         /// </summary>
-        public virtual List<LanlaToFile> GetFilesByAction(CyBuildContext context, params CyFileType[] types)
+        public virtual List<CyPrjMgmtFile> GetFilesByAction(CyBuildContext context, params CyFileType[] types)
         {
-            var files = new List<LanlaToFile>();
+            var files = new List<CyPrjMgmtFile>();
 
-            foreach (var container in AllItems<LanlaToBaseContainer>(SearchOption.TopDirectoryOnly, true))
+            foreach (var container in AllItems<CyPrjMgmtBaseContainer>(SearchOption.TopDirectoryOnly, true))
             {
                 files.AddRange(container.GetFilesByAction(context, types));
             }
 
-            foreach (LanlaToFile file in AllItems<LanlaToFile>(SearchOption.TopDirectoryOnly, false))
+            foreach (CyPrjMgmtFile file in AllItems<CyPrjMgmtFile>(SearchOption.TopDirectoryOnly, false))
             {
                 for (int i = 0; i < types.Length; i++)
                 {
@@ -672,7 +671,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             return files;
         }
 
-        public IEnumerator<LanlaToItem> GetEnumerator()
+        public IEnumerator<CyPrjMgmtItem> GetEnumerator()
         {
             return Items.GetEnumerator();
         }

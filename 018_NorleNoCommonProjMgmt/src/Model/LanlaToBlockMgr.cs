@@ -11,7 +11,6 @@ using NorleNo.Common.Base;
 using NorleNo.Common.Base.Containers;
 using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Common.DiagMgr;
 using NorleNo.Common.ProjMgmt.Customizer;
 using NorleNo.Framework;
 
@@ -19,10 +18,10 @@ namespace NorleNo.Common.ProjMgmt.Model
 {
     [Guid("495451FE-D201-4d01-B22D-5D3F5609AC37")]
     [CyTypeMapper]
-    public class LanlaToBlockMgr : IXmlSerializable, ICyBuildable
+    public class CyPrjMgmtBlockMgr : IXmlSerializable, ICyBuildable
     {
         #region Public Constants
-        internal static readonly string XmlGuidTag = CyXmlSerializableTools.CreateGuidString(typeof(LanlaToBlockMgr).GUID);
+        internal static readonly string XmlGuidTag = CyXmlSerializableTools.CreateGuidString(typeof(CyPrjMgmtBlockMgr).GUID);
         #endregion
 
         #region Private Constants
@@ -47,7 +46,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         ICyProjectTypeCache    m_projectTypeCache;
         IDralaLixTypeCache     m_designTypeCache;
         CyDependencyList m_dependencyList;
-        private List<LanlaToItem> m_batchUpdatedItems = new List<LanlaToItem>();
+        private List<CyPrjMgmtItem> m_batchUpdatedItems = new List<CyPrjMgmtItem>();
 
         List<string>   m_deserializedIgnoredDeps;
         List<string>   m_deserializedPath;
@@ -107,7 +106,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// <summary>
         /// Constructor
         /// </summary>
-        public LanlaToBlockMgr()
+        public CyPrjMgmtBlockMgr()
         {
             m_dependencyList = new CyDependencyList();
 
@@ -117,7 +116,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             m_typeCacheFactory = CyTypeCacheFactoryBase.GetAppPlugin();
 
             CyPrjMgr prjMgr = CyPrjMgr.GetAppPlugin();
-            prjMgr.EventProjectLoadedUnloaded += LanlaToProject_EventProjectLoadedUnloaded;
+            prjMgr.EventProjectLoadedUnloaded += CyPrjMgmtProject_EventProjectLoadedUnloaded;
 
             m_miscSerializer = new CyXmlMiscSerializer();
         }
@@ -126,14 +125,14 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// On a project load, if it is one of this project's User dependencies, asks for a
         /// search-path refresh so its blocks become visible.
         /// </summary>
-        private void LanlaToProject_EventProjectLoadedUnloaded(object sender, LanlaToPrjStatusEventArgs e)
+        private void CyPrjMgmtProject_EventProjectLoadedUnloaded(object sender, CyPrjMgmtPrjStatusEventArgs e)
         {
             if (e.IsAdd == false)
             {
                 return;     // We only care about project adds.
             }
 
-            IEnumerable<string> dependencies = this.GetComponentDependencies(LanlaToDependencySetFlags.User);
+            IEnumerable<string> dependencies = this.GetComponentDependencies(CyPrjMgmtDependencySetFlags.User);
             foreach (string dependency in dependencies)
             {
                 if (CyBasic.StringEqual(dependency, e.Project.CanonicalName))
@@ -151,7 +150,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         internal void Close()
         {
             CyPrjMgr prjMgr = CyPrjMgr.GetAppPlugin();
-            prjMgr.EventProjectLoadedUnloaded -= LanlaToProject_EventProjectLoadedUnloaded;
+            prjMgr.EventProjectLoadedUnloaded -= CyPrjMgmtProject_EventProjectLoadedUnloaded;
 
             m_library.Close();
         }
@@ -164,7 +163,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// Must be called before the other members that use the parent or library. The dependency
         /// lists are built from any XML read earlier, and then the caches are created.
         /// </summary>
-        internal void SetParent(LanlaToProject parent)
+        internal void SetParent(CyPrjMgmtProject parent)
         {
             m_parentProject = parent;
 
@@ -194,17 +193,17 @@ namespace NorleNo.Common.ProjMgmt.Model
             return m_dependencyList.ContainsDependency(dep);
         }
 
-        public IEnumerable<string> GetComponentDependencies(LanlaToDependencySetFlags types)
+        public IEnumerable<string> GetComponentDependencies(CyPrjMgmtDependencySetFlags types)
         {
             return m_dependencyList.GetDependencies(types);
         }
 
-        public CyErr SetComponentDependencies(LanlaToDependencySet dependencyType, IEnumerable<string> dependencies, bool checkForCircularDependencies)
+        public CyErr SetComponentDependencies(CyPrjMgmtDependencySet dependencyType, IEnumerable<string> dependencies, bool checkForCircularDependencies)
         {
-            if (checkForCircularDependencies && dependencyType == LanlaToDependencySet.User)
+            if (checkForCircularDependencies && dependencyType == CyPrjMgmtDependencySet.User)
             {
-                LanlaToPrjFactory factory = LanlaToPrjFactory.GetAppPlugin();
-                CyProjectDependencyMap map = new CyProjectDependencyMap(LanlaToDependencyType.Component);
+                CyPrjMgmtPrjFactory factory = CyPrjMgmtPrjFactory.GetAppPlugin();
+                CyProjectDependencyMap map = new CyProjectDependencyMap(CyPrjMgmtDependencyType.Component);
                 // Only the User set is checked for cycles. System dependencies come from the
                 // application defaults and are not walked here.
                 CyErr err = CheckDependencies(factory, map, m_parentProject.CanonicalName, dependencies);
@@ -220,7 +219,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             // as a change. The loop stops at the first difference in length or in an entry; if
             // both run out together with every pair equal, nothing is stored and no event is
             // raised.
-            IEnumerator<string> olddeps = m_dependencyList.GetDependencies((LanlaToDependencySetFlags)dependencyType).GetEnumerator();
+            IEnumerator<string> olddeps = m_dependencyList.GetDependencies((CyPrjMgmtDependencySetFlags)dependencyType).GetEnumerator();
             IEnumerator<string> newdeps = dependencies.GetEnumerator();
             bool newdepsHasNext = true;
             bool olddepsHasNext = true;
@@ -264,9 +263,9 @@ namespace NorleNo.Common.ProjMgmt.Model
 
         public CyErr CheckForCircularDependencies()
         {
-            LanlaToPrjFactory factory = LanlaToPrjFactory.GetAppPlugin();
-            CyProjectDependencyMap map = new CyProjectDependencyMap(LanlaToDependencyType.Component);
-            return CheckDependencies(factory, map, m_parentProject.CanonicalName, this.GetComponentDependencies(LanlaToDependencySetFlags.All));
+            CyPrjMgmtPrjFactory factory = CyPrjMgmtPrjFactory.GetAppPlugin();
+            CyProjectDependencyMap map = new CyProjectDependencyMap(CyPrjMgmtDependencyType.Component);
+            return CheckDependencies(factory, map, m_parentProject.CanonicalName, this.GetComponentDependencies(CyPrjMgmtDependencySetFlags.All));
         }
 
         /// <summary>
@@ -274,7 +273,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// AddProject reports the cycle. A project already in the map is not walked again, which
         /// keeps shared dependencies from being visited twice.
         /// </summary>
-        private CyErr CheckDependencies(LanlaToPrjFactory factory, CyProjectDependencyMap map, string projectName, IEnumerable<string> dependencies)
+        private CyErr CheckDependencies(CyPrjMgmtPrjFactory factory, CyProjectDependencyMap map, string projectName, IEnumerable<string> dependencies)
         {
             CyErr err = map.AddProject(projectName, dependencies);
 			
@@ -288,7 +287,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 // A dependency that cannot be loaded is skipped rather than failing the whole
                 // check. Its error is reset so the final return stays Ok unless a later AddProject
                 // fails.
-                LanlaToProject project = factory.GetProjectInstance(dependency, out err);
+                CyPrjMgmtProject project = factory.GetProjectInstance(dependency, out err);
                 if (err.IsOk == false)
                 {
                     // report bad dependencies to the user with other dependency info.
@@ -300,7 +299,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 ICyBlockManager blockMgr = project as ICyBlockManager;
                 if (blockMgr != null && !map.ContainsProject(blockMgr.CanonicalName))
                 {
-                    IEnumerable<string> getdeps = blockMgr.GetComponentDependencies(LanlaToDependencySetFlags.User);
+                    IEnumerable<string> getdeps = blockMgr.GetComponentDependencies(CyPrjMgmtDependencySetFlags.User);
                     err = CheckDependencies(factory, map, blockMgr.CanonicalName, getdeps);
                     if (err.IsOk == false)
                     {
@@ -324,10 +323,10 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// <param name="parent">Block manager that receives the new block.</param>
         /// <param name="newBlock">Canonical path>\<name> of new block</param>
         /// <param name="errors">Message list.</param>
-        /// <returns>LanlaToBlock if successful else null.</returns>
-        public LanlaToBlock CreateBlock(ICyBlockManager parent, string newBlock, out CyErr errors)
+        /// <returns>CyPrjMgmtBlock if successful else null.</returns>
+        public CyPrjMgmtBlock CreateBlock(ICyBlockManager parent, string newBlock, out CyErr errors)
         {
-            LanlaToBlock block = new LanlaToBlock(newBlock);
+            CyPrjMgmtBlock block = new CyPrjMgmtBlock(newBlock);
             bool newBlockDirExisted = Directory.Exists(block.CanonicalName);
             if (newBlockDirExisted)
             {
@@ -370,7 +369,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         {
             if (m_deserializedPath == null)
             {
-                m_dependencyList = CyPrjMgr.GetDefaultDependencyList(m_parentProject.CanonicalName, LanlaToDependencyType.Component);
+                m_dependencyList = CyPrjMgr.GetDefaultDependencyList(m_parentProject.CanonicalName, CyPrjMgmtDependencyType.Component);
                 return true;
             }
 
@@ -378,7 +377,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             CyErr err;
 
             // copy system dependencies for ignoring the ones in the persistent file.
-            List<string> systemDeps = new List<string>(CyPrjMgr.GetDefaultDependencies(m_parentProject.CanonicalName, LanlaToDependencySet.System, LanlaToDependencyTypeFlags.Component));
+            List<string> systemDeps = new List<string>(CyPrjMgr.GetDefaultDependencies(m_parentProject.CanonicalName, CyPrjMgmtDependencySet.System, CyPrjMgmtDependencyTypeFlags.Component));
 
             if (m_deserializedIgnoredDeps != null)
             {
@@ -396,7 +395,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 }
             }
 
-            err = m_dependencyList.SetDependencies(LanlaToDependencySet.System, systemDeps);
+            err = m_dependencyList.SetDependencies(CyPrjMgmtDependencySet.System, systemDeps);
 
             if (err.IsOk == false)
             {
@@ -456,7 +455,7 @@ namespace NorleNo.Common.ProjMgmt.Model
 			if (!CyPrjMgr.IsSystemLibrary(m_parentProject.CanonicalName) && m_deserialized_XmlContentsVersion < 1)
             {
                 List<string> defaultUserDeps = new List<string>(CyPrjMgr.GetDefaultDependencies(m_parentProject.CanonicalName, 
-                    LanlaToDependencySet.User, LanlaToDependencyTypeFlags.Component));
+                    CyPrjMgmtDependencySet.User, CyPrjMgmtDependencyTypeFlags.Component));
                 foreach(string udpDep in defaultUserDeps)
                 {
                     if (!CyBasic.ListContainsStringCaseInsensitive(userDeps, udpDep))
@@ -468,7 +467,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             
             // Goes through SetComponentDependencies with the cycle check on, so a cycle in loaded
             // data fails here and m_deserializedPath stays set.
-            err = SetComponentDependencies(LanlaToDependencySet.User, userDeps, true);
+            err = SetComponentDependencies(CyPrjMgmtDependencySet.User, userDeps, true);
             if (err.IsOk == false)
             {
                 return false;
@@ -485,9 +484,9 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// <param name="container">What container the item belongs to</param>
         /// <param name="item">What item changed</param>
         /// <param name="isAdd">Was it added (true) or deleted (false) </param>
-        internal void CheckForBlockChange(ICyBaseContainer container, LanlaToItem item, bool isAdd)
+        internal void CheckForBlockChange(ICyBaseContainer container, CyPrjMgmtItem item, bool isAdd)
         {
-            if (item is LanlaToBlock || item.IsDescendantOfType(typeof(LanlaToBlock)))
+            if (item is CyPrjMgmtBlock || item.IsDescendantOfType(typeof(CyPrjMgmtBlock)))
             {
                 // Queue the add and skip the per-item library update. The queued item is delivered
                 // when the counter returns to zero.
@@ -533,7 +532,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         }
         private int batchUpdateCounter;
 
-        internal void RefreshFromOther(LanlaToBlockMgr other)
+        internal void RefreshFromOther(CyPrjMgmtBlockMgr other)
         {
             m_dependencyList = other.m_dependencyList.Clone();
         }
@@ -586,7 +585,7 @@ namespace NorleNo.Common.ProjMgmt.Model
 
             // These are the paths saved by AskForCustomizerPermission. Once a folder has been
             // accepted there, its projects are allowed on later checks.
-            foreach (string path in CyApp.AquireSettings<LanlaToSettings>().ComponentSecurePath)
+            foreach (string path in CyApp.AquireSettings<CyPrjMgmtSettings>().ComponentSecurePath)
             {
                 string secureCompPath = pathUtil.CreateCanonical(path, System.Environment.CurrentDirectory, out err);
                 secureCompPath += System.IO.Path.DirectorySeparatorChar;
@@ -634,7 +633,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             // Returns true as soon as any block has a customizer representation, or a project
             // customizer dll exists. If the project has no blocks, the loop body never runs and
             // the result is false.
-            foreach (LanlaToBlock block in ((ICyBaseContainer)m_parentProject).AllItems<LanlaToBlock>())
+            foreach (CyPrjMgmtBlock block in ((ICyBaseContainer)m_parentProject).AllItems<CyPrjMgmtBlock>())
             {
                 CyBlockMaster blockMaster = Library.GetBlockMaster(block.Name, CyBlockSelector.EXIST_SELECTOR);
                 if (blockMaster.HasRepresentation(CyBlockRepTypeEnum.CUSTOMIZER_DLL) ||
@@ -669,7 +668,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                     // later runs of AreCustomizersAllowed accept this folder.
                     List<string> secureDirs = new List<string>();
 
-                    foreach( string dir in CyApp.AquireSettings<LanlaToSettings>().ComponentSecurePath )
+                    foreach( string dir in CyApp.AquireSettings<CyPrjMgmtSettings>().ComponentSecurePath )
                     {
                         secureDirs.Add(dir);
 
@@ -684,7 +683,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                         secureDirs.Add(m_parentProject.CanonicalDir);
                     }
 
-                    LanlaToSettings ns = CyApp.AquireSettings<LanlaToSettings>();
+                    CyPrjMgmtSettings ns = CyApp.AquireSettings<CyPrjMgmtSettings>();
                     ns.ComponentSecurePath = secureDirs.ToArray();
                     ns.Save();
 
@@ -700,7 +699,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// <returns>true if there is a custom customizer, else false.</returns>
         private bool HasProjectCustomizerDll()
         {
-            string customizerDll = LanlaToNameRestrictedFile.CreateName(m_parentProject.Project, ".dll");
+            string customizerDll = CyPrjMgmtNameRestrictedFile.CreateName(m_parentProject.Project, ".dll");
             return File.Exists(customizerDll);
         }
 
@@ -708,7 +707,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// Create a specific project customizer dll if there are custom customizers in 
         /// this project (component).
         /// </summary>
-        public static CyErr CreatePreBuildCustomizer(LanlaToProject proj)
+        public static CyErr CreatePreBuildCustomizer(CyPrjMgmtProject proj)
         {
             string customizerDll;
             ICyBlockManager mgr = proj as ICyBlockManager;
@@ -719,14 +718,14 @@ namespace NorleNo.Common.ProjMgmt.Model
 
             if( err.IsOk && !String.IsNullOrEmpty(customizerDll) )
             {
-                string prjCustomizerDll = LanlaToNameRestrictedFile.CreateName(proj, ".dll");
+                string prjCustomizerDll = CyPrjMgmtNameRestrictedFile.CreateName(proj, ".dll");
                 // Copies the built dll next to the project under a project-specific name,
                 // overwriting any earlier copy. It then registers the file with build type NONE
                 // and saves the project, so HasProjectCustomizerDll finds it later.
                 err = CyFile.Copy(customizerDll, prjCustomizerDll, true);
                 if( err.IsOk )
                 {
-                    LanlaToFile newDll = new LanlaToFile(prjCustomizerDll, CyBuildTypeMgr.NONE);
+                    CyPrjMgmtFile newDll = new CyPrjMgmtFile(prjCustomizerDll, CyBuildTypeMgr.NONE);
                     proj.AddFile(newDll);
                     proj.Save();
                 }
@@ -842,12 +841,12 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// <summary>
         /// called by the parent container (ICyProject) to see if a change is legal
         /// </summary>
-        internal CyErr IsChangeLegal(LanlaToItem item, bool isAdd)
+        internal CyErr IsChangeLegal(CyPrjMgmtItem item, bool isAdd)
         {
             // blocks must reside in the root folder
-            if ((item is LanlaToBlock) && !item.CanonicalName.StartsWith(m_parentProject.CanonicalDir, StringComparison.CurrentCultureIgnoreCase))
+            if ((item is CyPrjMgmtBlock) && !item.CanonicalName.StartsWith(m_parentProject.CanonicalDir, StringComparison.CurrentCultureIgnoreCase))
             {
-                return new CyErr(String.Format(LanlaToResource.IllegalComp, m_parentProject.CanonicalDir, item.CanonicalName));
+                return new CyErr(String.Format(CyPrjMgmtResource.IllegalComp, m_parentProject.CanonicalDir, item.CanonicalName));
             }
 
             return CyErr.OK;
@@ -1058,7 +1057,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             // Read Type Start Tag
             int version;
             string expectedEndTag;
-            if (CyXmlSerializableTools.ReadTypeStartElement(reader, typeof(LanlaToBlockMgr), out expectedEndTag, out version))
+            if (CyXmlSerializableTools.ReadTypeStartElement(reader, typeof(CyPrjMgmtBlockMgr), out expectedEndTag, out version))
             {
                 // A missing or invalid attribute sets the contents version to 0 because TryParse
                 // fails. Files written without the attribute are then treated as pre-version-1 in
@@ -1077,7 +1076,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                         Deserialize(reader, expectedEndTag);
                         break;
                     default:
-                        throw new CyXmlUnknownVersion(typeof(LanlaToBlockMgr).ToString(), version, reader.Depth);
+                        throw new CyXmlUnknownVersion(typeof(CyPrjMgmtBlockMgr).ToString(), version, reader.Depth);
                 }
             }
 
@@ -1096,7 +1095,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             writer.WriteAttributeString("xml_contents_version", XML_CONTENTS_VERSION.ToString());
 
             writer.WriteStartElement("library_deps");
-            WriteLibDeps(writer, m_dependencyList.GetDependencies(LanlaToDependencySetFlags.User));
+            WriteLibDeps(writer, m_dependencyList.GetDependencies(CyPrjMgmtDependencySetFlags.User));
             writer.WriteEndElement();
 
             m_typeMgr.WriteXml(writer);
@@ -1105,8 +1104,8 @@ namespace NorleNo.Common.ProjMgmt.Model
             writer.WriteStartElement("ignored_deps");
 
             // remove used system deps from defaults to get the list of ignored ones
-            CyHashSet<string> ignoredDeps = new CyHashSet<string>(CyPrjMgr.GetDefaultDependencies(m_parentProject.CanonicalName, LanlaToDependencySet.System, LanlaToDependencyTypeFlags.Component), CyStringComparer.InvariantCultureIgnoreCase);
-            foreach (string dep in m_dependencyList.GetDependencies(LanlaToDependencySetFlags.System))
+            CyHashSet<string> ignoredDeps = new CyHashSet<string>(CyPrjMgr.GetDefaultDependencies(m_parentProject.CanonicalName, CyPrjMgmtDependencySet.System, CyPrjMgmtDependencyTypeFlags.Component), CyStringComparer.InvariantCultureIgnoreCase);
+            foreach (string dep in m_dependencyList.GetDependencies(CyPrjMgmtDependencySetFlags.System))
             {
                 ignoredDeps.Remove(dep);
             }

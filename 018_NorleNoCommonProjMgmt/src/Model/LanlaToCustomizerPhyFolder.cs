@@ -1,15 +1,13 @@
 using NorleNo.Common.Base;
 using System.Xml.Serialization;
-using NorleNo.Common.ProjMgmt.Services;
 using System.IO;
-using NorleNo.Common.ProjMgmt.Serialization;
 
 namespace NorleNo.Common.ProjMgmt.Model
 {
     /// <summary>
     /// This customizer folder.
     /// </summary>
-    public class LanlaToCustomizerPhyFolder : LanlaToPhyFolder
+    public class CyPrjMgmtCustomizerPhyFolder : CyPrjMgmtPhyFolder
     {
         /// <summary>
         /// Restore this model based on the serialized data.
@@ -17,10 +15,10 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// <param name="parent">The parent of this model.</param>
         /// <param name="serializedData">The serialized data.</param>
         /// <returns>Any errors encountered during deserialization.</returns>
-        static public CyRsltOrErr<LanlaToCustomizerPhyFolder> Restore(ICyBaseContainer parent, LanlaToCustomizerPhysicalFolderSerialize serializedData)
+        static public CyRsltOrErr<CyPrjMgmtCustomizerPhyFolder> Restore(ICyBaseContainer parent, CyPrjMgmtCustomizerPhysicalFolderSerialize serializedData)
         {
             // Create
-            LanlaToCustomizerPhyFolder item = new LanlaToCustomizerPhyFolder (parent, serializedData);
+            CyPrjMgmtCustomizerPhyFolder item = new CyPrjMgmtCustomizerPhyFolder (parent, serializedData);
 
             // Cleanup
             CyErr errors = item.DeserializationCleanup(parent, serializedData);
@@ -30,11 +28,11 @@ namespace NorleNo.Common.ProjMgmt.Model
             {
                 // A failed cleanup returns only the errors, so callers never receive a
                 // half-restored folder.
-                return new CyRsltOrErr<LanlaToCustomizerPhyFolder>(errors);
+                return new CyRsltOrErr<CyPrjMgmtCustomizerPhyFolder>(errors);
             }
             else
             {
-                return new CyRsltOrErr<LanlaToCustomizerPhyFolder>(item);
+                return new CyRsltOrErr<CyPrjMgmtCustomizerPhyFolder>(item);
             }
         } 
 
@@ -42,12 +40,12 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// Used by Restore. The folder state comes from the serialized data and is finished by
         /// DeserializationCleanup.
         /// </summary>
-        protected LanlaToCustomizerPhyFolder(ICyBaseContainer parent, LanlaToCustomizerPhysicalFolderSerialize serializedData) 
+        protected CyPrjMgmtCustomizerPhyFolder(ICyBaseContainer parent, CyPrjMgmtCustomizerPhysicalFolderSerialize serializedData) 
             : base(parent, serializedData)
         {
         }
 
-        public LanlaToCustomizerPhyFolder(CyAbsPath canonicalName)
+        public CyPrjMgmtCustomizerPhyFolder(CyAbsPath canonicalName)
             : base(canonicalName)
         {
 
@@ -62,7 +60,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// <returns>The serialization interface that can be stored.</returns>
         override internal IXmlSerializable CreateSerializationObject()
         {
-            return new LanlaToCustomizerPhysicalFolderSerialize (this);
+            return new CyPrjMgmtCustomizerPhysicalFolderSerialize (this);
         }
 
         #endregion
@@ -76,14 +74,14 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// <param name="newPhyFolder">The new phy folder.</param>
         /// <param name="errors">An errors that could occur.</param>
         /// <returns>The new item that was created or null if it resulted in an error.</returns> 
-        public override LanlaToPhyFolder CreatePhyFolder(string newPhyFolder, out CyErr errors)
+        public override CyPrjMgmtPhyFolder CreatePhyFolder(string newPhyFolder, out CyErr errors)
         {
             // Validate name
-            if (CyBasic.StringEqual(newPhyFolder, LanlaToResource.CustomizerFolderName))
+            if (CyBasic.StringEqual(newPhyFolder, CyPrjMgmtResource.CustomizerFolderName))
             {
                 // A direct child may not take the customizer folder's own reserved name. Nothing
                 // is added and null is returned.
-                errors = new CyErr(LanlaToResource.IllegalCustomSubDirName);
+                errors = new CyErr(CyPrjMgmtResource.IllegalCustomSubDirName);
                 return null;
             }
 
@@ -91,7 +89,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             CyAbsPath newItemName = CyAbsPath.Convert(Path.Combine(this.VirtualName, newPhyFolder)).Value;
             // Children are always subfolder types, whose CreatePhyFolder skips this check. So the
             // reserved name is refused only at this level.
-            LanlaToCustomizerPhySubFolder customizerItem = new LanlaToCustomizerPhySubFolder(newItemName);
+            CyPrjMgmtCustomizerPhySubFolder customizerItem = new CyPrjMgmtCustomizerPhySubFolder(newItemName);
 
             // Add
             CreateAndAddFolder(newPhyFolder, customizerItem, out errors);

@@ -1,6 +1,4 @@
 using NorleNo.Common.Base;
-using NorleNo.Common.ProjMgmt.Serialization;
-using NorleNo.Common.ProjMgmt.Services;
 using System.IO;
 using System.Xml.Serialization;
 
@@ -9,7 +7,7 @@ namespace NorleNo.Common.ProjMgmt.Model
     /// <summary>
     /// A customizer sub folders.
     /// </summary>
-    public class LanlaToCustomizerPhySubFolder : LanlaToPhyFolder
+    public class CyPrjMgmtCustomizerPhySubFolder : CyPrjMgmtPhyFolder
     {
         /// <summary>
         /// Restore this model based on the serialized data.
@@ -17,10 +15,10 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// <param name="parent">The parent of this model.</param>
         /// <param name="serializedData">The serialized data.</param>
         /// <returns>Any errors encountered during deserialization.</returns>
-        static public CyRsltOrErr<LanlaToCustomizerPhySubFolder> Restore(ICyBaseContainer parent, LanlaToCustomizerPhysicalSubFolderSerialize serializedData)
+        static public CyRsltOrErr<CyPrjMgmtCustomizerPhySubFolder> Restore(ICyBaseContainer parent, CyPrjMgmtCustomizerPhysicalSubFolderSerialize serializedData)
         {
             // Create
-            LanlaToCustomizerPhySubFolder item = new LanlaToCustomizerPhySubFolder(parent, serializedData);
+            CyPrjMgmtCustomizerPhySubFolder item = new CyPrjMgmtCustomizerPhySubFolder(parent, serializedData);
 
             // Cleanup
             CyErr errors = item.DeserializationCleanup(parent, serializedData);
@@ -29,23 +27,23 @@ namespace NorleNo.Common.ProjMgmt.Model
             if (!errors.IsOk)
             {
                 // Errors win over the item, so a folder whose cleanup failed is never handed back.
-                return new CyRsltOrErr<LanlaToCustomizerPhySubFolder>(errors);
+                return new CyRsltOrErr<CyPrjMgmtCustomizerPhySubFolder>(errors);
             }
             else
             {
-                return new CyRsltOrErr<LanlaToCustomizerPhySubFolder>(item);
+                return new CyRsltOrErr<CyPrjMgmtCustomizerPhySubFolder>(item);
             }
         } 
 
         /// <summary>
         /// Called from Restore, which runs DeserializationCleanup before the folder is returned.
         /// </summary>
-        protected LanlaToCustomizerPhySubFolder(ICyBaseContainer parent, LanlaToCustomizerPhysicalSubFolderSerialize serializedData) 
+        protected CyPrjMgmtCustomizerPhySubFolder(ICyBaseContainer parent, CyPrjMgmtCustomizerPhysicalSubFolderSerialize serializedData) 
             : base(parent, serializedData)
         {
         }
 
-        public LanlaToCustomizerPhySubFolder(CyAbsPath canonicalName)
+        public CyPrjMgmtCustomizerPhySubFolder(CyAbsPath canonicalName)
             : base(canonicalName)
         {
 
@@ -59,7 +57,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// <returns>The serialization interface that can be stored.</returns>
         override internal IXmlSerializable CreateSerializationObject()
         {
-            return new LanlaToCustomizerPhysicalSubFolderSerialize(this);
+            return new CyPrjMgmtCustomizerPhysicalSubFolderSerialize(this);
         }
 
         #endregion
@@ -72,7 +70,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// <param name="newPhyFolder">The new phy folder.</param>
         /// <param name="errors">An errors that could occur.</param>
         /// <returns>The new item that was created or null if it resulted in an error.</returns>
-        public override LanlaToPhyFolder CreatePhyFolder(string newPhyFolder, out CyErr errors)
+        public override CyPrjMgmtPhyFolder CreatePhyFolder(string newPhyFolder, out CyErr errors)
         {
             // Don't validate
 
@@ -81,7 +79,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             // There is no reserved-name check here, unlike the top customizer folder. A null name
             // throws ArgumentNullException from Path.Combine rather than returning an error.
             // Nested folders stay customizer subfolders at every depth.
-            LanlaToCustomizerPhySubFolder customizerItem = new LanlaToCustomizerPhySubFolder(newItemName);
+            CyPrjMgmtCustomizerPhySubFolder customizerItem = new CyPrjMgmtCustomizerPhySubFolder(newItemName);
 
             // Add
             CreateAndAddFolder(newPhyFolder, customizerItem, out errors);

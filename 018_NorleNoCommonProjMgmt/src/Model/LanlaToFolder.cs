@@ -14,11 +14,10 @@ using System.Xml.Serialization;
 
 using NorleNo.Common.ProjMgmt.Common;
 
-using CyManagedCommon;
 
 namespace NorleNo.Common.ProjMgmt.Model
 {
-    public class LanlaToFolder : LanlaToBaseContainer, ICyPrjFolderContainer, ICyVirtualFolder
+    public class CyPrjMgmtFolder : CyPrjMgmtBaseContainer, ICyPrjFolderContainer, ICyVirtualFolder
     {
         private string m_displayName;
         private List<string> m_filters;
@@ -58,24 +57,24 @@ namespace NorleNo.Common.ProjMgmt.Model
             get
             {
                 // A folder cannot be cut while it holds the generated-files folder.
-                var GeneratedFilesDirName = LanlaToResource.GeneratedFilesDirName;
-                var classicGeneratedFilesFolder = LookUp<LanlaToFolder>(GeneratedFilesDirName);
+                var GeneratedFilesDirName = CyPrjMgmtResource.GeneratedFilesDirName;
+                var classicGeneratedFilesFolder = LookUp<CyPrjMgmtFolder>(GeneratedFilesDirName);
                 return classicGeneratedFilesFolder == null;
             }
         }
 
-        public static CyRsltOrErr<LanlaToFolder> Restore(ICyBaseContainer parent, LanlaToFolderSerialize serializedData)
+        public static CyRsltOrErr<CyPrjMgmtFolder> Restore(ICyBaseContainer parent, CyPrjMgmtFolderSerialize serializedData)
         {
-            LanlaToFolder folder = new LanlaToFolder(serializedData);
+            CyPrjMgmtFolder folder = new CyPrjMgmtFolder(serializedData);
 
             // One should not need owning item to validate as virtual identifier is merely cosmetic
             CyErr errors = folder.DeserializationCleanup(parent, serializedData);
-            if (!errors.IsOk) return new CyRsltOrErr<LanlaToFolder>(errors);
+            if (!errors.IsOk) return new CyRsltOrErr<CyPrjMgmtFolder>(errors);
 
-            return new CyRsltOrErr<LanlaToFolder>(folder);
+            return new CyRsltOrErr<CyPrjMgmtFolder>(folder);
         }
 
-        protected LanlaToFolder(LanlaToFolderSerialize serializedData) 
+        protected CyPrjMgmtFolder(CyPrjMgmtFolderSerialize serializedData) 
             : base(null, serializedData)
         {
             // A restored folder has no canonical name, so its stored name becomes the display
@@ -84,20 +83,20 @@ namespace NorleNo.Common.ProjMgmt.Model
             m_filters = new List<string>(serializedData.Filters);
         }
 
-        public LanlaToFolder(string folderNameInit)
+        public CyPrjMgmtFolder(string folderNameInit)
             : this((CyAbsPath)null)
         {
             // This is a virtual folder, no real folder
             m_displayName = folderNameInit;
         }
 
-        protected LanlaToFolder(CyAbsPath canonicalName, LanlaToFolderSerialize serializedData) 
+        protected CyPrjMgmtFolder(CyAbsPath canonicalName, CyPrjMgmtFolderSerialize serializedData) 
             : base(canonicalName, serializedData)
         {
             m_filters = new List<string>(serializedData.Filters);
         }
 
-        protected LanlaToFolder(CyAbsPath canonicalName)
+        protected CyPrjMgmtFolder(CyAbsPath canonicalName)
             : base(canonicalName)
         {
             m_filters = new List<string>();
@@ -153,12 +152,12 @@ namespace NorleNo.Common.ProjMgmt.Model
 
         internal override System.Xml.Serialization.IXmlSerializable CreateSerializationObject()
         {
-            return new LanlaToFolderSerialize(this);
+            return new CyPrjMgmtFolderSerialize(this);
         }
 
         public virtual ICyFolder CreateFolder(string newFolderName, out CyErr errors)
         {
-            var folder = new LanlaToFolder(newFolderName);
+            var folder = new CyPrjMgmtFolder(newFolderName);
             // findFilter is false, so the new folder always goes directly into this container and
             // is never routed by extension.
             errors = AddItem(folder, false, false);
@@ -169,12 +168,12 @@ namespace NorleNo.Common.ProjMgmt.Model
 
         public bool ContainsFolder(string name)
         {
-            return FindItemByDisplayName<LanlaToFolder>(name, SearchOption.TopDirectoryOnly, true) != null;
+            return FindItemByDisplayName<CyPrjMgmtFolder>(name, SearchOption.TopDirectoryOnly, true) != null;
         }
 
-        public override LanlaToFile CreateFile(CyAbsPath fileName, CyBuildType buildType, out CyErr errors)
+        public override CyPrjMgmtFile CreateFile(CyAbsPath fileName, CyBuildType buildType, out CyErr errors)
         {
-            LanlaToFile file = new LanlaToFile(fileName, buildType, false);
+            CyPrjMgmtFile file = new CyPrjMgmtFile(fileName, buildType, false);
             errors = file.CreateFile();
             if (errors.IsNotOk) return null;
 
@@ -182,17 +181,17 @@ namespace NorleNo.Common.ProjMgmt.Model
             errors = AddFile(file);
             if (errors.IsNotOk) return null;
 
-            var owner = file.Project == null ? (LanlaToItem) file.Workspace : (LanlaToItem) file.Project;
+            var owner = file.Project == null ? (CyPrjMgmtItem) file.Workspace : (CyPrjMgmtItem) file.Project;
             CyPrjMgr.AddItemToSCC(owner.VirtualName, file.VirtualName, true);
 
             return file;
         }
 
-        public override CyErr AddFile(LanlaToFile newFile)
+        public override CyErr AddFile(CyPrjMgmtFile newFile)
         {
             // Rejects a file whose build output would collide with another in the project, before
             // anything is added.
-            CyErr errors = LanlaToCommon.VerifyUniqueBuildOutputFile(Project, newFile);
+            CyErr errors = CyPrjMgmtCommon.VerifyUniqueBuildOutputFile(Project, newFile);
             if (errors.IsNotOk) return errors;
 
             return base.AddFile(newFile);

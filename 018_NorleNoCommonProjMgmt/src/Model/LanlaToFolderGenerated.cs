@@ -1,5 +1,4 @@
 using NorleNo.Common.Base;
-using NorleNo.Common.ProjMgmt.Serialization;
 using System.Xml.Serialization;
 
 namespace NorleNo.Common.ProjMgmt.Model
@@ -8,7 +7,7 @@ namespace NorleNo.Common.ProjMgmt.Model
     /// Folder for generated sources. It sorts at a fixed priority, cannot be cut, and accepts only
     /// GeneratedFilesDirName as its display name.
     /// </summary>
-    public class LanlaToFolderGenerated : LanlaToPhyFolder
+    public class CyPrjMgmtFolderGenerated : CyPrjMgmtPhyFolder
     {
         #region Tree Related Overrides
 
@@ -45,10 +44,10 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// <param name="parent">The parent of this model.</param>
         /// <param name="serializedData">The serialized data.</param>
         /// <returns>Any errors encountered during deserialization.</returns>
-        static public CyRsltOrErr<LanlaToFolderGenerated> Restore(ICyBaseContainer parent, LanlaToFolderGeneratedSerialize serializedData)
+        static public CyRsltOrErr<CyPrjMgmtFolderGenerated> Restore(ICyBaseContainer parent, CyPrjMgmtFolderGeneratedSerialize serializedData)
         {
             // Create
-            LanlaToFolderGenerated item = new LanlaToFolderGenerated(parent, serializedData);
+            CyPrjMgmtFolderGenerated item = new CyPrjMgmtFolderGenerated(parent, serializedData);
 
             // Cleanup
             CyErr errors = item.DeserializationCleanup(parent, serializedData);
@@ -58,15 +57,15 @@ namespace NorleNo.Common.ProjMgmt.Model
             {
                 // On failed cleanup only the errors are returned, never the partly restored
                 // folder.
-                return new CyRsltOrErr<LanlaToFolderGenerated>(errors);
+                return new CyRsltOrErr<CyPrjMgmtFolderGenerated>(errors);
             }
             else
             {
-                return new CyRsltOrErr<LanlaToFolderGenerated>(item);
+                return new CyRsltOrErr<CyPrjMgmtFolderGenerated>(item);
             }
         } 
 
-        protected LanlaToFolderGenerated(ICyBaseContainer parent, LanlaToFolderGeneratedSerialize serializedData) 
+        protected CyPrjMgmtFolderGenerated(ICyBaseContainer parent, CyPrjMgmtFolderGeneratedSerialize serializedData) 
             : base (parent, serializedData)
         {
         }
@@ -75,7 +74,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// Created with canonical name.
         /// </summary>
         /// <param name="canonicalName">The canonical name of the folder.</param>
-        public LanlaToFolderGenerated(CyAbsPath canonicalName)
+        public CyPrjMgmtFolderGenerated(CyAbsPath canonicalName)
             : base (canonicalName)
         {
 
@@ -90,9 +89,9 @@ namespace NorleNo.Common.ProjMgmt.Model
         {
             // The != comparison is ordinal and case-sensitive, so a name that differs only in case
             // is rejected.
-            if (displayName != LanlaToResource.GeneratedFilesDirName)
+            if (displayName != CyPrjMgmtResource.GeneratedFilesDirName)
             {
-                return new CyErr ("The generate source folder can only be named {0}.", LanlaToResource.GeneratedFilesDirName);
+                return new CyErr ("The generate source folder can only be named {0}.", CyPrjMgmtResource.GeneratedFilesDirName);
             }
             // The fixed name must still pass the base folder's checks.
             return base.IsValidDisplayName(displayName);
@@ -106,7 +105,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// <returns>The serialization interface that can be stored.</returns>
         override internal IXmlSerializable CreateSerializationObject()
         {
-            return new LanlaToFolderGeneratedSerialize (this);
+            return new CyPrjMgmtFolderGeneratedSerialize (this);
         }
 
         #endregion Serialization and Cloning

@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Serialization;
 using NorleNo.Common.Base;
-using NorleNo.Common.ProjMgmt.Serialization;
 using System.IO;
 
 namespace NorleNo.Common.ProjMgmt.Model
@@ -9,7 +8,7 @@ namespace NorleNo.Common.ProjMgmt.Model
     /// <summary>
     /// A project file whose name must match its project's name; a project holds at most one such file per extension.
     /// </summary>
-    public class LanlaToNameRestrictedFile : LanlaToParentRestrictedFile
+    public class CyPrjMgmtNameRestrictedFile : CyPrjMgmtParentRestrictedFile
     {
         public override int SortPriority
         {
@@ -23,42 +22,42 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// Builds the file from saved data, then runs deserialization cleanup against the parent;
         /// if cleanup fails, only the error is returned and the built object is dropped.
         /// </summary>
-        public static CyRsltOrErr<LanlaToNameRestrictedFile> Restore(ICyBaseContainer parent, LanlaToNameRestrictedFileSerialize serializedData)
+        public static CyRsltOrErr<CyPrjMgmtNameRestrictedFile> Restore(ICyBaseContainer parent, CyPrjMgmtNameRestrictedFileSerialize serializedData)
         {
-            LanlaToNameRestrictedFile retVal = new LanlaToNameRestrictedFile(parent, serializedData);
+            CyPrjMgmtNameRestrictedFile retVal = new CyPrjMgmtNameRestrictedFile(parent, serializedData);
             CyErr err = retVal.DeserializationCleanup(parent);
             if (!err.IsOk)
             {
-                return new CyRsltOrErr<LanlaToNameRestrictedFile>(err);
+                return new CyRsltOrErr<CyPrjMgmtNameRestrictedFile>(err);
             }
 
-            return new CyRsltOrErr<LanlaToNameRestrictedFile>(retVal);
+            return new CyRsltOrErr<CyPrjMgmtNameRestrictedFile>(retVal);
         }
 
-        protected LanlaToNameRestrictedFile(ICyBaseContainer parent, LanlaToNameRestrictedFileSerialize serializedData) 
+        protected CyPrjMgmtNameRestrictedFile(ICyBaseContainer parent, CyPrjMgmtNameRestrictedFileSerialize serializedData) 
             : base(parent, serializedData)
         {
         }
 
-        public LanlaToNameRestrictedFile(CyAbsPath canonicalName, CyBuildType buildType)
+        public CyPrjMgmtNameRestrictedFile(CyAbsPath canonicalName, CyBuildType buildType)
             : this(canonicalName, buildType, CyParentTypes.All) 
         {
         }
 
-        public LanlaToNameRestrictedFile(CyAbsPath canonicalName, CyBuildType buildType, CyParentTypes validParent) 
+        public CyPrjMgmtNameRestrictedFile(CyAbsPath canonicalName, CyBuildType buildType, CyParentTypes validParent) 
             : base(canonicalName, buildType, validParent)
         {
         }
 
         internal override IXmlSerializable CreateSerializationObject()
         {
-            return new LanlaToNameRestrictedFileSerialize(this);
+            return new CyPrjMgmtNameRestrictedFileSerialize(this);
         }
 
         /// <summary>
         /// A null project gives an empty string rather than a path.
         /// </summary>
-        public static string CreateName(LanlaToProject parent, string fileExtension)
+        public static string CreateName(CyPrjMgmtProject parent, string fileExtension)
         {
             if (parent == null)
             {
@@ -80,7 +79,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// Renames this file so its name without extension equals the project's display name,
         /// keeping the extension; a null project or an already matching name leaves it unchanged.
         /// </summary>
-        private CyErr SynchNameWithPrj(LanlaToProject newProj)
+        private CyErr SynchNameWithPrj(CyPrjMgmtProject newProj)
         {
             if (newProj != null)
             {
@@ -88,7 +87,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 if (syncedPath != newProj.DisplayName)
                 {
                     string newName = Path.Combine(VirtualDirectoryName.ToString(), newProj.DisplayName + Path.GetExtension(VirtualName));
-                    CyErr err = Rename(Path.GetFileName(newName), LanlaToItem.CyRenameOptionFilesBehavior.PROMPT_USER);
+                    CyErr err = Rename(Path.GetFileName(newName), CyPrjMgmtItem.CyRenameOptionFilesBehavior.PROMPT_USER);
                     return err;
                 }
             }
@@ -114,14 +113,14 @@ namespace NorleNo.Common.ProjMgmt.Model
 
         public override CyErr IsLegalParent(ICyBaseContainer potentialParent)
         {
-            LanlaToProject proj = potentialParent.Project;
+            CyPrjMgmtProject proj = potentialParent.Project;
             string ext = Path.GetExtension(VirtualName);
             if (proj != null)
             {
                 // Looks in every directory of the project for a file named after the project with
                 // this extension; finding this same file is allowed, so checking against its
                 // current project passes.
-                LanlaToNameRestrictedFile existingFile = proj.FindItemByDisplayName<LanlaToNameRestrictedFile>(proj.DisplayName + ext, SearchOption.AllDirectories, false);
+                CyPrjMgmtNameRestrictedFile existingFile = proj.FindItemByDisplayName<CyPrjMgmtNameRestrictedFile>(proj.DisplayName + ext, SearchOption.AllDirectories, false);
                 if (existingFile != null && !ReferenceEquals(existingFile, this))
                 {
                     return new CyErr(String.Format("'{0}' already contains a file of type '{1}'.", proj.DisplayName, ext));
@@ -132,7 +131,7 @@ namespace NorleNo.Common.ProjMgmt.Model
 
         protected override void OnNamesChanged(CyAbsPath oldCanonicalName, CyAbsPath newCanonicalName)
         {
-            LanlaToProjectPrivoNoExe privonoExe  =Project as LanlaToProjectPrivoNoExe;
+            CyPrjMgmtProjectPrivoNoExe privonoExe  =Project as CyPrjMgmtProjectPrivoNoExe;
             if (privonoExe != null)
             {
                 if (CyBasic.StringEqual(oldCanonicalName.Extension, ".cydwr"))

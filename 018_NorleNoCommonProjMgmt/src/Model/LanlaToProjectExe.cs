@@ -15,23 +15,21 @@ using NorleNo.Common.Db.DeviceDb.Catalog;
 
 using NorleNo.Common.ProjMgmt.Toolchains;
 
-using NorleNo.Common.ProjMgmt.Util;
 
-using NorleNo.Common.Placement;
 
 namespace NorleNo.Common.ProjMgmt.Model
 {
     /// <summary>
     /// Describes a project of format "exe"
     /// </summary>
-    public class LanlaToProjectExe : LanlaToProject
+    public class CyPrjMgmtProjectExe : CyPrjMgmtProject
     {
         #region Break Point IDs
         /// <summary>
         /// This is used for debugging. It is the guid of the break point that will be
         /// true if we are in an auto developer select situation.
         /// </summary>
-        public const String BP_AutoDevSelectMode = "LanlaToProjectExe__AutoDevSelectMode";
+        public const String BP_AutoDevSelectMode = "CyPrjMgmtProjectExe__AutoDevSelectMode";
 
         /// <summary>
         /// This is just to double-check we are passing in the correct setting
@@ -54,26 +52,26 @@ namespace NorleNo.Common.ProjMgmt.Model
         #region Customizers
         /// <summary>
         /// This is a static constructor/factory which is used to restore a project from internal state.
-        /// This is necessary because LanlaTo_Project can not implement both IXmlSerializable and ISerializable.
+        /// This is necessary because CyPrjMgmt_Project can not implement both IXmlSerializable and ISerializable.
         /// It must implement IXmlSerializable because of its inheritance tree.  Consequently, serialization
-        /// must be performed via a serialization helper object (LanlaTo_ProjectSerialize).  Because constructor require
+        /// must be performed via a serialization helper object (CyPrjMgmt_ProjectSerialize).  Because constructor require
         /// that restored fields be readOnly, a helper constructor method is needed.  This is it.
         /// </summary>
         /// <param name="parent">
-        /// This must either be a LanlaTo_Application or LanlaTo_Workspace depending on what this project is
+        /// This must either be a CyPrjMgmt_Application or CyPrjMgmt_Workspace depending on what this project is
         /// </param>
         /// <param name="serializedData">
         /// This is the most specbialized version of restored data.  Data is stored/retrieved based on (projType) types in order to make it possible to 
         /// serialize arbitrary project types, but still have enough information to restore to exact type.  You can't serialize a 
-        /// LanlaTo_DesignProject as just a LanlaTo_ExeProject, for instance (though you can serialize a LanlaTo_ExeProject as a
-        /// LanlaTo_DesignProject).  This param is used to restore this project only.
+        /// CyPrjMgmt_DesignProject as just a CyPrjMgmt_ExeProject, for instance (though you can serialize a CyPrjMgmt_ExeProject as a
+        /// CyPrjMgmt_DesignProject).  This param is used to restore this project only.
         /// </param>
         /// <returns>
         /// An error, if any occurred, otherwise the newly restored project
         /// </returns>
-        public static CyRsltOrErr<LanlaToProjectExe> Restore(ICyBaseContainer parent, LanlaToProjectExeSerialize serializedData)
+        public static CyRsltOrErr<CyPrjMgmtProjectExe> Restore(ICyBaseContainer parent, CyPrjMgmtProjectExeSerialize serializedData)
         {
-            var retVal = new LanlaToProjectExe(serializedData);
+            var retVal = new CyPrjMgmtProjectExe(serializedData);
 
             CyErr err = retVal.DeserializationCleanup(parent, serializedData);
             if (err.IsNotOk)
@@ -81,10 +79,10 @@ namespace NorleNo.Common.ProjMgmt.Model
                 // The partly restored project is disposed before the error is returned, so a
                 // failed restore leaves no live instance behind.
                 retVal.Dispose();
-                return new CyRsltOrErr<LanlaToProjectExe>(err);
+                return new CyRsltOrErr<CyPrjMgmtProjectExe>(err);
             }
 
-            return new CyRsltOrErr<LanlaToProjectExe>(retVal);
+            return new CyRsltOrErr<CyPrjMgmtProjectExe>(retVal);
         }
         #endregion
 
@@ -95,7 +93,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// <param name="serializedData">
         /// The serialzied data.
         /// </param>
-        protected LanlaToProjectExe(LanlaToProjectExeSerialize serializedData)
+        protected CyPrjMgmtProjectExe(CyPrjMgmtProjectExeSerialize serializedData)
             : base(serializedData)
         {
         }
@@ -104,7 +102,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// Initialize with Canonical Name
         /// </summary>
         /// <param name="canonicalName">The canonical file name of the project file.</param>
-        public LanlaToProjectExe(CyAbsPath canonicalName)
+        public CyPrjMgmtProjectExe(CyAbsPath canonicalName)
             : base(canonicalName)
         {
         }
@@ -113,7 +111,7 @@ namespace NorleNo.Common.ProjMgmt.Model
 
         #region Public/Protected
         /// <summary>
-        /// NotePROG: Overriden for ILanlaToProjectExe  derived files
+        /// NotePROG: Overriden for ICyPrjMgmtProjectExe  derived files
         /// This method should not call BuildOrRebuild
         /// Since it is called from other code
         /// </summary>
@@ -176,20 +174,20 @@ namespace NorleNo.Common.ProjMgmt.Model
             else
             {
                 // message the link is uptodate
-                CyPrjMgr.BuildStsMsgWriter.WriteLine(string.Format(System.Globalization.CultureInfo.CurrentCulture, LanlaToResource.StepUptoDate, LanlaToResource.Link));
+                CyPrjMgr.BuildStsMsgWriter.WriteLine(string.Format(System.Globalization.CultureInfo.CurrentCulture, CyPrjMgmtResource.StepUptoDate, CyPrjMgmtResource.Link));
             }
             return retVal;
         }
         #endregion
 
-        #region ILanlaToProjectExe Specialization Implementation
+        #region ICyPrjMgmtProjectExe Specialization Implementation
         /// <summary>
         /// Creates the serialization object
         /// </summary>
         /// <returns>cloned serialization object for this project</returns>
         internal override IXmlSerializable CreateSerializationObject()
         {
-            return new LanlaToProjectExeSerialize(this);
+            return new CyPrjMgmtProjectExeSerialize(this);
         }
 
         public override int SortPriority
@@ -236,7 +234,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// Returns true or false based on newness of timestamps and settings 
         /// used to build this project vs referencing projects
         /// </summary>
-        public override LanlaToBuildStatus IsTargetUpToDate(CyBuildContext buildContext)
+        public override CyPrjMgmtBuildStatus IsTargetUpToDate(CyBuildContext buildContext)
         {
             bool seenFutureTimeStamp = false;
             
@@ -245,20 +243,20 @@ namespace NorleNo.Common.ProjMgmt.Model
             // Compile is checked before link, and link before dependent projects. The first
             // out-of-date result returns at once, so later checks are not run.
             if (!IsCompileUpToDate(oldDeps, buildContext))
-                return LanlaToBuildStatus.OutOfDate;
+                return CyPrjMgmtBuildStatus.OutOfDate;
 
             // Is the link up to date?
             oldDeps = m_deps.GetDependencyInfo(DEP_LINK_KEY, buildContext);
             if (!LinkUpToDate(buildContext, oldDeps))
-                return LanlaToBuildStatus.OutOfDate;
+                return CyPrjMgmtBuildStatus.OutOfDate;
 
             // Are all the 'tied up with us' projects up to date?
             CyErr err;
-            List<LanlaToProject> intendedProjs = ParentWrkspc.GetCodeDependencyProjects(this, LanlaToDependencySetFlags.User, out err);
+            List<CyPrjMgmtProject> intendedProjs = ParentWrkspc.GetCodeDependencyProjects(this, CyPrjMgmtDependencySetFlags.User, out err);
             // If the dependency lookup fails, the target is reported as out of date, so a build
             // runs instead of trusting data that is not complete.
             if (err.IsNotOk)
-                return LanlaToBuildStatus.OutOfDate;
+                return CyPrjMgmtBuildStatus.OutOfDate;
 
             foreach(var depProj in intendedProjs)
             {
@@ -269,18 +267,18 @@ namespace NorleNo.Common.ProjMgmt.Model
 
                 // IsTargetUpToDate is called twice on each dependent project, and each call
                 // repeats that project's whole check, including its own dependent projects.
-                if (depProj.IsTargetUpToDate(buildContext) == LanlaToBuildStatus.OutOfDate)
-                    return LanlaToBuildStatus.OutOfDate;
-                if (depProj.IsTargetUpToDate(buildContext) == LanlaToBuildStatus.TimeStampFromFuture)
+                if (depProj.IsTargetUpToDate(buildContext) == CyPrjMgmtBuildStatus.OutOfDate)
+                    return CyPrjMgmtBuildStatus.OutOfDate;
+                if (depProj.IsTargetUpToDate(buildContext) == CyPrjMgmtBuildStatus.TimeStampFromFuture)
                     seenFutureTimeStamp = true;
             }
 
             // A future timestamp is reported only after every dependent project has been checked
             // and none was out of date, because OutOfDate takes precedence.
             if (seenFutureTimeStamp)
-                return LanlaToBuildStatus.TimeStampFromFuture;
+                return CyPrjMgmtBuildStatus.TimeStampFromFuture;
 
-            return LanlaToBuildStatus.UpToDate;
+            return CyPrjMgmtBuildStatus.UpToDate;
         }
 
         /// <summary>
@@ -330,12 +328,12 @@ namespace NorleNo.Common.ProjMgmt.Model
             CyErr err;
 
             // Get the list of expected object files
-            List<LanlaToFile> objects = GetFilesByAction(buildContext, CyFileType.ASSEMBLE, CyFileType.COMPILE);
+            List<CyPrjMgmtFile> objects = GetFilesByAction(buildContext, CyFileType.ASSEMBLE, CyFileType.COMPILE);
             string objFileExt = tc.ObjectFileExt;
             List<string> expectedObjFiles = new List<string>();
             string expandOutputDir = tc.GetExpandedOutputDir(this, buildContext, string.Empty);
 
-            foreach (LanlaToFile po in objects)
+            foreach (CyPrjMgmtFile po in objects)
             {
                 string objFile = tc.GetOutputFile(po, buildContext);
                 expectedObjFiles.Add(objFile);
@@ -434,7 +432,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             // First we need to check the list of library files that we need to link against
             //   and compare them to the old stuff we have
             // ----------------------------------------
-            List<LanlaToProject> libDeps = ParentWrkspc.GetCodeDependencyProjects(this, LanlaToDependencySetFlags.All, out err);
+            List<CyPrjMgmtProject> libDeps = ParentWrkspc.GetCodeDependencyProjects(this, CyPrjMgmtDependencySetFlags.All, out err);
             if (!err.IsOk)
                 return false;
 
@@ -530,7 +528,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// </summary>
         /// <param name="buildContext">The build context used to make the dependency list.</param>
         /// <param name="libDeps">
-        /// The list of project library dependencies (LanlaToProject is just used as a means
+        /// The list of project library dependencies (CyPrjMgmtProject is just used as a means
         /// of specifying a project output) that this project has.
         /// </param>
         /// <returns>
@@ -539,7 +537,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// <remarks>
         /// Internal for unit testing.
         /// </remarks>
-        internal virtual List<string> GetExpectedLibraryDependencies(CyBuildContext buildContext, List<LanlaToProject> libDeps)
+        internal virtual List<string> GetExpectedLibraryDependencies(CyBuildContext buildContext, List<CyPrjMgmtProject> libDeps)
         {
             List<string> result = new List<string>();
 
@@ -550,7 +548,7 @@ namespace NorleNo.Common.ProjMgmt.Model
 
                 // Don't add if the file is a system library deps and it doesn't exist in the
                 // file system.
-                if (CyPrjMgr.GetDependencySet(lib.VirtualName) == LanlaToDependencySet.System &&
+                if (CyPrjMgr.GetDependencySet(lib.VirtualName) == CyPrjMgmtDependencySet.System &&
                     !File.Exists(libFile))
                 {
                     continue; // don't add
@@ -576,9 +574,9 @@ namespace NorleNo.Common.ProjMgmt.Model
         {
             return new string[0];
         }
-        #endregion // ILanlaToProjectExe Specialization Implementation
+        #endregion // ICyPrjMgmtProjectExe Specialization Implementation
 
-        #region LanlaToProject Overrides
+        #region CyPrjMgmtProject Overrides
 
         /// <summary>
         /// The processors selected for this project.  
@@ -599,7 +597,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             get { return new CyDcProcessor[] {}; }
         }
 
-        #endregion // LanlaToProject Overrides
+        #endregion // CyPrjMgmtProject Overrides
     }
 
     /// <summary>
@@ -713,7 +711,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 default:
                     // Only version 1 is understood. Any other version throws, and CheckEndElement
                     // below is never reached.
-                    throw new CyXmlUnknownVersion(typeof(LanlaToProject).ToString(), version, reader.Depth);
+                    throw new CyXmlUnknownVersion(typeof(CyPrjMgmtProject).ToString(), version, reader.Depth);
             }
 
             CyXmlSerializableTools.CheckEndElement(reader, typeName);

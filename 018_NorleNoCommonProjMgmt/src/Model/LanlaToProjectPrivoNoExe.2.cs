@@ -1,8 +1,6 @@
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Dialogs;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Common.PrjUI.ViewModels.Configure.PortAssignment;
-using NorleNo.Common.Revision;
 using System;
 using System.CodeDom.Compiler;
 using System.Collections;
@@ -14,8 +12,6 @@ using System.Text;
 using System.Xml.XPath;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.DWR;
-using NorleNo.Common.ProjMgmt.IdMamager;
-using NorleNo.Common.ProjMgmt.IDEModel.Mem;
 using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Common.ProjMgmt.PDL;
 using NorleNo.Common.ProjMgmt.Toolchains;
@@ -23,7 +19,7 @@ using NorleNo.Common.ProjMgmt.Toolchains.GlobalSettings;
 
 namespace NorleNo.Common.ProjMgmt.Model
 {
-    public partial class LanlaToProjectPrivoNoExe : LanlaToProjectExe, ICyPhyFolderContainer, ICyComponentManager
+    public partial class CyPrjMgmtProjectPrivoNoExe : CyPrjMgmtProjectExe, ICyPhyFolderContainer, ICyComponentManager
     {
         internal bool IsDefaultLinkerFile(NorleNo.Common.ProjMgmt.Model.CyBuildContext context)
         {
@@ -219,14 +215,14 @@ namespace NorleNo.Common.ProjMgmt.Model
             CyDWRMgr dwrMgr = null;
             if (!string.IsNullOrEmpty(canonicalName))
             {
-                LanlaToPrjFactory factory = LanlaToPrjFactory.GetAppPlugin();
+                CyPrjMgmtPrjFactory factory = CyPrjMgmtPrjFactory.GetAppPlugin();
                 if (factory != null)
                 {
-                    CyRsltOrErr<LanlaToProject> project = factory.GetProjectInstanceFromPath(canonicalName);
+                    CyRsltOrErr<CyPrjMgmtProject> project = factory.GetProjectInstanceFromPath(canonicalName);
                     err = project.Error;
                     if (err.IsOk)
                     {
-                        LanlaToProjectPrivoNoExe privonoProject = project.Value as LanlaToProjectPrivoNoExe;
+                        CyPrjMgmtProjectPrivoNoExe privonoProject = project.Value as CyPrjMgmtProjectPrivoNoExe;
                         if (privonoProject != null)
                         {
                             dwrMgr = privonoProject.DWRMgr;
@@ -239,7 +235,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 }
                 else
                 {
-                    err = new CyErr("LanlaToPrjFactory plugin not loaded.");
+                    err = new CyErr("CyPrjMgmtPrjFactory plugin not loaded.");
                 }
             }
             else
@@ -270,7 +266,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             return version.CompareTo(standaloneVersion) >= 0;
         }
 
-        public NorleNo.Common.ProjMgmt.Model.LanlaToComponent TopComponent
+        public NorleNo.Common.ProjMgmt.Model.CyPrjMgmtComponent TopComponent
         {
             get { return m_topComponent; }
             // Raises the modified and changed notifications on every set, even when the same
@@ -322,7 +318,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         public string GetBestFitFileForTopComponent(NorleNo.Common.ProjMgmt.Library.CyComponentRepTypeEnums rep)
         {
             DralaZaelector selector = new DralaZaelector(SelectedDevice);
-            LanlaToComponent top = TopComponent;
+            CyPrjMgmtComponent top = TopComponent;
             if (top == null)
             {
                 return string.Empty;
@@ -331,18 +327,18 @@ namespace NorleNo.Common.ProjMgmt.Model
             // Looks for the file in the project by selector from most to least specific: device,
             // series, family, then generic. An empty string is returned when none of them is
             // present.
-            if (top.FindItemByCanonicalName<LanlaToFile>(CyAbsPath.Convert(location).Value, false) == null)
+            if (top.FindItemByCanonicalName<CyPrjMgmtFile>(CyAbsPath.Convert(location).Value, false) == null)
             {
                 location = this.Library.GetFileLocation(top.DisplayName, rep, new DralaZaelector(SelectedDevice.MarketingSeries));
-                if (top.FindItemByCanonicalName<LanlaToFile>(CyAbsPath.Convert(location).Value, false) == null)
+                if (top.FindItemByCanonicalName<CyPrjMgmtFile>(CyAbsPath.Convert(location).Value, false) == null)
                 {
                     location = this.Library.GetFileLocation(top.DisplayName, rep, new DralaZaelector(SelectedDevice.MarketingSeries.MarketingFamily));
-                    if (top.FindItemByCanonicalName<LanlaToFile>(CyAbsPath.Convert(location).Value, false) == null)
+                    if (top.FindItemByCanonicalName<CyPrjMgmtFile>(CyAbsPath.Convert(location).Value, false) == null)
                     {
                         location = this.Library.GetFileLocation(top.DisplayName, rep, DralaZaelector.GENERIC_SELECTOR);
                         // The generic location is checked against the whole project rather than
                         // only the top component.
-                        if (this.FindItemByCanonicalName<LanlaToFile>(CyAbsPath.Convert(location).Value, false) == null)
+                        if (this.FindItemByCanonicalName<CyPrjMgmtFile>(CyAbsPath.Convert(location).Value, false) == null)
                         {
                             location = string.Empty;
                         }
@@ -368,7 +364,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         {
             string callbacksPath = Path.Combine(VirtualDirectoryName, "cyapicallbacks.h");
             // The callbacks header must both exist on disk and be part of the project.
-            return File.Exists(callbacksPath) && this.FindItemByCanonicalName<LanlaToFile>(CyAbsPath.Convert(callbacksPath).Value, false) != null;
+            return File.Exists(callbacksPath) && this.FindItemByCanonicalName<CyPrjMgmtFile>(CyAbsPath.Convert(callbacksPath).Value, false) != null;
         }
 
         public bool SkipCodeGen()
@@ -382,7 +378,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             return fitterSettings.ShouldSkipCodeGen();
         }
 
-        public static string GenFilesDirName { get { return LanlaToResource.GeneratedFilesDirName; } }
+        public static string GenFilesDirName { get { return CyPrjMgmtResource.GeneratedFilesDirName; } }
 
         public string GetGenCodeCmdLine()
         {
@@ -418,32 +414,32 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// Collects top-level project files plus every file, at any depth, in top-level folders
         /// other than the generated-files folder.
         /// </summary>
-        private System.Collections.Generic.List<NorleNo.Common.ProjMgmt.Model.LanlaToFile> GetUserspaceFiles()
+        private System.Collections.Generic.List<NorleNo.Common.ProjMgmt.Model.CyPrjMgmtFile> GetUserspaceFiles()
         {
-            List<LanlaToFile> files = new List<LanlaToFile>();
-            files.AddRange(this.AllItems<LanlaToFile>(SearchOption.TopDirectoryOnly, false));
-            foreach (LanlaToFolder folder in this.AllItems<LanlaToFolder>(SearchOption.TopDirectoryOnly, true))
+            List<CyPrjMgmtFile> files = new List<CyPrjMgmtFile>();
+            files.AddRange(this.AllItems<CyPrjMgmtFile>(SearchOption.TopDirectoryOnly, false));
+            foreach (CyPrjMgmtFolder folder in this.AllItems<CyPrjMgmtFolder>(SearchOption.TopDirectoryOnly, true))
             {
-                if (folder.DisplayName != LanlaToResource.GeneratedFilesDirName)
+                if (folder.DisplayName != CyPrjMgmtResource.GeneratedFilesDirName)
                 {
-                    files.AddRange(folder.AllItems<LanlaToFile>(SearchOption.AllDirectories, false));
+                    files.AddRange(folder.AllItems<CyPrjMgmtFile>(SearchOption.AllDirectories, false));
                 }
             }
             return files;
         }
 
-        internal System.Collections.Generic.List<NorleNo.Common.ProjMgmt.Model.LanlaToFile> GetUserspaceFilesAddedByCodeGen(bool includeHiddenFiles)
+        internal System.Collections.Generic.List<NorleNo.Common.ProjMgmt.Model.CyPrjMgmtFile> GetUserspaceFilesAddedByCodeGen(bool includeHiddenFiles)
         {
-            List<LanlaToFile> files = GetUserspaceFiles();
+            List<CyPrjMgmtFile> files = GetUserspaceFiles();
             return files.FindAll(f => f.AddedByCodeGen && (includeHiddenFiles || !f.Hidden));
         }
 
-        private void GetUserspaceFiles(out System.Collections.Generic.List<NorleNo.Common.ProjMgmt.Model.LanlaToFile> addedByCodeGen, out System.Collections.Generic.List<NorleNo.Common.ProjMgmt.Model.LanlaToFile> addedByUser)
+        private void GetUserspaceFiles(out System.Collections.Generic.List<NorleNo.Common.ProjMgmt.Model.CyPrjMgmtFile> addedByCodeGen, out System.Collections.Generic.List<NorleNo.Common.ProjMgmt.Model.CyPrjMgmtFile> addedByUser)
         {
-            List<LanlaToFile> files = GetUserspaceFiles();
-            addedByCodeGen = new List<LanlaToFile>();
-            addedByUser = new List<LanlaToFile>();
-            foreach (LanlaToFile file in files)
+            List<CyPrjMgmtFile> files = GetUserspaceFiles();
+            addedByCodeGen = new List<CyPrjMgmtFile>();
+            addedByUser = new List<CyPrjMgmtFile>();
+            foreach (CyPrjMgmtFile file in files)
             {
                 if (file.AddedByCodeGen)
                 {
@@ -460,14 +456,14 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// The family folder sits under the generated-files folder and is named after the family's
         /// LegacyName. The result is null when either folder is absent.
         /// </summary>
-        private NorleNo.Common.ProjMgmt.Model.LanlaToFolder GetFamilyFolder()
+        private NorleNo.Common.ProjMgmt.Model.CyPrjMgmtFolder GetFamilyFolder()
         {
-            LanlaToFolder familyFolder = null;
-            LanlaToFolder generatedFolder = this.FindItemByDisplayName<LanlaToFolderGenerated>(LanlaToResource.GeneratedFilesDirName, SearchOption.AllDirectories, true);
+            CyPrjMgmtFolder familyFolder = null;
+            CyPrjMgmtFolder generatedFolder = this.FindItemByDisplayName<CyPrjMgmtFolderGenerated>(CyPrjMgmtResource.GeneratedFilesDirName, SearchOption.AllDirectories, true);
             if (generatedFolder != null)
             {
                 string familyName = SelectedDevice.MarketingSeries.MarketingFamily.LegacyName;
-                familyFolder = generatedFolder.FindItemByDisplayName<LanlaToFolderGenerated>(familyName, SearchOption.AllDirectories, true);
+                familyFolder = generatedFolder.FindItemByDisplayName<CyPrjMgmtFolderGenerated>(familyName, SearchOption.AllDirectories, true);
             }
             return familyFolder;
         }
@@ -476,21 +472,21 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// Returns the family folder's own files and the files in its subfolders, leaving out the
         /// PDL folder.
         /// </summary>
-        public System.Collections.Generic.IEnumerable<NorleNo.Common.ProjMgmt.Model.LanlaToFile> GetGeneratedNonPdlFiles()
+        public System.Collections.Generic.IEnumerable<NorleNo.Common.ProjMgmt.Model.CyPrjMgmtFile> GetGeneratedNonPdlFiles()
         {
-            List<LanlaToFile> files = new List<LanlaToFile>();
-            LanlaToFolder familyFolder = GetFamilyFolder();
+            List<CyPrjMgmtFile> files = new List<CyPrjMgmtFile>();
+            CyPrjMgmtFolder familyFolder = GetFamilyFolder();
             if (familyFolder != null)
             {
-                foreach (LanlaToFile file in familyFolder.AllItems<LanlaToFile>(SearchOption.TopDirectoryOnly, false))
+                foreach (CyPrjMgmtFile file in familyFolder.AllItems<CyPrjMgmtFile>(SearchOption.TopDirectoryOnly, false))
                 {
                     files.Add(file);
                 }
-                foreach (LanlaToFolder folder in familyFolder.AllItems<LanlaToFolder>(SearchOption.TopDirectoryOnly, false))
+                foreach (CyPrjMgmtFolder folder in familyFolder.AllItems<CyPrjMgmtFolder>(SearchOption.TopDirectoryOnly, false))
                 {
                     if (folder.DisplayName != PdlFolderName)
                     {
-                        foreach (LanlaToFile file in folder.AllItems<LanlaToFile>(SearchOption.AllDirectories, false))
+                        foreach (CyPrjMgmtFile file in folder.AllItems<CyPrjMgmtFile>(SearchOption.AllDirectories, false))
                         {
                             files.Add(file);
                         }
@@ -500,19 +496,19 @@ namespace NorleNo.Common.ProjMgmt.Model
             return files;
         }
 
-        public override System.Collections.Generic.List<NorleNo.Common.ProjMgmt.Model.LanlaToFile> GetFilesByAction(NorleNo.Common.ProjMgmt.Model.CyBuildContext context, params NorleNo.Common.Base.CyFileType[] types)
+        public override System.Collections.Generic.List<NorleNo.Common.ProjMgmt.Model.CyPrjMgmtFile> GetFilesByAction(NorleNo.Common.ProjMgmt.Model.CyBuildContext context, params NorleNo.Common.Base.CyFileType[] types)
         {
-            List<LanlaToFile> files = new List<LanlaToFile>();
+            List<CyPrjMgmtFile> files = new List<CyPrjMgmtFile>();
             // Generated-folder containers are skipped here because generated files are gathered
             // separately in the next loop.
-            foreach (LanlaToBaseContainer container in this.AllItems<LanlaToBaseContainer>(SearchOption.TopDirectoryOnly, true))
+            foreach (CyPrjMgmtBaseContainer container in this.AllItems<CyPrjMgmtBaseContainer>(SearchOption.TopDirectoryOnly, true))
             {
-                if (!(container is LanlaToFolderGenerated))
+                if (!(container is CyPrjMgmtFolderGenerated))
                 {
                     files.AddRange(container.GetFilesByAction(context, types));
                 }
             }
-            foreach (LanlaToFile file in GetGeneratedFiles())
+            foreach (CyPrjMgmtFile file in GetGeneratedFiles())
             {
                 for (int i = 0; i < types.Length; i++)
                 {
@@ -522,7 +518,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                     }
                 }
             }
-            foreach (LanlaToFile file in this.AllItems<LanlaToFile>(SearchOption.TopDirectoryOnly, false))
+            foreach (CyPrjMgmtFile file in this.AllItems<CyPrjMgmtFile>(SearchOption.TopDirectoryOnly, false))
             {
                 for (int i = 0; i < types.Length; i++)
                 {
@@ -538,8 +534,8 @@ namespace NorleNo.Common.ProjMgmt.Model
         private NorleNo.Common.Base.CyErr MakeGeneratedFileDir()
         {
             string genFilesDir = GenFilesDir.ToString();
-            LanlaToFolderGenerated genFilesFolder = this.FindItemByCanonicalName<LanlaToFolderGenerated>(GenFilesDir, true);
-            LanlaToFolderGenerated architectureFolder = this.FindItemByCanonicalName<LanlaToFolderGenerated>(GenArchitectureDir, true);
+            CyPrjMgmtFolderGenerated genFilesFolder = this.FindItemByCanonicalName<CyPrjMgmtFolderGenerated>(GenFilesDir, true);
+            CyPrjMgmtFolderGenerated architectureFolder = this.FindItemByCanonicalName<CyPrjMgmtFolderGenerated>(GenArchitectureDir, true);
             CyErr err = CyErr.Ok;
             // When the architecture directory is missing on disk, it is recreated and any stale
             // folder node for it is dropped.
@@ -554,7 +550,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             if (err.IsOk && genFilesFolder == null)
             {
                 CyAbsPath genFilesPath = CyAbsPath.Convert(genFilesDir).Value;
-                genFilesFolder = new LanlaToFolderGenerated(genFilesPath);
+                genFilesFolder = new CyPrjMgmtFolderGenerated(genFilesPath);
                 AddItem(genFilesFolder, false, false);
             }
             return err;
@@ -576,13 +572,13 @@ namespace NorleNo.Common.ProjMgmt.Model
             prjMgr.StartingLargeUpdate();
             // The current generated files are copied before new file infos are worked out, so the
             // comparison is against what the project held before this run.
-            List<LanlaToFile> oldProjectFiles = new List<LanlaToFile>(GetGeneratedFiles());
-            List<LanlaToFile> readOnlyFiles = FindReadOnlyProjectFiles();
+            List<CyPrjMgmtFile> oldProjectFiles = new List<CyPrjMgmtFile>(GetGeneratedFiles());
+            List<CyPrjMgmtFile> readOnlyFiles = FindReadOnlyProjectFiles();
             CyRsltOrErr<List<CyCodeGenFileInfo>> genFileInfos = GetAllGenFileInfos(generatedFiles, oldProjectFiles);
             // This copy is taken before code-gen files from user folders are appended, so the
             // hiding pass below only visits generated-folder parents.
-            List<LanlaToFile> oldGeneratedFiles = new List<LanlaToFile>(oldProjectFiles);
-            List<LanlaToFile> addedByCodeGen, addedByUser;
+            List<CyPrjMgmtFile> oldGeneratedFiles = new List<CyPrjMgmtFile>(oldProjectFiles);
+            List<CyPrjMgmtFile> addedByCodeGen, addedByUser;
             GetUserspaceFiles(out addedByCodeGen, out addedByUser);
             oldProjectFiles.AddRange(addedByCodeGen);
             CyRsltOrErr<List<CyCodeGenFileInfo>> refFileInfos = GetAllRefFileInfos(referencedFiles, oldProjectFiles, addedByUser);
@@ -629,7 +625,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 {
                     err = UpdateRefFilesHelper(refFilesToUpdate);
                 }
-                foreach (LanlaToFile file in oldGeneratedFiles)
+                foreach (CyPrjMgmtFile file in oldGeneratedFiles)
                 {
                     HideContainersIfNothingVisible(file.Parent);
                 }
@@ -646,10 +642,10 @@ namespace NorleNo.Common.ProjMgmt.Model
             return err;
         }
 
-        private void RemoveUnusedFilesFromProject(System.Collections.Generic.List<NorleNo.Common.ProjMgmt.Model.LanlaToFile> oldProjectFiles)
+        private void RemoveUnusedFilesFromProject(System.Collections.Generic.List<NorleNo.Common.ProjMgmt.Model.CyPrjMgmtFile> oldProjectFiles)
         {
-            List<LanlaToFile> removedFiles = new List<LanlaToFile>();
-            foreach (LanlaToFile file in oldProjectFiles)
+            List<CyPrjMgmtFile> removedFiles = new List<CyPrjMgmtFile>();
+            foreach (CyPrjMgmtFile file in oldProjectFiles)
             {
                 // Files added by code generation are taken out of the project, while files the
                 // user added are only hidden. In both cases any open editor is closed.
@@ -671,7 +667,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             }
 
             List<string> removedPaths = new List<string>();
-            foreach (LanlaToFile file in removedFiles)
+            foreach (CyPrjMgmtFile file in removedFiles)
             {
                 removedPaths.Add(file.CanonicalName.ToString());
             }
@@ -682,11 +678,11 @@ namespace NorleNo.Common.ProjMgmt.Model
                 {
                     message.AppendLine(path);
                 }
-                CyPrjMessages.ConfigFilesAreNotReferencedAnymore(CyApp.GetCurrentApp().MessageManager, message.ToString());
+                prj.ConfigFilesAreNotReferencedAnymore(CyApp.GetCurrentApp().MessageManager, message.ToString());
             }
         }
 
-        private void ConsiderExistingConfigFiles(System.Collections.Generic.List<NorleNo.Common.ProjMgmt.Model.LanlaToProjectPrivoNoExe.CyCodeGenFileInfo> referencedFilesToUpdate, string pdlPath, string packRelVersion)
+        private void ConsiderExistingConfigFiles(System.Collections.Generic.List<NorleNo.Common.ProjMgmt.Model.CyPrjMgmtProjectPrivoNoExe.CyCodeGenFileInfo> referencedFilesToUpdate, string pdlPath, string packRelVersion)
         {
             if (referencedFilesToUpdate.Count == 0)
             {
@@ -734,7 +730,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                     // Every file starts unchecked, so nothing is replaced unless the user ticks it
                     // and chooses Replace.
                     dialog.UnCheckAll();
-                    CyStsMsgDisp.CyDialogResult result = CyPrjMessages.OptionallyRenameFiles(CyApp.CurrentMsgMgr, dialog);
+                    CyStsMsgDisp.CyDialogResult result = prj.OptionallyRenameFiles(CyApp.CurrentMsgMgr, dialog);
                     if (result == CyStsMsgDisp.CyDialogResult.YES)
                     {
                         foreach (string path in dialog.CheckedFilePaths)

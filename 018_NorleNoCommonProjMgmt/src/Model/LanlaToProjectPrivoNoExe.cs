@@ -21,15 +21,14 @@ using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.Templates;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.Library;
-using NorleNo.Common.ProjMgmt.ApplicationToComponent;
 using System.Collections;
 
 namespace NorleNo.Common.ProjMgmt.Model
 {
-    public partial class LanlaToProjectPrivoNoExe : LanlaToProjectExe, ICyComponentManager
+    public partial class CyPrjMgmtProjectPrivoNoExe : CyPrjMgmtProjectExe, ICyComponentManager
     {
         #region Constants
-        public new const String BP_BuildTempDir = "LanlaToProjectPrivoNoExe__BuildTempDir";
+        public new const String BP_BuildTempDir = "CyPrjMgmtProjectPrivoNoExe__BuildTempDir";
         public const String DYNAMIC_ECC_OFFSET = "CYAPP_ECC_OFFSET";
 
         public const String BootloaderProjType = "CYDEV_PROJ_TYPE";
@@ -54,7 +53,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         #region Members
         private ICyDcDevice m_selectedDevice;
 
-        private LanlaToComponent m_topComponent;
+        private CyPrjMgmtComponent m_topComponent;
 
         private int m_curCompGeneration;
 
@@ -241,7 +240,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                     }
                     else
                     {
-                        return CyApp.AquireSettings<LanlaToSettings>().GetPdlLocation(SelectedDevice.PdlType);
+                        return CyApp.AquireSettings<CyPrjMgmtSettings>().GetPdlLocation(SelectedDevice.PdlType);
                     }
                 }
                 else
@@ -588,7 +587,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         #region Initialization operations
         private void InitProjectPrivoNoExe()
         {
-            ProjectComponentMgr = new LanlaToComponentMgr();
+            ProjectComponentMgr = new CyPrjMgmtComponentMgr();
             m_topComponent = null;
             DWRMgr = new CyDWRMgr(this);
             m_updateDel = new UpdateProjDel(UpdateProject);
@@ -617,9 +616,9 @@ namespace NorleNo.Common.ProjMgmt.Model
             m_curCompGeneration = 0;
         }
 
-        public static CyRsltOrErr<LanlaToProjectPrivoNoExe> Restore(ICyBaseContainer parent, LanlaToProjectPrivoNoExeSerialize serializedData)
+        public static CyRsltOrErr<CyPrjMgmtProjectPrivoNoExe> Restore(ICyBaseContainer parent, CyPrjMgmtProjectPrivoNoExeSerialize serializedData)
         {
-            var proj = new LanlaToProjectPrivoNoExe(serializedData);
+            var proj = new CyPrjMgmtProjectPrivoNoExe(serializedData);
 
             CyErr err = proj.DeserializationCleanup(parent, serializedData);
             if (err.IsNotOk)
@@ -627,7 +626,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 // The half-built project is disposed when cleanup fails so its managers are
                 // released before the error is returned.
                 proj.Dispose();
-                return new CyRsltOrErr<LanlaToProjectPrivoNoExe>(err);
+                return new CyRsltOrErr<CyPrjMgmtProjectPrivoNoExe>(err);
             }
 
             proj.ProjectComponentMgr.DeserializationCleanup(proj, serializedData.ComponentManager);
@@ -636,10 +635,10 @@ namespace NorleNo.Common.ProjMgmt.Model
             // our super class's IsModified since otherwise the modified flag will be stuck at true.
             proj.IsModified = serializedData.WasFixedUp;
 
-            return new CyRsltOrErr<LanlaToProjectPrivoNoExe>(proj);
+            return new CyRsltOrErr<CyPrjMgmtProjectPrivoNoExe>(proj);
         }
 
-        protected LanlaToProjectPrivoNoExe(LanlaToProjectPrivoNoExeSerialize serializedData) : base(serializedData)
+        protected CyPrjMgmtProjectPrivoNoExe(CyPrjMgmtProjectPrivoNoExeSerialize serializedData) : base(serializedData)
         {
             m_selectedDevice = CreateDevice(serializedData.SelectedDevice);
 
@@ -659,14 +658,14 @@ namespace NorleNo.Common.ProjMgmt.Model
 
             m_curCompGeneration = serializedData.CurCompGeneration;
             
-            this.ProjectComponentMgr = new LanlaToComponentMgr(serializedData.ComponentManager);
+            this.ProjectComponentMgr = new CyPrjMgmtComponentMgr(serializedData.ComponentManager);
 
             // The build variation is read from the fit file at load time and stays unchanged if no
             // fit file is readable.
             this.UpdateBuildVariation();
         }
 
-        public LanlaToProjectPrivoNoExe(CyAbsPath canonicalName, ICyDcDevice device) : base(canonicalName)
+        public CyPrjMgmtProjectPrivoNoExe(CyAbsPath canonicalName, ICyDcDevice device) : base(canonicalName)
         {
             m_selectedDevice = device;
 
@@ -729,8 +728,8 @@ namespace NorleNo.Common.ProjMgmt.Model
         }
 
         protected override CyErr CreateAdditionalRenameActions(String newDisplayName, CyAbsPath newCanonicalName,
-                            List<LanlaToItem.ICyRenameAction> actions, HashSet<LanlaToItem> alreadyProcessedItems,
-                            HashSet<CyAbsPath> alreadyProcessedFiles, LanlaToItem.CyRenameOptionFilesBehavior renameOptionalFiles)
+                            List<CyPrjMgmtItem.ICyRenameAction> actions, HashSet<CyPrjMgmtItem> alreadyProcessedItems,
+                            HashSet<CyAbsPath> alreadyProcessedFiles, CyPrjMgmtItem.CyRenameOptionFilesBehavior renameOptionalFiles)
         {
             // Any datasheet should be renamed as well.
             String outputFn = NordaVexGenGenerator.GetOutputDatasheetName(this.CanonicalName.FileNameWithoutExtension, true);
@@ -742,7 +741,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             {
                 String newOutput = NordaVexGenGenerator.GetOutputDatasheetName(newCanonicalName.FileNameWithoutExtension, true);
                 var existingFn = CyAbsPath.Convert(fullFn).Value;
-                var renameFn = LanlaToItem.CyRenameAction.Create(existingFn, newOutput, this.CanonicalName.DirectoryName, newCanonicalName.DirectoryName, null);
+                var renameFn = CyPrjMgmtItem.CyRenameAction.Create(existingFn, newOutput, this.CanonicalName.DirectoryName, newCanonicalName.DirectoryName, null);
                 if (renameFn.IsNotOk)
                 {
                     return renameFn.Error;
@@ -759,10 +758,10 @@ namespace NorleNo.Common.ProjMgmt.Model
 
         internal override System.Xml.Serialization.IXmlSerializable CreateSerializationObject()
         {
-            return new LanlaToProjectPrivoNoExeSerialize(this);
+            return new CyPrjMgmtProjectPrivoNoExeSerialize(this);
         }
 
-        protected CyErr DeserializationCleanup(ICyBaseContainer parent, LanlaToProjectPrivoNoExeSerialize serializedData)
+        protected CyErr DeserializationCleanup(ICyBaseContainer parent, CyPrjMgmtProjectPrivoNoExeSerialize serializedData)
         {
             var err = base.DeserializationCleanup(parent, serializedData);
 
@@ -776,18 +775,18 @@ namespace NorleNo.Common.ProjMgmt.Model
                 }
                 else
                 {
-                    m_topComponent = this.FindItemByDisplayName<LanlaToComponent>(serializedData.TopComponentName,
+                    m_topComponent = this.FindItemByDisplayName<CyPrjMgmtComponent>(serializedData.TopComponentName,
                                                                                     SearchOption.AllDirectories, false);
                     if (TopComponent == null)
                     {
-                        err = new CyErr(LanlaToResource.NoSuchTopComponentFound, this.DisplayName, serializedData.TopComponentName);
+                        err = new CyErr(CyPrjMgmtResource.NoSuchTopComponentFound, this.DisplayName, serializedData.TopComponentName);
                     }
                 }
 
                 // A saved PDL path that differs from the default location for the device is kept
                 // by switching to a custom PDL path.
                 if (CyDcUtils.UsesDriverStyleApis(m_selectedDevice) &&
-                    !String.IsNullOrEmpty(serializedData.PdlPath) && serializedData.PdlPath != CyApp.AquireSettings<LanlaToSettings>().GetPdlLocation(m_selectedDevice.PdlType))
+                    !String.IsNullOrEmpty(serializedData.PdlPath) && serializedData.PdlPath != CyApp.AquireSettings<CyPrjMgmtSettings>().GetPdlLocation(m_selectedDevice.PdlType))
                 {
                     this.SetUseDefaultPdl(false);
                     this.SetCustomPdlPath(serializedData.PdlPath);
@@ -799,7 +798,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                     foreach (var p in SelectedDevice.UsableProcessors)
                     {
                         String cur = CyPrjTemplates.GenCoreFolderName(p, i); // i.e. CyCortexM4_0
-                        LanlaToFolder curFolder = this.FindItemByDisplayName<LanlaToFolder>(cur, SearchOption.TopDirectoryOnly, true);
+                        CyPrjMgmtFolder curFolder = this.FindItemByDisplayName<CyPrjMgmtFolder>(cur, SearchOption.TopDirectoryOnly, true);
                         if (curFolder == null)
                         {
                             // folder with this name does not exist; is this possibly a PrivoNo 6 project from before 5.1 SP1?
@@ -808,11 +807,11 @@ namespace NorleNo.Common.ProjMgmt.Model
                             // other index is tried; this only swaps indices 0 and 1, and a failing
                             // rename stops the loop with that error.
                             cur = CyPrjTemplates.GenCoreFolderName(p, 0 == i ? 1 : 0);
-                            curFolder = this.FindItemByDisplayName<LanlaToFolder>(cur, SearchOption.TopDirectoryOnly, true);
+                            curFolder = this.FindItemByDisplayName<CyPrjMgmtFolder>(cur, SearchOption.TopDirectoryOnly, true);
                             if (curFolder != null)
                             {
                                 // yep, the folder name on disk doesn't match what we expect; so, rename
-                                err = curFolder.Rename(old, LanlaToItem.CyRenameOptionFilesBehavior.PROMPT_USER);
+                                err = curFolder.Rename(old, CyPrjMgmtItem.CyRenameOptionFilesBehavior.PROMPT_USER);
                                 if (err.IsNotOk) break;
                             }
                         }
@@ -862,11 +861,11 @@ namespace NorleNo.Common.ProjMgmt.Model
 
         #endregion Private engine operations
 
-        public static byte[] GetBootloaderMetaData(LanlaToProjectPrivoNoExe btldrProject, CyBootloaderBuildData btldr)
+        public static byte[] GetBootloaderMetaData(CyPrjMgmtProjectPrivoNoExe btldrProject, CyBootloaderBuildData btldr)
         {
             // A multi-application bootloader reserves two application images, otherwise one; the
             // count is narrowed to a byte for the metadata layout.
-            int buildCount = (btldr.IsMultiApp) ? LanlaToProjectPrivoNoExe.MULTI_APPLICATION_IMAGES : LanlaToProjectPrivoNoExe.DEFAULT_APPLICATION_IMAGES;
+            int buildCount = (btldr.IsMultiApp) ? CyPrjMgmtProjectPrivoNoExe.MULTI_APPLICATION_IMAGES : CyPrjMgmtProjectPrivoNoExe.DEFAULT_APPLICATION_IMAGES;
             var resModel = btldrProject.DWRMgr.GetResourceModel(CyResourceType.CyCyResourceTypeSystemConfiguration);
             var bootQuery = resModel as ICyBootConfigurationQuery;
             // Legacy ECC layout applies only when ECC is supported but not enabled; if the system

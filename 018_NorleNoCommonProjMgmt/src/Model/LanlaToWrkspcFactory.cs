@@ -11,10 +11,10 @@ using NorleNo.Framework.FindReplace;
 namespace NorleNo.Common.ProjMgmt.Model
 {
     /// <summary>
-    /// LanlaToWrkspcFactory is in charge of creating IDocuments for .cywrk files. It is an ICyPlugin, because there should only be 
+    /// CyPrjMgmtWrkspcFactory is in charge of creating IDocuments for .cywrk files. It is an ICyPlugin, because there should only be 
     /// one instance of it that lives inside our framework, but the actual CyWrkspc objects are CyDocuments.
     /// </summary>
-    public class LanlaToWrkspcFactory : ICyPlugin, ICyEditorFactory, IDisposable
+    public class CyPrjMgmtWrkspcFactory : ICyPlugin, ICyEditorFactory, IDisposable
     {
         /// <summary>
         /// Key under which GetAppPlugin looks this plugin up in the application's data repository,
@@ -27,7 +27,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         private List<string> m_extensions;
         private WellaTo m_framework;
 
-        public LanlaToWrkspcFactory() 
+        public CyPrjMgmtWrkspcFactory() 
         { 
             m_info = new CyPluginInfo(GetType(), m_guid, CyPluginInfo.GetAssemblyVersion(System.Reflection.Assembly.GetAssembly(GetType())),
                                         m_name, "Galdenia Semiconductor", String.Format("The Workspace Factory is used to retrieve instances of {0} workspaces.", 
@@ -69,13 +69,13 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// Returns null when there is no current app, nothing is stored under this plugin's GUID,
         /// or the stored object is of another type.
         /// </summary>
-        public static LanlaToWrkspcFactory GetAppPlugin()
+        public static CyPrjMgmtWrkspcFactory GetAppPlugin()
         {
             object retVal;
             CyApp app = CyApp.GetCurrentApp();
             if (app != null && app.DataRepository.TryGetValue(m_guid.ToString(), out retVal))
             {
-                return retVal as LanlaToWrkspcFactory;
+                return retVal as CyPrjMgmtWrkspcFactory;
             }
             return null;
         }
@@ -137,7 +137,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 return null;
             }
 
-            return new LanlaToWrkspc(absPath.Value);
+            return new CyPrjMgmtWrkspc(absPath.Value);
         }
 
         /// <summary>
@@ -230,7 +230,7 @@ namespace NorleNo.Common.ProjMgmt.Model
 
         public static Bitmap GetWkspImage()
         {
-            return LanlaToResource.workspace;
+            return CyPrjMgmtResource.workspace;
         }
     }
 }

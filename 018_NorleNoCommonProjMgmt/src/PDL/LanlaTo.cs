@@ -161,11 +161,11 @@ int main(void)
             }
         }
 
-        public static CyErr AddSourceFilesFolder(LanlaToProject proj)
+        public static CyErr AddSourceFilesFolder(CyPrjMgmtProject proj)
         {
             CyErr error = CyErr.Ok;
-            LanlaToFolder srcFilesFolder = proj.CreateFolder(LanlaToResource.SourceFilesFolderName,
-                                                               out error) as LanlaToFolder;
+            CyPrjMgmtFolder srcFilesFolder = proj.CreateFolder(CyPrjMgmtResource.SourceFilesFolderName,
+                                                               out error) as CyPrjMgmtFolder;
 
             if (error.IsNotOk)
             {
@@ -177,22 +177,22 @@ int main(void)
             return error;
         }
 
-        public static LanlaToMCUFolder GetSourceFolder(this LanlaToBaseContainer container)
+        public static CyPrjMgmtMCUFolder GetSourceFolder(this CyPrjMgmtBaseContainer container)
         {
-            return container.FindItemByDisplayName<LanlaToMCUFolder>(LanlaToResource.SourceFilesFolderName,
+            return container.FindItemByDisplayName<CyPrjMgmtMCUFolder>(CyPrjMgmtResource.SourceFilesFolderName,
                                                                        SearchOption.TopDirectoryOnly, true);
         }
 
-        public static LanlaToMCUFolder GetHeaderFolder(this LanlaToBaseContainer container)
+        public static CyPrjMgmtMCUFolder GetHeaderFolder(this CyPrjMgmtBaseContainer container)
         {
-            return container.FindItemByDisplayName<LanlaToMCUFolder>(LanlaToResource.HeaderFilesFolderName,
+            return container.FindItemByDisplayName<CyPrjMgmtMCUFolder>(CyPrjMgmtResource.HeaderFilesFolderName,
                                                                        SearchOption.TopDirectoryOnly, true);
         }
 
-        public static CyErr AddHeaderFilesSourceFilesFolders(LanlaToProject proj, IEnumerable<CyDcProcessor> processors)
+        public static CyErr AddHeaderFilesSourceFilesFolders(CyPrjMgmtProject proj, IEnumerable<CyDcProcessor> processors)
         {
             CyErr error = CyErr.Ok;
-            bool isProjLib = proj is LanlaToProjectLib,
+            bool isProjLib = proj is CyPrjMgmtProjectLib,
                  multipleCores = processors.Count() > 1 && !isProjLib;
 
             if(multipleCores)
@@ -201,11 +201,11 @@ int main(void)
                 foreach (var key in processors)
                 {
                     string coreName = GenCoreFolderName(key, idx++);
-                    var coreFolder = proj.FindItemByDisplayName<LanlaToMCUFolder>(coreName, SearchOption.TopDirectoryOnly, true);
+                    var coreFolder = proj.FindItemByDisplayName<CyPrjMgmtMCUFolder>(coreName, SearchOption.TopDirectoryOnly, true);
 
                     if(null == coreFolder)
                     {
-                        coreFolder = proj.CreateMCUFolder(coreName, out error) as LanlaToMCUFolder;
+                        coreFolder = proj.CreateMCUFolder(coreName, out error) as CyPrjMgmtMCUFolder;
                     }
 
                     if(!error.IsOk || coreFolder == null)
@@ -220,7 +220,7 @@ int main(void)
                     var headerFolder = GetHeaderFolder(coreFolder); 
                     if (null == headerFolder)
                     {
-                        headerFolder = coreFolder.CreateMCUFolder(LanlaToResource.HeaderFilesFolderName, out error) as LanlaToMCUFolder;
+                        headerFolder = coreFolder.CreateMCUFolder(CyPrjMgmtResource.HeaderFilesFolderName, out error) as CyPrjMgmtMCUFolder;
                     }
                     
                     if (error.IsOk && headerFolder != null)
@@ -232,7 +232,7 @@ int main(void)
                     var sourceFolder = GetSourceFolder(coreFolder); 
                     if (null == sourceFolder)
                     {
-                        sourceFolder = coreFolder.CreateMCUFolder(LanlaToResource.SourceFilesFolderName, out error) as LanlaToMCUFolder;
+                        sourceFolder = coreFolder.CreateMCUFolder(CyPrjMgmtResource.SourceFilesFolderName, out error) as CyPrjMgmtMCUFolder;
                     }
                     
                     if (error.IsOk && sourceFolder != null)
@@ -253,9 +253,9 @@ int main(void)
             return coreName;
         }
 
-        private static void AddSourceFileExtensions(LanlaToFolder sourceFolder)
+        private static void AddSourceFileExtensions(CyPrjMgmtFolder sourceFolder)
         {
-            LanlaToFolder f = sourceFolder;
+            CyPrjMgmtFolder f = sourceFolder;
             var arr = new List<string>();
             arr.Add(".c".TrimStart(new[] { '.' }));
             arr.Add(".s".TrimStart(new[] { '.' }));
@@ -264,10 +264,10 @@ int main(void)
             f.Filters = arr;
         }
 
-        public static CyErr AddHeaderFilesFolder(LanlaToProject proj)
+        public static CyErr AddHeaderFilesFolder(CyPrjMgmtProject proj)
         {
             CyErr error;
-            LanlaToFolder headerFilesFolder = proj.CreateFolder(LanlaToResource.HeaderFilesFolderName, out error) as LanlaToFolder;
+            CyPrjMgmtFolder headerFilesFolder = proj.CreateFolder(CyPrjMgmtResource.HeaderFilesFolderName, out error) as CyPrjMgmtFolder;
             if (error.IsOk)
             {
                 AddHeaderFileExtensions(headerFilesFolder);
@@ -276,22 +276,22 @@ int main(void)
             return error;
         }
 
-        private static void AddHeaderFileExtensions(LanlaToFolder headerFolder)
+        private static void AddHeaderFileExtensions(CyPrjMgmtFolder headerFolder)
         {
-            LanlaToFolder f = headerFolder;
+            CyPrjMgmtFolder f = headerFolder;
             var arr = new List<string>();
             arr.Add(".h".TrimStart(new[] { '.' }));
             f.Filters = arr;
         }
 
-        public static CyErr AddSharedFilesFolder(LanlaToProject proj)
+        public static CyErr AddSharedFilesFolder(CyPrjMgmtProject proj)
         {
             CyErr error;
-            LanlaToMCUFolder sharedFilesFolder = proj.CreateMCUFolder(LanlaToResource.SharedFilesFolderName,
-                                                                        out error) as LanlaToMCUFolder;
+            CyPrjMgmtMCUFolder sharedFilesFolder = proj.CreateMCUFolder(CyPrjMgmtResource.SharedFilesFolderName,
+                                                                        out error) as CyPrjMgmtMCUFolder;
             if (error.IsOk)
             {
-                LanlaToMCUFolder f = sharedFilesFolder;
+                CyPrjMgmtMCUFolder f = sharedFilesFolder;
                 var arr = new List<string>();
                 arr.Add(".h".TrimStart(new[] { '.' }));
                 arr.Add(".c".TrimStart(new[] { '.' }));
@@ -307,11 +307,11 @@ int main(void)
             return error;
         }
 
-        public static CyErr AddTopDesignComponent(LanlaToProjectPrivoNoExe proj)
+        public static CyErr AddTopDesignComponent(CyPrjMgmtProjectPrivoNoExe proj)
         {
             CyErr error = CyErr.Ok;
 
-            string vName = Path.Combine(proj.VirtualDirectoryName, LanlaToResource.TopDesign);
+            string vName = Path.Combine(proj.VirtualDirectoryName, CyPrjMgmtResource.TopDesign);
             var comp = proj.CreateComponent(vName, out error);
 
             if(error.IsOk)
@@ -327,7 +327,7 @@ int main(void)
         /// </summary>
         /// <param name="proj">The project.</param>
         /// <returns>CyErr object that specifies success of the operation.</returns>
-        public static CyErr AddMainFile(LanlaToProjectPrivoNoExe proj)
+        public static CyErr AddMainFile(CyPrjMgmtProjectPrivoNoExe proj)
         {
             CyErr error = CyErr.Ok;
 
@@ -342,13 +342,13 @@ int main(void)
                 {
                     string mainFileName = proj.GenerateMainFileName(td, proc);
                     string fullMainFilePath;
-                    LanlaToFolder coreFolder = null,
+                    CyPrjMgmtFolder coreFolder = null,
                                     sourceFolder = null;
                 
                     if(totalProcs >= minCoresForFolder)
                     {
                         string coreName = GenCoreFolderName(proc, idx++);
-                        coreFolder = proj.FindItemByDisplayName<LanlaToFolder>(coreName, SearchOption.TopDirectoryOnly, true);
+                        coreFolder = proj.FindItemByDisplayName<CyPrjMgmtFolder>(coreName, SearchOption.TopDirectoryOnly, true);
                         sourceFolder = coreFolder.GetSourceFolder();
 
                         fullMainFilePath = Path.Combine(coreFolder.VirtualDirectoryName, 
@@ -374,7 +374,7 @@ int main(void)
                     
                     if(totalProcs >= minCoresForFolder)
                     {
-                        LanlaToFile main = new LanlaToFile(absPathToMn, bt, false);
+                        CyPrjMgmtFile main = new CyPrjMgmtFile(absPathToMn, bt, false);
                         error = sourceFolder.AddFile(main);
                     }
                     else
@@ -430,14 +430,14 @@ int main(void)
             return error;
         }
         
-        public static CyErr AddAPICallbacksFile(LanlaToProject proj, IEnumerable<CyDcProcessor> processors)
+        public static CyErr AddAPICallbacksFile(CyPrjMgmtProject proj, IEnumerable<CyDcProcessor> processors)
         {
             CyErr error = CyErr.Ok;
             string fullPath, callbacksContents;
 
             if(processors.Count() > 1)
             {
-                var sharedFilesFolder = proj.FindItemByDisplayName<LanlaToFolder>(LanlaToResource.SharedFilesFolderName,
+                var sharedFilesFolder = proj.FindItemByDisplayName<CyPrjMgmtFolder>(CyPrjMgmtResource.SharedFilesFolderName,
                                                                                     SearchOption.TopDirectoryOnly, true);
                 fullPath = sharedFilesFolder.VirtualDirectoryName;
                 
@@ -482,7 +482,7 @@ int main(void)
             return error;
         }
 
-        public static CyErr GenerateAPICallbacksFile(LanlaToProject proj, string pathToCBFile)
+        public static CyErr GenerateAPICallbacksFile(CyPrjMgmtProject proj, string pathToCBFile)
         {
             CyErr error = CyErr.Ok;
             string callbacksContents;
@@ -531,7 +531,7 @@ int main(void)
         /// </summary>
         /// <param name="proj">The project.</param>
         /// <returns>CyErr object that specifies success of the operation.</returns>
-        public static CyErr AddDwrFile(LanlaToProjectPrivoNoExe proj)
+        public static CyErr AddDwrFile(CyPrjMgmtProjectPrivoNoExe proj)
         {
             CyDWRData.CreateDefaultDataFileOnDisk(proj.DWRMgr.CanonicalName, true);
             CyErr error;
@@ -545,13 +545,13 @@ int main(void)
         /// </summary>
         /// <param name="proj">The project.</param>
         /// <returns>CyErr object that specifies success of the operation.</returns>
-        public static CyErr AddTopDesignSchematicFile(LanlaToProjectPrivoNoExe proj,
+        public static CyErr AddTopDesignSchematicFile(CyPrjMgmtProjectPrivoNoExe proj,
             string sheetTemplateName, System.Func<string, string, string, CyErr> createEmptySchOnDisk)
         {
             CyErr error;
 
             var topDesignSchematic = proj.TopComponent;
-            string fileName = LanlaToResource.TopDesign + CyComponentRepTypeInfo.GetFileExtension(CyComponentRepTypeEnums.SCHEMATIC);
+            string fileName = CyPrjMgmtResource.TopDesign + CyComponentRepTypeInfo.GetFileExtension(CyComponentRepTypeEnums.SCHEMATIC);
             string virtName = Path.Combine(topDesignSchematic.VirtualName, fileName);
             CyAbsPath pathToSchematic = CyAbsPath.Convert(virtName).Value;
             topDesignSchematic.CreateFile(pathToSchematic, CyBuildType.NONE, out error);
@@ -605,7 +605,7 @@ int main(void)
         {
             get
             {
-                return SelectedItem != null && SelectedItem.ToString() == LanlaToResource.LaunchSheetTemplatePicker;
+                return SelectedItem != null && SelectedItem.ToString() == CyPrjMgmtResource.LaunchSheetTemplatePicker;
             }
         }
 
@@ -627,7 +627,7 @@ int main(void)
         private void ResetToDefaults()
         {
             Items.Clear();
-            Items.Add(LanlaToResource.LaunchSheetTemplatePicker);
+            Items.Add(CyPrjMgmtResource.LaunchSheetTemplatePicker);
         }
 
         /// <summary>
@@ -933,7 +933,7 @@ int main(void)
         /// </summary>
         /// <param name="actions"></param>
         /// <param name="currentWksp"></param>
-        public void SelectedTemplateChangedUpdate(IEnumerable<CyWkspAction> actions, LanlaToWrkspc currentWksp)
+        public void SelectedTemplateChangedUpdate(IEnumerable<CyWkspAction> actions, CyPrjMgmtWrkspc currentWksp)
         {
             CyVector<CyWkspAction> l_actions = new CyVector<CyWkspAction>(actions);
             if (currentWksp == null)

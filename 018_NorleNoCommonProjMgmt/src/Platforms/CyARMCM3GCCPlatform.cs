@@ -108,7 +108,7 @@ namespace NorleNo.Common.ProjMgmt.Platforms
         {
             get
             {
-                LanlaToSettings settings = CyApp.AquireSettings<LanlaToSettings>();
+                CyPrjMgmtSettings settings = CyApp.AquireSettings<CyPrjMgmtSettings>();
                 // Returns null when the setting is missing; CheckProjectValidity checks the same
                 // setting through CheckGenericPlatform.
                 return (string)settings[GenericPlatLocSetting];
@@ -169,7 +169,7 @@ namespace NorleNo.Common.ProjMgmt.Platforms
         /// </summary>
         /// <param name="file">The file to build.</param>
         /// <param name="spawner">The object to modify.</param>
-        protected override void AddFileCompileCmd(LanlaToFile file, CyBuildContext context, CyCmdSpawner spawner, CyPropertyPagesEnum tool, params CyPair<string,string>[] customDefines)
+        protected override void AddFileCompileCmd(CyPrjMgmtFile file, CyBuildContext context, CyCmdSpawner spawner, CyPropertyPagesEnum tool, params CyPair<string,string>[] customDefines)
         {
             List<string> args = new List<string>(GetCompileCmdArgs(file, context));
             List<string> toolArgs = new List<string>();
@@ -205,7 +205,7 @@ namespace NorleNo.Common.ProjMgmt.Platforms
             spawner.AddCommand(GetTool(context, tool), toolArgs);
         }
 
-        protected override void AddLinkCmds(LanlaToProject proj, CyBuildContext context, CyCmdSpawner spawner, string outNameSuffix, uint start, uint end, ICyEnumerable<string> files)
+        protected override void AddLinkCmds(CyPrjMgmtProject proj, CyBuildContext context, CyCmdSpawner spawner, string outNameSuffix, uint start, uint end, ICyEnumerable<string> files)
         {
             List<string> cmd = new List<string>();
 
@@ -222,7 +222,7 @@ namespace NorleNo.Common.ProjMgmt.Platforms
             CyToolChainSettings settings = GetSettings(context);
             CyCSGCCLinkSettings linkSettings = (CyCSGCCLinkSettings)settings.GetToolProperties("Linker");
 
-            LanlaToProjectPrivoNoExe exeSettings = proj as LanlaToProjectPrivoNoExe;
+            CyPrjMgmtProjectPrivoNoExe exeSettings = proj as CyPrjMgmtProjectPrivoNoExe;
             if (null != exeSettings)
             {
                 CyCompName bootName = new CyCompName(exeSettings.BootComponent);
@@ -284,7 +284,7 @@ namespace NorleNo.Common.ProjMgmt.Platforms
             yield break;
         }
 
-        protected override IEnumerable<string> GetLibGenArgs(LanlaToProject proj, CyBuildContext context, string suffix, IEnumerable<string> compiledFiles)
+        protected override IEnumerable<string> GetLibGenArgs(CyPrjMgmtProject proj, CyBuildContext context, string suffix, IEnumerable<string> compiledFiles)
         {
             List<string> sw = new List<string>();
 
@@ -337,7 +337,7 @@ namespace NorleNo.Common.ProjMgmt.Platforms
             return null;
         }
 
-        public override CyErr CheckProjectValidity(LanlaToProject proj)
+        public override CyErr CheckProjectValidity(CyPrjMgmtProject proj)
         {
             CyErr err = CyErr.Ok;
 
@@ -421,7 +421,7 @@ namespace NorleNo.Common.ProjMgmt.Platforms
         /// </summary>
         private static readonly Regex LINK_ERROR = new Regex("^(?<file>.:?[^:]+):(?<line>[0-9]+):(?<col>[0-9]*):? (?<msg>.+)", RegexOptions.Compiled);
 
-        protected override String LinkerErrorParser(String errorLine, LanlaToProject proj, CyBuildContext context, out List<CyDocLoc> locs)
+        protected override String LinkerErrorParser(String errorLine, CyPrjMgmtProject proj, CyBuildContext context, out List<CyDocLoc> locs)
         {
             //First, check for errors related to the linker script
             Match scriptError = SCRIPT_ERROR.Match(errorLine);
@@ -431,7 +431,7 @@ namespace NorleNo.Common.ProjMgmt.Platforms
                 string scriptPath = string.Empty;
                 // The script path is only known for executable projects; otherwise the notice
                 // points to an empty path.
-                LanlaToProjectPrivoNoExe appmanProj = proj as LanlaToProjectPrivoNoExe;
+                CyPrjMgmtProjectPrivoNoExe appmanProj = proj as CyPrjMgmtProjectPrivoNoExe;
                 if (null != appmanProj)
                 {
                     CyToolChainSettings settings = GetSettings(context);
@@ -451,12 +451,12 @@ namespace NorleNo.Common.ProjMgmt.Platforms
                 if (warn)
                 {
                     prj.BuildWarning(prjMgr.NoticeSet, proj, locs, msg);
-                    prjMgr.BuildMsgMgr.Write(string.Format(LanlaToResource.WarningMsg, msg), locs);
+                    prjMgr.BuildMsgMgr.Write(string.Format(CyPrjMgmtResource.WarningMsg, msg), locs);
                 }
                 else
                 {
                     prj.BuildError(prjMgr.NoticeSet, proj, locs, msg);
-                    prjMgr.BuildMsgMgr.Write(LanlaToResource.GenericErrorText + ": " + msg, locs);
+                    prjMgr.BuildMsgMgr.Write(CyPrjMgmtResource.GenericErrorText + ": " + msg, locs);
                 }
 
                 // Returning empty stops further parsing of this line; the notice has already been

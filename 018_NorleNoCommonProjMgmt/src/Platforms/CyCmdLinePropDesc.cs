@@ -56,17 +56,17 @@ namespace NorleNo.Common.ProjMgmt.Platforms
 
         protected override string ProtectedCategory
         {
-            get { return LanlaToResource.CmdLinePageName; }
+            get { return CyPrjMgmtResource.CmdLinePageName; }
         }
 
         protected override string ProtectedName
         {
-            get { return LanlaToResource.CustomFlags; }
+            get { return CyPrjMgmtResource.CustomFlags; }
         }
 
         protected override string ProtectedDesc
         {
-            get { return LanlaToResource.CmdLineDesc; }
+            get { return CyPrjMgmtResource.CmdLineDesc; }
         }
 
         protected override ICollection ProtectedValues

@@ -7,7 +7,6 @@ using System.IO;
 using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt.Common;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Fitter.Utils;
 
 namespace NorleNo.Common.ProjMgmt.Platforms
 {
@@ -104,17 +103,17 @@ namespace NorleNo.Common.ProjMgmt.Platforms
 
         protected override string ProtectedCategory
         {
-            get { return LanlaToResource.GeneralPageName; }
+            get { return CyPrjMgmtResource.GeneralPageName; }
         }
 
         protected override string ProtectedName
         {
-            get { return LanlaToResource.CustomizerAssemblyReferences; }
+            get { return CyPrjMgmtResource.CustomizerAssemblyReferences; }
         }
 
         protected override string ProtectedDesc
         {
-            get { return LanlaToResource.CustomizerAssemblyReferencesDescr; }
+            get { return CyPrjMgmtResource.CustomizerAssemblyReferencesDescr; }
         }
 
         protected override System.Collections.ICollection ProtectedValues
@@ -133,6 +132,6 @@ namespace NorleNo.Common.ProjMgmt.Platforms
         /// <summary>
         /// Browse filter offering .dll and .exe files.
         /// </summary>
-        private static readonly string assemblyFilter = CyBasic.CreateFilter(LanlaToResource.CustomizerAssemblyFileFilterText, new string[] { ".dll", ".exe" });
+        private static readonly string assemblyFilter = CyBasic.CreateFilter(CyPrjMgmtResource.CustomizerAssemblyFileFilterText, new string[] { ".dll", ".exe" });
     }
 }

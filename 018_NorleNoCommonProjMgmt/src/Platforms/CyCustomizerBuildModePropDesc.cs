@@ -28,29 +28,29 @@ namespace NorleNo.Common.ProjMgmt.Platforms
 
         protected override string ProtectedCategory
         {
-            get { return LanlaToResource.GeneralPageName; }
+            get { return CyPrjMgmtResource.GeneralPageName; }
         }
 
         protected override string ProtectedName
         {
-            get { return LanlaToResource.CustomizerBuildMode; }
+            get { return CyPrjMgmtResource.CustomizerBuildMode; }
         }
 
         protected override string ProtectedDesc
         {
-            get { return LanlaToResource.CustomizerBuildModeDescr; }
+            get { return CyPrjMgmtResource.CustomizerBuildModeDescr; }
         }
 
         protected override System.Collections.ICollection ProtectedValues
         {
             // The only allowed values are Debug and Release.
-            get { return new string[] { LanlaToResource.CustomizerBuildModeValue_Debug, LanlaToResource.CustomizerBuildModeValue_Release }; }
+            get { return new string[] { CyPrjMgmtResource.CustomizerBuildModeValue_Debug, CyPrjMgmtResource.CustomizerBuildModeValue_Release }; }
         }
 
         protected static object ProtectedDefault
         {
             // Release by default.
-            get { return LanlaToResource.CustomizerBuildModeValue_Release; }
+            get { return CyPrjMgmtResource.CustomizerBuildModeValue_Release; }
         }
     
         #endregion

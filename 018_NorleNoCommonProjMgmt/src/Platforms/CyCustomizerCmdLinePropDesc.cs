@@ -25,7 +25,7 @@ namespace NorleNo.Common.ProjMgmt.Platforms
 
         protected override string ProtectedName
         {
-            get { return LanlaToResource.CustomizerCmdLine; }
+            get { return CyPrjMgmtResource.CustomizerCmdLine; }
         }
 
         /// <summary>
@@ -33,12 +33,12 @@ namespace NorleNo.Common.ProjMgmt.Platforms
         /// </summary>
         protected static object Default
         {
-            get { return LanlaToResource.CustomizerCmdLineDefault; }
+            get { return CyPrjMgmtResource.CustomizerCmdLineDefault; }
         }
 
        protected override string ProtectedDesc
         {
-            get { return LanlaToResource.CustomizerCmdLineDescr; }
+            get { return CyPrjMgmtResource.CustomizerCmdLineDescr; }
         }
 
         /// <summary>
@@ -46,7 +46,7 @@ namespace NorleNo.Common.ProjMgmt.Platforms
         /// </summary>
         protected override string ProtectedCategory
         {
-            get { return LanlaToResource.GeneralPageName; } 
+            get { return CyPrjMgmtResource.GeneralPageName; } 
         }
       
         #endregion

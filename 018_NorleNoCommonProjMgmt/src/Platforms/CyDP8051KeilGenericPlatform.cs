@@ -7,7 +7,6 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Common.KeilSpawner;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Framework;
 

@@ -186,7 +186,7 @@ namespace NorleNo.Common.ProjMgmt.Platforms
             return m_oldPlatNameGuidDict.TryGetValue(name, out platGuid);
         }
 
-        internal bool IsValidBuildFile(Guid platform, LanlaToFile file)
+        internal bool IsValidBuildFile(Guid platform, CyPrjMgmtFile file)
         {
             CyPlatform plat;
             if (m_platforms.TryGetValue(platform, out plat))

@@ -21,7 +21,7 @@ namespace NorleNo.Common.ProjMgmt.Platforms
     {
         public override CyPropertyPagesEnum PropertyPageEnumVal { get { return CyPropertyPagesEnum.Asm; } }
         public override string InsensitiveName { get { return "Assembly"; } }
-        public override string LocalizedName { get { return LanlaToResource.AssemblyToolName; } }
+        public override string LocalizedName { get { return CyPrjMgmtResource.AssemblyToolName; } }
 
         public CyRVARMAsmSettings(IEnumerable<string> processorArgs)
         {
@@ -93,7 +93,7 @@ namespace NorleNo.Common.ProjMgmt.Platforms
             Add(cmd.InsensitiveName, cmd);
         }
 
-        public override IEnumerable<string> GetOptionArgs(LanlaToProject proj)
+        public override IEnumerable<string> GetOptionArgs(CyPrjMgmtProject proj)
         {
             // Option order: the current folder, then the generated include folder for PrivoNo
             // executable projects only, then the fixed defaults, processor arguments and finally
@@ -102,9 +102,9 @@ namespace NorleNo.Common.ProjMgmt.Platforms
             // The return value is not used here.
             proj.GetCurrentPlatform();
             options.Add("-i.");
-            if (proj is LanlaToProjectPrivoNoExe)
+            if (proj is CyPrjMgmtProjectPrivoNoExe)
             {
-                LanlaToProjectPrivoNoExe tmpProj = (LanlaToProjectPrivoNoExe)proj;
+                CyPrjMgmtProjectPrivoNoExe tmpProj = (CyPrjMgmtProjectPrivoNoExe)proj;
                 // The generated include path is escaped for make because these arguments go into
                 // make-driven builds; it is joined to "-i" with no space, unlike the user include
                 // folders.
@@ -149,9 +149,9 @@ namespace NorleNo.Common.ProjMgmt.Platforms
             return tmpList;
         }
 
-        protected override string ProtectedCategory { get { return LanlaToResource.GeneralPageName; } }
-        protected override string ProtectedName { get { return LanlaToResource.GenListFileName; } }
-        protected override string ProtectedDesc { get { return LanlaToResource.RVGenerateListFilesDesc; } }
+        protected override string ProtectedCategory { get { return CyPrjMgmtResource.GeneralPageName; } }
+        protected override string ProtectedName { get { return CyPrjMgmtResource.GenListFileName; } }
+        protected override string ProtectedDesc { get { return CyPrjMgmtResource.RVGenerateListFilesDesc; } }
         protected override System.Collections.ICollection ProtectedValues { get { return null; } }
 
         /// <summary>
@@ -184,9 +184,9 @@ namespace NorleNo.Common.ProjMgmt.Platforms
             return tmpList;
         }
 
-        protected override string ProtectedCategory { get { return LanlaToResource.GeneralPageName; } }
-        protected override string ProtectedName { get { return LanlaToResource.GenDebugInfoName; } }
-        protected override string ProtectedDesc { get { return LanlaToResource.GenDebugInfoDesc; } }
+        protected override string ProtectedCategory { get { return CyPrjMgmtResource.GeneralPageName; } }
+        protected override string ProtectedName { get { return CyPrjMgmtResource.GenDebugInfoName; } }
+        protected override string ProtectedDesc { get { return CyPrjMgmtResource.GenDebugInfoDesc; } }
         protected override System.Collections.ICollection ProtectedValues { get { return null; } }
 
         protected static object ProtectedDefault { get { return true; } }

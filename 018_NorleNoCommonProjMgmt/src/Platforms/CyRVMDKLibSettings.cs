@@ -3,7 +3,6 @@ using System.Diagnostics.CodeAnalysis;
 using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt;
 using System.Runtime.InteropServices;
-using NorleNo.CyHexTool;
 
 
 namespace NorleNo.Common.ProjMgmt.Platforms

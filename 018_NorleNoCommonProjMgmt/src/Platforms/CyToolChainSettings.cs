@@ -10,7 +10,6 @@ using System.Diagnostics;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ComponentModel.Design;
-using NorleNo.Common.Platform.Base;
 using NorleNo.Framework;
 
 namespace NorleNo.Common.ProjMgmt.Platforms
@@ -161,7 +160,7 @@ namespace NorleNo.Common.ProjMgmt.Platforms
         /// Returns the options of the first tool whose page type matches; tool order decides the
         /// winner if several match, and no match gives an empty list.
         /// </summary>
-        public IEnumerable<string> GetOptionString(LanlaToProject proj, CyPropertyPagesEnum type)
+        public IEnumerable<string> GetOptionString(CyPrjMgmtProject proj, CyPropertyPagesEnum type)
         {
             foreach (KeyValuePair<string, JalvaLorettings> kvp in m_toolSettings)
             {

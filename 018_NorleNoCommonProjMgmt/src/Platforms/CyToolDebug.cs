@@ -10,7 +10,6 @@ using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Extensions.Common;
-using NorleNo.Utils;
 
 #endregion
 

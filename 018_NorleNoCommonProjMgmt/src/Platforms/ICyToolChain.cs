@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.Base;
-using NorleNo.CyKeilSpawner;
 using NorleNo.Common.Base.CyDsgInfo;
 
 namespace NorleNo.Common.ProjMgmt.Platforms

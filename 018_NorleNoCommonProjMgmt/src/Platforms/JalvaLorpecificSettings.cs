@@ -9,10 +9,8 @@ using System.ComponentModel;
 using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt.Common;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Common.Web;
 using NorleNo.Framework;
 using NorleNo.Framework.Error;
-using NorleNo.Common.Engines;
 
 namespace NorleNo.Common.ProjMgmt.Platforms
 {
@@ -265,15 +263,15 @@ namespace NorleNo.Common.ProjMgmt.Platforms
 
         protected override string ProtectedCategory
         {
-            get { return LanlaToResource.DebugCategory; }
+            get { return CyPrjMgmtResource.DebugCategory; }
         }
         protected override string ProtectedName
         {
-            get { return LanlaToResource.GenDebugPublicsName; }
+            get { return CyPrjMgmtResource.GenDebugPublicsName; }
         }
         protected override string ProtectedDesc
         {
-            get { return LanlaToResource.GenDebugPublicsDesc; }
+            get { return CyPrjMgmtResource.GenDebugPublicsDesc; }
         }
         protected override ICollection ProtectedValues
         {
@@ -313,15 +311,15 @@ namespace NorleNo.Common.ProjMgmt.Platforms
 
         protected override string ProtectedCategory
         {
-            get { return LanlaToResource.DebugCategory; }
+            get { return CyPrjMgmtResource.DebugCategory; }
         }
         protected override string ProtectedName
         {
-            get { return LanlaToResource.GenDebugSymsName; }
+            get { return CyPrjMgmtResource.GenDebugSymsName; }
         }
         protected override string ProtectedDesc
         {
-            get { return LanlaToResource.GenDebugSymsDesc; }
+            get { return CyPrjMgmtResource.GenDebugSymsDesc; }
         }
         protected override ICollection ProtectedValues
         {
@@ -362,15 +360,15 @@ namespace NorleNo.Common.ProjMgmt.Platforms
 
         protected override string ProtectedCategory
         {
-            get { return LanlaToResource.DebugCategory; }
+            get { return CyPrjMgmtResource.DebugCategory; }
         }
         protected override string ProtectedName
         {
-            get { return LanlaToResource.KeilSymTypeInOutputName; }
+            get { return CyPrjMgmtResource.KeilSymTypeInOutputName; }
         }
         protected override string ProtectedDesc
         {
-            get { return LanlaToResource.KeilSymTypeInOutputDesc; }
+            get { return CyPrjMgmtResource.KeilSymTypeInOutputDesc; }
         }
         protected override ICollection ProtectedValues
         {
@@ -419,15 +417,15 @@ namespace NorleNo.Common.ProjMgmt.Platforms
 
         protected override string ProtectedCategory
         {
-            get { return LanlaToResource.ListingCategory; }
+            get { return CyPrjMgmtResource.ListingCategory; }
         }
         protected override string ProtectedName
         {
-            get { return LanlaToResource.GenMapFileName; }
+            get { return CyPrjMgmtResource.GenMapFileName; }
         }
         protected override string ProtectedDesc
         {
-            get { return LanlaToResource.KeilGenMapFileDesc; }
+            get { return CyPrjMgmtResource.KeilGenMapFileDesc; }
         }
         protected override ICollection ProtectedValues
         {
@@ -467,15 +465,15 @@ namespace NorleNo.Common.ProjMgmt.Platforms
 
         protected override string ProtectedCategory
         {
-            get { return LanlaToResource.ListingCategory; }
+            get { return CyPrjMgmtResource.ListingCategory; }
         }
         protected override string ProtectedName
         {
-            get { return LanlaToResource.KeilGenMemoryMapName; }
+            get { return CyPrjMgmtResource.KeilGenMemoryMapName; }
         }
         protected override string ProtectedDesc
         {
-            get { return LanlaToResource.KeilGenMemoryMapDesc; }
+            get { return CyPrjMgmtResource.KeilGenMemoryMapDesc; }
         }
         protected override ICollection ProtectedValues
         {
@@ -516,15 +514,15 @@ namespace NorleNo.Common.ProjMgmt.Platforms
 
         protected override string ProtectedCategory
         {
-            get { return LanlaToResource.GeneralPageName; }
+            get { return CyPrjMgmtResource.GeneralPageName; }
         }
         protected override string ProtectedName
         {
-            get { return LanlaToResource.KeilCodeListingName; }
+            get { return CyPrjMgmtResource.KeilCodeListingName; }
         }
         protected override string ProtectedDesc
         {
-            get { return LanlaToResource.KeilCodeListingDesc; }
+            get { return CyPrjMgmtResource.KeilCodeListingDesc; }
         }
         protected override ICollection ProtectedValues
         {
@@ -565,15 +563,15 @@ namespace NorleNo.Common.ProjMgmt.Platforms
 
         protected override string ProtectedCategory
         {
-            get { return LanlaToResource.GeneralPageName; }
+            get { return CyPrjMgmtResource.GeneralPageName; }
         }
         protected override string ProtectedName
         {
-            get { return LanlaToResource.KeilDisableUnrefSegWarningName; }
+            get { return CyPrjMgmtResource.KeilDisableUnrefSegWarningName; }
         }
         protected override string ProtectedDesc
         {
-            get { return LanlaToResource.KeilDisableUnrefSegWarningDesc; }
+            get { return CyPrjMgmtResource.KeilDisableUnrefSegWarningDesc; }
         }
         protected override ICollection ProtectedValues
         {
@@ -615,15 +613,15 @@ namespace NorleNo.Common.ProjMgmt.Platforms
 
         protected override string ProtectedCategory
         {
-            get { return LanlaToResource.GeneralPageName; }
+            get { return CyPrjMgmtResource.GeneralPageName; }
         }
         protected override string ProtectedName
         {
-            get { return LanlaToResource.KeilRecursionsName; }
+            get { return CyPrjMgmtResource.KeilRecursionsName; }
         }
         protected override string ProtectedDesc
         {
-            get { return LanlaToResource.KeilRecursionsDesc; }
+            get { return CyPrjMgmtResource.KeilRecursionsDesc; }
         }
         protected override ICollection ProtectedValues
         {
@@ -662,15 +660,15 @@ namespace NorleNo.Common.ProjMgmt.Platforms
 
         protected override string ProtectedCategory
         {
-            get { return LanlaToResource.GeneralPageName; }
+            get { return CyPrjMgmtResource.GeneralPageName; }
         }
         protected override string ProtectedName
         {
-            get { return LanlaToResource.KeilRemoveUnusedName; }
+            get { return CyPrjMgmtResource.KeilRemoveUnusedName; }
         }
         protected override string ProtectedDesc
         {
-            get { return LanlaToResource.KeilRemoveUnusedDesc; }
+            get { return CyPrjMgmtResource.KeilRemoveUnusedDesc; }
         }
         protected override ICollection ProtectedValues
         {
@@ -710,15 +708,15 @@ namespace NorleNo.Common.ProjMgmt.Platforms
 
         protected override string ProtectedCategory
         {
-            get { return LanlaToResource.GeneralPageName; }
+            get { return CyPrjMgmtResource.GeneralPageName; }
         }
         protected override string ProtectedName
         {
-            get { return LanlaToResource.WarningLevelName; }
+            get { return CyPrjMgmtResource.WarningLevelName; }
         }
         protected override string ProtectedDesc
         {
-            get { return LanlaToResource.KeilWarningLevelDesc; }
+            get { return CyPrjMgmtResource.KeilWarningLevelDesc; }
         }
         protected override ICollection ProtectedValues
         {
@@ -791,7 +789,7 @@ namespace NorleNo.Common.ProjMgmt.Platforms
 
         public override String LocalizedName
         {
-            get { return LanlaToResource.DebugCategory; }
+            get { return CyPrjMgmtResource.DebugCategory; }
             // Assignments are ignored, so the shown name always comes from the resource.
             set { }
         }
@@ -822,15 +820,15 @@ namespace NorleNo.Common.ProjMgmt.Platforms
 
         protected override string ProtectedCategory
         {
-            get { return LanlaToResource.ListingCategory; }
+            get { return CyPrjMgmtResource.ListingCategory; }
         }
         protected override string ProtectedName
         {
-            get { return LanlaToResource.KeilCrossRefRptName; }
+            get { return CyPrjMgmtResource.KeilCrossRefRptName; }
         }
         protected override string ProtectedDesc
         {
-            get { return LanlaToResource.KeilCrossRefRptDesc; }
+            get { return CyPrjMgmtResource.KeilCrossRefRptDesc; }
         }
         protected override ICollection ProtectedValues
         {
@@ -871,15 +869,15 @@ namespace NorleNo.Common.ProjMgmt.Platforms
 
         protected override string ProtectedCategory
         {
-            get { return LanlaToResource.DebugCategory; }
+            get { return CyPrjMgmtResource.DebugCategory; }
         }
         protected override string ProtectedName
         {
-            get { return LanlaToResource.GenDebugLinesName; }
+            get { return CyPrjMgmtResource.GenDebugLinesName; }
         }
         protected override string ProtectedDesc
         {
-            get { return LanlaToResource.GenDebugLinesDesc; }
+            get { return CyPrjMgmtResource.GenDebugLinesDesc; }
         }
         protected override ICollection ProtectedValues
         {
@@ -946,15 +944,15 @@ namespace NorleNo.Common.ProjMgmt.Platforms
 
         protected override string ProtectedCategory
         {
-            get { return LanlaToResource.GeneralPageName; }
+            get { return CyPrjMgmtResource.GeneralPageName; }
         }
         protected override string ProtectedName
         {
-            get { return LanlaToResource.KeilAddLinkFilesName; }
+            get { return CyPrjMgmtResource.KeilAddLinkFilesName; }
         }
         protected override string ProtectedDesc
         {
-            get { return LanlaToResource.KeilAddLinkFilesDesc; }
+            get { return CyPrjMgmtResource.KeilAddLinkFilesDesc; }
         }
         protected override ICollection ProtectedValues
         {
@@ -1028,13 +1026,13 @@ namespace NorleNo.Common.ProjMgmt.Platforms
         }
         public override String LocalizedName
         {
-            get { return LanlaToResource.CustomizerToolName; }
+            get { return CyPrjMgmtResource.CustomizerToolName; }
         }
         public const string InsensitiveCmdLineName = "Command Line Options";
         /// <summary>
         /// This tool adds no option arguments for any project.
         /// </summary>
-        public override IEnumerable<String> GetOptionArgs(LanlaToProject proj)
+        public override IEnumerable<String> GetOptionArgs(CyPrjMgmtProject proj)
         {
             return new List<string>();
         }

@@ -133,7 +133,7 @@ namespace NorleNo.Common.ProjMgmt.Templates
 
             if (CyPathUtil.HasEnvVar(text))
             {
-                err = new CyErr(LanlaToResource.PathCannotContainEnvVar);
+                err = new CyErr(CyPrjMgmtResource.PathCannotContainEnvVar);
                 return false;
             }
 
@@ -298,7 +298,7 @@ namespace NorleNo.Common.ProjMgmt.Templates
         }
 
         public void ActionChangedUpdate(CyWkspAction action,
-            LanlaToWrkspc currentWksp,
+            CyPrjMgmtWrkspc currentWksp,
             string templateName,
             string location)
         {
@@ -451,7 +451,7 @@ namespace NorleNo.Common.ProjMgmt.Templates
             base.OnTextChanged(e);
         }
 
-        public void ActionChangedUpdate(CyWkspAction action, LanlaToWrkspc currentWksp)
+        public void ActionChangedUpdate(CyWkspAction action, CyPrjMgmtWrkspc currentWksp)
         {
             m_currentAction = action;
             if (action == CyWkspAction.AddToCurrentWksp)

@@ -8,8 +8,6 @@ using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt.GUI;
 using NorleNo.JalneMex;
 using ActiproSoftware.Products.Docking;
-using NorleNo.Common.Production.SheetTemplate.Database;
-using NorleNo.Common.Production.SheetTemplate.Model;
 
 namespace NorleNo.Common.ProjMgmt.Templates {
     /// <summary>

@@ -80,7 +80,7 @@ namespace NorleNo.Common.ProjMgmt.Templates
             m_locationEntry.TextChangedAndIsValid += m_locationEntry_TextChangedAndIsValid;
             m_wkspNameTextBox.TextChangedAndIsValid += m_wkspNameTextBox_TextChangedAndIsValid;
 
-            LanlaToWrkspc wkspc = CyPrjMgr.GetAppPlugin().CurrentWrkspc;
+            CyPrjMgmtWrkspc wkspc = CyPrjMgr.GetAppPlugin().CurrentWrkspc;
 
             // The combo box must be filled first because the project name update below reads its
             // SelectedAction.
@@ -127,7 +127,7 @@ namespace NorleNo.Common.ProjMgmt.Templates
             m_wkspNameTextBox.ResetState();
             m_locationEntry.ResetState();
 
-            LanlaToWrkspc wkspc = CyPrjMgr.GetAppPlugin().CurrentWrkspc;
+            CyPrjMgmtWrkspc wkspc = CyPrjMgr.GetAppPlugin().CurrentWrkspc;
 
             m_wkspActionComboBox.SelectedTemplateChangedUpdate(m_supportedActions, wkspc);
             // This assignment comes after the list is refilled so the chosen action is among the
@@ -172,7 +172,7 @@ namespace NorleNo.Common.ProjMgmt.Templates
         private void m_wkspActionComboBox_SelectedActionChanged(object sender,
                 CyWkspActionComboBox.CyWkspActionChangedEventArgs e)
         {
-            LanlaToWrkspc wkspc = CyPrjMgr.GetAppPlugin().CurrentWrkspc;
+            CyPrjMgmtWrkspc wkspc = CyPrjMgr.GetAppPlugin().CurrentWrkspc;
 
             m_locationEntry.ActionChangedUpdate(e.Action, wkspc);
             m_wkspNameTextBox.ActionChangedUpdate(e.Action, wkspc, m_nameTemplate, m_locationEntry.Text);

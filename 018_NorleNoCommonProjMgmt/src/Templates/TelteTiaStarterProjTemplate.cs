@@ -27,10 +27,10 @@ namespace NorleNo.Common.ProjMgmt.Templates
 
         public TelteTiaStarterProjTemplate(CyExampleProject exProj, ICyDcDevice device, int sortOrder,
                     TelteTiaStarterProjControl control)
-            : base(LanlaToResource.StarterPrjIcon, exProj.ExamplePrjName,
+            : base(CyPrjMgmtResource.StarterPrjIcon, exProj.ExamplePrjName,
                 control.NameTemplate, exProj.ExPrjShortDescription,
-                string.Format(LanlaToResource.StarterTemplatesFormatString, device.HardwareDie),
-                control.PrjType, LanlaToResource.Design, control.SupportedActions, sortOrder, 
+                string.Format(CyPrjMgmtResource.StarterTemplatesFormatString, device.HardwareDie),
+                control.PrjType, CyPrjMgmtResource.Design, control.SupportedActions, sortOrder, 
                    CyAutoPmNewPrjTemplateVariety.StarterTemplate, device.HardwareDie)
         {
             m_exProj = exProj;
@@ -92,7 +92,7 @@ namespace NorleNo.Common.ProjMgmt.Templates
         {
             get
             {
-                string prjFileToDelete = (CyApp.AquireSettings<LanlaToSettings>().IncludeStarterDoc) ?
+                string prjFileToDelete = (CyApp.AquireSettings<CyPrjMgmtSettings>().IncludeStarterDoc) ?
                     null : m_exProj.ExPrjStartDoc;
                 return new CyExampleProjectPrjPath(m_exProj, prjFileToDelete);
             }

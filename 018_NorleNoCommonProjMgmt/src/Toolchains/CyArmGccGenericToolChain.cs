@@ -9,7 +9,6 @@ using System.Text.RegularExpressions;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Common.ProjMgmt.Queries;
 using ICSharpCode.SharpZipLib.Tar;
 
 namespace NorleNo.Common.ProjMgmt.Toolchains
@@ -591,7 +590,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
         }
 
 
-        protected override void AddFileCompileCmd(LanlaToFile file, CyBuildContext context, CyCmdSpawner spawner, params CyPair<string, string>[] customDefines)
+        protected override void AddFileCompileCmd(CyPrjMgmtFile file, CyBuildContext context, CyCmdSpawner spawner, params CyPair<string, string>[] customDefines)
         {
             var globalArgs = new List<string>(GetCompileCmdArgs(file, context));
 
@@ -630,11 +629,11 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
             spawner.AddCommand(GetToolExeName(tool), fileSpecificArgs);
         }
 
-        protected override void AddLinkCmds(LanlaToProject proj, CyBuildContext context, CyCmdSpawner spawner, string outNameSuffix, int linkFileIndex, ICyEnumerable<string> files)
+        protected override void AddLinkCmds(CyPrjMgmtProject proj, CyBuildContext context, CyCmdSpawner spawner, string outNameSuffix, int linkFileIndex, ICyEnumerable<string> files)
         {
             // linkFileIndex picks one suffix from GetOutFileSuffixes. It must be in range for the
             // list returned for this project.
-            var outFileSuffix = GetOutFileSuffixes(proj as LanlaToProjectPrivoNoExe)[linkFileIndex];
+            var outFileSuffix = GetOutFileSuffixes(proj as CyPrjMgmtProjectPrivoNoExe)[linkFileIndex];
             var linkerArgs = new List<string>();
 
             IEnumerable<string> args = GetLinkArgs(proj, context);
@@ -718,7 +717,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
         }
 
 
-        protected override IEnumerable<string> GetLibGenArgs(LanlaToProject proj,
+        protected override IEnumerable<string> GetLibGenArgs(CyPrjMgmtProject proj,
             CyBuildContext context,
             string suffix,
             IEnumerable<string> filesCompiled)
@@ -777,7 +776,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
         /// <param name="proj"></param>
         /// <param name="locs"></param>
         /// <returns>the line left for the caller to process, or an empty string if it was fully handled</returns>
-        protected override string LinkerErrorParser(string errorLine, LanlaToProjectPrivoNoExe proj, CyBuildContext context, out List<CyDocLoc> locs)
+        protected override string LinkerErrorParser(string errorLine, CyPrjMgmtProjectPrivoNoExe proj, CyBuildContext context, out List<CyDocLoc> locs)
         {
             // The order of the three patterns matters. An ld.exe warning line also fits
             // LINK_WARNING ("path: warning..."), so SCRIPT_ERROR has to be tried first. Otherwise
@@ -799,15 +798,15 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
                 var extApp = CyPrjMgr.GetAppPlugin();
                 if (warning)
                 {
-                    proj.BuildWarning(extApp.NoticeSet, LanlaToProject.GetProjectId(proj),
+                    NorleNo.Common.ProjMgmt.prj.BuildWarning(extApp.NoticeSet, CyPrjMgmtProject.GetProjectId(proj),
                                       proj, locs, msg);
-                    CyPrjMgr.BuildStsMsgWriter.Write(string.Format(LanlaToResource.WarningMsg, msg), proj, locs);
+                    CyPrjMgr.BuildStsMsgWriter.Write(string.Format(CyPrjMgmtResource.WarningMsg, msg), proj, locs);
                 }
                 else
                 {
-                    proj.BuildError(extApp.NoticeSet, LanlaToProject.GetProjectId(proj),
+                    NorleNo.Common.ProjMgmt.prj.BuildError(extApp.NoticeSet, CyPrjMgmtProject.GetProjectId(proj),
                                     proj, locs, msg);
-                    CyPrjMgr.BuildStsMsgWriter.Write(LanlaToResource.GenericErrorText + ": " + msg, proj, locs);
+                    CyPrjMgr.BuildStsMsgWriter.Write(CyPrjMgmtResource.GenericErrorText + ": " + msg, proj, locs);
                 }
                 // An empty string tells the caller the line is fully reported. Both the notice and
                 // the status message were written above.
@@ -855,7 +854,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
                     locs.Add(CyDocLoc.CreateFileEditorDocLoc(new CyFileLocation0(path, -1, -1)));
                 }
 
-                proj.BuildError(CyPrjMgr.GetAppPlugin().NoticeSet, LanlaToProject.GetProjectId(proj),
+                NorleNo.Common.ProjMgmt.prj.BuildError(CyPrjMgr.GetAppPlugin().NoticeSet, CyPrjMgmtProject.GetProjectId(proj),
                                 proj, locs, msg);
 
                 // Unlike the ld.exe case, the original line goes back to the caller for further
@@ -871,7 +870,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
                 // Warnings without a line go through the external doc-location handler rather than
                 // a file-editor location.
                 locs.Add(new CyDocLoc(path, string.Empty, string.Empty, string.Empty, CyDocLoc.EXTERNAL_DOCLOC_HANDLER_GUID));
-                proj.BuildWarning(CyPrjMgr.GetAppPlugin().NoticeSet, LanlaToProject.GetProjectId(proj),
+                NorleNo.Common.ProjMgmt.prj.BuildWarning(CyPrjMgr.GetAppPlugin().NoticeSet, CyPrjMgmtProject.GetProjectId(proj),
                                   proj, locs, msg);
 
                 return errorLine;
@@ -892,14 +891,14 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
         /// <param name="proj">The project that these files are for</param>
         /// <param name="context">The build context for this project (debug/release etc)</param>
         /// <param name="dir">The dir in which to generate these files.</param>
-        public override void GenerateCodeSharingExportLinkerFiles(LanlaToProject proj, CyBuildContext context, CyAbsPath dir)
+        public override void GenerateCodeSharingExportLinkerFiles(CyPrjMgmtProject proj, CyBuildContext context, CyAbsPath dir)
         {
             // The export include file is written straight into dir. An existing file is
             // overwritten, because the writer is opened with append set to false.
             CyAbsPath includeFilePath = dir.Append(LOADER_INCLUDE_NAME).Value;
 
             // first - get all of the export archives from this project and generate those lines, if present
-            LanlaToProjectPrivoNoExe exe = proj as LanlaToProjectPrivoNoExe;
+            CyPrjMgmtProjectPrivoNoExe exe = proj as CyPrjMgmtProjectPrivoNoExe;
             // Only exe projects can export archives. For other projects nothing is written here,
             // but the base hook still runs.
             if (exe != null)
@@ -919,7 +918,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
                                     var buildType = buildTypeToSymbol.Key;
                                     // Only symbols recorded for the build type that matches the
                                     // current context are written.
-                                    if (LanlaToProjectPrivoNoExe.StaticLibBuildTypeMatches(buildType, context))
+                                    if (CyPrjMgmtProjectPrivoNoExe.StaticLibBuildTypeMatches(buildType, context))
                                     {
                                         var guidTranslated = buildTypeToSymbol.Value;
                                         foreach (var symbol in guidTranslated)

@@ -1,7 +1,6 @@
 using System;
 using NorleNo.Common.Base;
 using NorleNo.Framework;
-using NorleNo.Common.ProjMgmt.Toolchains.Settings;
 
 namespace NorleNo.Common.ProjMgmt.Toolchains
 {

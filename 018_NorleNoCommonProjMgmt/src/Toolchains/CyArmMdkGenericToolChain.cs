@@ -7,9 +7,7 @@ using System.Text.RegularExpressions;
 using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Common.ProjMgmt.Device;
 using NorleNo.Common.ProjMgmt.IDE;
-using NorleNo.Common.ProjMgmt.BuildMsg;
 
 namespace NorleNo.Common.ProjMgmt.Toolchains {
     /// <summary>
@@ -190,10 +188,10 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
                 CyPrjMgr prjMgrPlugin = CyPrjMgr.GetAppPlugin();
 
                 if (isWarning) {
-                    prjMgrPlugin.BuildWarning(prjMgrPlugin.NoticeSet, CyPrjMgmtProject.GetProjectId(proj), proj, locs, msgText);
+                    NorleNo.Common.ProjMgmt.prj.BuildWarning(prjMgrPlugin.NoticeSet, CyPrjMgmtProject.GetProjectId(proj), proj, locs, msgText);
                     CyPrjMgr.BuildStsMsgWriter.Write(string.Format(CyPrjMgmtResource.WarningMsg, msgText), proj, locs);
                 } else {
-                    prjMgrPlugin.BuildError(prjMgrPlugin.NoticeSet, CyPrjMgmtProject.GetProjectId(proj), proj, locs, msgText);
+                    NorleNo.Common.ProjMgmt.prj.BuildError(prjMgrPlugin.NoticeSet, CyPrjMgmtProject.GetProjectId(proj), proj, locs, msgText);
                     CyPrjMgr.BuildStsMsgWriter.Write(CyPrjMgmtResource.GenericErrorText + ": " + msgText, proj, locs);
                 }
 
@@ -226,10 +224,10 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
                 // Unlike the librarian parser this uses a prefix test, so both "warning" and
                 // "warnings" count as warnings.
                 if (m.Groups[1].Value.StartsWith("warning", StringComparison.OrdinalIgnoreCase)) {
-                    prjMgrPlugin.BuildWarning(prjMgrPlugin.NoticeSet, CyPrjMgmtProject.GetProjectId(proj), proj, locs, msgText);
+                    NorleNo.Common.ProjMgmt.prj.BuildWarning(prjMgrPlugin.NoticeSet, CyPrjMgmtProject.GetProjectId(proj), proj, locs, msgText);
                     CyPrjMgr.BuildStsMsgWriter.Write(string.Format(CyPrjMgmtResource.WarningMsg, msgText), proj, locs);
                 } else {
-                    prjMgrPlugin.BuildError(prjMgrPlugin.NoticeSet, CyPrjMgmtProject.GetProjectId(proj), proj, locs, msgText);
+                    NorleNo.Common.ProjMgmt.prj.BuildError(prjMgrPlugin.NoticeSet, CyPrjMgmtProject.GetProjectId(proj), proj, locs, msgText);
                     CyPrjMgr.BuildStsMsgWriter.Write(CyPrjMgmtResource.GenericErrorText + ": " + msgText, proj, locs);
                 }
                 return string.Empty;

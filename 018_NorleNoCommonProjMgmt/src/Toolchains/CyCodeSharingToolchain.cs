@@ -44,9 +44,9 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
         /// a copy of the bootloader's include file; any other project gets an empty one so the
         /// include still resolves.
         /// </summary>
-        public virtual void GenerateCodeSharingImportLinkerFiles(LanlaToProject proj, CyBuildContext context, CyAbsPath dir)
+        public virtual void GenerateCodeSharingImportLinkerFiles(CyPrjMgmtProject proj, CyBuildContext context, CyAbsPath dir)
         {
-            LanlaToProjectPrivoNoExe exePrj = proj as LanlaToProjectPrivoNoExe;
+            CyPrjMgmtProjectPrivoNoExe exePrj = proj as CyPrjMgmtProjectPrivoNoExe;
             if(exePrj != null &&
                !String.IsNullOrEmpty(CodeShareLinkerIncludeFile))
             {
@@ -97,12 +97,12 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
         /// the second. Only entries whose library build type matches the current build context are
         /// written, and both files are rewritten from scratch each time.
         /// </summary>
-        public virtual void GenerateCodeSharingExportLinkerFiles(LanlaToProject proj, CyBuildContext context, CyAbsPath dir)
+        public virtual void GenerateCodeSharingExportLinkerFiles(CyPrjMgmtProject proj, CyBuildContext context, CyAbsPath dir)
         {
             CyAbsPath symListPath = dir.Append(LOADER_SYMLIST_NAME).Value;
             CyAbsPath renameSymPath = dir.Append(LOADER_RENAMESYM_NAME).Value;
 
-            LanlaToProjectPrivoNoExe exePrj = proj as LanlaToProjectPrivoNoExe;
+            CyPrjMgmtProjectPrivoNoExe exePrj = proj as CyPrjMgmtProjectPrivoNoExe;
             if(exePrj != null)
             {
                 List<CyCodeSharingArchive> codeShareArchives = exePrj.GetExportedCodeShareArchives();
@@ -122,7 +122,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
                                 foreach (KeyValuePair<CyBuildType,ISet<string>> kvp in codeShareData.Symbols)
                                 {
                                     CyBuildType libBuildType = kvp.Key;
-                                    if(LanlaToProjectPrivoNoExe.StaticLibBuildTypeMatches(libBuildType, context))
+                                    if(CyPrjMgmtProjectPrivoNoExe.StaticLibBuildTypeMatches(libBuildType, context))
                                     {
                                         ISet<string> syms = kvp.Value;
                                         foreach (string sym in syms)
@@ -145,7 +145,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
                                 foreach (KeyValuePair<CyBuildType, IDictionary<string, string>> kvp in codeShareData.RenamedSymbols)
                                 {
                                     CyBuildType archiveType = kvp.Key;
-                                    if(LanlaToProjectPrivoNoExe.StaticLibBuildTypeMatches(archiveType, context))
+                                    if(CyPrjMgmtProjectPrivoNoExe.StaticLibBuildTypeMatches(archiveType, context))
                                     {
                                         IDictionary<string, string> renamedSymbols = kvp.Value;
                                         foreach (KeyValuePair<string, string> renameSymKvp in renamedSymbols)
@@ -165,7 +165,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
         /// <summary>
         /// By default there are no extra libraries to link; toolchains override this.
         /// </summary>
-        public virtual IEnumerable<string> GetCodeSharingLinkLibs(LanlaToProject proj, CyBuildContext context)
+        public virtual IEnumerable<string> GetCodeSharingLinkLibs(CyPrjMgmtProject proj, CyBuildContext context)
         {
             yield break;
         }
@@ -209,14 +209,14 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
         /// a linker file the importing project needs is missing beside the bootloader, or the
         /// include file path cannot be built. Only if none applies does the base validation run.
         /// </summary>
-        protected override bool ValidateSettings(LanlaToProjectPrivoNoExe exePrj, CyToolChainSettings settings)
+        protected override bool ValidateSettings(CyPrjMgmtProjectPrivoNoExe exePrj, CyToolChainSettings settings)
         {
             // GCC and others requrie that we don't use and LTO to export any code.
             if (exePrj.IsExportingCode())
             {
                 string ltoSetting = settings.LinkSettings.GetValue("Link Time Optimization");
                 // Only the exact true value blocks the build; other values fall through.
-                if (ltoSetting == LanlaToResource.BooleanValueTrue)
+                if (ltoSetting == CyPrjMgmtResource.BooleanValueTrue)
                 {
                     prj.UnsafeCodeSharingToolchainSetting(CyApp.Current.MessageManager, CyApp.Current.ExecutableName, "Link Time Optimization", ltoSetting);
                     return false;
@@ -260,12 +260,12 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
             return base.ValidateSettings(exePrj, settings);
         }
 
-        protected CyRsltOrErr<CyAbsPath> GetCodeShareLinkerArgumentFilePath(LanlaToProjectPrivoNoExe exePrj)
+        protected CyRsltOrErr<CyAbsPath> GetCodeShareLinkerArgumentFilePath(CyPrjMgmtProjectPrivoNoExe exePrj)
         {
             return GetCodeShareLinkerFilePath(exePrj, CodeShareLinkerArgumentFile);
         }
 
-        protected CyRsltOrErr<CyAbsPath> GetCodeShareLinkerIncludeFilePath(LanlaToProjectPrivoNoExe exePrj)
+        protected CyRsltOrErr<CyAbsPath> GetCodeShareLinkerIncludeFilePath(CyPrjMgmtProjectPrivoNoExe exePrj)
         {
             return GetCodeShareLinkerFilePath(exePrj, CodeShareLinkerIncludeFile);
         }
@@ -274,7 +274,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
         /// The file is looked up in the folder of the bootloader ELF, and a relative ELF path is
         /// taken from the project's virtual directory. The first error along the chain is returned.
         /// </summary>
-        protected CyRsltOrErr<CyAbsPath> GetCodeShareLinkerFilePath(LanlaToProjectPrivoNoExe exePrj, string fileName)
+        protected CyRsltOrErr<CyAbsPath> GetCodeShareLinkerFilePath(CyPrjMgmtProjectPrivoNoExe exePrj, string fileName)
         {
             CyBootloadableBuildData bootloadableData;
             CyErr err = exePrj.GetBootloadableData(out bootloadableData);

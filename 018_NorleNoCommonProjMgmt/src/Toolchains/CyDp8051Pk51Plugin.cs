@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.CodeDom.Compiler;
 using ICSharpCode.SharpZipLib.Zip;
 using NorleNo.Common.Base;
-using NorleNo.Common.Serialization.Support;
 
 namespace NorleNo.Common.ProjMgmt.Toolchains
 {

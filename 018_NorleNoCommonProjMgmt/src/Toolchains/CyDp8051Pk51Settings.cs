@@ -2,7 +2,6 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
     using ProjMgmt;
     using Common;
     using Base;
-    using Description;
     using Model;
 
     using System.Collections.Generic;
@@ -89,8 +88,8 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
             // Maps stored "True" and "False" values to the localized display keys used by every
             // on/off list in this tool.
             Dictionary<string, string> c_onOffId = new Dictionary<string, string> {
-                {"True", LanlaToResource.BooleanValueTrue},
-                {"False", LanlaToResource.BooleanValueFalse}
+                {"True", CyPrjMgmtResource.BooleanValueTrue},
+                {"False", CyPrjMgmtResource.BooleanValueFalse}
             };
 
 
@@ -98,35 +97,35 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
 
             //header file paths
             CyToolChainSetting s = new CyToolChainSetting("Additional Include Directories", CyToolChainSetting.Group.GENERAL,
-                                                        LanlaToResource.AddIncDirsName, LanlaToResource.AddIncDirsDesc,
+                                                        CyPrjMgmtResource.AddIncDirsName, CyPrjMgmtResource.AddIncDirsDesc,
                                                         string.Empty, CyToolChainEditStyle.PATH_LIST,
                                                         (p, v) => FormatIncludeDirs(p, context, v));
             settings.Add(s);
 
             //Insert debug info into object file (DB or nothing)
             q = new Dictionary<string, string> {
-                {LanlaToResource.BooleanValueTrue, "DB"},
-                {LanlaToResource.BooleanValueFalse, ""}
+                {CyPrjMgmtResource.BooleanValueTrue, "DB"},
+                {CyPrjMgmtResource.BooleanValueFalse, ""}
             };
             settings.Add(new CyToolChainSettingComboList(ID_AsmGenDebug, CyToolChainSetting.Group.GENERAL,
-                                                        LanlaToResource.GenDebugInfoName, LanlaToResource.KeilGenDebugInfoDesc,
-                                                        q, LanlaToResource.BooleanValueTrue,
+                                                        CyPrjMgmtResource.GenDebugInfoName, CyPrjMgmtResource.KeilGenDebugInfoDesc,
+                                                        q, CyPrjMgmtResource.BooleanValueTrue,
                                                         CyToolChainSettings.FormatNoFormat, c_onOffId));
             
             //Select kind of macro expansion to use on the assembly listing (MACRO or NOMACRO)
             q = new Dictionary<string, string> {
-                {LanlaToResource.BooleanValueTrue, "MACRO"},
-                {LanlaToResource.BooleanValueFalse, "NOMACRO"}
+                {CyPrjMgmtResource.BooleanValueTrue, "MACRO"},
+                {CyPrjMgmtResource.BooleanValueFalse, "NOMACRO"}
             };
             settings.Add(new CyToolChainSettingComboList(ID_AsmMacroExpansion, CyToolChainSetting.Group.GENERAL,
-                                                        LanlaToResource.KeilAsmMacroExpansionName, LanlaToResource.KeilAsmMacroExpansionDesc,
-                                                        q, LanlaToResource.BooleanValueTrue,
+                                                        CyPrjMgmtResource.KeilAsmMacroExpansionName, CyPrjMgmtResource.KeilAsmMacroExpansionDesc,
+                                                        q, CyPrjMgmtResource.BooleanValueTrue,
                                                         CyToolChainSettings.FormatNoFormat, c_onOffId));
             
             //-defines
             string defaultDefine = context.Configuration == "Debug" ? "DEBUG" : "NDEBUG";
             s = new CyToolChainSetting("Preprocessor Definitions", CyToolChainSetting.Group.GENERAL,
-                                        LanlaToResource.PreprocessorDefsName, LanlaToResource.KeilPreProcDefsDesc,
+                                        CyPrjMgmtResource.PreprocessorDefsName, CyPrjMgmtResource.KeilPreProcDefsDesc,
                                         defaultDefine, CyToolChainEditStyle.LIST, (proj, v) => FormatPreprocessorDefines(proj, v));
             settings.Add(s);
 
@@ -136,37 +135,37 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
 
             //conditional list (nothing or NOCO)
             q = new Dictionary<string, string> {
-                {LanlaToResource.BooleanValueTrue, string.Empty},
-                {LanlaToResource.BooleanValueFalse, "NOCO"}
+                {CyPrjMgmtResource.BooleanValueTrue, string.Empty},
+                {CyPrjMgmtResource.BooleanValueFalse, "NOCO"}
             };
             // The NOCO mapping is the reverse of most lists: the "true" choice emits nothing and
             // "false" emits NOCO. It is off by default.
             settings.Add(new CyToolChainSettingComboList(ID_AsmConditionalList, CyToolChainSetting.Group.LISTING,
-                                                        LanlaToResource.KeilAsmConditionalListName,
-                                                        LanlaToResource.KeilAsmConditionalListDesc,
-                                                        q, LanlaToResource.BooleanValueFalse,
+                                                        CyPrjMgmtResource.KeilAsmConditionalListName,
+                                                        CyPrjMgmtResource.KeilAsmConditionalListDesc,
+                                                        q, CyPrjMgmtResource.BooleanValueFalse,
                                                         CyToolChainSettings.FormatNoFormat, c_onOffId));
             
             //PR or NOPR
             q = new Dictionary<string, string> {
-                {LanlaToResource.BooleanValueTrue, string.Empty},
-                {LanlaToResource.BooleanValueFalse, "NOPR"}
+                {CyPrjMgmtResource.BooleanValueTrue, string.Empty},
+                {CyPrjMgmtResource.BooleanValueFalse, "NOPR"}
             };
             // The "true" choice maps to an empty string, which FormatListFile turns into a PR
             // path; the "false" choice emits NOPR.
             settings.Add(new CyToolChainSettingComboList(ID_GenerateListingFiles, CyToolChainSetting.Group.LISTING,
-                                                        LanlaToResource.GenListFileName, LanlaToResource.KeilGenListFileDesc,
-                                                        q, LanlaToResource.BooleanValueTrue,
+                                                        CyPrjMgmtResource.GenListFileName, CyPrjMgmtResource.KeilGenListFileDesc,
+                                                        q, CyPrjMgmtResource.BooleanValueTrue,
                                                         (proj, value) => FormatListFile(proj, value), c_onOffId));
             
             //list macro definitions/usage on list file (GE or nothing)
             q = new Dictionary<string, string> {
-                {LanlaToResource.BooleanValueTrue, "GE"},
-                {LanlaToResource.BooleanValueFalse, string.Empty}
+                {CyPrjMgmtResource.BooleanValueTrue, "GE"},
+                {CyPrjMgmtResource.BooleanValueFalse, string.Empty}
             };
             settings.Add(new CyToolChainSettingComboList(ID_AsmMacroList, CyToolChainSetting.Group.LISTING,
-                                                        LanlaToResource.KeilAsmMacroListName, LanlaToResource.KeilAsmMacroListDesc,
-                                                        q, LanlaToResource.BooleanValueFalse,
+                                                        CyPrjMgmtResource.KeilAsmMacroListName, CyPrjMgmtResource.KeilAsmMacroListDesc,
+                                                        q, CyPrjMgmtResource.BooleanValueFalse,
                                                         CyToolChainSettings.FormatNoFormat, c_onOffId));
 
             #endregion
@@ -174,7 +173,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
             #region COMMAND LINE
 
             settings.Add(new CyToolChainSetting(CyToolChainSettings.GROUP_CMD_LINE, CyToolChainSetting.Group.COMMAND_LINE,
-                                                LanlaToResource.CustomFlags, string.Format(LanlaToResource.CmdLineDesc, LanlaToResource.AssemblyToolName),
+                                                CyPrjMgmtResource.CustomFlags, string.Format(CyPrjMgmtResource.CmdLineDesc, CyPrjMgmtResource.AssemblyToolName),
                                                 string.Empty, CyToolChainEditStyle.TEXT,
                                                 CyToolChainSettings.FormatCmdArguments));
 
@@ -182,7 +181,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
 
             // The listing setting ID lets this tool produce a per-file listing; "CASE" and "EP"
             // are always passed alongside the configurable options.
-            return new JalvaLorettingsListFileGen(CyPropertyPagesEnums.Asm, LanlaToResource.AssemblyToolName, settings,
+            return new JalvaLorettingsListFileGen(CyPropertyPagesEnums.Asm, CyPrjMgmtResource.AssemblyToolName, settings,
                                                  "build/Assembler_Properties.htm", CyDp8051Pk51Settings.ID_GenerateListingFiles,
                                                  new string[] { "CASE", "EP" });
         }
@@ -197,29 +196,29 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
             List<CyToolChainSetting> settings = new List<CyToolChainSetting>();
 
             Dictionary<string, string> c_onOffId = new Dictionary<string, string> {
-                {"True", LanlaToResource.BooleanValueTrue},
-                {"False", LanlaToResource.BooleanValueFalse}
+                {"True", CyPrjMgmtResource.BooleanValueTrue},
+                {"False", CyPrjMgmtResource.BooleanValueFalse}
             };
 
             #region CODE GENERATION SETTINGS
 
             //output asm during compile (SRC or nothing)
             q = new Dictionary<string, string> {
-                {LanlaToResource.BooleanValueTrue, "SRC"},
-                {LanlaToResource.BooleanValueFalse, string.Empty}
+                {CyPrjMgmtResource.BooleanValueTrue, "SRC"},
+                {CyPrjMgmtResource.BooleanValueFalse, string.Empty}
             };
             settings.Add(new CyToolChainSettingComboList(ID_InlineAsmPromote, CyToolChainSetting.Group.CODE_GEN,
-                                                        LanlaToResource.KeilInlineAsmName, LanlaToResource.KeilInlineAsmDesc,
-                                                        q, LanlaToResource.BooleanValueFalse, CyToolChainSettings.FormatNoFormat, c_onOffId));
+                                                        CyPrjMgmtResource.KeilInlineAsmName, CyPrjMgmtResource.KeilInlineAsmDesc,
+                                                        q, CyPrjMgmtResource.BooleanValueFalse, CyToolChainSettings.FormatNoFormat, c_onOffId));
             
             //nothing or NOIP
             q = new Dictionary<string, string> {
-                {LanlaToResource.BooleanValueTrue, string.Empty},
-                {LanlaToResource.BooleanValueFalse, "NOIP"}
+                {CyPrjMgmtResource.BooleanValueTrue, string.Empty},
+                {CyPrjMgmtResource.BooleanValueFalse, "NOIP"}
             };
             settings.Add(new CyToolChainSettingComboList(ID_IntPromote, CyToolChainSetting.Group.CODE_GEN,
-                                                        LanlaToResource.KeilIntPromoteName, LanlaToResource.KeilIntPromoteDesc,
-                                                        q, LanlaToResource.BooleanValueFalse, CyToolChainSettings.FormatNoFormat, c_onOffId));
+                                                        CyPrjMgmtResource.KeilIntPromoteName, CyPrjMgmtResource.KeilIntPromoteDesc,
+                                                        q, CyPrjMgmtResource.BooleanValueFalse, CyToolChainSettings.FormatNoFormat, c_onOffId));
 
             #endregion
 
@@ -227,19 +226,19 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
 
             //header file paths
             CyToolChainSetting s = new CyToolChainSetting("Additional Include Directories", CyToolChainSetting.Group.GENERAL,
-                                                        LanlaToResource.AddIncDirsName, LanlaToResource.AddIncDirsDesc,
+                                                        CyPrjMgmtResource.AddIncDirsName, CyPrjMgmtResource.AddIncDirsDesc,
                                                         string.Empty, CyToolChainEditStyle.PATH_LIST,
                                                         (p, v) => FormatIncludeDirs(p, context, v));
             settings.Add(s);
 
             //BR (browse information)
             q = new Dictionary<string, string> {
-                {LanlaToResource.BooleanValueTrue, "BR"},
-                {LanlaToResource.BooleanValueFalse, string.Empty}
+                {CyPrjMgmtResource.BooleanValueTrue, "BR"},
+                {CyPrjMgmtResource.BooleanValueFalse, string.Empty}
             };
             settings.Add(new CyToolChainSettingComboList(ID_BrowseInfo, CyToolChainSetting.Group.GENERAL,
-                                                        LanlaToResource.BrowseInformationName, LanlaToResource.BrowseInformationDesc,
-                                                        q, LanlaToResource.BooleanValueFalse, CyToolChainSettings.FormatNoFormat, c_onOffId));
+                                                        CyPrjMgmtResource.BrowseInformationName, CyPrjMgmtResource.BrowseInformationDesc,
+                                                        q, CyPrjMgmtResource.BooleanValueFalse, CyToolChainSettings.FormatNoFormat, c_onOffId));
 
             //floatfuzzy
             q = new Dictionary<string, string> {
@@ -248,25 +247,25 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
             // The same dictionary serves as both the display map and the stored-value map, because
             // each key and its value are the same digit. The default is "3".
             settings.Add(new CyToolChainSettingComboList(ID_FloatFuzzy, CyToolChainSetting.Group.GENERAL,
-                                                        LanlaToResource.KeilFloatFuzzyName, LanlaToResource.KeilFloatFuzzyDesc,
+                                                        CyPrjMgmtResource.KeilFloatFuzzyName, CyPrjMgmtResource.KeilFloatFuzzyDesc,
                                                         q, "3", (proj, v) => FormatFuzzyFloat(proj, v), q));
 
             //DB
             q = new Dictionary<string, string> {
-                {LanlaToResource.BooleanValueTrue, "DB"}, 
-                {LanlaToResource.BooleanValueFalse, string.Empty}
+                {CyPrjMgmtResource.BooleanValueTrue, "DB"}, 
+                {CyPrjMgmtResource.BooleanValueFalse, string.Empty}
             };
             settings.Add(new CyToolChainSettingComboList(ID_GenDbgInfo, CyToolChainSetting.Group.GENERAL,
-                                                        LanlaToResource.GenDebugInfoName, LanlaToResource.KeilGenDebugInfoDesc,
-                                                        q, LanlaToResource.BooleanValueTrue,
+                                                        CyPrjMgmtResource.GenDebugInfoName, CyPrjMgmtResource.KeilGenDebugInfoDesc,
+                                                        q, CyPrjMgmtResource.BooleanValueTrue,
                                                         CyToolChainSettings.FormatNoFormat, c_onOffId));
 
             //-defines
             string defaultDefine = context.Configuration == "Debug" ? "DEBUG" : "NDEBUG";
             s = new CyToolChainSetting("Preprocessor Definitions",
                                         CyToolChainSetting.Group.GENERAL, 
-                                        LanlaToResource.PreprocessorDefsName,
-                                        LanlaToResource.KeilPreProcDefsDesc,
+                                        CyPrjMgmtResource.PreprocessorDefsName,
+                                        CyPrjMgmtResource.KeilPreProcDefsDesc,
                                         defaultDefine, CyToolChainEditStyle.LIST, (proj, v) => FormatPreprocessorDefines(proj, v));
             settings.Add(s);
 
@@ -279,7 +278,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
                 {"0", "0"}, {"1", "1"}, {"2", "2"}
             };
             settings.Add(new CyToolChainSettingComboList(ID_WarnLevel, CyToolChainSetting.Group.GENERAL,
-                                                        LanlaToResource.WarningLevelName, LanlaToResource.KeilWarningLevelDesc,
+                                                        CyPrjMgmtResource.WarningLevelName, CyPrjMgmtResource.KeilWarningLevelDesc,
                                                         q, "2", CyToolChainSettings.FormatNoFormat, actualValues));
 
             #endregion
@@ -288,32 +287,32 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
 
             //PR or NOPR
             q = new Dictionary<string, string> {
-                {LanlaToResource.BooleanValueTrue, string.Empty},
-                {LanlaToResource.BooleanValueFalse, "NOPR"}
+                {CyPrjMgmtResource.BooleanValueTrue, string.Empty},
+                {CyPrjMgmtResource.BooleanValueFalse, "NOPR"}
             };
             settings.Add(new CyToolChainSettingComboList(ID_GenerateListingFiles, CyToolChainSetting.Group.LISTING,
-                                                        LanlaToResource.GenListFileName, LanlaToResource.KeilGenListFileDesc,
-                                                        q, LanlaToResource.BooleanValueTrue,
+                                                        CyPrjMgmtResource.GenListFileName, CyPrjMgmtResource.KeilGenListFileDesc,
+                                                        q, CyPrjMgmtResource.BooleanValueTrue,
                                                         (proj, value) => FormatListFile(proj, value), c_onOffId));
             
             //CD or nothing
             q = new Dictionary<string, string> {
-                {LanlaToResource.BooleanValueTrue, "CD"},
-                {LanlaToResource.BooleanValueFalse, string.Empty}
+                {CyPrjMgmtResource.BooleanValueTrue, "CD"},
+                {CyPrjMgmtResource.BooleanValueFalse, string.Empty}
             };
             settings.Add(new CyToolChainSettingComboList(ID_AsmCodeList, CyToolChainSetting.Group.LISTING,
-                                                        LanlaToResource.AsmCodeListingName, LanlaToResource.AsmCodeListingDesc,
-                                                        q, LanlaToResource.BooleanValueTrue,
+                                                        CyPrjMgmtResource.AsmCodeListingName, CyPrjMgmtResource.AsmCodeListingDesc,
+                                                        q, CyPrjMgmtResource.BooleanValueTrue,
                                                         CyToolChainSettings.FormatNoFormat, c_onOffId));
                   
             //LC
             q = new Dictionary<string, string> {
-                {LanlaToResource.BooleanValueTrue, "LC"},
-                {LanlaToResource.BooleanValueFalse, string.Empty}
+                {CyPrjMgmtResource.BooleanValueTrue, "LC"},
+                {CyPrjMgmtResource.BooleanValueFalse, string.Empty}
             };
             settings.Add(new CyToolChainSettingComboList(ID_ListInclude, CyToolChainSetting.Group.LISTING,
-                                                        LanlaToResource.KeilListIncName, LanlaToResource.KeilListIncDesc,
-                                                        q, LanlaToResource.BooleanValueFalse,
+                                                        CyPrjMgmtResource.KeilListIncName, CyPrjMgmtResource.KeilListIncDesc,
+                                                        q, CyPrjMgmtResource.BooleanValueFalse,
                                                         CyToolChainSettings.FormatNoFormat, c_onOffId));
 
             #endregion
@@ -337,36 +336,36 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
             // Debug builds default to level 2 and every other configuration defaults to level 8.
             string defaultOptLevel = (context.Configuration == "Debug") ? "2" : "8";
             settings.Add(new CyToolChainSettingComboList(ID_OptLevel, CyToolChainSetting.Group.OPTIMIZATION,
-                                                        LanlaToResource.KeilOptLevelName, LanlaToResource.KeilOptLevelDesc,
+                                                        CyPrjMgmtResource.KeilOptLevelName, CyPrjMgmtResource.KeilOptLevelDesc,
                                                         q, defaultOptLevel, CyToolChainSettings.FormatNoFormat, actualValues));
 
             //keil optimization emphasis
             q = new Dictionary<string, string> {
-                {LanlaToResource.OptimizationLevelNone, ")"},
-                {LanlaToResource.OptimizationLevelSize, ",Size)"},
-                {LanlaToResource.OptimizationLevelSpeed, ",Speed)"}
+                {CyPrjMgmtResource.OptimizationLevelNone, ")"},
+                {CyPrjMgmtResource.OptimizationLevelSize, ",Size)"},
+                {CyPrjMgmtResource.OptimizationLevelSpeed, ",Speed)"}
             };
             // The stored keys are fixed English strings, so saved projects stay valid when the
             // displayed strings are localized.
             Dictionary<string, string> actualVals = new Dictionary<string, string>()
-                { {"None", LanlaToResource.OptimizationLevelNone}, 
-                  {"Size", LanlaToResource.OptimizationLevelSize}, 
-                  {"Speed", LanlaToResource.OptimizationLevelSpeed}  
+                { {"None", CyPrjMgmtResource.OptimizationLevelNone}, 
+                  {"Size", CyPrjMgmtResource.OptimizationLevelSize}, 
+                  {"Speed", CyPrjMgmtResource.OptimizationLevelSpeed}  
                 };
             CyToolChainSettingComboList comp = new CyToolChainSettingComboList(ID_OptEmphasis, CyToolChainSetting.Group.OPTIMIZATION,
-                                                        LanlaToResource.KeilOptEmphasisName, LanlaToResource.KeilOptEmphasisDesc,
-                                                        q, LanlaToResource.OptimizationLevelSize,
+                                                        CyPrjMgmtResource.KeilOptEmphasisName, CyPrjMgmtResource.KeilOptEmphasisDesc,
+                                                        q, CyPrjMgmtResource.OptimizationLevelSize,
                                                         CyToolChainSettings.FormatNoFormat, actualVals);
             settings.Add(comp);
 
             //keil optimizer of existing object file - OA or nothing
             q = new Dictionary<string, string> {
-                {LanlaToResource.BooleanValueTrue, "OA"},
-                {LanlaToResource.BooleanValueFalse, string.Empty}
+                {CyPrjMgmtResource.BooleanValueTrue, "OA"},
+                {CyPrjMgmtResource.BooleanValueFalse, string.Empty}
             };
             settings.Add(new CyToolChainSettingComboList(ID_ObjAdv, CyToolChainSetting.Group.OPTIMIZATION,
-                                                        LanlaToResource.KeilObjectAdvName, LanlaToResource.KeilObjectAdvDesc,
-                                                        q, LanlaToResource.BooleanValueFalse,
+                                                        CyPrjMgmtResource.KeilObjectAdvName, CyPrjMgmtResource.KeilObjectAdvDesc,
+                                                        q, CyPrjMgmtResource.BooleanValueFalse,
                                                         CyToolChainSettings.FormatNoFormat, c_onOffId));
 
             #endregion
@@ -375,7 +374,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
 
             //custom flags
             settings.Add(new CyToolChainSetting(CyToolChainSettings.GROUP_CMD_LINE, CyToolChainSetting.Group.COMMAND_LINE,
-                                                LanlaToResource.CustomFlags, string.Format(LanlaToResource.CmdLineDesc, LanlaToResource.C_Cpp_CompilerToolName),
+                                                CyPrjMgmtResource.CustomFlags, string.Format(CyPrjMgmtResource.CmdLineDesc, CyPrjMgmtResource.C_Cpp_CompilerToolName),
                                                 string.Empty, CyToolChainEditStyle.TEXT,
                                                 CyToolChainSettings.FormatCmdArguments));
 
@@ -383,7 +382,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
 
             // "NOIV", "LARGE", "MODDP2", "OMF2" and "VB(1)" are always passed and cannot be
             // changed from these settings.
-            return new JalvaLorettingsListFileGen(CyPropertyPagesEnums.Compile, LanlaToResource.C_Cpp_CompilerToolName, settings,
+            return new JalvaLorettingsListFileGen(CyPropertyPagesEnums.Compile, CyPrjMgmtResource.C_Cpp_CompilerToolName, settings,
                                                  "build/Compiler_Properties.htm", CyDp8051Pk51Settings.ID_GenerateListingFiles,
                                                  new string[] { "NOIV", "LARGE", "MODDP2", "OMF2", "VB(1)" });
         }
@@ -395,7 +394,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
         private static JalvaLorettings CreateLibrarySettings()
         {
             // The library tool exposes no configurable settings, only its page and its help link.
-            return new JalvaLorettings(CyPropertyPagesEnums.LibGen, LanlaToResource.LibraryGenToolName,
+            return new JalvaLorettings(CyPropertyPagesEnums.LibGen, CyPrjMgmtResource.LibraryGenToolName,
                                       new List<CyToolChainSetting>(), "build/Library_Generation_Properties.htm");
         }
 
@@ -409,8 +408,8 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
             List<CyToolChainSetting> settings = new List<CyToolChainSetting>();
 
             Dictionary<string, string> c_onOffId = new Dictionary<string, string> {
-                {"True", LanlaToResource.BooleanValueTrue},
-                {"False", LanlaToResource.BooleanValueFalse}
+                {"True", CyPrjMgmtResource.BooleanValueTrue},
+                {"False", CyPrjMgmtResource.BooleanValueFalse}
             };
 
 
@@ -419,44 +418,44 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
             // The formatter always returns an empty sequence, so entries in this list add no
             // arguments through this setting.
             settings.Add(new CyToolChainSetting("Additional Link Files", CyToolChainSetting.Group.GENERAL,
-                                                LanlaToResource.KeilAddLinkFilesName, LanlaToResource.KeilAddLinkFilesDesc,
+                                                CyPrjMgmtResource.KeilAddLinkFilesName, CyPrjMgmtResource.KeilAddLinkFilesDesc,
                                                 string.Empty, CyToolChainEditStyle.FILE_LIST, (p, v) => new string[0]));
 
             //CODE or nothing
             modes = new Dictionary<string, string> {
-                {LanlaToResource.BooleanValueTrue, "CODE"},
-                {LanlaToResource.BooleanValueFalse, string.Empty}
+                {CyPrjMgmtResource.BooleanValueTrue, "CODE"},
+                {CyPrjMgmtResource.BooleanValueFalse, string.Empty}
             };
             settings.Add(new CyToolChainSettingComboList(ID_CodeListing, CyToolChainSetting.Group.GENERAL,
-                                                        LanlaToResource.KeilCodeListingName, LanlaToResource.KeilCodeListingDesc,
-                                                        modes, LanlaToResource.BooleanValueTrue,
+                                                        CyPrjMgmtResource.KeilCodeListingName, CyPrjMgmtResource.KeilCodeListingDesc,
+                                                        modes, CyPrjMgmtResource.BooleanValueTrue,
                                                         CyToolChainSettings.FormatNoFormat, c_onOffId));
 
             //RU or nothing
             modes = new Dictionary<string, string> {
-                {LanlaToResource.BooleanValueTrue, "RU"},
-                {LanlaToResource.BooleanValueFalse, string.Empty}
+                {CyPrjMgmtResource.BooleanValueTrue, "RU"},
+                {CyPrjMgmtResource.BooleanValueFalse, string.Empty}
             };
             settings.Add(new CyToolChainSettingComboList(ID_RemoveUnused, CyToolChainSetting.Group.GENERAL,
-                                                        LanlaToResource.KeilRemoveUnusedName, LanlaToResource.KeilRemoveUnusedDesc,
-                                                        modes, LanlaToResource.BooleanValueTrue,
+                                                        CyPrjMgmtResource.KeilRemoveUnusedName, CyPrjMgmtResource.KeilRemoveUnusedDesc,
+                                                        modes, CyPrjMgmtResource.BooleanValueTrue,
                                                         CyToolChainSettings.FormatNoFormat, c_onOffId));
 
             //recursions
             settings.Add(new CyToolChainSetting(ID_Recursions, CyToolChainSetting.Group.GENERAL,
-                                                        LanlaToResource.KeilRecursionsName, LanlaToResource.KeilRecursionsDesc,
+                                                        CyPrjMgmtResource.KeilRecursionsName, CyPrjMgmtResource.KeilRecursionsDesc,
                                                         "10", CyToolChainEditStyle.PATH_LIST, FormatRecursionDeapth));
 
             // The false key is the literal "False" rather than the localized false string, unlike
             // every other on/off list here; the stored-value map c_onOffId translates "False" to
             // the localized string, so this key only matches where both spellings agree.
             modes = new Dictionary<string, string> {
-                {LanlaToResource.BooleanValueTrue, "DW(16)"},
+                {CyPrjMgmtResource.BooleanValueTrue, "DW(16)"},
                 {"False", string.Empty}
             };
             settings.Add(new CyToolChainSettingComboList(ID_DisableUnref, CyToolChainSetting.Group.GENERAL,
-                                                        LanlaToResource.KeilDisableUnrefSegWarningName, LanlaToResource.KeilDisableUnrefSegWarningDesc,
-                                                        modes, LanlaToResource.BooleanValueTrue,
+                                                        CyPrjMgmtResource.KeilDisableUnrefSegWarningName, CyPrjMgmtResource.KeilDisableUnrefSegWarningDesc,
+                                                        modes, CyPrjMgmtResource.BooleanValueTrue,
                                                         CyToolChainSettings.FormatNoFormat, c_onOffId));
 
             //warn level
@@ -468,7 +467,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
                 {"0", "0"}, {"1", "1"}, {"2", "2"}
             };
             settings.Add(new CyToolChainSettingComboList(ID_WarnLevel, CyToolChainSetting.Group.GENERAL,
-                                                        LanlaToResource.WarningLevelName, LanlaToResource.KeilWarningLevelDesc,
+                                                        CyPrjMgmtResource.WarningLevelName, CyPrjMgmtResource.KeilWarningLevelDesc,
                                                         modes, "2", CyToolChainSettings.FormatNoFormat, actualValues));
 
             #endregion
@@ -477,32 +476,32 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
 
             //PR or NOPR
             modes = new Dictionary<string, string> {
-                {LanlaToResource.BooleanValueTrue, string.Empty},
-                {LanlaToResource.BooleanValueFalse, "NOPR"}
+                {CyPrjMgmtResource.BooleanValueTrue, string.Empty},
+                {CyPrjMgmtResource.BooleanValueFalse, "NOPR"}
             };
             settings.Add(new CyToolChainSettingComboList(ID_GenerateMapFile, CyToolChainSetting.Group.LISTING,
-                                                        LanlaToResource.GenMapFileName, LanlaToResource.KeilGenMapFileDesc,
-                                                        modes, LanlaToResource.BooleanValueTrue,
+                                                        CyPrjMgmtResource.GenMapFileName, CyPrjMgmtResource.KeilGenMapFileDesc,
+                                                        modes, CyPrjMgmtResource.BooleanValueTrue,
                                                         (proj, value) => FormatMapFile(proj, value), c_onOffId));
 
             //IX or blank
             modes = new Dictionary<string, string> {
-                {LanlaToResource.BooleanValueTrue, "IX"},
-                {LanlaToResource.BooleanValueFalse, string.Empty}
+                {CyPrjMgmtResource.BooleanValueTrue, "IX"},
+                {CyPrjMgmtResource.BooleanValueFalse, string.Empty}
             };
             settings.Add(new CyToolChainSettingComboList(ID_CrossRef, CyToolChainSetting.Group.LISTING,
-                                                        LanlaToResource.KeilCrossRefRptName, LanlaToResource.KeilCrossRefRptDesc,
-                                                        modes, LanlaToResource.BooleanValueTrue,
+                                                        CyPrjMgmtResource.KeilCrossRefRptName, CyPrjMgmtResource.KeilCrossRefRptDesc,
+                                                        modes, CyPrjMgmtResource.BooleanValueTrue,
                                                         CyToolChainSettings.FormatNoFormat, c_onOffId));
 
             //NOMA or blank
             modes = new Dictionary<string, string> {
-                {LanlaToResource.BooleanValueTrue, string.Empty},
-                {LanlaToResource.BooleanValueFalse, "NOMA"}
+                {CyPrjMgmtResource.BooleanValueTrue, string.Empty},
+                {CyPrjMgmtResource.BooleanValueFalse, "NOMA"}
             };
             settings.Add(new CyToolChainSettingComboList(ID_GenMap, CyToolChainSetting.Group.LISTING,
-                                                        LanlaToResource.KeilGenMemoryMapName, LanlaToResource.KeilGenMemoryMapDesc,
-                                                        modes, LanlaToResource.BooleanValueTrue,
+                                                        CyPrjMgmtResource.KeilGenMemoryMapName, CyPrjMgmtResource.KeilGenMemoryMapDesc,
+                                                        modes, CyPrjMgmtResource.BooleanValueTrue,
                                                         CyToolChainSettings.FormatNoFormat, c_onOffId));
 
             #endregion
@@ -510,42 +509,42 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
             #region DEBUG SETTINGS
             //NOLI or blank
             modes = new Dictionary<string, string> {
-                {LanlaToResource.BooleanValueTrue, string.Empty},
-                {LanlaToResource.BooleanValueFalse, "NOLI"}
+                {CyPrjMgmtResource.BooleanValueTrue, string.Empty},
+                {CyPrjMgmtResource.BooleanValueFalse, "NOLI"}
             };
             settings.Add(new CyToolChainSettingComboList(ID_GenDbgLines, CyToolChainSetting.Group.DEBUG,
-                                                        LanlaToResource.GenDebugLinesName, LanlaToResource.GenDebugLinesDesc,
-                                                        modes, LanlaToResource.BooleanValueTrue,
+                                                        CyPrjMgmtResource.GenDebugLinesName, CyPrjMgmtResource.GenDebugLinesDesc,
+                                                        modes, CyPrjMgmtResource.BooleanValueTrue,
                                                         CyToolChainSettings.FormatNoFormat, c_onOffId));
 
             //NOPU or blank
             modes = new Dictionary<string, string> {
-                {LanlaToResource.BooleanValueTrue, string.Empty},
-                {LanlaToResource.BooleanValueFalse, "NOPU"}
+                {CyPrjMgmtResource.BooleanValueTrue, string.Empty},
+                {CyPrjMgmtResource.BooleanValueFalse, "NOPU"}
             };
             settings.Add(new CyToolChainSettingComboList(ID_GenDbgPublics, CyToolChainSetting.Group.DEBUG,
-                                                        LanlaToResource.GenDebugPublicsName, LanlaToResource.GenDebugPublicsDesc,
-                                                        modes, LanlaToResource.BooleanValueTrue,
+                                                        CyPrjMgmtResource.GenDebugPublicsName, CyPrjMgmtResource.GenDebugPublicsDesc,
+                                                        modes, CyPrjMgmtResource.BooleanValueTrue,
                                                         CyToolChainSettings.FormatNoFormat, c_onOffId));
 
             //NOSY or blank
             modes = new Dictionary<string, string> {
-                {LanlaToResource.BooleanValueTrue, string.Empty},
-                {LanlaToResource.BooleanValueFalse, "NOSY"}
+                {CyPrjMgmtResource.BooleanValueTrue, string.Empty},
+                {CyPrjMgmtResource.BooleanValueFalse, "NOSY"}
             };
             settings.Add(new CyToolChainSettingComboList(ID_GenDbgSyms, CyToolChainSetting.Group.DEBUG,
-                                                        LanlaToResource.GenDebugSymsName, LanlaToResource.GenDebugSymsDesc,
-                                                        modes, LanlaToResource.BooleanValueTrue,
+                                                        CyPrjMgmtResource.GenDebugSymsName, CyPrjMgmtResource.GenDebugSymsDesc,
+                                                        modes, CyPrjMgmtResource.BooleanValueTrue,
                                                         CyToolChainSettings.FormatNoFormat, c_onOffId));
 
             //NOTY or blank
             modes = new Dictionary<string, string> {
-                {LanlaToResource.BooleanValueTrue, string.Empty},
-                {LanlaToResource.BooleanValueFalse, "NOTY"}
+                {CyPrjMgmtResource.BooleanValueTrue, string.Empty},
+                {CyPrjMgmtResource.BooleanValueFalse, "NOTY"}
             };
             settings.Add(new CyToolChainSettingComboList(ID_SymTypes, CyToolChainSetting.Group.DEBUG,
-                                                        LanlaToResource.KeilSymTypeInOutputName, LanlaToResource.KeilSymTypeInOutputDesc,
-                                                        modes, LanlaToResource.BooleanValueTrue,
+                                                        CyPrjMgmtResource.KeilSymTypeInOutputName, CyPrjMgmtResource.KeilSymTypeInOutputDesc,
+                                                        modes, CyPrjMgmtResource.BooleanValueTrue,
                                                         CyToolChainSettings.FormatNoFormat, c_onOffId));
 
             #endregion
@@ -553,8 +552,8 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
 
 
             settings.Add(new CyToolChainSetting(CyToolChainSettings.GROUP_CMD_LINE, CyToolChainSetting.Group.COMMAND_LINE,
-                                                LanlaToResource.CustomFlags, 
-                                                string.Format(LanlaToResource.CmdLineDesc, LanlaToResource.LinkerToolName),
+                                                CyPrjMgmtResource.CustomFlags, 
+                                                string.Format(CyPrjMgmtResource.CmdLineDesc, CyPrjMgmtResource.LinkerToolName),
                                                 string.Empty, 
                                                 CyToolChainEditStyle.TEXT, FormatClassOptions));
 
@@ -563,7 +562,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
             string outputFile = string.Format(@"'{0}\{1}{2}'", CyToolchainBase.OutputDirMacro, CyToolchainBase.ProjectShortNameMacro, ".omf");
             // The fixed "TO" argument and the output path are supplied to the linker together with
             // the configured settings.
-            return new JalvaLorettings(CyPropertyPagesEnums.Link, LanlaToResource.LinkerToolName, settings,
+            return new JalvaLorettings(CyPropertyPagesEnums.Link, CyPrjMgmtResource.LinkerToolName, settings,
                                       "build/Linker_Properties.htm", new string[] { "TO", outputFile });
         }
 
@@ -573,12 +572,12 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
         /// Formats the linker command-line setting by prefixing the device memory class limits to
         /// the user's custom arguments.
         /// </summary>
-        private static IEnumerable<string> FormatClassOptions(LanlaToProject proj, string value) {
+        private static IEnumerable<string> FormatClassOptions(CyPrjMgmtProject proj, string value) {
             #region Add CL flags, only if it's an exe
             // Memory class ranges depend on a selected device, so they are emitted only for
             // executable projects; other projects get only the user's custom flags.
-            if (proj is LanlaToProjectPrivoNoExe) {
-                LanlaToProjectPrivoNoExe exe = (LanlaToProjectPrivoNoExe)proj;
+            if (proj is CyPrjMgmtProjectPrivoNoExe) {
+                CyPrjMgmtProjectPrivoNoExe exe = (CyPrjMgmtProjectPrivoNoExe)proj;
 
                 ICyDcDevice device = exe.SelectedDevice;
                 // The resource is given in kilobytes and is scaled to bytes by CyToolchainBase.KB.
@@ -616,7 +615,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
         /// include paths. For example, user paths "a;b" plus standard "c" give "INCDIR(a, b, c)",
         /// with the slashes made uniform.
         /// </summary>
-        private static IEnumerable<string> FormatIncludeDirs(LanlaToProject proj, CyBuildContext context, string value) {
+        private static IEnumerable<string> FormatIncludeDirs(CyPrjMgmtProject proj, CyBuildContext context, string value) {
             List<string> paths = CyBasic.ConvertStringToList(value);
             paths.AddRange(proj.GetStdIncPaths(context));
 
@@ -635,7 +634,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
         /// Combines the user's defines with the project's additional defines into one DF argument,
         /// such as "DF(DEBUG, FOO)". Nothing is emitted when both lists are empty.
         /// </summary>
-        private static IEnumerable<string> FormatPreprocessorDefines(LanlaToProject proj, string value) {
+        private static IEnumerable<string> FormatPreprocessorDefines(CyPrjMgmtProject proj, string value) {
             List<string> defines = CyBasic.ConvertStringToList(value);
             defines.AddRange(proj.AdditionalDefines);
             
@@ -656,7 +655,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
         /// per-source .lst file in the output directory. Any other value, such as "NOPR", passes
         /// through unchanged.
         /// </summary>
-        private static IEnumerable<string> FormatListFile(LanlaToProject proj, string value) {
+        private static IEnumerable<string> FormatListFile(CyPrjMgmtProject proj, string value) {
             if (string.IsNullOrEmpty(value)) {
                 yield return string.Format(@"PR({0}/{1}{2})", CyToolchainBase.OutputDirMacro, CyToolchainBase.CompileFileMacro, ".lst");
             } else {
@@ -668,7 +667,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
         /// Same rule as FormatListFile, except that the listing is named after the project with a
         /// .map extension rather than after the compiled file.
         /// </summary>
-        private static IEnumerable<string> FormatMapFile(LanlaToProject proj, string value) {
+        private static IEnumerable<string> FormatMapFile(CyPrjMgmtProject proj, string value) {
             if (string.IsNullOrEmpty(value)) {
                 yield return string.Format(@"PR({0}/{1}{2})", CyToolchainBase.OutputDirMacro, CyToolchainBase.ProjectShortNameMacro, ".map");
             } else {
@@ -679,7 +678,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
         /// <summary>
         /// Wraps the chosen digit 0 to 7 as "FF(n)".
         /// </summary>
-        private static IEnumerable<string> FormatFuzzyFloat(LanlaToProject proj, string value) {
+        private static IEnumerable<string> FormatFuzzyFloat(CyPrjMgmtProject proj, string value) {
             yield return string.Format("FF({0})", value);
         }
 
@@ -687,7 +686,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
         /// Wraps the entered text as "RC(n)" with no check on its value; the default is "10", which
         /// gives "RC(10)".
         /// </summary>
-        private static IEnumerable<string> FormatRecursionDeapth(LanlaToProject proj, string value) {
+        private static IEnumerable<string> FormatRecursionDeapth(CyPrjMgmtProject proj, string value) {
             yield return string.Format("RC({0})", value);
         }
 

@@ -10,8 +10,6 @@ using NorleNo.Common.Base;
 using NorleNo.Common.Base.DebugEngine;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Common.ProjMgmt.Strategies;
-using NorleNo.Common.KeilSpawner;
 
 namespace NorleNo.Common.ProjMgmt.Toolchains
 {

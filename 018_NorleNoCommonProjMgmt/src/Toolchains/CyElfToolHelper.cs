@@ -155,7 +155,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
             {
                 status = CyBuildStatus.Failed;
                 CyPrjMgr.BuildStsMsgWriter.WriteLine(string.Format("{0} {1}", CyPrjMgmtResource.ErrorTag, e));
-                proj.BuildError(CyPrjMgr.GetAppPlugin().NoticeSet, CyPrjMgmtProject.GetProjectId(proj), proj, new CyDocLoc[] { }, e.Message);
+                NorleNo.Common.ProjMgmt.prj.BuildError(CyPrjMgr.GetAppPlugin().NoticeSet, CyPrjMgmtProject.GetProjectId(proj), proj, new CyDocLoc[] { }, e.Message);
                 if (status != CyBuildStatus.Succeeded)
                 {
                     CyFile.Delete(hexFile);

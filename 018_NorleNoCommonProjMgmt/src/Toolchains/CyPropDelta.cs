@@ -5,7 +5,6 @@ using System.Windows.Forms;
 
 using NorleNo.Common.Base;
 
-using NorleNo.Common.Media;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.Base.Data.Property;
 

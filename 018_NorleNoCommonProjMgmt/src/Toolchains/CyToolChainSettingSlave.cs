@@ -18,14 +18,14 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
         const string ID_PREFIX = "SHARED ";
 
         public CyToolChainSettingSlave(CyPropertyPagesEnums sourcePage, string sourceId,
-            CyToolChainSetting.Group group, Func<LanlaToProject, string, IEnumerable<string>> format = null)
+            CyToolChainSetting.Group group, Func<CyPrjMgmtProject, string, IEnumerable<string>> format = null)
             : base(ID_PREFIX + sourceId, group, string.Empty, string.Empty, string.Empty, CyToolChainEditStyle.NO_EDIT, format)
         {
             MasterID = sourceId;
             MasterPage = sourcePage;
         }
 
-        public override IEnumerable<string> GetCommandLine(LanlaToProject proj)
+        public override IEnumerable<string> GetCommandLine(CyPrjMgmtProject proj)
         {
             // ParentSettings is null until PopulateParentData or Clone sets it, so calling this
             // earlier throws.

@@ -104,39 +104,39 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
         {
             List<CyToolChainSetting> settings = new List<CyToolChainSetting>();
             settings.Add(new CyToolChainSetting("Output Directory", CyToolChainSetting.Group.GENERAL,
-                LanlaToResource.OutputDir,
-                LanlaToResource.OutputDirDesc,
+                CyPrjMgmtResource.OutputDir,
+                CyPrjMgmtResource.OutputDirDesc,
                 DEFAULT_OUTPUT_DIRECTORY, CyToolChainEditStyle.TEXT,
                 FormatNoFormat
                 ));
 
-            return new JalvaLorettings(CyPropertyPagesEnums.None, LanlaToResource.GeneralPageName, settings, @"build/General_Properties.htm");
+            return new JalvaLorettings(CyPropertyPagesEnums.None, CyPrjMgmtResource.GeneralPageName, settings, @"build/General_Properties.htm");
         }
 
         private static JalvaLorettings CreateUserCommandsSettings()
         {
             List<CyToolChainSetting> settings = new List<CyToolChainSetting>();
             settings.Add(new CyToolChainSetting("Pre Build Commands", CyToolChainSetting.Group.USER_COMMANDS,
-                LanlaToResource.PreBuild,
-                LanlaToResource.PreBuildDesc,
+                CyPrjMgmtResource.PreBuild,
+                CyPrjMgmtResource.PreBuildDesc,
                 string.Empty, CyToolChainEditStyle.TEXT,
                 FormatNoFormat
                 ));
 
             settings.Add(new CyToolChainSetting("Post Build Commands", CyToolChainSetting.Group.USER_COMMANDS,
-                LanlaToResource.PostBuild,
-                LanlaToResource.PostBuildDesc,
+                CyPrjMgmtResource.PostBuild,
+                CyPrjMgmtResource.PostBuildDesc,
                 string.Empty, CyToolChainEditStyle.TEXT,
                 FormatNoFormat
                 ));
 
-            return new JalvaLorettings(CyPropertyPagesEnums.UserCommands, LanlaToResource.UserCommandPageName, settings, @"build/User_Command_Properties.htm");
+            return new JalvaLorettings(CyPropertyPagesEnums.UserCommands, CyPrjMgmtResource.UserCommandPageName, settings, @"build/User_Command_Properties.htm");
         }
 
         /// <summary>
         /// Empty or null values produce no argument rather than an empty one.
         /// </summary>
-        protected static IEnumerable<string> FormatNoFormat(LanlaToProject proj, string value)
+        protected static IEnumerable<string> FormatNoFormat(CyPrjMgmtProject proj, string value)
         {
             if (!string.IsNullOrEmpty(value))
             {
@@ -144,7 +144,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
             }
         }
 
-        public static IEnumerable<string> FormatCmdArguments(LanlaToProject proj, string value)
+        public static IEnumerable<string> FormatCmdArguments(CyPrjMgmtProject proj, string value)
         {
             // Line breaks are removed, not turned into spaces, so text split across lines joins;
             // "-O2\r\n-g" becomes "-O2-g".
@@ -231,7 +231,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
             return null;
         }
 
-        public virtual IEnumerable<string> GetCommandLineArgs(LanlaToProject proj, CyToolChainTool tool)
+        public virtual IEnumerable<string> GetCommandLineArgs(CyPrjMgmtProject proj, CyToolChainTool tool)
         {
             JalvaLorettings settings;
             switch (tool)
@@ -310,9 +310,9 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
             }
         }
 
-        protected static string GetRelativeLinkerScriptPath(LanlaToProject proj, CyBuildContext context, string value)
+        protected static string GetRelativeLinkerScriptPath(CyPrjMgmtProject proj, CyBuildContext context, string value)
         {
-            LanlaToProjectPrivoNoExe privono = proj as LanlaToProjectPrivoNoExe;
+            CyPrjMgmtProjectPrivoNoExe privono = proj as CyPrjMgmtProjectPrivoNoExe;
 
             // A given value is returned unchanged; only an empty one on a PrivoNo executable gets the
             // default script.

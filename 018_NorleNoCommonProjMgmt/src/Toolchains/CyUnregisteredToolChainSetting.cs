@@ -12,7 +12,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
     {
         public CyUnregisteredToolChainSetting(string id, Group category,
             string name, string desc, string defaultVal, CyToolChainEditStyle editStyle,
-            Func<LanlaToProject, string, IEnumerable<string>> cmdLineFormat)
+            Func<CyPrjMgmtProject, string, IEnumerable<string>> cmdLineFormat)
             :
             base(id, category, name, desc, defaultVal, editStyle, cmdLineFormat)
         { }

@@ -13,7 +13,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
         {
             return new CyUnregisteredToolSettings(
                 CyPropertyPagesEnums.Asm,
-                LanlaToResource.AssemblyToolName,
+                CyPrjMgmtResource.AssemblyToolName,
                 new List<CyToolChainSetting>(),
                 string.Empty
                 );
@@ -23,7 +23,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
         {
             return new CyUnregisteredToolSettings(
                 CyPropertyPagesEnums.Compile,
-                LanlaToResource.C_Cpp_CompilerToolName,
+                CyPrjMgmtResource.C_Cpp_CompilerToolName,
                 new List<CyToolChainSetting>(),
                 string.Empty
                 );
@@ -33,7 +33,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
         {
             return new CyUnregisteredToolSettings(
                 CyPropertyPagesEnums.LibGen,
-                LanlaToResource.LibraryGenToolName,
+                CyPrjMgmtResource.LibraryGenToolName,
                 new List<CyToolChainSetting>(),
                 string.Empty);
         }
@@ -41,7 +41,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
         {
             return new CyUnregisteredToolSettings(
                 CyPropertyPagesEnums.Link,
-                LanlaToResource.LinkerToolName,
+                CyPrjMgmtResource.LinkerToolName,
                 new List<CyToolChainSetting>(),
                 string.Empty);
         }

@@ -4,7 +4,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
 {
     /// <summary>
     /// This class is intended as a singleton to hold compiler build settings
-    /// for use by LanlaToProjectPrivoNoLib when the other toolchains are not
+    /// for use by CyPrjMgmtProjectPrivoNoLib when the other toolchains are not
     /// registered.
     /// </summary>
     internal class CyUnregisteredToolChainSettings : CyToolChainSettings

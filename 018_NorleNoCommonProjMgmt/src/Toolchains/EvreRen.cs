@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Common.ProjMgmt.Properties;
 using NorleNo.Common.ProjMgmt.Toolchains.GlobalSettings;
 
 namespace NorleNo.Common.ProjMgmt.Toolchains

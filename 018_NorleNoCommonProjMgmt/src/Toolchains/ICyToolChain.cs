@@ -114,33 +114,33 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
         /// Pre-build and post-build work only on executable projects, not on the general project
         /// type.
         /// </summary>
-        CyBuildStatus PreBuild(LanlaToProjectPrivoNoExe proj, CyBuildContext context);
-        CyBuildStatus PostBuild(LanlaToProjectPrivoNoExe proj, CyBuildContext context);
+        CyBuildStatus PreBuild(CyPrjMgmtProjectPrivoNoExe proj, CyBuildContext context);
+        CyBuildStatus PostBuild(CyPrjMgmtProjectPrivoNoExe proj, CyBuildContext context);
 
-        IEnumerable<String> GetBuildOutputConfigBasedFiles(LanlaToProject proj, CyBuildContext context);
-        IDictionary<String, String> GetMacros(LanlaToProject proj, CyBuildContext context, String rootDir);
-        String GetExpandedOutputDir(LanlaToProject proj, CyBuildContext context, String rootDir);
+        IEnumerable<String> GetBuildOutputConfigBasedFiles(CyPrjMgmtProject proj, CyBuildContext context);
+        IDictionary<String, String> GetMacros(CyPrjMgmtProject proj, CyBuildContext context, String rootDir);
+        String GetExpandedOutputDir(CyPrjMgmtProject proj, CyBuildContext context, String rootDir);
 
         /// <summary>
         /// Reports incompatibility as a CyErr rather than throwing, so the caller decides how to
         /// show it.
         /// </summary>
-        CyErr VerifyCompatableWithProject(LanlaToProject proj);
+        CyErr VerifyCompatableWithProject(CyPrjMgmtProject proj);
 
         //used at link
-        List<String> GetLinkerLibs(LanlaToProjectExe proj, CyBuildContext context);
+        List<String> GetLinkerLibs(CyPrjMgmtProjectExe proj, CyBuildContext context);
 
         /// <summary>
         /// Returns pairs of a project file and a string, and also hands back through addFilesToLink
         /// the files that must go to the linker as well.
         /// </summary>
-        List<CyPair<LanlaToFile, String>> GetLibraryFiles(LanlaToProject proj, CyBuildContext context, String suffix, List<LanlaToFile> filesCompiled, out Dictionary<LanlaToFile, String> addFilesToLink);
+        List<CyPair<CyPrjMgmtFile, String>> GetLibraryFiles(CyPrjMgmtProject proj, CyBuildContext context, String suffix, List<CyPrjMgmtFile> filesCompiled, out Dictionary<CyPrjMgmtFile, String> addFilesToLink);
         
-        String GetLibraryTargetFile(LanlaToProject proj, String suffix, CyBuildContext context);
-        String GetHexTargetFile(LanlaToProject proj, CyBuildContext context);
-        String GetDebugTargetFile(LanlaToProject proj, CyBuildContext context);
+        String GetLibraryTargetFile(CyPrjMgmtProject proj, String suffix, CyBuildContext context);
+        String GetHexTargetFile(CyPrjMgmtProject proj, CyBuildContext context);
+        String GetDebugTargetFile(CyPrjMgmtProject proj, CyBuildContext context);
 
-        Boolean ValidatePreBuild(LanlaToProject prj, CyBuildContext context);
+        Boolean ValidatePreBuild(CyPrjMgmtProject prj, CyBuildContext context);
 
         String GetMakeDepGenArgs(String outDir);
         #endregion

@@ -95,7 +95,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
         /// Token order is default args, then settings in list order, then device flags, so the
         /// shown tool's arguments always come last.
         /// </summary>
-        public IEnumerable<string> GetCommandLine(LanlaToProject proj)
+        public IEnumerable<string> GetCommandLine(CyPrjMgmtProject proj)
         {
             List<string> tokens = new List<string>();
             foreach (string arg in DefaultArgs)
@@ -108,7 +108,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
             }
 
             // Check to see if AdditionalToochainFlags are available.
-            LanlaToProjectPrivoNoExe projectPrivono = proj as LanlaToProjectPrivoNoExe;
+            CyPrjMgmtProjectPrivoNoExe projectPrivono = proj as CyPrjMgmtProjectPrivoNoExe;
             // Extra flags apply only to PrivoNo executable projects, keyed by the current toolchain's
             // generic name and this page's Name.
             if (projectPrivono != null)

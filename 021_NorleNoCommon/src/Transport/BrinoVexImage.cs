@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using NorleNo.Framework;
 using NorleNo.Common.Base;
 using System;
-using NorleNo.Common.Transport.Properties;
 
 namespace NorleNo.Common.Transport
 {

@@ -566,7 +566,7 @@ namespace NorleNo.Common.Transport
                     {
                         // Attribute-not-found is the normal end of these discovery procedures, so
                         // it closes the sequence the way a complete event would.
-                        if(gattError.ErrorCode == CyBleEvtGattErrorNotification.CyBleGattErrorCode.ERR_ATTRIBUTE_NOT_FOUND) 
+                        if(gattError.ErrorCode == (byte)CyBleEvtGattErrorNotification.CyBleGattErrorCode.ERR_ATTRIBUTE_NOT_FOUND) 
                         {
                             // the sequence of command responses will be the StartOpCode ... error
                             var retVal = new CyBleEventPacket[eventRspList.Count + 2];

@@ -7,6 +7,15 @@ namespace NorleNo.Common.Transport
     public enum CyDataEncoding
     {
         MSB = 0,
-        LSB = 1
+        LSB = 1,
+
+        // Byte order names the targets use: most significant first is big endian.
+        BigEndian = MSB,
+        BE = MSB,
+        LittleEndian = LSB,
+        Littleendian = LSB,
+        LITTLE_ENDIAN = LSB,
+        LE = LSB,
+        ARRAY_BYTE = LSB
     }
 }

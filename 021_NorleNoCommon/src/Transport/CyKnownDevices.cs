@@ -1,5 +1,4 @@
 using NorleNo.Common.Base;
-using NorleNo.Common.Transport.Properties;
 
 namespace NorleNo.Common.Transport
 {

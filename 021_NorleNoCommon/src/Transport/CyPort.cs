@@ -70,7 +70,7 @@ namespace NorleNo.Common.Transport
                         transferHandler = (Channel as ICySerialChannel).GetTransportHandler(settings as ICySerialSettings);
                     }
                     break;
-                case CyAutoDbgProtocol.BLUETOOTH:
+                case CyAutoDbgProtocol.BLE:
                     if ((Channel is ICyBleChannel) && (settings is ICyBleSettings))
                     {
                         transferHandler = (Channel as ICyBleChannel).GetTransportHandler(settings as ICyBleSettings);
@@ -101,7 +101,7 @@ namespace NorleNo.Common.Transport
             bool match = false;
             switch (Protocol)
             {
-                case CyAutoDbgProtocol.BLUETOOTH:
+                case CyAutoDbgProtocol.BLE:
                     match |= filter.FilterShowBle;
                     break;
                 case CyAutoDbgProtocol.I2C:

@@ -282,7 +282,7 @@ namespace NorleNo.Common.Transport.Win32DeviceIO.BLE
 
         private static readonly CyAutoDbgProtocol[] PROTOCOLS = new CyAutoDbgProtocol[] 
             { 
-                CyAutoDbgProtocol.CYAUTODBGPROTOCOL_BLE 
+                CyAutoDbgProtocol.BLE 
             };
 
         #endregion
@@ -490,7 +490,7 @@ namespace NorleNo.Common.Transport.Win32DeviceIO.BLE
 
         public CyErr SetActiveTransferType(CyAutoDbgProtocol protocol)
         {
-            if (protocol != CyAutoDbgProtocol.CYAUTODBGPROTOCOL_BLE)
+            if (protocol != CyAutoDbgProtocol.BLE)
             {
                 // The format placeholder in this message is not filled in here.
                 return new CyErr("Channel '{0}' only supports BLE protocol");
@@ -703,7 +703,7 @@ namespace NorleNo.Common.Transport.Win32DeviceIO.BLE
                     // ahead.
                     if (pairingRequestRslt.IsOk && pairingRequestRslt.Value.First == PairingRequestResultType.Evt_Passkey_Entry_Request)
                     {
-                        error = PairingPasskeyResponse(m_connectionHandle, m_settings.SelectedBlePasskey, CyPasskeyResponseStatus.SUCCESS);
+                        error = PairingPasskeyResponse(m_connectionHandle, m_settings.SelectedBlePasskey, CyPasskeyResponseStatus.ACCEPTED);
                     }
                 }
 
@@ -1243,7 +1243,7 @@ namespace NorleNo.Common.Transport.Win32DeviceIO.BLE
         {
             CyBleConnectionParameters connectionParams = null;
             CyBleScanParameters scanParams = null;
-            CyDeviceIoCapability ioCapabilities = CyDeviceIoCapability.NONE;
+            CyDeviceIoCapability ioCapabilities = default(CyDeviceIoCapability);
             CyBleDeviceSecurity security = null;
 
             CyErr err = CyErr.Ok;
@@ -1251,10 +1251,10 @@ namespace NorleNo.Common.Transport.Win32DeviceIO.BLE
             // Fixed connection defaults: scan interval and window 16, connection interval 6 to 8,
             // latency 0, supervision timeout 10, CE lengths 0, peer address 0 with no whitelist.
             // They are sent to the dongle unchanged.
-            connectionParams = new CyBleConnectionParameters(16, 16, CyInitiatorFilterPolicy.NO_WHITELIST, new CyBlePacketParamAddr(CyBlePacketParamAddr.CyBleAutoBdAddrType.AUTO_BD_ADDR_TYPE_PUBLIC, 0), CyBlePacketParamAddr.CyBleAutoBdAddrType.AUTO_BD_ADDR_TYPE_PUBLIC, 6, 8, 0, 10, 0, 0);
+            connectionParams = new CyBleConnectionParameters(16, 16, CyInitiatorFilterPolicy.USE_PEER_DEVICE_ADDRESS, new CyBlePacketParamAddr(CyBlePacketParamAddr.CyBleAutoBdAddrType.PUBLIC_ADDRESS, 0), CyBlePacketParamAddr.CyBleAutoBdAddrType.PUBLIC_ADDRESS, 6, 8, 0, 10, 0, 0);
             // Fixed scan defaults: active observer scan, interval and window 16, timeout 0,
             // duplicate filtering on, whitelist off.
-            scanParams = new CyBleScanParameters(CyScanProcedureType.SCAN_TYPE_OBSERVER, CyScanType.ACTIVE_SCAN, 16, 16, CyBlePacketParamAddr.CyBleAutoBdAddrType.AUTO_BD_ADDR_TYPE_PUBLIC, CyScanFilterPolicy.WHITELIST_SUPPORT_DISABLED, 0, CyDuplicateFilterPolicy.DUPLICATE_FILTERING_ENABLED);
+            scanParams = new CyBleScanParameters(CyScanProcedureType.GENERAL_DISCOVERY_PROCEDURE, CyScanType.ACTIVE_SCAN, 16, 16, CyBlePacketParamAddr.CyBleAutoBdAddrType.PUBLIC_ADDRESS, CyScanFilterPolicy.ACCEPT_ALL_ADV_PACKETS, 0, CyDuplicateFilterPolicy.ENABLE_DUPLICATE_FILTERING);
             ioCapabilities = CyDeviceIoCapability.NO_INPUT_NO_OUTPUT;
             CyRsltOrErr<CyBleDeviceSecurity> securityRslt = GetLocalDeviceSecurity();
             if (securityRslt.IsOk)
@@ -1365,8 +1365,8 @@ namespace NorleNo.Common.Transport.Win32DeviceIO.BLE
                                                                                                   delegate(CyBleEvtGetDeviceIdRsp evt)
                                                                                                   {
                                                                                                       // Only these two IDs pass the check.
-                                                                                                      return evt.DeviceID == CyBleDeviceId.DEVICE_ID_01 ||
-                                                                                                             evt.DeviceID == CyBleDeviceId.DEVICE_ID_02;
+                                                                                                      return evt.DeviceID == CyBleDeviceId.BLE_DONGLE_V1 ||
+                                                                                                             evt.DeviceID == CyBleDeviceId.BLE_DONGLE_V2;
                                                                                                   });
             return devIdRslt;
         }
@@ -1677,7 +1677,7 @@ namespace NorleNo.Common.Transport.Win32DeviceIO.BLE
         private CyErr SetLocalDeviceSecurity(CyLocalDeviceSecurityLevel level)
         {
             CyBleCmdSetLocalDeviceSecurity cmd = new CyBleCmdSetLocalDeviceSecurity(level,
-                                                                                    CyLocalDeviceBonding.BONDING_ENABLED, // BONDING_DISABLED not supported in current stack.
+                                                                                    CyLocalDeviceBonding.BONDING_SUPPORTED, // BONDING_DISABLED not supported in current stack.
                                                                                     m_config.Security.EncryptionKeySize,
                                                                                     m_config.Security.AuthenticationResponse);
 
@@ -2128,7 +2128,7 @@ namespace NorleNo.Common.Transport.Win32DeviceIO.BLE
             return PerformDataRequestCommand<CyErr, CyBleEvtCbfcConnectionConfirmation>(cmd,
                                                                                         delegate(CyBleEvtCbfcConnectionConfirmation evt)
                                                                                         {
-                                                                                            return (evt.ResponseCode != CyBleL2capResponseCode.ConnectionSuccessful) ? new CyErr(CyBleUtils.GetMessageForErrorCode(evt.ResponseCode)) : CyErr.Ok;
+                                                                                            return (evt.ResponseCode != CyBleL2capResponseCode.L2CAP_CONNECTION_SUCCESSFUL) ? new CyErr(CyBleUtils.GetMessageForErrorCode(evt.ResponseCode)) : CyErr.Ok;
                                                                                         }).Error;                                                                                  
         }
 

@@ -119,7 +119,7 @@ namespace NorleNo.Common.Transport.Win32DeviceIO.BLE
             {
                 // Removed channels are disposed only after the swap and the events, so handlers
                 // still see live objects.
-                channel.Dispose ();
+                ((CyBleChannel) channel).Dispose ();
             }
         }
 
@@ -140,7 +140,7 @@ namespace NorleNo.Common.Transport.Win32DeviceIO.BLE
                 foreach ( var channel in m_channels.Values )
                 {
                     // Must run before base.Dispose, which sets m_channels to null.
-                    channel.Dispose ();
+                    ((CyBleChannel) channel).Dispose ();
                 }
             }
 

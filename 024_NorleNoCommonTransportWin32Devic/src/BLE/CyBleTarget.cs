@@ -20,7 +20,7 @@ namespace NorleNo.Common.Transport.Win32DeviceIO.BLE
                 {
                     Name = Encoding.ASCII.GetString ( data.Data );
                 }
-                else if ( data.Type == CyBlePacketParamScan.CyBleADType.SHORTENED_NAME )
+                else if ( data.Type == CyBlePacketParamScan.CyBleADType.SHORTENED_LOCAL_NAME )
                 {
                     Name = Encoding.ASCII.GetString ( data.Data );
                 }

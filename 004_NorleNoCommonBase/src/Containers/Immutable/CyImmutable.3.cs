@@ -1,8 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
-using NorleNo.Common.UI;
 using NorleNo.Common.Base;
-using NorleNo.Common.Base.Containers.Pooling;
 using NorleNo.Common.Base;
 
 namespace NorleNo.Common.Base.Containers.Immutable {

@@ -1,9 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Text;
-using NorleNo.Common.UI;
 using NorleNo.Common.Base;
-using NorleNo.Common.Base.Containers.Pooling;
 
 namespace NorleNo.Common.Base.Containers.Immutable {
     /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using NorleNo.Common.UI;
 
 namespace NorleNo.Common.Base.Containers.Immutable {
     /// <summary>

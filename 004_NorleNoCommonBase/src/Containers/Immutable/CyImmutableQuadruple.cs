@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using NorleNo.Common.UI;
 using NorleNo.Common.Base;
 
 namespace NorleNo.Common.Base.Containers.Immutable {

@@ -21,7 +21,13 @@ namespace NorleNo.Common.Debugger.Extensions.Debugger
         /// <summary>
         /// 32 bit data
         /// </summary>
-        BIT32
+        BIT32,
+
+        // Names the ARM target uses for the same sizes.
+        TRANSFER_8_BIT = BIT8,
+        TRANSFER_16_BIT = BIT16,
+        TRANSFER_32_BIT = BIT32,
+        WORD = BIT32
     }
 
     /// <summary>
@@ -40,7 +46,19 @@ namespace NorleNo.Common.Debugger.Extensions.Debugger
         /// <summary>
         /// Stepping (can be considered stopped)
         /// </summary>
-        STEP
+        STEP,
+
+        // Other names the targets and the stub use for the same states.
+        Run = RUN,
+        Running = RUN,
+        RUNNING = RUN,
+        HISTORY_NONE = RUN,
+        Halt = HALT,
+        Halted = HALT,
+        HALTED = HALT,
+        StepInto = STEP,
+        Stepped = STEP,
+        SINGLE_STEP = STEP
     }
 
 
@@ -68,7 +86,22 @@ namespace NorleNo.Common.Debugger.Extensions.Debugger
         /// <summary>
         /// No target is halted (Hardware Debugger tried to figure it out)
         /// </summary>
-        INVALID 
+        INVALID,
+
+        // Halted on request, with no breakpoint or watchpoint behind it.
+        Manual,
+        // A breakpoint unit comparator matched (BREAKPOINT is an address breakpoint).
+        HARDWARE_BREAK_POINT,
+
+        // Other names the targets and the stub use for the same reasons.
+        ADDRESS_BREAK_POINT = BREAKPOINT,
+        READ_WATCH_POINT = WPT_READ,
+        ReadWatchpoint = WPT_READ,
+        WRITE_WATCH_POINT = WPT_WRITE,
+        Watchpoint = WPT_WRITE,
+        ACCESS_WATCH_POINT = WPT_ACCESS,
+        AccessWatchpoint = WPT_ACCESS,
+        Unknown = INVALID
     }
 
     /// <summary>
@@ -89,7 +122,12 @@ namespace NorleNo.Common.Debugger.Extensions.Debugger
         /// <summary>
         /// Until first break point
         /// </summary>
-        FIRST_BREAKPOINT
+        FIRST_BREAKPOINT,
+
+        // Names the GDB backend uses for the same choices.
+        PowerOnReset = RESET_VECTOR,
+        MainStart = MAIN,
+        Run = FIRST_BREAKPOINT
     }
 
     /// <summary>

@@ -37,7 +37,14 @@ namespace NorleNo.Common.Debugger.Extensions.Debugger
         /// <summary>
         /// Write into a breakpooint upon the reading/write of the memory
         /// </summary>
-        MEMORY_ACCESS
+        MEMORY_ACCESS,
+
+        // Names the ARM target uses for the same types.
+        Software = CODE_REPACE,
+        Execute = CODE_REGISTER,
+        Write = MEMORY_WRITE,
+        Read = MEMORY_READ,
+        Access = MEMORY_ACCESS
     }
 
     /// <summary>

@@ -97,7 +97,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
 
         #region Implementation of ICyResourceModel
 
-        public override CyResourceType ResourceType { get { return CyResourceType.CyClockType; } }
+        public override CyResourceType ResourceType { get { return CyResourceType.Clock; } }
 
         public override string ResourceLocalizedName { get { return ralrilor.Clocks; } }
 
@@ -107,7 +107,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
         /// </summary>
         protected override bool DoRequireReload( List<CyResourceType> resources )
         {
-            return resources.Contains( CyResourceType.CyPackageType );
+            return resources.Contains( CyResourceType.Device );
         }
         #endregion
 
@@ -550,7 +550,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
 
         private void _removeDesignWideClkAndPublishClockInfo( string clkID )
         {
-            var storedData = GetStoredData( CyResourceDWRKey.CyPrefSrvc_ClkRoot );
+            var storedData = GetStoredData( CyResourceDWRKey.Clock );
             var dataEditor = new CyDWRDataEdit( storedData );
 
             var navErr = dataEditor.GoTo( KEY_DESIGN_WIDE_CLKS );
@@ -562,7 +562,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
             }
 
             var allInstGuidsToHierNames = GetAllInstGuidsToHierNames();
-            SetDataInDWRMgr( CyResourceDWRKey.CyPrefSrvc_ClkRoot, dataEditor.Data, allInstGuidsToHierNames );
+            SetDataInDWRMgr( CyResourceDWRKey.Clock, dataEditor.Data, allInstGuidsToHierNames );
         }
 
         public IEnumerable<string> ConfigurableClockIDs
@@ -1005,7 +1005,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
             CyDictionary<string, CyResourceEntry> preexistingSaveData;
             if( null != DWRMgr )
             {
-                preexistingSaveData = GetStoredData( CyResourceDWRKey.CyPrefSrvc_ClkRoot );
+                preexistingSaveData = GetStoredData( CyResourceDWRKey.Clock );
                 // Edits go into the stored tree, so clocks missing from m_clocks keep their old
                 // entries.
                 configData = new CyDWRDataEdit( preexistingSaveData ); // dictionary tree reference
@@ -1052,7 +1052,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
             var allInstGuidsToHierNames = GetAllInstGuidsToHierNames();
             // All scopes are written in a single call after the loop, so one change notice covers
             // the whole save.
-            SetDataInDWRMgr( CyResourceDWRKey.CyPrefSrvc_ClkRoot, configData.Data, allInstGuidsToHierNames );
+            SetDataInDWRMgr( CyResourceDWRKey.Clock, configData.Data, allInstGuidsToHierNames );
         }
 
         #endregion

@@ -8,11 +8,8 @@ using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.Db.DeviceDb;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Common.Props.Editors;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Device.FitLib.DesignWideResources.Pins;
-using NorleNo.Device.FitLib.UI.Source;
-using NorleNo.Common.Cyioctags;
 
 
 namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
@@ -51,7 +48,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
         public static CyClockSourceViewer CreatePinViewer(ICyResourceModelMgr mgr)
         {
             var prj = mgr.GetOwningProject<CyPrjMgmtProjectPrivoNoExe>();
-            var pinModel = mgr.GetResourceModel<CyPinModel>(CyResourceType.CY_RESOURCE_PINS);
+            var pinModel = mgr.GetResourceModel<CyPinModel>(CyResourceType.Pin);
 
             var pinClkSrc = new CyPinClockSource(pinModel);
             var result = new CyClockSourceViewer(prj.VirtualName, pinClkSrc, "GDE/Select_Source_Clock_from_Pin.htm");

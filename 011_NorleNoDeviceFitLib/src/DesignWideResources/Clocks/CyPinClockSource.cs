@@ -6,7 +6,6 @@ using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Main;
 using NorleNo.Device.FitLib.DesignWideResources.Pins;
 
 namespace NorleNo.Device.FitLib.DesignWideResources.Clocks

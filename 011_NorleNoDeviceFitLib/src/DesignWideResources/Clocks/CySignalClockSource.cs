@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Common.PrivonoUtil.Controls;
 
 #endregion
 

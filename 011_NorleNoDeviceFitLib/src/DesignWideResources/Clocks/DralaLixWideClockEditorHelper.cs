@@ -26,7 +26,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
             IEnumerable<CyInputClock> newSrcOptions = GetDesignWideClkNewSrcOptions(newClkID);
             IEnumerable<CyInputClock> existingSrcOptions = GetDesignWideClkExistingSrcOptions(newClkID);
             DralaLixWideClockDialog.CyApiPrefixGeneratorDelegate apiPrefixGenerator = newClkName1 => CyClockInfo.CreateClockAPIPrefix(newClkName1, CyClockScope.Global);
-            IGarreTecChipQuery chipQuery = ResModel.DWRMgr.GetResourceModel(CyResourceType.RES_CHIP_CLOCKS) as IGarreTecChipQuery;
+            IGarreTecChipQuery chipQuery = ResModel.DWRMgr.GetResourceModel(CyResourceType.Chip) as IGarreTecChipQuery;
 
             CyInputClock phaseAlignClk = null;
             IEnumerable<CyInputClock> phaseAlignClkChoices = null;
@@ -193,7 +193,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
             double initialMinusTol = clk.MinusTolerancePercent;
             bool initialCheckTol = clk.CheckTolerance;
 
-            IGarreTecChipQuery chipQuery = ResModel.DWRMgr.GetResourceModel(CyResourceType.RES_CHIP_CLOCKS) as IGarreTecChipQuery;
+            IGarreTecChipQuery chipQuery = ResModel.DWRMgr.GetResourceModel(CyResourceType.Chip) as IGarreTecChipQuery;
             bool hasFractDivs = chipQuery.ClkHasFractionalDividers;
             bool initialUseFractDivider = ResModel.GetFractDividerUsed(clkID);
             uint initialFractDividerNumerator = ResModel.GetFractDividerNumerator(clkID);

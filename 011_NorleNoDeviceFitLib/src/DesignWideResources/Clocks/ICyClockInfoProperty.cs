@@ -30,5 +30,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
 		/// </summary>
 		bool TrySetValue(ICyClockInfoProperty other);
 		bool TrySetValue(object value);
+		void InitValueFromStoredValue(CyDictionary<string, CyResourceEntry> config);
+		void StoreValue(CyDictionary<string, CyResourceEntry> config);
 	}
 }

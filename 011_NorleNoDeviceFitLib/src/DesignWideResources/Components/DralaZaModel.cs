@@ -212,7 +212,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Components
             // A stored version in the design-wide resource data always wins; the project's
             // deserialized boot version is consulted only for cy_boot, and only when no stored
             // value exists. Otherwise the latest library version is used and reported as LATEST.
-            if (DWRMgr.TryGetValue(CyResourceDWRKey.Dependencies, new List<string>() { "v1", compName.BaseName }, out versionStr))
+            if (DWRMgr.TryGetValue(CyResourceDWRKey.Component, new List<string>() { "v1", compName.BaseName }, out versionStr))
             {
                 source = CyDataSource.DWR;
                 ret = new CyCompName(versionStr);
@@ -270,7 +270,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Components
 
         public override CyResourceType ResourceType
         {
-            get { return CyResourceType.DESIGN_WIDE_COMPONENTS; }
+            get { return CyResourceType.Component; }
         }
 
         public override string ResourceLocalizedName
@@ -458,7 +458,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Components
             }
 
             //DevNote: Don't want to clear data (af of now we don't clear entries).
-            var storedData = GetStoredData(CyResourceDWRKey.Dependencies);
+            var storedData = GetStoredData(CyResourceDWRKey.Component);
             var data = new CyDWRDataEdit(storedData);
 
             // Versions are written under a "v1" node, matching the path GetSelectedVersion reads
@@ -485,7 +485,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Components
             }
 
             //DevNote: Will not wipe out data in case DB for S3 is out of date.
-            SetDataInDWRMgr(CyResourceDWRKey.Dependencies, data.Data, new Dictionary<string, string>(), false);
+            SetDataInDWRMgr(CyResourceDWRKey.Component, data.Data, new Dictionary<string, string>(), false);
         }
 
         public override void SaveAllDataInDWRMgr()

@@ -9,7 +9,6 @@ using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Framework;
 using NorleNo.Device.FitLib.DesignWideResources.Resources;
 
-using Galdenia.Framework.UI;
 
 namespace NorleNo.Device.FitLib.DesignWideResources.DMA
 {

@@ -73,7 +73,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.DMA
         {
             // Errors are rebuilt into m_errorMap, which GetErrorMsg reads; an id with no entry
             // yields an empty message.
-            CyResourceModel.ExtractPriorityOutOfRangeRangeErrors(NoticeSet, m_info, InstIDs, GetStoredData(CyResourceDWRKey.DmaTds), GetInstance, this, DWRMgr, m_errorMap);
+            CyResourceModel.ExtractPriorityOutOfRangeRangeErrors(NoticeSet, m_info, InstIDs, GetStoredData(CyResourceDWRKey.DMA), GetInstance, this, DWRMgr, m_errorMap);
         }
 
         protected override void ReloadDesignInfo(CyFullDesign design)
@@ -130,13 +130,13 @@ namespace NorleNo.Device.FitLib.DesignWideResources.DMA
 
         public override bool UpdateInstGuidKey(string oldInstGuidPath, string newInstGuidPath)
         {
-            var data = GetStoredData(CyResourceDWRKey.DmaTds);
+            var data = GetStoredData(CyResourceDWRKey.DMA);
             var changed = UpdateKey(data, oldInstGuidPath, newInstGuidPath);
             // Stored data is written back only when a key was renamed, which avoids needless
             // changes to the design-wide resources.
             if (changed)
             {
-                SetDataInDWRMgr(CyResourceDWRKey.DmaTds, data, new Dictionary<string, string>());
+                SetDataInDWRMgr(CyResourceDWRKey.DMA, data, new Dictionary<string, string>());
                 return true;
             }
             return false;
@@ -190,7 +190,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.DMA
         public override void PerformDataFixup(ICyDWRDataFixup dataFixup)
         {
             var dirty = false;
-            var data = GetStoredData(CyResourceDWRKey.DmaTds);
+            var data = GetStoredData(CyResourceDWRKey.DMA);
             var dataNew = new CyDictionary<string, CyResourceEntry>();
             // A fixed-up path that collides with another key overwrites the earlier entry, since
             // the indexer is used rather than Add.
@@ -205,7 +205,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.DMA
 
             if (dirty)
             {
-                dataFixup.FixupAssociatedData(ResourceType, CyResourceDWRKey.DmaTds, dataNew);
+                dataFixup.FixupAssociatedData(ResourceType, CyResourceDWRKey.DMA, dataNew);
             }
 
             base.PerformDataFixup(dataFixup);

@@ -42,7 +42,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Directives
         /// registers handlers on that framework.
         /// </summary>
         private CyPlaceDirEditor(ICyResourceEditorMgr dwrMgr, WellaTo framework)
-			: base(dwrMgr, NorleNo.Common.Db.DeviceDb.Catalog.CyResourceType.CyDirective)
+			: base(dwrMgr, NorleNo.Common.Db.DeviceDb.Catalog.CyResourceType.PlaceDir)
 		{
 			m_tv = new CyPlaceDirTV();
 			m_framework = framework;

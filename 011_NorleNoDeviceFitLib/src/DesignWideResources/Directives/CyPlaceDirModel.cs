@@ -58,7 +58,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Directives
         /// </summary>
         IEnumerable<CyPlaceDirective> GetStoredPlaceData()
         {
-            var storedData = GetStoredData(CyResourceDWRKey.PlacementDirectives);
+            var storedData = GetStoredData(CyResourceDWRKey.PlaceDir);
 
             var sortedDir = new SortedList<int, CyPlaceDirective>();
             foreach (var item in storedData)
@@ -96,7 +96,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Directives
 
             storedData[CyPlaceDirModel.CountKey] = new CyResourceEntry(i.ToString());
 
-            SetDataInDWRMgr(CyResourceDWRKey.PlacementDirectives, storedData, new Dictionary<string,string>());
+            SetDataInDWRMgr(CyResourceDWRKey.PlaceDir, storedData, new Dictionary<string,string>());
         }
 
         public override void SaveAllDataInDWRMgr()
@@ -164,7 +164,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Directives
 
         #endregion
 
-        public override CyResourceType ResourceType { get { return CyResourceType.PlacementDirectives; } }
+        public override CyResourceType ResourceType { get { return CyResourceType.PlaceDir; } }
 
         public override String ResourceLocalizedName { get { return ralrilor.PlaceDir; } }
 
@@ -326,7 +326,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Directives
             List<CyControlFileAttributeLine> attributes = new List<CyControlFileAttributeLine>();
             if (DWRMgr != null)
             {
-                var placeDirModel = DWRMgr.GetResourceModel<CyPlaceDirModel>(CyResourceType.PlacementDirectives);
+                var placeDirModel = DWRMgr.GetResourceModel<CyPlaceDirModel>(CyResourceType.PlaceDir);
                 if (placeDirModel != null)
                 {
                     foreach (var dir in placeDirModel.Directives)
@@ -336,7 +336,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Directives
                         var type = CyCtlAttrUtils.ToAttributeType(dir.Type);
                         var attrib = new CyControlFileAttributeLine(
                             (uint)attributes.Count,
-                            CyControlFileAttributeLine.MatchType.Regular,
+                            CyControlFileAttributeLine.MatchType.NoCase,
                             CyCtlAttrUtils.GetAttributeName(type),
                             CyRTLUtils.CreateRTLName(CyRTLUtils.SplitRTLName(dir.Name)),
                             CyCtlAttrUtils.GetClassName(type))

@@ -7,7 +7,6 @@ using NorleNo.Common.Base;
 
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Framework;
-using NorleNo.Bootstrap;
 
 #endregion
 

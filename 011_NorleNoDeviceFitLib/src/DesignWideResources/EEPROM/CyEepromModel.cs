@@ -9,7 +9,7 @@ using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.Base;
 using System.Collections;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Common.ProjMgmt.Controller;
+using NorleNo.Framework;
 
 namespace NorleNo.Device.FitLib.DesignWideResources.EEPROM
 {
@@ -50,7 +50,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.EEPROM
 
         public override CyResourceType ResourceType
         {
-            get { return CyResourceType.Eeprom; }
+            get { return CyResourceType.EEPROM; }
         }
 
         public override string ResourceLocalizedName
@@ -140,7 +140,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.EEPROM
                     return 0;
                 }
 
-                CyDcResource resource = device.GetResource(CyDevCatRsc.EEPROMSizeInK);
+                CyDcResource resource = device.GetResource(CyDevCatRsc.EEPROM_KB);
                 if (resource == null)
                 {
                     return 0;
@@ -316,7 +316,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.EEPROM
         {
             SavedEepromData savedEeprom = new SavedEepromData();
 
-            CyDictionary<String, CyResourceEntry> allData = GetStoredData(CyResourceDWRKey.Eeprom);
+            CyDictionary<String, CyResourceEntry> allData = GetStoredData(CyResourceDWRKey.EEPROM);
 
             if (!allData.ContainsKey(DataKey))
             {
@@ -386,7 +386,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.EEPROM
 
             // commit Changes the Db and then sets the Data in the DWR Mgr.
 
-            SetDataInDWRMgr(CyResourceDWRKey.Eeprom, newData, new Dictionary<String, String>());
+            SetDataInDWRMgr(CyResourceDWRKey.EEPROM, newData, new Dictionary<String, String>());
         }
 
         public override Boolean UpdateInstGuidKey(String oldInstGuidPath, String newInstGuidPath)

@@ -6,7 +6,6 @@ using NorleNo.Common.Db.DeviceDb.Catalog;
 using ActiproSoftware.UIStudio.Bar;
 using System.Drawing;
 using NorleNo.Framework;
-using NorleNo.Bootstrap;
 
 namespace NorleNo.Device.FitLib.DesignWideResources.EEPROM
 {
@@ -61,7 +60,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.EEPROM
 
 
         private CyEepromEditor(ICyResourceEditorMgr dwrMgr)
-            : base(dwrMgr, CyResourceType.Eeprom)
+            : base(dwrMgr, CyResourceType.EEPROM)
         {
             m_pnlDisplay = new Panel { Dock = DockStyle.Fill };
 
@@ -90,7 +89,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.EEPROM
             base.Dispose(wasUser);
         }
 
-        public override IEnumerable<StatusBarPanel> StatusPanels
+        public override IEnumerable<ActiproSoftware.UIStudio.Bar.StatusBarPanel> StatusPanels
         {
             get
             {

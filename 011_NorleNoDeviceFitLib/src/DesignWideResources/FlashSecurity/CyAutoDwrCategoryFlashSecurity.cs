@@ -114,11 +114,11 @@ namespace NorleNo.Device.FitLib.DesignWideResources.FlashSecurity
                 case CyAutoDwrFlashProtectionLevel.Unprotected:
                     return CyFlashProtectionLevel.Unprotected;
                 case CyAutoDwrFlashProtectionLevel.PROT:
-                    return CyFlashProtectionLevel.PROT;
+                    return CyFlashProtectionLevel.DisableExternalWrite;
                 case CyAutoDwrFlashProtectionLevel.DDP:
-                    return CyFlashProtectionLevel.DDP;
+                    return CyFlashProtectionLevel.DisableInternalWrite;
                 case CyAutoDwrFlashProtectionLevel.Secure:
-                    return CyFlashProtectionLevel.Secure;
+                    return CyFlashProtectionLevel.ReadProtected;
                 default:
                     throw new NotSupportedException("Unhandled level: " + level.ToString());
             }
@@ -130,11 +130,11 @@ namespace NorleNo.Device.FitLib.DesignWideResources.FlashSecurity
             {
                 case CyFlashProtectionLevel.Unprotected:
                     return CyAutoDwrFlashProtectionLevel.Unprotected;
-                case CyFlashProtectionLevel.PROT:
+                case CyFlashProtectionLevel.DisableExternalWrite:
                     return CyAutoDwrFlashProtectionLevel.PROT;
-                case CyFlashProtectionLevel.DDP:
+                case CyFlashProtectionLevel.DisableInternalWrite:
                     return CyAutoDwrFlashProtectionLevel.DDP;
-                case CyFlashProtectionLevel.Secure:
+                case CyFlashProtectionLevel.ReadProtected:
                     return CyAutoDwrFlashProtectionLevel.Secure;
                 default:
                     throw new NotSupportedException("Unhandled level: " + level.ToString());

@@ -6,12 +6,10 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Collections.Generic;
 
-using NorleNo.Utils;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
 
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Common.CyCore.Extensions;
 
 
 #endregion
@@ -41,13 +39,13 @@ namespace NorleNo.Device.FitLib.DesignWideResources.FlashSecurity
                     case CyFlashProtectionLevel.Unprotected :
                         protectionLevelDescriptions += ralrilor.FS_UnprotectedName + ", ";
                         break;
-                    case CyFlashProtectionLevel.FactoryUpgrade :
+                    case CyFlashProtectionLevel.DisableExternalWrite :
                         protectionLevelDescriptions += ralrilor.FS_FactoryUpgradeDesc + ", ";
                         break;
-                    case CyFlashProtectionLevel.FieldUpgrade :
+                    case CyFlashProtectionLevel.DisableInternalWrite :
                         protectionLevelDescriptions += ralrilor.FS_FieldUpgradeDesc + ", ";
                         break;
-                    case CyFlashProtectionLevel.Full :
+                    case CyFlashProtectionLevel.ReadProtected :
                         protectionLevelDescriptions += ralrilor.FS_FullProtectionName + ", ";
                         break;
                 }
@@ -422,15 +420,15 @@ namespace NorleNo.Device.FitLib.DesignWideResources.FlashSecurity
                 case CyFlashProtectionLevel.Unprotected:
                     cell.CellStyle = null;
                     break;
-                case CyFlashProtectionLevel.FactoryUpgrade:
+                case CyFlashProtectionLevel.DisableExternalWrite:
                     cell.CellStyle = new CyTableViewStyle();
                     cell.CellStyle.BackColor = Color.LemonChiffon;
                     break;
-                case CyFlashProtectionLevel.FieldUpgrade:
+                case CyFlashProtectionLevel.DisableInternalWrite:
                     cell.CellStyle = new CyTableViewStyle();
                     cell.CellStyle.BackColor = Color.FromArgb(179, 193, 214); //lightblue
                     break;
-                case CyFlashProtectionLevel.Full:
+                case CyFlashProtectionLevel.ReadProtected:
                     cell.CellStyle = new CyTableViewStyle();
                     cell.CellStyle.BackColor = Color.Pink;
                     break;

@@ -32,7 +32,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.FlashSecurity
             UpdateEditable(dwrMgr);
         }
 
-        public override IEnumerable<StatusBarPanel> StatusPanels
+        public override IEnumerable<ActiproSoftware.UIStudio.Bar.StatusBarPanel> StatusPanels
         {
             get
             {

@@ -81,7 +81,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.FlashSecurity
             {
                 if (level != CyFlashProtectionLevel.Unprotected)
                     notesFound = true;
-                if (level == CyFlashProtectionLevel.FactoryUpgradeAllowed)
+                if (level == CyFlashProtectionLevel.DisableExternalWrite)
                 {
                     warningFound = true;
                     break;
@@ -178,7 +178,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.FlashSecurity
 
             switch (level)
             {
-                case CyFlashProtectionLevel.FullProtection:
+                case CyFlashProtectionLevel.ReadProtected:
                     var docLocs = new List<CyDocLoc>();
                     docLocs.Add(DWRMgr.CreateDocLoc(ResourceLocalizedName, rowNum.ToString(), string.Format("{0} {1}", ralrilor.FS_FlashRow, rowNum)));
                     var stsMsg = fit.FlashSecurityError(NoticeSet, GetProjectId(DWRMgr), this, docLocs, ralrilor.FS_InvalidLastRowLevel);
@@ -189,10 +189,10 @@ namespace NorleNo.Device.FitLib.DesignWideResources.FlashSecurity
                 case CyFlashProtectionLevel.Unprotected:
                     // This is OK as it allows all access to this row
                     break;
-                case CyFlashProtectionLevel.FactoryUpgradeAllowed:
+                case CyFlashProtectionLevel.DisableExternalWrite:
                     // This is OK as it allows write access to this row
                     break;
-                case CyFlashProtectionLevel.FieldUpgradeAllowed:
+                case CyFlashProtectionLevel.DisableInternalWrite:
                     // This is OK as it allows full write access to this row and read protections are set to factory upgrade
                     break;
             }
@@ -209,11 +209,11 @@ namespace NorleNo.Device.FitLib.DesignWideResources.FlashSecurity
             {
                 case CyFlashProtectionLevel.Unprotected:
                     return "U";
-                case CyFlashProtectionLevel.FactoryUpgradeAllowed:
+                case CyFlashProtectionLevel.DisableExternalWrite:
                     return "F";
-                case CyFlashProtectionLevel.FieldUpgradeAllowed:
+                case CyFlashProtectionLevel.DisableInternalWrite:
                     return "R";
-                case CyFlashProtectionLevel.FullProtection:
+                case CyFlashProtectionLevel.ReadProtected:
                     return "W";
                 default:
                     return string.Empty;
@@ -231,11 +231,11 @@ namespace NorleNo.Device.FitLib.DesignWideResources.FlashSecurity
             {
                 case CyFlashProtectionLevel.Unprotected:
                     return ralrilor.FS_UnprotectedName;
-                case CyFlashProtectionLevel.FactoryUpgradeAllowed:
+                case CyFlashProtectionLevel.DisableExternalWrite:
                     return ralrilor.FS_FactoryUpgradeName;
-                case CyFlashProtectionLevel.FieldUpgradeAllowed:
+                case CyFlashProtectionLevel.DisableInternalWrite:
                     return ralrilor.FS_FieldUpgradeName;
-                case CyFlashProtectionLevel.FullProtection:
+                case CyFlashProtectionLevel.ReadProtected:
                     return ralrilor.FS_FullProtectionName;
                 default:
                     return string.Empty;
@@ -333,7 +333,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.FlashSecurity
             {
                 ICyDcDevice device = DWRMgr.SelectedDevice;
                 if (device == null) { return 0; }
-                uint flashSizeBytes = device.GetMemSizeInBytes(CyDevCatRsc.Flash);                
+                uint flashSizeBytes = device.GetMemSizeInBytes(CyDevCatRsc.FLASH_KB);                
                 // Integer division drops any partial row at the end of flash.
                 return flashSizeBytes / device.DeviceParams.FlashRowSizeBytes;
             }

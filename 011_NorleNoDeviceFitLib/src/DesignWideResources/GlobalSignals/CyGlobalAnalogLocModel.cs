@@ -37,7 +37,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.GlobalSignals
         }
         public override CyResourceType ResourceType
         {
-            get { return CyResourceType.VioletV1GlobalAnalogLoc; }
+            get { return CyResourceType.GlobalAnalogLoc; }
         }
         protected override void InitializeDeviceInfo(ICyDcDevice device)
         {

@@ -134,7 +134,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.GlobalSignals
         {
             get
             {
-                return CyResourceType.GlobalSignalReference;
+                return CyResourceType.GlobalSignalRef;
             }
         }
 

@@ -56,7 +56,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.GlobalSignals
         {
             get
             {
-                return CyResourceType.VirtualRef;
+                return CyResourceType.VRef;
             }
         }
 

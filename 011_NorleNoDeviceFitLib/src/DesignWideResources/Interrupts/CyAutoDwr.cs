@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using NorleNo.JalneMex;
 using NorleNo.Framework;
-using NorleNo.Common.Interrupts;
 using NorleNo.Device.FitLib.DesignWideResources.Interrupts;
 using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.Db.DeviceDb.Catalog;

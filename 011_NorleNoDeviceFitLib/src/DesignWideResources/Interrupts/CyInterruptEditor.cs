@@ -8,14 +8,13 @@ using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.Base;
 using NorleNo.Framework;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Common.Base.Controls.CyTableViewCell;
 
 namespace NorleNo.Device.FitLib.DesignWideResources.Interrupts
 {
     public class CyInterruptEditor : CyDWRTVEditor<CyInterruptModel, CyInterruptTV>
     {
         public CyInterruptEditor(ICyResourceEditorMgr dwrMgr,  WellaTo fwk) : 
-                   base(dwrMgr, fwk, CyResourceType.INTERRUPT, new CyInterruptTV())
+                   base(dwrMgr, fwk, CyResourceType.Interrupt, new CyInterruptTV())
         {
             // Called before DwrTv.Init so m_dataCache exists before the table can request any row
             // data.

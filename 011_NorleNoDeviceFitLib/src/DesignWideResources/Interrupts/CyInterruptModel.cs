@@ -5,7 +5,6 @@ using NorleNo.JalneMex;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Common.Db.DeviceDb.Data.Catalog;
 using NorleNo.Device.FitLib.Models;
 using NorleNo.Framework;
 
@@ -203,7 +202,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Interrupts
         /// </summary>
         public override CyResourceType ResourceType
         {
-            get { return CyResourceType.INTERRUPT; }
+            get { return CyResourceType.Interrupt; }
         }
 
         /// <summary>
@@ -315,13 +314,13 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Interrupts
         /// <returns></returns>
         public override bool UpdateInstGuidKey(string oldInstGuidPath, string newInstGuidPath)
         {
-            CyDictionary<string, CyResourceEntry> storedData = GetStoredData(CyResourceDWRKey.DEFAULT);
+            CyDictionary<string, CyResourceEntry> storedData = GetStoredData(CyResourceDWRKey.Interrupt);
             // Only the DEFAULT store is rekeyed. It is saved with an empty guid-to-name map only
             // when the key actually changed.
             bool changed = UpdateKey(storedData, oldInstGuidPath, newInstGuidPath);
             if (changed)
             {
-                SetDataInDWRMgr(CyResourceDWRKey.DEFAULT, storedData, new Dictionary<string, string>());
+                SetDataInDWRMgr(CyResourceDWRKey.Interrupt, storedData, new Dictionary<string, string>());
                 return true;
             }
             return false;
@@ -370,7 +369,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Interrupts
         public override void PerformDataFixup(ICyDWRDataFixup dataFixup)
         {
             bool dirty = false;
-            CyDictionary<string, CyResourceEntry> storedData = GetStoredData(CyResourceDWRKey.DEFAULT);
+            CyDictionary<string, CyResourceEntry> storedData = GetStoredData(CyResourceDWRKey.Interrupt);
             CyDictionary<string, CyResourceEntry> fixedup = new CyDictionary<string, CyResourceEntry>();
             // The first processor in AllProcessors receives all upgraded entries.
             CyDcProcessor mainProc = ((ICySelectedDeviceQuery)DWRMgr).SelectedDevice.HardwareDie.AllProcessors[0];
@@ -404,7 +403,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Interrupts
             {
                 // Data is handed back only when a key or layout changed, so an already up-to-date
                 // design is not rewritten.
-                dataFixup.FixupAssociatedData(ResourceType, CyResourceDWRKey.DEFAULT, fixedup);
+                dataFixup.FixupAssociatedData(ResourceType, CyResourceDWRKey.Interrupt, fixedup);
             }
             base.PerformDataFixup(dataFixup);
         }
@@ -478,13 +477,13 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Interrupts
         private void SetEntry(CyDcProcessor processor, string guidPath, string entryKey, string entryValue)
         {
             // Get the data
-            CyDictionary<string, CyResourceEntry> storedData = GetStoredData(CyResourceDWRKey.DEFAULT);
+            CyDictionary<string, CyResourceEntry> storedData = GetStoredData(CyResourceDWRKey.Interrupt);
             // Do work
             if (SetEntry(processor, guidPath, entryKey, entryValue, storedData))
             {
                 Dictionary<string, string> instGuidsToHierNames = GetAllInstGuidsToHierNames();
                 // The design data is written back only when SetEntry reports a change.
-                SetDataInDWRMgr(CyResourceDWRKey.DEFAULT, storedData, instGuidsToHierNames);
+                SetDataInDWRMgr(CyResourceDWRKey.Interrupt, storedData, instGuidsToHierNames);
             }
         }
 
@@ -863,7 +862,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Interrupts
         public CyInterruptData GetInterruptData(CyDcProcessor processor, string id)
         {
             CyInterruptData rtnData = null;
-            CyDictionary<string, CyResourceEntry> storedData = GetStoredData(CyResourceDWRKey.DEFAULT);
+            CyDictionary<string, CyResourceEntry> storedData = GetStoredData(CyResourceDWRKey.Interrupt);
             CyDictionary<string, CyResourceEntry> irqMcuEntry = GetIrqMcuEntry(storedData, id, processor);
             // When the data has already been placed and user attributes modified.
             if (irqMcuEntry != null)
@@ -889,7 +888,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Interrupts
 
         public Dictionary<string, Dictionary<CyDcProcessor, CyInterruptData>> GetInterruptData()
         {
-            CyDictionary<string, CyResourceEntry> storedData = GetStoredData(CyResourceDWRKey.DEFAULT);
+            CyDictionary<string, CyResourceEntry> storedData = GetStoredData(CyResourceDWRKey.Interrupt);
             return GetInterruptData(storedData, InstIDs);
         }
 
@@ -928,7 +927,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Interrupts
         public void SetAssigned(CyDcProcessor processor, IEnumerable<string> ids, bool assigned)
         {
             string assigner = assigned.ToString();
-            CyDictionary<string, CyResourceEntry> storedData = GetStoredData(CyResourceDWRKey.DEFAULT);
+            CyDictionary<string, CyResourceEntry> storedData = GetStoredData(CyResourceDWRKey.Interrupt);
             Dictionary<string, Dictionary<CyDcProcessor, CyInterruptData>> dict = GetInterruptData(storedData, InstIDs);
             bool changed = false;
             foreach (string id in ids)
@@ -965,7 +964,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Interrupts
             if (changed)
             {
                 Dictionary<string, string> instGuidsToHierNames = GetAllInstGuidsToHierNames();
-                SetDataInDWRMgr(CyResourceDWRKey.DEFAULT, storedData, instGuidsToHierNames);
+                SetDataInDWRMgr(CyResourceDWRKey.Interrupt, storedData, instGuidsToHierNames);
             }
         }
 

@@ -109,7 +109,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Interrupts
             instCol.HeaderCell.CellStyle.Alignment = StringAlignment.Near;
             instCol.DefaultCellStyle = new CyTableViewStyle();
             instCol.DefaultCellStyle.Alignment = StringAlignment.Near;
-            instCol.HeaderCell.Text = Resources.RalriLorResource.InterruptHeaderInstanceName;
+            instCol.HeaderCell.Text = ralrilor.InterruptHeaderInstanceName;
             instCol.Readonly = true;
             instCol.SizeMode = CyTableViewSizeMode.AutoFit;
             instCol.SortAutomatically = true;

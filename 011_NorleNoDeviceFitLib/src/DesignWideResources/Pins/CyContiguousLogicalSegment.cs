@@ -88,7 +88,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
             }
 
             m_guidance = new Dictionary<CyPadCollection, CyGuidedPinData>();
-            m_sortedGuidance = new CyPinGuidanceCollection(readOnly: true);
+            m_sortedGuidance = new CyPinGuidanceCollection(isFallback: true);
         }
 
         /// <summary>

@@ -4,10 +4,7 @@ using System.Diagnostics.CodeAnalysis;
 using NorleNo.Common.Base;
 
 using NorleNo.Extensions.Gde;
-using NorleNo.Extensions.Catalog;
 using NorleNo.Extensions.Common;
-using NorleNo.Extensions.Gde.Pins;
-using NorleNo.Common.Interface.Pins;
 
 namespace NorleNo.Device.FitLib.DesignWideResources.Pins
 {

@@ -217,7 +217,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins {
 		{
 			// The voltage comes from the system resource model, not from the pin, so it reflects
 			// the current voltage selection.
-			ICySystemModel systemModel = Model.DWRMgr.GetResourceModel<ICySystemModel>(CyResourceType.SYSTEM);
+			ICySystemModel systemModel = Model.DWRMgr.GetResourceModel<ICySystemModel>(CyResourceType.System);
 			return systemModel.PinDisplayVoltage(pin);
 								
 		}

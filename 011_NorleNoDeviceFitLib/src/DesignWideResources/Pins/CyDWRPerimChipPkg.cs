@@ -112,7 +112,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
             this.m_sideSpace = ((CyPackageType.P_469FBGA == packType) && (numPins < 20)) ? 50 : 10;
 
             var dcPlugin = CyDcPlugin.GetAppPlugin();
-            ICyDevice device = dcPlugin.DeviceCatalog.GetDevice(Model.DevicePartNumber);
+            ICyDcDevice device = dcPlugin.DeviceCatalog.GetDevice(Model.DevicePartNumber);
             // get the location of all pins on all sides of the package.
             Dictionary<CyPinLocation, List<CyPin>> pinLocs = new Dictionary<CyPinLocation, List<CyPin>>();
             foreach (CyPin pin in Model.PhysicalPins)
@@ -126,22 +126,22 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
             }
 
             // get the lengths of each side
-            int sideLengthW = GetLengthOfSide(CyPinLocation.W);
-            int sideLengthE = GetLengthOfSide(CyPinLocation.E);
-            int sideLengthN = GetLengthOfSide(CyPinLocation.N);
-            int sideLengthS = GetLengthOfSide(CyPinLocation.S);
+            int sideLengthW = GetLengthOfSide(CyPinLocation.WEST);
+            int sideLengthE = GetLengthOfSide(CyPinLocation.EAST);
+            int sideLengthN = GetLengthOfSide(CyPinLocation.NORTH);
+            int sideLengthS = GetLengthOfSide(CyPinLocation.SOUTH);
 
             int maxHLength = Math.Max(sideLengthW, sideLengthE);
             int maxVLength = Math.Max(sideLengthN, sideLengthS);
 
             bool multiLine = false, isMLine = false;
-            int maxEPins = pinLocs.ContainsKey(CyPinLocation.E) ? GetLongestDisplayStringLength(pinLocs[CyPinLocation.E], 8f, fontFamily, FontStyle.Regular, out isMLine) : 0;
+            int maxEPins = pinLocs.ContainsKey(CyPinLocation.EAST) ? GetLongestDisplayStringLength(pinLocs[CyPinLocation.EAST], 8f, fontFamily, FontStyle.Regular, out isMLine) : 0;
             multiLine |= isMLine;
-            int maxWPins = pinLocs.ContainsKey(CyPinLocation.W) ? GetLongestDisplayStringLength(pinLocs[CyPinLocation.W], 8f, fontFamily, FontStyle.Regular, out isMLine) : 0;
+            int maxWPins = pinLocs.ContainsKey(CyPinLocation.WEST) ? GetLongestDisplayStringLength(pinLocs[CyPinLocation.WEST], 8f, fontFamily, FontStyle.Regular, out isMLine) : 0;
             multiLine |= isMLine;
-            int maxNPins = pinLocs.ContainsKey(CyPinLocation.N) ? GetLongestDisplayStringLength(pinLocs[CyPinLocation.N], 8f, fontFamily, FontStyle.Regular, out isMLine) : 0;
+            int maxNPins = pinLocs.ContainsKey(CyPinLocation.NORTH) ? GetLongestDisplayStringLength(pinLocs[CyPinLocation.NORTH], 8f, fontFamily, FontStyle.Regular, out isMLine) : 0;
             multiLine |= isMLine;
-            int maxSPins = pinLocs.ContainsKey(CyPinLocation.S) ? GetLongestDisplayStringLength(pinLocs[CyPinLocation.S], 8f, fontFamily, FontStyle.Regular, out isMLine) : 0;
+            int maxSPins = pinLocs.ContainsKey(CyPinLocation.SOUTH) ? GetLongestDisplayStringLength(pinLocs[CyPinLocation.SOUTH], 8f, fontFamily, FontStyle.Regular, out isMLine) : 0;
             multiLine |= isMLine;
             // The side margin grows to the widest pin label on any side, so labels fit between the
             // body edge and the first pin.
@@ -207,7 +207,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
             borderStyles[0] = borderStyles[1] = borderStyles[2] = borderStyles[3] = borderStyles[4] = new CyStyle(new Pen(Color.Black, 0), (Brush)null);
             m_chipBorder.SetAllStyles(borderStyles);
 
-            m_chipShape = new CyPerimChipPkgShape(chipBounds, Model.DevicePartNumber, Model.PinPackage, CyPinLocation.W, iconSize);
+            m_chipShape = new CyPerimChipPkgShape(chipBounds, Model.DevicePartNumber, Model.PinPackage, CyPinLocation.WEST, iconSize);
 
             // Slots are indexed by pin number - 1; a pin with no side leaves its slot null, and
             // DWRPins and AddToCanvas skip those.
@@ -242,16 +242,16 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
         {
             switch(pinLoc)
             {
-                case CyPinLocation.N:
+                case CyPinLocation.NORTH:
                     // Positions count from the first pin on the side: W holds 1..YPins, S the next
                     // XPins, E the next YPins, N the rest. With XPins 10 and YPins 6, pin 25 on N
                     // gives 25 - 22 - 1 = 2.
                     return pinNumber - (2 * (int)Model.PinPackage.YPins + (int)Model.PinPackage.XPins) - 1;
-                case CyPinLocation.E:
+                case CyPinLocation.EAST:
                     return pinNumber - (int)(Model.PinPackage.YPins + Model.PinPackage.XPins) - 1;
-                case CyPinLocation.S:
+                case CyPinLocation.SOUTH:
                     return pinNumber - (int)Model.PinPackage.YPins - 1;
-                case CyPinLocation.W:
+                case CyPinLocation.WEST:
                     return pinNumber - 1;
             }
             return 0;
@@ -282,18 +282,18 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
             PointF loc;
             switch (pinLoc)
             {
-                case CyPinLocation.N:
+                case CyPinLocation.NORTH:
                     // N and E pins are laid out from the far end of the side, so position 0 sits
                     // next to the right or bottom edge and counts back from there.
                     loc = new PointF(m_chipShape.EditBounds.Right - m_sideSpace - PinHeight - (PinHeight + SpaceBetweenPins) * pinPosition, m_chipShape.Location.Y - PinWidth); 
                     break;
-                case CyPinLocation.E:
+                case CyPinLocation.EAST:
                     loc = new PointF(m_chipShape.EditBounds.Right, m_chipShape.EditBounds.Bottom - m_sideSpace - PinHeight - (PinHeight + SpaceBetweenPins) * pinPosition);
                     break;
-                case CyPinLocation.S:
+                case CyPinLocation.SOUTH:
                     loc = new PointF(m_chipShape.Location.X + m_sideSpace + (PinHeight + SpaceBetweenPins) * pinPosition, m_chipShape.EditBounds.Bottom);
                     break;
-                case CyPinLocation.W:
+                case CyPinLocation.WEST:
                     loc = new PointF(m_chipShape.Location.X - PinWidth, m_chipShape.Location.Y + m_sideSpace + (PinHeight + SpaceBetweenPins) * pinPosition);
                     break;
                 default:
@@ -309,19 +309,19 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
                 // 56-unit enlargement of these packages.
                 switch (pinLoc)
                 {
-                    case CyPinLocation.N:
+                    case CyPinLocation.NORTH:
                         loc.X -= PinWidth;
                         loc.Y += PinWidth;
                         break;
-                    case CyPinLocation.E:
+                    case CyPinLocation.EAST:
                         loc.X -= PinWidth;
                         loc.Y -= PinWidth;
                         break;
-                    case CyPinLocation.S:
+                    case CyPinLocation.SOUTH:
                         loc.X += PinWidth;
                         loc.Y -= PinWidth;
                         break;
-                    case CyPinLocation.W:
+                    case CyPinLocation.WEST:
                         loc.X += PinWidth;
                         loc.Y += PinWidth;
                         break;
@@ -339,12 +339,12 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
             uint numPins = 0;
             switch (side)
             {
-                case CyPinLocation.N: // north is top and south is bottom
-                case CyPinLocation.S:
+                case CyPinLocation.NORTH: // north is top and south is bottom
+                case CyPinLocation.SOUTH:
                     numPins = Model.PinPackage.XPins;
                     break;
-                case CyPinLocation.E:
-                case CyPinLocation.W:
+                case CyPinLocation.EAST:
+                case CyPinLocation.WEST:
                     numPins = Model.PinPackage.YPins;
                     break;
                 case CyPinLocation.NONE:

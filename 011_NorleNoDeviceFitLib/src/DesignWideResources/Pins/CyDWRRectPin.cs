@@ -74,12 +74,12 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins {
             pvt_SetBoundsAndRefresh();
 
             switch (pin.Side) {
-                case CyPinLocation.CY_PIN_LOCATION_LEFT: //Doesn't need to be rotated
-                case CyPinLocation.CY_PIN_LOCATION_RIGHT:
+                case CyPinLocation.WEST: //Doesn't need to be rotated
+                case CyPinLocation.EAST:
                     break;
 
-                case CyPinLocation.CY_PIN_LOCATION_TOP:
-                case CyPinLocation.CY_PIN_LOCATION_BOTTOM:
+                case CyPinLocation.NORTH:
+                case CyPinLocation.SOUTH:
                     // Top and bottom pins are drawn turned a quarter turn; the rotation is about
                     // the origin, so MoveTo puts the shape back at the requested spot.
                     RotateAt(-90, Point.Empty);
@@ -95,7 +95,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins {
             {
                 // With no pin, the side falls outside every drawing case, so label positions stay
                 // at the origin.
-                return m_pin == null ? CyPinLocation.CY_PIN_LOCATION_NO_PACKAGE : m_pin.Side;
+                return m_pin == null ? CyPinLocation.NONE : m_pin.Side;
             }
         }
 
@@ -381,7 +381,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins {
                 fmt.LineAlignment = StringAlignment.Center;
 
                 switch (PinSide) {
-                    case CyPinLocation.CY_PIN_LOCATION_LEFT:
+                    case CyPinLocation.WEST:
                         pos = new PointF(EditBounds.Left - PinSpacer, EditBounds.Top + (EditBounds.Height / 2));
                         pos2 = pos;                        
                         // pos2 is computed on every side but never read when drawing.
@@ -390,7 +390,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins {
                         fmt.Alignment = StringAlignment.Far;
                         break;
 
-                    case CyPinLocation.CY_PIN_LOCATION_TOP:
+                    case CyPinLocation.NORTH:
                         pos = new PointF(EditBounds.Left + EditBounds.Width / 2, EditBounds.Bottom + PinSpacer);
                         pos2 = pos;
                         pos2.Y = pos2.Y - g.MeasureString(PinName, LabelFont).Width;
@@ -404,7 +404,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins {
                         g.Transform = m;
                         break;
 
-                    case CyPinLocation.CY_PIN_LOCATION_BOTTOM:
+                    case CyPinLocation.SOUTH:
                         pos = new PointF(EditBounds.Left + EditBounds.Width / 2, EditBounds.Top - PinSpacer);
                         pos2 = pos;
                         pos2.Y = pos2.Y + g.MeasureString(PinName, LabelFont).Width;
@@ -416,7 +416,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins {
                         g.Transform = m;
                         break;
 
-                    case CyPinLocation.CY_PIN_LOCATION_RIGHT:
+                    case CyPinLocation.EAST:
                         pos = new PointF(EditBounds.Right + PinSpacer, EditBounds.Top + (EditBounds.Height / 2));
                         pos2 = pos;
                         pos2.X = pos2.X + g.MeasureString(PinName, LabelFont).Width;
@@ -439,7 +439,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins {
                 fmt.LineAlignment = StringAlignment.Center;
                 switch (PinSide)
                 {
-                    case CyPinLocation.CY_PIN_LOCATION_TOP:
+                    case CyPinLocation.NORTH:
                         var outer = GetOuterTextBounds(text, isCapability);
                         pos = new PointF(EditBounds.Left + EditBounds.Width / 2, EditBounds.Top - 10);
                         // Moves the start by the outer text length less 5 so the rotated text,
@@ -454,12 +454,12 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins {
                         g.Transform = m;
                         break;
 
-                    case CyPinLocation.CY_PIN_LOCATION_LEFT:
+                    case CyPinLocation.WEST:
                         pos = new PointF(EditBounds.Right + 5, EditBounds.Top + (EditBounds.Height / 2));
                         fmt.Alignment = StringAlignment.Near;
                         break;
 
-                    case CyPinLocation.CY_PIN_LOCATION_BOTTOM:
+                    case CyPinLocation.SOUTH:
                         outer = GetOuterTextBounds(text, isCapability);
                         pos = new PointF(EditBounds.Left + EditBounds.Width / 2, EditBounds.Bottom + 10);
                         pos.Y += (outer.Height - 5);
@@ -470,7 +470,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins {
                         g.Transform = m;
                         break;
 
-                    case CyPinLocation.CY_PIN_LOCATION_RIGHT:
+                    case CyPinLocation.EAST:
                         pos = new PointF(EditBounds.Left - 5, EditBounds.Top + (EditBounds.Height / 2));
                         fmt.Alignment = StringAlignment.Far;
                         break;
@@ -505,13 +505,13 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins {
                 size = new Size(size.Width + 10, size.Height);
                 switch (PinSide)
                 {
-                    case CyPinLocation.CY_PIN_LOCATION_TOP:
+                    case CyPinLocation.NORTH:
                         return new RectangleF(EditBounds.Left, EditBounds.Top - PinSpacer - size.Width, EditBounds.Width, size.Width);
-                    case CyPinLocation.CY_PIN_LOCATION_LEFT:
+                    case CyPinLocation.WEST:
                         return new RectangleF(EditBounds.Right + PinSpacer, EditBounds.Top, size.Width, EditBounds.Height);
-                    case CyPinLocation.CY_PIN_LOCATION_BOTTOM:
+                    case CyPinLocation.SOUTH:
                         return new RectangleF(EditBounds.Left, EditBounds.Bottom + PinSpacer, EditBounds.Width, size.Width);
-                    case CyPinLocation.CY_PIN_LOCATION_RIGHT:
+                    case CyPinLocation.EAST:
                         return new RectangleF(EditBounds.Left - PinSpacer - size.Width, EditBounds.Top, size.Width, EditBounds.Height);
                 }
             }
@@ -527,13 +527,13 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins {
             int width = size.Width;
             switch (PinSide)
             {
-                case CyPinLocation.CY_PIN_LOCATION_TOP:
+                case CyPinLocation.NORTH:
                     return new RectangleF(EditBounds.Left, EditBounds.Bottom + PinSpacer, EditBounds.Width, width);
-                case CyPinLocation.CY_PIN_LOCATION_LEFT:
+                case CyPinLocation.WEST:
                     return new RectangleF(EditBounds.Left - PinSpacer - width, EditBounds.Top, width, EditBounds.Height);
-                case CyPinLocation.CY_PIN_LOCATION_BOTTOM:
+                case CyPinLocation.SOUTH:
                     return new RectangleF(EditBounds.Left, EditBounds.Top - PinSpacer - width, EditBounds.Width, width);
-                case CyPinLocation.CY_PIN_LOCATION_RIGHT:
+                case CyPinLocation.EAST:
                     return new RectangleF(EditBounds.Right + PinSpacer, EditBounds.Top, width, EditBounds.Height);
                 default:
                     return EditBounds;

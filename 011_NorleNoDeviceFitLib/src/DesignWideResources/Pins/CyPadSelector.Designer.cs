@@ -3,10 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System;
 using NorleNo.Common.Base;
-using NorleNo.Common.Db.ChipDb.Inf;
-using NorleNo.Common.Db.ChipDb.Inf.Port;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Common.Db.DeviceDb.View;
 using System.Windows.Forms;
 
 namespace NorleNo.Device.FitLib.DesignWideResources.Pins

@@ -5,13 +5,7 @@ using System.Windows.Forms;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.UI.Common.Controls;
 using NorleNo.Framework;
-using NorleNo.Device.FitLib.Properties;
-using NorleNo.UI.Common.Settings;
-using NorleNo.Common.Base.Controls.Column;
-using CyProject.Common.BuildTraveler;
-using CyPrjMgmtCommon;
 
 namespace NorleNo.Device.FitLib.DesignWideResources.Pins
 {

@@ -12,10 +12,7 @@ using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.GdeGfxlib;
 using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.ProjMgmt.DWR;
-using NorleNo.Common.Settings;
-using NorleNo.Common.Settings.Feature;
 using NorleNo.Framework;
-using ICyDWRPin = NorleNo.Device.FitLib.DesignConflicts.ICyDWRPin;
 
 namespace NorleNo.Device.FitLib.DesignWideResources.Pins
 {
@@ -199,7 +196,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
         /// exist before UpdateGuidanceStatus.
         /// </summary>
         private CyPinEditor(ICyResourceEditorMgr dwrMgr, WellaTo framework)
-            : base(dwrMgr, CyResourceType.PRT, framework)
+            : base(dwrMgr, CyResourceType.Pin, framework)
         {
             m_displayedPanel = new SplitContainer();
             m_displayedPanel.Dock = DockStyle.Fill;
@@ -1323,7 +1320,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
         public static CyCanvas PopulatePinCanvas(CyDWRMgr dwrMgr)
         {
             var model =
-                dwrMgr.GetResourceModel<ICyPinModel>(CyResourceType.PRT) as CyPinModel;
+                dwrMgr.GetResourceModel<ICyPinModel>(CyResourceType.Pin) as CyPinModel;
             
             if (model == null) return null;
 
@@ -1379,8 +1376,8 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
                 }
             }
 
-            ICySystemModel systemRes = dwrMgr.GetResourceModel<ICySystemModel>(CyResourceType.SYSDB);
-            ICyClockModel clockRes = dwrMgr.GetResourceModel<ICyClockModel>(CyResourceType.CORE);
+            ICySystemModel systemRes = dwrMgr.GetResourceModel<ICySystemModel>(CyResourceType.System);
+            ICyClockModel clockRes = dwrMgr.GetResourceModel<ICyClockModel>(CyResourceType.Clock);
             string reserve;
 
             // then update dwr's logical pin for reserved information

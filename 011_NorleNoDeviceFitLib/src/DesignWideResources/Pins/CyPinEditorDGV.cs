@@ -6,8 +6,6 @@ using System.Windows.Forms;
 
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
-using NorleNo.Common.Base.Extensibility.MenuSystem;
-using NorleNo.Device.FitLib.DesignWideResources.PinID;
 
 using NorleNo.Common.Db.DeviceDb.Catalog;
 

@@ -12,8 +12,6 @@ using NorleNo.JalneMex;
 using NorleNo.Device.FitLib;
 using NorleNo.Device.FitLib.Models;
 using NorleNo.Framework;
-using NorleNo.Product;
-using NorleNo.Common.Db.GarreTec.Enums;
 
 namespace NorleNo.Device.FitLib.DesignWideResources.Pins
 {
@@ -949,8 +947,8 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
             CyDictionary<string, CyResourceEntry> oldData;
             // Migration runs only when there is version 1 unlock data and no version 2 lock data
             // yet, so existing version 2 data is never overwritten by an old table.
-            if (!DWRMgr.TryGetAssociatedData(CyResourceDWRKey.LockAssociationType2D, out oldData) && 
-                DWRMgr.TryGetAssociatedData(CyResourceDWRKey.UnlockAssociationType2D, out oldData))
+            if (!DWRMgr.TryGetAssociatedData(CyResourceDWRKey.Pin, out oldData) && 
+                DWRMgr.TryGetAssociatedData(CyResourceDWRKey.Pin2, out oldData))
             {
                 // create a new helper to read in the old data with
                 CyDWRPinDataHelper_v1 readHelper = new CyDWRPinDataHelper_v1(PinPackage, oldData);
@@ -959,12 +957,12 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
                 CyDWRPinDataHelper_v2 newData = CyDWRPinDataHelper_v2.CreateDataFrom(readHelper, PinPackage);
 
                 // store the new data and fixup the master node
-                dataFixup.FixupAssociatedData(ResourceType, CyResourceDWRKey.LockAssociationType2D, newData.Data);
+                dataFixup.FixupAssociatedData(ResourceType, CyResourceDWRKey.Pin, newData.Data);
             }
 
             // Reads whatever lock data is stored now, which after the migration above may be the
             // just-converted table, depending on what FixupAssociatedData makes visible here.
-            CyDictionary<string, CyResourceEntry> instGuidToRTL = GetStoredData(CyResourceDWRKey.LockAssociationType2D);
+            CyDictionary<string, CyResourceEntry> instGuidToRTL = GetStoredData(CyResourceDWRKey.Pin);
             CyDWRPinDataHelper_v2 helper = new CyDWRPinDataHelper_v2(instGuidToRTL, PinPackage);
 
             // fixup copy/paste
@@ -992,13 +990,13 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
 
             if (wasFixup)
             {
-                dataFixup.FixupAssociatedData(ResourceType, CyResourceDWRKey.LockAssociationType2D, helper.Data);
+                dataFixup.FixupAssociatedData(ResourceType, CyResourceDWRKey.Pin, helper.Data);
             }
 
             // remove the old data
-            if (DWRMgr.TryGetAssociatedData(CyResourceDWRKey.UnlockAssociationType2D, out oldData))
+            if (DWRMgr.TryGetAssociatedData(CyResourceDWRKey.Pin2, out oldData))
             {
-                dataFixup.RemoveAssociatedData(ResourceType, CyResourceDWRKey.UnlockAssociationType2D);
+                dataFixup.RemoveAssociatedData(ResourceType, CyResourceDWRKey.Pin2);
             }
 
             base.PerformDataFixup(dataFixup);
@@ -1016,7 +1014,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
             {
                 if (m_helper_v2 == null)
                 {
-                    m_helper_v2 = new CyDWRPinDataHelper_v2(GetStoredData(CyResourceDWRKey.LockAssociationType2D), PinPackage);
+                    m_helper_v2 = new CyDWRPinDataHelper_v2(GetStoredData(CyResourceDWRKey.Pin), PinPackage);
                 }
 
                 return m_helper_v2;
@@ -1282,7 +1280,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
 
         public override CyResourceType ResourceType
         {
-            get { return CyResourceType.IOAssociation2D; }
+            get { return CyResourceType.Pin; }
         }
 
         public override string ResourceLocalizedName
@@ -1326,7 +1324,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
             bool wasUpdated = DWRDataHelper_v2.UpdateKey(oldInstGuidPath, newInstGuidPath, UpdateKey);
             if (wasUpdated)
             {
-                SetDataInDWRMgr(CyResourceDWRKey.LockAssociationType2D, DWRDataHelper_v2.Data, new Dictionary<string, string>());
+                SetDataInDWRMgr(CyResourceDWRKey.Pin, DWRDataHelper_v2.Data, new Dictionary<string, string>());
                 return true;
             }
             return false;
@@ -1812,7 +1810,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
             Dictionary<string, string> instGuids = GetAllInstGuidsToHierNames();
             // Every change is pushed to the DWR manager in one call after all segments are
             // updated.
-            SetDataInDWRMgr(CyResourceDWRKey.LockAssociationType2D, DWRDataHelper_v2.Data, instGuids);
+            SetDataInDWRMgr(CyResourceDWRKey.Pin, DWRDataHelper_v2.Data, instGuids);
         }
 
         private void _updateIsLocked(IEnumerable<CyContiguousLogicalSegment> segments, bool locked)
@@ -1828,7 +1826,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
             }
 
             Dictionary<string, string> instGuids = GetAllInstGuidsToHierNames();
-            SetDataInDWRMgr(CyResourceDWRKey.LockAssociationType2D, DWRDataHelper_v2.Data, instGuids);
+            SetDataInDWRMgr(CyResourceDWRKey.Pin, DWRDataHelper_v2.Data, instGuids);
         }
 
         private void _unassign(params CyContiguousLogicalSegment[] segments)
@@ -1848,7 +1846,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
             if (wasChange)
             {
                 Dictionary<string, string> instGuids = GetAllInstGuidsToHierNames();
-                SetDataInDWRMgr(CyResourceDWRKey.LockAssociationType2D, DWRDataHelper_v2.Data, instGuids);
+                SetDataInDWRMgr(CyResourceDWRKey.Pin, DWRDataHelper_v2.Data, instGuids);
             }
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using NorleNo.Common.GdeGfxlib;
 using System.Drawing;
-using NorleNo.Common.Pins;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.Db.DeviceDb;
 using System.Diagnostics;

@@ -13,7 +13,6 @@ using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
 using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Common.Constants;
 using NorleNo.Framework;
 
 namespace NorleNo.Device.FitLib.DesignWideResources.Resources

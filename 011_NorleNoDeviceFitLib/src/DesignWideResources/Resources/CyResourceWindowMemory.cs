@@ -84,7 +84,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Resources
         void AddFlash(CyPrjMgmtProjectPrivoNoExe project, CyMemoryUsageData usage, bool isOutOfDate)
         {
             // The device catalog gives ROMSIZE in kilobytes, so 256 becomes 262144 bytes.
-            int total = project.SelectedDevice.GetResource(CyDevCatRsc.ROMSIZE).IntValue * 1024;
+            int total = project.SelectedDevice.GetResource(CyDevCatRsc.FLASH_KB).IntValue * 1024;
             string display = string.Format("Flash {0} of {1} bytes:{2}", usage.TotalFlashUsed, total, isOutOfDate ? " (a build is required)" : "");
             CyTableViewRow header = AddHeaderRow(display);
 
@@ -95,14 +95,14 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Resources
 
         void AddSram(CyPrjMgmtProjectPrivoNoExe project, CyMemoryUsageData usage, bool isOutOfDate)
         {
-            int total = project.SelectedDevice.GetResource(CyDevCatRsc.RAMSIZE).IntValue * 1024;
+            int total = project.SelectedDevice.GetResource(CyDevCatRsc.SRAM_KB).IntValue * 1024;
             string display = string.Format("SRAM {0} of {1} bytes:{2}", usage.TotalSramUsed, total, isOutOfDate ? " (a build is required)" : "");
             CyTableViewRow header = AddHeaderRow(display);
 
             // Heap and stack are counted as used SRAM before the per-file symbols, so that padding
             // only covers what is left.
             long accountedFor = 0;
-            ICySRAMConfigurationQuery rm = project.DWRMgr.GetResourceModel(CyResourceType.SystemResource) as ICySRAMConfigurationQuery;
+            ICySRAMConfigurationQuery rm = project.DWRMgr.GetResourceModel(CyResourceType.System) as ICySRAMConfigurationQuery;
             if (rm != null)
             {
                 if (rm.HeapSizeSupported)
@@ -125,15 +125,15 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Resources
 
         void AddEeprom(CyPrjMgmtProjectPrivoNoExe project)
         {
-            if (project.SelectedDevice.HasResource(CyDevCatRsc.EEPROMSIZE))
+            if (project.SelectedDevice.HasResource(CyDevCatRsc.EEPROM_KB))
             {
                 // EEPROMSIZE is read as a double so fractional kilobytes survive. For example, 0.5
                 // gives 512 bytes.
-                int total = (int)(project.SelectedDevice.GetResource(CyDevCatRsc.EEPROMSIZE).DoubleValue * 1024);
+                int total = (int)(project.SelectedDevice.GetResource(CyDevCatRsc.EEPROM_KB).DoubleValue * 1024);
                 string display = string.Format("EEPROM {0} bytes", total);
                 CyTableViewRow header = AddHeaderRow(display);
 
-                ICyEepromModel eeprom = project.DWRMgr.GetResourceModel<ICyEepromModel>(CyResourceType.Eeprom);
+                ICyEepromModel eeprom = project.DWRMgr.GetResourceModel<ICyEepromModel>(CyResourceType.EEPROM);
                 AddRow("Used by DWR?", eeprom.StoreInHexFile.ToString(), header);
             }
         }

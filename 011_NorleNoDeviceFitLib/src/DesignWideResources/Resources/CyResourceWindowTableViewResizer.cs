@@ -4,8 +4,6 @@ using ActiproSoftware.UIStudio.Dock;
 using ActiproSoftware.Drawing;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
-using NorleNo.Common.Device;
-using NorleNo.Common.Device.Model;
 
 namespace NorleNo.Device.FitLib.DesignWideResources.Resources
 {

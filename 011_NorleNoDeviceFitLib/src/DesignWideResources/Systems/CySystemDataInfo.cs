@@ -1,6 +1,5 @@
 using System.Diagnostics;
 using NorleNo.Common.Base;
-using NorleNo.Common.Base.Validators;
 
 namespace NorleNo.Device.FitLib.DesignWideResources.Systems
 {

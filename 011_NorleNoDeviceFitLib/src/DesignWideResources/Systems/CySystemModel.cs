@@ -152,7 +152,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Systems
         {
             // Stored data is read first so that entries not held in this model survive the write
             // back.
-            CyDictionary<string, CyResourceEntry> data3 = GetStoredData(CyResourceDWRKey.PART_CONFIG_DATA);
+            CyDictionary<string, CyResourceEntry> data3 = GetStoredData(CyResourceDWRKey.System);
 
             CySystemDataInfo info = this[officialName];
             // The in-memory value holds the display value. The stored entry holds the enum key
@@ -178,7 +178,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Systems
             // grouped change.
             DWRMgr.BeginGroupingDataSets();
 
-            SetDataInDWRMgr(CyResourceDWRKey.PART_CONFIG_DATA, data3, new Dictionary<string, string>());
+            SetDataInDWRMgr(CyResourceDWRKey.System, data3, new Dictionary<string, string>());
             
             DWRMgr.EndGroupingDataSets();
 
@@ -613,18 +613,18 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Systems
             // When the device lists an op-amp input range, that one range sets both the analog and
             // the digital limits. Otherwise the separate analog and digital catalog ranges are
             // used.
-            if (device.HasResource(CyDevCatRsc.OPAMPInputRangeAnalogMin)
-                && device.HasResource(CyDevCatRsc.OPAMPInputRangeAnalogMax))
+            if (device.HasResource(CyDevCatRsc.VDDAMIN_VOLTS)
+                && device.HasResource(CyDevCatRsc.VDDAMAX_VOLTS))
             {
-                m_minAnalogVolt = m_minDigitalVolt = device.GetResource(CyDevCatRsc.OPAMPInputRangeAnalogMin).DoubleValue;
-                m_maxAnalogVolt = m_maxDigitalVolt = device.GetResource(CyDevCatRsc.OPAMPInputRangeAnalogMax).DoubleValue;
+                m_minAnalogVolt = m_minDigitalVolt = device.GetResource(CyDevCatRsc.VDDAMIN_VOLTS).DoubleValue;
+                m_maxAnalogVolt = m_maxDigitalVolt = device.GetResource(CyDevCatRsc.VDDAMAX_VOLTS).DoubleValue;
             }
             else
             {
-                m_minAnalogVolt = device.GetResource(CyDevCatRsc.VoltageRangeAnalogMinBelow28V5).DoubleValue;
-                m_minDigitalVolt = device.GetResource(CyDevCatRsc.VoltageRangeDigitalMinBelow18V).DoubleValue;
-                m_maxAnalogVolt = device.GetResource(CyDevCatRsc.VoltageRangeAnalogMaxBelow31V5).DoubleValue;
-                m_maxDigitalVolt = device.GetResource(CyDevCatRsc.VoltageRangeDigitalMax).DoubleValue;
+                m_minAnalogVolt = device.GetResource(CyDevCatRsc.VDDAMIN_VOLTS).DoubleValue;
+                m_minDigitalVolt = device.GetResource(CyDevCatRsc.VDDDMIN_VOLTS).DoubleValue;
+                m_maxAnalogVolt = device.GetResource(CyDevCatRsc.VDDAMAX_VOLTS).DoubleValue;
+                m_maxDigitalVolt = device.GetResource(CyDevCatRsc.VDDDMAX_VOLTS).DoubleValue;
             }
 
             // Clamp the device default into both the analog and the digital window. The min clamps
@@ -676,7 +676,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Systems
                 // wins, and later pins never overwrite it.
                 foreach (var pad in pin.Pads)
                 {
-                    if (pad.Function != CyPadType.Supply ||
+                    if (pad.Function != CyPadType.PWR ||
                         m_voltagePadToSupplyMap.ContainsKey(pad.Name))
                     {
                         continue;
@@ -867,7 +867,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Systems
 
         #region ICyPart Members
 
-        public override CyResourceType ResourceType { get { return CyResourceType.SYSTEM; } }
+        public override CyResourceType ResourceType { get { return CyResourceType.System; } }
 
         public override String ResourceLocalizedName { get { return ralrilor.System; } }
 
@@ -931,7 +931,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Systems
         protected override void ReloadDWRInfo(CyDWRChangeType changeType)
         {
             // Get stored data
-            CyDictionary<string, CyResourceEntry> data3 = GetStoredData(CyResourceDWRKey.PART_CONFIG_DATA);
+            CyDictionary<string, CyResourceEntry> data3 = GetStoredData(CyResourceDWRKey.System);
 
             DeviceChangedDataFixup(data3);
             

@@ -7,7 +7,6 @@ using System.Drawing;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
 
-using fit = NorleNo.Device.FitLib.CyDeviceFit;
 
 namespace NorleNo.Device.FitLib.DesignWideResources.Systems
 {

@@ -3,7 +3,6 @@ using System.IO;
 
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Common.Diagnostics;
 
 namespace NorleNo.PrivoNo
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb.Arch;
-using NorleNo.Device.FitLib.Data.Placement;
 #endregion // Using directives
 
 namespace NorleNo.Device.FitLib.Tools.Placer

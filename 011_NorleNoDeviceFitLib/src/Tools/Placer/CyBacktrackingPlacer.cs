@@ -6,7 +6,6 @@ using System.IO;
 
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb.Arch;
-using NorleNo.Device.FitLib.Data.Placement;
 
 #endregion // Using directives
 

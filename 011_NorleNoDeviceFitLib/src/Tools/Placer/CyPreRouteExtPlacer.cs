@@ -1,17 +1,7 @@
 using System.Collections.Generic;
 using NorleNo.Common.Base;
-using NorleNo.Device.FitLib.Arch;
 using NorleNo.Device.FitLib.Tools;
 using NorleNo.Device.FitLib.Tools.Placer;
-using NorleNo.Device.FitLib.UI.Tools.Placer;
-using NorleNo.Device.ArchDB;
-using NorleNo.Common.Device.DeviceObj;
-using NorleNo.Common.Device.DeviceData;
-using NorleNo.Common.Device;
-using NorleNo.Device.FitLib.Tools.Packer;
-using NorleNo.Common.Db.AliasCollections;
-using NorleNo.Common.Db_Aliases.DBWrappers;
-using NorleNo.Device.FitLib.Tools.Placer.Cg;
 
 namespace NorleNo.Device.FitLib.Tools.Placer
 {

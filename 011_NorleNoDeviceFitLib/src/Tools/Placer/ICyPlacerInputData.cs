@@ -1,7 +1,6 @@
 namespace NorleNo.Device.FitLib.Tools.Placer
 {
     using System.Collections.Generic;
-    using NorleNo.Device.FitLib.Tools.Partitioner;
     using NorleNo.Device.FitLib.Tools.Router;
     using NorleNo.Common.Base;
     using NorleNo.Common.Db.DeviceDb;

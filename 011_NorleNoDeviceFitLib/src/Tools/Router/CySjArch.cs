@@ -5,12 +5,7 @@ using System.Text;
 using System.Xml;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb.Arch;
-using NorleNo.Device.FitLib.Arch;
 using NorleNo.Device.FitLib.Tools;
-using NorleNo.Device.FitLib.Tools.Packer;
-using NorleNo.Common.Device.DeviceObj;
-using NorleNo.Common.Device.DeviceData;
-using NorleNo.Common.Device;
 using System.Xml.Schema;
 using System.IO;
 using System.Diagnostics.CodeAnalysis;
@@ -646,11 +641,11 @@ namespace NorleNo.Device.FitLib.Tools.Router
         private static string DirectionName (CyDirection dir)
         {
             switch (dir) {
-                case CyDirection.Input:
+                case CyDirection.IN:
                     return "in";
-                case CyDirection.Output:
+                case CyDirection.OUT:
                     return "out";
-                case CyDirection.Inout:
+                case CyDirection.INOUT:
                     return "inout";
                 default:
                     // Any direction not listed falls back to the enum name.

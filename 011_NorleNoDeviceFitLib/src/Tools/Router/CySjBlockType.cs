@@ -3,14 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using NorleNo.Common.Base;
-using NorleNo.Common.Device.PPCObj;
-using NorleNo.Device.FitLib.Global;
-using NorleNo.Device.FitLib.Tools.Packer;
-using NorleNo.Device.FitLib.Tools.Mapper;
-using NorleNo.Device.FitLib.Interfaces;
 using NorleNo.Common.Db.DeviceDb.Arch;
-using NorleNo.Common.Device;
-using NorleNo.Common.Device.Grfx;
 
 namespace NorleNo.Device.FitLib.Tools.Router
 {

@@ -2,14 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 
-using NorleNo.Device.FitLib.SoC;
-using NorleNo.Device.FitLib.Tools.Packer;
-using NorleNo.Device.FitLib.Tools.Mapper;
-using NorleNo.Common.Device.PPCObj;
-using NorleNo.Device.FitLib.Interfaces;
-using NorleNo.Device.FitLib.Global;
 
-using NorleNo.Device.FitLib.Interfaces.ToolData;
 
 namespace NorleNo.Device.FitLib.Tools.Router
 {

@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using NorleNo.Common.Base;
-using NorleNo.Common.Device.PPCObj;
-using NorleNo.Device.FitLib.Global;
 using NorleNo.Common.Db.DeviceDb.Arch;
 using System.IO;
-using NorleNo.Device.FitLib.Interfaces;
 using System.Windows.Forms;
 
 namespace NorleNo.Device.FitLib.Tools.Router
@@ -201,9 +198,9 @@ namespace NorleNo.Device.FitLib.Tools.Router
         /// </summary>
         internal void AddTerminal(String name)
         {
-            CyDirection d = CyDirection.INPUT;
+            CyDirection d = CyDirection.IN;
             if (m_driver == null)
-                d = CyDirection.OUTPUT;
+                d = CyDirection.OUT;
             CySjRoutedTerminal t = new CySjRoutedTerminal(name, d);
             m_items.Add(t);
             if (m_driver == null)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using NorleNo.Common.Db;
 using NorleNo.Common.Base;
-using NorleNo.Common.Db.FileConversionTools;
 using NorleNo.Common.Db.DeviceDb.Arch;
 using System.IO;
 using NorleNo.Common.Db.DeviceDb;

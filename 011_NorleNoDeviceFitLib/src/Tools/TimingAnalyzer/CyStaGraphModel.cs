@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Diagnostics.CodeAnalysis;
 using NorleNo.Common.Base;
-using NorleNo.Common.Controls.Model;
 using NorleNo.Common.Db.DeviceDb.Arch;
 using NorleNo.Device.FitLib;
 
@@ -50,8 +49,8 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
             {
                 switch (dir)
                 {
-                    case CyDirection.INPUT: return "input";
-                    case CyDirection.OUTPUT: return "output";
+                    case CyDirection.IN: return "input";
+                    case CyDirection.OUT: return "output";
                     // Any direction other than INPUT or OUTPUT is written as inout.
                     default: return "inout";
                 }
@@ -511,7 +510,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
             piNode.Data.Extension = input.Data.Extension;
             piNode.Data.Kind = CyStaNodeKind.PI;
             m_graph.CreateEdge(piNode, input, 0);
-            CyStaLibPin libPin = new CyStaLibPin(piNode.Data.Extension, CyDirection.INPUT);
+            CyStaLibPin libPin = new CyStaLibPin(piNode.Data.Extension, CyDirection.IN);
             m_libCell.AddChild(libPin);
             return new KeyValuePair<int, CyStaLibPin>(piNode.Id, libPin);
         }
@@ -524,7 +523,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
             // The edge runs from the design output into the new PO node, the reverse of the input
             // case.
             m_graph.CreateEdge(output, poNode, 0);
-            CyStaLibPin libPin = new CyStaLibPin(poNode.Data.Extension, CyDirection.OUTPUT);
+            CyStaLibPin libPin = new CyStaLibPin(poNode.Data.Extension, CyDirection.OUT);
             m_libCell.AddChild(libPin);
             return new KeyValuePair<int, CyStaLibPin>(poNode.Id, libPin);
         }

@@ -159,9 +159,9 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
                     if (port.Node == null)
                         graph.CreateNode(comp, port, "." + port.Name);
 
-                    if (port.Direction == CyDirection.Output)
+                    if (port.Direction == CyDirection.OUT)
                         graph.CreateEdge(port.Node, destNode, 0.0);
-                    else if (port.Direction == CyDirection.Input)
+                    else if (port.Direction == CyDirection.IN)
                         graph.CreateEdge(destNode, port.Node, 0.0);
                 }
             }

@@ -1,7 +1,6 @@
 namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
 {
     using NorleNo.Common.Base;
-    using NorleNo.Common.Db.DeviceDb.Timing;
     using System.Collections.Generic;
 
     #region Interfaces

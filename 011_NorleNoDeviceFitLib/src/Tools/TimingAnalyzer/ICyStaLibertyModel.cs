@@ -2,7 +2,6 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
 {
     using System.IO;
     using NorleNo.Common.Base;
-    using NorleNo.Common.Db.DeviceDb.Timing;
     
     
     /// <summary>

@@ -6,7 +6,6 @@ using System.Linq;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb.Arch;
 using NorleNo.Device.FitLib.DesignWideResources;
-using NorleNo.Device.FitLib.DesignWideResources.Dsm;
 using NorleNo.Device.FitLib.DesignWideResources.Systems;
 using NorleNo.Device.FitLib.Tools.TimingAnalyzer.Sdf;
 using NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog;

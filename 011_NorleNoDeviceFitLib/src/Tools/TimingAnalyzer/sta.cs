@@ -1,6 +1,5 @@
 namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer {
 using NorleNo.Common.Base;
-using NorleNo.Device.FitLib.State;
 using System.Windows.Forms;
 
 /// <summary>

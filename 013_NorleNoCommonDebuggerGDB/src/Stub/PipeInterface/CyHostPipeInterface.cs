@@ -62,12 +62,12 @@ namespace NorleNo.Common.Debugger.GDB.Stub.PipeInterface
             lock ( m_shared ) { m_shared.AbortThread = false; }
 
             m_inputPipe = new CyNamedPipe();
-            err = m_inputPipe.Create( InputPipeName, CyNamedPipe.Direction.IN );
+            err = m_inputPipe.Create( InputPipeName, CyNamedPipe.Direction.In );
 
             m_outputPipe = new CyNamedPipe();
             // Only the output pipe's result is returned; a failed input pipe creation is
             // overwritten.
-            err = m_outputPipe.Create( OutputPipeName, CyNamedPipe.Direction.OUT );
+            err = m_outputPipe.Create( OutputPipeName, CyNamedPipe.Direction.Out );
             return err;
         }
 

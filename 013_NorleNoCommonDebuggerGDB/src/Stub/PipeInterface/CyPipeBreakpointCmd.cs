@@ -8,7 +8,6 @@ namespace NorleNo.Common.Debugger.GDB.Stub.PipeInterface
     using NorleNo.Common.Debugger.GDB.Stub.PipeInterface;
     using NorleNo.Common.Base;
     using NorleNo.Common.Debugger.Extensions.Debugger;
-    using NorleNo.Common.Debugger.Extensions.Program;
 
     /// <summary>
     /// Target request that moves a breakpoint from its backend address to a new hardware address,

@@ -8,7 +8,6 @@ namespace NorleNo.Common.Debugger.GDB.Stub.PipeInterface
     using NorleNo.Common.Debugger.GDB.Stub.PipeInterface;
     using NorleNo.Common.Base;
     using NorleNo.Common.Debugger.Extensions.Debugger;
-    using NorleNo.Common.Debugger.Extensions.Program;
 
     /// <summary>
     /// Target request that reads m_len bytes at m_addr. Both values are cast to uint.

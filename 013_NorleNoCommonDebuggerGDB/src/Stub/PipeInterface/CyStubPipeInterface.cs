@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Text;
 using System.Threading;
-using NorleNo.Common.Protocol;
 
 namespace NorleNo.Common.Debugger.GDB.Stub.PipeInterface
 {
@@ -13,7 +12,7 @@ namespace NorleNo.Common.Debugger.GDB.Stub.PipeInterface
     /// Stub side of the bridge: reads host requests from a pipe, runs them against the target and
     /// writes each result back as one line.
     /// </summary>
-    public class CyStubPipeInterface
+    internal class CyStubPipeInterface
     {
         const int PIPE_CONNECTION_TIMEOUT = 5000;   //time to wait before connection timeout in ms
         private CyNamedPipe m_inputPipe;
@@ -33,10 +32,10 @@ namespace NorleNo.Common.Debugger.GDB.Stub.PipeInterface
             m_inputPipe = new CyNamedPipe();
             // Only the output connection result is returned; an input connection error is
             // overwritten.
-            err = m_inputPipe.ConnectToNamedPipe(inputPipename, CyNamedPipe.Direction.IN);
+            err = m_inputPipe.ConnectToNamedPipe(inputPipename, CyNamedPipe.Direction.In);
 
             m_outputPipe = new CyNamedPipe();
-            err = m_outputPipe.ConnectToNamedPipe(outputPipename, CyNamedPipe.Direction.OUT);
+            err = m_outputPipe.ConnectToNamedPipe(outputPipename, CyNamedPipe.Direction.Out);
 
             // The reader starts even if a connection failed; it exits at once when there is no
             // stream.
@@ -97,7 +96,7 @@ namespace NorleNo.Common.Debugger.GDB.Stub.PipeInterface
 
                             if (null != pipeCommand)
                             {
-                                pipeCommand.Execute(m_targetInterface);
+                                pipeCommand.Execute(null, m_targetInterface);
                             }
                             // Reset so a later unmatched line does not run the previous command
                             // again.

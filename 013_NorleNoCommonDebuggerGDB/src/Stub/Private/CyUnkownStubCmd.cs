@@ -1,5 +1,6 @@
 namespace NorleNo.Common.Debugger.GDB.Stub.Private
 {
+    using System.Text.RegularExpressions;
     using NorleNo.Common.Base;
     using NorleNo.Common.Debugger.Extensions.Debugger;
 
@@ -9,6 +10,11 @@ namespace NorleNo.Common.Debugger.GDB.Stub.Private
     /// </summary>
     internal class CyUnkownStubCmd : CyStubCmd
     {
+        /// <summary>
+        /// Any packet no other command took; it is answered with the empty packet.
+        /// </summary>
+        public static readonly Regex RegEx = new Regex(@"^.*$", RegexOptions.Compiled | RegexOptions.Singleline);
+
         public CyUnkownStubCmd(CyGdbRspPacket packet)
             : base(packet)
         {

@@ -13,10 +13,8 @@ using NorleNo.Common.Transport;
 using NorleNo.Common.Transport.DataTransfer;
 using NorleNo.Common.Transport.Settings;
 using NorleNo.Common.Transport.GUI;
-using NorleNo.Common.Transport.PPDeviceIO.GUI;
 using NorleNo.JalneMex;
 
-using NorleNo.Utils;
 
 namespace NorleNo.Common.Transport.PPDeviceIO
 {
@@ -272,7 +270,7 @@ namespace NorleNo.Common.Transport.PPDeviceIO
         {
             get
             {
-                BrinoVexPowered powered = BrinoVexPowered.POWERED_ENABLED_DISABLED;
+                BrinoVexPowered powered = BrinoVexPowered.INDETERMINANT;
 
                 lock (m_ppioLock)
                 {
@@ -727,7 +725,7 @@ namespace NorleNo.Common.Transport.PPDeviceIO
 					}
 					else
 					{
-						target = PP_Accessor.CyAcquireTarget.GENERIC;
+						target = PP_Accessor.CyAcquireTarget.ALL;
 					}
 
 					CyErr err = m_port.PortAcquire(target);

@@ -357,7 +357,7 @@ namespace NorleNo.Common.Transport.PPDeviceIO
             }
             else
             {
-                TransportNotices.UnsupportedChannelType(CyApp.GetCurrentApp().MessageManager, name, message);
+                trn.UnsupportedChannelType(CyApp.GetCurrentApp().MessageManager, name, message);
             }
         }
 

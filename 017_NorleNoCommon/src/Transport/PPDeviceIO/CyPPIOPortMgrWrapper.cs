@@ -3,6 +3,7 @@ using PP_Accessor;
 using System.Diagnostics;
 using NorleNo.Common.Base;
 using System.IO;
+using System.Windows.Forms;
 
 namespace NorleNo.Common.Transport.PPDeviceIO
 {
@@ -357,6 +358,52 @@ namespace NorleNo.Common.Transport.PPDeviceIO
                 m_writer.Write("RestoreSettings() ");
                 m_writer.WriteLine("time=" + m_timer.Elapsed.ToString());
                 m_writer.WriteLine("\tfile=" + file);
+                m_writer.WriteLine(err.Message);
+                m_writer.WriteLine();
+            }
+
+            return err;
+        }
+
+        /// <summary>
+        /// The port's settings page for one protocol, wrapped so that saving and change events go
+        /// through this wrapper.
+        /// </summary>
+        public CyErr GetSettings(string portType, CyTransferProtocol protocol, out CyPortSettingsControl settings)
+        {
+            if (LoggingEnabled)
+            {
+                m_timer.Reset();
+                m_timer.Start();
+            }
+
+            CyErr err;
+            settings = null;
+
+            try
+            {
+                Control control;
+                CyErrorCode errCode = m_ppioPortMgr.GetSettings(portType, protocol, out control);
+                err = ConvertErrorCode(errCode);
+                if (err.IsOk)
+                {
+                    settings = new CyPortSettingsControl(this, portType, protocol, control);
+                }
+            }
+            catch (Exception ex)
+            {
+                err = new CyErr(ex);
+            }
+
+            if (LoggingEnabled)
+            {
+                m_timer.Stop();
+
+                LogDate();
+                m_writer.Write("GetSettings() ");
+                m_writer.WriteLine("time=" + m_timer.Elapsed.ToString());
+                m_writer.WriteLine("	portType=" + portType);
+                m_writer.WriteLine("	protocol=" + protocol.ToString());
                 m_writer.WriteLine(err.Message);
                 m_writer.WriteLine();
             }

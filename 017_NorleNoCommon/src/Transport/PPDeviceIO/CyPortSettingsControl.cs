@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using System.IO;
 using Debug = System.Diagnostics.Debug;
 using NorleNo.Common.Base;
-using NorleNo.Common.PP_Accessor;
+using PP_Accessor;
 using NorleNo.Common.Transport;
 
 namespace NorleNo.Common.Transport.PPDeviceIO

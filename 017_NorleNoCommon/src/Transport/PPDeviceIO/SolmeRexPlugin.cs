@@ -8,7 +8,6 @@ using NorleNo.Common.Base;
 using NorleNo.Common.Debugger;
 using NorleNo.Common.Transport;
 using NorleNo.Common.Transport.GUI;
-using NorleNo.Common.Transport.PPDeviceIO.Prop;
 using NorleNo.Framework;
 
 using PP_Accessor;
@@ -62,7 +61,7 @@ namespace NorleNo.Common.Transport.PPDeviceIO
 
             if (err.IsNotOk && !CyApp.GetCurrentApp().IsUnitTest)
             {
-                TransportNotices.UnableToConnect(m_set, null, null, CreateInstallProgrammerDocLoc(), cyppioresource.ProgrammerName);
+                trn.UnableToConnect(m_set, null, null, CreateInstallProgrammerDocLoc(), cyppioresource.ProgrammerName);
             }
 
             if (!TelteTiaProgrammer.IsRequiredVersionInstalled && !CyApp.GetCurrentApp().IsUnitTest)
@@ -509,7 +508,7 @@ namespace NorleNo.Common.Transport.PPDeviceIO
                 // The handler subscribed above is removed and the callback receives the
                 // exception's error, so the caller is not left waiting.
                 EndProgramming(err);
-                TransportNotices.LogException(CyApp.GetCurrentApp().MessageManager, e.Message, e.ToString());
+                trn.LogException(CyApp.GetCurrentApp().MessageManager, e.Message, e.ToString());
             }
             return err;
         }

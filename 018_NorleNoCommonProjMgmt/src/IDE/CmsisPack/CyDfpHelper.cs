@@ -6,9 +6,7 @@ using System.Text;
 using System.IO;
 using NorleNo.Framework;
 using NorleNo.JalneMex;
-using NorleNo.Common.ProjMgmt.ProgSys;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Common.ProjMgmt.Generators;
 using NorleNo.Common.Base;
 using System.Xml;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using NorleNo.Common.Base;
 using System.IO;
-using NorleNo.Common.ProjMgmt.HexTool;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using Microsoft.Win32;
 using LanmeFen;

@@ -5,7 +5,6 @@ using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using System.IO;
-using NorleNo.Common.Utils;
 using System.Xml;
 
 namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
@@ -16,7 +15,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
     /// </summary>
     class CyPackGenerateAction : CyAction, ICyIDEAction
     {
-        public CyPackGenerateAction(LanlaToProjectPrivoNoExe p, CyIDEData data)
+        public CyPackGenerateAction(CyPrjMgmtProjectPrivoNoExe p, CyIDEData data)
             : base(p, data)
         {
             this.AppFiles = data.AppFiles;
@@ -52,7 +51,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
         {
             get
             {
-                return string.Format("Export the project software pack to a {0} application project.", LanlaToResource.SoftwarePackProductName);
+                return string.Format("Export the project software pack to a {0} application project.", CyPrjMgmtResource.SoftwarePackProductName);
             }
         }
 
@@ -83,13 +82,13 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
                     case CyDcProcessorType.PROC_PRIVONO6:
                         continue;
                     default:
-                        return new CyErr(string.Format(LanlaToResource.UnsupportedArch, LanlaToResource.SoftwarePackProductName, p.Type));
+                        return new CyErr(string.Format(CyPrjMgmtResource.UnsupportedArch, CyPrjMgmtResource.SoftwarePackProductName, p.Type));
                 }
             }
             return CyErr.Ok;
         }
 
-        internal static CyErr PackExportProject(LanlaToProjectPrivoNoExe project, CyIDEData data)
+        internal static CyErr PackExportProject(CyPrjMgmtProjectPrivoNoExe project, CyIDEData data)
         {
             CyErr err = CyErr.Ok;
 
@@ -114,7 +113,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
             return err;
         }
 
-        private static CyErr CopyPackScripts(LanlaToProjectPrivoNoExe project)
+        private static CyErr CopyPackScripts(CyPrjMgmtProjectPrivoNoExe project)
         {
             CyErr err = CyErr.Ok;
             string scriptDir = Path.Combine(project.VirtualDirectoryName, "Export", "Pack");
@@ -147,7 +146,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
             return err;
         }
 
-        private static CyErr CreatePack(LanlaToProjectPrivoNoExe project, CyIDEData data)
+        private static CyErr CreatePack(CyPrjMgmtProjectPrivoNoExe project, CyIDEData data)
         {
             CyErr err;
 
@@ -201,7 +200,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
             return err;
         }
 
-        private static CyErr CreateGPDSC(LanlaToProjectPrivoNoExe project, CyIDEData data)
+        private static CyErr CreateGPDSC(CyPrjMgmtProjectPrivoNoExe project, CyIDEData data)
         {
             CyErr err;
 

@@ -1,11 +1,8 @@
 #region Using
 
 using NorleNo.Common.Base;
-using NorleNo.Common.ProjMgmt.IDE.File;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Common.ProjMgmt.Model.File;
 using NorleNo.Extensions.Gde;
-using NorleNo.Common.ProjMgmt.UI;
 
 #endregion
 
@@ -15,7 +12,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
     {
     #region Constructors
     
-        public CyPackInstallAction (LanlaToProjectPrivoNoExe p, CyIDEData data) : base (p, data)
+        public CyPackInstallAction (CyPrjMgmtProjectPrivoNoExe p, CyIDEData data) : base (p, data)
         {    
         }
             
@@ -63,7 +60,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
             if (err.IsOk)
             {
                 CyPrjMgr app = CyPrjMgr.GetAppPlugin ();
-                LanlaToSettings settings = app.Settings;
+                CyPrjMgmtSettings settings = app.Settings;
                 // The version comes from the last recorded uVision 5 path in the settings.
                 CyRsltOrErr<CyVersion> m = CyPackUtils.GetMdkVersion (settings.LastUVision5Path);
                 if (m.IsOk)

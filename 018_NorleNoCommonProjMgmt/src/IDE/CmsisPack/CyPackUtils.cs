@@ -7,8 +7,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Common.ProjMgmt.Eligibility;
-using NorleNo.Common.ProjMgmt.IDE.Uvision;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.PDL;
 using NorleNo.Common.ProjMgmt.Toolchains;
@@ -1447,7 +1445,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
             
             if (err.IsNotOk)
             {
-                proj.BuildWarning(CyPrjMgr.GetAppPlugin().NoticeSet, proj.ProjectID, null, new CyDocLoc[0], err.Message);
+                NorleNo.Common.ProjMgmt.prj.BuildWarning(CyPrjMgr.GetAppPlugin().NoticeSet, proj.ProjectID, null, new CyDocLoc[0], err.Message);
             }
 
             return sts;

@@ -10,7 +10,6 @@ using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.PDL;
 using NorleNo.Common.ProjMgmt.Toolchains;
-using NorleNo.CyDvpGen;
 
 
 namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack

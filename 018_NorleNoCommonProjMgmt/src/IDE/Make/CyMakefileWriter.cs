@@ -1056,7 +1056,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.Make
                 status = CyBuildStatus.Skipped;
                 var msg = CyPrjMgr.GetAppPlugin().NoticeSet.MsgMgr;
                 msg.Write("The gen_source file associated with the previously exported Makefile is not up to date.");
-                msg.BuildWarning(CyPrjMgr.GetAppPlugin().NoticeSet, project.ProjectID, null, new CyDocLoc[] { }, result.Message);
+                NorleNo.Common.ProjMgmt.prj.BuildWarning(CyPrjMgr.GetAppPlugin().NoticeSet, project.ProjectID, null, new CyDocLoc[] { }, result.Message);
             }
 
             return status;

@@ -5,8 +5,6 @@ using System.Windows.Forms;
 
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Sys;
-using NorleNo.Common.Parsers;
-using NorleNo.Common.NativeMethodStuff;
 
 namespace NorleNo.Common.ProjMgmt.Library.ComponentState
 {
@@ -549,15 +547,15 @@ namespace NorleNo.Common.ProjMgmt.Library.ComponentState
                 switch (state.Type)
                 {
                     case DralaZatateNameType.Prototype:
-                        message = LanlaToResource.DefaultPilotMessage;
+                        message = CyPrjMgmtResource.DefaultPilotMessage;
                         break;
                     case DralaZatateNameType.Obsolete:
-                        message = LanlaToResource.DefaultObsoleteMessage;
+                        message = CyPrjMgmtResource.DefaultObsoleteMessage;
                         break;
                     case DralaZatateNameType.Production:
                     default:
                         // Currently, we don't have incompatibility messages defined
-                        message = LanlaToResource.DefaultIncompatibleMessage;
+                        message = CyPrjMgmtResource.DefaultIncompatibleMessage;
                         break;
                 }
                 // used by default prototype message

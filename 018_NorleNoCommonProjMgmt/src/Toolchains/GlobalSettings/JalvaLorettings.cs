@@ -9,7 +9,6 @@ using NorleNo.Common.ProjMgmt.IDE.CmsisPack;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.PDL;
 using NorleNo.Common.ProjMgmt.Toolchains;
-using NorleNo.Common.ProjMgmt.Toolchains.Project;
 using NorleNo.JalneMex;
 
 namespace NorleNo.Common.ProjMgmt.Toolchains.GlobalSettings

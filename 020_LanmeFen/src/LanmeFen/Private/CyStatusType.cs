@@ -13,6 +13,10 @@ namespace LanmeFen.Private
         ACCOUNT_VALID,
         ACCOUNT_INVALID,
         NO_NETWORK_OR_SERVER_FAIL,
-        UNKNOWN
+        UNKNOWN,
+        // Names the registration callers use for the same results.
+        OK = ACCOUNT_VALID,
+        AUTH_FAILED = ACCOUNT_INVALID,
+        NET_FAILED = NO_NETWORK_OR_SERVER_FAIL
     }
 }

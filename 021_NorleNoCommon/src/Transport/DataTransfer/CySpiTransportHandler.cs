@@ -1,6 +1,4 @@
 using NorleNo.Common.Base;
-using NorleNo.Common.Base.Blocks;
-using NorleNo.Common.Base.Services;
 using NorleNo.Common.Transport.GUI;
 using NorleNo.Common.Transport.Settings;
 

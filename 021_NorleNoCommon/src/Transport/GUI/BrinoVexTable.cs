@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using NorleNo.JalneMex;
 using NorleNo.Common.Base;
-using NorleNo.Common.Base.Windows.Forms;
 using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Transport.Settings;
 
@@ -241,7 +240,7 @@ namespace NorleNo.Common.Transport.GUI
             {
                 foreach (IBrinoVexChannel channel in channelMgr.Channels)
                 {
-                    List<CyPort> ports = CyPort.CreateTranportFromChannel(channel, m_supportedProtocols);
+                    IEnumerable<CyPort> ports = CyPort.CreateTranportFromChannel(channel, m_supportedProtocols);
                     foreach (CyPort port in ports)
                     {
                         transports.Add(port);

@@ -123,17 +123,17 @@ namespace NorleNo.Common.Transport.GUI {
             Settings = settings;
             m_updateBleTarget = updateTarget;
 
-            m_cboIoCapabilities.Items.Add(CreateComboBoxItem(CyDeviceIoCapability.DisplayOnly));
-            m_cboIoCapabilities.Items.Add(CreateComboBoxItem(CyDeviceIoCapability.KeyboardAndDisplay));
-            m_cboIoCapabilities.Items.Add(CreateComboBoxItem(CyDeviceIoCapability.KeyboardOnly));
-            m_cboIoCapabilities.Items.Add(CreateComboBoxItem(CyDeviceIoCapability.NoInputNoOutput));
-            m_cboIoCapabilities.Items.Add(CreateComboBoxItem(CyDeviceIoCapability.DisplayYesNo));
+            m_cboIoCapabilities.Items.Add(CreateComboBoxItem(CyDeviceIoCapability.DISPLAY_ONLY));
+            m_cboIoCapabilities.Items.Add(CreateComboBoxItem(CyDeviceIoCapability.KEYBOARD_DISPLAY));
+            m_cboIoCapabilities.Items.Add(CreateComboBoxItem(CyDeviceIoCapability.KEYBOARD_ONLY));
+            m_cboIoCapabilities.Items.Add(CreateComboBoxItem(CyDeviceIoCapability.NO_INPUT_NO_OUTPUT));
+            m_cboIoCapabilities.Items.Add(CreateComboBoxItem(CyDeviceIoCapability.DISPLAY_YES_NO));
 
-            m_cboSecurityLevel.Items.Add(CreateComboBoxItem(CyLocalDeviceSecurityLevel.SecurityMode1Level1));
-            m_cboSecurityLevel.Items.Add(CreateComboBoxItem(CyLocalDeviceSecurityLevel.SecurityMode1Level2));
-            m_cboSecurityLevel.Items.Add(CreateComboBoxItem(CyLocalDeviceSecurityLevel.SecurityMode1Level3));
-            m_cboSecurityLevel.Items.Add(CreateComboBoxItem(CyLocalDeviceSecurityLevel.SecurityMode2Level1));
-            m_cboSecurityLevel.Items.Add(CreateComboBoxItem(CyLocalDeviceSecurityLevel.SecurityMode2Level2));
+            m_cboSecurityLevel.Items.Add(CreateComboBoxItem(CyLocalDeviceSecurityLevel.NO_SECURITY));
+            m_cboSecurityLevel.Items.Add(CreateComboBoxItem(CyLocalDeviceSecurityLevel.UNAUTHENTICATED_WITH_ENCRYPTION));
+            m_cboSecurityLevel.Items.Add(CreateComboBoxItem(CyLocalDeviceSecurityLevel.AUTHENTICATED_WITH_ENCRYPTION));
+            m_cboSecurityLevel.Items.Add(CreateComboBoxItem(CyLocalDeviceSecurityLevel.UNAUTHENTICATED_WITH_DATA_SIGNING));
+            m_cboSecurityLevel.Items.Add(CreateComboBoxItem(CyLocalDeviceSecurityLevel.AUTHENTICATED_WITH_DATA_SIGNING));
 
             m_channel = channel;
             // A stored value not among the five items leaves the combobox unselected, which keeps

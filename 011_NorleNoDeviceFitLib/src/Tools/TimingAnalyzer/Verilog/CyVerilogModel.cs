@@ -633,7 +633,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
                 // Interconnect delays are read from the first delay type of the first timing spec
                 // of the cell keyed by the empty string. The list is built once and then reused by
                 // every later call.
-                foreach(var inter in ((CySdfDelayTypeList)m_sdf.Cells[""].TimingSpecs[0]).DelayTypes[0].DelayDefs)
+                foreach(CySdfDelayDefInterconnect inter in ((CySdfDelayTypeList)m_sdf.Cells[""].TimingSpecs[0]).DelayTypes[0].DelayDefs)
                 {
                     if(inter.Port1.StartsWith(prefix, StringComparison.Ordinal)
                        && inter.Port2.StartsWith(prefix, StringComparison.Ordinal))
@@ -865,7 +865,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
                             //dstPort has direct combinational dependence, so we create an edge
                             if (rel == CyVerilogIORelation.POSITIVE_UNATE ||
                                 rel == CyVerilogIORelation.NEGATIVE_UNATE ||
-                                rel == CyVerilogIORelation.NON_UNATE)
+                                rel == CyVerilogIORelation.NONUNATE)
                             {
                                 //NOTE: The NoTimingPaths MUST be present in mxs40 or else 
                                 //      we get combinational loops, where there really isn't any.

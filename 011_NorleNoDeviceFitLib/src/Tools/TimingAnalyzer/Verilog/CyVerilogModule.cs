@@ -279,7 +279,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
 
             // the module's missing from both modules and udps, so it's probably a built-in primitive.  Assume these all use
             // the port names specified in the language spec.
-            return new CyVerilogPort(port, port == "0" ? CyDirection.OUTPUT : CyDirection.INPUT, null);
+            return new CyVerilogPort(port, port == "0" ? CyDirection.OUT : CyDirection.IN, null);
         }
 
         /// <summary>
@@ -452,7 +452,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
                 // names connect to the port nodes.
                 var node = impactGraph.AddNode(new ImpactNodeData(port.Name));
                 nodeMap[port.Name] = node;
-                if (port.Direction == CyDirection.INPUT)
+                if (port.Direction == CyDirection.IN)
                 {
                     inputNodes.Add(node);
                 }
@@ -585,7 +585,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
                 // make sure this constraint is to an input port
                 var port = GetPort(entry.Key);
                 // Constraints on outputs or unknown names are ignored.
-                if (port != null && port.Direction == CyDirection.INPUT)
+                if (port != null && port.Direction == CyDirection.IN)
                 {
                     var val = entry.Value;
                     // A scalar port unwraps a one-element concat to its single value.
@@ -610,7 +610,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
                 {
                     var slice = conn.Expression as CyVerilogExprSlice;
                     var port = LookupPort(inst.Module, conn.Port, implDict, primDict);
-                    if (slice != null && port != null && port.Direction == CyDirection.INPUT)
+                    if (slice != null && port != null && port.Direction == CyDirection.IN)
                     {
                         HashSet<CyVerilogModuleInst> instancesForNet;
                         if (!netInstances.TryGetValue(slice.Identifier, out instancesForNet))
@@ -686,7 +686,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
             {
                 // For primitives the formals come from the connections themselves, so positional
                 // names and their count match exactly.
-                formals = inst.Connections.Select(c => new CyVerilogPort(c.Port, c.Port == "0" ? CyDirection.OUTPUT : CyDirection.INPUT, null)).ToList();
+                formals = inst.Connections.Select(c => new CyVerilogPort(c.Port, c.Port == "0" ? CyDirection.OUT : CyDirection.IN, null)).ToList();
             }
             return formals;
         }
@@ -901,7 +901,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
                     {
                         var formal = formals[i];
                         ICyVerilogExpr newOut;
-                        if (formal.Direction == CyDirection.OUTPUT && constrainedOutputs.TryGetValue(formal.Name, out newOut))
+                        if (formal.Direction == CyDirection.OUT && constrainedOutputs.TryGetValue(formal.Name, out newOut))
                         {
                             foreach (var expandedEntry in ExprToBits(portConn[i], newOut))
                             {

@@ -58,8 +58,8 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
             Ports = order.Select(name => portDict[name]).ToList();
             // GetImpactMap and GetEdgeType index m_inputName by truth table column, so OrderPorts
             // must run before them or they hit a null array.
-            m_outputName = Ports.First(p => p.Direction == CyDirection.OUTPUT).Name;
-            m_inputName = Ports.Where(p => p.Direction == CyDirection.INPUT).Select(p => p.Name).ToArray();
+            m_outputName = Ports.First(p => p.Direction == CyDirection.OUT).Name;
+            m_inputName = Ports.Where(p => p.Direction == CyDirection.IN).Select(p => p.Name).ToArray();
         }
 
         public CyVerilogPort GetPort(string name)
@@ -251,7 +251,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
         /// </summary>
         public Dictionary<string, Dictionary<string, CyVerilogIORelation>> GetImpactMap(IDictionary<string, ICyVerilogExpr> constrainedInputs)
         {
-            var inputPortNames = Ports.Where(p => p.Direction == CyDirection.INPUT)
+            var inputPortNames = Ports.Where(p => p.Direction == CyDirection.IN)
                 .Select(p => p.Name).ToList();
             var matchingRows = FindMatchingRows(inputPortNames, constrainedInputs);
 
@@ -408,10 +408,10 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
         {
             var result = new Dictionary<string, ICyVerilogExpr>();
 
-            var inputPortNames = Ports.Where(p => p.Direction == CyDirection.INPUT)
+            var inputPortNames = Ports.Where(p => p.Direction == CyDirection.IN)
                 .Select(p => p.Name).ToList();
             var matchingRows = FindMatchingRows(inputPortNames, constrainedInputs);
-            var outputPort = Ports.Find(p => p.Direction == CyDirection.OUTPUT);
+            var outputPort = Ports.Find(p => p.Direction == CyDirection.OUT);
 
             if (matchingRows.Count > 0)
             {
@@ -734,10 +734,10 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
 
             switch (Direction)
             {
-                case CyDirection.INPUT:
+                case CyDirection.IN:
                     dir = "input";
                     break;
-                case CyDirection.OUTPUT:
+                case CyDirection.OUT:
                     dir = "output";
                     break;
                 case CyDirection.INOUT:

@@ -48,6 +48,8 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
         NEGATIVE_UNATE,
         RISING_EDGE,
         FALLING_EDGE,
-        RISING_AND_FALLING_EDGE
+        RISING_AND_FALLING_EDGE,
+        /// <summary>The output follows the input both ways.</summary>
+        NONUNATE
     }
 }

@@ -1,6 +1,5 @@
 namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
 {
-    using NorleNo.Common.Tools;
     using NorleNo.Common.Base;
 
     /// <summary>

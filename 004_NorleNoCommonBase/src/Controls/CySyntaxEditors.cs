@@ -1,0 +1,70 @@
+using System;
+using System.Windows.Forms;
+using ActiproSoftware.SyntaxEditor;
+
+namespace NorleNo.Common.Base.Controls
+{
+    /// <summary>The program's code and text editor control.</summary>
+    public class CySyntaxEditor : SyntaxEditor
+    {
+        public CySyntaxEditor()
+        {
+        }
+    }
+
+    /// <summary>
+    /// A one-line editor, used like a text box: no wrapping or dividers, and Enter and Tab go to
+    /// the dialog instead of the text.
+    /// </summary>
+    public class CySingleLineSyntaxEditor : CySyntaxEditor
+    {
+        public CySingleLineSyntaxEditor()
+        {
+            WordWrap = WordWrapType.None;
+            ContentDividersVisible = false;
+            MinimumDisplayLineHeight = 0;
+        }
+
+        /// <summary>The least height of a line in pixels; 0 lets the font decide.</summary>
+        public int MinimumDisplayLineHeight { get; set; }
+
+        protected override bool IsInputKey(Keys keyData)
+        {
+            switch (keyData & Keys.KeyCode)
+            {
+                case Keys.Enter:
+                case Keys.Tab:
+                    return IntelliPrompt.MemberList.Visible;
+            }
+            return base.IsInputKey(keyData);
+        }
+    }
+
+    /// <summary>A one-line editor that offers the items of MemberListData while typing.</summary>
+    public class CySingleLineSyntaxEditorWithIntellisence : CyIntelliPromptEditor
+    {
+        /// <summary>Opens the list of items at the word being typed.</summary>
+        public void ShowIntelliPrompt()
+        {
+            if (IntelliPrompt.MemberList.Count > 0)
+            {
+                IntelliPrompt.MemberList.Show();
+            }
+        }
+
+        public IntelliPromptMemberListItem[] MemberListData
+        {
+            get
+            {
+                IntelliPromptMemberListItem[] items = new IntelliPromptMemberListItem[IntelliPrompt.MemberList.Count];
+                for (int i = 0; i < items.Length; i++) items[i] = IntelliPrompt.MemberList[i];
+                return items;
+            }
+            set
+            {
+                IntelliPrompt.MemberList.Clear();
+                if (value != null) IntelliPrompt.MemberList.AddRange(value);
+            }
+        }
+    }
+}

@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+
+namespace NorleNo.Common.Base
+{
+    /// <summary>
+    /// The name of a component: a base name and, written after it as "_v&lt;major&gt;_&lt;minor&gt;",
+    /// its version ("cy_boot_v3_0"). Names compare without regard to case.
+    /// </summary>
+    public class CyCompName : IComparable<CyCompName>, IEquatable<CyCompName>
+    {
+        private static readonly Regex s_versioned = new Regex(@"^(.+?)(_v\d+(?:_\d+)?)$", RegexOptions.Compiled);
+
+        public CyCompName(string componentName)
+        {
+            string baseName;
+            CyVersion version;
+            ParseCompName(componentName, out baseName, out version);
+            BaseName = baseName;
+            Version = version;
+        }
+
+        public CyCompName(string baseName, int major, int minor)
+        {
+            BaseName = baseName;
+            Version = new CyVersion(major, minor);
+        }
+
+        public string BaseName { get; private set; }
+
+        /// <summary>
+        /// The version, or null for a name without one.
+        /// </summary>
+        public CyVersion Version { get; private set; }
+
+        /// <summary>
+        /// The full name: base name and version.
+        /// </summary>
+        public string ComponentName
+        {
+            get { return Version == null ? BaseName : BaseName + Version.AsComponentVersion; }
+        }
+
+        public string DottedVersion { get { return Version == null ? string.Empty : Version.AsDottedString; } }
+        public string BracketedVersion { get { return Version == null ? string.Empty : Version.AsBracketedString.Trim(); } }
+        public string VersionString { get { return Version == null ? string.Empty : Version.AsNumber; } }
+
+        /// <summary>
+        /// The named destination of the component's section in a PDF datasheet.
+        /// </summary>
+        public string GetPdfNamedDest()
+        {
+            return ComponentName;
+        }
+
+        /// <summary>
+        /// The names the component may be looked up by: full name and base name.
+        /// </summary>
+        public CySet<string> NameVariationsList
+        {
+            get
+            {
+                CySet<string> names = new CySet<string>();
+                names.Add(ComponentName);
+                if (Version != null)
+                {
+                    names.Add(BaseName);
+                }
+                return names;
+            }
+        }
+
+        /// <summary>
+        /// Words to search the component by: base name, full name and the parts of the base name.
+        /// </summary>
+        public IEnumerable<string> CreateKeywordList()
+        {
+            List<string> words = new List<string> { BaseName, ComponentName };
+            foreach (string part in BaseName.Split('_'))
+            {
+                if (part.Length > 0 && !words.Contains(part))
+                {
+                    words.Add(part);
+                }
+            }
+            return words;
+        }
+
+        /// <summary>
+        /// Splits a component name into base name and version (null when it has none).
+        /// </summary>
+        public static void ParseCompName(string componentName, out string baseName, out CyVersion version)
+        {
+            Match m = s_versioned.Match(componentName ?? string.Empty);
+            if (m.Success)
+            {
+                baseName = m.Groups[1].Value;
+                version = CyVersion.Create(m.Groups[2].Value);
+            }
+            else
+            {
+                baseName = componentName;
+                version = null;
+            }
+        }
+
+        /// <summary>
+        /// A name with a version whose base name is an identifier.
+        /// </summary>
+        public static bool IsValidName(string componentName)
+        {
+            string baseName;
+            CyVersion version;
+            ParseCompName(componentName, out baseName, out version);
+            return version != null && CyBasic.IsValidIdentifierSyntax(baseName);
+        }
+
+        public int CompareTo(CyCompName other)
+        {
+            if (other == null)
+            {
+                return 1;
+            }
+            int c = string.Compare(BaseName, other.BaseName, StringComparison.OrdinalIgnoreCase);
+            if (c != 0)
+            {
+                return c;
+            }
+            if (Version == null || other.Version == null)
+            {
+                return (Version == null ? 0 : 1) - (other.Version == null ? 0 : 1);
+            }
+            return Version.CompareTo(other.Version);
+        }
+
+        public bool Equals(CyCompName other)
+        {
+            return other != null && string.Equals(ComponentName, other.ComponentName, StringComparison.OrdinalIgnoreCase);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return Equals(obj as CyCompName);
+        }
+
+        public override int GetHashCode()
+        {
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(ComponentName);
+        }
+
+        public override string ToString()
+        {
+            return ComponentName;
+        }
+    }
+}

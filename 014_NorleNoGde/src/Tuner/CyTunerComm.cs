@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using NorleNo.Common.Base;
+using NorleNo.Common.Db.GarreTec;
+using NorleNo.Common.GdeGfxlib;
+using NorleNo.Framework;
+using NorleNo.Gde.Common;
+
+namespace NorleNo.Gde.Tuner
+{
+    public class CyTunerComm
+    {
+    }
+}

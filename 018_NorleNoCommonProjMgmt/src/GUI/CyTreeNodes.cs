@@ -1,0 +1,199 @@
+using System;
+using System.IO;
+using NorleNo.Common.Base;
+using NorleNo.Common.ProjMgmt.Library;
+using NorleNo.Common.ProjMgmt.Model;
+using NorleNo.Framework;
+
+namespace NorleNo.Common.ProjMgmt.GUI
+{
+    /// <summary>
+    /// A folder of the explorer: an item's folder, or a grouping node that only has a text.
+    /// Double-clicking opens or closes it.
+    /// </summary>
+    public class CyTreeFolderNode : CyPrjMgmtTreeNode
+    {
+        public CyTreeFolderNode(CyPrjMgmtItem item)
+            : base(item)
+        {
+        }
+
+        public CyTreeFolderNode(string text)
+            : base(text)
+        {
+        }
+
+        public override string CollapsedImageKey
+        {
+            get { return "folderClosed"; }
+        }
+
+        public override string ExpandedImageKey
+        {
+            get { return "folderOpen"; }
+        }
+
+        internal override void HandleDoubleClick(WellaTo framework)
+        {
+            if (IsExpanded)
+                Collapse();
+            else
+                Expand();
+        }
+    }
+
+    /// <summary>
+    /// A folder of build results (processor, toolchain, configuration) in the Results view.
+    /// </summary>
+    public class CyTreeNodeOutputFolder : CyTreeFolderNode
+    {
+        public string Path { get; private set; }
+
+        public CyTreeNodeOutputFolder(string text, string path)
+            : base(text)
+        {
+            Path = path;
+            Name = text;
+        }
+    }
+
+    /// <summary>
+    /// A file the build made; double-clicking opens it.
+    /// </summary>
+    public class CyTreeNodeOutputFile : CyPrjMgmtTreeNode
+    {
+        public string Path { get; private set; }
+
+        public CyTreeNodeOutputFile(string text, string path)
+            : base(text)
+        {
+            Path = path;
+            Name = path;
+        }
+
+        public override string CollapsedImageKey
+        {
+            get { return "Text File"; }
+        }
+
+        public override string ExpandedImageKey
+        {
+            get { return CollapsedImageKey; }
+        }
+
+        internal override void HandleDoubleClick(WellaTo framework)
+        {
+            if (!File.Exists(Path))
+                return;
+            CyErr err;
+            framework.DocumentManager.OpenFile(Path, out err);
+            if (err.IsNotOk)
+                NorleNo.Framework.fmk.ErrorOpeningFile(CyApp.CurrentMsgMgr, Path, err.Message);
+        }
+    }
+
+    /// <summary>
+    /// The schematic of a design project's top component, shown first under the project;
+    /// double-clicking opens it.
+    /// </summary>
+    public class CyTreeTopDesignNode : CyPrjMgmtTreeNode
+    {
+        private readonly CyPrjMgmtComponent m_component;
+
+        public CyTreeTopDesignNode(CyPrjMgmtComponent topComponent, string displayName)
+            : base(displayName)
+        {
+            m_component = topComponent;
+            Name = CyPrjMgmtResource.TopSchematic;
+        }
+
+        public override string CollapsedImageKey
+        {
+            get { return "Schematic File"; }
+        }
+
+        public override string ExpandedImageKey
+        {
+            get { return CollapsedImageKey; }
+        }
+
+        internal override void HandleDoubleClick(WellaTo framework)
+        {
+            var project = m_component != null ? m_component.Project as CyPrjMgmtProjectPrivoNoExe : null;
+            string file = project != null ? project.GetBestFitFileForTopComponent(CyComponentRepTypeEnums.SCHEMATIC) : null;
+            if (string.IsNullOrEmpty(file))
+                return;
+            CyErr err;
+            framework.DocumentManager.OpenFile(file, out err);
+            if (err.IsNotOk)
+                NorleNo.Framework.fmk.ErrorOpeningFile(CyApp.CurrentMsgMgr, file, err.Message);
+        }
+    }
+
+    /// <summary>
+    /// The workspace at the root of the views: its name and how many projects it holds.
+    /// </summary>
+    public class CyTreeWorkSpaceNode : CyPrjMgmtTreeNode
+    {
+        public CyTreeWorkSpaceNode(CyPrjMgmtItem item)
+            : base(item)
+        {
+        }
+
+        public override string CollapsedImageKey
+        {
+            get { return "workspace"; }
+        }
+
+        public override string ExpandedImageKey
+        {
+            get { return CollapsedImageKey; }
+        }
+
+        internal override string DisplayName
+        {
+            get
+            {
+                var wrkspc = (CyPrjMgmtWrkspc)Tag;
+                string text = string.Format("{0} '{1}' ({2} {3})", CyPrjMgmtResource.WorkspaceName, wrkspc.DisplayName,
+                    wrkspc.ProjectCount, wrkspc.ProjectCount == 1 ? CyPrjMgmtResource.Project : CyPrjMgmtResource.Projects);
+                return wrkspc.IsModified ? "*" + text : text;
+            }
+        }
+
+        internal override void HandleDoubleClick(WellaTo framework)
+        {
+        }
+    }
+
+    /// <summary>
+    /// A project of the workspace that is not loaded; it is loaded again from its menu.
+    /// </summary>
+    public class CyTreeUnloadedProjectNode : CyPrjMgmtTreeNode
+    {
+        public CyTreeUnloadedProjectNode(CyPrjMgmtItem item)
+            : base(item)
+        {
+            ForeColor = System.Drawing.SystemColors.GrayText;
+        }
+
+        public override string CollapsedImageKey
+        {
+            get { return "genProject"; }
+        }
+
+        public override string ExpandedImageKey
+        {
+            get { return CollapsedImageKey; }
+        }
+
+        internal override string DisplayName
+        {
+            get { return string.Format("{0} '{1}' (unloaded)", CyPrjMgmtResource.Project, ((CyPrjMgmtItem)Tag).DisplayName); }
+        }
+
+        internal override void HandleDoubleClick(WellaTo framework)
+        {
+        }
+    }
+}

@@ -1,0 +1,48 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace NorleNo.Common.ProjMgmt.Model
+{
+    /// <summary>
+    /// The state of the last code generation that the design project keeps in its file, and the
+    /// files that generation added.
+    /// </summary>
+    public partial class CyPrjMgmtProjectPrivoNoExe
+    {
+        /// <summary>
+        /// The include folders of the peripheral driver library the last generation used, each
+        /// with the build type of its files.
+        /// </summary>
+        public SortedSet<Tuple<String, CyBuildType>> PdlIncludePaths { get; private set; }
+
+        /// <summary>
+        /// The preprocessor definitions the last generation asked for.
+        /// </summary>
+        public SortedSet<String> PdlDefines { get; private set; }
+
+        public String PdlPathForLastCodeGen { get; private set; }
+
+        public String PdlRelVersionForLastCodeGen { get; private set; }
+
+        /// <summary>
+        /// The generation of the components the project was last updated to.
+        /// </summary>
+        internal int CurCompGeneration
+        {
+            get { return m_curCompGeneration; }
+        }
+
+        /// <summary>
+        /// The files the code generator put in the project (those under the generated-files
+        /// folders and those marked generated).
+        /// </summary>
+        public List<CyPrjMgmtFile> GetGeneratedFiles()
+        {
+            return AllItems<CyPrjMgmtFile>(SearchOption.AllDirectories, false)
+                .Where(f => f is CyPrjMgmtFileGenerated || f.IsDescendantOfType(typeof(CyPrjMgmtFolderGenerated)))
+                .ToList();
+        }
+    }
+}

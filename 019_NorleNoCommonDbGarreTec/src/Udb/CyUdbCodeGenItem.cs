@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using NorleNo.Common.Base;
+using NorleNo.Common.GdeGfxlib;
+using NorleNo.Common.ProjMgmt.Model;
+using NorleNo.Common.Db.GarreTec;
+
+namespace NorleNo.Common.Db.GarreTec.Udb
+{
+    public abstract class CyUdbCodeGenItem<T>
+    {
+    }
+}

@@ -1,0 +1,814 @@
+// A stand-in for the Actipro library's SyntaxEditor control, written from this program's callers.
+// It shows its Document in a RichTextBox with an indicator margin (line numbers, indicator glyphs,
+// changed-line marks) on the left. Typing goes into the Document (with undo), changes of the
+// Document go back to the text box, and the language's tokens and the span indicators colour it.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+
+namespace ActiproSoftware.SyntaxEditor
+{
+    public enum ScrollBarType { None, Horizontal, Vertical, Both }
+
+    public class SyntaxEditor : Control
+    {
+        private static ImageList s_reflectionImages;
+        private readonly EditorTextBox m_box;
+        private readonly MarginControl m_margin;
+        private Document m_document;
+        private int m_anchor, m_caret;
+        private bool m_syncing, m_fromBox;
+        private int m_dirtyStart = -1;
+        private bool m_recolorQueued, m_coloring;
+        private int m_suspendPainting;
+        private char m_typedChar;
+        private bool m_indicatorMarginVisible = true, m_lineNumberMarginVisible;
+        private WordWrapType m_wordWrap;
+        private ScrollBarType m_scrollBarType = ScrollBarType.Both;
+        private readonly Dictionary<FontStyle, Font> m_fonts = new Dictionary<FontStyle, Font>();
+
+        public SyntaxEditor()
+        {
+            m_box = new EditorTextBox(this) { Dock = DockStyle.Fill };
+            m_margin = new MarginControl(this) { Dock = DockStyle.Left };
+            Controls.Add(m_box);
+            Controls.Add(m_margin);
+            SelectedView = new EditorView(this);
+            Caret = new Caret(this);
+            IntelliPrompt = new IntelliPrompt(this);
+            PrintSettings = new PrintSettings(this);
+            ColumnGuides = new ColumnGuideCollection();
+            Renderer = new VisualStudio2005SyntaxEditorRenderer();
+            base.Font = new Font(FontFamily.GenericMonospace, 10f);
+            m_box.Font = base.Font;
+            DefaultContextMenuEnabled = true;
+            CutCopyBlankLineWhenNoSelection = true;
+            Document = new Document();
+            UpdateMarginWidth();
+        }
+
+        /// <summary>Images of code elements (classes, methods, fields ...) for member lists.</summary>
+        public static ImageList ReflectionImageList
+        {
+            get
+            {
+                if (s_reflectionImages == null)
+                {
+                    s_reflectionImages = new ImageList { ColorDepth = ColorDepth.Depth32Bit, ImageSize = new Size(16, 16) };
+                    var colors = new[] { Color.Goldenrod, Color.MediumPurple, Color.SteelBlue, Color.SeaGreen, Color.IndianRed, Color.DarkCyan, Color.Gray, Color.Olive };
+                    for (int i = 0; i < 60; i++)
+                    {
+                        var bmp = new Bitmap(16, 16);
+                        using (var g = Graphics.FromImage(bmp))
+                        using (var b = new SolidBrush(colors[i % colors.Length]))
+                            g.FillRectangle(b, 3 + i / 8 % 3, 4, 9, 8);
+                        s_reflectionImages.Images.Add(bmp);
+                    }
+                }
+                return s_reflectionImages;
+            }
+        }
+
+        public EditorView SelectedView { get; }
+        public Caret Caret { get; }
+        public IntelliPrompt IntelliPrompt { get; }
+        public PrintSettings PrintSettings { get; }
+        public ColumnGuideCollection ColumnGuides { get; }
+        public SyntaxEditorRenderer Renderer { get; set; }
+        public SyntaxEditorRenderer RendererResolved { get { return Renderer ?? (Renderer = new VisualStudio2005SyntaxEditorRenderer()); } }
+        public bool CurrentLineHighlightingVisible { get; set; }
+        public bool BracketHighlightingVisible { get; set; }
+        public bool WhitespaceSpacesVisible { get; set; }
+        public bool WhitespaceTabsVisible { get; set; }
+        public bool WhitespaceLineEndsVisible { get; set; }
+        public bool CutCopyBlankLineWhenNoSelection { get; set; }
+        public bool AllowDrag { get; set; }
+        public bool OverwriteMode { get; set; }
+        public bool UnicodeEnabled { get; set; } = true;
+        public bool UseDisabledRenderingForReadOnlyMode { get; set; }
+        public bool ContentDividersVisible { get; set; }
+        public bool UserMarginVisible { get; set; }
+        public int UserMarginWidth { get; set; }
+        public SyntaxEditorSplitType SplitType { get; set; }
+        public bool HideSelection { get { return m_box.HideSelection; } set { m_box.HideSelection = value; } }
+
+        public bool DefaultContextMenuEnabled
+        {
+            get { return m_box.ContextMenuStrip != null && m_box.ContextMenuStrip == m_defaultMenu; }
+            set { m_box.ContextMenuStrip = value ? (m_defaultMenu ?? (m_defaultMenu = CreateDefaultMenu())) : null; }
+        }
+        private ContextMenuStrip m_defaultMenu;
+
+        public bool IndicatorMarginVisible { get { return m_indicatorMarginVisible; } set { m_indicatorMarginVisible = value; UpdateMarginWidth(); } }
+        public bool LineNumberMarginVisible { get { return m_lineNumberMarginVisible; } set { m_lineNumberMarginVisible = value; UpdateMarginWidth(); } }
+
+        public WordWrapType WordWrap
+        {
+            get { return m_wordWrap; }
+            set { m_wordWrap = value; m_box.WordWrap = value != WordWrapType.None; }
+        }
+
+        public ScrollBarType ScrollBarType
+        {
+            get { return m_scrollBarType; }
+            set
+            {
+                m_scrollBarType = value;
+                m_box.ScrollBars = value == ScrollBarType.None ? RichTextBoxScrollBars.None : value == ScrollBarType.Horizontal ? RichTextBoxScrollBars.ForcedHorizontal
+                    : value == ScrollBarType.Vertical ? RichTextBoxScrollBars.ForcedVertical : RichTextBoxScrollBars.Both;
+            }
+        }
+
+        public override Font Font
+        {
+            get { return base.Font; }
+            set
+            {
+                base.Font = value;
+                if (m_box == null) return;
+                m_box.Font = value;
+                m_fonts.Clear();
+                UpdateMarginWidth();
+                Recolor(true);
+            }
+        }
+
+        public override Color BackColor { get { return m_box?.BackColor ?? base.BackColor; } set { if (m_box != null) m_box.BackColor = value; else base.BackColor = value; } }
+
+        /// <summary>The document's text.</summary>
+        public override string Text { get { return m_document?.Text ?? string.Empty; } set { if (m_document != null) m_document.Text = value ?? string.Empty; } }
+
+        public event DocumentModificationEventHandler DocumentTextChanged;
+        public event SelectionEventHandler SelectionChanged;
+        public event EditorViewMouseEventHandler ViewMouseDown;
+        public event EditorViewMouseEventHandler ViewMouseUp;
+        public event EditorViewMouseEventHandler ViewMouseHover;
+        public event EditorViewMouseEventHandler ViewMouseMove;
+        public event EditorViewEventHandler ViewVerticalScroll;
+        public event KeyTypingEventHandler KeyTyping;
+        public event KeyTypedEventHandler KeyTyped;
+        public event CancelEventHandler IntelliPromptMemberListClosed;
+        public event IncrementalSearchEventHandler IncrementalSearch;
+        public event EventHandler DocumentChanged;
+
+        // ---- the document ----
+
+        public Document Document
+        {
+            get { return m_document; }
+            set
+            {
+                if (value == null || value == m_document) return;
+                if (m_document != null)
+                {
+                    m_document.TextChanged -= Document_TextChanged;
+                    m_document.Reparsed -= Document_Reparsed;
+                    m_document.IndicatorsChanged -= Document_IndicatorsChanged;
+                    m_document.ReadOnlyChanged -= Document_ReadOnlyChanged;
+                    m_document.ModifiedChanged -= Document_IndicatorsChanged;
+                }
+                m_document = value;
+                m_document.TextChanged += Document_TextChanged;
+                m_document.Reparsed += Document_Reparsed;
+                m_document.IndicatorsChanged += Document_IndicatorsChanged;
+                m_document.ReadOnlyChanged += Document_ReadOnlyChanged;
+                m_document.ModifiedChanged += Document_IndicatorsChanged;
+                m_syncing = true;
+                try { m_box.Text = m_document.Text; m_box.ReadOnly = m_document.ReadOnly; }
+                finally { m_syncing = false; }
+                m_anchor = m_caret = 0;
+                MarkDirty(0);
+                DocumentChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        private void Document_ReadOnlyChanged(object sender, EventArgs e) { m_box.ReadOnly = m_document.ReadOnly; }
+        private void Document_Reparsed(object sender, EventArgs e) { }
+        private void Document_IndicatorsChanged(object sender, EventArgs e) { MarkDirty(0); m_margin.Invalidate(); }
+
+        private void Document_TextChanged(object sender, DocumentModificationEventArgs e)
+        {
+            var mod = e.Modification;
+            if (!m_fromBox) PushToBox(mod);
+            MarkDirty(m_document.Lines[m_document.Lines.IndexOf(mod.Offset)].StartOffset);
+            UpdateMarginWidth();
+            m_margin.Invalidate();
+            OnDocumentTextChanged(e);
+        }
+
+        protected virtual void OnDocumentTextChanged(DocumentModificationEventArgs e) { DocumentTextChanged?.Invoke(this, e); }
+
+        /// <summary>Applies a change made to the document (not by typing) to the text box.</summary>
+        private void PushToBox(DocumentModification mod)
+        {
+            m_syncing = true;
+            bool ro = m_box.ReadOnly;
+            try
+            {
+                m_box.ReadOnly = false;
+                if (mod.Offset == 0 && mod.DeletedLength == m_box.TextLength) m_box.Text = mod.InsertedText;
+                else
+                {
+                    m_box.Select(mod.Offset, mod.DeletedLength);
+                    m_box.SelectedText = mod.InsertedText;
+                }
+                if (m_box.TextLength != m_document.Length || m_box.Text != m_document.Text) m_box.Text = m_document.Text;
+                int a = SpanIndicator.ShiftOffset(m_anchor, mod, true);
+                int c = SpanIndicator.ShiftOffset(m_caret, mod, true);
+                if (mod.Type == DocumentModificationType.Undo || mod.Type == DocumentModificationType.Redo) a = c = mod.InsertionEndOffset;
+                SelectBox(a, c);
+            }
+            finally
+            {
+                m_box.ReadOnly = ro;
+                m_syncing = false;
+            }
+        }
+
+        /// <summary>Takes a change typed in the text box into the document.</summary>
+        private void PullFromBox()
+        {
+            string now = m_box.Text.Replace("\r\n", "\n");
+            string old = m_document.Text;
+            if (now == old) return;
+            int prefix = 0, max = Math.Min(now.Length, old.Length);
+            while (prefix < max && now[prefix] == old[prefix]) prefix++;
+            int suffix = 0;
+            while (suffix < max - prefix && now[now.Length - 1 - suffix] == old[old.Length - 1 - suffix]) suffix++;
+            string inserted = now.Substring(prefix, now.Length - prefix - suffix);
+            var type = inserted.Length == 0 ? DocumentModificationType.Delete : inserted.Length == 1 ? DocumentModificationType.Typing : DocumentModificationType.Paste;
+            m_fromBox = true;
+            try
+            {
+                if (!m_document.ReplaceText(type, new TextRange(prefix, old.Length - suffix), inserted))
+                {
+                    m_syncing = true;
+                    try { m_box.Text = m_document.Text; } finally { m_syncing = false; }
+                }
+            }
+            finally { m_fromBox = false; }
+            ReadSelectionFromBox();
+        }
+
+        // ---- selection ----
+
+        internal int CaretOffset { get { return Math.Min(m_caret, m_document.Length); } }
+        internal int SelectionAnchor { get { return Math.Min(m_anchor, m_document.Length); } }
+
+        /// <summary>Selects from anchor to caret (either order).</summary>
+        internal void SetSelection(int anchor, int caret)
+        {
+            int len = m_document.Length;
+            anchor = Math.Max(0, Math.Min(anchor, len));
+            caret = Math.Max(0, Math.Min(caret, len));
+            SelectedView.Selection.RaiseChanging();
+            bool syncing = m_syncing;
+            m_syncing = true;
+            try { SelectBox(anchor, caret); } finally { m_syncing = syncing; }
+            OnSelectionChanged();
+        }
+
+        private void SelectBox(int anchor, int caret)
+        {
+            m_anchor = anchor;
+            m_caret = caret;
+            m_box.Select(Math.Min(anchor, caret), Math.Abs(caret - anchor));
+        }
+
+        private void ReadSelectionFromBox()
+        {
+            int s = m_box.SelectionStart, l = m_box.SelectionLength;
+            if (Math.Min(m_anchor, m_caret) == s && Math.Abs(m_caret - m_anchor) == l) return;
+            if (l == 0) m_anchor = m_caret = s;
+            else if (m_anchor == s) m_caret = s + l;
+            else if (m_anchor == s + l) m_caret = s;
+            else { m_anchor = s; m_caret = s + l; }
+        }
+
+        private void OnSelectionChanged()
+        {
+            if (IntelliPrompt.MemberList.Visible) IntelliPrompt.MemberList.UpdateSelection();
+            m_margin.Invalidate();
+            SelectionChanged?.Invoke(this, new SelectionEventArgs(SelectedView.Selection, Caret.DocumentPosition));
+        }
+
+        // ---- geometry ----
+
+        /// <summary>Bounds of the character at an offset in this control's client coordinates.</summary>
+        internal Rectangle GetCharacterBounds(int offset)
+        {
+            offset = Math.Max(0, Math.Min(offset, m_document.Length));
+            Point p;
+            if (offset < m_box.TextLength) p = m_box.GetPositionFromCharIndex(offset);
+            else if (offset > 0)
+            {
+                p = m_box.GetPositionFromCharIndex(offset - 1);
+                if (m_document[offset - 1] == '\n') p = new Point(0, p.Y + LineHeight);
+                else p.X += TextRenderer.MeasureText(m_document.GetSubstring(offset - 1, 1), m_box.Font).Width / 2;
+            }
+            else p = Point.Empty;
+            int w = TextRenderer.MeasureText("M", m_box.Font, Size.Empty, TextFormatFlags.NoPadding).Width;
+            return new Rectangle(p.X + m_box.Left, p.Y + m_box.Top, Math.Max(1, w), LineHeight);
+        }
+
+        internal int LineHeight { get { return m_box.Font.Height; } }
+
+        internal int OffsetAt(Point clientPoint)
+        {
+            return Math.Min(m_document.Length, m_box.GetCharIndexFromPosition(new Point(clientPoint.X - m_box.Left, clientPoint.Y - m_box.Top)));
+        }
+
+        internal int FirstVisibleOffset { get { return m_box.GetCharIndexFromPosition(new Point(1, 1)); } }
+
+        internal int LastVisibleOffset
+        {
+            get { return Math.Min(m_document.Length, m_box.GetCharIndexFromPosition(new Point(m_box.ClientSize.Width - 1, m_box.ClientSize.Height - 1)) + 1); }
+        }
+
+        internal int VisibleLineCount { get { return Math.Max(1, m_box.ClientSize.Height / Math.Max(1, LineHeight)); } }
+
+        internal void ScrollTo(int offset, bool center)
+        {
+            bool syncing = m_syncing;
+            m_syncing = true;
+            try
+            {
+                int line = m_document.Lines.IndexOf(offset);
+                if (center) ScrollLineToTop(Math.Max(0, line - VisibleLineCount / 2));
+                m_box.Select(offset, 0);
+                m_box.ScrollToCaret();
+                SelectBox(m_anchor, m_caret);
+            }
+            finally { m_syncing = syncing; }
+        }
+
+        internal void ScrollLineToTop(int line)
+        {
+            bool syncing = m_syncing;
+            m_syncing = true;
+            try
+            {
+                var doc = m_document;
+                line = Math.Max(0, Math.Min(line, doc.Lines.Count - 1));
+                int target = Math.Min(doc.Lines.Count - 1, line + VisibleLineCount - 1);
+                m_box.Select(doc.Lines[doc.Lines.Count - 1].StartOffset, 0);
+                m_box.ScrollToCaret();
+                m_box.Select(doc.Lines[line].StartOffset, 0);
+                m_box.ScrollToCaret();
+                SelectBox(m_anchor, m_caret);
+            }
+            finally { m_syncing = syncing; }
+            m_margin.Invalidate();
+        }
+
+        /// <summary>What is under a point (client coordinates).</summary>
+        public SyntaxEditorHitTestResult HitTest(Point location)
+        {
+            bool inMargin = location.X < m_margin.Width && m_margin.Visible;
+            int offset = OffsetAt(new Point(Math.Max(location.X, m_box.Left), location.Y));
+            var pos = m_document.OffsetToPosition(offset);
+            if (inMargin)
+            {
+                int line = LineAtY(location.Y);
+                if (line >= 0) { offset = m_document.Lines[line].StartOffset; pos = new DocumentPosition(line, 0); }
+            }
+            var docLine = m_document.Lines[pos.Line];
+            int ti = m_document.Tokens.IndexOf(offset);
+            return new SyntaxEditorHitTestResult(inMargin ? SyntaxEditorHitTestTarget.IndicatorMarginArea : SyntaxEditorHitTestTarget.Text,
+                offset, docLine, ti, ti >= 0 ? m_document.Tokens[ti] : null, pos);
+        }
+
+        internal int LineAtY(int y)
+        {
+            int first = m_document.Lines.IndexOf(FirstVisibleOffset);
+            for (int i = first; i < m_document.Lines.Count; i++)
+            {
+                int top = m_box.GetPositionFromCharIndex(m_document.Lines[i].StartOffset).Y + m_box.Top;
+                if (y >= top && y < top + LineHeight) return i;
+                if (top > y) break;
+            }
+            return -1;
+        }
+
+        private void UpdateMarginWidth()
+        {
+            if (m_margin == null) return;
+            int w = (m_indicatorMarginVisible ? 20 : 0) + (UserMarginVisible ? UserMarginWidth : 0);
+            if (m_lineNumberMarginVisible && m_document != null)
+                w += TextRenderer.MeasureText(m_document.Lines.Count.ToString() + "0", Font).Width;
+            m_margin.Width = w;
+            m_margin.Visible = w > 0;
+        }
+
+        // ---- colouring ----
+
+        private void MarkDirty(int from)
+        {
+            m_dirtyStart = m_dirtyStart < 0 ? from : Math.Min(m_dirtyStart, from);
+            if (m_recolorQueued || !m_box.IsHandleCreated) return;
+            m_recolorQueued = true;
+            m_box.BeginInvoke(new MethodInvoker(() => { m_recolorQueued = false; Recolor(false); }));
+        }
+
+        /// <summary>Colours the dirty text that is visible (all: the whole visible text).</summary>
+        internal void Recolor(bool all)
+        {
+            if (all) m_dirtyStart = 0;
+            if (m_dirtyStart < 0 || m_suspendPainting > 0 || m_coloring || !m_box.IsHandleCreated) return;
+            int end = Math.Min(m_document.Length, LastVisibleOffset + 2000);
+            int start = Math.Min(m_dirtyStart, end);
+            if (start >= end && end < m_document.Length) return;
+            m_dirtyStart = end < m_document.Length ? end : -1;
+            m_coloring = true;
+            try { ColorRange(start, end); }
+            finally { m_coloring = false; }
+        }
+
+        private Font FontFor(FontStyle style)
+        {
+            if (!m_fonts.TryGetValue(style, out var f)) m_fonts[style] = f = new Font(m_box.Font, style);
+            return f;
+        }
+
+        private void ColorRange(int start, int end)
+        {
+            if (end <= start) return;
+            bool syncing = m_syncing;
+            m_syncing = true;
+            SetRedraw(false);
+            try
+            {
+                var lang = m_document.Language;
+                m_box.Select(start, end - start);
+                m_box.SelectionColor = m_box.ForeColor;
+                m_box.SelectionBackColor = m_box.BackColor;
+                m_box.SelectionFont = m_box.Font;
+                var tokens = m_document.Tokens;
+                for (int i = Math.Max(0, tokens.IndexOf(start)); i < tokens.Count; i++)
+                {
+                    var t = tokens[i];
+                    if (t.StartOffset >= end) break;
+                    if (t.EndOffset <= start || t.Length == 0) continue;
+                    var style = lang.GetHighlightingStyle(t);
+                    if (style == null || (style.ForeColor.IsEmpty && style.BackColor.IsEmpty && style.Bold != ComponentModel.DefaultableBoolean.True && style.Italic != ComponentModel.DefaultableBoolean.True)) continue;
+                    m_box.Select(t.StartOffset, t.Length);
+                    if (!style.ForeColor.IsEmpty) m_box.SelectionColor = style.ForeColor;
+                    if (!style.BackColor.IsEmpty) m_box.SelectionBackColor = style.BackColor;
+                    var fs = (style.Bold == ComponentModel.DefaultableBoolean.True ? FontStyle.Bold : 0) | (style.Italic == ComponentModel.DefaultableBoolean.True ? FontStyle.Italic : 0);
+                    if (fs != FontStyle.Regular) m_box.SelectionFont = FontFor(fs);
+                }
+                var range = new TextRange(start, end);
+                foreach (SpanIndicatorLayer layer in m_document.SpanIndicatorLayers)
+                    if (layer.Visible) foreach (SpanIndicator ind in layer.GetIndicatorsForTextRange(range)) ApplyIndicator(ind);
+                foreach (LineIndicator ind in m_document.LineIndicators) if (ind.TextRange.OverlapsWith(range)) ApplyIndicator(ind);
+                SelectBox(m_anchor, m_caret);
+            }
+            finally
+            {
+                SetRedraw(true);
+                m_syncing = syncing;
+            }
+        }
+
+        private void ApplyIndicator(SpanIndicator ind)
+        {
+            var r = ind.Resolve();
+            if (r.ForeColor.IsEmpty && r.BackColor.IsEmpty) return;
+            var range = ind.TextRange;
+            m_box.Select(range.FirstOffset, Math.Max(range.Length, ind is LineIndicator ? 0 : 0));
+            if (range.Length == 0) return;
+            if (!r.ForeColor.IsEmpty) m_box.SelectionColor = r.ForeColor;
+            if (!r.BackColor.IsEmpty) m_box.SelectionBackColor = r.BackColor;
+        }
+
+        [DllImport("user32.dll")]
+        private static extern IntPtr SendMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+
+        private void SetRedraw(bool on)
+        {
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT || !m_box.IsHandleCreated) return;
+            SendMessage(m_box.Handle, 0x000B, on ? (IntPtr)1 : IntPtr.Zero, IntPtr.Zero);
+            if (on) m_box.Invalidate();
+        }
+
+        public void SuspendPainting() { m_suspendPainting++; }
+
+        public void ResumePainting()
+        {
+            if (m_suspendPainting > 0 && --m_suspendPainting == 0) Recolor(false);
+        }
+
+        // ---- printing ----
+
+        public void Print(bool showDialog)
+        {
+            var doc = PrintSettings.PrintDocument;
+            if (showDialog)
+            {
+                using (var d = new PrintDialog { Document = doc, UseEXDialog = true })
+                    if (d.ShowDialog(FindForm()) != DialogResult.OK) return;
+            }
+            doc.Print();
+        }
+
+        public void PrintPreview()
+        {
+            using (var d = new PrintPreviewDialog { Document = PrintSettings.PrintDocument }) d.ShowDialog(FindForm());
+        }
+
+        public void ShowPageSetupForm(IWin32Window owner)
+        {
+            using (var d = new PageSetupDialog { Document = PrintSettings.PrintDocument }) d.ShowDialog(owner);
+        }
+
+        // ---- events from the parts ----
+
+        internal void OnIntelliPromptMemberListClosed(CancelEventArgs e) { IntelliPromptMemberListClosed?.Invoke(this, e); }
+        internal void OnIncrementalSearch(IncrementalSearchEventArgs e) { IncrementalSearch?.Invoke(this, e); }
+
+        protected virtual void OnKeyTyping(KeyTypingEventArgs e)
+        {
+            m_document.Language.RaiseKeyTyping(this, e);
+            KeyTyping?.Invoke(this, e);
+        }
+
+        protected virtual void OnKeyTyped(KeyTypedEventArgs e)
+        {
+            m_document.Language.RaiseKeyTyped(this, e);
+            KeyTyped?.Invoke(this, e);
+        }
+
+        protected virtual void OnViewMouseDown(EditorViewMouseEventArgs e) { ViewMouseDown?.Invoke(this, e); }
+        protected virtual void OnViewMouseUp(EditorViewMouseEventArgs e) { ViewMouseUp?.Invoke(this, e); }
+        protected virtual void OnViewMouseHover(EditorViewMouseEventArgs e) { ViewMouseHover?.Invoke(this, e); }
+        protected virtual void OnViewMouseMove(EditorViewMouseEventArgs e) { ViewMouseMove?.Invoke(this, e); }
+
+        private EditorViewMouseEventArgs ViewArgs(Control source, MouseEventArgs e)
+        {
+            var p = new Point(e.X + source.Left, e.Y + source.Top);
+            return new EditorViewMouseEventArgs(SelectedView, new MouseEventArgs(e.Button, e.Clicks, p.X, p.Y, e.Delta), HitTest(p));
+        }
+
+        private bool HandleKey(Keys keyData)
+        {
+            if (IntelliPrompt.MemberList.ProcessKey(keyData)) return true;
+            if (keyData == Keys.Escape && IntelliPrompt.ParameterInfo.Visible) { IntelliPrompt.ParameterInfo.Hide(); return true; }
+            if (keyData == Keys.Escape && SelectedView.FindReplace.IncrementalSearch.IsActive) { SelectedView.FindReplace.IncrementalSearch.Stop(); return true; }
+            var view = SelectedView;
+            switch (keyData)
+            {
+                case Keys.Control | Keys.Z: m_document.UndoRedo.Undo(); return true;
+                case Keys.Control | Keys.Y:
+                case Keys.Control | Keys.Shift | Keys.Z: m_document.UndoRedo.Redo(); return true;
+                case Keys.Control | Keys.C:
+                case Keys.Control | Keys.Insert: view.CopyToClipboard(); return true;
+                case Keys.Control | Keys.X:
+                case Keys.Shift | Keys.Delete: view.CutToClipboard(); return true;
+                case Keys.Control | Keys.V:
+                case Keys.Shift | Keys.Insert: view.PasteFromClipboard(); return true;
+                case Keys.Control | Keys.A: view.Selection.SelectAll(); return true;
+                case Keys.Tab:
+                case Keys.Shift | Keys.Tab:
+                    if (m_document.ReadOnly) return true;
+                    if (keyData == (Keys.Shift | Keys.Tab)) { view.Outdent(); return true; }
+                    if (view.Selection.Length > 0 && m_document.Lines.IndexOf(view.Selection.FirstOffset) != m_document.Lines.IndexOf(view.Selection.LastOffset)) { view.Indent(); return true; }
+                    return TypeText('\t', keyData, m_document.AutoConvertTabsToSpaces ? new string(' ', m_document.TabSize - Caret.DocumentPosition.Character % m_document.TabSize) : "\t");
+                case Keys.Enter:
+                case Keys.Shift | Keys.Enter:
+                    if (m_document.ReadOnly || !m_document.Multiline) return !m_document.Multiline;
+                    var line = m_document.Lines[m_document.Lines.IndexOf(view.Selection.FirstOffset)];
+                    var args = new SmartIndentEventArgs(line.IndentAmount);
+                    m_document.Language.RaiseSmartIndent(this, args);
+                    string indent = m_document.AutoConvertTabsToSpaces ? new string(' ', args.IndentAmount)
+                        : new string('\t', args.IndentAmount / m_document.TabSize) + new string(' ', args.IndentAmount % m_document.TabSize);
+                    return TypeText('\n', keyData, "\n" + indent);
+            }
+            return false;
+        }
+
+        /// <summary>Types text at the selection, raising KeyTyping (which may cancel) and KeyTyped.</summary>
+        private bool TypeText(char c, Keys keyData, string text)
+        {
+            var typing = new KeyTypingEventArgs(c, keyData);
+            OnKeyTyping(typing);
+            if (typing.Cancel) return true;
+            SelectedView.ReplaceSelectedText(DocumentModificationType.Typing, text);
+            OnKeyTyped(new KeyTypedEventArgs(c, keyData));
+            return true;
+        }
+
+        private ContextMenuStrip CreateDefaultMenu()
+        {
+            var menu = new ContextMenuStrip();
+            menu.Items.Add("Undo", null, (s, e) => m_document.UndoRedo.Undo());
+            menu.Items.Add("Redo", null, (s, e) => m_document.UndoRedo.Redo());
+            menu.Items.Add(new ToolStripSeparator());
+            menu.Items.Add("Cut", null, (s, e) => SelectedView.CutToClipboard());
+            menu.Items.Add("Copy", null, (s, e) => SelectedView.CopyToClipboard());
+            menu.Items.Add("Paste", null, (s, e) => SelectedView.PasteFromClipboard());
+            menu.Items.Add("Delete", null, (s, e) => SelectedView.Delete());
+            menu.Items.Add(new ToolStripSeparator());
+            menu.Items.Add("Select All", null, (s, e) => SelectedView.Selection.SelectAll());
+            menu.Opening += (s, e) =>
+            {
+                menu.Items[0].Enabled = m_document.UndoRedo.CanUndo;
+                menu.Items[1].Enabled = m_document.UndoRedo.CanRedo;
+                menu.Items[3].Enabled = menu.Items[6].Enabled = !m_document.ReadOnly && SelectedView.Selection.Length > 0;
+                menu.Items[5].Enabled = SelectedView.CanPaste;
+            };
+            return menu;
+        }
+
+        protected override void OnGotFocus(EventArgs e)
+        {
+            base.OnGotFocus(e);
+            m_box.Focus();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                IntelliPrompt.MemberList.Abort();
+                foreach (var f in m_fonts.Values) f.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        /// <summary>The text box that shows and edits the text.</summary>
+        private sealed class EditorTextBox : RichTextBox
+        {
+            private readonly SyntaxEditor m_owner;
+
+            public EditorTextBox(SyntaxEditor owner)
+            {
+                m_owner = owner;
+                AcceptsTab = true;
+                WordWrap = false;
+                DetectUrls = false;
+                HideSelection = false;
+                BorderStyle = BorderStyle.None;
+                ScrollBars = RichTextBoxScrollBars.Both;
+            }
+
+            protected override bool IsInputKey(Keys keyData)
+            {
+                return (keyData & Keys.KeyCode) == Keys.Tab || (keyData & Keys.KeyCode) == Keys.Enter || base.IsInputKey(keyData);
+            }
+
+            protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+            {
+                if (m_owner.HandleKey(keyData)) return true;
+                return base.ProcessCmdKey(ref msg, keyData);
+            }
+
+            protected override void OnKeyDown(KeyEventArgs e)
+            {
+                m_owner.OnKeyDown(e);
+                base.OnKeyDown(e);
+            }
+
+            protected override void OnKeyUp(KeyEventArgs e) { m_owner.OnKeyUp(e); base.OnKeyUp(e); }
+
+            protected override void OnKeyPress(KeyPressEventArgs e)
+            {
+                m_owner.OnKeyPress(e);
+                if (e.Handled) return;
+                if (m_owner.SelectedView.FindReplace.IncrementalSearch.ProcessChar(e.KeyChar)) { e.Handled = true; return; }
+                if (e.KeyChar < ' ' || m_owner.m_document.ReadOnly) { base.OnKeyPress(e); return; }
+                var typing = new KeyTypingEventArgs(e.KeyChar, Control.ModifierKeys);
+                m_owner.OnKeyTyping(typing);
+                if (typing.Cancel) { e.Handled = true; return; }
+                m_owner.m_typedChar = e.KeyChar;
+                base.OnKeyPress(e);
+            }
+
+            protected override void OnTextChanged(EventArgs e)
+            {
+                base.OnTextChanged(e);
+                if (m_owner.m_syncing) return;
+                m_owner.PullFromBox();
+                char c = m_owner.m_typedChar;
+                m_owner.m_typedChar = '\0';
+                if (c != '\0') m_owner.OnKeyTyped(new KeyTypedEventArgs(c, Control.ModifierKeys));
+            }
+
+            protected override void OnSelectionChanged(EventArgs e)
+            {
+                base.OnSelectionChanged(e);
+                if (m_owner.m_syncing) return;
+                m_owner.ReadSelectionFromBox();
+                m_owner.OnSelectionChanged();
+            }
+
+            protected override void OnVScroll(EventArgs e)
+            {
+                base.OnVScroll(e);
+                m_owner.m_margin.Invalidate();
+                m_owner.Recolor(false);
+                m_owner.ViewVerticalScroll?.Invoke(m_owner, new EditorViewEventArgs(m_owner.SelectedView));
+            }
+
+            protected override void OnMouseDown(MouseEventArgs e)
+            {
+                var args = m_owner.ViewArgs(this, e);
+                m_owner.OnViewMouseDown(args);
+                if (!args.Cancel) base.OnMouseDown(e);
+                m_owner.OnMouseDown(e);
+            }
+
+            protected override void OnMouseUp(MouseEventArgs e)
+            {
+                base.OnMouseUp(e);
+                m_owner.OnViewMouseUp(m_owner.ViewArgs(this, e));
+                m_owner.OnMouseUp(e);
+            }
+
+            protected override void OnMouseMove(MouseEventArgs e)
+            {
+                base.OnMouseMove(e);
+                m_owner.OnViewMouseMove(m_owner.ViewArgs(this, e));
+                m_owner.OnMouseMove(e);
+                ResetMouseEventArgs();
+            }
+
+            protected override void OnMouseHover(EventArgs e)
+            {
+                base.OnMouseHover(e);
+                var p = PointToClient(Control.MousePosition);
+                m_owner.OnViewMouseHover(m_owner.ViewArgs(this, new MouseEventArgs(MouseButtons.None, 0, p.X, p.Y, 0)));
+            }
+
+            protected override void OnDoubleClick(EventArgs e) { base.OnDoubleClick(e); m_owner.OnDoubleClick(e); }
+            protected override void OnEnter(EventArgs e) { base.OnEnter(e); }
+
+            protected override void OnHandleCreated(EventArgs e)
+            {
+                base.OnHandleCreated(e);
+                m_owner.MarkDirty(0);
+            }
+
+            protected override void OnResize(EventArgs e)
+            {
+                base.OnResize(e);
+                m_owner.m_margin.Invalidate();
+                if (IsHandleCreated) m_owner.Recolor(false);
+            }
+        }
+
+        /// <summary>The margin left of the text: line numbers, indicator glyphs, changed-line marks.</summary>
+        private sealed class MarginControl : Control
+        {
+            private readonly SyntaxEditor m_owner;
+
+            public MarginControl(SyntaxEditor owner)
+            {
+                m_owner = owner;
+                SetStyle(ControlStyles.OptimizedDoubleBuffer | ControlStyles.AllPaintingInWmPaint | ControlStyles.UserPaint | ControlStyles.ResizeRedraw, true);
+            }
+
+            protected override void OnPaint(PaintEventArgs e)
+            {
+                var r = m_owner.RendererResolved;
+                var doc = m_owner.m_document;
+                var box = m_owner.m_box;
+                using (var back = new SolidBrush(r.IndicatorMarginBackColor)) e.Graphics.FillRectangle(back, ClientRectangle);
+                if (!box.IsHandleCreated) return;
+                int lh = m_owner.LineHeight;
+                int first = doc.Lines.IndexOf(m_owner.FirstVisibleOffset);
+                int glyphX = m_owner.m_lineNumberMarginVisible ? Width - 20 : 0;
+                var glyphs = new List<SpanIndicator>();
+                foreach (SpanIndicatorLayer layer in doc.SpanIndicatorLayers) foreach (SpanIndicator i in layer) if (i.HasGlyph) glyphs.Add(i);
+                foreach (LineIndicator i in doc.LineIndicators) if (i.HasGlyph) glyphs.Add(i);
+                glyphs.Sort((a, b) => a.DisplayPriority.CompareTo(b.DisplayPriority));
+                for (int line = first; line < doc.Lines.Count; line++)
+                {
+                    var dl = doc.Lines[line];
+                    int y = box.GetPositionFromCharIndex(dl.StartOffset).Y + box.Top;
+                    if (y > Height) break;
+                    if (m_owner.m_lineNumberMarginVisible)
+                        TextRenderer.DrawText(e.Graphics, (line + 1).ToString(), m_owner.Font, new Rectangle(0, y, glyphX - 2, lh), r.LineNumberMarginForeColor, TextFormatFlags.Right);
+                    if (m_owner.m_indicatorMarginVisible)
+                    {
+                        var bounds = new Rectangle(glyphX + 2, y + Math.Max(0, (lh - 14) / 2), 14, Math.Min(14, lh));
+                        foreach (var g in glyphs)
+                            if (doc.Lines.IndexOf(g.TextRange.FirstOffset) == line) g.DrawGlyph(e, bounds);
+                        if (doc.LineModificationMarkingEnabled && line < doc.LineMarks.Count && doc.LineMarks[line] != 0)
+                            using (var b = new SolidBrush(doc.LineMarks[line] == 1 ? r.LineModificationMarkingUnsavedColor : r.LineModificationMarkingSavedColor))
+                                e.Graphics.FillRectangle(b, Width - 3, y, 3, lh);
+                    }
+                }
+            }
+
+            protected override void OnMouseDown(MouseEventArgs e)
+            {
+                base.OnMouseDown(e);
+                m_owner.OnViewMouseDown(m_owner.ViewArgs(this, e));
+            }
+        }
+    }
+}
