@@ -20,5 +20,9 @@ namespace NorleNo.JalneMex
         public string PrjName { get; private set; }
         public string WksOrPrjDir { get; private set; }
         public CyAutoPmNewPrjTemplateVariety TemplateVariety { get; private set; }
+
+        // Names the New Project dialog reads for the same values.
+        public string Name { get { return PrjName; } }
+        public string Location { get { return WksOrPrjDir; } }
     } // CyAutoPmNewPrjWksInfo class
 } // namespace NorleNo.JalneMex

@@ -16,5 +16,14 @@ namespace NorleNo.JalneMex
             : base(wksName, null, wksDir, CyAutoPmNewPrjTemplateVariety.WORKSPACE)
         {
         }
+
+        /// <summary>
+        /// The info the New Project dialog makes; the template caption is that of the empty
+        /// workspace.
+        /// </summary>
+        public CyAutoPmNewWksInfo(string wksName, string wksDir, string tplName)
+            : this(wksName, wksDir)
+        {
+        }
     } // CyAutoPmNewWksInfo class
 } // namespace NorleNo.JalneMex

@@ -249,6 +249,30 @@ namespace NorleNo.JalneMex
         public String MyTemplateName { get; private set; }
 
         /// <summary>
+        /// The info the New Project dialog makes: the part chosen, the title of the sheet template
+        /// and the application type. The template caption names the kind of project, which this
+        /// class already is.
+        /// </summary>
+        public CyAutoPmNewDsnPrjInfo(String prjName, String location, String tplName, String partNumber,
+                                     String sheetTemplate, CyAutoPmAppType appType, Boolean addToCurrentWks, String wksName)
+            : this(wksName, prjName, location, CyAutoPmNewPrjTemplateVariety.DESIGN, addToCurrentWks,
+                   CyAutoPmNewPrjProjectTemplate.DefaultSchematic, partNumber, null, null)
+        {
+            SheetTemplate = sheetTemplate;
+            ApplicationType = appType;
+        }
+
+        /// <summary>
+        /// The title of the sheet template chosen in the New Project dialog.
+        /// </summary>
+        public String SheetTemplate { get; private set; }
+
+        /// <summary>
+        /// The application type chosen in the New Project dialog.
+        /// </summary>
+        public CyAutoPmAppType ApplicationType { get; private set; }
+
+        /// <summary>
         /// Create a New Design Project with "Empty" template info in the same workspace as the current project
         /// </summary>
         /// <param name="prjName"> Project name </param>
@@ -491,6 +515,16 @@ namespace NorleNo.JalneMex
         /// The _processors.
         /// </value>
         public IEnumerable<String> Processors { get; private set; }
+
+        /// <summary>
+        /// The info the New Project dialog makes; the dialog itself adds the dependency on the
+        /// chosen project, so no processors are named here.
+        /// </summary>
+        public CyAutoPmNewLibPrjInfo(String prjName, String location, String tplName, ICyAutoPmPrj depPrj,
+                                     Boolean addToCurrentWks, String wksName)
+            : this(wksName, prjName, location, addToCurrentWks, new String[0])
+        {
+        }
 
         /// <summary>
         /// Create a new library project in the current workspace that automatically chooses location based on where
@@ -1140,7 +1174,7 @@ namespace NorleNo.JalneMex
         /// <value>
         /// The keyword filter.
         /// </value>
-        public String[] KeywordsFilter { get; private set; }
+        public String[] KeywordsFilter { get; set; }
 
         /// <summary>
         /// Gets or sets the name of the project filter.
@@ -1157,6 +1191,14 @@ namespace NorleNo.JalneMex
         /// <param name="primaryContainerFilter">The primary container filter.</param>
         /// <param name="keywordFilter">The keyword filter.</param>
         /// <param name="projectNameFilter">The project name filter.</param>
+        /// <summary>
+        /// All categories, keywords set afterwards.
+        /// </summary>
+        public CyAutoPmExPrjFilterInfo()
+            : this(String.Empty, new String[0])
+        {
+        }
+
         [Obsolete("The project name must be included in keywordsFilter array instead.")]
         public CyAutoPmExPrjFilterInfo(String primaryContainerFilter, String keywordFilter, String projectNameFilter)
         {

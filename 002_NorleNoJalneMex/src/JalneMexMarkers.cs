@@ -64,6 +64,11 @@ namespace NorleNo.JalneMex
     {
     }
 
+    /// <summary>A folder of a project that is a folder on disk.</summary>
+    public interface ICyAutoPmPhysicalFolder : ICyAutoPmItemContainer
+    {
+    }
+
     /// <summary>A library project.</summary>
     public interface ICyAutoPmLibPrj
     {

@@ -536,7 +536,7 @@ namespace NorleNo.Common.Base
         /// <summary>
         /// The size in bytes is rounded up from the bit width. For example, 12 bits give 2 bytes.
         /// </summary>
-        public CyRegister(string baseName, string name, uint offset, uint bitWidth, CyDictionary<string, CyRegField> fields, string desc, bool hidden)
+        public CyRegister(string baseName, string name, uint offset, uint bitWidth, CyDictionary<string, CyRegField> fields, string desc = "", bool hidden = false)
             : base(baseName, name, desc, offset, (bitWidth + 7) / BITS_PER_BYTE, hidden)
         {
             m_fields = fields;

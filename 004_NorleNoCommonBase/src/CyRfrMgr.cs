@@ -328,6 +328,12 @@ namespace NorleNo.Common.Base
             ACTIVE,
             QUIET,
             WAITING,
+            // Other names in use: the server thread working, idle, or waiting for the UI thread.
+            Busy = ACTIVE,
+            ServerWorking = ACTIVE,
+            Idle = QUIET,
+            WaitingOnForeground = WAITING,
+            ApiWorking = WAITING,
         }
 
         public class CyHandShake

@@ -132,6 +132,30 @@ namespace NorleNo.Common.Base
             }
         }
 
+        /// <summary>
+        /// Gives a message made by another manager to this manager's unattended displays (no
+        /// dialog is opened), if this manager's level lets it through.
+        /// </summary>
+        internal void DisplayUnattended(string module, CyStsMsg msg, string summary, string desc)
+        {
+            if (!MsgDisplayGoAhead(msg))
+            {
+                return;
+            }
+            ICyStsMsgDisp attended;
+            lock (m_lock)
+            {
+                attended = m_attended;
+            }
+            foreach (ICyStsMsgDisp disp in UnattendedDisplays())
+            {
+                if (disp != attended)
+                {
+                    disp.DisplayMsg(this, module, msg, summary, desc);
+                }
+            }
+        }
+
         public void UpdateNotices(IEnumerable<CyStsMsg> add, IEnumerable<CyStsMsg> remove)
         {
             foreach (ICyStsMsgDisp disp in AllDisplays())

@@ -34,7 +34,6 @@ namespace NorleNo.Common.Base
 
 	public interface ICyTestHarness
 	{
-		CyUnitTestUtils Utils { get; }
 		void AreEqual( int first, int second );
 		void AreEqual( uint first, uint second );
 		void AreEqual( long first, long second );

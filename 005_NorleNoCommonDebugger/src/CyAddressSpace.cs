@@ -10,6 +10,12 @@ namespace NorleNo.Common.Debugger
     /// </summary>
     public class CyAddressSpace
     {
+        /// <summary>Automation wrapper over this address space.</summary>
+        public NorleNo.JalneMex.ICyAutoDbgAddrSpace CreateAutoDbgAddrSpaceProxy()
+        {
+            return new CyAutoDbgAddressSpace(NorleNo.Framework.WellaTo.MainFramework, this);
+        }
+
 
         #region Member Variables
         public readonly string Name;

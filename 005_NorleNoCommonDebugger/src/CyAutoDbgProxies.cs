@@ -6,7 +6,6 @@ using System.Drawing;
 using NorleNo.Framework;
 using NorleNo.JalneMex;
 using NorleNo.Common.Debugger.Extensions.Components;
-using NorleNo.Common.Debugger.Private;
 using NorleNo.Common.Base;
 using NorleNo.Common.Debugger;
 

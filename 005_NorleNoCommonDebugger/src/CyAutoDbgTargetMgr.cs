@@ -187,7 +187,7 @@ namespace NorleNo.Common.Debugger
 
                 if (retVal.IsOk)
                 {
-                    bool wasSuccessful = channel.ApplyAllProperties();
+                    bool wasSuccessful = channel.ApplyAllProperties().IsOk;
                     if (!wasSuccessful)
                         retVal = new CyErr("Unable to apply settings to channel '{0}'.", channel.Serialize);
                 }

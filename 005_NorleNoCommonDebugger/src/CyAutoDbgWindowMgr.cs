@@ -3,7 +3,6 @@ using System.Windows.Forms;
 
 using NorleNo.JalneMex;
 using NorleNo.Framework;
-using NorleNo.Common.Debugger.Vars;
 using NorleNo.Common.Debugger.Extensions.Components;
 
 namespace NorleNo.Common.Debugger

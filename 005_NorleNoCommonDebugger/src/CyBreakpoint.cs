@@ -13,6 +13,12 @@ namespace NorleNo.Common.Debugger
     /// </summary>
     public abstract class CyBreakpoint : IXmlSerializable, ICloneable, ICyBreakpoint
     {
+        /// <summary>Automation wrapper over this breakpoint.</summary>
+        public NorleNo.JalneMex.ICyAutoDbgBrkpt CreateAutoDbgBrkPtProxy()
+        {
+            return new CyAutoDbgBrkpt(NorleNo.Framework.WellaTo.MainFramework, this);
+        }
+
         #region Xml Tags
 
         private const string EnabledTag = "enabled";
@@ -85,6 +91,14 @@ namespace NorleNo.Common.Debugger
         /// Gets or sets whether the breakpoint should persist after it is hit, or whether 
         /// it should be deleted.
         /// </summary>
+        /// <summary>
+        /// Breakpoints are set in the target's breakpoint unit; WriteXml saves this as true.
+        /// </summary>
+        public bool Hardware
+        {
+            get { return true; }
+        }
+
         public bool Temporary
         {
             get { return m_temp; }

@@ -6,7 +6,6 @@ using System.Globalization;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Common.Debugger.Debugger;
 using NorleNo.Common.Debugger.Extensions.Debugger;
 using NorleNo.JalneMex;
 

@@ -5,6 +5,7 @@ using System.IO;
 using System.Windows.Forms;
 using ActiproSoftware.UIStudio.Dock;
 using NorleNo.Common.Base;
+using NorleNo.Common.Debugger.Cache;
 using NorleNo.Common.Debugger.Extensions.Components;
 using NorleNo.Framework;
 

@@ -11,7 +11,6 @@ using NorleNo.Common.Debugger.Properties;
 using NorleNo.JalneMex;
 using NorleNo.Framework;
 using NorleNo.Framework.DocumentManager;
-using NorleNo.Common.Interfaces;
 using NorleNo.Framework.FindReplace;
 
 

@@ -8,7 +8,6 @@ using NorleNo.Common.Base;
 using NorleNo.Common.Debugger;
 using ActiproSoftware.UIStudio.Bar;
 using System.Windows.Forms;
-using NorleNo.Extensions.EditorCommon;
 
 namespace NorleNo.Common.Debugger
 {

@@ -12,7 +12,6 @@ using NorleNo.Common.Transport;
 using ActiproSoftware.UIStudio;
 using ActiproSoftware.UIStudio.Dock;
 using ActiproSoftware.UIStudio.Bar;
-using ActiproSoftware.WinUICore.Extensions;
 using System.Drawing;
 using NorleNo.Common.Debugger;
 using System.IO;
@@ -1230,7 +1229,7 @@ namespace NorleNo.Common.Debugger
 
         void SelectComponentsCommand(object sender, CyCommandClickedEventArgs args)
         {
-            m_compMgr.SelectComponentWindows(null);
+            ((NorleNo.Common.Debugger.Extensions.Components.ICyComponentDebugAPI)m_compMgr).SelectComponentWindows(null);
         }
 
         void StartCommand(object sender, CyCommandClickedEventArgs args)

@@ -11,13 +11,18 @@ using NorleNo.Common.Base;
 using NorleNo.Common.Debugger.Properties;
 using NorleNo.Common.Debugger.Cache;
 using NorleNo.Framework;
-using NorleNo.CsDatabase;
 using System.Diagnostics.CodeAnalysis;
 
 namespace NorleNo.Common.Debugger
 {
     public partial class CyMemoryView : CyUserControl
     {
+        /// <summary>Automation wrapper over this memory window.</summary>
+        public NorleNo.JalneMex.ICyAutoDbgMemoryMgr CreateAutomationProxy()
+        {
+            return new CyAutoDbgMemoryMgr(NorleNo.Framework.WellaTo.MainFramework, this);
+        }
+
         private const int DEFAULT_ADDR_BITS = 32;
         private static readonly Color READONLY_COLOR = Color.Gray;
         private const int DEFAULT_COLUMN_SIZE = 8;
@@ -871,7 +876,7 @@ namespace NorleNo.Common.Debugger
                         continue;
                     }
 
-                    builder.Append((char)((block.Data[0] < MIN_PRINTABLE || block.Data[0] > MAX_PRINTABLE) ? '.' : block.Data[0]));
+                    builder.Append((char)((block.Data[0] < MIN_PRINTABLE || block.Data[0] > MAX_PRINTABLE) ? '.' : (char)block.Data[0]));
                 }
             }
 

@@ -4,7 +4,6 @@ using System.Drawing;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Debugger;
-using NorleNo.Common.Base.Resources;
 
 namespace NorleNo.Common.Debugger
 {

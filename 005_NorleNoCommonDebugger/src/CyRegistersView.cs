@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Text;
 using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Base;
-using NorleNo.Common.Base.Forms;
 using NorleNo.JalneMex;
 using NorleNo.Common.Debugger;
 using NorleNo.Common.Debugger.Properties;

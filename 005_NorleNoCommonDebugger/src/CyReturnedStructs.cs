@@ -78,6 +78,12 @@ namespace NorleNo.Common.Debugger
     [DebuggerDisplay("*Name={Name}, *Value={Value}, *NumChildren={Children.Length}")]
     public class CyReturnedVariable
     {
+        /// <summary>Automation wrapper over this variable.</summary>
+        public NorleNo.JalneMex.ICyAutoDbgVar CreateAutomationProxy()
+        {
+            return new CyAutoDbgVar(NorleNo.Framework.WellaTo.MainFramework, this);
+        }
+
         public readonly string Name;            /// Display name of variable
         public readonly string BackendName;     /// Backend name of variable
         public readonly CyVariableType Type;    /// Datatype and datatype category of the variable

@@ -9,7 +9,7 @@ using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Debugger.Extensions.Debugger;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.Transport;
-using NorleNo.Common.Utilities;
+using NorleNo.Common.Transport.GUI;
 
 namespace NorleNo.Common.Debugger
 {

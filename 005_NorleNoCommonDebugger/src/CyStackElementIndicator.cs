@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using NorleNo.Common.Base;
-using NorleNo.Framework.PanePin;
 using NorleNo.Framework;
 using System.IO;
 

@@ -12,8 +12,6 @@ using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Debugger;
 using NorleNo.Common.Debugger.Properties;
-using NorleNo.Common.Dialogs;
-using NorleNo.Common.Extensions;
 using NorleNo.Common.Transport;
 using NorleNo.Framework.FontColor;
 
@@ -133,19 +131,19 @@ namespace NorleNo.Common.Debugger
                 // Any packet type not listed below leaves display false and is not shown.
                 switch (packet.Type)
                 {
-                    case CySwvPacket.CySwvPacketType.Sync:
+                    case CySwvPacket.CySwvPacketType.SYNCHRONIZATION:
                         display = m_btnPacketSync.Checked;
                         break;
-                    case CySwvPacket.CySwvPacketType.Overflow:
+                    case CySwvPacket.CySwvPacketType.OVERFLOW:
                         display = m_btnPacketOverflow.Checked;
                         break;
-                    case CySwvPacket.CySwvPacketType.TimeStamp:
+                    case CySwvPacket.CySwvPacketType.TIME_STAMP:
                         display = m_btnPacketTimeStamp.Checked;
                         break;
-                    case CySwvPacket.CySwvPacketType.Reserved:
+                    case CySwvPacket.CySwvPacketType.ERROR_UNDEFINED:
                         display = m_btnPacketReserved.Checked;
                         break;
-                    case CySwvPacket.CySwvPacketType.Data:
+                    case CySwvPacket.CySwvPacketType.SWIT:
                         display = m_btnPacketData.Checked;
                         break;
                 }
@@ -188,7 +186,7 @@ namespace NorleNo.Common.Debugger
         private void m_btnCommit_Click(object sender, EventArgs e)
         {
             CySwvEncoding encoding = m_btnManchester.Checked ?
-                CySwvEncoding.MANCHESTER : CySwvEncoding.UART;
+                CySwvEncoding.MANCHESTER : CySwvEncoding.UART_NRZI;
 
             int clockSpeed;
             CyBasic.ParseIntegerStrict(m_txtClock.Text, out clockSpeed);

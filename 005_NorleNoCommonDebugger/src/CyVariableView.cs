@@ -10,11 +10,9 @@ using System.Windows.Forms;
 using System.Text.RegularExpressions;
 
 using NorleNo.JalneMex;
-using NorleNo.JalneMex.Dbg;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Debugger.Cache;
-using NorleNo.Common.Debugger.Controls;
 using NorleNo.Common.Debugger.Properties;
 using NorleNo.Framework;
 using NorleNo.Framework.FontColor;
@@ -1042,7 +1040,7 @@ namespace NorleNo.Common.Debugger
 
             foreach (CyTableViewRow node in m_tree.Selection.SelectedItems)
             {
-                CyWatchpoint wp = new CyWatchpoint(BuildFullName(node), wpType);
+                CyWatchpoint wp = new CyWatchpoint(BuildFullName(node), wpType, false, 0, string.Empty);
                 m_backendWrapper.AddBreakpoint(wp);
             }
         }

@@ -18,6 +18,12 @@ using NorleNo.Common.Debugger.Properties;
 
 namespace NorleNo.Common.Debugger {
     public class CyWatchView : CyVariableView {
+        /// <summary>Automation wrapper over this watch window.</summary>
+        public NorleNo.JalneMex.ICyAutoDbgWatchWindow CreateAutomationProxy()
+        {
+            return new CyAutoDbgWatchWindow(NorleNo.Framework.WellaTo.MainFramework, this);
+        }
+
 
         private const string FORCE_HEX = ",x";
         private const string FORCE_OCT = ",o";

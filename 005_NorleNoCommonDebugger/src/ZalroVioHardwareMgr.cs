@@ -9,6 +9,12 @@ namespace NorleNo.Common.Debugger
 {
     public class ZalroVioHardwareMgr : IDisposable
     {
+        /// <summary>Automation wrapper over this manager.</summary>
+        public NorleNo.JalneMex.ICyAutoDbgTargetMgr CreateAutomationProxy()
+        {
+            return new CyAutoDbgTargetMgr(NorleNo.Framework.WellaTo.MainFramework, this);
+        }
+
         #region Fields
 
         private readonly Object m_eventLock;

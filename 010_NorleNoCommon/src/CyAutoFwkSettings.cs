@@ -1,5 +1,5 @@
 using NorleNo.Common.Base;
-using NorleNo.Common.Properties;
+using NorleNo.Common.Editors.Properties;
 using NorleNo.JalneMex;
 using NorleNo.Framework;
 

@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using System.Windows.Forms;
 
+using NorleNo.Common.Base;
 using NorleNo.JalneMex;
 
 namespace NorleNo.Framework
@@ -47,11 +48,11 @@ namespace NorleNo.Framework
         }
 
         /// <summary>Runs the call on the UI thread; an exception becomes the returned error.</summary>
-        protected CyAutoErr SafeCall(Func<CyAutoErr> call)
+        protected CyAutoErr SafeCall(CyFunc<CyAutoErr> call)
         {
             try
             {
-                CyAutoErr err = RunOnUiThread(call);
+                CyAutoErr err = RunOnUiThread(() => call());
                 return err ?? CyAutoErr.Ok;
             }
             catch (Exception e)
@@ -61,16 +62,16 @@ namespace NorleNo.Framework
         }
 
         /// <summary>The same, for calls that give their error type explicitly.</summary>
-        protected CyAutoErr SafeCall<T>(Func<T> call) where T : CyAutoErr
+        protected CyAutoErr SafeCall<T>(CyFunc<T> call) where T : CyAutoErr
         {
             return SafeCall(() => (CyAutoErr)call());
         }
 
         /// <summary>Runs the call on the UI thread and returns its value; an exception reaches the
         /// caller.</summary>
-        protected T SafeCallCustom<T>(Func<T> call)
+        protected T SafeCallCustom<T>(CyFunc<T> call)
         {
-            return RunOnUiThread(call);
+            return RunOnUiThread(() => call());
         }
 
         private T RunOnUiThread<T>(Func<T> call)

@@ -43,6 +43,15 @@ namespace NorleNo.Framework
     }
 
     /// <summary>
+    /// A page whose changes take effect as they are made; Cancel takes them back.
+    /// </summary>
+    public interface ICyLiveOptionsControl : ICyOptionsControl
+    {
+        /// <summary>Puts back the values the page had before the dialog opened.</summary>
+        void OnApplyCancel();
+    }
+
+    /// <summary>
     /// Shows the document locations of one kind (see CyDocLoc.HandlerGuid and
     /// CyDocLocMgr.RegisterHandler).
     /// </summary>

@@ -125,6 +125,25 @@ namespace NorleNo.Framework
             }
         }
 
+        /// <summary>
+        /// Closed without OK: the pages that took effect at once take their changes back.
+        /// </summary>
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            if (DialogResult != DialogResult.OK)
+            {
+                foreach (CyOptionsTreeNode node in m_dirtyNodes)
+                {
+                    ICyLiveOptionsControl live = node.OptionsControl as ICyLiveOptionsControl;
+                    if (live != null)
+                    {
+                        live.OnApplyCancel();
+                    }
+                }
+            }
+            base.OnFormClosed(e);
+        }
+
         private void ResetClicked(object sender, EventArgs e)
         {
             CyOptionsTreeNode node = m_tree.SelectedNode as CyOptionsTreeNode;

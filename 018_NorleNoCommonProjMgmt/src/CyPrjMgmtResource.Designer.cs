@@ -393,6 +393,24 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to Archiver error cannot find valid copy.
+        /// </summary>
+        public static string ArchiverErr_CannotFindValidCopyName {
+            get {
+                return ResourceManager.GetString("ArchiverErr_CannotFindValidCopyName", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Archiver error cannot find valid zip.
+        /// </summary>
+        public static string ArchiverErr_CannotFindValidZipName {
+            get {
+                return ResourceManager.GetString("ArchiverErr_CannotFindValidZipName", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Archiver folder browse.
         /// </summary>
         public static string ArchiverFolderBrowseDesc {
@@ -1937,11 +1955,12 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Collapse tree.
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
         /// </summary>
-        public static string CollapseTree {
+        public static System.Drawing.Bitmap CollapseTree {
             get {
-                return ResourceManager.GetString("CollapseTree", resourceCulture);
+                object obj = ResourceManager.GetObject("CollapseTree", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
             }
         }
 
@@ -2598,7 +2617,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Driver check installed: {0}..
+        ///   Looks up a localized string similar to Driver check installed: {0}, {1}..
         /// </summary>
         public static string DriverCheck_InstalledFmtString {
             get {
@@ -2625,7 +2644,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Driver check u vision not found: {0}..
+        ///   Looks up a localized string similar to Driver check u vision not found: {0}, {1}..
         /// </summary>
         public static string DriverCheck_UVisionNotFoundFmtString {
             get {
@@ -2799,11 +2818,12 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Expand tree.
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
         /// </summary>
-        public static string ExpandTree {
+        public static System.Drawing.Bitmap ExpandTree {
             get {
-                return ResourceManager.GetString("ExpandTree", resourceCulture);
+                object obj = ResourceManager.GetObject("ExpandTree", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
             }
         }
 
@@ -3630,11 +3650,12 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Image not found.
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
         /// </summary>
-        public static string ImageNotFound {
+        public static System.Drawing.Bitmap ImageNotFound {
             get {
-                return ResourceManager.GetString("ImageNotFound", resourceCulture);
+                object obj = ResourceManager.GetObject("ImageNotFound", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
             }
         }
 
@@ -6044,12 +6065,12 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        ///   Looks up a localized resource of type System.Drawing.Icon.
         /// </summary>
-        public static System.Drawing.Bitmap TextIcon {
+        public static System.Drawing.Icon TextIcon {
             get {
                 object obj = ResourceManager.GetObject("TextIcon", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return ((System.Drawing.Icon)(obj));
             }
         }
 

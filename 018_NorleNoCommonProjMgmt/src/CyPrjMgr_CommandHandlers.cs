@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
+using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.Common;
 using NorleNo.Common.ProjMgmt.GUI;
 using NorleNo.Common.ProjMgmt.IDE;
@@ -237,10 +238,13 @@ namespace NorleNo.Common.ProjMgmt
         /// </summary>
         internal bool SaveModifiedFiles(IEnumerable<ICyLoadedFile> files)
         {
-            bool allSaved = true;
             foreach (ICyLoadedFile file in files.ToList())
-                allSaved &= file.Save();
-            return allSaved;
+            {
+                file.Save();
+                if (file.IsModified)
+                    return false;
+            }
+            return true;
         }
 
         /// <summary>
@@ -276,7 +280,7 @@ namespace NorleNo.Common.ProjMgmt
         #region explorer window and framework events
         private void m_window_WorkspaceLoaded(object sender, EventArgs e)
         {
-            UpdateRecentPrjList();
+            ResetBldPrjMenu();
         }
 
         private void m_window_WorkspaceUnloaded(object sender, EventArgs e)

@@ -24,6 +24,8 @@ namespace NorleNo.Extensions.Tuner
         READWRITE = 0,
         READONLY = 1,
         DISPLAY = 2,
+        /// <summary>The normal mode of a tuner started from the design: values can be read and written.</summary>
+        GUIMODE_NORMAL = READWRITE,
     }
     #endregion typedefs
 

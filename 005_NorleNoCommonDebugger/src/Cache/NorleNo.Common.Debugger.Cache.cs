@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using NorleNo.Common.Base;
 using NorleNo.Common.Debugger;
-using NorleNo.Common.DesignTools;
 
 namespace NorleNo.Common.Debugger.Cache
 {

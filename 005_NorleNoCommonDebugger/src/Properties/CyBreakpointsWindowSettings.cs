@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Configuration;
 using NorleNo.Common.Base;
 using NorleNo.Framework.FontColor;
-using NorleNo.Utils;
 using System.Windows.Forms;
 using System.ComponentModel;
 using NorleNo.Common.Debugger.Preferences;
@@ -34,7 +33,7 @@ namespace NorleNo.Common.Debugger.Properties
             // behaves.
             m_settings = new CyDictionary<string, CyPair<string, CyFontColorGroup.EnablementOpts>>();
             m_settings.Add(PLAIN_TEXT, 
-                new CyPair<string, CyFontColorGroup.EnablementOpts>(cypreferencemsg.preference_text_plain, CyFontColorGroup.EnablementOpts.SHOW_FONT | CyFontColorGroup.EnablementOpts.SHOW_COLOR | CyFontColorGroup.EnablementOpts.SHOW_BKCOLOR));
+                new CyPair<string, CyFontColorGroup.EnablementOpts>(cypreferencemsg.preference_text_plain, CyFontColorGroup.EnablementOpts.FONT | CyFontColorGroup.EnablementOpts.FORE | CyFontColorGroup.EnablementOpts.BACK));
             
             // Runs once per new settings file to carry values over from the previous version, then
             // clears the flag.

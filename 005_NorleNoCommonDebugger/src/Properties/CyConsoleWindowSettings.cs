@@ -69,8 +69,8 @@ namespace NorleNo.Common.Debugger.Properties
         public CyConsoleWindowSettings()
         {
             m_settings = new CyDictionary<string, CyPair<string, CyFontColorGroup.EnablementOpts>>();
-            m_settings.Add(INPUT_STYLE, new CyPair<string, CyFontColorGroup.EnablementOpts>(cypreferencemsg.preference_text_input, CyFontColorGroup.EnablementOpts.AllIncludingTextColors));
-            m_settings.Add(OUTPUT_STYLE, new CyPair<string, CyFontColorGroup.EnablementOpts>(cypreferencemsg.preference_text_output, CyFontColorGroup.EnablementOpts.AllIncludingTextColors));
+            m_settings.Add(INPUT_STYLE, new CyPair<string, CyFontColorGroup.EnablementOpts>(cypreferencemsg.preference_text_input, CyFontColorGroup.EnablementOpts.ALL));
+            m_settings.Add(OUTPUT_STYLE, new CyPair<string, CyFontColorGroup.EnablementOpts>(cypreferencemsg.preference_text_output, CyFontColorGroup.EnablementOpts.ALL));
 
             // UpgradeRequired defaults to true, so it is true only when no user value exists yet;
             // prior-version values are then copied once and the flag is cleared.

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Configuration;
 using NorleNo.Common.Base;
 using NorleNo.Framework.FontColor;
-using NorleNo.Utils;
 using System.Windows.Forms;
 using System.ComponentModel;
 using System.Diagnostics;
@@ -39,9 +38,9 @@ namespace NorleNo.Common.Debugger.Properties
             // does.
             m_settings = new CyDictionary<string, CyPair<string, CyFontColorGroup.EnablementOpts>>();
             m_settings.Add(SOURCE_CODE, 
-                new CyPair<string, CyFontColorGroup.EnablementOpts>(cypreferencemsg.preference_text_plain, CyFontColorGroup.EnablementOpts.SHOW_FONT | CyFontColorGroup.EnablementOpts.SHOW_COLOR | CyFontColorGroup.EnablementOpts.SHOW_BKCOLOR));
+                new CyPair<string, CyFontColorGroup.EnablementOpts>(cypreferencemsg.preference_text_plain, CyFontColorGroup.EnablementOpts.FONT | CyFontColorGroup.EnablementOpts.FORE | CyFontColorGroup.EnablementOpts.BACK));
             m_settings.Add(DISASSEMBLY_INSTR, 
-                new CyPair<string, CyFontColorGroup.EnablementOpts>(cypreferencemsg.preference_text_assembly, CyFontColorGroup.EnablementOpts.SHOW_FONT | CyFontColorGroup.EnablementOpts.SHOW_COLOR | CyFontColorGroup.EnablementOpts.SHOW_BKCOLOR));
+                new CyPair<string, CyFontColorGroup.EnablementOpts>(cypreferencemsg.preference_text_assembly, CyFontColorGroup.EnablementOpts.FONT | CyFontColorGroup.EnablementOpts.FORE | CyFontColorGroup.EnablementOpts.BACK));
 
             // UpgradeRequired defaults to true, so a freshly created settings file pulls values
             // from the prior version once. Clearing the flag stops this from repeating on every

@@ -15,10 +15,10 @@ namespace NorleNo.Common.Debugger.Properties
         public CyIndicatorSettings()
         {
             this.m_settings = new CyDictionary<string, CyPair<string, CyFontColorGroup.EnablementOpts>>();
-            this.m_settings.Add(BREAKPOINT, new CyPair<string, CyFontColorGroup.EnablementOpts>(cypreferencemsg.indicator_breakpoint, CyFontColorGroup.EnablementOpts.ForecolorAndBackcolor));
-            this.m_settings.Add(CURRENT_LINE, new CyPair<string, CyFontColorGroup.EnablementOpts>(cypreferencemsg.indicator_current_line, CyFontColorGroup.EnablementOpts.ForecolorAndBackcolor));
-            this.m_settings.Add(CURRENT_STACK, new CyPair<string, CyFontColorGroup.EnablementOpts>(cypreferencemsg.indicator_current_frame, CyFontColorGroup.EnablementOpts.ForecolorAndBackcolor));
-            this.m_settings.Add(STACK_ELEMENT, new CyPair<string, CyFontColorGroup.EnablementOpts>(cypreferencemsg.indicator_stack_element, CyFontColorGroup.EnablementOpts.ForecolorAndBackcolor));
+            this.m_settings.Add(BREAKPOINT, new CyPair<string, CyFontColorGroup.EnablementOpts>(cypreferencemsg.indicator_breakpoint, CyFontColorGroup.EnablementOpts.FORE | CyFontColorGroup.EnablementOpts.BACK));
+            this.m_settings.Add(CURRENT_LINE, new CyPair<string, CyFontColorGroup.EnablementOpts>(cypreferencemsg.indicator_current_line, CyFontColorGroup.EnablementOpts.FORE | CyFontColorGroup.EnablementOpts.BACK));
+            this.m_settings.Add(CURRENT_STACK, new CyPair<string, CyFontColorGroup.EnablementOpts>(cypreferencemsg.indicator_current_frame, CyFontColorGroup.EnablementOpts.FORE | CyFontColorGroup.EnablementOpts.BACK));
+            this.m_settings.Add(STACK_ELEMENT, new CyPair<string, CyFontColorGroup.EnablementOpts>(cypreferencemsg.indicator_stack_element, CyFontColorGroup.EnablementOpts.FORE | CyFontColorGroup.EnablementOpts.BACK));
             if (this.UpgradeRequired)
             {
                 // NOTE: This call copies the user settings from the prior version of the application to the 

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Configuration;
 using NorleNo.Common.Base;
-using NorleNo.Common.Debugger.ModuleDebug.Interface;
 using NorleNo.Framework;
 using NorleNo.Framework.FontColor;
 using NorleNo.Common.Debugger.Preferences;
@@ -27,7 +26,7 @@ namespace NorleNo.Common.Debugger.Properties
         {
             // Registers the entry with its display label and the parts the user may edit: font,
             // foreground, bold and background.
-            m_settings.Add(ADDRESS_TEXT, new CyPair<string, CyFontColorGroup.EnablementOpts>(cypreferencemsg.preference_text_address, CyFontColorGroup.EnablementOpts.FONT | CyFontColorGroup.EnablementOpts.FOREGROUND | CyFontColorGroup.EnablementOpts.IS_BOLD | CyFontColorGroup.EnablementOpts.BACKGROUND));
+            m_settings.Add(ADDRESS_TEXT, new CyPair<string, CyFontColorGroup.EnablementOpts>(cypreferencemsg.preference_text_address, CyFontColorGroup.EnablementOpts.FONT | CyFontColorGroup.EnablementOpts.FORE | CyFontColorGroup.EnablementOpts.STYLE | CyFontColorGroup.EnablementOpts.BACK));
         }
 
         [global::System.Configuration.UserScopedSettingAttribute()]

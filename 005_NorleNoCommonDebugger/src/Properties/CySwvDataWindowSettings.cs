@@ -1,7 +1,6 @@
 using System.Configuration;
 using System.Text;
 using NorleNo.Common.Base;
-using NorleNo.Common.Debugger.ModuleDebug.Interface;
 using NorleNo.Common.Transport;
 using NorleNo.Common.Debugger.Preferences;
 

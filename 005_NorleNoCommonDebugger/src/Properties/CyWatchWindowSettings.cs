@@ -1,6 +1,5 @@
 using System.Configuration;
 using NorleNo.Common.Base;
-using NorleNo.Common.Debugger.ModuleDebug.Interface;
 using NorleNo.Common.Debugger.Preferences;
 
 namespace NorleNo.Common.Debugger.Properties

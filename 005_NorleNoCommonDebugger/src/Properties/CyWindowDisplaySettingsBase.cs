@@ -28,9 +28,9 @@ namespace NorleNo.Common.Debugger.Properties
         {
             m_fcPreferenceName = fcPreferenceName;
             m_settings = new CyDictionary<string, CyPair<string, CyFontColorGroup.EnablementOpts>>();
-            m_settings.Add(PLAIN_TEXT, new CyPair<string, CyFontColorGroup.EnablementOpts>(cypreferencemsg.preference_text_plain, CyFontColorGroup.EnablementOpts.AllIncludingTextColors));
-            m_settings.Add(CHANGED_TEXT, new CyPair<string, CyFontColorGroup.EnablementOpts>(cypreferencemsg.preference_text_changed, CyFontColorGroup.EnablementOpts.AllIncludingTextColors));
-            m_settings.Add(CHANGING_TEXT, new CyPair<string, CyFontColorGroup.EnablementOpts>(cypreferencemsg.preference_text_changing, CyFontColorGroup.EnablementOpts.AllIncludingTextColors));
+            m_settings.Add(PLAIN_TEXT, new CyPair<string, CyFontColorGroup.EnablementOpts>(cypreferencemsg.preference_text_plain, CyFontColorGroup.EnablementOpts.ALL));
+            m_settings.Add(CHANGED_TEXT, new CyPair<string, CyFontColorGroup.EnablementOpts>(cypreferencemsg.preference_text_changed, CyFontColorGroup.EnablementOpts.ALL));
+            m_settings.Add(CHANGING_TEXT, new CyPair<string, CyFontColorGroup.EnablementOpts>(cypreferencemsg.preference_text_changing, CyFontColorGroup.EnablementOpts.ALL));
 
             // UpgradeRequired is read here inside the base constructor, before any derived
             // constructor body runs.

@@ -1,5 +1,6 @@
 #region Using directives
 
+using Galdenia.CE;
 using System;
 using System.IO;
 using System.Reflection;

@@ -1,3 +1,4 @@
+using Galdenia.CE;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,3 +1,4 @@
+using Galdenia.CE;
 using System;
 using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt;

@@ -6,6 +6,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml;
 using NorleNo.Common.Base;
+using NorleNo.PrivoNo;
 using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Common.Db.DeviceDb.Catalog;

@@ -1,4 +1,5 @@
 using NorleNo.Common.Base;
+using NorleNo.PrivoNo;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -230,7 +231,7 @@ namespace NorleNo.Device.FitLib.Tools
             CyReportFile reportFile = new CyReportFile(options.ReportFile.FileName);
             using (reportFile)
             {
-                if (reportFile.StartReporting(!options.ClearReportFile).IsOk)
+                if (reportFile.StartReporting(!options.ClearReportFile) == 0)
                 {
                     TextWriter wtr = reportFile.ReportFileStream;
                     wtr.WriteLine("GALDENIA_DIR    : {0}", enviromentVars["GALDENIA_DIR"]);

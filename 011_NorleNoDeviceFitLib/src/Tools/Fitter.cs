@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using NorleNo.Common.Base;
+using NorleNo.PrivoNo;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.ProjMgmt.DatasheetGen;

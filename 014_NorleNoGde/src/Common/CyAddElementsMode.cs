@@ -11,5 +11,9 @@ namespace NorleNo.Gde.Common
 {
     public enum CyAddElementsMode
     {
+        /// <summary>The tool adds one element and goes back to selection.</summary>
+        Normal,
+        /// <summary>The tool stays on after adding, to add more of the same (chosen by double click).</summary>
+        Sticky,
     }
 }

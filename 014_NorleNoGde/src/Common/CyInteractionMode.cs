@@ -11,5 +11,25 @@ namespace NorleNo.Gde.Common
 {
     public enum CyInteractionMode
     {
+        /// <summary>Nothing under way; the editor waits for the next action.</summary>
+        Ready,
+        Normal = Ready,
+        ReadyToBeginOperation,
+        Select,
+        PointerTool,
+        Move,
+        PasteMove,
+        ZoomSelect,
+        DrawWire,
+        AddingTerminal,
+        AddingSheetConn,
+        EditingTextShape,
+        CreatingAnnotation,
+        CreatingAttachedAnnotation,
+        CreatingRect,
+        CreatingEllipse,
+        CreatingLine,
+        CreatingArc,
+        InsertPicture,
     }
 }

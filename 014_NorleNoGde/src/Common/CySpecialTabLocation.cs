@@ -11,5 +11,8 @@ namespace NorleNo.Gde.Common
 {
     public enum CySpecialTabLocation
     {
+        None,
+        Beginning,
+        End,
     }
 }

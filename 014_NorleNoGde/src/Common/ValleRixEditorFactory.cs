@@ -127,15 +127,28 @@ namespace NorleNo.Gde.Common
             return CyBuildTypeMgr.NONE;
         }
 
-        public bool SupportsFindReplace
+        /// <summary>Gets whether documents of this kind take part in Find and Replace; false unless overridden.</summary>
+        protected virtual bool SupportsFindReplace
         {
             get { return false; }
         }
 
-        public NorleNo.Framework.ICyFindReplaceDoc CreateFindReplaceDoc(string pathName)
+        /// <summary>Makes the document that Find and Replace searches for a file that is not open; none unless overridden.</summary>
+        protected virtual NorleNo.Framework.FindReplace.ICyFindReplaceDoc CreateFindReplaceProxyDoc(string canonicalFileName)
         {
             return null;
         }
+
+        bool NorleNo.Framework.ICyEditorFactory.SupportsFindReplace { get { return SupportsFindReplace; } }
+
+        NorleNo.Framework.FindReplace.ICyFindReplaceDoc NorleNo.Framework.ICyEditorFactory.CreateFindReplaceProxyDoc(string canonicalFileName)
+        {
+            return CreateFindReplaceProxyDoc(canonicalFileName);
+        }
+
+        string NorleNo.Framework.ICyEditorFactory.FileTypeHandled { get { return FileTypeHandled; } }
+
+        IEnumerable<string> NorleNo.Framework.ICyEditorFactory.Extensions { get { return Extensions; } }
 
         public virtual string Filter
         {
@@ -177,8 +190,8 @@ namespace NorleNo.Gde.Common
         public abstract bool OpenFile(string filename, int x, int y, out ICyDocument document, out NorleNo.Common.Base.CyErr err);
 
         protected abstract string Mode { get; }
-        public abstract System.Collections.Generic.ICollection<string> Extensions { get; }
-        public abstract string FileTypeHandled { get; }
+        protected abstract System.Collections.Generic.ICollection<string> Extensions { get; }
+        protected abstract string FileTypeHandled { get; }
         public void Dispose()
         {
             this.Dispose(true);

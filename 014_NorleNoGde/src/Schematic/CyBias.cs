@@ -12,5 +12,9 @@ namespace NorleNo.Gde.Schematic
 {
     public enum CyBias
     {
+        /// <summary>Route along X first.</summary>
+        BIASX,
+        /// <summary>Route along Y first.</summary>
+        BIASY,
     }
 }

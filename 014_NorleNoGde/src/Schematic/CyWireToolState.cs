@@ -12,5 +12,13 @@ namespace NorleNo.Gde.Schematic
 {
     public enum CyWireToolState
     {
+        /// <summary>No wire started.</summary>
+        Initial,
+        /// <summary>A wire is being drawn.</summary>
+        Started,
+        /// <summary>The wire ended on a connection point.</summary>
+        Completed,
+        /// <summary>The wire was ended by the user away from a connection point.</summary>
+        Forced,
     }
 }

@@ -1,17 +1,77 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Windows.Forms;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.GarreTec;
-using NorleNo.Common.GdeGfxlib;
+using NorleNo.Common.Db.GarreTec.Udb;
+using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Framework;
 using NorleNo.Gde.Common;
-using NorleNo.Common.Db.GarreTec.Udb;
 
 namespace NorleNo.Gde.Udb
 {
+    /// <summary>
+    /// Editor factory of UDB documents (.cyudb): a new UDB model is named after its component and
+    /// starts with one empty page; existing ones are loaded from their file.
+    /// </summary>
     public class CyUdbEditorFactory : ValleRixDocumentFactory<CyUdbModel>
     {
+        public const string UdbMode = "UDB Editor";
+        const string UDB_TPL = "NorleNo.Gde.Udb.UdbSheetTemplate";
+
+        public CyUdbEditorFactory(WellaTo framework)
+            : base(framework)
+        {
+        }
+
+        protected override string Mode { get { return UdbMode; } }
+
+        protected override bool SupportsFindReplace { get { return false; } }
+
+        protected override string FileTypeHandled { get { return "UDB File"; } }
+
+        protected override ICollection<string> Extensions
+        {
+            get { return new[] { CyComponentRepTypeInfo.GetFileExtension(CyComponentRepTypeEnums.UDB) }; }
+        }
+
+        protected override bool MustBeInPrjToOpen { get { return true; } }
+
+        static CySheetTemplate UdbSheetTemplate
+        {
+            get
+            {
+                return CyApp.GetCurrentApp().GetFromDataRepository(UDB_TPL,
+                    () => new CySheetTemplate(new SizeF(11, 8.5f), RectangleF.Empty,
+                        CySheetSize.Unit.Inch, "UDB", new PointF(-5.5f, -4.25f)));
+            }
+        }
+
+        protected override ValleRixDocument<CyUdbModel> CreateDocument(CyUdbModel model, string fileName, string canonicalName)
+        {
+            ICyEditorFactory factory = this;
+            var document = new CyUdbDocument(Framework, Mode,
+                CyComponentRepTypeInfo.GetFileExtension(CyComponentRepTypeEnums.UDB), factory.Filter);
+            document.Initialize(model, fileName, canonicalName, true);
+            return document;
+        }
+
+        protected override CyRsltOrErr<CyUdbModel> CreateNewModel(string fileName, string canonicalName)
+        {
+            string compName;
+            ICyComponentManager compMgr;
+            CyErr err = GetPrjDataToCreateNewModelFrom(canonicalName, out compName, out compMgr);
+            if (err.IsNotOk) return new CyRsltOrErr<CyUdbModel>(err);
+
+            var model = new CyUdbModel(compName, compMgr, canonicalName);
+            model.InsertSheetTemplate(new CySheetTemplateUndoProxy(UdbSheetTemplate));
+            CySheet.CreateSheet(model.SheetMgr, string.Empty);
+            return new CyRsltOrErr<CyUdbModel>(model);
+        }
+
+        public override CyRsltOrErr<CyUdbModel> LoadExistingModel(string canonicalName)
+        {
+            return LoadExistingModel<CyUdbModel>(canonicalName);
+        }
     }
 }

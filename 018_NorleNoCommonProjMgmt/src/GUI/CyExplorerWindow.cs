@@ -41,6 +41,11 @@ namespace NorleNo.Common.ProjMgmt.GUI
         public event EventHandler WorkspaceLoaded;
         public event EventHandler WorkspaceUnloaded;
 
+        /// <summary>
+        /// The trees were rebuilt from the workspace.
+        /// </summary>
+        public event EventHandler TreesUpdated;
+
         public CyExplorerWindow(WellaTo framework, CyPrjMgr plugin, CyUniqueID id, string title)
             : base(framework, id, title)
         {
@@ -230,6 +235,8 @@ namespace NorleNo.Common.ProjMgmt.GUI
             m_updatePending = false;
             foreach (var tree in m_trees.Values)
                 tree.UpdateTreeView();
+            if (TreesUpdated != null)
+                TreesUpdated(this, EventArgs.Empty);
         }
         #endregion
 

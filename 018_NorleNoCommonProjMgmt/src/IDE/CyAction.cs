@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using NorleNo.Common.Base;
+using NorleNo.Common.Db.DeviceDb.Catalog;
+using NorleNo.Common.ProjMgmt.IDE.Make;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.Toolchains;
 using NorleNo.JalneMex;

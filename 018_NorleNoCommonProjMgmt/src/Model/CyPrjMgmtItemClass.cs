@@ -6,6 +6,7 @@ using System.Xml.Serialization;
 using NorleNo.Common.Base;
 using NorleNo.JalneMex;
 using NorleNo.Framework;
+using NorleNo.Framework.SCCMgr;
 
 namespace NorleNo.Common.ProjMgmt.Model
 {

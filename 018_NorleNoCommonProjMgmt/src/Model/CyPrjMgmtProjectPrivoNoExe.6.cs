@@ -12,21 +12,6 @@ namespace NorleNo.Common.ProjMgmt.Model
     public partial class CyPrjMgmtProjectPrivoNoExe
     {
         /// <summary>
-        /// The include folders of the peripheral driver library the last generation used, each
-        /// with the build type of its files.
-        /// </summary>
-        public SortedSet<Tuple<String, CyBuildType>> PdlIncludePaths { get; private set; }
-
-        /// <summary>
-        /// The preprocessor definitions the last generation asked for.
-        /// </summary>
-        public SortedSet<String> PdlDefines { get; private set; }
-
-        public String PdlPathForLastCodeGen { get; private set; }
-
-        public String PdlRelVersionForLastCodeGen { get; private set; }
-
-        /// <summary>
         /// The generation of the components the project was last updated to.
         /// </summary>
         internal int CurCompGeneration

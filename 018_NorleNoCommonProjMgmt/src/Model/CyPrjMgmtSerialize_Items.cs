@@ -694,8 +694,8 @@ namespace NorleNo.Common.ProjMgmt.Model
             PdlPath = project.CustomPdlPath;
             PdlPathForLastCodeGen = project.PdlPathForLastCodeGen;
             PdlRelVersionForLastCodeGen = project.PdlRelVersionForLastCodeGen;
-            PdlIncludePaths = project.PdlIncludePaths;
-            PdlDefines = project.PdlDefines;
+            PdlIncludePaths = new SortedSet<Tuple<string, CyBuildType>>(project.PdlIncludePaths ?? new List<Tuple<string, CyBuildType>>());
+            PdlDefines = new SortedSet<string>(project.PdlDefines ?? new List<string>());
             BootComponent = project.DWRMgr != null && project.BootComponent != null ? project.BootComponent.ToString() : project.DeserializedBootCompVersion;
             CurCompGeneration = project.CurCompGeneration;
             ComponentManager = (CyPrjMgmtComponentMgrSerialize)project.ProjectComponentMgr.CreateSerializationObject();

@@ -1,15 +1,48 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
-using System.Windows.Forms;
 using NorleNo.Common.Base;
-using NorleNo.Common.GdeGfxlib;
-using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Common.Db.GarreTec;
 
 namespace NorleNo.Common.Db.GarreTec.Udb
 {
-    public abstract class CyUdbCodeGenItem<T>
+    /// <summary>
+    /// Base of the code-generation wrappers: holds the UDB item being wrapped and the model it
+    /// belongs to.
+    /// </summary>
+    /// <typeparam name="T">The UDB item type that is wrapped.</typeparam>
+    public abstract class CyUdbCodeGenItem<T> where T : class
     {
+        /// <summary>The wrapped item. Never null.</summary>
+        protected T m_src;
+
+        /// <summary>The model that owns the wrapped item.</summary>
+        protected CyUdbModel m_model;
+
+        protected CyUdbCodeGenItem(T src, CyUdbModel model)
+        {
+            if (src == null) throw new ArgumentNullException("src");
+            m_src = src;
+            m_model = model;
+        }
+
+        protected CyUdbCodeGenItem(T src)
+            : this(src, null)
+        {
+        }
+
+        /// <summary>Gets the wrapped item.</summary>
+        public T Source { get { return m_src; } }
+
+        /// <summary>Gets the model the item belongs to.</summary>
+        public CyUdbModel Model { get { return m_model; } }
+
+        /// <summary>
+        /// Gets the document locations of the wrapped item, or none when it has no locations.
+        /// </summary>
+        public IEnumerable<CyDocLoc> CreateDocLocs()
+        {
+            ICyDocLocCreator creator = m_src as ICyDocLocCreator;
+            if (creator == null) return new CyDocLoc[0];
+            return creator.CreateDocLocs();
+        }
     }
 }

@@ -116,10 +116,25 @@ namespace NorleNo.Common.Transport
         }
 
         /// <summary>
-        /// Each provider may replace entries of targets with targets of its own.
+        /// Unknown devices the user configured (CyConfigureDeviceDialog) take their saved name
+        /// and instruction register size; then each provider may replace entries of targets with
+        /// targets of its own.
         /// </summary>
         public void TryRefineTargets(IList<IBrinoVexTarget> targets)
         {
+            List<CySavedDevice> saved = CyApp.AquireSettings<CySavedDevicesSettings>().SavedDevices;
+            for (int i = 0; saved != null && i < targets.Count; i++)
+            {
+                CyUnknownTarget unknown = targets[i] as CyUnknownTarget;
+                CySavedDevice device = unknown == null ? null : saved.FirstOrDefault(d => d.ID == unknown.SiliconID);
+                if (device != null)
+                {
+                    targets[i] = device.JTAG == null || device.JTAG == CySavedDevice.CyJtagOptions.NOT_AVAILABLE
+                        ? (IBrinoVexTarget)new CyUnsupportedSwdTarget(unknown.Channel, device.Name, unknown.SiliconID)
+                        : new CyUnsupportedJtagTarget(unknown.Channel, unknown.Index, device.Name, unknown.SiliconID, (int)device.JTAG.IrSize);
+                }
+            }
+
             ICyTargetProvider[] providers;
             lock (BrinoVexUtils.TransportLock)
             {

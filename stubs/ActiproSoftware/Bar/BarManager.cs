@@ -216,7 +216,7 @@ namespace ActiproSoftware.UIStudio.Bar
         private bool ModeMatches(BarKeyboardShortcut sc) { return sc.Mode == null || sc.Mode == SelectedMode; }
 
         /// <summary>Runs the command whose shortcut is this key (a chord key waits for the next key).</summary>
-        public bool ProcessShortcut(Keys key)
+        private bool ProcessShortcut(Keys key)
         {
             if ((key & Keys.KeyCode) == Keys.ControlKey || (key & Keys.KeyCode) == Keys.ShiftKey || (key & Keys.KeyCode) == Keys.Menu) return false;
             if (ProtectedKeys.Contains(key)) return false;

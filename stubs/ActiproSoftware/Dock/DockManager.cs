@@ -78,8 +78,6 @@ namespace ActiproSoftware.UIStudio.Dock
 
         public event TabbedMdiWindowEventHandler WindowFocused;
         public event TabbedMdiWindowEventHandler SelectedDocumentChanged;
-        public event TabbedMdiWindowEventHandler WindowActivated;
-        public event TabbedMdiWindowEventHandler WindowClosed;
         public event TabbedMdiWindowContextMenuEventHandler WindowContextMenu;
 
         public ImageList ImageList
@@ -437,7 +435,6 @@ namespace ActiproSoftware.UIStudio.Dock
                 if (!w.SelectNextControl(null, true, true, true, true)) w.Focus();
             }
             w.RaiseActivated();
-            WindowActivated?.Invoke(this, new TabbedMdiWindowEventArgs(w));
             CheckSelectedDocument();
         }
 
@@ -449,7 +446,6 @@ namespace ActiproSoftware.UIStudio.Dock
             if (args.Cancel) return false;
             RemoveFromLayout(w);
             w.RaiseClosed();
-            WindowClosed?.Invoke(this, new TabbedMdiWindowEventArgs(w));
             if (w is DocumentWindow)
             {
                 DocumentWindows.Remove(w);
@@ -467,27 +463,28 @@ namespace ActiproSoftware.UIStudio.Dock
         /// <summary>Docks a tool window against the host or another window and opens it.</summary>
         internal void DockTo(ToolWindow w, IDockObject target, DockOperationType op)
         {
-            switch (op)
-            {
-                case DockOperationType.None: return;
-                case DockOperationType.Floating:
-                case DockOperationType.FloatLeft:
-                case DockOperationType.FloatInLayout:
-                    ShowFloating(w);
-                    return;
-            }
+            if (op == DockOperationType.None) return;
             var targetWindow = target as TabbedMdiWindow;
             if (targetWindow == w) targetWindow = null;
-            bool tab = op == DockOperationType.Tabbed || op == DockOperationType.DockAsTab || op == DockOperationType.Around
+            // against an open window the floating kinds join its tab group; against the host,
+            // FloatLeft docks at the left and the others float
+            bool floatOp = op == DockOperationType.Floating || op == DockOperationType.FloatLeft || op == DockOperationType.FloatInLayout;
+            if (floatOp && !(targetWindow != null && targetWindow.Active) && op != DockOperationType.FloatLeft)
+            {
+                ShowFloating(w);
+                return;
+            }
+            bool tab = floatOp && op != DockOperationType.FloatLeft || op == DockOperationType.Tabbed || op == DockOperationType.DockAsTab || op == DockOperationType.Around
                 || op == DockOperationType.Dock || op == DockOperationType.InitialDockReference;
+            if (op == DockOperationType.FloatLeft) tab = targetWindow != null && targetWindow.Active;
             DockStyle side;
             bool before;
             switch (op)
             {
                 case DockOperationType.LeftOuter: case DockOperationType.LeftInner: case DockOperationType.Left:
-                case DockOperationType.SplitLeft: case DockOperationType.DockedFillLeft:
+                case DockOperationType.SplitLeft: case DockOperationType.DockedFillLeft: case DockOperationType.FloatLeft:
                     side = DockStyle.Left; before = true; break;
-                case DockOperationType.TopOuter: case DockOperationType.TopInner: case DockOperationType.Top: case DockOperationType.DockTop:
+                case DockOperationType.TopOuter: case DockOperationType.TopInner: case DockOperationType.Top:
                     side = DockStyle.Top; before = true; break;
                 case DockOperationType.BottomOuter: case DockOperationType.BottomInner: case DockOperationType.Bottom: case DockOperationType.DockToBottom:
                     side = DockStyle.Bottom; before = false; break;
@@ -507,6 +504,7 @@ namespace ActiproSoftware.UIStudio.Dock
                 else DockInSide(w, tg.Side, null, tg, before);
                 return;
             }
+            if (targetWindow != null) side = targetWindow.LastSide;
             if (tab)
             {
                 DockInSide(w, side, SidePanel(side).Controls.OfType<TabGroup>().FirstOrDefault(), null, false);

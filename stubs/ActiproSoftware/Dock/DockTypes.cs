@@ -16,10 +16,12 @@ namespace ActiproSoftware.UIStudio.Dock
     public enum DockOperationType
     {
         None,
+        /// <summary>The "no docking" value of a default dock setting.</summary>
+        DockTop = None,
         LeftOuter, TopOuter, RightOuter, BottomOuter,
         LeftInner, TopInner, RightInner, BottomInner,
         Left, Top, Right, Bottom,
-        DockTop, DockToBottom, DockRight, SplitLeft, DockedFillLeft,
+        DockToBottom, DockRight, SplitLeft, DockedFillLeft,
         Tabbed, DockAsTab, Around, Dock, InitialDockReference,
         Floating, FloatLeft, FloatInLayout,
     }

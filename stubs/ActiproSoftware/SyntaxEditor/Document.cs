@@ -14,8 +14,6 @@ namespace ActiproSoftware.SyntaxEditor
         private StringBuilder m_text = new StringBuilder();
         private bool m_modified, m_readOnly;
         private SyntaxLanguage m_language;
-        private int m_suspendParse;
-        private bool m_parsePending;
         internal readonly List<byte> LineMarks = new List<byte>(); // 0 none, 1 changed (unsaved), 2 changed and saved
 
         public Document()
@@ -43,6 +41,8 @@ namespace ActiproSoftware.SyntaxEditor
         public object LanguageData { get; set; }
         public string Filename { get; set; }
         public int TabSize { get; set; }
+        /// <summary>The number shown for the first line in the line number margin.</summary>
+        public int AutoLineNumberingBase { get; set; } = 1;
         public bool AutoConvertTabsToSpaces { get; set; }
         public bool Multiline { get; set; }
         public bool LexicalParsingEnabled { get; set; }
@@ -55,9 +55,6 @@ namespace ActiproSoftware.SyntaxEditor
         public event DocumentModificationEventHandler TextChanged;
         public event EventHandler ModifiedChanged;
         public event EventHandler ReadOnlyChanged;
-        public event EventHandler LanguageChanged;
-        /// <summary>Raised after the tokens (and outlining) were rebuilt.</summary>
-        public event EventHandler Reparsed;
         /// <summary>Raised when an indicator was added or removed.</summary>
         public event EventHandler IndicatorsChanged;
 
@@ -96,7 +93,6 @@ namespace ActiproSoftware.SyntaxEditor
             {
                 m_language = value ?? PlainTextSyntaxLanguage.Instance;
                 Reparse();
-                LanguageChanged?.Invoke(this, EventArgs.Empty);
             }
         }
 
@@ -116,7 +112,7 @@ namespace ActiproSoftware.SyntaxEditor
         public string GetTokenText(IToken token) { return token == null ? string.Empty : GetSubstring(token.StartOffset, token.Length); }
 
         /// <summary>The text with the given line terminator.</summary>
-        public string GetText(LineTerminator terminator) { return Terminate(Text, terminator); }
+        internal string GetText(LineTerminator terminator) { return Terminate(Text, terminator); }
 
         internal static string Terminate(string text, LineTerminator terminator)
         {
@@ -192,10 +188,7 @@ namespace ActiproSoftware.SyntaxEditor
         void ISemanticParseDataTarget.NotifySemanticParseComplete(SemanticParserServiceRequest request)
         {
             SemanticParseData = request.SemanticParseData;
-            SemanticParseDataChanged?.Invoke(this, EventArgs.Empty);
         }
-
-        public event EventHandler SemanticParseDataChanged;
 
         public bool ReplaceText(DocumentModificationType type, TextRange range, string text, DocumentModificationOptions options)
         {
@@ -232,6 +225,7 @@ namespace ActiproSoftware.SyntaxEditor
             if (recordUndo) UndoRedo.Record(mod);
             Modified = true;
             Reparse();
+            m_language.RaiseDocumentTextChanged(this, args);
             TextChanged?.Invoke(this, args);
         }
 
@@ -258,13 +252,17 @@ namespace ActiproSoftware.SyntaxEditor
 
         // ---- files ----
 
-        public void LoadFile(string path) { LoadFile(path, null); }
+        public LineTerminator LoadFile(string path) { return LoadFile(path, null); }
 
-        public void LoadFile(string path, Encoding encoding)
+        /// <summary>Reads a file; returns the line terminator the file uses (so a save can write it back).</summary>
+        public LineTerminator LoadFile(string path, Encoding encoding)
         {
             string text = encoding == null ? File.ReadAllText(path) : File.ReadAllText(path, encoding);
             Filename = path;
             SetTextFresh(text);
+            int nl = text.IndexOf('\n'), cr = text.IndexOf('\r');
+            if (cr >= 0 && (nl < 0 || cr < nl)) return cr + 1 < text.Length && text[cr + 1] == '\n' ? LineTerminator.CarriageReturnNewline : LineTerminator.CarriageReturn;
+            return nl >= 0 ? LineTerminator.Newline : LineTerminator.CarriageReturnNewline;
         }
 
         public void LoadFile(Stream stream, Encoding encoding)
@@ -285,18 +283,9 @@ namespace ActiproSoftware.SyntaxEditor
 
         // ---- parsing ----
 
-        public void SuspendParsing() { m_suspendParse++; }
-
-        public void ResumeParsing()
-        {
-            if (m_suspendParse > 0 && --m_suspendParse == 0 && m_parsePending) Reparse();
-        }
-
         /// <summary>Lexes the text with the language, then rebuilds outlining and runs the semantic parse.</summary>
         public void Reparse()
         {
-            if (m_suspendParse > 0) { m_parsePending = true; return; }
-            m_parsePending = false;
             Tokens.Clear();
             if (LexicalParsingEnabled && m_language != null)
             {
@@ -307,7 +296,6 @@ namespace ActiproSoftware.SyntaxEditor
             if (Outlining.Mode == OutliningMode.Automatic) Outlining.Rebuild();
             if (SemanticParsingEnabled && m_language != null)
                 m_language.PerformSemanticParse(this, new TextRange(0, Length), SemanticParseFlags.None);
-            Reparsed?.Invoke(this, EventArgs.Empty);
         }
 
         private sealed class TokenCollector : ILexicalParseTarget

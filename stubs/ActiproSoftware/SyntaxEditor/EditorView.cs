@@ -60,6 +60,8 @@ namespace ActiproSoftware.SyntaxEditor
 
         public void SelectRange(EditPosition start, EditPosition end) { SelectRange(new EditPositionRange(start, end)); }
 
+        public void SelectRange(EditPositionRange range, SelectionModes mode) { Mode = mode; SelectRange(range); }
+
         public void SelectRange(DocumentPosition start, DocumentPosition end)
         {
             m_editor.SetSelection(Doc.PositionToOffset(start), Doc.PositionToOffset(end));
@@ -97,7 +99,6 @@ namespace ActiproSoftware.SyntaxEditor
             set { DocumentPosition = new DocumentPosition(value.Line, value.Character); }
         }
 
-        public void BringIntoView() { m_editor.SelectedView.EnsureVisible(Offset, false); }
     }
 
     public class EditorView
@@ -148,8 +149,8 @@ namespace ActiproSoftware.SyntaxEditor
             return m_editor.GetCharacterBounds(Doc.PositionToOffset(position));
         }
 
-        /// <summary>Location (editor client coordinates) of an offset.</summary>
-        public Point OffsetToPosition(int offset) { return m_editor.GetCharacterBounds(offset).Location; }
+        /// <summary>The view position (line, column) of an offset.</summary>
+        public EditPosition OffsetToPosition(int offset) { return Doc.OffsetToPosition(offset); }
 
         public DocumentPosition LocationToPosition(Point location, LocationToPositionAlgorithm algorithm)
         {

@@ -134,7 +134,7 @@ namespace ActiproSoftware.SyntaxEditor
         public bool Contains(SpanIndicator indicator) { return m_list.Contains(indicator); }
 
         /// <summary>The indicators whose range overlaps the given one.</summary>
-        public SpanIndicator[] GetIndicatorsForTextRange(TextRange range)
+        internal SpanIndicator[] GetIndicatorsForTextRange(TextRange range)
         {
             return m_list.FindAll(i => i.TextRange.OverlapsWith(range) || (i.TextRange.Length == 0 && range.Contains(i.TextRange.FirstOffset))).ToArray();
         }

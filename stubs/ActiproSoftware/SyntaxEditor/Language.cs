@@ -30,11 +30,6 @@ namespace ActiproSoftware.SyntaxEditor
         ILexicalState LexicalState { get; }
         IToken ParentToken { get; }
         string AutoCaseCorrectText { get; }
-        bool IsDocumentEnd { get; }
-        bool IsInvalid { get; }
-        bool IsComment { get; }
-        bool IsWhitespace { get; }
-        bool IsNewLine { get; }
         HighlightingStyle HighlightingStyle { get; }
         IToken Clone(int startOffset, int length);
         bool ParseDataEquals(IToken token);
@@ -53,11 +48,6 @@ namespace ActiproSoftware.SyntaxEditor
         public virtual ILexicalState LexicalState { get { return null; } }
         public virtual IToken ParentToken { get { return null; } }
         public virtual string AutoCaseCorrectText { get { return null; } }
-        public virtual bool IsDocumentEnd { get { return false; } }
-        public virtual bool IsInvalid { get { return false; } }
-        public virtual bool IsComment { get { return false; } }
-        public virtual bool IsWhitespace { get { return false; } }
-        public virtual bool IsNewLine { get { return false; } }
         public virtual HighlightingStyle HighlightingStyle { get { return null; } }
         public abstract IToken Clone(int startOffset, int length);
         public abstract bool ParseDataEquals(IToken token);
@@ -69,7 +59,6 @@ namespace ActiproSoftware.SyntaxEditor
         void OnPreParse(int startOffset);
         void OnTokenParsed(IToken token, int length);
         void OnPostParse();
-        bool HasStateChangedAtOffset(int offset, ILexicalState state);
     }
 
     /// <summary>The document's tokens in offset order.</summary>
@@ -119,8 +108,6 @@ namespace ActiproSoftware.SyntaxEditor
 
         public Document Document { get { return m_doc; } }
         public int Position { get { return m_index; } set { m_index = value; } }
-        public bool IsAtDocumentEnd { get { return m_index >= m_doc.Tokens.Count; } }
-        public bool IsAtDocumentStart { get { return m_index <= 0; } }
         public IToken Token { get { return m_index >= 0 && m_index < m_doc.Tokens.Count ? m_doc.Tokens[m_index] : null; } }
         public DocumentLine DocumentLine { get { var t = Token; return m_doc.Lines[m_doc.Lines.IndexOf(t != null ? t.StartOffset : m_doc.Length)]; } }
 
@@ -131,13 +118,7 @@ namespace ActiproSoftware.SyntaxEditor
         /// <summary>The current token; the stream moves past it.</summary>
         public IToken Read() { var t = Token; if (m_index < m_doc.Tokens.Count) m_index++; return t; }
 
-        /// <summary>Moves back one token and returns it.</summary>
-        public IToken ReadReverse() { if (m_index <= 0) return null; m_index--; return Token; }
-
         public bool GoToPreviousToken() { if (m_index <= 0) return false; m_index--; return true; }
-        public bool GoToNextToken() { if (m_index >= m_doc.Tokens.Count - 1) return false; m_index++; return true; }
-        public void Seek(int offset) { m_index = Math.Max(0, m_doc.Tokens.IndexOf(offset)); }
-        public string TokenText(IToken token) { return m_doc.GetTokenText(token); }
     }
 
     public enum HighlightingStyleLineStyle { Default, None, Solid, Dot, Dash, Wave, Double }
@@ -235,11 +216,8 @@ namespace ActiproSoftware.SyntaxEditor
         public int TokenIndex { get { return m_doc.Tokens.IndexOf(Offset); } }
         public IToken Token { get { int i = TokenIndex; return i >= 0 ? m_doc.Tokens[i] : null; } }
         public bool IsAtTokenStart { get { var t = Token; return t != null && t.StartOffset == Offset; } }
-        public bool IsAtDocumentEnd { get { return Offset >= m_doc.Length; } }
         public int DocumentLineIndex { get { return m_doc.Lines.IndexOf(Offset); } }
         public DocumentLine DocumentLine { get { return m_doc.Lines[DocumentLineIndex]; } }
-        public char PeekChar() { return Offset < m_doc.Length ? m_doc[Offset] : '\0'; }
-        public char ReadChar() { return Offset < m_doc.Length ? m_doc[Offset++] : '\0'; }
         public void GoToCurrentTokenStart() { var t = Token; if (t != null) Offset = t.StartOffset; }
 
         public bool GoToPreviousToken()
@@ -247,14 +225,6 @@ namespace ActiproSoftware.SyntaxEditor
             int i = TokenIndex;
             if (i <= 0) return false;
             Offset = m_doc.Tokens[i - 1].StartOffset;
-            return true;
-        }
-
-        public bool GoToNextToken()
-        {
-            int i = TokenIndex;
-            if (i < 0 || i + 1 >= m_doc.Tokens.Count) return false;
-            Offset = m_doc.Tokens[i + 1].StartOffset;
             return true;
         }
 
@@ -306,6 +276,10 @@ namespace ActiproSoftware.SyntaxEditor
         public virtual void GetTokenOutliningAction(TokenStream tokenStream, ref string outliningKey, ref OutliningNodeAction tokenAction) { }
 
         internal virtual void OnOutliningComplete(Document document) { }
+
+        /// <summary>Called after the text of a document that uses this language changed.</summary>
+        protected virtual void OnDocumentTextChanged(Document document, DocumentModificationEventArgs e) { }
+        internal void RaiseDocumentTextChanged(Document document, DocumentModificationEventArgs e) { OnDocumentTextChanged(document, e); }
 
         public virtual void SetOutliningNodeCollapsedText(OutliningNode node)
         {
@@ -362,7 +336,6 @@ namespace ActiproSoftware.SyntaxEditor
         public SimpleToken(string key, int start, int length) : base(start, length) { m_key = key; }
         public override int ID { get { return 0; } }
         public override string Key { get { return m_key; } }
-        public override bool IsDocumentEnd { get { return m_key == "DocumentEndToken"; } }
         public override IToken Clone(int startOffset, int length) { return new SimpleToken(m_key, startOffset, length); }
         public override bool ParseDataEquals(IToken token) { return token is SimpleToken s && s.m_key == m_key; }
     }

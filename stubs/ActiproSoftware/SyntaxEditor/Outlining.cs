@@ -31,13 +31,12 @@ namespace ActiproSoftware.SyntaxEditor
         public int Count { get { return m_children.Count; } }
         public OutliningNode this[int index] { get { return m_children[index]; } }
         public int Level { get { int n = 0; for (var p = ParentNode; p != null; p = p.ParentNode) n++; return n; } }
-        public bool IsRoot { get { return ParentNode == null; } }
-        public event EventHandler ExpandedChanged;
+        internal bool IsRoot { get { return ParentNode == null; } }
 
         public bool Expanded
         {
             get { return m_expanded; }
-            set { if (m_expanded != value) { m_expanded = value; ExpandedChanged?.Invoke(this, EventArgs.Empty); Document?.Outlining.OnChanged(); } }
+            set { if (m_expanded != value) { m_expanded = value; Document?.Outlining.OnChanged(); } }
         }
 
         public void Add(OutliningNode node)
@@ -118,13 +117,6 @@ namespace ActiproSoftware.SyntaxEditor
         {
             for (var n = RootNode.FindNodeRecursive(range.FirstOffset); n != null && !n.IsRoot; n = n.ParentNode) n.Expanded = true;
             for (var n = RootNode.FindNodeRecursive(range.LastOffset); n != null && !n.IsRoot; n = n.ParentNode) n.Expanded = true;
-        }
-
-        public void ToggleAllOutliningExpansion()
-        {
-            bool anyExpanded = false;
-            foreach (var n in RootNode.Descendants()) if (n.Expanded) { anyExpanded = true; break; }
-            if (anyExpanded) RootNode.CollapseDescendants(); else RootNode.ExpandDescendants();
         }
 
         internal void OnChanged() { Changed?.Invoke(this, EventArgs.Empty); }

@@ -95,6 +95,19 @@ namespace ActiproSoftware.SyntaxEditor
         public int UserMarginWidth { get; set; }
         public SyntaxEditorSplitType SplitType { get; set; }
         public bool HideSelection { get { return m_box.HideSelection; } set { m_box.HideSelection = value; } }
+        /// <summary>Whether Tab is typed into the text (else it moves the focus).</summary>
+        public bool AcceptsTab { get { return m_box.AcceptsTab; } set { m_box.AcceptsTab = value; } }
+        /// <summary>Width of the blank margin before the text where a click selects lines.</summary>
+        public int SelectionMarginWidth { get { return m_selectionMarginWidth; } set { m_selectionMarginWidth = value; UpdateMarginWidth(); } }
+        private int m_selectionMarginWidth;
+        public Font LineNumberMarginFont { get { return m_lineNumberFont ?? Font; } set { m_lineNumberFont = value; UpdateMarginWidth(); } }
+        private Font m_lineNumberFont;
+
+        /// <summary>Rebuilds the outlining nodes of the document from its tokens.</summary>
+        public void RefreshOutlining()
+        {
+            if (m_document.Outlining.Mode == OutliningMode.Automatic) m_document.Outlining.Rebuild();
+        }
 
         public bool DefaultContextMenuEnabled
         {
@@ -166,14 +179,12 @@ namespace ActiproSoftware.SyntaxEditor
                 if (m_document != null)
                 {
                     m_document.TextChanged -= Document_TextChanged;
-                    m_document.Reparsed -= Document_Reparsed;
                     m_document.IndicatorsChanged -= Document_IndicatorsChanged;
                     m_document.ReadOnlyChanged -= Document_ReadOnlyChanged;
                     m_document.ModifiedChanged -= Document_IndicatorsChanged;
                 }
                 m_document = value;
                 m_document.TextChanged += Document_TextChanged;
-                m_document.Reparsed += Document_Reparsed;
                 m_document.IndicatorsChanged += Document_IndicatorsChanged;
                 m_document.ReadOnlyChanged += Document_ReadOnlyChanged;
                 m_document.ModifiedChanged += Document_IndicatorsChanged;
@@ -187,7 +198,6 @@ namespace ActiproSoftware.SyntaxEditor
         }
 
         private void Document_ReadOnlyChanged(object sender, EventArgs e) { m_box.ReadOnly = m_document.ReadOnly; }
-        private void Document_Reparsed(object sender, EventArgs e) { }
         private void Document_IndicatorsChanged(object sender, EventArgs e) { MarkDirty(0); m_margin.Invalidate(); }
 
         private void Document_TextChanged(object sender, DocumentModificationEventArgs e)
@@ -397,9 +407,9 @@ namespace ActiproSoftware.SyntaxEditor
         private void UpdateMarginWidth()
         {
             if (m_margin == null) return;
-            int w = (m_indicatorMarginVisible ? 20 : 0) + (UserMarginVisible ? UserMarginWidth : 0);
+            int w = (m_indicatorMarginVisible ? 20 : 0) + (UserMarginVisible ? UserMarginWidth : 0) + m_selectionMarginWidth;
             if (m_lineNumberMarginVisible && m_document != null)
-                w += TextRenderer.MeasureText(m_document.Lines.Count.ToString() + "0", Font).Width;
+                w += TextRenderer.MeasureText(m_document.Lines.Count.ToString() + "0", LineNumberMarginFont).Width;
             m_margin.Width = w;
             m_margin.Visible = w > 0;
         }
@@ -520,11 +530,6 @@ namespace ActiproSoftware.SyntaxEditor
             using (var d = new PrintPreviewDialog { Document = PrintSettings.PrintDocument }) d.ShowDialog(FindForm());
         }
 
-        public void ShowPageSetupForm(IWin32Window owner)
-        {
-            using (var d = new PageSetupDialog { Document = PrintSettings.PrintDocument }) d.ShowDialog(owner);
-        }
-
         // ---- events from the parts ----
 
         internal void OnIntelliPromptMemberListClosed(CancelEventArgs e) { IntelliPromptMemberListClosed?.Invoke(this, e); }
@@ -573,13 +578,15 @@ namespace ActiproSoftware.SyntaxEditor
                 case Keys.Control | Keys.A: view.Selection.SelectAll(); return true;
                 case Keys.Tab:
                 case Keys.Shift | Keys.Tab:
+                    if (!AcceptsTab) return false;
                     if (m_document.ReadOnly) return true;
                     if (keyData == (Keys.Shift | Keys.Tab)) { view.Outdent(); return true; }
                     if (view.Selection.Length > 0 && m_document.Lines.IndexOf(view.Selection.FirstOffset) != m_document.Lines.IndexOf(view.Selection.LastOffset)) { view.Indent(); return true; }
                     return TypeText('\t', keyData, m_document.AutoConvertTabsToSpaces ? new string(' ', m_document.TabSize - Caret.DocumentPosition.Character % m_document.TabSize) : "\t");
                 case Keys.Enter:
                 case Keys.Shift | Keys.Enter:
-                    if (m_document.ReadOnly || !m_document.Multiline) return !m_document.Multiline;
+                    if (!m_document.Multiline) return false;
+                    if (m_document.ReadOnly) return true;
                     var line = m_document.Lines[m_document.Lines.IndexOf(view.Selection.FirstOffset)];
                     var args = new SmartIndentEventArgs(line.IndentAmount);
                     m_document.Language.RaiseSmartIndent(this, args);
@@ -657,7 +664,9 @@ namespace ActiproSoftware.SyntaxEditor
 
             protected override bool IsInputKey(Keys keyData)
             {
-                return (keyData & Keys.KeyCode) == Keys.Tab || (keyData & Keys.KeyCode) == Keys.Enter || base.IsInputKey(keyData);
+                if ((keyData & Keys.KeyCode) == Keys.Tab) return AcceptsTab;
+                if ((keyData & Keys.KeyCode) == Keys.Enter) return m_owner.m_document.Multiline;
+                return base.IsInputKey(keyData);
             }
 
             protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
@@ -780,7 +789,7 @@ namespace ActiproSoftware.SyntaxEditor
                 if (!box.IsHandleCreated) return;
                 int lh = m_owner.LineHeight;
                 int first = doc.Lines.IndexOf(m_owner.FirstVisibleOffset);
-                int glyphX = m_owner.m_lineNumberMarginVisible ? Width - 20 : 0;
+                int glyphX = m_owner.m_lineNumberMarginVisible ? Width - 20 - m_owner.m_selectionMarginWidth : 0;
                 var glyphs = new List<SpanIndicator>();
                 foreach (SpanIndicatorLayer layer in doc.SpanIndicatorLayers) foreach (SpanIndicator i in layer) if (i.HasGlyph) glyphs.Add(i);
                 foreach (LineIndicator i in doc.LineIndicators) if (i.HasGlyph) glyphs.Add(i);
@@ -791,7 +800,7 @@ namespace ActiproSoftware.SyntaxEditor
                     int y = box.GetPositionFromCharIndex(dl.StartOffset).Y + box.Top;
                     if (y > Height) break;
                     if (m_owner.m_lineNumberMarginVisible)
-                        TextRenderer.DrawText(e.Graphics, (line + 1).ToString(), m_owner.Font, new Rectangle(0, y, glyphX - 2, lh), r.LineNumberMarginForeColor, TextFormatFlags.Right);
+                        TextRenderer.DrawText(e.Graphics, (line + doc.AutoLineNumberingBase).ToString(), m_owner.LineNumberMarginFont, new Rectangle(0, y, glyphX - 2, lh), r.LineNumberMarginForeColor, TextFormatFlags.Right);
                     if (m_owner.m_indicatorMarginVisible)
                     {
                         var bounds = new Rectangle(glyphX + 2, y + Math.Max(0, (lh - 14) / 2), 14, Math.Min(14, lh));

@@ -15,7 +15,6 @@ namespace ActiproSoftware.SyntaxEditor
         public int FirstOffset { get { return Math.Min(StartOffset, EndOffset); } }
         public int LastOffset { get { return Math.Max(StartOffset, EndOffset); } }
         public int Length { get { return LastOffset - FirstOffset; } }
-        public int AbsoluteLength { get { return Length; } }
         public bool IsZeroLength { get { return StartOffset == EndOffset; } }
         public TextRange Normalized { get { return new TextRange(FirstOffset, LastOffset); } }
         public bool Contains(int offset) { return offset >= FirstOffset && offset < LastOffset; }
@@ -34,6 +33,7 @@ namespace ActiproSoftware.SyntaxEditor
         public DocumentPosition(int line, int character) { Line = line; Character = character; }
         public int Line { get; set; }
         public int Character { get; set; }
+        /// <summary>No position (-1, -1).</summary>
         public static DocumentPosition Empty { get { return new DocumentPosition(-1, -1); } }
         public int CompareTo(DocumentPosition other) { return Line != other.Line ? Line.CompareTo(other.Line) : Character.CompareTo(other.Character); }
         public static bool operator ==(DocumentPosition a, DocumentPosition b) { return a.Line == b.Line && a.Character == b.Character; }
@@ -67,6 +67,8 @@ namespace ActiproSoftware.SyntaxEditor
         public DocumentPosition End { get { return EndPosition; } }
         public DocumentPosition FirstPosition { get { return StartPosition < EndPosition ? StartPosition : EndPosition; } }
         public DocumentPosition LastPosition { get { return StartPosition < EndPosition ? EndPosition : StartPosition; } }
+        /// <summary>How many lines the range touches.</summary>
+        public int Lines { get { return System.Math.Abs(EndPosition.Line - StartPosition.Line) + 1; } }
     }
 
     public struct EditPositionRange

@@ -29,7 +29,12 @@ namespace ActiproSoftware.UIStudio.TabStrip
 
         public string Key { get; set; }
         public string TabText { get { return Text; } set { Text = value; } }
-        public bool Active { get { return Parent is TabStrip ts && ts.SelectedPage == this; } }
+        /// <summary>Whether the page is the selected one; setting it selects the page.</summary>
+        public bool Active
+        {
+            get { return Parent is TabStrip ts && ts.SelectedPage == this; }
+            set { if (value && Parent is TabStrip ts) ts.SelectedPage = this; }
+        }
         public TabStrip TabStrip { get { return Parent as TabStrip; } }
         public Color TabUnselectedForeColor { get; set; }
         public BackgroundFill TabUnselectedBackgroundFill { get; set; }

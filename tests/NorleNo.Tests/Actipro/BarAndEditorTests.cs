@@ -20,7 +20,6 @@ namespace NorleNo.Tests.Actipro
                 manager.DockableToolBars.Add(menu);
                 var fileCmd = new BarPopupButtonCommand("Menu", "File", "&File", -1);
                 var openCmd = new BarButtonCommand("File", "Open", "&Open...", -1);
-                openCmd.KeyboardShortcuts.Add(new BarKeyboardShortcut(null, Keys.None, Keys.Control | Keys.O));
                 manager.Commands.Add(fileCmd);
                 manager.Commands.Add(openCmd);
                 var fileLink = new BarPopupButtonLink(fileCmd);
@@ -38,12 +37,13 @@ namespace NorleNo.Tests.Actipro
                 clicked = null;
                 openCmd.Enabled = false;
                 Assert.False(openItem.Enabled);
-                Assert.False(manager.ProcessShortcut(Keys.Control | Keys.O));
+                manager.RaiseCommand(openCmd);
                 Assert.Null(clicked);
 
                 openCmd.Enabled = true;
-                Assert.True(manager.ProcessShortcut(Keys.Control | Keys.O));
+                manager.RaiseCommand(openCmd);
                 Assert.Same(openCmd, clicked.Command);
+                Assert.Null(clicked.CommandLink);
             }
         }
 

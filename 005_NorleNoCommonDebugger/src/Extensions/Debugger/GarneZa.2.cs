@@ -4,7 +4,6 @@ using NorleNo.Common.Debugger.Cache;
 using NorleNo.Common.Debugger.Extensions.Debugger;
 using NorleNo.Common.Debugger.Extensions.Components;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Common.Project;
 using NorleNo.Common.Transport;
 
 namespace NorleNo.Common.Debugger.Extensions.Debugger

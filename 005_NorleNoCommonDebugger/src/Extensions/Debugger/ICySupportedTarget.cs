@@ -1,6 +1,5 @@
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Common.Db.DeviceDb.DataType;
 using NorleNo.Common.Transport;
 using NorleNo.Common.Debugger;
 using NorleNo.JalneMex;

@@ -108,7 +108,11 @@ namespace NorleNo.Framework
     /// </summary>
     public interface ICyBreakpointFilter : IXmlSerializable
     {
+        /// <summary>Shown after the breakpoint's location.</summary>
+        string DisplayString { get; }
         bool AppliesTo(ulong address, byte bitNum);
+        /// <summary>Forgets what the filter saw of earlier hits (a new session starts).</summary>
+        void ResetState();
         void ShouldBreakpointTrigger(IGarneZaProvider provider, ICyBreakpoint bpt, CyBreakpointTriggerCallback cb);
     }
 }

@@ -1,3 +1,4 @@
+using Galdenia.CE;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;

@@ -131,6 +131,11 @@ namespace NorleNo.PrivoNo
     }
 
     // Writer property
+    public string FileName
+    {
+      get { return m_reportFileName; }
+    }
+
     public TextWriter ReportFileStream
     {
       // Null until StartReporting succeeds.

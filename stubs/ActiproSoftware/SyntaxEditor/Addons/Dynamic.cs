@@ -50,9 +50,7 @@ namespace ActiproSoftware.SyntaxEditor.Addons.Dynamic
         public DynamicSyntaxLanguage() : this("Dynamic", false) { }
         public DynamicSyntaxLanguage(string key, bool secure) : base(key, secure) { }
 
-        public DynamicLexicalState DefaultLexicalState { get { return m_states.Count > 0 ? m_states[0] : null; } }
-        public IList<DynamicLexicalState> LexicalStates { get { return m_states; } }
-        public Dictionary<string, string> ExampleText { get; } = new Dictionary<string, string>();
+        internal DynamicLexicalState DefaultLexicalState { get { return m_states.Count > 0 ? m_states[0] : null; } }
 
         /// <summary>Reads a language definition file; the language object is of the type the file names (a DynamicSyntaxLanguage by default).</summary>
         public static DynamicSyntaxLanguage LoadFromXml(string path, XmlLoadOptions options)
@@ -146,7 +144,6 @@ namespace ActiproSoftware.SyntaxEditor.Addons.Dynamic
                     if (child != null) st.ChildStates.Add(child);
                 }
             }
-            foreach (var ex in Children(Child(root, "ExampleText"), "Text")) ExampleText[ex.GetAttribute("Key")] = ex.InnerText;
         }
 
         private HighlightingStyle StyleOrDefault(string key)
@@ -377,11 +374,6 @@ namespace ActiproSoftware.SyntaxEditor.Addons.Dynamic
         public ILexicalState LexicalState { get; }
         public IToken ParentToken { get { return null; } }
         public string AutoCaseCorrectText { get { return null; } }
-        public bool IsDocumentEnd { get { return ID == -1; } }
-        public bool IsInvalid { get { return ID == -2; } }
-        public bool IsComment { get { return Key != null && Key.IndexOf("Comment", StringComparison.OrdinalIgnoreCase) >= 0; } }
-        public bool IsWhitespace { get { return Key != null && Key.IndexOf("Whitespace", StringComparison.OrdinalIgnoreCase) >= 0; } }
-        public bool IsNewLine { get { return Key != null && Key.IndexOf("LineTerminator", StringComparison.OrdinalIgnoreCase) >= 0; } }
         public HighlightingStyle HighlightingStyle { get; }
         public IToken Clone(int startOffset, int length) { return new DynamicToken(m_language, (DynamicLexicalState)LexicalState, Key, ID, startOffset, length, HighlightingStyle); }
         public bool ParseDataEquals(IToken token) { return token is DynamicToken t && t.Key == Key && t.LexicalState == LexicalState; }

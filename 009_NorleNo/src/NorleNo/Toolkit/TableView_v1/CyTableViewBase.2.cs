@@ -4,8 +4,7 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
 
-using NorleNo.Toolkit.Event_Args_v1;
-using NorleNo.Toolkit.Sec508_v1;
+using NorleNo.Common.Base;
 
 
 namespace NorleNo.Toolkit.TableView_v1

@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
-using NorleNo.Common.Cug.UI.Utility;
+using NorleNo.Common.Base;
 
 namespace NorleNo.Toolkit.TableView_v1
 {

@@ -2,10 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Forms;
 using NorleNo.Extensions.Gde;
-using NorleNo.Phy.Cmp.Component;
 using NorleNo.Extensions.Common;
-using NorleNo.Extensions.Canvas;
-using NorleNo.Toolkit.UI_v1;
 
 namespace NorleNo.Toolkit.TableView_v1
 {

@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 
-using NorleNo.Common.Cug.UI.Utility;
+using NorleNo.Common.Base;
 
 namespace NorleNo.Toolkit.TableView_v1
 {

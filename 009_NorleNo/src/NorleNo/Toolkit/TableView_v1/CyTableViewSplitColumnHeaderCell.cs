@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Drawing;
 
-using NorleNo.Common.Cug.UI.Utility;
+using NorleNo.Common.Base;
 using System.Windows.Forms;
 
 namespace NorleNo.Toolkit.TableView_v1

@@ -13,7 +13,7 @@ using NorleNo.Framework;
 
 #endregion
 
-namespace NorleNo.Common.Debugger.Transport
+namespace NorleNo.Common.Transport.GUI
 {
 	/// <summary>
 	/// Options page for the saved target device list. Edits stay in the list view until OnApplyOk
@@ -186,7 +186,7 @@ namespace NorleNo.Common.Debugger.Transport
                     uint irSize;
                     CyBasic.ParseUnsignedInteger(m_txtIrSize.Text, out irSize);
 
-                    savedDevice.JTAG = new CySavedDevice.CyJtagOptions(irSize, 0);
+                    savedDevice.JTAG = new CySavedDevice.CyJtagOptions(irSize);
                 }
                 else
                 {
