@@ -56,12 +56,15 @@ namespace NorleNo.Common.Debugger.ARM
                 case GDB.NorbeViaExe.STUB:
                     {
                         var path = System.IO.Path.Combine(app.InstallLocation, "bin");
-                        return System.IO.Path.Combine(path, StubExe);
+                        return System.IO.Path.Combine(path, System.Environment.OSVersion.Platform == System.PlatformID.Unix ? System.IO.Path.GetFileNameWithoutExtension(StubExe) : StubExe);
                     }
             }
 
             if (exe != string.Empty)
             {
+                // The tools have no ".exe" outside Windows; the GDB setting names another GDB.
+                if (System.Environment.OSVersion.Platform == System.PlatformID.Unix) exe = System.IO.Path.GetFileNameWithoutExtension(exe);
+                if (file == GDB.NorbeViaExe.GDB && !string.IsNullOrEmpty(Base.CyApp.AquireSettings<Properties.GarneZaSettings>().GdbProgram)) exe = Base.CyApp.AquireSettings<Properties.GarneZaSettings>().GdbProgram;
                 toolchainBinPath = System.IO.Path.Combine(toolchainBinPath, exe);
                 if (!System.IO.File.Exists(toolchainBinPath))
                 {

@@ -29,7 +29,7 @@ namespace NorleNo.Common.Debugger.ARM
             Architecture = arch;
             ProgramCounterIndex = pcIndex;
             DefaultEndian = endian;
-            m_rdlVersion = Db.DeviceDb.Catalog.CyDcSiliconRev.Undefined;
+            m_rdlVersion = Db.DeviceDb.Catalog.CyDcSiliconRev.UNASSIGNED;
             m_rdlLimits = new System.Collections.Generic.List<CyAddressSpaceLimit>();
             SiliconRevisionRegister = new Base.CyRegister(string.Empty, "Rev", siRevRegAddr, 8, null, null, false);
         }
@@ -69,7 +69,7 @@ namespace NorleNo.Common.Debugger.ARM
 
         public void UnLoadRdlLimits()
         {
-            m_rdlVersion = Db.DeviceDb.Catalog.CyDcSiliconRev.Undefined;
+            m_rdlVersion = Db.DeviceDb.Catalog.CyDcSiliconRev.UNASSIGNED;
             UnApplyRdlLimits(m_rdlLimits);
             m_rdlLimits.Clear();
         }

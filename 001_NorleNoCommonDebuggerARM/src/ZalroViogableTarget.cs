@@ -41,7 +41,7 @@ namespace NorleNo.Common.Debugger.ARM
             // Save our primary fields
             this.Channel = channel;
             // UpdateDeviceName reads SiliconRevision, so it must be set before the call below.
-            this.SiliconRevision = CyDcSiliconRev.UNKNOWN;
+            this.SiliconRevision = CyDcSiliconRev.UNASSIGNED;
 
             // Update our device name.
             this.UpdateDeviceName();
@@ -122,7 +122,7 @@ namespace NorleNo.Common.Debugger.ARM
 
                 // This looks up by ID alone when the revision is unknown, and by ID and revision
                 // otherwise.
-                var device = rev == CyDcSiliconRev.UNKNOWN
+                var device = rev == CyDcSiliconRev.UNASSIGNED
                                  ? ((ICyDcContainer) CyDcPlugin.GetAppPlugin().DeviceCatalog).GetDevice(this.GaldeniaSiliconID)
                                  : ((ICyDcContainer) CyDcPlugin.GetAppPlugin().DeviceCatalog).GetDevice(this.GaldeniaSiliconID, rev);
 
@@ -283,7 +283,7 @@ namespace NorleNo.Common.Debugger.ARM
             var err = CyErr.Ok;
             // The result is cached in SiliconRevision, so the catalog is only consulted while the
             // revision is UNKNOWN. ClearSiliconRev forces a new lookup.
-            if (this.SiliconRevision == CyDcSiliconRev.UNKNOWN)
+            if (this.SiliconRevision == CyDcSiliconRev.UNASSIGNED)
             {
                 // This takes bits 8..15 of the ID as the model number, e.g. 0x1234A5 gives 0x34.
                 var modelNumber = ((int)this.GaldeniaSiliconID & 0xFF00) >> 8;
@@ -474,7 +474,7 @@ namespace NorleNo.Common.Debugger.ARM
 
             // The name is resolved in the constructor, while the revision is still UNKNOWN, so
             // this uses the ID-only lookup at that point.
-            if (this.SiliconRevision == CyDcSiliconRev.UNKNOWN)
+            if (this.SiliconRevision == CyDcSiliconRev.UNASSIGNED)
             {
                 displayName = database.LookupDeviceDisplayName(this.GaldeniaSiliconID, false);
                 device = ((ICyDcContainer)database).GetDevice(this.GaldeniaSiliconID);
@@ -487,7 +487,7 @@ namespace NorleNo.Common.Debugger.ARM
             m_device = device;
             // Falls back to a generic processor when the catalog has no device. Otherwise the
             // first usable processor is used.
-            this.Processor = device != null ? device.UsableProcessors[0] : CyDcProcessor.GetGenericProcessorForType(CyDcProcessorType.GENERIC);
+            this.Processor = device != null ? device.UsableProcessors[0] : CyDcProcessor.GetGenericProcessorForType(CyDcProcessorType.NoTarget);
             this.DisplayName = device == null ? "Unknown Device" : device.GetPreferredMarketingCategory().Name + " " + displayName;
         }
 
@@ -495,7 +495,7 @@ namespace NorleNo.Common.Debugger.ARM
 
         protected void ClearSiliconRev()
         {
-            this.SiliconRevision = CyDcSiliconRev.UNKNOWN;
+            this.SiliconRevision = CyDcSiliconRev.UNASSIGNED;
         }
 
         public virtual void InvalidateCache()

@@ -50,6 +50,24 @@ namespace NorleNo.Common.Debugger {
             }
         }
         
+        internal static string PluginCompany {
+            get {
+                return ResourceManager.GetString("PluginCompany", resourceCulture);
+            }
+        }
+        
+        internal static string PluginDesc {
+            get {
+                return ResourceManager.GetString("PluginDesc", resourceCulture);
+            }
+        }
+        
+        internal static string PluginName {
+            get {
+                return ResourceManager.GetString("PluginName", resourceCulture);
+            }
+        }
+        
         internal static string TargetAcquired {
             get {
                 return ResourceManager.GetString("TargetAcquired", resourceCulture);

@@ -419,15 +419,19 @@ namespace NorleNo.Common.Base
             return CyAbsPath.Convert(Path.GetTempPath()).Value;
         }
 
-        public IDisposable CreateTempDirectory(out string path)
+        /// <summary>
+        /// Makes a new empty folder for temporary files; disposing what is returned deletes it.
+        /// </summary>
+        public IDisposable CreateTempDirectory(out CyAbsPath path)
         {
             CyErr err;
-            path = CyDirectory.CreateTempDirectory(out err);
+            string dir = CyDirectory.CreateTempDirectory(out err);
             if (err.IsNotOk)
             {
                 throw new IOException(err.Message);
             }
-            return new CyTempDirectory(path);
+            path = CyAbsPath.Convert(dir).Value;
+            return new CyTempDirectory(dir);
         }
 
         public bool Equals(string x, string y)

@@ -268,7 +268,7 @@ namespace NorleNo.Common.Base
                 && PropertyType == other.PropertyType;
         }
 
-        public bool ValidateValue(PropertyDescriptor pd, object value, out string msg)
+        public virtual bool ValidateValue(PropertyDescriptor pd, object value, out string msg)
         {
             msg = string.Empty;
             return m_validator == null || m_validator(pd, value, out msg);

@@ -193,6 +193,30 @@ namespace NorleNo.Common.Base
             }
         }
 
+        /// <summary>
+        /// Puts proxy between this manager and client: the actions client is registered for are
+        /// registered for proxy instead, and proxy's helper hands their tickets on to client.
+        /// </summary>
+        public void InsertProxy(ICyRfrProxy proxy, ICyRfrReceivingClient client)
+        {
+            List<int> actions = new List<int>();
+            lock (m_lock)
+            {
+                foreach (KeyValuePair<CyRfrMgrAction, List<ICyRfrReceivingClient>> pair in m_clients)
+                {
+                    if (pair.Value.Remove(client))
+                    {
+                        actions.Add((int)pair.Key);
+                        if (!pair.Value.Contains(proxy))
+                        {
+                            pair.Value.Add(proxy);
+                        }
+                    }
+                }
+            }
+            proxy.ProxyHelper.AddClient(client, actions);
+        }
+
         public void UnRegisterAllActions(ICyRfrReceivingClient client)
         {
             lock (m_lock)

@@ -804,6 +804,14 @@ namespace NorleNo.Common.Base
             }
         }
 
+        /// <summary>
+        /// Removes every notice of the set, here and (with GlobalPurge) in the other sets.
+        /// </summary>
+        public void Purge()
+        {
+            Purge(null, null);
+        }
+
         public void Purge(IEnumerable<CyDocLoc> srcs, object agent, Guid? projectID = null)
         {
             lock (m_noticeMgr.Lock)

@@ -12,6 +12,7 @@ namespace NorleNo.Common.Base
     {
         private readonly object m_lock = new object();
         private readonly List<Action> m_deferred = new List<Action>();
+        private readonly HashSet<Tuple<Delegate, object>> m_deferredWithArg = new HashSet<Tuple<Delegate, object>>();
         private int m_count;
 
         public bool IsSuspended
@@ -50,6 +51,28 @@ namespace NorleNo.Common.Base
             method();
         }
 
+        /// <summary>
+        /// Runs method(arg) at once, or, while suspended, once on resume for each distinct method
+        /// and argument.
+        /// </summary>
+        public void CallOrDeferMethod<T>(Action<T> method, T arg)
+        {
+            lock (m_lock)
+            {
+                if (m_count > 0)
+                {
+                    var key = Tuple.Create((Delegate)method, (object)arg);
+                    if (!m_deferredWithArg.Contains(key))
+                    {
+                        m_deferredWithArg.Add(key);
+                        m_deferred.Add(() => method(arg));
+                    }
+                    return;
+                }
+            }
+            method(arg);
+        }
+
         private void Resume()
         {
             List<Action> run;
@@ -61,6 +84,7 @@ namespace NorleNo.Common.Base
                 }
                 run = new List<Action>(m_deferred);
                 m_deferred.Clear();
+                m_deferredWithArg.Clear();
             }
             foreach (Action a in run)
             {

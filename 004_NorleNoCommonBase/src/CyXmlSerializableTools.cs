@@ -344,6 +344,15 @@ namespace NorleNo.Common.Base
         /// <param name="reader">The reader whose position indicates the starting element to read.  I.e. the first item to be read.</param>
         /// <param name="expectedListTag">The tag that surounds the list of items</param>
         /// <returns>the strings read</returns>
+        /// <summary>The same, adding the strings read to list.</summary>
+        public static void ReadStringListNoCount(XmlReader reader, [Const] string expectedListTag, ICollection<string> list)
+        {
+            foreach (string item in ReadStringListNoCount(reader, expectedListTag))
+            {
+                list.Add(item);
+            }
+        }
+
         public static ICollection<string> ReadStringListNoCount(XmlReader reader, [Const] string expectedListTag)
         {
             var list = new List<string>();

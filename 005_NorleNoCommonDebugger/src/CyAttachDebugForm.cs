@@ -282,7 +282,7 @@ namespace NorleNo.Common.Debugger
 
             // Set up single column that grows as necessary
             CyTableViewColumn column = new CyTableViewColumn();
-            column.SizeMode = CyTableViewSizeMode.Grow;
+            column.SizeMode = CyTableViewSizeMode.AutoSizeAllCells;
             m_tblTargets.Columns.Add(column);
             m_tblTargets.ColumnHeadersVisible = false;
             m_tblTargets.RowHeadersVisible = false;

@@ -78,7 +78,7 @@ namespace NorleNo.Common.Debugger
             {
                 ICyDcDevice device = data.SelectedDevice;
                 // SRAM_SIZE is in KiB; 16 gives 16384 bytes.
-                memEnd = device.GetResource(CyDevCatRsc.SRAM_SIZE).UintValue*1024;
+                memEnd = device.GetResource(CyDevCatRsc.SRAM_KB).UintValue*1024;
             }
             // Adds one entry per power of two up to memEnd, so entry index n means 2^n bytes; e.g.
             // memEnd 16384 gives 1 to 16384 bytes over 15 entries.

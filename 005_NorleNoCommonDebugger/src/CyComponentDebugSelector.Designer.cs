@@ -59,7 +59,7 @@ namespace NorleNo.Common.Debugger
             // m_treeComponents
             // 
             this.m_treeComponents.BackColor = System.Drawing.SystemColors.Window;
-            this.m_treeComponents.CheckBoxes = NorleNo.Common.Base.Controls.CyTreeView.CheckBoxDisplay.ShowOptional;
+            this.m_treeComponents.CheckBoxes = NorleNo.Common.Base.Controls.CyTreeView.CheckBoxDisplay.NODE_SETTABLE;
             this.m_treeComponents.CyTreeViewNodeSorter = null;
             resources.ApplyResources(this.m_treeComponents, "m_treeComponents");
             this.m_treeComponents.ForeColor = System.Drawing.SystemColors.WindowText;

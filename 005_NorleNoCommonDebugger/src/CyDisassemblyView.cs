@@ -242,7 +242,7 @@ namespace NorleNo.Common.Debugger
                 return m_images.Images[GarneZaImage.CurrentLine.Index];
             }
 
-            public CyDissasemblyIndicator()
+            public CyDissasemblyIndicator() : base(0)
             {
                 m_images.Images.AddStrip(GarneZaImage.CurrentLine.ImageList);
                 IndicatorSettings.SettingsSaving += new System.Configuration.SettingsSavingEventHandler(Default_SettingsSaving);

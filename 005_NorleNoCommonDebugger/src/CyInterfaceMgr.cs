@@ -813,7 +813,7 @@ namespace NorleNo.Common.Debugger
             if (selected != null)
             {
                 CyProjectDebugData debugData = GarneZaPlugin.GetAppPlugin().ProjectData;
-                ICyResourceModel prjToolModel = debugData.GetResourceModel(CyResourceType.CyPr);
+                ICyResourceModel prjToolModel = debugData.GetResourceModel(CyResourceType.System);
                 // If there isn't a project open, then prjToolModel will be null and all callees need to handle that.
                 if (prjToolModel != null)
                 {
@@ -894,8 +894,8 @@ namespace NorleNo.Common.Debugger
                             foreach (IBrinoVexTarget target in channel.Targets)
                             {
                                 if ((target is ICySupportedTarget) &&
-                                    (ZalroVioHardwareMgr.IdMatch(dev, target) != CyIdMatchType.NONE) &&
-                                    (ZalroVioHardwareMgr.CpuMatch(dev, target) != CyIdMatchType.NONE))
+                                    (ZalroVioHardwareMgr.IdMatch(dev, target) != CyIdMatchType.NoMatch) &&
+                                    (ZalroVioHardwareMgr.CpuMatch(dev, target) != CyIdMatchType.NoMatch))
                                 {
                                     possibleTargets.Add((ICySupportedTarget)target);
                                     // A target matching the current selection is not also compared
@@ -1112,7 +1112,7 @@ namespace NorleNo.Common.Debugger
                 // project path.
                 if (String.IsNullOrEmpty(proj))
                 {
-                    CyDcProcessor gen = CyDcProcessor.GetGenericProcessorForType(CyDcProcessorType.Arm);
+                    CyDcProcessor gen = CyDcProcessor.GetGenericProcessorForType(CyDcProcessorType.CortexM3);
                     attachForm.DebugFile = plugin.ProjectData.GetDebugFile(gen);
                     attachForm.ValidExtensions = String.Format(zalroviomsg.interfacemgr_elf_desc, ".elf") + "|*.elf";
                 }
@@ -1616,7 +1616,7 @@ namespace NorleNo.Common.Debugger
                     // A previous run message is replaced, not stacked.
                     m_statusbarRun = new CyStatusBarMessageSection(m_framework, GetStatusBarMessage(zalroviomsg.interfacemgr_status_run));
 
-                    m_titlebar = new NorleNoTitleBarText(m_framework, zalroviomsg.interfacemgr_debugging, NorleNoTitleBarText.CyTextPriority.DirtyOrError);
+                    m_titlebar = new NorleNoTitleBarText(m_framework, zalroviomsg.interfacemgr_debugging, NorleNoTitleBarText.CyTextPriority.Secondary);
 
                     // The "starting" message from StartDebug is cleared once the session is up.
                     if (m_statusbarDebug != null)

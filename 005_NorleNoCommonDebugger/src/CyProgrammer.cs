@@ -236,7 +236,7 @@ namespace NorleNo.Common.Debugger
                     m_msgMgr.WriteLine(zalroviomsg.programming_started, target.DisplayName, hexFile);
                     ICyDcDevice device = debugData.SelectedDevice;
                     CyIdMatchType type = ZalroVioHardwareMgr.IdMatch(device, target);
-                    if (type == CyIdMatchType.COMPATIBLE)
+                    if (type == CyIdMatchType.CompatibleMatch)
                     {
                         m_msgMgr.WriteLine(zalroviomsg.programming_compatible_target, device.PartNumber, target.Device.PartNumber);
                     }
@@ -294,7 +294,7 @@ namespace NorleNo.Common.Debugger
 
                 CyProjectDebugData debugData = GarneZaPlugin.GetAppPlugin().ProjectData;
 
-                IZalroVioConfigurationQuery debugQuery = debugData.GetResourceModel(NorleNo.Common.Db.DeviceDb.Catalog.CyResourceType.DEBUGGING) as IZalroVioConfigurationQuery;
+                IZalroVioConfigurationQuery debugQuery = debugData.GetResourceModel(NorleNo.Common.Db.DeviceDb.Catalog.CyResourceType.System) as IZalroVioConfigurationQuery;
                 bool enabled = false;
                 string mode;
                 // Debugging disabled in a protect mode means the chip protection setting was not

@@ -156,7 +156,7 @@ namespace NorleNo.Common.Debugger
             {
                 Dock = DockStyle.Fill,
                 AllowUserToDeleteRows = false,
-                RowSizeMode = CyTableViewSizeMode.NoWrap,
+                RowSizeMode = CyTableViewSizeMode.Fixed,
                 DefaultCellStyle = { BorderStyle = ButtonBorderStyle.None },
                 ColumnHeadersVisible = false,
                 RowHeadersVisible = false,
@@ -186,7 +186,7 @@ namespace NorleNo.Common.Debugger
             // with the name used by the backend.
             CyTableViewColumn nameColumn = new CyTableViewColumn
             {
-                SizeMode = CyTableViewSizeMode.NoWrap,
+                SizeMode = CyTableViewSizeMode.Fixed,
                 Width = nameColWidth,
                 Readonly = true,
                 Resizable = false
@@ -196,7 +196,7 @@ namespace NorleNo.Common.Debugger
             // The value column should be editable but it should not be resizable.
             CyTableViewColumn valueColumn = new CyTableViewColumn
             {
-                SizeMode = CyTableViewSizeMode.NoWrap,
+                SizeMode = CyTableViewSizeMode.Fixed,
                 Width = valueColWidth,
                 Readonly = false,
                 Resizable = false

@@ -268,16 +268,16 @@ namespace NorleNo.Common.Debugger
         /// </summary>
         internal static CyIdMatchType IsMatch(ICyDcDevice device, IBrinoVexTarget target)
         {
-            CyIdMatchType match = CyIdMatchType.None;
+            CyIdMatchType match = CyIdMatchType.NoMatch;
 
             if (target is ICyUsableTarget && ((ICyUsableTarget)target).CanUse)
             {
                 match = ZalroVioHardwareMgr.IdMatch(device, target);
             }
 
-            if (match != CyIdMatchType.None && ZalroVioHardwareMgr.CpuMatch(device, target) == CyIdMatchType.None)
+            if (match != CyIdMatchType.NoMatch && ZalroVioHardwareMgr.CpuMatch(device, target) == CyIdMatchType.NoMatch)
             {
-                match = CyIdMatchType.None;
+                match = CyIdMatchType.NoMatch;
             }
 
             return match;
@@ -294,7 +294,7 @@ namespace NorleNo.Common.Debugger
             CyIdMatchType match = IsMatch(m_hwMgr.SelectedDevice, target);
             // Exact matches show in both filtered modes; Upward matches show only in the
             // compatible mode; None is shown only under "all".
-            return match == CyIdMatchType.Exact || (mode == m_showCompatible && match == CyIdMatchType.Upward);
+            return match == CyIdMatchType.ExactMatch || (mode == m_showCompatible && match == CyIdMatchType.CompatibleMatch);
         }
 
         private void UpdateDeviceRowDisplay(CyTableViewRow deviceRow)
@@ -302,7 +302,7 @@ namespace NorleNo.Common.Debugger
             IBrinoVexTarget target = (IBrinoVexTarget)deviceRow.Tag;
             CyIdMatchType match = IsMatch(m_hwMgr.SelectedDevice, target);
 
-            if (match == CyIdMatchType.None)
+            if (match == CyIdMatchType.NoMatch)
             {
                 deviceRow.Readonly = true;
                 deviceRow.DefaultCellStyle.ForeColor = SystemColors.GrayText;
@@ -367,7 +367,7 @@ namespace NorleNo.Common.Debugger
                 target = (ICySupportedTarget)m_tree.Selection.SelectedItem.Tag;
                 if (target != m_hwMgr.SelectedTarget)
                 {
-                    if (IsMatch(m_hwMgr.SelectedDevice, target) != CyIdMatchType.None)
+                    if (IsMatch(m_hwMgr.SelectedDevice, target) != CyIdMatchType.NoMatch)
                     {
                         CyErr result = m_hwMgr.SelectTarget(target);
                         if (result.IsOk)
@@ -394,7 +394,7 @@ namespace NorleNo.Common.Debugger
                         CyErr siliconRevError = target.GetSiliconRevision(out newRev);
                         // An undefined revision is treated like a read failure, because the
                         // catalog lookup needs a real revision to name the chip's part.
-                        if (siliconRevError.IsOk && newRev != CyDcSiliconRev.Undefined)
+                        if (siliconRevError.IsOk && newRev != CyDcSiliconRev.UNASSIGNED)
                         {
                             ICyDcDevice newDevice = CyDcPlugin.GetAppPlugin().DeviceCatalog.GetDevice(target.GaldeniaSiliconID, newRev);
                             dbg.DebugTargetDoesNotMatch(m_msgMgr, newDevice.PartNumber, currentDevice.PartNumber);
@@ -599,7 +599,7 @@ namespace NorleNo.Common.Debugger
                     m_release.Enabled = m_target is ICyUsableTarget && ((ICyUsableTarget)m_target).Handle >= 0;
                     // Connect needs a usable, matching target that is not already acquired; it is
                     // never enabled at the same time as Disconnect.
-                    m_acquire.Enabled = m_target is ICyUsableTarget && ((ICyUsableTarget)m_target).CanUse && CySelectDebugTargetForm.IsMatch(hw.SelectedDevice, m_target) != CyIdMatchType.None && !m_release.Enabled;
+                    m_acquire.Enabled = m_target is ICyUsableTarget && ((ICyUsableTarget)m_target).CanUse && CySelectDebugTargetForm.IsMatch(hw.SelectedDevice, m_target) != CyIdMatchType.NoMatch && !m_release.Enabled;
                 }
             }
 
@@ -844,7 +844,7 @@ namespace NorleNo.Common.Debugger
                 m_lblTitle.Text = tgt.DisplayName;
                 m_lblStatus.Text = tgt.Description;
 
-                if (IsMatch(m_hwMgr.SelectedDevice, tgt) == CyIdMatchType.Upward) 
+                if (IsMatch(m_hwMgr.SelectedDevice, tgt) == CyIdMatchType.CompatibleMatch) 
                 {
                     // Layout is status text, a newline, the compatibility note, and a trailing
                     // newline.

@@ -123,7 +123,7 @@ namespace NorleNo.Common.Debugger
             m_tree.CurrentCellRequired = false;
             m_tree.ColumnHeadersVisible = true;
             m_tree.RowHeadersVisible = false;
-            m_tree.RowSizeMode = CyTableViewSizeMode.AllCells;
+            m_tree.RowSizeMode = CyTableViewSizeMode.AutoSizeAllCells;
             m_tree.BackColor = System.Drawing.Color.White;
             m_tree.ShowRootLine = false;
             m_tree.BackColor = System.Drawing.SystemColors.Window;
@@ -132,15 +132,15 @@ namespace NorleNo.Common.Debugger
 
             Controls.Add(m_tree);
 
-            m_tree.CellEditMode = (CyTableViewEditModes.EditOnEnterKeyPress | CyTableViewEditModes.EditOnKeystroke |
-                CyTableViewEditModes.EditOnDoubleClick | CyTableViewEditModes.EditOnClick);
+            m_tree.CellEditMode = (CyTableViewEditModes.OnEnter | CyTableViewEditModes.OnKeyStroke |
+                CyTableViewEditModes.OnDoubleClick);
 
             m_tree.SuspendBoundsUpdates();
-            CreateColumn(zalrovioviewmsg.variable_column_name, CyTableViewSizeMode.AllCells);
+            CreateColumn(zalrovioviewmsg.variable_column_name, CyTableViewSizeMode.AutoSizeAllCells);
             CreateColumn(zalrovioviewmsg.variable_column_value, CyTableViewSizeMode.Fill);
-            CreateColumn(zalrovioviewmsg.variable_column_address, CyTableViewSizeMode.AllCells);
-            CreateColumn(zalrovioviewmsg.variable_column_type, CyTableViewSizeMode.AllCells);
-            CreateColumn(zalrovioviewmsg.variable_column_radix, CyTableViewSizeMode.AllCells);
+            CreateColumn(zalrovioviewmsg.variable_column_address, CyTableViewSizeMode.AutoSizeAllCells);
+            CreateColumn(zalrovioviewmsg.variable_column_type, CyTableViewSizeMode.AutoSizeAllCells);
+            CreateColumn(zalrovioviewmsg.variable_column_radix, CyTableViewSizeMode.AutoSizeAllCells);
             m_tree.ResumeBoundsUpdates();
 
             ImageList images = new ImageList();
@@ -432,7 +432,7 @@ namespace NorleNo.Common.Debugger
             expander.Cells[NODE_VALUE_COL].Value = string.Format(zalrovioviewmsg.variable_expand_part, DebuggerSettings.ExpandChildren);
             expander.Cells[NODE_RADIX_COL].Value = zalrovioviewmsg.variable_expand_all;
             expander.Cells[NODE_RADIX_COL].Readonly = true;
-            ((CyTableViewComboBoxCell)expander.Cells[NODE_RADIX_COL]).DisplayStyle = CyTableViewComboBoxDisplayStyle.Never;
+            ((CyTableViewComboBoxCell)expander.Cells[NODE_RADIX_COL]).DisplayStyle = CyTableViewComboBoxDisplayStyle.Nothing;
 
             return expander;
         }
@@ -786,8 +786,8 @@ namespace NorleNo.Common.Debugger
 
                 node.Cells[NODE_RADIX_COL].Readonly = !radixEnabled;
                 ((CyTableViewComboBoxCell)node.Cells[NODE_RADIX_COL]).DisplayStyle = radixEnabled
-                                                                                    ? CyTableViewComboBoxDisplayStyle.Always
-                                                                                    : CyTableViewComboBoxDisplayStyle.Never;
+                                                                                    ? CyTableViewComboBoxDisplayStyle.ComboBox
+                                                                                    : CyTableViewComboBoxDisplayStyle.Nothing;
                 node.ImageIndex = (var.Editable ? IMAGE_VARIABLE : IMAGE_FROZEN);
 
                 // The row is highlighted as changed only when it already showed a non-empty value
@@ -1000,7 +1000,7 @@ namespace NorleNo.Common.Debugger
         protected virtual void Copy_Checked(object sender, EventArgs args)
         {
             StringBuilder ans = new StringBuilder();
-            foreach (CyTableViewRow r in m_tree.GetAllRows(CyTableViewStates.Selected))
+            foreach (CyTableViewRow r in m_tree.GetAllRows(CyTableViewStates.Selected, CyTableViewStates.None))
             {
                 ans.Append(r.Cells[NODE_NAME_COL].Value.ToString() + "\t");
                 ans.Append(r.Cells[NODE_VALUE_COL].Value.ToString() + "\t");

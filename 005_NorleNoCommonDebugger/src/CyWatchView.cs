@@ -428,7 +428,7 @@ namespace NorleNo.Common.Debugger {
                     VarDataReply(new CyCompletedCommandStatus<CyReturnedVariable, CyTableViewRow>(row, err));
                 }
 
-               m_tree.EnsureCurrentCellVisible(CyScrollPosition.Select);
+               m_tree.EnsureCurrentCellVisible(CyScrollPosition.None);
             } else {
                 base.HandleCellEndEdit(sender, e);
             }

@@ -706,8 +706,8 @@ namespace NorleNo.Common.Debugger
             {
                 // Old target is no longer valid; so unload the target.
                 if ((ZalroVioHardwareMgr.IdMatch(newDevice, oldTarget) == 
-                    CyIdMatchType.CY_ID_MATCH_TYPE_NONE) || (ZalroVioHardwareMgr.CpuMatch(newDevice, oldTarget) == 
-                    CyIdMatchType.CY_ID_MATCH_TYPE_NONE))
+                    CyIdMatchType.NoMatch) || (ZalroVioHardwareMgr.CpuMatch(newDevice, oldTarget) == 
+                    CyIdMatchType.NoMatch))
                 {
                     m_hardwareMgr.ReleaseTarget();
                 }

@@ -33,7 +33,7 @@ namespace NorleNo.Common.Debugger
             TransportMgr.HardwareChanged += TransportMgr_HardwareChanged;
             // Starts as the generic processor for UNKNOWN, so LastSelectedProcessor has a value
             // before any selection.
-            LastSelectedProcessor = CyDcProcessor.GetGenericProcessorForType(CyDcProcessorType.UNKNOWN);
+            LastSelectedProcessor = CyDcProcessor.GetGenericProcessorForType(CyDcProcessorType.NoTarget);
         }
 
         #region Properties
@@ -228,7 +228,7 @@ namespace NorleNo.Common.Debugger
                 return device.CheckResourceCompatability(sTarg.Device);
             }
 
-            return CyIdMatchType.NONE;
+            return CyIdMatchType.NoMatch;
         }
 
         /// <summary>
@@ -239,8 +239,8 @@ namespace NorleNo.Common.Debugger
         {
             ICySupportedTarget sTarg = target as ICySupportedTarget;
             return ((device != null) && (sTarg != null) && device.UsableProcessors.Contains(sTarg.Processor))
-                       ? CyIdMatchType.ID_MATCH
-                       : CyIdMatchType.NONE;
+                       ? CyIdMatchType.ExactMatch
+                       : CyIdMatchType.NoMatch;
         }
 
         /// <summary>
@@ -256,7 +256,7 @@ namespace NorleNo.Common.Debugger
             uint cySiliconId,
             IBrinoVexTarget postResetTarget)
         {
-            CyIdMatchType result = CyIdMatchType.NONE;
+            CyIdMatchType result = CyIdMatchType.NoMatch;
 
             // Returns NONE when the catalog has no device for this silicon ID and revision.
             ICyDcDevice dcDevice = CyDcPlugin.GetAppPlugin().DeviceCatalog.GetDevice(cySiliconId, revision);
@@ -508,7 +508,7 @@ namespace NorleNo.Common.Debugger
                             if ((selectedIndex == -1) || (index2 == selectedIndex))
                             {
                                 if ((element is ICySupportedTarget) &&
-                                    (IdMatch(siliconRev, target.GaldeniaSiliconID, element) != CyIdMatchType.NONE) &&
+                                    (IdMatch(siliconRev, target.GaldeniaSiliconID, element) != CyIdMatchType.NoMatch) &&
                                     (target.Processor == ((ICySupportedTarget)element).Processor))
                                 {
                                     targetMatchFound = SelectTarget((ICySupportedTarget)element).IsOk;

@@ -47,22 +47,22 @@ namespace NorleNo.Common.Debugger
             m_tree.Columns[CyIntellipromptColumns.EXPR_STRING].Width  = DEFAULT_COL_WIDTH;
             m_tree.Columns[CyIntellipromptColumns.EXPR_STRING].Resizable    = false;
             m_tree.Columns[CyIntellipromptColumns.EXPR_STRING].SizeMode     =
-                NorleNo.Common.Base.Controls.CyTableViewSizeMode.AutoSizeToAllHeaders;
+                NorleNo.Common.Base.Controls.CyTableViewSizeMode.AutoSizeBasedOnHeaders;
             m_tree.Columns[CyIntellipromptColumns.EXPR_STRING].Width        = DEFAULT_COL_WIDTH;
 
             m_tree.Columns[CyIntellipromptColumns.TYPE_STRING].Resizable    = false;
             m_tree.Columns[CyIntellipromptColumns.TYPE_STRING].SizeMode     =
-                NorleNo.Common.Base.Controls.CyTableViewSizeMode.AutoSizeToAllHeaders;
+                NorleNo.Common.Base.Controls.CyTableViewSizeMode.AutoSizeBasedOnHeaders;
             m_tree.Columns[CyIntellipromptColumns.EXPR_STRING].Width        = DEFAULT_COL_WIDTH;
 
             m_tree.Columns[CyIntellipromptColumns.ADDRESS_STRING].Resizable = false;
             m_tree.Columns[CyIntellipromptColumns.ADDRESS_STRING].SizeMode  =
-                NorleNo.Common.Base.Controls.CyTableViewSizeMode.AutoSizeToAllHeaders;
+                NorleNo.Common.Base.Controls.CyTableViewSizeMode.AutoSizeBasedOnHeaders;
             m_tree.Columns[CyIntellipromptColumns.EXPR_STRING].Width        = DEFAULT_COL_WIDTH;
 
             m_tree.Columns[CyIntellipromptColumns.VALUE_STRING].Resizable   = false;
             m_tree.Columns[CyIntellipromptColumns.VALUE_STRING].SizeMode    =
-                NorleNo.Common.Base.Controls.CyTableViewSizeMode.AutoSizeToAllHeaders;
+                NorleNo.Common.Base.Controls.CyTableViewSizeMode.AutoSizeBasedOnHeaders;
 
             // The expression column's width is set to zero here, after the widths set above, and
             // the hidden column is turned off. Any other column width has to be set before this

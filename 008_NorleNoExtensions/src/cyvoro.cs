@@ -436,6 +436,12 @@ namespace NorleNo.Extensions
             NorleNo.Extensions.Common.CyCustErr GetTitleText(ICySystemBuilderCompArgs_v1 args, out string title);
             NorleNo.Extensions.Common.CyCustErr GetBodyText(ICySystemBuilderCompArgs_v1 args, out string bodyText);
         }
+        /// <summary>
+        /// The terminal editor handed to ICyShapeCustomize_v2 through ICyShapeCustomizeArgs_v1.
+        /// </summary>
+        public interface ICyTerminalEdit_v2 : ICyTerminalEdit_v1
+        {
+        }
         public interface ICyTerminalEdit_v1 : ICyTerminalQuery_v1
         {
             NorleNo.Extensions.Common.CyCustErr TerminalRename(string oldCanonicalName, string newCanonicalName);
@@ -529,13 +535,28 @@ namespace NorleNo.Extensions
         /// <summary>
         /// The numeric values are given explicitly, so reordering or inserting members does not
         /// shift them. Any stored or compared integer stays tied to the same status.
+        /// NA answers a plug-in that cannot tell an item's status; NOT_CONTROLLED, CHECKED_OUT,
+        /// CHECKED_IN and READ_ONLY (ReadOnly) name the same values as NOSCC, CHECKEDOUT, CHECKEDIN
+        /// and CANT_WRITE.
         /// </summary>
         public enum CySCCItemStatus
         {
             NOSCC = 0,
             CHECKEDOUT = 1,
             HIJACKED = 2,
-            CHECKEDIN = 3
+            CHECKEDIN = 3,
+            NA = 4,
+            ERROR = 5,
+            CANT_WRITE = 6,
+            LATEST = 7,
+            OUT_OF_DATE = 8,
+            ADD_PENDING = 9,
+            OUT_OF_SCC_CONTROL = 10,
+            NOT_CONTROLLED = NOSCC,
+            CHECKED_OUT = CHECKEDOUT,
+            CHECKED_IN = CHECKEDIN,
+            READ_ONLY = CANT_WRITE,
+            ReadOnly = CANT_WRITE
         }
         /// <summary>
         /// The result pairs each input path with an error. Callers receive one entry per path they

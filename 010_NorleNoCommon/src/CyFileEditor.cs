@@ -18,6 +18,7 @@ using NorleNo.Common.Base.Controls;
 using System.Collections;
 using NorleNo.Common.Editors.Properties;
 using NorleNo.Common.Editors;
+using NorleNo.Framework.FindReplace;
 using ActiproSoftware.SyntaxEditor.Addons.DotNet;
 using ActiproSoftware.SyntaxEditor.Addons.DotNet.Dom;
 using NorleNo.JalneMex;
@@ -25,7 +26,7 @@ using System.ComponentModel;
 namespace NorleNo.Common
 {
   /// <summary> A designer window for editing text documents. </summary>
-  public class CyFileEditor : CyDocumentWindow, ICyMarginIndicatorDocument, IGarneZaClient, ICyLocDocument, ICyFindReplaceDoc
+  public class CyFileEditor : CyDocumentWindow, ICyMarginIndicatorDocument, IGarneZaClient, ICyLocDocument, NorleNo.Framework.FindReplace.ICyFindReplaceDoc
   {
     string m_mode;
     string m_defaultExtension;
@@ -98,7 +99,7 @@ namespace NorleNo.Common
     private int m_endOffset;
 
     #region Public Fields
-    public override IEnumerable<ActiproSoftware.UIStudio.Bar.StatusBarPanel> StatusPanels { get { return CyFileEditorFactory.StatusPanels; } }
+    public override IEnumerable<ActiproSoftware.UIStudio.Bar.StatusBarPanel> StatusPanels { get { return Editors.CyFileEditorFactory.StatusPanels; } }
 
     internal SyntaxEditor pvt_SyntaxEditor
     {
@@ -138,6 +139,33 @@ namespace NorleNo.Common
 
     #endregion Public Fields
     #region Methods
+
+    /// <summary> The folder of the code snippets (conf/snippets of the install). </summary>
+    public static string SNIPPET_LOC
+    {
+      get { return Path.Combine(Path.Combine(CyApp.GetCurrentApp().InstallLocation, "conf"), "snippets"); }
+    }
+
+    /// <summary> The editor control. </summary>
+    public SyntaxEditor SyntaxEditor { get { return m_editor; } }
+
+    /// <summary> Raised on the first idle moment after the text changed. </summary>
+    public event EventHandler UserInterfaceUpdate;
+    private bool m_userInterfaceUpdatePending;
+
+    /// <summary> An editor whose C language, when useEnhancedEditor is set, gets code intelligence
+    /// (diagnostics, completion, greyed inactive code) from the clang wrapper. </summary>
+    public CyFileEditor(string filename, string canonicalName, WellaTo framework,
+      string mode, string langDefPath, string defaultExtension, string fileFilter, bool collapseOutliningByDefault,
+      bool useEnhancedEditor)
+      : this(filename, canonicalName, framework, mode, langDefPath, defaultExtension, fileFilter, collapseOutliningByDefault)
+    {
+      CyCDynamicOutliningLanguage cLang = m_editor.Document.Language as CyCDynamicOutliningLanguage;
+      if (useEnhancedEditor && cLang != null && FileEditorSettings.EnableSemanticParsing)
+      {
+        cLang.InitializeAdvancedFeatures(m_editor, framework);
+      }
+    }
 
     public CyFileEditor(string filename, string canonicalName, WellaTo framework,
       string mode, string langDefPath, string defaultExtension, string fileFilter, bool collapseOutliningByDefault)
@@ -195,6 +223,11 @@ namespace NorleNo.Common
       m_framework.RegisterCommandHandler(CyCommandIDs.FilePrint, this, FilePrintClicked, true);
       m_framework.RegisterCommandHandler(CyCommandIDs.FilePrintPreview, this, FilePrintPreviewClicked, true);
       m_framework.RegisterCommandHandler(CyCommandIDs.PrintPageSetup, this, PrintPageSetupClicked, true);
+      m_framework.RegisterCommandHandler(Editors.CyFileEditorFactoryPlugin.EditGotoDefinitionId, this, GotoDefinitionClicked, true);
+      m_framework.RegisterCommandHandler(Editors.CyFileEditorFactoryPlugin.EditGotoDeclarationId, this, GotoDeclarationClicked, true);
+      m_framework.RegisterCommandHandler(Editors.CyFileEditorFactoryPlugin.EditFindAllReferences, this, FindAllReferencesClicked, true);
+      m_framework.RegisterCommandHandler(Editors.CyFileEditorFactoryPlugin.EditGoBack, this, GoBackClicked, true);
+      m_framework.RegisterCommandHandler(Editors.CyFileEditorFactoryPlugin.EditGoForward, this, GoForwardClicked, true);
 
       
       // A missing or empty language definition leaves plain-text editing, with no outlining mode
@@ -212,7 +245,7 @@ namespace NorleNo.Common
       CyApp app = CyApp.GetCurrentApp();
       if (app != null && doc != null)
       {
-        m_helpProvider = app.CreateHelpProvider(this, doc.Topics.Default);
+        AddHelp(CyHelpTopics.Default);
       }
 
       m_editor.AllowDrag = true;
@@ -253,9 +286,9 @@ namespace NorleNo.Common
 
       FileEditorSettings.PropertyChanged += Default_PropertyChanged;
 
-      CyPluginInfo info = CyFileEditorFactoryPlugin.GetAppPlugin().PluginInfo;
+      CyPluginInfo info = Editors.CyFileEditorFactoryPlugin.GetAppPlugin().PluginInfo;
       m_popupMenu = new CyPopupMenu(m_framework, new CyUniqueID(info.Name, info.Guid, "File Editor Context Menu"));
-      m_popupMenu.CommandLinks.AddRange(CyFileEditorFactoryPlugin.CommonCommandLinks);
+      m_popupMenu.CommandLinks.AddRange(Editors.CyFileEditorFactoryPlugin.GetAppPlugin().CommonCommandLinks);
     }
 
     /// <summary> Opens a file for reading and writing and returns the text.
@@ -453,6 +486,7 @@ namespace NorleNo.Common
     private void m_editor_DocumentTextChanged(object sender, DocumentModificationEventArgs e)
     {
       m_indicatorsMayBeDirty = true;
+      m_userInterfaceUpdatePending = true;
     }
 
     /// <summary> This method validates that indicators are still in the correct position. It is called when the
@@ -471,17 +505,23 @@ namespace NorleNo.Common
         int line = ePos.Line;
         int column = m_editor.Caret.EditPosition.Character;
 
-        CyFileEditorFactory.LineNumber = line + 1;
-        CyFileEditorFactory.ColumnNumber = column + 1;
-        CyFileEditorFactory.OverwriteMode = m_editor.OverwriteMode;
+        Editors.CyFileEditorFactory.LineNumber = line + 1;
+        Editors.CyFileEditorFactory.ColumnNumber = column + 1;
+        Editors.CyFileEditorFactory.OverwriteMode = m_editor.OverwriteMode;
 
         // The find/replace manager is told about caret moves only when line or column actually
         // changed since the last idle tick, not on every tick.
         if (m_previosCursorPos.Line != line || m_previosCursorPos.Character != column)
         {
-          m_framework.FRManager.CursorPositionChanged();
+          OnSelectionInfoChanged(EventArgs.Empty);
           m_previosCursorPos = new EditPosition(line, column);
         }
+      }
+
+      if (m_userInterfaceUpdatePending)
+      {
+        m_userInterfaceUpdatePending = false;
+        CyBasic.RaiseEvent(UserInterfaceUpdate, this, EventArgs.Empty);
       }
 
       // The flag is cleared before the scan, so an edit made during the scan sets it again and
@@ -1082,7 +1122,7 @@ namespace NorleNo.Common
     /// <returns></returns>
     protected override ICyAutoFwkDoc CreateAutomationProxy()
     {
-      return new CyAutoFwkTextDoc(m_framework, this);
+      return new Editors.CyAutoFwkTextDoc(m_framework, this);
     }
 
     /// <summary> Goes to the given column at the given row </summary>
@@ -1146,6 +1186,16 @@ namespace NorleNo.Common
       }
 
       return info;
+    }
+
+    /// <summary> The save-as information for a given name, in the file's present encoding. </summary>
+    public override CyAutoFwkSaveAsInfo GetSaveAsInfo(string canonicalName)
+    {
+      return new CyAutoFwkSaveAsInfo()
+      {
+        FileName = canonicalName,
+        FileEncoding = CanSaveInEncoding(m_encoding) ? m_encoding : System.Text.Encoding.UTF8
+      };
     }
 
     /// <summary> Saves the file with a new name </summary>
@@ -1282,12 +1332,21 @@ namespace NorleNo.Common
     #region ICyLocDocument Region
     private void ParseDocLoc(CyDocLoc location, out int line, out int col)
     {
+      // The language resolves locations of its own kind (report sections by name).
+      CyDynamicOutliningLanguage lang = m_editor.Document.Language as CyDynamicOutliningLanguage;
+      if (lang != null)
+      {
+        CyFileLocation0 loc = lang.FindDocLoc(location, m_editor.Document);
+        line = loc.Line + 1;
+        col = loc.Column;
+        return;
+      }
       CyDocLoc.ParseTextFileDocLoc(location, out line, out col);
     }
 
     /// <summary> Goto the selected locations </summary>
     /// <param name="locations"></param>
-    public void GoToLocs(List<CyDocLoc> locations)
+    public void GoToLocs(IList<CyDocLoc> locations)
     {
       // Only the first location is used, and an empty list does nothing.
       if (locations.Count < 1)
@@ -1300,13 +1359,13 @@ namespace NorleNo.Common
 
     /// <summary> Show the selected locations </summary>
     /// <param name="locations"></param>
-    public void ShowLocs(List<CyDocLoc> locations)
+    public void ShowLocs(IList<CyDocLoc> locations)
     {
     }
 
     /// <summary> Hide the selected locations </summary>
     /// <param name="locations"></param>
-    public void HideLocs(List<CyDocLoc> locations)
+    public void HideLocs(IList<CyDocLoc> locations)
     {
     }
 
@@ -1780,11 +1839,11 @@ namespace NorleNo.Common
           // Only the write and read commands are mapped explicitly; every other command, including
           // the parent watchpoint command and the access command, adds a read-write watchpoint.
           if (args.CommandID == m_debugAddWriteWatchPtCmd.CommandID)
-            m_debuggerProvider.AddWatchPoint(variable, FileAccess.Write);
+            m_debuggerProvider.AddWatchPoint(variable, CyAutoDbgWatchType.WRITE);
           else if (args.CommandID == m_debugAddReadWatchPtCmd.CommandID)
-            m_debuggerProvider.AddWatchPoint(variable, FileAccess.Read);
+            m_debuggerProvider.AddWatchPoint(variable, CyAutoDbgWatchType.READ);
           else
-            m_debuggerProvider.AddWatchPoint(variable, FileAccess.ReadWrite);
+            m_debuggerProvider.AddWatchPoint(variable, CyAutoDbgWatchType.ACCESS);
         }
       }
     }
@@ -2078,6 +2137,20 @@ namespace NorleNo.Common
           dispatch = new CyIsValidDispatch(CyIsValidDispatch.CyDispatchOption.CALL_DELEGATE, () =>
             m_debuggerProvider != null && m_debuggerProvider.DebuggerReady && m_debuggerProvider.IsSourceFile(CanonicalName));
         }
+        else if (commandId == Editors.CyFileEditorFactoryPlugin.EditGotoDefinitionId ||
+                 commandId == Editors.CyFileEditorFactoryPlugin.EditGotoDeclarationId ||
+                 commandId == Editors.CyFileEditorFactoryPlugin.EditFindAllReferences)
+        {
+          dispatch = new CyIsValidDispatch(CyIsValidDispatch.CyDispatchOption.CALL_DELEGATE, () => EnhancedEditorSupport != null);
+        }
+        else if (commandId == Editors.CyFileEditorFactoryPlugin.EditGoBack)
+        {
+          dispatch = new CyIsValidDispatch(CyIsValidDispatch.CyDispatchOption.CALL_DELEGATE, () => s_backLocations.Count > 0);
+        }
+        else if (commandId == Editors.CyFileEditorFactoryPlugin.EditGoForward)
+        {
+          dispatch = new CyIsValidDispatch(CyIsValidDispatch.CyDispatchOption.CALL_DELEGATE, () => s_forwardLocations.Count > 0);
+        }
         else if (commandId == DebugAddWatch)
         {
           // Add Watch and watchpoint validity mirror the Enabled flags that the last right-click
@@ -2128,6 +2201,60 @@ namespace NorleNo.Common
     public bool IsProxy { get { return false; } }
     #endregion
 
+    #region ICyFindReplaceDoc (FindReplace) members
+    public event EventHandler SelectionInfoChanged;
+
+    protected virtual void OnSelectionInfoChanged(EventArgs e)
+    {
+      CyBasic.RaiseEvent(SelectionInfoChanged, this, e);
+    }
+
+    string NorleNo.Framework.FindReplace.ICyFindReplaceDoc.Name
+    {
+      get { return string.IsNullOrEmpty(CanonicalName) ? ShortName : CanonicalName; }
+    }
+
+    bool NorleNo.Framework.FindReplace.ICyFindReplaceDoc.IsFile
+    {
+      get { return !string.IsNullOrEmpty(CanonicalName); }
+    }
+
+    bool NorleNo.Framework.FindReplace.ICyFindReplaceDoc.IsReplaceSupported
+    {
+      get { return !m_editor.Document.ReadOnly; }
+    }
+
+    bool NorleNo.Framework.FindReplace.ICyFindReplaceDoc.HasAreaSelected
+    {
+      get { return CySyntaxEditorFindHelper.HasAreaSelected(m_editor); }
+    }
+
+    IEnumerable<CyFindReplaceBlock> NorleNo.Framework.FindReplace.ICyFindReplaceDoc.GetBlocksToSearch(bool includeHidden, bool reverse, bool justSelection)
+    {
+      return CySyntaxEditorFindHelper.GetBlocksToSearch(m_editor, includeHidden, reverse, justSelection);
+    }
+
+    CyErr NorleNo.Framework.FindReplace.ICyFindReplaceDoc.Replace(IDictionary<object, IList<CyFindReplaceLocation>> locations, string replacement)
+    {
+      CyDocRestrictions restrictions = base.Framework.DocumentManager.GetRestrictions(this, false);
+      if ((restrictions & CyDocRestrictions.READONLY) == CyDocRestrictions.READONLY)
+        return new CyErr(CyEditorResources.ReplaceInLockedFileError);
+      return CySyntaxEditorFindHelper.Replace(m_editor, locations, replacement);
+    }
+
+    CyRsltOrErr<IList<CyDocLoc>> NorleNo.Framework.FindReplace.ICyFindReplaceDoc.GetDocLoc(CyFindReplaceBlock block, int startOffset, int len)
+    {
+      return CySyntaxEditorFindHelper.GetDocLoc(CanonicalName, block, startOffset, len);
+    }
+
+    Rectangle NorleNo.Framework.FindReplace.ICyFindReplaceDoc.DisplayResults(IList<CyDocLoc> docLocs)
+    {
+      CyFileLocation0 beginLoc = docLocs.Count > 0 ? CyDocLoc.ParseFileEditorDocLoc(docLocs[0]) : null;
+      CyFileLocation0 endLoc = docLocs.Count > 1 ? CyDocLoc.ParseFileEditorDocLoc(docLocs[1]) : null;
+      return CySyntaxEditorFindHelper.DisplayResults(m_editor, beginLoc, endLoc);
+    }
+    #endregion
+
     #region ICyFindReplaceDoc members
     /// <summary> Sets the current FindInfo configuration based on passed parameters </summary>
     /// <param name="cfg"></param>
@@ -2154,17 +2281,16 @@ namespace NorleNo.Common
         /// Get an IFr (find, or replace) doc, compare it to the current document
         /// (this), and find out the last module that searched in, and compare it
         /// to the find modules that are iterated in.
-        ICyFindReplaceDoc doc; ICyFindReplaceModule mod;
+        ICyDocument doc;
         // A new search starts at the caret only when this document was the last one searched and
         // the caret is still valid. Otherwise it starts at the end for an upward search or at line
         // 0, column 0 for a downward one.
         if (prevID == null)
         {
-          doc = m_framework.DocumentManager.CurrDocFRModDoc;
-          mod = m_framework.FRManager.LastModuleSearched;
+          doc = m_framework.SelectedDocument;
           /// We don't want to change the cursor if this is a registered find module
           /// because it won't be able to detect replacements, since we bypass the CFM.
-          if (mod != null && doc != null && this == doc && m_cfg.ValidCaret == CyAutoFwkCaretValidity.Valid)
+          if (doc != null && this == doc && m_cfg.ValidCaret == CyAutoFwkCaretValidity.Valid)
           {
             /// If this is the case then do not rewind the cursor, pass back the current location
             /// as the start to search.
@@ -2503,6 +2629,116 @@ namespace NorleNo.Common
         subStr = String.Empty;
       }
       return subStr;
+    }
+    #endregion
+
+    #region Code navigation
+    /// <summary> The places left by go to definition/declaration, for Navigate Backward and
+    /// Forward; shared by all editors. </summary>
+    static readonly Stack<CyDocLoc> s_backLocations = new Stack<CyDocLoc>();
+    static readonly Stack<CyDocLoc> s_forwardLocations = new Stack<CyDocLoc>();
+
+    /// <summary> The code intelligence of this file's kind (clang for C), or null. </summary>
+    private ICyEnhancedEditorSupport EnhancedEditorSupport
+    {
+      get
+      {
+        return string.IsNullOrEmpty(CanonicalName) ? null :
+          Editors.CyFileEditorFactoryPlugin.GetAppPlugin().GetEnhancedEditorSupporter(Path.GetExtension(CanonicalName));
+      }
+    }
+
+    private CyFileLocation1 CaretLocation
+    {
+      get
+      {
+        DocumentPosition pos = m_editor.Caret.DocumentPosition;
+        return new CyFileLocation1(CanonicalName, (uint)pos.Line + 1, (uint)pos.Character + 1);
+      }
+    }
+
+    private CyDocLoc CaretDocLoc
+    {
+      get { return CyDocLoc.CreateFileEditorDocLoc(CaretLocation); }
+    }
+
+    private void GotoDefinitionClicked(object sender, CyCommandClickedEventArgs e)
+    {
+      EnhancedEditorSupport.GetDefinition(m_framework.DocumentManager, CaretLocation, System.Threading.SynchronizationContext.Current, NavigateTo);
+    }
+
+    private void GotoDeclarationClicked(object sender, CyCommandClickedEventArgs e)
+    {
+      EnhancedEditorSupport.GetDeclaration(m_framework.DocumentManager, CaretLocation, System.Threading.SynchronizationContext.Current, NavigateTo);
+    }
+
+    /// <summary> Goes to the place found, remembering the caret for Navigate Backward. </summary>
+    private void NavigateTo(CyRsltOrErr<CyFileLocationResult> result)
+    {
+      if (result.IsNotOk)
+      {
+        CyApp.GetCurrentApp().MessageManager.WriteLine(result.Error.Message);
+        return;
+      }
+      s_backLocations.Push(CaretDocLoc);
+      s_forwardLocations.Clear();
+      m_framework.DocLocMgr.GoTo(CyDocLoc.CreateFileEditorDocLoc(result.Value.Location));
+    }
+
+    private void GoBackClicked(object sender, CyCommandClickedEventArgs e)
+    {
+      s_forwardLocations.Push(CaretDocLoc);
+      m_framework.DocLocMgr.GoTo(s_backLocations.Pop());
+    }
+
+    private void GoForwardClicked(object sender, CyCommandClickedEventArgs e)
+    {
+      s_backLocations.Push(CaretDocLoc);
+      m_framework.DocLocMgr.GoTo(s_forwardLocations.Pop());
+    }
+
+    /// <summary> Lists every use of the symbol at the caret in the first Find Results window. </summary>
+    private void FindAllReferencesClicked(object sender, CyCommandClickedEventArgs e)
+    {
+      CyFindResultsToolWindow results = m_framework.FindReplaceManager.GetResultsWindow(CyFindReplaceMgr.RESULT_WINDOW_1_ID);
+      EnhancedEditorSupport.GetReferences(m_framework.DocumentManager, CaretLocation, System.Threading.SynchronizationContext.Current,
+        delegate(CyRsltOrErr<CyFileLocationResult> start)
+        {
+          results.Clear();
+          results.AddHeaderInfo(start.IsOk ? string.Format("{0} '{1}'", CyEditorResources.FindAllReferences, start.Value.Text) : start.Error.Message);
+          results.ForceDisplay(false);
+        },
+        delegate(CyRsltOrErr<CyReferecncesResult> found)
+        {
+          if (found.IsNotOk)
+          {
+            results.AddText(found.Error.Message);
+          }
+          else
+          {
+            foreach (CyFileLocation1 loc in found.Value.Locations)
+            {
+              string line = ReadLine(loc.File, (int)loc.Line - 1);
+              results.AddResult(line, (int)loc.Column - 1, found.Value.SearchInfo == null ? 0 : found.Value.SearchInfo.Text.Length,
+                new CyDocLoc[] { CyDocLoc.CreateFileEditorDocLoc(loc) });
+            }
+          }
+          results.ForceDisplay(false);
+        });
+    }
+
+    /// <summary> A line of a file, from its open editor when there is one. </summary>
+    private string ReadLine(string file, int line)
+    {
+      ICyDocument doc;
+      string[] lines;
+      if (m_framework.DocumentManager.TryGetDocument(file, out doc) && doc is CyFileEditor)
+        lines = ((CyFileEditor)doc).DocumentText.Split('\n');
+      else if (File.Exists(file))
+        lines = File.ReadAllLines(file);
+      else
+        lines = new string[0];
+      return line >= 0 && line < lines.Length ? lines[line].TrimEnd('\r') : string.Empty;
     }
     #endregion
 

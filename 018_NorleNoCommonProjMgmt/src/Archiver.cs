@@ -3,7 +3,6 @@ using ICSharpCode.SharpZipLib.Zip;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt;
-using NorleNo.Common.Base.FileExt;
 using NorleNo.Common.ProjMgmt.Common;
 using NorleNo.Common.ProjMgmt.DWR;
 

@@ -54,7 +54,7 @@ namespace NorleNo.Common.ProjMgmt
         [SuppressMessage("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
         private NorleNo.Common.Db.DeviceDb.Catalog.ICyDcCatalog DevCatalog
         {
-            get { return Common.Db.DeviceDb.Catalog.CyDcPlugin.GetAppPlugin().DeviceCatalog; }
+            get { return NorleNo.Common.Db.DeviceDb.Catalog.CyDcPlugin.GetAppPlugin().DeviceCatalog; }
         }
 
         #region ICyAutoPrjMgmt 

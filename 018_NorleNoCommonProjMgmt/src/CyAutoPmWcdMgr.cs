@@ -12,7 +12,6 @@ using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.GUI;
-using NorleNo.Common.Db.BuildMgr;
 using NorleNo.Common.ProjMgmt.Model;
 
 namespace NorleNo.Common.ProjMgmt

@@ -3,7 +3,6 @@ using System.Drawing.Design;
 using System.Web;
 using NorleNo.Common.Base;
 using System.Windows.Forms;
-using NorleNo.Common.Base.GlobalSettings;
 
 namespace NorleNo.Common.ProjMgmt
 {

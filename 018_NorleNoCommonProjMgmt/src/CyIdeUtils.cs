@@ -8,15 +8,10 @@ using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
 using NorleNo.Common.Base;
-using NorleNo.Common.Db.DeviceDb.Api;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.IDE;
 using NorleNo.Common.ProjMgmt.Toolchains;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Extensions.Gde.CodeGen;
-using NorleNo.Extensions.Gde.DevelopmentTools.Files;
-using NorleNo.Extensions.Gde.Parameters.Descriptors;
-using NorleNo.FrameworkLib.Util;
 
 #endregion
 

@@ -8,16 +8,10 @@ using System.Windows.Forms;
 using System.Linq;
 using NorleNo.Framework;
 using NorleNo.Framework.SCCMgr;
-using NorleNo.Framework.WinControls;
 using NorleNo.Extensions.Scc;
 using NorleNo.Common.Base;
-using NorleNo.Common.Base.Model;
-using NorleNo.Common.Base.HarmonyModel;
-using NorleNo.Common.Base.HarmonyModel.DependencyGatherer;
-using NorleNo.Common.Base.Localization;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.JalneMex;
-using NorleNo.JalneMex.AppServer;
 
 
 namespace NorleNo.Common.ProjMgmt

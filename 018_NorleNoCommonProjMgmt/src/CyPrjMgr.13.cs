@@ -12,6 +12,7 @@ using NorleNo.Common.ProjMgmt.Toolchains;
 using NorleNo.Common.ProjMgmt.Templates;
 using NorleNo.Common.ProjMgmt.PDL;
 using NorleNo.Common.ProjMgmt.DeviceSelector;
+using CyBuildType = NorleNo.Common.ProjMgmt.Model.CyBuildType;
 
 namespace NorleNo.Common.ProjMgmt
 {

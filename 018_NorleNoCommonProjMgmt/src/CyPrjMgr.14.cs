@@ -12,12 +12,10 @@ using System.Runtime.InteropServices;
 using Microsoft.Win32;
 
 using NorleNo.Common.Base;
-using NorleNo.Common.Base.Forms;
 using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.ProjMgmt.IDE;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Framework;
-using NorleNo.Framework.Model.Hardware;
 
 using ICSharpCode.SharpZipLib.Zip;
 

@@ -6,10 +6,9 @@ using Galdenia.GaldeniaUtils;
 #endif
 using PdfSharpCore.Pdf;
 using System.Collections.Generic;
-using NorleNo.Common.Base.Model;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Framework;
-using NorleNo.Common.Base.Misc;
+using CyBuildType = NorleNo.Common.ProjMgmt.Model.CyBuildType;
 
 namespace NorleNo.Common.ProjMgmt
 {

@@ -14,23 +14,17 @@ using ActiproSoftware.UIStudio.Bar;
 using ActiproSoftware.UIStudio.Dock;
 using ICSharpCode.SharpZipLib.Zip;
 using ActiproSoftware.UIStudio;
-using ActiproSoftware.UIStudio.SyntaxEditor;
 using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Common.ProjMgmt.Customizer;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Common.Db.DeviceDb.Family;
-using NorleNo.Common.Db.DeviceDb.Device;
-using NorleNo.Common.Db.DeviceDb.Part;
-using NorleNo.Common.Db.DeviceDb.Search;
-using NorleNo.Common.Db.DeviceDb.Package;
-using NorleNo.Common.Db.DeviceDb.Pin;
 using NorleNo.Framework;
 using NorleNo.JalneMex;
 using NorleNo.Common.ProjMgmt.GUI;
 using NorleNo.Common.ProjMgmt.Common;
 using CyUtils = NorleNo.Common.ProjMgmt.Common.CyUtils;
+using CyBuildType = NorleNo.Common.ProjMgmt.Model.CyBuildType;
 
 namespace NorleNo.Common.ProjMgmt
 {

@@ -1,6 +1,5 @@
 #region Using directives
 
-using NorleNo.Common.Base.PdlDocumentation;
 using NorleNo.Extensions.Common;
 using System;
 using System.Collections.Generic;
@@ -12,29 +11,13 @@ using System.Diagnostics.CodeAnalysis;
 using System.Diagnostics;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
-using NorleNo.Common.Base.MessageManager;
 using NorleNo.Framework;
 using NorleNo.Common.ProjMgmt.GUI;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Extensions.AutoArchiver;
-using NorleNo.Extensions.ISSP;
-using NorleNo.Common.Base.GUI;
-using NorleNo.Common.Base.Errors;
-using NorleNo.Extensions.Common.Results;
-using NorleNo.Extensions.Common.Error;
-using NorleNo.Extensions.ExtractAndImport;
 using NorleNo.Extensions.Gde;
-using NorleNo.Extensions.TmplMgmt;
-using NorleNo.Extensions.NewDesignWizard;
-using NorleNo.Extensions.TestCmapsenseMsWizard;
-using NorleNo.Extensions.TestCcgWizard;
 using NorleNo.Common.ProjMgmt.DeviceSelector;
-using NorleNo.Common.Base.XmlDocumentation;
-using NorleNo.Extensions.GDE.Resource;
-using NorleNo.Common.Db.ToolDb;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.JalneMex;
-using CyAutomation;
 using ICSharpCode.SharpZipLib.Zip;
 #endregion
 

@@ -4,22 +4,16 @@ using System.Collections.Generic;
 using System.Text;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
-using NorleNo.Common.Base.Notices;
 using ActiproSoftware.UIStudio.TabStrip;
-using NorleNo.Common.Base.Forms.CyFilterForm;
 using System.Windows.Forms;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.GUI;
-using Microsoft.Build.Evaluation;
-using Microsoft.Build.Construction;
-using Microsoft.Build.BuildEngine;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.DatasheetGen;
-using NorleNo.Common.Base.DotNetEventHooking;
 using NorleNo.Common.Db.DeviceDb;
-using NorleNo.Common.Db.DeviceDb.DeviceResource;
 using NorleNo.Common.ProjMgmt.Customizer;
 using NorleNo.Framework;
+using NorleNo.JalneMex;
 
 namespace NorleNo.Common.ProjMgmt
 {
@@ -389,7 +383,7 @@ namespace NorleNo.Common.ProjMgmt
             // generation only follows a successful build.
             if (_prjBldr.IsProjectUpToDate() == CyPrjMgmtBuildStatus.OutOfDate)
             {
-                CyDialogResult result = prj.RebuildNeededBeforeDatasheetGen(
+                CyStsMsgDisp.CyDialogResult result = prj.RebuildNeededBeforeDatasheetGen(
                     CyApp.CurrentMsgMgr,
                     curExe.DisplayName);
 

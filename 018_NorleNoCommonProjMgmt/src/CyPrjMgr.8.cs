@@ -16,7 +16,6 @@ using NorleNo.Common;
 using NorleNo.Common.Base;
 
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Common.Db.DeviceDb.Catalog.Device;
 
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.GUI;

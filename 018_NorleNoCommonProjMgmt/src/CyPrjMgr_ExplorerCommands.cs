@@ -4,7 +4,6 @@ using System.Windows.Forms;
 
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.Common;
-using NorleNo.Toolkit.ExplorerWindow.Controls;
 
 
 using NorleNo.Framework;

@@ -3,7 +3,6 @@ using System.Linq;
 using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.JalneMex;
-using NorleNo.Common.Base.FileExt;
 
 namespace NorleNo.Common.ProjMgmt
 {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Xml.XPath;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
-using NorleNo.Common.Base.Manip;
-using NorleNo.Common.Base.Text;
 using NorleNo.Common.ProjMgmt.GUI;
 using CyDialogResult = NorleNo.Common.Base.CyStsMsgDisp.CyDialogResult;
 

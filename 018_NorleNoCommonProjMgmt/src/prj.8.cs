@@ -5,7 +5,7 @@ using NorleNo.Common.Base.Dialogs;
 using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Base;
 
-using NorleNo.Common.Base.CyStsMsgDisp;
+using CyDialogResult = NorleNo.Common.Base.CyStsMsgDisp.CyDialogResult;
 
 namespace NorleNo.Common.ProjMgmt
 {

@@ -7,7 +7,6 @@ using System.IO;
 
 using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Common.Display;
 
 namespace NorleNo.Common.Db.GarreTec
 {

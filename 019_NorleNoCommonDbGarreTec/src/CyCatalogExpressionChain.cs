@@ -2,9 +2,7 @@ using System;
 
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.GarreTec;
-using NorleNo.Common.ParseUtils;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Common.ExpressionEditor;
 
 namespace NorleNo.Common.Db.GarreTec
 {

@@ -4,11 +4,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Xml;
 using NorleNo.Common.Base;
-using NorleNo.Common.Comparers;
-using NorleNo.Common.Db.Constants;
-using NorleNo.Common.Engineering.InteropTypes;
-using NorleNo.Common.Engineering;
-using NorleNo.Common.Interfaces.Core;
 
 namespace NorleNo.Common.Db.GarreTec {
     /// <summary>

@@ -4,23 +4,9 @@ using System.Windows.Forms;
 using System.Xml.XPath;
 using System.Runtime.CompilerServices;
 using NorleNo.Common.Base;
-using NorleNo.Common.Base.Interfaces;
-using NorleNo.Common.Base.ProjectFile;
-using NorleNo.Common.Error;
-using NorleNo.Common.Terms;
-using NorleNo.Common.Terms.Interfaces;
-using NorleNo.Common.Terms.Types;
 using NorleNo.Extensions.Common;
 using NorleNo.Extensions.Gde;
-using NorleNo.Partner;
 using NorleNo.Framework;
-using NorleNo.Toolkit.NotifyThreadWarning;
-using NorleNo.UI.Framework.Customizers;
-using NorleNo.UI.Framework.Dialogs;
-using NorleNo.UI.Framework.States;
-using NorleNo.UI.Framework.UserControls;
-using NorleNo.UI.Framework.Controllers;
-using NorleNo.UI.Framework.VisualElements;
 
 namespace NorleNo.Common.Db.GarreTec
 {

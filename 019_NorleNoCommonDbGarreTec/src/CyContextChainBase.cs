@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using NorleNo.Common.Base;
-using NorleNo.Common.ParseUtils;
 using NorleNo.Common.ProjMgmt.Model;
 
 namespace NorleNo.Common.Db.GarreTec

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using NorleNo.Common.Base;
-using NorleNo.Common.ParseUtils;
 
 namespace NorleNo.Common.Db.GarreTec
 {

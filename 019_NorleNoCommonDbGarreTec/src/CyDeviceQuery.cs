@@ -4,7 +4,6 @@ using System.Linq;
 using System.Globalization;
 using System.Text.RegularExpressions;
 using NorleNo.Common.Base;
-using NorleNo.Common.Comp;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Extensions.Common;

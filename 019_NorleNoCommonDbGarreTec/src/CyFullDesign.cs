@@ -2,13 +2,11 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using NorleNo.Common.Base;
-using NorleNo.Common.DataStorage;
 using System.Runtime.InteropServices;
 using System.Text;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Extensions.CySvcMgr;
 using NorleNo.Extensions.Common;
 using NorleNo.Extensions.Gde;
 

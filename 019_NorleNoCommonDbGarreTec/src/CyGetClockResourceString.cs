@@ -1,7 +1,6 @@
 using System;
 
 using NorleNo.Common.Base;
-using NorleNo.Common.DWR;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 

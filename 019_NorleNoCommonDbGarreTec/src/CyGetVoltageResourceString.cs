@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Globalization;
 
 using NorleNo.Common.Base;
-using NorleNo.Common.DWR;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 

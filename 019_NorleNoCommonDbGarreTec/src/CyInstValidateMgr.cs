@@ -4,7 +4,6 @@ using NorleNo.Common.Base;
 using NorleNo.Extensions.Common;
 using NorleNo.Extensions.Gde;
 
-using cydevicedb_v1;
 
 namespace NorleNo.Common.Db.GarreTec
 {

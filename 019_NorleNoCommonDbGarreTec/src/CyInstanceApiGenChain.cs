@@ -1,6 +1,5 @@
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.GarreTec;
-using NorleNo.Common.ParseUtils;
 using NorleNo.Common.ProjMgmt.Model;
 
 namespace NorleNo.Common.Db.GarreTec

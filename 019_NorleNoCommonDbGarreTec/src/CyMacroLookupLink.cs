@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.GarreTec;
-using NorleNo.Common.ParseUtils;
 using NorleNo.Common.ProjMgmt;
 
 namespace NorleNo.Common.Db.GarreTec

@@ -160,6 +160,12 @@ namespace NorleNo.Common.Db.GarreTec
             }
         }
 
+        /// <summary>Gets the value as a bool (false when the parameter has no value).</summary>
+        public bool ValueAsBool
+        {
+            get { return m_value != null && m_value.GetValueAsBool(); }
+        }
+
         public int ValueAsInt
         {
             get { return m_value == null ? 0 : m_value.GetValueAsInt(); }

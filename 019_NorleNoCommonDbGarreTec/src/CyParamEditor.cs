@@ -10,7 +10,6 @@ using NorleNo.Common.Db.GarreTec.Properties;
 using NorleNo.Extensions.Common;
 using NorleNo.Extensions.Gde;
 using NorleNo.Framework;
-using NorleNo.Framework.Extensions;
 
 
 namespace NorleNo.Common.Db.GarreTec

@@ -13,8 +13,18 @@ namespace NorleNo.Common.Db.GarreTec
     [Guid("6E1A4D83-2F7B-4C59-B0E6-9D3C5A8F1B27")]
     [CyTypeMapper]
     [CySerializable(Version = 1)]
-    public class CyParamSet
+    public class CyParamSet : IEnumerable<CyParam>
     {
+        public IEnumerator<CyParam> GetEnumerator()
+        {
+            return Params.GetEnumerator();
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+
         private CyVector<CyParam> m_params;
 
         public CyParamSet()

@@ -70,6 +70,16 @@ public class CySheetTemplate : CySsModel, ICyUndoHost<CySheetTemplateData>, ICyC
 		// Empty
 	}
 
+	/// <summary>
+	/// Makes a template that is not stored in a file of its own (the built-in templates of
+	/// symbols, macros and UDBs).
+	/// </summary>
+	public CySheetTemplate(System.Drawing.SizeF sheetSize, System.Drawing.RectangleF drawingBounds, CySheetSize.Unit units, string displayName,
+		PointF sheetLocation)
+		: this(sheetSize, drawingBounds, units, displayName, sheetLocation, string.Empty, string.Empty)
+	{
+	}
+
 	public CySheetTemplate(System.Drawing.SizeF sheetSize, System.Drawing.RectangleF drawingBounds, CySheetSize.Unit units, string displayName,
 		PointF sheetLocation, string fileName, string canonicalFileName) : base(string.Empty, null, canonicalFileName)
 	{
@@ -296,6 +306,11 @@ public class CySheetSize
 		/// Inches is the only unit, so every size is in inches.
 		/// </summary>
 		Inches,
+		/// <summary>Millimetres; used by sheet templates made to metric paper sizes.</summary>
+		Milimeters,
+		Inch = Inches,
+		IN = Inches,
+		Millimeters = Milimeters,
 	}
 
 	protected CySheetSize(CyArchiver ar)

@@ -12,7 +12,6 @@ using System.Xml;
 
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Containers;
-using NorleNo.Common.Db.ES2Db;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.JalneMex;
 

@@ -4,8 +4,6 @@ using System.Diagnostics;
 using System.Runtime.ConstrainedExecution;
 using System.Runtime.InteropServices;
 using NorleNo.Common.Base;
-using NorleNo.Common.Comparers;
-using NorleNo.Common.Interfaces.Core;
 
 namespace NorleNo.Common.Db.GarreTec {
     [DebuggerDisplay("SymTerm Name={CanonicalName} TermType={TermType} Dir={Direction}")]

@@ -7,7 +7,6 @@
 
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.GarreTec.Udb;
-using NorleNo.Common.Db.GarreTec.Udb.Model;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.Db.GarreTec;
 

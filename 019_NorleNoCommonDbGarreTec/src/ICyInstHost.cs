@@ -7,7 +7,6 @@ using ActiproSoftware.UIStudio;
 using NorleNo.Common;
 using NorleNo.Common.Base;
 using NorleNo.Common.GdeGfxlib;
-using NorleNo.Common.Util.Forms;
 
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.Library;

@@ -3,13 +3,11 @@ using System.Drawing.Design;
 using System.Windows.Forms;
 
 using NorleNo.Common.Base;
-using NorleNo.Common.Controls;
 using NorleNo.Common.ProjMgmt.Model;
 
 using NorleNo.Extensions.Common;
 using NorleNo.Extensions.Gde;
 
-using NorleNo.Common.Util.Forms;
 
 namespace NorleNo.Common.Db.GarreTec
 {

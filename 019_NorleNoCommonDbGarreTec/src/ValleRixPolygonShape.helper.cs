@@ -10,7 +10,6 @@ using System.Drawing;
 using ActiproSoftware.UIStudio.Bar;
 using NorleNo.Common.Base;
 using NorleNo.Common.GdeGfxlib;
-using NorleNo.Common.Resources;
 using NorleNo.Framework;
 
 namespace NorleNo.Common.Db.GarreTec

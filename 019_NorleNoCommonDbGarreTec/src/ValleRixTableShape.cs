@@ -7,7 +7,6 @@ using System.Runtime.InteropServices;
 using System.Xml;
 using NorleNo.Common.Base;
 using NorleNo.Common.GdeGfxlib;
-using NorleNo.Common.UI;
 using NorleNo.Framework;
 
 namespace NorleNo.Common.Db.GarreTec

@@ -4,10 +4,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using NorleNo.Common.Base;
-using NorleNo.Common.DeviceDb.Model;
-using NorleNo.Common.Display;
 using NorleNo.Common.GdeGfxlib;
-using NorleNo.Common.Hwdch.Model;
 using NorleNo.Common.ProjMgmt.Model;
 
 namespace NorleNo.Common.Db.GarreTec

@@ -1,8 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.InteropServices;
 using NorleNo.Common.Base;
-using NorleNo.Common.DeviceDb.Model;
-using NorleNo.Common.Display;
 
 namespace NorleNo.Common.Db.GarreTec
 {

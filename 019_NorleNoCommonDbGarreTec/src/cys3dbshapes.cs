@@ -14,8 +14,6 @@ using System.Windows.Forms;
 using NorleNo.Common.Base;
 using NorleNo.Common.GdeGfxlib;
 using NorleNo.Framework;
-using NorleNo.Common.Base.PropEditors;
-using NorleNo.Common.Controls;
 
 namespace NorleNo.Common.Db.GarreTec
 {

@@ -3,7 +3,6 @@
 using System;
 using System.Runtime.InteropServices;
 using NorleNo.Common.Base;
-using NorleNo.Common.Display;
 
 namespace NorleNo.Common.Db.GarreTec
 {

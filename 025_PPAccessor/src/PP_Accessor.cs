@@ -88,7 +88,7 @@ namespace PP_Accessor
 
             // The RestoreSettings result is ignored, so a missing or bad settings file does not
             // fail the connection.
-            portManager.RestoreSettings(pps[idxLastPP].path + "\\" + STR_PP_PC_DEF_XML);
+            portManager.RestoreSettings(System.IO.Path.Combine(pps[idxLastPP].path, STR_PP_PC_DEF_XML));
 
             return err;
         }
@@ -150,7 +150,7 @@ namespace PP_Accessor
                             if (System.IO.File.Exists(path))
                             {
                                 string ppPath = System.IO.Path.GetDirectoryName(path);
-                                string ppPC_Wrapper = ppPath + @"\" + STR_PP_PC;
+                                string ppPC_Wrapper = System.IO.Path.Combine(ppPath, STR_PP_PC);
                                 // An installation only counts when the PC wrapper sits next to the
                                 // type library file.
                                 if (System.IO.File.Exists(ppPC_Wrapper))
@@ -159,7 +159,7 @@ namespace PP_Accessor
                                     // The version used for ranking comes from the COM wrapper
                                     // assembly, not from the registry subkey; the registry major
                                     // and minor are only stored.
-                                    hr = GetAssemblyVersion(ppPath + @"\" + STR_PP_COM, out version);
+                                    hr = GetAssemblyVersion(System.IO.Path.Combine(ppPath, STR_PP_COM), out version);
                                     if (SUCCEEDED(hr))
                                     {
                                         PP_Info pp_info = new PP_Info();
@@ -283,7 +283,7 @@ namespace PP_Accessor
             int hr = S_OK;
             try
             {
-                System.Reflection.Assembly asm = System.Reflection.Assembly.LoadFrom(path + @"\" + STR_PP_PC);
+                System.Reflection.Assembly asm = System.Reflection.Assembly.LoadFrom(System.IO.Path.Combine(path, STR_PP_PC));
                 // A null check on LoadFrom's result; failures to load show up as exceptions in the
                 // catch below.
                 if (asm == null)

@@ -14,7 +14,7 @@ namespace NorleNo.Common.Base.CParser
 
             public override void VisitStorageClassSpecifier(CyCStorageClassSpecifier node)
             {
-                if (node.m_flavor == CyCStorageClassSpecifierFlavor.TypeDef)
+                if (node.m_flavor == CyCStorageClassSpecifierFlavor.TYPEDEF)
                 {
                     m_isTypeDef = true;
                 }

@@ -15,7 +15,7 @@ namespace NorleNo.Common.Base.CParser
             {
                 switch (node.m_flavor)
                 {
-                    case CyCStorageClassSpecifier.Flavor.TYPEDEF:
+                    case CyCStorageClassSpecifierFlavor.TYPEDEF:
                         m_isTypeDef = true;
                         break;
                 }

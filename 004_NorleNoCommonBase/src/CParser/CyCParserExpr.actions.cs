@@ -14,7 +14,7 @@ public partial class CUP_CyCParserExpr_actions
         
         public override void VisitStorageClassSpecifier(CyCStorageClassSpecifier node)
         {
-            if (node.m_flavor == CyCStorageClassSpecifier.CyCSCFlavor.Typedef)
+            if (node.m_flavor == CyCStorageClassSpecifierFlavor.TYPEDEF)
             {
                 m_isTypeDef = true;
             }

@@ -1,5 +1,4 @@
 using ActiproSoftware.SyntaxEditor;
-using ActiproSoftware.Utility;
 
 namespace NorleNo.Common.Base.Controls
 {

@@ -42,7 +42,9 @@ namespace NorleNo.Common.Base.Controls
 	{
 		Nothing,
 		ComboBox,
-		DropDown
+		DropDown,
+		// Other name in use: the value shown as plain text.
+		Text = Nothing
 	}
 
 	/// <summary>
@@ -75,7 +77,12 @@ namespace NorleNo.Common.Base.Controls
 		Fixed,
 		AutoSizeAllCellsOrFill,
 		AutoSizeAllCellsExceptHeaderOrFill,
-		AutoSizeBasedOnHeaders
+		AutoSizeBasedOnHeaders,
+		// Other names in use for sizing to the content of all cells.
+		AutoSize = AutoSizeAllCells,
+		AutoFit = AutoSizeAllCells,
+		AllCells = AutoSizeAllCells,
+		Auto = AutoSizeAllCells
 	}
 
 	public enum CyTableViewSortDirection

@@ -35,7 +35,7 @@ namespace NorleNo.Common.Base.Controls
 
         private System.ComponentModel.IContainer components;
 
-        public CyApp.CyHelpProvider HelpProvider { get; private set; }
+        public CyApp.CyHelpProvider HelpProvider { get; set; }
 
         protected void AddHelp(string helpTopic)
         {

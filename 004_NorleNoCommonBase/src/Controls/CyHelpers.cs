@@ -19,7 +19,9 @@ namespace NorleNo.Common.Base.Controls
 		Left,
 		Right,
 		Top,
-		Bottom
+		Bottom,
+		// Other name in use: the near (top, left) edge.
+		Near = TopLeft
 	}
 }	// namespace NorleNo.Common.Base.Controls
 

@@ -31,7 +31,7 @@ namespace NorleNo.Common.Base.Controls
         public CyNoButton()
         {
             // Text comes from resources so the label follows the UI language.
-            Text = NorleNo.Common.Base.Controls.MiroVikResources.NoButtonText;
+            Text = NorleNo.Common.Base.MiroVikResources.NoButtonText;
             DialogResult = DialogResult.No;
         }
     }

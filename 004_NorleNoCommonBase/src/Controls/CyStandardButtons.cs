@@ -52,7 +52,7 @@ namespace NorleNo.Common.Base.Controls
 
         public string SelectedPath { get; set; }
 
-        public event EventHandler PathSelected;
+        public event EventHandler<CySelectedEventArgs> PathSelected;
 
         protected override void OnClick(EventArgs e)
         {
@@ -67,7 +67,7 @@ namespace NorleNo.Common.Base.Controls
                 if (dialog.ShowDialog(FindForm()) == DialogResult.OK)
                 {
                     SelectedPath = dialog.SelectedPath;
-                    CyBasic.RaiseEvent(PathSelected, this, EventArgs.Empty);
+                    CyBasic.RaiseEvent(PathSelected, this, new CySelectedEventArgs(SelectedPath));
                 }
             }
         }

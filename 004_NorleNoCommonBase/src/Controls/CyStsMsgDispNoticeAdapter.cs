@@ -13,6 +13,11 @@ namespace NorleNo.Common.Base.Controls
 	/// </summary>
 	public class CyStsMsgDispNoticeAdapter : CyStsMsgDisp
 	{
+		public CyStsMsgDispNoticeAdapter(CyNoticeControl ctl)
+			: this(ctl, null, null, null)
+		{
+		}
+
 		public CyStsMsgDispNoticeAdapter(CyNoticeControl ctl, Action uh, Action fh, MethodInvoker rh)
 		{
 			m_ctl = ctl;

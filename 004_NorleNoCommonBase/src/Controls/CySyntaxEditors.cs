@@ -10,6 +10,20 @@ namespace NorleNo.Common.Base.Controls
         public CySyntaxEditor()
         {
         }
+
+        /// <summary>
+        /// The text of a line numbered from 1, as margin indicators number lines. A line past the
+        /// end gives an empty range at the end of the document.
+        /// </summary>
+        public TextRange GetTextRange(int lineNumber)
+        {
+            int index = lineNumber - 1;
+            if (index < 0 || index >= Document.Lines.Count)
+            {
+                return new TextRange(Document.Length);
+            }
+            return Document.Lines[index].TextRange;
+        }
     }
 
     /// <summary>

@@ -86,7 +86,15 @@ namespace NorleNo.Common.Base.Controls
             CyBasic.RaiseEvent(UserDeletingRows, this, e);
         }
 
-        protected internal virtual void OnUserDeletedRow(CyTableViewRowEventArgs e)
+        // The parts derived from the table override these five as protected; the table's own
+        // cells and controller reach them through the internal Raise methods.
+        internal void RaiseUserDeletedRow(CyTableViewRowEventArgs e) { OnUserDeletedRow(e); }
+        internal void RaiseCellValueChange(CyTableViewCellEventArgs e) { OnCellValueChange(e); }
+        internal void RaiseCellBeginEdit(CyTableViewCancelableCellEventArgs e) { OnCellBeginEdit(e); }
+        internal void RaiseCellEndEdit(CyTableViewCellEventArgs e) { OnCellEndEdit(e); }
+        internal void RaiseCellValidating(CyTableViewCellValidatingEventArgs e) { OnCellValidating(e); }
+
+        protected virtual void OnUserDeletedRow(CyTableViewRowEventArgs e)
         {
             CyBasic.RaiseEvent(UserDeletedRow, this, e);
         }
@@ -167,7 +175,7 @@ namespace NorleNo.Common.Base.Controls
         }
 
         /// <summary>A cell's value changed: relayout, and a filled-in placeholder row becomes a real row.</summary>
-        protected internal virtual void OnCellValueChange(CyTableViewCellEventArgs e)
+        protected virtual void OnCellValueChange(CyTableViewCellEventArgs e)
         {
             m_rowDeleter.OnCellValueChanged(e.Cell);
             UpdateAllBounds();
@@ -200,17 +208,17 @@ namespace NorleNo.Common.Base.Controls
             CyBasic.RaiseEvent(CellToolTipTextChanged, this, e);
         }
 
-        protected internal virtual void OnCellBeginEdit(CyTableViewCancelableCellEventArgs e)
+        protected virtual void OnCellBeginEdit(CyTableViewCancelableCellEventArgs e)
         {
             CyBasic.RaiseEvent(CellBeginEdit, this, e);
         }
 
-        protected internal virtual void OnCellEndEdit(CyTableViewCellEventArgs e)
+        protected virtual void OnCellEndEdit(CyTableViewCellEventArgs e)
         {
             CyBasic.RaiseEvent(CellEndEdit, this, e);
         }
 
-        protected internal virtual void OnCellValidating(CyTableViewCellValidatingEventArgs e)
+        protected virtual void OnCellValidating(CyTableViewCellValidatingEventArgs e)
         {
             CyBasic.RaiseEvent(CellValidating, this, e);
         }

@@ -674,6 +674,12 @@ namespace NorleNo.Common.Base.Controls
             return CyTableViewRowCollection.RowTravseral(m_rows);
         }
 
+        /// <summary>The rows, parents first, that are in every state of include.</summary>
+        public IEnumerable<CyTableViewRow> GetAllRows(CyTableViewStates include)
+        {
+            return GetAllRows(include, CyTableViewStates.None);
+        }
+
         /// <summary>The rows, parents first, that are in every state of include and in none of exclude.</summary>
         public IEnumerable<CyTableViewRow> GetAllRows(CyTableViewStates include, CyTableViewStates exclude)
         {
@@ -1140,7 +1146,12 @@ namespace NorleNo.Common.Base.Controls
         /// <summary>The size a cell wants for the given width and height limits (-1 for none).</summary>
         public Size GetPrefferedSize(CyTableViewCell cell, Graphics g, int widthRestriction, int heightRestriction)
         {
-            CyTableViewStyle style = cell.InheritedStyle;
+            return GetPrefferedSize(cell, g, widthRestriction, heightRestriction, cell.InheritedStyle);
+        }
+
+        /// <summary>The same, measured with the given style instead of the cell's own.</summary>
+        public Size GetPrefferedSize(CyTableViewCell cell, Graphics g, int widthRestriction, int heightRestriction, CyTableViewStyle style)
+        {
             int reserved = GetReservedWidth(cell);
             Size content = cell.GetPrefferedContentSize(g, widthRestriction < 0 ? -1 : Math.Max(1, widthRestriction - reserved - style.Padding.Horizontal),
                 heightRestriction < 0 ? -1 : Math.Max(1, heightRestriction - style.Padding.Vertical), style);

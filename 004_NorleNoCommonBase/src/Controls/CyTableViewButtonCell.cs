@@ -86,7 +86,7 @@ namespace NorleNo.Common.Base.Controls
                 // A cell that is not in a table yet just stores the image; the table is notified
                 // once the cell belongs to one.
                 if (OwningTable != null)
-                    OwningTable.OnCellValueChange(new CyTableViewCellEventArgs(this));
+                    OwningTable.RaiseCellValueChange(new CyTableViewCellEventArgs(this));
             }
         }
 
@@ -106,7 +106,7 @@ namespace NorleNo.Common.Base.Controls
             {
                 m_imageAlignment = value;
                 if (OwningTable != null)
-                    OwningTable.OnCellValueChange(new CyTableViewCellEventArgs(this));
+                    OwningTable.RaiseCellValueChange(new CyTableViewCellEventArgs(this));
             }
         }
 

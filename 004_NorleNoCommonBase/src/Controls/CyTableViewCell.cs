@@ -195,7 +195,7 @@ namespace NorleNo.Common.Base.Controls {
                         editingCell.CellEditValue = value;
                     }
                     if (OwningTable != null) {
-                        OwningTable.OnCellValueChange(new CyTableViewCellEventArgs(this));
+                        OwningTable.RaiseCellValueChange(new CyTableViewCellEventArgs(this));
                         // Checked again because a handler of the value change event may remove
                         // this cell's row from the table, leaving OwningTable null.
                         if (OwningTable != null)

@@ -208,7 +208,7 @@ namespace NorleNo.Common.Base.Controls
                 return false;
             }
             CyTableViewCancelableCellEventArgs e = new CyTableViewCancelableCellEventArgs(cell);
-            table.OnCellBeginEdit(e);
+            table.RaiseCellBeginEdit(e);
             if (e.Cancel)
             {
                 return false;
@@ -245,7 +245,7 @@ namespace NorleNo.Common.Base.Controls
             CyTableViewCellValidatingEventArgs validating = new CyTableViewCellValidatingEventArgs(
                 new CyTableViewBase.CyHitTestInfo(CyTableViewBase.CyHitTestType.Cell, CyTableViewBase.CyHitTestSource.Other,
                     TableView.Columns[cell.ColumnIndex], cell.OwningRow, cell), value);
-            TableView.OnCellValidating(validating);
+            TableView.RaiseCellValidating(validating);
             if (validating.Cancel)
             {
                 return false;
@@ -304,7 +304,7 @@ namespace NorleNo.Common.Base.Controls
                 table.Focus();
             }
             table.Invalidate(cell);
-            table.OnCellEndEdit(new CyTableViewCellEventArgs(cell));
+            table.RaiseCellEndEdit(new CyTableViewCellEventArgs(cell));
         }
     }
 
@@ -407,7 +407,7 @@ namespace NorleNo.Common.Base.Controls
                     CyTableViewRowCollection owner = row.OwningCollection;
                     if (owner != null && owner.Remove(row) && fireEvents)
                     {
-                        TableView.OnUserDeletedRow(new CyTableViewRowEventArgs(row));
+                        TableView.RaiseUserDeletedRow(new CyTableViewRowEventArgs(row));
                     }
                 }
             }

@@ -1726,6 +1726,8 @@ namespace NorleNo.Common.Base.Controls
 			SHOW_ALL = 0,
 			SHOW_NONE = 1,
 			NODE_SETTABLE = 2,
+			// Other name in use.
+			None = SHOW_NONE,
 		}
 
 	}

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
-using bse = NorleNo.Common.Base.CyStsMsgDispEnums;
 using NorleNo.Common.Base.Controls;
 
 namespace NorleNo.Common.Base.Expressions

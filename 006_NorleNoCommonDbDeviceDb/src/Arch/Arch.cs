@@ -252,7 +252,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
 
         public void SetBit(int wordix, int bit, bool val)
         {
-            m_bits.SetAt(wordix * BitsPerWord + bit, val);
+            m_bits[wordix * BitsPerWord + bit] = val;
         }
 
         public bool GetBit(int bit)
@@ -338,7 +338,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
             {
                 // The mask is 1UL so that a shift of up to 31 stays in unsigned range. Bits of val
                 // above BitsPerWord are ignored, and bits of the word not set in val are cleared.
-                m_bits.SetAt(dst, ((val & (1UL << bit)) != 0));
+                m_bits[dst] = ((val & (1UL << bit)) != 0);
             }
         }
 
@@ -353,7 +353,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
             int bit = 0;
             for (int dst = start; dst < stop; ++dst, ++bit)
             {
-                m_bits.SetAt(dst, ((val & (1UL << bit)) != 0));
+                m_bits[dst] = ((val & (1UL << bit)) != 0);
             }
         }
 

@@ -22,7 +22,11 @@ namespace NorleNo.Extensions.Common
         /// <summary>
         /// Launcher Type
         /// </summary>
-        Launcher = 3
+        Launcher = 3,
+        /// <summary>
+        /// Type not set: the instance's parameters decide
+        /// </summary>
+        Default = NotSet
     }
 
     /// <summary>

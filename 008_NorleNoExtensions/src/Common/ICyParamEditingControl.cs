@@ -26,4 +26,11 @@ namespace NorleNo.Extensions.Common
         IEnumerable<CyCustErr> GetErrors();
         #endregion
     }
+
+    /// <summary>
+    /// Second version of the page contract; a page implementing it is used the same way.
+    /// </summary>
+    public interface ICyParamEditingControl_v2 : ICyParamEditingControl
+    {
+    }
 }

@@ -22,4 +22,18 @@ namespace NorleNo.Extensions.Gde
     {
         void UpdateDisplayedPhaseAlignClockInfo(string phAlignClkID, string phAlignClkName);        
     }
+
+    /// <summary>
+    /// Third version of the clock data; the host picks the matching control by this type.
+    /// </summary>
+    public interface ICyClockControlData_v3<Tedit> : ICyClockControlData_v2<Tedit>
+    {
+    }
+
+    /// <summary>
+    /// The control returned for v3 clock data.
+    /// </summary>
+    public interface ICyClockControl_v3 : ICyClockControl_v2
+    {
+    }
 }

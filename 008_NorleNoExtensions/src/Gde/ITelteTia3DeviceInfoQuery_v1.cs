@@ -18,6 +18,9 @@ namespace NorleNo.Extensions.Gde
         NEVER,
     }
 
+    /// <summary>
+    /// CapInput (a capacitive-sense or analog-mux connection) is ANALOG and Bidir is DIGITAL.
+    /// </summary>
     public enum CyCompDevTermType
     {
         ANALOG,
@@ -25,15 +28,35 @@ namespace NorleNo.Extensions.Gde
         SOFTWARE,
         UNDEFINED,
         ANNOTATION,
+        CapInput = ANALOG,
+        Bidir = DIGITAL,
     }
 
     /// <summary>
-    /// NONE means no external reference is used.
+    /// NONE means no external reference is used. Dedicated, Shared (a GPIO pin) and None name the
+    /// same three values.
     /// </summary>
     public enum CySarExtVrefType_v1
     {
         DEDICATED,
         GPIO,
         NONE,
+        Dedicated = DEDICATED,
+        Shared = GPIO,
+        None = NONE,
+    }
+
+    /// <summary>
+    /// Device facts of the PrivoNo 3 family; it has none beyond those the device query gives.
+    /// </summary>
+    public interface ITelteTia3DeviceInfoQuery_v1
+    {
+    }
+
+    /// <summary>
+    /// Device facts of the PrivoNo 5 family; it has none beyond those the device query gives.
+    /// </summary>
+    public interface ITelteTia5DeviceInfoQuery_v1
+    {
     }
 }

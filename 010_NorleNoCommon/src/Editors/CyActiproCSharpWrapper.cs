@@ -2,13 +2,16 @@
 
 using Galdenia.CE;
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using System.Reflection;
 
 using ActiproSoftware.SyntaxEditor;
 using ActiproSoftware.SyntaxEditor.Addons.DotNet.Dom;
 
 using NorleNo.Common.Base;
+using NorleNo.Framework;
 
 #endregion
 
@@ -76,6 +79,25 @@ namespace NorleNo.Common.Editors
         {
             get { return CyEnhancedEditorFeatures.NONE; }
         }
+
+        // None of the parsing requests is supported for C# (SupportedFeatures is NONE): each
+        // answers with an error.
+        static void NotSupported<T>(SynchronizationContext context, Action<CyRsltOrErr<T>> callback)
+        {
+            var result = new CyRsltOrErr<T>(new CyErr("Not supported for C# files."));
+            if (context != null) context.Post(delegate { callback(result); }, null);
+            else callback(result);
+        }
+        void ICyEnhancedEditorSupport.GetDeclaration(CyDocumentManager mgr, CyFileLocation1 location, SynchronizationContext context, Action<CyRsltOrErr<CyFileLocationResult>> callback) { NotSupported(context, callback); }
+        void ICyEnhancedEditorSupport.GetDefinitionSignature(CyDocumentManager mgr, CyFileLocation1 location, SynchronizationContext context, Action<CyRsltOrErr<string>> callback) { NotSupported(context, callback); }
+        void ICyEnhancedEditorSupport.GetDefinition(CyDocumentManager mgr, CyFileLocation1 location, SynchronizationContext context, Action<CyRsltOrErr<CyFileLocationResult>> callback) { NotSupported(context, callback); }
+        void ICyEnhancedEditorSupport.GetReferences(CyDocumentManager mgr, CyFileLocation1 location, SynchronizationContext context, Action<CyRsltOrErr<CyFileLocationResult>> startingCallback, Action<CyRsltOrErr<CyReferecncesResult>> finishedCallback) { NotSupported(context, startingCallback); NotSupported(context, finishedCallback); }
+        void ICyEnhancedEditorSupport.GetCompletions(CyDocumentManager mgr, CyFileLocation1 location, bool sortAlphabetical, bool includeMacros, bool excludedSystemDefines, SynchronizationContext context, Action<CyRsltOrErr<CyCompletionResults>> callback) { NotSupported(context, callback); }
+        void ICyEnhancedEditorSupport.GetSkippedRanges(CyDocumentManager mgr, string file, SynchronizationContext context, Action<CyRsltOrErr<IList<CyFileRange>>> callback) { NotSupported(context, callback); }
+        void ICyEnhancedEditorSupport.GetSemanticHighlightRanges(CyDocumentManager mgr, string file, SynchronizationContext context, Action<CyRsltOrErr<IDictionary<CyFileRange, CySemanticHighlightType>>> callback) { NotSupported(context, callback); }
+        void ICyEnhancedEditorSupport.GetDiagnostics(CyDocumentManager mgr, string file, SynchronizationContext context, Action<CyRsltOrErr<IList<CyDiagnostic>>> callback) { NotSupported(context, callback); }
+        void ICyEnhancedEditorSupport.GetIncludeTree(CyDocumentManager mgr, string file, SynchronizationContext context, Action<CyRsltOrErr<IDictionary<string, IList<CyFileLocation1>>>> callback) { NotSupported(context, callback); }
+        void ICyEnhancedEditorSupport.GetCodeOutline(CyDocumentManager mgr, string file, SynchronizationContext context, Action<CyRsltOrErr<CyDocumentOutline>> callback) { NotSupported(context, callback); }
         #endregion //ICyEnhancedEditorSupport Implementation
 
         #region Misc public accessors

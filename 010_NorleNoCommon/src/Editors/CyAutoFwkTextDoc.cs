@@ -1,12 +1,9 @@
 using System;
 using System.Windows.Forms;
-using ComponentUnit = NorleNo.Common.CyComponentUnit;
 using ActiproSoftware.SyntaxEditor;
 using NorleNo.JalneMex;
 using NorleNo.Common.Base;
-using ActiproSoftware.Text;
 using NorleNo.Extensions.Common;
-using ActiproSoftware.Text.Implementation;
 using NorleNo.Framework;
 
 using Attribute = System.Attribute;

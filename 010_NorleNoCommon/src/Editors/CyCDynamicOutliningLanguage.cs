@@ -13,13 +13,7 @@ using ActiproSoftware.SyntaxEditor;
 
 using NorleNo.Common.Base;
 using NorleNo.Common.Editors.Properties;
-using NorleNo.Common.Shared;
-using NorleNo.Common.Document;
-using NorleNo.Common.Project.Source;
-using NorleNo.Common.SiteInfo.Interfaces;
 using NorleNo.Framework;
-using NorleNo.Common.Project;
-using NorleNo.Toolchain;
 
 using ActiproSoftware.SyntaxEditor.Addons.DotNet.Dom;
 

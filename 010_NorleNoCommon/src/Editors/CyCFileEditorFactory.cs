@@ -4,7 +4,6 @@ using NorleNo.Framework;
 using NorleNo.Common.Editors;
 using System.IO;
 using NorleNo.Common.ProjMgmt;
-using SourceCodeLib;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.Base;
 

@@ -5,6 +5,7 @@ using ActiproSoftware.SyntaxEditor;
 using ActiproSoftware.SyntaxEditor.Addons.CSharp;
 
 using NorleNo.Common.Base;
+using NorleNo.Common.Editors.Properties;
 using NorleNo.Framework.FontColor;
 
 namespace NorleNo.Common.Editors

@@ -24,6 +24,15 @@ namespace NorleNo.Common.Editors
         }
 
         /// <summary>
+        /// The zero-based place of a document location in a document of this language; plain
+        /// "line.column" text locations by default.
+        /// </summary>
+        public virtual CyFileLocation0 FindDocLoc(CyDocLoc loc, Document document)
+        {
+            return CyDocLoc.ParseFileEditorDocLoc(loc);
+        }
+
+        /// <summary>
         /// The style of the definition file with the font and colours the user chose for it, when
         /// the user chose any.
         /// </summary>

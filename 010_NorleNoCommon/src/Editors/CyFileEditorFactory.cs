@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ActiproSoftware.UIStudio.Bar;
 using System.Windows.Forms;
-using ActiproSoftware.Products.SyntaxEditor;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.Base;
 using NorleNo.Common.Editors.Properties;
@@ -41,7 +40,7 @@ namespace NorleNo.Common.Editors
 		private static readonly StatusBarLabelPanel m_linePanel = new StatusBarLabelPanel{AutoSize = StatusBarPanelAutoSize.Contents};
 		private static readonly StatusBarLabelPanel m_columnPanel = new StatusBarLabelPanel{AutoSize = StatusBarPanelAutoSize.Contents};
 		private static readonly StatusBarLabelPanel m_overwritePanel = new StatusBarLabelPanel{AutoSize = StatusBarPanelAutoSize.Contents};
-	  private static readonly List<StatusBarPanel> m_panels = new List<StatusBarPanel>{m_linePanel, m_columnPanel, m_overwritePanel};
+	  private static readonly List<ActiproSoftware.UIStudio.Bar.StatusBarPanel> m_panels = new List<ActiproSoftware.UIStudio.Bar.StatusBarPanel>{m_linePanel, m_columnPanel, m_overwritePanel};
 
 		public static int LineNumber
 		{
@@ -64,7 +63,7 @@ namespace NorleNo.Common.Editors
 			set { m_overwritePanel.Text = value ? "OVR" : "INS"; }
 		}
 
-		public static IEnumerable<StatusBarPanel> StatusPanels
+		public static IEnumerable<ActiproSoftware.UIStudio.Bar.StatusBarPanel> StatusPanels
 		{
 			get { return m_panels; }
 		}
@@ -119,7 +118,7 @@ namespace NorleNo.Common.Editors
             }
 
 	        // Closed files get a proxy that works through the document manager by canonical name.
-	        return new CyFindReplaceTextProxy( canonicalFileName, m_framework.DocumentManager);
+	        return new NorleNo.Framework.FindReplace.CyFindReplaceTextProxy( canonicalFileName, m_framework.DocumentManager);
 	    }
 
 	    public string Filter

@@ -28,10 +28,8 @@ using NorleNo.Framework.FontColor;
 using NorleNo.JalneMex;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.Library;
-using NorleNo.Common.Devices;
 using NorleNo.Framework.FindReplace;
 using NorleNo.Common.ProjMgmt.Common;
-using NorleNo.Common.ProjMgmt.SemanticParsing;
 
 namespace NorleNo.Common.Editors
 {
@@ -1452,7 +1450,7 @@ namespace NorleNo.Common.Editors
             // never touches the stored default.
             CyFontColor defaultFontColor = new CyFontColor(style.ForeColor, style.BackColor, (Font)font.Clone());
             CyFontColorGroup group = new CyFontColorGroup(style.Key, style.Name,
-                CyFontColorGroup.EnablementOpts.All, fontColor);
+                CyFontColorGroup.EnablementOpts.ALL, fontColor);
             // Each group is registered with its current value and a separate default, which is
             // what a reset can return to.
             editorSettings.Register(group, defaultFontColor);
@@ -1873,7 +1871,7 @@ namespace NorleNo.Common.Editors
                 if (doc != null && err.IsOk)
                 {
                     doc.Save();
-                    doc.ShowDoc();
+                    doc.ShowDoc(true);
                     canonicalNameFileCreated = doc.CanonicalName;
                     return true;
                 }
@@ -2083,7 +2081,7 @@ namespace NorleNo.Common.Editors
                     new CyPrjMgmtPhyFolder(cp);
 
                 // add folder to project
-                err = container.AddItem(folder);
+                err = container.AddItem(folder, false, false);
                 if (err.IsNotOk)
                 {
                     // If adding to the project fails, the directory is deleted only when it was

@@ -4,18 +4,11 @@ using System.Windows.Forms;
 using NorleNo.Common;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
-using NorleNo.Common.Base.Model;
 using NorleNo.Common.Editors.Properties;
 using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.JalneMex;
-using NorleNo.JalneMex.Base;
-using NorleNo.CyClangWrapper;
-using NorleNo.CyDeviceDB;
-using NorleNo.CyPrjMgmt;
 using NorleNo.Framework;
-using NorleNo.UIFrameworkDotNet.WinForms.Controls.UserDockableWindow;
-using NorleNo.CyMCBase;
 
 namespace NorleNo.Common.Editors {
     public class CyLibraryCompItemListViewItem : CyComponentItemListViewItem {

@@ -1,11 +1,9 @@
 using Galdenia.CE ;
-using NorleNo.Common.Base.WorkspaceMgmt;
 using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.Base;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using NorleNo.Toolbox.Base;
 using Model = NorleNo.Common.ProjMgmt.Model;
 using Customizer = NorleNo.Common.ProjMgmt.Customizer;
 

@@ -79,7 +79,7 @@ namespace NorleNo.Common.Editors {
             CyPrjMgmtFile currentFile = null;
             if (canonicalName.IsOk) {
                 currentFile =
-                        project.FindItemByCanonicalName<CyPrjMgmtFile>(canonicalName.Value, includeFolders: false);
+                        project.FindItemByCanonicalName<CyPrjMgmtFile>(canonicalName.Value, false);
             }
             // A file that is found but has null Cores falls back to the project selection, exactly
             // as a file that is not found does.

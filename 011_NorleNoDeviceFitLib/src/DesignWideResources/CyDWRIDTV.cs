@@ -259,12 +259,12 @@ namespace NorleNo.Device.FitLib.DesignWideResources
         {
             switch (e.Info.Type)
             {
-            	case CyTableViewBase.CyHitTestType.rowHeader:
-            	case CyTableViewBase.CyHitTestType.multipleRows:
-            	case CyTableViewBase.CyHitTestType.bottomLeftCorner:
-            	case CyTableViewBase.CyHitTestType.bottomRightCorner:
-				case CyTableViewBase.CyHitTestType.topRightCorner:
-				case CyTableViewBase.CyHitTestType.oneCell:
+            	case CyTableViewBase.CyHitTestType.RowHeader:
+            	case CyTableViewBase.CyHitTestType.RowHeaderRightBorder:
+            	case CyTableViewBase.CyHitTestType.RowHeaderBottomBorder:
+            	case CyTableViewBase.CyHitTestType.CellContents:
+				case CyTableViewBase.CyHitTestType.CellErrorIcon:
+				case CyTableViewBase.CyHitTestType.Cell:
             	{
 					string id = GetAssociatedId(e.Info.Row);
 					if (null != id)
@@ -273,8 +273,8 @@ namespace NorleNo.Device.FitLib.DesignWideResources
 					}
             	}
             		break;
-            	case CyTableViewBase.CyHitTestType.none:
-            	case CyTableViewBase.CyHitTestType.selectionRegion:
+            	case CyTableViewBase.CyHitTestType.None:
+            	case CyTableViewBase.CyHitTestType.TopLeftHeader:
             		break;
             }
             base.OnMouseDoubleClickedTable(e);
@@ -297,7 +297,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources
                 {
                     try
                     {
-                        EnsureCurrentCellVisible(CyScrollPosition.MakeFirstVisibleIfNecessary);
+                        EnsureCurrentCellVisible(CyScrollPosition.None);
                     }
                     catch (Exception)
                     {

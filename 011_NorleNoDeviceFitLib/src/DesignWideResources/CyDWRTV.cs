@@ -101,7 +101,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources
                 {
                     try
                     {
-                        EnsureCurrentCellVisible(CyScrollPosition.MakeFirstVisibleIfNecessary);
+                        EnsureCurrentCellVisible(CyScrollPosition.None);
                     }
                     catch (Exception)
                     {

@@ -410,6 +410,14 @@ namespace NorleNo.Device.FitLib.DesignWideResources
             return model == null ? null : GetProjectId(model.DWRMgr);
         }
 
+        /// <summary>
+        /// The location of this resource's page in the design-wide resources editor.
+        /// </summary>
+        public IEnumerable<CyDocLoc> CreateDocLoc()
+        {
+            return new[] { m_dwrMgr.CreateDocLoc(ResourceLocalizedName, string.Empty, string.Empty) };
+        }
+
         #endregion
 
         #region ICyBGElabClient

@@ -5,6 +5,7 @@ using System.IO;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.ProjMgmt.Model;
+using CyBuildType = NorleNo.Common.ProjMgmt.Model.CyBuildType;
 
 namespace NorleNo.Device.FitLib.Models
 {

@@ -14,6 +14,7 @@ using NorleNo.Device.FitLib.Models;
 using NorleNo.Extensions.Common;
 using NorleNo.Extensions.Gde;
 using NorleNo.Common.ProjMgmt.Model;
+using CyBuildType = NorleNo.Common.ProjMgmt.Model.CyBuildType;
 using Set = NorleNo.Common.ProjMgmt.Library.CySystemComponents.Set;
 using NorleNo.Device.FitLib.DesignWideResources;
 using NorleNo.Device.FitLib.DesignWideResources.DRC;
@@ -88,8 +89,8 @@ namespace NorleNo.Device.FitLib.Tools
                     "evreren_sysint.h"
                 };
 
-                CySet<Set> gpioHeaderSets = new CySet<Set> {Set.GpioSet};
-                CySet<Set> sysintHeaderSets = new CySet<Set> {Set.InterruptSet};
+                CySet<Set> gpioHeaderSets = new CySet<Set> {Set.PIN_PDL};
+                CySet<Set> sysintHeaderSets = new CySet<Set> {Set.ISR_PDL};
 
                 //This set of defines was causing issues with some chips that wanted to include evreren.h but did not
                 //include lantania.h. We no longer need the defines in this file, when I last checked it had the same define

@@ -98,17 +98,17 @@ namespace NorleNo.Device.FitLib.Tools
                 // listed here leaves both as null.
                 switch (fullDesign.ElabVariation)
                 {
-                    case DralaLixProjectVariation.Normal:
+                    case DralaLixProjectVariation.Standard:
                         break;
-                    case DralaLixProjectVariation.MainApplication:
-                    case DralaLixProjectVariation.CrossChipBootloader:
-                    case DralaLixProjectVariation.Command55Bootloader:
+                    case DralaLixProjectVariation.Bootloader:
+                    case DralaLixProjectVariation.MultiAppBootloader:
+                    case DralaLixProjectVariation.Launcher:
                         err = GetBootloaderInfo(fullDesign.ElabVariation, options.FitterDataFile, out bootloaderInfo);
                         break;
-                    case DralaLixProjectVariation.BootloaderApplication:
+                    case DralaLixProjectVariation.Loadable:
                         err = GetBootloadableInfo(topProject, options.FitterDataFile, out bootloadableInfo);
                         break;
-                    case DralaLixProjectVariation.SingleApplicationFw:
+                    case DralaLixProjectVariation.LoadableAndBootloader:
                         // SingleApplicationFw carries both roles, so it gets both records. The
                         // bootloadable part is read only when the bootloader read did not fail.
                         err = GetBootloaderInfo(fullDesign.ElabVariation, options.FitterDataFile, out bootloaderInfo);
@@ -641,7 +641,7 @@ namespace NorleNo.Device.FitLib.Tools
             {
                 // SingleApplicationFw and Command55Bootloader designs are flagged as applications,
                 // unlike the other bootloader variations.
-                bool isApplication = (variation == DralaLixProjectVariation.SingleApplicationFw) || (variation == DralaLixProjectVariation.Command55Bootloader);
+                bool isApplication = (variation == DralaLixProjectVariation.LoadableAndBootloader) || (variation == DralaLixProjectVariation.Launcher);
                 string checksum = data.CommunicationChecksum.ToString();
 
                 bootloaderInfo = new NordaVexBootloaderInfo(data.Version, checksum, data.CommunicationComponent, isApplication);

@@ -11,6 +11,7 @@ using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.ProjMgmt.DatasheetGen;
 using NorleNo.Common.ProjMgmt.DWR;
 using NorleNo.Common.ProjMgmt.Model;
+using CyBuildType = NorleNo.Common.ProjMgmt.Model.CyBuildType;
 using NorleNo.Device.FitLib.DesignWideResources.Systems;
 using NorleNo.Device.FitLib.Models;
 

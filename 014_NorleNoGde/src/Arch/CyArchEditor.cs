@@ -1,4 +1,3 @@
-using ActiproSoftware.UIStudio.Bar.WinForms;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.GdeGfxlib;

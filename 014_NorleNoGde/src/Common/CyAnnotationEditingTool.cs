@@ -96,6 +96,12 @@ namespace NorleNo.Gde.Common
             if (annotation != null) annotation.TextShape.CancelTextEdit();
         }
 
+        public bool CanCutTextEdit { get { return IsEditing && m_annotation.TextShape.CanCutTextEdit; } }
+        public bool CanCopyTextEdit { get { return IsEditing && m_annotation.TextShape.CanCopyTextEdit; } }
+        public bool CanDeleteTextEdit { get { return IsEditing && m_annotation.TextShape.IsEditingText; } }
+        public bool CanUndoEditText { get { return IsEditing && m_annotation.TextShape.CanUndoEditText; } }
+        public bool CanRedoEditText { get { return IsEditing && m_annotation.TextShape.CanRedoEditText; } }
+
         public void CutEditText() { if (IsEditing) m_annotation.TextShape.CutEditText(); }
         public void CopyEditText() { if (IsEditing) m_annotation.TextShape.CopyEditText(); }
         public void PasteEditText() { if (IsEditing) m_annotation.TextShape.PasteEditText(); }

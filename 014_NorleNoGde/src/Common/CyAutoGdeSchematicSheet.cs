@@ -2,20 +2,12 @@ using System.Collections.Generic;
 using System.Linq;
 using NorleNo.JalneMex;
 using NorleNo.Framework;
-using NorleNo.Gde.GdeFramework;
 using NorleNo.Gde.Schematic;
 using NorleNo.Common.Db.GarreTec;
 using System.Drawing;
 using SymbolCatalogCyTreeNodeBase = NorleNo.Gde.Schematic.Symbolcatalog.CyComponentTreeNode;
 using NorleNo.Gde.Schematic.Symbolcatalog;
 using NorleNo.Common.Base;
-using NorleNo.Common.Db.GarreTec.GdeExchange.Graphics;
-using NorleNo.Gde.Schematic.Compile;
-using NorleNo.Gde.Design.Schematic;
-using NorleNo.Gde.Design.Base;
-using NorleNo.Common.Db.GarreTec.Design;
-using NorleNo.Widgets.Design;
-using NorleNo.Common.Db.CyDeviceDb;
 
 namespace NorleNo.Gde.Common
 {

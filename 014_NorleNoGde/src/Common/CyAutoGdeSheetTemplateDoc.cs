@@ -1,8 +1,6 @@
 using NorleNo.Common.Db.GarreTec;
-using NorleNo.Common.Base.Diagram;
 using NorleNo.Common.Base;
 using NorleNo.JalneMex;
-using NorleNo.JalneMex.Diagram;
 using NorleNo.Framework;
 
 namespace NorleNo.Gde.Common

@@ -37,13 +37,13 @@ namespace NorleNo.Gde.Common
         }
 
         /// <summary>Reads the line settings back from <paramref name="bag"/>; parts the shapes disagree on are null.</summary>
-        public static CyPenInfo GetPenInfo(CyPropBag bag)
+        public static CyPenInfo GetPenInfo(CyMetaPropBag bag)
         {
             return new CyPenInfo(Read<Color>(bag, LineColorId), Read<float>(bag, LineWidthId), Read<DashStyle>(bag, LineStyleId));
         }
 
         /// <summary>Makes the line descriptors in <paramref name="bag"/> read-only or editable.</summary>
-        public static void SetReadOnlyOnProps(CyPropBag bag, bool readOnly)
+        public static void SetReadOnlyOnProps(CyMetaPropBag bag, bool readOnly)
         {
             foreach (string id in s_ids)
             {
@@ -52,7 +52,7 @@ namespace NorleNo.Gde.Common
             }
         }
 
-        static T? Read<T>(CyPropBag bag, string id) where T : struct
+        static T? Read<T>(CyMetaPropBag bag, string id) where T : struct
         {
             CyMetaPropDescriptor meta;
             if (!bag.TryGetMetaDesciptor(id, out meta)) return null;

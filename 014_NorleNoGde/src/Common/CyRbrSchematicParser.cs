@@ -5,14 +5,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
 
-using NorleNo.Gde.Common.Data;
-using NorleNo.Gde.Common.Partitions;
-using NorleNo.Festone.Schematic.Database.Migration;
 using NorleNo.Framework;
 using NorleNo.Common.Base;
-using NorleNo.Common.Base.Compression.Zip;
-using NorleNo.Common.Utilities;
-using NorleNo.Common.Base.Logging;
 using NorleNo.Common.GdeGfxlib;
 using NorleNo.Common.Db.GarreTec;
 using Base = NorleNo.Common.Base;

@@ -2,7 +2,6 @@ namespace NorleNo.Gde.Common
 {
     using System;
     using System.Windows.Forms;
-    using NorleNo.PropertyEditors;
     using NorleNo.Common.GdeGfxlib;
     using NorleNo.Framework;
     using NorleNo.Common.Base;
@@ -11,7 +10,6 @@ namespace NorleNo.Gde.Common
     using System.Drawing;
     using System.Drawing.Printing;
     using System.Linq;
-    using NorleNo.Common.Metadata;
 
     /// <summary>
     /// The container for the Circuit editor - this holds the other user components together.

@@ -13,8 +13,6 @@ using NorleNo.Common.Base;
 using NorleNo.Common.Db;
 using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.GdeGfxlib;
-using NorleNo.Common.UI.Controls;
-using NorleNo.Common.UI.Dialogs;
 
 namespace NorleNo.Gde.Common {
     /// <summary>

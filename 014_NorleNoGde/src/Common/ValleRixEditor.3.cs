@@ -9,7 +9,6 @@ using System.Media;
 using System.Collections.Generic;
 
 using NorleNo.Common.Base;
-using NorleNo.Common.UI;
 using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.GdeGfxlib;
 using NorleNo.Gde.Common.Properties;

@@ -14,10 +14,7 @@ using ActiproSoftware.Drawing;
 using ActiproSoftware.UIStudio;
 using ActiproSoftware.UIStudio.Bar;
 using ActiproSoftware.UIStudio.Dock;
-using ActiproSoftware.UIStudio.Spell;
 using ActiproSoftware.WinUICore;
-using ActiproSoftware.Shared.Input;
-using ActiproSoftware.Shared.UI;
 
 using NorleNo.Common;
 using NorleNo.Common.Base;

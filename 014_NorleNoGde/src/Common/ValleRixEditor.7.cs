@@ -10,7 +10,6 @@ using NorleNo.Common.Base;
 using NorleNo.Common.GdeGfxlib;
 using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.Base.Dialogs;
-using NorleNo.Common.Design;
 using NorleNo.Framework;
 
 namespace NorleNo.Gde.Common

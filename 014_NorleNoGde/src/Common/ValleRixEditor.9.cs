@@ -1,21 +1,12 @@
 using System.Xml.Serialization;
 using NorleNo.Common.Base;
-using NorleNo.Common.Control.Errors;
 using NorleNo.Common.GdeGfxlib;
-using NorleNo.Enums;
 using NorleNo.Common.Db;
 using NorleNo.Common.Db.GarreTec;
-using NorleNo.Properties;
 using NorleNo.Framework;
 using System;
 using System.Windows.Forms;
-using NorleNo.Common.Base.Errors;
-using NorleNo.Common.Control;
-using CyCustomizer.CyCustomize.Dialogs;
 using NorleNo.Extensions.Common;
-using UIFramework.Product1.WinForms.Menu;
-using UIFramework.Product1.WinForms.Shell;
-using NorleNo.Extensions.Gde.TerminalTest;
 
 namespace NorleNo.Gde.Common
 {

@@ -70,7 +70,7 @@ namespace NorleNo.Gde.Common
 
         public static CySheet CreateSheet(CySheetMgr mgr, string sheetName)
         {
-            return new CySheet(mgr, sheetName, NorleNo.Common.Base.CyApp.AquireSettings<Properties.ValleRixSettings>().EditorBorder, NorleNo.Framework.CyZoomCommandProxy.ZoomToPageText);
+            return CySheet.CreateSheet(mgr, sheetName);
         }
 
         public static System.Drawing.Point Coordinates

@@ -16,7 +16,6 @@ using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.Db.GarreTec.Properties;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Common.Framework.UtilityForms;
 using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.ProjMgmt.Common;
 using NorleNo.Common.ProjMgmt.DWR;
@@ -28,12 +27,10 @@ using NorleNo.Gde.Arch;
 using NorleNo.Gde.Common.Properties;
 using NorleNo.Gde.ComponentUpdateTool;
 using NorleNo.Gde.DesignWideResources;
-using NorleNo.Gde.DesignWideResources.Properties;
 using NorleNo.Gde.Schematic;
 using NorleNo.Gde.SchMacros;
 using NorleNo.Gde.Symbol;
 using NorleNo.Gde.Udb;
-using NorleNo.Gde.Utils;
 
 namespace NorleNo.Gde.Common
 {

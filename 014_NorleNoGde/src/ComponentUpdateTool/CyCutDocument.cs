@@ -8,7 +8,6 @@ using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Common.ProjMgmt.Library.ComponentState;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Common.ProjMgmt.Model.ServiceInterfaces;
 using NorleNo.Gde.Common;
 
 namespace NorleNo.Gde.ComponentUpdateTool

@@ -9,7 +9,6 @@ using NorleNo.Common.Db.DeviceDb;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Common.ProjMgmt.Model.ServiceInterfaces;
 using NorleNo.Gde.Common;
 using NorleNo.Gde.Udb;
 using NorleNo.Framework;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using NorleNo.Common.Base;
-using NorleNo.Common.Db.CyADb;
-using NorleNo.Common.Db.CyMDb;
 using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.ProjMgmt.Library;
 

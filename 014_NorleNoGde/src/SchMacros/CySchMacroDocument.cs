@@ -1,25 +1,14 @@
 using System;
 using System.Collections.Generic;
 using NorleNo.JalneMex;
-using NorleNo.JalneMex.Error;
 using NorleNo.Extensions.Common;
-using NorleNo.App.GenWorkspace;
-using NorleNo.JalneMex.CxProj;
-using NorleNo.JalneMex.CxDoc;
-using NorleNo.JalneMex.Edit;
-using NorleNo.JalneMex.Gde.Inst;
-using NorleNo.JalneMex.Gde.Sch.SchMacro;
-using NorleNo.JalneMex.Gde.Sheet;
 using NorleNo.Common.Base;
-using NorleNo.Common.Base.Undo;
 using NorleNo.Common.Db;
 using NorleNo.Common.Db.GarreTec;
-using NorleNo.Common.Dialogs;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Framework;
 using NorleNo.Gde.Common;
 using NorleNo.Gde.Schematic;
-using CyMod.Common;
 
 namespace NorleNo.Gde.SchMacros
 {

@@ -7,27 +7,10 @@ using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.GdeGfxlib;
-using NorleNo.Common.Designer.CyPreferences;
-using NorleNo.Common.Services;
 
 using NorleNo.Framework;
 using NorleNo.Gde.Common;
-using NorleNo.Gde.Common.Dialog;
-using NorleNo.Gde.Common.Shortcuts;
-using NorleNo.Gde.Common.Dialog.SymbolRefRename;
-using NorleNo.Gde.Common.Dialog.ReferenceProperties;
-using NorleNo.Gde.Common.Dialog.NetProperties;
-using NorleNo.Gde.Common.Icon.NetNameIcon;
-using NorleNo.Gde.Common.Icon.TerminalNorthIcon;
-using NorleNo.Gde.Common.Icon.TerminalEastIcon;
-using NorleNo.Gde.Common.Icon.TerminalSouthIcon;
-using NorleNo.Gde.Common.Icon.TerminalWestIcon;
-using NorleNo.Gde.Common.Icon.SheetConnNorthIcon;
-using NorleNo.Gde.Common.Icon.SheetConnEastIcon;
-using NorleNo.Gde.Common.Icon.SheetConnSouthIcon;
-using NorleNo.Gde.Common.Icon.SheetConnWestIcon;
 using NorleNo.Gde.Common.Properties;
-using NorleNo.Gde.Cut;
 using NorleNo.Gde.Schematic;
 
 namespace NorleNo.Gde.SchMacros

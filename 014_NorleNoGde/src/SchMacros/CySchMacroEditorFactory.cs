@@ -8,7 +8,6 @@ using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Framework;
 using NorleNo.Gde.Common;
-using CyMod.Common;
 
 namespace NorleNo.Gde.SchMacros
 {

@@ -4,7 +4,6 @@ using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.GarreTec;
-using NorleNo.Common.Base.MenuHandling;
 
 namespace NorleNo.Gde.Schematic
 {

@@ -24,7 +24,7 @@ namespace NorleNo.Gde.Schematic
         private List<CyMergeInfo> m_softConflicts;
         private Dictionary<string, List<CyMergeInfo>> m_priorAgreement;
         private List<CyMergeInfo> m_silentRenames;
-        private Udb.CyExtraNameProvider m_forbiddenNames;
+        private NorleNo.Common.Db.GarreTec.Udb.CyExtraNameProvider m_forbiddenNames;
         private CyTableView<CyTableViewCellSelector> m_table;
         private CySchematic m_schematic;
         private CyTableViewRow m_hardConflictParent;
@@ -47,7 +47,7 @@ namespace NorleNo.Gde.Schematic
             m_softConflicts             = new List<CyMergeInfo>();
             m_priorAgreement            = new Dictionary<string, List<CyMergeInfo>>();
             m_silentRenames             = new List<CyMergeInfo>();
-            m_forbiddenNames            = new Udb.CyExtraNameProvider(schematic);
+            m_forbiddenNames            = new NorleNo.Common.Db.GarreTec.Udb.CyExtraNameProvider(schematic);
             List<CyMergeInfo> preexist  = new List<CyMergeInfo>();
             Renames                     = new List<CyMergeInfo>();
 

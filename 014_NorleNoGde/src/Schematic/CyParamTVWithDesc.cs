@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Collections;
 using NorleNo.Common.Base;
-using NorleNo.Common.DeviceData;
 using NorleNo.Extensions.Common;
 using NorleNo.Extensions.Gde;
 using System.Drawing;

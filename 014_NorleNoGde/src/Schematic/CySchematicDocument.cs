@@ -5,19 +5,16 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using NorleNo.Common.Base;
 using NorleNo.Common.GdeGfxlib;
-using NorleNo.Common.GdeGfxlibApi;
 using NorleNo.Common.ProjMgmt;
 
 using NorleNo.Common.Db;
 using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.Db.GarreTec.Properties;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Common.Utils;
 using NorleNo.Framework;
 using NorleNo.Gde.Common;
 using NorleNo.Extensions.Common;
 using NorleNo.JalneMex;
-using NorleNo.Common.CyExtensions.Sys;
 
 #endregion Using directives
 

@@ -4,18 +4,12 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using NorleNo.Common;
 using NorleNo.Common.Base;
-using NorleNo.Common.Gde;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.Db.GarreTec;
-using NorleNo.Common.Serialization;
 using NorleNo.Framework;
 using NorleNo.Gde.Common;
-using NorleNo.Gde.Common.Db.S3Db;
-using NorleNo.Gde.Common.Main;
 using NorleNo.Gde.Common.Properties;
-using NorleNo.Common.ProjMgmt.Hdf5;
 using NorleNo.Common.ProjMgmt.Library;
-using NorleNo.Gde.Common.UITypeEditors;
 using ActiproSoftware.UIStudio.Bar;
 
 namespace NorleNo.Gde.Schematic

@@ -224,7 +224,7 @@ namespace NorleNo.Gde.Schematic
             CyUniqueID imageStripID = new CyUniqueID("ToolbarImages", m_guid, "Component Catalog Images");
             m_contextMenuImageID = new CyUniqueID("ContextMenu", m_guid, "Component Catalog Images");
             m_framework.ImageStrips.Add(imageStripID, global::NorleNo.Gde.Schematic.Symbolcatalog.symbolcatalog.symbol_catalog_toolbar);
-            m_framework.ImageStrips.Add(ValleRixEditor.dataSheetImageId, ValleRixResource.DataSheetImages);
+            m_framework.ImageStrips.Add(ValleRixSheetEditor.DataSheetImageId, ValleRixResource.DataSheetImages);
             CyButtonCommand refreshCommand = CyButtonCommand.Obtain(m_framework, m_refreshCmdId, ValleRixResource.Refresh,
                 RefreshImageIndex, imageStripID);
             refreshCommand.CanCustomizeCreate = false;
@@ -382,10 +382,10 @@ namespace NorleNo.Gde.Schematic
             m_symbolFactory = GarreTecFactory.GetAppPlugin().SymbolFactory;
             m_schMacroFactory = GarreTecFactory.GetAppPlugin().SchMacroFactory;
 
-            m_propertiesCmd = CyButtonCommand.Obtain(m_framework, m_propertiesCmdId, symbolcatalog.Properties, 3, ValleRixEditor.dataSheetImageId);
+            m_propertiesCmd = CyButtonCommand.Obtain(m_framework, m_propertiesCmdId, symbolcatalog.Properties, 3, ValleRixSheetEditor.DataSheetImageId);
             m_propertiesCmd.CanCustomizeCreate = false;
             m_viewDSAnotherAppCmd = CyButtonCommand.Obtain(m_framework, m_viewDSAnotherApp, symbolcatalog.ViewDSAnotherApp,
-                2, ValleRixEditor.dataSheetImageId);
+                2, ValleRixSheetEditor.DataSheetImageId);
             m_viewDSAnotherAppCmd.CanCustomizeCreate = false;
             m_openExampleDesignCmd = CyButtonCommand.Obtain(m_framework, m_openExampleDesignId, symbolcatalog.OpenExampleDesign);
             m_openExampleDesignCmd.CanCustomizeCreate = false;

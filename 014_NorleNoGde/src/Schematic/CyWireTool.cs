@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.GdeGfxlib;
-using NorleNo.Common.Designer.CyPreferences;
 using NorleNo.Gde.Common;
 using NorleNo.Gde.Common.Properties;
 using NorleNo.Framework;

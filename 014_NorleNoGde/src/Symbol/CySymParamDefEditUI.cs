@@ -12,15 +12,10 @@ using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Base.Containers;
 using NorleNo.Common.Base.Expressions;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Common.ProjMgmt.Model.Data.Netlist;
 using NorleNo.Common.Db;
-using NorleNo.Common.ProjMgmt.Model.Data;
 using NorleNo.Common.ProjMgmt;
 using NorleNo.Framework;
-using NorleNo.Interfaces.ProjMgmt.Analysis.USED_SIGNALS;
-using NorleNo.Interfaces.ProjMgmt.Analysis.NET_TYPES;
-using NorleNo.Interfaces.ProjMgmt.Analysis.PIN_TYPES;
-using NorleNo.Interfaces.Extensions.DsExtensions.UDMs;
+using NorleNo.Gde.Common;
 
 
 namespace NorleNo.Gde.Symbol

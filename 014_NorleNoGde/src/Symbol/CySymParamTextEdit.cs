@@ -1,6 +1,5 @@
 using System;
 using System.Drawing.Design;
-using NorleNo.Common.Base.CyBase;
 using System.ComponentModel;
 using NorleNo.Common.Base;
 using System.Drawing;

@@ -4,9 +4,7 @@ using System.Drawing.Design;
 using System.ComponentModel;
 using System.Collections;
 using NorleNo.Common.Base;
-using NorleNo.Common.Base.CyBase;
 using System.CodeDom.Compiler;
-using NorleNo.Common.Base.Utils;
 using NorleNo.Common.Db.GarreTec;
 
 namespace NorleNo.Gde.Symbol

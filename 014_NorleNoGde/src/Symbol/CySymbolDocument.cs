@@ -1,6 +1,4 @@
-using cydw;
 using NorleNo.JalneMex;
-using NorleNo.JalneMex.UI;
 using NorleNo.Framework;
 using NorleNo.Gde.Common;
 using NorleNo.Common.Base;

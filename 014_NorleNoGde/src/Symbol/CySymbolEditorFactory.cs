@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.GarreTec;
+using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Framework;
 using NorleNo.Gde.Common;

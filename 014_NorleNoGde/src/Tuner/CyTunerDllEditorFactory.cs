@@ -6,7 +6,6 @@ using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Framework;
 using NorleNo.JalneMex;
-using NorleNo.Doc.DocMgmt;
 
 namespace NorleNo.Gde.Tuner {
 	/// <summary>

@@ -4,11 +4,7 @@ using NorleNo.Framework;
 using NorleNo.Common.Db;
 using NorleNo.JalneMex;
 using NorleNo.Common.Db.GarreTec;
-using NorleNo.Doc.DocMgmt;
 using NorleNo.Common.ProjMgmt.Library;
-using NorleNo.Common.ProjMgmt.Design;
-using NorleNo.Common.Util.Misc;
-using NorleNo.Common.Gde;
 
 namespace NorleNo.Gde.Tuner {
 	/// <summary>

@@ -11,7 +11,6 @@ using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Framework;
-using NorleNo.Framework.Project;
 using NorleNo.Extensions.Gde;
 using NorleNo.Extensions.Tuner;
 using NorleNo.Gde.Common;

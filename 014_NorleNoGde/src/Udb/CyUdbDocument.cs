@@ -2,13 +2,9 @@ using System.Collections.Generic;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.Db.GarreTec.Udb;
-using NorleNo.Common.Error;
-using NorleNo.Common.Time;
 using NorleNo.JalneMex;
 using NorleNo.Framework;
-using NorleNo.Common.Struct;
 using NorleNo.Gde.Common;
-using NorleNo.Interactive.Common;
 
 namespace NorleNo.Gde.Udb
 {

@@ -101,7 +101,7 @@ namespace NorleNo.Gde.Udb
 
         public string FileName { get { return UdbModel.FileName; } }
 
-        public Common.Base.CyErr IsInUseHdlName(string canonicalBaseName, bool lookingForNewName)
+        public CyErr IsInUseHdlName(string canonicalBaseName, bool lookingForNewName)
         {
             return CyErr.Ok;
         }

@@ -8,7 +8,6 @@ using System.Drawing;
 using NorleNo.Common;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
-using NorleNo.Common.Terms;
 using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.Db.GarreTec.Udb;
 using NorleNo.Gde.Common;

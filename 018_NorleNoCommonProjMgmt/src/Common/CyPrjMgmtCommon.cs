@@ -6,6 +6,7 @@ using NorleNo.Common.Base;
 using NorleNo.Framework;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.Library;
+using CyBuildType = NorleNo.Common.ProjMgmt.Model.CyBuildType;
 
 namespace NorleNo.Common.ProjMgmt.Common
 {

@@ -12,7 +12,6 @@ using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Framework;
-using NorleNo.Framework.UI;
 
 namespace NorleNo.Common.ProjMgmt.Customizer
 {

@@ -4,7 +4,6 @@ using System;
 
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Common.Db.DeviceDb.DevSelScripting;
 using NorleNo.Framework;
 using NorleNo.JalneMex;
 

@@ -11,13 +11,12 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
-using NorleNo.Common.BaseConstants;
+using NorleNo.Common.Db.DeviceDb;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.GdeGfxlib;
 using NorleNo.Common.ProjMgmt.DWR;
 using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Toolkit.PrjMgmt.GUI;
 
 #endregion
 

@@ -1,10 +1,6 @@
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
-using NorleNo.Common.Db.Conn;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Common.Db.DeviceDb.Catalog.Dto;
-using NorleNo.Common.Db.DeviceDb.Device;
-using NorleNo.Common.Db.DeviceDb.Device.Dto;
 using NorleNo.Common.GdeGfxlib;
 using System;
 using System.Collections.Generic;

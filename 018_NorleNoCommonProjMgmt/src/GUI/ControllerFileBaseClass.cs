@@ -5,16 +5,14 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using ActiproSoftware.UIStudio.Bar;
-using ActiproSoftware.UIStudio.Bar.RuntimeApi;
 using ActiproSoftware.UIStudio.Dock;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Framework;
-using NorleNo.Framework.Commands;
 using NorleNo.Common.ProjMgmt.Toolchains;
-using Galdenia.Design.ExpressionEditor.Expressions;
+using CyBuildType = NorleNo.Common.ProjMgmt.Model.CyBuildType;
 
 namespace NorleNo.Common.ProjMgmt.GUI
 {

@@ -8,7 +8,7 @@ using NorleNo.Common.Base.Controls;
 using NorleNo.Common.ProjMgmt.IDE;
 using NorleNo.Common.ProjMgmt.IDE.CmsisPack;
 using NorleNo.Common.ProjMgmt.Toolchains.GlobalSettings;
-using NorleNo.JalneMex.CyAutoPmInternalExport;
+using static NorleNo.JalneMex.CyAutoPmInternalExport;
 
 namespace NorleNo.Common.ProjMgmt.GUI
 {

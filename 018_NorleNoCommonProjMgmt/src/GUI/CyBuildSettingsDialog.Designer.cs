@@ -291,14 +291,14 @@ namespace NorleNo.Common.ProjMgmt.GUI
         #endregion
 
         private System.Windows.Forms.GroupBox groupBox1;
-        private Common.Base.Controls.CyOkButton cyOkButton1;
+        private NorleNo.Common.Base.Controls.CyOkButton cyOkButton1;
         private System.Windows.Forms.ComboBox m_toolchainComboBox;
         private System.Windows.Forms.ComboBox m_configComboBox;
         private System.Windows.Forms.Label m_toolchainLabel;
         private System.Windows.Forms.Label m_configLabel;
         private Base.Controls.CyTreeView m_treeView;
         private System.Windows.Forms.PropertyGrid m_propertyGrid;
-        private Common.Base.Controls.CyCancelButton cyCancelButton1;
+        private NorleNo.Common.Base.Controls.CyCancelButton cyCancelButton1;
         private Base.Controls.CyButton m_cyButtonApply;
         private System.Windows.Forms.TextBox m_cmdLineTextBox;
         private System.Windows.Forms.SplitContainer m_splitter1;

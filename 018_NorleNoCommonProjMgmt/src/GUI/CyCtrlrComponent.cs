@@ -9,7 +9,6 @@ using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Framework;
-using NorleNo.Framework.Commands;
 
 namespace NorleNo.Common.ProjMgmt.GUI
 {

@@ -1,5 +1,4 @@
 using System.Drawing;
-using ActiproSoftware.UIStudio.ContentSwitcher;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.Library;

@@ -1,4 +1,3 @@
-using ActiproSoftware.UIStudio.ContentSwitcher;
 using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Common.ProjMgmt.GUI;

@@ -4,7 +4,6 @@ using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Framework.GUI;
 using System.Diagnostics;
 
 namespace NorleNo.Common.ProjMgmt.GUI

@@ -5,7 +5,6 @@ using NorleNo.Common.ProjMgmt.Model;
 using System.Windows.Forms;
 using NorleNo.Framework;
 using System.Drawing;
-using NorleNo.Framework.GUI.AddItemDlg;
 using NorleNo.Common.Base;
 
 namespace NorleNo.Common.ProjMgmt.GUI

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
 using NorleNo.Common.Base;
-using NorleNo.Common.Base.Forms;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Framework;
 

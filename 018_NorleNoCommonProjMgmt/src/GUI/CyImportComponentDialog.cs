@@ -13,7 +13,6 @@ using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.Toolchains;
 using NorleNo.Common.ProjMgmt.Customizer;
 using NorleNo.Framework;
-using NorleNo.Framework.Imp;
 
 #pragma warning disable 1591
 

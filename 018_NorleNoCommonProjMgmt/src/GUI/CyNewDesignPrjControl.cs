@@ -5,7 +5,6 @@ using System.Windows.Forms;
 
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Common.Db.PDL;
 using NorleNo.Common.ProjMgmt.GUI.Properties;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Framework;

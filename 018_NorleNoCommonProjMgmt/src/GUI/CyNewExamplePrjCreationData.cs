@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using NorleNo.JalneMex.CyAutoPmInternalExport;
+using static NorleNo.JalneMex.CyAutoPmInternalExport;
 using NorleNo.Common.ProjMgmt.Model;
 
 namespace NorleNo.Common.ProjMgmt.GUI

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 
 using NorleNo.Common.Base;
-using NorleNo.Common.Db.DeviceDb.Base;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 
 using NorleNo.Common.ProjMgmt.Model;

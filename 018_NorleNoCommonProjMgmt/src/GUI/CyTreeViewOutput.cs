@@ -7,7 +7,6 @@ using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.Toolchains;
-using NorleNo.Common.Base.Forms;
 using System.Runtime.InteropServices;
 using NorleNo.Framework;
 using NorleNo.Common.Db.DeviceDb.Catalog;

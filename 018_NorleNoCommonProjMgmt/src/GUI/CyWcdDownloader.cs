@@ -243,7 +243,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         private System.Windows.Forms.ProgressBar m_progressBar;
         private CyButton m_cancelBtn;
         private System.Windows.Forms.Label m_labelParcelCount;
-        private Common.Base.Controls.CyUserControl cyUserControl1;
+        private NorleNo.Common.Base.Controls.CyUserControl cyUserControl1;
 
         
     }

@@ -11,6 +11,7 @@ using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
 using NorleNo.Framework;
+using CyBuildType = NorleNo.Common.ProjMgmt.Model.CyBuildType;
 
 namespace NorleNo.Common.ProjMgmt.GUI
 {

@@ -11,7 +11,6 @@ namespace NorleNo.Common.ProjMgmt.GUI {
     using NorleNo.Common.ProjMgmt.Platforms;
     using NorleNo.Common.ProjMgmt.DeviceSelector;
 
-    using ActiproSoftware.UIStudio.Bars;
     using NorleNo.Extensions.Gde;
     using NorleNo.Common.Db.DeviceDb.Catalog;
     using System.Collections.Generic;

@@ -7,7 +7,7 @@ using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using System.Xml;
 using System.Xml.Schema;
-using NorleNo.JalneMex.CyAutoPmInternalExport;
+using static NorleNo.JalneMex.CyAutoPmInternalExport;
 
 namespace NorleNo.Common.ProjMgmt.IDE
 {

@@ -6,7 +6,7 @@ using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.Toolchains;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.JalneMex.CyAutoPmInternalExport;
+using static NorleNo.JalneMex.CyAutoPmInternalExport;
 
 namespace NorleNo.Common.ProjMgmt.IDE
 {

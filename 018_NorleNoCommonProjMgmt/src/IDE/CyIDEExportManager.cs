@@ -14,7 +14,7 @@ using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.Toolchains;
 using NorleNo.JalneMex;
 using ICSharpCode.SharpZipLib.Zip;
-using NorleNo.JalneMex.CyAutoPmInternalExport;
+using static NorleNo.JalneMex.CyAutoPmInternalExport;
 
 namespace NorleNo.Common.ProjMgmt.IDE
 {

@@ -36,11 +36,11 @@ namespace NorleNo.Common.ProjMgmt.IDE
             InitializeComponent();
 
             this.m_proj = proj;
-            if (Common.Db.DeviceDb.Catalog.CyDcUtils.UsesDriverStyleApis(m_proj.SelectedDevice))
+            if (NorleNo.Common.Db.DeviceDb.Catalog.CyDcUtils.UsesDriverStyleApis(m_proj.SelectedDevice))
             {
                 AddHelp("export/fmx/Exporting_a_FM0+_Design_to_Makefile.htm");
             }
-            else if (Common.Db.DeviceDb.Catalog.CyDcUtils.IsPrivoNo3(m_proj.SelectedDevice))
+            else if (NorleNo.Common.Db.DeviceDb.Catalog.CyDcUtils.IsPrivoNo3(m_proj.SelectedDevice))
             {
                 AddHelp("export/privono3/Exporting_a_Design_to_Keil_uVision_IDE_PrivoNo_3.htm");
             }

@@ -6,6 +6,7 @@ using System.Text;
 using System.Xml;
 using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt.Model;
+using CyBuildType = NorleNo.Common.ProjMgmt.Model.CyBuildType;
 
 namespace NorleNo.Common.ProjMgmt.IDE
 {

@@ -7,7 +7,6 @@ using System.Xml;
 
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Common.Db.Migration;
 using NorleNo.Common.ProjMgmt.Model;
 
 namespace NorleNo.Common.ProjMgmt.IDE

@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Linq;
 using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt.Model;
+using CyBuildType = NorleNo.Common.ProjMgmt.Model.CyBuildType;
 
 namespace NorleNo.Common.ProjMgmt.Library
 {

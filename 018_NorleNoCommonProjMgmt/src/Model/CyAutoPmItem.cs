@@ -212,12 +212,12 @@ namespace NorleNo.Common.ProjMgmt.Model
                                          CyRsltOrErr<NorleNo.Common.Db.DeviceDb.Catalog.CyDcProcessor> rslt;
                                          // The processor name is resolved first; an unknown name
                                          // returns its message before any toolchain work.
-                                         rslt = Common.Db.DeviceDb.Catalog.CyDcProcessor.CreateFromName(processor);
+                                         rslt = NorleNo.Common.Db.DeviceDb.Catalog.CyDcProcessor.CreateFromName(processor);
                                          if (rslt.IsNotOk)
                                          {
                                              return new CyAutoErr(rslt.Error.Message);
                                          }
-                                         Common.Db.DeviceDb.Catalog.CyDcProcessor proc = rslt.Value;
+                                         NorleNo.Common.Db.DeviceDb.Catalog.CyDcProcessor proc = rslt.Value;
                                          // new Guid throws on a malformed toolchainID, which
                                          // SafeCall turns into an error result.
                                          CyBuildContext ctxt = new CyBuildContext(new Guid(toolchainID), proc, config);
@@ -261,7 +261,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 ICyToolChain tc = item.Project.GetCurrentToolchain();
                 // The first selected processor whose type the toolchain supports wins; later
                 // matches are ignored.
-                foreach (Common.Db.DeviceDb.Catalog.CyDcProcessor proc in item.Project.SelectedProcessors)
+                foreach (NorleNo.Common.Db.DeviceDb.Catalog.CyDcProcessor proc in item.Project.SelectedProcessors)
                 {
                     if (tc.SupportsProcessorType(proc.Type))
                     {

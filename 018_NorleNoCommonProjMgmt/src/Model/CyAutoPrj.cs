@@ -5,7 +5,6 @@ using System.Threading;
 using System.Windows.Forms;
 
 using NorleNo.Common.Base;
-using NorleNo.Common.Base.Logging;
 using NorleNo.Common.Db.DeviceDb;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt;
@@ -13,7 +12,7 @@ using NorleNo.Common.ProjMgmt.IDE;
 using NorleNo.Common.ProjMgmt.IDE.CmsisPack;
 using NorleNo.Common.ProjMgmt.Toolchains;
 using NorleNo.JalneMex;
-using NorleNo.JalneMex.CyAutoPmInternalExport;
+using static NorleNo.JalneMex.CyAutoPmInternalExport;
 using NorleNo.Framework;
 
 

@@ -8,7 +8,7 @@ using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.GUI;
 using NorleNo.Framework;
 using NorleNo.JalneMex;
-using NorleNo.JalneMex.CyAutoPmInternalExport;
+using static NorleNo.JalneMex.CyAutoPmInternalExport;
 
 namespace NorleNo.Common.ProjMgmt.Model
 {

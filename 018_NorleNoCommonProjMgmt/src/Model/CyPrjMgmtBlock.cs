@@ -11,7 +11,6 @@ using ActiproSoftware.UIStudio.Bar;
 using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.JalneMex;
-using NorleNo.JalneMex.AutoPrjMgmt;
 using NorleNo.Extensions.Common;
 using NorleNo.Extensions.Gde;
 using NorleNo.Framework;

@@ -6,7 +6,6 @@ using System.Xml.Serialization;
 using System.IO;
 
 using NorleNo.Common.Base;
-using NorleNo.Common.Base.OS;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.Toolchains;
 using NorleNo.JalneMex;

@@ -111,7 +111,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// The name written to the project files: relative to the persister's anchor when asked
         /// for a relative or workspace-relative name, else the full path.
         /// </summary>
-        public string CalcPersistentNameString(CyPersistentFlags flags)
+        public string CalcPersistentNameString(CyPersistentFlags flags = CyPersistentFlags.Default)
         {
             if (m_canonicalName == null)
                 return DisplayName;

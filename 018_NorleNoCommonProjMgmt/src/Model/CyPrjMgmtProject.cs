@@ -9,7 +9,6 @@ using System.Xml.Serialization;
 
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Dialogs;
-using NorleNo.Common.Db.Common;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.Common;
 using NorleNo.Common.ProjMgmt.GUI;

@@ -15,7 +15,6 @@ using NorleNo.JalneMex;
 using NorleNo.Extensions.Gde;
 using ILibrary = NorleNo.Common.ProjMgmt.Library.ILibrary;
 
-using NorleNo.Common.Base.Xml;
 
 namespace NorleNo.Common.ProjMgmt.Model
 {

@@ -3,7 +3,6 @@ using NorleNo.JalneMex;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt.Library;
-using NorleNo.Common.Base.CyDsgInfo;
 
 namespace NorleNo.Common.ProjMgmt.Model
 {

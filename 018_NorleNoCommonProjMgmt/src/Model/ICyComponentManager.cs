@@ -3,7 +3,6 @@
 using System.Collections.Generic;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Common.Db.DevicePackDb;
 using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Common.ProjMgmt.Library.ComponentState;
 using NorleNo.Common.ProjMgmt.Toolchains;

@@ -6,8 +6,6 @@ using NorleNo.Common.ProjMgmt.Toolchains.GlobalSettings;
 using NorleNo.Common.ProjMgmt.Toolchains;
 using NVL = Nvl;
 using NorleNo.JalneMex;
-using NorleNo.Common.Base.Utils;
-using NorleNo.Common.Base.Id;
 
 namespace NorleNo.Common.ProjMgmt.Model
 {

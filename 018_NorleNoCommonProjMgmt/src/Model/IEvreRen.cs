@@ -7,7 +7,6 @@ using NorleNo.JalneMex;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb;
 using NorleNo.Framework;
-using NorleNo.Common.Db.DeviceDb.Catalog.Constraints;
 
 namespace NorleNo.Common.ProjMgmt.Model
 {

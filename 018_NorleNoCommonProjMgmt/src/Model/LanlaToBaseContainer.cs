@@ -205,7 +205,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         }
         #endregion
         #region Found Items
-        public T FindItemByCanonicalName<T>(CyAbsPath canonicalName, bool isNestableType) where T : CyPrjMgmtItem
+        public T FindItemByCanonicalName<T>(CyAbsPath canonicalName, bool isNestableType = true) where T : CyPrjMgmtItem
         {
             var find = new CyFindItemByCanonicalName<T>(SearchOption.AllDirectories, isNestableType,
                 canonicalName);
@@ -215,7 +215,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             return item;
         }
 
-        public T FindItemByDisplayName<T>(string displayName, SearchOption searchOption, bool isNestableType) where T : CyPrjMgmtItem
+        public T FindItemByDisplayName<T>(string displayName, SearchOption searchOption = SearchOption.TopDirectoryOnly, bool isNestableType = true) where T : CyPrjMgmtItem
         {
             var find = new CyFindItemByDisplayName<T>(searchOption, isNestableType, displayName);
 
@@ -224,7 +224,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             return item;
         }
 
-        public IEnumerable<T> AllItems<T>(SearchOption searchOption, bool isNestableType) where T : class
+        public IEnumerable<T> AllItems<T>(SearchOption searchOption, bool isNestableType = true) where T : class
         {
             var find = new CyFindCustomization<T>(searchOption, isNestableType);
             return FindAll(find);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using NorleNo.Framework;
 using NorleNo.Common.Base;
-using NorleNo.Extensions.Framework;
 using System.IO;
 using System.Drawing;
 using NorleNo.Framework.FindReplace;

@@ -10,6 +10,7 @@ using System.IO;
 using NorleNo.Common.ProjMgmt.DWR;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.Library;
+using CyBuildType = NorleNo.Common.ProjMgmt.Model.CyBuildType;
 
 namespace NorleNo.Common.ProjMgmt.PDL
 {

@@ -4,12 +4,10 @@ using System.Collections.ObjectModel;
 using System.Text;
 using System.Xml;
 using NorleNo.Common.Base;
-using NorleNo.Extensions.CyException;
 #if !CY_PRIVONO3
 using ICSharpCode.SharpZipLib.Core;
 using ICSharpCode.SharpZipLib.Zip;
 #endif
-using NorleNo.Extensions.Gde.XmlTags;
 
 namespace NorleNo.Common.ProjMgmt.PDL
 {

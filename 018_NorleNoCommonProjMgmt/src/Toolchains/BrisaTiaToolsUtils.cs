@@ -1,5 +1,4 @@
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Common.Db.DeviceDb.Catalog.Interfaces;
 
 namespace NorleNo.Common.ProjMgmt.Toolchains
 {

@@ -7,6 +7,7 @@ using NorleNo.Common.ProjMgmt.Model;
 using System.Text.RegularExpressions;
 using System.Diagnostics;
 using System.Windows.Forms;
+using CyBuildType = NorleNo.Common.ProjMgmt.Model.CyBuildType;
 
 namespace NorleNo.Common.ProjMgmt.Toolchains
 {

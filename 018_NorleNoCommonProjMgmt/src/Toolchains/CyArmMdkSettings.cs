@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using CyBuildType = NorleNo.Common.ProjMgmt.Model.CyBuildType;
 
 namespace NorleNo.Common.ProjMgmt.Toolchains
 {

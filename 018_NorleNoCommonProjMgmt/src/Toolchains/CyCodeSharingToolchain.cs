@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text;
 using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt.Model;
+using CyBuildType = NorleNo.Common.ProjMgmt.Model.CyBuildType;
 
 namespace NorleNo.Common.ProjMgmt.Toolchains
 {

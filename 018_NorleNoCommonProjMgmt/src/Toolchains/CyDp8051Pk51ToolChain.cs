@@ -7,9 +7,9 @@ using System.IO;
 using System.Threading;
 
 using NorleNo.Common.Base;
-using NorleNo.Common.Base.DebugEngine;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.Model;
+using CyBuildType = NorleNo.Common.ProjMgmt.Model.CyBuildType;
 
 namespace NorleNo.Common.ProjMgmt.Toolchains
 {

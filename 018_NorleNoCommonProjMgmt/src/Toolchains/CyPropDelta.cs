@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using NorleNo.Common.Base;
 
 using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Common.Base.Data.Property;
 
 namespace NorleNo.Common.ProjMgmt.Toolchains
 {

@@ -1,11 +1,5 @@
 namespace NorleNo.Common.Db.GarreTec.Udb {
     using NorleNo.Common.Base;
-    using NorleNo.Common.Base.Undo;
-    using NorleNo.Common.Causes;
-    using NorleNo.Common.DesignData;
-    using NorleNo.Common.Schematic.ChipView.Annex;
-    using NorleNo.Common.Schematic.Geometry;
-    using NorleNo.Common.Schematic.Wire;
     using System;
     using System.Diagnostics.CodeAnalysis;
     using System.Runtime.CompilerServices;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using NorleNo.Common.ExternalLinks.DataStruct;
 using System.Globalization;
 
 namespace NorleNo.Common.Db.GarreTec.Udb

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using NorleNo.Common.Base;
-using NorleNo.Common.Db.Objects;
 
 namespace NorleNo.Common.Db.GarreTec.Udb
 {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using NorleNo.Common.Base;
-using NorleNo.Common.Base.Attributes;
-using NorleNo.Common.Db.Objects;
 
 namespace NorleNo.Common.Db.GarreTec.Udb
 {

@@ -4,11 +4,8 @@ using System;
 using System.Collections.Generic;
 
 using NorleNo.Common.Base;
-using NorleNo.Common.GdeGfxlib.Shapes;
 using NorleNo.Common.GdeGfxlib;
 using System.Drawing.Design;
-using kcm = NorleNo.KeyConstantMappings;
-using drc = NorleNo.Common.CyDrc;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.InteropServices;

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
 using NorleNo.Common.GdeGfxlib;
-using NorleNo.Common.Base.Interface;
 using System.Windows.Forms.Design;
 using System.Drawing.Design;
 using System.Runtime.InteropServices;

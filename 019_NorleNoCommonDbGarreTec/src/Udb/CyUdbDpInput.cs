@@ -1,8 +1,6 @@
 using System;
 using NorleNo.Common.Base;
-using NorleNo.Common.Db.GarreTec.Design;
 using System.Runtime.InteropServices;
-using NorleNo.Common.Db.GarreTec.Design.CyFile;
 
 namespace NorleNo.Common.Db.GarreTec.Udb
 {

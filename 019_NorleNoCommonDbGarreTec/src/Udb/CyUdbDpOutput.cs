@@ -1,7 +1,6 @@
 using System;
 
 using NorleNo.Common.Base;
-using NorleNo.Common.Db.GarreTec.Design;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 

@@ -1,6 +1,5 @@
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Containers;
-using NorleNo.Common.Db.GarreTec.CyIcdDataModel;
 using NorleNo.Common.GdeGfxlib;
 using System;
 using System.Collections.Generic;

@@ -9,7 +9,6 @@ using System.Text;
 using System.Windows.Forms;
 
 using NorleNo.Common.Base;
-using NorleNo.Common.Db.GarreTec.Interfaces;
 using NorleNo.Common.GdeGfxlib;
 using NorleNo.Extensions.Common;
 

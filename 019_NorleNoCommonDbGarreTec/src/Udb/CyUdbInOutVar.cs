@@ -1,6 +1,5 @@
 namespace NorleNo.Common.Db.GarreTec.Udb {
     using NorleNo.Common.Base;
-    using NorleNo.Common.Schematic.Geometry;
     using System;
     using System.Collections;
     using System.Collections.Generic;

@@ -1,12 +1,7 @@
 namespace NorleNo.Common.Db.GarreTec.Udb {
     using NorleNo.Common.Base;
-    using NorleNo.Common.Base.Undo;
-    using NorleNo.Common.Schematic.Geometry;
-    using NorleNo.Common.UI.CustomDataBinding;
-    using NorleNo.Common.UI.TypeEditors.PrimitiveEditors;
     using System;
     using System.Diagnostics.CodeAnalysis;
-    using NorleNo.Common.UI.TypeEditors;
     using System.Runtime.InteropServices;
         
     [Guid("DB4920CF-82B7-4390-870E-722316169AF4"), CyTypeMapper, CySerializable(Version = 1)]

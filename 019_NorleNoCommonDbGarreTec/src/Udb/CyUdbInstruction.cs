@@ -1,11 +1,6 @@
 using System;
 using NorleNo.Common.Base;
 using System.Runtime.InteropServices;
-using NorleNo.Common.Db.GarreTec.Design;
-using NorleNo.Common.Interfaces;
-using NorleNo.Common.Db.GarreTec.Design.FromDevDb;
-using NorleNo.Common.Db.GarreTec.Essential.API;
-using NorleNo.Common.Db.GarreTec.Essential.DbShared;
 
 
 

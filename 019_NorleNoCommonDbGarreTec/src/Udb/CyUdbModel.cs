@@ -11,7 +11,6 @@ namespace NorleNo.Common.Db.GarreTec.Udb
     using System.Xml;
     using NorleNo.Common.Base;
     using NorleNo.Common.GdeGfxlib;
-    using NorleNo.Common.Interface;
     using NorleNo.Common.ProjMgmt.Library;
     using NorleNo.Common.ProjMgmt.Model;
     using NorleNo.Common.Properties;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using NorleNo.Common.Base;
-using NorleNo.Extensions.CyDeviceDb;
 
 namespace NorleNo.Common.Db.GarreTec.Udb
 {

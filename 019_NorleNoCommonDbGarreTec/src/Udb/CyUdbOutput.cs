@@ -1,12 +1,7 @@
 namespace NorleNo.Common.Db.GarreTec.Udb {
     using NorleNo.Common.Base;
-    using NorleNo.Common.Schematic.Geometry;
     using System;
     using System.Diagnostics.CodeAnalysis;
-    using NorleNo.Common.Base.Undo;
-    using NorleNo.Common.UI.CustomDataBinding;
-    using NorleNo.Common.UI.TypeEditors;
-    using NorleNo.Common.UI.TypeEditors.PrimitiveEditors;
     using System.Runtime.InteropServices;
 
     [Guid("5860510D-3FB4-460b-BFFB-24A4053FC6D1"), CyTypeMapper, CySerializable(Version = 1)]

@@ -9,7 +9,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using NorleNo.Common.Db.GarreTec.Udb;
 using System.Drawing.Drawing2D;
-using NorleNo.P5.Gfx;
 
 namespace NorleNo.Common.Db.GarreTec.Udb
 {

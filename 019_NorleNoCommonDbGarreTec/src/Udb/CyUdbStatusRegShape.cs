@@ -5,15 +5,8 @@ using System.Globalization;
 using System.Runtime.InteropServices;
 
 using NorleNo.Common.Base;
-using NorleNo.Common.BaseDev;
-using NorleNo.Common.DeviceInterfaceHelpers;
-using NorleNo.Common.DeviceInterface;
 using NorleNo.Common.GdeGfxlib;
-using NorleNo.Common.GdeShapes;
-using NorleNo.Common.Udbdata;
-using NorleNo.Common.PlacementAndRouting;
 
-using NorleNo.Common.Db.GarreTec.UmdbDevData.bean;
 
 namespace NorleNo.Common.Db.GarreTec.Udb
 {

@@ -1,9 +1,5 @@
 namespace NorleNo.Common.Db.GarreTec.Udb {
     using NorleNo.Common.Base;
-    using NorleNo.Common.Base.Undo;
-    using NorleNo.Common.Schematic.Geometry;
-    using NorleNo.Common.UI.CustomDataBinding;
-    using NorleNo.Common.UI.TypeEditors.PrimitiveEditors;
     using System;
     using System.Diagnostics.CodeAnalysis;
     using System.Runtime.InteropServices;

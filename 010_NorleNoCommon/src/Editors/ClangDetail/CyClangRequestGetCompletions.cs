@@ -177,7 +177,7 @@ namespace NorleNo.Common.Editors.ClangDetail
                 // empty string, ahead of every name.
                 completionsToBeDisplayed.Sort((x, y) => GetCodeCompleteStrings(x).CompareTo(GetCodeCompleteStrings(y)));
 
-                rslt = new CyRsltOrErr<CyCompletionResults>(new CyCompletionResults(completionsToBeDisplayed, completionContext, new List<string>(parameterInfo.Keys)));
+                rslt = new CyRsltOrErr<CyCompletionResults>(new CyCompletionResults(completionsToBeDisplayed, (CyCompletionContexts)completionContext, new List<string>(parameterInfo.Keys)));
             }
 
             // This is null when the request was cancelled, and a result otherwise. An empty
@@ -328,7 +328,7 @@ namespace NorleNo.Common.Editors.ClangDetail
         internal static CyCodeCompletion ConvertToCodeCompletion(CyCxCodeCompletion completion)
         {
             var chunks = ConvertChucks(completion);
-            return new CyCodeCompletion(chunks, completion.Kind);
+            return new CyCodeCompletion(chunks, (CyCursorKind)completion.Kind);
         }
 
         //************************************************************************
@@ -339,7 +339,7 @@ namespace NorleNo.Common.Editors.ClangDetail
             var chunks = new List<CyCodeCompletion.Chunk>(completion.Chunks.Count);
             for (int i = 0; i < completion.Chunks.Count; i++)
             {
-                chunks.Add(new CyCodeCompletion.Chunk(completion.Chunks[i].Kind, completion.Chunks[i].Text));
+                chunks.Add(new CyCodeCompletion.Chunk((CyCodeCompletion.Chunk.ChunkKind)completion.Chunks[i].Kind, completion.Chunks[i].Text));
             }
             return chunks;
         }

@@ -19,7 +19,6 @@ namespace NorleNo.Common.Editors.Properties
             new Dictionary<string, CyFileEditorFontSettings>();
 
         [UserScopedSetting]
-        [DefaultSettingValue("")]
         public StringCollection FontColors
         {
             get { return (StringCollection)(this["FontColors"]); }

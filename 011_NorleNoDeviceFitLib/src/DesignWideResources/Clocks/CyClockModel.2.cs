@@ -343,7 +343,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
         {
             // The base model has no pump clock mode; the out value is only a placeholder alongside
             // the error.
-            clockMode = CyPumpClockMode_v1.INTERNAL_CLOCK_47MHz;
+            clockMode = CyPumpClockMode_v1.HighPerformance;
             return new CyErr( "The selected device does not support pump clock mode selection" );
         }
         #endregion
@@ -361,11 +361,11 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
         }
         public virtual string GetDesignWideClockCompName()
         {
-            return CySystemComponents.GetMaxComponentVersion( CySystemComponents.Set.Clocks, DWRMgr.GetOwningProject<ICyComponentManager>() );
+            return CySystemComponents.GetMaxComponentVersion( CySystemComponents.Set.CLOCK, DWRMgr.GetOwningProject<ICyComponentManager>() );
         }
         public Tuple<string, CyVersion> GetDesignWideClockPDLInfo()
         {
-            var pathToPdlSymbol = CySystemComponents.GetComponentSymbolPathOfMaxVersion( CySystemComponents.Set.Clocks,
+            var pathToPdlSymbol = CySystemComponents.GetComponentSymbolPathOfMaxVersion( CySystemComponents.Set.CLOCK_PDL,
                 DWRMgr.GetOwningProject<ICyComponentManager>() );
             var cache = GarreTecFactory.GetAppPlugin().SymbolFactory;
             var symbol = cache.AcquireSharedModel( pathToPdlSymbol );

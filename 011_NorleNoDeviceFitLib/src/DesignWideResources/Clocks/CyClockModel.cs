@@ -22,7 +22,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
 		/// </summary>
 		public static bool IsClock (string compName)
 		{
-			return CySystemComponents.IsValidSystemComponent (compName, CySystemComponents.Set.CLK_GEN, CySystemComponents.Set.CLK_SOURCE);
+			return CySystemComponents.IsValidSystemComponent (compName, CySystemComponents.Set.CLOCK, CySystemComponents.Set.CLOCK_PDL);
 		}
 	}
 }

@@ -42,7 +42,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
             col.HeaderCell.Text = ralrilor.ClockHeaderText_InputClk;
             col.Readonly = true;
             col.Name = InputClockColName;
-            col.SizeMode = CyTableViewSizeMode.AutoSizeToFill;
+            col.SizeMode = CyTableViewSizeMode.AutoSizeAllCellsOrFill;
             col.SortAutomatically = true;
             col.Comparer = new Comparison<CyTableViewCell>(defaultComparer.Compare);
             this.Columns.Add(col);

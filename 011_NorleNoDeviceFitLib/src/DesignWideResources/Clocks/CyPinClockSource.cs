@@ -56,7 +56,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
 			column.SortAutomatically = false;
 			column.HeaderCell.Text = @"Name";
 			column.Name = COL_PIN_NAME;
-			column.SizeMode = CyTableViewSizeMode.AutoSizeContent;
+			column.SizeMode = CyTableViewSizeMode.AutoSizeAllCells;
 			column.Readonly = true;
 			m_table.Columns.Add(column);
 
@@ -66,7 +66,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
 			column.SortAutomatically = false;
 			column.HeaderCell.Text = @"Port";
 			column.Name = COL_PIN_PORT_ASSIGNMENT;
-			column.SizeMode = CyTableViewSizeMode.AutoSizeContent;
+			column.SizeMode = CyTableViewSizeMode.AutoSizeAllCells;
 			column.Readonly = true;
 			m_table.Columns.Add(column);
 
@@ -76,7 +76,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
 			column.SortAutomatically = false;
 			column.HeaderCell.Text = @"Pin";
 			column.Name = COL_PIN_PIN_ASSIGNMENT;
-			column.SizeMode = CyTableViewSizeMode.AutoSizeContent;
+			column.SizeMode = CyTableViewSizeMode.AutoSizeAllCells;
 			column.Readonly = true;
 			m_table.Columns.Add(column);
 

@@ -89,9 +89,9 @@ namespace NorleNo.Device.FitLib.DesignWideResources.DMA
         /// </summary>
         public static bool IsDMA(CyInst inst)
         {
-            return CySystemComponents.IsValidSystemComponent(inst.ComponentName, CySystemComponents.Set.dma)
-                    || CySystemComponents.IsValidSystemComponent(inst.ComponentName, CySystemComponents.Set.dma_v2)
-                    || CySystemComponents.IsValidSystemComponent(inst.ComponentName, CySystemComponents.Set.dma_v4);
+            return CySystemComponents.IsValidSystemComponent(inst.ComponentName, CySystemComponents.Set.DMA)
+                    || CySystemComponents.IsValidSystemComponent(inst.ComponentName, CySystemComponents.Set.DMA_CHANNEL_M0S8)
+                    || CySystemComponents.IsValidSystemComponent(inst.ComponentName, CySystemComponents.Set.DMA_CHANNEL_PDL);
         }
 
         /// <summary>
@@ -100,7 +100,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.DMA
         /// </summary>
         public static bool IsDMAUnderstoodByDMAWizard(CyInst inst)
         {
-            return CySystemComponents.IsValidSystemComponent(inst.ComponentName, CySystemComponents.Set.dma);
+            return CySystemComponents.IsValidSystemComponent(inst.ComponentName, CySystemComponents.Set.DMA);
         }
 
         public override void FitterDataChanged(string fitterDBPath)

@@ -83,7 +83,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.DMA
             componentColumn.HeaderCell.Text = ralrilor.DMAHeaderText_CompName;
             componentColumn.Readonly = true;
             componentColumn.Name = ComponentNameColName;
-            componentColumn.SizeMode = CyTableViewSizeMode.Automatic;
+            componentColumn.SizeMode = CyTableViewSizeMode.AutoSizeAllCells;
             componentColumn.SortAutomatically = true;
             componentColumn.Comparer = dmaComparer.Compare;
             Columns.Add(componentColumn);
@@ -92,7 +92,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.DMA
             priorityColumn.HeaderCell.Text = ralrilor.DMAHeaderText_Priority;
             priorityColumn.Readonly = !m_priorityEditable;
             priorityColumn.Name = PriorityColName;
-            priorityColumn.SizeMode = CyTableViewSizeMode.Automatic;
+            priorityColumn.SizeMode = CyTableViewSizeMode.AutoSizeAllCells;
             priorityColumn.SortAutomatically = true;
             priorityColumn.Comparer = new CyDMAColumnComparer(PriorityComparer).Compare;
             Columns.Add(priorityColumn);
@@ -101,7 +101,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.DMA
             channelColumn.HeaderCell.Text = ralrilor.DMAHeaderText_ChannelNum;
             channelColumn.Readonly = true;
             channelColumn.Name = ChannelNumColName;
-            channelColumn.SizeMode = CyTableViewSizeMode.FillToFit;
+            channelColumn.SizeMode = CyTableViewSizeMode.Fill;
             channelColumn.SortAutomatically = true;
             channelColumn.Comparer = dmaComparer.Compare;
             Columns.Add(channelColumn);
@@ -269,7 +269,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.DMA
                         try
                         {
                             // Scroll failures are swallowed so the row still refreshes.
-                            EnsureCurrentCellVisible(CyScrollPosition.Center);
+                            EnsureCurrentCellVisible(CyScrollPosition.None);
                         }
                         catch (Exception)
                         {

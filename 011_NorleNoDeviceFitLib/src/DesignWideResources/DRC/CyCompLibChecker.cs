@@ -85,7 +85,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.DRC
                 // Components with no master found, or with no static library representation, are
                 // left out of the check.
                 CyComponentMaster master = m_design.ElabRoot.Project.Library.GetComponentMaster(inst.ComponentName, m_design.CreateInstBindContext().ComponentSelector);
-                if (master != null && master.HasRepresentation(CyComponentRepTypeEnums.StaticLib))
+                if (master != null && master.HasRepresentation(CyComponentRepTypeEnums.LIBRARY))
                 {
                     CyCompName compName = new CyCompName(inst.ComponentName);
                     CyStaticLibData cur;

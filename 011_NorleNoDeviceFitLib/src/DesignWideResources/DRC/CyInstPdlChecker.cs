@@ -58,7 +58,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.DRC
                     CyPdlMgr.MatchPdlComponentVersion(rslt.Value, project.PdlPath);
                 // Only non-OK levels are stored, and a failed match lookup is ignored, so
                 // UpdateErrors sees just the instances to report.
-                if (drc.IsOk && (drc.Value != CyPdlDRCErroLevel.Ok))
+                if (drc.IsOk && (drc.Value != CyPdlDRCErroLevel.NONE))
                 {
                     m_errInsts[inst] = drc.Value;
                 }
@@ -146,15 +146,15 @@ namespace NorleNo.Device.FitLib.DesignWideResources.DRC
                 // without a case here produces no notice.
                 switch (m_errInsts[inst])
                 {
-                    case CyPdlDRCErroLevel.ErrorNotFound:
+                    case CyPdlDRCErroLevel.NOTFOUND:
                         prj.ErrorDriverNotFoundInPdl(model.NoticeSet, CyResourceModel.GetProjectId(model), 
                             model, objectsWithError, inst.ComponentName);
                         break;
-                    case CyPdlDRCErroLevel.Warning:
+                    case CyPdlDRCErroLevel.MAYBEINCOMPATIBLE:
                         prj.WarningPdlIncompatible(model.NoticeSet, CyResourceModel.GetProjectId(model), 
                             model, objectsWithError, inst.ComponentName);
                         break;
-                    case CyPdlDRCErroLevel.Error:
+                    case CyPdlDRCErroLevel.INCOMPATIBLE:
                         prj.ErrorPdlIncompatible(model.NoticeSet, CyResourceModel.GetProjectId(model),
                             model, objectsWithError, inst.ComponentName);
                         break;

@@ -76,7 +76,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Directives
             typeColumn.HeaderCell.Text = ralrilor.PlaceDirTypeColumnHeader;
             typeColumn.Readonly = false;
             typeColumn.Name = TypeColName;
-            typeColumn.SizeMode = CyTableViewSizeMode.Automatic;
+            typeColumn.SizeMode = CyTableViewSizeMode.AutoSizeAllCells;
             typeColumn.Width = 300;
             typeColumn.SortAutomatically = false;
             Columns.Add(typeColumn);
@@ -85,7 +85,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Directives
             valueColumn.HeaderCell.Text = ralrilor.PlaceDirValueColumnHeader;
             valueColumn.Readonly = false;
             valueColumn.Name = ValueColName;
-            valueColumn.SizeMode = CyTableViewSizeMode.Percentage;
+            valueColumn.SizeMode = CyTableViewSizeMode.Fill;
             valueColumn.SortAutomatically = false;
             Columns.Add(valueColumn);
         }

@@ -574,7 +574,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.EEPROM
             var column = new CyTableViewColumn();
             column.HeaderCell.Text = text;
             column.FillWeight = 1;
-            column.SizeMode = CyTableViewSizeMode.FillWeight;
+            column.SizeMode = CyTableViewSizeMode.Fill;
             column.Readonly = readOnly;
             column.SortAutomatically = false;
 
@@ -695,7 +695,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.EEPROM
                 {
                     try
                     {
-                        m_tv.EnsureCurrentCellVisible(CyScrollPosition.Center);
+                        m_tv.EnsureCurrentCellVisible(CyScrollPosition.None);
                     }
                     catch (Exception)
                     {

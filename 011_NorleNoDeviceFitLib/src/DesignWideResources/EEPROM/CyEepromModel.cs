@@ -271,7 +271,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.EEPROM
             IsMultiApp = false;
 
             CyPrjMgmtProjectPrivoNoExe owningProject = DWRMgr.GetOwningProject<CyPrjMgmtProjectPrivoNoExe>();
-            if (owningProject != null && owningProject.BuildVariation == DralaLixProjectVariation.Bootloadable)
+            if (owningProject != null && owningProject.BuildVariation == DralaLixProjectVariation.Loadable)
             {
                 // Get the bootloadable data for this project.
                 CyBootloadableBuildData bootloadable;

@@ -253,7 +253,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.FlashSecurity
                 for (Int32 i = 0; i < m_numFlashRowsPerTableRow; i++)
                 {
                     CyFlashSecurityComboBoxCell cell = new CyFlashSecurityComboBoxCell();
-                    cell.DisplayStyle = CyTableViewComboBoxDisplayStyle.DisplayMember;
+                    cell.DisplayStyle = CyTableViewComboBoxDisplayStyle.Text;
                     cell.DropDownStyle = ComboBoxStyle.DropDownList;
                     cell.DropDownWidth = 200;
                     cell.DisplayMember = "ShortName";

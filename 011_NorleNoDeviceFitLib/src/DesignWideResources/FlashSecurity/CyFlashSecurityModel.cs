@@ -120,13 +120,13 @@ namespace NorleNo.Device.FitLib.DesignWideResources.FlashSecurity
             {
                 switch (project.BuildVariation)
                 {
-                    case DralaLixProjectVariation.COM:
+                    case DralaLixProjectVariation.Bootloader:
                         // There might not be row + 1, but there's no way to know. Verify last row only
                         VerifyFlashRowAccess(NumRows - 1);
                         break;
-                    case DralaLixProjectVariation.PRIVONO4_COM:
-                    case DralaLixProjectVariation.PRIVONO_3_4:
-                    case DralaLixProjectVariation.PRIVONO_5_LP_XMEGA:
+                    case DralaLixProjectVariation.Loadable:
+                    case DralaLixProjectVariation.LoadableAndBootloader:
+                    case DralaLixProjectVariation.Launcher:
                         {
                             // Verify 2nd row only if last is OK
                             bool ok = VerifyFlashRowAccess(NumRows - 1);
@@ -134,7 +134,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.FlashSecurity
                                 VerifyFlashRowAccess(NumRows - 2);
                             break;
                         }
-                    case DralaLixProjectVariation.PRIVONO_4_BL:
+                    case DralaLixProjectVariation.MultiAppBootloader:
                         {
                             // Last is verified by default
                             bool ok = VerifyFlashRowAccess(NumRows - 1);

@@ -71,8 +71,8 @@ namespace NorleNo.Device.FitLib.DesignWideResources.GlobalSignals
 
         private static bool IsGlobalAnalogLocInstance(CyInst inst)
         {
-            return CySystemComponents.IsValidSystemComponent(inst.ComponentName, CySystemComponents.Set.DecEtm) 
-                || CySystemComponents.IsValidSystemComponent(inst.ComponentName, CySystemComponents.Set.DecStatic);
+            return CySystemComponents.IsValidSystemComponent(inst.ComponentName, CySystemComponents.Set.MARS_RESERVE) 
+                || CySystemComponents.IsValidSystemComponent(inst.ComponentName, CySystemComponents.Set.MARS_CONSTRAINT);
         }
 
         protected override void ReloadDesignInfo(CyFullDesign design)
@@ -424,8 +424,8 @@ namespace NorleNo.Device.FitLib.DesignWideResources.GlobalSignals
 
         public void FindGlobalAnalogLocUsage(CyFlatInst inst)
         {
-            bool isLocUsed = CySystemComponents.IsValidSystemComponent(inst.ElabInst.ComponentName, CySystemComponents.Set.DecStatic);
-            bool isLocReserved = CySystemComponents.IsValidSystemComponent(inst.ElabInst.ComponentName, CySystemComponents.Set.DecEtm);
+            bool isLocUsed = CySystemComponents.IsValidSystemComponent(inst.ElabInst.ComponentName, CySystemComponents.Set.MARS_CONSTRAINT);
+            bool isLocReserved = CySystemComponents.IsValidSystemComponent(inst.ElabInst.ComponentName, CySystemComponents.Set.MARS_RESERVE);
 
             // Reserved takes precedence: a firmware-reserving component is never classified as Mux
             // or Static, whatever it connects to.
@@ -446,7 +446,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.GlobalSignals
                     // The first mux terminal other than AoutTerm or BoutTerm decides the tag;
                     // later ones are ignored.
                     if (CySystemComponents.IsValidSystemComponent(compName
-                        , CySystemComponents.Set.AnalogMultiplexer)
+                        , CySystemComponents.Set.ANALOG_MUX)
                         && term.Name != "AoutTerm"
                         && term.Name != "BoutTerm")
                     {

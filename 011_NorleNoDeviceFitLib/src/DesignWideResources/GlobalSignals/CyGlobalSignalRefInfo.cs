@@ -157,7 +157,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.GlobalSignals
                         CySystemComponents.Set type;
                         bool knownComp = CySystemComponents.TryGetSystemComponentType(t.Inst.ElabInst.ComponentName, out type);
 
-                        if (!knownComp || type != CySystemComponents.Set.GlobalSignalRef)
+                        if (!knownComp || type != CySystemComponents.Set.GLOBAL_SIG_REF)
                         {
                             m_targets.Add(t);
                             m_targetIdx.Add(n);

@@ -184,7 +184,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.GlobalSignals
 
         private static bool IsGlobalSignalRefInstance(CyInst inst)
         {
-            return CySystemComponents.IsValidSystemComponent(inst.ComponentName, CySystemComponents.Set.GlobalSignalRef);
+            return CySystemComponents.IsValidSystemComponent(inst.ComponentName, CySystemComponents.Set.GLOBAL_SIG_REF);
         }
 
         /// <summary>
@@ -219,7 +219,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.GlobalSignals
             // later by UpdateErrors.
             CheckDRC();
 
-            m_noticeSet.Publish();
+            m_noticeSet.Publish(CyStsMsgNoticeReasons.InstancesChanged);
         }
 
         private void CheckDRC()

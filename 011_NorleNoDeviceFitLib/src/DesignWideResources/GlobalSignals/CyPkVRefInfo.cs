@@ -184,7 +184,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.GlobalSignals
                         bool knownComp = CySystemComponents.TryGetSystemComponentType(t.Inst.ElabInst.ComponentName, out type);
 
                         //Follow muxes
-                        if (knownComp && type == CySystemComponents.Set.Amux)
+                        if (knownComp && type == CySystemComponents.Set.ANALOG_MUX)
                         {
                             //Connection to a Mux... need to add any Mux outputs
                             //  to the connection list

@@ -39,7 +39,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.GlobalSignals
 
         protected static bool IsVRefInstance(CyInst inst)
         {
-            return CySystemComponents.IsValidSystemComponent(inst.ComponentName, CySystemComponents.Set.VRef);
+            return CySystemComponents.IsValidSystemComponent(inst.ComponentName, CySystemComponents.Set.VREF);
         }
 
         #region CyResourceModel Members
@@ -149,7 +149,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.GlobalSignals
             // This runs at reload time, so errors added here are stored on each info object and
             // published by UpdateErrors.
             CheckIndividualVrefConnections();
-            m_noticeSet.Publish();
+            m_noticeSet.Publish(CyStsMsgNoticeReasons.InstancesChanged);
         }
 
         public override bool UpdateInstGuidKey(string oldInstGuidPath, string newInstGuidPath)

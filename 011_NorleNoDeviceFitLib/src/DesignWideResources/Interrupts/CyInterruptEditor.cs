@@ -209,10 +209,10 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Interrupts
             return builder.ToString().Trim();
         }
 
-        protected override CyErrType GetCustomMsgType(string id, string colName)
+        protected override CyTableViewCell.CyErrType GetCustomMsgType(string id, string colName)
         {
             // Null when the cell has no deep sleep state to report, including NOT_CAPABLE.
-            CyErrType retVal = null;
+            CyTableViewCell.CyErrType retVal = null;
             CyDeepSleepInfo info = GetDeepSleepInfo(id, colName);
 
             if (info != null)
@@ -225,7 +225,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Interrupts
                     // A capable vector used by an interrupt that cannot wake from deep sleep is
                     // reported as plain info rather than with the deep sleep icon.
                     case CyDeepSleepInfo.CyDeepSleepState.BURNING_CAPABLE_SLOT:
-                        retVal = CyErrType.Info;
+                        retVal = CyTableViewCell.CyErrType.Info;
                         break;
                     default:
                         break;
@@ -387,7 +387,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Interrupts
         /// Custom message type used for cells whose vector or line can wake the chip from deep
         /// sleep.
         /// </summary>
-        public static readonly CyErrType DeepSleepWakeup = new CyErrType("Deep Sleep Wakeup", CyCmBaseResources.DeepSleepImage);
+        public static readonly CyTableViewCell.CyErrType DeepSleepWakeup = new CyTableViewCell.CyErrType("Deep Sleep Wakeup", CyCmBaseResources.DeepSleepImage);
         #endregion
     }
 }

@@ -182,7 +182,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
                 retval = String.Format("{0}[{1}:{2}]", partialFitterName, startIndex, endIndex);
             }
 
-            retval = CyRTLUtils.CreateRTLName(retval);
+            retval = CyRTLUtils.CreateRTLName(new[] { retval });
             return retval;
         }
 

@@ -849,8 +849,8 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
             CyTextShape draggingShape = new CyTextShape(label, worldCoord, fontSize,
                 FontFamily.GenericSansSerif, FontStyle.Regular, format);
 
-            draggingShape.SetAllStyles(CursorLabelStyle, CursorLabelStyle, CursorLabelStyle, CursorLabelStyle,
-                CursorLabelStyle);
+            draggingShape.SetAllStyles(new[] { CursorLabelStyle, CursorLabelStyle, CursorLabelStyle, CursorLabelStyle,
+                CursorLabelStyle });
 
             m_pinEdCanvas.Add(m_pinEdCanvas.ForegroundLayer, draggingShape);
 

@@ -32,7 +32,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
             m_beginCursorImagePtr = ralrilor.BeginPanImage.GetHicon();
             m_beginPanCursor = new Cursor(m_beginCursorImagePtr);
 
-            RowSizeMode = CyTableViewSizeMode.FixedSize;
+            RowSizeMode = CyTableViewSizeMode.Fixed;
             HideSelection = true;
 
             CurrentCellRequired = false;
@@ -59,7 +59,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
                 },
                 Name = AssignmentStateColName,
                 MinWidth = 26,
-                SizeMode = CyTableViewSizeMode.FixedSize,
+                SizeMode = CyTableViewSizeMode.Fixed,
                 SortAutomatically = true,
                 Comparer = SortByPinGuidance
             };
@@ -70,7 +70,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
                 HeaderCell = {ToolTipText = ralrilor.PinEditor_NameTooltip, Text = ralrilor.PinEditor_HeaderText_TerminalName},
                 Readonly = true,
                 Name = IONameColName,
-                SizeMode = CyTableViewSizeMode.FillWithMinSize,
+                SizeMode = CyTableViewSizeMode.Fill,
                 SortAutomatically = true,
                 DefaultCellStyle = new CyTableViewStyle {Font = CellFont}
             };
@@ -82,7 +82,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
                 Readonly = false,                 
                 Name = PortAssignmentColName,
                 MinWidth = 75,
-                SizeMode = CyTableViewSizeMode.FixedSize,
+                SizeMode = CyTableViewSizeMode.Fixed,
                 SortAutomatically = true,
                 DefaultCellStyle = new CyTableViewStyle {Font = CellFont},
             };
@@ -94,7 +94,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
                 Readonly = false,
                 Name = PinAssignmentColName,
                 MinWidth = 75,
-                SizeMode = CyTableViewSizeMode.FixedSize,
+                SizeMode = CyTableViewSizeMode.Fixed,
                 SortAutomatically = true,
                 Comparer = PinNumberComparer,
                 DefaultCellStyle = new CyTableViewStyle {Font = CellFont}
@@ -106,7 +106,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
                 HeaderCell = {ToolTipText = ralrilor.PinEditor_LockedTooltip, Text = ralrilor.PinEditor_HeaderText_Locked},
                 Readonly = false,
                 Name = LockedColName,
-                SizeMode = CyTableViewSizeMode.FixedSize,
+                SizeMode = CyTableViewSizeMode.Fixed,
                 SortAutomatically = true,
                 DefaultCellStyle = new CyTableViewStyle
                                        {
@@ -136,7 +136,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
 
         protected override CyTableViewRow CreateRow()
         {
-            var assignStateCell = new CyTableViewImageCell(false) { DrawMode = CyTableViewImageCell.CyDrawMode.DrawCentered };
+            var assignStateCell = new CyTableViewImageCell(false) { DrawMode = CyTableViewImageCell.CyDrawMode.CenterImage };
             var ioNameCell = new CyTableViewTextCell(false);
 
             // The port combo accepts typed text and appends completions from a list that
@@ -145,7 +145,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
             {
                 ErrorIconAlignment = ContentAlignment.MiddleLeft,
                 DropDownWidth = 120,
-                DisplayStyle = CyTableViewComboBoxDisplayStyle.ItemOnly,
+                DisplayStyle = CyTableViewComboBoxDisplayStyle.Text,
                 DropDownStyle = ComboBoxStyle.DropDown,                
                 AutoCompleteSource = AutoCompleteSource.CustomSource,
                 AutoCompleteCustomSource = new AutoCompleteStringCollection(),
@@ -157,7 +157,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
             {
                 ErrorIconAlignment = ContentAlignment.MiddleLeft,
                 DropDownWidth = 120,
-                DisplayStyle = CyTableViewComboBoxDisplayStyle.ItemOnly,
+                DisplayStyle = CyTableViewComboBoxDisplayStyle.Text,
                 DropDownStyle = ComboBoxStyle.DropDown,                                
                 DisplayMember = "ToStringPin"
             };

@@ -1511,7 +1511,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
 
         public static bool IsAnalogPort(string blockName)
         {
-            return CySystemComponents.IsValidSystemComponent(blockName, CySystemComponents.Set.AnalogPins);
+            return CySystemComponents.IsValidSystemComponent(blockName, CySystemComponents.Set.PORT_ANALOG);
         }
 
         public static bool IsDigitalPort(CyInst inst)
@@ -1521,7 +1521,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
 
         public static bool IsDigitalPort(string blockName)
         {
-            return CySystemComponents.IsValidSystemComponent(blockName, CySystemComponents.Set.DigitalPins);
+            return CySystemComponents.IsValidSystemComponent(blockName, CySystemComponents.Set.PORT_DIGITAL);
         }
 
         public static bool IsSIOPort(CyInst inst)
@@ -1531,7 +1531,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
 
         public static bool IsSIOPort(string blockName)
         {
-            return CySystemComponents.IsValidSystemComponent(blockName, CySystemComponents.Set.SIOPins);
+            return CySystemComponents.IsValidSystemComponent(blockName, CySystemComponents.Set.PORT_SIO);
         }
 
         public static bool IsCapSensePort(CyInst inst)
@@ -1541,7 +1541,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
 
         public static bool IsCapSensePort(string blockName)
         {
-            return CySystemComponents.IsValidSystemComponent(blockName, CySystemComponents.Set.CapsensePins);
+            return CySystemComponents.IsValidSystemComponent(blockName, CySystemComponents.Set.PORT_CAPSENSE);
         }
 
         public static bool IsEMIFPort(CyInst inst)
@@ -1551,7 +1551,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
 
         public static bool IsEMIFPort(string blockName)
         {
-            return CySystemComponents.IsValidSystemComponent(blockName, CySystemComponents.Set.EMIFPins);
+            return CySystemComponents.IsValidSystemComponent(blockName, CySystemComponents.Set.PORT_EMIF);
         }
 
         public static bool IsLCDPort(CyInst inst)
@@ -1561,7 +1561,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
 
         public static bool IsLCDPort(string blockName)
         {
-            return CySystemComponents.IsValidSystemComponent(blockName, CySystemComponents.Set.LCDPins);
+            return CySystemComponents.IsValidSystemComponent(blockName, CySystemComponents.Set.PORT_LCD);
         }
 
         public abstract bool IsPins(string blockName);
@@ -1952,7 +1952,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
         {
             // Example: partial fitter name "X" and index 3 give "X(3)" before RTL name conversion.
             string nameBase = string.Format("{0}({1})", pin.Segment.PartialFitterName, pin.Index);
-            string rtlName = CyRTLUtils.CreateRTLName(nameBase);
+            string rtlName = CyRTLUtils.CreateRTLName(new[] { nameBase });
             return rtlName;
         }
 

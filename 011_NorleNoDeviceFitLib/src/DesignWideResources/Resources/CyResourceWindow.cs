@@ -70,11 +70,11 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Resources
             m_table.CurrentCellRequired = false;
             m_table.Indent = 0;
             m_table.BackColor = System.Drawing.Color.White;
-            m_table.RowSizeMode = CyTableViewSizeMode.FillToFit;
+            m_table.RowSizeMode = CyTableViewSizeMode.Fill;
             m_table.DefaultCellStyle.BorderColor = System.Drawing.Color.Gainsboro;
 
             CyTableViewColumn nameCol = new CyTableViewColumn();
-            nameCol.SizeMode = CyTableViewSizeMode.SizeToFit;
+            nameCol.SizeMode = CyTableViewSizeMode.AutoSizeAllCells;
             nameCol.Name = COL_NAME;
             nameCol.Readonly = true;
             nameCol.Reorderable = false;
@@ -83,7 +83,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Resources
             m_table.Columns.Add(nameCol);
 
             CyTableViewColumn valCol = new CyTableViewColumn();
-            valCol.SizeMode = CyTableViewSizeMode.FillToFit;
+            valCol.SizeMode = CyTableViewSizeMode.Fill;
             valCol.Name = COL_VALUE;
             valCol.Readonly = true;
             valCol.Reorderable = false;

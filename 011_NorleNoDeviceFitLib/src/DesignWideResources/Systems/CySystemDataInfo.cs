@@ -173,26 +173,26 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Systems
         {
             switch (Type)
             {
-                case CyExprKind.Bool:
+                case CyExprKind.BOOL:
                     // The comparison is exact and case-sensitive against bool.ToString(), i.e.
                     // "True" or "False". "true" is rejected.
                     return ((value == true.ToString()) || (value == false.ToString()));
-                case CyExprKind.Enum:
+                case CyExprKind.ENUM:
                     // The base class accepts no enum value. CySystemDataInfoEnum overrides this
                     // with its own value list.
                     return false;
-                case CyExprKind.Fp32:
+                case CyExprKind.FLOAT:
                     return CyBasic.IsParsableFloat(value);
-                case CyExprKind.I8:
-                case CyExprKind.I16:
-                case CyExprKind.I32:
-                case CyExprKind.I64:
+                case CyExprKind.INT8:
+                case CyExprKind.INT16:
+                case CyExprKind.INT32:
+                case CyExprKind.INT64:
                     return CyBasic.IsParsableIntegerX(value);
-                case CyExprKind.U8:
-                case CyExprKind.U16:
-                case CyExprKind.U32:
+                case CyExprKind.UINT8:
+                case CyExprKind.UINT16:
+                case CyExprKind.UINT32:
                     return CyBasic.IsParsableUnsignedIntegerX(value);
-                case CyExprKind.String:
+                case CyExprKind.STRING:
                     return true;
             }
 
@@ -209,22 +209,22 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Systems
 
             switch (Type)
             {
-                case CyExprKind.Bool:
+                case CyExprKind.BOOL:
                     // Bools are printed as C literals 1/0 rather than "True"/"False".
                     ret = GetBoolPrintValue(Value);
                     break;
-                case CyExprKind.Fp32:
-                case CyExprKind.I8:
-                case CyExprKind.I16:
-                case CyExprKind.I32:
-                case CyExprKind.I64:
-                case CyExprKind.U8:
-                case CyExprKind.U16:
-                case CyExprKind.U32:
+                case CyExprKind.FLOAT:
+                case CyExprKind.INT8:
+                case CyExprKind.INT16:
+                case CyExprKind.INT32:
+                case CyExprKind.INT64:
+                case CyExprKind.UINT8:
+                case CyExprKind.UINT16:
+                case CyExprKind.UINT32:
                     ret = Value;
                     break;
-                case CyExprKind.I128:
-                case CyExprKind.U128:
+                case CyExprKind.INT:
+                case CyExprKind.UINT64:
                     // I128/U128 values are parsed as UInt64, so only 64 bits fit. A larger,
                     // negative or non-numeric value makes Parse throw. A "0x" prefix in either
                     // case selects hex.
@@ -249,7 +249,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Systems
                     builder.Append("}");
                     ret = builder.ToString();
                     break;
-                case CyExprKind.String:
+                case CyExprKind.STRING:
                     // The value is wrapped in double quotes as is, with no escaping of its
                     // content.
                     ret = string.Format("\"{0}\"", Value);
@@ -308,7 +308,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Systems
         /// <returns>StrSubTypeFile</returns>
         public StrSubTypeFile GetFileSubType()
         {
-            if (Type == CyExprKind.String && (SubTypeData != null))
+            if (Type == CyExprKind.STRING && (SubTypeData != null))
             {
                 // Returns null when SubTypeData is some other type, since "as" does not throw.
                 return SubTypeData as StrSubTypeFile;
@@ -385,7 +385,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Systems
         /// <param name="suppressAlways"> If true, always ignore</param>
         public CySystemDataInfoEnum(string displayName, string defKey, bool suppressOnDef, string description, 
             CySystemDataValidator validator, System.Collections.Generic.IDictionary<string, string> validValues, bool suppressAlways) :
-            base(displayName, CyExprKind.Enum, validValues[defKey], suppressOnDef, description, validator, suppressAlways)
+            base(displayName, CyExprKind.ENUM, validValues[defKey], suppressOnDef, description, validator, suppressAlways)
 
         {
             // The base call has already looked up validValues[defKey], so a defKey missing from

@@ -663,7 +663,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Systems
                 {
                     var officialName = string.Format(ralrilor.VoltageConfigName, pinName);
                     CySystemDataInfo spi = new CySystemDataInfo(officialName,
-                                               CyExprKind.INTEGER,
+                                               CyExprKind.INT,
                                                defaultVoltage.ToString(CultureInfo.InvariantCulture),
                                                false,
                                                String.Format(ralrilor.VoltageConfigDesc, pinName),

@@ -57,7 +57,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Systems
                 option.ToolTipText = data.Description;
                 Cells.Add(option);
 
-                if (data.Type == CyExprKind.Bool)
+                if (data.Type == CyExprKind.BOOL)
                 {
                     CyTableViewCheckBoxCell value = new CyTableViewCheckBoxCell(false);
                     // Only the exact string "True" checks the box; any other value leaves it
@@ -66,7 +66,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Systems
                     value.ToolTipText = data.ReadOnlyDescription;
                     Cells.Add(value);
                 }
-                else if (data.Type == CyExprKind.Selection)
+                else if (data.Type == CyExprKind.ENUM)
                 {
                     // Entries of type Selection are expected to be CySystemDataInfoEnum; the cast
                     // throws otherwise.
@@ -74,7 +74,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Systems
 
                     CyTableViewComboBoxCell value = new CyTableViewComboBoxCell(false);
                     value.DropDownStyle = ComboBoxStyle.DropDownList;
-                    value.DisplayStyle = CyTableViewComboBoxDisplayStyle.TextOnly;
+                    value.DisplayStyle = CyTableViewComboBoxDisplayStyle.Text;
                     foreach (string validVals in enumData.ValidValues)
                     {
                         value.Items.Add(validVals);
@@ -144,12 +144,12 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Systems
             /// </summary>
             public void SetValueCellData(String value)
             {
-                if (Data.Type == CyExprKind.Bool)
+                if (Data.Type == CyExprKind.BOOL)
                 {
                     CyTableViewCheckBoxCell cell = Cells[CySystemTV.VALUE_COL_NAME] as CyTableViewCheckBoxCell;
                     cell.Checked = value == "True" ? true : false;
                 }
-                else if (Data.Type == CyExprKind.Selection)
+                else if (Data.Type == CyExprKind.ENUM)
                 {
                     CyTableViewComboBoxCell cell = Cells[CySystemTV.VALUE_COL_NAME] as CyTableViewComboBoxCell;
                     cell.SelectedItem = value;
@@ -332,7 +332,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Systems
             ((CyTableViewTextCell)col.HeaderCell).Text = ralrilor.SystemTreeOptionHeader;
             col.Readonly = true;
             col.Name = OPTION_COL_NAME;
-            col.SizeMode = CyTableViewSizeMode.DisplayedCellsRows;
+            col.SizeMode = CyTableViewSizeMode.AutoSizeAllCells;
             Columns.Add(col);
 
             CyTableViewColumn col1 = new CyTableViewColumn();
@@ -598,7 +598,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Systems
                     CyTableViewCell visCell = childRow.Cells[VALUE_COL_NAME];
 
                     //update combobox items
-                    if (data.Type == CyExprKind.Selection)
+                    if (data.Type == CyExprKind.ENUM)
                     {
                         CySystemDataInfoEnum dataEnum = (CySystemDataInfoEnum)data;
                         CyTableViewComboBoxCell valCell = childRow.Cells[VALUE_COL_NAME] as CyTableViewComboBoxCell;
@@ -822,7 +822,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Systems
                 {
                     try
                     {
-                        CurrentCell.EnsureCellVisible(CyScrollPosition.CenterAligned);
+                        CurrentCell.EnsureCellVisible(CyScrollPosition.None);
                     }
                     catch (Exception)
                     {

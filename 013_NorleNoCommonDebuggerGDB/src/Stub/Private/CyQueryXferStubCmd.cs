@@ -181,11 +181,11 @@ namespace NorleNo.Common.Debugger.GDB.Stub.Private
             var procType = dev.HardwareDie.AllProcessors[0].Type;
             switch (procType)
             {
-                case CyDcProcessorType.PRIVONO3:
-                case CyDcProcessorType.PRIVONO4:
-                case CyDcProcessorType.PRIVONO5LP:
-                case CyDcProcessorType.PRIVONO63:
-                case CyDcProcessorType.PRIVONO64:
+                case CyDcProcessorType.DP8051:
+                case CyDcProcessorType.CortexM0:
+                case CyDcProcessorType.CortexM0p:
+                case CyDcProcessorType.CortexM3:
+                case CyDcProcessorType.CortexM4:
                     foreach (var memory in map.Blocks)
                     {
                         if (memory.Name == "FLASH")
@@ -193,14 +193,14 @@ namespace NorleNo.Common.Debugger.GDB.Stub.Private
                             // The length is capped at the catalog flash size, which is in KiB; for
                             // example, 256 becomes 262144 bytes.
                             sb.AppendFormat("  <memory type=\"flash\" start=\"{0}\" length=\"{1}\"> <!-- {2} -->\n",
-                                memory.Address, Math.Min(memory.Size, dev.GetResource(CyDevCatRsc.FLASH_SIZE).IntValue * 1024), memory.Name);
+                                memory.Address, Math.Min(memory.Size, dev.GetResource(CyDevCatRsc.FLASH_KB).IntValue * 1024), memory.Name);
                             sb.AppendFormat("    <property name=\"blocksize\">{0}</property>\n", dev.DeviceParams.FlashRowSizeBytes);
                             sb.Append("  </memory>\n");
                         }
                         else if (memory.Name == "SRAM")
                         {
                             long address = memory.Address;
-                            long size = Math.Min(memory.Size, dev.GetResource(CyDevCatRsc.SRAM_SIZE).IntValue * 1024);
+                            long size = Math.Min(memory.Size, dev.GetResource(CyDevCatRsc.SRAM_KB).IntValue * 1024);
 
                             // On PrivoNo5 the RAM start is derived from the DATA sub-block minus half
                             // the capped size; for example, a 64 KiB size starts 32768 bytes below

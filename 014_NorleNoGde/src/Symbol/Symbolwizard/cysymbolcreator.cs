@@ -12,10 +12,6 @@ using NorleNo.Common.GdeGfxlib;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Gde.Common;
 using NorleNo.Common.Db;
-using NorleNo.Gde.Commands.Symbol;
-using NorleNo.Gde.CommandPattern;
-using NorleNo.Gde.CommandPattern.Symbol;
-using NorleNo.Gde.CommandPattern.Symbol.Template;
 #endregion Using directives
 
 namespace NorleNo.Gde.Symbol.Symbolwizard

@@ -13,6 +13,7 @@ using NorleNo.Common.ProjMgmt.Toolchains;
 using NorleNo.Common.ProjMgmt.Templates;
 using NorleNo.JalneMex;
 using ICSharpCode.SharpZipLib.Zip;
+using CyBuildType = NorleNo.Common.ProjMgmt.Model.CyBuildType;
 
 namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
 {

@@ -4,7 +4,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows.Forms;
 
 using NorleNo.Common.Base;
-using NorleNo.Common.Base.Sys;
 
 namespace NorleNo.Common.ProjMgmt.Library.ComponentState
 {
@@ -405,13 +404,13 @@ namespace NorleNo.Common.ProjMgmt.Library.ComponentState
             {
                 return false;
             }
-            Common.Db.DeviceDb.Catalog.ICyDcCatalog cat = Common.Db.DeviceDb.Catalog.CyDcPlugin.GetAppPlugin().DeviceCatalog;
-            Common.Db.DeviceDb.Catalog.ICyDcDevice device = cat.GetDevice(deviceName);
+            NorleNo.Common.Db.DeviceDb.Catalog.ICyDcCatalog cat = NorleNo.Common.Db.DeviceDb.Catalog.CyDcPlugin.GetAppPlugin().DeviceCatalog;
+            NorleNo.Common.Db.DeviceDb.Catalog.ICyDcDevice device = cat.GetDevice(deviceName);
             if (device == null)
             {
                 return false;
             }
-            Common.Db.DeviceDb.Catalog.ICyHardwareIPBlock blockInfo = device.IpBlocks.GetIPBlockInfo(IpName);
+            NorleNo.Common.Db.DeviceDb.Catalog.ICyHardwareIPBlock blockInfo = device.IpBlocks.GetIPBlockInfo(IpName);
             // The block matches only if it is actually present on the device, with a DeviceCount
             // above zero.
             return blockInfo.DeviceCount > 0 && (IpVersion == -1 || blockInfo.Version == IpVersion);
@@ -423,7 +422,7 @@ namespace NorleNo.Common.ProjMgmt.Library.ComponentState
     /// </summary>
     public class DralaZatateSelector
     {
-        public DralaZatateSelector(Common.Db.DeviceDb.Catalog.ICyDcDevice device)
+        public DralaZatateSelector(NorleNo.Common.Db.DeviceDb.Catalog.ICyDcDevice device)
         {
             m_cmpSelector = new DralaZaelector(device);
             m_revision = device.Revision.ToString();
@@ -438,7 +437,7 @@ namespace NorleNo.Common.ProjMgmt.Library.ComponentState
         public DralaZatateSelector(DralaZaelector cmpSelector)
         {
             m_cmpSelector = cmpSelector;
-            Common.Db.DeviceDb.Catalog.ICyDcDevice device = cmpSelector.Device;
+            NorleNo.Common.Db.DeviceDb.Catalog.ICyDcDevice device = cmpSelector.Device;
             m_revision = string.Empty;
             m_archMemberName = string.Empty;
             if (device == null)

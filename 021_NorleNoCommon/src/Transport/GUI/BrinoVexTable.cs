@@ -95,7 +95,7 @@ namespace NorleNo.Common.Transport.GUI
             m_tableView.CurrentCellRequired = false;
 
             CyTableViewColumn column = new CyTableViewColumn();
-            column.SizeMode = CyTableViewSizeMode.AllCellsExceptHeader;
+            column.SizeMode = CyTableViewSizeMode.AutoSizeAllCellsExceptHeader;
             column.Readonly = true;
             m_tableView.Columns.Add(column);
 

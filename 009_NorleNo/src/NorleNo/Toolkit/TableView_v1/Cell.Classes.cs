@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
+using CyScrollPosition = NorleNo.Common.Base.Controls.CyScrollPosition;
 
 namespace NorleNo.Toolkit.TableView_v1
 {

@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
+using CyScrollPosition = NorleNo.Common.Base.Controls.CyScrollPosition;
 
 namespace NorleNo.Toolkit.TableView_v1
 {
@@ -527,7 +528,6 @@ namespace NorleNo.Toolkit.TableView_v1
         public bool CurrentCellRequired { get; set; }
         public bool ChangeSelectionOnRightClick { get; set; }
         public bool AllowSelectionOfHiddenRows { get; set; }
-        public bool CancelEditOnFailedValidation { get; set; }
         public TabCellContr TabCellControl { get; set; }
         public bool AllowUserToDeleteRows { get; set; }
 
@@ -1124,7 +1124,8 @@ namespace NorleNo.Toolkit.TableView_v1
             if (cell.ShowErrors && false == string.IsNullOrEmpty(cell.ErrorText))
             {
                 Size icon = CyTableViewCell.ErrorImageSize;
-                Rectangle err = CyBasic.AlignRectOnRect(new Rectangle(Point.Empty, icon), content, cell.ErrorIconAlignment);
+                Rectangle err = CyBasic.AlignRectOnRect(new Rectangle(Point.Empty, icon), content,
+                    cell.ErrorIconAlignment == CyErrorIconAlignment.Left ? ContentAlignment.MiddleLeft : ContentAlignment.MiddleRight);
                 cell.SetErrorBounds(err.X, err.Y, err.Width, err.Height);
                 content.Width = Math.Max(0, content.Width - icon.Width - 2);
                 if (err.X <= content.X + 1)
@@ -1482,7 +1483,7 @@ namespace NorleNo.Toolkit.TableView_v1
                     CyTableViewColumn column = m_columns[cell.ColumnIndex];
                     if (row.ImageBounds.Contains(cpt)) return new CyHitTestInfo(CyHitTestType.RowImage, source, column, row, cell);
                     if (cell.ShowErrors && cell.ErrorBounds.Contains(cpt)) return new CyHitTestInfo(CyHitTestType.CellErrorIcon, source, column, row, cell);
-                    if (cell.IsHittingContents(cpt)) return new CyHitTestInfo(CyHitTestType.CellContents, source, column, row, cell);
+                    if (cell.ContentBounds.Contains(cpt)) return new CyHitTestInfo(CyHitTestType.CellContents, source, column, row, cell);
                     return new CyHitTestInfo(CyHitTestType.Cell, source, column, row, cell);
                 }
                 return new CyHitTestInfo(CyHitTestType.None, source, null, row, null);
@@ -1592,8 +1593,7 @@ namespace NorleNo.Toolkit.TableView_v1
                 if (m_hoverInfo.Type == CyHitTestType.CellErrorIcon && false == string.IsNullOrEmpty(cell.ErrorText)) text = cell.ErrorText;
                 else if (ShowCellToolTips) text = cell.ToolTipText;
             }
-            if (string.IsNullOrEmpty(text)) text = null;
-            if (text != m_toolTip.GetToolTip(this)) m_toolTip.SetToolTip(this, text);
+            if ((text ?? string.Empty) != m_toolTip.GetToolTip(this)) m_toolTip.SetToolTip(this, string.IsNullOrEmpty(text) ? null : text);
         }
 
         private void ResetHoverInfo()
@@ -1708,9 +1708,62 @@ namespace NorleNo.Toolkit.TableView_v1
         }
 
         internal void RaiseRowExpandedChanging(CyTableViewCancelableRowEventArgs e) { OnRowExpandedChanging(e); }
-        internal void RaiseRowExpandedChanged(CyTableViewRowEventArgs e) { OnRowExpandedChanged(e); }
         internal void RaiseRowCheckedChanging(CyTableViewCancelableRowEventArgs e) { OnRowCheckedChanging(e); }
-        internal void RaiseRowCheckedChanged(CyTableViewRowEventArgs e) { OnRowCheckedChanged(e); }
+
+        internal void RaiseRowExpandedChanged(CyTableViewRowEventArgs e)
+        {
+            if (AlternatingRowStyle != null) MarkAllInheritedStylesDirty();
+            OnRowExpandedChanged(e);
+        }
+
+        internal void RaiseRowCheckedChanged(CyTableViewRowEventArgs e)
+        {
+            Invalidate(e.Row);
+            OnRowCheckedChanged(e);
+        }
+
+        internal void RaiseRowAdded(CyTableViewRowCollectionEventArgs e)
+        {
+            if (AlternatingRowStyle != null) MarkAllInheritedStylesDirty();
+            OnRowAdded(e);
+        }
+
+        /// <summary>
+        /// A row is about to leave the table: an edit in it ends, and the navigator picks the
+        /// cell that becomes current once the row is gone.
+        /// </summary>
+        internal void RaiseRowPreRemoved(CyTableViewRowCollectionEventArgs e)
+        {
+            if (IsCurrentCellInEditMode && (CurrentCell.OwningRow == e.Row || e.Row.IsAncestorOf(CurrentCell.OwningRow)))
+            {
+                CancelEdit();
+            }
+            m_navigator.OnRowPreRemoved(e);
+            OnRowPreRemoved(e);
+        }
+
+        internal void RaiseRowRemoved(CyTableViewRowCollectionEventArgs e)
+        {
+            if (m_mouseElement != null && (m_mouseElement == e.Row || (m_mouseElement is CyTableViewCell && ((CyTableViewCell)m_mouseElement).OwningRow == e.Row)))
+            {
+                m_mouseElement = null;
+            }
+            m_navigator.OnRowRemoved(e);
+            if (AlternatingRowStyle != null) MarkAllInheritedStylesDirty();
+            OnRowRemoved(e);
+        }
+
+        /// <summary>The current cell of the placeholder row got a value: the row becomes a real one.</summary>
+        private void CellValueChangedUserAddRowHandler()
+        {
+            if (CurrentCell != null) m_rowDeleter.OnCellValueChanged(CurrentCell);
+        }
+
+        /// <summary>The user began typing in the placeholder row: it becomes a real row at once.</summary>
+        private void CurrentCellDirtyStateChangedUserAddRowHandler()
+        {
+            if (CurrentCell != null && IsCurrentCellDirty) m_rowDeleter.OnCellValueChanged(CurrentCell);
+        }
         internal void RaiseUserAddedRow(CyTableViewRowEventArgs e) { OnUserAddedRow(e); }
         internal void RaiseEditingControlShowing(CyTableViewEditingControlShowingEventArgs e) { OnEditingControlShowing(e); }
 
@@ -1842,9 +1895,6 @@ namespace NorleNo.Toolkit.TableView_v1
                 case Keys.Enter:
                     if (CurrentCell != null && CurrentCell.ProcessEnterKey(e.KeyData)) handled = true;
                     else if ((CellEditMode & CyTableViewEditModes.OnEnter) != 0) handled = BeginEdit(true);
-                    break;
-                case Keys.Space:
-                    if (CurrentCell != null) handled = CurrentCell.ProcessSpaceKey(e.KeyData);
                     break;
                 case Keys.Delete:
                     if (AllowUserToDeleteRows && CanUserDeleteSelectedRows) handled = DeleteSelectedRows(true);

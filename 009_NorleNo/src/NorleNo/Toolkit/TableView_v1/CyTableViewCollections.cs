@@ -78,7 +78,7 @@ namespace NorleNo.Toolkit.TableView_v1
             row.OwningTable = m_owningTable;
             if (m_owningTable != null)
             {
-                m_owningTable.OnRowAdded(new CyTableViewRowCollectionEventArgs(this, row));
+                m_owningTable.RaiseRowAdded(new CyTableViewRowCollectionEventArgs(this, row));
             }
         }
 
@@ -99,7 +99,7 @@ namespace NorleNo.Toolkit.TableView_v1
             CyTableViewRowCollectionEventArgs e = new CyTableViewRowCollectionEventArgs(this, row);
             if (m_owningTable != null)
             {
-                m_owningTable.OnRowPreRemoved(e);
+                m_owningTable.RaiseRowPreRemoved(e);
             }
             m_rows.RemoveAt(index);
             CyTableViewBase table = m_owningTable;
@@ -107,7 +107,7 @@ namespace NorleNo.Toolkit.TableView_v1
             row.ParentRow = null;
             if (table != null)
             {
-                table.OnRowRemoved(e);
+                table.RaiseRowRemoved(e);
             }
         }
 

@@ -4,8 +4,11 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Diagnostics;
+using System.Linq;
 
 using NorleNo.Common.Base;
+using JalvaLortripColorPicker = NorleNo.Common.Base.Controls.JalvaLortripColorPicker;
+using CyColorEventArgs = NorleNo.Common.Base.Controls.CyColorEventArgs;
 
 namespace NorleNo.Toolkit.TableView_v1
 {
@@ -89,7 +92,7 @@ namespace NorleNo.Toolkit.TableView_v1
 			ShowNoColorOption = showNoColorOption;
 		}
 
-		System.Drawing.Color[] m_colors = JalvaLortripColorPicker.DefaultColors;
+		System.Drawing.Color[] m_colors = JalvaLortripColorPicker.DefaultColors.ToArray();
 		public System.Drawing.Color[] Colors
 		{
 			get { return m_colors; }

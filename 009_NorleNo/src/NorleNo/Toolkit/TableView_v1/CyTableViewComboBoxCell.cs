@@ -424,7 +424,7 @@ namespace NorleNo.Toolkit.TableView_v1
 		{
 			Rectangle editBounds = OwningTable.RectangleToClient(EditBounds, this.CoordinateSystem);
 			/// ComboBox has no border so compensate for the border in expanding the bounds.
-			if (this.InheritedStyle.BorderStyle != BorderStyle.None)
+			if (this.InheritedStyle.BorderStyle != ButtonBorderStyle.None)
 			{
 				// Shrunk by one system border size in each direction so the borderless combo box
 				// does not paint over the cell border.

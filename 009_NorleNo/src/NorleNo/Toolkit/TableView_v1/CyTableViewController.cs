@@ -2,36 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
+using CyScrollPosition = NorleNo.Common.Base.Controls.CyScrollPosition;
 
 namespace NorleNo.Toolkit.TableView_v1
 {
-    /// <summary>
-    /// The parts a table hands its work to: keyboard navigation, selection, layout, editing,
-    /// sorting, row deletion and context menus.
-    /// </summary>
-    public class CyTableViewController<T> where T : CyTableViewSelector, new()
-    {
-        public CyTableViewController(CyTableViewNavigator navigator, T selector, CyTableViewResizer resizer, CyTableViewEditor editor,
-            CyTableViewColumnSorter sorter, CyTableViewUserRowDeleter rowDeleter, CyTableViewContextMenuDisplayer contextMenuDisplayer)
-        {
-            Navigator = navigator;
-            Selector = selector;
-            Resizer = resizer;
-            Editor = editor;
-            Sorter = sorter;
-            RowDeleter = rowDeleter;
-            ContextMenuDisplayer = contextMenuDisplayer;
-        }
-
-        public CyTableViewNavigator Navigator { get; private set; }
-        public T Selector { get; private set; }
-        public CyTableViewResizer Resizer { get; private set; }
-        public CyTableViewEditor Editor { get; private set; }
-        public CyTableViewColumnSorter Sorter { get; private set; }
-        public CyTableViewUserRowDeleter RowDeleter { get; private set; }
-        public CyTableViewContextMenuDisplayer ContextMenuDisplayer { get; private set; }
-    }
-
     /// <summary>A table whose selection is kept by a T.</summary>
     public class CyTableView<T> : CyTableViewBase where T : CyTableViewSelector, new()
     {
@@ -44,12 +18,6 @@ namespace NorleNo.Toolkit.TableView_v1
             : base(contextMenuDisplayer)
         {
             Selector = new T();
-        }
-
-        public CyTableView(CyTableViewController<T> controller)
-            : base(controller.Navigator, controller.Selector, controller.Resizer, controller.Editor, controller.Sorter,
-                   controller.RowDeleter, controller.ContextMenuDisplayer)
-        {
         }
 
         public T Selection
@@ -99,9 +67,6 @@ namespace NorleNo.Toolkit.TableView_v1
                     case CyTableViewSizeMode.AutoSizeAllCellsExceptHeader:
                     case CyTableViewSizeMode.AutoSizeAllCellsExceptHeaderOrFill:
                         width = CellsWidth(g, column);
-                        break;
-                    case CyTableViewSizeMode.AutoSizeBasedOnHeaders:
-                        width = HeaderWidth(g, column);
                         break;
                     case CyTableViewSizeMode.Fill:
                         width = column.MinWidth;
@@ -207,12 +172,6 @@ namespace NorleNo.Toolkit.TableView_v1
             {
                 return false;
             }
-            CyTableViewCancelableCellEventArgs e = new CyTableViewCancelableCellEventArgs(cell);
-            table.OnCellBeginEdit(e);
-            if (e.Cancel)
-            {
-                return false;
-            }
             cell.EnsureCellVisible(CyScrollPosition.None);
 
             EditingControl = editing.CreateEditingControl();
@@ -226,7 +185,7 @@ namespace NorleNo.Toolkit.TableView_v1
             editing.CellEditValue = cell.Value;
             editing.PositionEditingControl();
             editing.EditingControlShowing();
-            table.OnEditingControlShowing(new CyTableViewEditingControlShowingEventArgs(control));
+            table.RaiseEditingControlShowing(new CyTableViewEditingControlShowingEventArgs(control));
             table.EditingPanel.Visible = true;
             table.EditingPanel.BringToFront();
             EditingControl.PrepareEditingControlForEdit(selectAll);
@@ -242,20 +201,11 @@ namespace NorleNo.Toolkit.TableView_v1
                 return true;
             }
             object value = ((ICyTableViewEditingCell)cell).CellEditValue;
-            CyTableViewCellValidatingEventArgs validating = new CyTableViewCellValidatingEventArgs(
-                new CyTableViewBase.CyHitTestInfo(CyTableViewBase.CyHitTestType.Cell, CyTableViewBase.CyHitTestSource.Other,
-                    TableView.Columns[cell.ColumnIndex], cell.OwningRow, cell), value);
-            TableView.OnCellValidating(validating);
-            if (validating.Cancel)
-            {
-                return false;
-            }
             if (false == Equals(cell.Value, value))
             {
                 cell.Value = value;
             }
             IsDirty = false;
-            TableView.OnCellValidated(new CyTableViewEventArgs(validating.Info));
             return true;
         }
 
@@ -265,15 +215,7 @@ namespace NorleNo.Toolkit.TableView_v1
             {
                 return true;
             }
-            if (false == CommitEdit())
-            {
-                if (TableView.CancelEditOnFailedValidation)
-                {
-                    CancelEdit();
-                    return true;
-                }
-                return false;
-            }
+            CommitEdit();
             Close();
             return true;
         }
@@ -304,7 +246,6 @@ namespace NorleNo.Toolkit.TableView_v1
                 table.Focus();
             }
             table.Invalidate(cell);
-            table.OnCellEndEdit(new CyTableViewCellEventArgs(cell));
         }
     }
 
@@ -415,10 +356,6 @@ namespace NorleNo.Toolkit.TableView_v1
             {
                 TableView.ResumeBoundsUpdates();
             }
-            if (fireEvents)
-            {
-                TableView.OnUserDeletedRows(new CyTableViewRowsEventArgs(rows));
-            }
             return true;
         }
 
@@ -453,14 +390,9 @@ namespace NorleNo.Toolkit.TableView_v1
             {
                 row.IsPlaceholder = false;
                 EnsurePlaceholder();
-                TableView.OnUserAddedRow(new CyTableViewRowEventArgs(row));
+                TableView.RaiseUserAddedRow(new CyTableViewRowEventArgs(row));
             }
         }
-    }
-
-    /// <summary>A row deleter for tables whose selection is kept by a T.</summary>
-    public class CyTableViewUserRowDeleter<T> : CyTableViewUserRowDeleter where T : CyTableViewSelector, new()
-    {
     }
 
     /// <summary>Shows the context menu of the element right-clicked.</summary>
@@ -475,7 +407,6 @@ namespace NorleNo.Toolkit.TableView_v1
             {
                 CyTableViewContextMenuStripEventArgs args = new CyTableViewContextMenuStripEventArgs(menu, TableView.PointToScreen(e.Location));
                 TableView.OnDisplayContextMenuStrip(args);
-                menu.Show(TableView, e.Location);
             }
         }
 

@@ -221,6 +221,15 @@ public virtual bool IsHitting(Point pt) {
         }
 
         /// <summary>
+        /// The states the element is in; at this level only Displayed, derived elements add theirs.
+        /// </summary>
+        public virtual CyTableViewStates State {
+            get {
+                return Displayed ? CyTableViewStates.Displayed : CyTableViewStates.None;
+            }
+        }
+
+        /// <summary>
         /// Return true if some part of the element is in the display area.
         /// 
         /// The display area is defined by the size of the grid CyTable control, less the locked region at the top and left.

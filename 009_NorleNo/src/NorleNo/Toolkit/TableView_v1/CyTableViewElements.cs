@@ -4,32 +4,6 @@ using System;
 
 namespace NorleNo.Toolkit.TableView_v1
 {
-    public class CyBoundsTracker
-    {
-        private bool m_boundsSet;
-        private Rectangle m_bounds = Rectangle.Empty;
-
-        public void Union(Rectangle bounds)
-        {
-            // The first rectangle is stored as is, because a union with Empty would pull in the
-            // origin: for example, (10,10,5,5) would become (0,0,15,15).
-            if (m_boundsSet)
-            {
-                m_bounds = Rectangle.Union(m_bounds, bounds);
-            }
-            else
-            {
-                m_bounds = bounds;
-                m_boundsSet = true;
-            }
-        }
-
-        /// <summary>
-        /// Stays Empty until the first Union call.
-        /// </summary>
-        public Rectangle UnionedBounds { get { return m_bounds; } }
-    }
-
     public class CyTableViewBorder : IEquatable<CyTableViewBorder>
     {
         // immutable

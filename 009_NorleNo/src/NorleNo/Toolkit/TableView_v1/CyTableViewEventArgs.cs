@@ -7,21 +7,6 @@ using System.Collections.Generic;
 namespace NorleNo.Toolkit.TableView_v1
 {
 
-    public class CyTableViewEventArgs : EventArgs
-    {
-        private CyTableViewBase.CyHitTestInfo m_info;
-
-        public CyTableViewBase.CyHitTestInfo Info
-        {
-            get { return m_info;  }
-        }
-
-        public CyTableViewEventArgs( CyTableViewBase.CyHitTestInfo info )
-        {
-            m_info = info;
-        }
-    }
-
     public class CyTableViewMouseEventArgs : MouseEventArgs
     {
         private CyTableViewBase.CyHitTestInfo m_info;
@@ -75,20 +60,6 @@ namespace NorleNo.Toolkit.TableView_v1
         }
     }
 
-    public class CyTableViewCancelableColumnEventArgs : CancelEventArgs
-    {
-        public CyTableViewColumn Column { get; private set; }
-
-        /// <summary>
-        /// Cancel starts false, as for any CancelEventArgs; a handler sets it true to request
-        /// cancellation.
-        /// </summary>
-        public CyTableViewCancelableColumnEventArgs(CyTableViewColumn column)
-        {
-            this.Column = column;
-        }
-    }
-
     public class CyTableViewRowEventArgs : EventArgs
     {
         private CyTableViewRow m_row;
@@ -101,23 +72,6 @@ namespace NorleNo.Toolkit.TableView_v1
         public CyTableViewRowEventArgs(CyTableViewRow row)
         {
             m_row = row;
-        }
-    }
-
-    public class CyTableViewRowsEventArgs : EventArgs
-    {
-        private IEnumerable<CyTableViewRow> m_rows;
-
-        public IEnumerable<CyTableViewRow> Rows
-        {
-            get { return m_rows;  }
-        }
-
-        public CyTableViewRowsEventArgs(IEnumerable<CyTableViewRow> rows)
-        {
-            // The rows are copied into a new list, so later changes to the caller's sequence do
-            // not show through Rows; a null sequence throws ArgumentNullException here.
-            m_rows = new List<CyTableViewRow>(rows);
         }
     }
 
@@ -138,8 +92,8 @@ namespace NorleNo.Toolkit.TableView_v1
         public Int32 Count { get; private set; }
 
         /// <summary>
-        /// Unlike CyTableViewRowsEventArgs, the sequence is kept as given rather than copied, and
-        /// Count is never checked against Rows.
+        /// The sequence is kept as given rather than copied, and Count is never checked against
+        /// Rows.
         /// </summary>
         public CyTableViewCancelableRowsEventArgs(IEnumerable<CyTableViewRow> rows, Int32 count)
         {
@@ -190,26 +144,6 @@ namespace NorleNo.Toolkit.TableView_v1
         }
     }
 
-    public class CyTableViewContextualCellEventArgs : CyTableViewCellEventArgs
-    {
-        private readonly CyTableViewBase.CyHitTestInfo m_hitTestInfo;
-
-        /// <summary>
-        /// Cell comes from the hit-test info, so Cell and HitInfo.Cell name the same cell at
-        /// construction.
-        /// </summary>
-        public CyTableViewContextualCellEventArgs(CyTableViewBase.CyHitTestInfo hitTestInfo)
-            : base(hitTestInfo.Cell)
-        {
-            m_hitTestInfo = hitTestInfo;
-        }
-
-        public CyTableViewBase.CyHitTestInfo HitInfo
-        {
-            get { return m_hitTestInfo; }
-        }
-    }
-
     public class CyTableViewEditingControlShowingEventArgs : EventArgs
     {
         public Control Control { get; private set; }
@@ -217,16 +151,6 @@ namespace NorleNo.Toolkit.TableView_v1
         public CyTableViewEditingControlShowingEventArgs(Control editingControl)
         {
             this.Control = editingControl;
-        }
-    }
-
-    public class CyTableViewCancelableCellEventArgs : CancelEventArgs
-    {
-        public CyTableViewCell Cell { get; private set; }
-
-        public CyTableViewCancelableCellEventArgs(CyTableViewCell cell)
-        {
-            this.Cell = cell;
         }
     }
 

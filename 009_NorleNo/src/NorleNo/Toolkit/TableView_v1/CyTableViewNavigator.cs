@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Windows.Forms;
+using CyScrollPosition = NorleNo.Common.Base.Controls.CyScrollPosition;
+using NorleNo.Common.Base;
 
 namespace NorleNo.Toolkit.TableView_v1
 {

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Diagnostics;
+using CyNumericUpDown = NorleNo.Common.Base.Controls.CyNumericUpDown;
 
 namespace NorleNo.Toolkit.TableView_v1
 {

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
 using System.Drawing;
+using NorleNo.Common.Base;
 
 namespace NorleNo.Toolkit.TableView_v1
 {
@@ -614,7 +615,6 @@ namespace NorleNo.Toolkit.TableView_v1
 						case CyTableViewSizeMode.Fill:
 						case CyTableViewSizeMode.AutoSizeAllCellsOrFill:
 						case CyTableViewSizeMode.AutoSizeAllCellsExceptHeaderOrFill:
-						case CyTableViewSizeMode.AutoSizeBasedOnHeaders:
 							return false;
 					}
 				}

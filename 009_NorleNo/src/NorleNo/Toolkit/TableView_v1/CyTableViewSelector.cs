@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using NorleNo.Common.Base;
 
 namespace NorleNo.Toolkit.TableView_v1
 {

@@ -209,7 +209,7 @@ namespace NorleNo.Toolkit.TerminalControl_v1
             foreach (var mode in source.ValidModes)
             {
                 // FREE is left out of the choices when the editor reports it is in system builder.
-                if (mode == CyTermMode_v1.FREE && m_edit.IsInSystemBuilder) continue;
+                if (mode == CyTermMode_v1.Schematic && m_edit.IsInSystemBuilder) continue;
                 modeCell.Items.Add(new CyComboItem_v1<CyTermMode_v1>(mode, mode.ToString()));
             }
             var termMode = GetTerminalMode(source.TermName);

@@ -1,0 +1,39 @@
+using System;
+
+namespace NorleNo.Common.Base
+{
+    /// <summary>
+    /// Runs an action unless a scope is open: changes made inside NewScope(), or by the action
+    /// itself, do not set the action off again.
+    /// </summary>
+    public class CyScopedExecutor
+    {
+        private readonly Action m_action;
+        private readonly CySuspendDisableMethod m_scopes = new CySuspendDisableMethod();
+
+        public CyScopedExecutor(Action action)
+        {
+            m_action = action;
+        }
+
+        /// <summary>Opens a scope, ended by disposing what is returned.</summary>
+        public IDisposable NewScope()
+        {
+            return m_scopes.Suspend();
+        }
+
+        /// <summary>Runs the action inside a scope unless one is open; true when it ran.</summary>
+        public bool TryExecute()
+        {
+            if (m_scopes.IsSuspended)
+            {
+                return false;
+            }
+            using (NewScope())
+            {
+                m_action();
+            }
+            return true;
+        }
+    }
+}

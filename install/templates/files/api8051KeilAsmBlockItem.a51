@@ -1,0 +1,5 @@
+; Component `$COMPONENT_NAME`: 8051 assembly API
+$NOMOD51
+
+    END
+; [] END OF FILE

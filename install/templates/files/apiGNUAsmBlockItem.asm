@@ -1,0 +1,6 @@
+/* Component `$COMPONENT_NAME`: GNU ARM assembly API */
+    .syntax unified
+    .text
+    .thumb
+
+/* [] END OF FILE */

@@ -1,0 +1,6 @@
+; Component `$COMPONENT_NAME`: MDK ARM assembly API
+    AREA    |.text|, CODE, READONLY
+    THUMB
+
+    END
+; [] END OF FILE
