@@ -153,5 +153,11 @@ namespace NorleNo.Common.Base
         {
             return ComponentName;
         }
+
+        /// <summary>The full component name ("cy_boot_v3_0"); null for null.</summary>
+        public static implicit operator string(CyCompName name)
+        {
+            return name == null ? null : name.ComponentName;
+        }
     }
 }

@@ -22,10 +22,16 @@ namespace NorleNo.Common.Base
             return m_scopes.Suspend();
         }
 
+        /// <summary>True when no scope is open.</summary>
+        public bool EmptyScope
+        {
+            get { return !m_scopes.IsSuspended; }
+        }
+
         /// <summary>Runs the action inside a scope unless one is open; true when it ran.</summary>
         public bool TryExecute()
         {
-            if (m_scopes.IsSuspended)
+            if (!EmptyScope)
             {
                 return false;
             }

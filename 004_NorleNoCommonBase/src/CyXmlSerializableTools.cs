@@ -93,7 +93,7 @@ namespace NorleNo.Common.Base
         public const string TimeTag = "deps_time";
         public const string LinkTimeTag = "link_deps_times";
 
-        public static XmlNodeType ReadToContent(XmlReader reader)
+        public static XmlNodeType ReadToContent(this XmlReader reader)
         {
             reader.Read();
             return reader.MoveToContent();
@@ -110,7 +110,7 @@ namespace NorleNo.Common.Base
         /// <param name="expectedTag">Upon return, the tag that was read.  This tag should be used when looking for the end element</param>
         /// <param name="version">Upon return, the version number of the class that was read</param>
         /// <returns>true if the function completes successfully</returns>
-        public static bool ReadTypeStartElement(XmlReader reader, Type expectedType, out string expectedTag, out int version)
+        public static bool ReadTypeStartElement(this XmlReader reader, Type expectedType, out string expectedTag, out int version)
         {
             CyTypeMapper typeMapper = CyTypeMapper.GetInstance();
 
@@ -155,7 +155,7 @@ namespace NorleNo.Common.Base
             return true;
         }
 
-        public static void WriteTypeStartElement(XmlWriter writer, Type theType, int version)
+        public static void WriteTypeStartElement(this XmlWriter writer, Type theType, int version)
         {
             object[] customAttrs = theType.GetCustomAttributes(typeof (System.Runtime.InteropServices.GuidAttribute), false);
             if (1 != customAttrs.Length)
@@ -183,7 +183,7 @@ namespace NorleNo.Common.Base
         /// </summary>
         /// <param name="reader">The reader whose current element names a mapped type</param>
         /// <returns>The type mapped from the guid in the reader's current node name</returns>
-        public static Type ReadType(XmlReader reader)
+        public static Type ReadType(this XmlReader reader)
         {
             if (XmlNodeType.Element != reader.NodeType)
             {
@@ -223,7 +223,7 @@ namespace NorleNo.Common.Base
         /// to do should be given to this delegate.  The delegate should read the entirety of the "entry" tag from the reader.  Any work to be done with an item
         /// should be done after all reads are complete.</param>
         /// <returns>The number of items read on success, -1 on failure</returns>
-        public static int ReadXmlList(XmlReader reader, [Nullable] string listTag, string itemTag, CyXmlListReadEntryDelegate entryDel)
+        public static int ReadXmlList(this XmlReader reader, [Nullable] string listTag, string itemTag, CyXmlListReadEntryDelegate entryDel)
         {
             if (reader.NodeType == XmlNodeType.Element && (string.IsNullOrEmpty(listTag) || reader.LocalName == listTag))
             {
@@ -276,7 +276,7 @@ namespace NorleNo.Common.Base
         /// <param name="expectedListTag">The tag that surounds the list of items</param>
         /// <param name="list">A list to be populated with each type of item read</param>
         /// <typeparam name="T">The type of item to read from the reader.  Usually this is the Interface type.</typeparam>
-        public static void ReadXmlListNoCount<T>([Const] XmlReader reader, [Const] string expectedListTag, ICollection<T> list) where T : IXmlSerializable
+        public static void ReadXmlListNoCount<T>([Const] this XmlReader reader, [Const] string expectedListTag, ICollection<T> list) where T : IXmlSerializable
         {
             if (reader.NodeType == XmlNodeType.Element && reader.LocalName == expectedListTag)
             {
@@ -330,7 +330,7 @@ namespace NorleNo.Common.Base
         /// <param name="reader">The reader whose position indicates the starting element to read.  I.e. the first item to be read.</param>
         /// <param name="expectedListTag">The tag that surounds the list of items</param>
         /// <returns>a list of Xml objects that the list explicitly implemented</returns>
-        public static List<IXmlSerializable> ReadXmlListNoCount([Const] XmlReader reader,
+        public static List<IXmlSerializable> ReadXmlListNoCount([Const] this XmlReader reader,
                                                                 [Const] string expectedListTag)
         {
             var serializables = new List<IXmlSerializable>();
@@ -345,7 +345,7 @@ namespace NorleNo.Common.Base
         /// <param name="expectedListTag">The tag that surounds the list of items</param>
         /// <returns>the strings read</returns>
         /// <summary>The same, adding the strings read to list.</summary>
-        public static void ReadStringListNoCount(XmlReader reader, [Const] string expectedListTag, ICollection<string> list)
+        public static void ReadStringListNoCount(this XmlReader reader, [Const] string expectedListTag, ICollection<string> list)
         {
             foreach (string item in ReadStringListNoCount(reader, expectedListTag))
             {
@@ -353,7 +353,7 @@ namespace NorleNo.Common.Base
             }
         }
 
-        public static ICollection<string> ReadStringListNoCount(XmlReader reader, [Const] string expectedListTag)
+        public static ICollection<string> ReadStringListNoCount(this XmlReader reader, [Const] string expectedListTag)
         {
             var list = new List<string>();
             if (XmlNodeType.Element == reader.NodeType && reader.LocalName == expectedListTag)
@@ -390,7 +390,7 @@ namespace NorleNo.Common.Base
         /// <param name="writer"></param>
         /// <param name="listTag"></param>
         /// <param name="items"></param>
-        public static void WriteStringListNoCount(XmlWriter writer, string listTag, IEnumerable<string> items)
+        public static void WriteStringListNoCount(this XmlWriter writer, string listTag, IEnumerable<string> items)
         {
             writer.WriteStartElement(listTag);
 
@@ -410,7 +410,7 @@ namespace NorleNo.Common.Base
         /// <param name="writer">The writer is positioned such that the next elment written will be the collection's entire serialization.</param>
         /// <param name="listTag">The tag that surounds the list of items</param>
         /// <param name="items">items to be serialized</param>
-        public static void WriteSerializableListNoCount<T>([Const] XmlWriter writer, [Const] string listTag,
+        public static void WriteSerializableListNoCount<T>([Const] this XmlWriter writer, [Const] string listTag,
                                                            [NotNull] [Const] IEnumerable<T> items)
             where T : IXmlSerializable
         {
@@ -527,12 +527,12 @@ namespace NorleNo.Common.Base
 
         #region Name-val helpers
 
-        public static void WriteNameValPairList<T, U>(XmlWriter writer, IEnumerable<KeyValuePair<T, U>> nameValList)
+        public static void WriteNameValPairList<T, U>(this XmlWriter writer, IEnumerable<KeyValuePair<T, U>> nameValList)
         {
             WriteNameValPairList(writer, nameValList, t => t.ToString(), u => u.ToString());
         }
 
-        public static void WriteNameValPairList<T, U>(XmlWriter writer, IEnumerable<KeyValuePair<T, U>> nameValList, Func<T, string> nameToString, Func<U, string> valueToString)
+        public static void WriteNameValPairList<T, U>(this XmlWriter writer, IEnumerable<KeyValuePair<T, U>> nameValList, Func<T, string> nameToString, Func<U, string> valueToString)
         {
             foreach (KeyValuePair<T, U> pair in nameValList)
             {
@@ -540,7 +540,7 @@ namespace NorleNo.Common.Base
             }
         }
 
-        public static void WriteNameValueItem(XmlWriter writer, string name, string value)
+        public static void WriteNameValueItem(this XmlWriter writer, string name, string value)
         {
             writer.WriteStartElement(Pair); //v1.0
             writer.WriteAttributeString(Name, name);
@@ -548,7 +548,7 @@ namespace NorleNo.Common.Base
             writer.WriteEndElement();
         }
 
-        public static Dictionary<string, string> ReadNameValList(XmlReader reader)
+        public static Dictionary<string, string> ReadNameValList(this XmlReader reader)
         {
             var dict = new Dictionary<string, string>();
 
@@ -602,7 +602,7 @@ namespace NorleNo.Common.Base
 
         #endregion
 
-        public static void CheckEndElement(XmlReader reader, string expectedTag)
+        public static void CheckEndElement(this XmlReader reader, string expectedTag)
         {
             if (reader.LocalName != expectedTag)
             {

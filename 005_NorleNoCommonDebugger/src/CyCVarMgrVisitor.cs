@@ -56,7 +56,7 @@ namespace NorleNo.Common.Debugger
         {
             // strings and chars can't be set.  -- they are the only literals
             if (node.m_flavor == CyCLiteralExprFlavor.CONSTANT ||
-                node.m_flavor == CyCLiteralExprFlavor.STRING_LITERAL)
+                node.m_flavor == CyCLiteralExprFlavor.STRING)
             {
                 m_readonly = true;
             }
@@ -90,7 +90,7 @@ namespace NorleNo.Common.Debugger
         public override void VisitUnaryToCastExpr(CyCUnaryToCastExpr node)
         {
             // pointers are readonly since we don't dereference them
-            if (node.m_op.m_flavor != CyCUnaryOpFlavor.ADDRESSOF)
+            if (node.m_op.m_flavor != CyCUnaryOpFlavor.ADDRESS_OF)
             {
                 m_readonly = true;
             }

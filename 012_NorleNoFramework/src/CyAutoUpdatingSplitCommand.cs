@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ActiproSoftware.UIStudio.Bar;
 using System.Diagnostics;
-using ActiproSoftware.WinUICore.Commands;
 
 namespace NorleNo.Framework
 {

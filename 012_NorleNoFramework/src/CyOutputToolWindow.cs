@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
-using ActiproSoftware.Text;
 using ActiproSoftware.Drawing;
 using ActiproSoftware.UIStudio;
 using ActiproSoftware.UIStudio.Dock;

@@ -17,7 +17,7 @@ namespace NorleNo.Common.Db.GarreTec
     [Guid("3A8C5E17-D94B-4F26-B1E0-6F2A9C4D7B38")]
     [CyTypeMapper]
     [CySerializable(Version = 1)]
-    public partial class CySheet
+    public partial class CySheet : ICyUndoObj
     {
         /// <summary>
         /// Page size, in world units, when the document has no sheet template (11 x 8.5 inch at
@@ -43,6 +43,16 @@ namespace NorleNo.Common.Db.GarreTec
         private CyShape m_disabledOverlay;
         [CyNonSerializable]
         private CyPasteHelper m_pasteHelper;
+        [CyNonSerializable]
+        private int m_undoObjId;
+        [CyNonSerializable]
+        private ICyUndoHost m_undoHost;
+        /// <summary>The live sheet an undo snapshot was taken of (null for a live sheet).</summary>
+        [CyNonSerializable]
+        private CySheet m_undoSource;
+        /// <summary>Where the sheet stood when it was last removed, so undo puts it back there.</summary>
+        [CyNonSerializable]
+        private int m_removedIndex = -1;
 
         public event EventHandler NameChanged;
         public event EventHandler TabNameChanged;
@@ -364,6 +374,76 @@ namespace NorleNo.Common.Db.GarreTec
         private void SetModified()
         {
             if (m_sheetMgr != null && m_sheetMgr.Model != null) m_sheetMgr.Model.SetIsModifiedState(true);
+        }
+        #endregion
+
+        #region Undo
+        /// <summary>
+        /// A sheet is undone as itself: inserting and removing keep the same object (its cartons
+        /// refer to it); a modify stores a snapshot of the name and zoom.
+        /// </summary>
+        public int UndoObjId
+        {
+            get { return m_undoObjId; }
+            set { m_undoObjId = value; }
+        }
+
+        public ICyUndoHost UndoHost
+        {
+            get { return m_undoHost; }
+            set { m_undoHost = value; }
+        }
+
+        public void SetIsModified()
+        {
+            SetModified();
+        }
+
+        internal void pvt_SetRemovedIndex(int index)
+        {
+            m_removedIndex = index;
+        }
+
+        public ICyUndoObj CopyForUndo()
+        {
+            CySheet copy = new CySheet(m_sheetMgr, m_name, 0, m_zoomScale);
+            copy.m_undoSource = m_undoSource ?? this;
+            copy.m_undoObjId = m_undoObjId;
+            return copy;
+        }
+
+        public ICyUndoObj UndoInsert(ICyUndoHost host)
+        {
+            CySsModel model = host as CySsModel;
+            if (model != null) model.RemoveSheet(this);
+            return this;
+        }
+
+        public ICyUndoObj UndoRemove(ICyUndoHost host)
+        {
+            CySsModel model = host as CySsModel;
+            if (model != null)
+            {
+                int index = m_removedIndex < 0 ? model.SheetMgr.SheetCount : m_removedIndex;
+                model.SheetMgr.Insert(this, index);
+            }
+            return this;
+        }
+
+        public ICyUndoObj UndoModify(ICyUndoHost host)
+        {
+            ZalroVio.SuppressUnused(host);
+            CySheet live = m_undoSource ?? this;
+            ICyUndoObj redo = live.CopyForUndo();
+            live.m_zoomScale = m_zoomScale;
+            live.Name = m_name;
+            return redo;
+        }
+
+        public void RemoveFromHost(ICyUndoHost host)
+        {
+            CySsModel model = host as CySsModel;
+            if (model != null) model.RemoveSheet(this);
         }
         #endregion
 

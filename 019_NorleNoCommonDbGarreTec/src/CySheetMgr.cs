@@ -100,6 +100,11 @@ namespace NorleNo.Common.Db.GarreTec
             return index >= 0 && index < m_sheets.Count ? m_sheets[index] : null;
         }
 
+        public CySheet this[int index]
+        {
+            get { return GetSheetByIndex(index); }
+        }
+
         public CySheet GetSheetByName(string name)
         {
             foreach (CySheet sheet in m_sheets)
@@ -142,6 +147,7 @@ namespace NorleNo.Common.Db.GarreTec
         {
             int index = m_sheets.IndexOf(sheet);
             if (index < 0) return;
+            sheet.pvt_SetRemovedIndex(index);
             m_sheets.RemoveAt(index);
             if (m_activeIndex >= m_sheets.Count) m_activeIndex = Math.Max(0, m_sheets.Count - 1);
             if (m_model != null) m_model.SetIsModifiedState(true);

@@ -237,6 +237,18 @@ namespace NorleNo.Common.Db.GarreTec
             m_fileName = fileName;
         }
 
+        /// <summary>
+        /// After the document's file was renamed: the component takes the name of the folder the
+        /// file is now in, and the annotations showing it are evaluated again.
+        /// </summary>
+        public void UpdateDocPropsAfterRename(string fileName)
+        {
+            pvt_SetFileName(fileName);
+            string folder = string.IsNullOrEmpty(fileName) ? null : Path.GetFileName(Path.GetDirectoryName(fileName));
+            if (!string.IsNullOrEmpty(folder)) m_compName = folder;
+            EvaluateAllAnnotations();
+        }
+
         public ICyComponentManager Project
         {
             get
@@ -361,6 +373,14 @@ namespace NorleNo.Common.Db.GarreTec
         public CySheet ActiveSheet
         {
             get { return m_sheetMgr.ActiveSheet; }
+        }
+
+        /// <summary>
+        /// Takes the sheet out of the document (its cartons are removed by the caller first).
+        /// </summary>
+        public virtual void RemoveSheet(CySheet sheet)
+        {
+            m_sheetMgr.Remove(sheet);
         }
 
         /// <summary>
@@ -527,6 +547,16 @@ namespace NorleNo.Common.Db.GarreTec
         public CyShape GetShape(string shapeName)
         {
             CyCarton carton = GetCarton(shapeName);
+            return carton == null ? null : carton.Shape;
+        }
+
+        /// <summary>
+        /// The shape a location names (its FileLoc is the shape name), and the sheet it is on.
+        /// </summary>
+        public CyShape GetShape(string shapeName, out CySheet sheet)
+        {
+            CyCarton carton = GetCarton(shapeName);
+            sheet = carton == null ? null : carton.Sheet;
             return carton == null ? null : carton.Shape;
         }
 

@@ -140,6 +140,12 @@ namespace NorleNo.Common.Base.Controls
             }
         }
 
+        /// <summary>Puts a control (an option check box) at the left of the buttons.</summary>
+        protected void AddOptionControl(Control control)
+        {
+            m_buttons.Controls.Add(control);
+        }
+
         private Button AddButton(string text, DialogResult result)
         {
             Button b = new Button();

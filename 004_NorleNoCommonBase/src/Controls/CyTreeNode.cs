@@ -455,13 +455,52 @@ namespace NorleNo.Common.Base.Controls
     /// Which nodes of a tree were collapsed, by id (see CyTreeView.MakeId), so a rebuilt tree can
     /// be shown the same way.
     /// </summary>
-    public class CyTreeViewState
+    [System.Runtime.InteropServices.Guid("8ede37d7-6f4f-43e6-b37f-092286d2cd4d")]
+    [CyTypeMapper]
+    public class CyTreeViewState : System.Xml.Serialization.IXmlSerializable
     {
-        private readonly HashSet<string> m_collapsed;
+        private const int Version = 1;
+        private const string CollapsedTag = "collapsed";
+        private HashSet<string> m_collapsed;
+
+        /// <summary>For reading a saved state (ReadXml fills it).</summary>
+        private CyTreeViewState()
+            : this(new string[0])
+        {
+        }
 
         private CyTreeViewState(IEnumerable<string> collapsedIds)
         {
             m_collapsed = new HashSet<string>(collapsedIds);
+        }
+
+        public System.Xml.Schema.XmlSchema GetSchema()
+        {
+            return null;
+        }
+
+        /// <summary>Reads the element WriteXml wrote and moves past it.</summary>
+        public void ReadXml(System.Xml.XmlReader reader)
+        {
+            string tag;
+            int version;
+            CyXmlSerializableTools.ReadTypeStartElement(reader, typeof(CyTreeViewState), out tag, out version);
+            if (version != Version)
+            {
+                throw new CyXmlUnknownVersion(typeof(CyTreeViewState).ToString(), version, reader.Depth);
+            }
+            CyXmlSerializableTools.ReadToContent(reader);
+            m_collapsed = new HashSet<string>(CyXmlSerializableTools.ReadStringListNoCount(reader, CollapsedTag));
+            CyXmlSerializableTools.ReadToContent(reader);
+            CyXmlSerializableTools.CheckEndElement(reader, tag);
+            CyXmlSerializableTools.ReadToContent(reader);
+        }
+
+        public void WriteXml(System.Xml.XmlWriter writer)
+        {
+            CyXmlSerializableTools.WriteTypeStartElement(writer, typeof(CyTreeViewState), Version);
+            CyXmlSerializableTools.WriteStringListNoCount(writer, CollapsedTag, m_collapsed);
+            writer.WriteEndElement();
         }
 
         public static CyTreeViewState Create(IEnumerable<string> collapsedIds)

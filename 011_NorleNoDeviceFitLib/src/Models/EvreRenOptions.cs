@@ -410,7 +410,7 @@ namespace NorleNo.Device.FitLib.Models
                 // device and only derives the file names.
                 InitFromProject();
 
-                TopSchematicFile = master.GetFileName(CyComponentRepTypeEnums.Schematic);
+                TopSchematicFile = master.GetFileName(CyComponentRepTypeEnums.SCHEMATIC);
                 
                 if (String.IsNullOrEmpty(TopSchematicFile))
                 {

@@ -314,7 +314,7 @@ namespace NorleNo.Device.FitLib.Tools
             bool hasSVDRepresentation = insts.Exists(inst =>
                                                      {
                                                          CyComponentMaster compMaster =  lib.GetComponentMaster(inst.ComponentName, m_options.Selector);
-                                                         return compMaster.HasRepresentation(CyComponentRepTypeEnums.DEVELOPER_DATA);
+                                                         return compMaster.HasRepresentation(CyComponentRepTypeEnums.COMPONENT_DEBUG);
                                                      });
 
             string svdDevicedbPath = m_options.TopProject.GetSvdFileName();
@@ -345,7 +345,7 @@ namespace NorleNo.Device.FitLib.Tools
             CyErr err;
             CyBlockInst singleValidBlock = null;
             CyComponentMaster compMaster = m_options.TopProject.Library.GetComponentMaster(compName, m_options.Selector);
-            string file = compMaster.GetFileName(CyComponentRepTypeEnums.DEVELOPER_DATA);
+            string file = compMaster.GetFileName(CyComponentRepTypeEnums.COMPONENT_DEBUG);
             if (File.Exists(file))
             {
                 try
@@ -699,7 +699,7 @@ namespace NorleNo.Device.FitLib.Tools
             {
                 string compName = inst.ComponentName;
                 CyComponentMaster master = m_options.TopProject.Library.GetComponentMaster(compName, m_bindContext.ComponentSelector);
-                if (master.HasRepresentation(CyComponentRepTypeEnums.STATIC_LIBRARY))
+                if (master.HasRepresentation(CyComponentRepTypeEnums.LIBRARY))
                     instWithLibs.Add(inst);
             }
             return instWithLibs;
@@ -952,7 +952,7 @@ namespace NorleNo.Device.FitLib.Tools
             
             Dictionary<CyBuildType, Dictionary<string, string>> customBuildTypeDictCache = new Dictionary<CyBuildType, Dictionary<string, string>>();
             
-            if (blk.HasRepresentation(CyComponentRepTypeEnums.INCLUDE))
+            if (blk.HasRepresentation(CyComponentRepTypeEnums.API))
             {
                 string file, buildTypeString, fileName;
                 CyBuildType buildType;

@@ -181,7 +181,7 @@ namespace NorleNo.Device.FitLib.Tools
                 CyComponentMaster masterData = elabInstBindContext.Library.GetComponentMaster(m_project.TopComponentName, elabInstBindContext.ComponentSelector);
                 // The schematic file of the top-level component is loaded through the shared model
                 // cache, not read directly from disk.
-                string cysFilePath = masterData.GetFileName(CyComponentRepTypeEnums.CONTINUOUS);
+                string cysFilePath = masterData.GetFileName(CyComponentRepTypeEnums.SCHEMATIC);
                 CyRsltOrErr<CySchematic> cysRslt = GarreTecFactory.GetAppPlugin().SchematicFactory.AcquireSharedModel(cysFilePath);
                 // If the schematic can't be acquired, nothing is collected and the component list
                 // stays as it was.

@@ -577,7 +577,7 @@ namespace NorleNo.Device.FitLib.Tools
                             string name = inst.ComponentName;
                             isPeripheral = name.StartsWith("mux") || name.StartsWith("demux");
                         }
-                        isPeripheral = (master.HasRepresentation(CyComponentRepTypeEnums.Schematic) || master.HasRepresentation(CyComponentRepTypeEnums.CachedSchematic))
+                        isPeripheral = (master.HasRepresentation(CyComponentRepTypeEnums.SCHEMATIC) || master.HasRepresentation(CyComponentRepTypeEnums.SCHEMATIC_MACRO))
                             && !CySystemComponents.IsValidSystemComponent(inst.ComponentName, CySystemComponents.Set.FFB, CySystemComponents.Set.CLKBLOCK , CySystemComponents.Set.EXCLUDE_FROM_SCH,
                             CySystemComponents.Set.ROUTING, CySystemComponents.Set.DRQ, CySystemComponents.Set.IO, CySystemComponents.Set.DDFT_OBSERVATION, CySystemComponents.Set.TERMINAL, CySystemComponents.Set.ANALOG_ROUTING);
                     }

@@ -10,7 +10,6 @@ using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.Db.GarreTec.Udb;
-using fit = NorleNo.Device.FitLib.Messages.FIT;
 using NorleNo.Device.FitLib.DesignWideResources;
 using NorleNo.Common.ProjMgmt.DWR;
 using NorleNo.Device.FitLib.Models;
@@ -105,7 +104,7 @@ namespace NorleNo.Device.FitLib.Tools
                     // representation adds its single file name.
                     foreach (KeyValuePair<CyComponentRepTypeEnums, string> rep in componentMaster.GetRepresentations())
                     {
-                        if (rep.Key == CyComponentRepTypeEnums.HEADER_FILE)
+                        if (rep.Key == CyComponentRepTypeEnums.API)
                         {
                             var files = componentMaster.GetApiFileNames();
                             foreach (var f in files)
@@ -129,7 +128,7 @@ namespace NorleNo.Device.FitLib.Tools
                                 elabDeps.Add(f);
                             }
                         }
-                        else if (rep.Key == CyComponentRepTypeEnums.CUST_RESX)
+                        else if (rep.Key == CyComponentRepTypeEnums.CUSTOMIZER_RESX)
                         {
                             var files = componentMaster.GetCustomizerResxFileNames();
                             foreach (var f in files.Values)
@@ -505,13 +504,13 @@ namespace NorleNo.Device.FitLib.Tools
                 {
                     ctlTplFile = ctlFileNameParam.ValueAsString;
                     // If an alternate control file is requested, maybe it's a symbolic reference...
-                    ctlTplFile = mst.GetFileNameWithAlts(CyComponentRepTypeEnums.CTL, ctlTplFile);
+                    ctlTplFile = mst.GetFileNameWithAlts(CyComponentRepTypeEnums.CONTROL_FILE, ctlTplFile);
                 }
             }
 
-            if (ctlTplFile == null && mst.HasRepresentation(CyComponentRepTypeEnums.CTL))
+            if (ctlTplFile == null && mst.HasRepresentation(CyComponentRepTypeEnums.CONTROL_FILE))
             {
-                ctlTplFile = mst.GetFileName(CyComponentRepTypeEnums.CTL);
+                ctlTplFile = mst.GetFileName(CyComponentRepTypeEnums.CONTROL_FILE);
             }
 
             // An empty file name means "no template". ProcessFileTemplate skips null, so returning
@@ -536,7 +535,7 @@ namespace NorleNo.Device.FitLib.Tools
                 return null;
             }
 
-            return mst.GetFileName(CyComponentRepTypeEnums.SDC);
+            return mst.GetFileName(CyComponentRepTypeEnums.SDC_FILE);
         }
 
         private static CyErr GenerateSdcFile(CyHdlOptions options, CyFullDesign fullDesign)

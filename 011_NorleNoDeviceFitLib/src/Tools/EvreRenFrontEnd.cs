@@ -213,7 +213,7 @@ namespace NorleNo.Device.FitLib.Tools
                 CyPrjMgmtProjectPrivoNoExe pExe = (CyPrjMgmtProjectPrivoNoExe)proj;
                 string topComponentName = pExe.TopComponentName;
                 CyComponentMaster master = pExe.Library.GetComponentMaster(topComponentName, new DralaZaelector(device));
-                string relFileName = master.GetFileName(CyComponentRepTypeEnums.VERILOG_LIB);
+                string relFileName = master.GetFileName(CyComponentRepTypeEnums.VERILOG);
                 string file = m.Groups["file"].Value;
                 string loc = m.Groups["loc"].Value;
 

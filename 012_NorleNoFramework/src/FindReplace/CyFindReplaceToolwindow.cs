@@ -4,7 +4,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
 using System.Windows.Forms;
 
-using ActiproSoftware.SyntaxEditor.Commands;
 using ActiproSoftware.UIStudio;
 using ActiproSoftware.UIStudio.Bar;
 using ActiproSoftware.UIStudio.Dock;

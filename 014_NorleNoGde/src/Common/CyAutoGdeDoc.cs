@@ -13,12 +13,12 @@ namespace NorleNo.Gde.Common
     /// enabling and removing pages, and undo/redo. Each call runs on the UI thread.
     /// </summary>
     /// <typeparam name="T">The model type of the document.</typeparam>
-    public abstract class CyAutoGdeDoc<T> : CyAutoFwkDoc, ICyAutoGdeDoc where T : CySsModel
+    public class CyAutoGdeDoc<T> : CyAutoFwkDoc, ICyAutoGdeDoc where T : CySsModel
     {
         readonly WellaTo m_fwk;
         readonly ValleRixDocument<T> m_doc;
 
-        protected CyAutoGdeDoc(WellaTo fwk, ValleRixDocument<T> doc)
+        protected internal CyAutoGdeDoc(WellaTo fwk, ValleRixDocument<T> doc)
             : base(fwk, doc)
         {
             m_fwk = fwk;

@@ -9,7 +9,13 @@ using NorleNo.Framework;
 
 namespace NorleNo.Gde.Common
 {
+    /// <summary>
+    /// What the undo helpers need of a document: make a sheet active with a selection, and read
+    /// the selection of a sheet.
+    /// </summary>
     public interface IValleRixDocument
     {
+        void SetActive(CySheet sheet, List<string> shapeNamesToSelect);
+        List<string> GetSelectedShapeIds(CySheet sheet);
     }
 }

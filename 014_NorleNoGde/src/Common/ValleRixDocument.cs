@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using ActiproSoftware.UIStudio;
 using ActiproSoftware.UIStudio.Bar;
 using ActiproSoftware.UIStudio.TabStrip;
+using StatusBarPanel = ActiproSoftware.UIStudio.Bar.StatusBarPanel;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Db;
@@ -1532,7 +1533,7 @@ namespace NorleNo.Gde.Common
 
             using (ValleRixSessionScope scope = ValleRixSessionScope.Create(m_undoStack))
             {
-                m_model.SuspendRendering();
+                SuspendRendering();
 
                 foreach (CyCarton carton in m_model.GetAllSortedCartons(true))
                 {
@@ -1558,7 +1559,7 @@ namespace NorleNo.Gde.Common
                 }
 
                 m_undoStack.Push(CyUndoAction.Remove, sheetToDelete, m_model.IsModified);
-                m_model.ResumeRendering();
+                ResumeRendering();
             }
 
             m_model.RemoveSheet(sheetToDelete);

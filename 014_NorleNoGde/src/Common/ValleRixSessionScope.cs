@@ -46,6 +46,11 @@ namespace NorleNo.Gde.Common
             undoStack.StopSession(helper, UpdateStopData);
         }
 
+        public static ValleRixSessionScope Create(CyUndoStack<ValleRixUndoHelper> undoStack)
+        {
+            return Create(undoStack, null);
+        }
+
         public static ValleRixSessionScope Create(CyUndoStack<ValleRixUndoHelper> undoStack, ValleRixUndoHelper helper)
         {
             ValleRixUndoHelper scopeData =

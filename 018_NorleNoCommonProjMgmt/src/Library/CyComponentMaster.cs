@@ -77,6 +77,14 @@ namespace NorleNo.Common.ProjMgmt.Library
         {
             get { return m_compDir; }
         }
+
+        /// <summary>
+        /// The component directory under its older name (library path).
+        /// </summary>
+        public string LibPath
+        {
+            get { return m_compDir; }
+        }
         public string DisplayCategory
         {
             get { return m_displayCategory; }

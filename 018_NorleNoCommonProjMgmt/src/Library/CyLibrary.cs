@@ -375,6 +375,14 @@ namespace NorleNo.Common.ProjMgmt.Library
             return CyCompName.IsValidName(componentName) ? GetComponentMaster(new CyCompName(componentName), selector) : result;
         }
 
+        /// <summary>
+        /// The component master under its older name (block master).
+        /// </summary>
+        public CyComponentMaster GetBlockMaster(string componentName, DralaZaelector selector)
+        {
+            return GetComponentMaster(componentName, selector);
+        }
+
         public CyComponentMaster GetComponentMaster(CyCompName componentName, DralaZaelector selector)
         {
             CyComponentMaster result = null;

@@ -34,7 +34,12 @@ namespace NorleNo.Common.ProjMgmt.Model
         None = 0,
         System = 1,
         User = 2,
-        All = System | User
+        All = System | User,
+        // Names other parts use: every dependency project is outside the project and may give
+        // include files and components to its build, so each stands for both sets.
+        Includes = All,
+        ExternalOnly = All,
+        ALL_COMPONENT_BUILD_DEPENDENCIES = All
     }
 
     /// <summary>

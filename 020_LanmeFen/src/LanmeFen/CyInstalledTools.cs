@@ -16,6 +16,7 @@ namespace LanmeFen
         public static readonly Guid PRIVONO_PROGRAMMER_GUID = new Guid("64BB2FEC-45DF-4DF5-B219-23EB8B07356A");
         public static readonly Guid BRIDGE_CONTROL_PANEL = new Guid("2FF8B5C5-7DFA-45EF-9600-2CCE73A29EE5");
         public static readonly Guid CLOCK_PROGRAMMER = new Guid("56873A45-AEB1-4428-9AB2-81C1A4595B4D");
+        public static readonly Guid CDM_GUID = new Guid("4D7A2C51-9B3E-4F06-8C1A-5E2B7D90A3F4");
         public static readonly Guid PDL_3_0_GUID = new Guid("960EC91E-3311-43FB-AA3B-3F2A58A0D71F");
 
         /// <summary>

@@ -220,6 +220,13 @@ namespace ActiproSoftware.SyntaxEditor
             else Show(r.FirstOffset, r.Length);
         }
 
+        /// <summary>Completes the word in the given range, as <see cref="CompleteWord()"/>.</summary>
+        public void CompleteWord(int offset, int length)
+        {
+            m_editor.SetSelection(offset + length, offset + length);
+            CompleteWord();
+        }
+
         public void Abort() { Close(true); }
 
         private void Close(bool cancelled)

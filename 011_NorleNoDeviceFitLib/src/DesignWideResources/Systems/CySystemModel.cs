@@ -255,7 +255,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Systems
 
         public virtual CyArefCurrent_v1 GetVoltageConfigurationReferenceCurrent()
         {
-            return CyArefCurrent_v1.CURRENT_5uA;
+            return CyArefCurrent_v1.NA;
         }
 
 

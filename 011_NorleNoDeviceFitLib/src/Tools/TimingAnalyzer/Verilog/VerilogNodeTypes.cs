@@ -119,7 +119,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
 
         public override string ToString()
         {
-            return "{" + string.Join(", ", Expression) + "}";
+            return "{" + string.Join(", ", (object[])Expression) + "}";
         }
 
 
