@@ -68,8 +68,9 @@ namespace NorleNo.Common.Debugger.ARM
                 toolchainBinPath = System.IO.Path.Combine(toolchainBinPath, exe);
                 if (!System.IO.File.Exists(toolchainBinPath))
                 {
-                    // The fallback path is returned without checking that the file exists.
-                    toolchainBinPath = System.IO.Path.Combine(rootPath, exe);
+                    // The fallback path is returned without checking that the file exists; where
+                    // the built-in folder doesn't exist (outside Windows) the tool comes from PATH.
+                    toolchainBinPath = System.IO.Directory.Exists(rootPath) ? System.IO.Path.Combine(rootPath, exe) : exe;
                 }
             }
             else

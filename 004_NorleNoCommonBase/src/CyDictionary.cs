@@ -212,6 +212,15 @@ namespace NorleNo.Common.Base
         }
 
         /// <summary>
+        /// Returns the value stored under key, first storing a new TValue when there is none.
+        /// </summary>
+        public static TValue GetOrCreateEntry<TKey, TValue>(this IDictionary<TKey, TValue> dict, TKey key)
+            where TValue : new()
+        {
+            return dict.GetOrCreateEntry(key, () => new TValue());
+        }
+
+        /// <summary>
         /// Adds item to the collection stored under key, creating the collection when there is
         /// none.
         /// </summary>
@@ -219,6 +228,13 @@ namespace NorleNo.Common.Base
             where TColl : ICollection<TItem>
         {
             dict.GetOrCreateEntry(key, create).Add(item);
+        }
+
+        /// <summary>Adds item to the collection stored under key, creating an empty one when there is none.</summary>
+        public static void AddToList<TKey, TColl, TItem>(this IDictionary<TKey, TColl> dict, TKey key, TItem item)
+            where TColl : ICollection<TItem>, new()
+        {
+            dict.GetOrCreateEntry(key, () => new TColl()).Add(item);
         }
 
         public static void AddToList<TKey, TItem>(this IDictionary<TKey, List<TItem>> dict, TKey key, TItem item)

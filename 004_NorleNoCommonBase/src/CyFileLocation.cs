@@ -61,6 +61,18 @@ namespace NorleNo.Common.Base
             return new CyFileLocation0(File, (int)Line - 1, (int)Column - 1);
         }
 
+        /// <summary>Two locations are equal when they name the same file, line and column.</summary>
+        public override bool Equals(object obj)
+        {
+            CyFileLocation1 other = obj as CyFileLocation1;
+            return other != null && string.Equals(File, other.File, StringComparison.Ordinal) && Line == other.Line && Column == other.Column;
+        }
+
+        public override int GetHashCode()
+        {
+            return (File == null ? 0 : StringComparer.Ordinal.GetHashCode(File)) ^ (int)(Line * 397) ^ (int)Column;
+        }
+
         public override string ToString()
         {
             return string.Format("{0}({1},{2})", File, Line, Column);

@@ -123,12 +123,18 @@ namespace NorleNo.Common.Base
 
         public override string ToString()
         {
+            return ToString("0.###");
+        }
+
+        /// <summary>The value written with the numeric format given, then the unit.</summary>
+        public string ToString(string format)
+        {
             if (Undefined)
             {
                 return "?";
             }
             string unit = Unit == FRQ_MHZ ? "MHz" : Unit == FRQ_KHZ ? "kHz" : "Hz";
-            return FreqValue.ToString("0.###", CultureInfo.InvariantCulture) + " " + unit;
+            return FreqValue.ToString(format, CultureInfo.InvariantCulture) + " " + unit;
         }
     }
 }

@@ -67,6 +67,7 @@ namespace NorleNo.Common.Base
             m_designTimeOnly = orig.m_designTimeOnly;
             m_converter = orig.m_converter;
             m_value = orig.m_value;
+            EqualityComparer = orig.EqualityComparer;
         }
 
         public CyPropDescriptor(string name, object defaultValue, string description, string category, string SETTING_ID)
@@ -251,12 +252,15 @@ namespace NorleNo.Common.Base
             return m_valueChanged;
         }
 
+        /// <summary>Compares the values in IsEquivalent when set (for values such as lists).</summary>
+        public IEqualityComparer EqualityComparer { get; set; }
+
         /// <summary>
         /// Whether two values of this property count as the same.
         /// </summary>
         public virtual bool IsEquivalent(object a, object b)
         {
-            return Equals(a, b);
+            return EqualityComparer != null ? EqualityComparer.Equals(a, b) : Equals(a, b);
         }
 
         /// <summary>

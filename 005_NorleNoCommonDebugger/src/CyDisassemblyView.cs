@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using ActiproSoftware.SyntaxEditor;
 using System.Text.RegularExpressions;
-using NorleNo.Common.Properties;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;

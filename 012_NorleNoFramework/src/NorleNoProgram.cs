@@ -19,11 +19,15 @@ namespace NorleNo.Framework
 
             CyApp app = new CyApp(args, true);
             CySplashScreen.ShowSplashScreen();
+            CySplashScreenForm.Shown.WaitOne(10000);
 
             WellaTo framework = new WellaTo();
             WellaTo.MainFramework = framework;
             app.AppForm = framework.Form;
             framework.LoadPlugins();
+            // The default perspective builds the main menu from the framework's and the plugins'
+            // merge requests, sets the toolbars and opens the requested tool windows.
+            framework.StartNewPerspective(WellaTo.DefaultPerspectiveName);
 
             CySplashScreen.CloseSplashScreen();
             Application.Run(framework.Form);

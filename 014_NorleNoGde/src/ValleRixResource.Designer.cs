@@ -45,9 +45,10 @@ namespace NorleNo.Gde {
             }
         }
         
-        internal static string Add {
+        internal static System.Drawing.Bitmap Add {
             get {
-                return ResourceManager.GetString("Add", resourceCulture);
+                object obj = ResourceManager.GetObject("Add", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
             }
         }
 
@@ -347,9 +348,10 @@ namespace NorleNo.Gde {
             }
         }
 
-        internal static string Component {
+        internal static System.Drawing.Bitmap Component {
             get {
-                return ResourceManager.GetString("Component", resourceCulture);
+                object obj = ResourceManager.GetObject("Component", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
             }
         }
 
@@ -511,9 +513,10 @@ namespace NorleNo.Gde {
             }
         }
 
-        internal static string DataSheetImages {
+        internal static System.Drawing.Bitmap DataSheetImages {
             get {
-                return ResourceManager.GetString("DataSheetImages", resourceCulture);
+                object obj = ResourceManager.GetObject("DataSheetImages", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
             }
         }
 
@@ -637,9 +640,10 @@ namespace NorleNo.Gde {
             }
         }
 
-        internal static string DrawingImages {
+        internal static System.Drawing.Bitmap DrawingImages {
             get {
-                return ResourceManager.GetString("DrawingImages", resourceCulture);
+                object obj = ResourceManager.GetObject("DrawingImages", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
             }
         }
 
@@ -815,9 +819,10 @@ namespace NorleNo.Gde {
             }
         }
 
-        internal static string FormattingImages {
+        internal static System.Drawing.Bitmap FormattingImages {
             get {
-                return ResourceManager.GetString("FormattingImages", resourceCulture);
+                object obj = ResourceManager.GetObject("FormattingImages", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
             }
         }
 
@@ -881,9 +886,10 @@ namespace NorleNo.Gde {
             }
         }
 
-        internal static string Instance {
+        internal static System.Drawing.Bitmap Instance {
             get {
-                return ResourceManager.GetString("Instance", resourceCulture);
+                object obj = ResourceManager.GetObject("Instance", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
             }
         }
 
@@ -1177,9 +1183,10 @@ namespace NorleNo.Gde {
             }
         }
 
-        internal static string Project {
+        internal static System.Drawing.Bitmap Project {
             get {
-                return ResourceManager.GetString("Project", resourceCulture);
+                object obj = ResourceManager.GetObject("Project", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
             }
         }
 
@@ -1370,9 +1377,10 @@ namespace NorleNo.Gde {
             }
         }
 
-        internal static string Schematic {
+        internal static System.Drawing.Bitmap Schematic {
             get {
-                return ResourceManager.GetString("Schematic", resourceCulture);
+                object obj = ResourceManager.GetObject("Schematic", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
             }
         }
 
@@ -1436,9 +1444,10 @@ namespace NorleNo.Gde {
             }
         }
 
-        internal static string SchematicImages {
+        internal static System.Drawing.Bitmap SchematicImages {
             get {
-                return ResourceManager.GetString("SchematicImages", resourceCulture);
+                object obj = ResourceManager.GetObject("SchematicImages", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
             }
         }
 
@@ -1490,9 +1499,10 @@ namespace NorleNo.Gde {
             }
         }
 
-        internal static string ShapeFormattingImages {
+        internal static System.Drawing.Bitmap ShapeFormattingImages {
             get {
-                return ResourceManager.GetString("ShapeFormattingImages", resourceCulture);
+                object obj = ResourceManager.GetObject("ShapeFormattingImages", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
             }
         }
 
@@ -1950,9 +1960,10 @@ namespace NorleNo.Gde {
             }
         }
 
-        internal static string data_sheet {
+        internal static System.Drawing.Bitmap data_sheet {
             get {
-                return ResourceManager.GetString("data_sheet", resourceCulture);
+                object obj = ResourceManager.GetObject("data_sheet", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
             }
         }
     }

@@ -330,7 +330,7 @@ namespace NorleNo.Common.ProjMgmt
 
                     // Project types other than design and library still return OK, but with a null
                     // project.
-                    if(realPrj.ProjType == CyPrjType.PRIVONO)
+                    if(realPrj.ProjType == CyPrjType.DESIGN)
                     {
                         _prj = new CyAutoPmDsnPrj(GetFramework(), realPrj as CyPrjMgmtProjectPrivoNoExe);
                     }
@@ -904,8 +904,8 @@ namespace NorleNo.Common.ProjMgmt
             {
                 //The ARM family maps to the ARM processor, every other family to the 8051
                 CyDcProcessorType processorType = processorFamilyEnum == CyProcessorFamilyType.ARM
-                    ? CyDcProcessorType.ARM
-                    : CyDcProcessorType.Proc8051;
+                    ? CyDcProcessorType.Arm
+                    : CyDcProcessorType.DP8051;
                 //return the default toolchain for the given processor type
                 defaultToolchainId = ToolchainMgr.GetDefaultToolchainForProcessor(processorType).Guid.ToString();
             }

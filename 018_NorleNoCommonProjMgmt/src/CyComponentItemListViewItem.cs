@@ -30,7 +30,7 @@ namespace NorleNo.Common.ProjMgmt {
 				String extension = System.IO.Path.GetExtension(nameTemplate);
 				// The folder lookup does not depend on the template, but it is repeated for each
 				// template inside the loop.
-				var dir = component.FindItemByCanonicalName<CyPrjMgmtPhyFolder>(CyAbsPath.Convert(canonicalDir).Value, recursive: true);
+				var dir = component.FindItemByCanonicalName<CyPrjMgmtPhyFolder>(CyAbsPath.Convert(canonicalDir).Value, true);
 				if (dir != null) {
 					foreach (var item in dir.Items) {
 						if (System.IO.Path.GetExtension(item.VirtualName).Equals(extension, StringComparison.OrdinalIgnoreCase)) return false;

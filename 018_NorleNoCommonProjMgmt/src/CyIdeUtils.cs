@@ -161,7 +161,7 @@ namespace NorleNo.Common.ProjMgmt
             sramAddr = 0;
             // The device resource is in kilobytes; multiplying by 1024 gives bytes, e.g. 32
             // becomes 32768.
-            sramSizeBytes = device.GetResource(CyDevCatRsc.SramSize).UintValue * 1024;
+            sramSizeBytes = device.GetResource(CyDevCatRsc.SRAM_KB).UintValue * 1024;
             var sram = map.GetBlockByName("SRAM");
             if (CyDcUtils.IsM0S8(device))
             {

@@ -6293,12 +6293,11 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        ///   Looks up a localized string similar to The uVision 5 project was written..
         /// </summary>
-        public static System.Drawing.Bitmap uVision5Project {
+        public static string uVision5Project {
             get {
-                object obj = ResourceManager.GetObject("uVision5Project", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return ResourceManager.GetString("uVision5Project", resourceCulture);
             }
         }
 

@@ -579,6 +579,12 @@ namespace NorleNo.Common.ProjMgmt
 
                     msg = "Restricted to be the descendant of a library project.";
                     return false;
+                case CyParentTypes.Project:
+                    if (prj != null)
+                        return true;
+
+                    msg = "Restricted to be the descendant of a project.";
+                    return false;
                 case CyParentTypes.All:
                     return true;
                 default:

@@ -50,7 +50,7 @@ namespace NorleNo.Common.ProjMgmt
 
                 // remove the ")" from the end of the name, since CyVersion.Create expects the string
                 // to be a valid version-looking string
-                filename = CyString.RemoveFromEnd(filename, ")".Length); //remove the last ).
+                filename = filename.Substring(0, filename.Length - ")".Length); //remove the last ).
 
                 // Determine the version associated with the name
                 CyVersion childVer = CyVersion.Create(filename);
@@ -623,7 +623,7 @@ namespace NorleNo.Common.ProjMgmt
             BuildActionComplete<T>(status, buildDone);
             // A datasheet is generated only after a successful build. The shared completion steps
             // run first regardless of status.
-            if (status == CyBuildStatus.BUILD_SUCCEEDED)
+            if (status == CyBuildStatus.Succeeded)
             {
                 CyApp app = CyApp.GetCurrentApp();
                 if (app.InvokeRequired)

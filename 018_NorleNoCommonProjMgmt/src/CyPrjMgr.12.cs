@@ -50,7 +50,7 @@ namespace NorleNo.Common.ProjMgmt
             if (CurrentWrkspc != null)
             {
                 m_titlebarText = new fnd.NorleNoTitleBarText(this.DesignerFramework, CurrentWrkspc.DisplayName,
-                    fnd.NorleNoTitleBarText.CyTextPriority.WORKSPACE_NAME);
+                    fnd.NorleNoTitleBarText.CyTextPriority.Primary);
             }
         }
 
@@ -382,7 +382,7 @@ namespace NorleNo.Common.ProjMgmt
             }
 
             // see if we're adding a project which already exists in the workspace
-            string lowerCasName = fmk.CyAbsPath.Convert(prjCanonicalName).Value;
+            fmk.CyAbsPath lowerCasName = fmk.CyAbsPath.Convert(prjCanonicalName).Value;
             // The duplicate check uses the converted name, so two spellings that Convert maps to
             // the same path count as one project.
             pjm.CyPrjMgmtProject pdupPrj = prjSpc.FindItemByCanonicalName<pjm.CyPrjMgmtProject>(lowerCasName, false);
@@ -684,7 +684,7 @@ namespace NorleNo.Common.ProjMgmt
             return new Guid?();
         }
 
-        public static CyBuildStsMsgWriter BuildStsMsgWriter
+        public static pjm.CyBuildStsMsgWriter BuildStsMsgWriter
         {
             get { return GetAppPlugin().m_buildStsMsgWriter; }
         }

@@ -369,7 +369,7 @@ namespace NorleNo.Common.ProjMgmt
                             {
                                 // PR 21299 - Deleting top design from example projects should save DWR file in project folder on Create.
                                 // because the deleted component only updated the DWR in Temp folder.
-                                var compModel = newCopiedPsocestProj.DWRMgr.GetResourceModel<IDralaZaModel>(CyResourceType.COMPONENTS);
+                                var compModel = newCopiedPsocestProj.DWRMgr.GetResourceModel<IDralaZaModel>(CyResourceType.Component);
                                 compModel.SaveAllDataInDWRMgr();
                                 newCopiedPsocestProj.DWRMgr.Save();
                             }

@@ -23,7 +23,6 @@ using NorleNo.Framework;
 using NorleNo.JalneMex;
 using NorleNo.Common.ProjMgmt.GUI;
 using NorleNo.Common.ProjMgmt.Common;
-using CyUtils = NorleNo.Common.ProjMgmt.Common.CyUtils;
 using CyBuildType = NorleNo.Common.ProjMgmt.Model.CyBuildType;
 
 namespace NorleNo.Common.ProjMgmt

@@ -52,7 +52,7 @@ namespace NorleNo.Common.ProjMgmt
                 new CyBuildContext(
                     cmpMgr.Project.ToolchainID,
                     CyDcProcessor.GetGenericProcessorForType(
-                        CyDcProcessorType.CY_DC_PROCESSOR_PRIVONO3),
+                        CyDcProcessorType.DP8051),
                     currentConfig);
 
             // First try to tag the customizer associated with this project to be built
@@ -389,7 +389,7 @@ namespace NorleNo.Common.ProjMgmt
 
                 switch (result.StsMsgResponse)
                 {
-                    case CyAutoStsMsgResponse.MSG_RESPONSE_YES:
+                    case CyAutoStsMsgResponse.YES:
                         // The build completes asynchronously. EndInvoke blocks the build
                         // callback's thread until GenerateDatasheet has run on the UI thread.
                         _prjBldr.BuildProject(
@@ -419,8 +419,8 @@ namespace NorleNo.Common.ProjMgmt
                         break;
 
                     // Declining or aborting skips both the build and the datasheet.
-                    case CyAutoStsMsgResponse.MSG_RESPONSE_ABORT:
-                    case CyAutoStsMsgResponse.MSG_RESPONSE_NO:
+                    case CyAutoStsMsgResponse.Abort:
+                    case CyAutoStsMsgResponse.NO:
                     default:
                         break;
                 }
@@ -435,7 +435,7 @@ namespace NorleNo.Common.ProjMgmt
                 switch (response)
                 {
                     // save and continue
-                    case CyAutoStsMsgResponse.MSG_RESPONSE_YES:
+                    case CyAutoStsMsgResponse.YES:
                         _prjBldr.BuildProject(
                             (bool succeeded) =>
                             {
@@ -462,7 +462,7 @@ namespace NorleNo.Common.ProjMgmt
 
                         break;
 
-                    case CyAutoStsMsgResponse.MSG_RESPONSE_ABORT:
+                    case CyAutoStsMsgResponse.Abort:
                     default:
                         break;
 

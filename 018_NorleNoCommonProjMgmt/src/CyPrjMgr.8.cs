@@ -35,14 +35,14 @@ namespace NorleNo.Common.ProjMgmt
         /// </summary>
         private void PreBuildCustomizerDone<T>(CyPrjMgmtProject proj, CyBuildStatus status, BuildDoneCallbackWrapper<T> buildDone)
         {
-            if (status == CyBuildStatus.Success)
+            if (status == CyBuildStatus.Succeeded)
             {
                 CyErr err;
 
                 err = CyPrjMgmtComponentMgr.CreatePreBuildCustomizer(proj);
                 if (err.IsNotOk)
                 {
-                    proj.CustomizerCompilerError(NoticeSet, proj.GetProjectId(), BuildErrorAgent, new List<CyDocLoc>(), err.Message);
+                    prj.CustomizerCompilerError(NoticeSet, CyPrjMgmtProject.GetProjectId(proj), BuildErrorAgent, new List<CyDocLoc>(), err.Message);
                     status = CyBuildStatus.Failed;
                 }
             }
@@ -181,7 +181,7 @@ namespace NorleNo.Common.ProjMgmt
             }
             else if (commandId == m_clearRecentProjectsId)
             {
-                return (this.PrjMgmtSettings.RecentPrjs.Count > 0);
+                return (PrjMgmtSettings.RecentPrjs.Count > 0);
             }
             else if (DebuggerProvider != null && DebuggerProvider.Debugging == false)
             {
@@ -263,7 +263,7 @@ namespace NorleNo.Common.ProjMgmt
                 }
                 else if (commandId == m_recentProjectsCmdId)
                 {
-                    return (this.PrjMgmtSettings.RecentPrjs.Count > 0);
+                    return (PrjMgmtSettings.RecentPrjs.Count > 0);
                 }
                 else if (commandId == ImportComponentId)
                 {

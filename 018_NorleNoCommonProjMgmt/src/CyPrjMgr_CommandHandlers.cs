@@ -96,15 +96,31 @@ namespace NorleNo.Common.ProjMgmt
         }
         #endregion
 
+        #region ICyPlugin closing
+        /// <summary>
+        /// The program closes only when the open workspace closes (the user may keep it open when
+        /// asked to save its changes).
+        /// </summary>
+        public CyClosingResult Closing()
+        {
+            return CloseWorkspace() ? CyClosingResult.Allow : CyClosingResult.Deny;
+        }
+
+        public void Closed()
+        {
+            Settings.Save();
+        }
+        #endregion
+
         #region workspace open, close, save
         /// <summary>
         /// Opens a workspace (.cywrk) or the workspace of a project (.cyprj). A project that no
         /// workspace beside it lists gets a new workspace of its own name.
         /// </summary>
-        public void OpenItem(string path)
+        public bool OpenItem(string path)
         {
             if (string.IsNullOrEmpty(path))
-                return;
+                return false;
 
             string wrkspcPath = path;
             if (CyBasic.StringEqual(Path.GetExtension(path), ".cyprj"))
@@ -113,23 +129,25 @@ namespace NorleNo.Common.ProjMgmt
                 if (wrkspcPath == null)
                 {
                     OpenProjectInNewWorkspace(path);
-                    return;
+                    return CurrentWrkspc != null;
                 }
             }
 
             if (CurrentWrkspc != null && CyBasic.StringEqual(CurrentWrkspc.VirtualName, Path.GetFullPath(wrkspcPath)))
-                return;
+                return true;
 
             var rslt = CyPrjMgmtWrkspc.Load(Path.GetFullPath(wrkspcPath));
             if (rslt.IsNotOk)
             {
                 prj.UnableToOpenWorkspace(CyApp.CurrentMsgMgr, wrkspcPath, rslt.Error.Message);
                 RemoveRecentlyUsedProjectEntry(wrkspcPath);
-                return;
+                return false;
             }
             OpenWorkspace(rslt.Value);
-            if (CurrentWrkspc == rslt.Value)
-                AddRecentlyUsedProjectEntry(rslt.Value.VirtualName);
+            if (CurrentWrkspc != rslt.Value)
+                return false;
+            AddRecentlyUsedProjectEntry(rslt.Value.VirtualName);
+            return true;
         }
 
         private void OpenProjectInNewWorkspace(string projectPath)
@@ -231,6 +249,14 @@ namespace NorleNo.Common.ProjMgmt
             if (loaded != null && loaded.IsModified && !files.Contains(loaded))
                 files.Add(loaded);
             return files;
+        }
+
+        /// <summary>
+        /// Saves what is modified in the item to archive; false when something stays unsaved.
+        /// </summary>
+        internal bool SaveModifiedFilesForArchiving(CyPrjMgmtBaseContainer item)
+        {
+            return SaveModifiedFiles(GetModifiedFilesInContainer(item));
         }
 
         /// <summary>
@@ -677,6 +703,25 @@ namespace NorleNo.Common.ProjMgmt
             ExplorerWindow.UpdateView();
         }
 
+        /// <summary>
+        /// Imports a component of another project into destination (a component dropped on a
+        /// project in the Workspace Explorer).
+        /// </summary>
+        internal void StartImportComponentDialog(ICyComponentManager destination, string componentName, string sourceProjectPath)
+        {
+            using (var dlg = new CyImportComponentDialog(DesignerFramework))
+                dlg.ImportComponent(destination, componentName, sourceProjectPath);
+            ExplorerWindow.UpdateView();
+        }
+
+        /// <summary>
+        /// The component item templates registered with the project manager.
+        /// </summary>
+        internal IEnumerable<ICyComponentItemListViewItem> GetValidComponentItemTemplates()
+        {
+            return m_componentItemTemplates;
+        }
+
         private void OpenDWRClicked(object sender, CyCommandClickedEventArgs e)
         {
             OpenDWRFor(CommandItem(false));
@@ -756,7 +801,7 @@ namespace NorleNo.Common.ProjMgmt
         private void InstallUvDriversClicked(object sender, CyCommandClickedEventArgs e)
         {
             var results = new List<string>();
-            foreach (CyDcProcessorType type in new[] { CyDcProcessorType.ARM, CyDcProcessorType.PrivoNo3_8051 })
+            foreach (CyDcProcessorType type in new[] { CyDcProcessorType.Arm, CyDcProcessorType.DP8051 })
             {
                 var path = CyUVisionInfo.GetUVisionInstallPath(type);
                 if (path == null)

@@ -75,7 +75,7 @@ namespace NorleNo.Common.ProjMgmt
         internal static string GenerateCpuString(ICyDcDevice device, uint flsAddr, uint flsSize, uint sramAddr, uint sramSize)
         {
             string retVal = String.Empty;
-            CyDcResource res = device.GetResource(CyDevCatRsc.iMaxFrequency);
+            CyDcResource res = device.GetResource(CyDevCatRsc.SPEED_MHZ);
 
             // The device reports its maximum frequency in MHz. It is scaled to Hz here, so 48
             // becomes 48000000.
@@ -121,7 +121,7 @@ namespace NorleNo.Common.ProjMgmt
         internal static string GetDriverPath(CyDcProcessorType processor)
         {
             string dest;
-            string driver = (processor == CyDcProcessorType.PROCTYPE_GALDENIA_M8C) ? "cyuvdriver_8051.dll" : "cyuvdriver_arm.dll";
+            string driver = (processor == CyDcProcessorType.M8C) ? "cyuvdriver_8051.dll" : "cyuvdriver_arm.dll";
             CyUVisionInfo.CalculateDriverPath(new CyPathUtil(), driver, CyUVisionInfo.DRIVER_DISPLAY_NAME, out dest);
 
             return dest;
@@ -201,19 +201,19 @@ namespace NorleNo.Common.ProjMgmt
 
             switch (procType)
             {
-                case CyDcProcessorType.PROCTYPE_ARM_CORTEX_M0:
+                case CyDcProcessorType.CortexM0:
                     cpu = "\"" + CyPrjMgmtResource.Cm0CpuValue + "\"";
                     break;
-                case CyDcProcessorType.PROCTYPE_ARM_CORTEX_M0P:
+                case CyDcProcessorType.CortexM0p:
                     cpu = "\"" + CyPrjMgmtResource.Cm0plusCpuValue + "\"";
                     break;
-                case CyDcProcessorType.PROCTYPE_ARM_CORTEX_M3:
+                case CyDcProcessorType.CortexM3:
                     cpu = "\"" + CyPrjMgmtResource.Cm3CpuValue + "\"";
                     break;
-                case CyDcProcessorType.PROCTYPE_ARM_CORTEX_M4:
+                case CyDcProcessorType.CortexM4:
                     cpu = "\"" + CyPrjMgmtResource.Cm4CpuValue + "\"";
                     break;
-                case CyDcProcessorType.PROCTYPE_ARM_CORTEX_M7:
+                case CyDcProcessorType.CortexM7:
                     cpu = "\"" + CyPrjMgmtResource.Cm7CpuValue + "\"";
                     break;
             }

@@ -16,6 +16,9 @@ namespace NorleNo.Common.ProjMgmt
         Design = 4,
         Library = 8,
         All = Wksp | Design | Library,
+        // Names other parts use: a project (design or library), and a project or a folder in one.
+        Project = Design | Library,
+        ProjectAndFolder = Design | Library,
     }
 
     /// <summary>

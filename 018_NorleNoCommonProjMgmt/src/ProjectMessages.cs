@@ -14,8 +14,7 @@ namespace NorleNo.Common.ProjMgmt {
             // A bare {0} or a single brace makes string.Format throw FormatException.
             string summaryText = string.Format(localizedSummary);
             NorleNo.Common.Base.CyDocLoc docLoc;
-            string formatted = msgMgr.CyFormatMsg(out docLoc, "prj", "M0296", ((NorleNo.Common.Base.CyStsMsgFormat)(4)), new object[] {
-                        summaryText});
+            string formatted = msgMgr.CyFormatMsg(out docLoc, "prj", "M0296", ((NorleNo.Common.Base.CyStsMsgFormat)(4)), summaryText);
             return msgMgr.ShowMsg("prj", "M0296", formatted, summaryText, localizedDesc, null, ((NorleNo.Common.Base.CyStsMsgLevel)(0)), ((NorleNo.Common.Base.CyStsMsgType)(4)), NorleNo.Common.Base.CyStsMsgResult.OK_CANCEL, docLoc, "Open Build Settings", "", "", "", "");
         }
 
@@ -35,8 +34,7 @@ namespace NorleNo.Common.ProjMgmt {
             // not an exception.
             string summaryText = string.Format(localizedSummary, missingFiles);
             NorleNo.Common.Base.CyDocLoc docLoc;
-            string formatted = msgMgr.CyFormatMsg(out docLoc, "prj", "M0297", ((NorleNo.Common.Base.CyStsMsgFormat)(4)), new object[] {
-                        summaryText});
+            string formatted = msgMgr.CyFormatMsg(out docLoc, "prj", "M0297", ((NorleNo.Common.Base.CyStsMsgFormat)(4)), summaryText);
             return msgMgr.ShowMsg("prj", "M0297", formatted, summaryText, localizedDesc, null, ((NorleNo.Common.Base.CyStsMsgLevel)(0)), ((NorleNo.Common.Base.CyStsMsgType)(4)), NorleNo.Common.Base.CyStsMsgResult.OK, docLoc, null, null, null, null, null);
         }
 
@@ -56,8 +54,7 @@ namespace NorleNo.Common.ProjMgmt {
             string localizedDesc = msgMgr.GetLocalizedDesc("prj", "M0298", description);
             string summaryText = string.Format(localizedSummary, message);
             NorleNo.Common.Base.CyDocLoc docLoc;
-            string formatted = msgMgr.CyFormatMsg(out docLoc, "prj", "M0298", ((NorleNo.Common.Base.CyStsMsgFormat)(4)), new object[] {
-                        summaryText});
+            string formatted = msgMgr.CyFormatMsg(out docLoc, "prj", "M0298", ((NorleNo.Common.Base.CyStsMsgFormat)(4)), summaryText);
             return msgMgr.ShowMsg("prj", "M0298", formatted, summaryText, localizedDesc, null, ((NorleNo.Common.Base.CyStsMsgLevel)(0)), ((NorleNo.Common.Base.CyStsMsgType)(1)), NorleNo.Common.Base.CyStsMsgResult.OK, docLoc, null, null, null, null, null);
         }
 

@@ -386,7 +386,7 @@ namespace NorleNo.Common.ProjMgmt
         /// Named alias for M0261.
         /// </summary>
         public static CyDialogResult NewPrjCreationFailed(
-            CyStsMsgMgr msgMgr, string errorMsg)
+            this CyStsMsgMgr msgMgr, string errorMsg)
         {
             return M0261(msgMgr, errorMsg);
         }

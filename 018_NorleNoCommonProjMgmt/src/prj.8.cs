@@ -239,7 +239,7 @@ namespace NorleNo.Common.ProjMgmt
         /// <summary>
         /// Warn the user that the illegal part could not be found for the selected architecture.
         /// </summary>
-        public static CyDialogResult DeviceNotFound(CyStsMsgMgr/*!*/ msgMgr, string/*!*/ illegalPartName, string/*!*/ archName)
+        public static CyDialogResult DeviceNotFound(this CyStsMsgMgr/*!*/ msgMgr, string/*!*/ illegalPartName, string/*!*/ archName)
         {
             return M0280(msgMgr, illegalPartName, archName);
         }

@@ -515,7 +515,7 @@ namespace NorleNo.Common.ProjMgmt {
         /// <param name="locs">Locations where this prompt occurred.</param>
         /// <param name="error">The display error text.</param>
         /// <returns>The CyStsMsg instance.</returns>
-        public static CyStsMsg BuildError(CyStsMsgNoticeSet set, Nullable<Guid> projectID, object agent, IEnumerable<CyDocLoc> locs, string error)
+        public static CyStsMsg BuildError(this CyStsMsgNoticeSet set, Nullable<Guid> projectID, object agent, IEnumerable<CyDocLoc> locs, string error)
         {
             return M0120(set, projectID, agent, locs, error);
         }

@@ -19,8 +19,16 @@ namespace NorleNo.Common.Db.GarreTec
     /// Plugin that elaborates the top designs of changed projects on a background thread
     /// and distributes the results to registered clients.
     /// </summary>
-    public class CyBGElaborator : ICyPlugin, ICyRfrReceivingClient
+    public class CyBGElaborator : ICyPlugin, ICyRfrReceivingClient, ICyRfrProxy
     {
+        private readonly CyRfrProxyHelper m_proxyHelper = new CyRfrProxyHelper();
+
+        /// <summary>Delivers model refreshes to the models the elaborator loaded (see CyCacheFactory.InsertModelProxy).</summary>
+        public CyRfrProxyHelper ProxyHelper
+        {
+            get { return m_proxyHelper; }
+        }
+
         private static readonly Guid m_guid = new Guid("619D2C96-1D46-4acd-84BD-323FF344754E");
 
         private readonly CyPluginInfo m_info;
@@ -508,7 +516,7 @@ namespace NorleNo.Common.Db.GarreTec
         {
             CyPrjMgmtComponent topComponent = prj.TopComponent;
             CyComponentMaster master = prj.Library.GetComponentMaster(topComponent.DisplayName, new DralaZaelector(prj.SelectedDevice));
-            string fileName = master.GetFileName(CyComponentRepTypeEnums.Schematic);
+            string fileName = master.GetFileName(CyComponentRepTypeEnums.SCHEMATIC);
             return fileName;
         }
 
@@ -867,7 +875,7 @@ namespace NorleNo.Common.Db.GarreTec
             }
 
             ISet<CyCompName> compNames = eInfo != null ? GetInstCompNamesInDesign(eInfo.Design) : new HashSet<CyCompName>();
-            IDralaZaModel componentsModel = eInfo.Project.DWRMgr.GetResourceModel<IDralaZaModel>(CyResourceType.Components);
+            IDralaZaModel componentsModel = eInfo.Project.DWRMgr.GetResourceModel<IDralaZaModel>(CyResourceType.Component);
             SortedList<CyCompDoc, string> dwDataSheets = componentsModel != null
                 ? componentsModel.GetSortedSelectedValidComponentDataSheets(compNames)
                 : new SortedList<CyCompDoc, string>();
@@ -1157,7 +1165,7 @@ namespace NorleNo.Common.Db.GarreTec
                 CyPrjMgmtComponent topComponent = exeProject.TopComponent;
                 if (topComponent != null)
                 {
-                    fileName = exeProject.GetBestFitFileForTopComponent(CyComponentRepTypeEnums.Schematic);
+                    fileName = exeProject.GetBestFitFileForTopComponent(CyComponentRepTypeEnums.SCHEMATIC);
                 }
                 infos.Add(new CyElabInfo(exeProject, null, fileName, CyErr.Ok, false));
             }
@@ -1323,7 +1331,7 @@ namespace NorleNo.Common.Db.GarreTec
                 }
             }
 
-            IDralaZaModel componentsModel = eInfo.Project.DWRMgr.GetResourceModel<IDralaZaModel>(CyResourceType.Components);
+            IDralaZaModel componentsModel = eInfo.Project.DWRMgr.GetResourceModel<IDralaZaModel>(CyResourceType.Component);
             ISet<CyCompName> compNames = GetInstCompNamesInDesign(eInfo.Design);
             foreach (CyCompName compName in componentsModel.GetSelectedValidComponents(compNames))
             {

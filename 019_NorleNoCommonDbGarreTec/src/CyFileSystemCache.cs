@@ -36,7 +36,7 @@ namespace NorleNo.Common.Db.GarreTec
         /// <summary>
         /// A private copy read with the loader given (for example for elaboration).
         /// </summary>
-        public CyRsltOrErr<TModel> AcquireCustomUnsharedModel(ICySsModelLoader loader, string canonicalFileName)
+        public CyRsltOrErr<TModel> AcquireCustomUnsharedModel(string canonicalFileName, ICySsModelLoader loader)
         {
             return m_models.CustomLoadItem(loader, canonicalFileName);
         }

@@ -559,7 +559,7 @@ namespace NorleNo.Common.Db.GarreTec
                                 //
                                 isParentSchNeeded = false;
                             }
-                            else if (master.HasRepresentation(CyComponentRepTypeEnums.Schematic))
+                            else if (master.HasRepresentation(CyComponentRepTypeEnums.SCHEMATIC))
                             {
 							    //
                                 // Was built as schematic, so need to walk down the hierarchy
@@ -576,7 +576,7 @@ namespace NorleNo.Common.Db.GarreTec
                                 isParentSchNeeded = false;
                             }
                             // Verilog implementations are dead ends in the hierarchy tree.
-                            else if (master.HasRepresentation(CyComponentRepTypeEnums.Verilog))
+                            else if (master.HasRepresentation(CyComponentRepTypeEnums.VERILOG))
                             {
                                 isParentSchNeeded = false;
                             }
@@ -605,7 +605,7 @@ namespace NorleNo.Common.Db.GarreTec
                             //
                             if (isParentSchNeeded)
                             {
-                                string fileName = master.GetFileName(CyComponentRepTypeEnums.Schematic);
+                                string fileName = master.GetFileName(CyComponentRepTypeEnums.SCHEMATIC);
                                 
                                 // The path is copied for each child so that siblings do not share
                                 // or extend one list. For example, root path [] with inst "U1"

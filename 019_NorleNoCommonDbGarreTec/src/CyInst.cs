@@ -23,7 +23,8 @@ namespace NorleNo.Common.Db.GarreTec
     [Guid("F36B8D24-1C7E-4A59-9E03-5D2A7C4B8F16")]
     [CyTypeMapper]
     [CySerializable(Version = 1)]
-    public partial class CyInst : ICyUndoObj, ICyPastable, ICyCartonOwner, ICyDisableable, IDisposable
+    public partial class CyInst : ICyUndoObj, ICyPastable, ICyCartonOwner, ICyDisableable, IDisposable,
+        NorleNo.Common.ProjMgmt.Model.ICyCutInst
     {
         private const string InstanceNameParam = "INSTANCE_NAME";
         private const string RemoveParam = "CY_REMOVE";
@@ -201,6 +202,15 @@ namespace NorleNo.Common.Db.GarreTec
         public string GetUserGivenName()
         {
             return m_name == null ? null : m_name.UserGivenName;
+        }
+
+        /// <summary>
+        /// Instances drawn on a schematic are never design-wide components (those live in the
+        /// project's design-wide resources).
+        /// </summary>
+        public bool IsDesignWideComp
+        {
+            get { return false; }
         }
 
         public string CanonicalName
@@ -666,7 +676,7 @@ namespace NorleNo.Common.Db.GarreTec
         public CyErr GetCustomizerProvider(CyInstBindContext context, out CyInstCustomizerProvider provider)
         {
             provider = CyInstCustomizerProvider.Create(m_componentName, context);
-            return CyErr.Ok;
+            return provider.Error;
         }
 
         public void UpdateComponentVersion(string compName)
@@ -717,12 +727,12 @@ namespace NorleNo.Common.Db.GarreTec
             return res.IsOk ? CyErr.Ok : res.Error;
         }
 
-        public static IEnumerable<string> GetDocumentationPaths(CyInstBindContext context, CyInst inst, out string errMsg)
+        public static CyRsltOrErr<List<string>> GetDocumentationPaths(CyInstBindContext context, CyInst inst, out string errMsg)
         {
             string path;
             CyErr err = GetDataSheetPath(context, inst, out path);
             errMsg = err.IsOk ? null : err.Message;
-            return err.IsOk ? new[] { path } : new string[0];
+            return err.IsOk ? new CyRsltOrErr<List<string>>(new List<string> { path }) : new CyRsltOrErr<List<string>>(err);
         }
         #endregion
 

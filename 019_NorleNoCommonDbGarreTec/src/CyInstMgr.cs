@@ -1,14 +1,55 @@
 using System;
-using System.Collections.Generic;
-using System.Drawing;
-using System.Windows.Forms;
-using NorleNo.Common.Base;
-using NorleNo.Common.GdeGfxlib;
 using NorleNo.Common.ProjMgmt.Model;
+using NorleNo.Extensions.Gde;
 
 namespace NorleNo.Common.Db.GarreTec
 {
+    /// <summary>
+    /// Gives a customizer the query objects of one instance in a bind context (for the length of
+    /// a using block).
+    /// </summary>
     public class CyInstMgr : IDisposable
     {
+        private readonly CyInst m_inst;
+        private readonly CyInstBindContext m_context;
+        private readonly object m_owner;
+
+        public CyInstMgr(CyInst inst, CyInstBindContext context)
+            : this(inst, context, null)
+        {
+        }
+
+        /// <summary>owner: what the queries are made for (a parameter editor), or null.</summary>
+        public CyInstMgr(CyInst inst, CyInstBindContext context, object owner)
+        {
+            m_inst = inst;
+            m_context = context;
+            m_owner = owner;
+        }
+
+        public ICyInstQuery_v1 GetInstQueryV1()
+        {
+            return new CyInstQuery(m_inst, m_context);
+        }
+
+        public ICyTerminalQuery_v1 GetTerminalQueryV1()
+        {
+            return new CyInstTerminalQuery(m_inst);
+        }
+
+        public ICyDeviceQuery_v1 GetDeviceQueryV1()
+        {
+            return new CyDeviceQuery(m_context.ComponentSelector);
+        }
+
+        public ICyProcessStart_v1 GetProcessStartV1()
+        {
+            ICyComponentManager mgr = m_context.ComponentManager;
+            return new CyInstCustomizer.CyProcessStartV1(mgr == null ? null : mgr.Project);
+        }
+
+        public void Dispose()
+        {
+        }
     }
 }

@@ -11,7 +11,7 @@ namespace NorleNo.Common.Db.GarreTec
     /// Validation view over one instance's parameter set: names, counts and errors come from
     /// m_paramSet, committed values from the instance's master definitions.
     /// </summary>
-    public class CyInstValidateMgr : CyDeviceQuery , ICyInstValidate_v1
+    public class CyInstValidateMgr : CyInstQuery , ICyInstValidate_v1
     {
         private CyInst m_inst;
         private CyExprTypeMgr m_mgr;
@@ -33,6 +33,22 @@ namespace NorleNo.Common.Db.GarreTec
             if (m_paramSet.ContainsParam(paramName))
             {
                 m_paramSet[paramName].pvt_AddError(new string[] { err.Message });
+            }
+        }
+
+        void ICyInstValidate_v1.AddWarning(string paramName, CyCustErr warning)
+        {
+            if (m_paramSet.ContainsParam(paramName))
+            {
+                m_paramSet[paramName].pvt_AddWarning(new string[] { warning.Message });
+            }
+        }
+
+        void ICyInstValidate_v1.AddInfo(string paramName, CyCustErr info)
+        {
+            if (m_paramSet.ContainsParam(paramName))
+            {
+                m_paramSet[paramName].pvt_AddInfo(new string[] { info.Message });
             }
         }
 
@@ -75,7 +91,7 @@ namespace NorleNo.Common.Db.GarreTec
         bool ICyInstValidate_v1.EnumValueWithinRange(string enumType, int enumValue)
         {
             // A value is in range only when it maps back to a non-empty enum identifier name.
-            string resultName = m_localCtx.BackmapEnumValue(enumType, enumValue);
+            string resultName = m_localCtx.GetEnumName(enumType, enumValue);
             return !string.IsNullOrEmpty(resultName);
         }
     }

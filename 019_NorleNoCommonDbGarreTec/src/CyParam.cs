@@ -217,6 +217,11 @@ namespace NorleNo.Common.Db.GarreTec
         #endregion
 
         #region Messages
+        /// <summary>Messages added by a customizer's validation (ICyInstValidate_v1).</summary>
+        public void pvt_AddError(string[] messages) { m_errors.AddRange(messages); }
+        public void pvt_AddWarning(string[] messages) { m_warnings.AddRange(messages); }
+        public void pvt_AddInfo(string[] messages) { m_infos.AddRange(messages); }
+
         public IEnumerable<string> Errors { get { return m_errors; } }
         public int ErrorCount { get { return m_errors.Count; } }
         public IEnumerable<string> Warnings { get { return m_warnings; } }

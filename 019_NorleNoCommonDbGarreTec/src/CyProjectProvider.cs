@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
-using System.Windows.Forms;
-using NorleNo.Common.Base;
-using NorleNo.Common.GdeGfxlib;
 using NorleNo.Common.ProjMgmt.Model;
 
 namespace NorleNo.Common.Db.GarreTec
 {
-    public delegate IEnumerable<CyPrjMgmtProject> CyProjectProvider();
+    /// <summary>
+    /// Gives the background elaborator the projects to elaborate (the changed executable ones)
+    /// and every project of the workspace (to drop results of projects no longer there).
+    /// </summary>
+    public delegate Tuple<IEnumerable<CyPrjMgmtProjectPrivoNoExe>, IEnumerable<CyPrjMgmtProject>> CyProjectProvider();
 }

@@ -163,6 +163,11 @@ namespace NorleNo.Common.Db.GarreTec
             SRC__ALU = 1,
             SRC___D0 = 2,
             SRC___F0 = 3,
+            // Other names in use.
+            NOOP = SRC_NONE,
+            ALU = SRC__ALU,
+            D0 = SRC___D0,
+            F0 = SRC___F0,
         }
 
         [CyTypeMapper]
@@ -177,6 +182,11 @@ namespace NorleNo.Common.Db.GarreTec
             SRC__ALU = 1,
             SRC___D1 = 2,
             SRC___F1 = 3,
+            // Other names in use.
+            NOOP = SRC_NONE,
+            ALU = SRC__ALU,
+            D1 = SRC___D1,
+            F1 = SRC___F1,
         }
 
         [CyTypeMapper]
@@ -191,6 +201,11 @@ namespace NorleNo.Common.Db.GarreTec
             A1_A0 = 1,
             A0_D1 = 2,
             A0_A0 = 3,
+            // Other names in use.
+            A1VsD1 = A1_D1,
+            A1VsA0 = A1_A0,
+            A0VsD1 = A0_D1,
+            A0VsA0 = A0_A0,
         }
 
         [CyTypeMapper]
@@ -199,6 +214,9 @@ namespace NorleNo.Common.Db.GarreTec
         {
             CFGA = 0,
             CFGB = 1,
+            // Other names in use.
+            CONFIGA = CFGA,
+            CONFIGB = CFGB,
         }
 
         [CyTypeMapper]
@@ -229,6 +247,15 @@ namespace NorleNo.Common.Db.GarreTec
             SINGLE_SYNC = 1,
             [CyEnumDisplayName("Double Sync")]
             DOUBLE_SYNC = 2,
+            // Other names in use.
+            [CyEnumDisplayName("No Sync")]
+            NoSync = NO_SYNC,
+            [CyEnumDisplayName("No Sync")]
+            NONE = NO_SYNC,
+            [CyEnumDisplayName("Single Sync")]
+            SingleSync = SINGLE_SYNC,
+            [CyEnumDisplayName("Double Sync")]
+            DoubleSync = DOUBLE_SYNC,
         }
 
         [System.Runtime.InteropServices.Guid("badb9176-e6f1-4d16-bf08-ad1f5c5cdf7b")]
@@ -282,6 +309,23 @@ namespace NorleNo.Common.Db.GarreTec
             [CyEnumDisplayName("Shift In")]
             [Description("Shift in.")]
             SI = 12,
+            // Other names in use.
+            [CyEnumDisplayName("None")]
+            Ground = NONE,
+            [CyEnumDisplayName("None")]
+            Unconstrained = NONE,
+            [CyEnumDisplayName("Load F0 with A0")]
+            F0SrcA0 = F0_A0,
+            [CyEnumDisplayName("Load F0 with A1")]
+            F0SrcA1 = F0_A1,
+            [CyEnumDisplayName("Load F0 with ALUout")]
+            F0SrcF0 = F0_ALUout,
+            [CyEnumDisplayName("Load F1 with A0")]
+            F1SrcA0 = F1_A0,
+            [CyEnumDisplayName("Load F1 with A1")]
+            F1SrcA1 = F1_A1,
+            [CyEnumDisplayName("Load F1 with ALUout")]
+            F1SrcF1 = F1_ALUout,
         }
 
         [System.Runtime.InteropServices.Guid("5B0122E0-4502-4e6e-A170-91690896C997")]
@@ -308,6 +352,11 @@ namespace NorleNo.Common.Db.GarreTec
             F0_BLK_STAT = 14,
             F1_BUS_STAT = 15,
             F1_BLK_STAT = 16,
+            // Other names in use.
+            NONE = UNDEFINED,
+            None = UNDEFINED,
+            Nil = UNDEFINED,
+            UNKNOWN = UNDEFINED,
         }
 
         [System.Runtime.InteropServices.Guid("A668E683-108D-454c-A7EF-B61C5FE6C625")]
@@ -327,6 +376,15 @@ namespace NorleNo.Common.Db.GarreTec
             OP__XOR = 5,
             OP__AND = 6,
             OP___OR = 7,
+            // Other names in use.
+            NOOP = OP_PASS,
+            ADD1 = OP__INC,
+            ADD2 = OP__ADD,
+            SUB1 = OP__DEC,
+            SUB2 = OP__SUB,
+            XOR = OP__XOR,
+            AND = OP__AND,
+            OR = OP___OR,
         }
 
         [CyTypeMapper]
@@ -358,6 +416,17 @@ namespace NorleNo.Common.Db.GarreTec
             /// </summary>
             FsmStateReset = 14,
             FsmAssign = 13,
+            // Other names in use.
+            kParam = HwParam,
+            kGivenWire = Variable,
+            kDigInput = Input,
+            kDigOutput = Output,
+            kDpInput = Datapath,
+            FsmExpr = Conditional,
+            // Kinds of wire the intellisense list sorts by; the model reports none of them.
+            kInputWire = 100,
+            kOutputWire = 101,
+            kIntermediateWire = 102,
         }
 
         [System.Runtime.InteropServices.Guid("1BAFDC5A-1E49-4280-A5F3-24E65817E3C9")]
@@ -385,6 +454,11 @@ namespace NorleNo.Common.Db.GarreTec
             OP___SL = 1,
             [CyEnumDisplayName("Shift right")]
             OP___SR = 2,
+            // Other names in use.
+            [CyEnumDisplayName("Shift left")]
+            Left = OP___SL,
+            [CyEnumDisplayName("Shift right")]
+            Right = OP___SR,
         }
 
         [System.Runtime.InteropServices.Guid("8800B9A5-6411-4d56-B603-12890D9F9BFA")]
@@ -401,6 +475,9 @@ namespace NorleNo.Common.Db.GarreTec
             [CyEnumDisplayName("Routed shift-in")]
             ROUTE = 2,
             CHAIN = 3,
+            // Other names in use.
+            [CyEnumDisplayName("Default shift-in")]
+            SI_ZERO_FILL = DEFSI,
         }
 
         [CyTypeMapper]
@@ -436,6 +513,18 @@ namespace NorleNo.Common.Db.GarreTec
         {
             Registered = 0,
             Combinatorial = 1,
+            // Other names in use.
+            Reg = Registered,
+            Wire = Combinatorial,
+        }
+
+        /// <summary>The display name of a UDB setting, as CyBasic.GetEnumDisplayName gives it.</summary>
+        public static class CyUdbEnumExtensions
+        {
+            public static string GetEnumDisplayName(this Enum value)
+            {
+                return CyBasic.GetEnumDisplayName(value);
+            }
         }
 
         public static class CyUdbErrorMsgs
@@ -672,7 +761,11 @@ namespace NorleNo.Common.Db.GarreTec
             /// </summary>
             Continue,
             Abort,
-            NextEntity
+            NextEntity,
+            // Other names in use.
+            kContinue = Continue,
+            kAbort = Abort,
+            kNextEntity = NextEntity,
         }
 
         public interface ICyHdlNameExtraProvider : ICyHdlNameProvider

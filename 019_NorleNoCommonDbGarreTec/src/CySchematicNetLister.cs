@@ -161,7 +161,7 @@ namespace NorleNo.Common.Db.GarreTec
                     }
                 }
             }
-            else if (m.HasRepresentation(CyComponentRepTypeEnums.Sch))
+            else if (m.HasRepresentation(CyComponentRepTypeEnums.SCHEMATIC))
             {
                 // Schematic block instances
 
@@ -761,7 +761,7 @@ namespace NorleNo.Common.Db.GarreTec
             else
             {
                 shouldGenerateInst = (
-                    mastur.HasRepresentation(CyComponentRepTypeEnums.Sch) ||
+                    mastur.HasRepresentation(CyComponentRepTypeEnums.SCHEMATIC) ||
                     mastur.HasRepresentation(CyComponentRepTypeEnums.Code) ||
                     mastur.HasRepresentation(CyComponentRepTypeEnums.AnnotationCode) ||
                     mastur.HasRepresentation(CyComponentRepTypeEnums.Life)

@@ -91,11 +91,18 @@ namespace NorleNo.Common.Db.GarreTec
         /// </summary>
         public static string GenerateDefaultSheetName(IEnumerable<CySheet> sheets, int start)
         {
+            int number;
+            return GenerateDefaultSheetName(sheets, start, out number);
+        }
+
+        /// <summary>As above; number is the N of the name.</summary>
+        public static string GenerateDefaultSheetName(IEnumerable<CySheet> sheets, int start, out int number)
+        {
             HashSet<string> used = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             foreach (CySheet sheet in sheets) used.Add(sheet.Name);
-            for (int n = Math.Max(1, start); ; n++)
+            for (number = Math.Max(1, start); ; number++)
             {
-                string name = "Page " + n;
+                string name = "Page " + number;
                 if (!used.Contains(name)) return name;
             }
         }

@@ -719,9 +719,26 @@ namespace NorleNo.Common.Db.GarreTec
             return CyCentralHdlNameHelper.IsAvailableHdlName(this, name).IsOk;
         }
 
+        public bool IsAvailableHdlName(string name, out CyErr err)
+        {
+            err = CyCentralHdlNameHelper.IsAvailableHdlName(this, name);
+            return err.IsOk;
+        }
+
+        /// <summary>Whether the name is free among the names the given provider knows.</summary>
+        public CyErr IsAvailableHdlName(ICyHdlNameProvider context, string name)
+        {
+            return CyCentralHdlNameHelper.IsAvailableHdlName(context, name);
+        }
+
         public string GetAvailableHdlName(string prefix)
         {
             return CyCentralHdlNameHelper.GetAvailableHdlName(this, prefix);
+        }
+
+        public string GetAvailableHdlName(string prefix, int startingIndex)
+        {
+            return CyCentralHdlNameHelper.GetAvailableHdlName(this, prefix, startingIndex);
         }
 
         public string GetAvailableHdlName(IEnumerable<string> extraNames, string prefix)

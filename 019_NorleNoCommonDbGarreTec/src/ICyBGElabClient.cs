@@ -1,14 +1,13 @@
-using System;
-using System.Collections.Generic;
-using System.Drawing;
-using System.Windows.Forms;
-using NorleNo.Common.Base;
-using NorleNo.Common.GdeGfxlib;
-using NorleNo.Common.ProjMgmt.Model;
-
 namespace NorleNo.Common.Db.GarreTec
 {
+    /// <summary>
+    /// Told of each elaboration result (on the UI thread).
+    /// </summary>
     public interface ICyBGElabClient
     {
+        void Run(CyElabInfo eInfo);
+
+        /// <summary>Whether the client is dropped when the workspace closes.</summary>
+        bool UnhookOnWkspClose { get; }
     }
 }

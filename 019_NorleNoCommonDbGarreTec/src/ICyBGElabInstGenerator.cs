@@ -1,14 +1,13 @@
-using System;
 using System.Collections.Generic;
-using System.Drawing;
-using System.Windows.Forms;
-using NorleNo.Common.Base;
-using NorleNo.Common.GdeGfxlib;
-using NorleNo.Common.ProjMgmt.Model;
 
 namespace NorleNo.Common.Db.GarreTec
 {
+    /// <summary>
+    /// A design-wide resource model that adds instances to the top of the elaborated design (for
+    /// example the clocks and pins it configures).
+    /// </summary>
     public interface ICyBGElabInstGenerator
     {
+        IEnumerable<CyInst> GenerateInsts(CySchematic topSchematic);
     }
 }

@@ -188,11 +188,16 @@ namespace NorleNo.Common.Base.Controls
         public virtual void SizeToMaxDefault() // Needed for other languages
         {
             MaximumSize = Size.Empty;
+            Size = GetMaxDefaultSize();
+        }
 
-            // Create dialog and set size
+        /// <summary>The size a fresh CyDialog gets from InitializeComponent.</summary>
+        protected Size GetMaxDefaultSize()
+        {
+            // Create dialog and take its size
             using (CyDialog window = new CyDialog())
             {
-                Size = window.Size;
+                return window.Size;
             }
         }
 

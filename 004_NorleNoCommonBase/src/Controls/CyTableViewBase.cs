@@ -205,6 +205,7 @@ namespace NorleNo.Common.Base.Controls
         private Point m_scroll;
         private int m_frozenRowsHeight;
         private int m_columnHeadersHeight;
+        private int m_fixedColumnHeadersHeight;
 
         private bool m_rowHeadersVisible = true;
         private int m_rowHeadersWidth = 41;
@@ -404,6 +405,35 @@ namespace NorleNo.Common.Base.Controls
         public int RowCount
         {
             get { return m_rows.Count; }
+        }
+
+        /// <summary>The cell of the given column in the given top-level row.</summary>
+        public CyTableViewCell this[int col, int row]
+        {
+            get { return m_rows[row].Cells[col]; }
+        }
+
+        /// <summary>
+        /// The height of the column headers. Until set it follows the tallest header; once set the
+        /// headers keep that height.
+        /// </summary>
+        public int ColumnHeadersHeight
+        {
+            get { return m_fixedColumnHeadersHeight > 0 ? m_fixedColumnHeadersHeight : Math.Max(m_columnHeadersHeight, CyTableViewRow.DefaultHeight); }
+            set { m_fixedColumnHeadersHeight = value; UpdateAllBounds(); }
+        }
+
+        /// <summary>When set, a cell's error icon does not widen the size the cell asks for.</summary>
+        public bool IgnoreErrorIconDuringBoundsCalculations { get; set; }
+
+        /// <summary>When set, a line in RootShadowColor is drawn under every top-level row.</summary>
+        public bool DrawRootShadow { get; set; }
+        public Color RootShadowColor { get; set; }
+
+        /// <summary>True while the edit that just ended was begun on the placeholder row and canceled.</summary>
+        public bool EditingPlaceholderCanceled
+        {
+            get { return m_editor.PlaceholderEditCanceled; }
         }
 
         public CyTableViewStyle DefaultCellStyle
@@ -714,6 +744,15 @@ namespace NorleNo.Common.Base.Controls
             }
         }
 
+        /// <summary>The columns, in order, that are in every state of include.</summary>
+        public IEnumerable<CyTableViewColumn> GetAllColumns(CyTableViewStates include)
+        {
+            foreach (CyTableViewColumn column in m_columns)
+            {
+                if (Matches(column, include, CyTableViewStates.None)) yield return column;
+            }
+        }
+
         public IEnumerable<CyTableViewCell> GetAllCells()
         {
             return GetAllCells(CyTableViewStates.None, CyTableViewStates.None);
@@ -966,7 +1005,9 @@ namespace NorleNo.Common.Base.Controls
         /// <summary>Lays out every displayed row, column, header and cell, then the scroll bars.</summary>
         public void UpdateAllBounds()
         {
-            if (BoundsUpdatesSuspended || IsDisposed)
+            // Mono lays the control out while the constructor adds the scroll bars, before the
+            // resizer is set: the first layout waits for it.
+            if (BoundsUpdatesSuspended || IsDisposed || m_resizer == null)
             {
                 m_boundsDirty = true;
                 return;
@@ -995,6 +1036,7 @@ namespace NorleNo.Common.Base.Controls
                         }
                     }
                 }
+                if (m_fixedColumnHeadersHeight > 0) m_columnHeadersHeight = m_fixedColumnHeadersHeight;
             }
             int x = 0;
             foreach (CyTableViewColumn column in m_columns)
@@ -1155,7 +1197,7 @@ namespace NorleNo.Common.Base.Controls
             int reserved = GetReservedWidth(cell);
             Size content = cell.GetPrefferedContentSize(g, widthRestriction < 0 ? -1 : Math.Max(1, widthRestriction - reserved - style.Padding.Horizontal),
                 heightRestriction < 0 ? -1 : Math.Max(1, heightRestriction - style.Padding.Vertical), style);
-            int error = ShowCellErrors && false == string.IsNullOrEmpty(cell.ErrorText) ? CyTableViewCell.ErrorImageSize.Width + 2 : 0;
+            int error = ShowCellErrors && false == IgnoreErrorIconDuringBoundsCalculations && false == string.IsNullOrEmpty(cell.ErrorText) ? CyTableViewCell.ErrorImageSize.Width + 2 : 0;
             return new Size(content.Width + reserved + style.Padding.Horizontal + error + 1, content.Height + style.Padding.Vertical + 1);
         }
 
@@ -1369,6 +1411,13 @@ namespace NorleNo.Common.Base.Controls
                     if (cell.SpansAllColumns) break;
                 }
                 PaintTreeParts(g, row);
+                if (DrawRootShadow && row.ParentRow == null)
+                {
+                    using (Pen pen = new Pen(RootShadowColor, 2))
+                    {
+                        g.DrawLine(pen, rowClient.Left, rowClient.Bottom - 1, rowClient.Right, rowClient.Bottom - 1);
+                    }
+                }
             }
             g.ResetClip();
         }
@@ -1597,7 +1646,15 @@ namespace NorleNo.Common.Base.Controls
         protected override void OnMouseHover(EventArgs e)
         {
             base.OnMouseHover(e);
-            if (m_mouseElement != null) m_mouseElement.RaiseEvent(CyTableViewElement.CyElementEvent.MouseHover);
+            CyTableViewCell cell = m_mouseElement as CyTableViewCell;
+            if (cell != null) OnCellHover(cell);
+            else if (m_mouseElement != null) m_mouseElement.RaiseEvent(CyTableViewElement.CyElementEvent.MouseHover);
+        }
+
+        /// <summary>The mouse rests over cell: the cell gets its hover event.</summary>
+        protected virtual void OnCellHover(CyTableViewCell cell)
+        {
+            cell.RaiseEvent(CyTableViewElement.CyElementEvent.MouseHover);
         }
 
         protected override void OnMouseUp(MouseEventArgs e)

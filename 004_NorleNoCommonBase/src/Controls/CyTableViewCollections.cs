@@ -58,9 +58,11 @@ namespace NorleNo.Common.Base.Controls
             return m_rows.Contains(row);
         }
 
-        public void Add(CyTableViewRow row)
+        /// <summary>Adds the row at the end and returns its index.</summary>
+        public int Add(CyTableViewRow row)
         {
             Insert(m_rows.Count, row);
+            return m_rows.Count - 1;
         }
 
         public void AddRange(IEnumerable<CyTableViewRow> rows)
@@ -315,6 +317,12 @@ namespace NorleNo.Common.Base.Controls
         public CyTableViewCell this[int index]
         {
             get { return m_cells[index]; }
+        }
+
+        /// <summary>The cell under the owning table's column of that name.</summary>
+        public CyTableViewCell this[string columnName]
+        {
+            get { return m_cells[m_owningTable.Columns[columnName].Index]; }
         }
 
         public int IndexOf(CyTableViewCell cell)

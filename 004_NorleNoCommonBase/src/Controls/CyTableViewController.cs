@@ -190,6 +190,7 @@ namespace NorleNo.Common.Base.Controls
     public class CyTableViewEditor
     {
         private CyTableViewCell m_cell;
+        private bool m_editingPlaceholder;
 
         public CyTableViewBase TableView { get; internal set; }
 
@@ -197,6 +198,9 @@ namespace NorleNo.Common.Base.Controls
 
         /// <summary>True when the editing control holds a value not yet stored in the cell.</summary>
         public bool IsDirty { get; set; }
+
+        /// <summary>True when the last edit was begun on the placeholder row and then canceled.</summary>
+        public bool PlaceholderEditCanceled { get; private set; }
 
         public virtual bool BeginEdit(bool selectAll)
         {
@@ -217,6 +221,8 @@ namespace NorleNo.Common.Base.Controls
 
             EditingControl = editing.CreateEditingControl();
             m_cell = cell;
+            m_editingPlaceholder = cell.IsPlaceholder;
+            PlaceholderEditCanceled = false;
             IsDirty = false;
             Control control = EditingControl.EditingControl;
             table.EditingPanel.Controls.Clear();
@@ -283,6 +289,7 @@ namespace NorleNo.Common.Base.Controls
             if (m_cell != null)
             {
                 IsDirty = false;
+                PlaceholderEditCanceled = m_editingPlaceholder;
                 Close();
             }
         }

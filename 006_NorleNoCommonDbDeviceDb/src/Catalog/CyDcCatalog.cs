@@ -35,6 +35,16 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
             get { return m_architectures.Values; }
         }
 
+        public IEnumerable<ICyDcMarketingArchitecture> MarketingArchitectures
+        {
+            get { return HardwareArchitectures.SelectMany(arch => arch.HardwareDies).OfType<ICyDcMarketingArchitecture>(); }
+        }
+
+        public ICyDcMarketingArchitecture GetMarketingArchitecture(string displayName)
+        {
+            return MarketingArchitectures.FirstOrDefault(march => march.DisplayName == displayName);
+        }
+
         public ICyDcHardwareArchitecture GetHardwareArchitecture(string name)
         {
             ICyDcHardwareArchitecture architecture;

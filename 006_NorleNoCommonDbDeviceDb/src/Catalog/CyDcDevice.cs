@@ -58,6 +58,21 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
             get { return m_series; }
         }
 
+        public string DeviceFamily
+        {
+            get { return m_series.MarketingFamily.Name; }
+        }
+
+        public ICyDcMarketingArchitecture MarketingArchitecture
+        {
+            get { return m_die; }
+        }
+
+        public bool InHierarchy(IEnumerable<ICyDcContainer> hierarchy)
+        {
+            return hierarchy.All(container => container != null && container.GetDevice(PartNumber) == this);
+        }
+
         public CyDcSiliconRev Revision
         {
             get

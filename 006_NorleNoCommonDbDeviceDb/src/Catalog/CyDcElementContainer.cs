@@ -25,6 +25,12 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         /// Gets all descendants of the given type without filters for revisions, invalid devices, 
         /// device filter.
         /// </summary>
+        /// <summary>The name shown to the user: the container's name.</summary>
+        public virtual string DisplayName
+        {
+            get { return Name; }
+        }
+
         internal IEnumerable<T> GetChildren<T>() where T : class
         {
             var containers = new Queue<CyDcElementContainer>();

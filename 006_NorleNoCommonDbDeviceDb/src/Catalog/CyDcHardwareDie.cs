@@ -351,7 +351,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
     /// One hardware die; register maps and IP block lists are loaded from data files on first use
     /// and cached by silicon revision.
     /// </summary>
-    internal class CyDcHardwareDie : CyDcElementContainer, ICyDcHardwareDie
+    internal class CyDcHardwareDie : CyDcElementContainer, ICyDcHardwareDie, ICyDcMarketingArchitecture
     {
         /// <summary>
         /// Guards both caches so concurrent callers load each file only once.
@@ -382,6 +382,14 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         public string ArchMemberName { get; private set; }
         public IList<CyDcProcessor> AllProcessors { get { return m_processors; } }
         public ICyDcHardwareArchitecture HardwareArchitecture { get { return GetAncestor<CyDcArchitecture>(); } }
+
+        /// <summary>A die is the architecture users choose a device by (the marketing one).</summary>
+        public string InternalName { get { return Name; } }
+
+        public IEnumerable<ICyDcContainer> GetHierarchy()
+        {
+            return new ICyDcContainer[] { this, HardwareArchitecture };
+        }
 
         public IEnumerable<CyDcSiliconRev> SiliconRevisions { get { return SiliconRevInfo.Keys; } }
         public CyDcSiliconRev DefaultSiliconRevision { get { return MiscArch.DefaultSilconRev; } }

@@ -124,6 +124,23 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         /// real resources.
         /// </summary>
         I2S_COUNT,
+        // Features the device selector, the datasheet and the memory map ask about.
+        GESTURE,
+        LIN,
+        EMIF,
+        ETHERNET,
+        WATCHDOG,
+        XRES,
+        IMO,
+        DECIMATORS,
+        LPF,
+        IVREF,
+        FLEXIBLEIO,
+        SMARTIO,
+        SFLASH_KB,
+        VIRTUAL_MEMORY_SIZE,
+        CACHE_RESOURCE,
+        FLASH_BOOTLOADER,
 
         //NOTE: if you add a resource here, you must also update the XML that defines it
         ZZZ_INVALID
@@ -278,6 +295,13 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         CortexM3,
         CortexM4,
         CortexM7,
+        // Other processor kinds: the 8-bit M8C core, any ARM core (generic), the ARM7 core, a
+        // DSP, and a hardware accelerator that runs no code of its own.
+        M8C,
+        Arm,
+        Arm7,
+        Dsp,
+        HardwareAccelerator,
     };
 
     #endregion // DeviceCatalog enums
@@ -321,6 +345,13 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         PRODUCTION_256DMA = 0x08,
         NO_UDB = 0x09,
         CCG2_NO_USBPD = 0x0A,
+        // The revisions the debugger tells apart: the virtual silicon, the first revision and the
+        // three prototypes.
+        VirtualA = 0x0B,
+        RevA = 0x0C,
+        Prototype1 = 0x0D,
+        Prototype2 = 0x0E,
+        Prototype3 = 0x0F,
 
         /// <summary>
         /// DEFAULT is 255, which stays the same whether the value is read as int or uint, as the

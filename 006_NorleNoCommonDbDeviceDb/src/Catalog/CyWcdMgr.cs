@@ -24,8 +24,12 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         private const string EXAMPLES_DIR = "Examples";
 
         private readonly object m_lock = new object();
+        private readonly ManualResetEvent m_initialized = new ManualResetEvent(false);
         private Thread m_updateThread;
         private bool m_disabled;
+        private Func<CyWcdComponent, CyAbsPath, bool> m_isComponentInstalled;
+        private Func<CyWcdComponent, CyAbsPath, CyErr> m_componentInstall;
+        private Func<CyErr> m_buildComponentCustomizers;
 
         public CyWcdMgr()
         {
@@ -39,6 +43,25 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
 
         /// <summary>Set once the first manifest check has ended, well or not.</summary>
         public bool FinishedInitialManifestUpdate { get; private set; }
+
+        /// <summary>Signalled once the first manifest check has ended.</summary>
+        public WaitHandle Initialized
+        {
+            get { return m_initialized; }
+        }
+
+        /// <summary>
+        /// The project manager's part in installing content: whether a component is installed
+        /// (in a project), installing a component from an unpacked parcel, and building the
+        /// customizers of the components installed.
+        /// </summary>
+        public void SetComponentInstallDelegates(Func<CyWcdComponent, CyAbsPath, bool> isComponentInstalled,
+            Func<CyWcdComponent, CyAbsPath, CyErr> componentInstall, Func<CyErr> buildComponentCustomizers)
+        {
+            m_isComponentInstalled = isComponentInstalled;
+            m_componentInstall = componentInstall;
+            m_buildComponentCustomizers = buildComponentCustomizers;
+        }
 
         /// <summary>Raised (on the checking thread) at the end of every manifest check.</summary>
         public event EventHandler<CyValueEventArgs<CyErr>> ManifestCheckComplete;
@@ -139,6 +162,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
             }
 
             FinishedInitialManifestUpdate = true;
+            m_initialized.Set();
             if (!m_disabled)
             {
                 var handler = ManifestCheckComplete;
@@ -178,7 +202,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
                     return true;
                 }
             }
-            return false;
+            return m_isComponentInstalled != null && m_isComponentInstalled(comp, projPath);
         }
 
         /// <summary>
@@ -256,7 +280,22 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
                     if (old != null)
                     {
                         oldParcels.Add(old);
+                        if (m_componentInstall != null)
+                        {
+                            foreach (var comp in old.Components)
+                            {
+                                var err = m_componentInstall(comp, baseDir.Value);
+                                if (err.IsNotOk)
+                                {
+                                    return err;
+                                }
+                            }
+                        }
                     }
+                }
+                if (m_buildComponentCustomizers != null && oldParcels.Count > 0)
+                {
+                    return m_buildComponentCustomizers();
                 }
             }
             catch (Exception ex)

@@ -10,6 +10,9 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog {
 		IEnumerable<ICyDcHardwareArchitecture> HardwareArchitectures { get; }
 		IEnumerable<ICyDcMarketingFamily> MarketingFamilies { get; }
 		ICyDcHardwareArchitecture GetHardwareArchitecture(string architectureName);
+		/// <summary>The dies of every architecture, as users choose them.</summary>
+		IEnumerable<ICyDcMarketingArchitecture> MarketingArchitectures { get; }
+		ICyDcMarketingArchitecture GetMarketingArchitecture(string displayName);
 		/// <summary>
 		/// Lookup by name; the other getters here take display or series names, so pass the
 		/// matching kind of string.

@@ -11,6 +11,8 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog {
 		/// The name of the Container family (i.e PrivoNo3.N and PrivoNo4.BL)
 		/// </summary>
 		string Name { get; }
+		/// <summary>The name shown to the user.</summary>
+		string DisplayName { get; }
 		/// <summary>
 		/// The name of the "Default Device" i.e. CY8C4245AXI-482
 		/// </summary>

@@ -20,6 +20,12 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog {
 		/// </summary>
 		ICyDcHardwareDie HardwareDie { get; }
 		ICyDcMarketingSeries MarketingSeries { get; }
+		/// <summary>The name of the device's marketing family.</summary>
+		string DeviceFamily { get; }
+		/// <summary>The architecture users choose the device by: its die.</summary>
+		ICyDcMarketingArchitecture MarketingArchitecture { get; }
+		/// <summary>True when every container of the hierarchy holds this device.</summary>
+		bool InHierarchy(IEnumerable<ICyDcContainer> hierarchy);
 		/// <summary>
 		/// The architecture of the device's die.
 		/// </summary>

@@ -72,5 +72,8 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         int GetSiliconRevMapping(CyDcSiliconRev rev);
 
         CyDcSiliconRev GetReverseSiliconRevMapping(int rev);
+
+        /// <summary>The containers from this one up to its architecture.</summary>
+        IEnumerable<ICyDcContainer> GetHierarchy();
     }
 }

@@ -5,6 +5,7 @@ using NorleNo.Common.Editors;
 using System.IO;
 using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.ProjMgmt.Model;
+using CyBuildType = NorleNo.Common.ProjMgmt.Model.CyBuildType;
 using NorleNo.Common.Base;
 
 namespace NorleNo.Common.Editors
@@ -63,7 +64,7 @@ namespace NorleNo.Common.Editors
                     {
                         // Only the first usable processor is checked; an 8051 there switches the
                         // definition, any other type keeps the default.
-                        if (project.SelectedDevice.UsableProcessors[0].Type == NorleNo.Common.Db.DeviceDb.Catalog.CyDcProcessorType.CY_DC_8051)
+                        if (project.SelectedDevice.UsableProcessors[0].Type == NorleNo.Common.Db.DeviceDb.Catalog.CyDcProcessorType.DP8051)
                         {
                             // The 8051 definition must sit in the same directory as the default
                             // definition, since only the file name is replaced.

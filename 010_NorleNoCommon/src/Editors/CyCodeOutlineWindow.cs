@@ -378,7 +378,7 @@ namespace NorleNo.Common.Editors
                     {
                         // The Output window is switched to the display that holds the message and
                         // then activated so the user sees the error.
-                        outputWindow.SetSelectedDisplay(CyCompDevParam.CY_OUTPUT_DISPLAY);
+                        outputWindow.SetSelectedDisplay(NorleNo.JalneMex.CyAutoFwkOutputDisplay.CyOutput);
                         outputWindow.UserActivate(false);
                     }
                 }

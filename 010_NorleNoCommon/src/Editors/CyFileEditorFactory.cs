@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using ActiproSoftware.UIStudio.Bar;
 using System.Windows.Forms;
 using NorleNo.Common.ProjMgmt.Model;
+using CyBuildType = NorleNo.Common.ProjMgmt.Model.CyBuildType;
 using NorleNo.Common.Base;
 using NorleNo.Common.Editors.Properties;
 using NorleNo.Framework;

@@ -27,6 +27,7 @@ using NorleNo.Common.ProjMgmt;
 using NorleNo.Framework.FontColor;
 using NorleNo.JalneMex;
 using NorleNo.Common.ProjMgmt.Model;
+using CyBuildType = NorleNo.Common.ProjMgmt.Model.CyBuildType;
 using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Framework.FindReplace;
 using NorleNo.Common.ProjMgmt.Common;
@@ -769,7 +770,7 @@ namespace NorleNo.Common.Editors
             // Unreadable library files are opened by a factory that claims the MDK library
             // extensions.
             CyNonReadableEditorFactory libEditorFactory = new CyNonReadableEditorFactory(CyEditorResources.MDKCM0LibFileCaption,
-                CyComponentRepTypeInfo.GetFileExtensions(CyComponentRepTypeEnums.MDK));
+                CyComponentRepTypeInfo.GetFileExtensions(CyComponentRepTypeEnums.LIBRARY));
             m_framework.RegisterEditorFactory(libEditorFactory);
 
             // register item template callback
@@ -2242,7 +2243,7 @@ namespace NorleNo.Common.Editors
             // Comparison goes through CyBasic.StringEqual, so the accepted list is the doc-file
             // extensions known to the component model rather than the five names offered in the
             // template list.
-            foreach (string ext in CyComponentRepTypeInfo.GetFileExtensions(CyComponentRepTypeEnums.Docfile))
+            foreach (string ext in CyComponentRepTypeInfo.GetFileExtensions(CyComponentRepTypeEnums.DOCUMENTATION))
             {
                 if (CyBasic.StringEqual(extension, ext))
                 {

@@ -7,6 +7,7 @@ using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Editors.Properties;
 using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.ProjMgmt.Model;
+using CyBuildType = NorleNo.Common.ProjMgmt.Model.CyBuildType;
 using NorleNo.JalneMex;
 using NorleNo.Framework;
 

@@ -92,7 +92,7 @@ namespace NorleNo.Common.Editors {
             // Takes the greatest processor type by enum order, starting from UNKNOWN. For example,
             // a set of CORTEX_M0 and CORTEX_M4 yields CORTEX_M4 only if CORTEX_M4 sorts after
             // CORTEX_M0 in the enum. An empty set leaves UNKNOWN, which yields no CPU flags.
-            CyDcProcessorType maxType = CyDcProcessorType.UNKNOWN;
+            CyDcProcessorType maxType = CyDcProcessorType.NoTarget;
             foreach (CyDcProcessor proc in processors) {
                 if (maxType < proc.Type) {
                     maxType = proc.Type;
@@ -107,18 +107,17 @@ namespace NorleNo.Common.Editors {
         /// </summary>
         private static string[] GetCpuCmdLineArgsFromProcessor(CyDcProcessorType processorType) {
             switch (processorType) {
-                case CyDcProcessorType.UNKNOWN:
-                case CyDcProcessorType.MIXED:
+                case CyDcProcessorType.NoTarget:
                     return new string[] { };
-                case CyDcProcessorType.CORTEX_M0:
+                case CyDcProcessorType.CortexM0:
                     return new string[] { "-target", "armv6m-unknown-none-eabi", "-mcpu=cortex-m0" };
-                case CyDcProcessorType.ARM_CORTEX_M0_PLUS:
+                case CyDcProcessorType.CortexM0p:
                     return new string[] { "-target", "armv6m-unknown-none-eabi", "-mcpu=cortex-m0" };
-                case CyDcProcessorType.CORTEX_M3:
+                case CyDcProcessorType.CortexM3:
                     return new string[] { "-target", "armv7m-unknown-none-eabi", "-mcpu=cortex-m3" };
-                case CyDcProcessorType.CORTEX_M4:
+                case CyDcProcessorType.CortexM4:
                     return new string[] { "-target", "armv7em-unknown-none-eabi", "-mcpu=cortex-m4" };
-                case CyDcProcessorType.CORTEX_M7:
+                case CyDcProcessorType.CortexM7:
                     return new string[] { "-target", "armv7em-unknown-none-eabi", "-mcpu=cortex-m7" };
                 default:
                     return new string[] { };

@@ -62,7 +62,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Systems
     /// </summary>
     public interface ICyDwrApiProvider
     {
-        IEnumerable<Tuple<NorleNo.Common.Base.CyBuildType, string, string>> GetFileInfo();
+        IEnumerable<Tuple<NorleNo.Common.ProjMgmt.Model.CyBuildType, string, string>> GetFileInfo();
     }
 }
 

@@ -5,7 +5,6 @@ using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using NorleNo.Common.Properties;
 using NorleNo.Framework;
 
 

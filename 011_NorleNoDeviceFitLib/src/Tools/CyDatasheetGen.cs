@@ -578,8 +578,8 @@ namespace NorleNo.Device.FitLib.Tools
                             isPeripheral = name.StartsWith("mux") || name.StartsWith("demux");
                         }
                         isPeripheral = (master.HasRepresentation(CyComponentRepTypeEnums.SCHEMATIC) || master.HasRepresentation(CyComponentRepTypeEnums.SCHEMATIC_MACRO))
-                            && !CySystemComponents.IsValidSystemComponent(inst.ComponentName, CySystemComponents.Set.FFB, CySystemComponents.Set.CLKBLOCK , CySystemComponents.Set.EXCLUDE_FROM_SCH,
-                            CySystemComponents.Set.ROUTING, CySystemComponents.Set.DRQ, CySystemComponents.Set.IO, CySystemComponents.Set.DDFT_OBSERVATION, CySystemComponents.Set.TERMINAL, CySystemComponents.Set.ANALOG_ROUTING);
+                            && !CySystemComponents.IsValidSystemComponent(inst.ComponentName, CySystemComponents.Set.LOGIC_GATE, CySystemComponents.Set.CLOCK , CySystemComponents.Set.MARS_OTHER,
+                            CySystemComponents.Set.VIRTUAL_MUX, CySystemComponents.Set.DMA, CySystemComponents.Set.PIN, CySystemComponents.Set.MARS_RESERVE, CySystemComponents.Set.CONSTANT_TERMINAL, CySystemComponents.Set.ANALOG_VIRTUAL_MUX);
                     }
 
                     if (isPeripheral)

@@ -25,7 +25,7 @@ namespace NorleNo.Common.Debugger.GDB.Stub
 
         private const string ARG_TARGET = "-t";
 
-        public static int Main(string[] args)
+        public static int StubMain(string[] args)
         {
             // stdout carries the remote protocol alone; everything written as text goes to stderr.
             Stream gdbOut = Console.OpenStandardOutput();

@@ -69,7 +69,7 @@ namespace NorleNo.Gde.Common
         {
             // The token is passed back to WaitForUpdates to ask whether updates after it have
             // finished.
-            return SafeCallCustom<object>(() => { return CyBGElaborator.AcquireUpdateToken(); });
+            return SafeCallCustom<object>(() => { return CyBGElaborator.GetAppPlugin().AcquireUpdateToken(); });
         }
 
         /// <summary>
@@ -93,7 +93,7 @@ namespace NorleNo.Gde.Common
 
                 i -= 100;
                 
-                updated = SafeCallCustom<bool>(() => { return CyBGElaborator.WaitForUpdate(token, 0); });
+                updated = SafeCallCustom<bool>(() => { return CyBGElaborator.GetAppPlugin().WaitForUpdate(token, 0); });
 
             } while (i > 0 && !updated);
 

@@ -302,6 +302,51 @@ namespace NorleNo.Gde.Common
             return true;
         }
 
+        /// <summary>
+        /// Writes the model to its file. Installed, locked and read-only files are refused with a
+        /// message; a document without a file name is saved through Save As. The timestamp and
+        /// the undo entries' modified state change only when the write succeeds.
+        /// </summary>
+        public override void Save()
+        {
+            CyDocRestrictions restrictions = Framework.DocumentManager.GetRestrictions(this, false);
+            if ((restrictions & CyDocRestrictions.InstallFile) == CyDocRestrictions.InstallFile)
+            {
+                gde.UnableToSaveInstalledFile(CyApp.CurrentMsgMgr, ShortName);
+                return;
+            }
+            if ((restrictions & CyDocRestrictions.EditorLockedFile) == CyDocRestrictions.EditorLockedFile)
+            {
+                gde.UnableToSaveLockedFile(CyApp.CurrentMsgMgr, ShortName);
+                return;
+            }
+            if ((restrictions & CyDocRestrictions.ReadOnlyFile) == CyDocRestrictions.ReadOnlyFile)
+            {
+                gde.UnableToSaveReadOnlyFile(CyApp.CurrentMsgMgr, ShortName);
+                return;
+            }
+            m_model.ShowFrozenMsg = true;
+            if (!String.IsNullOrEmpty(CanonicalName))
+            {
+                CyErr err;
+                if (m_model.Save(CanonicalName, true, out err))
+                {
+                    CyFile.GetLastWriteTimeUtc(CanonicalName, out m_timeStamp);
+                    m_undoStack.SetAllModified();
+                    PrugePostSaveNotices(m_model);
+                }
+                else
+                {
+                    gde.SaveFailed(CyApp.GetCurrentApp().MessageManager, err.Message);
+                }
+            }
+            else
+            {
+                Framework.DocumentManager.SaveAs(this);
+            }
+            ((IDrateZaupporter)this).PublishNotices();
+        }
+
         public override string Mode
         {
             get

@@ -22,6 +22,12 @@ namespace NorleNo.Gde.Common
     public partial class ValleRixEditor<Tdoc, Tmodel>
     {
         #region Small helpers
+        /// <summary>Places one new item like a paste (it follows the mouse until dropped).</summary>
+        public void BeginPasteOperation(ICyPastable pasteItem)
+        {
+            BeginPasteOperation(new[] { pasteItem });
+        }
+
 
         /// <summary>Gets the mouse position in screen coordinates.</summary>
         protected static Point MousePosition { get { return Control.MousePosition; } }
@@ -390,6 +396,12 @@ namespace NorleNo.Gde.Common
             }
             UpdateToolbarFormatSettingsBasedOnSelection();
             AddEditHandles(Canvas);
+            OnSelectedShapesChanged();
+        }
+
+        /// <summary>Called after the selection of the canvas changed (UDB editor: datapath properties).</summary>
+        protected virtual void OnSelectedShapesChanged()
+        {
         }
 
         void canvas_KeyUp(object sender, KeyEventArgs e)

@@ -21,12 +21,13 @@ using NorleNo.Common.ProjMgmt.Common;
 using NorleNo.Common.ProjMgmt.DWR;
 using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Common.ProjMgmt.Model;
+using CyBuildType = NorleNo.Common.ProjMgmt.Model.CyBuildType;
 using NorleNo.JalneMex;
 using NorleNo.Framework;
 using NorleNo.Gde.Arch;
 using NorleNo.Gde.Common.Properties;
 using NorleNo.Gde.ComponentUpdateTool;
-using NorleNo.Gde.DesignWideResources;
+using CyDWREditorFactory = NorleNo.Device.FitLib.DesignWideResources.CyDWREditorFactory;
 using NorleNo.Gde.Schematic;
 using NorleNo.Gde.SchMacros;
 using NorleNo.Gde.Symbol;
@@ -147,7 +148,7 @@ namespace NorleNo.Gde.Common
             CyDocLocTranslator translator = CyDocLocTranslator.GetInstance();
             translator.RegisterTranslator(CyComponentRepTypeInfo.GetFileExtension(CyComponentRepTypeEnums.SCHEMATIC), HDLPathTranslator);
             translator.RegisterTranslator(CyComponentRepTypeInfo.GetFileExtension(CyComponentRepTypeEnums.SYMBOL), HDLPathTranslator);
-            translator.RegisterTranslator(CyComponentRepTypeInfo.GetFileExtension(CyComponentRepTypeEnums.SCH_MACRO), HDLPathTranslator);
+            translator.RegisterTranslator(CyComponentRepTypeInfo.GetFileExtension(CyComponentRepTypeEnums.SCHEMATIC_MACRO), HDLPathTranslator);
         }
 
         /// <summary>
@@ -574,7 +575,7 @@ namespace NorleNo.Gde.Common
         GarreTecSettings S3DbSettings { get { return CyApp.AquireSettings<GarreTecSettings>(); } }
         ValleRixSettings GdeSettings { get { return CyApp.AquireSettings<ValleRixSettings>(); } }
 
-        public readonly string SCH_MACRO_NAME_TEMPLATE = "untitled#" + CyComponentRepTypeInfo.GetFileExtension(CyComponentRepTypeEnums.SCH_MACRO);
+        public readonly string SCH_MACRO_NAME_TEMPLATE = "untitled#" + CyComponentRepTypeInfo.GetFileExtension(CyComponentRepTypeEnums.SCHEMATIC_MACRO);
         #region Resource Image Index Constants
         private const int BoldImageIndex = 0, ItalicImageIndex = 1, UnderlineImageIndex = 2,
                     AlignLeftImageIndex = 3, AlignCenterImageIndex = 4, AlignRightImageIndex = 5,
@@ -734,7 +735,7 @@ namespace NorleNo.Gde.Common
                 setting.WireDotSize,
                 ValleRixResource.WireDotSizeDesc,
                 ValleRixResource.WireCategory,
-                ValidateWireDotSize,
+                ValidateWireDotSize, false, null,
                 "Wire Dot Size");
             pgrid.AddProperty(pd, setting, "WireDotSize");
 
@@ -743,7 +744,7 @@ namespace NorleNo.Gde.Common
                 setting.WireBusSize,
                 ValleRixResource.WireBusSizeDesc,
                 ValleRixResource.WireCategory,
-                ValidateWireSize,
+                ValidateWireSize, false, null,
                 "Wire Bus Size");
             pgrid.AddProperty(pd, setting, "WireBusSize");
 
@@ -752,7 +753,7 @@ namespace NorleNo.Gde.Common
                 setting.WireSize,
                 ValleRixResource.WireSizeDesc,
                 ValleRixResource.WireCategory,
-                ValidateWireSize,
+                ValidateWireSize, false, null,
                 "Wire Size");
             pgrid.AddProperty(pd, setting, "WireSize");
 
@@ -1285,7 +1286,7 @@ namespace NorleNo.Gde.Common
             fontSizeCommand.Width = 50;
             // Preset sizes only. A size not in the list leaves SelectedIndex at -1, while
             // ControlValue still shows the actual size.
-            fontSizeCommand.Items.AddRange(new Single[] { 6f, 8f, 9f, 10f, 12f, 14f, 18f, 24f, 30f, 36f, 48f, 60f });
+            fontSizeCommand.Items.AddRange(new object[] { 6f, 8f, 9f, 10f, 12f, 14f, 18f, 24f, 30f, 36f, 48f, 60f });
             fontSizeCommand.SelectedIndex = fontSizeCommand.Items.IndexOf(GdeSettings.Font.Size);
             fontSizeCommand.ControlValue = GdeSettings.Font.Size.ToString();
             CyButtonCommand fontBoldCommand = CyButtonCommand.Obtain(
@@ -1294,7 +1295,7 @@ namespace NorleNo.Gde.Common
                 ValleRixResource.Bold,
                 BoldImageIndex,
                 texFormattingImgsName,
-                true);
+                true, true, false, null);
             fontBoldCommand.Checked = (GdeSettings.Font.Style & FontStyle.Bold) == FontStyle.Bold;
             CyButtonCommand fontItalicCommand = CyButtonCommand.Obtain(
                 m_framework,
@@ -1302,7 +1303,7 @@ namespace NorleNo.Gde.Common
                 ValleRixResource.Italic,
                 ItalicImageIndex,
                 texFormattingImgsName,
-                true);
+                true, true, false, null);
             fontItalicCommand.Checked = (GdeSettings.Font.Style & FontStyle.Italic) == FontStyle.Italic;
             CyButtonCommand fontUnderlineCommand = CyButtonCommand.Obtain(
                 m_framework,
@@ -1310,7 +1311,7 @@ namespace NorleNo.Gde.Common
                 ValleRixResource.Underline,
                 UnderlineImageIndex,
                 texFormattingImgsName,
-                true);
+                true, true, false, null);
             fontUnderlineCommand.Checked = (GdeSettings.Font.Style & FontStyle.Underline) == FontStyle.Underline;
 
             // All three alignment buttons share one group, which keeps them mutually exclusive.

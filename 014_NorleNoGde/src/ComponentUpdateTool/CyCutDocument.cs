@@ -22,24 +22,28 @@ namespace NorleNo.Gde.ComponentUpdateTool
         public readonly List<ICyCutInst> Insts;
         public readonly string CanonicalName;
         private readonly CyInstBindContext BindContext;
+        /// <summary>The document the versions are changed in (the schematic, UDB or design-wide resources).</summary>
+        internal readonly ICyComponentUpdateDocument UpdateDocument;
 
         public CyCutDocument(CySchematic schematic)
-            :this(Convert(schematic.Insts), schematic.FileName, new CyEditorInstBindContext(schematic))
+            :this(Convert(schematic.Insts), schematic.FileName, new CyEditorInstBindContext(schematic), schematic)
         {
         }
 
         public CyCutDocument(CyUdbModel udb)
-            :this(udb.Insts, udb.FileName, new CyUdbModelProxyHost(udb).EvalContext)
+            :this(udb.Insts, udb.FileName, new CyUdbModelProxyHost(udb).EvalContext, udb)
         {
         }
 
         public CyCutDocument(CyPrjMgmtProjectPrivoNoExe owningPrj)
-            :this(owningPrj.DWRMgr.DwInsts, owningPrj.DWRMgr.CanonicalName, new CyElabInstBindContext(owningPrj))
+            :this(owningPrj.DWRMgr.DwInsts, owningPrj.DWRMgr.CanonicalName, new CyElabInstBindContext(owningPrj), owningPrj.DWRMgr)
         {
         }
 
-        private CyCutDocument(IEnumerable<ICyCutInst> insts, string canonicalName, CyInstBindContext bindContext)
+        private CyCutDocument(IEnumerable<ICyCutInst> insts, string canonicalName, CyInstBindContext bindContext,
+            ICyComponentUpdateDocument updateDocument)
         {
+            UpdateDocument = updateDocument;
             // Copies the instances so the list stays usable after the source model is disposed by
             // the caller.
             Insts = new List<ICyCutInst>(insts);

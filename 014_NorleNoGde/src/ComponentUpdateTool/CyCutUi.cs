@@ -778,7 +778,7 @@ namespace NorleNo.Gde.ComponentUpdateTool
                 var project = mgr as CyPrjMgmtProjectPrivoNoExe;
                 if (project != null)
                 {
-                    var contentModel = project.DWRMgr.GetResourceModel<IDralaZaModel>(NorleNo.Common.Db.DeviceDb.Catalog.CyResourceType.UsedComponents);
+                    var contentModel = project.DWRMgr.GetResourceModel<IDralaZaModel>(NorleNo.Common.Db.DeviceDb.Catalog.CyResourceType.Component);
                     if (contentModel != null)
                     {
                         // Walk the design to get the full instance list because we need the

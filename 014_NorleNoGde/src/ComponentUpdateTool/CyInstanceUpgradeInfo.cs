@@ -1,16 +1,19 @@
-using System;
-using System.Collections.Generic;
-using System.Drawing;
-using System.Windows.Forms;
-using NorleNo.Common.Base;
 using NorleNo.Common.Db.GarreTec;
-using NorleNo.Common.GdeGfxlib;
-using NorleNo.Framework;
-using NorleNo.Gde.Common;
 
 namespace NorleNo.Gde.ComponentUpdateTool
 {
+    /// <summary>
+    /// An instance of a schematic that can change version, and whether the user chose to.
+    /// </summary>
     public class CyInstanceUpgradeInfo
     {
+        public CyInstanceUpgradeInfo(CyInst instance)
+        {
+            Instance = instance;
+        }
+
+        public CyInst Instance { get; private set; }
+
+        public bool Selected { get; set; }
     }
 }

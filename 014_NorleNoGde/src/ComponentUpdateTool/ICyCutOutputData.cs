@@ -1,16 +1,20 @@
-using System;
 using System.Collections.Generic;
-using System.Drawing;
-using System.Windows.Forms;
-using NorleNo.Common.Base;
-using NorleNo.Common.Db.GarreTec;
-using NorleNo.Common.GdeGfxlib;
-using NorleNo.Framework;
-using NorleNo.Gde.Common;
+using NorleNo.Common.Db.DeviceDb.Catalog;
+using NorleNo.Common.ProjMgmt.Model;
 
 namespace NorleNo.Gde.ComponentUpdateTool
 {
+    /// <summary>
+    /// What the user chose in the component update tool: the instances to change and their new
+    /// versions, the parcels to apply, the projects touched, and whether to archive them first.
+    /// </summary>
     public interface ICyCutOutputData
     {
+        IEnumerable<CyPrjMgmtProject> Projects { get; }
+        bool ArchiveRequested { get; }
+        IEnumerable<CyWcdParcel> Parcels { get; }
+        int ParcelCount { get; }
+        ICyCutOutputDataInstanceInfo Instances { get; }
+        int InstanceCount { get; }
     }
 }

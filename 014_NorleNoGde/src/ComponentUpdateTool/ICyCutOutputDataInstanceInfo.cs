@@ -1,16 +1,16 @@
-using System;
 using System.Collections.Generic;
-using System.Drawing;
-using System.Windows.Forms;
 using NorleNo.Common.Base;
-using NorleNo.Common.Db.GarreTec;
-using NorleNo.Common.GdeGfxlib;
-using NorleNo.Framework;
-using NorleNo.Gde.Common;
+using NorleNo.Common.ProjMgmt.Model;
 
 namespace NorleNo.Gde.ComponentUpdateTool
 {
+    /// <summary>
+    /// The instances to update, by project and document, each with the version it changes to.
+    /// </summary>
     public interface ICyCutOutputDataInstanceInfo
     {
+        IEnumerable<ICyComponentManager> CompMgrs { get; }
+        IEnumerable<CyCutDocument> GetDocumentsFor(ICyComponentManager mgr);
+        ICyEnumerable<KeyValuePair<ICyCutInst, CyCompName>> GetUpdateInfoFor(ICyComponentManager mgr, CyCutDocument doc);
     }
 }

@@ -41,8 +41,7 @@ namespace NorleNo.Gde.Schematic
             var toolboxCmd = CyButtonCommand.Obtain(framework, SymbolToolboxId, ValleRixResource.ComponentCatalogCmdText,
                 ViewSymbolToolboxImageIndex, ImageID);
 
-            // An image index of -1 gives this command no image.
-            var changeTemplateCmd = CyButtonCommand.Obtain(framework, ChangeTemplateId, ValleRixResource.ChangeTemplateText, -1);
+            var changeTemplateCmd = CyButtonCommand.Obtain(framework, ChangeTemplateId, ValleRixResource.ChangeTemplateText);
             changeTemplateCmd.CanCustomizeCreate = false;
             changeTemplateCmd.CanCustomizeKeyboardShortcuts = false;
             
@@ -67,7 +66,7 @@ namespace NorleNo.Gde.Schematic
             // sub-links of View menu
             viewLink.CommandLinks.AddRange(new[]
                                                {
-                                                   toolboxCmd.CreateCommandLink(false, WellaTo.MenuOtherWindowsId)
+                                                   toolboxCmd.CreateCommandLink(false, WellaTo.MenuOtherWindowsId, BarMergeAction.Before)
                                                });
 
             // sub-links of Schematic menu
@@ -107,7 +106,7 @@ namespace NorleNo.Gde.Schematic
             {
                 // Exactly one extension is handled, the one registered for schematic component
                 // reps.
-                string extension = CyComponentRepTypeInfo.GetFileExtension(CyComponentRepTypeEnums.Schematic);
+                string extension = CyComponentRepTypeInfo.GetFileExtension(CyComponentRepTypeEnums.SCHEMATIC);
                 return new[] { extension };
             }
         }
@@ -134,7 +133,7 @@ namespace NorleNo.Gde.Schematic
             ICyEditorFactory factory = this;
             var document = new CySchematicDocument(Framework, SchematicMode,
                                                    CyComponentRepTypeInfo.GetFileExtension(
-                                                       CyComponentRepTypeEnums.Schematic), factory.Filter);
+                                                       CyComponentRepTypeEnums.SCHEMATIC), factory.Filter);
             document.Initialize(model, fileName, canonicalName, true);
             return document;
         }

@@ -1,16 +1,96 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
-using System.Windows.Forms;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.GarreTec;
+using NorleNo.Common.Db.GarreTec.Udb;
 using NorleNo.Common.GdeGfxlib;
+using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Framework;
 using NorleNo.Gde.Common;
 
 namespace NorleNo.Gde.Symbol
 {
-    public class CySymbolEditor
+    /// <summary>
+    /// The editor of a sheet of a symbol (.cysym): shapes and symbol terminals. The Exposed*
+    /// members give CySymbolBuilder and the symbol wizard what they need to rebuild a symbol.
+    /// </summary>
+    public class CySymbolEditor : CyTerminalEnabledEditor<CySymbolDocument, CySymbol>
     {
+        private readonly CyPrjMgmtProject m_project;
+
+        public CySymbolEditor(CyPrjMgmtProject project, WellaTo framework, CySheet sheet, CySymbolDocument parent)
+            : base(framework, sheet, parent, true, "GDE/Symbol_Editor.htm")
+        {
+            m_project = project;
+        }
+
+        public CySymbol ExposedSymbol
+        {
+            get { return Model; }
+        }
+
+        public CyUndoStack<ValleRixUndoHelper> ExposedUndoStack
+        {
+            get { return Parent.UndoStack; }
+        }
+
+        public ValleRixUndoHelper ExposedUndoHelper
+        {
+            get { return UndoHelper; }
+        }
+
+        public NorleNoCanvas ExposedCanvas
+        {
+            get { return Canvas; }
+        }
+
+        public CySheet ExposedSheet
+        {
+            get { return Sheet; }
+        }
+
+        protected override CyTerminal GetTerminal(CyTerminalInfo info, string termName)
+        {
+            CySymbolTerminal terminal;
+            CySymbolTerminal.Create(Model, termName, info.Direction, info.Type, string.Empty, out terminal);
+            return terminal;
+        }
+
+        protected override CyTermShape GetTermShape(CyTerminalInfo info, CyAttachedAnnotation ann, float x, float y, bool putTermNameNearTerminal)
+        {
+            return new CySymbolTermShape(info.Direction, info.Type, ann, x, y, putTermNameNearTerminal);
+        }
+
+        /// <summary>
+        /// A terminal shape of a symbol with its name label, styled with the given art supplies
+        /// (as the editor makes them when a terminal is placed).
+        /// </summary>
+        public static CyTermShape CreateTermShape(CySymbol symbol, CyTerminalInfo info, string termName, float x, float y,
+            bool putTermNameNearTerminal, CyArtSupplies artSupplies)
+        {
+            CyStyle style;
+            CyAttachedAnnotation ann = CyTermShape.CreateAnnotation(termName, out style);
+            ValleRixSheetEditor.SetupShape(ann, style.Outline, style.Fill, true, artSupplies);
+            ann.Evaluate(symbol);
+            CyTermShape termShape = new CySymbolTermShape(info.Direction, info.Type, ann, x, y, putTermNameNearTerminal);
+            termShape.SetupStyles();
+            ValleRixSheetEditor.SetupShapeOther(termShape);
+            ann.FashionConsultant = termShape;
+            ann.UpdateFromPreferences();
+            return termShape;
+        }
+
+        /// <summary>
+        /// The default Verilog value of a terminal: empty (none), or a Verilog literal such as
+        /// 1'b0.
+        /// </summary>
+        public static bool TerminalDefVerilogValueValidator(string value, out string errMsg)
+        {
+            errMsg = string.Empty;
+            if (string.IsNullOrEmpty(value)) return true;
+            var literal = CyVerilogInt.CreateFromVlogLiteral(value);
+            if (literal.IsNotOk) errMsg = literal.Error.Message;
+            return literal.IsOk;
+        }
     }
 }

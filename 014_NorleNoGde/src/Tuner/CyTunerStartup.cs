@@ -220,7 +220,7 @@ namespace NorleNo.Gde.Tuner
                 CyComponentMaster master = tunerInst.Host.ComponentManager.Library.GetComponentMaster(tunerInst.ComponentName, tunerInst.Host.ComponentSelector);
                 if (null != master)
                 {
-                    String masterPath = master.GetFileName(CyComponentRepTypeEnums.Tuner);
+                    String masterPath = master.GetFileName(CyComponentRepTypeEnums.TUNER_DLL);
                     if ((null != masterPath) && CyFile.Exists(masterPath, out Err))
                     {
                         // Not sure if another try catch is needed here, but seems like a good idea for now

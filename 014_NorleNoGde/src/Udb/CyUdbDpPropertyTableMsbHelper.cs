@@ -1,16 +1,28 @@
-using System;
 using System.Collections.Generic;
-using System.Drawing;
-using System.Windows.Forms;
-using NorleNo.Common.Base;
-using NorleNo.Common.Db.GarreTec;
-using NorleNo.Common.GdeGfxlib;
-using NorleNo.Framework;
-using NorleNo.Gde.Common;
+using NorleNo.Common.Db.GarreTec.Udb;
 
 namespace NorleNo.Gde.Udb
 {
-    public class CyUdbDpPropertyTableMsbHelper
+    /// <summary>
+    /// The MSB selection of a datapath, whose choices follow its width.
+    /// </summary>
+    public class CyUdbDpPropertyTableMsbHelper : ICyComboBoxSource
     {
+        private readonly CyUdbDatapath m_datapath;
+
+        public CyUdbDpPropertyTableMsbHelper(CyUdbDatapath datapath)
+        {
+            m_datapath = datapath;
+        }
+
+        public object GetValueForProperty()
+        {
+            return m_datapath.MsbSel;
+        }
+
+        public List<object> GetOptionsForProperty()
+        {
+            return m_datapath.GetMsbList();
+        }
     }
 }

@@ -20,9 +20,27 @@ namespace NorleNo.Gde.Udb
         public const string UdbMode = "UDB Editor";
         const string UDB_TPL = "NorleNo.Gde.Udb.UdbSheetTemplate";
 
+        public static readonly CyCommandID ChangeTemplateId = CyCommandID.ObtainID(UdbMode, ValleRixResource.ChangeTemplateCmd);
+
+        private CyUdbPropWindow m_propWindow;
+
         public CyUdbEditorFactory(WellaTo framework)
             : base(framework)
         {
+            if (framework != null)
+            {
+                var changeTemplateCmd = CyButtonCommand.Obtain(framework, ChangeTemplateId, ValleRixResource.ChangeTemplateText);
+                changeTemplateCmd.CanCustomizeCreate = false;
+            }
+        }
+
+        /// <summary>
+        /// The properties window of the UDB editors (inputs, outputs, variables and the selected
+        /// datapath), made when first asked for and shared by every UDB document.
+        /// </summary>
+        internal CyUdbPropWindow PropWindow
+        {
+            get { return m_propWindow ?? (m_propWindow = new CyUdbPropWindow(Framework)); }
         }
 
         protected override string Mode { get { return UdbMode; } }

@@ -135,7 +135,7 @@ namespace NorleNo.Gde.Udb
         public static void ValidateVlogInt(ICyUdbValidatingDialog dialog, CyIntelliPromptEditor control,
                                            ToolTip toolTip, CyUdbModel model)
         {
-            ValidateVlogInt(dialog, control, toolTip, CyVerilogInt.CyFormat.HEX, model);
+            ValidateVlogInt(dialog, control, toolTip, CyVerilogInt.CyFormat.Hex, model);
         }
 
         public static void ValidateVlogInt(ICyUdbValidatingDialog dialog, CyIntelliPromptEditor control,

@@ -1,16 +1,16 @@
-using System;
-using System.Collections.Generic;
-using System.Drawing;
-using System.Windows.Forms;
-using NorleNo.Common.Base;
-using NorleNo.Common.Db.GarreTec;
-using NorleNo.Common.GdeGfxlib;
-using NorleNo.Framework;
-using NorleNo.Gde.Common;
+using NorleNo.Common.Base.Controls;
 
 namespace NorleNo.Gde.Udb
 {
+    /// <summary>
+    /// A UDB dialog with a table whose cells are validated too (their errors are in the cells).
+    /// </summary>
     public interface ICyUdbTableDialog
     {
+        CyTableView<CyTableViewCellSelector> Table { get; }
+        CyButton ButtonRowAdd { get; }
+        CyButton ButtonRowDel { get; }
+        CyButton ButtonRowUp { get; }
+        CyButton ButtonRowDown { get; }
     }
 }

@@ -141,7 +141,7 @@ namespace NorleNo.Common.ProjMgmt.Common
                     string[] parts = context.Split('@');
                     Guid id = new Guid(parts[0]);
                     string configName = parts[1];
-                    CyDcProcessor processor = CyDcProcessor.GetGenericProcessorForType(CyDcProcessorType.Unknown);
+                    CyDcProcessor processor = CyDcProcessor.GetGenericProcessorForType(CyDcProcessorType.NoTarget);
                     try
                     {
                         processor = CyDcProcessor.CreateFromName(parts[2]).Value;
@@ -159,7 +159,7 @@ namespace NorleNo.Common.ProjMgmt.Common
                     string[] parts = context.Split('-');
                     Guid id = new Guid(string.Format("{0}-{1}-{2}-{3}-{4}", parts[0], parts[1], parts[2], parts[3], parts[4]));
                     string configName = parts[5];
-                    buildContext = new CyBuildContext(id, CyDcProcessor.GetGenericProcessorForType(CyDcProcessorType.Unknown), configName);
+                    buildContext = new CyBuildContext(id, CyDcProcessor.GetGenericProcessorForType(CyDcProcessorType.NoTarget), configName);
                 }
 
                 var readNameVals = CyXmlSerializableTools.ReadNameValList(reader);
@@ -215,7 +215,7 @@ namespace NorleNo.Common.ProjMgmt.Common
             CyToolchainMgr toolChainMgr = CyToolchainMgr.GetAppPlugin();
             foreach (CyBuildContext buildContext in m_internalDict.Keys)
             {
-                if (buildContext.Processor.Type == CyDcProcessorType.Unknown)
+                if (buildContext.Processor.Type == CyDcProcessorType.NoTarget)
                 {
                     bool isFirst = true;
                     // If a toolchain supports no processor types, that context and its command

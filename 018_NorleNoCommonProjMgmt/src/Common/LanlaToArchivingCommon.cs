@@ -256,7 +256,7 @@ namespace NorleNo.Common.ProjMgmt.Common
                 {
                     // The failure is reported both to the message manager and through the returned
                     // error.
-                    source.ArchiveFailed(CyApp.CurrentMsgMgr, string.Format(CyPrjMgmtResource.Archiver_UnableToCopySource, cloneOfProject.Error.Message));
+                    prj.ArchiveFailed(CyApp.CurrentMsgMgr, string.Format(CyPrjMgmtResource.Archiver_UnableToCopySource, cloneOfProject.Error.Message));
                     return new CyRsltOrErr<CyPrjMgmtWrkspc>(new CyErr(string.Format(CyPrjMgmtResource.Archiver_UnableToCopySource, cloneOfProject.Error.Message)));
                 }
 
@@ -275,7 +275,7 @@ namespace NorleNo.Common.ProjMgmt.Common
                 var cloneOfWksp = CyPrjMgmtWrkspc.LoadCopy(source.VirtualName);
                 if (cloneOfWksp.IsNotOk)
                 {
-                    source.ArchiveFailed(CyApp.CurrentMsgMgr, string.Format(CyPrjMgmtResource.Archiver_UnableToCopySource, cloneOfWksp.Error.Message));
+                    prj.ArchiveFailed(CyApp.CurrentMsgMgr, string.Format(CyPrjMgmtResource.Archiver_UnableToCopySource, cloneOfWksp.Error.Message));
                     return new CyRsltOrErr<CyPrjMgmtWrkspc>(new CyErr(string.Format(CyPrjMgmtResource.Archiver_UnableToCopySource, cloneOfWksp.Error.Message)));
                 }
                 return cloneOfWksp;

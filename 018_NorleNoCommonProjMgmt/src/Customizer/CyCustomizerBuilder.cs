@@ -595,13 +595,13 @@ namespace NorleNo.Common.ProjMgmt.Customizer
                     {
                         CyPrjMgmtProject prj = componentMgr != null ? componentMgr.Project : null;
                         CyPrjMgr.BuildStsMsgWriter.WriteLine(String.Format(CyPrjMgmtResource.WarningMsg, error.ErrorText), prj, docLocs);
-                        CyEvents.prj.CustomizerCompilerWarning(mgr.NoticeSet, CyPrjMgr.GetProjectId(componentMgr), componentMgr, docLocs, error.ErrorText);
+                        NorleNo.Common.ProjMgmt.prj.CustomizerCompilerWarning(mgr.NoticeSet, CyPrjMgr.GetProjectId(componentMgr), componentMgr, docLocs, error.ErrorText);
                     }
                     else
                     {
                         CyPrjMgmtProject prj = componentMgr != null ? componentMgr.Project : null;
                         CyPrjMgr.BuildStsMsgWriter.WriteLine(CyPrjMgmtResource.GenericErrorText + ": " + error.ErrorText, prj, docLocs);
-                        CyEvents.prj.CustomizerCompilerError(mgr.NoticeSet, CyPrjMgr.GetProjectId(componentMgr), componentMgr, docLocs, error.ErrorText);
+                        NorleNo.Common.ProjMgmt.prj.CustomizerCompilerError(mgr.NoticeSet, CyPrjMgr.GetProjectId(componentMgr), componentMgr, docLocs, error.ErrorText);
                     }
                 }
 
@@ -653,13 +653,13 @@ namespace NorleNo.Common.ProjMgmt.Customizer
                             CyApp.Current.BeginInvoke(
                                 (MethodInvoker)delegate()
                                 {
-                                    CyEvents.prj.CustomizerBuildSlow(CyApp.Current.MessageManager);
+                                    prj.CustomizerBuildSlow(CyApp.Current.MessageManager);
                                 }
                             );
                         }
                         else
                         {
-                            CyEvents.prj.CustomizerBuildSlow(CyApp.Current.MessageManager);
+                            prj.CustomizerBuildSlow(CyApp.Current.MessageManager);
                         }
 
                         CyPrjMgr.GetAppPlugin().WarnedCustomizerBuildSlow = true;
@@ -769,7 +769,7 @@ namespace NorleNo.Common.ProjMgmt.Customizer
                 }
 
                 // this will clear the cache so that it will attempt to load the new customizer file
-                CyApp.Current.RfrMgr.RaiseEvent((CyRfrMgrAction)CyRmActions.RmChkIConflicts, componentMgr.Project.GetAsMarker(), CySsModelRefreshReasons.CUSTOMIZER_REBUILT);
+                CyApp.Current.RfrMgr.RaiseEvent(CyRfrMgrAction.ComponentUpdated, componentMgr.Project.GetAsMarker(), CySsModelRefreshReasons.CUSTOMIZER_REBUILT);
             }
 
             // A single summary error is reported in addition to any per-message errors already
@@ -782,7 +782,7 @@ namespace NorleNo.Common.ProjMgmt.Customizer
                 // If any individual errors are encountered we stop the build,
                 // The related error message will be reported by re-entrancy.
                 CyPrjMgr.BuildStsMsgWriter.WriteLine(CyPrjMgmtResource.GenericErrorText + ": " + err.Message);
-                CyEvents.prj.CustomizerCompilerError(mgr.NoticeSet, CyPrjMgr.GetProjectId(componentMgr), componentMgr, new CyDocLoc[0], err.Message);
+                prj.CustomizerCompilerError(mgr.NoticeSet, CyPrjMgr.GetProjectId(componentMgr), componentMgr, new CyDocLoc[0], err.Message);
                 mgr.PublishNotices();
             }
 

@@ -38,7 +38,7 @@ namespace NorleNo.Common.ProjMgmt.DWR
                     switch (type)
                     {
                         case CyAutoDWRType.AMux:
-                            return _getResourceModel(GetDWRMgr(), type, CyResourceType.GetAmux, out _model);
+                            return _getResourceModel(GetDWRMgr(), type, CyResourceType.GlobalAnalogLoc, out _model);
                     }
 
                     _model = default(T);

@@ -1020,7 +1020,7 @@ namespace NorleNo.Common.ProjMgmt.DWR
         /// </summary>
         public void UpdateInstKeys(Dictionary<string, CyInstIDInfo> oldGuidToNewInfo)
         {
-            CyDictionary<string, CyResourceEntry> instMappings = GetStoredData(CyResourceDWRKey.INST_ID_TO_NAME);
+            CyDictionary<string, CyResourceEntry> instMappings = GetStoredData(CyResourceDWRKey.DWRInstGuidMapping);
 
             foreach (KeyValuePair<string, CyInstIDInfo> kvp in oldGuidToNewInfo)
             {
@@ -1041,12 +1041,12 @@ namespace NorleNo.Common.ProjMgmt.DWR
                 }
             }
 
-            Data.SetAssocaitedData(CyResourceDWRKey.INST_ID_TO_NAME.ToString(), instMappings);
+            Data.SetAssocaitedData(CyResourceDWRKey.DWRInstGuidMapping.ToString(), instMappings);
         }
 
         void UpdateInstKeys(Dictionary<string, string> instGuidToHierName, CyResourceType type)
         {
-            CyDictionary<string, CyResourceEntry> instMappings = GetStoredData(CyResourceDWRKey.INST_ID_TO_NAME);
+            CyDictionary<string, CyResourceEntry> instMappings = GetStoredData(CyResourceDWRKey.DWRInstGuidMapping);
 
             foreach (KeyValuePair<string, string> kvp in instGuidToHierName)
             {
@@ -1056,7 +1056,7 @@ namespace NorleNo.Common.ProjMgmt.DWR
                 _updateInstKey(instMappings, oldGuid, info, type);
             }
 
-            Data.SetAssocaitedData(CyResourceDWRKey.INST_ID_TO_NAME.ToString(), instMappings);
+            Data.SetAssocaitedData(CyResourceDWRKey.DWRInstGuidMapping.ToString(), instMappings);
         }
 
         /// <summary>
@@ -1087,7 +1087,7 @@ namespace NorleNo.Common.ProjMgmt.DWR
         /// </summary>
         public string GetAlternateGuid(CyResourceType type, string instHierName)
         {
-            CyDictionary<string, CyResourceEntry> instMappings = GetStoredData(CyResourceDWRKey.INST_ID_TO_NAME);
+            CyDictionary<string, CyResourceEntry> instMappings = GetStoredData(CyResourceDWRKey.DWRInstGuidMapping);
 
             string resType = type.ToString();
 
@@ -1109,7 +1109,7 @@ namespace NorleNo.Common.ProjMgmt.DWR
 
         public List<CyDocLoc> CreateAnalogEditorDocLocs(string instGuid, string schematicComponentName)
         {
-            ICyResourceModel model = GetResourceModel(CyResourceType.ANALOG_ROUTING);
+            ICyResourceModel model = GetResourceModel(CyResourceType.AnalogDevice);
 
             if (model is ICyResourceDocLocGenerator)
             {
@@ -1149,7 +1149,7 @@ namespace NorleNo.Common.ProjMgmt.DWR
         {
             get
             {
-                IDralaZaModel compMdl = GetResourceModel<IDralaZaModel>(CyResourceType.COMPONENTS);
+                IDralaZaModel compMdl = GetResourceModel<IDralaZaModel>(CyResourceType.Component);
 
                 if (compMdl != null)
                 {
@@ -1178,7 +1178,7 @@ namespace NorleNo.Common.ProjMgmt.DWR
 
             if (comps.Count > 0)
             {
-                IDralaZaModel compMdl = GetResourceModel<IDralaZaModel>(CyResourceType.COMPONENTS);
+                IDralaZaModel compMdl = GetResourceModel<IDralaZaModel>(CyResourceType.Component);
                 compMdl.UpdateComponentVersions(comps);
                 err = SaveModel(CanonicalName, true);
 

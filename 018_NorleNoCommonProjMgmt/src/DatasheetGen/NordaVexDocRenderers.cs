@@ -2,6 +2,7 @@ using MigraDocCore.DocumentObjectModel;
 using MigraDocCore.Rendering;
 using MigraDoc.RtfRendering;
 using PdfSharpCore.Pdf;
+using System.IO;
 using System;
 using System.ComponentModel;
 
@@ -74,7 +75,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
 
         public NordaVexDocPdfRenderer()
         {
-            m_renderer = new PdfDocumentRenderer(unicode:true, fontEmbedding:PdfFontEmbedding.Default);
+            m_renderer = new PdfDocumentRenderer(unicode:true);
             m_documentSet = false;
             m_documentRendered = false;
         }
@@ -203,10 +204,8 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             }
 
             m_filePath = filePath;
-            // Splits on the last backslash only; a path without one gives -1 and Substring throws.
-            int indexOfLastDelimiter = m_filePath.LastIndexOf('\\');
-            var dir = m_filePath.Substring(0, indexOfLastDelimiter);
-            var file = m_filePath.Substring(indexOfLastDelimiter + 1);
+            var dir = Path.GetDirectoryName(m_filePath);
+            var file = Path.GetFileName(m_filePath);
             m_renderer.Render(m_document, file, dir);
 
             if (m_worker != null)

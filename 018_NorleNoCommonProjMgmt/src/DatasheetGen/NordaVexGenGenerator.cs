@@ -58,6 +58,19 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             }
         }
 
+        /// <summary>
+        /// A picture file as the document model takes it (through ImageSource, read with ImageSharp).
+        /// </summary>
+        private static MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes.ImageSource.IImageSource ImageFromFile(string path)
+        {
+            if (MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes.ImageSource.ImageSourceImpl == null)
+            {
+                MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes.ImageSource.ImageSourceImpl =
+                    new PdfSharpCore.Utils.ImageSharpImageSource<SixLabors.ImageSharp.PixelFormats.Rgba32>();
+            }
+            return MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes.ImageSource.FromFile(path);
+        }
+
         internal string ImagePathNoImageFile
         {
             get
@@ -127,7 +140,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             MigraDocCore.DocumentObjectModel.HeaderFooter hf = sect.Headers.Primary;
             MigraDocCore.DocumentObjectModel.Paragraph p = hf.AddParagraph(sectionTitle);
             p.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Left;
-            MigraDocCore.DocumentObjectModel.Shapes.Image img = sect.Headers.Primary.AddImage(ImagePathGaldeniaPerformLogo);
+            MigraDocCore.DocumentObjectModel.Shapes.Image img = sect.Headers.Primary.AddImage(ImageFromFile(ImagePathGaldeniaPerformLogo));
             img.Height = "1.0 cm";
             img.LockAspectRatio = true;
             img.RelativeVertical = MigraDocCore.DocumentObjectModel.Shapes.RelativeVertical.Line;
@@ -138,7 +151,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
 
             // setup header for even pages (left-hand pages)
             MigraDocCore.DocumentObjectModel.HeaderFooter hfEvenVar = sect.Headers.EvenPage;
-            MigraDocCore.DocumentObjectModel.Shapes.Image imgEvenVar = hfEvenVar.AddImage(ImagePathGaldeniaPerformLogo);
+            MigraDocCore.DocumentObjectModel.Shapes.Image imgEvenVar = hfEvenVar.AddImage(ImageFromFile(ImagePathGaldeniaPerformLogo));
             imgEvenVar.Height = "1.0 cm";
             imgEvenVar.LockAspectRatio = true;
             imgEvenVar.RelativeVertical = MigraDocCore.DocumentObjectModel.Shapes.RelativeVertical.Line;
@@ -365,7 +378,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
 
             // Put a logo in the header
             GenerateExtraSpace(document.LastSection);
-            MigraDocCore.DocumentObjectModel.Shapes.Image img = section.Headers.Primary.AddImage(ImagePathGaldeniaPerformLogo);
+            MigraDocCore.DocumentObjectModel.Shapes.Image img = section.Headers.Primary.AddImage(ImageFromFile(ImagePathGaldeniaPerformLogo));
             img.Height = "3.0 cm";
             img.LockAspectRatio = true;
             img.RelativeHorizontal = MigraDocCore.DocumentObjectModel.Shapes.RelativeHorizontal.Margin;
@@ -905,15 +918,15 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
 
             // EEPROM and trace buffer rows appear only when the device catalogue reports a
             // non-zero size for them.
-            if (m_proj.SelectedDevice.HasResource(CyDevCatRsc.EepromTotalSize) &&
-                m_proj.SelectedDevice.GetResource(CyDevCatRsc.EepromTotalSize).UintValue > 0)
+            if (m_proj.SelectedDevice.HasResource(CyDevCatRsc.EEPROM_KB) &&
+                m_proj.SelectedDevice.GetResource(CyDevCatRsc.EEPROM_KB).UintValue > 0)
             {
                 colData.Add(NordaVexGenRes.DeviceCharacteristicsEEPROMSize);
                 colData.Add(devChars.EepromSizeB.ToString());
             }
 
-            if (m_proj.SelectedDevice.HasResource(CyDevCatRsc.AetBufferSize) &&
-                m_proj.SelectedDevice.GetResource(CyDevCatRsc.AetBufferSize).UintValue > 0)
+            if (m_proj.SelectedDevice.HasResource(CyDevCatRsc.TRACEBUFF_KB) &&
+                m_proj.SelectedDevice.GetResource(CyDevCatRsc.TRACEBUFF_KB).UintValue > 0)
             {
                 colData.Add(NordaVexGenRes.DeviceCharacteristicsTraceBufferSize);
                 colData.Add(devChars.TraceBufferSizeKB.ToString());
@@ -1478,7 +1491,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             GenerateFigureTitle(lastSection, m_FigureNum++, figureTitle);
 
             // add the image
-            MigraDocCore.DocumentObjectModel.Shapes.Image image = document.LastSection.AddImage(imagePath);
+            MigraDocCore.DocumentObjectModel.Shapes.Image image = document.LastSection.AddImage(ImageFromFile(imagePath));
             image.Tag = figureTitle;
             image.LockAspectRatio = true;
             image.Width = width;
@@ -1626,9 +1639,9 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
         private static CyDictionary<string, string> GetConstantResources(ICyDcDevice device)
         {
             var constResources = new CyDictionary<string, string>();
-            if (device.HasResource(CyDevCatRsc.CyphId))
+            if (device.HasResource(CyDevCatRsc.SILICONID))
             {
-                CyDcResource res = device.GetResource(CyDevCatRsc.CyphId);
+                CyDcResource res = device.GetResource(CyDevCatRsc.SILICONID);
                 string name = res.DisplayName;
                 string value = res.StringValue;
                 constResources.Add(name, value);

@@ -603,7 +603,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
                     // Any match level other than INCOMPATIBLE counts as compatible, so partial
                     // matches also report true.
                     CyIdMatchType matches = deviceResult.Value.CheckResourceCompatability(targetDeviceResult.Value);
-                    _compatible = (matches != CyIdMatchType.INCOMPATIBLE);
+                    _compatible = (matches != CyIdMatchType.NoMatch);
                     return CyAutoErr.Ok;
                 });
             compatible = _compatible;
@@ -823,7 +823,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
                     // EEPROM is reported as starting at zero, with its size taken from the
                     // EEPROM_SIZE resource.
                     _start = 0;
-                    _size_in_bytes = CyDcUtils.GetMemSizeInBytes(deviceResult.Value, CyDevCatRsc.EEPROM_SIZE);
+                    _size_in_bytes = CyDcUtils.GetMemSizeInBytes(deviceResult.Value, CyDevCatRsc.EEPROM_KB);
                     return CyAutoErr.Ok;
                 });
             start = _start;

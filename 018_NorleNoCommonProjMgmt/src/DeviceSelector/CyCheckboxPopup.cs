@@ -350,7 +350,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
                 m_listBox.LostFocus -= new EventHandler(m_listBox_LostFocus);
                 m_listBox.KeyDown -= new KeyEventHandler(m_listBox_KeyDown);
 
-                DeviceDb.ddb.NoFilterItemChecked(CyApp.CurrentMsgMgr);
+                NorleNo.Common.Db.DeviceDb.ddb.NoFilterItemChecked(CyApp.CurrentMsgMgr);
 
                 // Focus is returned to the popup before reattaching, so the next loss of focus
                 // closes it again.

@@ -121,8 +121,8 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
         {
             // The && order matters: GetResource is only reached when the device is non-null and
             // HasResource reports a datasheet. An empty link counts as having none.
-            bool hasDataSheet = (selectedDevice != null) && selectedDevice.HasResource(CyDevCatRsc.Datasheet) &&
-                    !String.IsNullOrEmpty(selectedDevice.GetResource(CyDevCatRsc.Datasheet).StringValue);
+            bool hasDataSheet = (selectedDevice != null) && selectedDevice.HasResource(CyDevCatRsc.DATASHEET) &&
+                    !String.IsNullOrEmpty(selectedDevice.GetResource(CyDevCatRsc.DATASHEET).StringValue);
 
             return hasDataSheet;
         }
@@ -178,7 +178,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
             bool hasDataSheet = HasDataSheet(selectedDevice);
             if (hasDataSheet)
             {
-                CyDcResource resource = selectedDevice.GetResource(CyDevCatRsc.Datasheet);
+                CyDcResource resource = selectedDevice.GetResource(CyDevCatRsc.DATASHEET);
                 string dataSheetLink = resource.StringValue;
                 CyErr err = CyWinShell.OpenUrlInDefaultBrowser(dataSheetLink);
                 if (err.IsNotOk)

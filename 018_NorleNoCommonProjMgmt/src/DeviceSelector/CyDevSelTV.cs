@@ -56,9 +56,9 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
         /// The IO group holds one key, but it is kept as a list so that SumDeviceIntRscs can total
         /// a group.
         /// </summary>
-        private static readonly List<CyDevCatRsc> m_ioEnumList = new List<CyDevCatRsc> { CyDevCatRsc.IO };
-        private static readonly List<CyDevCatRsc> m_idEnumList = new List<CyDevCatRsc> { CyDevCatRsc.ID, CyDevCatRsc.ID_UNIFORM_PINOUT_R3 };
-        private static readonly List<CyDevCatRsc> m_comBlockEnumList = new List<CyDevCatRsc> { CyDevCatRsc.COMBLOCKS, CyDevCatRsc.COM5_BLOCKS };
+        private static readonly List<CyDevCatRsc> m_ioEnumList = new List<CyDevCatRsc> { CyDevCatRsc.IO_COUNT };
+        private static readonly List<CyDevCatRsc> m_idEnumList = new List<CyDevCatRsc> { CyDevCatRsc.SILICONID, CyDevCatRsc.SILICONID };
+        private static readonly List<CyDevCatRsc> m_comBlockEnumList = new List<CyDevCatRsc> { CyDevCatRsc.SCB_COUNT, CyDevCatRsc.SCB_COUNT };
         Dictionary<int, bool> m_columnIndexToIsImageCol = new Dictionary<int, bool>();
 
         private const string COLUMN_NAME_PART_NUMBER = "PartNumber";
@@ -88,19 +88,19 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
         /// <see cref="CyDevCatRsc"/> for descriptions of each column value
         readonly List<CyDevCatRsc> ColumnKeysInOrder = new List<CyDevCatRsc>
         {
-            CyDevCatRsc.FREQ, CyDevCatRsc.IMO, CyDevCatRsc.FLASH, CyDevCatRsc.SRAM, CyDevCatRsc.EEPROM,
-            CyDevCatRsc.IO, CyDevCatRsc.CAPSENSE, CyDevCatRsc.GESTURE, CyDevCatRsc.LCDSEGMENTS,
-            CyDevCatRsc.I2C, CyDevCatRsc.USB, CyDevCatRsc.CAN, CyDevCatRsc.LIN, CyDevCatRsc.DMA, CyDevCatRsc.EMIF,
-            CyDevCatRsc.COMBLOCKS, CyDevCatRsc.COM5_BLOCKS, CyDevCatRsc.UDBS, CyDevCatRsc.EXTERN_UDB, CyDevCatRsc.TIMERS, CyDevCatRsc.TCPWMS,
-            CyDevCatRsc.SAR, CyDevCatRsc.SARSEQ, CyDevCatRsc.DELSIG_ADC, CyDevCatRsc.ADC,
-            CyDevCatRsc.DAC, CyDevCatRsc.IDAC, CyDevCatRsc.VDAC, CyDevCatRsc.OPAMPS, CyDevCatRsc.SC_CT, CyDevCatRsc.UAB_CHANNELS,
-            CyDevCatRsc.LPF, CyDevCatRsc.COMPARATOR, CyDevCatRsc.DFB, CyDevCatRsc.DECIMATORS, CyDevCatRsc.IVREF,
+            CyDevCatRsc.SPEED_MHZ, CyDevCatRsc.IMO, CyDevCatRsc.FLASH_KB, CyDevCatRsc.SRAM_KB, CyDevCatRsc.EEPROM_KB,
+            CyDevCatRsc.IO_COUNT, CyDevCatRsc.CAPSENSE, CyDevCatRsc.GESTURE, CyDevCatRsc.DIRDRIVELCD,
+            CyDevCatRsc.I2C_COUNT, CyDevCatRsc.USB_TYPE, CyDevCatRsc.CAN20B_COUNT, CyDevCatRsc.LIN, CyDevCatRsc.DMACHANNELS_COUNT, CyDevCatRsc.EMIF,
+            CyDevCatRsc.SCB_COUNT, CyDevCatRsc.SCB_COUNT, CyDevCatRsc.UDB_COUNT, CyDevCatRsc.UDB_COUNT, CyDevCatRsc.TIMERCOUNTERPWM_COUNT, CyDevCatRsc.TIMERCOUNTERPWM_COUNT,
+            CyDevCatRsc.SAR12_COUNT, CyDevCatRsc.SAR12_COUNT, CyDevCatRsc.DSM20_COUNT, CyDevCatRsc.ADCCHANNEL_COUNT,
+            CyDevCatRsc.DAC8_COUNT, CyDevCatRsc.DAC8_COUNT, CyDevCatRsc.DAC12_COUNT, CyDevCatRsc.OPAMP_COUNT, CyDevCatRsc.ANALOGBLOCKS_COUNT, CyDevCatRsc.UAB_COUNT,
+            CyDevCatRsc.LPF, CyDevCatRsc.COMP_COUNT, CyDevCatRsc.DFB_COUNT, CyDevCatRsc.DECIMATORS, CyDevCatRsc.IVREF,
             CyDevCatRsc.ETHERNET, CyDevCatRsc.FLEXIBLEIO, CyDevCatRsc.SMARTIO, CyDevCatRsc.WATCHDOG, CyDevCatRsc.CRYPTO, CyDevCatRsc.XRES,
-            CyDevCatRsc.ANALOG_INPUT_MAXIMUM_VOLTAGE, CyDevCatRsc.ANALOG_INPUT_MINIMUM_VOLTAGE,
-            CyDevCatRsc.INPUT_MAXIMUM_VOLTAGE, CyDevCatRsc.INPUT_MINIMUM_VOLTAGE, CyDevCatRsc.ANALOG_INPUT_VOLTAGE_RANGE,
-            CyDevCatRsc.DIGITAL_INPUT_MAXIMUM_VOLTAGE, CyDevCatRsc.INPUT_MINIMUM_VOLTAGE, CyDevCatRsc.DIGITAL_INPUT_VOLTAGE_RANGE,
-            CyDevCatRsc.TEMPERATURE_RANGE, CyDevCatRsc.PACKAGE, CyDevCatRsc.FAMILY_FULLNAME,
-            CyDevCatRsc.TRACEMEM, CyDevCatRsc.ETM, CyDevCatRsc.ID_UNIFORM_PINOUT_R3, CyDevCatRsc.ID
+            CyDevCatRsc.VDDAMAX_VOLTS, CyDevCatRsc.VDDAMIN_VOLTS,
+            CyDevCatRsc.VDDMAX_VOLTS, CyDevCatRsc.VDDMIN_VOLTS, CyDevCatRsc.PVT_ANALOG_IN_VOLT_RANGE,
+            CyDevCatRsc.VDDDMAX_VOLTS, CyDevCatRsc.VDDMIN_VOLTS, CyDevCatRsc.PVT_DIGITAL_IN_VOLT_RANGE,
+            CyDevCatRsc.TEMPMIN_CELSIUS, CyDevCatRsc.PACKAGE, CyDevCatRsc.DEVICESERIES,
+            CyDevCatRsc.TRACEBUFF_KB, CyDevCatRsc.ETM, CyDevCatRsc.SILICONID, CyDevCatRsc.SILICONID
         };
 
         public CyDevSelTV()
@@ -328,37 +328,37 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
             if (IsADCResource(resource))
             {
                 //consolidate to one column
-                columnDatas.Add(new CyColumnData(CyDevCatRsc.ADC, CyPrjMgmtResource.ADC, false));
+                columnDatas.Add(new CyColumnData(CyDevCatRsc.ADCCHANNEL_COUNT, CyPrjMgmtResource.ADC, false));
             }
             else if (IsAnalogInputVoltRangeRsc(resource))
             {
                 //consolidate to one column
-                columnDatas.Add(new CyColumnData(CyDevCatRsc.ANALOG_INPUT_VOLTAGE_RANGE, CyPrjMgmtResource.AnalogInVoltRange, false));
+                columnDatas.Add(new CyColumnData(CyDevCatRsc.PVT_ANALOG_IN_VOLT_RANGE, CyPrjMgmtResource.AnalogInVoltRange, false));
             }
             else if (IsDigitalInputVoltRangeRsc(resource))
             {
                 //consolidate to one column
-                columnDatas.Add(new CyColumnData(CyDevCatRsc.DIGITAL_INPUT_VOLTAGE_RANGE, CyPrjMgmtResource.DigitalInVoltRange, false));
+                columnDatas.Add(new CyColumnData(CyDevCatRsc.PVT_DIGITAL_IN_VOLT_RANGE, CyPrjMgmtResource.DigitalInVoltRange, false));
             }
             else if (IsInputVoltRangeRsc(resource))
             {
                 //consolidate to both digital input column and analog input column
-                columnDatas.Add(new CyColumnData(CyDevCatRsc.DIGITAL_INPUT_VOLTAGE_RANGE, CyPrjMgmtResource.DigitalInVoltRange, false));
-                columnDatas.Add(new CyColumnData(CyDevCatRsc.ANALOG_INPUT_VOLTAGE_RANGE, CyPrjMgmtResource.AnalogInVoltRange, false));
+                columnDatas.Add(new CyColumnData(CyDevCatRsc.PVT_DIGITAL_IN_VOLT_RANGE, CyPrjMgmtResource.DigitalInVoltRange, false));
+                columnDatas.Add(new CyColumnData(CyDevCatRsc.PVT_ANALOG_IN_VOLT_RANGE, CyPrjMgmtResource.AnalogInVoltRange, false));
             }
             else if (IsDeviceIdRsc(resource))
             {
                 //consolidate to one column
-                columnDatas.Add(new CyColumnData(CyDevCatRsc.ID, CyPrjMgmtResource.IdColumnHeaderText, false));
+                columnDatas.Add(new CyColumnData(CyDevCatRsc.SILICONID, CyPrjMgmtResource.IdColumnHeaderText, false));
             }
             else if (IsIoCountRsc(resource))
             {
                 //consolidate all counts to one
-                columnDatas.Add(new CyColumnData(CyDevCatRsc.IO, CyPrjMgmtResource.IoColumnHeaderText, false));
+                columnDatas.Add(new CyColumnData(CyDevCatRsc.IO_COUNT, CyPrjMgmtResource.IoColumnHeaderText, false));
             }
 			else if (IsAnalogBlockRsc(resource))
 			{
-				columnDatas.Add(new CyColumnData(CyDevCatRsc.SC_CT, CyPrjMgmtResource.AnalogBlockColumnHeaderText, false));
+				columnDatas.Add(new CyColumnData(CyDevCatRsc.ANALOGBLOCKS_COUNT, CyPrjMgmtResource.AnalogBlockColumnHeaderText, false));
 			}
             else if (IsCapSenseRsc(resource))
             {
@@ -366,15 +366,15 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
             }
             else if (IsCommunicationBlockRsc(resource))
             {
-                columnDatas.Add(new CyColumnData(CyDevCatRsc.COMBLOCKS, CyPrjMgmtResource.CommunicationBlocksColumnHeaderText, false));
+                columnDatas.Add(new CyColumnData(CyDevCatRsc.SCB_COUNT, CyPrjMgmtResource.CommunicationBlocksColumnHeaderText, false));
             }
             else if (IsComparitorRsc(resource))
             {
-                columnDatas.Add(new CyColumnData(CyDevCatRsc.COMPARATOR, CyPrjMgmtResource.ComparitorCountColumnHeaderText, false));
+                columnDatas.Add(new CyColumnData(CyDevCatRsc.COMP_COUNT, CyPrjMgmtResource.ComparitorCountColumnHeaderText, false));
             }
             else if (IsTraceRsc(resource))
             {
-                columnDatas.Add(new CyColumnData(CyDevCatRsc.TRACEMEM, CyPrjMgmtResource.TraceColumnHeaderText, false));
+                columnDatas.Add(new CyColumnData(CyDevCatRsc.TRACEBUFF_KB, CyPrjMgmtResource.TraceColumnHeaderText, false));
             }
             else
             {
@@ -390,24 +390,24 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
 
         private static bool IsADCResource(CyDevCatRsc res)
 		{
-			return res == CyDevCatRsc.DELSIG_ADC || res == CyDevCatRsc.SAR || res == CyDevCatRsc.SARSEQ || res == CyDevCatRsc.ADC;
+			return res == CyDevCatRsc.DSM20_COUNT || res == CyDevCatRsc.SAR12_COUNT || res == CyDevCatRsc.SAR12_COUNT || res == CyDevCatRsc.ADCCHANNEL_COUNT;
 		}
 
         private static bool IsAnalogInputVoltRangeRsc(CyDevCatRsc res)
 		{
-			return res == CyDevCatRsc.ANALOG_INPUT_MINIMUM_VOLTAGE || res == CyDevCatRsc.ANALOG_INPUT_MAXIMUM_VOLTAGE ||
-				res == CyDevCatRsc.ANALOG_INPUT_VOLTAGE_RANGE;
+			return res == CyDevCatRsc.VDDAMIN_VOLTS || res == CyDevCatRsc.VDDAMAX_VOLTS ||
+				res == CyDevCatRsc.PVT_ANALOG_IN_VOLT_RANGE;
 		}
 
 		private static bool IsDigitalInputVoltRangeRsc(CyDevCatRsc res)
 		{
-			return res == CyDevCatRsc.DIGITAL_INPUT_MINIMUM_VOLTAGE || res == CyDevCatRsc.DIGITAL_INPUT_MAXIMUM_VOLTAGE ||
-				res == CyDevCatRsc.DIGITAL_INPUT_VOLTAGE_RANGE;
+			return res == CyDevCatRsc.VDDDMIN_VOLTS || res == CyDevCatRsc.VDDDMAX_VOLTS ||
+				res == CyDevCatRsc.PVT_DIGITAL_IN_VOLT_RANGE;
 		}
 
 		private static bool IsInputVoltRangeRsc(CyDevCatRsc res)
 		{
-			return res == CyDevCatRsc.INPUT_MINIMUM_VOLTAGE || res == CyDevCatRsc.INPUT_MAXIMUM_VOLTAGE;
+			return res == CyDevCatRsc.VDDMIN_VOLTS || res == CyDevCatRsc.VDDMAX_VOLTS;
 		}
 
         private static bool IsIoCountRsc(CyDevCatRsc res)
@@ -417,7 +417,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
 
         private static bool IsAnalogBlockRsc(CyDevCatRsc res)
         {
-            return res == CyDevCatRsc.SC_CT || res == CyDevCatRsc.UAB_CHANNELS;
+            return res == CyDevCatRsc.ANALOGBLOCKS_COUNT || res == CyDevCatRsc.UAB_COUNT;
         }
 
 		private static bool IsCapSenseRsc(CyDevCatRsc res)
@@ -427,22 +427,22 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
 
         private static bool IsCommunicationBlockRsc(CyDevCatRsc res)
         {
-            return res == CyDevCatRsc.COMBLOCKS || res == CyDevCatRsc.COM5_BLOCKS;
+            return res == CyDevCatRsc.SCB_COUNT || res == CyDevCatRsc.SCB_COUNT;
         }
 
         private static bool IsComparitorRsc(CyDevCatRsc res)
         {
-            return res == CyDevCatRsc.COMPARATOR;
+            return res == CyDevCatRsc.COMP_COUNT;
         }
 
         private static bool IsTraceRsc(CyDevCatRsc res)
         {
-            return res == CyDevCatRsc.ETM || res == CyDevCatRsc.TRACEMEM;
+            return res == CyDevCatRsc.ETM || res == CyDevCatRsc.TRACEBUFF_KB;
         }
 
         private static bool IsUDBRsc(CyDevCatRsc res)
         {
-            return res == CyDevCatRsc.UDBS;
+            return res == CyDevCatRsc.UDB_COUNT;
         }
 
         private bool IsImageColumn(int colIndex)
@@ -565,7 +565,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
 				}
 			}
 
-			CyDcResource csdAdcRes = device.GetResource(CyDevCatRsc.CSEADC);
+			CyDcResource csdAdcRes = device.GetResource(CyDevCatRsc.CAPSENSEADC);
 			if (csdAdcRes != null && csdAdcRes.IsBool && csdAdcRes.BoolValue)
 			{
 				if (sb.Length > 0)
@@ -637,15 +637,15 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
 		private static string GetAnalogBlockString(ICyDcDevice device)
 		{
             string result = null;
-			if (device.HasResource(CyDevCatRsc.SC_CT))
+			if (device.HasResource(CyDevCatRsc.ANALOGBLOCKS_COUNT))
 			{
-				int scCtCount = device.GetResource(CyDevCatRsc.SC_CT).IntValue;
+				int scCtCount = device.GetResource(CyDevCatRsc.ANALOGBLOCKS_COUNT).IntValue;
                 if (scCtCount > 0)
 				    result = scCtCount + "x SC/CT";
 			}
-			else if (device.HasResource(CyDevCatRsc.UAB_CHANNELS))
+			else if (device.HasResource(CyDevCatRsc.UAB_COUNT))
 			{
-				int count = device.GetResource(CyDevCatRsc.UAB_CHANNELS).IntValue;
+				int count = device.GetResource(CyDevCatRsc.UAB_COUNT).IntValue;
 
                 // The displayed count is twice the stored value. Example: IntValue 3 gives "6x UAB
                 // channel". When a device has SC_CT, UAB_CHANNELS is not read at all.
@@ -689,13 +689,13 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
 			}
             // ETM comes first, then trace memory on its own line, for example "ETM" followed by a
             // line with the StringValue and " KB".
-            if (device.HasResource(CyDevCatRsc.TRACEMEM))
+            if (device.HasResource(CyDevCatRsc.TRACEBUFF_KB))
             {
                 if (sb.Length > 0)
                 {
                     sb.AppendLine();
                 }
-                sb.Append(device.GetResource(CyDevCatRsc.TRACEMEM).StringValue).Append(" KB");
+                sb.Append(device.GetResource(CyDevCatRsc.TRACEBUFF_KB).StringValue).Append(" KB");
             }
             
             if (sb.Length <= 0)
@@ -767,7 +767,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
 						// SAR resources plus the CSD ADC. Example: SAR with IntValue 2 and CSEADC
 						// true gives two lines, "2x " followed by the SAR display name, then "1x
 						// 10-bit CSD".
-						string res = GetAdcResourceDisplay(device, CyDevCatRsc.DELSIG_ADC, CyDevCatRsc.SAR, CyDevCatRsc.SARSEQ);
+						string res = GetAdcResourceDisplay(device, CyDevCatRsc.DSM20_COUNT, CyDevCatRsc.SAR12_COUNT, CyDevCatRsc.SAR12_COUNT);
                         // adcAdded is not set when there is no text, so a later ADC key repeats
                         // this work and gets the same empty result.
                         if (String.IsNullOrEmpty(res))
@@ -775,7 +775,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
                         
                         adcAdded = true;
                         resource = new CyDcResource(CyPrjMgmtResource.ADC, res);
-                        col = GetColumn(CyDevCatRsc.ADC);
+                        col = GetColumn(CyDevCatRsc.ADCCHANNEL_COUNT);
                     }
                     else if (IsAnalogInputVoltRangeRsc(key))
                     {
@@ -784,10 +784,10 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
                             continue;
                         }
                         
-                        string res = GetDoubleRangeRscDisplay(device, CyDevCatRsc.ANALOG_INPUT_MINIMUM_VOLTAGE, CyDevCatRsc.ANALOG_INPUT_MAXIMUM_VOLTAGE);
+                        string res = GetDoubleRangeRscDisplay(device, CyDevCatRsc.VDDAMIN_VOLTS, CyDevCatRsc.VDDAMAX_VOLTS);
                         analogInputAdded = true;
                         resource = new CyDcResource(CyPrjMgmtResource.AnalogInVoltRange, res);
-                        col = GetColumn(CyDevCatRsc.ANALOG_INPUT_VOLTAGE_RANGE);
+                        col = GetColumn(CyDevCatRsc.PVT_ANALOG_IN_VOLT_RANGE);
                     }
                     else if (IsDigitalInputVoltRangeRsc(key))
                     {
@@ -796,10 +796,10 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
                             continue;
                         }
                         
-                        string res = GetDoubleRangeRscDisplay(device, CyDevCatRsc.DIGITAL_INPUT_MINIMUM_VOLTAGE, CyDevCatRsc.DIGITAL_INPUT_MAXIMUM_VOLTAGE);
+                        string res = GetDoubleRangeRscDisplay(device, CyDevCatRsc.VDDDMIN_VOLTS, CyDevCatRsc.VDDDMAX_VOLTS);
                         digitalInputAdded = true;
                         resource = new CyDcResource(CyPrjMgmtResource.DigitalInVoltRange, res);
-                        col = GetColumn(CyDevCatRsc.DIGITAL_INPUT_VOLTAGE_RANGE);
+                        col = GetColumn(CyDevCatRsc.PVT_DIGITAL_IN_VOLT_RANGE);
                     }
                     else if (IsInputVoltRangeRsc(key))
                     {
@@ -808,14 +808,14 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
                         // INPUT_MAXIMUM_VOLTAGE puts the same "min - max" text in both columns. If
                         // the analog range was already set from its own keys, which come earlier
                         // in ColumnKeysInOrder, the shared range goes only to the digital column.
-                        string res = GetDoubleRangeRscDisplay(device, CyDevCatRsc.INPUT_MINIMUM_VOLTAGE, CyDevCatRsc.INPUT_MAXIMUM_VOLTAGE);
+                        string res = GetDoubleRangeRscDisplay(device, CyDevCatRsc.VDDMIN_VOLTS, CyDevCatRsc.VDDMAX_VOLTS);
                         
                         // if digital input volt range columnt wasn't filled with anything, put it there, since it is the first one to match
                         if (!digitalInputAdded)
                         {
                             digitalInputAdded = true;
                             resource = new CyDcResource(CyPrjMgmtResource.DigitalInVoltRange, res);
-                            col = GetColumn(CyDevCatRsc.DIGITAL_INPUT_VOLTAGE_RANGE);
+                            col = GetColumn(CyDevCatRsc.PVT_DIGITAL_IN_VOLT_RANGE);
                         }
                         else
                         {
@@ -827,14 +827,14 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
                             // if analog input volt range wasn't filled, put it there since it is the first one to match
                             analogInputAdded = true;
                             resource = new CyDcResource(CyPrjMgmtResource.AnalogInVoltRange, res);
-                            col = GetColumn(CyDevCatRsc.ANALOG_INPUT_VOLTAGE_RANGE);
+                            col = GetColumn(CyDevCatRsc.PVT_ANALOG_IN_VOLT_RANGE);
                         }
                     }
                     else if (IsDeviceIdRsc(key))
                     {
                         // Both ID keys reach this branch with no once-only flag. A device that has
                         // both adds both values to the same ID cell collection.
-                        col = GetColumn(CyDevCatRsc.ID);
+                        col = GetColumn(CyDevCatRsc.SILICONID);
                     }
                     else if (IsIoCountRsc(key))
                     {
@@ -846,7 +846,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
                         string count = SumDeviceIntRscs(device, m_ioEnumList);
 
                         resource = new CyDcResource(CyPrjMgmtResource.IoColumnHeaderText, count);
-                        col = GetColumn(CyDevCatRsc.IO);
+                        col = GetColumn(CyDevCatRsc.IO_COUNT);
                         ioRscAdded = true;
                     }
                     else if (IsDeviceIdRsc(key))
@@ -859,7 +859,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
                         string sVal = GetMutuallyExclusiveStringValue(device, m_idEnumList);
                         
                         resource = new CyDcResource(CyPrjMgmtResource.IdColumnHeaderText, sVal);
-                        col = GetColumn(CyDevCatRsc.ID);
+                        col = GetColumn(CyDevCatRsc.SILICONID);
                         idAdded = true;
                     }
                     else if (IsAnalogBlockRsc(key))
@@ -877,7 +877,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
                         }
 
                         resource = new CyDcResource(CyPrjMgmtResource.AnalogBlockColumnHeaderText, val);
-                        col = GetColumn(CyDevCatRsc.SC_CT);
+                        col = GetColumn(CyDevCatRsc.ANALOGBLOCKS_COUNT);
                         analogBlockAdded = true;
                     }
                     else if (IsCapSenseRsc(key))
@@ -902,7 +902,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
 						string val = GetMutuallyExclusiveStringValue(device, m_comBlockEnumList);
 
                         resource = new CyDcResource(CyPrjMgmtResource.CommunicationBlocksColumnHeaderText, val);
-                        col = GetColumn(CyDevCatRsc.COMBLOCKS);
+                        col = GetColumn(CyDevCatRsc.SCB_COUNT);
                         commBlockAdded = true;
                     }
                     else if (IsTraceRsc(key))
@@ -921,7 +921,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
                         }
 
                         resource = new CyDcResource(CyPrjMgmtResource.TraceColumnHeaderText, val);
-                        col = GetColumn(CyDevCatRsc.TRACEMEM);
+                        col = GetColumn(CyDevCatRsc.TRACEBUFF_KB);
                         traceAdded = true;
                     }
                     else if (IsUDBRsc(key))
@@ -929,10 +929,10 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
                         // When EXTERN_UDB exists and is not NA, the UDB cell shows "0" whatever
                         // the UDBS count is.
                         string stringVal = resource.StringValue;
-                        if (device.GetResource(CyDevCatRsc.EXTERN_UDB) != null)
+                        if (device.GetResource(CyDevCatRsc.UDB_COUNT) != null)
                         {
                             int intValue = resource.IntValue;
-                            if (!device.GetResource(CyDevCatRsc.EXTERN_UDB).IsNA)
+                            if (!device.GetResource(CyDevCatRsc.UDB_COUNT).IsNA)
                                 stringVal = "0";
                         }
                         string value = resource.DisplayName;
@@ -1034,7 +1034,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
         {
             // Family full names use the raw string for filter text and tooltip, overriding the
             // shown value.
-            if (res == CyDevCatRsc.FAMILY_FULLNAME && resource.StringValue != String.Empty)
+            if (res == CyDevCatRsc.DEVICESERIES && resource.StringValue != String.Empty)
             {
                 return resource.StringValue;
             }
@@ -1059,7 +1059,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
 
         private string GetToolTip(CyDevCatRsc res, CyDcResource resource)
         {
-            if (res == CyDevCatRsc.FAMILY_FULLNAME && resource.StringValue != String.Empty)
+            if (res == CyDevCatRsc.DEVICESERIES && resource.StringValue != String.Empty)
             {
                 return resource.StringValue;
             }
@@ -1089,13 +1089,13 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
             {
                 switch (x.DataType)
                 {
-                    case CyDevCatRscValueType.Bool:
+                    case CyDevCatRscValueType.BOOLEAN:
                         return BoolComparer(x, y);
-                    case CyDevCatRscValueType.UInt:
+                    case CyDevCatRscValueType.UINT:
                         return UIntComparer(x, y);
-                    case CyDevCatRscValueType.Int:
+                    case CyDevCatRscValueType.INTEGER:
                         return IntComparer(x, y);
-                    case CyDevCatRscValueType.Double:
+                    case CyDevCatRscValueType.DOUBLE:
                         return DoubleComparer(x, y);
                     default:
                         return StringComparer(x, y);
@@ -1122,7 +1122,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
             {
                 // These three keep their uint value, so the cell holds a number rather than text.
                 // A zero hides the entry.
-                if (res == CyDevCatRsc.FLASH || res == CyDevCatRsc.SRAM || res == CyDevCatRsc.TRACEMEM)
+                if (res == CyDevCatRsc.FLASH_KB || res == CyDevCatRsc.SRAM_KB || res == CyDevCatRsc.TRACEBUFF_KB)
                 {
                     uint val = resource.UintValue;
                     if (val != 0)
@@ -2353,11 +2353,11 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
         {
             switch (result)
             {
-                case CyAutoDevSelectorResult.Compatible:
+                case CyAutoDevSelectorResult.Yes:
                     return CyPrjMgmtResource.YesText;
-                case CyAutoDevSelectorResult.Incompatible:
+                case CyAutoDevSelectorResult.No:
                     return CyPrjMgmtResource.NoText;
-                case CyAutoDevSelectorResult.Meh:
+                case CyAutoDevSelectorResult.Likely:
                     return CyPrjMgmtResource.UnknownText;
                 case CyAutoDevSelectorResult.Error:
                     return CyPrjMgmtResource.ErrorText;
@@ -2371,11 +2371,11 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
         {
             switch (result)
             {
-                case CyAutoDevSelectorResult.Compatible:
+                case CyAutoDevSelectorResult.Yes:
                     return CyPrjMgmtResource.YesFilterText;
-                case CyAutoDevSelectorResult.Incompatible:
+                case CyAutoDevSelectorResult.No:
                     return CyPrjMgmtResource.NoFilterText;
-                case CyAutoDevSelectorResult.Meh:
+                case CyAutoDevSelectorResult.Likely:
                     return CyPrjMgmtResource.UnknownFilterText;
                 case CyAutoDevSelectorResult.Error:
                     return CyPrjMgmtResource.ErrorFilterText;
@@ -2389,11 +2389,11 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
         {
             switch (result)
             {
-                case CyAutoDevSelectorResult.Compatible:
+                case CyAutoDevSelectorResult.Yes:
                     return ImageCheckMark;
-                case CyAutoDevSelectorResult.Incompatible:
+                case CyAutoDevSelectorResult.No:
                     return ImageNo;
-                case CyAutoDevSelectorResult.Meh:
+                case CyAutoDevSelectorResult.Likely:
                     return ImageUnknown;
                 case CyAutoDevSelectorResult.Error:
                     return ImageError;

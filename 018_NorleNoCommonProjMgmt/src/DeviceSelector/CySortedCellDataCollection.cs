@@ -27,7 +27,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector {
         }
 
         public void Add(object value, object displayValue, string tooltip, string filterDisplayString, System.Comparison<CyCellData> compare) {
-            this.Add(value, displayValue, tooltip, filterDisplayString, NorleNo.Common.Db.DeviceDb.Catalog.CyDevCatRscValueType.String, compare);
+            this.Add(value, displayValue, tooltip, filterDisplayString, NorleNo.Common.Db.DeviceDb.Catalog.CyDevCatRscValueType.STRING, compare);
         }
 
         public void Add(object value, object displayValue, string tooltip, string filterDisplayString, NorleNo.Common.Db.DeviceDb.Catalog.CyDevCatRscValueType dataType, System.Comparison<CyCellData> compare) {

@@ -114,7 +114,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             // list.
             foreach (CyDcProcessorType item in Enum.GetValues(typeof(CyDcProcessorType)))
             {
-                if (item != CyDcProcessorType.UNKNOWN)
+                if (item != CyDcProcessorType.NoTarget)
                 {
                     processors.Add(item.ToString());
                 }

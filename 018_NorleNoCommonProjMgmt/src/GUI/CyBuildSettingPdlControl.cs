@@ -11,7 +11,7 @@ using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.PDL;
-using NorleNo.Common.ProjMgmt.PDL.CyPdscProcessor;
+using static NorleNo.Common.ProjMgmt.PDL.CyPdscProcessor;
 using NorleNo.Common.ProjMgmt.Toolchains.GlobalSettings;
 
 namespace NorleNo.Common.ProjMgmt.GUI

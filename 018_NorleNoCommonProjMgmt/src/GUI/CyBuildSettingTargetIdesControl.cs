@@ -106,7 +106,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             {
                 TargetIde target = tuple.Item1;
                 // With no export settings every target starts as Disable.
-                Setting curSetting = exportSettings == null ? Setting.Disable : exportSettings.GetSetting(target);
+                Setting curSetting = exportSettings == null ? Setting.DontExport : exportSettings.GetSetting(target);
                 ComboBox combo = GetComboForTarget(target);
                 int index = 0;
 
@@ -129,7 +129,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
 
                 // Shows or hides the pack fields to match the loaded setting, before any user
                 // change.
-                if (target == TargetIde.Cmsis)
+                if (target == TargetIde.CMSIS_PACK)
                 {
                     UpdateCmsisSelected(curSetting);
                 }
@@ -189,7 +189,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
 
         private void UpdateCmsisSelected(Setting setting)
         {
-            m_selectedCmsisPack = setting == Setting.Generate;
+            m_selectedCmsisPack = setting == Setting.Export;
             CenterText();
             UpdatePackName();
         }
@@ -198,11 +198,11 @@ namespace NorleNo.Common.ProjMgmt.GUI
         {
             switch (target)
             {
-                case TargetIde.Cmsis:
+                case TargetIde.CMSIS_PACK:
                     return m_cmsisCombo;
-                case TargetIde.IarEw:
+                case TargetIde.IAR:
                     return m_iarCombo;
-                case TargetIde.Makefile:
+                case TargetIde.MAKEFILE:
                     return m_makefileCombo;
             }
 
@@ -347,7 +347,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                     Setting setting = tuple.Item3[combo.SelectedIndex].Item1;
                     settings.SetSetting(target, setting);
 
-                    if (target == TargetIde.Cmsis)
+                    if (target == TargetIde.CMSIS_PACK)
                     {
                         UpdateCmsisSelected(setting);
                     }
@@ -826,25 +826,25 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// </summary>
         private static readonly Tuple<TargetIde, string, Tuple<Setting, string>[]>[] m_tuples = new []
         { 
-            Tuple.Create(TargetIde.Cmsis, CyPrjMgmtResource.TargetIDEsCMSISPackText, new []
+            Tuple.Create(TargetIde.CMSIS_PACK, CyPrjMgmtResource.TargetIDEsCMSISPackText, new []
             {
-                Tuple.Create(Setting.Disable, CyPrjMgmtResource.DisableText),
-                Tuple.Create(Setting.Generate, CyPrjMgmtResource.GenerateText),
-                Tuple.Create(Setting.GenerateNoPdl, string.Empty)
+                Tuple.Create(Setting.DontExport, CyPrjMgmtResource.DisableText),
+                Tuple.Create(Setting.Export, CyPrjMgmtResource.GenerateText),
+                Tuple.Create(Setting.ExportNoPdl, string.Empty)
             }),
 
-            Tuple.Create(TargetIde.IarEw, CyPrjMgmtResource.TargetIDEsIARText, new Tuple<Setting, string>[]
+            Tuple.Create(TargetIde.IAR, CyPrjMgmtResource.TargetIDEsIARText, new Tuple<Setting, string>[]
             {
-                Tuple.Create(Setting.Disable, CyPrjMgmtResource.DisableText),
-                Tuple.Create(Setting.GenerateNoPdl, CyPrjMgmtResource.GenerateNoPdlText),
-                Tuple.Create(Setting.Generate, CyPrjMgmtResource.GenerateText)
+                Tuple.Create(Setting.DontExport, CyPrjMgmtResource.DisableText),
+                Tuple.Create(Setting.ExportNoPdl, CyPrjMgmtResource.GenerateNoPdlText),
+                Tuple.Create(Setting.Export, CyPrjMgmtResource.GenerateText)
             }),
 
-            Tuple.Create(TargetIde.Makefile, CyPrjMgmtResource.TargetIDEsMakefileText, new Tuple<Setting, string>[]
+            Tuple.Create(TargetIde.MAKEFILE, CyPrjMgmtResource.TargetIDEsMakefileText, new Tuple<Setting, string>[]
             {
-                Tuple.Create(Setting.Disable, CyPrjMgmtResource.DisableText),
-                Tuple.Create(Setting.Generate, CyPrjMgmtResource.GenerateText),
-                Tuple.Create(Setting.GenerateNoPdl, string.Empty)
+                Tuple.Create(Setting.DontExport, CyPrjMgmtResource.DisableText),
+                Tuple.Create(Setting.Export, CyPrjMgmtResource.GenerateText),
+                Tuple.Create(Setting.ExportNoPdl, string.Empty)
             })
         }; 
     }

@@ -219,7 +219,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             CyButtonCommand pastecmd = CyButtonCommand.Obtain(framework, CyCommandIDs.EditPaste, "Paste");
             CyButtonCommand deletecmd = CyButtonCommand.Obtain(framework, CyCommandIDs.EditDelete, "Delete");
             CyButtonCommand rnmcmd = CyButtonCommand.Obtain(framework, CyPrjMgr.RenameId, "Rename");
-            CyExcludeButtonCommand excludecmd = CyExcludeButtonCommand.Obtain(framework, CyPrjMgr.ExcludeId, "Exclude", CyCompDevParamEditorMode.AUTOMATIC, CyUniqueID.Empty);
+            CyExcludeButtonCommand excludecmd = CyExcludeButtonCommand.Obtain(framework, CyPrjMgr.ExcludeId, "Exclude", -1, CyUniqueID.Empty);
             CyButtonCommand buildcmd = CyButtonCommand.Obtain(framework, CyPrjMgr.BuildSettingsContextMenuId, "Build Settings");
             CyButtonCommand propscmd = CyButtonCommand.Obtain(framework, CyPrjMgr.PropertiesContextMenuId, "Properties");
 

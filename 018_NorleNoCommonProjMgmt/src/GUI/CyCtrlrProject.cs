@@ -128,7 +128,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
 
                 // Reject files that have a component representation type
                 CyComponentRepTypeEnums repType = CyComponentRepTypeInfo.GetRepType(ext);
-                if (repType != CyComponentRepTypeEnums.None)
+                if (repType != CyComponentRepTypeEnums.NONE)
                 {
                     return false;
                 }

@@ -172,7 +172,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 CyComponentRepTypeEnums componentRepType = CyComponentRepTypeInfo.GetRepType(ext);
                 // Any extension that maps to a component representation type counts as a component
                 // file.
-                if (componentRepType != CyComponentRepTypeEnums.UNKNOWN)
+                if (componentRepType != CyComponentRepTypeEnums.NONE)
                     return false;
 
                 if (movingItem.Parent is CyPrjMgmtPhyFolder &&

@@ -50,7 +50,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             {
                 string fileExt = System.IO.Path.GetExtension(movingItem.VirtualName);
 
-                if (Library.CyComponentRepTypeInfo.GetRepType(fileExt) != Library.CyComponentRepTypeEnums.Source)
+                if (Library.CyComponentRepTypeInfo.GetRepType(fileExt) != Library.CyComponentRepTypeEnums.NONE)
                     return false;
             }
             return base.CanAdopt(destinationItem, movingItem);
@@ -107,7 +107,6 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 case CyWrkspcViewMode.Components:
                     menu = ComponentMenu(framework, menu);
                     break;
-                case CyWrkspcViewMode.Applications:
                 default:
                     // Applications view, and any view not listed, gets no context menu, so callers
                     // must accept a null result.

@@ -415,7 +415,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             // Projects that the target depends on are added as possible sources even when they are
             // not in the workspace; Contains keeps an instance that is already listed from being
             // added twice.
-            List<String> depComponents = destination.GetComponentDependencies(CyPrjMgmtDependencySetFlags.All);
+            List<String> depComponents = new List<String>(destination.GetComponentDependencies(CyPrjMgmtDependencySetFlags.All));
             foreach (string dependentComponentPath in depComponents)
             {
                 CyRsltOrErr<CyPrjMgmtProject> rc = m_fac.GetProjectInstance(dependentComponentPath, false);

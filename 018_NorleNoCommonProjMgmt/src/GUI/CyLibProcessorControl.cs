@@ -81,7 +81,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             {
                 switch (processorType)
                 {
-                    case CyDcProcessorType.NotProcessor:
+                    case CyDcProcessorType.NoTarget:
                         break;
                     case CyDcProcessorType.HardwareAccelerator:
                         break;

@@ -101,7 +101,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             CyErr err = CyLocationTextBox.IsTextValid(location);
             if (err.IsNotOK)
             {
-                CyPrjMgmtResource.InvalidName(CyApp.CurrentMsgMgr, location, err.Message);
+                prj.InvalidName(CyApp.CurrentMsgMgr, location, err.Message);
             }
 
             return err;

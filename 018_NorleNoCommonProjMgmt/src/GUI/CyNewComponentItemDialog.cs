@@ -396,7 +396,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             var type = CyComponentRepTypeInfo.GetRepType(Path.GetExtension(nameTemplate));
             // A plain file template is treated as the Api type unless it is the misc text file
             // template, which affects the prefix choice below.
-            if (type == CyComponentRepTypeEnums.FILE && !isMiscFile)
+            if (type == CyComponentRepTypeEnums.NONE && !isMiscFile)
             {
                 type = CyComponentRepTypeInfo.GetRepType(CyPrjMgmtResource.Api);
             }

@@ -189,7 +189,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                                     {
                                         // The device's template resource names a zip relative to
                                         // the project template directory.
-                                        CyDcResource zipResource = device.GetResource(CyDevCatRsc.TemplatePath);
+                                        CyDcResource zipResource = device.GetResource(CyDevCatRsc.PROJECT_TEMPLATE);
 
                                         // Handle device with no template
                                         if (zipResource != null && zipResource.IsString && !String.IsNullOrEmpty(zipResource.StringValue))

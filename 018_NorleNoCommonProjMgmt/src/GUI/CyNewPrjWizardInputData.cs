@@ -100,8 +100,8 @@ namespace NorleNo.Common.ProjMgmt.GUI
             var catalog = CyDcPlugin.GetAppPlugin().DeviceCatalog;
             // Only catalog devices that carry the IsHardware resource with a true value count as
             // modules.
-            List<ICyDcDevice> moduleCatalogs = catalog.GetDevices().Where(device => device.HasResource(CyDevCatRsc.IsHardware) &&
-                device.GetResource(CyDevCatRsc.IsHardware).BoolValue).ToList();
+            List<ICyDcDevice> moduleCatalogs = catalog.GetDevices().Where(device => device.HasResource(CyDevCatRsc.MODULE) &&
+                device.GetResource(CyDevCatRsc.MODULE).BoolValue).ToList();
             ICyDcDevice matchingDevice = null;
             // This test always passes, because mruTargetModule was just set to null.
             if (mruTargetModule == null)

@@ -214,7 +214,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 case CyNewPrjWizardOutputData.ProjectContent.DEFAULT_SCHEMATIC:
                     // If command line argument -.useperfdesigns is present then check if a pre-populated design is present for the device
                     // otherwise just check if the device contains the resource for default schematic
-                    CyDcResource resource = device.GetResource(CyDevCatRsc.CY_RSC_DEFAULT_SCHEMATIC);
+                    CyDcResource resource = device.GetResource(CyDevCatRsc.PROJECT_TEMPLATE);
 
                     // With the performance-test argument, a prepopulated design for the device is
                     // enough; otherwise the device must carry a non-empty string resource for the
@@ -335,7 +335,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
 
                     if (result == null)
                     {
-                        examplePrjItem.NewProjDataInvalid(CyApp.CurrentMsgMgr, string.Format("PrivoNo Creator does not recognize the device {0}.", rsltOrErr.Value));
+                        prj.NewProjDataInvalid(CyApp.CurrentMsgMgr, string.Format("PrivoNo Creator does not recognize the device {0}.", rsltOrErr.Value));
                     }
                 }
                 else

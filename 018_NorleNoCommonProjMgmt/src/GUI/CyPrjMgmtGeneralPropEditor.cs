@@ -79,7 +79,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             m_pdl2LocBrowseButton.PathSelected += new EventHandler<CySelectedEventArgs>(Pdl2PathSelected);
             // Autocomplete is set up only when versions are found. The suggestions are the
             // dictionary's path values, listed in ascending version order.
-            SortedDictionary<Version, string> pdlVersions = ProjMgmt.Model.CyPrjMgmtSettings.GetPdl2Versions();
+            SortedDictionary<Version, string> pdlVersions = CyPrjMgmtSettings.GetPdl2Versions();
             if (pdlVersions.Count > 0)
             {
                 AutoCompleteStringCollection acsc = new AutoCompleteStringCollection();
@@ -215,7 +215,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 NorleNo.Common.Base.CyErr err = NorleNo.Common.Base.CyDirectory.IsValidPath(tb.Text);
                 if (err.IsNotOk)
                 {
-                    NorleNo.Common.ProjMgmt.CyMMVErrorProvider.InvalidPath(CyApp.CurrentMsgMgr, tb.Text, err.Message);
+                    prj.InvalidPath(CyApp.CurrentMsgMgr, tb.Text, err.Message);
                     // Cancelling keeps focus in the box and stops Validated from firing, so an
                     // invalid path never raises Dirty through StateChanged.
                     e.Cancel = true;
@@ -234,7 +234,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 NorleNo.Common.Base.CyErr err = NorleNo.Common.Base.CyDirectory.IsValidPath(tb.Text);
                 if (err.IsNotOk)
                 {
-                    NorleNo.Common.ProjMgmt.CyMMVErrorProvider.InvalidPath(CyApp.CurrentMsgMgr, tb.Text, err.Message);
+                    prj.InvalidPath(CyApp.CurrentMsgMgr, tb.Text, err.Message);
                     e.Cancel = true;
                 }
             }

@@ -195,7 +195,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                         break;
                 }
             }
-            else if (prjMgr.ContainsUnsavedFiles(proj))
+            else if (prjMgr.ContainsUnsavedFiles(proj as CyPrjMgmtProjectPrivoNoExe))
             {
                 CyAutoStsMsgResponse response = (CyAutoStsMsgResponse)prj.UnsavedFilesBeforeDatasheetGenerationFromWkspcExplorer(
                     CyApp.CurrentMsgMgr, privonoProj.DisplayName);

@@ -50,7 +50,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 CyDeviceDocSet docSet = m_parent.GetDeviceDatasheets(proj);
 
                 // First add on The generic datasheets for the device and package. (Non Date.Stamp)
-                List<CyDatasheetDoc> nondwDocs = docSet.GetNonDwCompDatasheets();
+                List<CyDatasheetDoc> nondwDocs = new List<CyDatasheetDoc>(docSet.GetNonDwCompDatasheets());
                 foreach (CyDatasheetDoc doc in nondwDocs)
                 {
                     AddDataSheet(doc, currentItemsNode, false);
@@ -62,7 +62,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 sysRefGuideNode.Refresh(this);
 
                 // Add on the device datasheet and pinout datasheet.
-                List<CyCompDoc> docs = docSet.GetDwCompDatasheets();
+                List<CyCompDoc> docs = new List<CyCompDoc>(System.Linq.Enumerable.OfType<CyCompDoc>(docSet.GetDwCompDatasheets()));
                 foreach (CyCompDoc doc in docs)
                 {
                     AddDataSheet(doc, sysRefGuideNode, false);

@@ -13,7 +13,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             CyErr err;
             if (!IsTextValid(out err))
             {
-                CyPrjMgmtResource.InvalidName(CyApp.CurrentMsgMgr, Text, err.Message);
+                prj.InvalidName(CyApp.CurrentMsgMgr, Text, err.Message);
                 // Cancelling Validating keeps focus in this box.
                 e.Cancel = true;
             }

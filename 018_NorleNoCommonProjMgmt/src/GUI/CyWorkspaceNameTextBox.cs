@@ -77,7 +77,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
 
                 // Save the current text before it is overwritten with the workspace name.
                 m_cachedText = Text;
-                InternallySetText(currentWksp.Name);
+                InternallySetText(currentWksp.DisplayName);
                 ReadOnly = true;
 
                 m_prevActionAddToCurrent = true;

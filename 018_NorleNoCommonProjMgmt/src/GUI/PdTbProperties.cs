@@ -8,7 +8,7 @@ namespace NorleNo.Common.ProjMgmt.GUI {
 
     using NorleNo.Common.ProjMgmt;
     using NorleNo.Common.ProjMgmt.Model;
-    using NorleNo.Common.ProjMgmt.Platforms;
+    using NorleNo.Common.ProjMgmt.Toolchains;
     using NorleNo.Common.ProjMgmt.DeviceSelector;
 
     using NorleNo.Extensions.Gde;
@@ -16,14 +16,14 @@ namespace NorleNo.Common.ProjMgmt.GUI {
     using System.Collections.Generic;
 
     public class CyPropertiesEventArgs : EventArgs {
-        public IEnumerable<KeyValuePair<ICyPrjMgmtItemProperties, List<CyPlatform>>> ToolChainSettings { get; private set; }
+        public IEnumerable<KeyValuePair<ICyPrjMgmtItemProperties, List<ICyToolChain>>> ToolChainSettings { get; private set; }
         private bool m_cancel;
         public bool Cancel {
             get { return this.m_cancel; }
             set { this.m_cancel = value; }
         }
 
-        public CyPropertiesEventArgs(IEnumerable<KeyValuePair<ICyPrjMgmtItemProperties, List<CyPlatform>>> toolChainSettings) {
+        public CyPropertiesEventArgs(IEnumerable<KeyValuePair<ICyPrjMgmtItemProperties, List<ICyToolChain>>> toolChainSettings) {
             this.ToolChainSettings = toolChainSettings;
             m_cancel = false;
         }

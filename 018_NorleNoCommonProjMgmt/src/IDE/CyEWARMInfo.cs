@@ -177,7 +177,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
 		/// </summary>
 		private static void ReportError(Exception e)
 		{
-			using (CyApp cyApp = CyApp.GetCurrentApp())
+			CyApp cyApp = CyApp.GetCurrentApp();
 			{
 				string errorMsg = string.Format("Error discovering EWARM version: {0}", e.Message);
 				cyApp.LogFileMsgMgr.WriteLine(errorMsg);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using NorleNo.Common.Base;
+using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.Model;
 
 namespace NorleNo.Common.ProjMgmt.IDE
@@ -108,11 +109,10 @@ namespace NorleNo.Common.ProjMgmt.IDE
 			CyDcProcessorType arch = Project.SelectedDevice.UsableProcessors[0].Type;
 			switch (arch)
 			{
-				case CyDcProcessorType.CORTEX_M0:
-				case CyDcProcessorType.CORTEX_M3:
-				case CyDcProcessorType.CORTEX_M4:
-				case CyDcProcessorType.PRIVONO_3:
-				case CyDcProcessorType.PRIVONO_5:
+				case CyDcProcessorType.CortexM0:
+				case CyDcProcessorType.CortexM3:
+				case CyDcProcessorType.CortexM4:
+				case CyDcProcessorType.DP8051:
 					retVal = CyErr.Ok;
 					break;
 				default:

@@ -97,7 +97,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
 
                     List<CySysPath> nonPdlGenFilePaths = new List<CySysPath>();
 
-                    if (Project.SelectedDevice.UsesDriverStyleApis() && Project.ExportSettings.GetSetting(TargetIde.IarId) == Setting.IARConnMngr_FlashHal_driver)
+                    if (Project.SelectedDevice.UsesDriverStyleApis() && Project.ExportSettings.GetSetting(TargetIde.IAR) == Setting.ExportNoPdl)
                     {
                         var generatedNonPdlFiles = Project.GetGeneratedNonPdlFiles().ToList();
                         foreach (CyPrjMgmtFile nonPdlGeneratedFile in generatedNonPdlFiles)

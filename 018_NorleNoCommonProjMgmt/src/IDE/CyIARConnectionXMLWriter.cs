@@ -259,7 +259,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
             IEnumerable<string> incPaths;
             // With driver-style APIs and the flash HAL driver setting, only non-PDL include paths
             // are listed. The same condition filters the generated files in the base class.
-            if (Project.SelectedDevice.UsesDriverStyleApis() && Project.ExportSettings.GetSetting(TargetIde.IarId) == Setting.IARConnMngr_FlashHal_driver)
+            if (Project.SelectedDevice.UsesDriverStyleApis() && Project.ExportSettings.GetSetting(TargetIde.IAR) == Setting.ExportNoPdl)
                 incPaths = Project.GetNonPdlIncPaths(context);
             else
                 incPaths = Project.GetStdIncPaths(context);

@@ -1,5 +1,6 @@
 using System;
 using NorleNo.Common.Base;
+using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.Model;
 
 namespace NorleNo.Common.ProjMgmt.IDE

@@ -95,17 +95,17 @@ namespace NorleNo.Common.ProjMgmt.IDE
             bool ret = true;
 
             // Check if selected device supports selected IDEs
-            if (exportSettings.GetSetting(TargetIde.IAR) != Setting.NoExport)
+            if (exportSettings.GetSetting(TargetIde.IAR) != Setting.DontExport)
             {
                 ret = ret && SupportsInternalExportIar(dev);
             }
 
-            if (exportSettings.GetSetting(TargetIde.CmsisPack) != Setting.NoExport)
+            if (exportSettings.GetSetting(TargetIde.CmsisPack) != Setting.DontExport)
             {
                 ret = ret && SupportsInternalExportCmsisPack(dev);
             }
 
-            if (exportSettings.GetSetting(TargetIde.Makefile) != Setting.NoExport)
+            if (exportSettings.GetSetting(TargetIde.MAKEFILE) != Setting.DontExport)
             {
                 ret = ret && SupportsInternalExportMakefile(dev);
             }
@@ -237,11 +237,11 @@ namespace NorleNo.Common.ProjMgmt.IDE
                     }
                     break;
 
-                case CyDcProcessorType.ArmCortexM0:
-                case CyDcProcessorType.ArmCortexM3:
-                case CyDcProcessorType.ArmCortexM4:
-                case CyDcProcessorType.ArmCortexM0P:
-                case CyDcProcessorType.ArmCortexM7:
+                case CyDcProcessorType.CortexM0:
+                case CyDcProcessorType.CortexM3:
+                case CyDcProcessorType.CortexM4:
+                case CyDcProcessorType.CortexM0p:
+                case CyDcProcessorType.CortexM7:
                     switch (data.IDE)
                     {
                         case CyIDE.uVision:
@@ -827,11 +827,11 @@ namespace NorleNo.Common.ProjMgmt.IDE
             {
                 switch (processor.Type)
                 {
-                    case CyDcProcessorType.ArmCortexM0:
-                    case CyDcProcessorType.ArmCortexM3:
-                    case CyDcProcessorType.ArmCortexM4:
-                    case CyDcProcessorType.ArmCortexM0P:
-                    case CyDcProcessorType.ArmCortexM7:
+                    case CyDcProcessorType.CortexM0:
+                    case CyDcProcessorType.CortexM3:
+                    case CyDcProcessorType.CortexM4:
+                    case CyDcProcessorType.CortexM0p:
+                    case CyDcProcessorType.CortexM7:
                         break;
 
                     default:
@@ -861,11 +861,11 @@ namespace NorleNo.Common.ProjMgmt.IDE
 
             switch (type)
             {
-                case CyDcProcessorType.ArmCortexM0:
-                case CyDcProcessorType.ArmCortexM3:
-                case CyDcProcessorType.ArmCortexM4:
-                case CyDcProcessorType.ArmCortexM0P:
-                case CyDcProcessorType.ArmCortexM7:
+                case CyDcProcessorType.CortexM0:
+                case CyDcProcessorType.CortexM3:
+                case CyDcProcessorType.CortexM4:
+                case CyDcProcessorType.CortexM0p:
+                case CyDcProcessorType.CortexM7:
                     isExportable = CyErr.Ok;
                     break;
 
@@ -942,11 +942,11 @@ namespace NorleNo.Common.ProjMgmt.IDE
             {
                 switch (processor.Type)
                 {
-                    case CyDcProcessorType.ArmCortexM0:
-                    case CyDcProcessorType.ArmCortexM3:
-                    case CyDcProcessorType.ArmCortexM4:
-                    case CyDcProcessorType.ArmCortexM0P:
-                    case CyDcProcessorType.ArmCortexM7:
+                    case CyDcProcessorType.CortexM0:
+                    case CyDcProcessorType.CortexM3:
+                    case CyDcProcessorType.CortexM4:
+                    case CyDcProcessorType.CortexM0p:
+                    case CyDcProcessorType.CortexM7:
                         break;
 
                     default:

@@ -531,7 +531,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
         public override bool SupportsDevice( ICyDcDevice device )
         {
             // Only the first usable processor decides support.
-            return device.UsableProcessors[0].Type == CyDcProcessorType.CY7C644xx;
+            return device.UsableProcessors[0].Type == CyDcProcessorType.M8C;
         }
 
         public override bool IsUpToDate( CyPrjMgmtProjectPrivoNoExe project, CyBuildContext context )

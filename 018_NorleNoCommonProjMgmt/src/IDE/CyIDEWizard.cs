@@ -51,9 +51,9 @@ namespace NorleNo.Common.ProjMgmt.IDE
             
             // The default pack name swaps spaces in the display name for underscores, so "My
             // Design" becomes "My_Design" at version 1.0.0.
-            m_data.PackName = new CyPackName(pack: "Galdenia",
-                                             name: (proj != null ? proj.DisplayName.Replace(oldValue: " ", newValue: "_") : "Design"),
-                                             major: 1, minor: 0, patch: 0);
+            m_data.PackName = new CyPackName("Galdenia",
+                                             (proj != null ? proj.DisplayName.Replace(oldValue: " ", newValue: "_") : "Design"),
+                                             1, 0, 0);
 
             // This dereferences proj without the null check used just above, so a null project
             // fails here.

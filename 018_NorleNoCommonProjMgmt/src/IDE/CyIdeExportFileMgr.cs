@@ -238,7 +238,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
             var arch_dirs = Enum.GetValues(typeof(CyDcProcessorType));
             foreach (CyDcProcessorType pd in arch_dirs)
             {
-                if (pd == CyDcProcessorType.UNKNOWN)
+                if (pd == CyDcProcessorType.NoTarget)
                     continue;
 
                 string dirName = pd.ToString();

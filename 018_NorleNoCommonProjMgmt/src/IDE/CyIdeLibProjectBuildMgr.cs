@@ -69,7 +69,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
             bool isUpToDate = true;
             // Only 8051-based PrivoNo3 processors are checked. Every other processor type always
             // reports up to date.
-            if (context.Processor.Type == CyDcProcessorType.PrivoNo3_8051)
+            if (context.Processor.Type == CyDcProcessorType.DP8051)
             {
                 try
                 {
@@ -329,7 +329,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
                     string svd_fname = GetSvdFilePath(project); // This helper adds /file_name.svd to project->VirtualDirectoryName
                     string sfr_fname = Path.ChangeExtension(svd_fname, ".sfr");
 
-                    CyUVisionPathInfo info = CyUVisionInfo.GetUVisionInstallPath(CyDcProcessorType.PrivoNo3_8051);
+                    CyUVisionPathInfo info = CyUVisionInfo.GetUVisionInstallPath(CyDcProcessorType.DP8051);
                     if (null != info && null != info.Path)
                     {
                         string toolDir = Path.Combine(info.Path, "UV4");
@@ -540,7 +540,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
             string extension = "";
             // Only the device's first usable processor picks the image type: .elf for the PrivoNo3
             // 8051, which matches the OMF conversion above, and .axf for everything else.
-            if (project.SelectedDevice.UsableProcessors[0].Type == CyDcProcessorType.PrivoNo3_8051)
+            if (project.SelectedDevice.UsableProcessors[0].Type == CyDcProcessorType.DP8051)
             {
                 extension = ".elf";
             }

@@ -298,7 +298,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
                 foreach (var file in files)
                 {
                     // Only want normal files
-                    if (file.BuildType == CyBuildType.Normal)
+                    if (file.BuildType == CyIDEExportFileBuildTypeEnum.BUILD)
                     {
                         // A file with no toolchain list applies to all toolchains; otherwise it
                         // must name one of the two ARM toolchains Keil supports.

@@ -118,11 +118,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
 
             switch (pt)
             {
-                case CyDcProcessorType.M8:
-                case CyDcProcessorType.R:
-                case CyDcProcessorType.C:
-                case CyDcProcessorType.F:
-                case CyDcProcessorType.B:
+                case CyDcProcessorType.M8C:
                     return CyErr.Ok;
                 default:
                     return new CyErr(string.Format(CyPrjMgmtResource.UnsupportedArch, CyIDEExportManager.UVisionProductName, CyDcUtils.GetProcessorName(pt)));

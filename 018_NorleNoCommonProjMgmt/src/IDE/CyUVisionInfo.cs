@@ -37,7 +37,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
 
         private static string ProductFor(CyDcProcessorType type)
         {
-            return type == CyDcProcessorType.PrivoNo3_8051 ? "C51" : "MDK";
+            return type == CyDcProcessorType.DP8051 ? "C51" : "MDK";
         }
 
         /// <summary>
@@ -88,7 +88,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
         /// </summary>
         public static CyVersion GetMDKVersion()
         {
-            CyUVisionPathInfo info = GetUVisionInstallPath(CyDcProcessorType.ARM);
+            CyUVisionPathInfo info = GetUVisionInstallPath(CyDcProcessorType.Arm);
             return info != null ? info.Version : null;
         }
 

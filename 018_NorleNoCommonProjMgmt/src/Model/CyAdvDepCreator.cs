@@ -83,7 +83,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 {
                      // A missing dependency file gives a warning only after a passing build. A
                      // failed compile is expected to leave some files missing.
-                     if (status == CyBuildStatus.Pass)
+                     if (status == CyBuildStatus.Succeeded)
                      {
                           string msg = string.Format(CyPrjMgmtResource.WarningNoDepInfo, dependencyFile);
                           CyPrjMgr.BuildStsMsgWriter.WriteLine(msg);
@@ -149,7 +149,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 var stream = new FileStream(depFile, FileMode.Create, FileAccess.Write);
                 using (var writer = new StreamWriter(stream, Encoding.ASCII))
                 {
-                    err = deps.GenerateMakefile(writer);
+                    deps.GenerateMakefile(writer);
                 }
             }
             catch (Exception ex)

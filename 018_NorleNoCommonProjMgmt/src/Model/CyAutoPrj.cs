@@ -75,7 +75,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             public readonly TargetIde TargetIde;
             public readonly Setting ExportSetting;
 
-            public CyExportSettingArg(TargetIde targetIde, Setting exportSetting = Setting.DoNotInternalExport)
+            public CyExportSettingArg(TargetIde targetIde, Setting exportSetting = Setting.DontExport)
             {
                 this.TargetIde = targetIde;
                 this.ExportSetting = exportSetting;
@@ -157,12 +157,12 @@ namespace NorleNo.Common.ProjMgmt.Model
                 {
                     var dsnPrj = GetDsnPrj();
 
-                    var exportSetting = dsnPrj.ExportSettings.GetSetting(TargetIde.MdkArmLegacy);
+                    var exportSetting = dsnPrj.ExportSettings.GetSetting(TargetIde.CMSIS_PACK);
 
                     // Pack settings are only available for an MxS40 device whose legacy MDK-ARM
                     // export setting is InternalExportPackNoPrompt. Otherwise an error is returned
                     // and nothing is read.
-                    if (!CyDcUtils.IsMxS40(dsnPrj.SelectedDevice) || exportSetting != Setting.InternalExportPackNoPrompt)
+                    if (!CyDcUtils.IsMxS40(dsnPrj.SelectedDevice) || exportSetting != Setting.Export)
                     {
                         return CyAutoHost.CreateAutoErr(new CyErr("Internal export to CMSIS Pack is not set for this project or is not valid for the selected device."));
                     }
@@ -200,11 +200,11 @@ namespace NorleNo.Common.ProjMgmt.Model
                 {
                     var dsnPrj = GetDsnPrj();
 
-                    var exportSetting = dsnPrj.ExportSettings.GetSetting(TargetIde.MdkArmLegacy);
+                    var exportSetting = dsnPrj.ExportSettings.GetSetting(TargetIde.CMSIS_PACK);
 
                     // The same device and export-mode check as the getter. Pack settings cannot be
                     // written for a project that would not use them.
-                    if (!CyDcUtils.IsMxS40(dsnPrj.SelectedDevice) || exportSetting != Setting.InternalExportPackNoPrompt)
+                    if (!CyDcUtils.IsMxS40(dsnPrj.SelectedDevice) || exportSetting != Setting.Export)
                     {
                         return CyAutoHost.CreateAutoErr(new CyErr("Internal export to CMSIS Pack is not set for this project or is not valid for the selected device."));
                     }
@@ -680,7 +680,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             SafeCall(
                 () =>
                 {
-                    if (result == CyAutoDevSelectorResult.CAN_RUN)
+                    if (result == CyAutoDevSelectorResult.Yes)
                     {
                         // Only CAN_RUN results are kept, and each part number is kept once even if
                         // the selector reports it more than once.

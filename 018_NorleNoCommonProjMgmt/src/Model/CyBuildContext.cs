@@ -13,7 +13,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         public readonly CyDcProcessor Processor;
         public readonly string Configuration;
 
-        public static readonly CyBuildContext GlobalContext = new CyBuildContext(Guid.Empty, CyDcProcessor.GetGenericProcessorForType(CyDcProcessorType.GaldeniaPrivoNo1), String.Empty);
+        public static readonly CyBuildContext GlobalContext = new CyBuildContext(Guid.Empty, CyDcProcessor.GetGenericProcessorForType(CyDcProcessorType.M8C), String.Empty);
 
         public CyBuildContext(Guid toolchainId, CyDcProcessor processor, string configuration)
         {

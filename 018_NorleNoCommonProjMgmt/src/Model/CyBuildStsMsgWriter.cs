@@ -137,7 +137,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                             }
                         }
                     }
-                    CyFileLocation fileLoc = new CyFileLocation(fileFeet, lineNum, column);
+                    CyFileLocation1 fileLoc = new CyFileLocation1(fileFeet, lineNum, column);
                     var docLoc = CyDocLoc.CreateFileEditorDocLoc(fileLoc);
                     return new CyDocLoc[] { docLoc };   // We only parsed one file out, so just return it.  There are no expressions built to parse out multiple locations
                 }

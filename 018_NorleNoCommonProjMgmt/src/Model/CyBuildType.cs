@@ -576,23 +576,23 @@ namespace NorleNo.Common.ProjMgmt.Model
 
                 case CyAutomation.CyAutoPmTplType.CY_AUTO_PM_TPL_TYPE_LIB_ARM_MDK:
                 case CyAutomation.CyAutoPmTplType.CY_AUTO_PM_TPL_TYPE_LIB_ARM_GCC:
-                case CyAutomation.CyAutoPmTplType.CY_AUTO_PM_TPL_TYPE_LIB_ARM_IAR: return new CyDcProcessorType[] { CyDcProcessorType.PRIVONO_ARM };
+                case CyAutomation.CyAutoPmTplType.CY_AUTO_PM_TPL_TYPE_LIB_ARM_IAR: return new CyDcProcessorType[] { CyDcProcessorType.Arm };
 
                 case CyAutomation.CyAutoPmTplType.CY_AUTO_PM_TPL_TYPE_LIB_ARM_MDK_MD:
                 case CyAutomation.CyAutoPmTplType.CY_AUTO_PM_TPL_TYPE_LIB_ARM_GCC_MD:
-                case CyAutomation.CyAutoPmTplType.CY_AUTO_PM_TPL_TYPE_LIB_ARM_IAR_MD: return new CyDcProcessorType[] { CyDcProcessorType.PRIVONO_5 };
+                case CyAutomation.CyAutoPmTplType.CY_AUTO_PM_TPL_TYPE_LIB_ARM_IAR_MD: return new CyDcProcessorType[] { CyDcProcessorType.CortexM3 };
 
                 case CyAutomation.CyAutoPmTplType.CY_AUTO_PM_TPL_TYPE_LIB_PRS_MDK:
                 case CyAutomation.CyAutoPmTplType.CY_AUTO_PM_TPL_TYPE_LIB_PRS_GCC:
-                case CyAutomation.CyAutoPmTplType.CY_AUTO_PM_TPL_TYPE_LIB_PRS_IAR: return new CyDcProcessorType[] { CyDcProcessorType.PRIVONO_FR40 };
+                case CyAutomation.CyAutoPmTplType.CY_AUTO_PM_TPL_TYPE_LIB_PRS_IAR: return new CyDcProcessorType[] { CyDcProcessorType.CortexM0p };
 
                 case CyAutomation.CyAutoPmTplType.CY_AUTO_PM_TPL_TYPE_LIB_ARM_MDK_MDP:
                 case CyAutomation.CyAutoPmTplType.CY_AUTO_PM_TPL_TYPE_LIB_ARM_GCC_MDP:
-                case CyAutomation.CyAutoPmTplType.CY_AUTO_PM_TPL_TYPE_LIB_ARM_IAR_MDP: return new CyDcProcessorType[] { CyDcProcessorType.PRIVONO_EWARM };
+                case CyAutomation.CyAutoPmTplType.CY_AUTO_PM_TPL_TYPE_LIB_ARM_IAR_MDP: return new CyDcProcessorType[] { CyDcProcessorType.CortexM7 };
 
                 case CyAutomation.CyAutoPmTplType.CY_AUTO_PM_TPL_TYPE_LIB_PRS_MDK_MD:
                 case CyAutomation.CyAutoPmTplType.CY_AUTO_PM_TPL_TYPE_LIB_PRS_GCC_MD:
-                case CyAutomation.CyAutoPmTplType.CY_AUTO_PM_TPL_TYPE_LIB_PRS_IAR_MD: return new CyDcProcessorType[] { CyDcProcessorType.PRIVONO_FR44 };
+                case CyAutomation.CyAutoPmTplType.CY_AUTO_PM_TPL_TYPE_LIB_PRS_IAR_MD: return new CyDcProcessorType[] { CyDcProcessorType.CortexM4 };
                 
                 default: return null;
             }
@@ -761,7 +761,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_9_ASM_ARM_IAR:
                     // Restricts to these five processor types. Unlike null, this makes a processor
                     // of any other type fail IsValidFor.
-                    return new CyDcProcessorType[] { CyDcProcessorType.PRIVONO_ARM, CyDcProcessorType.PRIVONO_5, CyDcProcessorType.PRIVONO_FR40, CyDcProcessorType.PRIVONO_EWARM, CyDcProcessorType.PRIVONO_FR44 };
+                    return new CyDcProcessorType[] { CyDcProcessorType.Arm, CyDcProcessorType.CortexM3, CyDcProcessorType.CortexM0p, CyDcProcessorType.CortexM7, CyDcProcessorType.CortexM4 };
 
                 //PRIVONO_ARM
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_25_LIB_PRS_MDK:
@@ -779,7 +779,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_67_LINKER_ARM_GCC_MDP:
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_68_LINKER_ARM_MDK_MDP:
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_69_LINKER_ARM_IAR_MDP:
-                    return new CyDcProcessorType[] { CyDcProcessorType.PRIVONO_ARM };
+                    return new CyDcProcessorType[] { CyDcProcessorType.Arm };
 
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_37_LIB_ARM_IAR_MDP:
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_38_LIB_ARM_IAR_MDP_DEBUG:
@@ -793,7 +793,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_70_LINKER_ARM_GCC_MD:
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_71_LINKER_ARM_MDK_MD:
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_72_LINKER_ARM_IAR_MD:
-                    return new CyDcProcessorType[] { CyDcProcessorType.PRIVONO_5 };
+                    return new CyDcProcessorType[] { CyDcProcessorType.CortexM3 };
 
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_6_SOURCE_C_EXTENDED:
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_13_LIB_ARM_GCC:
@@ -811,7 +811,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_64_LINKER_ARM_GCC:
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_65_LINKER_ARM_MDK:
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_66_LINKER_ARM_IAR:
-                    return new CyDcProcessorType[] { CyDcProcessorType.PRIVONO_FR40 };
+                    return new CyDcProcessorType[] { CyDcProcessorType.CortexM0p };
                 
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_46_LIB_8051_PK51_MLIB_MD:
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_47_LIB_8051_PK51_MLIB_MD_DEBUG:
@@ -825,7 +825,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_73_LINKER_ARM_GCC_RELEASE:
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_74_LINKER_ARM_MDK_RELEASE:
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_75_LINKER_ARM_IAR_RELEASE:
-                    return new CyDcProcessorType[] { CyDcProcessorType.PRIVONO_EWARM, };
+                    return new CyDcProcessorType[] { CyDcProcessorType.CortexM7, };
 
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_55_LIB_ARM_IAR_MD:
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_56_LIB_ARM_IAR_MD_DEBUG:
@@ -839,7 +839,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_76_LINKER_ARM_GCC_COMP:
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_77_LINKER_ARM_MDK_COMP:
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_78_LINKER_ARM_IAR_COMP:
-                    return new CyDcProcessorType[] { CyDcProcessorType.PRIVONO_FR44, };
+                    return new CyDcProcessorType[] { CyDcProcessorType.CortexM4, };
                 
                 default: return null;
             }

@@ -168,7 +168,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 // Old names split on '.', newer ones on '@'. Example: "guid@Debug@proc" gives
                 // toolchain, configuration and processor.
                 string[] splitResults = (XMLVersion <= 1 && name.Contains(".")) ? name.Split('.') : name.Split('@');
-                CyDcProcessor processor = CyDcProcessor.GetGenericProcessorForType(CyDcProcessorType.CY_UNKNOWN_PROCESSOR);
+                CyDcProcessor processor = CyDcProcessor.GetGenericProcessorForType(CyDcProcessorType.NoTarget);
                 Guid toolchainID = Guid.Empty;
                 string configuration = string.Empty;
                 if (splitResults.Length == 3)

@@ -498,7 +498,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             args.Add(FlashSizeParameter);
             // Usable flash is the catalog size in KiB minus the reserved bytes. For example, 32
             // KiB with 128 reserved bytes gives 32768 - 128 = 32640.
-            args.Add((device.GetResource(CyDevCatRsc.FlashSizeInK).UintValue * 1024 - device.DeviceParams.FlashReservedBytes).ToString());
+            args.Add((device.GetResource(CyDevCatRsc.FLASH_KB).UintValue * 1024 - device.DeviceParams.FlashReservedBytes).ToString());
 
             if (device.RegisterMap != null)
             {
@@ -541,7 +541,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             args.Add(device.DeviceParams.EepromArrayId.ToString());
 
             args.Add(EEArraySizeParameter);
-            args.Add(device.GetMemSizeInBytes(CyDevCatRsc.EEPROMSizeInK).ToString());
+            args.Add(device.GetMemSizeInBytes(CyDevCatRsc.EEPROM_KB).ToString());
 
             args.Add(EERowSizeParameter);
             args.Add(device.DeviceParams.EepromRowSizeBytes.ToString());

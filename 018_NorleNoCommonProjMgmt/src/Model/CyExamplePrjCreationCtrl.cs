@@ -68,13 +68,16 @@ namespace NorleNo.Common.ProjMgmt.Model {
                         // Generate example project full path inside tempDirParentFolder by appending the .cyprj extention
                         string targetPrjFolder = Path.Combine(tempDirParentFolder, examplePrjName + ".cyprj");
                         // Get instance using the example project i.e from <tempDirParentFolder>\<ExamplePrjName><.cydsn/.cyacd>\<ExamplPrjName>.cyprj
-                        CyPrjMgmtProject examplePrj = genericPrjFactory.GetProjectInstanceFromPath(targetPrjFolder, out _err);
+                        CyRsltOrErr<CyPrjMgmtProject> examplePrjRslt = genericPrjFactory.GetProjectInstanceFromPath(targetPrjFolder);
+                        _err = examplePrjRslt.Error;
+                        CyPrjMgmtProject examplePrj = examplePrjRslt.IsOk ? examplePrjRslt.Value : null;
                         if (_err.IsOk) {
                             // If targetPrjName is not same as examplePrjName then only rename it
                             if (!String.Equals(targetPrjName, examplePrjName)) {
                                 // The rename acts on the temp copy, so the source example folder
                                 // is never touched.
-                                _err = examplePrj.Rename(targetPrjName, out isProjectSetToNewFolderAndFileName);
+                                _err = examplePrj.Rename(targetPrjName, CyPrjMgmtItem.CyRenameOptionFilesBehavior.RENAME_ALL_WITHOUT_PROMPT);
+                                isProjectSetToNewFolderAndFileName = CyBasic.StringEqual(Path.GetFileNameWithoutExtension(examplePrj.VirtualName), targetPrjName);
                                 // A rename that moved the folder and file name counts as success
                                 // even when it returns an error.
                                 if (_err.IsOk || isProjectSetToNewFolderAndFileName) {
@@ -128,7 +131,9 @@ namespace NorleNo.Common.ProjMgmt.Model {
             if (_err.IsOk) {
                 // The target path is built from the target name, so it points at the copied
                 // project rather than the temp one.
-                proj = genericPrjFactory.GetProjectInstance(canonicalTargetPrjName, CyPrjOpenFlags.USE_DOC_MGR, null, out _err);
+                CyRsltOrErr<CyPrjMgmtProject> projRslt = genericPrjFactory.GetProjectInstance(canonicalTargetPrjName, true);
+                _err = projRslt.Error;
+                proj = projRslt.IsOk ? projRslt.Value : null;
             }
             // A failed open may still return an instance, so proj is cleared to keep the
             // null-on-failure rule.

@@ -100,6 +100,23 @@ namespace NorleNo.Common.ProjMgmt.Model
                 AddDependencies(Canonical(pair.Key), pair.Value.Select(Canonical));
         }
 
+        /// <summary>
+        /// After reading: the anchor is set and every path made full from it.
+        /// </summary>
+        public void DeserializationCleanup(string canonicalAnchor, out CyErr err)
+        {
+            err = CyErr.Ok;
+            CanonicalAnchor = canonicalAnchor;
+            try
+            {
+                CanonicalizeContents();
+            }
+            catch (Exception e) when (e is ArgumentException || e is NotSupportedException || e is PathTooLongException)
+            {
+                err = new CyErr(e.Message);
+            }
+        }
+
         private string Canonical(string path)
         {
             if (string.IsNullOrEmpty(path))

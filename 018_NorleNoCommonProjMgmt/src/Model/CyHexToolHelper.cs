@@ -404,14 +404,14 @@ namespace NorleNo.Common.ProjMgmt.Model
             // NOTE: we could ask device what is eeprom address using GetEepromAddresses(), this is just easier and we know it never changes.
             const uint eepromAddress = 0x90200000;
 
-            var bytesResource = dev.GetResource(CyDevCatRsc.EepromMemory_SizeKB);
+            var bytesResource = dev.GetResource(CyDevCatRsc.EEPROM_KB);
             // A device with no EEPROM resource still gets an EEPROM entry, with size 0.
             var eepromSize = (bytesResource != null) ? ((int)(bytesResource.DoubleValue * 1024)) : 0;
             // Each region is appended as ",NAME=AAAAAAAA:SIZE" with the size in hex; the leading
             // comma is trimmed once all regions are added.
             addresses.AppendFormat(",{0}={1:X8}:{2:X}", "EEPROM", eepromAddress, eepromSize);
 
-            var flashSize = dev.GetResource(CyDevCatRsc.FlashMemory_SizeKB).IntValue * 1024;
+            var flashSize = dev.GetResource(CyDevCatRsc.FLASH_KB).IntValue * 1024;
             var eccRatio = dev.DeviceParams.FlashEccRatio;
             addresses.AppendFormat(",{0}={1:X8}:{2:X}", "PROGRAM", 0x00000000u, flashSize);
 
@@ -546,7 +546,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         private CyErr AddEccArgsIfNecessary(List<string> args)
         {
             var err = CyErr.Ok;
-            var galdeniaBoot = this.m_project.DWRMgr.GetResourceModel(CyResourceType.GaldeniaBoot) as ICyBootConfigurationQuery;
+            var galdeniaBoot = this.m_project.DWRMgr.GetResourceModel(CyResourceType.System) as ICyBootConfigurationQuery;
             // ECC arguments are added only when the device supports ECC; "ON" when enabled,
             // otherwise the generated config.hex if it is in the project, otherwise "OFF".
             if (galdeniaBoot != null)
@@ -584,7 +584,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         private CyErr AddEepromArgs(List<string> args)
         {
             CyErr err;
-            var galdeniaBoot = this.m_project.DWRMgr.GetResourceModel(CyResourceType.GaldeniaBoot) as ICyBootConfigurationQuery;
+            var galdeniaBoot = this.m_project.DWRMgr.GetResourceModel(CyResourceType.System) as ICyBootConfigurationQuery;
 
             var eepromFile = GetEepromFile();
             if (eepromFile != null)
@@ -611,7 +611,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             woNvl = 0;
 
             var device = m_project.SelectedDevice;
-            var galdeniaBoot = this.m_project.DWRMgr.GetResourceModel(CyResourceType.GaldeniaBoot) as ICyP3NVLQuery;
+            var galdeniaBoot = this.m_project.DWRMgr.GetResourceModel(CyResourceType.System) as ICyP3NVLQuery;
             if (galdeniaBoot != null)
             {
                 err = galdeniaBoot.GetWoNvl(out woNvl);
@@ -635,7 +635,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             byte debugHasBreakpt = 1;
             string activeDebugChip;
 
-            var galdeniaBoot = this.m_project.DWRMgr.GetResourceModel(CyResourceType.GaldeniaBoot) as IZalroVioConfigurationQuery;
+            var galdeniaBoot = this.m_project.DWRMgr.GetResourceModel(CyResourceType.System) as IZalroVioConfigurationQuery;
             if (galdeniaBoot != null)
             {
                 bool debugEnabled;

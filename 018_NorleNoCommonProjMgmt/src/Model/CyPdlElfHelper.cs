@@ -257,7 +257,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         internal static Dictionary<CyMcuElfToolPlatform, string> PdlElfToolPath(CyPrjMgmtProjectPrivoNoExe project)
         {
             // Without a project this falls back to the PrivoNo 6 PDL location from the app settings.
-            string pdlLocation = project != null ? project.PdlPath : CyApp.AquireSettings<CyPrjMgmtSettings>().GetPdlLocation(Db.DeviceDb.Catalog.CyPdlType.Privono6pdl);
+            string pdlLocation = project != null ? project.PdlPath : CyApp.AquireSettings<CyPrjMgmtSettings>().GetPdlLocation(Db.DeviceDb.Catalog.CyPdlType.PDL_3);
 
             Dictionary<CyMcuElfToolPlatform, string> platformToToolPath = new Dictionary<CyMcuElfToolPlatform, string>();
 

@@ -11,7 +11,6 @@ using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.Customizer;
-using prj = NorleNo.Common.ProjMgmt.Model.CyPrjMgmtResource;
 
 namespace NorleNo.Common.ProjMgmt.Model
 {
@@ -744,7 +743,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             if ((item is CyPrjMgmtComponent) &&
                 item.VirtualName.StartsWith(m_parentProject.VirtualDirectoryName, StringComparison.OrdinalIgnoreCase) == false)
             {
-                return new CyErr(string.Format(prj.IllegalComp,
+                return new CyErr(string.Format(CyPrjMgmtResource.IllegalComp,
                                                m_parentProject.VirtualDirectoryName, item.VirtualName));
             }
             return CyErr.Ok;

@@ -237,7 +237,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                     if (propDelta.BuildContext == context ||
                         (propDelta.BuildContext.Configuration == context.Configuration &&
                          propDelta.BuildContext.ToolchainID == context.ToolchainID &&
-                         propDelta.BuildContext.Processor.Type == CyDcProcessorType.Any))
+                         propDelta.BuildContext.Processor.Type == CyDcProcessorType.NoTarget))
                     {
                         string category = CyToolChainSettings.ConvertCategory(propDelta.Setting.Category);
                         fileToolSettings.SetValue(category, propDelta.Setting.ID, propDelta.Setting.CurrentValue);
@@ -446,6 +446,14 @@ namespace NorleNo.Common.ProjMgmt.Model
         #endregion
 
         #region ICyBuildable
+        /// <summary>
+        /// A file is built within its project, so it writes the project's log.
+        /// </summary>
+        string ICyBuildable.GetBuildLogFileName(CyBuildAction action)
+        {
+            return Project.GetBuildLogFileName(action);
+        }
+
         string ICyBuildable.Name 
         { 
             get 

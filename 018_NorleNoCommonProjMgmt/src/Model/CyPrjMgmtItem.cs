@@ -16,8 +16,8 @@ namespace NorleNo.Common.ProjMgmt.Model
     public interface ICyBaseContainer : ICyFileContainer, IEnumerable<CyPrjMgmtItem>
     {
         // Generic Functions
-        T FindItemByCanonicalName<T>(CyAbsPath canonicalName, bool isNestableType) where T : CyPrjMgmtItem;
-        T FindItemByDisplayName<T>(string displayName, SearchOption searchOption, bool isNestableType) where T : CyPrjMgmtItem;
+        T FindItemByCanonicalName<T>(CyAbsPath canonicalName, bool isNestableType = true) where T : CyPrjMgmtItem;
+        T FindItemByDisplayName<T>(string displayName, SearchOption searchOption = SearchOption.TopDirectoryOnly, bool isNestableType = true) where T : CyPrjMgmtItem;
 
         /// <summary>
         /// Without a value, isNestableType defaults to true.

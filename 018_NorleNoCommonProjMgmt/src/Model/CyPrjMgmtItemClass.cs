@@ -251,6 +251,15 @@ namespace NorleNo.Common.ProjMgmt.Model
         }
 
         /// <summary>
+        /// Sets the canonical name alone, with none of the work of a rename (for computing paths
+        /// against another location; the caller sets the name back).
+        /// </summary>
+        internal void JamInName(CyAbsPath canonicalName)
+        {
+            m_canonicalName = canonicalName;
+        }
+
+        /// <summary>
         /// Gives the item its new canonical name and tells it the names changed.
         /// </summary>
         internal void ChangeNames(CyAbsPath newCanonicalName)
@@ -302,6 +311,23 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// <summary>
         /// Items of lower priority come first when the tree is sorted.
         /// </summary>
+        /// <summary>
+        /// The order of items in the trees: by sort priority, then display name (ignoring case),
+        /// then canonical name; 0 only for the same item.
+        /// </summary>
+        public int CompareTo(CyPrjMgmtItem other)
+        {
+            if (other == null)
+                return 1;
+            int result = SortPriority.CompareTo(other.SortPriority);
+            if (result == 0)
+                result = string.Compare(DisplayName, other.DisplayName, StringComparison.OrdinalIgnoreCase);
+            if (result == 0)
+                result = string.Compare(m_canonicalName != null ? m_canonicalName.ToString() : null,
+                    other.m_canonicalName != null ? other.m_canonicalName.ToString() : null, StringComparison.OrdinalIgnoreCase);
+            return result;
+        }
+
         public virtual int SortPriority
         {
             get { return 1; }
@@ -748,6 +774,16 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// </summary>
         public CyErr Rename(string newDisplayName, CyRenameOptionFilesBehavior renameOptionalFiles)
         {
+            Dictionary<string, string> renamed;
+            return Rename(newDisplayName, out renamed, renameOptionalFiles);
+        }
+
+        /// <summary>
+        /// As Rename above; renamed gives the files moved, old path to new path.
+        /// </summary>
+        public CyErr Rename(string newDisplayName, out Dictionary<string, string> renamed, CyRenameOptionFilesBehavior renameOptionalFiles)
+        {
+            renamed = new Dictionary<string, string>();
             if (newDisplayName == DisplayName)
                 return CyErr.Ok;
 
@@ -783,7 +819,6 @@ namespace NorleNo.Common.ProjMgmt.Model
                     return err;
             }
 
-            var renamed = new Dictionary<string, string>();
             var done = new Stack<ICyRenameAction>();
             foreach (var action in actions)
             {

@@ -723,7 +723,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 var exists = System.IO.File.Exists(prjPath);
                 if (exists)
                 {
-                    checkOut = CyPrjMgmtProject.Load(prjPath, loadContents: true, embellish: true);
+                    checkOut = CyPrjMgmtProject.Load(prjPath, false, true);
                 }
                 else
                 {
@@ -740,7 +740,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                     checkOut = m_errProjects.Contains(prjPath)
                                ? new CyRsltOrErr<CyPrjMgmtProject>(new CyErr("Project '{0}' could not be opened",
                                                                              prjPath))
-                               : CyPrjMgmtProject.Load(prjPath, loadContents: true, embellish: openInUi);
+                               : CyPrjMgmtProject.Load(prjPath, false, openInUi);
                 }
             }
 

@@ -331,7 +331,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             foreach (CyPrjMgmtToolSettingSerialize setting in serializedData.ToolchainSettings)
             {
                 var context = setting.Context;
-                if (context.Processor.Type == CyDcProcessorType.None)
+                if (context.Processor.Type == CyDcProcessorType.NoTarget)
                 {
                     // Settings saved without a processor get the generic processor the toolchain supports
                     var processor = CyDcProcessor.GetGenericProcessorForType(CyDcProcessorType.CortexM3);
@@ -509,7 +509,7 @@ namespace NorleNo.Common.ProjMgmt.Model
 
                     foreach (CyDcProcessorType processorType in Enum.GetValues(typeof(CyDcProcessorType)))
                     {
-                        if (processorType != CyDcProcessorType.None)
+                        if (processorType != CyDcProcessorType.NoTarget)
                         {
                             string processorDir = CanonicalName.DirectoryName.Append(processorType.ToString()).Value.ToString();
                             if (Directory.Exists(processorDir))
@@ -1787,6 +1787,15 @@ namespace NorleNo.Common.ProjMgmt.Model
             archivingPaths[UserDataFile] = userDataFileNew;
         }
 
+        /// <summary>
+        /// The log a build action of this project writes: "&lt;project&gt;.&lt;action&gt;.log" in the
+        /// project folder, e.g. "Design01.build.log".
+        /// </summary>
+        public string GetBuildLogFileName(CyBuildAction action)
+        {
+            return Path.Combine(VirtualDirectoryName, DisplayName + "." + action.ToString().ToLowerInvariant() + ".log");
+        }
+
         private void _addBuildLogFilesToBundle
             (string oldAnchorDir, string newAnchorDir, ref Dictionary<string, string> archivingPaths)
         {
@@ -2533,7 +2542,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             }
         }
 
-        public void Save()
+        public override void Save()
         {
             SaveTo(string.Empty, true);
         }

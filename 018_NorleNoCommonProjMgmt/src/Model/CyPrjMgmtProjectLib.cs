@@ -65,7 +65,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             if(mgr != null)
             {
                 // there should only be one at this point.
-                var tc = mgr.GetDefaultToolchainForProcessor(m_processors.ToList().Count >= 1 ? m_processors.First().Type : CyDcProcessorType.PRIVONO3);
+                var tc = mgr.GetDefaultToolchainForProcessor(m_processors.ToList().Count >= 1 ? m_processors.First().Type : CyDcProcessorType.DP8051);
                 if (tc != null)
                 {
                     ToolchainID = tc.Guid;
@@ -295,7 +295,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 // one device family.
                 foreach (CyDcProcessorType pt in Enum.GetValues(typeof(CyDcProcessorType)))
                 {
-                    if (pt != CyDcProcessorType.NONE)
+                    if (pt != CyDcProcessorType.NoTarget)
                     {
                         yield return CyDcProcessor.GetGenericProcessorForType(pt);
                     }

@@ -13,7 +13,6 @@ using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.Toolchains;
 using NorleNo.JalneMex;
 using NorleNo.Extensions.Gde;
-using ILibrary = NorleNo.Common.ProjMgmt.Library.ILibrary;
 
 
 namespace NorleNo.Common.ProjMgmt.Model

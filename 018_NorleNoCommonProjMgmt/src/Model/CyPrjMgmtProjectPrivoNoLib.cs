@@ -97,7 +97,7 @@ namespace NorleNo.Common.ProjMgmt.Model
 
             // Only a new project sets the parent here. A restored project gets its parent through
             // DeserializationCleanup in Restore.
-            m_componentMgr.SetParent(this, doUpdate:true);
+            m_componentMgr.SetParent(this, true);
         }
 
         #region Components

@@ -201,7 +201,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         {
             Settings = new Dictionary<CyPropertyPagesEnums, IList<KeyValuePair<String, String>>>();
 
-            JalvaLorettings[] registeredTools = settings.RegisteredTools;
+            IEnumerable<JalvaLorettings> registeredTools = settings.RegisteredTools;
             foreach (JalvaLorettings toolSetting in registeredTools)
             {
                 List<KeyValuePair<String, String>> toolPropertyPages = new List<KeyValuePair<String, String>>();
@@ -525,7 +525,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 // A processor name that cannot be parsed falls back to the generic Unknown
                 // processor.
                 CyRsltOrErr<CyDcProcessor> proc = CyDcProcessor.CreateFromName(split[2]);
-                CyDcProcessor processorType = proc.IsOk ? proc.Value : CyDcProcessor.GetGenericProcessorForType(CyDcProcessorType.Unknown);
+                CyDcProcessor processorType = proc.IsOk ? proc.Value : CyDcProcessor.GetGenericProcessorForType(CyDcProcessorType.NoTarget);
 
                 {
                     // When the processor part does not parse, the tool name is taken from index 2

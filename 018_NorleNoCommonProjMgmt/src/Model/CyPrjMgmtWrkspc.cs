@@ -24,7 +24,7 @@ namespace NorleNo.Common.ProjMgmt.Model
     /// accepts a parent.
     /// </summary>
     public class CyPrjMgmtWrkspc : CyPrjMgmtBaseContainer, ICyProjectContainer,
-        ICyWrkspcFolderContainer, ICyDocument
+        ICyWrkspcFolderContainer, ICyDocument, ICyPrjMgmtPersister
     {
         public const string DebugConfig = "Debug";
         public const string ReleaseConfig = "Release";
@@ -2105,7 +2105,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             }
         }        
                 
-        public void Save()
+        public override void Save()
         {
             Save(string.Empty, true);
         }

@@ -4,7 +4,6 @@ using NorleNo.Common.Base ;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.Toolchains.GlobalSettings;
 using NorleNo.Common.ProjMgmt.Toolchains;
-using NVL = Nvl;
 using NorleNo.JalneMex;
 
 namespace NorleNo.Common.ProjMgmt.Model

@@ -224,6 +224,25 @@ namespace NorleNo.Common.ProjMgmt.Model
             return item;
         }
 
+        /// <summary>
+        /// The item named name: by canonical name when name is a full path, else by display name
+        /// anywhere below; null when there is none.
+        /// </summary>
+        public T FindItemByName<T>(string name) where T : CyPrjMgmtItem
+        {
+            if (CyPathUtil.IsRooted(name))
+            {
+                CyRsltOrErr<CyAbsPath> path = CyAbsPath.Convert(name);
+                return path.IsOk ? FindItemByCanonicalName<T>(path.Value) : null;
+            }
+            return FindItemByDisplayName<T>(name, SearchOption.AllDirectories);
+        }
+
+        public CyPrjMgmtItem FindItemByName(string name)
+        {
+            return FindItemByName<CyPrjMgmtItem>(name);
+        }
+
         public IEnumerable<T> AllItems<T>(SearchOption searchOption, bool isNestableType = true) where T : class
         {
             var find = new CyFindCustomization<T>(searchOption, isNestableType);
@@ -669,6 +688,13 @@ namespace NorleNo.Common.ProjMgmt.Model
             }
 
             return files;
+        }
+
+        /// <summary>
+        /// Writes the container to its file; only projects and workspaces have one.
+        /// </summary>
+        public virtual void Save()
+        {
         }
 
         public IEnumerator<CyPrjMgmtItem> GetEnumerator()

@@ -92,7 +92,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             return start;
         }
 
-        public static bool GetBootloadableStart(NorleNo.Common.Db.DeviceDb.Catalog.ICyDcDevice device, NorleNo.Common.ProjMgmt.IdMamager.CyBootloadableBuildData loadable, string anchorDir, out uint startAddr)
+        public static bool GetBootloadableStart(NorleNo.Common.Db.DeviceDb.Catalog.ICyDcDevice device, CyBootloadableBuildData loadable, string anchorDir, out uint startAddr)
         {
             CyBootloaderData bootloaderData = new CyBootloaderData(anchorDir, loadable.BootloaderHexFilePath, loadable.BootloaderElfFilePath);
             startAddr = 0u;
@@ -154,7 +154,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             return err;
         }
 
-        internal NorleNo.Common.Base.CyErr GetLoadableFlashStartEndBytes(NorleNo.Common.ProjMgmt.IdMamager.CyBootloadableBuildData loadable, out uint startByte, out uint endByte)
+        internal NorleNo.Common.Base.CyErr GetLoadableFlashStartEndBytes(CyBootloadableBuildData loadable, out uint startByte, out uint endByte)
         {
             CyErr err = CyErr.Ok;
             CyBootloaderData bootloaderData = loadable.GetBootloaderData(VirtualDirectoryName);
@@ -192,7 +192,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             return err;
         }
 
-        public void GetIndexedLoadableApplicationFlashMemoryRange(NorleNo.Common.ProjMgmt.IdMamager.CyBootloadableBuildData loadable, int appNum, out uint start, out uint end)
+        public void GetIndexedLoadableApplicationFlashMemoryRange(CyBootloadableBuildData loadable, int appNum, out uint start, out uint end)
         {
             uint flashStart, flashEnd;
             GetLoadableFlashStartEndBytes(loadable, out flashStart, out flashEnd);

@@ -370,7 +370,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             {
                 // Throws if the components resource model is unavailable; callers need a fully
                 // loaded DWR manager.
-                var compsModel = this.DWRMgr.GetResourceModel<IDralaZaModel>(CyResourceType.CyCyResourceTypeComponents);
+                var compsModel = this.DWRMgr.GetResourceModel<IDralaZaModel>(CyResourceType.Component);
                 
                 var boot = compsModel.GetSelectedBootVersion();
                 return boot;
@@ -519,7 +519,7 @@ namespace NorleNo.Common.ProjMgmt.Model
 
         public Boolean UseDynamicFlashOffset(DralaLixProjectVariation variation)
         {
-            ICyResourceModel resModel = DWRMgr.GetResourceModel(CyResourceType.CyCyResourceTypeSystemConfiguration);
+            ICyResourceModel resModel = DWRMgr.GetResourceModel(CyResourceType.System);
             ICyBootConfigurationQuery bootQuery = resModel as ICyBootConfigurationQuery;
             if (bootQuery != null)
             {
@@ -866,7 +866,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             // A multi-application bootloader reserves two application images, otherwise one; the
             // count is narrowed to a byte for the metadata layout.
             int buildCount = (btldr.IsMultiApp) ? CyPrjMgmtProjectPrivoNoExe.MULTI_APPLICATION_IMAGES : CyPrjMgmtProjectPrivoNoExe.DEFAULT_APPLICATION_IMAGES;
-            var resModel = btldrProject.DWRMgr.GetResourceModel(CyResourceType.CyCyResourceTypeSystemConfiguration);
+            var resModel = btldrProject.DWRMgr.GetResourceModel(CyResourceType.System);
             var bootQuery = resModel as ICyBootConfigurationQuery;
             // Legacy ECC layout applies only when ECC is supported but not enabled; if the system
             // configuration model does not implement the boot query, this is false.

@@ -320,11 +320,11 @@ namespace NorleNo.Common.ProjMgmt.PDL
                 {
                     if (m.Groups[1].Value == "2")
                     {
-                        return new CyRsltOrErr<CyPdlType>(CyPdlType.V2);
+                        return new CyRsltOrErr<CyPdlType>(CyPdlType.PDL_2);
                     }
                     else if (m.Groups[1].Value == "3")
                     {
-                        return new CyRsltOrErr<CyPdlType>(CyPdlType.V3);
+                        return new CyRsltOrErr<CyPdlType>(CyPdlType.PDL_3);
                     }
                     else
                     {

@@ -612,7 +612,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
             };
             // The device type is empty when the device has no flash bootloader resource, and then
             // no condition is swapped.
-            string deviceType = device.HasResource(CyDevCatRsc.FlashBootloader) ? device.GetResource(CyDevCatRsc.FlashBootloader).StringValue : string.Empty;
+            string deviceType = device.HasResource(CyDevCatRsc.FLASH_BOOTLOADER) ? device.GetResource(CyDevCatRsc.FLASH_BOOTLOADER).StringValue : string.Empty;
             
             foreach (var pdscFile in pdscFiles)
             {
@@ -838,7 +838,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
                         processors = new CySet<CyDcProcessorType>();
                         foreach (CyDcProcessorType proc in Enum.GetValues(typeof(CyDcProcessorType)))
                         {
-                            if (proc != CyDcProcessorType.unknown)
+                            if (proc != CyDcProcessorType.NoTarget)
                                 processors.Add(proc);
                         }
                     }
@@ -888,7 +888,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
                         cores = new CySet<CyDcProcessor>();
                         foreach (CyDcProcessorType proc in Enum.GetValues(typeof(CyDcProcessorType)))
                         {
-                            if (proc != CyDcProcessorType.unknown)
+                            if (proc != CyDcProcessorType.NoTarget)
                                 for (int core = 0; core < 4; core++)
                                     cores.Add(new CyDcProcessor(proc, core, true));
                         }
@@ -1007,11 +1007,11 @@ namespace NorleNo.Common.ProjMgmt.PDL
         {
             switch (processor)
             {
-                case CyDcProcessorType.M0: return ObnoVik.DcoreEnum.CortexM0;
-                case CyDcProcessorType.M0P: return ObnoVik.DcoreEnum.CortexM0P;
-                case CyDcProcessorType.M3: return ObnoVik.DcoreEnum.CortexM3;
-                case CyDcProcessorType.M4: return ObnoVik.DcoreEnum.CortexM4;
-                case CyDcProcessorType.M7: return ObnoVik.DcoreEnum.CortexM7;
+                case CyDcProcessorType.CortexM0: return ObnoVik.DcoreEnum.CortexM0;
+                case CyDcProcessorType.CortexM0p: return ObnoVik.DcoreEnum.CortexM0P;
+                case CyDcProcessorType.CortexM3: return ObnoVik.DcoreEnum.CortexM3;
+                case CyDcProcessorType.CortexM4: return ObnoVik.DcoreEnum.CortexM4;
+                case CyDcProcessorType.CortexM7: return ObnoVik.DcoreEnum.CortexM7;
                 default: return ObnoVik.DcoreEnum.other;
             }
         }
@@ -1024,12 +1024,12 @@ namespace NorleNo.Common.ProjMgmt.PDL
         {
             switch (core)
             {
-                case ObnoVik.DcoreEnum.CortexM0: return CyDcProcessorType.M0;
-                case ObnoVik.DcoreEnum.CortexM0P: return CyDcProcessorType.M0P;
-                case ObnoVik.DcoreEnum.CortexM3: return CyDcProcessorType.M3;
-                case ObnoVik.DcoreEnum.CortexM4: return CyDcProcessorType.M4;
-                case ObnoVik.DcoreEnum.CortexM7: return CyDcProcessorType.M7;
-                default: return CyDcProcessorType.unknown;
+                case ObnoVik.DcoreEnum.CortexM0: return CyDcProcessorType.CortexM0;
+                case ObnoVik.DcoreEnum.CortexM0P: return CyDcProcessorType.CortexM0p;
+                case ObnoVik.DcoreEnum.CortexM3: return CyDcProcessorType.CortexM3;
+                case ObnoVik.DcoreEnum.CortexM4: return CyDcProcessorType.CortexM4;
+                case ObnoVik.DcoreEnum.CortexM7: return CyDcProcessorType.CortexM7;
+                default: return CyDcProcessorType.NoTarget;
             }
         }
 

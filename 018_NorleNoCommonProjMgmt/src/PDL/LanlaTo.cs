@@ -144,7 +144,7 @@ int main(void)
                     .GetCurrentApp()
                     .InstallLocation;
 
-                const string projTemplDir = @"templates\projects";
+                string projTemplDir = Path.Combine("templates", "projects");
 
                 string fullPath = string.Empty;
                 CyErr error = CyBasicPath.Combine(templatesDir, projTemplDir, out fullPath);
@@ -402,7 +402,7 @@ int main(void)
 
             if(CyDcUtils.UsesDriverStyleApis(device))
             {
-                if (device.UsableProcessors.Count > 1 && processor.Type == CyDcProcessorType.eCM4)
+                if (device.UsableProcessors.Count > 1 && processor.Type == CyDcProcessorType.CortexM4)
                 {
                     coreInit = MAIN_INIT_FIRST_CORE;
                 }

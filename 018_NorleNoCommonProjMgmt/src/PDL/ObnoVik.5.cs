@@ -484,7 +484,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
                 var name = element.Attributes[ATTRIBUTE_name].Value;
                 var vendor = element.Attributes[ATTRIBUTE_vendor].Value;
                 // A missing Dvendor stays null, so generation leaves it out.
-                var dVendor = !element.HasAttribute(ATTRIBUTE_Dvendor) ? new DeviceVendorEnum?() : element.Attributes[ATTRIBUTE_Dvendor].Value.ConvertStringToDeviceVendorEnum();
+                var dVendor = !element.HasAttribute(ATTRIBUTE_Dvendor) ? new DeviceVendorEnum?() : ConvertStringToDeviceVendorEnum(element.Attributes[ATTRIBUTE_Dvendor].Value);
                 var dFamily = element.HasAttribute(ATTRIBUTE_Dfamily) ? element.Attributes[ATTRIBUTE_Dfamily].Value : null;
                 var dSubFamily = element.HasAttribute(ATTRIBUTE_DsubFamily) ? element.Attributes[ATTRIBUTE_DsubFamily].Value : null;
                 var dName = element.HasAttribute(ATTRIBUTE_Dname) ? element.Attributes[ATTRIBUTE_Dname].Value : null;
@@ -499,7 +499,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
                 writer.WriteAttributeString(ATTRIBUTE_vendor, Vendor);
                 if (DVendor != null)
                 {
-                    writer.WriteAttributeString(ATTRIBUTE_Dvendor, DVendor.Value.ConvertDeviceVendorEnumToString());
+                    writer.WriteAttributeString(ATTRIBUTE_Dvendor, ConvertDeviceVendorEnumToString(DVendor.Value));
                 }
                 if (DFamily != null)
                 {
@@ -549,7 +549,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
             internal static CompatibleDeviceType Parse(XmlElement element)
             {
                 var deviceIndex = element.HasAttribute(ATTRIBUTE_deviceIndex) ? element.Attributes[ATTRIBUTE_deviceIndex].Value : null;
-                var dVendor = !element.HasAttribute(ATTRIBUTE_Dvendor) ? new DeviceVendorEnum?() : element.Attributes[ATTRIBUTE_Dvendor].Value.ConvertStringToDeviceVendorEnum();
+                var dVendor = !element.HasAttribute(ATTRIBUTE_Dvendor) ? new DeviceVendorEnum?() : ConvertStringToDeviceVendorEnum(element.Attributes[ATTRIBUTE_Dvendor].Value);
                 var dFamily = element.HasAttribute(ATTRIBUTE_Dfamily) ? element.Attributes[ATTRIBUTE_Dfamily].Value : null;
                 var dSubFamily = element.HasAttribute(ATTRIBUTE_DsubFamily) ? element.Attributes[ATTRIBUTE_DsubFamily].Value : null;
                 var dName = element.HasAttribute(ATTRIBUTE_Dname) ? element.Attributes[ATTRIBUTE_Dname].Value : null;
@@ -566,7 +566,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
                 }
                 if (DVendor != null)
                 {
-                    writer.WriteAttributeString(ATTRIBUTE_Dvendor, DVendor.Value.ConvertDeviceVendorEnumToString());
+                    writer.WriteAttributeString(ATTRIBUTE_Dvendor, ConvertDeviceVendorEnumToString(DVendor.Value));
                 }
                 if (DFamily != null)
                 {
@@ -615,7 +615,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
             {
                 var deviceIndex = element.HasAttribute(ATTRIBUTE_deviceIndex) ? element.Attributes[ATTRIBUTE_deviceIndex].Value : null;
                 // If Dvendor is missing, reading Value throws NullReferenceException.
-                var dVendor = element.Attributes[ATTRIBUTE_Dvendor].Value.ConvertStringToDeviceVendorEnum();
+                var dVendor = ConvertStringToDeviceVendorEnum(element.Attributes[ATTRIBUTE_Dvendor].Value);
                 var dFamily = element.HasAttribute(ATTRIBUTE_Dfamily) ? element.Attributes[ATTRIBUTE_Dfamily].Value : null;
                 var dSubFamily = element.HasAttribute(ATTRIBUTE_DsubFamily) ? element.Attributes[ATTRIBUTE_DsubFamily].Value : null;
                 var dName = element.HasAttribute(ATTRIBUTE_Dname) ? element.Attributes[ATTRIBUTE_Dname].Value : null;
@@ -631,7 +631,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
                     writer.WriteAttributeString(ATTRIBUTE_deviceIndex, DeviceIndex);
                 }
                 // Dvendor is always written, because it is always present after parsing.
-                writer.WriteAttributeString(ATTRIBUTE_Dvendor, DVendor.ConvertDeviceVendorEnumToString());
+                writer.WriteAttributeString(ATTRIBUTE_Dvendor, ConvertDeviceVendorEnumToString(DVendor));
                 if (DFamily != null)
                 {
                     writer.WriteAttributeString(ATTRIBUTE_Dfamily, DFamily);
@@ -672,7 +672,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
             {
                 // A missing category is stored as the enum value 0, not as null, so Category is
                 // never null after parsing.
-                var category = new BoardBookCategoryEnum?((element.HasAttribute(ATTRIBUTE_category) ? element.Attributes[ATTRIBUTE_category].Value.ConvertStringToBoardBookCategoryEnum() : 0));
+                var category = new BoardBookCategoryEnum?((element.HasAttribute(ATTRIBUTE_category) ? ConvertStringToBoardBookCategoryEnum(element.Attributes[ATTRIBUTE_category].Value) : 0));
                 var name = element.HasAttribute(ATTRIBUTE_name) ? element.Attributes[ATTRIBUTE_name].Value : null;
                 var title = element.HasAttribute(ATTRIBUTE_title) ? element.Attributes[ATTRIBUTE_title].Value : null;
                 return new BoardsBookType(category, name, title);
@@ -687,7 +687,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
                 // written back without one.
                 if (category != (BoardBookCategoryEnum?)0 || category == null)
                 {
-                    writer.WriteAttributeString(ATTRIBUTE_category, Category.Value.ConvertBoardBookCategoryEnumToString());
+                    writer.WriteAttributeString(ATTRIBUTE_category, ConvertBoardBookCategoryEnumToString(Category.Value));
                 }
                 if (Name != null)
                 {

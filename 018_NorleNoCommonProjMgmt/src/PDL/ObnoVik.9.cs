@@ -45,6 +45,10 @@ namespace NorleNo.Common.ProjMgmt.PDL
             utility,
             image,
             other,
+            /// <summary>
+            /// No category: such a file is not written to a pack.
+            /// </summary>
+            NONE,
         }
 
 

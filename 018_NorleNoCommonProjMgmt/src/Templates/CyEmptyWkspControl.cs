@@ -141,8 +141,8 @@ namespace NorleNo.Common.ProjMgmt.Templates
         {
             this.m_nameLabel = new System.Windows.Forms.Label();
             this.m_locationLabel = new System.Windows.Forms.Label();
-            this.m_wkspNameTextBox = new NorleNo.Common.ProjMgmt.Model.CyProjectNameTextBox();
-            this.m_locationEntry = new NorleNo.Common.ProjMgmt.Model.CyLocationEntry();
+            this.m_wkspNameTextBox = new NorleNo.Common.ProjMgmt.Templates.CyProjectNameTextBox();
+            this.m_locationEntry = new NorleNo.Common.ProjMgmt.Templates.CyLocationEntry();
             this.SuspendLayout();
             // 
             // m_nameLabel

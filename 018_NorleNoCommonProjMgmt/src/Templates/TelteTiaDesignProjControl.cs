@@ -218,9 +218,9 @@ namespace NorleNo.Common.ProjMgmt.Templates
                 List<CyAutoPmNewPrjProjectTemplate> possibleItems = new List<CyAutoPmNewPrjProjectTemplate>();
                 // Prepopulated is offered only when the device names a non-empty string default
                 // template.
-                if (null != SelectedDevice.GetResource(CyDevCatRscs.DefaultTemplate) &&
-                    SelectedDevice.GetResource(CyDevCatRscs.DefaultTemplate).IsString &&
-                    !String.IsNullOrEmpty(SelectedDevice.GetResource(CyDevCatRscs.DefaultTemplate).StringValue))
+                if (null != SelectedDevice.GetResource(CyDevCatRsc.PROJECT_TEMPLATE) &&
+                    SelectedDevice.GetResource(CyDevCatRsc.PROJECT_TEMPLATE).IsString &&
+                    !String.IsNullOrEmpty(SelectedDevice.GetResource(CyDevCatRsc.PROJECT_TEMPLATE).StringValue))
                 {
                     possibleItems.Add(CyAutoPmNewPrjProjectTemplate.Prepopulated);
                 }

@@ -124,7 +124,7 @@ namespace NorleNo.Common.ProjMgmt.Templates {
             switch (template) {
                 case CyAutoPmNewPrjProjectTemplate.Default: {
                     if (device != null) {
-                        CyDcResource archivedPrjResource = device.GetResource(CyDevCatRscs.ARCHIVED_PRJ);
+                        CyDcResource archivedPrjResource = device.GetResource(CyDevCatRsc.PROJECT_TEMPLATE);
                         if (archivedPrjResource != null && archivedPrjResource.IsString && !string.IsNullOrEmpty(archivedPrjResource.StringValue)) {
                             string path = Path.Combine(CyPrjTemplates.ProjTemplateDir, archivedPrjResource.StringValue);
                             return new CyZippedArchivedPrjPath(path);
@@ -149,13 +149,13 @@ namespace NorleNo.Common.ProjMgmt.Templates {
             string privonoArch;
             // Unknown processor types fall back to the generic "PrivoNo" label rather than failing.
             switch (container.DefaultDevice.HardwareDie.HardwareArchitecture.ProcessorType) {
-                case CyDcProcessorType.CPU_8051:
+                case CyDcProcessorType.DP8051:
                     privonoArch = "8-bit 8051";
                     break;
-                case CyDcProcessorType.CPU_CORTEX_M0:
+                case CyDcProcessorType.CortexM0:
                     privonoArch = "32-bit ARM Cortex-M0";
                     break;
-                case CyDcProcessorType.CPU_CORTEX_M3:
+                case CyDcProcessorType.CortexM3:
                     privonoArch = "32-bit ARM Cortex-M3";
                     break;
                 default:

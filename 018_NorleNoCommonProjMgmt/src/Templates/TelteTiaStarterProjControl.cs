@@ -205,12 +205,12 @@ namespace NorleNo.Common.ProjMgmt.Templates
 
         private void InitializeComponent()
         {
-            this.m_locationEntry = new NorleNo.Common.ProjMgmt.Model.CyLocationEntry();
+            this.m_locationEntry = new NorleNo.Common.ProjMgmt.Templates.CyLocationEntry();
             this.m_locationLabel = new System.Windows.Forms.Label();
-            this.m_projectNameTextBox = new NorleNo.Common.ProjMgmt.Model.CyProjectNameTextBox();
+            this.m_projectNameTextBox = new NorleNo.Common.ProjMgmt.Templates.CyProjectNameTextBox();
             this.m_prjNameLabel = new System.Windows.Forms.Label();
-            this.m_wkspNameTextBox = new NorleNo.Common.ProjMgmt.Model.CyWorkspaceNameTextBox();
-            this.m_wkspActionComboBox = new NorleNo.Common.ProjMgmt.Model.CyWkspActionComboBox();
+            this.m_wkspNameTextBox = new NorleNo.Common.ProjMgmt.Templates.CyWorkspaceNameTextBox();
+            this.m_wkspActionComboBox = new NorleNo.Common.ProjMgmt.Templates.CyWkspActionComboBox();
             this.m_wkspLabel = new System.Windows.Forms.Label();
             this.m_wkspNameLabel = new System.Windows.Forms.Label();
             this.SuspendLayout();

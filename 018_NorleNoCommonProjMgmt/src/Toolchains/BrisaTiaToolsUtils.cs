@@ -74,17 +74,16 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
             string ending = suffix + ".ld";
             switch (mcu)
             {
-                case CyDcProcessorType.eArmCortexM0:
+                case CyDcProcessorType.CortexM0:
                     return Cm0GCCLinkScriptName + ending;
-                case CyDcProcessorType.eArmCortexM0P:
+                case CyDcProcessorType.CortexM0p:
                     return Cm0plusGCCLinkScriptName + ending;
-                case CyDcProcessorType.eArmCortexM3:
+                case CyDcProcessorType.CortexM3:
                     return Cm3GCCLinkScriptName + ending;
-                case CyDcProcessorType.eArmCortexM4:
+                case CyDcProcessorType.CortexM4:
                     return Cm4GCCLinkScriptName + ending;
-                case CyDcProcessorType.eArmCortexM7:
+                case CyDcProcessorType.CortexM7:
                     return Cm7GCCLinkScriptName + ending;
-                case CyDcProcessorType.ePrivono5:
                 default:
                     return string.Empty;
             }
@@ -99,17 +98,16 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
             string ending = suffix + ".scat";
             switch (mcu)
             {
-                case CyDcProcessorType.eArmCortexM0:
+                case CyDcProcessorType.CortexM0:
                     return Cm0RealViewScatterName + ending;
-                case CyDcProcessorType.eArmCortexM0P:
+                case CyDcProcessorType.CortexM0p:
                     return Cm0plusRealViewScatterName + ending;
-                case CyDcProcessorType.eArmCortexM3:
+                case CyDcProcessorType.CortexM3:
                     return Cm3RealViewScatterName + ending;
-                case CyDcProcessorType.eArmCortexM4:
+                case CyDcProcessorType.CortexM4:
                     return Cm4RealViewScatterName + ending;
-                case CyDcProcessorType.eArmCortexM7:
+                case CyDcProcessorType.CortexM7:
                     return Cm7RealViewScatterName + ending;
-                case CyDcProcessorType.ePrivono5:
                 default:
                     return string.Empty;
             }
@@ -124,17 +122,16 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
             string ending = suffix + ".icf";
             switch (mcu)
             {
-                case CyDcProcessorType.eArmCortexM0:
+                case CyDcProcessorType.CortexM0:
                     return Cm0IarLinkName + ending;
-                case CyDcProcessorType.eArmCortexM0P:
+                case CyDcProcessorType.CortexM0p:
                     return Cm0plusIarLinkName + ending;
-                case CyDcProcessorType.eArmCortexM3:
+                case CyDcProcessorType.CortexM3:
                     return Cm3IarLinkName + ending;
-                case CyDcProcessorType.eArmCortexM4:
+                case CyDcProcessorType.CortexM4:
                     return Cm4IarLinkName + ending;
-                case CyDcProcessorType.eArmCortexM7:
+                case CyDcProcessorType.CortexM7:
                     return Cm7IarLinkName + ending;
-                case CyDcProcessorType.ePrivono5:
                 default:
                     return string.Empty;
             }

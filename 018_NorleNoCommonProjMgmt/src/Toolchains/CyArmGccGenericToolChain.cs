@@ -40,11 +40,11 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
             // The list is produced lazily on each enumeration.
             get
             {
-                yield return CyDcProcessorType.PrivoNo3;
-                yield return CyDcProcessorType.PrivoNo4;
-                yield return CyDcProcessorType.PrivoNo5;
-                yield return CyDcProcessorType.PrivoNo5LP;
-                yield return CyDcProcessorType.PrivoNo6;
+                yield return CyDcProcessorType.DP8051;
+                yield return CyDcProcessorType.CortexM0;
+                yield return CyDcProcessorType.CortexM3;
+                yield return CyDcProcessorType.CortexM3;
+                yield return CyDcProcessorType.CortexM4;
             }
         }
 

@@ -431,23 +431,23 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
             var args = new List<string>();
             switch (processor)
             {
-                case NorleNo.Common.Db.DeviceDb.Catalog.CyDcProcessorType.PRIVONO_CM0:
+                case NorleNo.Common.Db.DeviceDb.Catalog.CyDcProcessorType.CortexM0:
                     args.Add("-mcpu=cortex-m0");
                     break;
-                case NorleNo.Common.Db.DeviceDb.Catalog.CyDcProcessorType.PRIVONO_CM0PLUS:
+                case NorleNo.Common.Db.DeviceDb.Catalog.CyDcProcessorType.CortexM0p:
                     args.Add("-mcpu=cortex-m0plus");
                     break;
-                case NorleNo.Common.Db.DeviceDb.Catalog.CyDcProcessorType.PRIVONO_CM3:
+                case NorleNo.Common.Db.DeviceDb.Catalog.CyDcProcessorType.CortexM3:
                     args.Add("-mcpu=cortex-m3");
                     break;
-                case NorleNo.Common.Db.DeviceDb.Catalog.CyDcProcessorType.PRIVONO6ARM_CM4:
+                case NorleNo.Common.Db.DeviceDb.Catalog.CyDcProcessorType.CortexM4:
                     args.Add("-mcpu=cortex-m4");
                     // The Cortex-M4 is the only core here that selects an FPU. softfp keeps the
                     // integer calling convention while allowing FPU instructions.
                     args.Add("-mfloat-abi=softfp");
                     args.Add("-mfpu=fpv4-sp-d16");
                     break;
-                case NorleNo.Common.Db.DeviceDb.Catalog.CyDcProcessorType.PRIVONO6ARM_CM7:
+                case NorleNo.Common.Db.DeviceDb.Catalog.CyDcProcessorType.CortexM7:
                     args.Add("-mcpu=cortex-m7");
                     break;
                 default:

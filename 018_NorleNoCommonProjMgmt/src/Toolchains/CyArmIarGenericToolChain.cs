@@ -95,11 +95,11 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
         {
             get
             {
-                yield return CyDcProcessorType.PRIVONO3;
-                yield return CyDcProcessorType.PRIVONO_4L;
-                yield return CyDcProcessorType.PRIVONO_5;
-                yield return CyDcProcessorType.PRIVONO_5LP;
-                yield return CyDcProcessorType.PRIVONO_6;
+                yield return CyDcProcessorType.DP8051;
+                yield return CyDcProcessorType.CortexM0;
+                yield return CyDcProcessorType.CortexM3;
+                yield return CyDcProcessorType.CortexM3;
+                yield return CyDcProcessorType.CortexM4;
             }
         }
 

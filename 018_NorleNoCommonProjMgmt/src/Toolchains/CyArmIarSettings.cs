@@ -53,19 +53,19 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
             var procArgs = new List<string> { "--cpu" };
             switch (processor)
             {
-                case CyDcProcessorType.CORTEX_M0:
+                case CyDcProcessorType.CortexM0:
                     procArgs.Add("Cortex-M0");
                     break;
-                case CyDcProcessorType.CORTEX_M0P:
+                case CyDcProcessorType.CortexM0p:
                     procArgs.Add("Cortex-M0+");
                     break;
-                case CyDcProcessorType.CORTEX_M3:
+                case CyDcProcessorType.CortexM3:
                     procArgs.Add("Cortex-M3");
                     break;
-                case CyDcProcessorType.CORTEX_M4:
+                case CyDcProcessorType.CortexM4:
                     procArgs.Add("Cortex-M4");
                     break;
-                case CyDcProcessorType.CORTEX_M7:
+                case CyDcProcessorType.CortexM7:
                     procArgs.Add("Cortex-M7");
                     break;
             }

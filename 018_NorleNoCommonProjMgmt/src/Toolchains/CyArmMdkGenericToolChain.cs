@@ -49,11 +49,11 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
         public override string DefaultBinLocation { get { return @"C:\Keil\ARM\ARMCC\bin"; } }
         public override IEnumerable<CyDcProcessorType> SupportedProcessorTypes {
             get {
-                yield return CyDcProcessorType.CY8C3xxx;
-                yield return CyDcProcessorType.CY8C4000;
-                yield return CyDcProcessorType.CY8C4100;
-                yield return CyDcProcessorType.CY8C4200;
-                yield return CyDcProcessorType.CY8C4xxx;
+                yield return CyDcProcessorType.DP8051;
+                yield return CyDcProcessorType.CortexM0;
+                yield return CyDcProcessorType.CortexM0;
+                yield return CyDcProcessorType.CortexM0;
+                yield return CyDcProcessorType.CortexM0;
             }
         }
 

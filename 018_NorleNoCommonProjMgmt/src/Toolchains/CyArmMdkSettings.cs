@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
-using CyBuildType = NorleNo.Common.ProjMgmt.Model.CyBuildType;
 
 namespace NorleNo.Common.ProjMgmt.Toolchains
 {
     using Base;
     using NorleNo.Common.ProjMgmt.Model;
     using Db.DeviceDb.Catalog;
+    using CyBuildType = NorleNo.Common.ProjMgmt.Model.CyBuildType;
 
     internal class CyArmMdkSettings : CyToolChainSettings
     {
@@ -353,22 +353,22 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
             var miscArgs= new List<string>();
             switch (processor)
             {
-                case CyDcProcessorType.ARM_CORTEX_M0:
+                case CyDcProcessorType.CortexM0:
                     miscArgs.Add("--cpu=Cortex-M0");
                     break;
-                case CyDcProcessorType.ARM_CORTEX_M0p:
+                case CyDcProcessorType.CortexM0p:
                     miscArgs.Add("--cpu=Cortex-M0plus");
                     break;
-                case CyDcProcessorType.ARM_CORTEX_M3:
+                case CyDcProcessorType.CortexM3:
                     miscArgs.Add("--cpu=Cortex-M3");
                     break;
-                case CyDcProcessorType.ARM_CORTEX_M4:
+                case CyDcProcessorType.CortexM4:
                     miscArgs.Add("--cpu=Cortex-M4");
                     // Cortex-M4 uses the soft-float calling convention while still allowing FPv4
                     // single-precision instructions.
                     miscArgs.Add("--fpu=softvfp+fpv4-sp");
                     break;
-                case CyDcProcessorType.ARM_CORTEX_M7:
+                case CyDcProcessorType.CortexM7:
                     miscArgs.Add("--cpu=Cortex-M7");
                     break;
             }

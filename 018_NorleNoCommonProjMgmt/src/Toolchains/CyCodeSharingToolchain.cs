@@ -63,7 +63,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
                         CyFile.Copy(importedLinkerFileResult.ToString(), linkerFileDest.ToString(), true);
                     if (copyError.IsNotOk)
                     {
-                        CyMessageManager mgr = CyApp.Current.MessageManager;
+                        CyStsMsgMgr mgr = CyApp.Current.MessageManager;
                         bse.UnableToCopyFile(mgr, linkerFileDest.ToString(), importedLinkerFileResult.ToString(), copyError.ToString());
                     }
                 }
@@ -86,7 +86,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
                     {
                         // Failures are reported to the message manager and not rethrown, so the
                         // build goes on.
-                        CyMessageManager manager = CyApp.Current.MessageManager;
+                        CyStsMsgMgr manager = CyApp.Current.MessageManager;
                         bse.UnableToOpenFileForWrite(manager, linkerFileDest.ToString(), e.Message);
                     }
                 }

@@ -583,7 +583,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
                 // The resource is given in kilobytes and is scaled to bytes by CyToolchainBase.KB.
                 // With a 64 KB part and a KB of 1024, this gives 65536 bytes and an XDATA range of
                 // 0x0000-0xFFFF.
-                uint sramSizeBytes = device.GetResource(CyDevCatRsc.PRIVONO5_SRAM_SIZE_KB).UintValue * CyToolchainBase.KB;
+                uint sramSizeBytes = device.GetResource(CyDevCatRsc.SRAM_KB).UintValue * CyToolchainBase.KB;
 
                 uint sramStartByte = 0;
                 // This subtraction is unsigned, so a reported size of zero wraps to 0xFFFFFFFF

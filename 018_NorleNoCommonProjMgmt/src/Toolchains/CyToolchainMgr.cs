@@ -10,7 +10,6 @@ using NorleNo.Common.ProjMgmt.Common;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Framework;
 using NorleNo.Common.Db.DeviceDb.Catalog;
-using prj = NorleNo.Common.ProjMgmt.BrisaTiaResources;
 
 namespace NorleNo.Common.ProjMgmt.Toolchains
 {
@@ -206,14 +205,14 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
 			switch (family)
 			{
 				case CyProcessorFamilyType.DP8051:
-					yield return CyDcProcessorType.CYDEV_DP8051;
+					yield return CyDcProcessorType.DP8051;
 					break;
 				case CyProcessorFamilyType.ARM:
-					yield return CyDcProcessorType.CYDEV_ARMCM3;
-					yield return CyDcProcessorType.CYDEV_ARMCM4;
-					yield return CyDcProcessorType.CYDEV_ARMM0;
-					yield return CyDcProcessorType.CYDEV_ARMM3;
-					yield return CyDcProcessorType.CYDEV_ARMM0P;
+					yield return CyDcProcessorType.CortexM3;
+					yield return CyDcProcessorType.CortexM4;
+					yield return CyDcProcessorType.CortexM0;
+					yield return CyDcProcessorType.CortexM3;
+					yield return CyDcProcessorType.CortexM0p;
 					break;
 			}
 		}
@@ -325,15 +324,15 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
 							// cores. Toolchains that list only other ARM types land in no family.
 							switch (proc)
 							{
-								case CyDcProcessorType.CYDEV_DP8051:
+								case CyDcProcessorType.DP8051:
 									f = CyProcessorFamilyType.DP8051;
 									break;
-								case CyDcProcessorType.CYDEV_ARMM0:
+								case CyDcProcessorType.CortexM0:
 									f = CyProcessorFamilyType.ARM;
 									break;
-								case CyDcProcessorType.CYDEV_ARMM3:
+								case CyDcProcessorType.CortexM3:
 									continue;
-								case CyDcProcessorType.CYDEV_ARMM0P:
+								case CyDcProcessorType.CortexM0p:
 									continue;
 								default:
 									continue;

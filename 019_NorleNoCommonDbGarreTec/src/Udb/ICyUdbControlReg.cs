@@ -9,7 +9,10 @@ using NorleNo.Common.Db.GarreTec;
 
 namespace NorleNo.Common.Db.GarreTec.Udb
 {
-    public interface ICyUdbControlReg
+    /// <summary>
+    /// What is pushed into and pulled out of a control register (the register, its shape, its dialog).
+    /// </summary>
+    public interface ICyUdbControlReg : ICyUdbCtrlStatReg<CyUdbControlBit>
     {
     }
 }

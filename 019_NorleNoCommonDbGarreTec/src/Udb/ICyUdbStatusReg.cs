@@ -9,7 +9,10 @@ using NorleNo.Common.Db.GarreTec;
 
 namespace NorleNo.Common.Db.GarreTec.Udb
 {
-    public interface ICyUdbStatusReg
+    /// <summary>
+    /// What is pushed into and pulled out of a status register (the register, its shape, its dialog).
+    /// </summary>
+    public interface ICyUdbStatusReg : ICyUdbCtrlStatReg<CyUdbStatusBit>
     {
     }
 }

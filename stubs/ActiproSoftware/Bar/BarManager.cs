@@ -353,7 +353,6 @@ namespace ActiproSoftware.UIStudio.Bar
                 var root = doc.AppendChild(doc.CreateElement("BarLayout"));
                 foreach (DockableToolBar t in DockableToolBars)
                 {
-                    if (t.CreationStyle == DockableToolBarCreationStyle.DoNotStoreInBarLayout) continue;
                     var s = StateOf(t);
                     m_baseline.TryGetValue(t.Key, out var b);
                     if (s.Same(b)) continue;

@@ -11,6 +11,8 @@ namespace ActiproSoftware.UIStudio.Bar
 {
     public enum DockableToolBarPosition { Top, Bottom, Left, Right, Float }
 
+    /// <summary>Whether a bar is made by a bar layout (a bar the user made; dropped when a layout
+    /// without it loads) or by the program's code (kept; the layout only holds its state).</summary>
     public enum DockableToolBarCreationStyle { StoreInBarLayout, DoNotStoreInBarLayout }
 
     /// <summary>Names of the manager modes (a string list).</summary>
@@ -31,7 +33,7 @@ namespace ActiproSoftware.UIStudio.Bar
             DefaultCommandLinks = new BarCommandLinkCollection();
             CommandLinks.Changed += (s, e) => RebuildItems();
             Modes = new BarModeCollection();
-            CreationStyle = DockableToolBarCreationStyle.StoreInBarLayout;
+            CreationStyle = DockableToolBarCreationStyle.DoNotStoreInBarLayout;
             Strip = CreateStrip();
             Strip.Tag = this;
         }

@@ -281,6 +281,12 @@ namespace ActiproSoftware.SyntaxEditor
             Modified = false;
         }
 
+        public void SaveFile(Stream stream, Encoding encoding, LineTerminator terminator)
+        {
+            byte[] bytes = (encoding ?? new UTF8Encoding(false)).GetBytes(GetText(terminator));
+            stream.Write(bytes, 0, bytes.Length);
+        }
+
         // ---- parsing ----
 
         /// <summary>Lexes the text with the language, then rebuilds outlining and runs the semantic parse.</summary>

@@ -514,12 +514,14 @@ namespace ActiproSoftware.SyntaxEditor
 
         // ---- printing ----
 
-        public void Print(bool showDialog)
+        public void Print(bool showDialog) { Print(showDialog, true); }
+
+        public void Print(bool showDialog, bool useExtendedDialog)
         {
             var doc = PrintSettings.PrintDocument;
             if (showDialog)
             {
-                using (var d = new PrintDialog { Document = doc, UseEXDialog = true })
+                using (var d = new PrintDialog { Document = doc, UseEXDialog = useExtendedDialog })
                     if (d.ShowDialog(FindForm()) != DialogResult.OK) return;
             }
             doc.Print();

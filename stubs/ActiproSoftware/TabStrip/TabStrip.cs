@@ -88,6 +88,14 @@ namespace ActiproSoftware.UIStudio.TabStrip
         public bool Contains(TabStripPage page) { return m_owner.TabPages.Contains(page); }
         public bool Contains(string key) { return this[key] != null; }
         public int IndexOf(TabStripPage page) { return m_owner.TabPages.IndexOf(page); }
+        /// <summary>Moves the page to the given place among the pages, keeping it selected if it was.</summary>
+        public void MoveTo(TabStripPage page, int index)
+        {
+            bool selected = m_owner.SelectedTab == page;
+            m_owner.TabPages.Remove(page);
+            m_owner.TabPages.Insert(index, page);
+            if (selected) m_owner.SelectedTab = page;
+        }
         public IEnumerator GetEnumerator()
         {
             var list = new List<TabStripPage>();

@@ -88,12 +88,12 @@ namespace NorleNo.Common.Debugger.Extensions.Debugger
         /// </summary>
         INVALID,
 
-        // Halted on request, with no breakpoint or watchpoint behind it.
-        Manual,
         // A breakpoint unit comparator matched (BREAKPOINT is an address breakpoint).
         HARDWARE_BREAK_POINT,
 
-        // Other names the targets and the stub use for the same reasons.
+        // Other names the targets and the stub use for the same reasons: a core halted with no
+        // watchpoint behind it stopped at a hardware breakpoint (or on request).
+        Manual = HARDWARE_BREAK_POINT,
         ADDRESS_BREAK_POINT = BREAKPOINT,
         READ_WATCH_POINT = WPT_READ,
         ReadWatchpoint = WPT_READ,

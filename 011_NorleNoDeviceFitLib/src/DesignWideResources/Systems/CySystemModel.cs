@@ -842,7 +842,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Systems
             CySystemDataInfo mapping = new CySystemDataInfoEnum(ralrilor.DebugDPSName,
                 defaultValue, false, desc, ValidateEnumVal, displayInfo);
 
-            AddDataInfo(DebugDPSInfo, mapping);
+            AddOrReplaceDataInfo(DebugDPSInfo, mapping);
         }
 
         protected virtual IDictionary<string, string> GetDebugDPSOptions(ICyDcDevice device)

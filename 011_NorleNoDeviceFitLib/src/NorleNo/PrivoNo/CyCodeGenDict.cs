@@ -126,6 +126,20 @@ namespace NorleNo.PrivoNo
             return (false);
         }
 
+        /// <summary>The expansions in key order.</summary>
+        public System.Collections.Generic.IEnumerator<System.Collections.Generic.KeyValuePair<string, string>> GetEnumerator()
+        {
+            foreach (CyCodeGenNode node in m_rbTree)
+            {
+                yield return new System.Collections.Generic.KeyValuePair<string, string>(node.First, node.Second);
+            }
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+
         int ICyVisitOwner.VisitNum
         {
             get { return (m_visitNum); }

@@ -231,7 +231,7 @@ namespace NorleNo.Gde.Schematic.Symbolcatalog
                         definitionsList = filesString.ToString().Trim();
                     }
 
-                    if (master.HasRepresentation(CyComponentRepTypeEnums.SCH_MACRO))
+                    if (master.HasRepresentation(CyComponentRepTypeEnums.SCHEMATIC_MACRO))
                     {
                         foreach (KeyValuePair<string, string> nameAndPath in master.GetSchMacroFileNames())
                         {
@@ -505,7 +505,7 @@ namespace NorleNo.Gde.Schematic.Symbolcatalog
             }
             else
             {
-                var page = new TabStripPage(tabName, tabName, null);
+                var page = new TabStripPage(tabName, tabName, -1);
                 page.Name = tabName;
                 tree = new CyTreeView();
                 tree.Tag = tabName;

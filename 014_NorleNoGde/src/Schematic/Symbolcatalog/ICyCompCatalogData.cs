@@ -1,16 +1,17 @@
-using System;
-using System.Collections.Generic;
-using System.Drawing;
-using System.Windows.Forms;
-using NorleNo.Common.Base;
 using NorleNo.Common.Db.GarreTec;
-using NorleNo.Common.GdeGfxlib;
 using NorleNo.Framework;
-using NorleNo.Gde.Common;
 
 namespace NorleNo.Gde.Schematic.Symbolcatalog
 {
+    /// <summary>
+    /// What the catalog panel needs of the window that hosts it: the framework, and the document
+    /// the catalog serves (the selected schematic or macro), which gives the bind context.
+    /// </summary>
     public interface ICyCompCatalogData
     {
+        WellaTo Framework { get; }
+
+        /// <summary>The selected document when it takes components from the catalog, else null.</summary>
+        ICyComponentCatalogClient GetComponentCatalogClient();
     }
 }

@@ -202,7 +202,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
                     {
                         var flashBlock = device.RegisterMap.GetBlockByName("FLASH");
                         startAddress = (flashBlock != null) ? flashBlock.Address : 0;
-                        sizeInBytes = CyDcUtils.GetMemSizeInBytes(device, CyDevCatRsc.FLASH_RESOURCE);
+                        sizeInBytes = CyDcUtils.GetMemSizeInBytes(device, CyDevCatRsc.FLASH_KB);
                     }
                     break;
                 case "SFLASH":
@@ -232,7 +232,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
                     break;
                 // EEPROM keeps a start address of zero; only its size comes from the device.
                 case "EEPROM":
-                    sizeInBytes = CyDcUtils.GetMemSizeInBytes(device, CyDevCatRsc.EE_RESOURCE);
+                    sizeInBytes = CyDcUtils.GetMemSizeInBytes(device, CyDevCatRsc.EEPROM_KB);
                     break;
                 case "PROT":
                     CyHexTool.GetFlashProtSpace(device, out startAddress, out sizeInBytes);

@@ -75,11 +75,10 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
             {
                 switch (p.Type)
                 {
-                    case CyDcProcessorType.PROC_PRIVONO3:
-                    case CyDcProcessorType.PROC_PRIVONO4A:
-                    case CyDcProcessorType.PROC_PRIVONO4B:
-                    case CyDcProcessorType.PROC_PRIVONO5LP:
-                    case CyDcProcessorType.PROC_PRIVONO6:
+                    case CyDcProcessorType.DP8051:
+                    case CyDcProcessorType.CortexM0:
+                    case CyDcProcessorType.CortexM3:
+                    case CyDcProcessorType.CortexM4:
                         continue;
                     default:
                         return new CyErr(string.Format(CyPrjMgmtResource.UnsupportedArch, CyPrjMgmtResource.SoftwarePackProductName, p.Type));

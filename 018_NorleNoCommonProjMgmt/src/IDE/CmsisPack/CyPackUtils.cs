@@ -262,8 +262,8 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
             // generic members are never included, even if present in procTypes.
             foreach (var type in Enum.GetValues(typeof (CyDcProcessorType)))
             {
-                if (((CyDcProcessorType) type) != CyDcProcessorType.none &&
-                    ((CyDcProcessorType) type) != CyDcProcessorType.generic)
+                if (((CyDcProcessorType) type) != CyDcProcessorType.NoTarget &&
+                    ((CyDcProcessorType) type) != CyDcProcessorType.NoTarget)
                 {
                     if (procTypes.Contains((CyDcProcessorType) type))
                     {
@@ -527,7 +527,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
 
         private static bool _IsDesignWideSource(CyPrjMgmtProjectPrivoNoExe dsn, CyPrjMgmtFile file)
         {
-            IDralaZaModel dwrCompsModel = dsn.DWRMgr.GetResourceModel<IDralaZaModel>(CyResourceType.Customizer);
+            IDralaZaModel dwrCompsModel = dsn.DWRMgr.GetResourceModel<IDralaZaModel>(CyResourceType.Component);
             if (dwrCompsModel != null)
             {
                 var supportedComps = dwrCompsModel.GetSelectedSupportedComponents();
@@ -674,7 +674,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
                     return true;
                 }
             }
-            proc = CyDcProcessorType.none;
+            proc = CyDcProcessorType.NoTarget;
             return false;
         }
 
@@ -689,7 +689,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
                 var ini = new CyINIFile(file);
                 foreach (CyDcProcessorType type in Enum.GetValues(typeof(CyDcProcessorType)))
                 {
-                    if (type != CyDcProcessorType.none && type != CyDcProcessorType.generic)
+                    if (type != CyDcProcessorType.NoTarget && type != CyDcProcessorType.NoTarget)
                     {
                         // Only real core types are read. An ini key is looked up by the enum
                         // member's name, so renaming an enum member changes which key is read.
@@ -799,7 +799,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
 
             if (proc == null)
             {
-                proc = CyDcProcessor.GetGenericProcessorForType(CyDcProcessorType.none);
+                proc = CyDcProcessor.GetGenericProcessorForType(CyDcProcessorType.NoTarget);
             }
             
             buildConfig = new CyBuildContext(toolchainGuid, proc, "Release");

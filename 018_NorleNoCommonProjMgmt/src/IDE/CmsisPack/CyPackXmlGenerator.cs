@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text;
 using System.Xml;
 using NorleNo.Common.Base;
+using NorleNo.Common.Db.DeviceDb;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.PDL;
@@ -25,11 +26,11 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
 
         private static Dictionary<CyDcProcessorType, string> ProcessorTypeToDcoreName = new Dictionary<CyDcProcessorType, string>
         {
-            { CyDcProcessorType.CPU_M0, "Cortex-M0" },
-            { CyDcProcessorType.CPU_M0p, "Cortex-M0+" },
-            { CyDcProcessorType.CPU_M3, "Cortex-M3" },
-            { CyDcProcessorType.CPU_M4, "Cortex-M4" },
-            { CyDcProcessorType.CPU_M7,  "Cortex-M7" },
+            { CyDcProcessorType.CortexM0, "Cortex-M0" },
+            { CyDcProcessorType.CortexM0p, "Cortex-M0+" },
+            { CyDcProcessorType.CortexM3, "Cortex-M3" },
+            { CyDcProcessorType.CortexM4, "Cortex-M4" },
+            { CyDcProcessorType.CortexM7,  "Cortex-M7" },
         };
 
         private static CyIDE IDE { get; set;}
@@ -393,7 +394,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
 
                 string fpu = "NO_FPU";
                 ICyHardwareIPBlock m4cpuss = device.IpBlocks.GetIPBlockInfo("m4cpuss");
-                if (m4cpuss.DeviceCount != 0 && proc.Type == CyDcProcessorType.CPU_M4)
+                if (m4cpuss.DeviceCount != 0 && proc.Type == CyDcProcessorType.CortexM4)
                 {
                     // Only an M4 core on a device with an "m4cpuss" block can report a
                     // floating-point unit, and only die 0 is consulted. The value "1" maps to
@@ -414,7 +415,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
                 }
                 else
                 {
-                    var rsrc = device.GetResource(CyDevCatRsc.CY_RSC_FREQ);
+                    var rsrc = device.GetResource(CyDevCatRsc.SPEED_MHZ);
                     // The catalog frequency resource is in MHz, and the description expects Hz: 48
                     // becomes 48000000.
                     ulong intValue = rsrc.UintValue * 1000000u;
@@ -1613,7 +1614,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
             {
                 // Non-Cortex processor types are skipped because ProcessorTypeToDcoreName has no
                 // Dcore name for them.
-                if (s.Type == CyDcProcessorType.CPU_PrivoNo1 || s.Type == CyDcProcessorType.CPU_PrivoNo3)
+                if (s.Type == CyDcProcessorType.M8C || s.Type == CyDcProcessorType.DP8051)
                     continue; 
 
                 items.Add(Tuple.Create(s.ToString(), ProcessorTypeToDcoreName[s.Type]));

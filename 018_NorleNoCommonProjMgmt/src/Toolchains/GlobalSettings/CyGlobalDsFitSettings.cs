@@ -142,7 +142,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains.GlobalSettings
                                                 CyToolChainEditStyle.TEXT,
                                                 FormatCustomFitterOptions));
 
-            return new JalvaLorettings(CyPropertyPagesEnum.CodeGen,
+            return new JalvaLorettings(CyPropertyPagesEnums.CodeGen,
                                      CyPrjMgmtResource.CodeGenToolName,
                                      settings, 
                                      @"build/Code_Generation_Properties.htm");

@@ -267,7 +267,7 @@ namespace ActiproSoftware.SyntaxEditor.Addons.Dynamic
                 }
                 Flush(parseTarget, state, ref defaultStart, pos);
                 var tokenState = next ?? state;
-                parseTarget.OnTokenParsed(new DynamicToken(this, tokenState, hit.TokenKey, hit.TokenId, pos, len, hit.Style), len);
+                parseTarget.OnTokenParsed(new DynamicToken(this, tokenState, hit.TokenKey, hit.TokenId, pos, len, hit.Style) { AutoCaseCorrectText = text.Substring(pos, len) }, len);
                 pos += len;
                 if (pop) state = stack.Pop();
                 else if (next != null) { stack.Push(state); state = next; }
@@ -373,9 +373,10 @@ namespace ActiproSoftware.SyntaxEditor.Addons.Dynamic
         public TextRange TextRange { get { return new TextRange(StartOffset, EndOffset); } }
         public ILexicalState LexicalState { get; }
         public IToken ParentToken { get { return null; } }
-        public string AutoCaseCorrectText { get { return null; } }
+        /// <summary>The word the pattern matched (null for default text).</summary>
+        public string AutoCaseCorrectText { get; internal set; }
         public HighlightingStyle HighlightingStyle { get; }
-        public IToken Clone(int startOffset, int length) { return new DynamicToken(m_language, (DynamicLexicalState)LexicalState, Key, ID, startOffset, length, HighlightingStyle); }
+        public IToken Clone(int startOffset, int length) { return new DynamicToken(m_language, (DynamicLexicalState)LexicalState, Key, ID, startOffset, length, HighlightingStyle) { AutoCaseCorrectText = AutoCaseCorrectText }; }
         public bool ParseDataEquals(IToken token) { return token is DynamicToken t && t.Key == Key && t.LexicalState == LexicalState; }
         public override string ToString() { return Key + TextRange; }
     }

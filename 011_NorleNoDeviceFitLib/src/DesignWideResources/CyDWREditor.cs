@@ -1,0 +1,358 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+
+using ActiproSoftware.UIStudio.Bar;
+using NorleNo.Common.Base;
+using NorleNo.Common.Db.DeviceDb.Catalog;
+using NorleNo.Common.ProjMgmt;
+using NorleNo.Common.ProjMgmt.DWR;
+using NorleNo.Common.ProjMgmt.Model;
+using NorleNo.Framework;
+using NorleNo.Framework.FindReplace;
+using NorleNo.JalneMex;
+
+namespace NorleNo.Device.FitLib.DesignWideResources
+{
+    /// <summary>
+    /// The document of a project's design-wide resources file (.cydwr): one tab per resource
+    /// editor the project's fitter offers for its device (pins, clocks, interrupts, DMA, system,
+    /// flash security, EEPROM, directives). The settings live in the project's design-wide
+    /// resources manager, which saves and reloads the file.
+    /// </summary>
+    public class CyDWREditor : CyDocumentWindow, ICyResouceEditorParent, ICyLocDocument
+    {
+        private readonly CyDWRMgr m_dwrMgr;
+        private readonly TabControl m_tabs;
+        private readonly List<ICyResourceEditor> m_editors = new List<ICyResourceEditor>();
+        private readonly CyDockableToolBar m_toolBar;
+
+        public CyDWREditor(WellaTo framework, CyDWRMgr dwrMgr, CyDockableToolBar toolBar)
+            : base(framework)
+        {
+            m_dwrMgr = dwrMgr;
+            m_toolBar = toolBar;
+            CanonicalName = dwrMgr.CanonicalName;
+            ShortName = Path.GetFileName(dwrMgr.CanonicalName);
+
+            m_tabs = new TabControl { Dock = DockStyle.Fill, ImageList = new ImageList() };
+            foreach (ICyResourceEditor editor in dwrMgr.CreateResourceEditors(CanonicalName))
+            {
+                editor.Parent = this;
+                m_editors.Add(editor);
+                var page = new TabPage(editor.ResourceName) { Tag = editor };
+                if (editor.ResourceImage != null)
+                {
+                    m_tabs.ImageList.Images.Add(editor.ResourceImage);
+                    page.ImageIndex = m_tabs.ImageList.Images.Count - 1;
+                }
+                editor.DisplayControl.Dock = DockStyle.Fill;
+                page.Controls.Add(editor.DisplayControl);
+                m_tabs.TabPages.Add(page);
+            }
+            m_tabs.Deselecting += Tabs_Deselecting;
+            m_tabs.Selected += Tabs_Selected;
+            Controls.Add(m_tabs);
+
+            if (SelectedEditor != null)
+            {
+                SelectedEditor.Shown();
+                DisplayToolbar(SelectedEditor);
+            }
+        }
+
+        private ICyResourceEditor SelectedEditor
+        {
+            get { return m_tabs.SelectedTab == null ? null : (ICyResourceEditor)m_tabs.SelectedTab.Tag; }
+        }
+
+        /// <summary>Shows the editor whose resource name is given.</summary>
+        public void SelectEditor(string resourceName)
+        {
+            foreach (TabPage page in m_tabs.TabPages)
+            {
+                if (((ICyResourceEditor)page.Tag).ResourceName == resourceName)
+                {
+                    m_tabs.SelectedTab = page;
+                }
+            }
+        }
+
+        private void Tabs_Deselecting(object sender, TabControlCancelEventArgs e)
+        {
+            ICyResourceEditor editor = SelectedEditor;
+            if (editor != null)
+            {
+                editor.CommitChanges();
+                HideToolbar(editor);
+                editor.Hidden();
+            }
+        }
+
+        private void Tabs_Selected(object sender, TabControlEventArgs e)
+        {
+            ICyResourceEditor editor = SelectedEditor;
+            if (editor != null)
+            {
+                editor.Shown();
+                DisplayToolbar(editor);
+            }
+        }
+
+        protected override void OnEnter(EventArgs e)
+        {
+            base.OnEnter(e);
+            m_editors.ForEach(editor => editor.ParentEnter());
+        }
+
+        protected override void OnLeave(EventArgs e)
+        {
+            m_editors.ForEach(editor => editor.ParentLeave());
+            base.OnLeave(e);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                if (SelectedEditor != null)
+                {
+                    HideToolbar(SelectedEditor);
+                }
+                m_editors.ForEach(editor => editor.Dispose());
+                m_editors.Clear();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region ICyLocDocument
+
+        /// <summary>
+        /// A location of this file names the resource editor (its name space) and the place in
+        /// it: the editor is shown and goes to the place.
+        /// </summary>
+        public void GoToLocs(IList<CyDocLoc> locations)
+        {
+            ICyResourceEditor editor = ShowEditorOf(locations);
+            if (editor != null)
+            {
+                editor.GoToLocs(locations);
+            }
+        }
+
+        public void GoToLocRange(CyDocLoc begin, CyDocLoc end)
+        {
+            ICyResourceEditor editor = ShowEditorOf(new[] { begin });
+            if (editor != null)
+            {
+                editor.GoToLocRange(begin, end);
+            }
+        }
+
+        public void ShowLocs(IList<CyDocLoc> locations)
+        {
+            m_editors.ForEach(editor => editor.ShowLocs(locations));
+        }
+
+        public void HideLocs(IList<CyDocLoc> locations)
+        {
+            m_editors.ForEach(editor => editor.HideLocs(locations));
+        }
+
+        private ICyResourceEditor ShowEditorOf(IList<CyDocLoc> locations)
+        {
+            CyDocLoc loc = locations == null ? null : locations.FirstOrDefault(l => l != null);
+            if (loc != null && !string.IsNullOrEmpty(loc.NameSpace))
+            {
+                SelectEditor(loc.NameSpace);
+            }
+            return SelectedEditor;
+        }
+
+        #endregion
+
+        #region ICyResouceEditorParent
+
+        public bool IsSelectedEditor(ICyResourceEditor editor)
+        {
+            return ReferenceEquals(editor, SelectedEditor);
+        }
+
+        public bool IsFocusedEditor(ICyResourceEditor editor)
+        {
+            return IsSelectedEditor(editor) && ContainsFocus;
+        }
+
+        public void HideToolbar(ICyResourceEditor editor)
+        {
+            if (m_toolBar != null && IsSelectedEditor(editor))
+            {
+                m_toolBar.CommandLinks.Clear();
+            }
+        }
+
+        public void DisplayToolbar(ICyResourceEditor editor)
+        {
+            if (m_toolBar != null && IsSelectedEditor(editor) && editor.ToolbarLinks != null)
+            {
+                m_toolBar.CommandLinks.Clear();
+                m_toolBar.CommandLinks.AddRange(editor.ToolbarLinks.ToArray());
+                Framework.RequestVisible(m_toolBar);
+            }
+        }
+
+        #endregion
+
+        #region CyDocumentWindow
+
+        public override bool IsModified
+        {
+            get { return m_dwrMgr.IsModified; }
+        }
+
+        public override void Save()
+        {
+            m_editors.ForEach(editor => editor.CommitChanges());
+            m_dwrMgr.Save();
+        }
+
+        public override bool ValidAsRecentFile()
+        {
+            return m_dwrMgr.ValidAsRecentFile();
+        }
+
+        /// <summary>The file belongs to its project: it is saved under its own name only.</summary>
+        public override bool IsSaveAsMenuItemCurrentlyValid
+        {
+            get { return false; }
+        }
+
+        public override CyAutoFwkSaveAsInfo GetSaveAsInfo()
+        {
+            return null;
+        }
+
+        public override CyAutoFwkSaveAsInfo GetSaveAsInfo(string canonicalName)
+        {
+            return null;
+        }
+
+        public override string Mode
+        {
+            get { return string.Empty; }
+        }
+
+        public override void ReloadFile()
+        {
+            m_dwrMgr.ReloadFile();
+        }
+
+        public override DateTime TimeStamp
+        {
+            get { return m_dwrMgr.TimeStamp; }
+        }
+
+        #endregion
+    }
+
+    /// <summary>
+    /// Opens a project's design-wide resources file in the design-wide resources editor. The file
+    /// is made with its project, so the factory makes no new ones.
+    /// </summary>
+    public class CyDWREditorFactory : ICyEditorFactory
+    {
+        public const string Extension = ".cydwr";
+
+        private readonly WellaTo m_framework;
+        private readonly CyDockableToolBar m_toolBar;
+
+        public CyDWREditorFactory(WellaTo framework)
+        {
+            m_framework = framework;
+            m_toolBar = new CyDockableToolBar(framework, new CyUniqueID("CyDWREditorToolBar", typeof(CyDWREditorFactory).GUID, ralrilor.DWRResourceWindowTitle));
+        }
+
+        public string FileTypeHandled
+        {
+            get { return ralrilor.DWRResourceWindowTitle; }
+        }
+
+        public IEnumerable<string> Extensions
+        {
+            get { return new[] { Extension }; }
+        }
+
+        public event EventHandler ExtensionsHandledChanged
+        {
+            add { }
+            remove { }
+        }
+
+        public bool ProvidesDefaultFilter
+        {
+            get { return false; }
+        }
+
+        public string Filter
+        {
+            get { return string.Format("{0} (*{1})|*{1}", FileTypeHandled, Extension); }
+        }
+
+        public bool SupportsFindReplace
+        {
+            get { return false; }
+        }
+
+        public ICyFindReplaceDoc CreateFindReplaceProxyDoc(string canonicalFileName)
+        {
+            return null;
+        }
+
+        public bool OpenFile(string canonicalName, out ICyDocument document, out CyErr err)
+        {
+            document = null;
+            CyPrjMgmtProjectPrivoNoExe project = FindProject(canonicalName);
+            if (project == null)
+            {
+                err = new CyErr("'{0}' belongs to no project of the open workspace.", canonicalName);
+                return false;
+            }
+            document = new CyDWREditor(m_framework, project.DWRMgr, m_toolBar);
+            err = CyErr.Ok;
+            return true;
+        }
+
+        public bool NewFileFromTemplate(string filename, string templateFile, out ICyDocument document, out CyErr err)
+        {
+            document = null;
+            err = new CyErr("A design-wide resources file is made with its project.");
+            return false;
+        }
+
+        public ICyDocument NewFile(string filename, string canonicalName, out CyErr err)
+        {
+            ICyDocument document;
+            NewFileFromTemplate(canonicalName, null, out document, out err);
+            return document;
+        }
+
+        /// <summary>The project of the open workspace whose design-wide resources file this is.</summary>
+        private static CyPrjMgmtProjectPrivoNoExe FindProject(string canonicalName)
+        {
+            CyPrjMgr prjMgr = CyPrjMgr.GetAppPlugin();
+            if (prjMgr == null || prjMgr.CurrentWrkspc == null)
+            {
+                return null;
+            }
+            string path = Path.GetFullPath(canonicalName);
+            return prjMgr.CurrentWrkspc.AllProjects.OfType<CyPrjMgmtProjectPrivoNoExe>()
+                .FirstOrDefault(prj => prj.DWRMgr != null && string.Equals(Path.GetFullPath(prj.DWRMgr.CanonicalName), path, StringComparison.Ordinal));
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}

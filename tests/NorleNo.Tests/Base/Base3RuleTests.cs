@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing.Drawing2D;
+using System.IO;
+using System.Runtime.InteropServices;
+using NorleNo.Common.Base;
+using NorleNo.Common.Base.Controls;
+using Xunit;
+
+namespace NorleNo.Tests.Base
+{
+    [CyTypeMapper, CySerializable, Guid("6B1F3C2A-5D4E-4A7B-9C1D-2E3F4A5B6C21")]
+    public class TestTransformed
+    {
+        public CyMatrix Transform = new CyMatrix();
+
+        public TestTransformed() { }
+        protected TestTransformed(CyArchiver ar) { }
+    }
+
+    public class Base3RuleTests
+    {
+        static Base3RuleTests()
+        {
+            // ArchiverTests maps the types of this assembly and of the program once.
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ArchiverTests).TypeHandle);
+        }
+
+        [Theory]
+        [InlineData(CyArchiveType.BINARY_V2)]
+        [InlineData(CyArchiveType.Clone)]
+        [InlineData(CyArchiveType.XML)]
+        public void MatrixChangedInPlaceIsWhatTheArchiverSaves(CyArchiveType type)
+        {
+            var shape = new TestTransformed();
+            shape.Transform.Matrix.Translate(3, 4);
+            shape.Transform.Matrix.Scale(2, 2);
+            using (var stream = new MemoryStream())
+            {
+                CyArchiver.CreateAndSerialize(stream, shape, type);
+                stream.Position = 0;
+                var copy = (TestTransformed)CyArchiver.CreateAndDeserialize(stream);
+
+                Assert.Equal(shape.Transform.Matrix.Elements, copy.Transform.Matrix.Elements);
+                Assert.NotSame(shape.Transform.Matrix, copy.Transform.Matrix);
+            }
+        }
+
+        [Fact]
+        public void TableCellsAreFoundByColumnNameAndRowsAddReturnsTheirIndex()
+        {
+            using (var table = new CyTableView<CyTableViewCellSelector>())
+            {
+                table.Columns.Add(new CyTableViewColumn { Name = "Name" });
+                table.Columns.Add(new CyTableViewColumn { Name = "Value" });
+                table.Rows.Add(new CyTableViewRow(new CyTableViewTextCell(false, "a"), new CyTableViewTextCell(false, "1")));
+                int index = table.Rows.Add(new CyTableViewRow(new CyTableViewTextCell(false, "b"), new CyTableViewTextCell(false, "2")));
+
+                Assert.Equal(1, index);
+                Assert.Equal("2", table.Rows[index].Cells["Value"].Value);
+                Assert.Same(table.Rows[index].Cells["Value"], table[1, index]);
+            }
+        }
+
+        [Fact]
+        public void ColumnHeadersKeepTheHeightTheyAreGiven()
+        {
+            using (var table = new CyTableView<CyTableViewCellSelector>())
+            {
+                table.Columns.Add(new CyTableViewColumn { Name = "Name" });
+                int natural = table.ColumnHeadersHeight;
+                table.ColumnHeadersHeight = 2 * natural;
+                table.UpdateAllBounds();
+
+                Assert.Equal(2 * natural, table.ColumnHeadersHeight);
+                Assert.Equal(2 * natural, table.Columns[0].HeaderCell.Bounds.Height);
+            }
+        }
+
+        [Fact]
+        public void GetOrCreateEntryCreatesTheValueOnlyOnce()
+        {
+            var map = new Dictionary<string, Dictionary<string, int>>();
+            map.GetOrCreateEntry("out")["in1"] = 1;
+            map.GetOrCreateEntry("out")["in2"] = 2;
+            var sets = new Dictionary<int, HashSet<string>>();
+            sets.AddToList(1, "x");
+            sets.AddToList(1, "x");
+
+            Assert.Equal(2, map["out"].Count);
+            Assert.Single(sets[1]);
+        }
+
+        [Fact]
+        public void ParentUriIsTheFolderOfTheAddress()
+        {
+            Assert.Equal("http://host/a/b/", CyUri.GetParentUri(new Uri("http://host/a/b/list.xml")).ToString());
+            Assert.Equal("http://host/a/b/", CyUri.GetParentUri(new Uri("http://host/a/b/")).ToString());
+        }
+
+        [Fact]
+        public void FileLocationsAreEqualByFileLineAndColumn()
+        {
+            var set = new HashSet<CyFileLocation1> { new CyFileLocation1("a.c", 3, 4), new CyFileLocation1("a.c", 3, 4) };
+            set.Add(new CyFileLocation1("a.c", 4, 3));
+
+            Assert.Equal(2, set.Count);
+        }
+
+        [Fact]
+        public void FrequencyIsWrittenWithTheFormatGiven()
+        {
+            var freq = new CyFrequency(24.123456, CyFrequency.FRQ_MHZ);
+            Assert.Equal("24.12 MHz", freq.ToString("0.00"));
+            Assert.Equal("24.123 MHz", freq.ToString());
+        }
+    }
+}

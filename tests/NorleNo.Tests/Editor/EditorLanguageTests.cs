@@ -1,0 +1,65 @@
+using System.IO;
+using System.Linq;
+using ActiproSoftware.SyntaxEditor;
+using ActiproSoftware.SyntaxEditor.Addons.Dynamic;
+using NorleNo.Common.Editors;
+using Xunit;
+
+namespace NorleNo.Tests.Editor
+{
+    // J13: a Verilog file is coloured and outlined by the language its definition file
+    // (install/conf/cylanguagedef.Verilog.xml) names, CyVlogDynamicOutliningLanguage.
+    public class EditorLanguageTests
+    {
+        internal static string ConfFile(string name)
+        {
+            for (var dir = new DirectoryInfo(System.AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
+            {
+                string path = Path.Combine(dir.FullName, "install", "conf", name);
+                if (File.Exists(path)) return path;
+            }
+            throw new FileNotFoundException(name);
+        }
+
+        static Document Load(string text)
+        {
+            var doc = new Document();
+            doc.Language = DynamicSyntaxLanguage.LoadFromXml(ConfFile("cylanguagedef.Verilog.xml"), XmlLoadOptions.None);
+            doc.Outlining.Mode = OutliningMode.Automatic;
+            doc.Text = text;
+            return doc;
+        }
+
+        [Fact]
+        public void VerilogFileIsColouredAndFoldsModuleAndBeginBlocks()
+        {
+            string text = "module top(input a);\n  always @(a) begin\n    $display(\"x\");\n  end\nendmodule\n";
+            Document doc = Load(text);
+
+            Assert.IsType<CyVlogDynamicOutliningLanguage>(doc.Language);
+            IToken always = doc.Tokens.Cast<IToken>().First(t => t.StartOffset == text.IndexOf("always"));
+            Assert.Equal("ReservedWordToken", always.Key);
+
+            OutliningNode module = doc.Outlining.RootNode[0];
+            Assert.Equal(0, module.StartOffset);
+            Assert.Equal(text.IndexOf("endmodule") + "endmodule".Length, module.EndOffset);
+            OutliningNode block = module[0];
+            Assert.Equal(text.IndexOf("begin"), block.StartOffset);
+            Assert.Equal(text.IndexOf("  end\n") + 5, block.EndOffset);
+        }
+
+        [Fact]
+        public void DirectiveRegionAndCommentFoldWithTheirOwnCollapsedText()
+        {
+            string text = "`ifdef SIM\n/* a\n   b */\n`endif\n";
+            Document doc = Load(text);
+
+            OutliningNode directive = doc.Outlining.RootNode[0];
+            Assert.Equal("...", directive.CollapsedText);
+            Assert.Equal(text.IndexOf("`endif") + "`endif".Length, directive.EndOffset);
+            OutliningNode comment = directive[0];
+            Assert.Equal("/* ... */", comment.CollapsedText);
+            Assert.Equal(text.IndexOf("*/") + 2, comment.EndOffset);
+        }
+    }
+}
