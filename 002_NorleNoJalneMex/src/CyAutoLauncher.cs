@@ -22,7 +22,8 @@ namespace NorleNo.JalneMex
         public const string AUTOMATION_OVERRIDE_EXE_PATH = "AUTOMATION_OVERRIDE_EXE_PATH";
         
         //Bug # 3537. Changed the name of the privono_creator.exe to a shorter length.
-        private const string PRIVONO_CREATOR_EXE = "privono_creator.exe";
+        // The program this build makes is NorleNo.exe.
+        private const string PRIVONO_CREATOR_EXE = "NorleNo.exe";
 
         /// <summary>
         /// Environment Variable for persisting shared-data between AppDomains since we do not have access to the object that was

@@ -39,11 +39,8 @@ namespace NorleNo.Device.FitLib
 
         public void Init(WellaTo framework)
         {
+            // The .cydwr editor factory is registered by the design editor's plugin (ValleRixPlugin).
             m_framework = framework;
-            if (framework != null)
-            {
-                framework.RegisterEditorFactory(new CyDWREditorFactory(framework));
-            }
         }
 
         public void PostPluginsLoadedInit()

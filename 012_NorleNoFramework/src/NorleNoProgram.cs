@@ -21,18 +21,34 @@ namespace NorleNo.Framework
             CySplashScreen.ShowSplashScreen();
             CySplashScreenForm.Shown.WaitOne(10000);
 
+            WellaTo framework = StartFramework(app);
+            // Leaving the default perspective when the main form closes stores its layout, which
+            // FormClosed then writes to the settings for the next start.
+            framework.Form.FormClosing += (sender, e) => { if (!e.Cancel) framework.EndCurrentPerspective(); };
+
+            // The usage-data queue is sent from a background monitor while the program runs.
+            framework.StartDataToolQueueMonitor();
+
+            CySplashScreen.CloseSplashScreen();
+            Application.Run(framework.Form);
+            framework.StopDataToolQueueMonitor();
+            app.OnAppExit();
+            return 0;
+        }
+
+        /// <summary>
+        /// Creates the framework and its main form, loads the plugins and starts the default
+        /// perspective, which builds the main menu from the framework's and the plugins' merge
+        /// requests, sets the toolbars and opens the requested tool windows.
+        /// </summary>
+        public static WellaTo StartFramework(CyApp app)
+        {
             WellaTo framework = new WellaTo();
             WellaTo.MainFramework = framework;
             app.AppForm = framework.Form;
             framework.LoadPlugins();
-            // The default perspective builds the main menu from the framework's and the plugins'
-            // merge requests, sets the toolbars and opens the requested tool windows.
             framework.StartNewPerspective(WellaTo.DefaultPerspectiveName);
-
-            CySplashScreen.CloseSplashScreen();
-            Application.Run(framework.Form);
-            app.OnAppExit();
-            return 0;
+            return framework;
         }
     }
 }

@@ -14,7 +14,7 @@ namespace NorleNo.Common.GdeGfxlib
     [Guid("B3C6D1E2-7A4F-4E0B-8F2D-5C9A1E3B7D20")]
     [CyTypeMapper]
     [CySerializable(Version = 1)]
-    public abstract class CyBrush
+    public abstract class CyBrush : IDisposable
     {
         protected CyBrush()
         {
@@ -28,6 +28,13 @@ namespace NorleNo.Common.GdeGfxlib
         public abstract Brush Brush { get; }
 
         public abstract object Clone();
+
+        /// <summary>
+        /// Frees the GDI+ brush made from this one.
+        /// </summary>
+        public virtual void Dispose()
+        {
+        }
 
         public static CyBrush GetBrush(Brush brush)
         {

@@ -802,6 +802,14 @@ namespace NorleNo.Common.GdeGfxlib
             return ungroupedShapes;
         }
 
+        /// <summary>
+        /// Gives one style to every sub-shape.
+        /// </summary>
+        public void SetSubShapesStyle( CyStyleType type, CyStyle style )
+        {
+            pvt_InformSubShapesStyleSet( type, style );
+        }
+
         protected override void pvt_InformSubShapesStyleSet( CyStyleType type, CyStyle style )
         {
             foreach ( CyShape shape in this.m_shapes )

@@ -464,6 +464,24 @@ namespace NorleNo.Common.GdeGfxlib
         }
 
         /// <summary>
+        /// Whether the shape is on a canvas that is showing it now.
+        /// </summary>
+        protected bool GetReadyToRefresh()
+        {
+            CyCanvas canvas;
+            return GetReadyToRefresh(out canvas) && canvas.IsRenderingEnabled;
+        }
+
+        /// <summary>
+        /// The client rectangle of the canvas that the shape covers.
+        /// </summary>
+        protected Rectangle GetBoundsToRefresh()
+        {
+            CyCanvas canvas = GetAncestralCanvas();
+            return canvas == null ? Rectangle.Empty : CyGfxMethods.ExpandForRefresh(canvas.WorldToClient(m_maxDisplayBounds));
+        }
+
+        /// <summary>
         /// Repaints a client-coordinate rectangle of the canvas.
         /// </summary>
         public void pvt_Refresh(Rectangle clientRect)
@@ -874,14 +892,54 @@ namespace NorleNo.Common.GdeGfxlib
         /// </summary>
         protected CyStyle CurrentStyle
         {
-            get
+            get { return GetCurrentStyle(); }
+        }
+
+        /// <summary>
+        /// The style for the present state; a shape drawn muted (RenderInGreyscaleAndMuted) takes
+        /// its disabled style.
+        /// </summary>
+        protected virtual CyStyle GetCurrentStyle()
+        {
+            CyStyle style = null;
+            if (!m_enabled || RenderInGreyscaleAndMuted) style = StyleDisabled;
+            else if (m_selected) style = StyleSelected;
+            else if (m_active) style = StyleActive;
+            return style ?? StyleNormal;
+        }
+
+        /// <summary>
+        /// A shape on the background layer that still answers the mouse (a link).
+        /// </summary>
+        public bool BackgroundInteractive { get; set; }
+
+        /// <summary>
+        /// Draws the shape muted, as a disabled one.
+        /// </summary>
+        public bool RenderInGreyscaleAndMuted { get; set; }
+
+        /// <summary>
+        /// Whether the shape's selection may be shown in other views of its document.
+        /// </summary>
+        public virtual bool CanShowSelectedGlobally
+        {
+            get { return false; }
+        }
+
+        /// <summary>
+        /// Of the shape's styles, the one with the widest outline (null when it has none).
+        /// </summary>
+        protected CyStyle GetWidestStyle()
+        {
+            CyStyle widest = null;
+            foreach (CyStyle style in m_styles)
             {
-                CyStyle style = null;
-                if (!m_enabled) style = StyleDisabled;
-                else if (m_selected) style = StyleSelected;
-                else if (m_active) style = StyleActive;
-                return style ?? StyleNormal;
+                if (style != null && (widest == null || style.OutlineWidth > widest.OutlineWidth))
+                {
+                    widest = style;
+                }
             }
+            return widest;
         }
 
         public virtual void SetStyle(CyStyleType type, CyStyle style)

@@ -39,6 +39,15 @@ namespace NorleNo.Common.GdeGfxlib
             return new CySolidBrush(Color);
         }
 
+        public override void Dispose()
+        {
+            if (m_brush != null)
+            {
+                m_brush.Dispose();
+                m_brush = null;
+            }
+        }
+
         public override bool Equals(object obj)
         {
             return Equals(obj as CySolidBrush);

@@ -455,6 +455,18 @@ namespace NorleNo.Common.ProjMgmt {
             }
         }
 
+        /// <summary>Whether a new starter project keeps the example's start document.</summary>
+        [System.Configuration.UserScopedSettingAttribute()]
+        [System.Configuration.DefaultSettingValueAttribute("true")]
+        public bool IncludeStarterDoc {
+            get {
+                return ((bool)(this["IncludeStarterDoc"]));
+            }
+            set {
+                this["IncludeStarterDoc"] = value;
+            }
+        }
+
         /// <summary>
         /// The default is an XML-serialized empty string array, here and for the other array
         /// settings with the same default. A first read therefore returns an empty array rather

@@ -574,11 +574,9 @@ namespace NorleNo.Common.ProjMgmt
         private static IEnumerable<string> GetDefaultUserDependencies(string project,
             CyPrjMgmtDependencyTypeFlags types)
         {
-            // The same four entries are returned whatever project or dependency types are passed.
-            yield return ODataTypes.ProjResourceZip;
-            yield return ODataTypes.CmdScript;
-            yield return ODataTypes.CmdTxt;
-            yield return ODataTypes.CmdXml;
+            // The four default entries (ODataTypes.ProjResourceZip, CmdScript, CmdTxt, CmdXml) are
+            // defined nowhere in the sources, so the default set is empty.
+            yield break;
         }
 
         /// <summary>

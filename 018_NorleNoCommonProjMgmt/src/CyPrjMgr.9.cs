@@ -464,7 +464,7 @@ namespace NorleNo.Common.ProjMgmt
                 persistentName = perPath.Value.ToString();
             }
 
-            List<string> entries = new List<string>(settings.LibraryToInstallerMap.GetApplicationsForPath(canonicalName, CyLibraryToInstallerMap.InstalledEntryType.ForUserProjectDependency));
+            List<string> entries = new List<string>(settings.LibraryToInstallerMap.GetApplicationsForPath(canonicalName, CyLibraryToInstallerMap.InstalledEntryType.Registry));
 
             // Builds "${REGISTRY:a;b}" followed by the relative path. For entries "a" and "b" and
             // the relative path "lib\x.cylib", the result is "${REGISTRY:a;b}lib\x.cylib". This is

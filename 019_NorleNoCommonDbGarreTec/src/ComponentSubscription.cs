@@ -669,6 +669,14 @@ namespace NorleNo.Common.Db.GarreTec
         {
         }
 
+        public void Dispose()
+        {
+            if (WireShape != null)
+            {
+                WireShape.Dispose();
+            }
+        }
+
         protected override NorleNo.Common.Base.CyErr _pasteIntoTarget(ICyPasteTarget tgt, CyNameChangeMap nameMap, CyPasteType type)
         {
             CySchematic sch = tgt as CySchematic;

@@ -645,7 +645,7 @@ namespace NorleNo.Common.Db.GarreTec
 			{
 				List<CyPropDescriptor> formatDescs = new List<CyPropDescriptor>(ValleRixFormatShapeHelper.FormatDescriptors(this, IsBoxBasedText, true));
 				ContentAlignment alignment = CyAnnotation.GetContentAlignment(StringFormat);
-				CyPropDescriptor alignPropDesc = new CyPropDescriptor(GarreTecResource.Alignment, alignment, String.Empty, GarreTecResource.FormatText, new ContentAlignmentEditor(), null, m_alignmentInseName);
+				CyPropDescriptor alignPropDesc = new CyPropDescriptor(typeof(ContentAlignment), GarreTecResource.Alignment, alignment, String.Empty, GarreTecResource.FormatText, new ContentAlignmentEditor(), null, m_alignmentInseName);
 				formatDescs.Add (alignPropDesc);
 				if (EditorSupporter != null)
                 {

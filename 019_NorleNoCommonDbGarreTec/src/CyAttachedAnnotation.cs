@@ -697,8 +697,8 @@ namespace NorleNo.Common.Db.GarreTec
                 // Justification is always offered.
                 if (m_boss != null && !m_boss.HandlesEdits)
                 {
-                    descriptors.Add(new CyPropDescriptor(GarreTecResource.Name, EditText, String.Empty,
-                                       GarreTecResource.Label, NamePropValidator, m_nameInseName)
+                    descriptors.Add(new CyPropDescriptor(typeof(string), GarreTecResource.Name, EditText, String.Empty,
+                                       GarreTecResource.Label, Validator: NamePropValidator, SETTING_ID: m_nameInseName)
                                     );
                 }
                 descriptors.Add(new CyPropDescriptor(typeof(StringAlignment), GarreTecResource.Justification,

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt.Model;
+using NorleNo.Common.ProjMgmt.Library;
 using System.IO;
 using NorleNo.Common.GdeGfxlib;
 using System.Security.Cryptography;

@@ -259,7 +259,7 @@ namespace NorleNo.Common.Db.GarreTec
         {
             // get the database object
             CyDcPlugin dbPlugin = CyDcPlugin.GetAppPlugin();
-            ICyDeviceCatalog_v1 devCatalog = dbPlugin.DeviceCatalog;
+            var devCatalog = dbPlugin.DeviceCatalog;
             if (m_device != null)
             {
                 CyPad pad = m_device.PinPackage.GetPad(port, pin);
@@ -570,7 +570,7 @@ namespace NorleNo.Common.Db.GarreTec
                     GetMaxP4Dacs(m_device, out csidac7_dummy, out csidac8_dummy);
                     return csidac8_dummy;
                 case "P4CSDCOMP":
-                    var p4csdAttrs = m_device.GetResource(CyDevCatRsc.P4CsdCompGroup);
+                    var p4csdAttrs = m_device.GetResource(CyDevCatRsc.CAPSENSE);
                     if (null == p4csdAttrs)
                     {
                         // Using default values
@@ -581,35 +581,35 @@ namespace NorleNo.Common.Db.GarreTec
                         return p4csdAttrs.IntValue;
                     }
                 case "CAPSENSECSD":
-                    var csdAttrs = m_device.GetResource(CyDevCatRsc.CsdGroup);
+                    var csdAttrs = m_device.GetResource(CyDevCatRsc.CAPSENSE);
                     if (null == csdAttrs || !csdAttrs.BoolValue)
                     {
                         return 0;  // Using default values
                     }
                     return 1;
                 case "CAPSENSEGESTURE":
-                    var gestureAttrs = m_device.GetResource(CyDevCatRsc.CsdGestureGroup);
+                    var gestureAttrs = m_device.GetResource(CyDevCatRsc.GESTURE);
                     if (null == gestureAttrs || !gestureAttrs.BoolValue)
                     {
                         return 0;  // Using default values
                     }
                     return 1;
                 case "CAPSENSEADC":
-                    var adcAttrs = m_device.GetResource(CyDevCatRsc.CapSenseGroup);
+                    var adcAttrs = m_device.GetResource(CyDevCatRsc.CAPSENSEADC);
                     if (null == adcAttrs || !adcAttrs.BoolValue)
                     {
                         return 0;  // Using default values
                     }
                     return 1;
                 case "INDSENSE":
-                    var indSenseAttrs = m_device.GetResource(CyDevCatRsc.IndSenseGroup);
+                    var indSenseAttrs = m_device.GetResource(CyDevCatRsc.INDSENSE);
                     if (null == indSenseAttrs || !indSenseAttrs.BoolValue)
                     {
                         return 0;  // Using default values
                     }
                     return 1;
                 case "INDSENSE_SENSORS":
-                    var indSenseSensorAttrs = m_device.GetResource(CyDevCatRsc.NumIndSensSens);
+                    var indSenseSensorAttrs = m_device.GetResource(CyDevCatRsc.INDSENSE_SENSORS);
                     if (null == indSenseSensorAttrs)
                     {
                         return 0;
@@ -641,7 +641,7 @@ namespace NorleNo.Common.Db.GarreTec
         /// </summary>
         static void GetMaxP4Dacs(ICyDcDevice device, out int maxDac7, out int maxDac8)
         {
-            var removedList = device.GetResource(CyDevCatRsc.P4CsdCompRemovedListGroup);
+            var removedList = device.GetResource(CyDevCatRsc.CAPSENSE);
             var csdblock = device.IpBlocks.GetIPBlockInfo("m0s8csd");
             var hw_count = csdblock.HwCount;
             if (hw_count == 0)
@@ -709,7 +709,7 @@ namespace NorleNo.Common.Db.GarreTec
 
                     if (IsHOBTO)
                     {
-                        CyDcResource maxSarAdcKSPS = device.GetResource(CyDevCatRsc.HOBTO_SarADCMaxSampleRate_KSPS);
+                        CyDcResource maxSarAdcKSPS = device.GetResource(CyDevCatRsc.SAR12SAMPLE_KSPS);
                         if (null != maxSarAdcKSPS)
                         {
                             // When the resource is missing, the rate stays 0 while the call still
@@ -720,7 +720,7 @@ namespace NorleNo.Common.Db.GarreTec
                         // Identify the type of external Vref pin: shared, dedicated or none
                         foreach (CyPin curPin in device.PinPackage.Pins)
                         {
-                            var hasIoAble = curPin.Pads.Any(pad => pad.HasIoCapability(CyIOCapabilitys.CIO_ANALOG_IO));
+                            var hasIoAble = curPin.Pads.Any(pad => pad.HasIoCapability(CyIOCapabilitys.ANALOG));
                             var isGpio = curPin.Pads.Any(pad => pad.IsIoPinPad);
                             if (hasIoAble)
                             {
@@ -752,7 +752,7 @@ namespace NorleNo.Common.Db.GarreTec
                     {
                         // A set REV_1 A2DINTCOUNT bit in the global signals marks the all-ports
                         // interrupt.
-                        P4HasAllPortsInterrupt = ((device.DeviceParams.GlobalSignals & GlobalSignalsRev.CY_GLOBAL_SIGNALS_REV_1_A2DINTCOUNT) > 0);
+                        P4HasAllPortsInterrupt = ((device.DeviceParams.GlobalSignals & CyGlobalSignals.GANGED_PICU) > 0);
                     }
                 }
             }

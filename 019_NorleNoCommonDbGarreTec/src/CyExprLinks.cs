@@ -54,15 +54,15 @@ namespace NorleNo.Common.Db.GarreTec
                 {
                     // Only the last matching type sets the result. A rule of any other type, a
                     // null rule, or a null selector or map leaves the result as an empty string.
-                    if (rule.Type == DralaZatateNameType.RtlState)
+                    if (rule.Type == DralaZatateNameType.Prototype)
                     {
                         result = "Prototype";
                     }
-                    if (rule.Type == DralaZatateNameType.ObsoleteState)
+                    if (rule.Type == DralaZatateNameType.Obsolete)
                     {
                         result = "Obsolete";
                     }
-                    if (rule.Type == DralaZatateNameType.IncompatibleState)
+                    if (rule.Type == DralaZatateNameType.Incompatible)
                     {
                         result = "Incompatible";
                     }
@@ -209,6 +209,27 @@ namespace NorleNo.Common.Db.GarreTec
         protected CyGetShortInstanceNameBase_Deprecated() :
             base("GetShortInstanceName", 0, CyExprOption.CreatePredefinedFunctionOption(GarreTecResource.ExprCategoryDeprecated, "GetShortInstanceName", "GetShortInstanceName", GarreTecResource.ExprFunctDesc_GetShortInstanceName, true))
         {
+        }
+    }
+
+    /// <summary>
+    /// GetShortInstanceName of a design-wide clock instance: the clock's name (as
+    /// GetHierInstanceName gives it).
+    /// </summary>
+    internal class DralaLixWideClockInstLinkGetShortInstanceName_Deprecated : CyGetShortInstanceNameBase_Deprecated
+    {
+        private readonly string m_designWideClockName;
+
+        public DralaLixWideClockInstLinkGetShortInstanceName_Deprecated(string designWideClockName)
+        {
+            m_designWideClockName = designWideClockName;
+        }
+
+        protected override CyExprItem CallFunctionImpl(CyExprTypeMgr typeMgr, params CyExprItem[] args)
+        {
+            CyExprItem result = new CyExprItem(typeMgr.StringType, Option.Text);
+            result.SetValue(m_designWideClockName);
+            return result;
         }
     }
 
@@ -575,7 +596,7 @@ namespace NorleNo.Common.Db.GarreTec
         protected override CyExprItem CallFunctionImpl(CyExprTypeMgr typeMgr, params CyExprItem[] args)
         {
             CyExprItem result = new CyExprItem(typeMgr.StringType, Option.Text);
-            CyDcResource resource = Project.SelectedDevice.GetResource(CyDevCatRsc.SRAM_SIZE);
+            CyDcResource resource = Project.SelectedDevice.GetResource(CyDevCatRsc.SRAM_KB);
             // A missing resource yields an empty string instead of an error. Otherwise the value
             // is shown with a unit, for example 64 becomes "64 kB".
             string resourceString = (resource != null) ? resource.IntValue + " kB" : string.Empty;
@@ -594,7 +615,7 @@ namespace NorleNo.Common.Db.GarreTec
         protected override CyExprItem CallFunctionImpl(CyExprTypeMgr typeMgr, params CyExprItem[] args)
         {
             CyExprItem result = new CyExprItem(typeMgr.StringType, Option.Text);
-            CyDcResource resource = Project.SelectedDevice.GetResource(CyDevCatRsc.FLASH_SIZE);
+            CyDcResource resource = Project.SelectedDevice.GetResource(CyDevCatRsc.FLASH_KB);
             string resourceString = (resource != null) ? resource.IntValue + " kB" : string.Empty;
             result.SetValue(resourceString);
             return result;
@@ -612,7 +633,7 @@ namespace NorleNo.Common.Db.GarreTec
         {
             // The chip model is used without a null check, so a missing chip model or another
             // model type throws here.
-            IGarreTecChipQuery chip = Project.DWRMgr.GetResourceModel(CyResourceType.CyResourceTypeChip) as IGarreTecChipQuery;
+            IGarreTecChipQuery chip = Project.DWRMgr.GetResourceModel(CyResourceType.Chip) as IGarreTecChipQuery;
             CyExprItem result = new CyExprItem(typeMgr.StringType, Option.Text);
             // Invariant culture keeps the number free of locale-specific digit formatting.
             result.SetValue(chip.NumInterruptVectors.ToString(System.Globalization.CultureInfo.InvariantCulture));
@@ -630,7 +651,7 @@ namespace NorleNo.Common.Db.GarreTec
         protected override CyExprItem CallFunctionImpl(CyExprTypeMgr typeMgr, params CyExprItem[] args)
         {
             CyExprItem result = new CyExprItem(typeMgr.StringType, Option.Text);
-            CyDcResource resource = Project.SelectedDevice.GetResource(CyDevCatRsc.PIN_COUNT);
+            CyDcResource resource = Project.SelectedDevice.GetResource(CyDevCatRsc.IO_COUNT);
             // For example, a pin count of 48 is shown as "48 I/Os".
             string resourceString = (resource != null) ? resource.IntValue + " I/Os" : string.Empty;
             result.SetValue(resourceString);
@@ -650,7 +671,7 @@ namespace NorleNo.Common.Db.GarreTec
         {
             // Same unchecked chip-model cast as the interrupt query. For example, 24 channels
             // gives "24 channels".
-            IGarreTecChipQuery chip = Project.DWRMgr.GetResourceModel(CyResourceType.CyResourceTypeChip) as IGarreTecChipQuery;
+            IGarreTecChipQuery chip = Project.DWRMgr.GetResourceModel(CyResourceType.Chip) as IGarreTecChipQuery;
             CyExprItem result = new CyExprItem(typeMgr.StringType, Option.Text);
             result.SetValue(chip.NumDmaChannels + " channels");
             return result;
@@ -667,7 +688,7 @@ namespace NorleNo.Common.Db.GarreTec
         protected override CyExprItem CallFunctionImpl(CyExprTypeMgr typeMgr, params CyExprItem[] args)
         {
             CyExprItem result = new CyExprItem(typeMgr.StringType, Option.Text);
-            CyDcResource resource = Project.SelectedDevice.GetResource(CyDevCatRsc.EEPROM_SIZE);
+            CyDcResource resource = Project.SelectedDevice.GetResource(CyDevCatRsc.EEPROM_KB);
             string resourceString = (resource != null) ? resource.IntValue + " kB" : string.Empty;
             result.SetValue(resourceString);
 

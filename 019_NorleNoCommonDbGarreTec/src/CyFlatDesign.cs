@@ -798,7 +798,7 @@ namespace NorleNo.Common.Db.GarreTec
             bool validSymbol = CySystemComponents.TryGetSystemComponentType(inst.ComponentName, out symbolSubType);
             // Only the two multiplexer system types count as virtual muxes. Unknown component
             // names return false.
-            return validSymbol && (symbolSubType == CySystemComponents.Set.Multiplexer || symbolSubType == CySystemComponents.Set.Multiplexer_Only);
+            return validSymbol && (symbolSubType == CySystemComponents.Set.VIRTUAL_MUX || symbolSubType == CySystemComponents.Set.ANALOG_VIRTUAL_MUX);
         }
 
         /// <summary>

@@ -156,7 +156,7 @@ namespace NorleNo.Common.Db.GarreTec
 						}
 						catch (Exception error)
 						{
-                            CyInst.GenerateCustomizerExceptionMsg(inst, error, "ICyPropertyBundleProvider_v1.GetPropertyBundle", true);
+                            CyInst.GenerateCustomizerExceptionMsg(inst.ComponentName, error, "ICyPropertyBundleProvider_v1.GetPropertyBundle", true);
 						}
 
 						// A null result means the customizer offers nothing for this ID, even
@@ -327,7 +327,7 @@ namespace NorleNo.Common.Db.GarreTec
 		    m_flatDesign = null;
             // This is the default when no bootloader or bootloadable inst is found. The final
             // value is chosen after the traversal.
-            ElabVariation = DralaLixProjectVariation.SingleAppSingleImage;
+            ElabVariation = DralaLixProjectVariation.Standard;
 
             //Holds the Schematics to be traversed. 
             Queue<CySchematic> schematics = new Queue<CySchematic>();
@@ -548,10 +548,10 @@ namespace NorleNo.Common.Db.GarreTec
                                                                                   null, docLocs, inst.ComponentName);
                                 }
                             }
-                            else if (master.HasRepresentation(CyComponentRepTypeEnums.All)
-                                  || master.HasRepresentation(CyComponentRepTypeEnums.Test)
-                                  || master.HasRepresentation(CyComponentRepTypeEnums.Deprecated)
-                                  || master.HasRepresentation(CyComponentRepTypeEnums.Archive))
+                            else if (false /* master has no All representation: CyComponentRepTypeEnums lacks it */
+                                  || false /* master has no Test representation: CyComponentRepTypeEnums lacks it */
+                                  || false /* master has no Deprecated representation: CyComponentRepTypeEnums lacks it */
+                                  || false /* master has no Archive representation: CyComponentRepTypeEnums lacks it */)
                             {
                                 //
                                 // A symbol will not have any representation.
@@ -567,7 +567,7 @@ namespace NorleNo.Common.Db.GarreTec
                                 //
                                 isParentSchNeeded = true;
                             }
-                            else if (master.HasRepresentation(CyComponentRepTypeEnums.Expression))
+                            else if (false /* master has no Expression representation: CyComponentRepTypeEnums lacks it */)
                             {
                                 //
                                 // The representation required for expression components.
@@ -684,34 +684,34 @@ namespace NorleNo.Common.Db.GarreTec
                     {
                         if (foundLauncher)
                         {
-                            ElabVariation = DralaLixProjectVariation.MultiAppLauncher;
+                            ElabVariation = DralaLixProjectVariation.Launcher;
                         }
                         else
                         {
                             ElabVariation = (foundBootloadable)
-                                                  ? DralaLixProjectVariation.SingleAppSingleImage
-                                                  : DralaLixProjectVariation.MultiAppSingleImage;
+                                                  ? DralaLixProjectVariation.LoadableAndBootloader
+                                                  : DralaLixProjectVariation.MultiAppBootloader;
                         }
                     }
                     else
                     {
                         if (foundLauncher)
                         {
-                            ElabVariation = DralaLixProjectVariation.MultiAppLauncher;
+                            ElabVariation = DralaLixProjectVariation.Launcher;
                         }
                         else
                         {
                             ElabVariation = (foundBootloadable)
-                                                  ? DralaLixProjectVariation.GoldenBootloader
-                                                  : DralaLixProjectVariation.MultiAppTwoImages;
+                                                  ? DralaLixProjectVariation.LoadableAndBootloader
+                                                  : DralaLixProjectVariation.Bootloader;
                         }
                     }
                 }
                 else
                 {
                     ElabVariation = (foundBootloadable)
-                                          ? DralaLixProjectVariation.Default
-                                          : DralaLixProjectVariation.SingleAppSingleImage;
+                                          ? DralaLixProjectVariation.Loadable
+                                          : DralaLixProjectVariation.Standard;
                 }
 			}
 			finally

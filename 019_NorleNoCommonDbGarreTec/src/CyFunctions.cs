@@ -58,7 +58,7 @@ namespace NorleNo.Common.Db.GarreTec
                 {
                     // The result is dereferenced with no null check, so the device must always
                     // supply a PackageName resource.
-                    CyDcResource result = m_device.GetResource(CyDevCatRsc.PackageName);
+                    CyDcResource result = m_device.GetResource(CyDevCatRsc.PACKAGE);
                     retValue.SetValue(result.StringValue);
                 }
             }

@@ -431,6 +431,16 @@ namespace NorleNo.Common.Db.GarreTec
 
         private CyDeviceQuery m_devQuery;
 
+        /// <summary>
+        /// The link for the device chosen by the bind context's selector; the default link when
+        /// there is no selector.
+        /// </summary>
+        public static CyDeviceLink Create(CyInstBindContext bindContext)
+        {
+            DralaZaelector sel = bindContext == null ? null : bindContext.ComponentSelector;
+            return sel == null ? CreateDeviceDefaultLink() : new CyDeviceLink(sel);
+        }
+
         public static CyDeviceLink CreateDeviceDefaultLink()
         {
             // A link with no family, series, architecture, die or device. Device-dependent

@@ -41,7 +41,7 @@ namespace NorleNo.Common.Db.GarreTec
             IGarreTecClockQuery clockModel = Project.DWRMgr.GetResourceModel(CyResourceType.Clock) as IGarreTecClockQuery;
             string givenNameOrID = args[0].GetValueAsString();
 
-            CyExprItem result = new CyExprItem(typeMgr.StringType, NorleNo.Common.Base.CyExprItem.Option.Text);
+            CyExprItem result = new CyExprItem(typeMgr.StringType, this.Option.Text);
 
             // sets a string value to be the contents of the clock resource, empty if it's disabled
             result.SetValue(GetClockResourceStringFcn(givenNameOrID, clockModel));

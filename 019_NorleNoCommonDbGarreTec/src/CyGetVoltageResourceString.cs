@@ -49,7 +49,7 @@ namespace NorleNo.Common.Db.GarreTec
             IGarreTecSystemQuery systemModel = Project.DWRMgr.GetResourceModel(CyResourceType.System) as IGarreTecSystemQuery;
             string givenNameOrID = args[0].GetValueAsString();
 
-            CyExprItem result = new CyExprItem(typeMgr.StringType, NorleNo.Common.Base.CyExprItem.Option.Text);
+            CyExprItem result = new CyExprItem(typeMgr.StringType, this.Option.Text);
 
             // GetPinSupplyVoltages() returns IDictionary<string, CyPair<string, decimal>> containing the
             // name (CyPair first) and supply voltage (CyPair second) associated with each pin (the Key).

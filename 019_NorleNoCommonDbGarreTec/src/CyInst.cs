@@ -7,6 +7,7 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
 using NorleNo.Common.GdeGfxlib;
+using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Extensions.Gde;
@@ -24,7 +25,7 @@ namespace NorleNo.Common.Db.GarreTec
     [CyTypeMapper]
     [CySerializable(Version = 1)]
     public partial class CyInst : ICyUndoObj, ICyPastable, ICyCartonOwner, ICyDisableable, IDisposable,
-        NorleNo.Common.ProjMgmt.Model.ICyCutInst
+        NorleNo.Common.ProjMgmt.Model.ICyCutInst, ICySchematicItem
     {
         private const string InstanceNameParam = "INSTANCE_NAME";
         private const string RemoveParam = "CY_REMOVE";
@@ -205,6 +206,15 @@ namespace NorleNo.Common.Db.GarreTec
         }
 
         /// <summary>
+        /// The name the parameter set gives the instance (its INSTANCE_NAME), else its own.
+        /// </summary>
+        public string GetUserGivenName(CyParamSet paramSet)
+        {
+            CyParam nameParam = paramSet == null ? null : paramSet[InstanceNameParam];
+            return nameParam != null && !string.IsNullOrEmpty(nameParam.ValueAsString) ? nameParam.ValueAsString : GetUserGivenName();
+        }
+
+        /// <summary>
         /// Instances drawn on a schematic are never design-wide components (those live in the
         /// project's design-wide resources).
         /// </summary>
@@ -245,6 +255,11 @@ namespace NorleNo.Common.Db.GarreTec
             get { return m_instGuid; }
         }
 
+        string ICySchematicItem.GuidPath
+        {
+            get { return InstGuidPath; }
+        }
+
         public string InstGuidPath
         {
             get
@@ -259,6 +274,14 @@ namespace NorleNo.Common.Db.GarreTec
             name = text == null ? null : text.Trim();
             CyErr err;
             GarreTecName.IsValidBaseName(name, out err);
+            return err;
+        }
+
+        public static CyErr IsValidUserName(string text, out GarreTecName name)
+        {
+            string checkedName;
+            CyErr err = IsValidUserName(text, out checkedName);
+            name = err.IsOk ? new GarreTecName(checkedName) : null;
             return err;
         }
 
@@ -663,6 +686,11 @@ namespace NorleNo.Common.Db.GarreTec
             }
         }
 
+        public static string GenerateCustomizerExceptionMsg(CyInst inst, Exception e, string method, bool isWarning = false)
+        {
+            return GenerateCustomizerExceptionMsg(inst.ComponentName, e, method, isWarning);
+        }
+
         public static string GenerateCustomizerExceptionMsg(string compName, Exception e, string method, bool isWarning)
         {
             return string.Format("{0} in the customizer of component '{1}', {2}: {3}",
@@ -676,6 +704,15 @@ namespace NorleNo.Common.Db.GarreTec
         public CyErr GetCustomizerProvider(CyInstBindContext context, out CyInstCustomizerProvider provider)
         {
             provider = CyInstCustomizerProvider.Create(m_componentName, context);
+            return provider.Error;
+        }
+
+        /// <summary>
+        /// The customizer of a component named without an instance.
+        /// </summary>
+        public static CyErr GetCustomizerProvider(CyCompName compName, CyInstBindContext context, out CyInstCustomizerProvider provider)
+        {
+            provider = CyInstCustomizerProvider.Create(compName.ComponentName, context);
             return provider.Error;
         }
 
@@ -793,11 +830,18 @@ namespace NorleNo.Common.Db.GarreTec
             PostDeserializeFixup(context);
         }
 
-        public CyInst CopyForElaboration(Dictionary<object, object> objMap, CySchematic schematic)
+        /// <summary>
+        /// A copy hosted by the elaborated schematic; objMap learns which copied terminal stands
+        /// for each of this instance's terminals.
+        /// </summary>
+        public CyInst CopyForElaboration(Dictionary<CyTerminal, CyTerminal> objMap, CySchematic schematic)
         {
             CyInst copy = new CyInst(this);
             copy.m_host = schematic;
-            if (objMap != null) objMap[this] = copy;
+            if (objMap != null)
+            {
+                for (int i = 0; i < m_terminals.Count; i++) objMap[m_terminals[i]] = copy.m_terminals[i];
+            }
             return copy;
         }
 

@@ -17,6 +17,12 @@ namespace NorleNo.Common.Db.GarreTec
     {
         private readonly object m_customizer;
 
+        /// <summary>A provider for an instance without customizer.</summary>
+        public CyInstCustomizerProvider()
+            : this(null, CyErr.Ok)
+        {
+        }
+
         private CyInstCustomizerProvider(object customizer, CyErr error)
         {
             m_customizer = customizer;

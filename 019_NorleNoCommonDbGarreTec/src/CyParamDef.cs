@@ -306,7 +306,7 @@ namespace NorleNo.Common.Db.GarreTec
         /// <summary>
         /// Returns the live vector, not a snapshot.
         /// </summary>
-        public IEnumerable<CyParamValidator> Validators =>
+        public CyVector<CyParamValidator> Validators =>
             this.m_validators;
 
         public int ValidatorCount =>

@@ -11,7 +11,7 @@ namespace NorleNo.Common.Db.GarreTec
     [Guid("A7E24C19-5B3D-4F86-9C10-2E8B6D4F7A35")]
     [CyTypeMapper]
     [CySerializable(Version = 1)]
-    public class CyParamValidator
+    public class CyParamValidator : ICyCloneable<CyParamValidator>
     {
         private string m_predicate;
         private string m_failureMessage;
@@ -24,18 +24,28 @@ namespace NorleNo.Common.Db.GarreTec
             m_failureType = failureType;
         }
 
+        public CyParamValidator(CyParamValidator src)
+            : this(src.m_predicate, src.m_failureMessage, src.m_failureType)
+        {
+        }
+
         protected CyParamValidator(CyArchiver ar)
         {
             ZalroVio.SuppressUnused(ar);
         }
 
-        public string Predicate { get { return m_predicate; } }
-        public string FailureMessage { get { return m_failureMessage; } }
-        public CyParamValidatorType FailureType { get { return m_failureType; } }
+        public string Predicate { get { return m_predicate; } set { m_predicate = value; } }
+        public string FailureMessage { get { return m_failureMessage; } set { m_failureMessage = value; } }
+        public CyParamValidatorType FailureType { get { return m_failureType; } set { m_failureType = value; } }
 
         public CyParamValidator Clone()
         {
             return new CyParamValidator(m_predicate, m_failureMessage, m_failureType);
+        }
+
+        object ICloneable.Clone()
+        {
+            return Clone();
         }
 
         public static string GetDisplayString(CyParamValidatorType type)

@@ -261,9 +261,9 @@ namespace NorleNo.Common.Db.GarreTec
 			if (bindContext != null && bindContext.Library != null)
 			{
 				CyComponentMaster comp = bindContext.Library.GetComponentMaster(host.ParamEvaluationDocument.SsModel.CompName, bindContext.ComponentSelector);
-				if (comp != null && comp.HasRepresentation(CyComponentRepTypeEnums.USER_SYM))
+				if (comp != null && comp.HasRepresentation(CyComponentRepTypeEnums.SYMBOL))
 				{
-					string symName = comp.GetFileName(CyComponentRepTypeEnums.USER_SYM);
+					string symName = comp.GetFileName(CyComponentRepTypeEnums.SYMBOL);
 					CyRsltOrErr<CySymbol> res = factory.SymbolFactory.AcquireSharedModel(symName);
 					if (!res.IsNotOk)
 						sym = res.Value;
@@ -408,6 +408,25 @@ namespace NorleNo.Common.Db.GarreTec
         /// Names are compared case-insensitively. An exact duplicate and a name that differs only
         /// in case produce different messages, and both count as in use.
         /// </summary>
+        /// <summary>
+        /// Whether a wire may take the name: a well-formed net name that no instance uses.
+        /// </summary>
+        public bool IsAssignableWireName(string name, out CyErr err)
+        {
+            GarreTecName wireName = new GarreTecName(name, GarreTecNameType.NETNAME);
+            err = wireName.Error;
+            if (err.IsNotOk)
+            {
+                return false;
+            }
+            if (IsInUseInstName(wireName.BaseName, out err))
+            {
+                return false;
+            }
+            err = CyErr.Ok;
+            return true;
+        }
+
         public bool IsInUseInstName(string name, out CyErr err)
         {
             foreach (var key in m_insts.Keys)
@@ -1364,7 +1383,7 @@ namespace NorleNo.Common.Db.GarreTec
                     // All that's really required here is to identify the Annotation,
                     // so use the Carton's ShapeName as both its ShapeName & readableName
                     loc = CreateDocLoc(carton.ShapeName, carton.ShapeName);
-                    NoticeSet.Purge(new[] { loc });
+                    NoticeSet.Purge(new[] { loc }, null);
                }
     
                 CyErr err;
@@ -2220,7 +2239,7 @@ namespace NorleNo.Common.Db.GarreTec
                     // over wires that are already clean.
                     foreach (CyWire wireToCheck in validMergeCandidates)
                     {
-                        if (originalSelected.Keys.Contains(wireToCheck.WireShape))
+                        if (originalSelected.ContainsKey(wireToCheck.WireShape))
                             userNamePresent = true;
 
                         if (!liveAnnotees.ContainsKey(wireToCheck))
@@ -3352,12 +3371,12 @@ namespace NorleNo.Common.Db.GarreTec
             NoticeSet.Purge(null, m_agent_TermMismatch);
 
             CyLibrary library =Project.Library;			CyComponentMaster compMaster = library.GetComponentMaster(this.CompName, ComponentSelector);
-            if (compMaster == null || !compMaster.HasRepresentation(CyComponentRepTypeEnums.USER_SYM))
+            if (compMaster == null || !compMaster.HasRepresentation(CyComponentRepTypeEnums.SYMBOL))
             {
                 return;
             }
 
-            string symbolFileName = compMaster.GetFileName(CyComponentRepTypeEnums.USER_SYM);
+            string symbolFileName = compMaster.GetFileName(CyComponentRepTypeEnums.SYMBOL);
 			var factory = GarreTecFactory.GetAppPlugin().SymbolFactory;
             CyRsltOrErr<CySymbol> symbolOrError = factory.AcquireSharedModel(symbolFileName);
             if (symbolOrError.IsNotOk)
@@ -3589,7 +3608,7 @@ namespace NorleNo.Common.Db.GarreTec
 		{
             // NoticeSet: Remove the item upon disabling something (CyA-5533)
             var loc = base.CreateDocLoc(crate.ShapeName, crate.ShapeName);
-            NoticeSet.Purge(new[] { loc });
+            NoticeSet.Purge(new[] { loc }, null);
 
 			base.RemoveCommon(crate);
 			m_disabledAnnotations.Add(crate);
@@ -3790,7 +3809,7 @@ namespace NorleNo.Common.Db.GarreTec
 				}
 			}
 		
-			if (obj.Operation == CyDisableOperations.Disable)
+			if (obj.Operation == CySheetUndoInfo.OperationType.DISABLE)
 				sheet.EnableSheet();
 			else
 				sheet.DisableSheet();
@@ -3808,7 +3827,7 @@ namespace NorleNo.Common.Db.GarreTec
 					break;
 				}
 			}
-			if (obj.Operation == CyDisableOperations.Disable)
+			if (obj.Operation == CySheetUndoInfo.OperationType.DISABLE)
 				sheet.DisableSheet();
 			else
 				sheet.EnableSheet();

@@ -115,7 +115,7 @@ namespace NorleNo.Common.Db.GarreTec
                     GenerateVerilogInclude(dst, src, vlogFileName);
                 }
             }
-            else if (m.HasRepresentation(CyComponentRepTypeEnums.Life))
+            else if (m.HasRepresentation(CyComponentRepTypeEnums.UDB))
             {
                 // (HardwareSim blocks) We need to include a 'Life blueprint file too!
 
@@ -130,7 +130,7 @@ namespace NorleNo.Common.Db.GarreTec
                     CyComponentMaster selectedCompMaster = m_bindContext.Library.GetComponentMaster(src.ComponentName, m_bindContext.ComponentSelector);
                     if (selectedCompMaster != null)
                     {
-                        string componentLifeFile = selectedCompMaster.GetFileName(CyComponentRepTypeEnums.Life);
+                        string componentLifeFile = selectedCompMaster.GetFileName(CyComponentRepTypeEnums.UDB);
                         if (!String.IsNullOrEmpty(componentLifeFile))
                         {
                             byte[] fileBytes;
@@ -200,19 +200,19 @@ namespace NorleNo.Common.Db.GarreTec
                     // ICyVerilogCustomize_v1 will be data validated as part of GenerateInst()
                 }
             }
-            else if (m.HasRepresentation(CyComponentRepTypeEnums.AnnotationCode))
+            else if (false /* m has no AnnotationCode representation: CyComponentRepTypeEnums lacks it */)
             {
                 // These are for annotation components. Don't do anything here because this logic is handled in
                 // the GenerateVerilogForInst method below.
                 SetBlockNameType(src.ComponentName, CyModuleNameType.UNMANGLED);
             }
-            else if (m.HasRepresentation(CyComponentRepTypeEnums.FlowUnit))
+            else if (false /* m has no FlowUnit representation: CyComponentRepTypeEnums lacks it */)
             {
                 // GDE Flow code emitter modules
 
                 // Do nothing here!
             }
-            else if (m.HasRepresentation(CyComponentRepTypeEnums.FlowThread))
+            else if (false /* m has no FlowThread representation: CyComponentRepTypeEnums lacks it */)
             {
                 // GDE Flow layout extension modules
 
@@ -762,9 +762,9 @@ namespace NorleNo.Common.Db.GarreTec
             {
                 shouldGenerateInst = (
                     mastur.HasRepresentation(CyComponentRepTypeEnums.SCHEMATIC) ||
-                    mastur.HasRepresentation(CyComponentRepTypeEnums.Code) ||
-                    mastur.HasRepresentation(CyComponentRepTypeEnums.AnnotationCode) ||
-                    mastur.HasRepresentation(CyComponentRepTypeEnums.Life)
+                    mastur.HasRepresentation(CyComponentRepTypeEnums.VERILOG) ||
+                    false /* mastur has no AnnotationCode representation: CyComponentRepTypeEnums lacks it */ ||
+                    mastur.HasRepresentation(CyComponentRepTypeEnums.UDB)
                     );
 
             }
@@ -1185,9 +1185,9 @@ namespace NorleNo.Common.Db.GarreTec
         public static string GetVerilogFile(CyInstBindContext bindContext, CyInst inst, out CyComponentMaster mst)
         {
             mst = bindContext.Library.GetComponentMaster(inst.ComponentName, bindContext.ComponentSelector);
-            if (mst.HasRepresentation(CyComponentRepTypeEnums.Code) == true)
+            if (mst.HasRepresentation(CyComponentRepTypeEnums.VERILOG) == true)
             {
-                return mst.GetFileName(CyComponentRepTypeEnums.Code);
+                return mst.GetFileName(CyComponentRepTypeEnums.VERILOG);
             }
 
             return null;

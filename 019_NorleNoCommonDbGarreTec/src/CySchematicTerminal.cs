@@ -13,8 +13,26 @@ namespace NorleNo.Common.Db.GarreTec
     [Guid("5E2A9C71-3D8F-4B64-A7E0-1F6C4B9D2E58")]
     [CyTypeMapper]
     [CySerializable(Version = 1)]
-    public class CySchematicTerminal : CyTerminal, ICyDisableable, IDisposable
+    public class CySchematicTerminal : CyTerminal, ICyDisableable, IDisposable, ICySchematicItem
     {
+        /// <summary>
+        /// The terminal found again by its name under the instance path of its schematic.
+        /// </summary>
+        string ICySchematicItem.GuidPath
+        {
+            get
+            {
+                CySchematic sch = Model as CySchematic;
+                return sch == null || sch.ParentInst == null ? CanonicalName : sch.ParentInst.InstGuidPath + "/" + CanonicalName;
+            }
+        }
+
+        CyDocLoc ICySchematicItem.CreateDocLoc()
+        {
+            CySchematic sch = Model as CySchematic;
+            return sch == null ? null : sch.CreateDocLoc(this);
+        }
+
         protected CySchematicTerminal(CySchematic schematic, CyTermDir direction, CyTermType type)
             : base(schematic, direction, type, null)
         {

@@ -1,14 +1,27 @@
-using System;
-using System.Collections.Generic;
-using System.Drawing;
-using System.Windows.Forms;
 using NorleNo.Common.Base;
-using NorleNo.Common.GdeGfxlib;
-using NorleNo.Common.ProjMgmt.Model;
 
 namespace NorleNo.Common.Db.GarreTec
 {
-    public class CySchematicWithSymbolChain
+    /// <summary>
+    /// The schematic's context with the enum types of its symbol, for evaluating the formals
+    /// taken from the symbol.
+    /// </summary>
+    public class CySchematicWithSymbolChain : CySchematicAnnotationChain
     {
+        public CySchematicWithSymbolChain(ICyInstHost host, CyInstBindContext bindContext)
+            : base(host, bindContext)
+        {
+        }
+
+        protected override CyVector<CyContextChainLink> BuildChain()
+        {
+            CyVector<CyContextChainLink> links = base.BuildChain();
+            CySymbol symbol = CySchematic.GetSymbol(Host, BindContext);
+            if (symbol != null)
+            {
+                links.Insert(links.Count - 1, new CySymTypesLink(symbol));
+            }
+            return links;
+        }
     }
 }

@@ -164,6 +164,19 @@ namespace NorleNo.Common.Db.GarreTec
             HookDocProps();
         }
 
+        /// <summary>
+        /// An empty document, filled by the caller (copies made for elaboration).
+        /// </summary>
+        protected CySsModel()
+        {
+            m_crates = new CyVector<CyCrate>();
+            m_hdlNameCounters = new CyDictionary<string, int>();
+            InitNonSerializable();
+            m_sheetMgr = new CySheetMgr(this);
+            m_docProps = new CyDocPropSet();
+            HookDocProps();
+        }
+
         protected CySsModel(CyArchiver ar)
         {
             ZalroVio.SuppressUnused(ar);
@@ -278,9 +291,9 @@ namespace NorleNo.Common.Db.GarreTec
         {
             get
             {
-                CyPrjMgmtProject prj = Project as CyPrjMgmtProject;
-                if (prj == null && Project is ICyPrjMgmtItem) prj = ((ICyPrjMgmtItem)Project).Project as CyPrjMgmtProject;
-                return prj == null ? null : new DralaZaelector(prj.SelectedDevice);
+                CyPrjMgmtProjectPrivoNoExe prj = Project as CyPrjMgmtProjectPrivoNoExe;
+                if (prj == null && Project is ICyPrjMgmtItem) prj = ((ICyPrjMgmtItem)Project).Project as CyPrjMgmtProjectPrivoNoExe;
+                return prj == null || prj.SelectedDevice == null ? null : new DralaZaelector(prj.SelectedDevice);
             }
         }
 
@@ -815,6 +828,21 @@ namespace NorleNo.Common.Db.GarreTec
             }
         }
 
+        /// <summary>
+        /// Gives the elaboration copy this document's identity and a copy of each signal, whose
+        /// segments point at the copied terminals of termMap.
+        /// </summary>
+        protected void CopyForElaboration(Dictionary<CyTerminal, CyTerminal> termMap, CySsModel modelCopy)
+        {
+            modelCopy.m_compName = m_compName;
+            modelCopy.m_project = m_project;
+            modelCopy.m_fileName = m_fileName;
+            foreach (KeyValuePair<string, CySignal> kv in m_signals)
+            {
+                modelCopy.m_signals[kv.Key] = kv.Value.CopyForElaboration(termMap, modelCopy);
+            }
+        }
+
         internal void AddChangedSignal(CySignal signal)
         {
             if (!m_changedSignals.Contains(signal)) m_changedSignals.Add(signal);
@@ -832,6 +860,7 @@ namespace NorleNo.Common.Db.GarreTec
         public CyDocPropSet DocProps
         {
             get { return m_docProps; }
+            protected set { pvt_SwapDocPropSet(value); }
         }
 
         public CyDocPropSet PreviousNonNullDocPropSet

@@ -31,6 +31,10 @@ namespace NorleNo.Common.Db.GarreTec
             m_project = model.Project;
         }
 
+        protected CySsModelHeader()
+        {
+        }
+
         protected CySsModelHeader(CyArchiver ar)
         {
             ZalroVio.SuppressUnused(ar);
@@ -68,6 +72,10 @@ namespace NorleNo.Common.Db.GarreTec
         }
 
         public void Dispose()
+        {
+        }
+
+        public virtual void Disentangle()
         {
         }
     }

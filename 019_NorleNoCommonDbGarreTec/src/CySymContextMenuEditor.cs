@@ -89,7 +89,7 @@ namespace NorleNo.Common.Db.GarreTec
             // m_valueColIdx is read and validated.
             m_nameColIdx = m_table.Columns.Add ( column );
 
-            column = new CyTableViewColumn {SizeMode = CyTableViewSizeMode.AllCellsAndHeader};
+            column = new CyTableViewColumn {SizeMode = CyTableViewSizeMode.AutoSizeAllCells};
             m_valueColIdx = m_table.Columns.Add ( column );
 
             m_table.ResumeBoundsUpdates ();

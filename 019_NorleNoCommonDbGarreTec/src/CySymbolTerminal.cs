@@ -126,5 +126,10 @@ namespace NorleNo.Common.Db.GarreTec {
         }
 
         public override void PastedItemsRenamed(CyNameChangeMap nameMap) { }
+
+        public void Dispose()
+        {
+            if (TermShape != null) TermShape.Dispose();
+        }
     }
 }

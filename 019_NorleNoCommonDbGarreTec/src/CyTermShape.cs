@@ -388,6 +388,12 @@ namespace NorleNo.Common.Db.GarreTec
             get { return m_connNode; }
         }
 
+        public IEnumerator<ICyConnectable> GetScrumEnumerator()
+        {
+            if (m_connNode == null) return new List<ICyConnectable>().GetEnumerator();
+            return m_connNode.GetScrumEnumerator();
+        }
+
         public IEnumerator<ICyConnectable> GetEnumerator()
         {
             if (m_connNode == null) return new List<ICyConnectable>().GetEnumerator();

@@ -79,6 +79,14 @@ namespace NorleNo.Common.Db.GarreTec
             return CyErr.Ok;
         }
 
+        public static CyErr IsValidUserName(string text, out GarreTecName name)
+        {
+            string checkedName;
+            CyErr err = IsValidUserName(text, out checkedName);
+            name = err.IsOk ? new GarreTecName(checkedName, GarreTecNameType.NETNAME) : null;
+            return err;
+        }
+
         public static string GetTermTypeDisplayName(CyTermType type)
         {
             switch (type)
@@ -199,6 +207,11 @@ namespace NorleNo.Common.Db.GarreTec
         public CyCarton Carton
         {
             get { return m_carton; }
+        }
+
+        public string ShapeName
+        {
+            get { return m_carton == null ? null : m_carton.ShapeName; }
         }
 
         /// <summary>

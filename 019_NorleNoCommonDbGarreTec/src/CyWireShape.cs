@@ -1187,14 +1187,12 @@ namespace NorleNo.Common.Db.GarreTec
                     {
                         return new PointF(this.Center.X + this.m_editTranslation.X, this.Center.Y + this.m_editTranslation.Y);
                     }
-                    if (this.m_editMode == CyShape.EditMode.Rotate)
+                    if (this.m_editMode == CyShape.EditMode.Rotate || this.m_editMode == CyShape.EditMode.Scale || this.m_editMode == CyShape.EditMode.ScaleTo)
                     {
-                        Matrix matrix = CyShape.GetMatrixRotateAt(this.m_editRotation, this.m_editFixedPt);
-                        return (CyGfxMethods.ApplyTransform(matrix, this.Center));
-                    }
-                    if (this.m_editMode == CyShape.EditMode.Scale || this.m_editMode == CyShape.EditMode.ScaleTo)
-                    {
-                        return (CyGfxMethods.ApplyTransform(this.m_editScaleMatrix, this.Center));
+                        using (Matrix matrix = this.GetEditMatrix())
+                        {
+                            return (CyGfxMethods.ApplyTransform(matrix, this.Center));
+                        }
                     }
                 }
                 return this.Center;

@@ -12,5 +12,10 @@ namespace NorleNo.Common.Db.GarreTec
         /// Whether the item belongs to the project, so closing the project flushes it.
         /// </summary>
         bool IsUsingProject(ICyComponentManager project);
+
+        /// <summary>
+        /// Drops the links between the item's parts once it is loaded and no longer shared.
+        /// </summary>
+        void Disentangle();
     }
 }

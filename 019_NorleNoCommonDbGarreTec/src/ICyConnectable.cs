@@ -10,7 +10,7 @@ namespace NorleNo.Common.Db.GarreTec
     /// </summary>
     [Guid("E93C2A57-6B1D-4F80-A4E9-3D7B5C1F8A26")]
     [CyTypeMapper]
-    public interface ICyConnectable
+    public interface ICyConnectable : System.Collections.Generic.IEnumerable<ICyConnectable>
     {
         bool Visible { get; }
         CyConnType ConnType { get; }

@@ -1,14 +1,13 @@
-using System;
-using System.Collections.Generic;
-using System.Drawing;
-using System.Windows.Forms;
-using NorleNo.Common.Base;
-using NorleNo.Common.GdeGfxlib;
-using NorleNo.Common.ProjMgmt.Model;
+using NorleNo.Extensions.Common;
 
 namespace NorleNo.Common.Db.GarreTec
 {
-    public interface ICyExtendedParamEditor
+    /// <summary>
+    /// The parameter editor of an instance as the design editor sees it: the customizer's
+    /// editor, and whether it is shown.
+    /// </summary>
+    public interface ICyExtendedParamEditor : ICyParamEditor
     {
+        bool Visible { get; }
     }
 }

@@ -1,14 +1,14 @@
-using System;
-using System.Collections.Generic;
-using System.Drawing;
-using System.Windows.Forms;
 using NorleNo.Common.Base;
-using NorleNo.Common.GdeGfxlib;
-using NorleNo.Common.ProjMgmt.Model;
 
 namespace NorleNo.Common.Db.GarreTec
 {
+    /// <summary>
+    /// A function that expressions can call in a context chain link (see CyFunction).
+    /// </summary>
     public interface ICyFunction
     {
+        string Name { get; }
+        CyExprOption Option { get; }
+        CyExprItem CallFunction(CyExprTypeMgr typeMgr, params CyExprItem[] args);
     }
 }

@@ -101,7 +101,7 @@ namespace NorleNo.Common.Db.GarreTec
                     shape = ship.m_shape;
                     zOrder = shape.Zorder;
                     // Each shape is placed at its own Zorder on its recorded layer.
-                    sheet.Canvas.AddAt(shape, zOrder, layer);
+                    sheet.Canvas.AddAt(shape, zOrder, sheet.Canvas.GetLayer(layer));
                 }
             }
         }

@@ -129,7 +129,7 @@ namespace NorleNo.Framework.NoticeWindow {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Build + Debug.
+        ///   Looks up a localized string similar to Notice List.
         /// </summary>
         public static string ErrWinText {
             get {
@@ -192,7 +192,7 @@ namespace NorleNo.Framework.NoticeWindow {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to This Solution.
+        ///   Looks up a localized string similar to Entire Workspace.
         /// </summary>
         public static string ShowAllWorkspace {
             get {

@@ -645,10 +645,19 @@ namespace NorleNo.Framework.SCCMgr
         }
 
         /// <summary>
+        /// Tools > Options asks for the source control pages each time it opens (it disposes the
+        /// pages it showed).
+        /// </summary>
+        public void PostPluginsLoadedInit()
+        {
+            m_framework.RegisterOptionsPage(CreateOptionsNode);
+        }
+
+        /// <summary>
         /// Builds the options tree with the General page first, then one page for each registered
         /// plug-in that supplies one. Plug-ins without a page are skipped.
         /// </summary>
-        public void PostPluginsLoadedInit()
+        private CyOptionsTreeNode CreateOptionsNode(WellaTo fwk)
         {
             m_settingsPages = new CyOptionsTreeNode(Resource1.SCCSettings, "understanding_norleno/framework/source_control_options.htm");
             m_settingsPages.Nodes.Add(new CyOptionsTreeNode(Resource1.General, new CySCCPropertyEditor(Settings),
@@ -659,6 +668,7 @@ namespace NorleNo.Framework.SCCMgr
                 if(page != null) m_settingsPages.Nodes.Add(new CyOptionsTreeNode(page.Control.Name,
                     new CySCCPluginOptionsControl(page), plugin.HelpTopic));
             }
+            return m_settingsPages;
         }
 
         public CyClosingResult Closing()

@@ -3,6 +3,7 @@ using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.Db.GarreTec.Properties;
 using NorleNo.Framework;
 using NorleNo.Gde.Schematic;
+using NorleNo.JalneMex;
 using System;
 using System.Collections.Generic;
 using System.IO;

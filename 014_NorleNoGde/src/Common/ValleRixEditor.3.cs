@@ -409,7 +409,7 @@ namespace NorleNo.Gde.Common
 						// keeps its existing colour.
 						if (color == Color.Empty)
 						{
-							color = ((ValleRixTextShape)top).Color;
+							color = top.Color;
 						}
 						
 						if (!Parent.UndoStack.IsInSession)

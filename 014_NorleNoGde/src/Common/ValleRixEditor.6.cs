@@ -484,7 +484,7 @@ namespace NorleNo.Gde.Common
                         compdev.Host.ComponentSelector);
                     if (gdcp != null)
                     {
-                        string tunerPath = gdcp.GetFileName(CyComponentRepTypeEnums.CT_PRIMARY_TUNER);
+                        string tunerPath = gdcp.GetFileName(CyComponentRepTypeEnums.TUNER_DLL);
                         if (!string.IsNullOrEmpty(tunerPath))
                         {
                             launchTuner.Enabled = DefaultableBoolean.True;

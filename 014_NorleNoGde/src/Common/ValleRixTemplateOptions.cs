@@ -55,7 +55,7 @@ namespace NorleNo.Gde.Common
             panel2.Controls.Add(m_templatePathsTableView);
 
             m_templatePathsTableView.ShowScrollbars = true;
-            m_templatePathsTableView.CellEditMode = CyTableViewEditModes.EditOnKeystrokeOrF2;
+            m_templatePathsTableView.CellEditMode = CyTableViewEditModes.OnKeyStroke | CyTableViewEditModes.OnF2;
             m_templatePathsTableView.Location = new System.Drawing.Point(0, 0);
             m_templatePathsTableView.TabIndex = 0;
             m_templatePathsTableView.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
@@ -131,7 +131,7 @@ namespace NorleNo.Gde.Common
                 // Edit mode is switched to programmatic while the row moves, so setting the
                 // current cell below does not open an editor; CancelEdit and the restored mode
                 // return it to normal.
-                m_templatePathsTableView.CellEditMode = CyTableViewEditModes.ProgrammaticOnly;
+                m_templatePathsTableView.CellEditMode = CyTableViewEditModes.Programmatically;
                 m_templatePathsTableView.Rows.Remove(row);
                 // After removal the later rows shift up, so inserting at the old index plus one
                 // puts the row after its old neighbour. For rows A, B, C, moving A down gives B, C
@@ -140,7 +140,7 @@ namespace NorleNo.Gde.Common
 
                 m_templatePathsTableView.CurrentCell = row.Cells[0];
                 m_templatePathsTableView.CancelEdit();
-                m_templatePathsTableView.CellEditMode = CyTableViewEditModes.EditOnKeystrokeOrF2;
+                m_templatePathsTableView.CellEditMode = CyTableViewEditModes.OnKeyStroke | CyTableViewEditModes.OnF2;
             }
             StateChanged(null, EventArgs.Empty);
         }
@@ -157,13 +157,13 @@ namespace NorleNo.Gde.Common
             // the placeholder.
             if (!row.IsPlaceholder && tempIndex - 1 > -1 && !m_templatePathsTableView.Rows[tempIndex - 1].IsPlaceholder)
             {
-                m_templatePathsTableView.CellEditMode = CyTableViewEditModes.ProgrammaticOnly;
+                m_templatePathsTableView.CellEditMode = CyTableViewEditModes.Programmatically;
                 m_templatePathsTableView.Rows.Remove(row);
                 m_templatePathsTableView.Rows.Insert(tempIndex - 1, row);
 
                 m_templatePathsTableView.CurrentCell = row.Cells[0];
                 m_templatePathsTableView.CancelEdit();
-                m_templatePathsTableView.CellEditMode = CyTableViewEditModes.EditOnKeystrokeOrF2;
+                m_templatePathsTableView.CellEditMode = CyTableViewEditModes.OnKeyStroke | CyTableViewEditModes.OnF2;
             }
             StateChanged(null, EventArgs.Empty);
         }

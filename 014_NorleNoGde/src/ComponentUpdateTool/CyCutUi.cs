@@ -157,7 +157,7 @@ namespace NorleNo.Gde.ComponentUpdateTool
                 m_table = new CyTableView<CyTableViewRowSelector>();
                 m_table.Dock = DockStyle.Fill;
                 m_table.AllowUserToDeleteRows = false;
-                m_table.CellEditMode = CyTableViewEditModes.EditWhenOnCell;
+                m_table.CellEditMode = CyTableViewEditModes.OnEnter | CyTableViewEditModes.OnF2 | CyTableViewEditModes.OnDoubleClick | CyTableViewEditModes.OnKeyStroke;
                 m_table.RowSizeMode = CyTableViewSizeMode.AutoSize;
 
                 m_table.DefaultCellStyle.SelectionForeColor = SystemColors.HighlightText;
@@ -182,7 +182,7 @@ namespace NorleNo.Gde.ComponentUpdateTool
 
                 CyTableViewColumn currentVersionColumn = new CyTableViewColumn();
                 currentVersionColumn.Name = COL_NAME_CURRENT_VERSION;
-                currentVersionColumn.SizeMode = CyTableViewSizeMode.AutoSizeToAllCells;
+                currentVersionColumn.SizeMode = CyTableViewSizeMode.AutoSizeAllCells;
                 currentVersionColumn.SortAutomatically = false;
                 currentVersionColumn.HeaderCell.Text = ValleRixResource.CurrentVersion;
                 currentVersionColumn.Readonly = true;
@@ -191,7 +191,7 @@ namespace NorleNo.Gde.ComponentUpdateTool
                 // Create a drop-down menu for the new version column header.
                 CyTableViewColumn newVersionColumn = new CyTableViewColumn();
                 newVersionColumn.Name = COL_NAME_NEW_VERSION;
-                newVersionColumn.SizeMode = CyTableViewSizeMode.AutoSizeToAllCells;
+                newVersionColumn.SizeMode = CyTableViewSizeMode.AutoSizeAllCells;
                 newVersionColumn.SortAutomatically = false;
                 CyTableViewSplitColumnHeaderCell newVersionColumnHeaderCell = new CyTableViewSplitColumnHeaderCell();
                 newVersionColumnHeaderCell.Items.Add("Set all to latest", null, SetAllToLatest);

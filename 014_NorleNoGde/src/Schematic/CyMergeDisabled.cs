@@ -101,7 +101,7 @@ namespace NorleNo.Gde.Schematic
                 typeCol.Name                     = COL_TYPE;
                 // The type and current name columns split the leftover width. Only the new name
                 // column can be edited.
-                typeCol.SizeMode                 = CyTableViewSizeMode.FillRemaining;
+                typeCol.SizeMode                 = CyTableViewSizeMode.Fill;
                 typeCol.SortAutomatically        = false;
                 typeCol.HeaderCell               = new CyTableViewColumnHeaderCell();
                 typeCol.HeaderCell.Text          = ValleRixResource.MergeDisabledTypeColumn;
@@ -112,7 +112,7 @@ namespace NorleNo.Gde.Schematic
 
                 CyTableViewColumn currentCol     = new CyTableViewColumn();
                 currentCol.Name                  = COL_CURRENT;
-                currentCol.SizeMode              = CyTableViewSizeMode.FillRemaining;
+                currentCol.SizeMode              = CyTableViewSizeMode.Fill;
                 currentCol.SortAutomatically     = false;
                 currentCol.HeaderCell            = new CyTableViewColumnHeaderCell();
                 currentCol.HeaderCell.Text       = ValleRixResource.MergeDisabledCurrentNameColumn;
@@ -123,7 +123,7 @@ namespace NorleNo.Gde.Schematic
 
                 CyTableViewColumn newCol         = new CyTableViewColumn();
                 newCol.Name                      = COL_NEW;
-                newCol.SizeMode                  = CyTableViewSizeMode.FillParent;
+                newCol.SizeMode                  = CyTableViewSizeMode.Fill;
                 newCol.SortAutomatically         = false;
                 newCol.HeaderCell                = new CyTableViewColumnHeaderCell();
                 newCol.HeaderCell.Text           = ValleRixResource.MergeDisabledNewNameColumn;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Collections;
 using NorleNo.Common.Base;
+using NorleNo.Common.Db.GarreTec;
 using NorleNo.Extensions.Common;
 using NorleNo.Extensions.Gde;
 using System.Drawing;

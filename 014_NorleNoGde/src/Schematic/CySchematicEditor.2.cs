@@ -125,10 +125,10 @@ namespace NorleNo.Gde.Schematic
                 //  and notify the user if they haven't.
                 if (!symbol.IsAnnotation && !master.HasImplementationRep())
                 {
-                    CyDialogResult result = gde.ConfirmComponentDrop(CyApp.CurrentMsgMgr, symbol.CompName);
+                    CyStsMsgDisp.CyDialogResult result = gde.ConfirmComponentDrop(CyApp.CurrentMsgMgr, symbol.CompName);
 
                     // Cancel the adding of component if the user has decided not to create a top design.
-                    if (result == CyDialogResult.CANCEL)
+                    if (result == CyStsMsgDisp.CyDialogResult.CANCEL)
                     {
                         return status;
                     }

@@ -271,7 +271,7 @@ namespace NorleNo.Gde.Schematic
             CyPrjMgmtProjectPrivoNoExe exePrj = Model.Project as CyPrjMgmtProjectPrivoNoExe;
             if (exePrj != null)
             {
-                IDralaZaModel comAndResModel = exePrj.DWRMgr.GetResourceModel<IDralaZaModel>(CyResourceType.COMPONENTS);
+                IDralaZaModel comAndResModel = exePrj.DWRMgr.GetResourceModel<IDralaZaModel>(CyResourceType.Component);
                 if (comAndResModel != null)
                 {
                     CyPopupButtonCommand popupCommand = (CyPopupButtonCommand)this.Framework.GetCommand(WellaTo.SystemRefId);

@@ -620,7 +620,7 @@ namespace NorleNo.Gde.Symbol
             CyTableViewColumn typeColumn = new CyTableViewColumn();
             typeColumn.HeaderCell.Text = "Type";
             typeColumn.HeaderCell.ToolTipText = "The type of the Parameter";
-            typeColumn.SizeMode = CyTableViewSizeMode.Manual;
+            typeColumn.SizeMode = CyTableViewSizeMode.Fixed;
             typeColumn.Width = 100;
             typeColumn.Resizable = true;
             typeColumn.SortAutomatically = false;
@@ -642,7 +642,7 @@ namespace NorleNo.Gde.Symbol
             CyTableViewColumn exprButtonColumn = new CyTableViewColumn();
             exprButtonColumn.HeaderCell.Text = "";
             exprButtonColumn.HeaderCell.ToolTipText = "Enter the value as an expression.";
-            exprButtonColumn.SizeMode = CyTableViewSizeMode.Pixels;
+            exprButtonColumn.SizeMode = CyTableViewSizeMode.Fixed;
             exprButtonColumn.Resizable = false;
             exprButtonColumn.SortAutomatically = false;
             table.Columns.Add(exprButtonColumn);
@@ -691,7 +691,7 @@ namespace NorleNo.Gde.Symbol
             CyTableViewComboBoxCell<string> typeCell = new CyTableViewComboBoxCell<string>(false);
             typeCell.Readonly = def.IsFrozenDefinition || def.IsBuiltin;
             typeCell.Items.AddRange(types);
-            typeCell.DisplayStyle = CyTableViewComboBoxDisplayStyle.Both;
+            typeCell.DisplayStyle = CyTableViewComboBoxDisplayStyle.ComboBox;
             typeCell.DropDownWidth = 400;
             typeCell.Value = def.DisplayTypeName;
             typeCell.CellStyle = new CyTableViewStyle();

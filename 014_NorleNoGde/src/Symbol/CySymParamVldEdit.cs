@@ -139,7 +139,7 @@ namespace NorleNo.Gde.Symbol
             exprColumn.HeaderCell.Text = "Expression";
             exprColumn.HeaderCell.ToolTipText = "The expression validating the parameter";
             exprColumn.SortAutomatically = false;
-            exprColumn.SizeMode = CyTableViewSizeMode.Proportional;
+            exprColumn.SizeMode = CyTableViewSizeMode.Fill;
             exprColumn.FillWeight = 50;
             COLUMN_INDEX_EXPR = m_tv.Columns.Add(exprColumn);
 
@@ -147,7 +147,7 @@ namespace NorleNo.Gde.Symbol
             msgColumn.HeaderCell.Text = "Message";
             msgColumn.HeaderCell.ToolTipText = "The message to be displayed";
             msgColumn.SortAutomatically = false;
-            msgColumn.SizeMode = CyTableViewSizeMode.Proportional;
+            msgColumn.SizeMode = CyTableViewSizeMode.Fill;
             msgColumn.FillWeight = 50;
             COLUMN_INDEX_MSG = m_tv.Columns.Add(msgColumn);
 

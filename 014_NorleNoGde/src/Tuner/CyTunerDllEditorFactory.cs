@@ -6,6 +6,7 @@ using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Framework;
 using NorleNo.JalneMex;
+using NorleNo.Framework.FindReplace;
 
 namespace NorleNo.Gde.Tuner {
 	/// <summary>
@@ -29,7 +30,7 @@ namespace NorleNo.Gde.Tuner {
 		/// </summary>
 		/// <param name="canonicalFileName"></param>
 		/// <returns></returns>
-		public ICyFindReplaceDoc CreateFindReplaceDoc(string canonicalFileName) {
+		public ICyFindReplaceDoc CreateFindReplaceProxyDoc(string canonicalFileName) {
 			return null;
 		}
 
@@ -86,9 +87,9 @@ namespace NorleNo.Gde.Tuner {
 		/// <summary>
 		/// Returns the file extensions (i.e. *.ext) that this factory handles
 		/// </summary>
-		public System.Collections.Generic.ICollection<string> Extensions {
+		public System.Collections.Generic.IEnumerable<string> Extensions {
 			get {
-				return CyBlockRepTypeInfo.GetExtns(CyBlockRepTypeEnum.BLK_REP_TUNER);
+				return CyBlockRepTypeInfo.GetExtns(CyBlockRepTypeEnum.TUNER_DLL);
 			}
 		}
 

@@ -53,6 +53,22 @@ namespace NorleNo.Gde.Tuner {
 			return null;
 		}
 
+		/// <summary>Tuner DLLs have no Save As, so there is nothing to describe.</summary>
+		public CyAutoFwkSaveAsInfo GetSaveAsInfo(string canonicalName) {
+			return null;
+		}
+
+		public bool IsSaveAsMenuItemCurrentlyValid {
+			get { return false; }
+		}
+
+		// The tuner window has no mouse-driven editing to hold off.
+		public void SuspendMouseDownHandling() {
+		}
+
+		public void ResumeMouseDownHandling() {
+		}
+
 		/// <summary>
 		/// Reports the unsupported call to the message manager and also returns an error, matching
 		/// SupportsSaveAs being false.
@@ -114,6 +130,11 @@ namespace NorleNo.Gde.Tuner {
 
 		public bool IsReloadable {
 			get { return false; }
+		}
+
+		/// <summary>Not reloadable (see IsReloadable), so it never asks to be reloaded.</summary>
+		public bool ShouldBeReloaded() {
+			return false;
 		}
 		#endregion
 

@@ -61,7 +61,7 @@ namespace NorleNo.Gde.Udb
 
             CyTableViewColumn colInit = new CyTableViewColumn();
             colInit.Name = COL_INIT;
-            colInit.SizeMode = CyTableViewSizeMode.Minimum;
+            colInit.SizeMode = CyTableViewSizeMode.AutoSizeAllCells;
             colInit.SortAutomatically = false;
             colInit.HeaderCell = new CyTableViewColumnHeaderCell();
             colInit.HeaderCell.Text = "Init";
@@ -70,7 +70,7 @@ namespace NorleNo.Gde.Udb
 
             CyTableViewColumn colMode = new CyTableViewColumn();
             colMode.Name = COL_MODE;
-            colMode.SizeMode = CyTableViewSizeMode.Minimum;
+            colMode.SizeMode = CyTableViewSizeMode.AutoSizeAllCells;
             colMode.SortAutomatically = false;
             colMode.HeaderCell = new CyTableViewColumnHeaderCell();
             colMode.HeaderCell.Text = "Mode";

@@ -108,7 +108,7 @@ namespace NorleNo.Gde.Udb
             var table = new CyTableView<CyTableViewCellSelector>
                 { 
                     Dock = DockStyle.Fill,
-                    CellEditMode = CyTableViewEditModes.Block,
+                    CellEditMode = CyTableViewEditModes.Programmatically,
                     ColumnHeadersVisible = true,
                     CurrentCellRequired = false,
                     RowHeadersVisible = true,
@@ -172,7 +172,7 @@ namespace NorleNo.Gde.Udb
             var table = new CyTableView<CyTableViewRowSelector>
             {
                 Dock = DockStyle.Fill,
-                CellEditMode = CyTableViewEditModes.Block,
+                CellEditMode = CyTableViewEditModes.Programmatically,
                 ColumnHeadersVisible = true,
                 CurrentCellRequired = false,
                 RowSizeMode = CyTableViewSizeMode.Fill,
@@ -207,7 +207,7 @@ namespace NorleNo.Gde.Udb
                 };
 
             table.AllowUserToDeleteRows = false;
-            table.CellEditMode = CyTableViewEditModes.EditOnEnter;
+            table.CellEditMode = CyTableViewEditModes.OnEnter;
             table.Columns.Add(expr);
             table.Columns.Add(name);
 

@@ -53,7 +53,7 @@ namespace NorleNo.Gde.Udb
             m_exprTable = new CyTableView<CyTableViewCellSelector>();
             m_exprTable.Dock = DockStyle.Fill;
 
-            m_exprTable.CellEditMode = CyTableViewEditModes.EditOnEnter;
+            m_exprTable.CellEditMode = CyTableViewEditModes.OnEnter;
             m_exprTable.ColumnHeadersVisible = true;
             // No cell has to be current, so the table can be empty or have nothing selected.
             m_exprTable.CurrentCellRequired = false;
@@ -181,7 +181,7 @@ namespace NorleNo.Gde.Udb
                 // non-null values in both the Name and Expr cells, because ToString is called on
                 // them directly. Rows built by CreateExprRow always start with String.Empty.
                 foreach (CyTableViewRow row in
-                    m_exprTable.GetAllRows(CyTableViewStates.None, CyTableViewStates.DefaultNewRow))
+                    m_exprTable.GetAllRows(CyTableViewStates.None, CyTableViewStates.IsPlaceholder))
                 {
                     CyUdbNamedExpr expr = new CyUdbNamedExpr(null, row.Cells["Name"].Value.ToString(),
                         row.Cells["Expr"].Value.ToString(), CyUdbNameSrc.FsmExpr);

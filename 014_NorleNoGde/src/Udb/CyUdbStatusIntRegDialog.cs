@@ -111,7 +111,7 @@ namespace NorleNo.Gde.Udb
                 modeCell.Items.Add(item);
             }
             modeCell.DropDownStyle = ComboBoxStyle.DropDownList;
-            modeCell.DisplayStyle = CyTableViewComboBoxDisplayStyle.ImageAndText;
+            modeCell.DisplayStyle = CyTableViewComboBoxDisplayStyle.DropDown;
             // The bool key maps straight to its combo item, so both values of IsSticky and
             // IsMasked always resolve.
             modeCell.SelectedItem = m_modes[bit.IsSticky];
@@ -121,7 +121,7 @@ namespace NorleNo.Gde.Udb
                 maskCell.Items.Add(item);
             }
             maskCell.DropDownStyle = ComboBoxStyle.DropDownList;
-            maskCell.DisplayStyle = CyTableViewComboBoxDisplayStyle.ImageAndText;
+            maskCell.DisplayStyle = CyTableViewComboBoxDisplayStyle.DropDown;
             maskCell.SelectedItem = m_masks[bit.IsMasked];
             // A bit with no output gets an empty expression instead of a null value.
             var exprCell = new CyTableViewSyntaxEditorCell(bit.Output != null ? bit.Output.Expression : string.Empty)

@@ -93,7 +93,7 @@ namespace NorleNo.Gde.Udb
                 modeCell.Items.Add(item);
             }
             modeCell.DropDownStyle = ComboBoxStyle.DropDownList;
-            modeCell.DisplayStyle = CyTableViewComboBoxDisplayStyle.ImageAndText;
+            modeCell.DisplayStyle = CyTableViewComboBoxDisplayStyle.DropDown;
             // The bool key maps straight to its combo item, so both values of IsSticky always
             // resolve.
             modeCell.SelectedItem = m_modes[bit.IsSticky];

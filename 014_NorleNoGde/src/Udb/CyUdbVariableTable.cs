@@ -43,13 +43,13 @@ namespace NorleNo.Gde.Udb
             RootShadowColor = SystemColors.GradientInactiveCaption;
             DefaultCellStyle.BorderColor = SystemColors.GradientInactiveCaption;
             DefaultCellStyle.UnfocusedSelectionBackColor = SystemColors.GradientInactiveCaption;
-            CellEditMode = CyTableViewEditModes.AlwaysActivate;
+            CellEditMode = CyTableViewEditModes.OnEnter | CyTableViewEditModes.OnF2 | CyTableViewEditModes.OnDoubleClick | CyTableViewEditModes.OnKeyStroke;
             
             ColumnHeadersVisible = true;
             CurrentCellRequired = false;
             RowHeadersVisible = false;
             RowHeadersWidth = 25;
-            RowSizeMode = CyTableViewSizeMode.AllCellsInBand;
+            RowSizeMode = CyTableViewSizeMode.AutoSizeAllCells;
             ShowLines = false;
             ShowRootLine = false;
             
@@ -86,7 +86,7 @@ namespace NorleNo.Gde.Udb
             typeColumn.Name = COLNAME_TYPE;
             typeColumn.MinWidth = 100;
             typeColumn.Width = 100;
-            typeColumn.SizeMode = CyTableViewSizeMode.AllCellsInBand;
+            typeColumn.SizeMode = CyTableViewSizeMode.AutoSizeAllCells;
             typeColumn.HeaderCell = new CyTableViewColumnHeaderCell();
             ((CyTableViewHeaderCell)typeColumn.HeaderCell).AlwaysDisplayInactive = true;
             typeColumn.SortAutomatically = false;
@@ -129,7 +129,7 @@ namespace NorleNo.Gde.Udb
         {
             CyTableViewComboBoxCell<CyComboItem<CyUdbVariableType>> typeCell = new CyTableViewComboBoxCell<CyComboItem<CyUdbVariableType>>(false);
             typeCell.DropDownStyle = ComboBoxStyle.DropDownList;
-            typeCell.DisplayStyle = CyTableViewComboBoxDisplayStyle.Normal;
+            typeCell.DisplayStyle = CyTableViewComboBoxDisplayStyle.DropDown;
             typeCell.Items.Add(new CyComboItem<CyUdbVariableType>(CyUdbVariableType.Reg, CyBasic.GetEnumDisplayName(CyUdbVariableType.Reg)));
             typeCell.Items.Add(new CyComboItem<CyUdbVariableType>(CyUdbVariableType.Wire, CyBasic.GetEnumDisplayName(CyUdbVariableType.Wire)));
 
@@ -431,7 +431,7 @@ namespace NorleNo.Gde.Udb
             {
                 // The new row for the saved variable is matched by UndoObjId instead of by
                 // reference. Placeholder rows are skipped because they carry no variable.
-                IEnumerable<CyTableViewRow> allNonPlaceholderRows = GetAllRows(CyTableViewStates.None, CyTableViewStates.Placeholder);
+                IEnumerable<CyTableViewRow> allNonPlaceholderRows = GetAllRows(CyTableViewStates.None, CyTableViewStates.IsPlaceholder);
                 foreach (CyTableViewRow row in allNonPlaceholderRows)
                 {
                     CyUdbVariable v = (CyUdbVariable)row.Tag;

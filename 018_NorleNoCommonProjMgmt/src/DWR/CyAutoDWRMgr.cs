@@ -71,7 +71,7 @@ namespace NorleNo.Common.ProjMgmt.DWR
                 return new CyAutoErr("No resource model exists of type {0}.", typeof(T).ToString());
             }
 
-            ICyAutoDWRModel autoModel = resModel.CreateAutoModel();
+            ICyAutoDWRModel autoModel = resModel.CreateAutoModel() as ICyAutoDWRModel;
             if (null == autoModel)
             {
                 model = default(T);

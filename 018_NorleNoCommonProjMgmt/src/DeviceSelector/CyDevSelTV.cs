@@ -1187,7 +1187,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
         {
             get
             {
-                foreach (CyTableViewRow row in GetAllRows(CyTableViewStates.Visible, CyTableViewStates.Default))
+                foreach (CyTableViewRow row in GetAllRows(CyTableViewStates.Visible, CyTableViewStates.None))
                 {
                     if (IsDeviceRow(row))
                     {
@@ -1238,7 +1238,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
 
         private string SaveColumnOrder()
         {
-            return GetColStateInDispOrder(CyTableViewStates.Default);
+            return GetColStateInDispOrder(CyTableViewStates.None);
         }
 
         private string SaveFilterOptions()

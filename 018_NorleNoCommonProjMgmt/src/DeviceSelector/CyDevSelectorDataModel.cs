@@ -200,7 +200,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
         public CyTVImageCell()
             : base(false)
         {
-            DrawMode = CyTableViewImageCell.CyDrawMode.EnlargeToFitPadded;
+            DrawMode = CyTableViewImageCell.CyDrawMode.Zoom;
         }
 
         public override object Value

@@ -372,7 +372,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                     
 
             string filters = CyBasic.ConvertStrListToString(m_curFolder.Filters);
-            m_filterDesc = new CyPropDescriptor(CyPrjMgmtResource.Filters,
+            m_filterDesc = new CyPropDescriptor(typeof(string), CyPrjMgmtResource.Filters,
                                                 filters,
                                                 CyPrjMgmtResource.FiltersDesc,
                                                 CyPrjMgmtResource.GeneralPageName, null, null,

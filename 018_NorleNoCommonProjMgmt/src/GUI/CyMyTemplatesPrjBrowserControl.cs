@@ -31,7 +31,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             ((CyTableView<CyTableViewRowSelector>)m_table).CurrentCellRequired = false;
 
             CyTableViewColumn column = new CyTableViewColumn();
-            column.SizeMode = CyTableViewSizeMode.FILL;
+            column.SizeMode = CyTableViewSizeMode.Fill;
             column.Readonly = true;
             ((CyTableView<CyTableViewRowSelector>)m_table).Columns.Add(column);
 

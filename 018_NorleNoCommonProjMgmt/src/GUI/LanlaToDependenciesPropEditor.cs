@@ -110,10 +110,10 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 {
                     switch (installer.EntryType)
                     {
-                        case CyLibraryToInstallerMap.InstalledEntryType.Dependency:
+                        case CyLibraryToInstallerMap.InstalledEntryType.Registry:
                             installList.Add(installer.EntryName);
                             break;
-                        case CyLibraryToInstallerMap.InstalledEntryType.System:
+                        case CyLibraryToInstallerMap.InstalledEntryType.SystemDefault:
                             isSystemInstall = true;
                             break;
                     }
@@ -473,7 +473,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                     kitInstalls.Add(defaultLibPath, libInstallerList);
                 }
                 string shortName = Path.GetFileNameWithoutExtension(defaultLibPath);
-                libInstallerList.Add(new CyLibraryToInstallerMap.InstalledLibraryEntry(shortName, CyLibraryToInstallerMap.InstalledEntryType.System));
+                libInstallerList.Add(new CyLibraryToInstallerMap.InstalledLibraryEntry(shortName, CyLibraryToInstallerMap.InstalledEntryType.SystemDefault));
             }
 
             // Build it.

@@ -782,7 +782,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             // An empty label cancels the edit and leaves the item unchanged.
             if (String.IsNullOrEmpty(e.Label))
             {
-                e.LabelEditResult = CyNodeLabelEditResult.CANCEL_EDITING;
+                e.LabelEditResult = CyNodeLabelEditResult.Cancel;
                 e.Node.LabelEdit = false;
             }
             else
@@ -798,7 +798,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 {
                     // On failure the editor reopens so the user can correct the name; EndUpdate
                     // must still be balanced before the early return.
-                    e.LabelEditResult = CyNodeLabelEditResult.START_EDITING_AGAIN;
+                    e.LabelEditResult = CyNodeLabelEditResult.CancelAndResumeEditing;
                     // Rename may already have shown its own message, in which case none is added
                     // here.
                     if (!errHandled) // if already handled, don't annoy the user with another message
@@ -1375,7 +1375,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             {
                 if (node.IsEditing)
                 {
-                    node.EndEdit(CyNodeLabelEditResult.FINISH_EDITING);
+                    node.EndEdit(CyNodeLabelEditResult.Commit);
                 }
                 SelectedNode = node;
 

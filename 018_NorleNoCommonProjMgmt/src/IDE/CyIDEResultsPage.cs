@@ -64,7 +64,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
             
             m_resultsControl.CurrentCellChanging += m_resultsControl_CurrentCellChanging;
 
-            m_resultsControl.RowSizeMode = CyTableViewSizeMode.Percentage;
+            m_resultsControl.RowSizeMode = CyTableViewSizeMode.Fill;
 
             // Image indices are captured once here and reused for every step row.
             m_errorImageIndex = m_resultsControl.Images.AddImage(CyPrjMgmtResource.ErrorXImage);

@@ -40,7 +40,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
             this.m_reviewControl.DefaultCellStyle.BorderStyle = ButtonBorderStyle.None;
             this.m_reviewControl.DefaultCellStyle.LineWrap = true;
             this.m_reviewControl.CurrentCellChanging += new EventHandler<CyTableViewCancelableEventArgs>(m_reviewControl_CurrentCellChanging);
-            this.m_reviewControl.RowSizeMode = CyTableViewSizeMode.AllCellsExceptHeader;
+            this.m_reviewControl.RowSizeMode = CyTableViewSizeMode.AutoSizeAllCellsExceptHeader;
 
             this.m_lbExport.Font = SystemFonts.MessageBoxFont;
 

@@ -14,17 +14,17 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// </summary>
         private System.WeakReference m_exPrj;
 
-        public CyAutoPmExPrj(WellaTo fwk, CyExampleProject exPrj)
+        public CyAutoPmExPrj(WellaTo fwk, CyExamplePrjItem exPrj)
             : base(fwk)
         {
             m_exPrj = new System.WeakReference(exPrj);
         }
 
-        internal CyExampleProject GetExampleProject()
+        internal CyExamplePrjItem GetExampleProject()
         {
             // Throws with this message if the project has been collected; SafeCallCustom turns
             // that into the automation error path.
-            return Strong<CyExampleProject>(m_exPrj,
+            return Strong<CyExamplePrjItem>(m_exPrj,
                 "Internal Error -- accessing PrivoNo Creator internals after application tear down");
         }
 

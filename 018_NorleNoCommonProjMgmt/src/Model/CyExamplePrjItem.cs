@@ -857,7 +857,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             {
                 foreach (var example in m_parcels.Examples)
                 {
-                    if (example.IsValid())
+                    if (example.IsValid(null, null, null))
                     {
                         CyVersion version;
                         if (!parcelDict.TryGetValue(example.Name, out version) || example.Version > version)
@@ -996,11 +996,11 @@ namespace NorleNo.Common.ProjMgmt.Model
             {
                 foreach (var ser in family.MarketingSeries)
                 {
-                    willRun = willRun && Example.IsValid(family, ser);
+                    willRun = willRun && Example.IsValid(family, ser, null);
                 }
             }
 
-            if (Example.IsValid(family, series))
+            if (Example.IsValid(family, series, null))
             {
                 return willRun;
             }

@@ -305,6 +305,9 @@ namespace NorleNo.Common.ProjMgmt.Templates
         /// </summary>
         public class CyState
         {
+            /// <summary>No saved pick: the box keeps the selection it makes itself.</summary>
+            internal static readonly CyState DEFAULT = null;
+
             private object m_selectedObject;
             private ICyDcDevice m_devSelDevice;
 

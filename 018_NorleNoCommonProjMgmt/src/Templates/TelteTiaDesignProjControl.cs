@@ -224,7 +224,7 @@ namespace NorleNo.Common.ProjMgmt.Templates
                 {
                     possibleItems.Add(CyAutoPmNewPrjProjectTemplate.Prepopulated);
                 }
-                if (SelectedDevice.MarketingFamily.AllowUserCustomization)
+                if (SelectedDevice.MarketingSeries.AllowUserCustomization)
                 {
                     possibleItems.Add(CyAutoPmNewPrjProjectTemplate.Scratch);
                 }

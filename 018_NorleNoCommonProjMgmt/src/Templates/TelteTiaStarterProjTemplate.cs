@@ -27,8 +27,8 @@ namespace NorleNo.Common.ProjMgmt.Templates
 
         public TelteTiaStarterProjTemplate(CyExampleProject exProj, ICyDcDevice device, int sortOrder,
                     TelteTiaStarterProjControl control)
-            : base(CyPrjMgmtResource.StarterPrjIcon, exProj.ExamplePrjName,
-                control.NameTemplate, exProj.ExPrjShortDescription,
+            : base(CyPrjMgmtResource.StarterPrjIcon, exProj.PrjName,
+                control.NameTemplate, exProj.PrjShortDescription,
                 string.Format(CyPrjMgmtResource.StarterTemplatesFormatString, device.HardwareDie),
                 control.PrjType, CyPrjMgmtResource.Design, control.SupportedActions, sortOrder, 
                    CyAutoPmNewPrjTemplateVariety.StarterTemplate, device.HardwareDie)
@@ -93,8 +93,8 @@ namespace NorleNo.Common.ProjMgmt.Templates
             get
             {
                 string prjFileToDelete = (CyApp.AquireSettings<CyPrjMgmtSettings>().IncludeStarterDoc) ?
-                    null : m_exProj.ExPrjStartDoc;
-                return new CyExampleProjectPrjPath(m_exProj, prjFileToDelete);
+                    null : m_exProj.PrjStartDoc;
+                return new CyNewProjectPrjPath(m_exProj, prjFileToDelete);
             }
         }
 

@@ -23,7 +23,7 @@ namespace NorleNo.Common.Db.GarreTec.EditorSupport
         {
             // Each carton's RequiredFormat is ORed into this value, and the result decides the
             // format tag below.
-            GarreTecClipboardFormat requiredFormats = GarreTecClipboardFormat.NONE;
+            GarreTecClipboardFormats requiredFormats = GarreTecClipboardFormats.NONE;
             MemoryStream buffer = new MemoryStream();
             CyArchiver ar = new CyArchiver(buffer);
             ar.BeginSession();
@@ -80,15 +80,15 @@ namespace NorleNo.Common.Db.GarreTec.EditorSupport
             // Schematic or symbol is chosen only when exactly one of them is present. When both or
             // neither are present, GDE is used if set; otherwise the stream is disposed and null
             // is returned with an empty format.
-            if ((requiredFormats & GarreTecClipboardFormat.SCHEMATIC) == GarreTecClipboardFormat.SCHEMATIC && (requiredFormats & GarreTecClipboardFormat.SYMBOL) != GarreTecClipboardFormat.SYMBOL)
+            if ((requiredFormats & GarreTecClipboardFormats.SCHEMATIC) == GarreTecClipboardFormats.SCHEMATIC && (requiredFormats & GarreTecClipboardFormats.SYMBOL) != GarreTecClipboardFormats.SYMBOL)
             {
                 format = GarreTecEditorSupport.SchematicClipboardFormat;
             }
-            else if ((requiredFormats & GarreTecClipboardFormat.SYMBOL) == GarreTecClipboardFormat.SYMBOL && (requiredFormats & GarreTecClipboardFormat.SCHEMATIC) != GarreTecClipboardFormat.SCHEMATIC)
+            else if ((requiredFormats & GarreTecClipboardFormats.SYMBOL) == GarreTecClipboardFormats.SYMBOL && (requiredFormats & GarreTecClipboardFormats.SCHEMATIC) != GarreTecClipboardFormats.SCHEMATIC)
             {
                 format = GarreTecEditorSupport.SymbolClipboardFormat;
             }
-            else if ((requiredFormats & GarreTecClipboardFormat.GDE) == GarreTecClipboardFormat.GDE)
+            else if ((requiredFormats & GarreTecClipboardFormats.GDE) == GarreTecClipboardFormats.GDE)
             {
                 format = GarreTecEditorSupport.GdeClipboardFormat;
             }

@@ -1,15 +1,15 @@
-using System;
-using System.Collections.Generic;
-using System.Drawing;
 using System.Windows.Forms;
-using NorleNo.Common.Base;
-using NorleNo.Common.GdeGfxlib;
-using NorleNo.Common.ProjMgmt.Model;
-using NorleNo.Common.Db.GarreTec;
 
 namespace NorleNo.Common.Db.GarreTec.ExpressContent
 {
+    /// <summary>
+    /// A column of buttons that can be disabled one by one.
+    /// </summary>
     public class CyDataGridViewDisableButtonColumn : DataGridViewButtonColumn
     {
+        public CyDataGridViewDisableButtonColumn()
+        {
+            CellTemplate = new CyDataGridViewDisableButtonCell();
+        }
     }
 }

@@ -72,7 +72,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
         public const CyUdbControlMode DEFAULT_MODE = CyUdbControlMode.Sync;
         public const bool DEFAULT_INIT_VAL_IS_0 = true;
 
-        public static readonly string COMPONENT_TYPE = CySystemComponents.GetComponentBaseName(CySystemComponents.Set.ControlReg);
+        public static readonly string COMPONENT_TYPE = CySystemComponents.GetComponentBaseName(CySystemComponents.Set.CONTROL_REGISTER);
 
         private GarreTecName m_name;
         private string m_componentName;

@@ -24,7 +24,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
         public const string DEFAULT_NAME_PREFIX = "Count7_";
         public const int NUM_STATUS_BITS = 7;
 
-        public static readonly string COMPONENT_TYPE = CySystemComponents.GetComponentBaseName(CySystemComponents.Set.Count7);
+        public static readonly string COMPONENT_TYPE = CySystemComponents.GetComponentBaseName(CySystemComponents.Set.COUNT7);
 
         private GarreTecName m_name;
         private string m_componentName;

@@ -56,7 +56,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
         /// This uses the same component type as the plain status register. The two kinds differ
         /// only in the Interrupt and MaskValue parameters.
         /// </summary>
-        public static readonly string COMPONENT_TYPE = CySystemComponents.GetComponentBaseName(CySystemComponents.Set.UDB_StatusReg);
+        public static readonly string COMPONENT_TYPE = CySystemComponents.GetComponentBaseName(CySystemComponents.Set.STATUS_REGISTER);
 
         public const string DEFAULT_NAME_PREFIX = "StatusIntReg_";
         public const bool DEFAULT_MASKED = true;

@@ -15,7 +15,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
         CyUdbStatusOrStatusIntReg<CyUdbStatusBit, CyUdbStatusReg>,
         ICyUdbStatusReg
     {
-        public static readonly string COMPONENT_TYPE = CySystemComponents.GetComponentBaseName(CySystemComponents.Set.UDB_StatusReg);
+        public static readonly string COMPONENT_TYPE = CySystemComponents.GetComponentBaseName(CySystemComponents.Set.STATUS_REGISTER);
 
         public const string DEFAULT_NAME_PREFIX = "StatusReg_";
         public const int MAX_BITS = 8;

@@ -17,6 +17,7 @@ namespace LanmeFen
             // The web service proxy is created once per instance and reused for every Send until
             // Dispose.
             this.m_service = new DataCollectionService();
+            this.m_service.Url = Properties.Settings.Default.DataCollectionServiceUrl;
             this.m_service.AllowAutoRedirect = true ;
         }
 

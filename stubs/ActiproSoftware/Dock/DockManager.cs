@@ -807,6 +807,8 @@ namespace ActiproSoftware.UIStudio.Dock
             {
                 HostContainerControl = null;
                 m_root.Dispose();
+                // Windows not placed in the layout (auto hidden, closed) go with the manager too.
+                foreach (ToolWindow w in ToolWindows) if (!w.IsDisposed) w.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -8,8 +8,10 @@ namespace ActiproSoftware.UIStudio.Dock
     /// <summary>Where and how a tool window is shown.</summary>
     public enum ToolWindowState
     {
-        Default, Hide, Docked, Tabbed, Attached, ActiveDocked, AutoHide, Float, Floating,
+        Default, Hide, Tabbed, Attached, AutoHide, Float, Floating,
         TabbedDocument, Document, DockedAsDocument,
+        /// <summary>Docked in the host: the same state as Tabbed.</summary>
+        Docked = Tabbed, ActiveDocked = Tabbed,
     }
 
     /// <summary>How a window is docked against a target (the manager's host or another window).</summary>

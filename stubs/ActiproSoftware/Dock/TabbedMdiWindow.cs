@@ -210,8 +210,6 @@ namespace ActiproSoftware.UIStudio.Dock
                     case ToolWindowState.Float: m_state = ToolWindowState.Floating; break;
                     case ToolWindowState.Document:
                     case ToolWindowState.DockedAsDocument: m_state = ToolWindowState.TabbedDocument; break;
-                    case ToolWindowState.Docked:
-                    case ToolWindowState.ActiveDocked: m_state = ToolWindowState.Tabbed; break;
                     default: m_state = value; break;
                 }
                 if (Active) DockManager?.Place(this, false);

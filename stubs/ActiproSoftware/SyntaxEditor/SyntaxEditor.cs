@@ -95,6 +95,8 @@ namespace ActiproSoftware.SyntaxEditor
         public int UserMarginWidth { get; set; }
         public SyntaxEditorSplitType SplitType { get; set; }
         public bool HideSelection { get { return m_box.HideSelection; } set { m_box.HideSelection = value; } }
+        /// <summary>The frame drawn around the editor; the text itself shows without one.</summary>
+        public BorderStyle BorderStyle { get; set; }
         /// <summary>Whether Tab is typed into the text (else it moves the focus).</summary>
         public bool AcceptsTab { get { return m_box.AcceptsTab; } set { m_box.AcceptsTab = value; } }
         /// <summary>Width of the blank margin before the text where a click selects lines.</summary>

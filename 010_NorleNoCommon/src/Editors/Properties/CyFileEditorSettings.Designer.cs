@@ -35,6 +35,18 @@ namespace NorleNo.Common.Editors.Properties {
             }
         }
         
+        /// <summary>
+        /// The value saved by the previous version, asked of the settings provider (Mono's
+        /// ApplicationSettingsBase leaves GetPreviousVersion unimplemented).
+        /// </summary>
+        private new object GetPreviousVersion(string propertyName)
+        {
+            global::System.Configuration.SettingsProperty property = this.Properties[propertyName];
+            global::System.Configuration.SettingsPropertyValue value =
+                ((global::System.Configuration.IApplicationSettingsProvider)property.Provider).GetPreviousVersion(this.Context, property);
+            return value == null ? null : value.PropertyValue;
+        }
+        
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("true")]
         public bool UpgradeRequired {

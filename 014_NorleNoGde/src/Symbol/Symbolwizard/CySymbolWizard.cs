@@ -83,7 +83,7 @@ namespace NorleNo.Gde.Symbol.Symbolwizard
         {
             m_table = new CyTableView<CyTableViewRowSelector>();
             m_table.Dock = DockStyle.Fill;
-            m_table.CellEditMode = CyTableViewEditModes.CellEditOnMouseEnter;
+            m_table.CellEditMode = CyTableViewEditModes.OnEnter;
             m_table.DefaultColumnHeadersStyle.SelectionBackColor = m_table.DefaultColumnHeadersStyle.BackColor;
             m_table.AllowUserToDeleteRows = true;
 
@@ -248,7 +248,7 @@ namespace NorleNo.Gde.Symbol.Symbolwizard
             var rowErrors = new List<string>();
 
             // The user-add placeholder row is excluded, so an empty trailing row is never flagged.
-            foreach (CyTableViewRow row in m_table.GetAllRows(CyTableViewStates.None, CyTableViewStates.IsUserPlaceholder))
+            foreach (CyTableViewRow row in m_table.GetAllRows(CyTableViewStates.None, CyTableViewStates.IsPlaceholder))
             {
                 CyErr err = _updateErrors(row);
                 if (err.IsNotOk)
@@ -283,7 +283,7 @@ namespace NorleNo.Gde.Symbol.Symbolwizard
             // duplicates among the other rows, so each row reports at most one message.
             if ((retVal = m_symbol.IsAvailableTermName(name)).IsOk)
             {
-                foreach (CyTableViewRow otherRow in m_table.GetAllRows(CyTableViewStates.None, CyTableViewStates.IsUserPlaceholder))
+                foreach (CyTableViewRow otherRow in m_table.GetAllRows(CyTableViewStates.None, CyTableViewStates.IsPlaceholder))
                 {
                     if (otherRow == row)
                     {
@@ -449,7 +449,7 @@ namespace NorleNo.Gde.Symbol.Symbolwizard
         {
             var ret = new List<string>();
 
-            foreach (CyTableViewRow row in m_table.GetAllRows(CyTableViewStates.None, CyTableViewStates.IsUserPlaceholder))
+            foreach (CyTableViewRow row in m_table.GetAllRows(CyTableViewStates.None, CyTableViewStates.IsPlaceholder))
             {
                 ret.Add(GetTermName(row));
             }
@@ -459,7 +459,7 @@ namespace NorleNo.Gde.Symbol.Symbolwizard
         private IEnumerable<CySymbolBuilder.CyTermInfo> CreateTermInfoFromTable()
         {
             var res = new List<CySymbolBuilder.CyTermInfo>();
-            foreach (CyTableViewRow row in m_table.GetAllRows(CyTableViewStates.None, CyTableViewStates.IsUserPlaceholder))
+            foreach (CyTableViewRow row in m_table.GetAllRows(CyTableViewStates.None, CyTableViewStates.IsPlaceholder))
             {
                 string termName = GetTermName(row);
                 CyTermItem termType = GetTermType(row);

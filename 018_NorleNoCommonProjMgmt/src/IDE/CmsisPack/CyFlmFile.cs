@@ -216,7 +216,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
                 case "SMIF":
                     // An algorithm for external memory is dropped without a message when the
                     // device has no cache resource.
-                    if (CyResourceMap.IsResourceRemoved(device.GetResource(CyDevCatRsc.CACHE_RESOURCE)))
+                    if (CyResourceMap.IsResourceRemoved(device.GetResource(CyDevCatRsc.CACHE_RESOURCE), 0))
                         return false;
                     {
                         var XIPBlock = device.RegisterMap.GetBlockByName("XIP");
@@ -225,20 +225,20 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
                     }
                     break;
                 case "ECC":
-                    CyHexTool.GetEccSpace(device, out startAddress, out sizeInBytes);
+                    CyHexTool.GetEccSpace(device, ref startAddress, ref sizeInBytes);
                     break;
                 case "NVL":
-                    CyHexTool.GetNvlSpace(device, out startAddress, out sizeInBytes);
+                    CyHexTool.GetNvlSpace(device, ref startAddress, ref sizeInBytes);
                     break;
                 // EEPROM keeps a start address of zero; only its size comes from the device.
                 case "EEPROM":
                     sizeInBytes = CyDcUtils.GetMemSizeInBytes(device, CyDevCatRsc.EEPROM_KB);
                     break;
                 case "PROT":
-                    CyHexTool.GetFlashProtSpace(device, out startAddress, out sizeInBytes);
+                    CyHexTool.GetFlashProtSpace(device, ref startAddress, ref sizeInBytes);
                     break;
                 case "WONVL":
-                    CyHexTool.GetWoNvlSpace(device, out startAddress, out sizeInBytes);
+                    CyHexTool.GetWoNvlSpace(device, ref startAddress, ref sizeInBytes);
                     break;
                 default:
                     {

@@ -73,7 +73,7 @@ namespace NorleNo.Common.ProjMgmt.Library.LanguagePlugin
             m_tableView.Columns.Add(column);
 
             column = new CyTableViewColumn();
-            column.SizeMode = CyTableViewSizeMode.Percent;
+            column.SizeMode = CyTableViewSizeMode.Fill;
             column.Readonly = true;
             column.SortAutomatically = false;
             column.HeaderCell.Text = cylibresource.Path;

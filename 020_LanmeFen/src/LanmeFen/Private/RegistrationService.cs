@@ -36,7 +36,7 @@ namespace LanmeFen.Private
         public static CyRegistrationStatus VerifyAccount(string username, string password)
         {
             SoftwareRegistrationService registerService = new SoftwareRegistrationService();
-            registerService.Url = REGISTER_SERVER_URL;
+            registerService.Url = Properties.Settings.Default.RegistrationServiceUrl;
             registerService.RequestEncoding = Encoding.Unicode;
             registerService.EnableDecompression = true;
             registerService.AllowAutoRedirect = true;
@@ -92,7 +92,7 @@ namespace LanmeFen.Private
         public static void SendRegistrationInfo(string productName, string productVersion, string userID)
         {
             SoftwareRegistrationService registerService = new SoftwareRegistrationService();
-            registerService.Url = REGISTER_SERVER_URL;
+            registerService.Url = Properties.Settings.Default.RegistrationServiceUrl;
             registerService.RequestEncoding = Encoding.Unicode;
             registerService.EnableDecompression = true;
             registerService.AllowAutoRedirect = true;

@@ -1,0 +1,54 @@
+using System.Linq;
+using System.Windows.Forms;
+using NorleNo.Common.Base;
+using NorleNo.Framework;
+using NorleNo.Framework.Properties;
+using Xunit;
+
+namespace NorleNo.Tests.Shell
+{
+    // J7: Tools > Options shows the pages the framework and the plugins registered; OK applies a
+    // changed page, Cancel leaves the settings as they were.
+    [Collection("Shell")]
+    public class OptionsTests
+    {
+        private readonly ShellFixture m_shell;
+        public OptionsTests(ShellFixture shell) { m_shell = shell; }
+
+        private void ChangeRightClickOption(bool ok)
+        {
+            m_shell.WithDialog<CyOptionsDialog>(() => m_shell.Framework.RaiseCommand(CyCommandIDs.ToolsOptions), dialog =>
+            {
+                TreeView tree = dialog.Controls.OfType<TreeView>().Single();
+                Assert.Equal(new[] { "Source Control", "Environment" }, tree.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray());
+                TreeNode general = tree.Nodes[1].Nodes.Cast<TreeNode>().Single(n => n.Text == "General");
+                tree.SelectedNode = general;
+                CheckBox rightClick = Descendants(dialog).OfType<CheckBox>().Single(c => c.Text == "Select editor tab on right-click");
+                rightClick.Checked = !rightClick.Checked;
+                Button button = Descendants(dialog).OfType<Button>().Single(b => b.Text == (ok ? "OK" : "Cancel"));
+                button.PerformClick();
+            });
+        }
+
+        private static System.Collections.Generic.IEnumerable<Control> Descendants(Control c)
+        {
+            foreach (Control child in c.Controls)
+            {
+                yield return child;
+                foreach (Control d in Descendants(child)) yield return d;
+            }
+        }
+
+        [Fact]
+        public void OkAppliesAChangedPageAndCancelDoesNot()
+        {
+            CyDocumentManagerSettings settings = CyApp.AquireSettings<CyDocumentManagerSettings>();
+            bool before = settings.RightClickSelectPage;
+            ChangeRightClickOption(false);
+            Assert.Equal(before, settings.RightClickSelectPage);
+            ChangeRightClickOption(true);
+            Assert.Equal(!before, settings.RightClickSelectPage);
+            settings.RightClickSelectPage = before;
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using System.Linq;
+using System.Windows.Forms;
+using ActiproSoftware.UIStudio.Dock;
+using NorleNo.Framework;
+using Xunit;
+
+namespace NorleNo.Tests.Shell
+{
+    // J1: the start builds the main window with its menus, toolbars, status bar and the tool
+    // windows of the plugins in the plugin list.
+    [Collection("Shell")]
+    public class ShellStartTests
+    {
+        private readonly ShellFixture m_shell;
+        public ShellStartTests(ShellFixture shell) { m_shell = shell; }
+
+        [Fact]
+        public void StartShowsMenusToolbarsStatusBarAndThePluginsToolWindows()
+        {
+            m_shell.Run(() =>
+            {
+                WellaTo fwk = m_shell.Framework;
+                MenuStrip menu = fwk.Form.MainMenuStrip;
+                Assert.Equal(new[] { "&File", "&Edit", "&View", "&Tools", "&Window", "&Help" },
+                    menu.Items.Cast<ToolStripItem>().Select(i => i.Text).ToArray());
+                ToolStripMenuItem file = (ToolStripMenuItem)menu.Items[0];
+                Assert.Contains(file.DropDownItems.Cast<ToolStripItem>(), i => i.Text == "E&xit" && i.Enabled);
+
+                Assert.True(fwk.StandardToolbar.Active);
+                Assert.True(fwk.StandardToolbar.Strip.Visible);
+                Assert.Contains(fwk.Form.Controls.Cast<Control>(), c => c is CyStatusBar);
+
+                Assert.Equal(4, fwk.Plugins.Count);
+                ToolWindow[] open = fwk.ToolWindows.Cast<ToolWindow>().Where(w => w.Active).ToArray();
+                Assert.Contains(open, w => w is CyOutputToolWindow);
+                Assert.Contains(open, w => w is NorleNo.Framework.NoticeWindow.CyNoticeWindow);
+            });
+        }
+    }
+}

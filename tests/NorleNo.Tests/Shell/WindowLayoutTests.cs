@@ -1,0 +1,53 @@
+using System;
+using System.Linq;
+using ActiproSoftware.UIStudio.Dock;
+using NorleNo.Common.Base;
+using NorleNo.Framework;
+using NorleNo.Framework.Properties;
+using Xunit;
+
+namespace NorleNo.Tests.Shell
+{
+    // J3: Window > Auto Hide All and Reset Layout, a perspective of its own, and the layout kept in
+    // the settings for the next start.
+    [Collection("Shell")]
+    public class WindowLayoutTests
+    {
+        private readonly ShellFixture m_shell;
+        public WindowLayoutTests(ShellFixture shell) { m_shell = shell; }
+
+        [Fact]
+        public void AutoHiddenLayoutIsKeptPerPerspectiveAndInTheSettingsUntilReset()
+        {
+            m_shell.Run(() =>
+            {
+                WellaTo fwk = m_shell.Framework;
+                BrisaTorSettings settings = CyApp.AquireSettings<BrisaTorSettings>();
+                ToolWindow output = fwk.ToolWindows.OfType<CyOutputToolWindow>().Single();
+                Assert.True(fwk.RaiseCommand(WellaTo.ResetLayoutId));
+                Assert.Equal(ToolWindowState.Docked, output.State);
+
+                Assert.True(fwk.RaiseCommand(CyCommandIDs.WindowAutoHideAll));
+                Assert.Equal(ToolWindowState.AutoHide, output.State);
+                fwk.UpdateCommandValidity();
+                Assert.False(fwk.GetCommand(CyCommandIDs.WindowAutoHideAll).Enabled);
+
+                // A perspective that asks for no tool windows closes them; leaving it brings back
+                // the layout of the one below.
+                fwk.StartNewPerspective("Layout Test");
+                Assert.False(output.Active);
+                fwk.EndCurrentPerspective();
+                Assert.Equal(ToolWindowState.AutoHide, output.State);
+
+                fwk.UnitTestForceSaveOfLayoutInfo();
+                int index = Array.IndexOf(settings.DockLayoutKeys, WellaTo.DefaultPerspectiveName);
+                Assert.Contains(output.Key, settings.DockLayoutValues[index].SelectSingleNode("//AutoHide").InnerXml);
+
+                Assert.True(fwk.RaiseCommand(WellaTo.ResetLayoutId));
+                Assert.Equal(ToolWindowState.Docked, output.State);
+                Assert.Null(settings.DockLayoutKeys);
+                settings.Save();
+            });
+        }
+    }
+}
