@@ -403,6 +403,11 @@ namespace NorleNo.Framework
             ShowDoc(true);
         }
 
+        /// <summary>Moves to a column of a one-based row; documents without rows ignore it.</summary>
+        public virtual void GoTo(int column, int row)
+        {
+        }
+
         public virtual string ShortName
         {
             get { return FileName; }

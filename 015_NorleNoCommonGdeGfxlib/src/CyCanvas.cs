@@ -62,6 +62,18 @@ namespace NorleNo.Common.GdeGfxlib
             UpdateScrollSize();
         }
 
+        /// <summary>
+        /// A canvas without page (previews) whose layers split their quad trees at the given
+        /// number of shapes.
+        /// </summary>
+        public CyCanvas(int splitThreshold)
+        {
+            BackColor = Color.White;
+            m_splitThreshold = splitThreshold;
+            GetLayer(ForegroundLayerKey);
+            UpdateScrollSize();
+        }
+
         public CyCanvas(int splitThreshold, RectangleF pageBounds, int border)
         {
             BackColor = Color.White;

@@ -342,6 +342,14 @@ namespace NorleNo.Common.GdeGfxlib
         /// Snaps a point to the grid.
         /// </summary>
         /// <returns>The point that represents the snapped point.</returns>
+        /// <summary>
+        /// The nearest whole grid point.
+        /// </summary>
+        public static PointF SnapToGrid(PointF point, float gridUnit)
+        {
+            return SnapToGrid(point, gridUnit, CySnapMode.MOVE);
+        }
+
         public static PointF SnapToGrid(PointF point, float gridUnit, CySnapMode mode)
         {
             double dX = point.X / gridUnit;

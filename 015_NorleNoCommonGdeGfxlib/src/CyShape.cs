@@ -952,7 +952,7 @@ namespace NorleNo.Common.GdeGfxlib
         /// <summary>
         /// Sets the five styles from an array in CyStyleType order.
         /// </summary>
-        public void SetAllStyles(CyStyle[] styles)
+        public void SetAllStyles(params CyStyle[] styles)
         {
             for (int i = 0; i < m_styles.Length && i < styles.Length; i++)
             {
@@ -960,6 +960,14 @@ namespace NorleNo.Common.GdeGfxlib
             }
             pvt_InformSubShapesAllStylesSet(styles);
             pvt_SetBoundsAndRefresh();
+        }
+
+        /// <summary>
+        /// Gives one style for every state.
+        /// </summary>
+        public void SetAllStyles(CyStyle style)
+        {
+            SetAllStyles(new CyStyle[] { style, style, style, style, style });
         }
 
         /// <summary>
@@ -1169,9 +1177,24 @@ namespace NorleNo.Common.GdeGfxlib
         #endregion
 
         #region Editing with preview
+        /// <summary>
+        /// Whether an edit is under way. Shapes edited by their own handles (a curve dragged by its
+        /// ends) set it while dragging; clearing it drops any pending edit.
+        /// </summary>
         public bool Editing
         {
             get { return m_editMode != EditMode.None; }
+            set
+            {
+                if (!value)
+                {
+                    EndEdit();
+                }
+                else if (m_editMode == EditMode.None)
+                {
+                    m_editMode = EditMode.Edit;
+                }
+            }
         }
 
         public bool DrawOriginalAndEdited

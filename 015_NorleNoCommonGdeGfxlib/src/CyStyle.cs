@@ -127,6 +127,15 @@ namespace NorleNo.Common.GdeGfxlib
             get { return (m_brush != null) ? m_brush.Brush : null; }
         }
 
+        /// <summary>
+        /// The fill, settable from a GDI+ brush.
+        /// </summary>
+        public Brush Brush
+        {
+            get { return Fill; }
+            set { m_brush = value != null ? CyBrush.GetBrush(value) : null; }
+        }
+
         internal CyArtSupplies pvt_Parent
         {
             get { return m_parent; }

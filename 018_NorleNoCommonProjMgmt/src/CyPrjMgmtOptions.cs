@@ -17,7 +17,10 @@ namespace NorleNo.Common.ProjMgmt
         Api,
         Implementation,
         Library,
-        Misc
+        Misc,
+        None,
+        Customizer,
+        LibFile
     }
 
     /// <summary>

@@ -232,7 +232,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         [System.Configuration.UserScopedSettingAttribute()]
-        [System.Configuration.DefaultSettingValueAttribute("")]
+        [System.Configuration.DefaultSettingValueAttribute("00000000-0000-0000-0000-000000000000")]
         public System.Guid DP8051DefaultToolchain {
             get {
                 return ((System.Guid)(this["DP8051DefaultToolchain"]));
@@ -243,7 +243,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         [System.Configuration.UserScopedSettingAttribute()]
-        [System.Configuration.DefaultSettingValueAttribute("")]
+        [System.Configuration.DefaultSettingValueAttribute("00000000-0000-0000-0000-000000000000")]
         public System.Guid ARMDefaultToolchain {
             get {
                 return ((System.Guid)(this["ARMDefaultToolchain"]));

@@ -26,7 +26,7 @@ namespace NorleNo.Common.ProjMgmt
         public static void PerformNewProjCreationAndOpenInCreator(CyNewPrjCreationData data, out CyPrjMgmtProject proj) {
             
             // PR 17234 - Log the performance timing of this api
-            CyApp.Current.LogMgr.Starting(CyLogAction.CY_LOG_ACTION_CREATED_NEW_PROJECT);
+            CyApp.Current.LogMgr.Starting(CyLogAction.CreateProject);
             
             CyPrjMgr mgr = GetAppPlugin();
             CyPrjMgmtWrkspc wksp;
@@ -69,7 +69,7 @@ namespace NorleNo.Common.ProjMgmt
             }
 
             // PR 17234 - Finished logging the performance timing of this api
-            CyApp.Current.LogMgr.Finished(CyLogAction.CY_LOG_ACTION_CREATED_NEW_PROJECT);
+            CyApp.Current.LogMgr.Finished(CyLogAction.CreateProject);
 
         }
 

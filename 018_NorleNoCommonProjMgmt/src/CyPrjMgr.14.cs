@@ -180,7 +180,7 @@ namespace NorleNo.Common.ProjMgmt
                 try
                 {
                     CyApp app = CyApp.GetCurrentApp();
-                    app.LogMgr.Starting(CyLogAction.Crawler);
+                    app.LogMgr.Starting(CyLogAction.DependencyCrawl);
 
                     // Libraries are looked for only under <install location>\privono\content.
                     string InstallLocn = Path.Combine(app.InstallLocation, "privono");
@@ -260,7 +260,7 @@ namespace NorleNo.Common.ProjMgmt
                             // do nothing
                         }
                     }
-                    app.LogMgr.Finished(CyLogAction.Crawler);
+                    app.LogMgr.Finished(CyLogAction.DependencyCrawl);
                 }
                 catch (System.Exception)
                 {

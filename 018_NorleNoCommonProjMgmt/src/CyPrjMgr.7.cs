@@ -237,7 +237,7 @@ namespace NorleNo.Common.ProjMgmt
         {
             BuildProgressMonitor.Stop();
 
-            CyApp.Current.LogMgr.Finished(CyLogAction.CREATE_DATASHEET, status.IsOk);
+            CyApp.Current.LogMgr.Finished(CyLogAction.DataSheetGeneration, status.IsOk);
 
             if (status.IsNotOk)
             {
@@ -314,7 +314,7 @@ namespace NorleNo.Common.ProjMgmt
         {
             BuildProgressMonitor.Stop();
 
-            CyApp.Current.LogMgr.Finished(CyLogAction.CREATE_DATASHEET, false);
+            CyApp.Current.LogMgr.Finished(CyLogAction.DataSheetGeneration, false);
 
             if (m_dsGen != null)
             {
@@ -359,7 +359,7 @@ namespace NorleNo.Common.ProjMgmt
         /// </summary>
         private void CleanUpAfterDSGenFailure(ICyBuildProgressMonitor progressMonitor)
         {
-            CyApp.Current.LogMgr.Finished(CyLogAction.CREATE_DATASHEET, false);
+            CyApp.Current.LogMgr.Finished(CyLogAction.DataSheetGeneration, false);
 
             progressMonitor.Stop();
 
@@ -575,7 +575,7 @@ namespace NorleNo.Common.ProjMgmt
             }
             // This Starting entry is matched by exactly one Finished call: in the completed
             // callback, the canceled callback, or CleanUpAfterDSGenFailure.
-            CyApp.Current.LogMgr.Starting(CyLogAction.CREATE_DATASHEET);
+            CyApp.Current.LogMgr.Starting(CyLogAction.DataSheetGeneration);
             ICyBuildProgressMonitor progressMonitor = this.BuildProgressMonitor;
             // These three phases drive the progress display. The message names the project being
             // documented.

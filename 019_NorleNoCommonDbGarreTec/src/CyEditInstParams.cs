@@ -8,5 +8,5 @@ using NorleNo.Common.ProjMgmt.Model;
 
 namespace NorleNo.Common.Db.GarreTec
 {
-    public delegate void CyEditInstParams();
+    public delegate void CyEditInstParams(CyInst inst);
 }

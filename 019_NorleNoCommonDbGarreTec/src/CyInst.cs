@@ -48,6 +48,8 @@ namespace NorleNo.Common.Db.GarreTec
         private int m_undoObjId;
         [CyNonSerializable]
         private ICyUndoHost m_undoHost;
+        [CyNonSerializable]
+        private string m_catalogPlacement;
 
         #region Construction
         protected CyInst(string componentName, CySymbol master)
@@ -58,6 +60,16 @@ namespace NorleNo.Common.Db.GarreTec
             m_instGuid = Guid.NewGuid().ToString();
             m_params = master == null ? new CyParamSet() : master.DefaultParams.DeepCopy();
             m_terminals = new CyVector<CyInstTerminal>();
+        }
+
+        /// <summary>
+        /// A new instance of the component placed from a catalog placement; it is bound to its
+        /// symbol, named and given its shape when it joins its schematic.
+        /// </summary>
+        public CyInst(string componentName, string catalogPlacement)
+            : this(componentName, (CySymbol)null)
+        {
+            m_catalogPlacement = catalogPlacement;
         }
 
         protected CyInst(CyArchiver ar)
@@ -116,6 +128,35 @@ namespace NorleNo.Common.Db.GarreTec
         /// A new instance of the component with the given parameter values, named from the
         /// symbol's default instance name.
         /// </summary>
+        /// <summary>
+        /// The formal parameter values a catalog placement of the symbol gives (none for an
+        /// unknown placement).
+        /// </summary>
+        private static IDictionary<string, string> GetPlacementParams(CySymbol symbol, string catalogPlacement)
+        {
+            CyPlacementDocProp prop = symbol == null || symbol.DocProps == null ? null : symbol.DocProps.Lookup(CySymbol.CatalogPlacementKey) as CyPlacementDocProp;
+            CyDictionary<string, string> values;
+            if (prop != null && catalogPlacement != null && prop.TypeSpecificValue.TryGetValue(catalogPlacement, out values))
+            {
+                return values;
+            }
+            return new Dictionary<string, string>();
+        }
+
+        /// <summary>
+        /// A new instance with the values of the catalog placement, then the given values.
+        /// </summary>
+        public static CyInst CreateInst(string compName, CyInstBindContext context, string catalogPlacement, IDictionary<string, string> paramValues, out CyErr err)
+        {
+            CyRsltOrErr<CySymbol> sym = GetSymbol(compName, context);
+            Dictionary<string, string> values = new Dictionary<string, string>(GetPlacementParams(sym.IsOk ? sym.Value : null, catalogPlacement));
+            if (paramValues != null)
+            {
+                foreach (KeyValuePair<string, string> entry in paramValues) values[entry.Key] = entry.Value;
+            }
+            return CreateInst(compName, context, values, out err);
+        }
+
         public static CyInst CreateInst(string compName, CyInstBindContext context, IDictionary<string, string> paramValues, out CyErr err)
         {
             CyRsltOrErr<CySymbol> sym = GetSymbol(compName, context);
@@ -228,6 +269,11 @@ namespace NorleNo.Common.Db.GarreTec
             get { return m_name == null ? null : m_name.CanonicalName; }
         }
 
+        public string LowerCasedName
+        {
+            get { return m_name == null ? null : m_name.LowerCasedName; }
+        }
+
         public string NetlistName
         {
             get { return CanonicalName; }
@@ -314,6 +360,16 @@ namespace NorleNo.Common.Db.GarreTec
         internal void pvt_JamNameForElab(string name)
         {
             m_name = new GarreTecName(name);
+        }
+
+        /// <summary>
+        /// Names the instance for elaboration under the instances above it; its own name stays,
+        /// and its hierarchical name follows from its host's parent instance.
+        /// </summary>
+        internal void pvt_JamNameForElab(List<string> parentNames)
+        {
+            ZalroVio.SuppressUnused(parentNames);
+            pvt_JamNameForElab(GetUserGivenName());
         }
 
         /// <summary>
@@ -757,19 +813,22 @@ namespace NorleNo.Common.Db.GarreTec
             return new CyRsltOrErr<string>(path);
         }
 
-        public static CyErr GetDataSheetPath(CyInstBindContext context, CyInst inst, out string path)
+        /// <summary>
+        /// The datasheet of the instance's component, and the named destination of the component's
+        /// part in it (for the PDF viewer's command line).
+        /// </summary>
+        public static CyRsltOrErr<string> GetDataSheetPath(CyInstBindContext context, CyInst inst, out string pdfNamedDest)
         {
-            CyRsltOrErr<string> res = GetDataSheetPath(context, inst.ComponentName);
-            path = res.IsOk ? res.Value : null;
-            return res.IsOk ? CyErr.Ok : res.Error;
+            pdfNamedDest = inst == null ? null : new CyCompName(inst.ComponentName).GetPdfNamedDest();
+            return inst == null ? new CyRsltOrErr<string>(new CyErr("No instance to find a datasheet for.")) : GetDataSheetPath(context, inst.ComponentName);
         }
 
         public static CyRsltOrErr<List<string>> GetDocumentationPaths(CyInstBindContext context, CyInst inst, out string errMsg)
         {
-            string path;
-            CyErr err = GetDataSheetPath(context, inst, out path);
-            errMsg = err.IsOk ? null : err.Message;
-            return err.IsOk ? new CyRsltOrErr<List<string>>(new List<string> { path }) : new CyRsltOrErr<List<string>>(err);
+            string namedDest;
+            CyRsltOrErr<string> res = GetDataSheetPath(context, inst, out namedDest);
+            errMsg = res.IsOk ? null : res.Error.Message;
+            return res.IsOk ? new CyRsltOrErr<List<string>>(new List<string> { res.Value }) : new CyRsltOrErr<List<string>>(res.Error);
         }
         #endregion
 
@@ -781,6 +840,10 @@ namespace NorleNo.Common.Db.GarreTec
         public CyErr pvt_Inserted(ICyInstHost host)
         {
             pvt_setHost(host);
+            if (m_sharedMaster == null && m_carton == null)
+            {
+                BindNew(host);
+            }
             CySsModel model = host as CySsModel;
             if (m_carton != null && model != null)
             {
@@ -794,6 +857,31 @@ namespace NorleNo.Common.Db.GarreTec
                 t.AcceptOwner();
             }
             return m_bindStatus;
+        }
+
+        /// <summary>
+        /// Binds an instance made from a catalog placement to its symbol in the host's context:
+        /// its parameters (symbol defaults, then the placement's values), a free name and its
+        /// shape.
+        /// </summary>
+        private void BindNew(ICyInstHost host)
+        {
+            CyEditorInstBindContext context = new CyEditorInstBindContext(host);
+            CyRsltOrErr<CySymbol> sym = GetSymbol(m_componentName, context);
+            m_bindStatus = sym.IsOk ? CyErr.Ok : sym.Error;
+            if (sym.IsNotOk)
+            {
+                return;
+            }
+            m_sharedMaster = sym.Value;
+            m_params = m_sharedMaster.DefaultParams.DeepCopy();
+            foreach (KeyValuePair<string, string> entry in GetPlacementParams(m_sharedMaster, m_catalogPlacement))
+            {
+                SetParamExpr(entry.Key, entry.Value);
+            }
+            m_name = new GarreTecName(CyCentralHdlNameHelper.GetAvailableHdlName(host, m_sharedMaster.DefaultInstanceName + "_"));
+            BuildShape();
+            EvaluateParams(CreateLocalContext(context, null));
         }
 
         public void pvt_Remove()

@@ -54,6 +54,16 @@ namespace NorleNo.Common.Db.GarreTec
             m_def = src.m_def;
         }
 
+        /// <summary>
+        /// A copy of the parameter added to the set.
+        /// </summary>
+        public CyParam DeepCopy(CyParamSet set)
+        {
+            CyParam copy = new CyParam(this);
+            set.Add(copy);
+            return copy;
+        }
+
         [CyOnDeserializationFixupV2]
         [CyOnDeserializationFixup]
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
@@ -207,7 +217,8 @@ namespace NorleNo.Common.Db.GarreTec
                     if (msg == null) continue;
                     switch (validator.FailureType)
                     {
-                        case CyParamValidatorType.ERROR: m_errors.Add(msg); break;
+                        case CyParamValidatorType.ERROR:
+                        case CyParamValidatorType.DRC_ERROR: m_errors.Add(msg); break;
                         case CyParamValidatorType.WARNING: m_warnings.Add(msg); break;
                         default: m_infos.Add(msg); break;
                     }

@@ -192,6 +192,7 @@ namespace NorleNo.Common.Db.GarreTec
             Changed();
         }
 
+        public void SetParamDefExprType(string name, CyExprType type) { Get(name).pvt_SetExprType(type); Changed(); }
         public void SetParamDefDefaultExpr(string name, string expr) { Get(name).pvt_SetDefaultExpr(expr); Changed(); }
         public void SetParamDefDisplayName(string name, string value) { Get(name).pvt_SetDisplayName(value); }
         public void SetParamDefDescription(string name, string value) { Get(name).pvt_SetDescription(value); }
@@ -229,10 +230,13 @@ namespace NorleNo.Common.Db.GarreTec
             return CyErr.Ok;
         }
 
-        public void SetSortIndex(string name, ushort? index)
+        public CyErr SetSortIndex(string name, ushort? index)
         {
+            CyErr err = IsLegalSortIndexUpdate(name, index);
+            if (err.IsNotOk) return err;
             if (index == null) m_sortIndexes.Remove(name);
             else m_sortIndexes[name] = index.Value;
+            return CyErr.Ok;
         }
 
         /// <summary>
@@ -271,6 +275,15 @@ namespace NorleNo.Common.Db.GarreTec
         public override ICyUndoObj UndoModify(ICyUndoHost host)
         {
             return ((ICyUndoHost<CyParamDefSet>)host).UndoModify(this);
+        }
+
+        /// <summary>
+        /// A copy to edit (in a dialog, by automation) before it replaces this set as one undo
+        /// step.
+        /// </summary>
+        public CyParamDefSet CopyForEdit()
+        {
+            return (CyParamDefSet)CopyForUndo();
         }
 
         public override ICyUndoObj CopyForUndo()

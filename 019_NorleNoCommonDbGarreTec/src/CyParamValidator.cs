@@ -53,6 +53,7 @@ namespace NorleNo.Common.Db.GarreTec
             switch (type)
             {
                 case CyParamValidatorType.ERROR: return "Error";
+                case CyParamValidatorType.DRC_ERROR: return "DRC Error";
                 case CyParamValidatorType.WARNING: return "Warning";
                 default: return "Info";
             }

@@ -15,8 +15,10 @@ namespace NorleNo.Common.Db.GarreTec
         ERROR,
         WARNING,
         INFO,
+        /// <summary>An error reported by the component's design rule check, not by the parameter editor.</summary>
+        DRC_ERROR,
         Error = ERROR,
-        DrcError = ERROR,
+        DrcError = DRC_ERROR,
         SyntaxException = ERROR,
         Warning = WARNING,
         Info = INFO,

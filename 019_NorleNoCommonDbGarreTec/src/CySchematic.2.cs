@@ -411,6 +411,12 @@ namespace NorleNo.Common.Db.GarreTec
         /// <summary>
         /// Whether a wire may take the name: a well-formed net name that no instance uses.
         /// </summary>
+        public bool IsAssignableWireName(string name)
+        {
+            CyErr err;
+            return IsAssignableWireName(name, out err);
+        }
+
         public bool IsAssignableWireName(string name, out CyErr err)
         {
             GarreTecName wireName = new GarreTecName(name, GarreTecNameType.NETNAME);

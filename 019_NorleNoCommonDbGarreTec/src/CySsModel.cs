@@ -551,6 +551,14 @@ namespace NorleNo.Common.Db.GarreTec
             if (carton.ShapeName != null) m_cartons[carton.ShapeName] = carton;
         }
 
+        /// <summary>
+        /// The names of the document's shapes.
+        /// </summary>
+        public IEnumerable<string> ShapeNames
+        {
+            get { return m_cartons.Keys; }
+        }
+
         public CyCarton GetCarton(string shapeName)
         {
             CyCarton carton;
@@ -752,6 +760,19 @@ namespace NorleNo.Common.Db.GarreTec
         public string GetAvailableHdlName(string prefix, int startingIndex)
         {
             return CyCentralHdlNameHelper.GetAvailableHdlName(this, prefix, startingIndex);
+        }
+
+        /// <summary>
+        /// A free name as another provider of names (this document with names set aside) sees it.
+        /// </summary>
+        public string GetAvailableHdlName(ICyHdlNameProvider names, string prefix)
+        {
+            return CyCentralHdlNameHelper.GetAvailableHdlName(names, prefix);
+        }
+
+        public string GetAvailableHdlName(ICyHdlNameProvider names, string prefix, int startingIndex)
+        {
+            return CyCentralHdlNameHelper.GetAvailableHdlName(names, prefix, startingIndex);
         }
 
         public string GetAvailableHdlName(IEnumerable<string> extraNames, string prefix)

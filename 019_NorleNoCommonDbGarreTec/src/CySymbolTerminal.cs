@@ -33,7 +33,17 @@ namespace NorleNo.Common.Db.GarreTec {
             : base(ar) { }
 
         protected CySymbolTerminal(CySymbolTerminal copy)
-            : base(copy) { }
+            : base(copy) { m_requireConnectionIfVisible = copy.m_requireConnectionIfVisible; }
+
+        private bool m_requireConnectionIfVisible;
+
+        /// <summary>
+        /// Whether an instance's terminal must be connected wherever it is shown.
+        /// </summary>
+        public bool RequireConnectionIfVisible {
+            get { return m_requireConnectionIfVisible; }
+            set { m_requireConnectionIfVisible = value; SetIsModified(); }
+        }
 
         public override bool IsInstTerminal { get { return false; } }
         public override bool IsSchematicTerminal { get { return false; } }

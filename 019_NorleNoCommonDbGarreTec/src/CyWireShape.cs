@@ -323,6 +323,14 @@ namespace NorleNo.Common.Db.GarreTec
             }
         }
 
+        /// <summary>
+        /// The carton (wire) holding this shape.
+        /// </summary>
+        public CyCarton Owner
+        {
+            get { return this.Tag as CyCarton; }
+        }
+
         public CyWire Wire
         {
             get

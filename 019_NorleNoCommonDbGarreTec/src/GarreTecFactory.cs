@@ -30,8 +30,6 @@ namespace NorleNo.Common.Db.GarreTec
                 CyPluginInfo.GetAssemblyVersion(Assembly.GetAssembly(GetType())),
                 "Design Database", "Galdenia Semiconductor",
                 "Schematics, symbols and the other design documents.");
-            CyApp app = CyApp.GetCurrentApp();
-            if (app != null) app.DataRepository[m_guid.ToString()] = this;
         }
 
         /// <summary>
@@ -46,7 +44,9 @@ namespace NorleNo.Common.Db.GarreTec
             {
                 return retVal as GarreTecFactory;
             }
-            return new GarreTecFactory();
+            GarreTecFactory factory = new GarreTecFactory();
+            if (app != null) app.DataRepository[m_guid.ToString()] = factory;
+            return factory;
         }
 
         public CySchematicCache SchematicFactory { get { return m_schematicCache; } }

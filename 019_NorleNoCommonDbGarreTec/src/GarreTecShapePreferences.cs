@@ -16,6 +16,18 @@ namespace NorleNo.Common.Db.GarreTec
     {
         private static readonly GarreTecShapePreferences s_instance = new GarreTecShapePreferences();
 
+        protected GarreTecShapePreferences()
+        {
+        }
+
+        /// <summary>
+        /// Forgets values read from elsewhere than the settings (document properties), so they are
+        /// read again.
+        /// </summary>
+        public virtual void ClearCache()
+        {
+        }
+
         public static ICyShapePreferences ShapePreference
         {
             get { return s_instance; }
@@ -87,24 +99,25 @@ namespace NorleNo.Common.Db.GarreTec
             }
         }
 
-        public Font WireFont { get { return Settings.WireFont; } }
-        public Color WireFontColor { get { return Settings.WireFontColor; } }
-        public float WireDotSize { get { return Settings.WireDotSize; } }
-        public float WireSize { get { return Settings.WireSize; } }
-        public float WireBusSize { get { return Settings.WireBusSize; } }
-        public Font TerminalFont { get { return Settings.TerminalFont; } }
-        public Color TerminalFontColor { get { return Settings.TerminalFontColor; } }
-        public Color CanvasBackColor { get { return Settings.CanvasBackColor; } }
-        public bool OnlyShowSolderDotsOnWires { get { return Settings.OnlyShowSolderDotsOnWires; } }
-        public Color OwnerLineColor { get { return Settings.OwnerLineColor; } }
-        public bool ShowGrid { get { return Settings.ShowGrid; } }
-        public Color MajorGridColor { get { return Settings.MajorGridColor; } }
-        public Color MinorGridColor { get { return Settings.MinorGridColor; } }
-        public bool ShowGridAsLines { get { return Settings.ShowGridAsLines; } }
+        public virtual Font WireFont { get { return Settings.WireFont; } }
+        public virtual Color WireFontColor { get { return Settings.WireFontColor; } }
+        public virtual float WireDotSize { get { return Settings.WireDotSize; } }
+        public virtual float WireSize { get { return Settings.WireSize; } }
+        public virtual float WireBusSize { get { return Settings.WireBusSize; } }
+        public virtual Font TerminalFont { get { return Settings.TerminalFont; } }
+        public virtual Color TerminalFontColor { get { return Settings.TerminalFontColor; } }
+        public virtual Color CanvasBackColor { get { return Settings.CanvasBackColor; } }
+        public virtual bool OnlyShowSolderDotsOnWires { get { return Settings.OnlyShowSolderDotsOnWires; } }
+        public virtual Color OwnerLineColor { get { return Settings.OwnerLineColor; } }
+        public virtual bool ShowGrid { get { return Settings.ShowGrid; } }
+        public virtual Color MajorGridColor { get { return Settings.MajorGridColor; } }
+        public virtual Color MinorGridColor { get { return Settings.MinorGridColor; } }
+        public virtual bool ShowGridAsLines { get { return Settings.ShowGridAsLines; } }
+        public virtual Color TerminalConnectColor { get { return Settings.TerminalConnectColor; } }
 
         public CyStyle[] GetAttachedAnnotationStyles(CyArtSupplies supplies)
         {
-            Color c = Settings.WireFontColor;
+            Color c = WireFontColor;
             return new[]
             {
                 Register(supplies, null, new CySolidBrush(ActiveColor)),
@@ -115,32 +128,32 @@ namespace NorleNo.Common.Db.GarreTec
             };
         }
 
-        public CyStyle[] GetAnalogBusStyles(CyArtSupplies s) { return LineStyles(s, Settings.AnalogWireColor, Settings.WireBusSize, DashStyle.Solid); }
-        public CyStyle[] GetAnalogWireStyles(CyArtSupplies s) { return LineStyles(s, Settings.AnalogWireColor, Settings.WireSize, DashStyle.Solid); }
+        public CyStyle[] GetAnalogBusStyles(CyArtSupplies s) { return LineStyles(s, Settings.AnalogWireColor, WireBusSize, DashStyle.Solid); }
+        public CyStyle[] GetAnalogWireStyles(CyArtSupplies s) { return LineStyles(s, Settings.AnalogWireColor, WireSize, DashStyle.Solid); }
         public CyStyle GetAnalogDotStyle(CyArtSupplies s) { return Register(s, null, new CySolidBrush(Settings.AnalogWireColor)); }
-        public CyStyle[] GetAnnotationBusStyles(CyArtSupplies s) { return LineStyles(s, Settings.AnnotationWireColor, Settings.WireBusSize, AnnotationDash); }
-        public CyStyle[] GetAnnotationWireStyles(CyArtSupplies s) { return LineStyles(s, Settings.AnnotationWireColor, Settings.WireSize, AnnotationDash); }
+        public CyStyle[] GetAnnotationBusStyles(CyArtSupplies s) { return LineStyles(s, Settings.AnnotationWireColor, WireBusSize, AnnotationDash); }
+        public CyStyle[] GetAnnotationWireStyles(CyArtSupplies s) { return LineStyles(s, Settings.AnnotationWireColor, WireSize, AnnotationDash); }
         public CyStyle GetAnnotationDotStyle(CyArtSupplies s) { return Register(s, null, new CySolidBrush(Settings.AnnotationWireColor)); }
-        public CyStyle[] GetDigitalBusStyles(CyArtSupplies s) { return LineStyles(s, Settings.DigitalWireColor, Settings.WireBusSize, DashStyle.Solid); }
-        public CyStyle[] GetDigitalWireStyles(CyArtSupplies s) { return LineStyles(s, Settings.DigitalWireColor, Settings.WireSize, DashStyle.Solid); }
+        public CyStyle[] GetDigitalBusStyles(CyArtSupplies s) { return LineStyles(s, Settings.DigitalWireColor, WireBusSize, DashStyle.Solid); }
+        public CyStyle[] GetDigitalWireStyles(CyArtSupplies s) { return LineStyles(s, Settings.DigitalWireColor, WireSize, DashStyle.Solid); }
         public CyStyle GetDigitalDotStyle(CyArtSupplies s) { return Register(s, null, new CySolidBrush(Settings.DigitalWireColor)); }
 
         public CyStyle GetTerminalRectStyle(CyArtSupplies s) { return Register(s, MakePen(Settings.TerminalContactColor, 0.0f, DashStyle.Solid), null); }
-        public CyStyle GetTerminalXStyle(CyArtSupplies s) { return Register(s, MakePen(Settings.TerminalConnectColor, 0.0f, DashStyle.Solid), null); }
+        public CyStyle GetTerminalXStyle(CyArtSupplies s) { return Register(s, MakePen(TerminalConnectColor, 0.0f, DashStyle.Solid), null); }
 
-        public CyStyle[] GetAnalogSymbolWireTerminalStyles(CyArtSupplies s) { return FilledStyles(s, Settings.SymbolAnalogTerminalColor, Settings.WireSize); }
-        public CyStyle[] GetAnnotationSymbolWireTerminalStyles(CyArtSupplies s) { return FilledStyles(s, Settings.SymbolAnnotationTerminalColor, Settings.WireSize); }
-        public CyStyle[] GetDigitalSymbolWireTerminalStyles(CyArtSupplies s) { return FilledStyles(s, Settings.SymbolDigitalTerminalColor, Settings.WireSize); }
-        public CyStyle[] GetAnalogSymbolBusTerminalStyles(CyArtSupplies s) { return FilledStyles(s, Settings.SymbolAnalogTerminalColor, Settings.WireBusSize); }
-        public CyStyle[] GetAnnotationSymbolBusTerminalStyles(CyArtSupplies s) { return FilledStyles(s, Settings.SymbolAnnotationTerminalColor, Settings.WireBusSize); }
-        public CyStyle[] GetDigitalSymbolBusTerminalStyles(CyArtSupplies s) { return FilledStyles(s, Settings.SymbolDigitalTerminalColor, Settings.WireBusSize); }
+        public CyStyle[] GetAnalogSymbolWireTerminalStyles(CyArtSupplies s) { return FilledStyles(s, Settings.SymbolAnalogTerminalColor, WireSize); }
+        public CyStyle[] GetAnnotationSymbolWireTerminalStyles(CyArtSupplies s) { return FilledStyles(s, Settings.SymbolAnnotationTerminalColor, WireSize); }
+        public CyStyle[] GetDigitalSymbolWireTerminalStyles(CyArtSupplies s) { return FilledStyles(s, Settings.SymbolDigitalTerminalColor, WireSize); }
+        public CyStyle[] GetAnalogSymbolBusTerminalStyles(CyArtSupplies s) { return FilledStyles(s, Settings.SymbolAnalogTerminalColor, WireBusSize); }
+        public CyStyle[] GetAnnotationSymbolBusTerminalStyles(CyArtSupplies s) { return FilledStyles(s, Settings.SymbolAnnotationTerminalColor, WireBusSize); }
+        public CyStyle[] GetDigitalSymbolBusTerminalStyles(CyArtSupplies s) { return FilledStyles(s, Settings.SymbolDigitalTerminalColor, WireBusSize); }
 
         public CyStyle GetWhiteTerminalArrowStyle(CyArtSupplies s) { return Register(s, MakePen(Color.Black, 0.0f, DashStyle.Solid), new CySolidBrush(Color.White)); }
         public CyStyle GetBlackTerminalArrowStyle(CyArtSupplies s) { return Register(s, MakePen(Color.Black, 0.0f, DashStyle.Solid), new CySolidBrush(Color.Black)); }
 
-        public CyStyle[] GetAnalogSchematicTerminalStyles(CyArtSupplies s) { return FilledStyles(s, Settings.SchematicAnalogTerminalColor, Settings.WireSize); }
-        public CyStyle[] GetDigitalSchematicTerminalStyles(CyArtSupplies s) { return FilledStyles(s, Settings.SchematicDigitalTerminalColor, Settings.WireSize); }
-        public CyStyle[] GetAnnotationSchematicTerminalStyles(CyArtSupplies s) { return FilledStyles(s, Settings.SchematicAnnotationTerminalColor, Settings.WireSize); }
+        public CyStyle[] GetAnalogSchematicTerminalStyles(CyArtSupplies s) { return FilledStyles(s, Settings.SchematicAnalogTerminalColor, WireSize); }
+        public CyStyle[] GetDigitalSchematicTerminalStyles(CyArtSupplies s) { return FilledStyles(s, Settings.SchematicDigitalTerminalColor, WireSize); }
+        public CyStyle[] GetAnnotationSchematicTerminalStyles(CyArtSupplies s) { return FilledStyles(s, Settings.SchematicAnnotationTerminalColor, WireSize); }
 
         public CyStyle[] GetPageStyles(CyArtSupplies s)
         {
@@ -148,8 +161,8 @@ namespace NorleNo.Common.Db.GarreTec
             return new[] { normal, normal, normal, normal, normal };
         }
 
-        public CyStyle[] GetAnalogSheetConnStyles(CyArtSupplies s) { return FilledStyles(s, Settings.AnalogWireColor, Settings.WireSize); }
-        public CyStyle[] GetAnnotationSheetConnStyles(CyArtSupplies s) { return FilledStyles(s, Settings.AnnotationWireColor, Settings.WireSize); }
-        public CyStyle[] GetDigitalSheetConnStyles(CyArtSupplies s) { return FilledStyles(s, Settings.DigitalWireColor, Settings.WireSize); }
+        public CyStyle[] GetAnalogSheetConnStyles(CyArtSupplies s) { return FilledStyles(s, Settings.AnalogWireColor, WireSize); }
+        public CyStyle[] GetAnnotationSheetConnStyles(CyArtSupplies s) { return FilledStyles(s, Settings.AnnotationWireColor, WireSize); }
+        public CyStyle[] GetDigitalSheetConnStyles(CyArtSupplies s) { return FilledStyles(s, Settings.DigitalWireColor, WireSize); }
     }
 }

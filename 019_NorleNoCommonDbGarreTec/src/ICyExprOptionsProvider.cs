@@ -1,14 +1,14 @@
-using System;
 using System.Collections.Generic;
-using System.Drawing;
-using System.Windows.Forms;
 using NorleNo.Common.Base;
-using NorleNo.Common.GdeGfxlib;
-using NorleNo.Common.ProjMgmt.Model;
 
 namespace NorleNo.Common.Db.GarreTec
 {
+    /// <summary>
+    /// Offers the names, functions and enum items an expression of a type may use, for
+    /// completion in expression editors.
+    /// </summary>
     public interface ICyExprOptionsProvider
     {
+        Dictionary<string, CyExprOption> GetExprOptions(CyExprTypeMgr mgr, CyExprType typeToGetOptionsFor);
     }
 }

@@ -102,6 +102,8 @@ namespace NorleNo.Common.Editors
 
             m_editor = editor;
             m_framework = framework;
+            // The diagnostics marks go on a fifth layer, after the editor's four (ERROR_INDICATOR_LAYER).
+            m_editor.Document.SpanIndicatorLayers.Add(new SpanIndicatorLayer("Diagnostics", 4));
             m_imageHelper = new CyCodeImageHelper((ImageList)m_editor.IntelliPrompt.MemberList.ImageList);
             m_editor.IntelliPrompt.MemberList.AllowedCharacters = CharClass.NonLineTerminator;
         }

@@ -130,7 +130,7 @@ namespace NorleNo.Common.Editors
                     CyMenuBar menu = new CyMenuBar("My Menu");
                     {
                         //add toolbar for window
-                        CyButtonCommand cmd = CyButtonCommand.Obtain(fmk, CodeOutliningId, CyEditorResources.CodeExplorerCmdText, CyDefaultBarActionType.Standard, CyFileEditorFactoryPlugin.AdvancedEditImages);
+                        CyButtonCommand cmd = CyButtonCommand.Obtain(fmk, CodeOutliningId, CyEditorResources.CodeExplorerCmdText, 0, CyFileEditorFactoryPlugin.AdvancedEditImages);
                         {
                             //add to View menu
                             CyPopupButtonCommand viewCmd = (CyPopupButtonCommand)fmk.GetCommand( WellaTo.MenuViewId);

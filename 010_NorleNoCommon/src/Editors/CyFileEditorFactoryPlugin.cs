@@ -787,7 +787,7 @@ namespace NorleNo.Common.Editors
                     ".txt",
                     CyEditorResources.textFileDescription,
                     CreateNewItem,
-                    isDefault: true,
+                    true,
                     CyParentTypes.ProjectAndFolder,
                     CyAutoPmTplType.TextFile));
 
@@ -799,7 +799,7 @@ namespace NorleNo.Common.Editors
                     API_C_TEMPLATE,
                     CyEditorResources.cFileDescription,
                     CreateNewItem,
-                    isDefault: true,
+                    true,
                     CyParentTypes.ProjectAndFolder,
                     CyAutoPmTplType.CSourceFile));
 
@@ -814,7 +814,7 @@ namespace NorleNo.Common.Editors
                     API_H_TEMPLATE,
                     CyEditorResources.headerFileDescription,
                     NewFileDelegateHelper.GetNewItemDelegate(CreateNewItem, CyBuildType.HEADER),
-                    isDefault: true,
+                    true,
                     CyParentTypes.ProjectAndFolder,
                     CyAutoPmTplType.CHeaderFile));
 
@@ -827,7 +827,7 @@ namespace NorleNo.Common.Editors
                     API_GNU_ASM_TEMPLATE,
                     CyEditorResources.GnuArmAssemblyFileDescription,
                     NewFileDelegateHelper.GetNewItemDelegate(CreateNewItem, CyBuildType.SOURCE_ASM_ARM_GCC),
-                    isDefault: true, CyParentTypes.ProjectAndFolder,
+                    true, CyParentTypes.ProjectAndFolder,
                     CyAutoPmTplType.AsmSourceFileArmGnuc));
 
                 prjMgr.RegisterItemTemplate(
@@ -839,7 +839,7 @@ namespace NorleNo.Common.Editors
                     API_RV_ASM_TEMPLATE,
                     CyEditorResources.MDKArmAsmFileDescription,
                     NewFileDelegateHelper.GetNewItemDelegate(CreateNewItem, CyBuildType.SOURCE_ASM_ARM_MDK),
-                    isDefault: true, CyParentTypes.ProjectAndFolder,
+                    true, CyParentTypes.ProjectAndFolder,
                     CyAutoPmTplType.AsmSourceFileArmMdk));
 
                 prjMgr.RegisterItemTemplate(
@@ -851,7 +851,7 @@ namespace NorleNo.Common.Editors
                     API_8051_KEIL_ASM_TEMPLATE,
                     CyEditorResources.KeilAssemblyFileDescription,
                     NewFileDelegateHelper.GetNewItemDelegate(CreateNewItem, CyBuildType.SOURCE_ASM_8051_PK51),
-                    isDefault: true, CyParentTypes.ProjectAndFolder,
+                    true, CyParentTypes.ProjectAndFolder,
                     CyAutoPmTplType.AsmSourceFile8051));
 
                 // add xml file
@@ -864,7 +864,7 @@ namespace NorleNo.Common.Editors
                     XML_FILE_TEMPLATE,
                     CyEditorResources.XmlFileDescription,
                     CreateNewItem,
-                    isDefault: true, CyParentTypes.ProjectAndFolder,
+                    true, CyParentTypes.ProjectAndFolder,
                     CyAutoPmTplType.XmlFile));
 
                 // add html file
@@ -877,7 +877,7 @@ namespace NorleNo.Common.Editors
                     HTML_FILE_TEMPLATE,
                     CyEditorResources.HtmlFileDescription,
                     CreateNewItem,
-                    isDefault: true, CyParentTypes.ProjectAndFolder,
+                    true, CyParentTypes.ProjectAndFolder,
                     CyAutoPmTplType.HtmlFile));
 
                 // add cs file
@@ -890,7 +890,7 @@ namespace NorleNo.Common.Editors
                     CSHARP_SRC_FILE_TEMPLATE,
                     CyEditorResources.CSharpFileDescription,
                     CreateNewItem,
-                    isDefault: true, CyParentTypes.ProjectAndFolder,
+                    true, CyParentTypes.ProjectAndFolder,
                     CyAutoPmTplType.CSharpFile));
 
                 // add resx file
@@ -903,7 +903,7 @@ namespace NorleNo.Common.Editors
                     CUSTOMIZER_RESX_FILE_TEMPLATE,
                     CyEditorResources.ResxFileDescription,
                     CreateNewItem,
-                    isDefault: true, CyParentTypes.ProjectAndFolder,
+                    true, CyParentTypes.ProjectAndFolder,
                     CyAutoPmTplType.CustomizerResxFile));
 
                 // add verilog component file
@@ -932,8 +932,8 @@ namespace NorleNo.Common.Editors
                         CyComponentItemGroup.Customizer,
                         CreateNewCSharpCustomizerFileOnDisk,
                         CopyExistingCustomizerFileOnDisk,
-                        isSingular: true,
-                        configSrcFile: true,
+                        true,
+                        true,
                         CUSTOMIZER_SRC_FILE_TEMPLATE,
                         CyEditorResources.AlreadyExists,
                         CyAutoPmTplType.CSharpFile));
@@ -948,8 +948,8 @@ namespace NorleNo.Common.Editors
                         CyComponentItemGroup.Customizer,
                         CreateNewCustomizerFileOnDisk,
                         CopyExistingCustomizerFileOnDisk,
-                        isSingular: false,
-                        configSrcFile: true,
+                        false,
+                        true,
                         CUSTOMIZER_RESX_FILE_TEMPLATE,
                         CyEditorResources.AlreadyExists,
                         CyAutoPmTplType.CustomizerResxFile));
@@ -991,8 +991,8 @@ namespace NorleNo.Common.Editors
                         CyComponentItemGroup.Customizer,
                         CreateNewDocumentationFileOnDisk,
                         CopyExistingDocumentationFileOnDisk,
-                        isSingular: true,
-                        configSrcFile: true,
+                        true,
+                        true,
                         PDF_FILE_TEMPLATE,
                         string.Empty,
                         CyAutoPmTplType.DocFile));
@@ -1006,8 +1006,8 @@ namespace NorleNo.Common.Editors
                         CyComponentItemGroup.Api,
                         CreateNewApiFileOnDisk,
                         CopyExistingApiFileOnDisk,
-                        isSingular: false,
-                        configSrcFile: true,
+                        false,
+                        true,
                         API_C_TEMPLATE,
                         CyEditorResources.AlreadyExists,
                         CyAutoPmTplType.CSourceFile));
@@ -1021,8 +1021,8 @@ namespace NorleNo.Common.Editors
                         CyComponentItemGroup.Api,
                         CreateNewApiFileOnDisk,
                         CopyExistingApiFileOnDisk,
-                        isSingular: false,
-                        configSrcFile: true,
+                        false,
+                        true,
                         API_H_TEMPLATE,
                         CyEditorResources.AlreadyExists,
                         CyAutoPmTplType.CHeaderFile));
@@ -1040,8 +1040,8 @@ namespace NorleNo.Common.Editors
                         CyComponentItemGroup.Api,
                         GetCreateNewAPIFileDelegateForBuildType(CyBuildType.SOURCE_ASM_ARM_GCC),
                         CopyExistingApiFileOnDisk,
-                        isSingular: false,
-                        configSrcFile: true,
+                        false,
+                        true,
                         API_GNU_ASM_TEMPLATE,
                         CyEditorResources.AlreadyExists,
                         CyAutoPmTplType.AsmSourceFileArmGnuc));
@@ -1058,8 +1058,8 @@ namespace NorleNo.Common.Editors
                         CyComponentItemGroup.Api,
                         GetCreateNewAPIFileDelegateForBuildType(CyBuildType.SOURCE_ASM_ARM_MDK),
                         CopyExistingApiFileOnDisk,
-                        isSingular: false,
-                        configSrcFile: true,
+                        false,
+                        true,
                         API_RV_ASM_TEMPLATE,
                         CyEditorResources.AlreadyExists,
                         CyAutoPmTplType.AsmSourceFileArmMdk));
@@ -1076,8 +1076,8 @@ namespace NorleNo.Common.Editors
                         CyComponentItemGroup.Api,
                         GetCreateNewAPIFileDelegateForBuildType(CyBuildType.SOURCE_ASM_8051_PK51),
                         CopyExistingApiFileOnDisk,
-                        isSingular: false,
-                        configSrcFile: true,
+                        false,
+                        true,
                         API_8051_KEIL_ASM_TEMPLATE,
                         CyEditorResources.AlreadyExists,
                         CyAutoPmTplType.AsmSourceFile8051));
@@ -1220,8 +1220,8 @@ namespace NorleNo.Common.Editors
                         CyComponentItemGroup.Customizer,
                         CreateNewOnDisk,
                         CopyExistingOnDisk,
-                        isSingular: false,
-                        configSrcFile: false,
+                        false,
+                        false,
                         COMPONENT_DEBUG_TEMPLATE,
                         CyEditorResources.AlreadyExists,
                         CyAutoPmTplType.XmlFile));
@@ -1235,8 +1235,8 @@ namespace NorleNo.Common.Editors
                         CyComponentItemGroup.Customizer,
                         CreateNewOnDisk,
                         CopyExistingOnDisk,
-                        isSingular: false,
-                        configSrcFile: false,
+                        false,
+                        false,
                         DMA_CAPABILITY_TEMPLATE,
                         CyEditorResources.AlreadyExists,
                         CyAutoPmTplType.DmaCapabilityFile));

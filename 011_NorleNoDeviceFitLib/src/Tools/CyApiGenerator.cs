@@ -1010,7 +1010,7 @@ namespace NorleNo.Device.FitLib.Tools
                     CyPair<string, Encoding> content = ReadFileContents(file);
                     CyCustBuildTypeEnum custBuildType = CyBuildType.GetCustBuildTypeFromType(buildType);
                     // content must be non-null. An unreadable API file has no error path here.
-                    CyAPICustomizer output = new CyAPICustomizer(file, fileName, content.First, content.Second, customBuildTypeDict, custBuildType);
+                    CyAPICustomizer output = new CyAPICustomizer(file, fileName, content.First, content.Second, customBuildTypeDict, custBuildType, null);
                     apis.Add(output);
                 }
             }

@@ -68,8 +68,8 @@ namespace NorleNo.Gde.Common
                 {
                     // The drawable area is the sheet minus its margins, e.g. a 297 wide sheet with
                     // 10 left and 10 right margins gives width 277; size units are millimetres.
-                    CySheetTemplate model = new CySheetTemplate(new SizeF(dlg.SheetWidth, dlg.SheetHeight), 
-                    new RectangleF(dlg.LeftMargin, dlg.TopMargin, dlg.SheetWidth - dlg.LeftMargin - dlg.RightMargin, dlg.SheetHeight - dlg.TopMargin - dlg.BottomMargin),
+                    CySheetTemplate model = new CySheetTemplate(new SizeF((float)dlg.SheetWidth, (float)dlg.SheetHeight), 
+                    new RectangleF((float)dlg.LeftMargin, (float)dlg.TopMargin, (float)(dlg.SheetWidth - dlg.LeftMargin - dlg.RightMargin), (float)(dlg.SheetHeight - dlg.TopMargin - dlg.BottomMargin)),
                     CySheetSize.Unit.Milimeters, string.Empty, new PointF(0, 0),
                     fileName, canonicalName);
                     model.InsertSheetTemplate(new CySheetTemplateUndoProxy(model));
@@ -80,7 +80,7 @@ namespace NorleNo.Gde.Common
                     return new CyRsltOrErr<CySheetTemplate>(model);
                 }
                 else
-                    return new CyRsltOrErr<CySheetTemplate>(null);
+                    return new CyRsltOrErr<CySheetTemplate>((CySheetTemplate)null);
             }
 		}
 

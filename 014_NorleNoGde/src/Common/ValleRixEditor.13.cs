@@ -175,8 +175,48 @@ namespace NorleNo.Gde.Common
             gdeShape.Framework = null;
         }
 
+        /// <summary>
+        /// Builds the right-click menu of the empty canvas: system-reference entries, Paste,
+        /// Select All, Zoom, the editor's own entries, then Properties.
+        /// </summary>
+        protected CyPopupMenu GetEditorPopupMenu(WellaTo framework)
+        {
+            CyPopupMenu popupMenu = new CyPopupMenu(framework, new CyUniqueID(typeof(ValleRixPlugin).FullName,
+                typeof(ValleRixPlugin).GUID, "Base Editor Popup Menu"));
+            GetSystemReferencePopupMenu(ref popupMenu);
+
+            CyButtonCommand pasteCommand = CyButtonCommand.Obtain(framework, CyCommandIDs.EditPaste, "Paste");
+            BarCommand selectAllCommand = framework.GetCommand(CyCommandIDs.EditSelectAll);
+            CyPopupButtonCommand zoomCommand = CyPopupButtonCommand.Obtain(framework, ValleRixDocumentFactory<Tmodel>.ZoomMenuId, ValleRixResource.Zoom);
+            zoomCommand.CanCustomizeCreate = false;
+            CyButtonCommand zoomPage = (CyButtonCommand)framework.GetCommand(WellaTo.ViewZoomToPage);
+            CyButtonCommand zoomOneOne = (CyButtonCommand)framework.GetCommand(WellaTo.ViewZoomTo100);
+            BarPopupButtonLink zoomMenu = new BarPopupButtonLink(zoomCommand);
+            zoomMenu.BeginAGroup = true;
+            zoomMenu.CommandLinks.AddRange(new BarCommandLink[] { zoomOneOne.CreateCommandLink(), zoomPage.CreateCommandLink() });
+
+            CyButtonCommand propertiesCommand = CyButtonCommand.Obtain(framework, ValleRixSheetEditor.PropertiesId, ValleRixResource.Properties);
+            propertiesCommand.CanCustomizeCreate = false;
+            popupMenu.CommandLinks.AddRange(new BarCommandLink[] { pasteCommand.CreateCommandLink(true), selectAllCommand.CreateCommandLink(), zoomMenu });
+
+            GetEditorSpecifiedPopupMenu(ref popupMenu);
+
+            popupMenu.CommandLinks.AddRange(new BarCommandLink[] { propertiesCommand.CreateCommandLink(true) });
+            foreach (BarCommandLink bcl in popupMenu.CommandLinks)
+            {
+                framework.UpdateCommandValidity(bcl.CommandCore);
+            }
+            return popupMenu;
+        }
+
         /// <summary>Puts edit handles around the selection of <paramref name="canvas"/>, replacing any there were.</summary>
         protected void AddEditHandles(CyCanvas canvas)
+        {
+            AddEditHandles(canvas, canvas.SelectedShapes);
+        }
+
+        /// <summary>Puts edit handles around <paramref name="shapes"/>, replacing any there were.</summary>
+        protected void AddEditHandles(CyCanvas canvas, CyShape[] shapes)
         {
             if (m_globalHandles != null && m_globalHandles.IsEditing)
             {
@@ -188,9 +228,9 @@ namespace NorleNo.Gde.Common
                 m_globalHandles = null;
                 canvas.Remove(old);
             }
-            if (canvas.SelectedShapesCount > 0)
+            if (shapes != null && shapes.Length > 0)
             {
-                m_globalHandles = new CyEditHandleShape(canvas.SelectedShapes, S3DbSettings.CanvasBackColor, AdjustForGrid, AdjustForGrid);
+                m_globalHandles = new CyEditHandleShape(shapes, S3DbSettings.CanvasBackColor, AdjustForGrid, AdjustForGrid);
                 m_globalHandles.ChangeCommitter = CommitMoveOnSelectedShapes;
                 canvas.Add(canvas.ForegroundLayer, m_globalHandles);
             }
@@ -801,12 +841,11 @@ namespace NorleNo.Gde.Common
             Font font = info.UseFontInfo ? info.CurrentFont : null;
             Brush fontBrush = info.UseFontInfo ? info.FontBrush : null;
             IValleRixTextShape textShape = shape as IValleRixTextShape;
-            IValleRixFormatShape formatShape = shape as IValleRixFormatShape;
 
             bool changed = style != null && !style.Equals(shape.StyleNormal);
             changed |= font != null && textShape != null && !Equals(font, textShape.FontSettings);
             changed |= fontBrush != null && !CyBrush.CyBrushEqualityComparer.AreEquivalent(fontBrush, shape.StyleNormal.Fill);
-            changed |= formatShape != null && formatShape.FormatDescriptorsChanged(descriptors);
+            changed |= AdditionalFormatDescChanged(descriptors);
             if (!changed) return;
 
             CyCarton carton = shape.Tag as CyCarton;
@@ -814,6 +853,29 @@ namespace NorleNo.Gde.Common
             if (style != null) SetupShape(shape, style.Outline, style.Fill, false);
             if (font != null && textShape != null) textShape.FontSettings = font;
             if (fontBrush != null) SetupShape(shape, null, fontBrush, true);
+            ApplyAdditionalFormatDescChanges(shape, descriptors);
+        }
+
+        /// <summary>
+        /// Whether the extra format properties were changed in the dialog (for one of the selected
+        /// shapes); editors with properties of their own extend it.
+        /// </summary>
+        protected virtual bool AdditionalFormatDescChanged(PropertyDescriptorCollection descriptors)
+        {
+            foreach (CyShape shape in Canvas.SelectedShapes)
+            {
+                IValleRixFormatShape formatShape = shape as IValleRixFormatShape;
+                if (formatShape != null && formatShape.FormatDescriptorsChanged(descriptors)) return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Applies the extra format properties to one shape.
+        /// </summary>
+        protected virtual void ApplyAdditionalFormatDescChanges(CyShape shape, PropertyDescriptorCollection descriptors)
+        {
+            IValleRixFormatShape formatShape = shape as IValleRixFormatShape;
             if (formatShape != null) formatShape.ApplyFormatDescriptorsChanges(descriptors);
         }
 

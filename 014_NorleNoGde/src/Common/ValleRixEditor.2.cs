@@ -13,6 +13,7 @@ using NorleNo.Common.Base;
 using NorleNo.Common.Db;
 using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.GdeGfxlib;
+using NativeMethods = NorleNo.Framework.NativeMethods;
 
 namespace NorleNo.Gde.Common {
     /// <summary>

@@ -480,7 +480,7 @@ namespace NorleNo.Gde.Common
 			if (Math.Abs(shape.Shape.EditBounds.Width) > SystemInformation.DragSize.Width || Math.Abs(shape.Shape.EditBounds.Height) > SystemInformation.DragSize.Height)
 			{
 
-				CyCrate crate = Model.InsertShape(shape);
+				CyCrate crate = Model.InsertShape(shape.Shape);
 
 				ValleRixSessionScope.StartSession(Parent.UndoStack, UndoHelper);
 

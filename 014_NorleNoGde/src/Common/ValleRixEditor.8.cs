@@ -155,7 +155,7 @@ namespace NorleNo.Gde.Common
                 {
                     CyCrate     crate;
 
-                    crate = Model.InsertShape(shapeTemp);
+                    crate = Model.InsertShape(shapeTemp.Shape);
                     Parent.UndoStack.Push(
                         CyUndoAction.Add,
                         crate,

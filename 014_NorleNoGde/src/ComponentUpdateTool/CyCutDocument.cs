@@ -152,7 +152,7 @@ namespace NorleNo.Gde.ComponentUpdateTool
                         case DralaZatateNameType.Obsolete:
                             stateText = "Obsolete";
                             break;
-                        case DralaZatateNameType.NotAvailable:
+                        case DralaZatateNameType.Incompatible:
                             stateText = "Incompatible";
                             break;
                     }

@@ -119,7 +119,7 @@ namespace NorleNo.Gde.SchMacros
 	/// <summary>
 	/// Automation wrapper that lets scripts count, list and look up the instances in a macro.
 	/// </summary>
-	public class CyAutoGdeSchematicMacroDoc : CyAutoGdeDoc<CySchMacro>, ICyAutoGdeSchematicMacroDoc
+	public class CyAutoGdeSchematicMacroDoc : CyAutoGdeDoc<CySchMacro>, ICyAutoGdeSchematicMacroDoc, ICyAutoGdeInstDoc
 	{
 		public CyAutoGdeSchematicMacroDoc( WellaTo fwk, CySchMacroDocument editor )
 			: base( fwk, editor )

@@ -8,7 +8,7 @@ namespace NorleNo.Gde.Schematic
     /// components. Each found instance is wrapped in a new CyAutoGdeInst.
     /// </summary>
     public class CyAutoGdeSchematicDoc : Common.CyAutoGdeDoc<NorleNo.Common.Db.GarreTec.CySchematic>,
-        NorleNo.JalneMex.ICyAutoGdeSchematicDoc
+        NorleNo.JalneMex.ICyAutoGdeSchematicDoc, NorleNo.JalneMex.ICyAutoGdeInstDoc
     {
         public CyAutoGdeSchematicDoc(Framework.WellaTo fwk, CySchematicDocument editor)
             : base(fwk, editor)

@@ -476,7 +476,7 @@ namespace NorleNo.Gde.Schematic
                     type = CyConflictType.HARD;
                 }
             }
-            else if (mergeInfo.Type == CyMergeInfo.InfoType.TERMINAL)
+            else if (mergeInfo.Type == CyMergeInfo.InfoType.SCH_TERM)
             {
                 CySchematicTerminal term = mergeInfo.Item as CySchematicTerminal;
                 // A terminal whose name can merge is soft when the name is taken. A terminal whose
@@ -495,7 +495,7 @@ namespace NorleNo.Gde.Schematic
                     type                  = CyConflictType.HARD;
                 }
             }
-            else if (mergeInfo.Type == CyMergeInfo.InfoType.GENERIC)
+            else if (mergeInfo.Type == CyMergeInfo.InfoType.INSTANCE)
             {
                 // HDL name
                 if (!m_schematic.IsAvailableHdlName(srcName))

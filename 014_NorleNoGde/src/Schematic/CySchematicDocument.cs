@@ -30,7 +30,15 @@ namespace NorleNo.Gde.Schematic
         #region Constructors
 
         public CySchematicDocument(WellaTo framework, string mode, string defaultSaveAsExt, string saveAsFilters)
-            : base(framework, mode, defaultSaveAsExt, saveAsFilters, GarreTecShapePreferences.ShapePreference)
+            : this(framework, mode, defaultSaveAsExt, saveAsFilters, GarreTecShapePreferences.ShapePreference)
+        {
+        }
+
+        /// <summary>
+        /// A schematic drawn with other shape preferences (an architecture diagram's).
+        /// </summary>
+        protected CySchematicDocument(WellaTo framework, string mode, string defaultSaveAsExt, string saveAsFilters, ICyShapePreferences preferences)
+            : base(framework, mode, defaultSaveAsExt, saveAsFilters, preferences)
         {
             // Subscribes to global settings, so Dispose must unsubscribe or the settings object
             // keeps this document alive.
@@ -414,7 +422,7 @@ namespace NorleNo.Gde.Schematic
             {
                 UndoStack.Push(
                     CyUndoAction.GenericEdit,
-                    new CySheetUndoInfo(sheet.Name, CySheetUndoInfo.OperationType.Disable),
+                    new CySheetUndoInfo(sheet.Name, CySheetUndoInfo.OperationType.DISABLE),
                     helper);
                 sheet.DisableSheet();
             }
@@ -454,7 +462,7 @@ namespace NorleNo.Gde.Schematic
             {
                 UndoStack.Push(
                     CyUndoAction.GenericEdit,
-                    new CySheetUndoInfo(sheet.Name, CySheetUndoInfo.OperationType.Enable),
+                    new CySheetUndoInfo(sheet.Name, CySheetUndoInfo.OperationType.ENABLE),
                     helper);
                 foreach (var mergeInfo in mergeInfos)
                 {

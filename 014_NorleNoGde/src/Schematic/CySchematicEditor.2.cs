@@ -18,7 +18,7 @@ using NorleNo.Extensions.Common;
 using NorleNo.Common;
 using System.Collections;
 using System.IO;
-using NorleNo.Common.Base.CyStsMsgDisp;
+using static NorleNo.Common.Base.CyStsMsgDisp;
 #if !BUILD_IN_FRAMEWORK
 #endif
 

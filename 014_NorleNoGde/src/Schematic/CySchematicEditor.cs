@@ -953,7 +953,7 @@ namespace NorleNo.Gde.Schematic
 
                 // In multiple-add mode a finished wire immediately starts a fresh wire tool, so
                 // the user can draw the next wire without re-selecting the palette item.
-                if (DepAddMode == DralaLixPaletteAddMode.Multiple && m_wireTool.WireDrawingCompleted)
+                if (DepAddMode == CyAddElementsMode.Sticky && m_wireTool.WireDrawingCompleted)
                 {
                     Canvas.ScrollWhenMouseInCanvasMargin = false;
                     AddWireClicked();
@@ -980,7 +980,7 @@ namespace NorleNo.Gde.Schematic
                     ResetInteractionModeToReady(true);
                 }
 
-                if (DepAddMode == DralaLixPaletteAddMode.Multiple && m_wireTool.WireDrawingCompleted)
+                if (DepAddMode == CyAddElementsMode.Sticky && m_wireTool.WireDrawingCompleted)
                 {
                     AddWireClicked();
                 }
@@ -1637,7 +1637,7 @@ namespace NorleNo.Gde.Schematic
             m_addingSheetConnShape = null;
             // In multiple-add mode a new preview connector is created at once, unless the mode was
             // left during the insert.
-            if (DepAddMode == DralaLixPaletteAddMode.Multiple && InteractionMode == CyInteractionMode.AddingSheetConn)
+            if (DepAddMode == CyAddElementsMode.Sticky && InteractionMode == CyInteractionMode.AddingSheetConn)
             {
                 Canvas.ClearSelectedItems();
                 AddSheetConnClicked();

@@ -30,6 +30,7 @@ namespace NorleNo.Gde.Schematic
         private CyParamFilterDelegate m_paramFilter;
         private CyParamExprFilterDelegate m_paramExprFilter;
         private Dictionary<TabStripPage, CyDualViewCustParamEditingControl> m_pageToCustEditingControl;
+        private readonly List<CyTabParamEditorDefaultPageExtender> m_extenders = new List<CyTabParamEditorDefaultPageExtender>();
 
         public CyTabbedParamEditor(ICyInstEdit_v1 editObj)
         {
@@ -40,7 +41,7 @@ namespace NorleNo.Gde.Schematic
 
             m_editingControls = new List<ICyParamEditingControl>();
             m_pageToCustEditingControl = new Dictionary<TabStripPage, CyDualViewCustParamEditingControl>();
-            m_editor = new CyParamEditor(editObj, this);
+            m_editor = new CyParamEditor(editObj, editObj as ICyTerminalQuery_v1, this);
             // Routing commits through ParamCommitted lets one commit reach both the caller's
             // delegate and the hidden views of custom pages.
             m_editor.ParamExprCommittedDelegate = ParamCommitted;
@@ -49,7 +50,7 @@ namespace NorleNo.Gde.Schematic
             CyDocumentationPlugin documentation = CyDocumentationPlugin.GetAppPlugin();
             // Help is attached only when both the app and the documentation plugin are available.
             if (app != null && documentation != null)
-                m_editor.HelpProvider = app.CreateHelpProvider(m_editor, documentation.Topics.InstanceParametersEditor);
+                m_editor.HelpProvider = CyApp.CreateHelpProvider(m_editor, CyHelpTopics.InstanceParametersEditor);
 
             m_editor.FormClosed += m_editor_FormClosed;
         }
@@ -125,6 +126,51 @@ namespace NorleNo.Gde.Schematic
 
             foreach (string yy in tabNames)
                 this.AddDefaultPage(yy, new string[] { yy });
+        }
+
+        /// <summary>
+        /// A page for one parameter tab, with the extender's controls above and below the
+        /// parameters; they are refreshed whenever a parameter is committed.
+        /// </summary>
+        public void AddDefaultPage(string tabName, CyTabParamEditorDefaultPageExtender extender = null)
+        {
+            CyParamTVWithDesc expressionView = CreateExpressionView(this, m_editor.EditObj, new string[] { tabName });
+            if (extender == null)
+            {
+                if (expressionView.TV.Rows.Count > 0)
+                    AddPage(tabName, expressionView);
+                return;
+            }
+            TabStripPage page = AddPage(tabName, expressionView);
+            // Controls added later dock further out, so the inner ones go first.
+            foreach (ICyTabParamEditorDefaultPageControl c in new[] { extender.InnerLeftTopControl, extender.InnerRightTopControl, extender.OuterTopControl })
+                DockExtension(page, c, DockStyle.Top);
+            foreach (ICyTabParamEditorDefaultPageControl c in new[] { extender.InnerLeftBottomControl, extender.InnerRightBottomControl, extender.OuterBottomControl })
+                DockExtension(page, c, DockStyle.Bottom);
+            m_extenders.Add(extender);
+            extender.RefreshAll(new CyQueryArgs(m_editor.EditObj, m_editor.TermQuery));
+        }
+
+        private static void DockExtension(TabStripPage page, ICyTabParamEditorDefaultPageControl extension, DockStyle dock)
+        {
+            if (extension == null || extension.Control == null)
+                return;
+            extension.Control.Dock = dock;
+            extension.Control.Height = extension.Height;
+            page.Controls.Add(extension.Control);
+        }
+
+        public CyCustErr SetSelectedPage(string tabDisplayName)
+        {
+            foreach (TabStripPage page in m_tapStrip.Pages)
+            {
+                if (page.Text == tabDisplayName)
+                {
+                    m_tapStrip.SelectedPage = page;
+                    return CyCustErr.OK;
+                }
+            }
+            return new CyCustErr(string.Format("There is no page '{0}'.", tabDisplayName));
         }
 
         public void AddDefaultPage(string tabDisplayName, params string[] paramTabNames)
@@ -287,6 +333,19 @@ namespace NorleNo.Gde.Schematic
             // send param value to custom editors if not displayed
             foreach (CyDualViewCustParamEditingControl dualCustEditingControl in m_pageToCustEditingControl.Values)
                 dualCustEditingControl.ParamCommitted(editor, param);
+            foreach (CyTabParamEditorDefaultPageExtender extender in m_extenders)
+                extender.RefreshAll(new CyQueryArgs(m_editor.EditObj, m_editor.TermQuery));
+        }
+
+        public Action<CyParamExprsCommittedArgs> ParamExprsCommittedDelegate
+        {
+            get { return m_editor.ParamExprsCommittedDelegate; }
+            set { m_editor.ParamExprsCommittedDelegate = value; }
+        }
+
+        public void AddControl(Control control)
+        {
+            m_editor.AddControl(control);
         }
 
         public MethodInvoker ApplyButtonPressedDelegate

@@ -728,13 +728,13 @@ namespace NorleNo.Gde.Symbol
         private CyTableViewRow GetOrCreateCategoryRow(CyTableView<CyTableViewMultiRowSelector> tv, string categoryName)
         {
             // Check to see if category exists
-            foreach (CyTableViewRow row in tv.Rows)
+            foreach (CyTableViewRow existing in tv.Rows)
             {
-                if (row.IsPlaceholder == false)
+                if (existing.IsPlaceholder == false)
                 {
-                    if (row.Cells[COLUMNIDX_NAME].Value.ToString() == categoryName)
+                    if (existing.Cells[COLUMNIDX_NAME].Value.ToString() == categoryName)
                     {
-                        return row;
+                        return existing;
                     }
                 }
             }

@@ -122,8 +122,8 @@ namespace NorleNo.Gde.Symbol
                     symSymbols.Add(termShape.Shape);
 
                 RectangleF symBounds = CyShape.UnionEditBounds(symSymbols);
-                PointF oldSymbolCenter = symBounds.GetCenterCenter();
-                PointF sheetCenter = editor.ExposedSheet.PageShape.EditBounds.GetCenterCenter();
+                PointF oldSymbolCenter = CyRectangleF.GetCenterCenter(symBounds);
+                PointF sheetCenter = CyRectangleF.GetCenterCenter(editor.ExposedSheet.PageShape.EditBounds);
                 PointF delta = new PointF(sheetCenter.X - oldSymbolCenter.X, sheetCenter.Y - oldSymbolCenter.Y);
                 // Moves the built symbol so its centre is on the sheet centre, rounded to the
                 // editor grid so the terminals stay on grid points.
@@ -133,7 +133,7 @@ namespace NorleNo.Gde.Symbol
                     shape.MoveBy(moveBy.X, moveBy.Y);
 
                 foreach (IValleRixShape shape in symShapes)
-                    editor.ExposedUndoStack.Push(CyUndoAction.Insert, editor.ExposedSymbol.InsertShape(shape), editor.ExposedSymbol.IsModified, editor.ExposedUndoHelper);
+                    editor.ExposedUndoStack.Push(CyUndoAction.Insert, editor.ExposedSymbol.InsertShape(shape.Shape), editor.ExposedSymbol.IsModified, editor.ExposedUndoHelper);
 
                 foreach (KeyValuePair<CyTermInfo, CyTermShape> kvp in leftTerms)
                 {

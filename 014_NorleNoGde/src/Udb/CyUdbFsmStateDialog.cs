@@ -411,7 +411,7 @@ namespace NorleNo.Gde.Udb
                 CyUdbExpr resetCondtion = null;
                 if (!String.IsNullOrEmpty(m_txtResetCondition.Text))
                 {
-                    resetCondtion = new CyUdbExpr(null, m_txtResetCondition.Text);
+                    resetCondtion = new CyUdbExpr(null, m_txtResetCondition.Text, CyUdbNameSrc.FsmStateReset);
                 }
                 return resetCondtion;
             }
@@ -468,7 +468,7 @@ namespace NorleNo.Gde.Udb
                 // returned.
                 foreach (CyTableViewRow row in m_exprTable.GetAllRows())
                 {
-                    var expr = new CyUdbNamedExpr(null, row.Cells["Name"].Value.ToString(), row.Cells["Expr"].Value.ToString());
+                    var expr = new CyUdbNamedExpr(null, row.Cells["Name"].Value.ToString(), row.Cells["Expr"].Value.ToString(), CyUdbNameSrc.FsmAssign);
                     if (!String.IsNullOrEmpty(expr.Name.CanonicalName) || !String.IsNullOrEmpty(expr.Expression))
                     {
                         yield return expr;
@@ -1325,7 +1325,7 @@ namespace NorleNo.Gde.Udb
 
         #region ICyUdbValidatingDialog Explicit Interface Implementation
 
-        ControlCollection ICyUdbValidatingDialog.Controls
+        Control.ControlCollection ICyUdbValidatingDialog.Controls
         {
             get { return base.Controls; }
         }

@@ -64,7 +64,7 @@ namespace NorleNo.Gde.Udb
                 m_cmbSrcB.Items.Add(cyComboItem);
             }
 
-            m_shiftOptions = InitEnumComboboxItems(m_cmbShift, m_dataPath.GetDisplayString);
+            m_shiftOptions = InitEnumComboboxItems<CyUdbShift>(m_cmbShift, m_dataPath.GetDisplayString);
 
             m_a0Options = new Dictionary<CyUdbA0WriteSource, CyComboItem<CyUdbA0WriteSource>>
             {

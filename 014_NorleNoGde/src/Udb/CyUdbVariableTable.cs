@@ -227,7 +227,7 @@ namespace NorleNo.Gde.Udb
                 // The completion list is rebuilt each time an expression edit begins, so it
                 // includes variables added since the last edit.
                 cyc.MemberListItems = CyUdbEditor.GetMemberListItems(UdbModel);
-                System.Drawing.Image[] images = CyUdbEditor.CreateMemberListImages();
+                ImageList images = CyUdbEditor.CreateMemberListImages();
                 cyc.MemberImageList = images;
             }
             base.OnCellBeginEdit(e);

@@ -218,7 +218,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
 		{
 			// Logging starts here and is finished by the first Activated event, so the logged span
 			// covers loading and showing the dialog.
-			CyApp.Current.LogMgr.Starting (CyLogAction.DeviceSelectorDlg);
+			CyApp.Current.LogMgr.Starting (CyLogAction.DeviceSelectorOpen);
 
 			CreateDevSel ();
 			m_devsel.Activated += m_devsel_Activated;
@@ -268,7 +268,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
 			// Unsubscribes itself so only the first activation per ShowDevSel call ends the log
 			// action.
 			m_devsel.Activated -= m_devsel_Activated;
-			CyApp.Current.LogMgr.Finished (CyLogAction.DeviceSelectorDlg);
+			CyApp.Current.LogMgr.Finished (CyLogAction.DeviceSelectorOpen);
 		}
 
 		/// <summary>

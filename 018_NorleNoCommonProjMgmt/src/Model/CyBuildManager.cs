@@ -514,13 +514,13 @@ namespace NorleNo.Common.ProjMgmt.Model
                 switch (BuildAction)
                 {
                     case CyBuildAction.GENERATE_API:
-                        return CyLogAction.API_BUILD;
+                        return CyLogAction.GenerateApi;
                     case CyBuildAction.BUILD:
-                        return CyLogAction.BUILD;
+                        return CyLogAction.Build;
                     case CyBuildAction.REBUILD:
-                        return CyLogAction.RE_BUILD;
+                        return CyLogAction.Rebuild;
                     case CyBuildAction.CLEAN:
-                        return CyLogAction.CLEAN;
+                        return CyLogAction.Clean;
                     default:
                         return CyLogAction.INVALID;
                 }

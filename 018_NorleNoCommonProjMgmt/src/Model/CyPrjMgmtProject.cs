@@ -23,7 +23,7 @@ namespace NorleNo.Common.ProjMgmt.Model
 {
     public abstract class CyPrjMgmtProject : CyPrjMgmtBaseContainer, ICyDocument, ICyLoadedFile,
         ICyBuildable, ICyPrjFolderContainer, ICyMCUFolderContainer, ICyPrjMgmtItemProperties,
-        ICyProjectMarker, IDisposable
+        ICyProjectMarker, ICyPrjMgmtPersister, IDisposable
     {
         #region data fields
 
@@ -3172,6 +3172,9 @@ namespace NorleNo.Common.ProjMgmt.Model
         #endregion
 
         public Func<CyPath, CyAbsPath> GetAnchorForOverride { get; set; }
+
+        /// <summary>The project persists its own items, relative to its directory.</summary>
+        public override ICyPrjMgmtPersister Persister { get { return this; } }
 
         public CyAbsPath GetAnchorFor(CyPath name)
         {

@@ -13,6 +13,13 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
     [SettingsProvider(typeof(CyLocalFileSettingsProvider))]
     public sealed class GarreTecSettings : CyApplicationSettingsBase, IDralaLixEntryPrefs_v1 {
 
+        /// <summary>
+        /// The application's instance of these settings.
+        /// </summary>
+        public static GarreTecSettings Default {
+            get { return CyApp.AquireSettings<GarreTecSettings>(); }
+        }
+
         #region Partial User Settings
         /// <summary>
         /// Each constant is the key used by the indexer and must match the name of the property it

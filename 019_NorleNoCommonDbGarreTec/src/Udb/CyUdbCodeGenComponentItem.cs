@@ -30,19 +30,6 @@ namespace NorleNo.Common.Db.GarreTec.Udb
         /// <summary>Gets the parameters of the wrapped item.</summary>
         public Dictionary<string, string> Params { get { return m_src.Params; } }
 
-        /// <summary>Gets whether the wrapped item is selected.</summary>
-        public bool IsSelected { get { return m_src.IsSelected; } }
-
-        public void CreateLegalHdlNames(CyUdbModel model)
-        {
-            m_src.CreateLegalHdlNames(model);
-        }
-
-        public IEnumerable<CyUdbHdlName> GetHdlNames()
-        {
-            return m_src.GetHdlNames();
-        }
-
         /// <summary>
         /// Gets the map from each port name of the component to the name of the wire on it.
         /// </summary>

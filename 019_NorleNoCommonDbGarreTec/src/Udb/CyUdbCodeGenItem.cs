@@ -9,7 +9,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
     /// belongs to.
     /// </summary>
     /// <typeparam name="T">The UDB item type that is wrapped.</typeparam>
-    public abstract class CyUdbCodeGenItem<T> where T : class
+    public abstract class CyUdbCodeGenItem<T> : ICyUdbNamedEntity where T : class
     {
         /// <summary>The wrapped item. Never null.</summary>
         protected T m_src;
@@ -34,6 +34,30 @@ namespace NorleNo.Common.Db.GarreTec.Udb
 
         /// <summary>Gets the model the item belongs to.</summary>
         public CyUdbModel Model { get { return m_model; } }
+
+        /// <summary>
+        /// The wrapped item's names, made legal (when it has names).
+        /// </summary>
+        public void CreateLegalHdlNames(CyUdbModel model)
+        {
+            ICyUdbNamedEntity entity = m_src as ICyUdbNamedEntity;
+            if (entity != null) entity.CreateLegalHdlNames(model);
+        }
+
+        public IEnumerable<CyUdbHdlName> GetHdlNames()
+        {
+            ICyUdbNamedEntity entity = m_src as ICyUdbNamedEntity;
+            return entity == null ? new CyUdbHdlName[0] : entity.GetHdlNames();
+        }
+
+        public bool IsSelected
+        {
+            get
+            {
+                ICyUdbNamedEntity entity = m_src as ICyUdbNamedEntity;
+                return entity != null && entity.IsSelected;
+            }
+        }
 
         /// <summary>
         /// Gets the document locations of the wrapped item, or none when it has no locations.

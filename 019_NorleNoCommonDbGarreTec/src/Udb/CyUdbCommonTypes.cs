@@ -81,6 +81,14 @@ namespace NorleNo.Common.Db.GarreTec.Udb
         public readonly GarreTecName Name;
         public readonly string Assignment;
 
+        /// <summary>
+        /// A wire, driven by the assignment when there is one.
+        /// </summary>
+        public CyUdbDeclaredSignal(GarreTecName name, string assign)
+            : this(name, assign, CyUdbSignalType.WIRE)
+        {
+        }
+
         public CyUdbDeclaredSignal(GarreTecName name, string assign, CyUdbSignalType sigType)
         {
             Name = name;
@@ -108,7 +116,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
         protected CyUdbItem(CyArchiver ar) : base(ar)
         {}
 
-        protected CyUdbItem(IValleRixShape shape, CyUdbModel model) : base(shape)
+        protected CyUdbItem(IValleRixShape shape, CyUdbModel model) : base(shape.Shape)
         {
             m_model = model;
         }

@@ -9,7 +9,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb {
 
     // Generic base class for UDB inputs, outputs and variables.
     [Guid("d35ee70d-9a32-4229-a88b-26735dbafa8d"), CyTypeMapper, CySerializable(Version = 1)]
-    public abstract class CyUdbInOutVar<T> : CyUndoObjImpl, ICyUdbNamedExpr, ICyUdbInOutVarUndoHelper
+    public abstract class CyUdbInOutVar<T> : CyUndoObjImpl, ICyUdbNamedExpr, ICyUdbNamedEntity, ICyUdbInOutVarUndoHelper
         where T : CyUdbInOutVar<T>, ICyUndoObj {
 
         protected CyUdbInOutVar(CyArchiver ar)

@@ -13,7 +13,6 @@ namespace NorleNo.Common.Db.GarreTec.Udb
     using NorleNo.Common.GdeGfxlib;
     using NorleNo.Common.ProjMgmt.Library;
     using NorleNo.Common.ProjMgmt.Model;
-    using NorleNo.Common.Properties;
     using NorleNo.Extensions.Common;
     using NorleNo.Extensions.Gde;
     using NorleNo.Framework;
@@ -1623,7 +1622,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
                 yield break;
             }
 
-            string symbolFileName = master.GetFileName(CyComponentRepTypeEnums.REP_TYPE_SYMBOL1);
+            string symbolFileName = master.GetFileName(CyComponentRepTypeEnums.SYMBOL);
             if (string.IsNullOrEmpty(symbolFileName))
             {
                 yield break;

@@ -906,7 +906,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
                     // A named condition whose datapath signal is Zero fails the check without
                     // posting any message.
                     if (!string.IsNullOrEmpty(condition.OutputName.CanonicalName)
-                        && condition.DpOutput == CyUdbDpSignal.Zero)
+                        && condition.DpOutput == CyUdbDpOutputItem.UNDEFINED)
                     {
                         allOk = false;
                     }

@@ -69,7 +69,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
             inst.pvt_JamNameForElab(jamThis);
             // Parameters are evaluated against EvalContext, which the one-argument constructor
             // builds around this host and the three-argument constructor takes from the caller.
-            inst.EvaluateParams(EvalContext);
+            inst.EvaluateParams(inst.CreateLocalContext(EvalContext, null));
             return CyErr.Ok;
         }
 

@@ -430,7 +430,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
             foreach (CyParamDef param in hwParamDefs)
             {
                 haveParams = true;
-                GarreTecName paramName = param.CanonicalName;
+                string paramName = param.CanonicalName;
                 String paramVal = CyParam.GetVerilogValue(param, m_codeGen.BindContext.AggTypeMgr);
                 dst.WriteLine("parameter {0} = {1};", paramName, paramVal);   // Use defaults for value at this point.
             }

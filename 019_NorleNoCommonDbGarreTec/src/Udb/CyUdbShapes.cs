@@ -673,7 +673,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
 			m_titleBar.SetAllStyles(st, st, CyUdbModel.EditingStlye, st, st);
 			items.Add(m_titleBar);
 
-			m_titleText = new CyAnnotation(text, m_titleBar.EditBounds, DefaultFont, CyUdbShapes.TEXT_HEADER_LEFT_FORMAT);
+			m_titleText = new CyAnnotation(text, m_titleBar.EditBounds, Control.DefaultFont, CyUdbShapes.TEXT_HEADER_LEFT_FORMAT);
 			CyStyle stText = new CyStyle();
 			stText.Brush = Brushes.White;
 			m_titleText.SetAllStyles(stText);
@@ -719,6 +719,17 @@ namespace NorleNo.Common.Db.GarreTec.Udb
 		public CyUdbBodyShape(CyArchiver ar)
 			: base(ar)
 		{
+		}
+
+		/// <summary>
+		/// The body of a UDB item, below its title and as wide; AdjustSize later stretches it
+		/// over the item's contents.
+		/// </summary>
+		public CyUdbBodyShape(CyUdbTitleShape title)
+			: base(title.EditBounds.Left, title.EditBounds.Bottom, title.EditBounds.Width, CyUdbTitleShape.BORDER_WIDTH)
+		{
+			CyStyle st = new CyStyle(CyUdbTitleShape.TITLE_PEN, BACKGROUND_BRUSH);
+			SetAllStyles(st, st, CyUdbModel.EditingStlye, st, st);
 		}
 
 		public void AdjustSize(CyUdbTitleShape title, CyShape shapeOnBottom)

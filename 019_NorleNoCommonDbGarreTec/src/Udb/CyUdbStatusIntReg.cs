@@ -186,7 +186,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
                 yield return name;
             }
             // The alias is reported as an interrupt name, after the instance name.
-            yield return new CyUdbHdlName(InterruptAlias, CyUdbNameSrc.StatusIntReg, isIntName: true);
+            yield return new CyUdbHdlName(InterruptAlias, CyUdbNameSrc.StatusIntReg, true);
         }
 
         private IEnumerable<CyUdbHdlName> AvoidStupidVsWarningsHdlNames()

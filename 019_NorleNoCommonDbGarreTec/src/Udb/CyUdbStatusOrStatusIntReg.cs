@@ -14,7 +14,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
     [CySerializable(Version = 1)]
     public abstract class CyUdbStatusOrStatusIntReg<TBit, TClass> :
         CyUdbItem<TClass>, 
-        ICyUdbCtrlStatReg<TBit>
+        ICyUdbCtrlStatReg<TBit>, ICyUdbComponentItem
         where TBit : CyUdbStatusBit
         where TClass : CyUdbStatusOrStatusIntReg<TBit, TClass>
     {
@@ -70,7 +70,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
         {
             // The register contributes only its instance name, marked as not an interrupt name.
             // Subclasses append further names.
-            yield return new CyUdbHdlName(InstName, NameSrc, isIntName: false);
+            yield return new CyUdbHdlName(InstName, NameSrc, false);
         }
 
         public virtual void CreateLegalHdlNames(CyUdbModel model)

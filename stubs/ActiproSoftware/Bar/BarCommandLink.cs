@@ -291,6 +291,9 @@ namespace ActiproSoftware.UIStudio.Bar
         internal void Opening(ToolStripDropDownItem item)
         {
             BarManager?.PopupLink(this);
+            // An expander in the drop-down pops up with it, so its links can be made then.
+            foreach (BarCommandLink l in CommandLinks)
+                if (l.CommandCore is BarExpanderButtonCommand) BarManager?.PopupLink(l);
             FillDropDown(item);
         }
 
@@ -333,6 +336,8 @@ namespace ActiproSoftware.UIStudio.Bar
         protected internal override ToolStripItem CreateItemCore(bool inMenu)
         {
             var box = new ToolStripComboBox();
+            // Mono's host disposes its control from the finalizer thread too, which touches X there.
+            GC.SuppressFinalize(box);
             box.AutoSize = false;
             box.Width = Combo.Width;
             box.SelectedIndexChanged += (s, e) =>
@@ -392,6 +397,8 @@ namespace ActiproSoftware.UIStudio.Bar
         protected internal override ToolStripItem CreateItemCore(bool inMenu)
         {
             var box = new ToolStripTextBox();
+            // Mono's host disposes its control from the finalizer thread too, which touches X there.
+            GC.SuppressFinalize(box);
             box.AutoSize = false;
             box.Width = TextCommand.Width;
             box.TextChanged += (s, e) => { if (!m_updating) TextCommand.ControlValue = box.Text; };

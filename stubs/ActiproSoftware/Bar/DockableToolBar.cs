@@ -157,6 +157,13 @@ namespace ActiproSoftware.UIStudio.Bar
         }
 
         public BarCommandLinkCollection CommandLinks { get; }
+
+        /// <summary>Whether the buttons run across or down the bar.</summary>
+        public new Orientation Orientation
+        {
+            get { return base.Orientation; }
+            set { LayoutStyle = value == Orientation.Vertical ? ToolStripLayoutStyle.VerticalStackWithOverflow : ToolStripLayoutStyle.HorizontalStackWithOverflow; }
+        }
     }
 
     /// <summary>A context menu made of links.</summary>

@@ -222,7 +222,8 @@ namespace ActiproSoftware.SyntaxEditor
             try
             {
                 m_box.ReadOnly = false;
-                if (mod.Offset == 0 && mod.DeletedLength == m_box.TextLength) m_box.Text = mod.InsertedText;
+                bool whole = mod.Offset == 0 && mod.DeletedLength == m_box.TextLength;
+                if (whole) m_box.Text = mod.InsertedText;
                 else
                 {
                     m_box.Select(mod.Offset, mod.DeletedLength);
@@ -232,6 +233,8 @@ namespace ActiproSoftware.SyntaxEditor
                 int a = SpanIndicator.ShiftOffset(m_anchor, mod, true);
                 int c = SpanIndicator.ShiftOffset(m_caret, mod, true);
                 if (mod.Type == DocumentModificationType.Undo || mod.Type == DocumentModificationType.Redo) a = c = mod.InsertionEndOffset;
+                // New text set as a whole (a file loaded) starts with the caret at its top, as a new document does.
+                if (whole && mod.Type == DocumentModificationType.Programmatic) a = c = 0;
                 SelectBox(a, c);
             }
             finally
@@ -465,6 +468,8 @@ namespace ActiproSoftware.SyntaxEditor
                     var t = tokens[i];
                     if (t.StartOffset >= end) break;
                     if (t.EndOffset <= start || t.Length == 0) continue;
+                    // A bare line break has nothing to colour (and Mono's box fails on an empty line's one).
+                    if (m_document.GetSubstring(t.StartOffset, t.Length).Trim('\r', '\n').Length == 0) continue;
                     var style = lang.GetHighlightingStyle(t);
                     if (style == null || (style.ForeColor.IsEmpty && style.BackColor.IsEmpty && style.Bold != ComponentModel.DefaultableBoolean.True && style.Italic != ComponentModel.DefaultableBoolean.True)) continue;
                     m_box.Select(t.StartOffset, t.Length);

@@ -13,7 +13,7 @@ namespace NorleNo.Tests.Editor
     {
         internal static string ConfFile(string name)
         {
-            for (var dir = new DirectoryInfo(System.AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
+            for (var dir = new DirectoryInfo(System.IO.Path.GetDirectoryName(typeof(EditorLanguageTests).Assembly.Location)); dir != null; dir = dir.Parent)
             {
                 string path = Path.Combine(dir.FullName, "install", "conf", name);
                 if (File.Exists(path)) return path;

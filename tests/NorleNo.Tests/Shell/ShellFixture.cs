@@ -23,13 +23,11 @@ namespace NorleNo.Tests.Shell
 
         public ShellFixture()
         {
-            Root = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(Root, "install", "conf", "NorleNo.exe.plugins")))
-                Root = Path.GetDirectoryName(Root.TrimEnd(Path.DirectorySeparatorChar));
+            Root = FindRoot();
             // The test runner runs a shadow copy of the program: the native Windows-API stand-in
             // must lie beside it.
             string exeDir = Path.GetDirectoryName(typeof(CyApp).Assembly.Location);
-            string native = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "libnorlenowin32.so");
+            string native = Path.Combine(Path.GetDirectoryName(typeof(ShellFixture).Assembly.Location), "libnorlenowin32.so");
             if (File.Exists(native) && !File.Exists(Path.Combine(exeDir, "libnorlenowin32.so")))
                 File.Copy(native, Path.Combine(exeDir, "libnorlenowin32.so"));
             Exception failure = null;
@@ -39,15 +37,7 @@ namespace NorleNo.Tests.Shell
                 try
                 {
                     App = new CyApp(new[] { "-f", Path.Combine(Root, "install", "conf", "NorleNo.exe.plugins") }, true);
-                    // The plugin list is checked against dtd/ beside the program's bin folder.
-                    string dtd = Path.Combine(App.InstallLocation, "dtd");
-                    Directory.CreateDirectory(dtd);
-                    File.Copy(Path.Combine(Root, "install", "dtd", "cyplugins.xsd"), Path.Combine(dtd, "cyplugins.xsd"), true);
-                    // The plugin list names its assemblies in bin/ under the install location.
-                    string bin = Path.Combine(App.InstallLocation, "bin");
-                    Directory.CreateDirectory(bin);
-                    if (!File.Exists(Path.Combine(bin, "NorleNo.exe")))
-                        File.Copy(typeof(CyApp).Assembly.Location, Path.Combine(bin, "NorleNo.exe"));
+                    PrepareInstall(App.InstallLocation, typeof(CyApp).Assembly.Location, Root);
                     Framework = NorleNoProgram.StartFramework(App);
                     Framework.Form.Show();
                 }
@@ -67,6 +57,30 @@ namespace NorleNo.Tests.Shell
                 throw failure;
         }
 
+        /// <summary>The repository: the folder above the tests that holds install/.</summary>
+        public static string FindRoot()
+        {
+            string root = Path.GetDirectoryName(typeof(ShellFixture).Assembly.Location);
+            while (!File.Exists(Path.Combine(root, "install", "conf", "NorleNo.exe.plugins")))
+                root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+            return root;
+        }
+
+        /// <summary>
+        /// What the program reads beside its bin folder when it runs from the tests' output: the
+        /// schema of the plugin list, and the program in bin/ where the plugin list names it.
+        /// </summary>
+        public static void PrepareInstall(string installLocation, string exe, string root)
+        {
+            string dtd = Path.Combine(installLocation, "dtd");
+            Directory.CreateDirectory(dtd);
+            File.Copy(Path.Combine(root, "install", "dtd", "cyplugins.xsd"), Path.Combine(dtd, "cyplugins.xsd"), true);
+            string bin = Path.Combine(installLocation, "bin");
+            Directory.CreateDirectory(bin);
+            if (!File.Exists(Path.Combine(bin, "NorleNo.exe")))
+                File.Copy(exe, Path.Combine(bin, "NorleNo.exe"));
+        }
+
         /// <summary>The repository (install/ holds the plugin list and schemas).</summary>
         public string Root { get; private set; }
         public CyApp App { get; private set; }
@@ -81,12 +95,18 @@ namespace NorleNo.Tests.Shell
         /// </summary>
         public void WithDialog<T>(Action open, Action<T> use) where T : Form
         {
+            WithDialog(open, f => f is T, f => use((T)f));
+        }
+
+        /// <summary>The same for the first other visible form that matches.</summary>
+        public void WithDialog(Action open, Func<Form, bool> match, Action<Form> use)
+        {
             IAsyncResult opened = Framework.Form.BeginInvoke(open);
-            T dialog = null;
+            Form dialog = null;
             for (int i = 0; i < 200 && dialog == null; i++)
             {
                 Thread.Sleep(50);
-                dialog = Run(() => Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible));
+                dialog = Run(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f != Framework.Form && match(f)));
             }
             try
             {
@@ -95,9 +115,14 @@ namespace NorleNo.Tests.Shell
             }
             finally
             {
-                if (dialog != null)
-                    Run(() => { if (!dialog.IsDisposed && dialog.Visible) dialog.Close(); });
-                Framework.Form.EndInvoke(opened);
+                // Whatever the step left open is closed, so the opening call returns.
+                Run(() =>
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
+                        if (f != Framework.Form && f.Visible) f.Close();
+                });
+                if (opened.AsyncWaitHandle.WaitOne(10000))
+                    Framework.Form.EndInvoke(opened);
             }
         }
 

@@ -26,7 +26,8 @@ namespace NorleNo.Tests.Shell
         {
             Controls.Add(m_box);
             CanonicalName = canonicalName;
-            ReloadFile();
+            if (!string.IsNullOrEmpty(canonicalName))
+                ReloadFile();
             m_box.TextChanged += (s, e) => m_modified = true;
         }
 
@@ -65,6 +66,41 @@ namespace NorleNo.Tests.Shell
         public void HideLocs(IList<CyDocLoc> locations) { }
     }
 
+    /// <summary>A file template of the New File dialog.</summary>
+    internal sealed class TextTemplate : ICyListViewItem
+    {
+        public System.Drawing.Icon DisplayIcon { get { return null; } }
+        public string IconCaption { get { return "Text File"; } }
+        public string NameTemplate { get { return "Text#.txt"; } }
+        public string FileTemplate { get { return string.Empty; } }
+        public string Description { get { return "An empty text file."; } }
+        public string Group { get { return "Text"; } }
+    }
+
+    /// <summary>Text files of a test, and the text editor stand-in registered once.</summary>
+    internal static class TextFiles
+    {
+        private static bool s_registered;
+
+        public static void Register(WellaTo framework)
+        {
+            if (s_registered)
+                return;
+            framework.RegisterEditorFactory(new TextDocumentFactory(framework));
+            framework.RegisterFileListViewItem(new TextTemplate());
+            s_registered = true;
+        }
+
+        public static string Create(string name, string text)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "norleno-shell-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string path = Path.Combine(dir, name);
+            File.WriteAllText(path, text);
+            return path;
+        }
+    }
+
     /// <summary>Opens .txt files as TextDocuments.</summary>
     internal sealed class TextDocumentFactory : ICyEditorFactory
     {
@@ -92,11 +128,11 @@ namespace NorleNo.Tests.Shell
             return OpenFile(filename, out document, out err);
         }
 
+        /// <summary>A new file without a name yet stays untitled until Save As.</summary>
         public ICyDocument NewFile(string filename, string canonicalName, out CyErr err)
         {
-            ICyDocument document;
-            NewFileFromTemplate(canonicalName, null, out document, out err);
-            return document;
+            err = CyErr.Ok;
+            return new TextDocument(m_framework, canonicalName) { TabText = filename };
         }
 
         public void Dispose() { }

@@ -2,7 +2,6 @@ using System.Configuration;
 using System.Drawing;
 
 using NorleNo.Common.Base;
-using NorleNo.Common.Properties;
 
 namespace NorleNo.Gde.Common.Properties
 {

@@ -1,0 +1,55 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using NorleNo.Common.Base;
+using NorleNo.Framework.SCCMgr;
+using Xunit;
+
+namespace NorleNo.Tests.Shell
+{
+    // J10: with no source control add-in installed, the default handler owns every file: a
+    // checkout the program starts on a read-only file is put to the user first, one the user
+    // starts makes the file writable.
+    [Collection("Shell")]
+    public class SourceControlTests
+    {
+        private readonly ShellFixture m_shell;
+        public SourceControlTests(ShellFixture shell) { m_shell = shell; }
+
+        [Fact]
+        public void DefaultHandlerAsksBeforeAProgramCheckoutAndMakesTheFileWritable()
+        {
+            string file = TextFiles.Create("scc.txt", "x");
+            File.SetAttributes(file, FileAttributes.ReadOnly);
+            CySCCMgr scc = m_shell.Run(() => CySCCMgr.GetAppPlugin());
+            Assert.Equal("No source control", m_shell.Run(() => scc.GetSCCPluginName(file)));
+
+            CyErr err = null;
+            bool canceled = false;
+            m_shell.WithDialog(() => err = CySCCMgr.CheckoutIfNeeded(file, out canceled), f => f.GetType().Name == "MessageBoxForm", box =>
+            {
+                Click(box, "No");
+            });
+            Assert.True(canceled);
+            Assert.True(err.IsNotOk);
+            Assert.True((File.GetAttributes(file) & FileAttributes.ReadOnly) != 0);
+
+            var results = m_shell.Run(() => scc.Checkout(new[] { file }, true).ToList());
+            Assert.True(results.Single().Value.IsOk);
+            Assert.True((File.GetAttributes(file) & FileAttributes.ReadOnly) == 0);
+        }
+
+        private static void Click(Control c, string text)
+        {
+            foreach (Control child in c.Controls)
+            {
+                if (child is Button && child.Text.Replace("&", "") == text)
+                {
+                    ((Button)child).PerformClick();
+                    return;
+                }
+                Click(child, text);
+            }
+        }
+    }
+}
