@@ -56,7 +56,8 @@ namespace NorleNo.Common.Base
             Dictionary<string, string> stored = Load(file);
             foreach (SettingsPropertyValue value in collection)
             {
-                object ser = value.SerializedValue;
+                // A null value is stored as none (Mono would hand null to the type's converter).
+                object ser = value.PropertyValue == null ? null : value.SerializedValue;
                 byte[] bytes = ser as byte[];
                 if (bytes != null)
                 {

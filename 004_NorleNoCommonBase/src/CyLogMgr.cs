@@ -13,7 +13,7 @@ namespace NorleNo.Common.Base
     {
         string[] m_labelMap;
         int[] m_levelMap;
-        int m_actionLength = 42;
+        int m_actionLength = (int)Enum.GetValues(typeof(CyLogAction)).Cast<CyLogAction>().Max() + 1;
         int m_activeUseCount;
         int m_activeLevel;
         bool[] m_isActiveMap;

@@ -432,7 +432,7 @@ namespace NorleNo.Common.Debugger
             // Backend.
             m_backendVars.Backend = null;
             m_backendVars.RunSent = false;
-            m_backendVars.RunStatus = CyAutoDbgRunState.NO_SESSION;
+            m_backendVars.RunStatus = CyAutoDbgRunState.NOT_READY;
             m_backendVars.MessageMgr = msgMgr;
 
             m_cacheVars.Breakpoints = new CyBreakpointList();
@@ -884,16 +884,16 @@ namespace NorleNo.Common.Debugger
 
             lock (m_backendLock)
             {
-                // Only an active debug state needs a backend stop. NO_SESSION and SESSION have
+                // Only an active debug state needs a backend stop. NOT_READY and READY have
                 // nothing running on the target.
-                if (m_backendVars.RunStatus != CyAutoDbgRunState.NO_SESSION && m_backendVars.RunStatus != CyAutoDbgRunState.SESSION)
+                if (m_backendVars.RunStatus != CyAutoDbgRunState.NOT_READY && m_backendVars.RunStatus != CyAutoDbgRunState.READY)
                 {
                     StopSession();
                 }
 
                 // RunStatus and Backend are reset even if the stop failed, so the wrapper is
                 // always left unloaded.
-                m_backendVars.RunStatus = CyAutoDbgRunState.NO_SESSION;
+                m_backendVars.RunStatus = CyAutoDbgRunState.NOT_READY;
                 m_backendVars.Backend = null;
             }
         }
@@ -906,8 +906,8 @@ namespace NorleNo.Common.Debugger
         {
             lock (m_backendLock)
             {
-                // SESSION means a backend is attached but no debug session is running yet.
-                m_backendVars.RunStatus = CyAutoDbgRunState.SESSION;
+                // READY means a backend is attached but no debug session is running yet.
+                m_backendVars.RunStatus = CyAutoDbgRunState.READY;
                 m_backendVars.Backend = be;
             }
         }
@@ -958,7 +958,7 @@ namespace NorleNo.Common.Debugger
                         // A fresh log per session. The previous one is disposed in StopSession.
                         m_logWriter = new GarneZaLog();
                         m_logWriter.WriteLine(string.Format(zalroviomsg.SessionStarted, m_backendVars.Backend.Name));
-                        m_backendVars.RunStatus = CyAutoDbgRunState.BEING_DEBUGGED;
+                        m_backendVars.RunStatus = CyAutoDbgRunState.LOADED;
                         // The subscription is matched by the unsubscribe in
                         // NotifySessionTerminated.
                         m_backendVars.Backend.OnLogChanged += HandleLogChanged;
@@ -1140,7 +1140,7 @@ namespace NorleNo.Common.Debugger
                     {
                         // Restart assumes a session was started, so m_logWriter is set.
                         m_logWriter.WriteLine(zalroviomsg.SessionRestarted);
-                        m_backendVars.RunStatus = CyAutoDbgRunState.BEING_DEBUGGED;
+                        m_backendVars.RunStatus = CyAutoDbgRunState.LOADED;
                         // The backend restart drops its breakpoints, so all of them are sent again
                         // before running.
                         SendBreakpointsToBackend();
@@ -2040,7 +2040,7 @@ namespace NorleNo.Common.Debugger
 
             // Without an active session the breakpoint waits in the list. StartSession and Restart
             // send the whole list.
-            err = ((runState != CyAutoDbgRunState.NO_SESSION) && (runState != CyAutoDbgRunState.SESSION)) ?
+            err = ((runState != CyAutoDbgRunState.NOT_READY) && (runState != CyAutoDbgRunState.READY)) ?
                 SendBreakpointToBackend(bpt) : CyErr.Ok;
             if (err.IsNotOk)
             {
@@ -2548,7 +2548,7 @@ namespace NorleNo.Common.Debugger
         /// </summary>
         internal void SessionTerminated()
         {
-            m_backendVars.RunStatus = CyAutoDbgRunState.SESSION;
+            m_backendVars.RunStatus = CyAutoDbgRunState.READY;
 
             NotifySessionTerminated();
         }
@@ -2598,7 +2598,7 @@ namespace NorleNo.Common.Debugger
                         m_backendVars.RunSent = false;
                         // A failed first run of a new session ends the session. Failures during an
                         // ongoing session only report the message.
-                        if (m_backendVars.RunStatus == CyAutoDbgRunState.BEING_DEBUGGED)
+                        if (m_backendVars.RunStatus == CyAutoDbgRunState.LOADED)
                         {
                             StopSession();
                         }
@@ -2665,7 +2665,7 @@ namespace NorleNo.Common.Debugger
             {
                 lock (m_cacheLock)
                 {
-                    m_backendVars.RunStatus = CyAutoDbgRunState.SESSION;
+                    m_backendVars.RunStatus = CyAutoDbgRunState.READY;
                     ClearData(true, true);
 
                     // Backend handles are gone with the session. They are cleared so the next
@@ -2766,7 +2766,7 @@ namespace NorleNo.Common.Debugger
                     lock (m_cacheLock)
                     {
                         if (st.IsOK && 
-                            (m_backendVars.RunStatus == CyAutoDbgRunState.RUNNING || m_backendVars.RunStatus == CyAutoDbgRunState.BEING_DEBUGGED))
+                            (m_backendVars.RunStatus == CyAutoDbgRunState.RUNNING || m_backendVars.RunStatus == CyAutoDbgRunState.LOADED))
                         {
                             m_cacheVars.Registers = new CyRegister[st.Data.Registers.Length];
                             for (int i = 0; i < m_cacheVars.Registers.Length; i++)
@@ -2841,7 +2841,7 @@ namespace NorleNo.Common.Debugger
                     lock (m_cacheLock)
                     {
                         if (st.IsOK && 
-                            (m_backendVars.RunStatus == CyAutoDbgRunState.RUNNING || m_backendVars.RunStatus == CyAutoDbgRunState.BEING_DEBUGGED))
+                            (m_backendVars.RunStatus == CyAutoDbgRunState.RUNNING || m_backendVars.RunStatus == CyAutoDbgRunState.LOADED))
                         {
                             m_cacheVars.Globals = st.Data.Variables;
                         }
@@ -2865,7 +2865,7 @@ namespace NorleNo.Common.Debugger
                     lock (m_cacheLock)
                     {
                         if (st.IsOK && 
-                            (m_backendVars.RunStatus == CyAutoDbgRunState.RUNNING || m_backendVars.RunStatus == CyAutoDbgRunState.BEING_DEBUGGED))
+                            (m_backendVars.RunStatus == CyAutoDbgRunState.RUNNING || m_backendVars.RunStatus == CyAutoDbgRunState.LOADED))
                         {
                             m_cacheVars.Locals = st.Data.Variables;
                         }
@@ -2913,7 +2913,7 @@ namespace NorleNo.Common.Debugger
                     lock (m_cacheLock)
                     {
                         if (st.Data != null &&
-                            (m_backendVars.RunStatus == CyAutoDbgRunState.RUNNING || m_backendVars.RunStatus == CyAutoDbgRunState.BEING_DEBUGGED))
+                            (m_backendVars.RunStatus == CyAutoDbgRunState.RUNNING || m_backendVars.RunStatus == CyAutoDbgRunState.LOADED))
                         {
                             m_cacheVars.Stack = st.Data.CallStack;
                         }
@@ -2943,7 +2943,7 @@ namespace NorleNo.Common.Debugger
                         m_cacheVars.BreakpointHitCounts = new CyDictionary<string, uint>(); 
                         if (st.IsOK)
                         {
-                            if (m_backendVars.RunStatus == CyAutoDbgRunState.RUNNING || m_backendVars.RunStatus == CyAutoDbgRunState.BEING_DEBUGGED)
+                            if (m_backendVars.RunStatus == CyAutoDbgRunState.RUNNING || m_backendVars.RunStatus == CyAutoDbgRunState.LOADED)
                             {
                                 foreach (CyBreakpointHitInfo bp in st.Data.BreakpointHitInfo)
                                 {

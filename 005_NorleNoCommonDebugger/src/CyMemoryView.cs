@@ -730,6 +730,9 @@ namespace NorleNo.Common.Debugger
 
             m_grid.Rows.Clear();
             m_grid.Columns.Clear();
+            // The column the framework adds itself when rows come to a grid without columns
+            // (Mono's grid doesn't); CreateColumns removes it at ADDRESS_COLUMN.
+            m_grid.ColumnCount = 1;
 
             // Restricting the allowable number of rows to MAX_GRID_ROWS
             m_grid.RowCount = (int)Math.Min(rows, MAX_GRID_ROWS);

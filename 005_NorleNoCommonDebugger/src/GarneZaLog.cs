@@ -22,6 +22,8 @@ namespace NorleNo.Common.Debugger
             // Set the logging file
             int i = 0;
             string dirPath = System.IO.Path.GetDirectoryName(CyApp.GetCurrentApp().LogPath);
+            // The program's log folder is made by its first log; the loop below waits for a file it can open.
+            Directory.CreateDirectory(dirPath);
             do
             {
                 string fileNm = LOG_FILE_NM + i.ToString("D3") + ".log";

@@ -179,8 +179,8 @@ namespace NorleNo.Framework.DocumentManager
     /// <summary>Kinds of span indicators; each is drawn in the span layer of the same index.</summary>
     public enum CySpanIndicatorType
     {
-        StackElement = 0,
-        INDICATOR_PASSIVE = 1,
+        INDICATOR_PASSIVE = 0,
+        StackElement = 1,
         CurrentStack = 2,
         Execution = 3,
         C_SPAN_INDICATOR_DEBUGGER = 4

@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 
 using NorleNo.Common.Base;
+using NorleNo.Common.Debugger.GDB.Stub;
 
 namespace NorleNo.Framework
 {
@@ -14,6 +15,7 @@ namespace NorleNo.Framework
         [STAThread]
         public static int Main(string[] args)
         {
+            if (args.Length > 0 && args[0] == CyGdbStubProgram.ARG_STUB) return CyGdbStubProgram.StubMain(args);
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
 

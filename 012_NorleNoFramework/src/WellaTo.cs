@@ -139,6 +139,7 @@ namespace NorleNo.Framework
             // Application.Idle drives the periodic command validity pass. This subscription is
             // removed at exit and on Dispose.
             Application.Idle += ApplicationIdled;
+            m_idleThread = System.Threading.Thread.CurrentThread;
             Application.ApplicationExit += ApplicationExited;
             m_form.FormClosing += FormClosing;
             m_form.FormClosed += FormClosed;
@@ -1785,8 +1786,13 @@ namespace NorleNo.Framework
         /// limited: it needs a visible window, a pending m_updateCommands and no pending skip.
         /// After each pass the timer is restarted, so passes are at least one 100 ms tick apart.
         /// </summary>
+        // Windows Forms raises Idle for the subscribing thread's loop only; Mono raises it for every
+        // loop (the splash screen's too), so idles of other threads are passed over.
+        private System.Threading.Thread m_idleThread;
+
         protected virtual void ApplicationIdled(object sender, EventArgs e)
         {
+            if (System.Threading.Thread.CurrentThread != m_idleThread) return;
             NorleNo.Common.Base.CyBasic.RaiseEvent(m_idle, this, e);
             // While minimized, m_updateCommands stays true and the timer is not restarted, so the
             // first idle after restoring updates at once.

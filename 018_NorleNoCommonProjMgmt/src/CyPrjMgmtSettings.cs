@@ -345,8 +345,9 @@ namespace NorleNo.Common.ProjMgmt {
             }
         }
 
+        // No default value: the list starts null, which the device selector expects (an empty
+        // default makes Mono's settings try to construct a string[]).
         [System.Configuration.UserScopedSettingAttribute()]
-        [System.Configuration.DefaultSettingValueAttribute("")]
         public string[] LastSelectedDeviceNamesKeys {
             get {
                 return ((string[])(this["LastSelectedDeviceNamesKeys"]));
@@ -356,7 +357,6 @@ namespace NorleNo.Common.ProjMgmt {
             }
         }
 
-        [System.Configuration.DefaultSettingValueAttribute("")]
         [System.Configuration.UserScopedSettingAttribute()]
         public string[] LastSelectedDeviceNamesValues {
             get {

@@ -16,6 +16,7 @@ namespace NorleNo.Common.Db.GarreTec
     {
         private CyVector<CySheet> m_sheets;
         private int m_activeIndex;
+        [CyNonSerializable]
         private CySheetTemplateUndoProxy m_templateUndoProxy;
 
         [CyNonSerializable]

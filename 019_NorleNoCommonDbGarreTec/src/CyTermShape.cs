@@ -228,6 +228,26 @@ namespace NorleNo.Common.Db.GarreTec
             get { return m_annotation; }
         }
 
+        /// <summary>
+        /// The name label goes on and off the canvas with the terminal, as a wire's label does.
+        /// </summary>
+        public override void pvt_SetLayer(CyLayer layer, bool propogateToPeon)
+        {
+            if (m_annotation != null)
+            {
+                if (layer == null)
+                {
+                    if (m_annotation.Canvas != null && propogateToPeon)
+                        m_annotation.Canvas.Remove(m_annotation);
+                }
+                else if (!m_annotation.IsOnCanvas)
+                {
+                    layer.Canvas.AddAt(m_annotation, Zorder + 1, layer);
+                }
+            }
+            base.pvt_SetLayer(layer, propogateToPeon);
+        }
+
         public string ShapeName
         {
             get

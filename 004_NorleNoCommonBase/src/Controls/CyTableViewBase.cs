@@ -201,6 +201,7 @@ namespace NorleNo.Common.Base.Controls
 
         private int m_suspendBoundsCount;
         private bool m_boundsDirty;
+        private bool m_updatingBounds;
         private Size m_worldSize;
         private Point m_scroll;
         private int m_frozenRowsHeight;
@@ -283,6 +284,7 @@ namespace NorleNo.Common.Base.Controls
                 SelectionBackColor = SystemColors.ControlDark,
                 SelectionForeColor = SystemColors.ControlText,
                 BorderColor = SystemColors.ControlDark,
+                Font = Font,
             };
             m_defaultRowHeadersStyle = new CyTableViewStyle(m_defaultColumnHeadersStyle);
             m_defaultCellStyle.StyleChanged += DefaultStyleChanged;
@@ -1005,78 +1007,88 @@ namespace NorleNo.Common.Base.Controls
         /// <summary>Lays out every displayed row, column, header and cell, then the scroll bars.</summary>
         public void UpdateAllBounds()
         {
-            // Mono lays the control out while the constructor adds the scroll bars, before the
-            // resizer is set: the first layout waits for it.
-            if (BoundsUpdatesSuspended || IsDisposed || m_resizer == null)
+            // A resizer that sets a column width while laying out asks for no second layout.
+            if (m_updatingBounds) return;
+            m_updatingBounds = true;
+            try
             {
-                m_boundsDirty = true;
-                return;
-            }
-            m_boundsDirty = false;
+                // Mono lays the control out while the constructor adds the scroll bars, before the
+                // resizer is set: the first layout waits for it.
+                if (BoundsUpdatesSuspended || IsDisposed || m_resizer == null)
+                {
+                    m_boundsDirty = true;
+                    return;
+                }
+                m_boundsDirty = false;
 
-            using (Graphics g = CreateGraphics())
-            {
-                m_resizer.UpdateRowHeightsAndColumnWidthsInternal(g);
-            }
-
-            // columns and their headers
-            m_columnHeadersHeight = 0;
-            if (ColumnHeadersVisible)
-            {
-                m_columnHeadersHeight = CyTableViewRow.DefaultHeight;
                 using (Graphics g = CreateGraphics())
                 {
-                    foreach (CyTableViewColumn column in m_columns)
+                    m_resizer.UpdateRowHeightsAndColumnWidthsInternal(g);
+                }
+
+                // columns and their headers
+                m_columnHeadersHeight = 0;
+                if (ColumnHeadersVisible)
+                {
+                    m_columnHeadersHeight = CyTableViewRow.DefaultHeight;
+                    using (Graphics g = CreateGraphics())
                     {
-                        if (column.Visible && column.HeaderCell != null)
+                        foreach (CyTableViewColumn column in m_columns)
                         {
-                            CyTableViewStyle s = column.HeaderCell.InheritedStyle;
-                            Size pref = column.HeaderCell.GetPrefferedContentSize(g, column.BoundsWidth, -1, s);
-                            m_columnHeadersHeight = Math.Max(m_columnHeadersHeight, pref.Height + s.Padding.Vertical + 2);
+                            if (column.Visible && column.HeaderCell != null)
+                            {
+                                CyTableViewStyle s = column.HeaderCell.InheritedStyle;
+                                Size pref = column.HeaderCell.GetPrefferedContentSize(g, column.BoundsWidth, -1, s);
+                                m_columnHeadersHeight = Math.Max(m_columnHeadersHeight, pref.Height + s.Padding.Vertical + 2);
+                            }
                         }
                     }
+                    if (m_fixedColumnHeadersHeight > 0) m_columnHeadersHeight = m_fixedColumnHeadersHeight;
                 }
-                if (m_fixedColumnHeadersHeight > 0) m_columnHeadersHeight = m_fixedColumnHeadersHeight;
-            }
-            int x = 0;
-            foreach (CyTableViewColumn column in m_columns)
-            {
-                int w = column.Visible ? column.BoundsWidth : 0;
-                column.SetBounds(x, 0, w, m_columnHeadersHeight);
-                if (column.HeaderCell != null)
+                int x = 0;
+                foreach (CyTableViewColumn column in m_columns)
                 {
-                    column.HeaderCell.ColumnIndex = column.Index;
-                    column.HeaderCell.SetBounds(x, 0, w, m_columnHeadersHeight);
-                    LayoutContents(column.HeaderCell, new Rectangle(x, 0, w, m_columnHeadersHeight), 0);
+                    int w = column.Visible ? column.BoundsWidth : 0;
+                    column.SetBounds(x, 0, w, m_columnHeadersHeight);
+                    if (column.HeaderCell != null)
+                    {
+                        column.HeaderCell.ColumnIndex = column.Index;
+                        column.HeaderCell.SetBounds(x, 0, w, m_columnHeadersHeight);
+                        LayoutContents(column.HeaderCell, new Rectangle(x, 0, w, m_columnHeadersHeight), 0);
+                    }
+                    x += w;
                 }
-                x += w;
-            }
-            int worldWidth = x;
-            m_topLeftHeaderCell.SetBounds(0, 0, RowHeadersVisible ? RowHeadersWidth : 0, m_columnHeadersHeight);
-            LayoutContents(m_topLeftHeaderCell, m_topLeftHeaderCell.Bounds, 0);
+                int worldWidth = x;
+                m_topLeftHeaderCell.SetBounds(0, 0, RowHeadersVisible ? RowHeadersWidth : 0, m_columnHeadersHeight);
+                LayoutContents(m_topLeftHeaderCell, m_topLeftHeaderCell.Bounds, 0);
 
-            // rows: frozen rows below the headers, the others in the scrolled area
-            int frozenY = m_columnHeadersHeight;
-            int y = 0;
-            foreach (CyTableViewRow row in GetAllRows())
-            {
-                if (false == row.Visible || row.AncestorCollapsed) continue;
-                int h = row.Height;
-                int top = row.Frozen ? frozenY : y;
-                row.SetBounds(0, top, worldWidth, h);
-                LayoutRow(row, top, h, worldWidth);
-                if (row.Frozen) frozenY += h;
-                else y += h;
-            }
-            m_frozenRowsHeight = frozenY - m_columnHeadersHeight;
-            m_worldSize = new Size(worldWidth, y);
+                // rows: frozen rows below the headers, the others in the scrolled area
+                int frozenY = m_columnHeadersHeight;
+                int y = 0;
+                foreach (CyTableViewRow row in GetAllRows())
+                {
+                    if (false == row.Visible || row.AncestorCollapsed) continue;
+                    int h = row.Height;
+                    int top = row.Frozen ? frozenY : y;
+                    row.SetBounds(0, top, worldWidth, h);
+                    LayoutRow(row, top, h, worldWidth);
+                    if (row.Frozen) frozenY += h;
+                    else y += h;
+                }
+                m_frozenRowsHeight = frozenY - m_columnHeadersHeight;
+                m_worldSize = new Size(worldWidth, y);
 
-            UpdateScrollBars();
-            if (IsCurrentCellInEditMode && CurrentCell is ICyTableViewEditingCell)
-            {
-                ((ICyTableViewEditingCell)CurrentCell).PositionEditingControl();
+                UpdateScrollBars();
+                if (IsCurrentCellInEditMode && CurrentCell is ICyTableViewEditingCell)
+                {
+                    ((ICyTableViewEditingCell)CurrentCell).PositionEditingControl();
+                }
+                Invalidate();
             }
-            Invalidate();
+            finally
+            {
+                m_updatingBounds = false;
+            }
         }
 
         private void LayoutRow(CyTableViewRow row, int top, int height, int worldWidth)

@@ -251,9 +251,10 @@ namespace NorleNo.Common.Db.DeviceDb.Parasitics
             CyErr err = GetSelectiveSpice(pumpOn, vddaVolt, startTerm, userChipNames, out allCyProbeCalls, out allNetlist);
             if (err.IsOk)
             {
+                var generator = new CyNetlistStatementGenerator();
                 foreach (CySelectiveSpiceData netlist in allNetlist)
                 {
-                    writer.WriteLine(netlist.GetAllData);
+                    writer.WriteLine(generator.GetStatement(netlist.GetAllData));
                 }
             }
             else

@@ -298,19 +298,19 @@ namespace NorleNo.Device.FitLib.DesignWideResources
 
         /// <summary>
         /// As above; with reloadModel the model rereads the stored settings once the manager has
-        /// taken the data.
+        /// taken the data. Either way the manager calls back (it always does) and the model tells
+        /// its editors that it changed.
         /// </summary>
         protected void SetDataInDWRMgr(CyResourceDWRKey key, CyDictionary<string, CyResourceEntry> data, Dictionary<string, string> instGuidToHierName, bool reloadModel)
         {
-            System.Windows.Forms.MethodInvoker callback = null;
-            if (reloadModel)
+            System.Windows.Forms.MethodInvoker callback = () =>
             {
-                callback = () =>
+                if (reloadModel)
                 {
                     ReloadDWRInfo(CyDWRChangeType.Replace);
-                    OnModelChanged(EventArgs.Empty);
-                };
-            }
+                }
+                OnModelChanged(EventArgs.Empty);
+            };
             m_dwrMgr.SetAssociatedData(new CyDWRDataChangeInfo(ResourceType, key, data, instGuidToHierName, callback));
         }
 

@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Text;
@@ -74,7 +76,9 @@ namespace NorleNo.Framework.SCCMgr
         private static IEnumerable<KeyValuePair<string, CyCustErr>> Run(IEnumerable<string> canFilePaths, CySCCActionListDel del,
             string actionName, bool userInitiated, out bool userApproved)
         {
-            userApproved = userInitiated || Ask(canFilePaths, actionName);
+            // Files that are missing or already writable need no one's leave.
+            userApproved = userInitiated || !canFilePaths.Any(f => File.Exists(f) && (File.GetAttributes(f) & FileAttributes.ReadOnly) != 0)
+                || Ask(canFilePaths, actionName);
             if (!userApproved)
             {
                 return new List<KeyValuePair<string, CyCustErr>>();

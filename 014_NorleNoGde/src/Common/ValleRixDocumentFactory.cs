@@ -100,6 +100,12 @@ namespace NorleNo.Gde.Common
                 CyPrjMgmtItem item = plugin.CurrentWrkspc.FindItemByCanonicalName<CyPrjMgmtItem>(abs.Value, true);
                 if (item != null && item.Project != null) return item.Project;
             }
+            // A file not yet listed (a new one) belongs to the project whose folder holds it.
+            foreach (CyPrjMgmtProject project in plugin.CurrentWrkspc.AllProjects)
+            {
+                string folder = Path.GetDirectoryName(project.CanonicalName.ToString()) + Path.DirectorySeparatorChar;
+                if (canonicalName.StartsWith(folder, StringComparison.OrdinalIgnoreCase)) return project;
+            }
             return null;
         }
 

@@ -177,16 +177,21 @@ namespace ActiproSoftware.UIStudio.Bar
             foreach (var item in m_items.ToArray()) UpdateItem(item);
         }
 
+        [ThreadStatic] internal static int s_opening;
+        [ThreadStatic] internal static int s_closedFill;
+
         internal virtual void UpdateItem(ToolStripItem item)
         {
             bool inMenu = item.Owner is ToolStripDropDown || item.OwnerItem != null || item.Owner is MenuStrip;
-            string text = GetText() ?? string.Empty;
+            // A link's text is asked for when it shows: a closed drop-down keeps the command's own text.
+            bool closed = s_closedFill > 0 || (item.Owner is ToolStripDropDown owner && !owner.Visible);
+            string text = (closed ? Text : GetText()) ?? string.Empty;
             item.Text = inMenu || !(item is ToolStripButton) ? text : StripMnemonic(text);
             Image image = DisplayStyle == BarCommandLinkDisplayStyle.Text || DisplayStyle == BarCommandLinkDisplayStyle.CheckBoxTextOnly ? null : GetImage();
             item.Image = image;
             item.Enabled = IsEnabled;
             item.Available = Visible;
-            item.ToolTipText = GetToolTipText();
+            if (!closed) item.ToolTipText = GetToolTipText();
             if (item is ToolStripMenuItem mi)
             {
                 mi.Checked = CommandCore != null && CommandCore.Checkable && CommandCore.Checked;
@@ -294,13 +299,19 @@ namespace ActiproSoftware.UIStudio.Bar
             // An expander in the drop-down pops up with it, so its links can be made then.
             foreach (BarCommandLink l in CommandLinks)
                 if (l.CommandCore is BarExpanderButtonCommand) BarManager?.PopupLink(l);
-            FillDropDown(item);
+            s_opening++;
+            try { FillDropDown(item); }
+            finally { s_opening--; }
         }
+
 
         /// <summary>Fills a drop-down (an empty one gets a disabled placeholder so that it still opens).</summary>
         internal void FillDropDown(ToolStripDropDownItem item)
         {
-            Fill(item.DropDownItems, CommandLinks, true, BarManager);
+            bool closed = s_opening == 0;
+            if (closed) s_closedFill++;
+            try { Fill(item.DropDownItems, CommandLinks, true, BarManager); }
+            finally { if (closed) s_closedFill--; }
             if (item.DropDownItems.Count == 0) item.DropDownItems.Add(new ToolStripMenuItem("(Empty)") { Enabled = false });
         }
 

@@ -247,6 +247,20 @@ namespace ActiproSoftware.UIStudio.Bar
 
         private static void MergeLinks(BarCommandLinkCollection source, BarCommandLinkCollection target)
         {
+            // A link placed against another link of the same source waits until that one is in.
+            var pending = source.Cast<BarCommandLink>().ToList();
+            while (pending.Count > 0)
+            {
+                var ready = pending.Where(l => FindKey(target, l.MergeKey) >= 0
+                    || !pending.Any(o => o != l && o.CommandCore?.FullName == l.MergeKey)).ToList();
+                if (ready.Count == 0) ready = pending.ToList();
+                foreach (var l in ready) pending.Remove(l);
+                MergeReady(ready, target);
+            }
+        }
+
+        private static void MergeReady(IEnumerable<BarCommandLink> source, BarCommandLinkCollection target)
+        {
             foreach (BarCommandLink src in source)
             {
                 var same = target.Cast<BarCommandLink>().FirstOrDefault(t => t.CommandCore != null && t.CommandCore == src.CommandCore);
@@ -287,8 +301,11 @@ namespace ActiproSoftware.UIStudio.Bar
         private static int FindKey(BarCommandLinkCollection links, string key)
         {
             if (string.IsNullOrEmpty(key)) return -1;
+            // The link the key names comes before a link merged in against the same key.
             for (int i = 0; i < links.Count; i++)
-                if (links[i].MergeKey == key || links[i].CommandCore?.FullName == key) return i;
+                if (links[i].CommandCore?.FullName == key) return i;
+            for (int i = 0; i < links.Count; i++)
+                if (links[i].MergeKey == key) return i;
             return -1;
         }
 

@@ -397,7 +397,7 @@ namespace ActiproSoftware.UIStudio.Dock
         internal void Place(TabbedMdiWindow w, bool reopen)
         {
             if (!(w is ToolWindow tw)) { if (!w.Active) ShowAsDocument(w, w.LastGroup, -1); return; }
-            switch (tw.State)
+            switch (tw.PlacedState)
             {
                 case ToolWindowState.Floating:
                     if (tw.FloatForm == null) ShowFloating(tw);

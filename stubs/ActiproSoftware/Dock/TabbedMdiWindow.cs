@@ -200,7 +200,8 @@ namespace ActiproSoftware.UIStudio.Dock
         /// <summary>How the window is shown; setting it moves an open window (Hide closes it).</summary>
         public ToolWindowState State
         {
-            get { return m_state; }
+            // A closed window is not in the layout: it reports Hide, and keeps where it reopens.
+            get { return Active ? m_state : ToolWindowState.Hide; }
             set
             {
                 switch (value)
@@ -216,6 +217,8 @@ namespace ActiproSoftware.UIStudio.Dock
                 OnStateChanged(new TabbedMdiWindowEventArgs(this));
             }
         }
+
+        internal ToolWindowState PlacedState { get { return m_state; } }
 
         internal void SetStateQuiet(ToolWindowState state)
         {

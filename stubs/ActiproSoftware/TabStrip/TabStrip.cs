@@ -104,8 +104,12 @@ namespace ActiproSoftware.UIStudio.TabStrip
         }
     }
 
-    public class TabStrip : TabControl
+    public class TabStrip : TabControl, System.ComponentModel.ISupportInitialize
     {
+        // The designer code brackets its settings with these; nothing waits for them here.
+        void System.ComponentModel.ISupportInitialize.BeginInit() { }
+        void System.ComponentModel.ISupportInitialize.EndInit() { }
+
         private readonly ImageList m_ownImages = new ImageList { ColorDepth = ColorDepth.Depth32Bit };
         private TabStripPage m_dragPage;
 

@@ -173,6 +173,7 @@ namespace ActiproSoftware.Wizard
             page.Dock = DockStyle.Fill;
             m_pageArea.Controls.Add(page);
             if (m_selected == null) Select(page, false);
+            UpdateButtons();
         }
 
         internal void OnPageRemoved(WizardPage page)
@@ -180,6 +181,7 @@ namespace ActiproSoftware.Wizard
             m_pageArea.Controls.Remove(page);
             page.Wizard = null;
             if (m_selected == page) { m_selected = null; if (Pages.Count > 0) Select(Pages[0], false); }
+            UpdateButtons();
         }
 
         /// <summary>Shows a page (SelectionChanging may cancel); forward moves remember the page left for Back.</summary>

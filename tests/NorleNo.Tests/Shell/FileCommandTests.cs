@@ -39,8 +39,11 @@ namespace NorleNo.Tests.Shell
             // File > New > File...: the template makes an untitled document.
             m_shell.WithDialog<CyNewFileDialog>(() => fwk.RaiseCommand(CyCommandIDs.FileNew), dialog =>
             {
+                // Other plugins add their templates too: the text template's row is clicked.
                 var view = dialog.Controls.OfType<CyTemplateTableView<ICyListViewItem>>().Single();
-                view.SelectFirstDisplayedTemplate();
+                var table = view.Controls.OfType<CyTableView<CyTableViewRowSelector>>().Single();
+                table.CurrentCell = table.Rows.Single(g => "Text".Equals(g.Tag)).Rows[0].Cells[0];
+                Assert.IsType<TextTemplate>(view.SelectedTemplate);
                 dialog.AcceptButton.PerformClick();
             });
             m_shell.Run(() =>

@@ -20,8 +20,11 @@ namespace NorleNo.Tests.Shell
             m_shell.WithDialog<CyOptionsDialog>(() => m_shell.Framework.RaiseCommand(CyCommandIDs.ToolsOptions), dialog =>
             {
                 TreeView tree = dialog.Controls.OfType<TreeView>().Single();
-                Assert.Equal(new[] { "Source Control", "Environment" }, tree.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray());
-                TreeNode general = tree.Nodes[1].Nodes.Cast<TreeNode>().Single(n => n.Text == "General");
+                // The framework's page comes last, after the plugins' pages.
+                TreeNode[] nodes = tree.Nodes.Cast<TreeNode>().ToArray();
+                Assert.Equal("Environment", nodes.Last().Text);
+                Assert.Contains(nodes, n => n.Text == "Source Control");
+                TreeNode general = nodes.Last().Nodes.Cast<TreeNode>().Single(n => n.Text == "General");
                 tree.SelectedNode = general;
                 CheckBox rightClick = Descendants(dialog).OfType<CheckBox>().Single(c => c.Text == "Select editor tab on right-click");
                 rightClick.Checked = !rightClick.Checked;

@@ -68,17 +68,23 @@ namespace NorleNo.Tests.Shell
 
         /// <summary>
         /// What the program reads beside its bin folder when it runs from the tests' output: the
-        /// schema of the plugin list, and the program in bin/ where the plugin list names it.
+        /// install layout, and the program in bin/ where the plugin list names it.
         /// </summary>
         public static void PrepareInstall(string installLocation, string exe, string root)
         {
-            string dtd = Path.Combine(installLocation, "dtd");
-            Directory.CreateDirectory(dtd);
-            File.Copy(Path.Combine(root, "install", "dtd", "cyplugins.xsd"), Path.Combine(dtd, "cyplugins.xsd"), true);
+            // The install layout as the build copies it beside out/bin (conf, dtd, dev, templates ...).
+            string install = Path.Combine(root, "install");
+            foreach (string file in Directory.GetFiles(install, "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(installLocation, file.Substring(install.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target, true);
+            }
             string bin = Path.Combine(installLocation, "bin");
             Directory.CreateDirectory(bin);
-            if (!File.Exists(Path.Combine(bin, "NorleNo.exe")))
-                File.Copy(exe, Path.Combine(bin, "NorleNo.exe"));
+            string exeCopy = Path.Combine(bin, "NorleNo.exe");
+            if (!string.Equals(Path.GetFullPath(exe), Path.GetFullPath(exeCopy)) && File.GetLastWriteTimeUtc(exe) > File.GetLastWriteTimeUtc(exeCopy))
+                File.Copy(exe, exeCopy, true);
         }
 
         /// <summary>The repository (install/ holds the plugin list and schemas).</summary>
@@ -116,11 +122,20 @@ namespace NorleNo.Tests.Shell
             finally
             {
                 // Whatever the step left open is closed, so the opening call returns.
-                Run(() =>
+                try
                 {
-                    foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
-                        if (f != Framework.Form && f.Visible) f.Close();
-                });
+                    Run(() =>
+                    {
+                        foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
+                            if (f != Framework.Form && f.Visible) f.Close();
+                    });
+                }
+                finally
+                {
+                    // A dialog that failed while closing leaves the main window disabled for the
+                    // steps of the tests that follow.
+                    Run(() => Framework.Form.Enabled = true);
+                }
                 if (opened.AsyncWaitHandle.WaitOne(10000))
                     Framework.Form.EndInvoke(opened);
             }

@@ -1,4 +1,7 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Xml;
 using System.Windows.Forms;
 using ActiproSoftware.UIStudio.Dock;
 using NorleNo.Framework;
@@ -21,8 +24,12 @@ namespace NorleNo.Tests.Shell
             {
                 WellaTo fwk = m_shell.Framework;
                 MenuStrip menu = fwk.Form.MainMenuStrip;
-                Assert.Equal(new[] { "&File", "&Edit", "&View", "&Tools", "&Window", "&Help" },
-                    menu.Items.Cast<ToolStripItem>().Select(i => i.Text).ToArray());
+                // The plugins' menus are merged in between View and Tools, in the order they were merged.
+                string[] menus = menu.Items.Cast<ToolStripItem>().Select(i => i.Text).ToArray();
+                string[] shell = { "&File", "&Edit", "&View", "&Tools", "&Window", "&Help" };
+                Assert.Equal(shell, menus.Where(shell.Contains).ToArray());
+                int view = Array.IndexOf(menus, "&View"), tools = Array.IndexOf(menus, "&Tools");
+                Assert.Equal(new[] { "Project", "Build", "Debug" }, menus.Skip(view + 1).Take(tools - view - 1).ToArray());
                 ToolStripMenuItem file = (ToolStripMenuItem)menu.Items[0];
                 Assert.Contains(file.DropDownItems.Cast<ToolStripItem>(), i => i.Text == "E&xit" && i.Enabled);
 
@@ -30,7 +37,10 @@ namespace NorleNo.Tests.Shell
                 Assert.True(fwk.StandardToolbar.Strip.Visible);
                 Assert.Contains(fwk.Form.Controls.Cast<Control>(), c => c is CyStatusBar);
 
-                Assert.Equal(4, fwk.Plugins.Count);
+                // Every plugin of the list loaded.
+                var list = new XmlDocument();
+                list.Load(Path.Combine(m_shell.Root, "install", "conf", "NorleNo.exe.plugins"));
+                Assert.Equal(list.GetElementsByTagName("plugin").Count, fwk.Plugins.Count);
                 ToolWindow[] open = fwk.ToolWindows.Cast<ToolWindow>().Where(w => w.Active).ToArray();
                 Assert.Contains(open, w => w is CyOutputToolWindow);
                 Assert.Contains(open, w => w is NorleNo.Framework.NoticeWindow.CyNoticeWindow);

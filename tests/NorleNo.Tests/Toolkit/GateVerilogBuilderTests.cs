@@ -11,7 +11,7 @@ namespace NorleNo.Tests.Toolkit
     public class GateVerilogBuilderTests
     {
         /// <summary>The terminals of a gate instance: name, direction and signal segment name.</summary>
-        private class Terminals : ICyTerminalQuery_v1
+        internal class Terminals : ICyTerminalQuery_v1
         {
             private readonly List<Tuple<string, CyCompDevTermDir, string>> m_terms = new List<Tuple<string, CyCompDevTermDir, string>>();
 

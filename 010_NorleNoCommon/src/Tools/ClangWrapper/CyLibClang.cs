@@ -12,6 +12,13 @@ namespace NorleNo.Common.Tools.ClangWrapper.Base
     {
         const string LIB = "libclang.dll";
 
+        // libclang's crash recovery takes over the signals that Mono turns into null-reference
+        // exceptions; without it, an exception anywhere in the program after the first index ends it.
+        static CyLibClang()
+        {
+            Environment.SetEnvironmentVariable("LIBCLANG_DISABLE_CRASH_RECOVERY", "1");
+        }
+
         [StructLayout(LayoutKind.Sequential)]
         internal struct CXString
         {

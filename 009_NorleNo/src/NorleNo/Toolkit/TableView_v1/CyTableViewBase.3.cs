@@ -298,6 +298,7 @@ namespace NorleNo.Toolkit.TableView_v1
                 SelectionBackColor = SystemColors.ControlDark,
                 SelectionForeColor = SystemColors.ControlText,
                 BorderColor = SystemColors.ControlDark,
+                Font = Font,
             };
             m_defaultRowHeadersStyle = new CyTableViewStyle(m_defaultColumnHeadersStyle);
             m_defaultCellStyle.StyleChanged += DefaultStyleChanged;
@@ -975,7 +976,9 @@ namespace NorleNo.Toolkit.TableView_v1
         /// <summary>Lays out every displayed row, column, header and cell, then the scroll bars.</summary>
         public void UpdateAllBounds()
         {
-            if (BoundsUpdatesSuspended || IsDisposed)
+            // Mono lays the control out while the constructor adds the scroll bars, before the
+            // resizer is set: the first layout waits for it.
+            if (BoundsUpdatesSuspended || IsDisposed || m_resizer == null)
             {
                 m_boundsDirty = true;
                 return;

@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using NorleNo.Common.Base;
+using NorleNo.Common.Debugger.Properties;
+using NorleNo.Framework;
+using NorleNo.Tests.Shell;
+using Xunit;
+
+namespace NorleNo.Tests.Debugger
+{
+    // J53: Tools > Options holds the debugger's pages (General, Font) and the port configuration
+    // page under one node; OK on the General page stores a changed debugger setting.
+    [Collection("Shell")]
+    public class DebuggerOptionsTests
+    {
+        private readonly ShellFixture m_shell;
+        public DebuggerOptionsTests(ShellFixture shell) { m_shell = shell; }
+
+        private static IEnumerable<Control> Descendants(Control c)
+        {
+            foreach (Control child in c.Controls)
+            {
+                yield return child;
+                foreach (Control d in Descendants(child)) yield return d;
+            }
+        }
+
+        [Fact]
+        public void DebuggerPagesAreShownAndOkStoresTheGeneralPage()
+        {
+            GarneZaSettings settings = CyApp.AquireSettings<GarneZaSettings>();
+            bool before = settings.AutoResetAfterProgram;
+            string[] pages = null;
+            try
+            {
+                m_shell.WithDialog<CyOptionsDialog>(() => m_shell.Framework.RaiseCommand(CyCommandIDs.ToolsOptions), dialog =>
+                {
+                    TreeView tree = dialog.Controls.OfType<TreeView>().Single();
+                    TreeNode debugger = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == "Debugger");
+                    pages = debugger.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
+                    tree.SelectedNode = debugger.Nodes[pages.Length - 1];
+                    tree.SelectedNode = debugger.Nodes[0];
+                    CheckBox reset = Descendants(dialog).OfType<CheckBox>().Single(c => c.Name == "m_chkReset");
+                    reset.Checked = !reset.Checked;
+                    Descendants(dialog).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+                });
+                Assert.Equal(new[] { "General", "Font", "Port Configuration" }, pages);
+                Assert.Equal(!before, settings.AutoResetAfterProgram);
+            }
+            finally
+            {
+                settings.AutoResetAfterProgram = before;
+                settings.Save();
+            }
+        }
+    }
+}

@@ -1,0 +1,81 @@
+using System.Linq;
+using System.Windows.Forms;
+using LanmeFen.Private;
+using LanmeFenService;
+using NorleNo.Common.Base;
+using NorleNo.Framework;
+using NorleNo.JalneMex;
+using Xunit;
+
+namespace NorleNo.Tests.Shell
+{
+    // J8: Help > About lists the loaded plugins; Help > Register asks the registration service
+    // (its stand-in on this machine answers "not registered"); a local document that is not
+    // installed is reported.
+    [Collection("Shell")]
+    public class HelpTests
+    {
+        private readonly ShellFixture m_shell;
+        public HelpTests(ShellFixture shell) { m_shell = shell; }
+
+        private static System.Collections.Generic.IEnumerable<Control> Descendants(Control c)
+        {
+            foreach (Control child in c.Controls)
+            {
+                yield return child;
+                foreach (Control d in Descendants(child)) yield return d;
+            }
+        }
+
+        [Fact]
+        public void AboutListsPluginsAndRegisterIsRefusedByTheService()
+        {
+            WellaTo fwk = m_shell.Framework;
+            m_shell.WithDialog<CyAboutBox>(() => fwk.RaiseCommand(CyDocumentationPlugin.AboutId), about =>
+            {
+                ListView plugins = Descendants(about).OfType<ListView>().Single();
+                Assert.Contains("Output Window", plugins.Items.Cast<ListViewItem>().Select(i => i.Text));
+                Assert.Equal(fwk.Plugins.Count, plugins.Items.Count);
+            });
+
+            int port;
+            using (CyServiceStandIn service = ServiceStandIn.Start(out port))
+            {
+                LanmeFen.Properties.Settings settings = LanmeFen.Properties.Settings.Default;
+                string url = settings.RegistrationServiceUrl;
+                settings.RegistrationServiceUrl = "http://127.0.0.1:" + port + "/api/SoftwareRegistration.cfc";
+                try
+                {
+                    m_shell.WithDialog(() => fwk.RaiseCommand(CyCommandID.ObtainID("Help", "Register Product")), f => f is CyUserRegistrationForm, form =>
+                    {
+                        TextBox[] boxes = Descendants(form).OfType<TextBox>().ToArray();
+                        boxes[0].Text = "someone@example.com";
+                        boxes[1].Text = "secret";
+                        Descendants(form).OfType<Button>().Single(b => b.Text == "Register").PerformClick();
+                        Assert.Contains(Descendants(form).OfType<Label>(), l => l.Text == "The user ID or password is not valid.");
+                    });
+                }
+                finally
+                {
+                    settings.RegistrationServiceUrl = url;
+                }
+                Assert.False(CyRegistrationStore.IsProductRegistered(CyApp.UserRegistrationID.ToString()));
+                Assert.Empty(service.Registrations);
+            }
+        }
+
+        [Fact]
+        public void ALocalDocumentThatIsNotInstalledIsReported()
+        {
+            m_shell.Run(() =>
+            {
+                WellaTo fwk = m_shell.Framework;
+                ActiproSoftware.UIStudio.Bar.BarCommand releaseNotes = fwk.Commands.Cast<ActiproSoftware.UIStudio.Bar.BarCommand>().Single(c => c.Text == "&Release Notes");
+                Assert.True(fwk.RaiseCommand(releaseNotes));
+                string text;
+                Assert.True(fwk.AutomationApp.OutputWindow.GetAllText(out text).IsOk);
+                Assert.Contains("release_notes.pdf", text);
+            });
+        }
+    }
+}

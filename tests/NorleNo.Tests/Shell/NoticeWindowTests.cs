@@ -1,0 +1,72 @@
+using System.Linq;
+using System.Windows.Forms;
+using NorleNo.Common.Base;
+using NorleNo.Framework;
+using NorleNo.Framework.NoticeWindow;
+using Xunit;
+
+namespace NorleNo.Tests.Shell
+{
+    // J6: published notices fill the error list and the status bar counts; the Errors button
+    // filters them out; Go To opens the notice's file at its location.
+    [Collection("Shell")]
+    public class NoticeWindowTests
+    {
+        private readonly ShellFixture m_shell;
+        public NoticeWindowTests(ShellFixture shell) { m_shell = shell; }
+
+        [Fact]
+        public void NoticesAreListedFilteredAndGoToOpensTheirLocation()
+        {
+            string file = TextFiles.Create("notice.txt", "one\ntwo\n");
+            m_shell.Run(() =>
+            {
+                WellaTo fwk = m_shell.Framework;
+                TextFiles.Register(fwk);
+                CyNoticeWindow window = fwk.ToolWindows.OfType<CyNoticeWindow>().Single();
+                CyStsMsgMgr msgMgr = CyApp.CurrentMsgMgr;
+                CyDocLoc loc = new CyDocLoc(file, string.Empty, "2", "notice.txt line 2");
+                using (CyStsMsgNoticeSet set = new CyStsMsgNoticeSet(msgMgr))
+                {
+                    msgMgr.ShowNotice(set, null, "Test", "E1", "An error", "", new[] { loc }, this, CyStsMsgLevel.LEVEL_1, CyStsMsgType.ERROR);
+                    msgMgr.ShowNotice(set, null, "Test", "W1", "A warning", "", null, this, CyStsMsgLevel.LEVEL_1, CyStsMsgType.WARNING);
+                    msgMgr.ShowNotice(set, null, "Test", "N1", "A note", "", null, this, CyStsMsgLevel.LEVEL_1, CyStsMsgType.INFORMATION);
+                    set.Publish(CyStsMsgNoticeReasons.Build);
+                    set.NoticeMgr.Display(CyStsMsgNoticeReasons.Build, false);
+
+                    Assert.Equal(3, window.DisplayedNotices.Count());
+                    CyCommandID errors = CyCommandID.ObtainID("Error List", "Errors");
+                    // The counts show on the status bar.
+                    CyStatusBar statusBar = fwk.Form.Controls.OfType<CyStatusBar>().Single();
+                    Assert.Contains(statusBar.Panels.Cast<ActiproSoftware.UIStudio.Bar.StatusBarPanel>(), p => p.Text == "1 Errors");
+
+                    Assert.True(fwk.RaiseCommand(errors));
+                    Assert.Equal(new[] { "A warning", "A note" }, window.DisplayedNotices.Select(n => n.MsgSummary).ToArray());
+                    Assert.True(fwk.RaiseCommand(errors));
+                    Assert.Equal(3, window.DisplayedNotices.Count());
+
+                    ListView list = Descendants(window).OfType<ListView>().Single();
+                    list.Items.Cast<ListViewItem>().Single(i => ((CyStsMsg)i.Tag).MsgSummary == "An error").Selected = true;
+                    Assert.True(fwk.RaiseCommand(CyCommandID.ObtainID("Error List", "GoTo")));
+                    TextDocument doc = (TextDocument)fwk.DocumentManager.GetSelectedDocument();
+                    Assert.Equal(file, doc.CanonicalName);
+                    Assert.Equal("2", doc.ShownLocs.Single().FileLoc);
+
+                    set.Clear();
+                    set.NoticeMgr.Display(CyStsMsgNoticeReasons.Build, false);
+                }
+                Assert.Empty(window.DisplayedNotices);
+                Assert.True(fwk.RaiseCommand(CyCommandIDs.WindowCloseAllDocuments));
+            });
+        }
+
+        private static System.Collections.Generic.IEnumerable<Control> Descendants(Control c)
+        {
+            foreach (Control child in c.Controls)
+            {
+                yield return child;
+                foreach (Control d in Descendants(child)) yield return d;
+            }
+        }
+    }
+}

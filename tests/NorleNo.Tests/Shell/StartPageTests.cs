@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using ActiproSoftware.UIStudio.Bar;
+using NorleNo.Branding;
+using NorleNo.Common.Base;
+using NorleNo.Common.ProjMgmt;
+using NorleNo.Framework;
+using Xunit;
+
+namespace NorleNo.Tests.Shell
+{
+    // J9: the start page, shown at start, lists the recent projects as the settings change, and a
+    // kit project that is no longer on disk is reported instead of opened.
+    [Collection("Shell")]
+    public class StartPageTests
+    {
+        private readonly ShellFixture m_shell;
+        public StartPageTests(ShellFixture shell) { m_shell = shell; }
+
+        private static IEnumerable<Control> Descendants(Control c)
+        {
+            foreach (Control child in c.Controls)
+            {
+                yield return child;
+                foreach (Control d in Descendants(child)) yield return d;
+            }
+        }
+
+        [Fact]
+        public void RecentProjectsAreListedAndAMissingKitProjectIsReported()
+        {
+            WellaTo fwk = m_shell.Framework;
+            CyStartPagePlugin plugin = CyStartPagePlugin.GetAppPlugin();
+            CyPrjMgmtSettings settings = CyApp.AquireSettings<CyPrjMgmtSettings>();
+            CyRecentlyUsedList before = settings.RecentPrjs;
+            string workspace = TextFiles.Create("Recent.cywrk", string.Empty);
+            try
+            {
+                m_shell.Run(() =>
+                {
+                    Assert.NotNull(plugin.StartPage);
+                    settings.RecentPrjs = new CyRecentlyUsedList(before).Add(workspace);
+                    Assert.Contains(Descendants(plugin.StartPage).OfType<CyTopicBox>(), b => b.ContainsNodeWithData(workspace));
+                });
+
+                // No one answers messages in the tests: the report goes to the Output window.
+                string missing = Path.Combine(Path.GetDirectoryName(workspace), "Kit", "Kit.cywrk");
+                m_shell.Run(() =>
+                {
+                    BarCommand open = fwk.GetCommand(CyStartPagePlugin.OpenPrjId);
+                    open.Tag = missing;
+                    Assert.True(fwk.RaiseCommand(open));
+                    string text;
+                    Assert.True(fwk.AutomationApp.OutputWindow.GetAllText(out text).IsOk);
+                    Assert.Contains("The sample project cannot be opened.", text);
+                    Assert.False(fwk.DocumentManager.IsOpen(missing));
+                });
+            }
+            finally
+            {
+                m_shell.Run(() => settings.RecentPrjs = before);
+            }
+        }
+    }
+}
