@@ -496,7 +496,7 @@ namespace NorleNo.Common.Base
             if (idx > 0) return (SerV2Type)idx;
             if (t.IsEnum) return SerV2Type.tEnumValue;
             if (t.IsArray) return SerV2Type.tArrayObject;
-            if (t == typeof(object) || t.IsInterface || t == typeof(ValueType) || t == typeof(Array) || t == typeof(Enum)) {
+            if (t == typeof(object) || (t.IsInterface && !t.IsDefined(typeof(System.Runtime.InteropServices.GuidAttribute), false)) || t == typeof(ValueType) || t == typeof(Array) || t == typeof(Enum)) {
                 return SerV2Type.tPlainObject;
             }
             return SerV2Type.tInstance;

@@ -113,7 +113,7 @@ namespace NorleNo.Common.Base
             string baseName;
             CyVersion version;
             ParseCompName(componentName, out baseName, out version);
-            return version != null && CyBasic.IsValidIdentifierSyntax(baseName);
+            return CyBasic.IsValidIdentifierSyntax(baseName);
         }
 
         public int CompareTo(CyCompName other)

@@ -160,14 +160,16 @@ namespace NorleNo.Common.Debugger
         }
 
         /// <summary>
-        /// True in every state except Off and Starting, so it is also true while running.
+        /// True in every state except Off, Starting and Ready (a backend loaded, no session), so it is
+        /// also true while running.
         /// </summary>
         bool IGarneZaProvider.Debugging
         {
             get
             {
                 var runStatus = m_backendWrapper.RunStatus;
-                return ((runStatus != CyAutoDbgRunState.eCyAuto_Dbg_RunState_Off) && (runStatus != CyAutoDbgRunState.eCyAuto_Dbg_RunState_Starting));
+                return ((runStatus != CyAutoDbgRunState.eCyAuto_Dbg_RunState_Off) && (runStatus != CyAutoDbgRunState.eCyAuto_Dbg_RunState_Starting)
+                    && (runStatus != CyAutoDbgRunState.READY));
             }
         }
 

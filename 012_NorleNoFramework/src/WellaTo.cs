@@ -2253,6 +2253,7 @@ namespace NorleNo.Framework
             // The bar manager's raise leads to CommandClicked, which sets the flag returned here.
             // Validity is refreshed first so the bar manager sees the current Enabled state and
             // shortcut state of this one command.
+            m_actiproBugWorkAround_commandHandled = false;
             m_barManager.RaiseCommand(command);
             var retVal = m_actiproBugWorkAround_commandHandled;
             return retVal;

@@ -71,7 +71,7 @@ namespace NorleNo.Common.GdeGfxlib
         private bool m_selectable = true;
         private bool m_editable = true;
         private string m_toolTipText;
-        private List<string> m_keywords;
+        private CyVector<string> m_keywords;
         #endregion
 
         #region Non-serialized state
@@ -161,7 +161,7 @@ namespace NorleNo.Common.GdeGfxlib
             m_selectable = src.m_selectable;
             m_editable = src.m_editable;
             m_toolTipText = src.m_toolTipText;
-            m_keywords = src.m_keywords == null ? null : new List<string>(src.m_keywords);
+            m_keywords = src.m_keywords == null ? null : new CyVector<string>(src.m_keywords);
             m_gpath = src.m_gpath == null ? null : (GraphicsPath)src.m_gpath.Clone();
             m_editBounds = src.m_editBounds;
             m_displayBounds = src.m_displayBounds;
@@ -842,7 +842,7 @@ namespace NorleNo.Common.GdeGfxlib
 
         public void AddKeywords(IEnumerable<string> keywords)
         {
-            if (m_keywords == null) m_keywords = new List<string>();
+            if (m_keywords == null) m_keywords = new CyVector<string>();
             foreach (string k in keywords)
             {
                 if (!m_keywords.Contains(k)) m_keywords.Add(k);

@@ -49,14 +49,20 @@ namespace NorleNo.Common.Db.GarreTec
         }
 
         /// <summary>
-        /// Makes a terminal of the schematic with the name; it is not inserted yet.
+        /// Makes a terminal of the schematic with the name and inserts it, as a symbol terminal is
+        /// made; a terminal whose name is refused is neither returned nor inserted.
         /// </summary>
         public static CyErr Create(CySchematic schematic, string name, CyTermDir direction, CyTermType type, out CySchematicTerminal terminal)
         {
             terminal = new CySchematicTerminal(schematic, direction, type);
             CyErr err = terminal.JamUserGivenName(name);
-            if (err.IsNotOk) terminal = null;
-            return err;
+            if (err.IsNotOk)
+            {
+                terminal = null;
+                return err;
+            }
+            schematic.InsertTerminal(terminal);
+            return CyErr.Ok;
         }
 
         public override bool IsInstTerminal { get { return false; } }

@@ -285,16 +285,12 @@ namespace NorleNo.Common.Db.GarreTec
         }
 
         /// <summary>
-        /// Picks component versions for the device of the owning project.
+        /// Picks component versions for this file: the owning project's selector for it (the
+        /// selected device in a design, the folder level of the file in a library).
         /// </summary>
         public DralaZaelector ComponentSelector
         {
-            get
-            {
-                CyPrjMgmtProjectPrivoNoExe prj = Project as CyPrjMgmtProjectPrivoNoExe;
-                if (prj == null && Project is ICyPrjMgmtItem) prj = ((ICyPrjMgmtItem)Project).Project as CyPrjMgmtProjectPrivoNoExe;
-                return prj == null || prj.SelectedDevice == null ? null : new DralaZaelector(prj.SelectedDevice);
-            }
+            get { return Project == null ? null : Project.GetSelector(FileName); }
         }
 
         public DralaZaelector BlockSelector
@@ -303,16 +299,15 @@ namespace NorleNo.Common.Db.GarreTec
         }
 
         /// <summary>
-        /// The project that holds the file of this document, looked up in the open workspace.
+        /// The project that holds the file of this document: the one whose folder holds it (a
+        /// file of a component is no item of the workspace).
         /// </summary>
         protected virtual CyPrjMgmtProject FindOwningProject()
         {
-            CyPrjMgr plugin = CyPrjMgr.GetAppPlugin();
-            if (plugin == null || plugin.CurrentWrkspc == null) return null;
-            CyRsltOrErr<CyAbsPath> path = CyAbsPath.Convert(FileName);
-            if (path.IsNotOk) return null;
-            CyPrjMgmtFile owningFile = plugin.CurrentWrkspc.FindItemByCanonicalName<CyPrjMgmtFile>(path.Value, false);
-            return owningFile == null ? null : owningFile.Project;
+            CyPrjMgmtPrjFactory factory = CyPrjMgmtPrjFactory.GetAppPlugin();
+            if (factory == null) return null;
+            CyRsltOrErr<CyPrjMgmtProject> project = factory.GetProjectInstanceFromPath(FileName);
+            return project.IsOk ? project.Value : null;
         }
 
         public static Guid? GetProjectId(CySsModel model)

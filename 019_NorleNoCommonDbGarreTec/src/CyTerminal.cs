@@ -32,6 +32,8 @@ namespace NorleNo.Common.Db.GarreTec
         private ICyUndoHost m_undoHost;
         [CyNonSerializable]
         private bool m_signalCreated;
+        [CyNonSerializable]
+        private bool m_isOwned;
 
         #region Construction
         protected CyTerminal(CySsModel model, CyTermDir direction, CyTermType type, string defVlogValue)
@@ -215,13 +217,16 @@ namespace NorleNo.Common.Db.GarreTec
         }
 
         /// <summary>
-        /// The shape drawing the terminal; setting it puts it in the terminal's carton.
+        /// The shape drawing the terminal; setting it puts it in the terminal's carton (on the
+        /// sheet, in place of the old one, when the terminal is in its document).
         /// </summary>
         public CyTermShape TermShape
         {
             get { return m_carton == null ? null : m_carton.Shape as CyTermShape; }
             set
             {
+                bool owned = m_isOwned;
+                if (owned) RejectOwner();
                 string shapeName = m_carton == null ? null : m_carton.ShapeName;
                 CySheet sheet = m_carton == null ? (m_model == null ? null : m_model.ActiveSheet) : m_carton.Sheet;
                 m_carton = value == null ? null : new CyCarton(value, this);
@@ -231,6 +236,7 @@ namespace NorleNo.Common.Db.GarreTec
                     m_carton.pvt_SetSheet(sheet);
                     value.pvt_SetTerminal(this);
                 }
+                if (owned) AcceptOwner();
             }
         }
 
@@ -272,6 +278,7 @@ namespace NorleNo.Common.Db.GarreTec
         /// </summary>
         public virtual void AcceptOwner()
         {
+            m_isOwned = true;
             if (m_carton != null && m_model != null)
             {
                 m_carton.pvt_SetOwner(this);
@@ -286,6 +293,7 @@ namespace NorleNo.Common.Db.GarreTec
 
         public virtual void RejectOwner()
         {
+            m_isOwned = false;
             if (TermShape != null) ((ICyConnectable)TermShape).RejectConnectable();
             if (m_carton != null && m_model != null) m_model.RemoveCarton(m_carton);
         }

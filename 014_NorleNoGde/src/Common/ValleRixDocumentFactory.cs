@@ -92,7 +92,8 @@ namespace NorleNo.Gde.Common
         static CyPrjMgmtProject FindProjectOf(string canonicalName)
         {
             CyPrjMgr plugin = CyPrjMgr.GetAppPlugin();
-            if (plugin == null || plugin.CurrentWrkspc == null) return null;
+            if (plugin == null) return null;
+            if (plugin.CurrentWrkspc == null) return FindProjectBeingCreated(canonicalName);
             for (string path = canonicalName; !string.IsNullOrEmpty(path); path = Path.GetDirectoryName(path))
             {
                 CyRsltOrErr<CyAbsPath> abs = CyAbsPath.Convert(path);
@@ -106,7 +107,14 @@ namespace NorleNo.Gde.Common
                 string folder = Path.GetDirectoryName(project.CanonicalName.ToString()) + Path.DirectorySeparatorChar;
                 if (canonicalName.StartsWith(folder, StringComparison.OrdinalIgnoreCase)) return project;
             }
-            return null;
+            return FindProjectBeingCreated(canonicalName);
+        }
+
+        /// <summary>A project being created is in no workspace yet; its factory holds it from the start.</summary>
+        static CyPrjMgmtProject FindProjectBeingCreated(string canonicalName)
+        {
+            CyRsltOrErr<CyPrjMgmtProject> project = CyPrjMgmtPrjFactory.GetAppPlugin().GetProjectInstanceFromPath(canonicalName);
+            return project.IsOk ? project.Value : null;
         }
 
         public override ICyDocument NewFile(string filename, string canonicalName, out CyErr err)

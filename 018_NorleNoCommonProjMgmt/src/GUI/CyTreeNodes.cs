@@ -43,52 +43,32 @@ namespace NorleNo.Common.ProjMgmt.GUI
     }
 
     /// <summary>
-    /// A folder of build results (processor, toolchain, configuration) in the Results view.
+    /// A folder of build results (processor, toolchain, configuration) in the Results view. Its tag
+    /// is a virtual folder named by the text, so the view reconciles and recreates it like any item.
     /// </summary>
     public class CyTreeNodeOutputFolder : CyTreeFolderNode
     {
         public string Path { get; private set; }
 
         public CyTreeNodeOutputFolder(string text, string path)
-            : base(text)
+            : base(new CyPrjMgmtFolder(text))
         {
             Path = path;
-            Name = text;
         }
     }
 
     /// <summary>
-    /// A file the build made; double-clicking opens it.
+    /// A file the build made. Its tag is a generated-file item for the path, so the view creates,
+    /// compares and closes it like the project's own files.
     /// </summary>
-    public class CyTreeNodeOutputFile : CyPrjMgmtTreeNode
+    public class CyTreeNodeOutputFile : CyTreeFileNode
     {
         public string Path { get; private set; }
 
         public CyTreeNodeOutputFile(string text, string path)
-            : base(text)
+            : base(new CyPrjMgmtFileGenerated(CyAbsPath.Convert(path).Value, Model.CyBuildType.NONE))
         {
             Path = path;
-            Name = path;
-        }
-
-        public override string CollapsedImageKey
-        {
-            get { return "Text File"; }
-        }
-
-        public override string ExpandedImageKey
-        {
-            get { return CollapsedImageKey; }
-        }
-
-        internal override void HandleDoubleClick(WellaTo framework)
-        {
-            if (!File.Exists(Path))
-                return;
-            CyErr err;
-            framework.DocumentManager.OpenFile(Path, out err);
-            if (err.IsNotOk)
-                NorleNo.Framework.fmk.ErrorOpeningFile(CyApp.CurrentMsgMgr, Path, err.Message);
         }
     }
 

@@ -117,11 +117,16 @@ namespace NorleNo.Common.ProjMgmt.Model
                 if (baseReader != null)
                     baseReader(reader);
 
-                var marker = new CyXmlSubtreeMarker(reader);
-                while (!marker.IsDone())
+                // The base data may have been all there is: then the reader is already on this
+                // element's end.
+                if (reader.NodeType != XmlNodeType.EndElement)
                 {
-                    if (reader.NodeType != XmlNodeType.Element || !readTag(reader, inVersion))
-                        SkipElement(reader);
+                    var marker = new CyXmlSubtreeMarker(reader);
+                    while (!marker.IsDone())
+                    {
+                        if (reader.NodeType != XmlNodeType.Element || !readTag(reader, inVersion))
+                            SkipElement(reader);
+                    }
                 }
             }
             CyXmlSerializableTools.CheckEndElement(reader, endName);

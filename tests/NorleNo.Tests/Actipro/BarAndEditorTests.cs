@@ -7,6 +7,10 @@ namespace NorleNo.Tests.Actipro
 {
     // J1/J13: the menus raise their commands through BarManager.CommandClick, and the editor's
     // Document takes edits with undo and redo (the Actipro stand-in in stubs/ActiproSoftware).
+    // Mono posts every WindowsFormsSynchronizationContext callback to one control made on the first
+    // thread that makes a control: this class makes controls, so it runs with the program's tests
+    // (after the fixture's UI thread), or the program's posted callbacks never run.
+    [Collection("Shell")]
     public class BarAndEditorTests
     {
         [Fact]

@@ -18,6 +18,10 @@ namespace NorleNo.Tests.Base
         protected TestTransformed(CyArchiver ar) { }
     }
 
+    // Mono posts every WindowsFormsSynchronizationContext callback to one control made on the first
+    // thread that makes a control: this class makes controls, so it runs with the program's tests
+    // (after the fixture's UI thread), or the program's posted callbacks never run.
+    [Collection("Shell")]
     public class Base3RuleTests
     {
         static Base3RuleTests()

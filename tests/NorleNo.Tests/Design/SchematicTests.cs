@@ -26,9 +26,7 @@ namespace NorleNo.Tests.Design
             c.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(c, new object[] { e });
         }
 
-        // Runs up to the placed terminal's name edit (its label is not on the canvas); without the
-        // drawing, save and close pass and reopening fails in CyDictionary.Restore (see report).
-        [Fact(Skip = "J30 blocked: terminal label off canvas; reopening a saved schematic fails in CyDictionary.Restore")]
+        [Fact]
         public void NewSchematicDrawUndoRedoSaveReopen()
         {
             string dir = DesignInstall.NewFolder();

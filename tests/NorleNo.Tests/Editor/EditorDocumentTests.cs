@@ -20,19 +20,6 @@ namespace NorleNo.Tests.Editor
         private readonly ShellFixture m_shell;
         public EditorDocumentTests(ShellFixture shell) { m_shell = shell; }
 
-        /// <summary>
-        /// The language definitions the program reads from conf/ beside its bin folder; the shared
-        /// fixture's install holds only bin/ and dtd/.
-        /// </summary>
-        internal static void PrepareConf(ShellFixture shell)
-        {
-            string conf = Path.Combine(shell.App.InstallLocation, "conf");
-            Directory.CreateDirectory(conf);
-            foreach (string f in Directory.GetFiles(Path.Combine(shell.Root, "install", "conf"), "*.xml"))
-                if (!File.Exists(Path.Combine(conf, Path.GetFileName(f))))
-                    File.Copy(f, Path.Combine(conf, Path.GetFileName(f)));
-        }
-
         /// <summary>Closes the documents a test opened, dropping unsaved changes.</summary>
         internal static void CloseAll(ShellFixture shell)
         {
@@ -91,7 +78,6 @@ namespace NorleNo.Tests.Editor
                 Tuple.Create("data.xml", "<a x=\"1\"/>\n", "XML", "a"),
             };
             WellaTo fwk = m_shell.Framework;
-            PrepareConf(m_shell);
             try
             {
                 m_shell.Run(() =>

@@ -20,7 +20,8 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Resources
 
                 foreach (CyTableViewRow row in TableView.GetAllRows())
                 {
-                    CyTableViewCell cell = row.Cells[1];
+                    // The value cell; a header row holds only its one spanning cell.
+                    CyTableViewCell cell = row.Cells[row.Cells.Count - 1];
 
                     if (!cell.SpansAllColumns)
                     {                        
