@@ -31,7 +31,7 @@ namespace ActiproSoftware.UIStudio.Bar
             Key = key;
             CommandLinks = new BarCommandLinkCollection();
             DefaultCommandLinks = new BarCommandLinkCollection();
-            CommandLinks.Changed += (s, e) => RebuildItems();
+            CommandLinks.Changed += (s, e) => { RebuildItems(); Relayout(); };
             Modes = new BarModeCollection();
             CreationStyle = DockableToolBarCreationStyle.DoNotStoreInBarLayout;
             Strip = CreateStrip();
