@@ -12,7 +12,7 @@ namespace NorleNo.Common.Db.GarreTec
     /// <summary>
     /// The automatic device selector the device selector dialog runs: for each candidate device
     /// it tells whether every component of the project's elaborated design exists for that device
-    /// (Yes), not all do (No), or the design is not known yet (Unknown). It runs on its own thread
+    /// (Compatible), not all do (Incompatible), or the design is not known yet (Meh). It runs on its own thread
     /// and can be cancelled.
     /// </summary>
     public class CyAutoDevSel : ICyAutoDevSelector
@@ -69,7 +69,7 @@ namespace NorleNo.Common.Db.GarreTec
         {
             if (project == null || compNames == null)
             {
-                return CyAutoDevSelectorResult.Unknown;
+                return CyAutoDevSelectorResult.Meh;
             }
             try
             {
@@ -78,10 +78,10 @@ namespace NorleNo.Common.Db.GarreTec
                 {
                     if (project.Library.GetComponentMaster(name.ComponentName, selector) == null)
                     {
-                        return CyAutoDevSelectorResult.No;
+                        return CyAutoDevSelectorResult.Incompatible;
                     }
                 }
-                return CyAutoDevSelectorResult.Yes;
+                return CyAutoDevSelectorResult.Compatible;
             }
             catch (Exception)
             {

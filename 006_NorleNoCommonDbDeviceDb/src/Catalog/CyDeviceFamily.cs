@@ -477,15 +477,18 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
     #region AutoDeviceSelector enums
 
     /// <summary>
-    /// Declaration order fixes the values, from Unknown = 0 up to Yes = 4.
+    /// The fit of a design on a device. NONE: no result yet (shows nothing). The Design Fits column
+    /// sorts by value, from no result and the worst fit up to Compatible; CAN_RUN (what the
+    /// automation keeps) is the same value as Compatible.
     /// </summary>
     public enum CyAutoDevSelectorResult
     {
-        Unknown,
-        No,
+        NONE,
+        Incompatible,
         Error,
-        Likely,
-        Yes
+        Meh,
+        Compatible,
+        CAN_RUN = Compatible
     }
 
     /// <summary>

@@ -2353,11 +2353,11 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
         {
             switch (result)
             {
-                case CyAutoDevSelectorResult.Yes:
+                case CyAutoDevSelectorResult.Compatible:
                     return CyPrjMgmtResource.YesText;
-                case CyAutoDevSelectorResult.No:
+                case CyAutoDevSelectorResult.Incompatible:
                     return CyPrjMgmtResource.NoText;
-                case CyAutoDevSelectorResult.Likely:
+                case CyAutoDevSelectorResult.Meh:
                     return CyPrjMgmtResource.UnknownText;
                 case CyAutoDevSelectorResult.Error:
                     return CyPrjMgmtResource.ErrorText;
@@ -2371,11 +2371,11 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
         {
             switch (result)
             {
-                case CyAutoDevSelectorResult.Yes:
+                case CyAutoDevSelectorResult.Compatible:
                     return CyPrjMgmtResource.YesFilterText;
-                case CyAutoDevSelectorResult.No:
+                case CyAutoDevSelectorResult.Incompatible:
                     return CyPrjMgmtResource.NoFilterText;
-                case CyAutoDevSelectorResult.Likely:
+                case CyAutoDevSelectorResult.Meh:
                     return CyPrjMgmtResource.UnknownFilterText;
                 case CyAutoDevSelectorResult.Error:
                     return CyPrjMgmtResource.ErrorFilterText;
@@ -2389,11 +2389,11 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
         {
             switch (result)
             {
-                case CyAutoDevSelectorResult.Yes:
+                case CyAutoDevSelectorResult.Compatible:
                     return ImageCheckMark;
-                case CyAutoDevSelectorResult.No:
+                case CyAutoDevSelectorResult.Incompatible:
                     return ImageNo;
-                case CyAutoDevSelectorResult.Likely:
+                case CyAutoDevSelectorResult.Meh:
                     return ImageUnknown;
                 case CyAutoDevSelectorResult.Error:
                     return ImageError;

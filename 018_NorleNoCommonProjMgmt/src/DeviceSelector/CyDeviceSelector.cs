@@ -272,7 +272,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
         public void RestoreState(CyDeviceSelectorState state)
         {
             // Manually clear all fit results before restoring.
-            m_devSelControl.SetAllFitResults(CyAutoDevSelectorResult.Unknown);
+            m_devSelControl.SetAllFitResults(CyAutoDevSelectorResult.NONE);
             m_logControl.Clear();
             
             // A null state means a fresh start: default bounds, and the device control is asked to
@@ -371,7 +371,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
                 SuspendBoundsUpdates();
 
                 // Clear the fits that might already have happened
-                m_devSelControl.SetAllFitResults(CyAutoDevSelectorResult.Unknown);
+                m_devSelControl.SetAllFitResults(CyAutoDevSelectorResult.NONE);
 
                 ResumeBoundsUpdates();
 

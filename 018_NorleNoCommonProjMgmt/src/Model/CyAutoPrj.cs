@@ -680,7 +680,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             SafeCall(
                 () =>
                 {
-                    if (result == CyAutoDevSelectorResult.Yes)
+                    if (result == CyAutoDevSelectorResult.CAN_RUN)
                     {
                         // Only CAN_RUN results are kept, and each part number is kept once even if
                         // the selector reports it more than once.
