@@ -291,6 +291,7 @@ namespace NorleNo.Common.Base.Controls
             m_defaultColumnHeadersStyle.StyleChanged += DefaultStyleChanged;
             m_defaultRowHeadersStyle.StyleChanged += DefaultStyleChanged;
 
+            m_topLeftHeaderCell.CellStyle = new CyTableViewStyle();
             m_topLeftHeaderCell.OwningTable = this;
 
             m_hScroll.Visible = false;
