@@ -229,7 +229,6 @@ namespace NorleNo.Common.Base.Controls
             table.EditingPanel.Controls.Add(control);
             cell.IsInEditMode = true;
             EditingControl.ApplyCellStyleToEditingControl(cell.InheritedStyle);
-            editing.CellEditValue = cell.Value;
             editing.PositionEditingControl();
             editing.EditingControlShowing();
             table.OnEditingControlShowing(new CyTableViewEditingControlShowingEventArgs(control));

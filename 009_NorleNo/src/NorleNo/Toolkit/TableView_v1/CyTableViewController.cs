@@ -182,7 +182,6 @@ namespace NorleNo.Toolkit.TableView_v1
             table.EditingPanel.Controls.Add(control);
             cell.IsInEditMode = true;
             EditingControl.ApplyCellStyleToEditingControl(cell.InheritedStyle);
-            editing.CellEditValue = cell.Value;
             editing.PositionEditingControl();
             editing.EditingControlShowing();
             table.RaiseEditingControlShowing(new CyTableViewEditingControlShowingEventArgs(control));
