@@ -240,8 +240,8 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            NativeMethods.DestroyIcon(m_cursorImagePtr);
-            NativeMethods.DestroyIcon(m_beginCursorImagePtr);
+            Common.Base.NativeMethods.DestroyIcon(m_cursorImagePtr);
+            Common.Base.NativeMethods.DestroyIcon(m_beginCursorImagePtr);
 
             if (disposing)
             {
