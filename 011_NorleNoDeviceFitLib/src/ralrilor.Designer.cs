@@ -719,7 +719,7 @@ namespace NorleNo.Device.FitLib {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Each row is {0} bytes; the device has {1} rows. Protection levels: {2}.
+        ///   Looks up a localized string similar to Each flash row is {0} bytes. There are {1} protection levels: {2}.
         /// </summary>
         internal static string FS_Description {
             get {

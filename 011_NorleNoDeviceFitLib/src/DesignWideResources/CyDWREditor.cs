@@ -55,6 +55,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources
             m_tabs.Deselecting += Tabs_Deselecting;
             m_tabs.Selected += Tabs_Selected;
             Controls.Add(m_tabs);
+            m_dwrMgr.DataChanged += DwrMgr_DataChanged;
 
             if (SelectedEditor != null)
             {
@@ -101,6 +102,18 @@ namespace NorleNo.Device.FitLib.DesignWideResources
             }
         }
 
+        /// <summary>
+        /// A setting an editor gives the manager makes the file modified, so that it can be saved;
+        /// loading or replacing the whole data set does not.
+        /// </summary>
+        private void DwrMgr_DataChanged(object sender, CyDataChangeEventArgs e)
+        {
+            if (e.DataChangeType == CyDWRChangeType.COMPONENT)
+            {
+                m_dwrMgr.SetIsModifiedState(true);
+            }
+        }
+
         protected override void OnEnter(EventArgs e)
         {
             base.OnEnter(e);
@@ -121,6 +134,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources
                 {
                     HideToolbar(SelectedEditor);
                 }
+                m_dwrMgr.DataChanged -= DwrMgr_DataChanged;
                 m_editors.ForEach(editor => editor.Dispose());
                 m_editors.Clear();
             }
