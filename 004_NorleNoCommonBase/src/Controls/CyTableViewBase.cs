@@ -650,9 +650,10 @@ namespace NorleNo.Common.Base.Controls
             return (text != null ? text.Text : cell.Value.ToString()) ?? string.Empty;
         }
 
-        /// <summary>A path of row indexes that names the row, e.g. "2/0".</summary>
+        /// <summary>A path of row indexes that names the row, e.g. "2/0"; null for no row (an empty selection).</summary>
         public virtual string MakeId(CyTableViewRow row)
         {
+            if (row == null) return null;
             string id = row.Index.ToString();
             for (CyTableViewRow parent = row.ParentRow; parent != null; parent = parent.ParentRow)
             {

@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
+using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Db.DeviceDb.Catalog;
+using NorleNo.Common.Db.GarreTec;
 using NorleNo.Framework;
 
 namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
@@ -60,7 +63,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
 
         protected override void AddDesignWideClock()
         {
-            var result = new DralaLixWideClockEditorHelper(ResModel).AddDesignWideClock(clk => false, string.Empty, string.Empty, false, null, null);
+            var result = new DralaLixWideClockEditorHelper(ResModel).AddDesignWideClock(clk => false, string.Empty, string.Empty, false, ViewerSources(), null);
             if (result != null)
             {
                 ResModel.SetDesignWideClock(result);
@@ -69,10 +72,36 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
 
         protected override void EditDesignWideClock(string clkID)
         {
-            var result = new DralaLixWideClockEditorHelper(ResModel).EditDesignWideClock(clkID, false, clk => false, string.Empty, string.Empty, false, null, null);
+            var result = new DralaLixWideClockEditorHelper(ResModel).EditDesignWideClock(clkID, false, clk => false, string.Empty, string.Empty, false, ViewerSources(), null);
             if (result != null)
             {
                 ResModel.SetDesignWideClock(result);
+            }
+        }
+
+        /// <summary>
+        /// The sources a design-wide clock can take besides the other clocks: a clock signal of the
+        /// design or a clock pin, each picked in its clock source viewer.
+        /// </summary>
+        private IEnumerable<CyPair<object, CyClockControl.CyGetClockDelegate>> ViewerSources()
+        {
+            return new[]
+            {
+                new CyPair<object, CyClockControl.CyGetClockDelegate>("Signal...", () => PickSource(CyClockSourceViewer.CreateSignalViewer(ResModel.DWRMgr))),
+                new CyPair<object, CyClockControl.CyGetClockDelegate>("Pin...", () => PickSource(CyClockSourceViewer.CreatePinViewer(ResModel.DWRMgr))),
+            };
+        }
+
+        private static CyInputClock PickSource(CyClockSourceViewer viewer)
+        {
+            using (viewer)
+            {
+                if (viewer.ShowDialog() != DialogResult.OK || string.IsNullOrEmpty(viewer.SourceClockID))
+                {
+                    return null;
+                }
+                return new CyInputClock(viewer.SourceClockName, viewer.SourceClockID, viewer.SourceClockFreq, 1, viewer.PlusAccuracyPercent,
+                    viewer.MinusAccuracyPercent, CyClockInfo.CreateClockAPIPrefix(viewer.SourceClockName, CyClockScope.Global), true);
             }
         }
 
