@@ -13,9 +13,10 @@ using NorleNo.Framework;
 namespace NorleNo.Device.FitLib.DesignWideResources
 {
     /// <summary>
-    /// The use of an M0S8 device's hardware by the design, counted from the other design-wide
-    /// resource models (pins, interrupts, DMA channels, clock dividers) against the device's
-    /// resources. Nothing here comes from a fitter's placement, so the figures are unmapped.
+    /// The use of an M0S8 device's hardware by the design, counted against the device's resources:
+    /// from the fit result of the last build (the pins, interrupt vectors and DMA channels the
+    /// fitter placed) where there is one, else from the other design-wide resource models (pins,
+    /// interrupts, DMA channels); clock dividers always from the clock model.
     /// </summary>
     public class CyM0S8ChipModel : CyResourceModel, ICyChipModel, IGarreTecChipQuery
     {
@@ -34,6 +35,28 @@ namespace NorleNo.Device.FitLib.DesignWideResources
             get { return ralrilor.DWRResourceWindowTitle; }
         }
 
+        /// <summary>The pins, interrupt vectors and DMA channels the fitter placed; null without a fit result.</summary>
+        private int[] m_mappedUse;
+
+        /// <summary>Reads the placement of the project's fit result (its .cyfit file).</summary>
+        public override void FitterDataChanged(string fitterDBPath)
+        {
+            m_mappedUse = null;
+            var pins = CyFitFile.ReadPins(fitterDBPath);
+            var interrupts = CyFitFile.ReadInterrupts(fitterDBPath);
+            var dma = CyFitFile.ReadDma(fitterDBPath);
+            if (pins.IsOk || interrupts.IsOk || dma.IsOk)
+            {
+                m_mappedUse = new[]
+                {
+                    pins.IsOk ? pins.Value.Values.SelectMany(bits => bits.Values).Select(pad => System.Tuple.Create(pad.First, pad.Second)).Distinct().Count() : 0,
+                    interrupts.IsOk ? interrupts.Value.Values.Distinct().Count() : 0,
+                    dma.IsOk ? dma.Value.Values.Select(channel => channel.First).Distinct().Count() : 0,
+                };
+            }
+            base.FitterDataChanged(fitterDBPath);
+        }
+
         private ICyDcDevice Device
         {
             get { return ((ICySelectedDeviceQuery)DWRMgr).SelectedDevice; }
@@ -49,26 +72,27 @@ namespace NorleNo.Device.FitLib.DesignWideResources
 
         public List<CyUsedResourceData> CalculateTotalResourceUsage(out bool hasMappedData)
         {
-            hasMappedData = false;
+            hasMappedData = m_mappedUse != null;
+            CyStaleFactor stale = hasMappedData ? CyStaleFactor.HAS_MAPPED_DATA : CyStaleFactor.NONE;
             var usage = new List<CyUsedResourceData>();
 
             var pinModel = DWRMgr.GetResourceModel<ICyPinModel>(CyResourceType.Pin) as CyPinModel;
-            if (pinModel != null)
+            if (hasMappedData || pinModel != null)
             {
-                int pinsUsed = pinModel.ContiguousLogicalSegments.Sum(segment => segment.Width);
-                usage.Add(new CyUsedResourceData("Digital/Analog IO", CyUsedResourceCategory.SYSTEM, pinsUsed, GetDeviceCount(CyDevCatRsc.IO_COUNT), CyStaleFactor.NONE, null));
+                int pinsUsed = hasMappedData ? m_mappedUse[0] : pinModel.ContiguousLogicalSegments.Sum(segment => segment.Width);
+                usage.Add(new CyUsedResourceData("Digital/Analog IO", CyUsedResourceCategory.SYSTEM, pinsUsed, GetDeviceCount(CyDevCatRsc.IO_COUNT), stale, null));
             }
 
             var interruptModel = DWRMgr.GetResourceModel<ICyInterruptModel>(CyResourceType.Interrupt);
-            if (interruptModel != null)
+            if (hasMappedData || interruptModel != null)
             {
-                usage.Add(new CyUsedResourceData("Interrupts", CyUsedResourceCategory.SYSTEM, interruptModel.NumInterruptsUsed, NumInterruptVectors, CyStaleFactor.NONE, null));
+                usage.Add(new CyUsedResourceData("Interrupts", CyUsedResourceCategory.SYSTEM, hasMappedData ? m_mappedUse[1] : interruptModel.NumInterruptsUsed, NumInterruptVectors, stale, null));
             }
 
             var dmaModel = DWRMgr.GetResourceModel<ICyDMAModel>(CyResourceType.DMA);
-            if (dmaModel != null && NumDmaChannels > 0)
+            if ((hasMappedData || dmaModel != null) && NumDmaChannels > 0)
             {
-                usage.Add(new CyUsedResourceData("DMA Channels", CyUsedResourceCategory.SYSTEM, dmaModel.NumDmaUsed, NumDmaChannels, CyStaleFactor.NONE, null));
+                usage.Add(new CyUsedResourceData("DMA Channels", CyUsedResourceCategory.SYSTEM, hasMappedData ? m_mappedUse[2] : dmaModel.NumDmaUsed, NumDmaChannels, stale, null));
             }
 
             var clockModel = DWRMgr.GetResourceModel<ICyClockModel>(CyResourceType.Clock) as CyM0S8ClockModel;

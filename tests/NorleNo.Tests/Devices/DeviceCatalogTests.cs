@@ -18,8 +18,8 @@ namespace NorleNo.Tests.Devices
         [Fact]
         public void CatalogFromDevFolderIsListedByTheDeviceSelector()
         {
-            ICyDcDevice device = DevicesInstall.Ensure(m_shell);
             ICyDcCatalog catalog = m_shell.Run(() => CyDcPlugin.GetAppPlugin().DeviceCatalog);
+            ICyDcDevice device = catalog.GetDevice("NRL4014SXI-28");
             Assert.Equal("PrivoNo4A", device.HardwareDie.Name);
             Assert.Equal("PrivoNo 4000", device.MarketingSeries.Name);
 

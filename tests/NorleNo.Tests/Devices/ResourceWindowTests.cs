@@ -1,40 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
-using System.Windows.Forms;
+using NorleNo.Common.Base;
+using NorleNo.Common.Base.Controls;
+using NorleNo.Common.Db.DeviceDb.Catalog;
+using NorleNo.Common.ProjMgmt.Model;
+using NorleNo.Common.ProjMgmt.Toolchains;
 using NorleNo.Device.FitLib.DesignWideResources.Resources;
+using NorleNo.Device.FitLib.Models;
 using NorleNo.Framework;
 using NorleNo.Tests.Shell;
 using Xunit;
 
 namespace NorleNo.Tests.Devices
 {
-    // J42: View > Resource Meter and View > Memory Usage show their tool windows.
+    // J42: the resource windows show what a build leaves (the build itself stops at the expiry
+    // check): View > Memory Usage the linker map of the project's output folder, View > Resource
+    // Meter the placement of the project's fit result.
     [Collection("Shell")]
     public class ResourceWindowTests
     {
         private readonly ShellFixture m_shell;
         public ResourceWindowTests(ShellFixture shell) { m_shell = shell; }
 
-        [Fact]
-        public void ViewMenuShowsTheResourceMeterAndMemoryUsage()
+        private static string Run(string dir, string tool, string args)
         {
-            m_shell.Run(() =>
+            var info = new ProcessStartInfo(tool, args) { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            using (var process = Process.Start(info))
+            {
+                string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                Assert.True(process.ExitCode == 0, tool + " " + args + "\n" + output);
+                return output;
+            }
+        }
+
+        private List<CyTableViewRow> ShowWindow<T>(CyCommandID id) where T : CyResourceWindow
+        {
+            return m_shell.Run(() =>
             {
                 WellaTo fwk = m_shell.Framework;
-                ToolStripMenuItem view = fwk.Form.MainMenuStrip.Items.OfType<ToolStripMenuItem>().Single(i => i.Text.Replace("&", "") == "View");
-                view.ShowDropDown();
-                foreach (CyCommandID id in new[] { CyResourceWindowHardware.ResourceMeterId, CyResourceWindowMemory.MemoryUsageId })
-                {
-                    Assert.Contains(view.DropDownItems.OfType<ToolStripItem>(), i => i.Text == fwk.GetCommand(id).Text);
-                    Assert.True(fwk.RaiseCommand(id));
-                }
-                view.HideDropDown();
-                CyResourceWindow meter = fwk.ToolWindows.OfType<CyResourceWindowHardware>().Single();
-                CyResourceWindow memory = fwk.ToolWindows.OfType<CyResourceWindowMemory>().Single();
-                Assert.True(meter.Active);
-                Assert.True(memory.Active);
-                meter.Close();
-                memory.Close();
+                Assert.True(fwk.RaiseCommand(id));
+                T window = fwk.ToolWindows.OfType<T>().Single();
+                Assert.True(window.Active);
+                return window.Controls.OfType<CyTableViewBase>().Single().Rows.Cast<CyTableViewRow>().ToList();
             });
+        }
+
+        private static CyTableViewRow Child(CyTableViewRow parent, string name)
+        {
+            return parent.Rows.Cast<CyTableViewRow>().Single(r => r.Cells[0].Value.ToString() == name);
+        }
+
+        [Fact]
+        public void MemoryUsageShowsTheLinkerMapOfTheOutputFolder()
+        {
+            CyPrjMgmtProjectPrivoNoExe project = DevicesProject.New(m_shell, "NRL4014SXI-28", "Memory");
+            try
+            {
+                string outDir = m_shell.Run(() => CyToolchainMgr.GetAppPlugin().GetToolchain(project.GetCurrentToolchain().Guid)
+                    .GetExpandedOutputDir(project, project.GetBuildContexts().Last(), string.Empty));
+                Directory.CreateDirectory(outDir);
+                File.WriteAllText(Path.Combine(outDir, "main.c"),
+                    "const char table[100] = { 1, 2, 3 };\nint counter = 5;\nint buffer[16];\n" +
+                    "int main(void) { buffer[counter] = table[counter]; return 0; }\n");
+                Run(outDir, "arm-none-eabi-gcc", "-mcpu=cortex-m0 -mthumb -O1 -c main.c -o main.o");
+                Run(outDir, "arm-none-eabi-gcc", "-mcpu=cortex-m0 -mthumb -nostdlib -Wl,-emain -Wl,-Map=Memory.map -o Memory.elf main.o");
+                // "section size addr" lines of the object: .text as this compiler made it.
+                int text = Run(outDir, "arm-none-eabi-size", "-A main.o").Split('\n').Select(l => l.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+                    .Where(f => f.Length == 3 && f[0] == ".text").Select(f => int.Parse(f[1])).Single();
+
+                // The window reads the map when the project becomes the current one.
+                DevicesProject.Reopen(m_shell);
+                List<CyTableViewRow> rows = ShowWindow<CyResourceWindowMemory>(CyResourceWindowMemory.MemoryUsageId);
+                m_shell.Run(() =>
+                {
+                    CyTableViewRow flash = rows.Single(r => r.Cells[0].Value.ToString().StartsWith("Flash "));
+                    Assert.StartsWith(string.Format("Flash {0} of 16384 bytes:", text + 100 + 4), flash.Cells[0].Value.ToString());
+                    CyTableViewRow flashFile = Child(flash, "main.o");
+                    Assert.Equal((text + 104) + " bytes total", flashFile.Cells[1].Value);
+                    Assert.Equal("100", Child(flashFile, ".rodata").Cells[1].Value);
+                    Assert.Equal("4", Child(flashFile, ".data").Cells[1].Value);
+
+                    CyTableViewRow sram = rows.Single(r => r.Cells[0].Value.ToString().StartsWith("SRAM "));
+                    Assert.StartsWith("SRAM 68 of 2048 bytes:", sram.Cells[0].Value.ToString());
+                    CyTableViewRow sramFile = Child(sram, "main.o");
+                    Assert.Equal("68 bytes total", sramFile.Cells[1].Value);
+                    Assert.Equal("64", Child(sramFile, ".bss").Cells[1].Value);
+                    // The heap and stack of the project's system settings count as used SRAM.
+                    Assert.Equal("128", Child(sram, "Heap").Cells[1].Value);
+                    Assert.Equal("1024", Child(sram, "Stack").Cells[1].Value);
+                });
+            }
+            finally
+            {
+                DevicesProject.Close(m_shell);
+            }
+        }
+
+        [Fact]
+        public void ResourceMeterShowsThePlacementOfTheFitResult()
+        {
+            CyPrjMgmtProjectPrivoNoExe project = DevicesProject.New(m_shell, "NRL4014SXI-28", "Meter");
+            try
+            {
+                List<CyTableViewRow> rows = ShowWindow<CyResourceWindowHardware>(CyResourceWindowHardware.ResourceMeterId);
+                CyUsedResourceData io = m_shell.Run(() => rows.SelectMany(r => r.Rows.Cast<CyTableViewRow>()).Select(r => (CyUsedResourceData)r.Tag).Single(d => d.DisplayName == "Digital/Analog IO"));
+                Assert.Equal(0, io.Used);
+                Assert.Equal(CyStaleFactor.NONE, io.StaleFactor);
+
+                // The fit result of a build: two components' pins on three pads (one shared) and
+                // two interrupts on one vector.
+                string fitFile = m_shell.Run(() => project.GetFitterDBCanonicalName());
+                var pins = new CyDictionary<string, CyDictionary<string, CyPair<int, int>>>();
+                pins["\\Led\\"] = new CyDictionary<string, CyPair<int, int>> { { "0", new CyPair<int, int>(0, 1) }, { "1", new CyPair<int, int>(0, 2) } };
+                pins["\\Button\\"] = new CyDictionary<string, CyPair<int, int>> { { "0", new CyPair<int, int>(2, 4) }, { "1", new CyPair<int, int>(0, 2) } };
+                Assert.True(CyFitFile.WritePins(fitFile, pins).IsOk);
+                Assert.True(CyFitFile.WriteInterrupts(fitFile, new CyDictionary<string, int> { { "\\isr_1\\", 3 }, { "\\isr_2\\", 3 } }).IsOk);
+
+                DevicesProject.Reopen(m_shell);
+                rows = ShowWindow<CyResourceWindowHardware>(CyResourceWindowHardware.ResourceMeterId);
+                m_shell.Run(() =>
+                {
+                    Dictionary<string, CyTableViewRow> meters = rows.SelectMany(r => r.Rows.Cast<CyTableViewRow>()).ToDictionary(r => ((CyUsedResourceData)r.Tag).DisplayName);
+                    CyUsedResourceData mappedIo = (CyUsedResourceData)meters["Digital/Analog IO"].Tag;
+                    Assert.Equal(new[] { 3, 23 }, new[] { mappedIo.Used, mappedIo.Max });
+                    Assert.Equal(CyStaleFactor.HAS_MAPPED_DATA, mappedIo.StaleFactor);
+                    Assert.Equal("3 / 23", ((CyTableViewProgressCell)meters["Digital/Analog IO"].Cells[1]).Text);
+                    Assert.Equal(1, ((CyUsedResourceData)meters["Interrupts"].Tag).Used);
+                });
+            }
+            finally
+            {
+                DevicesProject.Close(m_shell);
+            }
         }
     }
 }
