@@ -56,7 +56,9 @@ namespace NorleNo.Common.Base.Controls
 			/// <summary>The image is placed in the upper-left corner of the CyTableViewImageCell</summary>
 			Normal, 
 			/// <summary>The image is displayed in the middle of the client area</summary>
-			CenterImage 
+			CenterImage,
+			/// <summary>Image is enlarged or shrunk to fill the padded content area while preserving the aspect ratio.</summary>
+			EnlargeToFitPadded
 		}
         #endregion
 
@@ -116,6 +118,7 @@ namespace NorleNo.Common.Base.Controls
 			switch (DrawMode)
 			{
 				case CyDrawMode.Zoom:
+				case CyDrawMode.EnlargeToFitPadded:
 					return PictureBoxSizeMode.Zoom;
 				case CyDrawMode.StretchImage:
 					return PictureBoxSizeMode.StretchImage;

@@ -200,7 +200,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
         public CyTVImageCell()
             : base(false)
         {
-            DrawMode = CyTableViewImageCell.CyDrawMode.Zoom;
+            DrawMode = CyTableViewImageCell.CyDrawMode.EnlargeToFitPadded;
         }
 
         public override object Value
