@@ -5,6 +5,8 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 
 using NorleNo.Common.Base;
+using CyTableViewContextMenuStripEventArgs = NorleNo.Common.Base.Controls.CyTableViewContextMenuStripEventArgs;
+using CyTableViewEditingControlShowingEventArgs = NorleNo.Common.Base.Controls.CyTableViewEditingControlShowingEventArgs;
 
 
 namespace NorleNo.Toolkit.TableView_v1

@@ -6,6 +6,7 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
 using CyScrollPosition = NorleNo.Common.Base.Controls.CyScrollPosition;
+using CyTableViewEditingControlShowingEventArgs = NorleNo.Common.Base.Controls.CyTableViewEditingControlShowingEventArgs;
 
 namespace NorleNo.Toolkit.TableView_v1
 {
@@ -42,12 +43,6 @@ namespace NorleNo.Toolkit.TableView_v1
         }
 
         /// <summary>The origins of a hit test that came from an input device.</summary>
-        public static class MouseOrigin
-        {
-            public const CyHitTestSource Mouse = CyHitTestSource.Mouse;
-            public const CyHitTestSource Keyboard = CyHitTestSource.Keyboard;
-        }
-
         public enum CyHitTestType
         {
             None,
@@ -1901,10 +1896,6 @@ namespace NorleNo.Toolkit.TableView_v1
                     break;
                 case Keys.Delete:
                     if (AllowUserToDeleteRows && CanUserDeleteSelectedRows) handled = DeleteSelectedRows(true);
-                    break;
-                case Keys.A:
-                    if (e.Control && m_selector is CyTableViewMultiRowSelector) { ((CyTableViewMultiRowSelector)m_selector).SelectAll(); handled = true; }
-                    else if (e.Control && m_selector is CyTableViewMultiCellSelector) { ((CyTableViewMultiCellSelector)m_selector).SelectAll(); handled = true; }
                     break;
             }
             if (false == handled && false == e.Control && false == e.Alt && (CellEditMode & CyTableViewEditModes.OnKeyStroke) != 0)

@@ -1,6 +1,8 @@
 using System;
 using System.Windows.Forms;
 using NorleNo.Extensions.Gde;
+using CyTableViewContextMenuStripEventArgs = NorleNo.Common.Base.Controls.CyTableViewContextMenuStripEventArgs;
+using CyTableViewEditingControlShowingEventArgs = NorleNo.Common.Base.Controls.CyTableViewEditingControlShowingEventArgs;
 
 namespace NorleNo.Toolkit.TableView_v1
 {

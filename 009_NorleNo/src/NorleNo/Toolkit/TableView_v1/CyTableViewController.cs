@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using CyScrollPosition = NorleNo.Common.Base.Controls.CyScrollPosition;
+using CyTableViewContextMenuStripEventArgs = NorleNo.Common.Base.Controls.CyTableViewContextMenuStripEventArgs;
+using CyTableViewEditingControlShowingEventArgs = NorleNo.Common.Base.Controls.CyTableViewEditingControlShowingEventArgs;
 
 namespace NorleNo.Toolkit.TableView_v1
 {

@@ -26,25 +26,6 @@ namespace NorleNo.Toolkit.TableView_v1
         }
     }
 
-    public class CyTableViewContextMenuStripEventArgs : EventArgs
-    {
-
-        public ContextMenuStrip ContextMenuStrip { get; set; }
-        public Point ScreenLocation { get; set; }
-        public ToolStripDropDownDirection DropDownDirection { get; set; }
-
-        /// <summary>
-        /// Handlers may replace the menu, the screen location or the drop-down direction, since all
-        /// three setters are public; direction starts as Default.
-        /// </summary>
-        public CyTableViewContextMenuStripEventArgs( ContextMenuStrip contextMenuStrip, Point screenLoc )
-        {
-            this.ContextMenuStrip = contextMenuStrip;
-            this.ScreenLocation = screenLoc;
-            this.DropDownDirection = System.Windows.Forms.ToolStripDropDownDirection.Default; 
-        }
-    }
-
     public class CyTableViewColumnEventArgs : EventArgs
     {
         private CyTableViewColumn m_column;
@@ -132,7 +113,6 @@ namespace NorleNo.Toolkit.TableView_v1
     {
         private readonly CyTableViewCell m_cell;
 
-
         public CyTableViewCell Cell
         {
             get { return m_cell; }
@@ -141,16 +121,6 @@ namespace NorleNo.Toolkit.TableView_v1
         public CyTableViewCellEventArgs(CyTableViewCell cell)
         {
             m_cell = cell;
-        }
-    }
-
-    public class CyTableViewEditingControlShowingEventArgs : EventArgs
-    {
-        public Control Control { get; private set; }
-
-        public CyTableViewEditingControlShowingEventArgs(Control editingControl)
-        {
-            this.Control = editingControl;
         }
     }
 
@@ -189,7 +159,5 @@ namespace NorleNo.Toolkit.TableView_v1
             this.Info = info;
         }
     }
-
-
 
 }

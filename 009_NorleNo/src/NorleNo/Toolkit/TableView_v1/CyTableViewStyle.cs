@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
+using CyTableViewBorder = NorleNo.Common.Base.Controls.CyTableViewBorder;
 
 namespace NorleNo.Toolkit.TableView_v1
 {
