@@ -32,7 +32,7 @@ namespace NorleNo.Branding
             TabStop = false;
 
             this.m_framework = framework;
-            this.m_openWrkspcCmd = CyPrjMgr.m_openWkspId;
+            this.m_openWrkspcCmd = CyPrjMgr.OpenWkspId;
             this.m_newPrjCmd = CyPrjMgr.NewProjectId;
             this.m_examplePrjCmd = CyPrjMgr.ExampleDesignId;
 

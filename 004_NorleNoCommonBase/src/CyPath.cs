@@ -55,6 +55,16 @@ namespace NorleNo.Common.Base
             return StringComparer.OrdinalIgnoreCase.GetHashCode(m_path);
         }
 
+        public static bool operator ==(CyPath left, CyPath right)
+        {
+            return ReferenceEquals(left, right) || (!ReferenceEquals(left, null) && left.Equals(right));
+        }
+
+        public static bool operator !=(CyPath left, CyPath right)
+        {
+            return !(left == right);
+        }
+
         #region checks on path text
         /// <summary>
         /// The path with every separator turned into separator, doubled separators collapsed and

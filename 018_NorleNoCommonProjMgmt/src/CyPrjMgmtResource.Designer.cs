@@ -683,7 +683,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Build window.
+        ///   Looks up a localized string similar to Build.
         /// </summary>
         public static string BuildWindowName {
             get {
@@ -1775,7 +1775,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Remove: {0}..
+        ///   Looks up a localized string similar to Remove from {0}.
         /// </summary>
         public static string CmdTextRemove {
             get {
@@ -5323,7 +5323,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Recent projects command.
+        ///   Looks up a localized string similar to Recent Projects.
         /// </summary>
         public static string RecentProjectsCmd {
             get {

@@ -389,8 +389,8 @@ namespace NorleNo.Common.ProjMgmt
       DesignerFramework.RegisterCommandHandler(ExampleDesignId, this,     new EventHandler<CyCommandClickedEventArgs>(ExampleDesignClicked));
       DesignerFramework.RegisterCommandHandler(m_addComponentItemCommandId, this,     new EventHandler<CyCommandClickedEventArgs>(AddComponentItemMenuClicked));
       DesignerFramework.RegisterCommandHandler(DeviceSelectorPrjMenuCommandId, this, new EventHandler<CyCommandClickedEventArgs>(DeviceSelectorFromProjectMenu));
-      DesignerFramework.RegisterCommandHandler(IdeExportProjectMenuCommandId, this, new EventHandler<CyCommandClickedEventArgs>(IdeExportProjectMenuClicked));
-      DesignerFramework.RegisterCommandHandler(IdeExportContextMenuCommandId, this, new EventHandler<CyCommandClickedEventArgs>(IdeExportContextMenuClicked));
+      DesignerFramework.RegisterCommandHandler(IdeExportProjectMenuCommandId, this, new EventHandler<CyCommandClickedEventArgs>(IdeExportClicked));
+      DesignerFramework.RegisterCommandHandler(IdeExportContextMenuCommandId, this, new EventHandler<CyCommandClickedEventArgs>(IdeExportClicked));
       DesignerFramework.RegisterCommandHandler(m_toolsUvInstaller, this,  new EventHandler<CyCommandClickedEventArgs>(InstallUvDriversClicked));
       DesignerFramework.RegisterCommandHandler(ToolsDatapath, this, new EventHandler<CyCommandClickedEventArgs>(DataPathConfigClicked));
       DesignerFramework.RegisterCommandHandler(DeviceSelectorContextMenuCommandId, this, new EventHandler<CyCommandClickedEventArgs>(DeviceSelectorFromContextMenu));

@@ -139,6 +139,12 @@ namespace NorleNo.Common.ProjMgmt
         void DebugProjectClicked(object sender, CyCommandClickedEventArgs e)
         {
             CyPrjMgmtProjectPrivoNoExe project = ExplorerWindow.SelectedItem as CyPrjMgmtProjectPrivoNoExe;
+            // The debugger debugs the active project: the selected one becomes active, then the
+            // Debug menu's start command runs.
+            if (project != null && SetAsActivePrj(project).IsOk)
+            {
+                DesignerFramework.RaiseCommand(CyCommandID.ObtainID("Debug", "Start Debugging"));
+            }
         }
 
         void ExportComponentToExistingClicked(object sender, CyCommandClickedEventArgs e)

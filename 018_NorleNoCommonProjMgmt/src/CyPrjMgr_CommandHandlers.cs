@@ -25,8 +25,6 @@ namespace NorleNo.Common.ProjMgmt
     {
         private const string BackupFolderName = "Backup";
 
-        public static readonly CyCommandID m_openWkspId = OpenWkspId;
-
         private EventHandler subStructureModifiedHandlers;
         private EventHandler<CyPrjMgmtPrjStatusEventArgs> projectLoadedUnloadedHandlers;
         private EventHandler<CyPrjMgrWrkscpEventArgs> loadWorkspaceHandlers;
@@ -323,6 +321,8 @@ namespace NorleNo.Common.ProjMgmt
 
         private void m_framework_CommandPoppedUp(object sender, WellaTo.CyCommandPoppedUpEventArgs e)
         {
+            if (e.Id == m_recentProjectsListCmdId)
+                UpdateRecentPrjList(e.Command as CyExpanderButtonCommand);
             if (ExplorerWindow != null)
                 ExplorerWindow.UpdateView();
         }
@@ -752,16 +752,13 @@ namespace NorleNo.Common.ProjMgmt
         #endregion
 
         #region export, archive, bundle, tools
-        private void IdeExportProjectMenuClicked(object sender, CyCommandClickedEventArgs e)
+        /// <summary>
+        /// Project > Export to IDE names the active project; the explorer's context menu the
+        /// selected item's project.
+        /// </summary>
+        private void IdeExportClicked(object sender, CyCommandClickedEventArgs e)
         {
-            var project = CommandItem(false) as CyPrjMgmtProjectPrivoNoExe;
-            if (project != null)
-                CyIDEExportManager.LaunchIDEWizard(DesignerFramework, project);
-        }
-
-        private void IdeExportContextMenuClicked(object sender, CyCommandClickedEventArgs e)
-        {
-            var item = CommandItem(true);
+            var item = CommandItem(e.CommandID == IdeExportContextMenuCommandId);
             var project = item as CyPrjMgmtProjectPrivoNoExe ?? (item != null ? item.Project as CyPrjMgmtProjectPrivoNoExe : null);
             if (project != null)
                 CyIDEExportManager.LaunchIDEWizard(DesignerFramework, project);

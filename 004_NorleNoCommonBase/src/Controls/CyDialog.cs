@@ -259,7 +259,9 @@ namespace NorleNo.Common.Base.Controls
             DoubleBuffered = true;
             HelpButton = true;
             MaximizeBox = false;
-            MaximumSize = new Size(640,480);
+            // The cap is for the designer only (see OnLoad): at run time it would clip the client
+            // size a derived dialog's designer code sets after this.
+            MaximumSize = LicenseManager.UsageMode == LicenseUsageMode.Designtime ? new Size(640,480) : Size.Empty;
             MinimizeBox = false;
             Name = "CyDialog";
             ShowIcon = false;

@@ -333,6 +333,8 @@ namespace NorleNo.Common.Base.Controls
             {
                 // The placeholder row for adding rows stays last.
                 if (a.IsPlaceholder != b.IsPlaceholder) return a.IsPlaceholder ? 1 : -1;
+                // Frozen rows (a filter row) stay first.
+                if (a.Frozen != b.Frozen) return a.Frozen ? -1 : 1;
                 CyTableViewCell ca = index < a.Cells.Count ? a.Cells[index] : null;
                 CyTableViewCell cb = index < b.Cells.Count ? b.Cells[index] : null;
                 return sign * comparer(ca, cb);

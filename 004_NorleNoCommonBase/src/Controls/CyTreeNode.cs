@@ -526,7 +526,10 @@ namespace NorleNo.Common.Base.Controls
             get { return m_collapsed; }
         }
 
-        /// <summary>Collapses the nodes saved as collapsed and expands every other node with children.</summary>
+        /// <summary>
+        /// Collapses the nodes saved as collapsed and expands every other node with children, then
+        /// ends the update the caller began (BeginUpdate) before rebuilding the tree.
+        /// </summary>
         public void Restore(CyTreeView tree)
         {
             foreach (CyTreeNode node in tree.GetAllNodesInTree())
@@ -541,6 +544,7 @@ namespace NorleNo.Common.Base.Controls
                     }
                 }
             }
+            tree.EndUpdate();
         }
     }
 

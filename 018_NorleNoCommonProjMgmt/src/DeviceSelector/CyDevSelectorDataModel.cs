@@ -100,13 +100,13 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
             }
             else
             {
-                return FilterDisplayString.Equals(cellData.FilterDisplayString);
+                return String.Equals(FilterDisplayString, cellData.FilterDisplayString);
             }
         }
 
         public override int GetHashCode()
         {
-            return FilterDisplayString.GetHashCode();
+            return (FilterDisplayString ?? String.Empty).GetHashCode();
         }
 
         #endregion

@@ -316,6 +316,25 @@ namespace NorleNo.Common.ProjMgmt.GUI
         #endregion
 
         #region cut, copy, paste, delete
+        /// <summary>
+        /// Cut and Copy take a selected item that allows it (in a view that allows it), Paste needs
+        /// something cut or copied, Delete a selected item other than the workspace.
+        /// </summary>
+        public override bool IsValid(CyCommandID commandId)
+        {
+            CyPrjMgmtItem item = SelectedItem;
+            CyPrjMgmtTreeView tree = SelectedTree;
+            if (commandId == CyCommandIDs.EditCut)
+                return item != null && tree.CanCut && item.CanCut;
+            if (commandId == CyCommandIDs.EditCopy)
+                return item != null && tree.CanCopy && item.CanCopy;
+            if (commandId == CyCommandIDs.EditPaste)
+                return m_clipboardItem != null && item != null;
+            if (commandId == CyCommandIDs.EditDelete)
+                return item != null && !(item is CyPrjMgmtWrkspc);
+            return base.IsValid(commandId);
+        }
+
         private void CutClicked(object sender, CyCommandClickedEventArgs e)
         {
             if (SelectedItem != null)

@@ -334,8 +334,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
 
             m_prjLabel.Visible = m_prjName.Visible = !workspaceOnly;
             m_location.Text = string.IsNullOrEmpty(data.OutputData.Location)
-                ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), Application.ProductName)
-                : data.OutputData.Location;
+                ? data.InputData.DefaultProjectPath : data.OutputData.Location;
             m_wkspName.Text = string.IsNullOrEmpty(data.OutputData.WorkspaceFileName)
                 ? "Workspace01" : Path.GetFileNameWithoutExtension(data.OutputData.WorkspaceFileName);
             m_prjName.Text = string.IsNullOrEmpty(data.OutputData.ProjectFileName)

@@ -301,11 +301,8 @@ namespace NorleNo.Common.ProjMgmt.IDE
             var writer = new CyMakefileWriter(Project);
             m_written.Clear();
 
-            err = Write(CyMakefileWriter.GetMakeFile(Project), sw => writer.CreateMakefile(sw, Project));
-            if (err.IsOk)
-                err = Write(CyMakefileWriter.GetMakeConfigFile(Project), sw => writer.CreatePlatformMake(sw, Project));
-            if (err.IsOk)
-                err = Write(CyMakefileWriter.GetMakeAppSourceFile(Project), sw => writer.CreateAppSourceMake(sw, Project, Data));
+            // The source lists come first: the makefile names the files they collect.
+            err = Write(CyMakefileWriter.GetMakeAppSourceFile(Project), sw => writer.CreateAppSourceMake(sw, Project, Data));
             if (err.IsOk)
             {
                 string genSource = CyMakefileWriter.GetMakeGenSourceFile(Project);
@@ -313,6 +310,10 @@ namespace NorleNo.Common.ProjMgmt.IDE
                 m_written.Add(genSource);
                 err = writer.CreateGenSourceMake(Project, Data);
             }
+            if (err.IsOk)
+                err = Write(CyMakefileWriter.GetMakeFile(Project), sw => writer.CreateMakefile(sw, Project));
+            if (err.IsOk)
+                err = Write(CyMakefileWriter.GetMakeConfigFile(Project), sw => writer.CreatePlatformMake(sw, Project));
             if (err.IsOk)
             {
                 foreach (string file in m_written)

@@ -25,8 +25,8 @@ namespace NorleNo.Common.ProjMgmt.Model
 
             // Three local roots are scanned: shipped sample projects, reference component samples
             // and the user's installed examples folder.
-            var exPrjCanonicalPath = Path.Combine(CyApp.GetCurrentApp().InstallLocation, "examples\\sampleprojects");
-            var refCompPrjCanonicalPath = Path.Combine(CyApp.GetCurrentApp().InstallLocation, "examples\\RefCompSamples");
+            var exPrjCanonicalPath = Path.Combine(CyApp.GetCurrentApp().InstallLocation, "examples", "sampleprojects");
+            var refCompPrjCanonicalPath = Path.Combine(CyApp.GetCurrentApp().InstallLocation, "examples", "RefCompSamples");
             var installedExPrjCanonicalPath = GetUserInstallDir().ToString();
             InitMgr(exPrjCanonicalPath, refCompPrjCanonicalPath, installedExPrjCanonicalPath, addinManager.Kits);
         }

@@ -57,6 +57,14 @@ namespace NorleNo.Common.ProjMgmt.Model
         }
 
         /// <summary>
+        /// The display name, as lists of items show it.
+        /// </summary>
+        public override string ToString()
+        {
+            return DisplayName;
+        }
+
+        /// <summary>
         /// The path of the item; a virtual folder, which has none, gets its display name under the
         /// directory of its parent.
         /// </summary>

@@ -112,7 +112,10 @@ namespace NorleNo.Common.ProjMgmt.Model
             {
                 if (inVersion > version)
                     throw new CyXmlUnknownVersion(type.ToString(), inVersion, reader.Depth);
-
+            }
+            // An empty element (<CyGuid_... />) has no content: the reader stays on it for its end.
+            if (!reader.IsEmptyElement)
+            {
                 CyXmlSerializableTools.ReadToContent(reader);
                 if (baseReader != null)
                     baseReader(reader);

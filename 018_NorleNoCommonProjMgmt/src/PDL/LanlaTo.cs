@@ -420,7 +420,7 @@ int main(void)
             {
                 try
                 {
-                    File.WriteAllText(pathToMain, MAIN_FILE_CONTENTS.Replace("{0}", coreInit));
+                    File.WriteAllText(pathToMain, String.Format(MAIN_FILE_CONTENTS, coreInit));
                 }
                 catch (Exception e)
                 {

@@ -51,9 +51,6 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
             get {
                 yield return CyDcProcessorType.DP8051;
                 yield return CyDcProcessorType.CortexM0;
-                yield return CyDcProcessorType.CortexM0;
-                yield return CyDcProcessorType.CortexM0;
-                yield return CyDcProcessorType.CortexM0;
             }
         }
 

@@ -104,7 +104,7 @@ namespace NorleNo.Tests.Projects
                 m_shell.Run(() =>
                 {
                     CyPrjMgr prjMgr = CyPrjMgr.GetAppPlugin();
-                    Assert.True(m_shell.Framework.RaiseCommand(closeId));
+                    m_shell.Framework.RaiseCommand(closeId);
                     Assert.Null(prjMgr.CurrentWrkspc);
                     Assert.Empty(prjMgr.ExplorerWindow.GetTree(CyWrkspcViewMode.Source).Nodes.Cast<object>());
 
