@@ -308,6 +308,7 @@ namespace NorleNo.Common.ProjMgmt
             else
             {
                 DesignerFramework.RegisterCommandHandler(CyWcdSettings.UpdateDeviceSupportCmdId, this, UpdateDeviceSupportCommandClicked);
+                DesignerFramework.RegisterCommandHandler(CyWcdSettings.FindNewComponentCmdId, this, FindNewComponentsCommandClicked);
 
                 // Create instances of menu and toolbar
                 m_menu = new CyMenuBar("PrjMgr Menu");
@@ -398,6 +399,33 @@ namespace NorleNo.Common.ProjMgmt
                 CySystemFile.UseShellExecute = true;
                 CySystemFile.WindowStyle = ProcessWindowStyle.Hidden;
                 Process.Start(CySystemFile);
+            }
+        }
+
+        /// <summary>
+        /// Offers the components of the manifest that are not installed, and downloads and installs
+        /// their parcels into the downloaded components library, as CyAutoPmWcdMgr.InstallComponents does.
+        /// </summary>
+        private void FindNewComponentsCommandClicked(object sender, CyCommandClickedEventArgs e)
+        {
+            var wcdMgr = CyWcdMgr.GetAppPlugin();
+            var comps = wcdMgr.ParcelCollection == null ? new List<CyWcdComponent>()
+                : wcdMgr.ParcelCollection.Components(false).Where(c => !wcdMgr.IsComponentInstalled(c, null)).ToList();
+            var text = string.Join(Environment.NewLine, comps.Select(c => c.Name.ComponentName + ": " + c.Description));
+            if (comps.Count == 0)
+            {
+                MessageBox.Show(CyApp.Current.AppForm, "No new components are available.", CyWcdSettings.FIND_NEW_COMPONENTS);
+            }
+            else if (MessageBox.Show(CyApp.Current.AppForm, "New components are available:" + Environment.NewLine + text + Environment.NewLine + "Install them?",
+                                     CyWcdSettings.FIND_NEW_COMPONENTS, MessageBoxButtons.YesNo) == DialogResult.Yes)
+            {
+                var err = CyAutoPmWcdMgr.DownloadAndInstallParcels(null, comps.Select(c => c.Parcel).Distinct(), downloader =>
+                {
+                    using (var dialog = new CyWcdDownloader(downloader))
+                        return dialog.ShowDialog(CyApp.Current.AppForm) == DialogResult.OK ? CyErr.Ok : new CyErr("Download canceled");
+                });
+                CyApp.CurrentMsgMgr.WriteLine(err.IsOk ? "Installed " + string.Join(", ", comps.Select(c => c.Name.ComponentName)) : "Error: " + err.Message,
+                                              err.IsOk ? CyStsMsgType.INFORMATION : CyStsMsgType.ERROR);
             }
         }
 

@@ -102,6 +102,10 @@ namespace NorleNo.Common.ProjMgmt
                 // Disabled while any device install parcel is still pending.
                 return !CyWcdMgr.PendingDeviceInstallParcels.Any();
             }
+            else if (commandId == CyWcdSettings.FindNewComponentCmdId)
+            {
+                return true;
+            }
             else if (commandId == CreateWkspBundleCmdID)
             {
                 return (this.CurrentWrkspc != null);

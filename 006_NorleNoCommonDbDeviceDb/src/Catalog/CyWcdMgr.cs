@@ -183,25 +183,11 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         }
 
         /// <summary>
-        /// True when the component's folder is in the user's installed content, or next to the
-        /// given project.
+        /// True when the project manager finds the component, at its version or newer, in the
+        /// libraries the project (or, without one, every project) depends on.
         /// </summary>
         public bool IsComponentInstalled(CyWcdComponent comp, CyAbsPath projPath)
         {
-            var name = comp.Name.ComponentName;
-            var baseDir = InstallBaseDir;
-            if (baseDir.IsOk && Directory.Exists(Path.Combine(baseDir.Value.ToString(), name)))
-            {
-                return true;
-            }
-            if (projPath != null)
-            {
-                var prjDir = Path.GetDirectoryName(projPath.ToString());
-                if (!string.IsNullOrEmpty(prjDir) && Directory.Exists(Path.Combine(prjDir, name)))
-                {
-                    return true;
-                }
-            }
             return m_isComponentInstalled != null && m_isComponentInstalled(comp, projPath);
         }
 
@@ -257,43 +243,35 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         }
 
         /// <summary>
-        /// Unpacks the downloaded parcel archives (zip) into the install base directory. The parcels
-        /// of the same names known from the manifest are returned in oldParcels.
+        /// Unpacks each downloaded parcel archive (zip, named after its parcel) into a folder beside
+        /// it and installs the components the manifest gives that parcel from there, then builds
+        /// their customizers. The parcels of the manifest so installed are returned in oldParcels.
         /// </summary>
         public CyErr InstallParcels(IEnumerable<CySysPath> parcelFiles, out ICollection<CyWcdParcel> oldParcels)
         {
             oldParcels = new List<CyWcdParcel>();
-            var baseDir = InstallBaseDir;
-            if (baseDir.IsNotOk)
-            {
-                return baseDir.Error;
-            }
             try
             {
-                var target = baseDir.Value.ToString();
-                Directory.CreateDirectory(target);
                 foreach (var file in parcelFiles)
                 {
                     var path = file.ToString();
-                    new FastZip().ExtractZip(path, target, null);
+                    var parcelDir = Path.Combine(Path.GetDirectoryName(path), Path.GetFileNameWithoutExtension(path));
+                    new FastZip().ExtractZip(path, parcelDir, null);
                     var old = ParcelCollection == null ? null : ParcelCollection.GetParcelByName(Path.GetFileNameWithoutExtension(path));
                     if (old != null)
                     {
                         oldParcels.Add(old);
-                        if (m_componentInstall != null)
+                        foreach (var comp in m_componentInstall == null ? Enumerable.Empty<CyWcdComponent>() : old.Components)
                         {
-                            foreach (var comp in old.Components)
+                            var err = m_componentInstall(comp, CyAbsPath.Convert(parcelDir).Value);
+                            if (err.IsNotOk)
                             {
-                                var err = m_componentInstall(comp, baseDir.Value);
-                                if (err.IsNotOk)
-                                {
-                                    return err;
-                                }
+                                return err;
                             }
                         }
                     }
                 }
-                if (m_buildComponentCustomizers != null && oldParcels.Count > 0)
+                if (m_buildComponentCustomizers != null && oldParcels.Any(p => p.Components.Any()))
                 {
                     return m_buildComponentCustomizers();
                 }
