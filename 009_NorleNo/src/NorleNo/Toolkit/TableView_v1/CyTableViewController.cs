@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using CyScrollPosition = NorleNo.Common.Base.Controls.CyScrollPosition;
+using CyTableViewContextMenuStripEventArgs = NorleNo.Common.Base.Controls.CyTableViewContextMenuStripEventArgs;
+using CyTableViewEditingControlShowingEventArgs = NorleNo.Common.Base.Controls.CyTableViewEditingControlShowingEventArgs;
 
 namespace NorleNo.Toolkit.TableView_v1
 {
@@ -182,7 +184,6 @@ namespace NorleNo.Toolkit.TableView_v1
             table.EditingPanel.Controls.Add(control);
             cell.IsInEditMode = true;
             EditingControl.ApplyCellStyleToEditingControl(cell.InheritedStyle);
-            editing.CellEditValue = cell.Value;
             editing.PositionEditingControl();
             editing.EditingControlShowing();
             table.RaiseEditingControlShowing(new CyTableViewEditingControlShowingEventArgs(control));
