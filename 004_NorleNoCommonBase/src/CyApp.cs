@@ -51,7 +51,11 @@ namespace NorleNo.Common.Base
 
             m_msgMgr = new CyStsMsgMgr(CyStsMsgLevel.LEVEL_9, CyStsMsgType.ALL);
             m_logFileMsgMgr = new CyStsMsgMgr(CyStsMsgLevel.LEVEL_9, CyStsMsgType.ALL);
-            if (!isGraphical)
+            if (isGraphical)
+            {
+                m_msgMgr.SetAttendedDisplay(new CyStsMsgDispGui());
+            }
+            else
             {
                 m_msgMgr.AddUnattenedDisplay(new CyStsMsgDispCon());
             }

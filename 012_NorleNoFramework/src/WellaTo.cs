@@ -1094,7 +1094,7 @@ namespace NorleNo.Framework
         private void FormActivated(object sender, EventArgs e)
         {
             CyRfrMgr mgr = CyApp.GetCurrentApp().RfrMgr;
-            mgr.RaiseEvent(CyRfrMgrAction.FileSave, null);
+            mgr.RaiseEvent(CyRfrMgrAction.FileSystemQuery, null);
         }
 
         private void FormDeactivate(object sender, EventArgs e)

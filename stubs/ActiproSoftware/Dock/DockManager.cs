@@ -293,7 +293,7 @@ namespace ActiproSoftware.UIStudio.Dock
         private void ShowFloating(ToolWindow w)
         {
             RemoveFromLayout(w);
-            var form = new Form
+            var form = new FloatForm(this, w)
             {
                 FormBorderStyle = FormBorderStyle.SizableToolWindow,
                 ShowInTaskbar = false,
@@ -322,6 +322,26 @@ namespace ActiproSoftware.UIStudio.Dock
             if (m_host == null || m_host.Visible) form.Show();
         }
 
+        /// <summary>
+        /// The form of a floating tool window: a double click on its title docks the window back,
+        /// a right click there opens the window's context menu.
+        /// </summary>
+        private sealed class FloatForm : Form
+        {
+            private const int WM_NCLBUTTONDBLCLK = 0x00A3, WM_NCRBUTTONUP = 0x00A5;
+            private readonly DockManager m_manager;
+            private readonly ToolWindow m_window;
+
+            public FloatForm(DockManager manager, ToolWindow window) { m_manager = manager; m_window = window; }
+
+            protected override void WndProc(ref Message m)
+            {
+                if (m.Msg == WM_NCLBUTTONDBLCLK) { BeginInvoke(new MethodInvoker(() => m_window.State = ToolWindowState.Tabbed)); return; }
+                if (m.Msg == WM_NCRBUTTONUP) { Point at = Cursor.Position; BeginInvoke(new MethodInvoker(() => m_manager.OnTabContextMenu(m_window, at))); return; }
+                base.WndProc(ref m);
+            }
+        }
+
         private void ShowAutoHidden(ToolWindow w, DockStyle side)
         {
             RemoveFromLayout(w);
@@ -329,7 +349,6 @@ namespace ActiproSoftware.UIStudio.Dock
             w.LastSide = side;
             w.SetStateQuiet(ToolWindowState.AutoHide);
             var button = new ToolStripButton(w.TabText) { Tag = w };
-            if (side == DockStyle.Left || side == DockStyle.Right) button.TextDirection = ToolStripTextDirection.Vertical90;
             button.Click += (s, e) => { if (m_flyoutWindow == w) HideFlyout(); else ShowFlyout(w); };
             m_autoHideStrips[side].Items.Add(button);
             UpdateSides();

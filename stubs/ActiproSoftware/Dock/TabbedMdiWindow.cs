@@ -197,7 +197,7 @@ namespace ActiproSoftware.UIStudio.Dock
         public void ResetFloatingLocation() { FloatingLocation = Point.Empty; }
         public void ResetAutoHideSize() { AutoHideSize = DefaultDockedSize; }
 
-        /// <summary>How the window is shown; setting it moves an open window (Hide closes it).</summary>
+        /// <summary>How the window is shown; setting it moves an open window (Hide closes it, Default docks it).</summary>
         public ToolWindowState State
         {
             // A closed window is not in the layout: it reports Hide, and keeps where it reopens.
@@ -206,7 +206,8 @@ namespace ActiproSoftware.UIStudio.Dock
             {
                 switch (value)
                 {
-                    case ToolWindowState.Default: return;
+                    // the default state is docked: a reset brings an auto-hidden window back
+                    case ToolWindowState.Default: m_state = ToolWindowState.Tabbed; break;
                     case ToolWindowState.Hide: Close(TabbedMdiWindowCloseReason.ApplicationAction); return;
                     case ToolWindowState.Float: m_state = ToolWindowState.Floating; break;
                     case ToolWindowState.Document:

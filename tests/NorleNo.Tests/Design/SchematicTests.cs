@@ -99,7 +99,7 @@ namespace NorleNo.Tests.Design
                 }, f =>
                 {
                     // Leave unsaved work unsaved.
-                    Button no = f.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == "No");
+                    Button no = f.Controls.Find("m_noButton", true).OfType<Button>().FirstOrDefault();
                     if (no == null) return false;
                     no.PerformClick();
                     return true;

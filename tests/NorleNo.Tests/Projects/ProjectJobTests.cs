@@ -63,7 +63,7 @@ namespace NorleNo.Tests.Projects
 
         private void CloseWorkspace()
         {
-            m_shell.Run(() => CyPrjMgr.GetAppPlugin().CloseWorkspace());
+            m_shell.RunAcceptingQuestions(() => CyPrjMgr.GetAppPlugin().CloseWorkspace());
         }
 
         [Fact]
@@ -101,7 +101,7 @@ namespace NorleNo.Tests.Projects
                 Assert.NotNull(NewDesignProject(dir, "Blinky"));
                 string wrkspc = m_shell.Run(() => CyPrjMgr.GetAppPlugin().CurrentWrkspc.CanonicalName);
                 CyCommandID closeId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameCloseWksp);
-                m_shell.Run(() =>
+                m_shell.RunAcceptingQuestions(() =>
                 {
                     CyPrjMgr prjMgr = CyPrjMgr.GetAppPlugin();
                     Assert.True(m_shell.Framework.RaiseCommand(closeId));

@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using LanmeFen.Private;
 using LanmeFenService;
 using NorleNo.Common.Base;
+using NorleNo.Common.Base.Controls;
 using NorleNo.Framework;
 using NorleNo.JalneMex;
 using Xunit;
@@ -67,14 +68,12 @@ namespace NorleNo.Tests.Shell
         [Fact]
         public void ALocalDocumentThatIsNotInstalledIsReported()
         {
-            m_shell.Run(() =>
+            WellaTo fwk = m_shell.Framework;
+            ActiproSoftware.UIStudio.Bar.BarCommand releaseNotes = m_shell.Run(() => fwk.Commands.Cast<ActiproSoftware.UIStudio.Bar.BarCommand>().Single(c => c.Text == "&Release Notes"));
+            m_shell.WithDialog<CyMessageBox>(() => fwk.RaiseCommand(releaseNotes), box =>
             {
-                WellaTo fwk = m_shell.Framework;
-                ActiproSoftware.UIStudio.Bar.BarCommand releaseNotes = fwk.Commands.Cast<ActiproSoftware.UIStudio.Bar.BarCommand>().Single(c => c.Text == "&Release Notes");
-                Assert.True(fwk.RaiseCommand(releaseNotes));
-                string text;
-                Assert.True(fwk.AutomationApp.OutputWindow.GetAllText(out text).IsOk);
-                Assert.Contains("release_notes.pdf", text);
+                Assert.Contains(Descendants(box), c => (c is Label || c is TextBoxBase) && c.Text.Contains("release_notes.pdf"));
+                box.AcceptButton.PerformClick();
             });
         }
     }

@@ -92,8 +92,50 @@ namespace NorleNo.Tests.Shell
         public CyApp App { get; private set; }
         public WellaTo Framework { get; private set; }
 
-        public T Run<T>(Func<T> step) { return (T)Framework.Form.Invoke(step); }
-        public void Run(Action step) { Framework.Form.Invoke(step); }
+        public T Run<T>(Func<T> step) { return (T)RunStep(step, false); }
+        public void Run(Action step) { RunStep(step, false); }
+
+        /// <summary>
+        /// Runs a step and answers each question it asks with the dialog's default button (as
+        /// Enter does).
+        /// </summary>
+        public void RunAcceptingQuestions(Action step) { RunStep(step, true); }
+
+        private int m_dialogsExpected;
+
+        /// <summary>
+        /// Runs a step on the UI thread. A question the step leaves open (a modal dialog open for
+        /// 20 s, outside WithDialog) would hang the tests: it is closed, and the step fails.
+        /// </summary>
+        private object RunStep(Delegate step, bool accept)
+        {
+            if (m_dialogsExpected > 0)
+                return Framework.Form.Invoke(step);
+            IAsyncResult done = Framework.Form.BeginInvoke(step);
+            string unanswered = null;
+            Form open = null;
+            DateTime seen = DateTime.MaxValue;
+            while (!done.AsyncWaitHandle.WaitOne(250))
+            {
+                Form modal = (Form)Framework.Form.Invoke(new Func<Form>(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Modal)));
+                if (modal != null && accept)
+                    Framework.Form.Invoke(new Action(() => { if (modal.AcceptButton != null) modal.AcceptButton.PerformClick(); else modal.Close(); }));
+                else if (modal != open)
+                {
+                    open = modal;
+                    seen = DateTime.UtcNow;
+                }
+                else if (modal != null && DateTime.UtcNow - seen > TimeSpan.FromSeconds(20))
+                {
+                    unanswered = unanswered ?? (string)Framework.Form.Invoke(new Func<string>(() => modal.Text));
+                    Framework.Form.Invoke(new Action(modal.Close));
+                }
+            }
+            object result = Framework.Form.EndInvoke(done);
+            if (unanswered != null)
+                throw new Xunit.Sdk.XunitException("The step left a dialog unanswered: " + unanswered);
+            return result;
+        }
 
         /// <summary>
         /// Runs a step that opens a modal dialog of type T, then (on the UI thread, inside the
@@ -106,6 +148,19 @@ namespace NorleNo.Tests.Shell
 
         /// <summary>The same for the first other visible form that matches.</summary>
         public void WithDialog(Action open, Func<Form, bool> match, Action<Form> use)
+        {
+            m_dialogsExpected++;
+            try
+            {
+                WithExpectedDialog(open, match, use);
+            }
+            finally
+            {
+                m_dialogsExpected--;
+            }
+        }
+
+        private void WithExpectedDialog(Action open, Func<Form, bool> match, Action<Form> use)
         {
             IAsyncResult opened = Framework.Form.BeginInvoke(open);
             Form dialog = null;

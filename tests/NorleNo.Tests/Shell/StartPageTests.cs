@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using ActiproSoftware.UIStudio.Bar;
 using NorleNo.Branding;
 using NorleNo.Common.Base;
+using NorleNo.Common.Base.Controls;
 using NorleNo.Common.ProjMgmt;
 using NorleNo.Framework;
 using Xunit;
@@ -45,18 +46,19 @@ namespace NorleNo.Tests.Shell
                     Assert.Contains(Descendants(plugin.StartPage).OfType<CyTopicBox>(), b => b.ContainsNodeWithData(workspace));
                 });
 
-                // No one answers messages in the tests: the report goes to the Output window.
+                // The report is a message the user closes.
                 string missing = Path.Combine(Path.GetDirectoryName(workspace), "Kit", "Kit.cywrk");
-                m_shell.Run(() =>
+                m_shell.WithDialog<CyMessageBox>(() =>
                 {
                     BarCommand open = fwk.GetCommand(CyStartPagePlugin.OpenPrjId);
                     open.Tag = missing;
-                    Assert.True(fwk.RaiseCommand(open));
-                    string text;
-                    Assert.True(fwk.AutomationApp.OutputWindow.GetAllText(out text).IsOk);
-                    Assert.Contains("The sample project cannot be opened.", text);
-                    Assert.False(fwk.DocumentManager.IsOpen(missing));
+                    fwk.RaiseCommand(open);
+                }, box =>
+                {
+                    Assert.Contains(Descendants(box).OfType<Label>(), l => l.Text.Contains("The sample project cannot be opened."));
+                    box.AcceptButton.PerformClick();
                 });
+                Assert.False(m_shell.Run(() => fwk.DocumentManager.IsOpen(missing)));
             }
             finally
             {
