@@ -228,6 +228,9 @@ namespace NorleNo.Common
       m_framework.RegisterCommandHandler(Editors.CyFileEditorFactoryPlugin.EditFindAllReferences, this, FindAllReferencesClicked, true);
       m_framework.RegisterCommandHandler(Editors.CyFileEditorFactoryPlugin.EditGoBack, this, GoBackClicked, true);
       m_framework.RegisterCommandHandler(Editors.CyFileEditorFactoryPlugin.EditGoForward, this, GoForwardClicked, true);
+      m_framework.RegisterCommandHandler(WellaTo.EditAdvancedId, this, null, true);
+      m_framework.RegisterCommandHandler(WellaTo.EditOutliningId, this, null, true);
+      m_framework.RegisterCommandHandler(WellaTo.EditIntellisenseId, this, null, true);
 
       
       // A missing or empty language definition leaves plain-text editing, with no outlining mode
@@ -2066,6 +2069,7 @@ namespace NorleNo.Common
           commandId == CyCommandIDs.EditOutToggleAllOutlining || commandId == CyCommandIDs.EditOutStopOutling ||
           commandId == CyCommandIDs.EditOutStartOutlining || commandId == CyCommandIDs.FilePrint ||
           commandId == CyCommandIDs.FilePrintPreview || commandId == CyCommandIDs.PrintPageSetup ||
+          commandId == WellaTo.EditAdvancedId || commandId == WellaTo.EditOutliningId || commandId == WellaTo.EditIntellisenseId ||
           commandId == DebugAddAccessWatchPoint || commandId == DebugAddWriteWatchPoint || commandId == DebugAddReadWatchPoint)
         {
           dispatch = new CyIsValidDispatch(CyIsValidDispatch.CyDispatchOption.ALWAYS_VALID);

@@ -526,7 +526,8 @@ namespace NorleNo.Common.Base.Controls
             get { return m_collapsed; }
         }
 
-        /// <summary>Collapses the nodes saved as collapsed and expands every other node with children.</summary>
+        /// <summary>Collapses the nodes saved as collapsed and expands every other node with children,
+        /// then ends the tree's BeginUpdate that its callers start before rebuilding the nodes.</summary>
         public void Restore(CyTreeView tree)
         {
             foreach (CyTreeNode node in tree.GetAllNodesInTree())
@@ -541,6 +542,7 @@ namespace NorleNo.Common.Base.Controls
                     }
                 }
             }
+            tree.EndUpdate();
         }
     }
 

@@ -174,9 +174,11 @@ namespace ActiproSoftware.SyntaxEditor
 
         public void GoToLine(int line) { GoToLine(line, 0); }
 
+        /// <summary>The token before the one at the caret: with the caret just after a word, that word.</summary>
         public IToken GetPreviousToken()
         {
-            int i = Doc.Tokens.IndexOf(Math.Max(0, m_editor.CaretOffset - 1));
+            int o = m_editor.CaretOffset, i = Doc.Tokens.IndexOf(o);
+            if (i >= 0 && Doc.Tokens[i].EndOffset <= o) i++;
             return i > 0 ? Doc.Tokens[i - 1] : null;
         }
 

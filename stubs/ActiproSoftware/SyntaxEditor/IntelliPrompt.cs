@@ -39,6 +39,21 @@ namespace ActiproSoftware.SyntaxEditor
             TopMost = true;
         }
         protected override bool ShowWithoutActivation { get { return true; } }
+
+        /// <summary>Shows the window over the editor's form. Mono activates a shown window all the same,
+        /// so the focus goes back to the editor's text and the window is raised over the form again.</summary>
+        public void ShowFor(SyntaxEditor editor)
+        {
+            if (!Visible) Show(editor.FindForm());
+            editor.FocusText();
+            BringToFront();
+        }
+    }
+
+    /// <summary>The member list's list: it never takes the focus, which stays in the editor.</summary>
+    internal class PopupListBox : ListBox
+    {
+        public PopupListBox() { SetStyle(ControlStyles.Selectable, false); }
     }
 
     public class IntelliPromptMemberList : IEnumerable
@@ -114,20 +129,21 @@ namespace ActiproSoftware.SyntaxEditor
             }
             m_label.Text = label ?? string.Empty;
             m_label.Visible = !string.IsNullOrEmpty(label);
-            int height = Math.Min(10, Math.Max(1, m_list.Items.Count)) * m_list.ItemHeight + 4 + (m_label.Visible ? m_label.Height : 0)
-                + (m_extraLabel != null && m_extraLabel.Visible ? m_extraLabel.Height : 0);
+            // (Visible reads false while the window is hidden, so the labels are counted as shown.)
+            int height = Math.Min(10, Math.Max(1, m_list.Items.Count)) * m_list.ItemHeight + 4 + (string.IsNullOrEmpty(label) ? 0 : m_label.Height)
+                + (m_extraLabel != null ? m_extraLabel.Height : 0);
             m_window.Size = new Size(260, height);
             var bounds = m_editor.GetCharacterBounds(offset);
             m_window.Location = m_editor.PointToScreen(new Point(bounds.Left, bounds.Bottom + 2));
             UpdateSelection();
-            if (!m_window.Visible) m_window.Show(m_editor.FindForm());
+            m_window.ShowFor(m_editor);
         }
 
         private void EnsureWindow()
         {
             if (m_window != null && !m_window.IsDisposed) return;
             m_window = new PopupWindow();
-            m_list = new ListBox { Dock = DockStyle.Fill, DrawMode = DrawMode.OwnerDrawFixed, IntegralHeight = false, BorderStyle = BorderStyle.FixedSingle };
+            m_list = new PopupListBox { Dock = DockStyle.Fill, DrawMode = DrawMode.OwnerDrawFixed, IntegralHeight = false, BorderStyle = BorderStyle.FixedSingle };
             m_list.ItemHeight = Math.Max(18, m_editor.Font.Height + 2);
             m_list.DrawItem += DrawItem;
             m_list.DoubleClick += (s, e) => Complete();
@@ -265,7 +281,7 @@ namespace ActiproSoftware.SyntaxEditor
             m_window.Size = new Size(size.Width + 12, size.Height + 8);
             var b = m_editor.GetCharacterBounds(offset);
             m_window.Location = m_editor.PointToScreen(new Point(b.Left, b.Top - m_window.Height - 2));
-            if (!m_window.Visible) m_window.Show(m_editor.FindForm());
+            m_window.ShowFor(m_editor);
         }
 
         internal static string StripTags(string s) { return System.Text.RegularExpressions.Regex.Replace(s ?? string.Empty, "<[^>]*>", string.Empty); }

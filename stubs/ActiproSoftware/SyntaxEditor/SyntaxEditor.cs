@@ -26,6 +26,7 @@ namespace ActiproSoftware.SyntaxEditor
         private bool m_recolorQueued, m_coloring;
         private int m_suspendPainting;
         private char m_typedChar;
+        private Keys m_keyData;
         private bool m_indicatorMarginVisible = true, m_lineNumberMarginVisible;
         private WordWrapType m_wordWrap;
         private ScrollBarType m_scrollBarType = ScrollBarType.Both;
@@ -458,10 +459,12 @@ namespace ActiproSoftware.SyntaxEditor
             try
             {
                 var lang = m_document.Language;
-                m_box.Select(start, end - start);
-                m_box.SelectionColor = m_box.ForeColor;
-                m_box.SelectionBackColor = m_box.BackColor;
-                m_box.SelectionFont = m_box.Font;
+                FormatRange(start, end, () =>
+                {
+                    m_box.SelectionColor = m_box.ForeColor;
+                    m_box.SelectionBackColor = m_box.BackColor;
+                    m_box.SelectionFont = m_box.Font;
+                });
                 var tokens = m_document.Tokens;
                 for (int i = Math.Max(0, tokens.IndexOf(start)); i < tokens.Count; i++)
                 {
@@ -472,11 +475,13 @@ namespace ActiproSoftware.SyntaxEditor
                     if (m_document.GetSubstring(t.StartOffset, t.Length).Trim('\r', '\n').Length == 0) continue;
                     var style = lang.GetHighlightingStyle(t);
                     if (style == null || (style.ForeColor.IsEmpty && style.BackColor.IsEmpty && style.Bold != ComponentModel.DefaultableBoolean.True && style.Italic != ComponentModel.DefaultableBoolean.True)) continue;
-                    m_box.Select(t.StartOffset, t.Length);
-                    if (!style.ForeColor.IsEmpty) m_box.SelectionColor = style.ForeColor;
-                    if (!style.BackColor.IsEmpty) m_box.SelectionBackColor = style.BackColor;
                     var fs = (style.Bold == ComponentModel.DefaultableBoolean.True ? FontStyle.Bold : 0) | (style.Italic == ComponentModel.DefaultableBoolean.True ? FontStyle.Italic : 0);
-                    if (fs != FontStyle.Regular) m_box.SelectionFont = FontFor(fs);
+                    FormatRange(t.StartOffset, t.EndOffset, () =>
+                    {
+                        if (!style.ForeColor.IsEmpty) m_box.SelectionColor = style.ForeColor;
+                        if (!style.BackColor.IsEmpty) m_box.SelectionBackColor = style.BackColor;
+                        if (fs != FontStyle.Regular) m_box.SelectionFont = FontFor(fs);
+                    });
                 }
                 var range = new TextRange(start, end);
                 foreach (SpanIndicatorLayer layer in m_document.SpanIndicatorLayers)
@@ -491,15 +496,30 @@ namespace ActiproSoftware.SyntaxEditor
             }
         }
 
+        /// <summary>Selects the text from..to line by line, leaving out the line breaks, and formats each
+        /// piece: Mono's box, formatting over a line break again, leaves a mark past that line's end, and
+        /// a click past the line's end then lands on the next line.</summary>
+        private void FormatRange(int from, int to, Action format)
+        {
+            to = Math.Min(to, m_document.Length);
+            while (from < to)
+            {
+                int end = from;
+                while (end < to && m_document[end] != '\n') end++;
+                if (end > from) { m_box.Select(from, end - from); format(); }
+                from = end + 1;
+            }
+        }
+
         private void ApplyIndicator(SpanIndicator ind)
         {
             var r = ind.Resolve();
             if (r.ForeColor.IsEmpty && r.BackColor.IsEmpty) return;
-            var range = ind.TextRange;
-            m_box.Select(range.FirstOffset, Math.Max(range.Length, ind is LineIndicator ? 0 : 0));
-            if (range.Length == 0) return;
-            if (!r.ForeColor.IsEmpty) m_box.SelectionColor = r.ForeColor;
-            if (!r.BackColor.IsEmpty) m_box.SelectionBackColor = r.BackColor;
+            FormatRange(ind.TextRange.FirstOffset, ind.TextRange.LastOffset, () =>
+            {
+                if (!r.ForeColor.IsEmpty) m_box.SelectionColor = r.ForeColor;
+                if (!r.BackColor.IsEmpty) m_box.SelectionBackColor = r.BackColor;
+            });
         }
 
         [DllImport("user32.dll")]
@@ -585,6 +605,12 @@ namespace ActiproSoftware.SyntaxEditor
                 case Keys.Control | Keys.V:
                 case Keys.Shift | Keys.Insert: view.PasteFromClipboard(); return true;
                 case Keys.Control | Keys.A: view.Selection.SelectAll(); return true;
+                case Keys.Control | Keys.Space:
+                    // Types no text; the language hears the key typed (Ctrl+Space asks for completion).
+                    var space = new KeyTypingEventArgs('\0', keyData);
+                    OnKeyTyping(space);
+                    if (!space.Cancel) OnKeyTyped(new KeyTypedEventArgs('\0', keyData));
+                    return true;
                 case Keys.Tab:
                 case Keys.Shift | Keys.Tab:
                     if (!AcceptsTab) return false;
@@ -639,6 +665,8 @@ namespace ActiproSoftware.SyntaxEditor
             return menu;
         }
 
+        internal void FocusText() { m_box.Focus(); }
+
         protected override void OnGotFocus(EventArgs e)
         {
             base.OnGotFocus(e);
@@ -686,6 +714,7 @@ namespace ActiproSoftware.SyntaxEditor
 
             protected override void OnKeyDown(KeyEventArgs e)
             {
+                m_owner.m_keyData = e.KeyData;
                 m_owner.OnKeyDown(e);
                 base.OnKeyDown(e);
             }
@@ -698,7 +727,7 @@ namespace ActiproSoftware.SyntaxEditor
                 if (e.Handled) return;
                 if (m_owner.SelectedView.FindReplace.IncrementalSearch.ProcessChar(e.KeyChar)) { e.Handled = true; return; }
                 if (e.KeyChar < ' ' || m_owner.m_document.ReadOnly) { base.OnKeyPress(e); return; }
-                var typing = new KeyTypingEventArgs(e.KeyChar, Control.ModifierKeys);
+                var typing = new KeyTypingEventArgs(e.KeyChar, m_owner.m_keyData);
                 m_owner.OnKeyTyping(typing);
                 if (typing.Cancel) { e.Handled = true; return; }
                 m_owner.m_typedChar = e.KeyChar;
@@ -712,7 +741,7 @@ namespace ActiproSoftware.SyntaxEditor
                 m_owner.PullFromBox();
                 char c = m_owner.m_typedChar;
                 m_owner.m_typedChar = '\0';
-                if (c != '\0') m_owner.OnKeyTyped(new KeyTypedEventArgs(c, Control.ModifierKeys));
+                if (c != '\0') m_owner.OnKeyTyped(new KeyTypedEventArgs(c, m_owner.m_keyData));
             }
 
             protected override void OnSelectionChanged(EventArgs e)
