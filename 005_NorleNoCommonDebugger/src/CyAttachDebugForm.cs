@@ -353,12 +353,14 @@ namespace NorleNo.Common.Debugger
         }
 
         /// <summary>
-        /// Keeps the channel of the hardware manager's selected target acquired and releases every
-        /// other channel. This runs after OnFormClosed has saved the halt setting.
+        /// Keeps the channel of the chosen target (on OK the selected row, which m_btnOk_Click then
+        /// selects, else the hardware manager's) acquired and releases every other channel. This
+        /// runs after OnFormClosed has saved the halt setting.
         /// </summary>
         void CyAttachDebugForm_FormClosed(object sender, FormClosedEventArgs e)
         {
-            IBrinoVexChannel chan = m_hwMgr.SelectedTarget == null ? null : m_hwMgr.SelectedTarget.Channel;
+            ICySupportedTarget keep = DialogResult == DialogResult.OK ? SelectedTarget : m_hwMgr.SelectedTarget;
+            IBrinoVexChannel chan = keep == null ? null : keep.Channel;
 
             // Release all channels except for the selected one ...
             BrinoVexUtils.UnAcquireChannels(chan);
