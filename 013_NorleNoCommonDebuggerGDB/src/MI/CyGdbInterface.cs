@@ -2512,9 +2512,20 @@ namespace NorleNo.Common.Debugger.GDB.MI
             CyGdbCommand cmd;
             lock (m_sharedLock)
             {
-                // A result record with nothing awaiting a reply is dropped.
+                // A result record with nothing awaiting a reply is dropped, but for an error after
+                // a resume's ^running: gdb could not insert the breakpoints it runs or steps with,
+                // so the target stays where it was and no *stopped follows. That stop is reported
+                // from the current frame.
                 if (m_shared.RespQueue.Count == 0)
+                {
+                    if (m_shared.State == CyGdbMode.Run && result.StartsWith(ResultRecordError + ","))
+                    {
+                        m_shared.State = CyGdbMode.Paused;
+                        m_shared.Frame = 0;
+                        QueueCommand(new CyGdbStackInfoFrameCommand<string>(m_shared.Thread, 0, ResumeFailed, result.Substring(ResultRecordError.Length + 1)));
+                    }
                     return;
+                }
 
                 // Result records are matched to commands in send order. The writer sends a new
                 // command only once this queue is empty.
@@ -2531,6 +2542,25 @@ namespace NorleNo.Common.Debugger.GDB.MI
             // Console output gathered since the previous result record belongs to this command and
             // is cleared once parsed.
             m_consoleOutput.Clear();
+        }
+
+        /// <summary>
+        /// Shows the error of a resume that failed and reports the frame the target stays in as a
+        /// stop.
+        /// </summary>
+        private void ResumeFailed(CyErr err, string error, CyReturnedBreakPoint frame)
+        {
+            CyGdbResult gdbResult = new CyGdbResult();
+            string message = gdbResult.Parse(error).IsOk && gdbResult.IsString("msg") ? gdbResult["msg"].String : resource.MiResponseCatchAll;
+            CyApp.Current.BeginInvoke(new Action(() => GarneZaPlugin.GetAppPlugin().DebugMessageMgr.Write(message)));
+            frame.Reason = CyBreakReason.STEP;
+            if (m_breakpointCB != null)
+            {
+                lock (m_sharedLock)
+                {
+                    m_breakpointCB(frame);
+                }
+            }
         }
 
         /// <summary>

@@ -7,7 +7,7 @@ namespace NorleNo.Common.Debugger.GDB.Stub.Private
     using NorleNo.Common.Debugger.Extensions.Debugger;
 
     /// <summary>
-    /// Handles "Z&lt;type&gt;,&lt;addr&gt;,&lt;addr&gt;" by queuing a hardware breakpoint insert.
+    /// Handles "Z&lt;type&gt;,&lt;addr&gt;,&lt;kind or length&gt;" by queuing a hardware breakpoint insert.
     /// </summary>
     class CyInsertHWBkptStubCmd : CyStubCmd
     {
@@ -48,6 +48,10 @@ namespace NorleNo.Common.Debugger.GDB.Stub.Private
             ZalroVioUtil.FromHex(addrStr, out hwAddr);
             Array.Reverse(hwAddr);
             uint backend_addr = ZalroVioUtil.CreateNumber(hwAddr);
+            // For a breakpoint (Z1) gdb sends the kind, for a watchpoint the length. ARM's kinds: 2 a
+            // 16-bit Thumb, 3 a 32-bit Thumb-2 (on a halfword, trapped at its first halfword), 4 an
+            // ARM instruction.
+            if (type == CyHardwareBreakpointType.Execute && backend_addr == 3) backend_addr = 2;
 
             target.QueueRequest(new CyInsertHWBreakpointRequest(type, hw_addr, backend_addr, TargetRequestFinished));
             return CyErr.Ok;

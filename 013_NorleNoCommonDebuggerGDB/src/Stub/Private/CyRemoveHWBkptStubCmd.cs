@@ -58,6 +58,8 @@ namespace NorleNo.Common.Debugger.GDB.Stub.Private
             Array.Reverse(bVal);
 
             length = ZalroVioUtil.CreateNumber(bVal);
+            // A breakpoint's kind 3 (a 32-bit Thumb-2 instruction) is inserted as a halfword one.
+            if (type == CyHardwareBreakpointType.Execute && length == 3) length = 2;
 
 
             // Unlike the other commands, this one queues without checking the target status first.
