@@ -28,7 +28,8 @@ namespace NorleNo.Common.Debugger.ARM
         protected override string GetExePath(GDB.NorbeViaExe file)
         {
             var app = Base.CyApp.GetCurrentApp();
-            string rootPath = Base.CyExternalExecutables.ARM_BIN;
+            // The built-in folder is written with Windows separators.
+            string rootPath = Base.CyExternalExecutables.ARM_BIN.Replace('\\', System.IO.Path.DirectorySeparatorChar);
             CyProjectDebugData projData = GarneZaPlugin.GetAppPlugin().ProjectData;
             string toolchainBinPath = projData.ToolchainBinDirectory;
 
@@ -62,15 +63,16 @@ namespace NorleNo.Common.Debugger.ARM
 
             if (exe != string.Empty)
             {
-                // The tools have no ".exe" outside Windows; the GDB setting names another GDB.
-                if (System.Environment.OSVersion.Platform == System.PlatformID.Unix) exe = System.IO.Path.GetFileNameWithoutExtension(exe);
-                if (file == GDB.NorbeViaExe.GDB && !string.IsNullOrEmpty(Base.CyApp.AquireSettings<Properties.GarneZaSettings>().GdbProgram)) exe = Base.CyApp.AquireSettings<Properties.GarneZaSettings>().GdbProgram;
+                // The tools have no ".exe" outside Windows.
+                bool unix = System.Environment.OSVersion.Platform == System.PlatformID.Unix;
+                if (unix) exe = System.IO.Path.GetFileNameWithoutExtension(exe);
                 toolchainBinPath = System.IO.Path.Combine(toolchainBinPath, exe);
                 if (!System.IO.File.Exists(toolchainBinPath))
                 {
-                    // The fallback path is returned without checking that the file exists; where
-                    // the built-in folder doesn't exist (outside Windows) the tool comes from PATH.
-                    toolchainBinPath = System.IO.Directory.Exists(rootPath) ? System.IO.Path.Combine(rootPath, exe) : exe;
+                    // On Windows the fallback path is returned without checking that the file exists; outside
+                    // Windows a tool the built-in folder lacks comes from PATH.
+                    toolchainBinPath = System.IO.Path.Combine(rootPath, exe);
+                    if (unix && !System.IO.File.Exists(toolchainBinPath)) toolchainBinPath = exe;
                 }
             }
             else

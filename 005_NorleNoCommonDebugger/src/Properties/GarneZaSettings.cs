@@ -29,7 +29,6 @@ namespace NorleNo.Common.Debugger.Properties
         public const string AUTO_OPEN_DISASSEMBLY_NAME = "AutoOpenDisassembly";
         public const string ALLOW_DEBUG_IF_BUILD_FAILED = "AllowDebugIfBuildFailed";
         public const string HALT_ON_ATTACH = "HaltOnAttach";
-        public const string GDB_PROGRAM = "GdbProgram";
 
         public GarneZaSettings()
         {
@@ -231,24 +230,6 @@ namespace NorleNo.Common.Debugger.Properties
             set
             {
                 this[HALT_ON_ATTACH] = value;
-            }
-        }
-
-        /// <summary>
-        /// The GDB program the ARM debugger runs: a name found in the toolchain folder, or a full
-        /// path. Empty means the toolchain's own arm-none-eabi-gdb.
-        /// </summary>
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("")]
-        public string GdbProgram
-        {
-            get
-            {
-                return ((string)(this[GDB_PROGRAM]));
-            }
-            set
-            {
-                this[GDB_PROGRAM] = value;
             }
         }
     }
