@@ -35,12 +35,13 @@ namespace NorleNo.Common.Base
 		protected CyApplicationSettingsBase()
 			: base()
 		{
-            // Without a current app, nothing saves on exit and no change notices are raised.
+            // Without a current app, nothing saves on exit and no change notices are raised; an
+            // app without windows (the GDB stub) has no idle passes to raise them on.
             CyApp app = CyApp.GetCurrentApp();
             if (app != null)
             {
                 app.AppExit += new EventHandler(app_AppExit);
-                Application.Idle += new EventHandler(OnIdle);
+                if (app.IsGraphical) Application.Idle += new EventHandler(OnIdle);
             }
 		}
 
