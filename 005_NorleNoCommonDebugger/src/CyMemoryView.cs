@@ -1358,8 +1358,8 @@ namespace NorleNo.Common.Debugger
 
             // On each stop, the visible data cells are snapshotted in row order, one element after
             // another from the top row's first address. Later refreshes can then flag values that
-            // changed while running.
-            if (args.State == ZalroVioState.Stopped)
+            // changed while running. A grid not on screen (its tab behind another) shows no cells.
+            if (args.State == ZalroVioState.Stopped && m_grid.FirstDisplayedCell != null)
             {
                 m_oldDataStore.Clear();
 

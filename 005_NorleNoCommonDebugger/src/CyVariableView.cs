@@ -370,12 +370,11 @@ namespace NorleNo.Common.Debugger
                 return;
             }
 
-            // The table is rebuilt only when the reported state differs from the backend's current
-            // run status: a halt or forced stop while the backend is still marked running, or
-            // running again while it is still marked halted.
-            if ((m_backendWrapper.RunStatus == CyAutoDbgRunState.CyRunDbg && args.State == ZalroVioState.HALTED)
-             || (m_backendWrapper.RunStatus == CyAutoDbgRunState.CyRunDbg && args.State == ZalroVioState.FORCED_STOP)
-             || (m_backendWrapper.RunStatus == CyAutoDbgRunState.CyHaltDbg && args.State == ZalroVioState.RUNNING))
+            // The table is rebuilt when the target halts (or is forced to stop) and when it runs
+            // again; the backend's run status has already moved with the reported state.
+            if ((m_backendWrapper.RunStatus == CyAutoDbgRunState.CyHaltDbg && args.State == ZalroVioState.HALTED)
+             || (m_backendWrapper.RunStatus == CyAutoDbgRunState.CyHaltDbg && args.State == ZalroVioState.FORCED_STOP)
+             || (m_backendWrapper.RunStatus == CyAutoDbgRunState.CyRunDbg && args.State == ZalroVioState.RUNNING))
             {
                 UpdateDisplay();
             }

@@ -19,7 +19,6 @@ namespace NorleNo.Framework
         Prepared = SESSION_STARTED,
         Loaded = SESSION_STARTED,
         ACTIVE = SESSION_STARTED,
-        IN_DEBUG = SESSION_STARTED,
         READY = SESSION_STARTED,
         Waiting = SESSION_STARTED,
 
@@ -31,6 +30,7 @@ namespace NorleNo.Framework
         Error = STEP_STARTED,
 
         Halted = HALTED,
+        IN_DEBUG = HALTED,
         Paused = HALTED,
         UPDATED = HALTED,
         FORCED_STOP = HALTED,

@@ -468,11 +468,12 @@ namespace ActiproSoftware.SyntaxEditor
                     var t = tokens[i];
                     if (t.StartOffset >= end) break;
                     if (t.EndOffset <= start || t.Length == 0) continue;
-                    // A bare line break has nothing to colour (and Mono's box fails on an empty line's one).
+                    // A line break has nothing to colour (and Mono's box fails on one ending a selection).
+                    int length = m_document.GetSubstring(t.StartOffset, t.Length).TrimEnd('\r', '\n').Length;
                     if (m_document.GetSubstring(t.StartOffset, t.Length).Trim('\r', '\n').Length == 0) continue;
                     var style = lang.GetHighlightingStyle(t);
                     if (style == null || (style.ForeColor.IsEmpty && style.BackColor.IsEmpty && style.Bold != ComponentModel.DefaultableBoolean.True && style.Italic != ComponentModel.DefaultableBoolean.True)) continue;
-                    m_box.Select(t.StartOffset, t.Length);
+                    m_box.Select(t.StartOffset, length);
                     if (!style.ForeColor.IsEmpty) m_box.SelectionColor = style.ForeColor;
                     if (!style.BackColor.IsEmpty) m_box.SelectionBackColor = style.BackColor;
                     var fs = (style.Bold == ComponentModel.DefaultableBoolean.True ? FontStyle.Bold : 0) | (style.Italic == ComponentModel.DefaultableBoolean.True ? FontStyle.Italic : 0);

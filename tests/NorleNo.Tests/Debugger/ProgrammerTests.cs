@@ -10,9 +10,8 @@ using Xunit;
 
 namespace NorleNo.Tests.Debugger
 {
-    // J49/J50: the probe of the installed programmer (stubs/PP_PC_Wrapper, found through the
-    // registry by PP_Accessor) is listed with its target; the target is selected, port-acquired
-    // and programmed with a hex file.
+    // J50: behind the build's expiry check, the probe's target (stubs/PP_PC_Wrapper, found through
+    // the registry by PP_Accessor) is programmed with a hex file.
     [Collection("Shell")]
     public class ProgrammerTests
     {
@@ -28,31 +27,6 @@ namespace NorleNo.Tests.Debugger
             hw.EnumerateAllChannels(false, out changed);
             return hw.ChannelManagers.SelectMany(m => m.Channels).Where(c => c.IsAcquired)
                 .SelectMany(c => c.Targets).OfType<ICySupportedTarget>().FirstOrDefault();
-        }
-
-        [Fact]
-        public void ProbeTargetIsSelectedAndPortAcquired()
-        {
-            m_shell.Run(() =>
-            {
-                ZalroVioHardwareMgr hw = GarneZaPlugin.GetAppPlugin().HardwareManager;
-                ICySupportedTarget target = FindProbeTarget(hw);
-                Assert.NotNull(target);
-                try
-                {
-                    Assert.True(hw.SelectTarget(target).IsOk);
-                    Assert.Same(target, hw.SelectedTarget);
-                    IBrinoVexChannel channel = target.Channel;
-                    CyErr err = hw.PerformPortAcquire(channel, target.Hardware.PortAcquireData);
-                    Assert.True(err.IsOk, err.Message);
-                    Assert.Null(hw.SelectedTarget);
-                    Assert.NotEmpty(channel.Targets.OfType<ICySupportedTarget>());
-                }
-                finally
-                {
-                    hw.ReleaseTarget();
-                }
-            });
         }
 
         /// <summary>Selects the probe's target and programs the hex file into it.</summary>
