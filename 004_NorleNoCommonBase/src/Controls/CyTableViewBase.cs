@@ -678,16 +678,20 @@ namespace NorleNo.Common.Base.Controls
 
         internal void RaiseCurrentCellChangedEvent(CyHitTestInfo info)
         {
-            if (IsCurrentCellInEditMode)
-            {
-                EndEdit();
-            }
+            // The edit, if any, is of the cell that was current before.
+            EndEdit();
             if (m_selector != null)
             {
                 m_selector.OnCurrentCellChanged(info);
             }
             Invalidate(RowHeaderArea());
             OnCurrentCellChanged(new CyTableViewCellEventArgs(info.Cell));
+            // OnEnter: the cell the user enters begins its edit, so one click toggles a check box
+            // or drops a combo box down.
+            if ((CellEditMode & CyTableViewEditModes.OnEnter) != 0 && CurrentCell != null && ContainsFocus)
+            {
+                BeginEdit(true);
+            }
         }
 
         public void EnsureCurrentCellVisible(CyScrollPosition position)
@@ -1716,6 +1720,13 @@ namespace NorleNo.Common.Base.Controls
                 }
             }
             m_navigator.OnMouseClick(args, ModifierKeys);
+            // OnEnter: a click on the current cell begins its edit too (entering another cell
+            // already has).
+            if (e.Button == MouseButtons.Left && info.Cell != null && info.Cell == CurrentCell && false == IsCurrentCellInEditMode &&
+                (CellEditMode & CyTableViewEditModes.OnEnter) != 0)
+            {
+                BeginEdit(true);
+            }
             if (m_selector != null) m_selector.OnMouseClick(args, ModifierKeys);
             CyTableViewElement element = ElementOf(info);
             if (element != null) element.RaiseEvent(CyTableViewElement.CyElementMouseEvent.MouseClick, args);
@@ -1832,7 +1843,8 @@ namespace NorleNo.Common.Base.Controls
         protected override void OnKeyDown(KeyEventArgs e)
         {
             base.OnKeyDown(e);
-            if (e.Handled || IsCurrentCellInEditMode) return;
+            // A cell that edits itself (no editing control) still gets its keys from the table.
+            if (e.Handled || (IsCurrentCellInEditMode && EditingControl != null)) return;
             bool handled = false;
             switch (e.KeyCode)
             {

@@ -656,16 +656,20 @@ namespace NorleNo.Toolkit.TableView_v1
 
         internal void RaiseCurrentCellChangedEvent(CyHitTestInfo info)
         {
-            if (IsCurrentCellInEditMode)
-            {
-                EndEdit();
-            }
+            // The edit, if any, is of the cell that was current before.
+            EndEdit();
             if (m_selector != null)
             {
                 m_selector.OnCurrentCellChanged(info);
             }
             Invalidate(RowHeaderArea());
             OnCurrentCellChanged(new CyTableViewCellEventArgs(info.Cell));
+            // OnEnter: the cell the user enters begins its edit, so one click toggles a check box
+            // or drops a combo box down.
+            if ((CellEditMode & CyTableViewEditModes.OnEnter) != 0 && CurrentCell != null && ContainsFocus)
+            {
+                BeginEdit(true);
+            }
         }
 
         public void EnsureCurrentCellVisible(CyScrollPosition position)
@@ -1675,6 +1679,13 @@ namespace NorleNo.Toolkit.TableView_v1
         {
             base.OnMouseClick(e);
             m_navigator.OnMouseClick(e, modifiers);
+            // OnEnter: a click on the current cell begins its edit too (entering another cell
+            // already has).
+            if (e.Button == MouseButtons.Left && e.Info.Cell != null && e.Info.Cell == CurrentCell && false == IsCurrentCellInEditMode &&
+                (CellEditMode & CyTableViewEditModes.OnEnter) != 0)
+            {
+                BeginEdit(true);
+            }
             if (m_selector != null) m_selector.OnMouseClick(e, modifiers);
         }
 
@@ -1875,7 +1886,8 @@ namespace NorleNo.Toolkit.TableView_v1
         protected override void OnKeyDown(KeyEventArgs e)
         {
             base.OnKeyDown(e);
-            if (e.Handled || IsCurrentCellInEditMode) return;
+            // A cell that edits itself (no editing control) still gets its keys from the table.
+            if (e.Handled || (IsCurrentCellInEditMode && EditingControl != null)) return;
             bool handled = false;
             switch (e.KeyCode)
             {

@@ -179,16 +179,24 @@ namespace NorleNo.Toolkit.TableView_v1
             EditingControl = editing.CreateEditingControl();
             m_cell = cell;
             IsDirty = false;
+            if (EditingControl == null)
+            {
+                // A cell that edits itself (a check box) has no editing control.
+                cell.IsInEditMode = true;
+                table.Invalidate(cell);
+                return true;
+            }
             Control control = EditingControl.EditingControl;
             table.EditingPanel.Controls.Clear();
             table.EditingPanel.Controls.Add(control);
             cell.IsInEditMode = true;
             EditingControl.ApplyCellStyleToEditingControl(cell.InheritedStyle);
             editing.PositionEditingControl();
-            editing.EditingControlShowing();
-            table.RaiseEditingControlShowing(new CyTableViewEditingControlShowingEventArgs(control));
+            // Shown first, so a combo box that drops its list down on showing drops it at the cell.
             table.EditingPanel.Visible = true;
             table.EditingPanel.BringToFront();
+            editing.EditingControlShowing();
+            table.RaiseEditingControlShowing(new CyTableViewEditingControlShowingEventArgs(control));
             EditingControl.PrepareEditingControlForEdit(selectAll);
             control.Focus();
             return true;
@@ -197,7 +205,7 @@ namespace NorleNo.Toolkit.TableView_v1
         public virtual bool CommitEdit()
         {
             CyTableViewCell cell = m_cell;
-            if (cell == null || EditingControl == null)
+            if (cell == null)
             {
                 return true;
             }
@@ -238,10 +246,16 @@ namespace NorleNo.Toolkit.TableView_v1
             CyTableViewBase table = TableView;
             bool hadFocus = table.EditingPanel.ContainsFocus;
             table.EditingPanel.Visible = false;
-            Control control = EditingControl.EditingControl;
-            EditingControl = null;
-            table.EditingPanel.Controls.Clear();
-            control.Dispose();
+            if (EditingControl != null)
+            {
+                Control control = EditingControl.EditingControl;
+                EditingControl = null;
+                table.EditingPanel.Controls.Clear();
+                // The edit often ends inside the control's own handler (a combo box closes its
+                // list after EndEdit), so it is disposed once that handler has returned.
+                if (table.IsHandleCreated) table.BeginInvoke(new MethodInvoker(control.Dispose));
+                else control.Dispose();
+            }
             if (hadFocus)
             {
                 table.Focus();
