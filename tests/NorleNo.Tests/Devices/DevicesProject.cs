@@ -42,7 +42,8 @@ namespace NorleNo.Tests.Devices
 
         public static void Close(ShellFixture shell)
         {
-            shell.Run(() =>
+            // Saving the modified files is the default answer.
+            shell.RunAcceptingQuestions(() =>
             {
                 if (CyPrjMgr.GetAppPlugin().CurrentWrkspc != null)
                     shell.Framework.RaiseCommand(CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameCloseWksp));
