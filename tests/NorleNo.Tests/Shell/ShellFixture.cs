@@ -85,6 +85,23 @@ namespace NorleNo.Tests.Shell
             string exeCopy = Path.Combine(bin, "NorleNo.exe");
             if (!string.Equals(Path.GetFullPath(exe), Path.GetFullPath(exeCopy)) && File.GetLastWriteTimeUtc(exe) > File.GetLastWriteTimeUtc(exeCopy))
                 File.Copy(exe, exeCopy, true);
+            // The update manager (its stand-in) that Help > Check for Updates starts from bin/.
+            foreach (string name in new[] { "update_manager.exe", "update_manager.exe.config" })
+            {
+                string source = Path.Combine(Path.GetDirectoryName(exe), name);
+                if (File.Exists(source) && !string.Equals(Path.GetFullPath(source), Path.GetFullPath(Path.Combine(bin, name))))
+                    File.Copy(source, Path.Combine(bin, name), true);
+            }
+        }
+
+        /// <summary>A new file with the given text, alone in a new folder of the temp folder.</summary>
+        public static string TempFile(string name, string text)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "norleno-shell-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string path = Path.Combine(dir, name);
+            File.WriteAllText(path, text);
+            return path;
         }
 
         /// <summary>The repository (install/ holds the plugin list and schemas).</summary>
