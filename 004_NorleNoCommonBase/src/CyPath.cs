@@ -126,8 +126,8 @@ namespace NorleNo.Common.Base
         }
 
         /// <summary>
-        /// Every step of a normalized path is a valid file name and none leaves the path (".." at
-        /// the start).
+        /// Every step of a normalized path is a valid file name; the ".." steps a normalized
+        /// relative path keeps at its start (as makefiles name sources) are allowed.
         /// </summary>
         public static CyErr VerifyNormalizedPath(string path, char separator)
         {
@@ -138,13 +138,9 @@ namespace NorleNo.Common.Base
             }
             foreach (string part in path.Split(separator))
             {
-                if (part.Length == 0 || part.EndsWith(":"))
+                if (part.Length == 0 || part.EndsWith(":") || part == "..")
                 {
                     continue;
-                }
-                if (part == "..")
-                {
-                    return new CyErr(string.Format(MiroVikResources.PathInvalid, path));
                 }
                 err = CyFile.IsValidName(part);
                 if (err.IsNotOk)

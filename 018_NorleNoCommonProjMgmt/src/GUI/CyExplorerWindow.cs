@@ -62,6 +62,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             framework.RegisterCommandHandler(CyCommandIDs.EditCopy, this, CopyClicked, true);
             framework.RegisterCommandHandler(CyCommandIDs.EditPaste, this, PasteClicked, true);
             framework.RegisterCommandHandler(CyCommandIDs.EditDelete, this, DeleteClicked, true);
+            framework.RegisterCommandHandler(CyCommandIDs.FileSaveAs, this, SaveAsClicked, true);
         }
 
         private void AddTree(CyPrjMgmtTreeView tree, string text)
@@ -332,7 +333,23 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 return m_clipboardItem != null && item != null;
             if (commandId == CyCommandIDs.EditDelete)
                 return item != null && !(item is CyPrjMgmtWrkspc);
+            if (commandId == CyCommandIDs.FileSaveAs)
+            {
+                // A selected project is saved under another name, as a document is.
+                var project = item as CyPrjMgmtProject;
+                if (project == null || !project.IsSaveAsMenuItemCurrentlyValid)
+                    return false;
+                ((CySaveButtonCmd)Framework.GetCommand(CyCommandIDs.FileSaveAs)).Target = project.DisplayName;
+                return true;
+            }
             return base.IsValid(commandId);
+        }
+
+        private void SaveAsClicked(object sender, CyCommandClickedEventArgs e)
+        {
+            var project = SelectedItem as CyPrjMgmtProject;
+            if (project != null)
+                Framework.DocumentManager.SaveAs(project);
         }
 
         private void CutClicked(object sender, CyCommandClickedEventArgs e)
@@ -458,8 +475,9 @@ namespace NorleNo.Common.ProjMgmt.GUI
         }
 
         /// <summary>
-        /// Deletes the item through its controller where the view deletes, else removes it from
-        /// the workspace (the files stay on disk).
+        /// Deletes the item through its controller where the view deletes: its question answers
+        /// delete from disk (Yes), take out of the project only (No, OK) or cancel. Else the item is
+        /// removed from the workspace (the files stay on disk).
         /// </summary>
         public void DoDelete(CyPrjMgmtItem item, bool supportDelete, bool isEditing)
         {
@@ -468,7 +486,19 @@ namespace NorleNo.Common.ProjMgmt.GUI
 
             CyCtrlr ctrlr;
             if (supportDelete && CyCtrlr.Controllers.TryGetValue(item.GetType(), out ctrlr))
-                ctrlr.DeleteItem(item);
+            {
+                CyStsMsgDisp.CyDialogResult answer = ctrlr.DeleteItem(item);
+                string path = item.VirtualName;
+                if ((answer == CyStsMsgDisp.CyDialogResult.YES || answer == CyStsMsgDisp.CyDialogResult.NO ||
+                     answer == CyStsMsgDisp.CyDialogResult.OK) && m_plugin.ExcludeItem(item, false).IsOk &&
+                    answer == CyStsMsgDisp.CyDialogResult.YES)
+                {
+                    if (Directory.Exists(path))
+                        Directory.Delete(path, true);
+                    else
+                        CyFile.Delete(path);
+                }
+            }
             else
                 m_plugin.ExcludeItem(item, true);
             if (ReferenceEquals(m_clipboardItem, item))

@@ -410,8 +410,17 @@ namespace NorleNo.Common.ProjMgmt.IDE
                     data.ActionStartingCallback(i);
                 }
 
-                // Perform the next action and save it in the undo list
-                err = item.PerformAction();
+                // Perform the next action and save it in the undo list. The export runs on a
+                // worker thread: an action that throws (a file the build writes is missing) fails
+                // the export instead of ending the program.
+                try
+                {
+                    err = item.PerformAction();
+                }
+                catch (Exception e)
+                {
+                    err = new CyErr(e);
+                }
                 // Pushed before the error check so a failing action is undone too, along with
                 // every earlier action, in reverse order of execution.
                 undoStack.Push(item);

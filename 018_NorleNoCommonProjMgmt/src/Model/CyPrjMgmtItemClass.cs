@@ -135,6 +135,14 @@ namespace NorleNo.Common.ProjMgmt.Model
                 ICyPrjMgmtPersister persister = Persister;
                 anchor = persister != null ? persister.GetAnchorFor(m_canonicalName) : null;
             }
+            else if ((flags & CyPersistentFlags.Absolute) == CyPersistentFlags.Absolute)
+            {
+                // Saved names stay relative to the persister's anchor for what lies under it (the
+                // project moves, is archived or copied with its files), absolute for the rest.
+                ICyPrjMgmtPersister persister = Persister;
+                CyAbsPath own = persister != null ? persister.GetAnchorFor(m_canonicalName) : null;
+                anchor = own != null && own.IsDescendant(m_canonicalName) ? own : null;
+            }
 
             return anchor == null ? full : MakeRelative(anchor.ToString(), full);
         }

@@ -723,7 +723,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 var exists = System.IO.File.Exists(prjPath);
                 if (exists)
                 {
-                    checkOut = CyPrjMgmtProject.Load(prjPath, false, true);
+                    checkOut = CyPrjMgmtProject.Load(prjPath, true, true);
                 }
                 else
                 {
@@ -740,7 +740,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                     checkOut = m_errProjects.Contains(prjPath)
                                ? new CyRsltOrErr<CyPrjMgmtProject>(new CyErr("Project '{0}' could not be opened",
                                                                              prjPath))
-                               : CyPrjMgmtProject.Load(prjPath, false, openInUi);
+                               : CyPrjMgmtProject.Load(prjPath, true, openInUi);
                 }
             }
 
