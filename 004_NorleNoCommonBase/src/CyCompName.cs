@@ -144,6 +144,17 @@ namespace NorleNo.Common.Base
             return Equals(obj as CyCompName);
         }
 
+        /// <summary>The program compares names with == and != (same full name, any case).</summary>
+        public static bool operator ==(CyCompName a, CyCompName b)
+        {
+            return ReferenceEquals(a, b) || (!ReferenceEquals(a, null) && a.Equals(b));
+        }
+
+        public static bool operator !=(CyCompName a, CyCompName b)
+        {
+            return !(a == b);
+        }
+
         public override int GetHashCode()
         {
             return StringComparer.OrdinalIgnoreCase.GetHashCode(ComponentName);

@@ -740,7 +740,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                     checkOut = m_errProjects.Contains(prjPath)
                                ? new CyRsltOrErr<CyPrjMgmtProject>(new CyErr("Project '{0}' could not be opened",
                                                                              prjPath))
-                               : CyPrjMgmtProject.Load(prjPath, false, openInUi);
+                               : CyPrjMgmtProject.Load(prjPath, true, openInUi);
                 }
             }
 
