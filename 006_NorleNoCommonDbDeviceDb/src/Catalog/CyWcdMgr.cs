@@ -244,8 +244,8 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
 
         /// <summary>
         /// Unpacks each downloaded parcel archive (zip, named after its parcel) into a folder beside
-        /// it and installs the components the manifest gives that parcel from there, then builds
-        /// their customizers. The parcels of the manifest so installed are returned in oldParcels.
+        /// it and installs the components the manifest gives that parcel from there. The parcels of
+        /// the same names known from the manifest are returned in oldParcels.
         /// </summary>
         public CyErr InstallParcels(IEnumerable<CySysPath> parcelFiles, out ICollection<CyWcdParcel> oldParcels)
         {
@@ -261,17 +261,20 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
                     if (old != null)
                     {
                         oldParcels.Add(old);
-                        foreach (var comp in m_componentInstall == null ? Enumerable.Empty<CyWcdComponent>() : old.Components)
+                        if (m_componentInstall != null)
                         {
-                            var err = m_componentInstall(comp, CyAbsPath.Convert(parcelDir).Value);
-                            if (err.IsNotOk)
+                            foreach (var comp in old.Components)
                             {
-                                return err;
+                                var err = m_componentInstall(comp, CyAbsPath.Convert(parcelDir).Value);
+                                if (err.IsNotOk)
+                                {
+                                    return err;
+                                }
                             }
                         }
                     }
                 }
-                if (m_buildComponentCustomizers != null && oldParcels.Any(p => p.Components.Any()))
+                if (m_buildComponentCustomizers != null && oldParcels.Count > 0)
                 {
                     return m_buildComponentCustomizers();
                 }
