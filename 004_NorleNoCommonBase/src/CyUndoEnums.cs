@@ -8,10 +8,13 @@ namespace NorleNo.Common.Base
         STARTSESSION,
         STOPSESSION,
         NOOP,
-        // Other names in use.
+        // Other names in use: an inserted item (undo removes it), a removed or replaced one
+        // (undo puts it back), a copy taken before a change.
         Add = INSERT, Insert = INSERT, kInsert = INSERT, uaInsert = INSERT, AddTerminal = INSERT, ChildContextAdd = INSERT,
-        Remove = REMOVE, Delete = REMOVE, kDelete = REMOVE, uaRemove = REMOVE, RemoveFromHost = REMOVE, Set = MODIFY,
-        GenericEdit = MODIFY, ChangeAll = MODIFY, ChangeFormat = MODIFY, Overwrite = MODIFY, Restore = MODIFY, Do = MODIFY,
+        Do = INSERT, ChangeFormat = INSERT, GenericEdit = INSERT, Set = INSERT,
+        Remove = REMOVE, Delete = REMOVE, kDelete = REMOVE, uaRemove = REMOVE, RemoveFromHost = REMOVE,
+        Overwrite = REMOVE, Restore = REMOVE,
+        ChangeAll = MODIFY,
         NoAction = NOOP,
     }
 

@@ -141,8 +141,12 @@ namespace NorleNo.Common.GdeGfxlib
         #endregion
 
         #region Construction
+        /// <summary>
+        /// A shape drawn with the default (empty) style until its owner sets its styles.
+        /// </summary>
         protected CyShape()
         {
+            m_styles[(int)CyStyleType.Normal] = new CyStyle();
         }
 
         protected CyShape(CyArchiver ar)
@@ -152,9 +156,13 @@ namespace NorleNo.Common.GdeGfxlib
             m_editScale = new SizeF(1.0f, 1.0f);
         }
 
+        /// <summary>
+        /// A clone of src; the clone is mapped first, so parts that point back at the shape (its
+        /// label) clone to it.
+        /// </summary>
         protected CyShape(CyShape src, ICyCloneHelper helper)
         {
-            ZalroVio.SuppressUnused(helper);
+            helper.AddToMap(src, this);
             m_styles = (CyStyle[])src.m_styles.Clone();
             m_visible = src.m_visible;
             m_enabled = src.m_enabled;

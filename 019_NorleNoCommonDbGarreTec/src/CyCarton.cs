@@ -41,15 +41,18 @@ namespace NorleNo.Common.Db.GarreTec
             SetShape(shape);
         }
 
+        /// <summary>
+        /// A copy with a copy of the shape (for undo, and for the wires a merge makes); it joins a
+        /// model when it is inserted.
+        /// </summary>
         protected CyCarton(CyCarton copy)
         {
             m_shapeName = copy.m_shapeName;
             m_sheet = copy.m_sheet;
             m_layer = copy.m_layer;
-            m_shape = copy.m_shape;
+            SetShape(copy.m_shape == null ? null : (CyShape)copy.m_shape.Clone());
             m_shapeTags = copy.m_shapeTags == null ? null : new CyVector<string>(copy.m_shapeTags);
             m_owner = copy.m_owner;
-            m_model = copy.m_model;
         }
 
         [CyOnDeserializationFixupV2]

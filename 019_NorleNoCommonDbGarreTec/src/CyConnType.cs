@@ -5,7 +5,8 @@ using NorleNo.Common.Base;
 namespace NorleNo.Common.Db.GarreTec
 {
     /// <summary>
-    /// What kind of connection an ICyConnectable makes: at a point, along a line, or as a terminal.
+    /// What kind of connection an ICyConnectable makes: at a point (a terminal, a sheet connector)
+    /// or along a line (a wire). The connection graph keys its cases on POINT 0 and LINE 1.
     /// </summary>
     [Guid("5B8E2C47-1D9F-4A36-B7E0-C2F4A6D8E193")]
     [CyTypeMapper]
@@ -13,6 +14,6 @@ namespace NorleNo.Common.Db.GarreTec
     {
         POINT,
         LINE,
-        TERMINAL,
+        TERMINAL = POINT,
     }
 }

@@ -60,18 +60,22 @@ namespace NorleNo.Common.Db.GarreTec
 
         #region Owner
         /// <summary>
-        /// Called when the crate joins its document.
+        /// Called when the crate joins its document (its undo host): the carton is registered in
+        /// the model and its shape shown on its sheet.
         /// </summary>
         public virtual void AcceptOwner()
         {
+            CySsModel model = m_undoHost as CySsModel;
+            if (model != null) model.InsertCarton(this);
             if (Shape != null) Shape.Tag = this;
         }
 
         /// <summary>
-        /// Called when the crate leaves its document.
+        /// Called when the crate leaves its document: its shape leaves the sheet.
         /// </summary>
         public virtual void RejectOwner()
         {
+            if (SsModel != null) SsModel.RemoveCarton(this);
         }
         #endregion
 
@@ -113,9 +117,7 @@ namespace NorleNo.Common.Db.GarreTec
         /// </summary>
         public virtual ICyUndoObj CopyForUndo()
         {
-            CyCrate copy = new CyCrate(this);
-            if (Shape != null) copy.SetShape((CyShape)Shape.Clone());
-            return copy;
+            return new CyCrate(this);
         }
 
         public virtual void RemoveFromHost(ICyUndoHost host)
@@ -132,11 +134,14 @@ namespace NorleNo.Common.Db.GarreTec
         }
 
         /// <summary>
-        /// Moves the shape by delta and puts the crate into the target document.
+        /// Moves the shape by delta and puts the crate into the target document, on its active
+        /// sheet.
         /// </summary>
         public virtual CyErr PasteIntoTarget(ICyPasteTarget tgt, PointF delta, CyNameChangeMap nameMap, CyPasteType type)
         {
             if (Shape != null && (delta.X != 0.0f || delta.Y != 0.0f)) Shape.MoveBy(delta.X, delta.Y);
+            CySsModel target = tgt as CySsModel;
+            if (target != null) pvt_SetSheet(target.ActiveSheet);
             return _pasteIntoTarget(tgt, nameMap, type);
         }
 
@@ -152,7 +157,6 @@ namespace NorleNo.Common.Db.GarreTec
                 ShapeName = newName;
             }
             if (Shape != null) Shape.ClearZorder();
-            pvt_SetSheet(model.ActiveSheet);
             model.InsertCrate(this);
             return CyErr.Ok;
         }

@@ -498,14 +498,12 @@ namespace NorleNo.Common.Db.GarreTec
         protected virtual void InsertCommon(CyCrate crate)
         {
             if (!m_crates.Contains(crate)) m_crates.Add(crate);
-            InsertCarton(crate);
             crate.AcceptOwner();
         }
 
         protected virtual void RemoveCommon(CyCrate crate)
         {
             crate.RejectOwner();
-            RemoveCarton(crate);
             m_crates.Remove(crate);
         }
 
@@ -1437,7 +1435,6 @@ namespace NorleNo.Common.Db.GarreTec
             foreach (CyCrate crate in m_crates)
             {
                 SetUndoObj(crate);
-                InsertCarton(crate);
                 crate.AcceptOwner();
             }
             ResumeAnnotationEvaluation();

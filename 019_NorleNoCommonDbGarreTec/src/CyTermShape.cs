@@ -229,6 +229,14 @@ namespace NorleNo.Common.Db.GarreTec
         }
 
         /// <summary>
+        /// The name label belongs to the terminal's carton too, as a wire's label does.
+        /// </summary>
+        protected override void pvt_InformTag(object newTag)
+        {
+            if (m_annotation != null) m_annotation.Tag = newTag;
+        }
+
+        /// <summary>
         /// The name label goes on and off the canvas with the terminal, as a wire's label does.
         /// </summary>
         public override void pvt_SetLayer(CyLayer layer, bool propogateToPeon)

@@ -20,6 +20,7 @@ namespace NorleNo.Gde.Common
         CyAnnotation m_annotation;
         Action m_commit;
         bool m_customEdited;
+        string m_customText;
 
         CyAnnotationEditingTool()
         {
@@ -47,6 +48,7 @@ namespace NorleNo.Gde.Common
             get
             {
                 if (m_annotation == null) return string.Empty;
+                if (m_customText != null) return m_customText;
                 string text;
                 if (m_annotation.TextShape.GetTextEditControlText(out text)) return text;
                 return m_annotation.TextShape.DisplayText;
@@ -55,7 +57,8 @@ namespace NorleNo.Gde.Common
 
         /// <summary>
         /// Starts editing <paramref name="annotation"/>. <paramref name="commit"/> is called when
-        /// the user ends a one-line edit with Enter.
+        /// the user ends a one-line edit with Enter, or at once when the annotation has an editor
+        /// of its own (a wire's name dialog), which gives the new text.
         /// </summary>
         public void StartEdit(CyAnnotation annotation, Action commit)
         {
@@ -67,13 +70,21 @@ namespace NorleNo.Gde.Common
             CyTextShape text = annotation.TextShape;
             text.NotMultilineAndEnterPressed += TextShape_NotMultilineAndEnterPressed;
             text.StartTextEdit();
+            if (annotation.CustomEditor != null)
+            {
+                string edited = annotation.CustomEditor.Edit(annotation);
+                if (edited != null && edited != annotation.EditText) m_customText = edited;
+                commit();
+                return;
+            }
             text.FocusEditBox();
         }
 
         /// <summary>Gets whether the text, font, alignment or colour differ from the annotation's.</summary>
         public bool HasBeenEdited()
         {
-            return m_annotation != null && m_annotation.TextShape.IsEditingText && m_annotation.TextShape.HasBeenEdited();
+            return m_annotation != null && m_annotation.TextShape.IsEditingText &&
+                (m_customText != null || m_annotation.TextShape.HasBeenEdited());
         }
 
         /// <summary>
@@ -150,6 +161,7 @@ namespace NorleNo.Gde.Common
             m_annotation = null;
             m_commit = null;
             m_customEdited = false;
+            m_customText = null;
             return annotation;
         }
 

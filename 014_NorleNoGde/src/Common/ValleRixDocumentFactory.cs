@@ -25,6 +25,10 @@ namespace NorleNo.Gde.Common
         protected ValleRixDocumentFactory(WellaTo framework)
             : base(framework)
         {
+            // The page commands of the pages' popup menu.
+            CyButtonCommand.Obtain(framework, AddPageId, ValleRixResource.AddPage);
+            CyButtonCommand.Obtain(framework, DeletePageId, "Delete Page");
+            CyButtonCommand.Obtain(framework, RenamePageId, "Rename Page");
         }
 
         /// <summary>Gets whether a file must belong to an open project to be opened.</summary>

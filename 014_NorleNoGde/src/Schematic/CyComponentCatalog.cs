@@ -50,6 +50,7 @@ namespace NorleNo.Gde.Schematic
 
             CyUniqueID imageStripID = new CyUniqueID("ToolbarImages", m_guid, "Component Catalog Images");
             framework.ImageStrips.Add(imageStripID, symbolcatalog.symbol_catalog_toolbar);
+            framework.ImageStrips.Add(ValleRixSheetEditor.DataSheetImageId, ValleRixResource.DataSheetImages);
             var toolBar = new CyToolBar(framework);
             toolBar.CommandLinks.AddRange(new BarCommandLink[]
             {

@@ -7,6 +7,7 @@ using NorleNo.Common.GdeGfxlib;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Framework;
 using NorleNo.Gde.Common;
+using NorleNo.Gde.Schematic;
 
 namespace NorleNo.Gde.Symbol
 {
@@ -22,6 +23,37 @@ namespace NorleNo.Gde.Symbol
             : base(framework, sheet, parent, true, "GDE/Symbol_Editor.htm")
         {
             m_project = project;
+            FillDEPWithTerminals(framework);
+        }
+
+        /// <summary>
+        /// The terminal items of the design palette (keys I, O, B, A, X), with command ids of
+        /// this editor, as the schematic editor has them.
+        /// </summary>
+        private void FillDEPWithTerminals(WellaTo framework)
+        {
+            m_addDigitalInputTermId = CyCommandID.ObtainID("Symbol", "Add Digital Input Term" + EditorID);
+            m_addDigitalOutputTermId = CyCommandID.ObtainID("Symbol", "Add Digital Output Term" + EditorID);
+            m_addDigitalInOutTermId = CyCommandID.ObtainID("Symbol", "Add Digital Inout Term" + EditorID);
+            m_addAnalogInOutTermId = CyCommandID.ObtainID("Symbol", "Add Analog Inout Term" + EditorID);
+            m_addAnnotationInOutTermId = CyCommandID.ObtainID("Symbol", "Add External Inout Term" + EditorID);
+
+            AddDesignPaletteLink(framework, m_addDigitalInputTermId, ValleRixResource.AddDigitalInputTerm, 5,
+                CySchematicEditorFactory.ImageID, false, true);
+            AddDesignPaletteLink(framework, m_addDigitalOutputTermId, ValleRixResource.AddDigitalOutputTerm, 6,
+                CySchematicEditorFactory.ImageID, false, true);
+            AddDesignPaletteLink(framework, m_addDigitalInOutTermId, ValleRixResource.AddDigitalInOutTerm, 7,
+                CySchematicEditorFactory.ImageID, false, true);
+            AddDesignPaletteLink(framework, m_addAnalogInOutTermId, ValleRixResource.AddAnalogInOutTerm, 10,
+                CySchematicEditorFactory.ImageID, false, true);
+            AddDesignPaletteLink(framework, m_addAnnotationInOutTermId, ValleRixResource.AddAnnotationInOutTerm, 13,
+                CySchematicEditorFactory.ImageID, false, true);
+
+            framework.RegisterCommandHandler(m_addDigitalInputTermId, this);
+            framework.RegisterCommandHandler(m_addDigitalOutputTermId, this);
+            framework.RegisterCommandHandler(m_addDigitalInOutTermId, this);
+            framework.RegisterCommandHandler(m_addAnalogInOutTermId, this);
+            framework.RegisterCommandHandler(m_addAnnotationInOutTermId, this);
         }
 
         public CySymbol ExposedSymbol

@@ -1,10 +1,10 @@
-using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.GarreTec;
+using NorleNo.Common.GdeGfxlib;
 using NorleNo.Framework;
 using NorleNo.Gde.Common;
 using NorleNo.Gde.Schematic;
@@ -13,27 +13,22 @@ using Xunit;
 
 namespace NorleNo.Tests.Design
 {
-    // J30: a new schematic in a library project; a terminal placed with the keyboard and mouse on
-    // the canvas, undone and redone, saved, closed and found again on reopening.
+    // J30: a component schematic of a new library project; two pins (an input and an output
+    // terminal) placed with the keys I and O, a wire drawn between them with W, undone and redone,
+    // the wire selected with the selection tool, saved, closed and found again on reopening.
     [Collection("Shell")]
     public class SchematicTests
     {
         private readonly Shell.ShellFixture m_shell;
         public SchematicTests(Shell.ShellFixture shell) { m_shell = shell; }
 
-        static void Raise(Control c, string method, EventArgs e)
-        {
-            c.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(c, new object[] { e });
-        }
-
         [Fact]
-        public void NewSchematicDrawUndoRedoSaveReopen()
+        public void WireBetweenTwoPinsUndoRedoSelectSaveReopen()
         {
-            string dir = DesignInstall.NewFolder();
-            DesignInstall.Ensure(m_shell);
+            string dir = DesignUi.NewFolder();
             WellaTo fwk = m_shell.Framework;
             string file = Path.Combine(dir, "Wks", "Lib.cylib", "Comp", "Comp.cysch");
-            DesignInstall.RunApproving(m_shell, () =>
+            DesignUi.RunApproving(m_shell, () =>
             {
                 ICyAutoPmPrjMgr pm = fwk.AutomationApp.ProjectManager;
                 ICyAutoPmLibPrj prj;
@@ -50,49 +45,64 @@ namespace NorleNo.Tests.Design
             });
             try
             {
-                DesignInstall.RunApproving(m_shell, () =>
+                var ui = new DesignUi(m_shell);
+                var doc = m_shell.Run(() => (CySchematicDocument)fwk.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName == file));
+                CyCanvas canvas = m_shell.Run(() => doc.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
+                CySchematic model = doc.Model;
+
+                // Two pins: I (input terminal) and O (output terminal), each placed with a click;
+                // the name offered for each is kept with Enter.
+                foreach (var place in new[] { new { Key = "i", At = new Point(150, 150) }, new { Key = "o", At = new Point(450, 150) } })
                 {
-                    var doc = (CySchematicDocument)fwk.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName == file);
-                    Control canvas = doc.ActiveEditor.DisplayControl.Controls.OfType<NorleNo.Common.GdeGfxlib.CyCanvas>().First();
-                    int before = doc.Model.Terminals.Count();
+                    ui.Click(ui.ScreenOfClient(canvas, place.At));
+                    ui.Key(place.Key);
+                    ui.Click(ui.ScreenOfClient(canvas, place.At));
+                    ui.Key("Return");
+                }
+                CySchematicTerminal[] pins = m_shell.Run(() => model.Terminals.ToArray());
+                Assert.Equal(2, pins.Length);
 
-                    // Hover the sheet, press I (digital input terminal), click to place it.
-                    Raise(canvas, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 100, 100, 0));
-                    Raise(canvas, "OnKeyDown", new KeyEventArgs(Keys.I));
-                    Raise(canvas, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 120, 110, 0));
-                    Raise(canvas, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 120, 110, 0));
-                    Raise(canvas, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 120, 110, 0));
-                    // The name of the new terminal opens for editing: Enter keeps it.
-                    foreach (var box in canvas.Controls.OfType<NorleNo.Common.GdeGfxlib.CyTextShapeEditBox>().ToArray())
-                        Raise(box, "OnEnterPressed", new NorleNo.Common.GdeGfxlib.CyHandlableEventArgs());
-                    Assert.Equal(before + 1, doc.Model.Terminals.Count());
+                // W, a click on the first pin's end, a double click on the second's.
+                PointF[] ends = m_shell.Run(() => pins.Select(p => p.TermShape.ContactPoint).ToArray());
+                ui.Click(ui.ScreenOfClient(canvas, new Point(300, 300)));
+                ui.Key("w");
+                ui.Click(ui.ScreenOf(canvas, ends[0]));
+                ui.Click(ui.ScreenOf(canvas, ends[1]), 2);
+                ui.Key("Escape");
+                Assert.Equal(1, m_shell.Run(() => model.WireCount));
+                CyWire wire = m_shell.Run(() => model.Wires.Single());
+                // The wire connects the two pins.
+                Assert.Equal(pins.Select(p => p.CanonicalName).OrderBy(n => n),
+                    m_shell.Run(() => wire.WireShape.OfType<CyTermShape>().Select(t => t.Terminal.CanonicalName).OrderBy(n => n).ToArray()));
 
-                    Assert.True(fwk.RaiseCommand(CyCommandIDs.EditUndo));
-                    Assert.Equal(before, doc.Model.Terminals.Count());
-                    Assert.True(fwk.RaiseCommand(CyCommandIDs.EditRedo));
-                    Assert.Equal(before + 1, doc.Model.Terminals.Count());
+                ui.Key("ctrl+z");
+                Assert.Equal(0, m_shell.Run(() => model.WireCount));
+                ui.Key("ctrl+y");
+                Assert.Equal(1, m_shell.Run(() => model.WireCount));
 
-                    doc.Save();
-                    Assert.True(File.Exists(file));
-                    Assert.False(doc.IsModified);
-                    fwk.DocumentManager.Close(doc);
-                    Assert.False(fwk.DocumentManager.IsOpen(file));
+                // The selection tool: a click on the wire selects it.
+                wire = m_shell.Run(() => model.Wires.Single());
+                ui.Click(ui.ScreenOf(canvas, m_shell.Run(() => wire.WireShape.GetWireMidPoint())));
+                Assert.True(m_shell.Run(() => wire.WireShape.Selected));
 
+                ui.Key("ctrl+s");
+                Assert.True(File.Exists(file));
+                Assert.False(m_shell.Run(() => doc.IsModified));
+                m_shell.Run(() => fwk.DocumentManager.Close(doc));
+                Assert.False(m_shell.Run(() => fwk.DocumentManager.IsOpen(file)));
+
+                CySchematicDocument reopened = m_shell.Run(() =>
+                {
                     CyErr openErr;
                     Assert.True(fwk.DocumentManager.OpenFile(file, out openErr), openErr.Message);
-                    var reopened = (CySchematicDocument)fwk.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName == file);
-                    Assert.Equal(before + 1, reopened.Model.Terminals.Count());
-                }, f =>
-                {
-                    // The name of the new terminal is taken as offered.
-                    if (f.AcceptButton == null) return false;
-                    f.AcceptButton.PerformClick();
-                    return true;
+                    return (CySchematicDocument)fwk.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName == file);
                 });
+                Assert.Equal(2, m_shell.Run(() => reopened.Model.TerminalCount));
+                Assert.Equal(1, m_shell.Run(() => reopened.Model.WireCount));
             }
             finally
             {
-                DesignInstall.RunApproving(m_shell, () =>
+                DesignUi.RunApproving(m_shell, () =>
                 {
                     fwk.RaiseCommand(CyCommandIDs.WindowCloseAllDocuments);
                     NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace();

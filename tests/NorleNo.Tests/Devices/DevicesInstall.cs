@@ -7,14 +7,13 @@ using NorleNo.Tests.Shell;
 namespace NorleNo.Tests.Devices
 {
     /// <summary>
-    /// The device data beside the fixture's program (see Design.DesignInstall) and the fitter that
+    /// The device data beside the fixture's program and the fitter that
     /// CyFitterPlugin registers at start when the catalog is there already.
     /// </summary>
     internal static class DevicesInstall
     {
         public static ICyDcDevice Ensure(ShellFixture shell)
         {
-            Design.DesignInstall.Ensure(shell);
             return shell.Run(() =>
             {
                 ICyDcCatalog catalog = CyDcPlugin.GetAppPlugin().DeviceCatalog;

@@ -1,0 +1,142 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using NorleNo.Common.GdeGfxlib;
+
+namespace NorleNo.Tests.Design
+{
+    /// <summary>
+    /// A user at the design editor: mouse and keys go to the X display the program runs on
+    /// (xdotool), and the steps wait until the program has handled them.
+    /// </summary>
+    internal sealed class DesignUi
+    {
+        private readonly Shell.ShellFixture m_shell;
+
+        public DesignUi(Shell.ShellFixture shell)
+        {
+            m_shell = shell;
+            // Without a window manager the main window is placed where the test puts it.
+            shell.Run(() =>
+            {
+                shell.Framework.Form.Bounds = new Rectangle(0, 0, 1400, 900);
+                shell.Framework.Form.Activate();
+            });
+            Settle();
+        }
+
+        public static string NewFolder()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "norleno-design-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        /// <summary>The screen point of a point of the canvas's world (its drawing).</summary>
+        public Point ScreenOf(CyCanvas canvas, PointF world)
+        {
+            return m_shell.Run(() => canvas.PointToScreen(Point.Round(canvas.WorldToClient(world))));
+        }
+
+        public Point ScreenOfClient(Control control, Point client)
+        {
+            return m_shell.Run(() => control.PointToScreen(client));
+        }
+
+        public void MoveTo(Point screen)
+        {
+            Xdo("mousemove", screen.X.ToString(), screen.Y.ToString());
+            Settle();
+        }
+
+        public void Click(Point screen, int count = 1)
+        {
+            Xdo("mousemove", screen.X.ToString(), screen.Y.ToString(), "sleep", "0.2",
+                "click", "--repeat", count.ToString(), "--delay", "80", "1");
+            Settle();
+        }
+
+        public void Drag(Point from, Point to)
+        {
+            Xdo("mousemove", from.X.ToString(), from.Y.ToString(), "sleep", "0.2", "mousedown", "1", "sleep", "0.2",
+                "mousemove", ((from.X + to.X) / 2).ToString(), ((from.Y + to.Y) / 2).ToString(), "sleep", "0.2",
+                "mousemove", to.X.ToString(), to.Y.ToString(), "sleep", "0.2", "mouseup", "1");
+            Settle();
+        }
+
+        /// <summary>Keys as xdotool names them ("w", "Return", "ctrl+z").</summary>
+        public void Key(params string[] keys)
+        {
+            Xdo(new[] { "key", "--delay", "100" }.Concat(keys).ToArray());
+            Settle();
+        }
+
+        /// <summary>Lets the program handle what the display has sent.</summary>
+        public void Settle()
+        {
+            for (int i = 0; i < 6; i++)
+            {
+                Thread.Sleep(100);
+                m_shell.Pump();
+            }
+        }
+
+        static string MessageOf(Form box)
+        {
+            var field = box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            return field == null ? string.Empty : (string)field.GetValue(box) ?? string.Empty;
+        }
+
+        /// <summary>
+        /// Runs a step on the UI thread answering Yes to the source-control question "Make
+        /// Writable these files?" that saving new project files asks without a source-control
+        /// plugin, and giving any other dialog that opens to <paramref name="answer"/> (true:
+        /// answered).
+        /// </summary>
+        public static void RunApproving(Shell.ShellFixture shell, Action step, Func<Form, bool> answer = null)
+        {
+            shell.Run(() =>
+            {
+                var timer = new System.Windows.Forms.Timer { Interval = 100 };
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
+                    {
+                        if (!f.Visible || f == shell.Framework.Form) continue;
+                        if (IsMakeWritable(f))
+                            f.Controls.OfType<Button>().Single(b => b.Text.Replace("&", "") == "Yes").PerformClick();
+                        else if (answer != null && answer(f))
+                            timer.Stop();
+                    }
+                };
+                timer.Start();
+                try { step(); }
+                finally { timer.Dispose(); }
+            });
+        }
+
+        public static bool IsMakeWritable(Form f)
+        {
+            return f.GetType().Name == "MessageBoxForm" && MessageOf(f).StartsWith("Make Writable");
+        }
+
+        static void Xdo(params string[] args)
+        {
+            var info = new ProcessStartInfo("xdotool", string.Join(" ", args.Select(a => a.Contains(" ") ? "\"" + a + "\"" : a)))
+            {
+                UseShellExecute = false,
+                RedirectStandardError = true,
+            };
+            using (Process p = Process.Start(info))
+            {
+                string err = p.StandardError.ReadToEnd();
+                p.WaitForExit();
+                if (p.ExitCode != 0) throw new InvalidOperationException("xdotool " + string.Join(" ", args) + ": " + err);
+            }
+        }
+    }
+}
