@@ -264,8 +264,11 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
                 }
             }
 
-            // Throws if no item holds an image, because both sums stay zero and a bitmap needs a
-            // positive size.
+            // No item holds an image (the cleared fit result): shown as a missing collection is.
+            if (images.Count == 0)
+            {
+                return CyPrjMgmtResource.HyphenImage;
+            }
             Bitmap bitmap = new Bitmap(imageSize.Width, imageSize.Height);
             using (Graphics g = Graphics.FromImage(bitmap))
             {
