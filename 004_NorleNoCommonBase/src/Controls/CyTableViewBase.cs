@@ -617,30 +617,7 @@ namespace NorleNo.Common.Base.Controls
         /// </summary>
         public static int AlphaNumericComparer(CyTableViewCell cell1, CyTableViewCell cell2)
         {
-            string a = CellText(cell1);
-            string b = CellText(cell2);
-            int i = 0, j = 0;
-            while (i < a.Length && j < b.Length)
-            {
-                if (char.IsDigit(a[i]) && char.IsDigit(b[j]))
-                {
-                    int si = i, sj = j;
-                    while (i < a.Length && char.IsDigit(a[i])) i++;
-                    while (j < b.Length && char.IsDigit(b[j])) j++;
-                    string na = a.Substring(si, i - si).TrimStart('0');
-                    string nb = b.Substring(sj, j - sj).TrimStart('0');
-                    int c = na.Length != nb.Length ? na.Length.CompareTo(nb.Length) : string.CompareOrdinal(na, nb);
-                    if (c != 0) return c;
-                }
-                else
-                {
-                    int c = char.ToUpperInvariant(a[i]).CompareTo(char.ToUpperInvariant(b[j]));
-                    if (c != 0) return c;
-                    i++;
-                    j++;
-                }
-            }
-            return (a.Length - i).CompareTo(b.Length - j);
+            return CyBasic.CompareAlphaNumericStrings(CellText(cell1), CellText(cell2));
         }
 
         private static string CellText(CyTableViewCell cell)
