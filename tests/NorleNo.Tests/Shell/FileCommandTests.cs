@@ -1,107 +1,147 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using NorleNo.Common;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
+using NorleNo.Common.Base.Dialogs;
 using NorleNo.Framework;
-using NorleNo.Framework.Properties;
 using Xunit;
 
 namespace NorleNo.Tests.Shell
 {
-    // J2: the File menu on text files (a text box document stands for the source editor of 010):
-    // new from the template dialog, open, save, save as, close all but this, recent files, reload
-    // of a file changed on disk, drop to open.
+    // J2: the File menu on C files in the source editor: new from the template dialog, save as,
+    // close, open, save, close all but this (which asks about the changed file), recent files,
+    // reload of a file changed on disk when the program is activated again, drop to open.
     [Collection("Shell")]
     public class FileCommandTests
     {
         private readonly ShellFixture m_shell;
         public FileCommandTests(ShellFixture shell) { m_shell = shell; }
 
-        private static ToolStripMenuItem FileMenuItem(WellaTo fwk, string text)
+        private static IEnumerable<Control> Descendants(Control c)
         {
-            ToolStripMenuItem file = (ToolStripMenuItem)fwk.Form.MainMenuStrip.Items[0];
-            return file.DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Text == text);
+            foreach (Control child in c.Controls)
+            {
+                yield return child;
+                foreach (Control d in Descendants(child)) yield return d;
+            }
+        }
+
+        /// <summary>Types the path into the file dialog that the step opens, and accepts it.</summary>
+        private void ChooseFile(Action open, string path)
+        {
+            m_shell.WithDialog(open, f => f.GetType().DeclaringType == typeof(CommonDialog), f =>
+            {
+                Descendants(f).OfType<ComboBox>().Single(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+                ((Button)f.AcceptButton).PerformClick();
+            });
+        }
+
+        /// <summary>The window system's event on the main window (no window manager runs here).</summary>
+        private void Raise(string onEvent, EventArgs e)
+        {
+            typeof(Form).GetMethod(onEvent, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(m_shell.Framework.Form, new object[] { e });
         }
 
         [Fact]
-        public void FileMenuOnTextFiles()
+        public void FileMenuOnCFiles()
         {
-            string a = TextFiles.Create("a.txt", "alpha");
-            string b = TextFiles.Create("b.txt", "beta");
-            string c = Path.Combine(Path.GetDirectoryName(b), "c.txt");
+            string a = ShellFixture.TempFile("a.c", "int a;\n");
+            string dir = Path.GetDirectoryName(a);
+            string b = Path.Combine(dir, "b.c");
+            File.WriteAllText(b, "int b;\n");
+            string made = Path.Combine(dir, "made.c");
             WellaTo fwk = m_shell.Framework;
             CyDocumentManager docs = fwk.DocumentManager;
-            m_shell.Run(() => TextFiles.Register(fwk));
-
-            // File > New > File...: the template makes an untitled document.
-            m_shell.WithDialog<CyNewFileDialog>(() => fwk.RaiseCommand(CyCommandIDs.FileNew), dialog =>
+            try
             {
-                // Other plugins add their templates too: the text template's row is clicked.
-                var view = dialog.Controls.OfType<CyTemplateTableView<ICyListViewItem>>().Single();
-                var table = view.Controls.OfType<CyTableView<CyTableViewRowSelector>>().Single();
-                table.CurrentCell = table.Rows.Single(g => "Text".Equals(g.Tag)).Rows[0].Cells[0];
-                Assert.IsType<TextTemplate>(view.SelectedTemplate);
-                dialog.AcceptButton.PerformClick();
-            });
-            m_shell.Run(() =>
-            {
-                TextDocument untitled = docs.GetOpenDocuments().OfType<TextDocument>().Single();
-                Assert.True(string.IsNullOrEmpty(untitled.CanonicalName));
-                Assert.True(fwk.RaiseCommand(CyCommandIDs.WindowCloseAllDocuments));
+                // File > New > File...: the C file template makes an untitled C file; Save As names it.
+                m_shell.WithDialog<CyNewFileDialog>(() => fwk.RaiseCommand(CyCommandIDs.FileNew), dialog =>
+                {
+                    var table = Descendants(dialog).OfType<CyTableView<CyTableViewRowSelector>>().Single();
+                    table.CurrentCell = table.Rows.SelectMany(g => g.Rows).Single(r => ((CyTableViewTextCell)r.Cells[0]).Text == "C File").Cells[0];
+                    dialog.AcceptButton.PerformClick();
+                });
+                CyFileEditor untitled = m_shell.Run(() => Assert.IsType<CyFileEditor>(docs.GetSelectedDocument()));
+                Assert.True(string.IsNullOrEmpty(m_shell.Run(() => untitled.CanonicalName)));
+                ChooseFile(() => fwk.RaiseCommand(CyCommandIDs.FileSaveAs), made);
+                m_shell.Run(() =>
+                {
+                    Assert.Equal(made, untitled.CanonicalName);
+                    Assert.Equal(untitled.SyntaxEditor.Document.Text, File.ReadAllText(made).Replace("\r\n", "\n"));
+                    Assert.True(fwk.RaiseCommand(CyCommandIDs.FileClose));
+                    Assert.False(docs.IsOpen(made));
+                });
 
-                CyErr err;
-                Assert.True(docs.OpenFile(a, out err));
-                Assert.True(docs.OpenFile(b, out err));
-                TextDocument docB = (TextDocument)docs.GetSelectedDocument();
-                Assert.Equal(b, docB.CanonicalName);
-                docB.Content = "beta 2";
-                Assert.True(fwk.RaiseCommand(CyCommandIDs.FileSave));
-                Assert.Equal("beta 2", File.ReadAllText(b));
+                // File > Open; a change to b is written by File > Save.
+                ChooseFile(() => fwk.RaiseCommand(CyCommandIDs.FileOpen), a);
+                ChooseFile(() => fwk.RaiseCommand(CyCommandIDs.FileOpen), b);
+                CyFileEditor edA = m_shell.Run(() => docs.GetOpenDocuments().OfType<CyFileEditor>().Single(d => d.CanonicalName == a));
+                CyFileEditor edB = m_shell.Run(() => Assert.IsType<CyFileEditor>(docs.GetSelectedDocument()));
+                m_shell.Run(() =>
+                {
+                    Assert.Equal(b, edB.CanonicalName);
+                    edB.SyntaxEditor.SelectedView.InsertText("int b2;\n");
+                    Assert.True(fwk.RaiseCommand(CyCommandIDs.FileSave));
+                    Assert.Equal(edB.SyntaxEditor.Document.Text, File.ReadAllText(b).Replace("\r\n", "\n"));
+                    Assert.Contains("int b2;", File.ReadAllText(b));
+                    edA.SyntaxEditor.SelectedView.InsertText("int a2;\n");
+                    Assert.True(edA.IsModified);
+                    edB.Activate();
+                });
 
-                TextDocument.NextSaveAsName = c;
-                Assert.True(fwk.RaiseCommand(CyCommandIDs.FileSaveAs));
-                Assert.Equal(c, docB.CanonicalName);
-                Assert.Equal("beta 2", File.ReadAllText(c));
+                // Close All But This (on b's tab menu) asks about the changed a: No leaves it as
+                // it is on disk.
+                Assert.NotNull(m_shell.Run(() => edB.TabContextMenu));
+                m_shell.WithDialog<CyFileListDialog>(() => fwk.RaiseCommand(CyCommandIDs.WindowCloseAllButThis),
+                    dialog => Descendants(dialog).OfType<Button>().Single(x => x.DialogResult == DialogResult.No).PerformClick());
+                m_shell.Run(() =>
+                {
+                    Assert.Equal(new[] { b }, docs.GetOpenDocuments().Select(d => d.CanonicalName).Where(n => !string.IsNullOrEmpty(n)).ToArray());
+                    Assert.Equal("int a;\n", File.ReadAllText(a));
 
-                // Close All But This is on the document tab's context menu.
-                Assert.NotNull(docB.TabContextMenu);
-                fwk.UpdateCommandValidity();
-                Assert.True(fwk.RaiseCommand(CyCommandIDs.WindowCloseAllButThis));
-                Assert.Equal(new[] { c }, docs.GetOpenDocuments().Select(d => d.CanonicalName).ToArray());
+                    // File > Recent Files lists the files opened, newest first, and opens them.
+                    ToolStripMenuItem file = (ToolStripMenuItem)fwk.Form.MainMenuStrip.Items[0];
+                    file.ShowDropDown();
+                    ToolStripMenuItem recent = file.DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Text == "Recent &Files");
+                    recent.ShowDropDown();
+                    ToolStripItem[] items = recent.DropDownItems.Cast<ToolStripItem>().Where(i => i.Text != null && i.Text.EndsWith(".c")).ToArray();
+                    Assert.EndsWith("b.c", items[0].Text);
+                    items.First(i => i.Text.EndsWith("a.c")).PerformClick();
+                    file.HideDropDown();
+                    Assert.True(docs.IsOpen(a));
+                });
+                edA = m_shell.Run(() => docs.GetOpenDocuments().OfType<CyFileEditor>().Single(d => d.CanonicalName == a));
 
-                // File > Recent Files lists the files opened, newest first.
-                ToolStripMenuItem file = (ToolStripMenuItem)fwk.Form.MainMenuStrip.Items[0];
-                file.ShowDropDown();
-                ToolStripMenuItem recent = FileMenuItem(fwk, "Recent &Files");
-                recent.ShowDropDown();
-                ToolStripItem[] items = recent.DropDownItems.Cast<ToolStripItem>().Where(i => i.Text != null && i.Text.EndsWith(".txt")).ToArray();
-                Assert.True(items.Length >= 3);
-                Assert.EndsWith("c.txt", items[0].Text);
-                items.First(i => i.Text.EndsWith("a.txt")).PerformClick();
-                file.HideDropDown();
-                TextDocument docA = docs.GetOpenDocuments().OfType<TextDocument>().Single(d => d.CanonicalName == a);
-
-                // A file changed on disk is reloaded (auto-load on).
-                CyDocumentManagerSettings settings = CyApp.AquireSettings<CyDocumentManagerSettings>();
-                bool autoReload = settings.AutoReloadFiles;
-                settings.AutoReloadFiles = true;
-                File.WriteAllText(a, "alpha 2");
+                // Coming back to the program after a changed a on disk: it asks, and reloads it.
+                File.WriteAllText(a, "int a3;\n");
                 File.SetLastWriteTimeUtc(a, DateTime.UtcNow.AddMinutes(1));
-                docs.CheckFileUpdates();
-                settings.AutoReloadFiles = autoReload;
-                Assert.Equal("alpha 2", docA.Content);
+                m_shell.WithDialog<CyReloadFilesDialog>(() => Raise("OnActivated", EventArgs.Empty), dialog => ((Button)dialog.AcceptButton).PerformClick());
+                Assert.Equal("int a3;\n", m_shell.Run(() => edA.SyntaxEditor.Document.Text));
 
                 // A file dropped on the main window opens.
-                MethodInfo drop = typeof(WellaTo).GetMethod("m_form_DragDrop", BindingFlags.NonPublic | BindingFlags.Instance);
-                drop.Invoke(fwk, new object[] { fwk.Form, new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { b }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
-                Assert.True(docs.IsOpen(b));
-
-                Assert.True(fwk.RaiseCommand(CyCommandIDs.WindowCloseAllDocuments));
-                Assert.Empty(docs.GetOpenDocuments());
-            });
+                Assert.True(m_shell.Run(() => fwk.RaiseCommand(CyCommandIDs.WindowCloseAllDocuments)));
+                m_shell.Pump();
+                m_shell.Run(() =>
+                {
+                    Assert.True(fwk.Form.AllowDrop);
+                    Raise("OnDragDrop", new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { a }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
+                    Assert.True(docs.IsOpen(a));
+                });
+            }
+            finally
+            {
+                m_shell.Run(() =>
+                {
+                    foreach (CyFileEditor ed in docs.GetOpenDocuments().OfType<CyFileEditor>())
+                        ed.SyntaxEditor.Document.Modified = false;
+                    fwk.RaiseCommand(CyCommandIDs.WindowCloseAllDocuments);
+                });
+            }
         }
     }
 }

@@ -43,7 +43,7 @@ namespace NorleNo.Tests.Shell
         [Fact]
         public void FindInFilesListsMatchesAndReplaceInFilesChangesThem()
         {
-            string a = TextFiles.Create("a.txt", "a needle\nno\nNeedle\n");
+            string a = ShellFixture.TempFile("a.txt", "a needle\nno\nNeedle\n");
             string dir = Path.GetDirectoryName(a);
             File.WriteAllText(Path.Combine(dir, "b.txt"), "needle and needle\n");
             File.WriteAllText(Path.Combine(dir, "c.log"), "needle\n");

@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Windows.Forms;
+using NorleNo.Common;
 using NorleNo.Common.Base;
 using NorleNo.Framework;
 using NorleNo.Framework.NoticeWindow;
@@ -18,14 +19,13 @@ namespace NorleNo.Tests.Shell
         [Fact]
         public void NoticesAreListedFilteredAndGoToOpensTheirLocation()
         {
-            string file = TextFiles.Create("notice.txt", "one\ntwo\n");
+            string file = ShellFixture.TempFile("notice.c", "int one;\nint two;\n");
             m_shell.Run(() =>
             {
                 WellaTo fwk = m_shell.Framework;
-                TextFiles.Register(fwk);
                 CyNoticeWindow window = fwk.ToolWindows.OfType<CyNoticeWindow>().Single();
                 CyStsMsgMgr msgMgr = CyApp.CurrentMsgMgr;
-                CyDocLoc loc = new CyDocLoc(file, string.Empty, "2", "notice.txt line 2");
+                CyDocLoc loc = new CyDocLoc(file, string.Empty, "2", "notice.c line 2");
                 using (CyStsMsgNoticeSet set = new CyStsMsgNoticeSet(msgMgr))
                 {
                     msgMgr.ShowNotice(set, null, "Test", "E1", "An error", "", new[] { loc }, this, CyStsMsgLevel.LEVEL_1, CyStsMsgType.ERROR);
@@ -48,9 +48,9 @@ namespace NorleNo.Tests.Shell
                     ListView list = Descendants(window).OfType<ListView>().Single();
                     list.Items.Cast<ListViewItem>().Single(i => ((CyStsMsg)i.Tag).MsgSummary == "An error").Selected = true;
                     Assert.True(fwk.RaiseCommand(CyCommandID.ObtainID("Error List", "GoTo")));
-                    TextDocument doc = (TextDocument)fwk.DocumentManager.GetSelectedDocument();
+                    CyFileEditor doc = Assert.IsType<CyFileEditor>(fwk.DocumentManager.GetSelectedDocument());
                     Assert.Equal(file, doc.CanonicalName);
-                    Assert.Equal("2", doc.ShownLocs.Single().FileLoc);
+                    Assert.Equal(1, doc.SyntaxEditor.Caret.DocumentPosition.Line);
 
                     set.Clear();
                     set.NoticeMgr.Display(CyStsMsgNoticeReasons.Build, false);

@@ -19,7 +19,7 @@ namespace NorleNo.Tests.Shell
         [Fact]
         public void DefaultHandlerAsksBeforeAProgramCheckoutAndMakesTheFileWritable()
         {
-            string file = TextFiles.Create("scc.txt", "x");
+            string file = ShellFixture.TempFile("scc.txt", "x");
             File.SetAttributes(file, FileAttributes.ReadOnly);
             CySCCMgr scc = m_shell.Run(() => CySCCMgr.GetAppPlugin());
             Assert.Equal("No source control", m_shell.Run(() => scc.GetSCCPluginName(file)));

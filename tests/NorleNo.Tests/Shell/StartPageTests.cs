@@ -36,7 +36,7 @@ namespace NorleNo.Tests.Shell
             CyStartPagePlugin plugin = CyStartPagePlugin.GetAppPlugin();
             CyPrjMgmtSettings settings = CyApp.AquireSettings<CyPrjMgmtSettings>();
             CyRecentlyUsedList before = settings.RecentPrjs;
-            string workspace = TextFiles.Create("Recent.cywrk", string.Empty);
+            string workspace = ShellFixture.TempFile("Recent.cywrk", string.Empty);
             try
             {
                 m_shell.Run(() =>

@@ -8,8 +8,8 @@ using Xunit;
 
 namespace NorleNo.Tests.Shell
 {
-    // J3: Window > Auto Hide All and Reset Layout, a perspective of its own, and the layout kept in
-    // the settings for the next start.
+    // J3: Window > Auto Hide All and Reset Layout, a perspective of its own, the layout kept in the
+    // settings for the next start; a tool window floated, docked, auto-hidden and reset.
     [Collection("Shell")]
     public class WindowLayoutTests
     {
@@ -47,6 +47,31 @@ namespace NorleNo.Tests.Shell
                 Assert.Equal(ToolWindowState.Docked, output.State);
                 Assert.Null(settings.DockLayoutKeys);
                 settings.Save();
+            });
+        }
+
+        // A tool window's own menu (Floating, Dockable, Auto Hide) on the focused notice window;
+        // Reset Layout docks it again.
+        [Fact]
+        public void AToolWindowFloatsDocksAndAutoHidesUntilReset()
+        {
+            WellaTo fwk = m_shell.Framework;
+            CyToolWindow notices = m_shell.Run(() => fwk.ToolWindows.OfType<NorleNo.Framework.NoticeWindow.CyNoticeWindow>().Single());
+            Action<CyCommandID, ToolWindowState> command = (id, state) => m_shell.Run(() =>
+            {
+                // The menu a right click on the window's tab opens.
+                Assert.NotNull(notices.CreateContextMenu());
+                notices.Activate(true);
+                Assert.True(fwk.RaiseCommand(id));
+                Assert.Equal(state, notices.State);
+            });
+            command(CyCommandIDs.WindowFloating, ToolWindowState.Floating);
+            command(CyCommandIDs.WindowDockable, ToolWindowState.Docked);
+            command(CyCommandIDs.WindowAutoHide, ToolWindowState.AutoHide);
+            m_shell.Run(() =>
+            {
+                Assert.True(fwk.RaiseCommand(WellaTo.ResetLayoutId));
+                Assert.Equal(ToolWindowState.Docked, notices.State);
             });
         }
     }
