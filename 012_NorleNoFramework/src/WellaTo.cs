@@ -3442,35 +3442,6 @@ namespace NorleNo.Framework
             }
         }
 
-        /// <summary>The main form, under the name some parts use.</summary>
-        public Form MainForm { get { return m_form; } }
-
-        /// <summary>
-        /// Shows the properties in a property grid over the main form; OK hands the edited copy
-        /// to apply.
-        /// </summary>
-        public void ShowProperties(CyPropBag properties, Action<CyPropBag> apply)
-        {
-            CyPropBag copy = (CyPropBag)((ICloneable)properties).Clone();
-            using (Form dialog = new Form())
-            using (PropertyGrid grid = new PropertyGrid())
-            {
-                dialog.Text = "Properties";
-                dialog.StartPosition = FormStartPosition.CenterParent;
-                dialog.Size = new Size(420, 520);
-                grid.Dock = DockStyle.Fill;
-                grid.SelectedObject = copy;
-                Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };
-                dialog.Controls.Add(grid);
-                dialog.Controls.Add(ok);
-                dialog.AcceptButton = ok;
-                if (dialog.ShowDialog(m_form) == DialogResult.OK)
-                {
-                    apply(copy);
-                }
-            }
-        }
-
         public void SetAchievementSupporter(ICyAchievementSupport achievement)
         {
             ZalroVio.SuppressUnused(achievement);

@@ -201,7 +201,7 @@ namespace NorleNo.Common.ProjMgmt
             {
                 dlg.Filter = "Workspace and project files (*.cywrk;*.cyprj)|*.cywrk;*.cyprj|" + CyPrjMgmtResource.AllFiles;
                 dlg.CheckFileExists = true;
-                if (dlg.ShowDialog(DesignerFramework.MainForm) == DialogResult.OK)
+                if (dlg.ShowDialog(DesignerFramework.Form) == DialogResult.OK)
                     OpenItem(dlg.FileName);
             }
         }
@@ -218,7 +218,7 @@ namespace NorleNo.Common.ProjMgmt
         {
             if (!BuildMgr.IsBusy)
                 return true;
-            if (prompt && MessageBox.Show(DesignerFramework.MainForm, "A build is running. Cancel it?",
+            if (prompt && MessageBox.Show(DesignerFramework.Form, "A build is running. Cancel it?",
                     Application.ProductName, MessageBoxButtons.YesNo) != DialogResult.Yes)
                 return false;
             CancelBuild();
@@ -412,7 +412,7 @@ namespace NorleNo.Common.ProjMgmt
             {
                 dlg.Filter = string.Format(CyPrjMgmtResource.ProjectFilesFilter, ".cyprj");
                 dlg.CheckFileExists = true;
-                if (dlg.ShowDialog(DesignerFramework.MainForm) != DialogResult.OK)
+                if (dlg.ShowDialog(DesignerFramework.Form) != DialogResult.OK)
                     return;
                 CyPrjMgmtProject project;
                 AddExistingPrj(container, dlg.FileName, out project);
@@ -430,7 +430,7 @@ namespace NorleNo.Common.ProjMgmt
                 GetValidTemplates((CyPrjMgmtBaseContainer)container, templates.Add);
                 foreach (var template in templates)
                     dlg.AddTemplate(template);
-                dlg.ShowDialog(DesignerFramework.MainForm);
+                dlg.ShowDialog(DesignerFramework.Form);
             }
             ExplorerWindow.UpdateView();
         }
@@ -445,7 +445,7 @@ namespace NorleNo.Common.ProjMgmt
                 dlg.Filter = CyPrjMgmtResource.AllFiles;
                 dlg.Multiselect = true;
                 dlg.InitialDirectory = ((CyPrjMgmtItem)container).VirtualDirectoryName;
-                if (dlg.ShowDialog(DesignerFramework.MainForm) != DialogResult.OK)
+                if (dlg.ShowDialog(DesignerFramework.Form) != DialogResult.OK)
                     return;
                 StartingLargeUpdate();
                 try
@@ -613,7 +613,7 @@ namespace NorleNo.Common.ProjMgmt
             {
                 if (buildOrder)
                     dlg.SelectedPage = dlg.BuildOrderPage;
-                dlg.ShowDialog(DesignerFramework.MainForm);
+                dlg.ShowDialog(DesignerFramework.Form);
             }
         }
 
@@ -633,7 +633,7 @@ namespace NorleNo.Common.ProjMgmt
             if (properties == null)
                 return;
             using (var dlg = new CyBuildSettingsDialog((CyPrjMgmtItem)properties, properties))
-                dlg.ShowDialog(DesignerFramework.MainForm);
+                dlg.ShowDialog(DesignerFramework.Form);
         }
 
         private void PropertiesProjectMenuClicked(object sender, CyCommandClickedEventArgs e)
@@ -656,7 +656,9 @@ namespace NorleNo.Common.ProjMgmt
             CyPropBag propBag;
             CyErr err = GetItemProperties(item, ExplorerWindow.SelectedWrkspcViewMode, out propBag);
             if (err.IsOk)
-                DesignerFramework.ShowProperties(propBag, bag => SetItemProperties(item, bag));
+                using (var dialog = new NorleNo.Common.Base.Dialogs.CyPropertyGridDialog(propBag, "understanding_norleno/framework/Properties_window.htm"))
+                    if (dialog.ShowDialog(DesignerFramework.Form) == DialogResult.OK)
+                        SetItemProperties(item, propBag);
         }
 
         private void CopyToMyTemplatesMenuClicked(object sender, CyCommandClickedEventArgs e)
@@ -699,7 +701,7 @@ namespace NorleNo.Common.ProjMgmt
         private void ImportComponentClicked(object sender, CyCommandClickedEventArgs e)
         {
             using (var dlg = new CyImportComponentDialog(DesignerFramework))
-                dlg.ShowDialog(DesignerFramework.MainForm);
+                dlg.ShowDialog(DesignerFramework.Form);
             ExplorerWindow.UpdateView();
         }
 
@@ -776,7 +778,7 @@ namespace NorleNo.Common.ProjMgmt
             var selected = CommandItem(true);
             var defaultSource = selected as CyPrjMgmtBaseContainer ?? (selected != null ? (CyPrjMgmtBaseContainer)selected.Project : null) ?? CurrentWrkspc;
             using (var wizard = new CyArchivingWizard(sources, defaultSource, CyArchiverLevel.TYPICAL))
-                wizard.ShowDialog(DesignerFramework.MainForm);
+                wizard.ShowDialog(DesignerFramework.Form);
         }
 
         /// <summary>
@@ -812,7 +814,7 @@ namespace NorleNo.Common.ProjMgmt
                 CyErr err = new CyuVisionCDBRegister(type).RegisterDeviceDatabase();
                 results.Add(err.IsOk ? string.Format(CyPrjMgmtResource.DriverCheck_InstalledFmtString, CyIDEExportManager.UVisionProductName, path.Path) : err.Message);
             }
-            MessageBox.Show(DesignerFramework.MainForm, string.Join(Environment.NewLine, results), Application.ProductName);
+            MessageBox.Show(DesignerFramework.Form, string.Join(Environment.NewLine, results), Application.ProductName);
         }
 
         private void DataPathConfigClicked(object sender, CyCommandClickedEventArgs e)

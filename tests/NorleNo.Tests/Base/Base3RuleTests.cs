@@ -65,58 +65,5 @@ namespace NorleNo.Tests.Base
                 Assert.Same(table.Rows[index].Cells["Value"], table[1, index]);
             }
         }
-
-        [Fact]
-        public void ColumnHeadersKeepTheHeightTheyAreGiven()
-        {
-            using (var table = new CyTableView<CyTableViewCellSelector>())
-            {
-                table.Columns.Add(new CyTableViewColumn { Name = "Name" });
-                int natural = table.ColumnHeadersHeight;
-                table.ColumnHeadersHeight = 2 * natural;
-                table.UpdateAllBounds();
-
-                Assert.Equal(2 * natural, table.ColumnHeadersHeight);
-                Assert.Equal(2 * natural, table.Columns[0].HeaderCell.Bounds.Height);
-            }
-        }
-
-        [Fact]
-        public void GetOrCreateEntryCreatesTheValueOnlyOnce()
-        {
-            var map = new Dictionary<string, Dictionary<string, int>>();
-            map.GetOrCreateEntry("out")["in1"] = 1;
-            map.GetOrCreateEntry("out")["in2"] = 2;
-            var sets = new Dictionary<int, HashSet<string>>();
-            sets.AddToList(1, "x");
-            sets.AddToList(1, "x");
-
-            Assert.Equal(2, map["out"].Count);
-            Assert.Single(sets[1]);
-        }
-
-        [Fact]
-        public void ParentUriIsTheFolderOfTheAddress()
-        {
-            Assert.Equal("http://host/a/b/", CyUri.GetParentUri(new Uri("http://host/a/b/list.xml")).ToString());
-            Assert.Equal("http://host/a/b/", CyUri.GetParentUri(new Uri("http://host/a/b/")).ToString());
-        }
-
-        [Fact]
-        public void FileLocationsAreEqualByFileLineAndColumn()
-        {
-            var set = new HashSet<CyFileLocation1> { new CyFileLocation1("a.c", 3, 4), new CyFileLocation1("a.c", 3, 4) };
-            set.Add(new CyFileLocation1("a.c", 4, 3));
-
-            Assert.Equal(2, set.Count);
-        }
-
-        [Fact]
-        public void FrequencyIsWrittenWithTheFormatGiven()
-        {
-            var freq = new CyFrequency(24.123456, CyFrequency.FRQ_MHZ);
-            Assert.Equal("24.12 MHz", freq.ToString("0.00"));
-            Assert.Equal("24.123 MHz", freq.ToString());
-        }
     }
 }

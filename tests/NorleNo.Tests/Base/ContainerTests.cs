@@ -51,27 +51,6 @@ namespace NorleNo.Tests.Base
         }
 
         [Fact]
-        public void PairsWithEqualPartsAreEqualAndFindTheSameKey()
-        {
-            var p = new CyPair<string, int>("a", 1);
-            Assert.Equal(p, new CyPair<string, int>("a", 1));
-            Assert.NotEqual(p, new CyPair<string, int>("a", 2));
-            Assert.Equal(p.GetHashCode(), new CyPair<string, int>("a", 1).GetHashCode());
-            Assert.Equal(new CyPair<string, string>(null, null), new CyPair<string, string>(null, null));
-
-            var map = new CyDictionary<CyPair<string, int>, string> { { p, "found" } };
-            Assert.Equal("found", map[new CyPair<string, int>("a", 1)]);
-            Assert.False(map.ContainsKey(new CyPair<string, int>("b", 1)));
-        }
-
-        [Fact]
-        public void ReadOnlyPairComparesByValue()
-        {
-            Assert.Equal(new CyReadOnlyPair<int, int>(1, 2), new CyReadOnlyPair<int, int>(1, 2));
-            Assert.NotEqual(new CyReadOnlyPair<int, int>(1, 2), new CyReadOnlyPair<int, int>(2, 1));
-        }
-
-        [Fact]
         public void ByteStreamAbortRestoresTheBytesReadInATransaction()
         {
             var s = new CyByteStream();

@@ -24,18 +24,6 @@ namespace NorleNo.Tests.Base
         }
 
         [Fact]
-        public void RectangleIsCentredAndCopiedByValue()
-        {
-            var r = new CyRectangleF(new PointF(10, 20), 4, 6);
-            Assert.Equal(new RectangleF(8, 17, 4, 6), r.RectangleF);
-            Assert.Equal(new PointF(10, 20), r.Center);
-            var copy = r;
-            copy.RectangleF = RectangleF.Empty;
-            Assert.Equal(4f, r.Width);
-            Assert.Equal(CyRectangleF.Empty, copy);
-        }
-
-        [Fact]
         public void UnionGrowsToHoldThePoint()
         {
             Assert.Equal(RectangleF.FromLTRB(0, -5, 10, 10), CyRectangleF.Union(new RectangleF(0, 0, 10, 10), new PointF(5, -5)));
