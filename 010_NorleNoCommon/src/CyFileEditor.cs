@@ -193,8 +193,8 @@ namespace NorleNo.Common
 
       m_prjResolver = new DotNetProjectResolver();
       // Snippet folders sit under the install location, so they move with the install.
-      m_commonSnippetFolder = new CodeSnippetFolder(CyEditorResources.Common, CyApp.GetCurrentApp().InstallLocation + m_snippetLocation + @"\" + CyEditorResources.Common);
-      m_cSharpSnippetFolder = new CodeSnippetFolder(CyEditorResources.CSharp, CyApp.GetCurrentApp().InstallLocation + m_snippetLocation + @"\" + CyEditorResources.CSharp);
+      m_commonSnippetFolder = new CodeSnippetFolder(CyEditorResources.Common, Path.Combine(SNIPPET_LOC, CyEditorResources.Common));
+      m_cSharpSnippetFolder = new CodeSnippetFolder(CyEditorResources.CSharp, Path.Combine(SNIPPET_LOC, CyEditorResources.CSharp));
   
       m_framework.RegisterCommandHandler(CyCommandIDs.EditUndo, this, UndoClicked, true);
       m_framework.RegisterCommandHandler(CyCommandIDs.EditRedo, this, RedoClicked, true);

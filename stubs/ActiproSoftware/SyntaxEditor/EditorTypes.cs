@@ -176,7 +176,8 @@ namespace ActiproSoftware.SyntaxEditor
                 e.Graphics.DrawString(DocumentTitle, font, Brushes.Black, e.MarginBounds.Left, y);
                 y += lineHeight * 2;
             }
-            var format = new StringFormat(StringFormatFlags.NoWrap);
+            // NoClip: Mono's printer graphics clip a line drawn in its rectangle away altogether.
+            var format = new StringFormat(StringFormatFlags.NoWrap | StringFormatFlags.NoClip);
             while (m_nextLine < doc.Lines.Count && y + lineHeight <= e.MarginBounds.Bottom)
             {
                 string text = doc.Lines[m_nextLine].Text.Replace("\t", new string(' ', doc.TabSize));

@@ -319,15 +319,18 @@ namespace ActiproSoftware.SyntaxEditor
             return ShowInsertSnippetPopup(offset, labelText, new CodeSnippetFolderCollection { folder }, type);
         }
 
-        /// <summary>Shows the snippets of the folders in the member list; completing inserts the snippet.</summary>
+        /// <summary>Shows the snippets of the folders in the member list; completing inserts the snippet
+        /// (one that surrounds puts the selected text at its $selected$, in place of the selection).</summary>
         public bool ShowInsertSnippetPopup(int offset, string labelText, CodeSnippetFolderCollection folders, CodeSnippetTypes type)
         {
             var snippets = All(folders).ToList();
             if (snippets.Count == 0) return false;
+            var selection = m_editor.SelectedView.Selection;
+            bool surround = (type & CodeSnippetTypes.SurroundsWith) != 0 && selection.Length > 0;
             var list = m_editor.IntelliPrompt.MemberList;
             list.Clear();
-            foreach (var s in snippets) list.Add(new IntelliPromptMemberListItem(s.Title, -1, s.Description, Expand(s.CodeText), null));
-            list.CyShow(offset, 0, labelText, true);
+            foreach (var s in snippets) list.Add(new IntelliPromptMemberListItem(s.Title, -1, s.Description, Expand(s.CodeText, surround ? selection.Text : string.Empty), null));
+            list.CyShow(surround ? selection.FirstOffset : offset, surround ? selection.Length : 0, labelText, true);
             return true;
         }
 
@@ -339,15 +342,15 @@ namespace ActiproSoftware.SyntaxEditor
             if (word.Length == 0) return false;
             var s = All(folders).FirstOrDefault(x => x.Shortcut == word);
             if (s == null) return false;
-            string code = Expand(s.CodeText);
+            string code = Expand(s.CodeText, string.Empty);
             m_editor.Document.ReplaceText(DocumentModificationType.AutoReplace, new TextRange(r.FirstOffset, m_editor.CaretOffset), code);
             m_editor.SetSelection(r.FirstOffset + code.Length, r.FirstOffset + code.Length);
             return true;
         }
 
-        private static string Expand(string code)
+        private static string Expand(string code, string selected)
         {
-            return (code ?? string.Empty).Replace("$end$", string.Empty).Replace("$selected$", string.Empty);
+            return (code ?? string.Empty).Replace("$end$", string.Empty).Replace("$selected$", selected);
         }
 
         private static IEnumerable<CodeSnippet> All(IEnumerable<CodeSnippetFolder> folders)

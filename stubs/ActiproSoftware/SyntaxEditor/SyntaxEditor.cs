@@ -185,12 +185,14 @@ namespace ActiproSoftware.SyntaxEditor
                     m_document.IndicatorsChanged -= Document_IndicatorsChanged;
                     m_document.ReadOnlyChanged -= Document_ReadOnlyChanged;
                     m_document.ModifiedChanged -= Document_IndicatorsChanged;
+                    m_document.Outlining.Changed -= Outlining_Changed;
                 }
                 m_document = value;
                 m_document.TextChanged += Document_TextChanged;
                 m_document.IndicatorsChanged += Document_IndicatorsChanged;
                 m_document.ReadOnlyChanged += Document_ReadOnlyChanged;
                 m_document.ModifiedChanged += Document_IndicatorsChanged;
+                m_document.Outlining.Changed += Outlining_Changed;
                 m_syncing = true;
                 try { m_box.Text = m_document.Text; m_box.ReadOnly = m_document.ReadOnly; }
                 finally { m_syncing = false; }
@@ -202,6 +204,7 @@ namespace ActiproSoftware.SyntaxEditor
 
         private void Document_ReadOnlyChanged(object sender, EventArgs e) { m_box.ReadOnly = m_document.ReadOnly; }
         private void Document_IndicatorsChanged(object sender, EventArgs e) { MarkDirty(0); m_margin.Invalidate(); }
+        private void Outlining_Changed(object sender, EventArgs e) { m_margin.Invalidate(); }
 
         private void Document_TextChanged(object sender, DocumentModificationEventArgs e)
         {
@@ -228,6 +231,8 @@ namespace ActiproSoftware.SyntaxEditor
                 else
                 {
                     m_box.Select(mod.Offset, mod.DeletedLength);
+                    // Mono's box fails replacing a selection with several lines: remove, then insert.
+                    if (mod.DeletedLength > 0) { m_box.SelectedText = string.Empty; m_box.Select(mod.Offset, 0); }
                     m_box.SelectedText = mod.InsertedText;
                 }
                 if (m_box.TextLength != m_document.Length || m_box.Text != m_document.Text) m_box.Text = m_document.Text;
@@ -546,6 +551,9 @@ namespace ActiproSoftware.SyntaxEditor
         public void Print(bool showDialog, bool useExtendedDialog)
         {
             var doc = PrintSettings.PrintDocument;
+            // Mono's print preview leaves its controller on the document, which then neither prints
+            // nor previews again: each use sets its own.
+            doc.PrintController = new StandardPrintController();
             if (showDialog)
             {
                 using (var d = new PrintDialog { Document = doc, UseEXDialog = useExtendedDialog })
@@ -556,6 +564,7 @@ namespace ActiproSoftware.SyntaxEditor
 
         public void PrintPreview()
         {
+            PrintSettings.PrintDocument.PrintController = null;
             using (var d = new PrintPreviewDialog { Document = PrintSettings.PrintDocument }) d.ShowDialog(FindForm());
         }
 
@@ -832,6 +841,10 @@ namespace ActiproSoftware.SyntaxEditor
                 foreach (SpanIndicatorLayer layer in doc.SpanIndicatorLayers) foreach (SpanIndicator i in layer) if (i.HasGlyph) glyphs.Add(i);
                 foreach (LineIndicator i in doc.LineIndicators) if (i.HasGlyph) glyphs.Add(i);
                 glyphs.Sort((a, b) => a.DisplayPriority.CompareTo(b.DisplayPriority));
+                // The first outlining node of a line gets a box at the margin's edge: minus while expanded, plus collapsed.
+                var folds = new Dictionary<int, OutliningNode>();
+                foreach (var n in doc.Outlining.RootNode.Descendants())
+                    if (!folds.ContainsKey(doc.Lines.IndexOf(n.StartOffset))) folds[doc.Lines.IndexOf(n.StartOffset)] = n;
                 for (int line = first; line < doc.Lines.Count; line++)
                 {
                     var dl = doc.Lines[line];
@@ -844,6 +857,13 @@ namespace ActiproSoftware.SyntaxEditor
                         var bounds = new Rectangle(glyphX + 2, y + Math.Max(0, (lh - 14) / 2), 14, Math.Min(14, lh));
                         foreach (var g in glyphs)
                             if (doc.Lines.IndexOf(g.TextRange.FirstOffset) == line) g.DrawGlyph(e, bounds);
+                        if (folds.TryGetValue(line, out var fold))
+                        {
+                            var mark = new Rectangle(Width - 13, y + Math.Max(0, (lh - 8) / 2), 8, 8);
+                            e.Graphics.DrawRectangle(Pens.Gray, mark);
+                            e.Graphics.DrawLine(Pens.Black, mark.Left + 2, mark.Top + 4, mark.Right - 2, mark.Top + 4);
+                            if (!fold.Expanded) e.Graphics.DrawLine(Pens.Black, mark.Left + 4, mark.Top + 2, mark.Left + 4, mark.Bottom - 2);
+                        }
                         if (doc.LineModificationMarkingEnabled && line < doc.LineMarks.Count && doc.LineMarks[line] != 0)
                             using (var b = new SolidBrush(doc.LineMarks[line] == 1 ? r.LineModificationMarkingUnsavedColor : r.LineModificationMarkingSavedColor))
                                 e.Graphics.FillRectangle(b, Width - 3, y, 3, lh);
