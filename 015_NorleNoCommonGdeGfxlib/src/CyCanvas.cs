@@ -87,10 +87,11 @@ namespace NorleNo.Common.GdeGfxlib
 
         protected override void Dispose(bool disposing)
         {
+            // The art supplies stay with the shapes that were drawn here: a document's model (its
+            // shapes and their styles) can outlive the editor and its canvas.
             if (disposing)
             {
                 m_toolTip.Dispose();
-                m_artSupplies.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -73,14 +73,19 @@ namespace NorleNo.Common.Db.GarreTec
             get { return Model as CySchematic; }
         }
 
+        /// <summary>
+        /// A renamed terminal keeps its place in the schematic's list: the signal of the new name
+        /// is driven, and the match with the symbol's terminals is checked again.
+        /// </summary>
         protected override void InsertCommon()
         {
-            Schematic.InsertCommon(this);
+            InsertSignalCreator();
+            Schematic.CheckSymSchTermMatch();
         }
 
         protected override void RemoveCommon()
         {
-            Schematic.RemoveCommon(this);
+            RemoveSignalCreator();
         }
 
         /// <summary>

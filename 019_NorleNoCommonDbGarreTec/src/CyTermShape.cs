@@ -77,7 +77,9 @@ namespace NorleNo.Common.Db.GarreTec
             m_type = src.m_type;
             m_transform = new CyMatrix(src.m_transform);
             m_annotation = (CyAttachedAnnotation)helper.GetClonedItem(src.m_annotation);
-            m_terminal = (CyTerminal)helper.GetClonedItem(src.m_terminal);
+            // The terminal is not cloned with its shape (that would clone its whole document):
+            // the terminal that takes the copy sets itself (CyTerminal's copy).
+            m_terminal = src.m_terminal;
         }
 
         [CyOnDeserializationFixupV2]
@@ -441,9 +443,16 @@ namespace NorleNo.Common.Db.GarreTec
             return CyTerminal.IsValidUserName(text, out name);
         }
 
+        /// <summary>
+        /// The label's new text renames the terminal (which writes its name back into the label:
+        /// the name it has already is left as it is).
+        /// </summary>
         public void SetText(string text)
         {
-            if (m_terminal != null) m_terminal.SetUserGivenName(text);
+            if (m_terminal != null)
+            {
+                if (m_terminal.UserGivenName != text) m_terminal.SetUserGivenName(text);
+            }
             else if (m_annotation != null) m_annotation.JamEditText(text);
         }
 

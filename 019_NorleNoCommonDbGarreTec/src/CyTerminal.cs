@@ -61,6 +61,7 @@ namespace NorleNo.Common.Db.GarreTec
             if (copy.m_carton != null)
             {
                 CyShape shape = copy.m_carton.Shape == null ? null : (CyShape)copy.m_carton.Shape.Clone();
+                if (shape is CyTermShape) ((CyTermShape)shape).pvt_SetTerminal(this);
                 m_carton = new CyCarton(shape, this);
                 m_carton.ShapeName = copy.m_carton.ShapeName;
                 m_carton.pvt_SetSheet(copy.m_carton.Sheet);
@@ -159,14 +160,15 @@ namespace NorleNo.Common.Db.GarreTec
         }
 
         /// <summary>
-        /// Renames the terminal: its signal follows, and its label shows the new name.
+        /// Renames the terminal: its document takes it out under the old name and back under the
+        /// new one (its signal follows), and its label shows the new name.
         /// </summary>
         public CyErr SetUserGivenName(string name)
         {
-            bool hadSignal = m_signalCreated;
-            if (hadSignal) RemoveSignalCreator();
+            bool owned = m_isOwned;
+            if (owned) RemoveCommon();
             CyErr err = JamUserGivenName(name);
-            if (hadSignal) InsertSignalCreator();
+            if (owned) InsertCommon();
             if (err.IsOk && TermShape != null && TermShape.Annotation != null)
             {
                 TermShape.Annotation.JamEditText(UserGivenName);

@@ -56,6 +56,20 @@ namespace NorleNo.Gde.Symbol
             framework.RegisterCommandHandler(m_addAnnotationInOutTermId, this);
         }
 
+        /// <summary>
+        /// Terminals can always be placed on a symbol.
+        /// </summary>
+        protected override bool IsValid(CyCommandID commandId)
+        {
+            if (commandId == m_addDigitalInputTermId || commandId == m_addDigitalOutputTermId ||
+                commandId == m_addDigitalInOutTermId || commandId == m_addAnalogInOutTermId ||
+                commandId == m_addAnnotationInOutTermId)
+            {
+                return true;
+            }
+            return base.IsValid(commandId);
+        }
+
         public CySymbol ExposedSymbol
         {
             get { return Model; }
