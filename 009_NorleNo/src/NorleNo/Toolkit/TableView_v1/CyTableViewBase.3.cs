@@ -413,11 +413,6 @@ namespace NorleNo.Toolkit.TableView_v1
             get { return m_rows; }
         }
 
-        public int RowCount
-        {
-            get { return m_rows.Count; }
-        }
-
         public CyTableViewStyle DefaultCellStyle
         {
             get { return m_defaultCellStyle; }
@@ -443,11 +438,6 @@ namespace NorleNo.Toolkit.TableView_v1
                 MarkAllInheritedStylesDirty();
                 Invalidate();
             }
-        }
-
-        public CyTableViewColumnHeaderCell TopLeftHeaderCell
-        {
-            get { return m_topLeftHeaderCell; }
         }
 
         public CyImageList Images
@@ -523,7 +513,6 @@ namespace NorleNo.Toolkit.TableView_v1
         public bool ShowCellToolTips { get; set; }
         public bool CurrentCellRequired { get; set; }
         public bool ChangeSelectionOnRightClick { get; set; }
-        public bool AllowSelectionOfHiddenRows { get; set; }
         public TabCellContr TabCellControl { get; set; }
         public bool AllowUserToDeleteRows { get; set; }
 
@@ -542,16 +531,6 @@ namespace NorleNo.Toolkit.TableView_v1
         {
             get { return m_rowDeleter.PlaceholderCreator; }
             set { m_rowDeleter.PlaceholderCreator = value; m_rowDeleter.EnsurePlaceholder(); }
-        }
-
-        public bool AllowUserToAddRow
-        {
-            get { return UserAddRowPlaceHolderCreator != null; }
-        }
-
-        public bool AllowUserToAddRows
-        {
-            get { return AllowUserToAddRow; }
         }
 
         public bool CanUserDeleteSelectedRows
@@ -603,17 +582,6 @@ namespace NorleNo.Toolkit.TableView_v1
             if (cell == null || cell.Value == null) return string.Empty;
             CyTableViewTextCell text = cell as CyTableViewTextCell;
             return (text != null ? text.Text : cell.Value.ToString()) ?? string.Empty;
-        }
-
-        /// <summary>A path of row indexes that names the row, e.g. "2/0".</summary>
-        public virtual string MakeId(CyTableViewRow row)
-        {
-            string id = row.Index.ToString();
-            for (CyTableViewRow parent = row.ParentRow; parent != null; parent = parent.ParentRow)
-            {
-                id = parent.Index + "/" + id;
-            }
-            return id;
         }
 
         #endregion
@@ -810,26 +778,6 @@ namespace NorleNo.Toolkit.TableView_v1
             get { return ScrollControlClientRectangle.Size; }
         }
 
-        public bool HorizontalScrollVisible
-        {
-            get { return m_hScroll.Visible; }
-        }
-
-        public bool VerticalScrollVisible
-        {
-            get { return m_vScroll.Visible; }
-        }
-
-        /// <summary>The size the headers and all displayed rows and columns take up.</summary>
-        public Size SizeUsed
-        {
-            get
-            {
-                return new Size((RowHeadersVisible ? RowHeadersWidth : 0) + m_worldSize.Width,
-                                m_columnHeadersHeight + m_frozenRowsHeight + m_worldSize.Height);
-            }
-        }
-
         /// <summary>The height of the column headers and the frozen rows.</summary>
         public int GetFrozenHeight()
         {
@@ -858,12 +806,6 @@ namespace NorleNo.Toolkit.TableView_v1
             Point o = Offset(cs);
             rect.Offset(o);
             return rect;
-        }
-
-        public Point PointToClient(Point pt, CyCoordinateSystem cs)
-        {
-            Point o = Offset(cs);
-            return new Point(pt.X + o.X, pt.Y + o.Y);
         }
 
         public Point PointFromClient(Point clientPt, CyCoordinateSystem cs)
@@ -1240,18 +1182,6 @@ namespace NorleNo.Toolkit.TableView_v1
             UpdateAllBounds();
             m_suspendBoundsCount = suspended;
             m_boundsDirty = suspended > 0;
-        }
-
-        public void ScrollToTopLeft(CyTableViewRow row)
-        {
-            if (m_boundsDirty) UpdateAllBoundsNow();
-            SetScrollPosition(new Point(0, row.Top));
-        }
-
-        /// <summary>Scrolls to the left edge with row at the top.</summary>
-        public void ScrollToLeft(CyTableViewRow row)
-        {
-            ScrollToTopLeft(row);
         }
 
         public void ScrollToBottom(CyTableViewCell cell)

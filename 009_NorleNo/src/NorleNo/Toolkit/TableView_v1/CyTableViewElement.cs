@@ -65,7 +65,6 @@ namespace NorleNo.Toolkit.TableView_v1 {
         // 3) implicit setting from what inherits -- selectableSet = false, selectable starts out false, inherits from parents' selectable
         private bool m_selected;
         private bool m_selectable;
-        private bool m_selectableSet;
 
 
         /// <summary>
@@ -81,7 +80,6 @@ namespace NorleNo.Toolkit.TableView_v1 {
             // Elements start selectable but not explicitly set, so inherited rules can still
             // decide.
             m_selectable = true;
-            m_selectableSet = false;
 
             //set default context menustrip for all cell ops
             ContextMenuStrip = null;
@@ -264,15 +262,6 @@ public virtual bool IsHitting(Point pt) {
             }
             set {
                 m_selectable = value;
-                // Any assignment, even of the current value, marks the setting as explicit.
-                // Nothing in this class clears the flag again.
-                m_selectableSet = true;
-            }
-        }
-
-        internal bool SelectableSet {
-            get {
-                return m_selectableSet;
             }
         }
 

@@ -776,22 +776,6 @@ namespace NorleNo.Toolkit.TableView_v1
 
         #region Utility
 
-	    public void SetValues(params object[] values)
-	    {
-	        IEnumerator<CyTableViewCell> enumerator = Cells.GetEnumerator();
-            // Values are written to cells in order. Extra values are ignored, and cells beyond the
-            // last value keep what they held; with no cells nothing is written.
-            if (enumerator.MoveNext())
-            {
-                foreach (object value in values)
-                {
-                    enumerator.Current.Value = value;
-                    if (!enumerator.MoveNext())
-                        return;
-                }
-            }
-	    }
-
         #endregion
     }
 }

@@ -328,16 +328,6 @@ namespace NorleNo.Toolkit.TableView_v1
         }
 
         /// <summary>
-        /// Returns true only if every bit in prop is set. For example, BackColor | ForeColor needs
-        /// both to have been assigned. None always returns true, because ANDing with zero equals
-        /// zero.
-        /// </summary>
-        public bool StylePropSet(CyProperties prop)
-        {
-            return (m_setProperties & prop) == prop;
-        }
-
-        /// <summary>
         /// Yields one CyProperties value per set bit of the mask. An untouched style yields
         /// nothing.
         /// </summary>
