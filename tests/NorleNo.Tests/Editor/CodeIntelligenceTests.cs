@@ -1,10 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
+using System.Drawing;
+using System.Windows.Forms;
 using ActiproSoftware.SyntaxEditor;
 using NorleNo.Common;
-using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Editors;
 using NorleNo.Framework;
@@ -13,8 +13,9 @@ using Xunit;
 
 namespace NorleNo.Tests.Editor
 {
-    // J14: an open C file gets its diagnostics, its Code Explorer outline and Go To Definition from
-    // libclang through the clang wrapper, on the editor's unsaved text.
+    // J14: an open C file gets its diagnostics, its Code Explorer outline, Go To Definition and
+    // completion (after three letters of a name, and with Ctrl+Space) from libclang through the
+    // clang wrapper, on the editor's unsaved text.
     [Collection("Shell")]
     public class CodeIntelligenceTests
     {
@@ -23,12 +24,41 @@ namespace NorleNo.Tests.Editor
 
         private bool WaitFor(Func<bool> check) { return EditorDocumentTests.WaitFor(m_shell, check); }
 
+        /// <summary>Types text (type) or presses a key (key, xdotool's name) in the editor, as the
+        /// keyboard does through the X server. With no list open, the editor is clicked first (and
+        /// the caret put back), as a user does before typing: that also ends a menu left active.</summary>
+        internal static void Keys(ShellFixture shell, CyFileEditor ed, string how, string keys)
+        {
+            var at = shell.Run(() =>
+            {
+                SyntaxEditor editor = ed.SyntaxEditor;
+                Point p = editor.PointToScreen(new Point(editor.Width / 2, editor.Height - 4));
+                return new { Window = (long)ed.FindForm().Handle, p.X, p.Y, Caret = editor.Caret.Offset, Open = editor.IntelliPrompt.MemberList.Visible };
+            });
+            Xdotool("windowfocus", "--sync", at.Window.ToString());
+            if (!at.Open)
+            {
+                Xdotool("mousemove", at.X.ToString(), at.Y.ToString(), "click", "1");
+                shell.Run(() => { ed.SyntaxEditor.Caret.Offset = at.Caret; ed.SyntaxEditor.Focus(); });
+            }
+            else
+                shell.Run(() => ed.SyntaxEditor.Focus());
+            Xdotool(how, "--delay", "60", keys);
+            shell.Pump();
+        }
+
+        private static void Xdotool(params string[] args)
+        {
+            using (var p = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("xdotool", string.Join(" ", args)) { UseShellExecute = false }))
+                p.WaitForExit();
+        }
+
         [Fact]
-        public void OpenCFileGetsDiagnosticsOutlineAndGoToDefinition()
+        public void OpenCFileGetsDiagnosticsOutlineGoToDefinitionAndCompletion()
         {
             string dir = EditorDocumentTests.MakeDir();
             string c = Path.Combine(dir, "main.c");
-            File.WriteAllText(c, "int twice(int v)\n{\n    return v * 2;\n}\n\nint main(void)\n{\n    return twice(3);\n}\n");
+            File.WriteAllText(c, "int counter_value;\n\nint twice(int v)\n{\n    return v * 2;\n}\n\nint main(void)\n{\n    return twice(3);\n}\n");
             WellaTo fwk = m_shell.Framework;
             try
             {
@@ -37,18 +67,20 @@ namespace NorleNo.Tests.Editor
                 var explorer = m_shell.Run(() => fwk.ToolWindows.OfType<CyCodeOutlineWindow>().Single());
                 var tree = m_shell.Run(() => AllControls(explorer).OfType<CyTreeView>().Single());
 
-                // Code Explorer lists both functions of the file.
+                // Code Explorer lists both functions of the file, and its tree is drawn (not left
+                // in an update).
                 Assert.True(WaitFor(() => tree.GetAllNodesInTree().Any(n => n.Text.Contains("twice"))
                                        && tree.GetAllNodesInTree().Any(n => n.Text.Contains("main"))));
+                Assert.False(m_shell.Run(() => tree.Updating));
 
                 // An edit not yet saved: an undeclared name is marked on its line.
                 m_shell.Run(() => doc.InsertText(DocumentModificationType.Typing, doc.Text.IndexOf("return twice"), "q = 1;\n    "));
                 SpanIndicatorLayer layer = m_shell.Run(() => doc.SpanIndicatorLayers.Cast<SpanIndicatorLayer>().Single(l => l.Key == "Diagnostics"));
-                Assert.True(WaitFor(() => layer.Count > 0));
+                Assert.True(WaitFor(() => layer.Count > 0), "diagnostics");
                 m_shell.Run(() =>
                 {
                     SpanIndicator mark = layer[0];
-                    Assert.Equal(7, doc.Lines.IndexOf(mark.TextRange.StartOffset));
+                    Assert.Equal(9, doc.Lines.IndexOf(mark.TextRange.StartOffset));
                     Assert.StartsWith("use of undeclared identifier", (string)mark.Tag);
 
                     // Go To Definition on the call moves the caret to the function's line.
@@ -56,21 +88,26 @@ namespace NorleNo.Tests.Editor
                     ed.SyntaxEditor.Focus();
                     Assert.True(fwk.RaiseCommand(CyFileEditorFactoryPlugin.EditGotoDefinitionId));
                 });
-                Assert.True(WaitFor(() => ed.SyntaxEditor.Caret.DocumentPosition.Line == 0));
+                Assert.True(WaitFor(() => ed.SyntaxEditor.Caret.DocumentPosition.Line == 2), "definition");
 
-                // Completion at the start of the call, as the member list asks for it, offers the
-                // function.
-                CyRsltOrErr<CyCompletionResults> completions = null;
-                m_shell.Run(() =>
-                {
-                    DocumentPosition at = doc.OffsetToPosition(doc.Text.IndexOf("twice(3)"));
-                    CyFileEditorFactoryPlugin.GetAppPlugin().GetEnhancedEditorSupporter(".c").GetCompletions(
-                        fwk.DocumentManager, new CyFileLocation1(c, (uint)at.Line + 1, (uint)at.Character + 1),
-                        true, true, true, SynchronizationContext.Current, r => completions = r);
-                });
-                Assert.True(WaitFor(() => completions != null));
-                Assert.True(completions.IsOk);
-                Assert.Contains(completions.Value.Completions, k => k.Chunks.Any(ch => ch.Text == "twice"));
+                // Three letters of a known name open the list with it; Enter puts it in.
+                IntelliPromptMemberList list = ed.SyntaxEditor.IntelliPrompt.MemberList;
+                m_shell.Run(() => ed.SyntaxEditor.Caret.Offset = doc.Text.IndexOf("q = 1;") + "q = 1;".Length);
+                Keys(m_shell, ed, "key", "Return");
+                Keys(m_shell, ed, "type", "cou");
+                Assert.True(WaitFor(() => list.Visible), "completion list");
+                Assert.Contains(m_shell.Run(() => list.Cast<IntelliPromptMemberListItem>().Select(i => i.Text).ToList()), t => t == "counter_value");
+                Keys(m_shell, ed, "key", "Return");
+                Assert.Matches("q = 1;\\n\\s*counter_value\\n", m_shell.Run(() => doc.Text));
+
+                // Ctrl+Space after two letters asks for the list at once.
+                Keys(m_shell, ed, "type", ";");
+                Keys(m_shell, ed, "key", "Return");
+                Keys(m_shell, ed, "type", "tw");
+                Assert.False(m_shell.Run(() => list.Visible));
+                Keys(m_shell, ed, "key", "ctrl+space");
+                Assert.True(WaitFor(() => list.Visible && list.Cast<IntelliPromptMemberListItem>().Any(i => i.Text == "twice")), "Ctrl+Space");
+                Keys(m_shell, ed, "key", "Escape");
             }
             finally
             {
@@ -79,9 +116,9 @@ namespace NorleNo.Tests.Editor
             }
         }
 
-        private static System.Collections.Generic.IEnumerable<System.Windows.Forms.Control> AllControls(System.Windows.Forms.Control root)
+        private static System.Collections.Generic.IEnumerable<Control> AllControls(Control root)
         {
-            foreach (System.Windows.Forms.Control c in root.Controls)
+            foreach (Control c in root.Controls)
             {
                 yield return c;
                 foreach (var d in AllControls(c))

@@ -57,6 +57,34 @@ namespace NorleNo.Tests.Editor
             return Assert.IsType<CyFileEditor>(fwk.DocumentManager.GetSelectedDocument());
         }
 
+        /// <summary>
+        /// Clicks a menu item of the main menu by its path (texts with their mnemonics), once the
+        /// program's idle pass has enabled every level of it: a greyed item fails.
+        /// </summary>
+        internal static void Menu(ShellFixture shell, params string[] path)
+        {
+            ToolStripMenuItem item = MenuItem(shell, path);
+            shell.Run(() => item.PerformClick());
+        }
+
+        /// <summary>The menu item of the path, once every level of it is enabled.</summary>
+        internal static ToolStripMenuItem MenuItem(ShellFixture shell, params string[] path)
+        {
+            ToolStripMenuItem item = null;
+            Assert.True(WaitFor(shell, () =>
+            {
+                ToolStripItemCollection items = shell.Framework.Form.MainMenuStrip.Items;
+                foreach (string text in path)
+                {
+                    item = items.OfType<ToolStripMenuItem>().Single(i => i.Text == text);
+                    if (!item.Enabled) return false;
+                    items = item.DropDownItems;
+                }
+                return true;
+            }), string.Join(" > ", path) + " stays greyed");
+            return item;
+        }
+
         private static string KeyAt(CyFileEditor ed, string word)
         {
             Document doc = ed.SyntaxEditor.Document;
@@ -101,20 +129,49 @@ namespace NorleNo.Tests.Editor
                     box.Controls[0].Controls.OfType<NumericUpDown>().Single().Value = 3;
                     ((Button)box.AcceptButton).PerformClick();
                 });
+                // Edit > Advanced, Outlining and Snippets act on the file that holds the focus.
                 m_shell.Run(() =>
                 {
                     Assert.Equal("C", doc.Language.Key);
                     Assert.Equal("ReservedWordToken", KeyAt(ed, "return"));
                     Assert.Equal(2, ed.SyntaxEditor.Caret.DocumentPosition.Line);
-                    Assert.True(fwk.RaiseCommand(CyCommandIDs.EditAdvCommentSelection));
+                    ed.SyntaxEditor.Focus();
+                });
+                Menu(m_shell, "&Edit", "Ad&vanced", "&Comment Selection");
+                m_shell.Run(() =>
+                {
                     Assert.Equal("//    return a + 1;", doc.Lines[2].Text);
                     Assert.True(fwk.RaiseCommand(CyCommandIDs.EditUndo));
                     Assert.Equal("    return a + 1;", doc.Lines[2].Text);
                     Assert.True(fwk.RaiseCommand(CyCommandIDs.EditRedo));
-                    Assert.True(fwk.RaiseCommand(CyCommandIDs.EditAdvUncommentSelection));
-                    Assert.True(fwk.RaiseCommand(CyCommandIDs.EditAdvIncreaseLineIndent));
-                    Assert.Matches("^(\t|    )    return a", doc.Lines[2].Text);
-                    Assert.True(fwk.RaiseCommand(CyCommandIDs.EditAdvDecreaseLineIndent));
+                });
+                Menu(m_shell, "&Edit", "Ad&vanced", "Unc&omment Selection");
+                Menu(m_shell, "&Edit", "Ad&vanced", "Inc&rease Line Indent");
+                m_shell.Run(() => Assert.Matches("^(\t|    )    return a", doc.Lines[2].Text));
+                Menu(m_shell, "&Edit", "Ad&vanced", "D&ecrease Line Indent");
+                m_shell.Run(() =>
+                {
+                    Assert.Equal("    return a + 1;", doc.Lines[2].Text);
+                    Assert.Equal(2, ed.SyntaxEditor.Caret.DocumentPosition.Line);
+                });
+
+                // Surround the line, selected with the keys, with the "if" snippet of
+                // install/conf/snippets.
+                CodeIntelligenceTests.Keys(m_shell, ed, "key", "Home");
+                CodeIntelligenceTests.Keys(m_shell, ed, "key", "shift+End");
+                Assert.Equal("    return a + 1;", m_shell.Run(() => ed.SyntaxEditor.SelectedView.Selection.Text));
+                Menu(m_shell, "&Edit", "&Snippets", "&Surround With...");
+                IntelliPromptMemberList snippets = ed.SyntaxEditor.IntelliPrompt.MemberList;
+                Assert.True(m_shell.Run(() => snippets.Visible));
+                var titles = m_shell.Run(() => snippets.Cast<IntelliPromptMemberListItem>().Select(i => i.Text).ToList());
+                Assert.Equal(new[] { "for", "if" }, titles.OrderBy(t => t));
+                for (int i = 0; i < titles.IndexOf("if"); i++)
+                    CodeIntelligenceTests.Keys(m_shell, ed, "key", "Down");
+                CodeIntelligenceTests.Keys(m_shell, ed, "key", "Return");
+                m_shell.Run(() =>
+                {
+                    Assert.Equal("int add(int a)\n{\nif ()\n{\n        return a + 1;\n}\n}\n", doc.Text);
+                    Assert.True(fwk.RaiseCommand(CyCommandIDs.EditUndo));
                     Assert.Equal("    return a + 1;", doc.Lines[2].Text);
 
                     // Copy the first line and paste it at the end.
@@ -133,12 +190,14 @@ namespace NorleNo.Tests.Editor
 
                     // The function body folds and unfolds.
                     ed.GoTo(0, 2);
-                    OutliningNode body = doc.Outlining.RootNode.FindNodeRecursive(ed.SyntaxEditor.Caret.Offset);
-                    Assert.NotNull(body);
-                    bool expanded = body.Expanded;
-                    Assert.True(fwk.RaiseCommand(CyCommandIDs.EditOutToggleOutlining));
-                    Assert.NotEqual(expanded, body.Expanded);
-
+                });
+                OutliningNode body = m_shell.Run(() => doc.Outlining.RootNode.FindNodeRecursive(ed.SyntaxEditor.Caret.Offset));
+                Assert.NotNull(body);
+                bool expanded = body.Expanded;
+                Menu(m_shell, "&Edit", "&Outlining", "T&oggle Outlining Expansion");
+                Assert.NotEqual(expanded, body.Expanded);
+                m_shell.Run(() =>
+                {
                     // File > Save acts on the document that holds the focus.
                     ed.SyntaxEditor.Focus();
                     Assert.True(fwk.RaiseCommand(CyCommandIDs.FileSave));
@@ -150,6 +209,60 @@ namespace NorleNo.Tests.Editor
             {
                 CloseAll(m_shell);
                 Directory.Delete(dir, true);
+            }
+        }
+
+        /// <summary>
+        /// The folder cups-pdf writes to (the Out line of its configuration, ${HOME} being the
+        /// printing user's home in the password file).
+        /// </summary>
+        private static string PdfFolder()
+        {
+            string user = Environment.UserName;
+            string home = File.ReadLines("/etc/passwd").Select(l => l.Split(':')).First(f => f[0] == user)[5];
+            string line = File.ReadLines("/etc/cups/cups-pdf.conf").First(l => l.StartsWith("Out "));
+            return line.Substring(4).Trim().Replace("${HOME}", home).Replace("${USER}", user);
+        }
+
+        [Fact]
+        public void FilePrintWritesTheSourceFileToThePdfPrinter()
+        {
+            string dir = MakeDir();
+            string c = Path.Combine(dir, "printed.c");
+            File.WriteAllText(c, "int printed_value;\n");
+            string pdfs = PdfFolder();
+            DateTime start = DateTime.Now.AddSeconds(-1);
+            Func<string> written = () => Directory.Exists(pdfs)
+                ? Directory.GetFiles(pdfs, "*.pdf").FirstOrDefault(f => File.GetLastWriteTime(f) >= start && new FileInfo(f).Length > 0)
+                : null;
+            WellaTo fwk = m_shell.Framework;
+            try
+            {
+                CyFileEditor ed = m_shell.Run(() => Open(fwk, c));
+                m_shell.Run(() => ed.SyntaxEditor.Focus());
+
+                // File > Print, OK in the print dialog (the host's default printer is cups-pdf).
+                ToolStripMenuItem print = MenuItem(m_shell, "&File", "&Print");
+                m_shell.WithDialog(() => print.PerformClick(), f => true, f => AllButtons(f).First(b => b.Text == "OK").PerformClick());
+                Assert.True(WaitFor(m_shell, () => written() != null), "no PDF in " + pdfs);
+                string pdf = written();
+                Assert.True(WaitFor(m_shell, () => File.ReadAllText(pdf).TrimEnd().EndsWith("%%EOF")));
+                Assert.StartsWith("%PDF", File.ReadAllText(pdf));
+                File.Delete(pdf);
+            }
+            finally
+            {
+                CloseAll(m_shell);
+                Directory.Delete(dir, true);
+            }
+        }
+
+        private static System.Collections.Generic.IEnumerable<Button> AllButtons(Control root)
+        {
+            foreach (Control c in root.Controls)
+            {
+                if (c is Button b) yield return b;
+                foreach (var d in AllButtons(c)) yield return d;
             }
         }
     }

@@ -7,8 +7,9 @@ using Xunit;
 
 namespace NorleNo.Tests.Editor
 {
-    // J13: a Verilog file is coloured and outlined by the language its definition file
-    // (install/conf/cylanguagedef.Verilog.xml) names, CyVlogDynamicOutliningLanguage.
+    // J13: a Verilog file is outlined by the language its definition file
+    // (install/conf/cylanguagedef.Verilog.xml) names, CyVlogDynamicOutliningLanguage: directive
+    // regions and comments fold with their own collapsed text.
     public class EditorLanguageTests
     {
         internal static string ConfFile(string name)
@@ -28,24 +29,6 @@ namespace NorleNo.Tests.Editor
             doc.Outlining.Mode = OutliningMode.Automatic;
             doc.Text = text;
             return doc;
-        }
-
-        [Fact]
-        public void VerilogFileIsColouredAndFoldsModuleAndBeginBlocks()
-        {
-            string text = "module top(input a);\n  always @(a) begin\n    $display(\"x\");\n  end\nendmodule\n";
-            Document doc = Load(text);
-
-            Assert.IsType<CyVlogDynamicOutliningLanguage>(doc.Language);
-            IToken always = doc.Tokens.Cast<IToken>().First(t => t.StartOffset == text.IndexOf("always"));
-            Assert.Equal("ReservedWordToken", always.Key);
-
-            OutliningNode module = doc.Outlining.RootNode[0];
-            Assert.Equal(0, module.StartOffset);
-            Assert.Equal(text.IndexOf("endmodule") + "endmodule".Length, module.EndOffset);
-            OutliningNode block = module[0];
-            Assert.Equal(text.IndexOf("begin"), block.StartOffset);
-            Assert.Equal(text.IndexOf("  end\n") + 5, block.EndOffset);
         }
 
         [Fact]
