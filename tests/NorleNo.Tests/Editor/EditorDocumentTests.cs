@@ -104,6 +104,7 @@ namespace NorleNo.Tests.Editor
                 Tuple.Create("startup.s", "    .syntax unified\n    b loop\n", "Thumb2", ".syntax"),
                 Tuple.Create("top.v", "module top;\nendmodule\n", "Verilog", "module"),
                 Tuple.Create("data.xml", "<a x=\"1\"/>\n", "XML", "a"),
+                Tuple.Create("custom.cs", "class A { }\n", "C#", "class"),
             };
             WellaTo fwk = m_shell.Framework;
             try
@@ -118,8 +119,10 @@ namespace NorleNo.Tests.Editor
                         Assert.Equal(f.Item3, other.SyntaxEditor.Document.Language.Key);
                         Assert.NotEqual("DefaultToken", KeyAt(other, f.Item4));
                     }
-
+                    ((CyFileEditor)fwk.DocumentManager.GetSelectedDocument()).SyntaxEditor.Focus();
                 });
+                // The C# file (last opened) offers the snippets too.
+                MenuItem(m_shell, "&Edit", "&Snippets", "&Insert Snippet...");
                 CyFileEditor ed = m_shell.Run(() => Open(fwk, c));
                 Document doc = ed.SyntaxEditor.Document;
 
