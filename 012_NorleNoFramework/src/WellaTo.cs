@@ -1094,7 +1094,7 @@ namespace NorleNo.Framework
         private void FormActivated(object sender, EventArgs e)
         {
             CyRfrMgr mgr = CyApp.GetCurrentApp().RfrMgr;
-            mgr.RaiseEvent(CyRfrMgrAction.FileSave, null);
+            mgr.RaiseEvent(CyRfrMgrAction.FileSystemQuery, null);
         }
 
         private void FormDeactivate(object sender, EventArgs e)
@@ -3439,35 +3439,6 @@ namespace NorleNo.Framework
                     return new CyRsltOrErr<Color>(dialog.Color);
                 }
                 return new CyRsltOrErr<Color>(new CyErr("User canceled."));
-            }
-        }
-
-        /// <summary>The main form, under the name some parts use.</summary>
-        public Form MainForm { get { return m_form; } }
-
-        /// <summary>
-        /// Shows the properties in a property grid over the main form; OK hands the edited copy
-        /// to apply.
-        /// </summary>
-        public void ShowProperties(CyPropBag properties, Action<CyPropBag> apply)
-        {
-            CyPropBag copy = (CyPropBag)((ICloneable)properties).Clone();
-            using (Form dialog = new Form())
-            using (PropertyGrid grid = new PropertyGrid())
-            {
-                dialog.Text = "Properties";
-                dialog.StartPosition = FormStartPosition.CenterParent;
-                dialog.Size = new Size(420, 520);
-                grid.Dock = DockStyle.Fill;
-                grid.SelectedObject = copy;
-                Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };
-                dialog.Controls.Add(grid);
-                dialog.Controls.Add(ok);
-                dialog.AcceptButton = ok;
-                if (dialog.ShowDialog(m_form) == DialogResult.OK)
-                {
-                    apply(copy);
-                }
             }
         }
 

@@ -183,25 +183,11 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         }
 
         /// <summary>
-        /// True when the component's folder is in the user's installed content, or next to the
-        /// given project.
+        /// True when the project manager finds the component, at its version or newer, in the
+        /// libraries the project (or, without one, every project) depends on.
         /// </summary>
         public bool IsComponentInstalled(CyWcdComponent comp, CyAbsPath projPath)
         {
-            var name = comp.Name.ComponentName;
-            var baseDir = InstallBaseDir;
-            if (baseDir.IsOk && Directory.Exists(Path.Combine(baseDir.Value.ToString(), name)))
-            {
-                return true;
-            }
-            if (projPath != null)
-            {
-                var prjDir = Path.GetDirectoryName(projPath.ToString());
-                if (!string.IsNullOrEmpty(prjDir) && Directory.Exists(Path.Combine(prjDir, name)))
-                {
-                    return true;
-                }
-            }
             return m_isComponentInstalled != null && m_isComponentInstalled(comp, projPath);
         }
 
@@ -257,25 +243,20 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         }
 
         /// <summary>
-        /// Unpacks the downloaded parcel archives (zip) into the install base directory. The parcels
-        /// of the same names known from the manifest are returned in oldParcels.
+        /// Unpacks each downloaded parcel archive (zip, named after its parcel) into a folder beside
+        /// it and installs the components the manifest gives that parcel from there. The parcels of
+        /// the same names known from the manifest are returned in oldParcels.
         /// </summary>
         public CyErr InstallParcels(IEnumerable<CySysPath> parcelFiles, out ICollection<CyWcdParcel> oldParcels)
         {
             oldParcels = new List<CyWcdParcel>();
-            var baseDir = InstallBaseDir;
-            if (baseDir.IsNotOk)
-            {
-                return baseDir.Error;
-            }
             try
             {
-                var target = baseDir.Value.ToString();
-                Directory.CreateDirectory(target);
                 foreach (var file in parcelFiles)
                 {
                     var path = file.ToString();
-                    new FastZip().ExtractZip(path, target, null);
+                    var parcelDir = Path.Combine(Path.GetDirectoryName(path), Path.GetFileNameWithoutExtension(path));
+                    new FastZip().ExtractZip(path, parcelDir, null);
                     var old = ParcelCollection == null ? null : ParcelCollection.GetParcelByName(Path.GetFileNameWithoutExtension(path));
                     if (old != null)
                     {
@@ -284,7 +265,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
                         {
                             foreach (var comp in old.Components)
                             {
-                                var err = m_componentInstall(comp, baseDir.Value);
+                                var err = m_componentInstall(comp, CyAbsPath.Convert(parcelDir).Value);
                                 if (err.IsNotOk)
                                 {
                                     return err;

@@ -100,13 +100,13 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
             }
             else
             {
-                return FilterDisplayString.Equals(cellData.FilterDisplayString);
+                return String.Equals(FilterDisplayString, cellData.FilterDisplayString);
             }
         }
 
         public override int GetHashCode()
         {
-            return FilterDisplayString.GetHashCode();
+            return (FilterDisplayString ?? String.Empty).GetHashCode();
         }
 
         #endregion
@@ -200,7 +200,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
         public CyTVImageCell()
             : base(false)
         {
-            DrawMode = CyTableViewImageCell.CyDrawMode.Zoom;
+            DrawMode = CyTableViewImageCell.CyDrawMode.EnlargeToFitPadded;
         }
 
         public override object Value
@@ -264,8 +264,11 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
                 }
             }
 
-            // Throws if no item holds an image, because both sums stay zero and a bitmap needs a
-            // positive size.
+            // No item holds an image (the cleared fit result): shown as a missing collection is.
+            if (images.Count == 0)
+            {
+                return CyPrjMgmtResource.HyphenImage;
+            }
             Bitmap bitmap = new Bitmap(imageSize.Width, imageSize.Height);
             using (Graphics g = Graphics.FromImage(bitmap))
             {

@@ -6,6 +6,7 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
 using CyScrollPosition = NorleNo.Common.Base.Controls.CyScrollPosition;
+using CyTableViewEditingControlShowingEventArgs = NorleNo.Common.Base.Controls.CyTableViewEditingControlShowingEventArgs;
 
 namespace NorleNo.Toolkit.TableView_v1
 {
@@ -42,12 +43,6 @@ namespace NorleNo.Toolkit.TableView_v1
         }
 
         /// <summary>The origins of a hit test that came from an input device.</summary>
-        public static class MouseOrigin
-        {
-            public const CyHitTestSource Mouse = CyHitTestSource.Mouse;
-            public const CyHitTestSource Keyboard = CyHitTestSource.Keyboard;
-        }
-
         public enum CyHitTestType
         {
             None,
@@ -418,11 +413,6 @@ namespace NorleNo.Toolkit.TableView_v1
             get { return m_rows; }
         }
 
-        public int RowCount
-        {
-            get { return m_rows.Count; }
-        }
-
         public CyTableViewStyle DefaultCellStyle
         {
             get { return m_defaultCellStyle; }
@@ -448,11 +438,6 @@ namespace NorleNo.Toolkit.TableView_v1
                 MarkAllInheritedStylesDirty();
                 Invalidate();
             }
-        }
-
-        public CyTableViewColumnHeaderCell TopLeftHeaderCell
-        {
-            get { return m_topLeftHeaderCell; }
         }
 
         public CyImageList Images
@@ -528,7 +513,6 @@ namespace NorleNo.Toolkit.TableView_v1
         public bool ShowCellToolTips { get; set; }
         public bool CurrentCellRequired { get; set; }
         public bool ChangeSelectionOnRightClick { get; set; }
-        public bool AllowSelectionOfHiddenRows { get; set; }
         public TabCellContr TabCellControl { get; set; }
         public bool AllowUserToDeleteRows { get; set; }
 
@@ -547,16 +531,6 @@ namespace NorleNo.Toolkit.TableView_v1
         {
             get { return m_rowDeleter.PlaceholderCreator; }
             set { m_rowDeleter.PlaceholderCreator = value; m_rowDeleter.EnsurePlaceholder(); }
-        }
-
-        public bool AllowUserToAddRow
-        {
-            get { return UserAddRowPlaceHolderCreator != null; }
-        }
-
-        public bool AllowUserToAddRows
-        {
-            get { return AllowUserToAddRow; }
         }
 
         public bool CanUserDeleteSelectedRows
@@ -600,30 +574,7 @@ namespace NorleNo.Toolkit.TableView_v1
         /// </summary>
         public static int AlphaNumericComparer(CyTableViewCell cell1, CyTableViewCell cell2)
         {
-            string a = CellText(cell1);
-            string b = CellText(cell2);
-            int i = 0, j = 0;
-            while (i < a.Length && j < b.Length)
-            {
-                if (char.IsDigit(a[i]) && char.IsDigit(b[j]))
-                {
-                    int si = i, sj = j;
-                    while (i < a.Length && char.IsDigit(a[i])) i++;
-                    while (j < b.Length && char.IsDigit(b[j])) j++;
-                    string na = a.Substring(si, i - si).TrimStart('0');
-                    string nb = b.Substring(sj, j - sj).TrimStart('0');
-                    int c = na.Length != nb.Length ? na.Length.CompareTo(nb.Length) : string.CompareOrdinal(na, nb);
-                    if (c != 0) return c;
-                }
-                else
-                {
-                    int c = char.ToUpperInvariant(a[i]).CompareTo(char.ToUpperInvariant(b[j]));
-                    if (c != 0) return c;
-                    i++;
-                    j++;
-                }
-            }
-            return (a.Length - i).CompareTo(b.Length - j);
+            return CyBasic.CompareAlphaNumericStrings(CellText(cell1), CellText(cell2));
         }
 
         private static string CellText(CyTableViewCell cell)
@@ -631,17 +582,6 @@ namespace NorleNo.Toolkit.TableView_v1
             if (cell == null || cell.Value == null) return string.Empty;
             CyTableViewTextCell text = cell as CyTableViewTextCell;
             return (text != null ? text.Text : cell.Value.ToString()) ?? string.Empty;
-        }
-
-        /// <summary>A path of row indexes that names the row, e.g. "2/0".</summary>
-        public virtual string MakeId(CyTableViewRow row)
-        {
-            string id = row.Index.ToString();
-            for (CyTableViewRow parent = row.ParentRow; parent != null; parent = parent.ParentRow)
-            {
-                id = parent.Index + "/" + id;
-            }
-            return id;
         }
 
         #endregion
@@ -661,16 +601,20 @@ namespace NorleNo.Toolkit.TableView_v1
 
         internal void RaiseCurrentCellChangedEvent(CyHitTestInfo info)
         {
-            if (IsCurrentCellInEditMode)
-            {
-                EndEdit();
-            }
+            // The edit, if any, is of the cell that was current before.
+            EndEdit();
             if (m_selector != null)
             {
                 m_selector.OnCurrentCellChanged(info);
             }
             Invalidate(RowHeaderArea());
             OnCurrentCellChanged(new CyTableViewCellEventArgs(info.Cell));
+            // OnEnter: the cell the user enters begins its edit, so one click toggles a check box
+            // or drops a combo box down.
+            if ((CellEditMode & CyTableViewEditModes.OnEnter) != 0 && CurrentCell != null && ContainsFocus)
+            {
+                BeginEdit(true);
+            }
         }
 
         public void EnsureCurrentCellVisible(CyScrollPosition position)
@@ -834,26 +778,6 @@ namespace NorleNo.Toolkit.TableView_v1
             get { return ScrollControlClientRectangle.Size; }
         }
 
-        public bool HorizontalScrollVisible
-        {
-            get { return m_hScroll.Visible; }
-        }
-
-        public bool VerticalScrollVisible
-        {
-            get { return m_vScroll.Visible; }
-        }
-
-        /// <summary>The size the headers and all displayed rows and columns take up.</summary>
-        public Size SizeUsed
-        {
-            get
-            {
-                return new Size((RowHeadersVisible ? RowHeadersWidth : 0) + m_worldSize.Width,
-                                m_columnHeadersHeight + m_frozenRowsHeight + m_worldSize.Height);
-            }
-        }
-
         /// <summary>The height of the column headers and the frozen rows.</summary>
         public int GetFrozenHeight()
         {
@@ -882,12 +806,6 @@ namespace NorleNo.Toolkit.TableView_v1
             Point o = Offset(cs);
             rect.Offset(o);
             return rect;
-        }
-
-        public Point PointToClient(Point pt, CyCoordinateSystem cs)
-        {
-            Point o = Offset(cs);
-            return new Point(pt.X + o.X, pt.Y + o.Y);
         }
 
         public Point PointFromClient(Point clientPt, CyCoordinateSystem cs)
@@ -1264,18 +1182,6 @@ namespace NorleNo.Toolkit.TableView_v1
             UpdateAllBounds();
             m_suspendBoundsCount = suspended;
             m_boundsDirty = suspended > 0;
-        }
-
-        public void ScrollToTopLeft(CyTableViewRow row)
-        {
-            if (m_boundsDirty) UpdateAllBoundsNow();
-            SetScrollPosition(new Point(0, row.Top));
-        }
-
-        /// <summary>Scrolls to the left edge with row at the top.</summary>
-        public void ScrollToLeft(CyTableViewRow row)
-        {
-            ScrollToTopLeft(row);
         }
 
         public void ScrollToBottom(CyTableViewCell cell)
@@ -1680,6 +1586,13 @@ namespace NorleNo.Toolkit.TableView_v1
         {
             base.OnMouseClick(e);
             m_navigator.OnMouseClick(e, modifiers);
+            // OnEnter: a click on the current cell begins its edit too (entering another cell
+            // already has).
+            if (e.Button == MouseButtons.Left && e.Info.Cell != null && e.Info.Cell == CurrentCell && false == IsCurrentCellInEditMode &&
+                (CellEditMode & CyTableViewEditModes.OnEnter) != 0)
+            {
+                BeginEdit(true);
+            }
             if (m_selector != null) m_selector.OnMouseClick(e, modifiers);
         }
 
@@ -1880,7 +1793,8 @@ namespace NorleNo.Toolkit.TableView_v1
         protected override void OnKeyDown(KeyEventArgs e)
         {
             base.OnKeyDown(e);
-            if (e.Handled || IsCurrentCellInEditMode) return;
+            // A cell that edits itself (no editing control) still gets its keys from the table.
+            if (e.Handled || (IsCurrentCellInEditMode && EditingControl != null)) return;
             bool handled = false;
             switch (e.KeyCode)
             {
@@ -1901,10 +1815,6 @@ namespace NorleNo.Toolkit.TableView_v1
                     break;
                 case Keys.Delete:
                     if (AllowUserToDeleteRows && CanUserDeleteSelectedRows) handled = DeleteSelectedRows(true);
-                    break;
-                case Keys.A:
-                    if (e.Control && m_selector is CyTableViewMultiRowSelector) { ((CyTableViewMultiRowSelector)m_selector).SelectAll(); handled = true; }
-                    else if (e.Control && m_selector is CyTableViewMultiCellSelector) { ((CyTableViewMultiCellSelector)m_selector).SelectAll(); handled = true; }
                     break;
             }
             if (false == handled && false == e.Control && false == e.Alt && (CellEditMode & CyTableViewEditModes.OnKeyStroke) != 0)

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
+using CyTableViewBorder = NorleNo.Common.Base.Controls.CyTableViewBorder;
 
 namespace NorleNo.Toolkit.TableView_v1
 {
@@ -324,16 +325,6 @@ namespace NorleNo.Toolkit.TableView_v1
                 m_setProperties |= CyProperties.DisabledForeColor;
                 this.OnStyleChanged(new CyTableViewStyleChangedEventArgs(null, CyProperties.DisabledForeColor));
             }
-        }
-
-        /// <summary>
-        /// Returns true only if every bit in prop is set. For example, BackColor | ForeColor needs
-        /// both to have been assigned. None always returns true, because ANDing with zero equals
-        /// zero.
-        /// </summary>
-        public bool StylePropSet(CyProperties prop)
-        {
-            return (m_setProperties & prop) == prop;
         }
 
         /// <summary>
