@@ -250,7 +250,9 @@ namespace NorleNo.Common.Base.Controls
         public virtual bool CommitEdit()
         {
             CyTableViewCell cell = m_cell;
-            if (cell == null)
+            // An edit that changed nothing stores nothing: a text cell entered and left would
+            // otherwise get its text in place of its value.
+            if (cell == null || false == IsDirty)
             {
                 return true;
             }

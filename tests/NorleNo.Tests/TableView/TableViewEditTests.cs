@@ -40,11 +40,12 @@ namespace NorleNo.Tests.TableView
         [Fact]
         public void EnteringAnEmptyTextCellBeginsItsEditWithEmptyText()
         {
-            var table = Table(2);
+            var table = Table(3);
             table.CellEditMode = CyTableViewEditModes.OnEnter;
             var row = new CyTableViewRow();
             row.Cells.Add(new CyTableViewTextCell(false, "a"));
             row.Cells.Add(new CyTableViewTextCell(false));
+            row.Cells.Add(new CyTableViewTextCell(false) { Value = 42 });
             table.Rows.Add(row);
             InForm(table, () =>
             {
@@ -57,6 +58,11 @@ namespace NorleNo.Tests.TableView
                 Assert.Equal("clk", row.Cells[1].Value);
                 Assert.True(row.Cells[0].IsInEditMode);
                 Assert.False(row.Cells[1].IsInEditMode);
+
+                // Entered and left unchanged, a cell keeps its value (not its text).
+                table.CurrentCell = row.Cells[2];
+                table.CurrentCell = row.Cells[0];
+                Assert.Equal(42, row.Cells[2].Value);
             });
         }
 

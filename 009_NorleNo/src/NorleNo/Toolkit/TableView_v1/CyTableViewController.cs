@@ -205,7 +205,9 @@ namespace NorleNo.Toolkit.TableView_v1
         public virtual bool CommitEdit()
         {
             CyTableViewCell cell = m_cell;
-            if (cell == null)
+            // An edit that changed nothing stores nothing: a text cell entered and left would
+            // otherwise get its text in place of its value.
+            if (cell == null || false == IsDirty)
             {
                 return true;
             }
