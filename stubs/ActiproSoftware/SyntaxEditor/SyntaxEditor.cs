@@ -399,6 +399,8 @@ namespace ActiproSoftware.SyntaxEditor
             }
             var docLine = m_document.Lines[pos.Line];
             int ti = m_document.Tokens.IndexOf(offset);
+            // Past the end of a line or below the text no token is hit.
+            if (ti >= 0 && (offset >= m_document.Tokens[ti].EndOffset || m_document[offset] == '\n')) ti = -1;
             return new SyntaxEditorHitTestResult(inMargin ? SyntaxEditorHitTestTarget.IndicatorMarginArea : SyntaxEditorHitTestTarget.Text,
                 offset, docLine, ti, ti >= 0 ? m_document.Tokens[ti] : null, pos);
         }
