@@ -4,9 +4,9 @@ using System.Linq;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
-using NorleNo.Common.Base.Dialogs;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt;
+using NorleNo.Common.ProjMgmt.DeviceSelector;
 using NorleNo.Common.ProjMgmt.GUI;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Framework;
@@ -15,56 +15,13 @@ using Xunit;
 
 namespace NorleNo.Tests.Projects
 {
-    // J16-J19: workspaces and projects from the program's start: File > New > Project with a
-    // device, the Workspace Explorer, items of a project, and the build behind the expiry check.
+    // J16-J21: workspaces and projects from the program's start: File > New > Project with the
+    // device selector, recent projects, the Workspace Explorer's commands, the build behind the
+    // expiry check, the device of a project, build settings and dependencies.
     [Collection("Shell")]
-    public class ProjectJobTests
+    public class ProjectJobTests : ProjectSteps
     {
-        private readonly ShellFixture m_shell;
-        public ProjectJobTests(ShellFixture shell) { m_shell = shell; }
-
-        private static string NewFolder(string job)
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "norleno-projects-" + job + "-" + Guid.NewGuid().ToString("N").Substring(0, 8));
-            Directory.CreateDirectory(dir);
-            return dir;
-        }
-
-        /// <summary>
-        /// File > New > Project: the wizard, given a device and the default content, makes a new
-        /// workspace with one design project, which the program then opens.
-        /// </summary>
-        private CyPrjMgmtProject NewDesignProject(string dir, string name)
-        {
-            WellaTo fwk = m_shell.Framework;
-            ICyDcDevice device = m_shell.Run(() => CyDcPlugin.GetAppPlugin().DeviceCatalog.GetDevices().First(d => d.PartNumber == "NRL4014SXI-28"));
-            m_shell.WithDialog<CyWizard<CyNewPrjWizardData>>(() => fwk.RaiseCommand(CyPrjMgr.NewProjectId), wizard =>
-            {
-                CyNewPrjWizardOutputData output = wizard.Data.OutputData;
-                output.TargetTypeChosen = CyNewPrjWizardOutputData.TargetType.TARGET_DEVICE;
-                output.TargetDevice = device;
-                output.ProjectContentChosen = CyNewPrjWizardOutputData.ProjectContent.DEFAULT_SCHEMATIC;
-                output.WkspAction = CyWkspAction.AddToNewWksp;
-                output.Location = dir;
-                output.WorkspaceFileName = name;
-                output.ProjectFileName = name;
-                wizard.DialogResult = DialogResult.OK;
-            });
-            return m_shell.Run(() =>
-            {
-                CyPrjMgmtWrkspc wrkspc = CyPrjMgr.GetAppPlugin().CurrentWrkspc;
-                // What the program said when it made no project.
-                string said;
-                fwk.AutomationApp.OutputWindow.GetAllText(out said);
-                Assert.True(wrkspc != null && wrkspc.CurrentProject != null, said.Substring(Math.Max(0, said.Length - 2000)));
-                return wrkspc.CurrentProject;
-            });
-        }
-
-        private void CloseWorkspace()
-        {
-            m_shell.RunAcceptingQuestions(() => CyPrjMgr.GetAppPlugin().CloseWorkspace());
-        }
+        public ProjectJobTests(ShellFixture shell) : base(shell) { }
 
         [Fact]
         public void NewProjectFromTheWizardHasTheChosenDevice()
@@ -72,16 +29,14 @@ namespace NorleNo.Tests.Projects
             string dir = NewFolder("new");
             try
             {
-                Assert.True(m_shell.Run(() => m_shell.Framework.GetCommand(CyPrjMgr.NewProjectId).Enabled));
-                CyPrjMgmtProject project = NewDesignProject(dir, "Design01");
-                Assert.NotNull(project);
-                m_shell.Run(() =>
+                CyPrjMgmtProjectPrivoNoExe project = NewDesignProject(dir, "Design01", "NRL4024SXI-28");
+                Shell.Run(() =>
                 {
-                    var design = Assert.IsAssignableFrom<CyPrjMgmtProjectPrivoNoExe>(project);
-                    Assert.Equal("NRL4014SXI-28", design.SelectedDevice.PartNumber);
-                    Assert.True(File.Exists(design.CanonicalName));
-                    Assert.True(File.Exists(Path.Combine(design.VirtualDirectoryName, "main.c")));
-                    Assert.True(File.Exists(CyPrjMgr.GetAppPlugin().CurrentWrkspc.CanonicalName));
+                    Assert.Equal("NRL4024SXI-28", project.SelectedDevice.PartNumber);
+                    Assert.Equal(Path.Combine(dir, "Design01", "Design01.cydsn"), project.VirtualDirectoryName);
+                    string main = File.ReadAllText(Path.Combine(project.VirtualDirectoryName, "main.c"));
+                    Assert.Contains("int main(void)\n{\n    CyGlobalIntEnable;", main.Replace("\r\n", "\n"));
+                    Assert.DoesNotContain("{{", main);
                 });
             }
             finally
@@ -90,29 +45,34 @@ namespace NorleNo.Tests.Projects
             }
         }
 
-        // J17: Project > Close Workspace empties the Workspace Explorer; opening the workspace
-        // again shows its project there and lists it among the recent projects.
+        // J17: Project > Close Workspace, then File > Recent Projects opens it again, with the
+        // empty folder the project was saved with.
         [Fact]
-        public void ClosedWorkspaceOpensAgainWithItsProjectInTheExplorer()
+        public void ClosedWorkspaceOpensAgainFromRecentProjectsWithItsEmptyFolder()
         {
             string dir = NewFolder("open");
             try
             {
-                Assert.NotNull(NewDesignProject(dir, "Blinky"));
-                string wrkspc = m_shell.Run(() => CyPrjMgr.GetAppPlugin().CurrentWrkspc.CanonicalName);
-                CyCommandID closeId = CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameCloseWksp);
-                m_shell.RunAcceptingQuestions(() =>
+                CyPrjMgmtProjectPrivoNoExe project = NewDesignProject(dir, "Blinky");
+                string wrkspc = Shell.Run(() => PrjMgr.CurrentWrkspc.CanonicalName.ToString());
+                Select(project);
+                Shell.Run(() =>
                 {
-                    CyPrjMgr prjMgr = CyPrjMgr.GetAppPlugin();
-                    m_shell.Framework.RaiseCommand(closeId);
-                    Assert.Null(prjMgr.CurrentWrkspc);
-                    Assert.Empty(prjMgr.ExplorerWindow.GetTree(CyWrkspcViewMode.Source).Nodes.Cast<object>());
+                    Assert.True(Fwk.RaiseCommand(CyPrjMgr.NewFolderId));
+                    PrjMgr.ExplorerWindow.SelectedTree.SelectedNode.EndEdit(CyNodeLabelEditResult.Commit);
+                });
+                Shell.RunAcceptingQuestions(() => Fwk.RaiseCommand(CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameCloseWksp)));
+                Shell.Run(() =>
+                {
+                    Assert.Null(PrjMgr.CurrentWrkspc);
 
-                    Assert.True(prjMgr.OpenItem(wrkspc));
-                    CyPrjMgmtProject project = prjMgr.CurrentWrkspc.CurrentProject;
-                    Assert.Equal("Blinky", project.DisplayName);
-                    Assert.NotNull(prjMgr.ExplorerWindow.FindNodeForItem(project));
-                    Assert.Contains(wrkspc, prjMgr.Settings.RecentPrjs.Cast<string>());
+                    ToolStripMenuItem recent = MenuItem("File", "Recent Projects");
+                    ToolStripItem entry = recent.DropDownItems.Cast<ToolStripItem>().First(i => i.Text.EndsWith(wrkspc));
+                    entry.PerformClick();
+                    CyPrjMgmtProject reopened = PrjMgr.CurrentWrkspc.CurrentProject;
+                    Assert.Equal("Blinky", reopened.DisplayName);
+                    Assert.NotNull(PrjMgr.ExplorerWindow.FindNodeForItem(reopened));
+                    Assert.Contains(reopened.AllItems<CyPrjMgmtFolder>(SearchOption.AllDirectories), f => f.Items.Count == 0);
                 });
             }
             finally
@@ -121,49 +81,56 @@ namespace NorleNo.Tests.Projects
             }
         }
 
-        // J18: Project > Add > New Item puts a new file into the selected project; Rename in the
+        // J18: Project > Add > New Item puts a new C file into the selected project; Rename in the
         // explorer renames it on disk; Exclude takes it out of the project but leaves the file.
-        [Fact(Skip = "The template list offers the 8051 assembly file first for this device; the test has yet to pick the C file template")]
+        [Fact]
         public void NewItemIsRenamedAndExcluded()
         {
             string dir = NewFolder("items");
             try
             {
                 CyPrjMgmtProject project = NewDesignProject(dir, "Items");
-                Assert.NotNull(project);
-                WellaTo fwk = m_shell.Framework;
-                CyPrjMgr prjMgr = m_shell.Run(() => CyPrjMgr.GetAppPlugin());
-                CyPrjMgmtTreeView tree = m_shell.Run(() => prjMgr.ExplorerWindow.SelectedTree);
-                m_shell.Run(() => tree.SelectedNode = prjMgr.ExplorerWindow.FindNodeForItem(project));
-
-                m_shell.WithDialog<CyNewItemDialog>(() => fwk.RaiseCommand(CyPrjMgr.AddNewItemId), dialog =>
+                Select(project);
+                Post(() => Fwk.RaiseCommand(CyPrjMgr.AddNewItemId));
+                var dialog = (CyNewItemDialog)WaitForForm(f => f is CyNewItemDialog);
+                Shell.Run(() =>
                 {
-                    var templates = AllControls(dialog).OfType<CyTemplateTableView<ICyItemListViewItem>>().Single();
-                    templates.SelectFirstDisplayedTemplate();
-                    Assert.NotNull(templates.SelectedTemplate);
+                    var table = AllControls(dialog).OfType<CyTemplateTableView<ICyItemListViewItem>>().Single();
+                    CyTableViewBase rows = AllControls(table).OfType<CyTableViewBase>().First();
+                    CyTableViewRow cFile = rows.GetAllRows(CyTableViewStates.None, CyTableViewStates.None)
+                        .First(r => r.Cells.Count > 0 && (r.Cells[0].Value as string) == "C File");
+                    rows.CurrentCell = cFile.Cells[0];
+                    Assert.Equal(".c", table.SelectedTemplate.FileExtension);
                     AllControls(dialog).OfType<TextBox>().Single().Text = "blink.c";
                     dialog.AcceptButton.PerformClick();
                 });
+                WaitClosed(dialog);
                 string created = Path.Combine(project.VirtualDirectoryName, "blink.c");
                 Assert.True(File.Exists(created));
 
-                m_shell.Run(() =>
+                CyPrjMgmtFile file = Shell.Run(() => project.FindItemByCanonicalName<CyPrjMgmtFile>(CyAbsPath.Convert(created).Value, false));
+                Assert.NotNull(file);
+                Select(file);
+                Shell.Run(() =>
                 {
-                    CyPrjMgmtFile file = project.FindItemByCanonicalName<CyPrjMgmtFile>(CyAbsPath.Convert(created).Value, false);
-                    Assert.NotNull(file);
-                    tree.SelectedNode = prjMgr.ExplorerWindow.FindNodeForItem(file);
-                    Assert.True(fwk.RaiseCommand(CyPrjMgr.RenameId));
+                    CyPrjMgmtTreeView tree = PrjMgr.ExplorerWindow.SelectedTree;
+                    Fwk.RaiseCommand(CyPrjMgr.RenameId);
                     CyTreeNode node = tree.SelectedNode;
-                    Assert.True(node.IsEditing);
-                    AllControls(tree).OfType<TextBox>().First(t => t.Visible).Text = "led.c";
-                    node.EndEdit(CyNodeLabelEditResult.Commit);
-                    string renamed = Path.Combine(project.VirtualDirectoryName, "led.c");
-                    Assert.True(File.Exists(renamed));
+                    Assert.True(node.IsEditing, "not editing");
+                    CyTableViewBase rows = AllControls(tree).OfType<CyTableViewBase>().First();
+                    rows.EditingPanel.Controls.OfType<TextBox>().Single().Text = "led.c";
+                    // Enter in the edit box.
+                    rows.EndEdit();
+                });
+                string renamed = Path.Combine(project.VirtualDirectoryName, "led.c");
+                WaitUntil(() => File.Exists(renamed));
+                Select(file);
+                Shell.Run(() =>
+                {
                     Assert.False(File.Exists(created));
                     Assert.Equal("led.c", file.DisplayName);
-
-                    tree.SelectedNode = prjMgr.ExplorerWindow.FindNodeForItem(file);
-                    Assert.True(fwk.RaiseCommand(CyPrjMgr.ExcludeId));
+                    Assert.Equal("Remove from Items", Fwk.GetCommand(CyPrjMgr.ExcludeId).CreateCommandLink().GetText());
+                    Assert.True(Fwk.RaiseCommand(CyPrjMgr.ExcludeId));
                     Assert.Null(project.FindItemByCanonicalName<CyPrjMgmtFile>(CyAbsPath.Convert(renamed).Value, false));
                     Assert.True(File.Exists(renamed));
                 });
@@ -174,26 +141,102 @@ namespace NorleNo.Tests.Projects
             }
         }
 
-        // J19: Build > Build stops at the expiry check: without the build's expiry data the build
-        // ends with the notice and nothing is built.
+        // J18: Edit > Copy and Paste of a file in the explorer, Delete of the copy.
+        [Fact]
+        public void ExplorerCopiesPastesAndDeletesAFile()
+        {
+            string dir = NewFolder("edit");
+            try
+            {
+                CyPrjMgmtProjectPrivoNoExe project = NewDesignProject(dir, "Edit");
+                string main = Path.Combine(project.VirtualDirectoryName, "main.c");
+                CyPrjMgmtFile mainFile = Shell.Run(() => project.FindItemByCanonicalName<CyPrjMgmtFile>(CyAbsPath.Convert(main).Value, false));
+                Select(mainFile);
+                Shell.Run(() => Assert.True(Fwk.RaiseCommand(CyCommandIDs.EditCopy)));
+                Select((CyPrjMgmtItem)mainFile.Parent);
+                Shell.Run(() => Assert.True(Fwk.RaiseCommand(CyCommandIDs.EditPaste)));
+                string copy = Path.Combine(project.VirtualDirectoryName, "main_1.c");
+                CyPrjMgmtFile copyFile = Shell.Run(() => project.FindItemByCanonicalName<CyPrjMgmtFile>(CyAbsPath.Convert(copy).Value, false));
+                Assert.NotNull(copyFile);
+                Assert.Equal(File.ReadAllText(main), File.ReadAllText(copy));
+
+                Select(copyFile);
+                // Delete asks whether to delete the file from disk or only take it out.
+                Post(() => Fwk.RaiseCommand(CyCommandIDs.EditDelete));
+                WaitUntil(() => project.FindItemByCanonicalName<CyPrjMgmtFile>(CyAbsPath.Convert(copy).Value, false) == null
+                    || Application.OpenForms.Cast<Form>().Any(f => f.Visible && AllControls(f).OfType<Button>().Any(b => b.Text.Replace("&", "") == "Delete")));
+                Shell.Run(() =>
+                {
+                    Form question = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f != Fwk.Form);
+                    if (question != null)
+                        ButtonOf(question, "Delete").PerformClick();
+                });
+                WaitUntil(() => project.FindItemByCanonicalName<CyPrjMgmtFile>(CyAbsPath.Convert(copy).Value, false) == null);
+            }
+            finally
+            {
+                CloseWorkspace();
+            }
+        }
+
+        // J18: Copy and Paste of a project make a second project in the workspace with its own
+        // files; Set As Active Project makes it the active one; File > Save As saves it under a
+        // new name.
+        [Fact]
+        public void ProjectIsCopiedPastedSetActiveAndSavedAs()
+        {
+            string dir = NewFolder("copy");
+            try
+            {
+                CyPrjMgmtProjectPrivoNoExe project = NewDesignProject(dir, "Orig");
+                Select(project);
+                Shell.Run(() => Assert.True(Fwk.RaiseCommand(CyCommandIDs.EditCopy)));
+                Select(Shell.Run(() => (CyPrjMgmtItem)PrjMgr.CurrentWrkspc));
+                Shell.Run(() => Assert.True(Fwk.RaiseCommand(CyCommandIDs.EditPaste)));
+                CyPrjMgmtProject pasted = Shell.Run(() => PrjMgr.CurrentWrkspc.AllProjects.Single(p => p != project));
+                Shell.Run(() =>
+                {
+                    Assert.Equal("Orig_Copy_01", pasted.DisplayName);
+                    Assert.All(pasted.AllItems<CyPrjMgmtFile>(SearchOption.AllDirectories), f => Assert.StartsWith(pasted.VirtualDirectoryName, f.VirtualName));
+                });
+
+                Select(pasted);
+                Shell.Run(() =>
+                {
+                    Assert.True(Fwk.RaiseCommand(CyPrjMgr.SetAsActivePrjId));
+                    Assert.Same(pasted, PrjMgr.CurrentWrkspc.CurrentProject);
+                });
+                Select(project);
+                Post(() => Fwk.RaiseCommand(CyCommandIDs.FileSaveAs));
+                Form saveAs = WaitForForm(f => AllControls(f).OfType<Button>().Any(b => b.Text == "Save"));
+                Shell.Run(() =>
+                {
+                    AllControls(saveAs).OfType<ComboBox>().First(c => c.Text == "Orig").Text = "Renamed";
+                    ButtonOf(saveAs, "Save").PerformClick();
+                });
+                WaitUntil(() => File.Exists(Path.Combine(dir, "Orig", "Renamed.cydsn", "Renamed.cyprj")));
+            }
+            finally
+            {
+                CloseWorkspace();
+            }
+        }
+
+        // J19: Build > Build Workspace stops at the expiry check: the build ends with the expired
+        // notice and nothing is built.
         [Fact]
         public void BuildEndsInTheExpiryNotice()
         {
             string dir = NewFolder("build");
             try
             {
-                Assert.NotNull(NewDesignProject(dir, "Built"));
-                CyPrjMgr prjMgr = m_shell.Run(() => CyPrjMgr.GetAppPlugin());
-                Assert.True(m_shell.Run(() => m_shell.Framework.RaiseCommand(CyPrjMgr.BuildWrkspcCmdId)));
-                for (int i = 0; i < 200 && m_shell.Run(() => prjMgr.BuildMgr.IsBusy); i++)
+                NewDesignProject(dir, "Built");
+                CyPrjMgr prjMgr = PrjMgr;
+                Assert.True(Shell.Run(() => Fwk.RaiseCommand(CyPrjMgr.BuildWrkspcCmdId)));
+                WaitUntil(() => !prjMgr.BuildMgr.IsBusy);
+                Shell.Run(() =>
                 {
-                    System.Threading.Thread.Sleep(50);
-                    m_shell.Pump();
-                }
-                m_shell.Run(() =>
-                {
-                    Assert.False(prjMgr.BuildMgr.IsBusy);
-                    Assert.Contains(prjMgr.NoticeSet.Msgs, m => m.MsgType == CyStsMsgType.ERROR && (m.MsgSummary ?? "").Contains(CyPrjMgmtResource.GenericErrorText));
+                    Assert.Contains(prjMgr.NoticeSet.Msgs, m => m.MsgType == CyStsMsgType.ERROR && (m.MsgSummary ?? "").Contains("This build is expired"));
                     Assert.Empty(Directory.GetFiles(dir, "*.elf", SearchOption.AllDirectories));
                     Assert.Empty(Directory.GetFiles(dir, "*.hex", SearchOption.AllDirectories));
                 });
@@ -204,12 +247,62 @@ namespace NorleNo.Tests.Projects
             }
         }
 
-        private static System.Collections.Generic.IEnumerable<Control> AllControls(Control parent)
+        // J20: Project > Device Selector changes the device of an existing project.
+        [Fact]
+        public void DeviceSelectorChangesTheDeviceOfAProject()
         {
-            foreach (Control c in parent.Controls)
+            string dir = NewFolder("migrate");
+            try
             {
-                yield return c;
-                foreach (Control d in AllControls(c)) yield return d;
+                CyPrjMgmtProjectPrivoNoExe project = NewDesignProject(dir, "Migrate", "NRL4014SXI-28");
+                Post(() => Fwk.RaiseCommand(CyPrjMgr.DeviceSelectorPrjMenuCommandId));
+                ChooseDevice("NRL4025SXI-28");
+                WaitUntil(() => project.SelectedDevice.PartNumber == "NRL4025SXI-28");
+            }
+            finally
+            {
+                CloseWorkspace();
+            }
+        }
+
+        // J21: Project > Build Settings shows the tree of settings with its labels, and OK, Apply
+        // and Cancel inside the dialog; Project Dependencies lists the projects by name.
+        [Fact]
+        public void BuildSettingsAndDependenciesShowTheirItems()
+        {
+            string dir = NewFolder("settings");
+            try
+            {
+                NewDesignProject(dir, "Settings");
+                Post(() => Fwk.RaiseCommand(CyPrjMgr.BuildSettingsProjectMenuId));
+                Form dialog = WaitForForm(f => f is CyBuildSettingsDialog);
+                Shell.Run(() =>
+                {
+                    foreach (string text in new[] { "OK", "Apply", "Cancel" })
+                        Assert.True(dialog.ClientRectangle.Contains(dialog.PointToClient(ButtonOf(dialog, text).PointToScreen(new System.Drawing.Point(1, 1)))));
+                    CyTreeView tree = AllControls(dialog).OfType<CyTreeView>().First();
+                    CyTreeNode root = tree.Nodes.Cast<CyTreeNode>().Single();
+                    Assert.Equal("Settings", root.Text);
+                    CyTreeNode[] children = root.Nodes.Cast<CyTreeNode>().ToArray();
+                    Assert.Contains(children, n => n.Text == "ARM GCC Generic");
+                    // Each label has its own row.
+                    Assert.Equal(children.Length, children.Select(n => n.Bounds.Top).Distinct().Count());
+                    ButtonOf(dialog, "Cancel").PerformClick();
+                });
+                WaitClosed(dialog);
+
+                Post(() => Fwk.RaiseCommand(CyPrjMgr.ProjectDependenciesProjectMenuId));
+                Form deps = WaitForForm(f => f is CyDependenciesDialog);
+                Shell.Run(() =>
+                {
+                    Assert.Contains(AllControls(deps).OfType<ComboBox>().SelectMany(c => c.Items.Cast<object>()), i => i.ToString() == "Settings");
+                    ButtonOf(deps, "Cancel").PerformClick();
+                });
+                WaitClosed(deps);
+            }
+            finally
+            {
+                CloseWorkspace();
             }
         }
     }
