@@ -148,7 +148,7 @@ namespace NorleNo.Common.Db.GarreTec
         public IEnumerable<string> ShapeTags
         {
             get { return m_shapeTags ?? (IEnumerable<string>)new string[0]; }
-            set { m_shapeTags = value == null ? null : new CyVector<string>(value); }
+            set { m_shapeTags = value == null ? null : new CyVector<string>(value); if (UndoObj != null) UndoObj.SetIsModified(); }
         }
 
         public string ShapeTagsAsString

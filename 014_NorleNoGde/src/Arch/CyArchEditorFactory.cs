@@ -110,8 +110,9 @@ namespace NorleNo.Gde.Arch
             CyRsltOrErr<CySchematic> result = LoadExistingModel<CySchematic>(canonicalName);
 
             // Arch-specific document properties are applied to loaded files too, matching new
-            // models. result.Value is passed without checking for a load error first.
-            CySchematic.SetupArchSpecificDocProps(result.Value);
+            // models; a file that failed to load is handed back with its error.
+            if (result.IsOk)
+                CySchematic.SetupArchSpecificDocProps(result.Value);
 
             return result;
         }

@@ -273,6 +273,8 @@ namespace NorleNo.Gde.Common
         protected override void OnLoad(EventArgs e)
         {
             cyFormatPreviewPanel1.UpdatePreview(ShapeFormatInfo);
+            // The grid took the bag when it was empty; the shapes' properties were added since.
+            m_propertyGrid.Refresh();
             base.OnLoad(e);
         }
 
