@@ -37,11 +37,12 @@ namespace NorleNo.Common.ProjMgmt.GUI
             m_controller = controller;
             m_componentNames = componentNames;
 
+            // Docking takes the last added first: the label, the filter box under it, the
+            // description at the bottom, and the tree fills what is left.
             Controls.Add(m_tree);
             Controls.Add(m_description);
-            Controls.Add(new Label { Text = "Filter by keywords:", Dock = DockStyle.Top, AutoSize = true });
             Controls.Add(m_filterBox);
-            m_filterBox.BringToFront();
+            Controls.Add(new Label { Text = "Filter by keywords:", Dock = DockStyle.Top, AutoSize = true });
 
             m_filterBox.TextChanged += (s, e) => Populate();
             m_tree.AfterSelect += (s, e) => SelectionChanged();

@@ -660,7 +660,7 @@ namespace NorleNo.Common.ProjMgmt.Model
     public class CyPrjMgmtProjectPrivoNoExeSerialize : CyPrjMgmtProjectExeSerialize, IXmlSerializable
     {
         private const int VERSION = 1;
-        private const string TAG_DEVICE = "device";
+        private const string TAG_DEVICE = CyXmlSerializableTools.SelectedDevice;
         private const string TAG_TOP = "top_component";
         private const string TAG_PDL = "pdl";
         private const string TAG_PDL_LAST = "pdl_last_codegen";
