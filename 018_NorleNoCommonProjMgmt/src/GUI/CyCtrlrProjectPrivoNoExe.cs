@@ -112,6 +112,10 @@ namespace NorleNo.Common.ProjMgmt.GUI
             int buildOrderIndex = menu.CommandLinks.IndexOf(CyPrjMgr.BuildOrderId.FullName, false);
             CyButtonCommand devSelCmd = CyButtonCommand.Obtain(framework, CyPrjMgr.DeviceSelectorContextMenuCommandId, CyPrjMgmtResource.CmdTextDeviceSelector);
             menu.CommandLinks.Insert(buildOrderIndex+1, devSelCmd.CreateCommandLink());
+
+            // Debug (the debugger's start on this project) follows the build commands.
+            int rebuildIndex = menu.CommandLinks.IndexOf(CyPrjMgr.RebuildPrjContextCmdId.FullName, false);
+            menu.CommandLinks.Insert(rebuildIndex + 1, framework.GetCommand(CyPrjMgr.ProjectDebugId).CreateCommandLink());
             return menu;
         }        
         #endregion

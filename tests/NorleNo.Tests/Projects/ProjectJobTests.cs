@@ -114,10 +114,10 @@ namespace NorleNo.Tests.Projects
                 Shell.Run(() =>
                 {
                     CyPrjMgmtTreeView tree = PrjMgr.ExplorerWindow.SelectedTree;
-                    Fwk.RaiseCommand(CyPrjMgr.RenameId);
+                    Assert.True(Fwk.RaiseCommand(CyPrjMgr.RenameId));
                     CyTreeNode node = tree.SelectedNode;
-                    Assert.True(node.IsEditing, "not editing");
                     CyTableViewBase rows = AllControls(tree).OfType<CyTableViewBase>().First();
+                    Assert.True(node.IsEditing);
                     rows.EditingPanel.Controls.OfType<TextBox>().Single().Text = "led.c";
                     // Enter in the edit box.
                     rows.EndEdit();

@@ -151,6 +151,8 @@ namespace NorleNo.Tests.Projects
                 explorer.SelectedTree.Focus();
                 Assert.Same(item, explorer.SelectedItem);
             });
+            // As a click on the node does, the explorer keeps the focus over what opens meanwhile.
+            WaitUntil(() => PrjMgr.ExplorerWindow.SelectedTree.Focus() && PrjMgr.ExplorerWindow.SelectedTree.ContainsFocus);
         }
 
         protected void CloseWorkspace()
