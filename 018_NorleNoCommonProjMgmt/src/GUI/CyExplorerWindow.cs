@@ -96,7 +96,9 @@ namespace NorleNo.Common.ProjMgmt.GUI
         {
             get
             {
-                return m_tabs.SelectedTab != null ? (CyWrkspcViewMode)m_tabs.SelectedTab.Tag : CyWrkspcViewMode.Source;
+                // Mono keeps the selected index of a tab control whose pages are gone (SelectedTab then throws).
+                int index = m_tabs.SelectedIndex;
+                return index >= 0 && index < m_tabs.TabCount ? (CyWrkspcViewMode)m_tabs.TabPages[index].Tag : CyWrkspcViewMode.Source;
             }
             set
             {

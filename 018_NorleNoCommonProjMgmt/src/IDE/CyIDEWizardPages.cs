@@ -16,6 +16,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
     {
         private readonly FlowLayoutPanel m_panel = new FlowLayoutPanel { Dock = DockStyle.Fill, FlowDirection = FlowDirection.TopDown, Padding = new Padding(12) };
         private readonly Dictionary<CyIDE, RadioButton> m_buttons = new Dictionary<CyIDE, RadioButton>();
+        private CyPrjMgmtProjectPrivoNoExe m_proj;
 
         public CyIDESelectionPage()
         {
@@ -39,6 +40,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
 
         void ICyIDEWizardPage.OnPageEntering(CyPrjMgmtProjectPrivoNoExe proj, CyIDEData data)
         {
+            m_proj = proj;
             m_panel.Controls.Clear();
             m_buttons.Clear();
             foreach (CyIDE ide in Enum.GetValues(typeof(CyIDE)))
@@ -70,6 +72,9 @@ namespace NorleNo.Common.ProjMgmt.IDE
             if (checkedButton.Value == null)
                 return new CyErr("No IDE has been selected.");
             data.IDE = checkedButton.Key;
+            // The application project (the .gpdsc of a pack, for one) goes beside the design, named after it.
+            if (m_proj != null)
+                data.AppPrjPath = CyIdeUtils.CreateAppPrjPath(data.IDE, m_proj.VirtualDirectoryName, m_proj.DisplayName);
 
             var wizard = ParentForm as CyIDEWizard;
             if (wizard == null)

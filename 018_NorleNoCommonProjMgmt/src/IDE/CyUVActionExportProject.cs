@@ -118,7 +118,11 @@ namespace NorleNo.Common.ProjMgmt.IDE
 
             switch (pt)
             {
-                case CyDcProcessorType.M8C:
+                case CyDcProcessorType.CortexM0:
+                case CyDcProcessorType.CortexM0p:
+                case CyDcProcessorType.CortexM3:
+                case CyDcProcessorType.CortexM4:
+                case CyDcProcessorType.CortexM7:
                     return CyErr.Ok;
                 default:
                     return new CyErr(string.Format(CyPrjMgmtResource.UnsupportedArch, CyIDEExportManager.UVisionProductName, CyDcUtils.GetProcessorName(pt)));

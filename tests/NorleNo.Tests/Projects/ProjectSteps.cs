@@ -100,6 +100,8 @@ namespace NorleNo.Tests.Projects
         protected CyPrjMgmtProjectPrivoNoExe NewDesignProject(string dir, string name, string partNumber = "NRL4014SXI-28")
         {
             Shell.Run(() => CyApp.AquireSettings<CyNewProjectDialogSettings>().DefaultLocation = dir);
+            // New Project is disabled while a build (the code generation of an earlier step) ends.
+            WaitUntil(() => PrjMgr.IsValid(CyPrjMgr.NewProjectId));
             Post(() => Fwk.RaiseCommand(CyPrjMgr.NewProjectId));
             Form wizard = WaitForForm(f => f is CyWizard<CyNewPrjWizardData>);
             Post(() => ButtonOf(wizard, "Select Device...").PerformClick());

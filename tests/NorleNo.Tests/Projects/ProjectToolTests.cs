@@ -3,7 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
+using NorleNo.Common.Base.Controls;
 using NorleNo.Common.ProjMgmt;
+using NorleNo.Common.ProjMgmt.IDE;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Framework;
 using NorleNo.Tests.Shell;
@@ -17,6 +19,80 @@ namespace NorleNo.Tests.Projects
     public class ProjectToolTests : ProjectSteps
     {
         public ProjectToolTests(ShellFixture shell) : base(shell) { }
+
+        // J23: Project > Export to IDE to each target, from the IDE data the build writes
+        // behind its expiry check: a Makefile, an Eclipse project, the IAR connection file;
+        // uVision, which this computer lacks, is said to be missing.
+        [Fact]
+        public void ExportToIdeWritesEachTarget()
+        {
+            string dir = NewFolder("export");
+            try
+            {
+                CyPrjMgmtProjectPrivoNoExe project = NewDesignProject(dir, "Exported");
+                string prjDir = project.VirtualDirectoryName;
+                Shell.Run(() =>
+                {
+                    // What the build leaves behind the expiry check: the code generation folders
+                    // (no generated sources here) and the IDE data file of each build context.
+                    Directory.CreateDirectory(Path.Combine(prjDir, "codegentemp"));
+                    Directory.CreateDirectory(project.GenArchitectureDir.ToString());
+                    foreach (CyBuildContext context in project.GetBuildContexts())
+                        Assert.Equal(CyBuildStatus.Succeeded, CyIdeLibProjectBuildMgr.GenerateIdeXmlFile(project, context));
+                });
+                const string done = "The export has successfully completed.";
+                Assert.Equal(done, Export("Makefile"));
+                Assert.True(File.Exists(Shell.Run(() => NorleNo.Common.ProjMgmt.IDE.Make.CyMakefileWriter.GetMakeFile(project))));
+                Assert.Equal(done, Export("Eclipse"));
+                Assert.Contains("<File BuildType=\"UNKNOWN\" Toolchain=\"\">.cproject</File>", File.ReadAllText(Path.Combine(prjDir, "Export", "PrivoNoCreatorExportIDE.xml")));
+                Assert.Equal(done, Export("IAR Embedded Workbench"));
+                Assert.NotEmpty(Directory.GetFiles(Path.Combine(prjDir, "Export"), "*.ipcf"));
+                Assert.Equal("The export has failed. \u00b5Vision was not found on this computer.", Export("\u00b5Vision"));
+            }
+            finally
+            {
+                CloseWorkspace();
+            }
+        }
+
+        /// <summary>Project > Export to IDE for the active project: the result the wizard shows.</summary>
+        private string Export(string ide)
+        {
+            Post(() => Fwk.RaiseCommand(CyPrjMgr.IdeExportProjectMenuCommandId));
+            // Code generation first: it ends in the expiry notice, and the export goes on.
+            Form question = WaitForForm(f => f.Modal && f.GetType().Name != "CyIDEWizard");
+            Shell.Run(() => ButtonOf(question, "Yes").PerformClick());
+            Form wizard = WaitForForm(f => f.GetType().Name == "CyIDEWizard");
+            try
+            {
+                Shell.Run(() =>
+                {
+                    AllControls(wizard).OfType<RadioButton>().Single(b => b.Visible && b.Text == ide).Checked = true;
+                    for (int page = 0; page < 8 && !AllControls(wizard).OfType<Button>().Any(b => b.Visible && b.Text.Replace("&", "") == "Export"); page++)
+                    {
+                        // The pack is made, not installed into uVision (which this computer lacks).
+                        foreach (CheckBox install in AllControls(wizard).OfType<CheckBox>().Where(c => c.Visible && c.Text.StartsWith("Install")))
+                            install.Checked = false;
+                        ButtonOf(wizard, "Next >").PerformClick();
+                    }
+                    ButtonOf(wizard, "Export").PerformClick();
+                });
+                CyTableViewBase results = Shell.Run(() => AllControls(wizard).OfType<CyTableViewBase>().Single(t => t.Visible));
+                Func<string> last = () => results.Rows.Count == 0 ? "" : results.Rows[results.Rows.Count - 1].Cells[0].Value as string ?? "";
+                WaitUntil(() => last().StartsWith("The export has"));
+                return Shell.Run(() =>
+                {
+                    string result = last();
+                    AllControls(wizard).OfType<CheckBox>().ToList().ForEach(c => c.Checked = false);
+                    ButtonOf(wizard, "Finish").PerformClick();
+                    return result;
+                });
+            }
+            finally
+            {
+                Shell.Run(() => { if (!wizard.IsDisposed && wizard.Visible) wizard.Close(); });
+            }
+        }
 
         // J26: File > Example Project lists the example shipped in examples/sampleprojects; a
         // Create Project on it goes through the new project wizard and makes a project of it.

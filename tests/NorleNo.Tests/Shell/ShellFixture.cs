@@ -86,7 +86,7 @@ namespace NorleNo.Tests.Shell
             if (!string.Equals(Path.GetFullPath(exe), Path.GetFullPath(exeCopy)) && File.GetLastWriteTimeUtc(exe) > File.GetLastWriteTimeUtc(exeCopy))
                 File.Copy(exe, exeCopy, true);
             // The update manager (its stand-in) that Help > Check for Updates starts from bin/.
-            foreach (string name in new[] { "update_manager.exe", "update_manager.exe.config" })
+            foreach (string name in new[] { "update_manager.exe", "update_manager.exe.config", "cylaunch.exe" })
             {
                 string source = Path.Combine(Path.GetDirectoryName(exe), name);
                 if (File.Exists(source) && !string.Equals(Path.GetFullPath(source), Path.GetFullPath(Path.Combine(bin, name))))

@@ -351,8 +351,10 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
 
         private static String GetProgrammerDefault()
         {
-            // Not installed or unusable so assume a default installation location.
-            return Path.Combine(GetProgramFilesx86(), @"Galdenia\Programmer");
+            // Not installed or unusable so assume a default installation location (none where
+            // the system has no Program Files).
+            string programFiles = GetProgramFilesx86();
+            return programFiles != null ? Path.Combine(programFiles, @"Galdenia\Programmer") : null;
         }
 
         private static string GetProgramFilesx86()
