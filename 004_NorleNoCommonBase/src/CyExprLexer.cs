@@ -9,7 +9,8 @@ namespace NorleNo.Common.Base
     /// The token stream of CyExprEvalInternal, over the expression scanner CyExprLexerNew. The
     /// parser takes two-character operators as two tokens ("||" is PIPE PIPE, "==" is EQUAL
     /// EQUAL, "!=" is EXLM EQUAL), reads integers and floats as NUMBER, a "$name" as EXT_IDENT
-    /// with the text "name" and a quoted string as QSTRING with its quotes and escapes removed.
+    /// with the text "$name" (as the contexts look parameters up) and a quoted string as QSTRING
+    /// with its quotes and escapes removed.
     /// Text the scanner cannot match is reported as a NoViableAltForCharException.
     /// </summary>
     public class CyExprLexer : antlr.TokenStream
@@ -70,7 +71,7 @@ namespace NorleNo.Common.Base
                 case yytokentype.INTEGER:
                 case yytokentype.FLOAT: Add(CyExprEvalInternal.NUMBER, text, col); break;
                 case yytokentype.IDENT: Add(CyExprEvalInternal.BASE_IDENT, text, col); break;
-                case yytokentype.EXT_IDENT: Add(CyExprEvalInternal.EXT_IDENT, text.Substring(1), col); break;
+                case yytokentype.EXT_IDENT: Add(CyExprEvalInternal.EXT_IDENT, text, col); break;
                 case yytokentype.QSTRING: Add(CyExprEvalInternal.QSTRING, Unquote(text), col); break;
                 case yytokentype.ERROR:
                     throw new antlr.TokenStreamRecognitionException(

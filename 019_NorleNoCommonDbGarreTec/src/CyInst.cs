@@ -10,6 +10,7 @@ using NorleNo.Common.GdeGfxlib;
 using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Common.ProjMgmt.Model;
+using NorleNo.Extensions.Common;
 using NorleNo.Extensions.Gde;
 using NorleNo.Framework;
 
@@ -247,12 +248,15 @@ namespace NorleNo.Common.Db.GarreTec
         }
 
         /// <summary>
-        /// The name the parameter set gives the instance (its INSTANCE_NAME), else its own.
+        /// The name the parameter set gives the instance (a plain INSTANCE_NAME), else its own.
         /// </summary>
         public string GetUserGivenName(CyParamSet paramSet)
         {
+            // The name parameter names the instance when it holds a plain name; its default is an
+            // expression that asks for the instance's name (this function).
             CyParam nameParam = paramSet == null ? null : paramSet[InstanceNameParam];
-            return nameParam != null && !string.IsNullOrEmpty(nameParam.ValueAsString) ? nameParam.ValueAsString : GetUserGivenName();
+            return nameParam != null && !string.IsNullOrEmpty(nameParam.Expression) && !nameParam.Expression.Contains("`")
+                ? nameParam.Expression : GetUserGivenName();
         }
 
         /// <summary>
@@ -668,78 +672,54 @@ namespace NorleNo.Common.Db.GarreTec
         }
 
         /// <summary>
-        /// Opens the parameter editor of the instance (the component's own when it has one).
+        /// Opens the parameter editor of the instance: the component's customizer when it edits
+        /// the parameters itself, else the default tabbed editor (no editor when the customizer
+        /// asks for none). The callbacks run around it (undo session of the caller).
         /// </summary>
         public static void LaunchInstParamEditor(CyInst inst, CyInstBindContext context, WellaTo framework,
             ICyParamEditHook_v1 customizer, MethodInvoker preCallback, MethodInvoker postCallback)
         {
-            ZalroVio.SuppressUnused(framework);
-            ZalroVio.SuppressUnused(customizer);
-            if (preCallback != null) preCallback();
-            try
+            using (CyInstMgr mgr = new CyInstMgr(inst, context, framework))
             {
-                inst.EditParams(context);
+                CyCompDevParamEditorMode mode = customizer == null ? CyCompDevParamEditorMode.DEFAULT : customizer.GetEditorMode();
+                if (mode == CyCompDevParamEditorMode.NONE) return;
+                ICyInstEdit_v1 edit = mgr.GetInstEditV1();
+                if (preCallback != null) preCallback();
+                try
+                {
+                    if (mode == CyCompDevParamEditorMode.COMPLETE)
+                    {
+                        customizer.EditParams(edit, mgr.GetTerminalQueryV1(), null);
+                    }
+                    else
+                    {
+                        ICyTabbedParamEditor editor = edit.CreateTabbedParamEditor();
+                        if (editor != null)
+                        {
+                            editor.AddAllDefaultPages();
+                            editor.ShowDialog();
+                            IDisposable disposable = editor as IDisposable;
+                            if (disposable != null) disposable.Dispose();
+                        }
+                    }
+                }
+                catch (Exception e)
+                {
+                    sdb.CustomizerBug(CyApp.CurrentMsgMgr, inst.ComponentName, "EditParams", e.Message);
+                }
+                finally
+                {
+                    if (postCallback != null) postCallback();
+                }
             }
-            finally
-            {
-                if (postCallback != null) postCallback();
-            }
-        }
-
-        public void EditParams()
-        {
-            EditParams(new CyEditorInstBindContext(m_host));
         }
 
         /// <summary>
-        /// A table of the visible parameters' expressions; OK applies the edits.
+        /// Opens the parameter editor as the document holding the instance launches it.
         /// </summary>
-        private void EditParams(CyInstBindContext context)
+        public void EditParams()
         {
-            using (Form form = new Form())
-            using (DataGridView grid = new DataGridView())
-            using (Button ok = new Button())
-            using (Button cancel = new Button())
-            {
-                form.Text = string.Format("Configure '{0}' ({1})", GetUserGivenName(), m_componentName);
-                form.Size = new Size(520, 420);
-                form.StartPosition = FormStartPosition.CenterParent;
-                grid.Dock = DockStyle.Top;
-                grid.Height = 330;
-                grid.AllowUserToAddRows = false;
-                grid.AllowUserToDeleteRows = false;
-                grid.RowHeadersVisible = false;
-                grid.Columns.Add("Name", "Name");
-                grid.Columns.Add("Value", "Value");
-                grid.Columns[0].ReadOnly = true;
-                grid.Columns[0].Width = 200;
-                grid.Columns[1].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
-                foreach (CyParam p in m_params.Params)
-                {
-                    if (!IsParamVisible(context, p.CanonicalName, null)) continue;
-                    int row = grid.Rows.Add(p.DisplayName, p.Expression);
-                    grid.Rows[row].Tag = p.CanonicalName;
-                    grid.Rows[row].Cells[1].ReadOnly = IsParamReadonly(context, p.CanonicalName, null);
-                }
-                ok.Text = "OK";
-                ok.DialogResult = DialogResult.OK;
-                ok.Location = new Point(330, 345);
-                cancel.Text = "Cancel";
-                cancel.DialogResult = DialogResult.Cancel;
-                cancel.Location = new Point(415, 345);
-                form.Controls.Add(grid);
-                form.Controls.Add(ok);
-                form.Controls.Add(cancel);
-                form.AcceptButton = ok;
-                form.CancelButton = cancel;
-                if (form.ShowDialog() != DialogResult.OK) return;
-                CyParamSet edits = new CyParamSet();
-                foreach (DataGridViewRow row in grid.Rows)
-                {
-                    edits.Add(new CyParam((string)row.Tag, Convert.ToString(row.Cells[1].Value)));
-                }
-                pvt_SetParams(edits, context, true);
-            }
+            if (m_host != null && m_host.EditInstParamDelegate != null) m_host.EditInstParamDelegate(this);
         }
 
         public static string GenerateCustomizerExceptionMsg(CyInst inst, Exception e, string method, bool isWarning = false)

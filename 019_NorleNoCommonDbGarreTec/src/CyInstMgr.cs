@@ -27,6 +27,18 @@ namespace NorleNo.Common.Db.GarreTec
             m_owner = owner;
         }
 
+        /// <summary>
+        /// The parameter editors of the design editor, set by its plugin: the dialog around one
+        /// editing control, and the tabbed dialog of the default parameter pages.
+        /// </summary>
+        public static CyGetParamEditorDelegate GetParamEditor { get; set; }
+        public static CyGetTabbedParamEditorDelegate GetTabbedParamEditor { get; set; }
+
+        public ICyInstEdit_v1 GetInstEditV1()
+        {
+            return new CyInstEdit(m_inst, m_context);
+        }
+
         public ICyInstQuery_v1 GetInstQueryV1()
         {
             return new CyInstQuery(m_inst, m_context);

@@ -197,6 +197,13 @@ namespace NorleNo.Common.Db.GarreTec
             try
             {
                 if (type == null) item = eval.Evaluate(m_expression ?? string.Empty, context);
+                else if (interpolate)
+                {
+                    // A string is its text with the `=...` parts evaluated.
+                    CyErr err;
+                    string text = eval.Interpolate(m_expression ?? string.Empty, context, out err);
+                    item.SetValue(err.IsOk ? (object)text : err);
+                }
                 else eval.Evaluate(item, context);
                 m_value = item;
                 if (m_value != null && m_value.ValueType != null && m_value.ValueType.IsErrorType)

@@ -121,12 +121,16 @@ namespace NorleNo.Common.Db.GarreTec
         }
 
         /// <summary>
-        /// The value of the parameter, or null when there is none.
+        /// The value of a parameter (null when there is none); one not evaluated yet comes as its expression, which the
+        /// evaluator evaluates where it is named.
         /// </summary>
         public CyExprItem Lookup(string name)
         {
             CyParam p;
-            return TryGetParam(name, out p) ? p.Value : null;
+            if (!TryGetParam(name, out p)) return null;
+            if (p.Value != null) return p.Value;
+            CyExprType type = p.Definition == null ? null : p.Definition.ExprType;
+            return new CyExprItem(type, p.Expression ?? string.Empty, type != null && type.IsStringType);
         }
 
         /// <summary>

@@ -214,10 +214,12 @@ namespace NorleNo.Common.Db.GarreTec
         {
             get
             {
+                // The page starts where the template puts it (a symbol's page is centred on its
+                // origin).
                 CySheetTemplate template = m_sheetMgr == null ? null : m_sheetMgr.Template;
-                SizeF size = template == null ? DefaultPageSize
-                    : new SizeF(template.SheetSize.Width * UnitsPerInch, template.SheetSize.Height * UnitsPerInch);
-                return new RectangleF(PointF.Empty, size);
+                if (template == null) return new RectangleF(PointF.Empty, DefaultPageSize);
+                return new RectangleF(template.SheetLocation.X * UnitsPerInch, template.SheetLocation.Y * UnitsPerInch,
+                    template.SheetSize.Width * UnitsPerInch, template.SheetSize.Height * UnitsPerInch);
             }
         }
 

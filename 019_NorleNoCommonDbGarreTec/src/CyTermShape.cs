@@ -149,7 +149,8 @@ namespace NorleNo.Common.Db.GarreTec
         protected override void TrackTransform(Matrix m)
         {
             Transform.Multiply(m, MatrixOrder.Append);
-            if (m_annotation != null)
+            // A label in the same group as the terminal (an instance's shape) moves with the group.
+            if (m_annotation != null && (m_annotation.Parent == null || m_annotation.Parent != Parent))
             {
                 PointF[] pts = { m_annotation.Location };
                 m.TransformPoints(pts);

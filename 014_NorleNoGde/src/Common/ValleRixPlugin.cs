@@ -112,6 +112,10 @@ namespace NorleNo.Gde.Common
 
             m_tunerActive = new CyTunerActive();
 
+            // The parameter editors the design database hands to customizers.
+            CyInstMgr.GetTabbedParamEditor = editObj => new CyTabbedParamEditor(editObj);
+            CyInstMgr.GetParamEditor = (editObj, control) => new CyParamEditor(editObj, editObj as NorleNo.Extensions.Gde.ICyTerminalQuery_v1, control);
+
             // Without a framework, the factories are still built but nothing is registered. The
             // HDL path translators below are registered either way.
             if (m_framework != null)

@@ -1,5 +1,7 @@
 using System;
 using System.Drawing;
+using System.Windows.Forms;
+using NorleNo.Common.Base.Containers;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.Db.GarreTec.Udb;
@@ -17,6 +19,12 @@ namespace NorleNo.Gde.Symbol
     /// </summary>
     public class CySymbolEditor : CyTerminalEnabledEditor<CySymbolDocument, CySymbol>
     {
+        /// <summary>
+        /// The parameter definitions of the symbol (CySymParamDefEditUI), offered on the sheet's
+        /// menu.
+        /// </summary>
+        public static readonly CyCommandID SymbolParamsId = CyCommandID.ObtainID("Symbol", "Symbol Parameters");
+
         private readonly CyPrjMgmtProject m_project;
 
         public CySymbolEditor(CyPrjMgmtProject project, WellaTo framework, CySheet sheet, CySymbolDocument parent)
@@ -24,6 +32,35 @@ namespace NorleNo.Gde.Symbol
         {
             m_project = project;
             FillDEPWithTerminals(framework);
+            CyButtonCommand.Obtain(framework, SymbolParamsId, "Symbol Parameters...").CanCustomizeCreate = false;
+            framework.RegisterCommandHandler(SymbolParamsId, this, SymbolParamsClicked);
+        }
+
+        /// <summary>
+        /// The sheet's menu offers the symbol's parameter definitions.
+        /// </summary>
+        protected override void GetEditorSpecifiedPopupMenu(ref CyPopupMenu popupMenu)
+        {
+            base.GetEditorSpecifiedPopupMenu(ref popupMenu);
+            popupMenu.CommandLinks.Add(Framework.GetCommand(SymbolParamsId).CreateCommandLink());
+        }
+
+        /// <summary>
+        /// Edits copies of the parameter definitions and types; OK puts them into the symbol as
+        /// one undo step.
+        /// </summary>
+        private void SymbolParamsClicked(object sender, CyCommandClickedEventArgs e)
+        {
+            CySymbol symbol = Model;
+            var types = new CyUndoVector<CySimpleEnumSet> { Vector = CySimpleEnumSet.MakeCopy(symbol.Types) };
+            using (var dialog = new CySymParamDefEditUI(Framework, new CySymExprEvalBindContext(symbol), symbol,
+                symbol.ParamDefSet.CopyForEdit(), types))
+            {
+                if (dialog.ShowDialog() == DialogResult.OK)
+                {
+                    Parent.UpdateParamDefsAndUndoStack(dialog.ParamDefSet, dialog.EnumTypes);
+                }
+            }
         }
 
         /// <summary>
@@ -61,7 +98,7 @@ namespace NorleNo.Gde.Symbol
         /// </summary>
         protected override bool IsValid(CyCommandID commandId)
         {
-            if (commandId == m_addDigitalInputTermId || commandId == m_addDigitalOutputTermId ||
+            if (commandId == SymbolParamsId || commandId == m_addDigitalInputTermId || commandId == m_addDigitalOutputTermId ||
                 commandId == m_addDigitalInOutTermId || commandId == m_addAnalogInOutTermId ||
                 commandId == m_addAnnotationInOutTermId)
             {

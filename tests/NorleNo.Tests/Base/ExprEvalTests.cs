@@ -8,7 +8,7 @@ namespace NorleNo.Tests.Base
     {
         class Context : ICyExprContext
         {
-            readonly Dictionary<string, string> m_values = new Dictionary<string, string> { { "WIDTH", "8" }, { "NAME", "uart" } };
+            readonly Dictionary<string, string> m_values = new Dictionary<string, string> { { "$WIDTH", "8" }, { "$NAME", "uart" } };
 
             public CyExprItem Lookup(string name, CyExprTypeMgr typeMgr, out ICyExprContext newCtx)
             {

@@ -68,6 +68,15 @@ namespace NorleNo.Tests.Design
             Settle();
         }
 
+        /// <summary>
+        /// Puts the pointer in the screen's corner, so that it hovers over nothing the tests
+        /// after this one open.
+        /// </summary>
+        public static void Park()
+        {
+            Xdo("mousemove", "1399", "899");
+        }
+
         /// <summary>Keys as xdotool names them ("w", "Return", "ctrl+z").</summary>
         public void Key(params string[] keys)
         {

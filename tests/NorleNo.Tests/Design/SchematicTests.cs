@@ -102,6 +102,7 @@ namespace NorleNo.Tests.Design
             }
             finally
             {
+                DesignUi.Park();
                 DesignUi.RunApproving(m_shell, () =>
                 {
                     fwk.RaiseCommand(CyCommandIDs.WindowCloseAllDocuments);

@@ -1,0 +1,3 @@
+module `$COMPONENT_NAME` (input wire a, output wire y);
+assign y = ~a;
+endmodule
