@@ -9,17 +9,14 @@ namespace NorleNo.Common.Base
     /// output manager, so that a tool run as a separate process (the fitter ...) can hand its
     /// notices to the IDE through its standard output. CyStsMsgNoticeDeserializer reads them back.
     /// </summary>
-    public class CyStsMsgNoticeSerializer : CyStsMsgDisp
+    public class CyStsMsgNoticeSerializer : CyStsMsgNoticeLogger
     {
         /// <summary>Start of every notice line.</summary>
         internal const string PREFIX = "%%CyNotice%%";
 
-        private readonly CyStsMsgMgr m_output;
-
         public CyStsMsgNoticeSerializer(CyStsMsgMgr output)
+            : base(output)
         {
-            m_output = output;
-            ResponseMode = CyUserResponseModes.UNATTENDED;
         }
 
         /// <summary>
@@ -43,11 +40,7 @@ namespace NorleNo.Common.Base
             return PREFIX + string.Join("|", fields);
         }
 
-        public override CyDialogResult DisplayMsg(CyStsMsgMgr msgMgr, string module, CyStsMsg msg, string msgSummary, string msgDesc)
-        {
-            return msg.DefaultResult;
-        }
-
+        /// <summary>Writes every added notice, NoLog ones too.</summary>
         public override void UpdateNotices(IEnumerable<CyStsMsg> add, IEnumerable<CyStsMsg> remove)
         {
             if (add == null)
@@ -56,17 +49,8 @@ namespace NorleNo.Common.Base
             }
             foreach (CyStsMsg msg in add)
             {
-                m_output.WriteLine(Serialize(msg));
+                Output.WriteLine(Serialize(msg));
             }
-        }
-
-        public override void Write(string msg, CyStsMsgLevel level, IEnumerable<CyDocLoc> locs)
-        {
-        }
-
-        public override IEnumerable<ICyStsMsgDisp> Displays
-        {
-            get { return new List<ICyStsMsgDisp>(); }
         }
     }
 
