@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.Windows.Forms;
+using NorleNo.Common.Base.Dialogs;
 
 namespace NorleNo.Common.Base.Controls
 {
@@ -7,22 +8,24 @@ namespace NorleNo.Common.Base.Controls
     /// Lets the user choose which columns of a table are shown: one check box per column,
     /// applied on OK.
     /// </summary>
-    public class CyVisibleColumnsDialog : Form
+    public class CyVisibleColumnsDialog : CyPropertyGridDialog
     {
         private readonly CyTableViewBase m_table;
         private readonly CheckedListBox m_columns;
 
         public CyVisibleColumnsDialog(CyTableViewBase table)
+            : this(table, new CheckedListBox())
+        {
+        }
+
+        private CyVisibleColumnsDialog(CyTableViewBase table, CheckedListBox columns)
+            : base(columns)
         {
             m_table = table;
+            m_columns = columns;
             Text = "Visible Columns";
-            FormBorderStyle = FormBorderStyle.SizableToolWindow;
-            StartPosition = FormStartPosition.CenterParent;
-            ShowInTaskbar = false;
             ClientSize = new Size(260, 320);
 
-            m_columns = new CheckedListBox();
-            m_columns.Dock = DockStyle.Fill;
             m_columns.CheckOnClick = true;
             foreach (CyTableViewColumn column in table.Columns)
             {
@@ -30,25 +33,7 @@ namespace NorleNo.Common.Base.Controls
                     ? column.HeaderCell.Value.ToString() : column.Name;
                 m_columns.Items.Add(text ?? string.Empty, column.Visible);
             }
-
-            FlowLayoutPanel buttons = new FlowLayoutPanel();
-            buttons.Dock = DockStyle.Bottom;
-            buttons.FlowDirection = FlowDirection.RightToLeft;
-            buttons.AutoSize = true;
-            Button cancel = new Button();
-            cancel.Text = "Cancel";
-            cancel.DialogResult = DialogResult.Cancel;
-            Button ok = new Button();
-            ok.Text = "OK";
-            ok.DialogResult = DialogResult.OK;
-            ok.Click += delegate { Apply(); };
-            buttons.Controls.Add(cancel);
-            buttons.Controls.Add(ok);
-            AcceptButton = ok;
-            CancelButton = cancel;
-
-            Controls.Add(m_columns);
-            Controls.Add(buttons);
+            ((Button)AcceptButton).Click += delegate { Apply(); };
         }
 
         private void Apply()

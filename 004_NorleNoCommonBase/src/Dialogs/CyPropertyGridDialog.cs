@@ -11,18 +11,26 @@ namespace NorleNo.Common.Base.Dialogs
     public class CyPropertyGridDialog : CyDialog
     {
         public CyPropertyGridDialog(object selected)
+            : this(new PropertyGrid { ToolbarVisible = false, SelectedObject = selected })
         {
             Text = "Properties";
+            ClientSize = new Size(420, 460);
+        }
+
+        public CyPropertyGridDialog(object selected, string helpTopic)
+            : this(selected)
+        {
+            AddHelp(helpTopic);
+        }
+
+        /// <summary>A sizable dialog that shows content above OK and Cancel.</summary>
+        protected CyPropertyGridDialog(Control content)
+        {
             FormBorderStyle = FormBorderStyle.Sizable;
             StartPosition = FormStartPosition.CenterParent;
             ShowInTaskbar = false;
             MinimizeBox = false;
-            ClientSize = new Size(420, 460);
-
-            PropertyGrid grid = new PropertyGrid();
-            grid.Dock = DockStyle.Fill;
-            grid.ToolbarVisible = false;
-            grid.SelectedObject = selected;
+            content.Dock = DockStyle.Fill;
 
             FlowLayoutPanel buttons = new FlowLayoutPanel();
             buttons.Dock = DockStyle.Bottom;
@@ -39,14 +47,8 @@ namespace NorleNo.Common.Base.Dialogs
             AcceptButton = ok;
             CancelButton = cancel;
 
-            Controls.Add(grid);
+            Controls.Add(content);
             Controls.Add(buttons);
-        }
-
-        public CyPropertyGridDialog(object selected, string helpTopic)
-            : this(selected)
-        {
-            AddHelp(helpTopic);
         }
     }
 }
