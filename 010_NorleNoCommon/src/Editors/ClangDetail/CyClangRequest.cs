@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using Galdenia.CE;
 using NorleNo.Common.Base;
 using NorleNo.Common.Tools.ClangWrapper;
 using NorleNo.Framework;
@@ -147,6 +148,46 @@ namespace NorleNo.Common.Editors.ClangDetail
         protected static CyErr NoTranslationUnit(string file)
         {
             return new CyErr("The file '{0}' could not be parsed.", file);
+        }
+    }
+
+    /// <summary>
+    /// A request on the parse of a whole file: the file must be on disk, the unsaved buffers go to
+    /// the cache first, and the work runs on the translation unit of the file's design context.
+    /// </summary>
+    abstract class CyClangFileRequest<T> : CyClangRequest<T>
+    {
+        protected readonly string File;
+
+        protected CyClangFileRequest(CyClangRequestType type, CyDocumentManager mgr, string file,
+            IEnumerable<CyCxUnsavedFile> fakeUnsavedFilesForTesting, SynchronizationContext context,
+            Action<CyRsltOrErr<T>> callback)
+            : base(type, mgr, fakeUnsavedFilesForTesting, context, callback)
+        {
+            File = file;
+        }
+
+        protected abstract CyRsltOrErr<T> _execute(CyClangWrapper wrapper, IDralaLixContext designContext, CyCxTranslationUnit tu);
+
+        protected sealed override CyRsltOrErr<T> _execute(CyClangWrapper wrapper)
+        {
+            if (string.IsNullOrEmpty(File))
+            {
+                return new CyRsltOrErr<T>(new CyErr("The file must exist on disk to be semantically parsed."));
+            }
+            if (PrepareCacheForUse)
+            {
+                wrapper.Cache.PrepareCacheForUse(UnsavedFilesData);
+            }
+            IDralaLixContext designContext = wrapper.ContextProvider.GetDesignContext(File);
+            using (CyCxTranslationUnit tu = wrapper.Cache.GetTranslationUnit(designContext))
+            {
+                if (tu == null)
+                {
+                    return new CyRsltOrErr<T>(NoTranslationUnit(File));
+                }
+                return _execute(wrapper, designContext, tu);
+            }
         }
     }
 }

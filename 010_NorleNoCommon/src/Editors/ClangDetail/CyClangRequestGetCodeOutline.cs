@@ -12,55 +12,36 @@ namespace NorleNo.Common.Editors.ClangDetail
     /// The outline of a file: its includes, macros, types with their members, variables and
     /// functions with their parameters.
     /// </summary>
-    class CyClangRequestGetCodeOutline : CyClangRequest<CyDocumentOutline>
+    class CyClangRequestGetCodeOutline : CyClangFileRequest<CyDocumentOutline>
     {
-        readonly string File;
-
         public CyClangRequestGetCodeOutline(CyDocumentManager mgr, string file,
             IEnumerable<CyCxUnsavedFile> fakeUnsavedFilesForTesting, SynchronizationContext context,
             Action<CyRsltOrErr<CyDocumentOutline>> callback)
-            : base(CyClangRequestType.CODE_OUTLINE, mgr, fakeUnsavedFilesForTesting, context, callback)
+            : base(CyClangRequestType.CODE_OUTLINE, mgr, file, fakeUnsavedFilesForTesting, context, callback)
         {
-            File = file;
         }
 
-        protected override CyRsltOrErr<CyDocumentOutline> _execute(CyClangWrapper wrapper)
+        protected override CyRsltOrErr<CyDocumentOutline> _execute(CyClangWrapper wrapper, IDralaLixContext designContext, CyCxTranslationUnit tu)
         {
-            if (string.IsNullOrEmpty(File))
+            CyDocumentOutline outline = new CyDocumentOutline();
+            tu.Cursor.VisitChildren(delegate(CyCxCursor cursor, CyCxCursor parent)
             {
-                return new CyRsltOrErr<CyDocumentOutline>(new CyErr("The file must exist on disk to be semantically parsed."));
-            }
-            if (PrepareCacheForUse)
-            {
-                wrapper.Cache.PrepareCacheForUse(UnsavedFilesData);
-            }
-            IDralaLixContext designContext = wrapper.ContextProvider.GetDesignContext(File);
-            using (CyCxTranslationUnit tu = wrapper.Cache.GetTranslationUnit(designContext))
-            {
-                if (tu == null)
+                if (wrapper.IsExitRequested)
                 {
-                    return new CyRsltOrErr<CyDocumentOutline>(NoTranslationUnit(File));
+                    return CyCxChildVisitResult.Break;
                 }
-                CyDocumentOutline outline = new CyDocumentOutline();
-                tu.Cursor.VisitChildren(delegate(CyCxCursor cursor, CyCxCursor parent)
+                CyCxSourceLocation location = cursor.Location;
+                if (location.IsFromMainFile)
                 {
-                    if (wrapper.IsExitRequested)
+                    CyDocumentOutline.MyTreeNode node = CreateNode(cursor, location);
+                    if (node != null)
                     {
-                        return CyCxChildVisitResult.Break;
+                        outline.Nodes.Add(node);
                     }
-                    CyCxSourceLocation location = cursor.Location;
-                    if (location.IsFromMainFile)
-                    {
-                        CyDocumentOutline.MyTreeNode node = CreateNode(cursor, location);
-                        if (node != null)
-                        {
-                            outline.Nodes.Add(node);
-                        }
-                    }
-                    return CyCxChildVisitResult.Continue;
-                });
-                return new CyRsltOrErr<CyDocumentOutline>(outline);
-            }
+                }
+                return CyCxChildVisitResult.Continue;
+            });
+            return new CyRsltOrErr<CyDocumentOutline>(outline);
         }
 
         /// <summary>The node of a top-level element, or null for what the outline leaves out.</summary>

@@ -11,69 +11,50 @@ namespace NorleNo.Common.Editors.ClangDetail
     /// <summary>
     /// The errors, warnings and notes of the parse of a file, with the fixes clang proposes.
     /// </summary>
-    class CyClangRequestGetDiagnostics : CyClangRequest<IList<CyDiagnostic>>
+    class CyClangRequestGetDiagnostics : CyClangFileRequest<IList<CyDiagnostic>>
     {
-        readonly string File;
-
         public CyClangRequestGetDiagnostics(CyDocumentManager mgr, string file,
             IEnumerable<CyCxUnsavedFile> fakeUnsavedFilesForTesting, SynchronizationContext context,
             Action<CyRsltOrErr<IList<CyDiagnostic>>> callback)
-            : base(CyClangRequestType.DIAGNOSTICS, mgr, fakeUnsavedFilesForTesting, context, callback)
+            : base(CyClangRequestType.DIAGNOSTICS, mgr, file, fakeUnsavedFilesForTesting, context, callback)
         {
-            File = file;
         }
 
-        protected override CyRsltOrErr<IList<CyDiagnostic>> _execute(CyClangWrapper wrapper)
+        protected override CyRsltOrErr<IList<CyDiagnostic>> _execute(CyClangWrapper wrapper, IDralaLixContext designContext, CyCxTranslationUnit tu)
         {
-            if (string.IsNullOrEmpty(File))
+            List<CyDiagnostic> list = new List<CyDiagnostic>();
+            foreach (CyCxDiagnostic diag in tu.GetDiagnostics())
             {
-                return new CyRsltOrErr<IList<CyDiagnostic>>(new CyErr("The file must exist on disk to be semantically parsed."));
-            }
-            if (PrepareCacheForUse)
-            {
-                wrapper.Cache.PrepareCacheForUse(UnsavedFilesData);
-            }
-            IDralaLixContext designContext = wrapper.ContextProvider.GetDesignContext(File);
-            using (CyCxTranslationUnit tu = wrapper.Cache.GetTranslationUnit(designContext))
-            {
-                if (tu == null)
+                if (diag.Severity == (int)CyDiagnostic.Severity.Ignored || diag.Location.File == null)
                 {
-                    return new CyRsltOrErr<IList<CyDiagnostic>>(NoTranslationUnit(File));
+                    continue;
                 }
-                List<CyDiagnostic> list = new List<CyDiagnostic>();
-                foreach (CyCxDiagnostic diag in tu.GetDiagnostics())
+                CyFileLocation1 start = CyClangWrapper.CreateCyLocFromCxLoc(diag.Location);
+                CyFileLocation1 end = start;
+                // The first range of the message in the same file marks its extent.
+                foreach (CyCxSourceRange range in diag.Ranges)
                 {
-                    if (diag.Severity == (int)CyDiagnostic.Severity.Ignored || diag.Location.File == null)
+                    CyCxSourceLocation rangeEnd = range.End;
+                    if (rangeEnd.File != null && rangeEnd.File.Name == start.File)
                     {
-                        continue;
+                        end = CyClangWrapper.CreateCyLocFromCxLoc(rangeEnd);
+                        break;
                     }
-                    CyFileLocation1 start = CyClangWrapper.CreateCyLocFromCxLoc(diag.Location);
-                    CyFileLocation1 end = start;
-                    // The first range of the message in the same file marks its extent.
-                    foreach (CyCxSourceRange range in diag.Ranges)
-                    {
-                        CyCxSourceLocation rangeEnd = range.End;
-                        if (rangeEnd.File != null && rangeEnd.File.Name == start.File)
-                        {
-                            end = CyClangWrapper.CreateCyLocFromCxLoc(rangeEnd);
-                            break;
-                        }
-                    }
-                    List<CyDiagnostic.Fix> fixes = new List<CyDiagnostic.Fix>();
-                    foreach (KeyValuePair<CyCxSourceRange, string> fixIt in diag.FixIts)
-                    {
-                        CyCxSourceLocation fixStart = fixIt.Key.Start;
-                        if (fixStart.File != null)
-                        {
-                            fixes.Add(new CyDiagnostic.Fix(CyClangWrapper.CreateCyLocFromCxLoc(fixStart),
-                                CyClangWrapper.CreateCyLocFromCxLoc(fixIt.Key.End),
-                                string.Format("{0} (fix: '{1}')", diag.Spelling, fixIt.Value)));
-                        }
-                    }
-                    list.Add(new CyDiagnostic((CyDiagnostic.Severity)diag.Severity, diag.Spelling, start, end, fixes));
                 }
-                return new CyRsltOrErr<IList<CyDiagnostic>>(list);
+                List<CyDiagnostic.Fix> fixes = new List<CyDiagnostic.Fix>();
+                foreach (KeyValuePair<CyCxSourceRange, string> fixIt in diag.FixIts)
+                {
+                    CyCxSourceLocation fixStart = fixIt.Key.Start;
+                    if (fixStart.File != null)
+                    {
+                        fixes.Add(new CyDiagnostic.Fix(CyClangWrapper.CreateCyLocFromCxLoc(fixStart),
+                            CyClangWrapper.CreateCyLocFromCxLoc(fixIt.Key.End),
+                            string.Format("{0} (fix: '{1}')", diag.Spelling, fixIt.Value)));
+                    }
+                }
+                list.Add(new CyDiagnostic((CyDiagnostic.Severity)diag.Severity, diag.Spelling, start, end, fixes));
             }
+            return new CyRsltOrErr<IList<CyDiagnostic>>(list);
         }
     }
 }

@@ -12,90 +12,71 @@ namespace NorleNo.Common.Editors.ClangDetail
     /// The names of a file that the parse tells apart: user-defined types, macros, and the
     /// project's keyword-like defines.
     /// </summary>
-    class CyClangRequestGetSemanticHighlightRanges : CyClangRequest<IDictionary<CyFileRange, CySemanticHighlightType>>
+    class CyClangRequestGetSemanticHighlightRanges : CyClangFileRequest<IDictionary<CyFileRange, CySemanticHighlightType>>
     {
-        readonly string File;
-
         public CyClangRequestGetSemanticHighlightRanges(CyDocumentManager mgr, string file,
             IEnumerable<CyCxUnsavedFile> fakeUnsavedFilesForTesting, SynchronizationContext context,
             Action<CyRsltOrErr<IDictionary<CyFileRange, CySemanticHighlightType>>> callback)
-            : base(CyClangRequestType.SEMANTIC_HIGHLIGHT, mgr, fakeUnsavedFilesForTesting, context, callback)
+            : base(CyClangRequestType.SEMANTIC_HIGHLIGHT, mgr, file, fakeUnsavedFilesForTesting, context, callback)
         {
-            File = file;
         }
 
-        protected override CyRsltOrErr<IDictionary<CyFileRange, CySemanticHighlightType>> _execute(CyClangWrapper wrapper)
+        protected override CyRsltOrErr<IDictionary<CyFileRange, CySemanticHighlightType>> _execute(CyClangWrapper wrapper, IDralaLixContext designContext, CyCxTranslationUnit tu)
         {
-            if (string.IsNullOrEmpty(File))
+            var result = new Dictionary<CyFileRange, CySemanticHighlightType>();
+            tu.Cursor.VisitChildren(delegate(CyCxCursor cursor, CyCxCursor parent)
             {
-                return new CyRsltOrErr<IDictionary<CyFileRange, CySemanticHighlightType>>(new CyErr("The file must exist on disk to be semantically parsed."));
-            }
-            if (PrepareCacheForUse)
-            {
-                wrapper.Cache.PrepareCacheForUse(UnsavedFilesData);
-            }
-            IDralaLixContext designContext = wrapper.ContextProvider.GetDesignContext(File);
-            using (CyCxTranslationUnit tu = wrapper.Cache.GetTranslationUnit(designContext))
-            {
-                if (tu == null)
+                // Only the file itself is walked; declarations of the headers are skipped whole.
+                CyCxSourceLocation location = cursor.Location;
+                if (wrapper.IsExitRequested)
                 {
-                    return new CyRsltOrErr<IDictionary<CyFileRange, CySemanticHighlightType>>(NoTranslationUnit(File));
+                    return CyCxChildVisitResult.Break;
                 }
-                var result = new Dictionary<CyFileRange, CySemanticHighlightType>();
-                tu.Cursor.VisitChildren(delegate(CyCxCursor cursor, CyCxCursor parent)
+                if (!location.IsFromMainFile)
                 {
-                    // Only the file itself is walked; declarations of the headers are skipped whole.
-                    CyCxSourceLocation location = cursor.Location;
-                    if (wrapper.IsExitRequested)
-                    {
-                        return CyCxChildVisitResult.Break;
-                    }
-                    if (!location.IsFromMainFile)
-                    {
-                        return CyCxChildVisitResult.Continue;
-                    }
-                    switch (cursor.Kind)
-                    {
-                        case CyCxCursorKind.TypeRef:
-                        case CyCxCursorKind.TypedefDecl:
-                        case CyCxCursorKind.StructDecl:
-                        case CyCxCursorKind.UnionDecl:
-                        case CyCxCursorKind.EnumDecl:
-                            AddName(result, cursor, location, CySemanticHighlightType.USER_DEFINED_TYPE);
-                            break;
-                        case CyCxCursorKind.MacroDefinition:
-                        case CyCxCursorKind.MacroExpansion:
-                            AddName(result, cursor, location, CySemanticHighlightType.MACRO);
-                            break;
-                    }
-                    return CyCxChildVisitResult.Recurse;
-                });
+                    return CyCxChildVisitResult.Continue;
+                }
+                switch (cursor.Kind)
+                {
+                    case CyCxCursorKind.TypeRef:
+                    case CyCxCursorKind.TypedefDecl:
+                    case CyCxCursorKind.StructDecl:
+                    case CyCxCursorKind.UnionDecl:
+                    case CyCxCursorKind.EnumDecl:
+                        AddName(result, cursor, location, CySemanticHighlightType.USER_DEFINED_TYPE);
+                        break;
+                    case CyCxCursorKind.MacroDefinition:
+                    case CyCxCursorKind.MacroExpansion:
+                        AddName(result, cursor, location, CySemanticHighlightType.MACRO);
+                        break;
+                }
+                return CyCxChildVisitResult.Recurse;
+            });
 
-                // Defines of the project that stand for keywords are identifiers to clang.
-                var keywords = new HashSet<string>(designContext.GetCustomKeywordsForCodeComplete());
-                foreach (string define in designContext.GetCustomDefines().Keys)
+            // Defines of the project that stand for keywords are identifiers to clang.
+            var keywords = new HashSet<string>(designContext.GetCustomKeywordsForCodeComplete());
+            foreach (string define in designContext.GetCustomDefines().Keys)
+            {
+                if (!designContext.CutstomDefineIsAMacro(define))
                 {
-                    if (!designContext.CutstomDefineIsAMacro(define))
-                    {
-                        keywords.Add(define);
-                    }
+                    keywords.Add(define);
                 }
-                if (keywords.Count > 0)
+            }
+            if (keywords.Count > 0)
+            {
+                using (CyCxTokens tokens = tu.Tokenize(tu.Cursor.Extent))
                 {
-                    using (CyCxTokens tokens = tu.Tokenize(tu.Cursor.Extent))
+                    foreach (CyCxToken token in tokens.Tokens)
                     {
-                        foreach (CyCxToken token in tokens.Tokens)
+                        if (token.IsIdentifier && keywords.Contains(token.Spelling))
                         {
-                            if (token.IsIdentifier && keywords.Contains(token.Spelling))
-                            {
-                                result[new CyFileRange(CyClangWrapper.CreateCyLocFromCxLoc(token.Extent.Start),
-                                                       CyClangWrapper.CreateCyLocFromCxLoc(token.Extent.End))] = CySemanticHighlightType.KEYWORD;
-                            }
+                            result[new CyFileRange(CyClangWrapper.CreateCyLocFromCxLoc(token.Extent.Start),
+                                                   CyClangWrapper.CreateCyLocFromCxLoc(token.Extent.End))] = CySemanticHighlightType.KEYWORD;
                         }
                     }
                 }
-                return new CyRsltOrErr<IDictionary<CyFileRange, CySemanticHighlightType>>(result);
             }
+            return new CyRsltOrErr<IDictionary<CyFileRange, CySemanticHighlightType>>(result);
         }
 
         /// <summary>The name of the element, from its location to the end of its spelling.</summary>

@@ -12,47 +12,28 @@ namespace NorleNo.Common.Editors.ClangDetail
     /// The ranges of a file that the preprocessor leaves out (the #if branches not taken), which
     /// the editor greys.
     /// </summary>
-    class CyClangRequestGetSkippedRanges : CyClangRequest<IList<CyFileRange>>
+    class CyClangRequestGetSkippedRanges : CyClangFileRequest<IList<CyFileRange>>
     {
-        readonly string File;
-
         public CyClangRequestGetSkippedRanges(CyDocumentManager mgr, string file,
             IEnumerable<CyCxUnsavedFile> fakeUnsavedFilesForTesting, SynchronizationContext context,
             Action<CyRsltOrErr<IList<CyFileRange>>> callback)
-            : base(CyClangRequestType.SKIPPED_RANGES, mgr, fakeUnsavedFilesForTesting, context, callback)
+            : base(CyClangRequestType.SKIPPED_RANGES, mgr, file, fakeUnsavedFilesForTesting, context, callback)
         {
-            File = file;
         }
 
-        protected override CyRsltOrErr<IList<CyFileRange>> _execute(CyClangWrapper wrapper)
+        protected override CyRsltOrErr<IList<CyFileRange>> _execute(CyClangWrapper wrapper, IDralaLixContext designContext, CyCxTranslationUnit tu)
         {
-            if (string.IsNullOrEmpty(File))
+            List<CyFileRange> ranges = new List<CyFileRange>();
+            CyCxFile file = tu.GetFile(File);
+            if (file != null)
             {
-                return new CyRsltOrErr<IList<CyFileRange>>(new CyErr("The file must exist on disk to be semantically parsed."));
-            }
-            if (PrepareCacheForUse)
-            {
-                wrapper.Cache.PrepareCacheForUse(UnsavedFilesData);
-            }
-            IDralaLixContext designContext = wrapper.ContextProvider.GetDesignContext(File);
-            using (CyCxTranslationUnit tu = wrapper.Cache.GetTranslationUnit(designContext))
-            {
-                if (tu == null)
+                foreach (CyCxSourceRange range in tu.GetSkippedRanges(file))
                 {
-                    return new CyRsltOrErr<IList<CyFileRange>>(NoTranslationUnit(File));
+                    ranges.Add(new CyFileRange(CyClangWrapper.CreateCyLocFromCxLoc(range.Start),
+                                               CyClangWrapper.CreateCyLocFromCxLoc(range.End)));
                 }
-                List<CyFileRange> ranges = new List<CyFileRange>();
-                CyCxFile file = tu.GetFile(File);
-                if (file != null)
-                {
-                    foreach (CyCxSourceRange range in tu.GetSkippedRanges(file))
-                    {
-                        ranges.Add(new CyFileRange(CyClangWrapper.CreateCyLocFromCxLoc(range.Start),
-                                                   CyClangWrapper.CreateCyLocFromCxLoc(range.End)));
-                    }
-                }
-                return new CyRsltOrErr<IList<CyFileRange>>(ranges);
             }
+            return new CyRsltOrErr<IList<CyFileRange>>(ranges);
         }
     }
 }
