@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Text;
 using NorleNo.Common.Base;
 
@@ -12,60 +11,25 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Sdf
     /// CONDELSE, PORT, INTERCONNECT, DEVICE) and the timing checks. Parts the analyzer doesn't use
     /// (TIMINGENV, INCREMENT delays, PATHPULSE ...) are skipped.
     /// </summary>
-    public class CySdfParser
+    public class CySdfParser : CyStaTextParser
     {
-        private readonly List<Token> m_tokens;
-        private readonly string m_fileName;
-        private int m_pos;
-
         private CySdfParser(string fileName, string text)
+            : base(fileName, Tokenize(text))
         {
-            m_fileName = fileName;
-            m_tokens = Tokenize(text);
         }
 
         public static CyRsltOrErr<CySdfFile> Parse(string fileName)
         {
-            string text;
-            try
-            {
-                text = File.ReadAllText(fileName);
-            }
-            catch (Exception ex)
-            {
-                return new CyRsltOrErr<CySdfFile>(new CyErr(ex, "\"{0}\": {1}", fileName, ex.Message));
-            }
-            return ParseText(fileName, text);
+            return ReadFile<CySdfFile>(fileName, ParseText);
         }
 
         /// <summary>Reads SDF text; fileName only names it in errors.</summary>
         public static CyRsltOrErr<CySdfFile> ParseText(string fileName, string text)
         {
-            try
-            {
-                return new CyRsltOrErr<CySdfFile>(new CySdfParser(fileName, text).ParseDelayFile());
-            }
-            catch (FormatException ex)
-            {
-                return new CyRsltOrErr<CySdfFile>(new CyErr(ex.Message));
-            }
+            return Run(() => new CySdfParser(fileName, text).ParseDelayFile());
         }
 
         #region Tokens
-
-        private class Token
-        {
-            public readonly string Text;
-            public readonly int Line;
-            public readonly bool IsString;
-
-            public Token(string text, int line, bool isString)
-            {
-                Text = text;
-                Line = line;
-                IsString = isString;
-            }
-        }
 
         private static List<Token> Tokenize(string text)
         {
@@ -74,25 +38,8 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Sdf
             int i = 0;
             while (i < text.Length)
             {
+                if (SkipBlank(text, ref i, ref line)) continue;
                 char c = text[i];
-                if (c == '\n') { line++; i++; continue; }
-                if (char.IsWhiteSpace(c)) { i++; continue; }
-                if (c == '/' && i + 1 < text.Length && text[i + 1] == '/')
-                {
-                    while (i < text.Length && text[i] != '\n') i++;
-                    continue;
-                }
-                if (c == '/' && i + 1 < text.Length && text[i + 1] == '*')
-                {
-                    i += 2;
-                    while (i + 1 < text.Length && !(text[i] == '*' && text[i + 1] == '/'))
-                    {
-                        if (text[i] == '\n') line++;
-                        i++;
-                    }
-                    i += 2;
-                    continue;
-                }
                 if (c == '"')
                 {
                     var sb = new StringBuilder();
@@ -103,12 +50,12 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Sdf
                         i++;
                     }
                     i++;
-                    tokens.Add(new Token(sb.ToString(), line, true));
+                    tokens.Add(new Token(sb.ToString(), line, isString: true));
                     continue;
                 }
                 if (c == '(' || c == ')' || c == ':')
                 {
-                    tokens.Add(new Token(c.ToString(), line, false));
+                    tokens.Add(new Token(c.ToString(), line));
                     i++;
                     continue;
                 }
@@ -116,7 +63,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Sdf
                 {
                     if (string.CompareOrdinal(text, i, op, 0, op.Length) == 0 && !IsWordChar(c))
                     {
-                        tokens.Add(new Token(op, line, false));
+                        tokens.Add(new Token(op, line));
                         i += op.Length;
                         goto next;
                     }
@@ -130,7 +77,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Sdf
                         if (text[i] == '\\' && i + 1 < text.Length) i++;
                         i++;
                     }
-                    tokens.Add(new Token(text.Substring(start, i - start), line, false));
+                    tokens.Add(new Token(text.Substring(start, i - start), line));
                 }
             next:;
             }
@@ -140,20 +87,6 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Sdf
         private static bool IsWordChar(char c)
         {
             return char.IsLetterOrDigit(c) || c == '_' || c == '\\' || c == '.' || c == '/' || c == '[';
-        }
-
-        private Token Peek(int ahead = 0)
-        {
-            return m_pos + ahead < m_tokens.Count ? m_tokens[m_pos + ahead] : null;
-        }
-
-        private Token Next()
-        {
-            if (m_pos >= m_tokens.Count)
-            {
-                throw Error("unexpected end of file");
-            }
-            return m_tokens[m_pos++];
         }
 
         private void Expect(string text)
@@ -178,12 +111,6 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Sdf
             var t1 = Peek(1);
             return t0 != null && t1 != null && t0.Text == "(" && !t0.IsString && !t1.IsString &&
                    string.Equals(t1.Text, keyword, StringComparison.OrdinalIgnoreCase);
-        }
-
-        private FormatException Error(string msg, Token at = null)
-        {
-            var t = at ?? Peek();
-            return new FormatException(string.Format("\"{0}\" line {1}: {2}", m_fileName, t == null ? 0 : t.Line, msg));
         }
 
         /// <summary>Skips a parenthesized group whose "(" is the next token.</summary>

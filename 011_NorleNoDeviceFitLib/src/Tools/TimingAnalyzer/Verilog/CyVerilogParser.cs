@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Text;
 using NorleNo.Common.Base;
@@ -16,7 +15,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
     /// (conditional) path delays, and user-defined primitives with their tables. Behavioral code
     /// (always, initial, assign ...) is skipped. Compiler directives (`timescale ...) are ignored.
     /// </summary>
-    public class CyVerilogParser
+    public class CyVerilogParser : CyStaTextParser
     {
         private static readonly Dictionary<string, CyVerilogPrimitiveGateInst.GateType> Gates =
             new Dictionary<string, CyVerilogPrimitiveGateInst.GateType>
@@ -37,59 +36,24 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
             "integer", "real", "time", "event", "genvar", "supply0", "supply1", "tri", "wand", "wor",
         };
 
-        private readonly List<Token> m_tokens;
-        private int m_pos;
-        private readonly string m_fileName;
-
         private CyVerilogParser(string fileName, string text)
+            : base(fileName, Tokenize(text))
         {
-            m_fileName = fileName;
-            m_tokens = Tokenize(text);
         }
 
         /// <summary>Reads a Verilog file.</summary>
         public static CyRsltOrErr<CyVerilogFile> Parse(string fileName)
         {
-            string text;
-            try
-            {
-                text = File.ReadAllText(fileName);
-            }
-            catch (Exception ex)
-            {
-                return new CyRsltOrErr<CyVerilogFile>(new CyErr(ex, "\"{0}\": {1}", fileName, ex.Message));
-            }
-            return ParseText(fileName, text);
+            return ReadFile<CyVerilogFile>(fileName, ParseText);
         }
 
         /// <summary>Reads Verilog text; fileName only names it in errors.</summary>
         public static CyRsltOrErr<CyVerilogFile> ParseText(string fileName, string text)
         {
-            try
-            {
-                return new CyRsltOrErr<CyVerilogFile>(new CyVerilogParser(fileName, text).ParseFile());
-            }
-            catch (FormatException ex)
-            {
-                return new CyRsltOrErr<CyVerilogFile>(new CyErr(ex.Message));
-            }
+            return Run(() => new CyVerilogParser(fileName, text).ParseFile());
         }
 
         #region Tokens
-
-        private class Token
-        {
-            public readonly string Text;
-            public readonly int Line;
-            public readonly bool IsIdent;
-
-            public Token(string text, int line, bool isIdent)
-            {
-                Text = text;
-                Line = line;
-                IsIdent = isIdent;
-            }
-        }
 
         private static List<Token> Tokenize(string text)
         {
@@ -98,25 +62,8 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
             int i = 0;
             while (i < text.Length)
             {
+                if (SkipBlank(text, ref i, ref line)) continue;
                 char c = text[i];
-                if (c == '\n') { line++; i++; continue; }
-                if (char.IsWhiteSpace(c)) { i++; continue; }
-                if (c == '/' && i + 1 < text.Length && text[i + 1] == '/')
-                {
-                    while (i < text.Length && text[i] != '\n') i++;
-                    continue;
-                }
-                if (c == '/' && i + 1 < text.Length && text[i + 1] == '*')
-                {
-                    i += 2;
-                    while (i + 1 < text.Length && !(text[i] == '*' && text[i + 1] == '/'))
-                    {
-                        if (text[i] == '\n') line++;
-                        i++;
-                    }
-                    i += 2;
-                    continue;
-                }
                 if (c == '`')
                 {
                     // compiler directive: skip the rest of the line
@@ -128,14 +75,14 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
                     // escaped identifier, up to white space
                     int start = i;
                     while (i < text.Length && !char.IsWhiteSpace(text[i])) i++;
-                    tokens.Add(new Token(text.Substring(start, i - start), line, true));
+                    tokens.Add(new Token(text.Substring(start, i - start), line, isIdent: true));
                     continue;
                 }
                 if (char.IsLetter(c) || c == '_' || c == '$')
                 {
                     int start = i;
                     while (i < text.Length && (char.IsLetterOrDigit(text[i]) || text[i] == '_' || text[i] == '$')) i++;
-                    tokens.Add(new Token(text.Substring(start, i - start), line, true));
+                    tokens.Add(new Token(text.Substring(start, i - start), line, isIdent: true));
                     continue;
                 }
                 if (char.IsDigit(c) || (c == '\'' && i + 1 < text.Length && char.IsLetter(text[i + 1])))
@@ -150,43 +97,29 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
                         if (i < text.Length) i++; // base letter
                         while (i < text.Length && (char.IsLetterOrDigit(text[i]) || text[i] == '_' || text[i] == '?')) i++;
                     }
-                    tokens.Add(new Token(text.Substring(start, i - start), line, false));
+                    tokens.Add(new Token(text.Substring(start, i - start), line));
                     continue;
                 }
                 foreach (var op in new[] { "+=>", "-=>", "+*>", "-*>", "=>", "*>", "==", "!=", "&&", "||" })
                 {
                     if (string.CompareOrdinal(text, i, op, 0, op.Length) == 0)
                     {
-                        tokens.Add(new Token(op, line, false));
+                        tokens.Add(new Token(op, line));
                         i += op.Length;
                         goto next;
                     }
                 }
-                tokens.Add(new Token(c.ToString(), line, false));
+                tokens.Add(new Token(c.ToString(), line));
                 i++;
             next:;
             }
             return tokens;
         }
 
-        private Token Peek(int ahead = 0)
-        {
-            return m_pos + ahead < m_tokens.Count ? m_tokens[m_pos + ahead] : null;
-        }
-
         private bool At(string text)
         {
             var t = Peek();
             return t != null && t.Text == text;
-        }
-
-        private Token Next()
-        {
-            if (m_pos >= m_tokens.Count)
-            {
-                throw Error("unexpected end of file");
-            }
-            return m_tokens[m_pos++];
         }
 
         private Token Expect(string text)
@@ -203,7 +136,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
         {
             if (At(text))
             {
-                m_pos++;
+                Next();
                 return true;
             }
             return false;
@@ -217,12 +150,6 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
                 throw Error(string.Format("expected a name but found '{0}'", t.Text), t);
             }
             return t.Text;
-        }
-
-        private FormatException Error(string msg, Token at = null)
-        {
-            var t = at ?? Peek();
-            return new FormatException(string.Format("\"{0}\" line {1}: {2}", m_fileName, t == null ? 0 : t.Line, msg));
         }
 
         #endregion
