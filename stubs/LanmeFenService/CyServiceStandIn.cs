@@ -10,6 +10,7 @@ using System.Security;
 using System.Text;
 using System.Threading;
 using System.Xml;
+using NorleNo.StandIns;
 
 namespace LanmeFenService
 {
@@ -18,14 +19,13 @@ namespace LanmeFenService
         public const int DefaultPort = 8723;
         private const string SoapNs = "http://schemas.xmlsoap.org/soap/envelope/";
 
-        private readonly HttpListener m_listener = new HttpListener();
+        private readonly CyHttpStandIn m_http;
         private readonly List<KeyValuePair<string, byte[]>> m_packets = new List<KeyValuePair<string, byte[]>>();
         private readonly List<string> m_registrations = new List<string>();
-        private Thread m_thread;
 
         public CyServiceStandIn(int port)
         {
-            m_listener.Prefixes.Add("http://127.0.0.1:" + port + "/api/");
+            m_http = new CyHttpStandIn("LanmeFen service stand-in", Answer, Fault, "http://127.0.0.1:" + port + "/api/");
         }
 
         /// <summary>Whether the registration check accepts the user (false: not registered).</summary>
@@ -39,31 +39,17 @@ namespace LanmeFenService
 
         public void Start()
         {
-            m_listener.Start();
-            m_thread = new Thread(Serve) { IsBackground = true, Name = "LanmeFen service stand-in" };
-            m_thread.Start();
+            m_http.Start();
         }
 
         public void Dispose()
         {
-            m_listener.Close();
+            m_http.Dispose();
         }
 
-        private void Serve()
+        private static void Fault(HttpListenerContext context, Exception e)
         {
-            while (m_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = m_listener.GetContext(); }
-                catch (HttpListenerException) { return; }
-                catch (ObjectDisposedException) { return; }
-                try { Answer(context); }
-                catch (Exception e)
-                {
-                    context.Response.StatusCode = 500;
-                    Reply(context, "<soap:Fault><faultcode>soap:Server</faultcode><faultstring>" + SecurityElement.Escape(e.Message) + "</faultstring></soap:Fault>");
-                }
-            }
+            Reply(context, "<soap:Fault><faultcode>soap:Server</faultcode><faultstring>" + SecurityElement.Escape(e.Message) + "</faultstring></soap:Fault>");
         }
 
         private void Answer(HttpListenerContext context)
@@ -105,11 +91,7 @@ namespace LanmeFenService
             string envelope = "<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"" + SoapNs
                 + "\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\">"
                 + "<soap:Body soap:encodingStyle=\"http://schemas.xmlsoap.org/soap/encoding/\">" + body + "</soap:Body></soap:Envelope>";
-            byte[] bytes = Encoding.UTF8.GetBytes(envelope);
-            context.Response.ContentType = "text/xml; charset=utf-8";
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
+            CyHttpStandIn.Reply(context, "text/xml; charset=utf-8", Encoding.UTF8.GetBytes(envelope));
         }
 
         public static void Main(string[] args)

@@ -8,7 +8,7 @@ using System.IO;
 using System.Net;
 using System.Security;
 using System.Text;
-using System.Threading;
+using NorleNo.StandIns;
 
 namespace UpdateManager
 {
@@ -16,14 +16,14 @@ namespace UpdateManager
     {
         public const int DefaultPort = 8724;
 
-        private readonly HttpListener m_listener = new HttpListener();
+        private readonly CyHttpStandIn m_http;
         private readonly string m_folder;
         private readonly List<string> m_checks = new List<string>();
 
         public CyUpdateService(string folder, int port)
         {
             m_folder = folder;
-            m_listener.Prefixes.Add("http://127.0.0.1:" + port + "/updates/");
+            m_http = new CyHttpStandIn("Update service stand-in", Answer, CyHttpStandIn.ReplyText, "http://127.0.0.1:" + port + "/updates/");
         }
 
         /// <summary>The products asked about, as "product version".</summary>
@@ -31,30 +31,12 @@ namespace UpdateManager
 
         public void Start()
         {
-            m_listener.Start();
-            new Thread(Serve) { IsBackground = true, Name = "Update service stand-in" }.Start();
+            m_http.Start();
         }
 
         public void Dispose()
         {
-            m_listener.Close();
-        }
-
-        private void Serve()
-        {
-            while (m_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = m_listener.GetContext(); }
-                catch (HttpListenerException) { return; }
-                catch (ObjectDisposedException) { return; }
-                try { Answer(context); }
-                catch (Exception e)
-                {
-                    context.Response.StatusCode = 500;
-                    Reply(context, "text/plain", Encoding.UTF8.GetBytes(e.Message));
-                }
-            }
+            m_http.Dispose();
         }
 
         private void Answer(HttpListenerContext context)
@@ -66,10 +48,10 @@ namespace UpdateManager
                 if (!File.Exists(file))
                 {
                     context.Response.StatusCode = 404;
-                    Reply(context, "text/plain", Encoding.UTF8.GetBytes("No such release."));
+                    CyHttpStandIn.Reply(context, "text/plain", Encoding.UTF8.GetBytes("No such release."));
                     return;
                 }
-                Reply(context, "application/octet-stream", File.ReadAllBytes(file));
+                CyHttpStandIn.Reply(context, "application/octet-stream", File.ReadAllBytes(file));
                 return;
             }
             string product = context.Request.QueryString["product"];
@@ -90,15 +72,7 @@ namespace UpdateManager
             }
             string xml = "<update product=\"" + SecurityElement.Escape(product) + "\" installed=\"" + installed + "\""
                 + (newest == null ? string.Empty : " available=\"" + newestVersion + "\" file=\"" + SecurityElement.Escape(newest) + "\"") + " />";
-            Reply(context, "text/xml; charset=utf-8", Encoding.UTF8.GetBytes(xml));
-        }
-
-        private static void Reply(HttpListenerContext context, string type, byte[] bytes)
-        {
-            context.Response.ContentType = type;
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
+            CyHttpStandIn.Reply(context, "text/xml; charset=utf-8", Encoding.UTF8.GetBytes(xml));
         }
     }
 }

@@ -12,6 +12,7 @@ using System.Net;
 using System.Text;
 using System.Threading;
 using System.Xml;
+using NorleNo.StandIns;
 
 namespace WcdService
 {
@@ -21,16 +22,15 @@ namespace WcdService
         public const string ParcelFile = "parcel.cywcd";
         private const string Ns = "http://galdenia.com/xsd/cywcd_v1";
 
-        private readonly HttpListener m_listener = new HttpListener();
+        private readonly CyHttpStandIn m_http;
         private readonly string m_content;
-        private Thread m_thread;
 
         /// <summary>Serves the parcels of the content folder at http://127.0.0.1:port/wcd/ (or localhost).</summary>
         public CyWcdServiceStandIn(int port, string content)
         {
             m_content = content;
-            m_listener.Prefixes.Add("http://127.0.0.1:" + port + "/wcd/");
-            m_listener.Prefixes.Add("http://localhost:" + port + "/wcd/");
+            m_http = new CyHttpStandIn("Device-support download service stand-in", Answer, CyHttpStandIn.ReplyText,
+                "http://127.0.0.1:" + port + "/wcd/", "http://localhost:" + port + "/wcd/");
         }
 
         /// <summary>The address of the manifest.</summary>
@@ -41,43 +41,26 @@ namespace WcdService
 
         public void Start()
         {
-            m_listener.Start();
-            m_thread = new Thread(Serve) { IsBackground = true, Name = "Device-support download service stand-in" };
-            m_thread.Start();
+            m_http.Start();
         }
 
         public void Dispose()
         {
-            m_listener.Close();
+            m_http.Dispose();
         }
 
-        private void Serve()
+        private void Answer(HttpListenerContext context)
         {
-            while (m_listener.IsListening)
+            string name = Path.GetFileName(context.Request.Url.AbsolutePath);
+            string parcel = Path.Combine(m_content, Path.GetFileNameWithoutExtension(name));
+            if (name == "manifest.cywcd")
+                CyHttpStandIn.Reply(context, "text/xml; charset=utf-8", Encoding.UTF8.GetBytes(Manifest()));
+            else if (Path.GetExtension(name) == ".cyparcel" && File.Exists(Path.Combine(parcel, ParcelFile)))
+                CyHttpStandIn.Reply(context, "application/zip", Pack(parcel));
+            else
             {
-                HttpListenerContext context;
-                try { context = m_listener.GetContext(); }
-                catch (HttpListenerException) { return; }
-                catch (ObjectDisposedException) { return; }
-                try
-                {
-                    string name = Path.GetFileName(context.Request.Url.AbsolutePath);
-                    string parcel = Path.Combine(m_content, Path.GetFileNameWithoutExtension(name));
-                    if (name == "manifest.cywcd")
-                        Reply(context, "text/xml; charset=utf-8", Encoding.UTF8.GetBytes(Manifest()));
-                    else if (Path.GetExtension(name) == ".cyparcel" && File.Exists(Path.Combine(parcel, ParcelFile)))
-                        Reply(context, "application/zip", Pack(parcel));
-                    else
-                    {
-                        context.Response.StatusCode = 404;
-                        context.Response.Close();
-                    }
-                }
-                catch (Exception e)
-                {
-                    context.Response.StatusCode = 500;
-                    Reply(context, "text/plain", Encoding.UTF8.GetBytes(e.Message));
-                }
+                context.Response.StatusCode = 404;
+                context.Response.Close();
             }
         }
 
@@ -122,14 +105,6 @@ namespace WcdService
                 }
                 return bytes.ToArray();
             }
-        }
-
-        private static void Reply(HttpListenerContext context, string type, byte[] body)
-        {
-            context.Response.ContentType = type;
-            context.Response.ContentLength64 = body.Length;
-            context.Response.OutputStream.Write(body, 0, body.Length);
-            context.Response.Close();
         }
 
         /// <summary>
