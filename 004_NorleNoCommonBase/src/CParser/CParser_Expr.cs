@@ -53,14 +53,14 @@ namespace NorleNo.Common.Base.CParser
         override public void AcceptChildren(CyCVisitor visitor) { m_expr.Accept(visitor); }
     }
 
-    // unary-expression assignment-operator assignment-expression
-    public class CyCAssignWithOpExpr : CyCAssignExpr
+    // left operator right: an assignment or a binary expression
+    public abstract class CyCWithOpExpr<TFlavor> : CyCAssignExpr where TFlavor : struct
     {
         public CyCAssignExpr m_left;
-        public CyCOp<CyCAssignOpFlavor> m_op;
+        public CyCOp<TFlavor> m_op;
         public CyCAssignExpr m_right;
 
-        public CyCAssignWithOpExpr(CyCAssignExpr left, CyCOp<CyCAssignOpFlavor> op, CyCAssignExpr right)
+        protected CyCWithOpExpr(CyCAssignExpr left, CyCOp<TFlavor> op, CyCAssignExpr right)
         {
             m_left = left;
             m_op = op;
@@ -72,13 +72,22 @@ namespace NorleNo.Common.Base.CParser
             return (m_left.Code(style) + " " + m_op.Code(style) + " " + m_right.Code(style));
         }
 
-        override public void Accept(CyCVisitor visitor) { visitor.VisitAssignExpr(this); }
-
         override public void AcceptChildren(CyCVisitor visitor)
         {
             m_left.Accept(visitor);
             m_right.Accept(visitor);
         }
+    }
+
+    // unary-expression assignment-operator assignment-expression
+    public class CyCAssignWithOpExpr : CyCWithOpExpr<CyCAssignOpFlavor>
+    {
+        public CyCAssignWithOpExpr(CyCAssignExpr left, CyCOp<CyCAssignOpFlavor> op, CyCAssignExpr right)
+            : base(left, op, right)
+        {
+        }
+
+        override public void Accept(CyCVisitor visitor) { visitor.VisitAssignExpr(this); }
     }
 
     // logical-or-expression ? expression : conditional-expression
@@ -116,31 +125,14 @@ namespace NorleNo.Common.Base.CParser
     }
 
     // the binary levels from logical-or down to multiplicative
-    public class CyCBinaryWithOpExpr : CyCAssignExpr
+    public class CyCBinaryWithOpExpr : CyCWithOpExpr<CyCBinaryOpFlavor>
     {
-        public CyCAssignExpr m_left;
-        public CyCOp<CyCBinaryOpFlavor> m_op;
-        public CyCAssignExpr m_right;
-
         public CyCBinaryWithOpExpr(CyCAssignExpr left, CyCOp<CyCBinaryOpFlavor> op, CyCAssignExpr right)
+            : base(left, op, right)
         {
-            m_left = left;
-            m_op = op;
-            m_right = right;
-        }
-
-        override public string Code(CyPrintStyle style)
-        {
-            return (m_left.Code(style) + " " + m_op.Code(style) + " " + m_right.Code(style));
         }
 
         override public void Accept(CyCVisitor visitor) { visitor.VisitBinaryExpr(this); }
-
-        override public void AcceptChildren(CyCVisitor visitor)
-        {
-            m_left.Accept(visitor);
-            m_right.Accept(visitor);
-        }
     }
 
     // ( type-name ) cast-expression
