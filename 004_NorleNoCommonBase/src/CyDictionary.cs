@@ -79,7 +79,7 @@ namespace NorleNo.Common.Base
         [CyOnDeserializationFixup]
         private void DeserializationFixup(CyInstanceDesc id, CyClassDesc cd)
         {
-            Restore((TKey[])id.GetCustomField(cd, "keys"), (TValue[])id.GetCustomField(cd, "values"));
+            Restore(this, (TKey[])id.GetCustomField(cd, "keys"), (TValue[])id.GetCustomField(cd, "values"));
         }
 
         [CyOnBeforeSerializationV2]
@@ -103,12 +103,13 @@ namespace NorleNo.Common.Base
         {
             ZalroVio.SuppressUnused(inst);
             ZalroVio.SuppressUnused(oldCD);
-            Restore(m_serKeys, m_serValues);
+            Restore(this, m_serKeys, m_serValues);
             m_serKeys = null;
             m_serValues = null;
         }
 
-        private void Restore(TKey[] keys, TValue[] values)
+        /// <summary>Puts the saved entries (keys and values side by side, or none) into dict.</summary>
+        internal static void Restore(IDictionary<TKey, TValue> dict, TKey[] keys, TValue[] values)
         {
             if (keys == null)
             {
@@ -116,7 +117,7 @@ namespace NorleNo.Common.Base
             }
             for (int i = 0; i < keys.Length; i++)
             {
-                this[keys[i]] = values[i];
+                dict[keys[i]] = values[i];
             }
         }
 
@@ -175,13 +176,7 @@ namespace NorleNo.Common.Base
         {
             ZalroVio.SuppressUnused(inst);
             ZalroVio.SuppressUnused(oldCD);
-            if (m_serKeys != null)
-            {
-                for (int i = 0; i < m_serKeys.Length; i++)
-                {
-                    this[m_serKeys[i]] = m_serValues[i];
-                }
-            }
+            CyDictionary<TKey, TValue>.Restore(this, m_serKeys, m_serValues);
             m_serKeys = null;
             m_serValues = null;
         }
