@@ -49,16 +49,6 @@ namespace NorleNo.Framework.FindReplace {
         }
         
         /// <summary>
-        ///   Looks up a localized resource of type System.Drawing.Bitmap.
-        /// </summary>
-        public static System.Drawing.Bitmap clear_all {
-            get {
-                object obj = ResourceManager.GetObject("clear_all", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
-            }
-        }
-        
-        /// <summary>
         ///   Looks up a localized string similar to Expression Builder.
         /// </summary>
         public static string ExpressionBuilder {
@@ -175,81 +165,6 @@ namespace NorleNo.Framework.FindReplace {
         public static string FindReplaceCmdText {
             get {
                 return ResourceManager.GetString("FindReplaceCmdText", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Clear All.
-        /// </summary>
-        public static string FRCLearAll {
-            get {
-                return ResourceManager.GetString("FRCLearAll", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Go to Current Line.
-        /// </summary>
-        public static string FRCurrentLine {
-            get {
-                return ResourceManager.GetString("FRCurrentLine", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Go to Next Line.
-        /// </summary>
-        public static string FRNextLine {
-            get {
-                return ResourceManager.GetString("FRNextLine", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Go to Previous Line.
-        /// </summary>
-        public static string FRPreviousLine {
-            get {
-                return ResourceManager.GetString("FRPreviousLine", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Stop Find.
-        /// </summary>
-        public static string FRStopBackground {
-            get {
-                return ResourceManager.GetString("FRStopBackground", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized resource of type System.Drawing.Bitmap.
-        /// </summary>
-        public static System.Drawing.Bitmap goto_current_line {
-            get {
-                object obj = ResourceManager.GetObject("goto_current_line", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized resource of type System.Drawing.Bitmap.
-        /// </summary>
-        public static System.Drawing.Bitmap goto_next {
-            get {
-                object obj = ResourceManager.GetObject("goto_next", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized resource of type System.Drawing.Bitmap.
-        /// </summary>
-        public static System.Drawing.Bitmap goto_previous {
-            get {
-                object obj = ResourceManager.GetObject("goto_previous", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
             }
         }
         
@@ -594,16 +509,6 @@ namespace NorleNo.Framework.FindReplace {
         public static string SkipFile {
             get {
                 return ResourceManager.GetString("SkipFile", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized resource of type System.Drawing.Bitmap.
-        /// </summary>
-        public static System.Drawing.Bitmap stop_find {
-            get {
-                object obj = ResourceManager.GetObject("stop_find", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
             }
         }
         
