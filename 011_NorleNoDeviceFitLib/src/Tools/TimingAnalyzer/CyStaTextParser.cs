@@ -39,8 +39,11 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
             m_tokens = tokens;
         }
 
-        /// <summary>Hands the file's text to parseText; a file that can't be read is an error naming it.</summary>
-        protected static CyRsltOrErr<T> ReadFile<T>(string fileName, Func<string, string, CyRsltOrErr<T>> parseText)
+        /// <summary>
+        /// What parse reads from the file's text; a file that can't be read, or text parse can't
+        /// read, is an error.
+        /// </summary>
+        protected static CyRsltOrErr<T> ReadAndParse<T>(string fileName, Func<string, T> parse)
         {
             string text;
             try
@@ -51,15 +54,9 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
             {
                 return new CyRsltOrErr<T>(new CyErr(ex, "\"{0}\": {1}", fileName, ex.Message));
             }
-            return parseText(fileName, text);
-        }
-
-        /// <summary>What parse reads, or the error of the text it could not read.</summary>
-        protected static CyRsltOrErr<T> Run<T>(Func<T> parse)
-        {
             try
             {
-                return new CyRsltOrErr<T>(parse());
+                return new CyRsltOrErr<T>(parse(text));
             }
             catch (FormatException ex)
             {

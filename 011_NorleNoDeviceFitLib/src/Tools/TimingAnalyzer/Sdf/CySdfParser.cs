@@ -20,13 +20,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Sdf
 
         public static CyRsltOrErr<CySdfFile> Parse(string fileName)
         {
-            return ReadFile<CySdfFile>(fileName, ParseText);
-        }
-
-        /// <summary>Reads SDF text; fileName only names it in errors.</summary>
-        public static CyRsltOrErr<CySdfFile> ParseText(string fileName, string text)
-        {
-            return Run(() => new CySdfParser(fileName, text).ParseDelayFile());
+            return ReadAndParse(fileName, text => new CySdfParser(fileName, text).ParseDelayFile());
         }
 
         #region Tokens

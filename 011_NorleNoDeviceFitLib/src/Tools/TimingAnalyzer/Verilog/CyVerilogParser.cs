@@ -44,13 +44,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
         /// <summary>Reads a Verilog file.</summary>
         public static CyRsltOrErr<CyVerilogFile> Parse(string fileName)
         {
-            return ReadFile<CyVerilogFile>(fileName, ParseText);
-        }
-
-        /// <summary>Reads Verilog text; fileName only names it in errors.</summary>
-        public static CyRsltOrErr<CyVerilogFile> ParseText(string fileName, string text)
-        {
-            return Run(() => new CyVerilogParser(fileName, text).ParseFile());
+            return ReadAndParse(fileName, text => new CyVerilogParser(fileName, text).ParseFile());
         }
 
         #region Tokens
