@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.Windows.Forms;
+using NorleNo.Common.Base.Controls;
 
 namespace NorleNo.Common.Base.Dialogs
 {
@@ -39,12 +40,8 @@ namespace NorleNo.Common.Base.Dialogs
 
             FlowLayoutPanel buttons = new FlowLayoutPanel();
             buttons.AutoSize = true;
-            Button ok = new Button();
-            ok.Text = "OK";
-            ok.DialogResult = DialogResult.OK;
-            Button cancel = new Button();
-            cancel.Text = "Cancel";
-            cancel.DialogResult = DialogResult.Cancel;
+            Button ok = new CyOkButton();
+            Button cancel = new CyCancelButton();
             buttons.Controls.Add(ok);
             buttons.Controls.Add(cancel);
             AcceptButton = ok;

@@ -36,12 +36,8 @@ namespace NorleNo.Common.Base.Dialogs
             buttons.Dock = DockStyle.Bottom;
             buttons.FlowDirection = FlowDirection.RightToLeft;
             buttons.AutoSize = true;
-            Button cancel = new Button();
-            cancel.Text = "Cancel";
-            cancel.DialogResult = DialogResult.Cancel;
-            Button ok = new Button();
-            ok.Text = "OK";
-            ok.DialogResult = DialogResult.OK;
+            Button cancel = new CyCancelButton();
+            Button ok = new CyOkButton();
             buttons.Controls.Add(cancel);
             buttons.Controls.Add(ok);
             AcceptButton = ok;
