@@ -21,7 +21,7 @@ namespace NorleNo.Tests.Addins
         private void FindNewComponents(string answer)
         {
             DeviceSupportService.RunCommandWithDialog<Form>(m_shell, CyWcdSettings.FindNewComponentCmdId, f => f.Text == CyWcdSettings.FIND_NEW_COMPONENTS,
-                box => DeviceSupportService.Descendants(box).OfType<Button>().Single(b => b.Text.Replace("&", "") == answer).PerformClick());
+                box => ShellFixture.Descendants(box).OfType<Button>().Single(b => b.Text.Replace("&", "") == answer).PerformClick());
         }
 
         [Fact]

@@ -103,15 +103,6 @@ namespace NorleNo.Tests.Addins
             }
         }
 
-        public static System.Collections.Generic.IEnumerable<Control> Descendants(Control c)
-        {
-            foreach (Control child in c.Controls)
-            {
-                yield return child;
-                foreach (Control d in Descendants(child)) yield return d;
-            }
-        }
-
         /// <summary>
         /// Starts the program anew in a process of its own (as its next start) with the automation
         /// client of type T, and gives back what the client wrote to the file named by OutputSetting.

@@ -49,8 +49,8 @@ namespace NorleNo.Tests.Addins
                 {
                     DeviceSupportService.RunCommandWithDialog<CyDeviceInstallerDialog>(m_shell, CyWcdSettings.UpdateDeviceSupportCmdId, f => f is CyDeviceInstallerDialog, dialog =>
                     {
-                        Assert.Contains("NRL4045SXI-28", DeviceSupportService.Descendants(dialog).OfType<TextBox>().Single().Text);
-                        DeviceSupportService.Descendants(dialog).OfType<Button>().Single(b => b.Text == "Install").PerformClick();
+                        Assert.Contains("NRL4045SXI-28", ShellFixture.Descendants(dialog).OfType<TextBox>().Single().Text);
+                        ShellFixture.Descendants(dialog).OfType<Button>().Single(b => b.Text == "Install").PerformClick();
                     });
                     // The parcel tool runs on its own: wait until it has unpacked all the device data.
                     int files = Directory.GetFiles(served, "*", SearchOption.AllDirectories).Length;

@@ -30,7 +30,7 @@ namespace NorleNo.Tests.Addins
                     TreeView tree = dialog.Controls.OfType<TreeView>().Single();
                     TreeNode page = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == "Language Support").Nodes.Cast<TreeNode>().Single();
                     tree.SelectedNode = page;
-                    Control[] controls = DeviceSupportService.Descendants(dialog).ToArray();
+                    Control[] controls = ShellFixture.Descendants(dialog).ToArray();
                     controls.OfType<RadioButton>().Single(r => r.Text == "Force Language:").Checked = true;
                     ComboBox languages = controls.OfType<ComboBox>().Single(c => c.DataSource is List<KeyValuePair<string, string>>);
                     Assert.Contains(new KeyValuePair<string, string>("de", "German"), (List<KeyValuePair<string, string>>)languages.DataSource);

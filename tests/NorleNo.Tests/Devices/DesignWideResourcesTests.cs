@@ -21,16 +21,6 @@ namespace NorleNo.Tests.Devices
         private readonly ShellFixture m_shell;
         public DesignWideResourcesTests(ShellFixture shell) { m_shell = shell; }
 
-        private static IEnumerable<Control> All(Control parent)
-        {
-            foreach (Control c in parent.Controls)
-            {
-                yield return c;
-                foreach (Control d in All(c))
-                    yield return d;
-            }
-        }
-
         /// <summary>Opens the editor and shows the tab of the resource; its controls.</summary>
         private List<Control> ShowTab(string resource)
         {
@@ -49,9 +39,9 @@ namespace NorleNo.Tests.Devices
                 editor = fwk.DocumentManager.Documents.OfType<CyDWREditor>().Single();
             }
             editor.SelectEditor(resource);
-            TabPage page = All(editor).OfType<TabControl>().First().SelectedTab;
+            TabPage page = ShellFixture.Descendants(editor).OfType<TabControl>().First().SelectedTab;
             Assert.Equal(resource, page.Text);
-            return All(page).ToList();
+            return ShellFixture.Descendants(page).ToList();
         }
 
         private static CyTableViewRow Row(CyTableViewBase table, string name)
@@ -98,7 +88,7 @@ namespace NorleNo.Tests.Devices
                 m_shell.Run(() => ShowTab("Clocks"));
                 m_shell.WithDialog<DralaLixWideClockDialog>(() => m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("Clock", "Add")), dialog =>
                 {
-                    List<TextBox> boxes = All(dialog).OfType<TextBox>().ToList();
+                    List<TextBox> boxes = ShellFixture.Descendants(dialog).OfType<TextBox>().ToList();
                     boxes[0].Text = "MyClock";
                     boxes[1].Text = "12";
                     dialog.AcceptButton.PerformClick();

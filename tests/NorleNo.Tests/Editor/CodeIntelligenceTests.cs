@@ -65,7 +65,7 @@ namespace NorleNo.Tests.Editor
                 CyFileEditor ed = m_shell.Run(() => EditorDocumentTests.Open(fwk, c));
                 Document doc = ed.SyntaxEditor.Document;
                 var explorer = m_shell.Run(() => fwk.ToolWindows.OfType<CyCodeOutlineWindow>().Single());
-                var tree = m_shell.Run(() => AllControls(explorer).OfType<CyTreeView>().Single());
+                var tree = m_shell.Run(() => ShellFixture.Descendants(explorer).OfType<CyTreeView>().Single());
 
                 // Code Explorer lists both functions of the file, and its tree is drawn (not left
                 // in an update).
@@ -113,16 +113,6 @@ namespace NorleNo.Tests.Editor
             {
                 EditorDocumentTests.CloseAll(m_shell);
                 Directory.Delete(dir, true);
-            }
-        }
-
-        private static System.Collections.Generic.IEnumerable<Control> AllControls(Control root)
-        {
-            foreach (Control c in root.Controls)
-            {
-                yield return c;
-                foreach (var d in AllControls(c))
-                    yield return d;
             }
         }
     }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -22,21 +21,12 @@ namespace NorleNo.Tests.Shell
         private readonly ShellFixture m_shell;
         public FileCommandTests(ShellFixture shell) { m_shell = shell; }
 
-        private static IEnumerable<Control> Descendants(Control c)
-        {
-            foreach (Control child in c.Controls)
-            {
-                yield return child;
-                foreach (Control d in Descendants(child)) yield return d;
-            }
-        }
-
         /// <summary>Types the path into the file dialog that the step opens, and accepts it.</summary>
         private void ChooseFile(Action open, string path)
         {
             m_shell.WithDialog(open, f => f.GetType().DeclaringType == typeof(CommonDialog), f =>
             {
-                Descendants(f).OfType<ComboBox>().Single(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+                ShellFixture.Descendants(f).OfType<ComboBox>().Single(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
                 ((Button)f.AcceptButton).PerformClick();
             });
         }
@@ -62,7 +52,7 @@ namespace NorleNo.Tests.Shell
                 // File > New > File...: the C file template makes an untitled C file; Save As names it.
                 m_shell.WithDialog<CyNewFileDialog>(() => fwk.RaiseCommand(CyCommandIDs.FileNew), dialog =>
                 {
-                    var table = Descendants(dialog).OfType<CyTableView<CyTableViewRowSelector>>().Single();
+                    var table = ShellFixture.Descendants(dialog).OfType<CyTableView<CyTableViewRowSelector>>().Single();
                     table.CurrentCell = table.Rows.SelectMany(g => g.Rows).Single(r => ((CyTableViewTextCell)r.Cells[0]).Text == "C File").Cells[0];
                     dialog.AcceptButton.PerformClick();
                 });
@@ -98,7 +88,7 @@ namespace NorleNo.Tests.Shell
                 // it is on disk.
                 Assert.NotNull(m_shell.Run(() => edB.TabContextMenu));
                 m_shell.WithDialog<CyFileListDialog>(() => fwk.RaiseCommand(CyCommandIDs.WindowCloseAllButThis),
-                    dialog => Descendants(dialog).OfType<Button>().Single(x => x.DialogResult == DialogResult.No).PerformClick());
+                    dialog => ShellFixture.Descendants(dialog).OfType<Button>().Single(x => x.DialogResult == DialogResult.No).PerformClick());
                 m_shell.Run(() =>
                 {
                     Assert.Equal(new[] { b }, docs.GetOpenDocuments().Select(d => d.CanonicalName).Where(n => !string.IsNullOrEmpty(n)).ToArray());

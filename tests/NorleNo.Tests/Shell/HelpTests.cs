@@ -24,22 +24,13 @@ namespace NorleNo.Tests.Shell
         private readonly ShellFixture m_shell;
         public HelpTests(ShellFixture shell) { m_shell = shell; }
 
-        private static System.Collections.Generic.IEnumerable<Control> Descendants(Control c)
-        {
-            foreach (Control child in c.Controls)
-            {
-                yield return child;
-                foreach (Control d in Descendants(child)) yield return d;
-            }
-        }
-
         [Fact]
         public void AboutListsPluginsAndRegisterIsRefusedByTheService()
         {
             WellaTo fwk = m_shell.Framework;
             m_shell.WithDialog<CyAboutBox>(() => fwk.RaiseCommand(CyDocumentationPlugin.AboutId), about =>
             {
-                ListView plugins = Descendants(about).OfType<ListView>().Single();
+                ListView plugins = ShellFixture.Descendants(about).OfType<ListView>().Single();
                 Assert.Contains("Output Window", plugins.Items.Cast<ListViewItem>().Select(i => i.Text));
                 Assert.Equal(fwk.Plugins.Count, plugins.Items.Count);
             });
@@ -54,11 +45,11 @@ namespace NorleNo.Tests.Shell
                 {
                     m_shell.WithDialog(() => fwk.RaiseCommand(CyCommandID.ObtainID("Help", "Register Product")), f => f is CyUserRegistrationForm, form =>
                     {
-                        TextBox[] boxes = Descendants(form).OfType<TextBox>().ToArray();
+                        TextBox[] boxes = ShellFixture.Descendants(form).OfType<TextBox>().ToArray();
                         boxes[0].Text = "someone@example.com";
                         boxes[1].Text = "secret";
-                        Descendants(form).OfType<Button>().Single(b => b.Text == "Register").PerformClick();
-                        Assert.Contains(Descendants(form).OfType<Label>(), l => l.Text == "The user ID or password is not valid.");
+                        ShellFixture.Descendants(form).OfType<Button>().Single(b => b.Text == "Register").PerformClick();
+                        Assert.Contains(ShellFixture.Descendants(form).OfType<Label>(), l => l.Text == "The user ID or password is not valid.");
                     });
                 }
                 finally
@@ -124,7 +115,7 @@ namespace NorleNo.Tests.Shell
             ActiproSoftware.UIStudio.Bar.BarCommand releaseNotes = m_shell.Run(() => fwk.Commands.Cast<ActiproSoftware.UIStudio.Bar.BarCommand>().Single(c => c.Text == "&Release Notes"));
             m_shell.WithDialog<CyMessageBox>(() => fwk.RaiseCommand(releaseNotes), box =>
             {
-                Assert.Contains(Descendants(box), c => (c is Label || c is TextBoxBase) && c.Text.Contains("release_notes.pdf"));
+                Assert.Contains(ShellFixture.Descendants(box), c => (c is Label || c is TextBoxBase) && c.Text.Contains("release_notes.pdf"));
                 box.AcceptButton.PerformClick();
             });
         }

@@ -45,7 +45,7 @@ namespace NorleNo.Tests.Shell
                     Assert.True(fwk.RaiseCommand(errors));
                     Assert.Equal(3, window.DisplayedNotices.Count());
 
-                    ListView list = Descendants(window).OfType<ListView>().Single();
+                    ListView list = ShellFixture.Descendants(window).OfType<ListView>().Single();
                     list.Items.Cast<ListViewItem>().Single(i => ((CyStsMsg)i.Tag).MsgSummary == "An error").Selected = true;
                     Assert.True(fwk.RaiseCommand(CyCommandID.ObtainID("Error List", "GoTo")));
                     CyFileEditor doc = Assert.IsType<CyFileEditor>(fwk.DocumentManager.GetSelectedDocument());
@@ -58,15 +58,6 @@ namespace NorleNo.Tests.Shell
                 Assert.Empty(window.DisplayedNotices);
                 Assert.True(fwk.RaiseCommand(CyCommandIDs.WindowCloseAllDocuments));
             });
-        }
-
-        private static System.Collections.Generic.IEnumerable<Control> Descendants(Control c)
-        {
-            foreach (Control child in c.Controls)
-            {
-                yield return child;
-                foreach (Control d in Descendants(child)) yield return d;
-            }
         }
     }
 }

@@ -26,20 +26,11 @@ namespace NorleNo.Tests.Shell
                 Assert.Contains(nodes, n => n.Text == "Source Control");
                 TreeNode general = nodes.Last().Nodes.Cast<TreeNode>().Single(n => n.Text == "General");
                 tree.SelectedNode = general;
-                CheckBox rightClick = Descendants(dialog).OfType<CheckBox>().Single(c => c.Text == "Select editor tab on right-click");
+                CheckBox rightClick = ShellFixture.Descendants(dialog).OfType<CheckBox>().Single(c => c.Text == "Select editor tab on right-click");
                 rightClick.Checked = !rightClick.Checked;
-                Button button = Descendants(dialog).OfType<Button>().Single(b => b.Text == (ok ? "OK" : "Cancel"));
+                Button button = ShellFixture.Descendants(dialog).OfType<Button>().Single(b => b.Text == (ok ? "OK" : "Cancel"));
                 button.PerformClick();
             });
-        }
-
-        private static System.Collections.Generic.IEnumerable<Control> Descendants(Control c)
-        {
-            foreach (Control child in c.Controls)
-            {
-                yield return child;
-                foreach (Control d in Descendants(child)) yield return d;
-            }
         }
 
         [Fact]

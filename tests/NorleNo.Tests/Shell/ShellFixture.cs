@@ -94,6 +94,16 @@ namespace NorleNo.Tests.Shell
             }
         }
 
+        /// <summary>Every control below c, depth first.</summary>
+        public static System.Collections.Generic.IEnumerable<Control> Descendants(Control c)
+        {
+            foreach (Control child in c.Controls)
+            {
+                yield return child;
+                foreach (Control d in Descendants(child)) yield return d;
+            }
+        }
+
         /// <summary>A new file with the given text, alone in a new folder of the temp folder.</summary>
         public static string TempFile(string name, string text)
         {

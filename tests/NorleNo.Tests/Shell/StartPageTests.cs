@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -20,15 +19,6 @@ namespace NorleNo.Tests.Shell
         private readonly ShellFixture m_shell;
         public StartPageTests(ShellFixture shell) { m_shell = shell; }
 
-        private static IEnumerable<Control> Descendants(Control c)
-        {
-            foreach (Control child in c.Controls)
-            {
-                yield return child;
-                foreach (Control d in Descendants(child)) yield return d;
-            }
-        }
-
         [Fact]
         public void RecentProjectsAreListedAndAMissingKitProjectIsReported()
         {
@@ -43,7 +33,7 @@ namespace NorleNo.Tests.Shell
                 {
                     Assert.NotNull(plugin.StartPage);
                     settings.RecentPrjs = new CyRecentlyUsedList(before).Add(workspace);
-                    Assert.Contains(Descendants(plugin.StartPage).OfType<CyTopicBox>(), b => b.ContainsNodeWithData(workspace));
+                    Assert.Contains(ShellFixture.Descendants(plugin.StartPage).OfType<CyTopicBox>(), b => b.ContainsNodeWithData(workspace));
                 });
 
                 // The report is a message the user closes.
@@ -55,7 +45,7 @@ namespace NorleNo.Tests.Shell
                     fwk.RaiseCommand(open);
                 }, box =>
                 {
-                    Assert.Contains(Descendants(box).OfType<Label>(), l => l.Text.Contains("The sample project cannot be opened."));
+                    Assert.Contains(ShellFixture.Descendants(box).OfType<Label>(), l => l.Text.Contains("The sample project cannot be opened."));
                     box.AcceptButton.PerformClick();
                 });
                 Assert.False(m_shell.Run(() => fwk.DocumentManager.IsOpen(missing)));
