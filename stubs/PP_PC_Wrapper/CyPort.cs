@@ -1,6 +1,7 @@
 // Stands in for one port of the installed programmer: the probe's SWD link to its simulated
 // Cortex-M target (CySimCortexM), reset, acquire, and programming a hex file into the target's
-// flash. The byte formats are those of NorleNo's BrinoVexUtils (request byte, then for a write four
+// flash; nothing is wired to its JTAG pins (TDO reads high). A bridge port has no target, and no
+// I2C device answers it. The byte formats are those of NorleNo's BrinoVexUtils (request byte, then for a write four
 // data bytes LSB first and a parity byte; answer: ACK byte, then for a read four data bytes and a
 // parity byte; bytes that are no request, such as line resets, get no answer).
 using System;
@@ -18,6 +19,7 @@ namespace PP_PC_Wrapper
 
         private readonly string m_name;
         private readonly string m_type;
+        private readonly CyTransferProtocol m_protocols;
         private readonly CySimCortexM m_target;
         private CyTransferProtocol m_protocol = CyTransferProtocol.NOT_SET;
         private Thread m_programming;
@@ -25,11 +27,15 @@ namespace PP_PC_Wrapper
 
         public event DelegateProgrammingStatusChanged OnProgrammingStatusChanged;
 
-        public CyPort(string name, string type)
+        public CyPort(string name, string type, CyTransferProtocol protocols)
         {
             m_name = name;
             m_type = type;
-            m_target = new CySimCortexM(Path.Combine(Path.GetTempPath(), "PP_PC_Wrapper", name + ".flash"));
+            m_protocols = protocols;
+            if ((protocols & CyTransferProtocol.SWD) != 0)
+            {
+                m_target = new CySimCortexM(Path.Combine(Path.GetTempPath(), "PP_PC_Wrapper", name + ".flash"));
+            }
         }
 
         internal bool IsOpenNow { get; set; }
@@ -82,7 +88,7 @@ namespace PP_PC_Wrapper
 
         public CyErrorCode ApplySettings(CyTransferProtocol protocol)
         {
-            if ((protocol & ~CyPortManager.PROTOCOLS) != 0)
+            if ((protocol & ~m_protocols) != 0)
             {
                 return new CyErrorCode("Protocol " + protocol + " is not supported by " + m_name);
             }
@@ -100,12 +106,21 @@ namespace PP_PC_Wrapper
 
         public CyErrorCode SendJtagPacket(byte[] tdi_tms, out byte[] result)
         {
-            result = new byte[0];
-            return new CyErrorCode("JTAG is not supported by " + m_name);
+            result = new byte[tdi_tms.Length];
+            for (int i = 0; i < result.Length; i++)
+            {
+                result[i] = 0xFF;
+            }
+            return (m_protocols & CyTransferProtocol.JTAG) != 0 ? CyErrorCode.OK : new CyErrorCode("JTAG is not supported by " + m_name);
         }
 
         public CyErrorCode SendSwdPacket(byte[] data, out byte[] result)
         {
+            if (m_target == null)
+            {
+                result = new byte[0];
+                return NoTarget();
+            }
             var answer = new List<byte>();
             for (int i = 0; i < data.Length; i++)
             {
@@ -160,14 +175,27 @@ namespace PP_PC_Wrapper
 
         public CyErrorCode ToggleReset(bool active, int duration)
         {
+            if (m_target == null)
+            {
+                return NoTarget();
+            }
             m_target.Reset(false);
             return CyErrorCode.OK;
         }
 
         public CyErrorCode PortAcquire(CyAcquireTarget mode)
         {
+            if (m_target == null)
+            {
+                return NoTarget();
+            }
             m_target.Reset(true);
             return CyErrorCode.OK;
+        }
+
+        private CyErrorCode NoTarget()
+        {
+            return new CyErrorCode("No target is wired to " + m_name);
         }
 
         /// <summary>
@@ -179,6 +207,10 @@ namespace PP_PC_Wrapper
             if (IsProgramming())
             {
                 return new CyErrorCode("Programming is already running");
+            }
+            if (m_target == null)
+            {
+                return NoTarget();
             }
             if (!File.Exists(file))
             {

@@ -664,6 +664,7 @@ namespace ActiproSoftware.SyntaxEditor
             public EditorTextBox(SyntaxEditor owner)
             {
                 m_owner = owner;
+                m_hover.Tick += (sender, e) => { m_hover.Stop(); if (IsHandleCreated) OnMouseHover(EventArgs.Empty); };
                 AcceptsTab = true;
                 WordWrap = false;
                 DetectUrls = false;
@@ -753,6 +754,24 @@ namespace ActiproSoftware.SyntaxEditor
                 m_owner.OnViewMouseMove(m_owner.ViewArgs(this, e));
                 m_owner.OnMouseMove(e);
                 ResetMouseEventArgs();
+                // Mono raises MouseHover once per entry (ResetMouseEventArgs does not re-arm it):
+                // each rest of the mouse is a hover.
+                m_hover.Stop();
+                m_hover.Start();
+            }
+
+            private readonly Timer m_hover = new Timer { Interval = SystemInformation.MouseHoverTime };
+
+            protected override void OnMouseLeave(EventArgs e)
+            {
+                base.OnMouseLeave(e);
+                m_hover.Stop();
+            }
+
+            protected override void Dispose(bool disposing)
+            {
+                if (disposing) m_hover.Dispose();
+                base.Dispose(disposing);
             }
 
             protected override void OnMouseHover(EventArgs e)

@@ -5,7 +5,12 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using NorleNo.Common;
+using NorleNo.Common.Base.Controls;
+using NorleNo.Common.Base.Dialogs;
+using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.Debugger;
+using NorleNo.Common.ProjMgmt;
+using NorleNo.Common.ProjMgmt.GUI;
 using NorleNo.Framework;
 using NorleNo.JalneMex;
 using NorleNo.Tests.Shell;
@@ -40,28 +45,14 @@ namespace NorleNo.Tests.Debugger
             "\n" +
             "__attribute__((section(\".vectors\"), used)) static const void *vectors[] = { (void *)0x20001000, (void *)main };\n";
 
-        private static string s_dir;
-
-        /// <summary>The folder with main.c and the fw.elf and fw.hex built from it (once).</summary>
-        public static string Dir
+        /// <summary>Writes main.c into dir and builds fw.elf and fw.hex there.</summary>
+        public static void Build(string dir)
         {
-            get
-            {
-                if (s_dir == null)
-                {
-                    string dir = Path.Combine(Path.GetTempPath(), "norleno-fw-" + Guid.NewGuid().ToString("N"));
-                    Directory.CreateDirectory(dir);
-                    File.WriteAllText(Path.Combine(dir, "main.c"), SOURCE);
-                    Tool(dir, "arm-none-eabi-gcc", "-mcpu=cortex-m0 -mthumb -g -O0 -nostdlib -Wl,--section-start=.vectors=0 " +
-                        "-Wl,-Ttext=0x40 -Wl,-Tbss=0x20000000 -Wl,-e,main -o fw.elf main.c");
-                    Tool(dir, "arm-none-eabi-objcopy", "-O ihex fw.elf fw.hex");
-                    s_dir = dir;
-                }
-                return s_dir;
-            }
+            File.WriteAllText(Path.Combine(dir, "main.c"), SOURCE);
+            Tool(dir, "arm-none-eabi-gcc", "-mcpu=cortex-m0 -mthumb -g -O0 -nostdlib -Wl,--section-start=.vectors=0 " +
+                "-Wl,-Ttext=0x40 -Wl,-Tbss=0x20000000 -Wl,-e,main -o fw.elf main.c");
+            Tool(dir, "arm-none-eabi-objcopy", "-O ihex fw.elf fw.hex");
         }
-
-        public static string Source { get { return Path.Combine(Dir, "main.c"); } }
 
         private static void Tool(string dir, string exe, string args)
         {
@@ -85,10 +76,18 @@ namespace NorleNo.Tests.Debugger
         private readonly ShellFixture m_shell;
         private readonly AutoResetEvent m_halted = new AutoResetEvent(false);
 
-        /// <summary>Programs the firmware and attaches to it with Debug > Attach to Target.</summary>
-        public Session(ShellFixture shell)
+        /// <summary>
+        /// Programs the firmware and attaches to it with Debug > Attach to Target; with a project
+        /// (File > New > Project for the target's device), the breakpoint commands are offered.
+        /// </summary>
+        public Session(ShellFixture shell, bool withProject = false)
         {
             m_shell = shell;
+            Dir = Path.Combine(Path.GetTempPath(), "norleno-debug-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Dir);
+            if (withProject)
+                Dir = NewProject(Dir);
+            Firmware.Build(Dir);
             // The fixture's install holds a copy of the program in bin/ without the GDB stub's start
             // beside it: that start runs the one the build placed beside the tests' program.
             string stub = Path.Combine(shell.App.InstallLocation, "bin", "NorleNoGdbStub");
@@ -98,15 +97,57 @@ namespace NorleNo.Tests.Debugger
                 File.WriteAllText(stub, "#!/bin/sh\nexec \"" + built + "\" \"$@\"\n");
                 Process.Start("chmod", "+x \"" + stub + "\"").WaitForExit();
             }
-            ProgrammerTests.Program(shell, Path.Combine(Firmware.Dir, "fw.hex"));
+            ProgrammerTests.Program(shell, Path.Combine(Dir, "fw.hex"));
             shell.Run(() => GarneZaPlugin.GetAppPlugin().HardwareManager.ReleaseTarget());
             Backend.OnDebugStateChanged += Halted;
             shell.WithDialog<CyAttachDebugForm>(() => shell.Framework.RaiseCommand(Attach), form =>
             {
-                form.Controls.Find("m_txtDebug", true).Single().Text = Path.Combine(Firmware.Dir, "fw.elf");
+                form.Controls.Find("m_txtDebug", true).Single().Text = Path.Combine(Dir, "fw.elf");
                 ((Button)form.Controls.Find("m_btnOk", true).Single()).PerformClick();
             });
             WaitForHalt();
+        }
+
+        /// <summary>The folder of main.c and the firmware built from it.</summary>
+        public string Dir { get; private set; }
+
+        public string Source { get { return Path.Combine(Dir, "main.c"); } }
+
+        /// <summary>Makes the project in dir and returns its folder, which holds its main.c.</summary>
+        private string NewProject(string dir)
+        {
+            ICyDcDevice device = m_shell.Run(() => CyDcPlugin.GetAppPlugin().DeviceCatalog.GetDevices().First(d => d.PartNumber == "NRL4014SXI-28"));
+            m_shell.WithDialog<CyWizard<CyNewPrjWizardData>>(() => m_shell.Framework.RaiseCommand(CyPrjMgr.NewProjectId), wizard =>
+            {
+                CyNewPrjWizardOutputData output = wizard.Data.OutputData;
+                output.TargetTypeChosen = CyNewPrjWizardOutputData.TargetType.TARGET_DEVICE;
+                output.TargetDevice = device;
+                output.ProjectContentChosen = CyNewPrjWizardOutputData.ProjectContent.DEFAULT_SCHEMATIC;
+                output.WkspAction = CyWkspAction.AddToNewWksp;
+                output.Location = dir;
+                output.WorkspaceFileName = "Debug";
+                output.ProjectFileName = "Debug";
+                wizard.DialogResult = DialogResult.OK;
+            });
+            m_project = true;
+            return m_shell.Run(() => GarneZaPlugin.GetAppPlugin().ProjectData.ProjectDir);
+        }
+
+        private bool m_project;
+
+        /// <summary>Finds the control of type T in the program's windows.</summary>
+        public T Find<T>() where T : Control
+        {
+            return m_shell.Run(() => Application.OpenForms.Cast<Form>().SelectMany(f => All(f)).OfType<T>().First());
+        }
+
+        private static System.Collections.Generic.IEnumerable<Control> All(Control c)
+        {
+            foreach (Control child in c.Controls)
+            {
+                yield return child;
+                foreach (Control d in All(child)) yield return d;
+            }
         }
 
         public static CyBackendWrapper Backend { get { return GarneZaPlugin.GetAppPlugin().BackendWrapper; } }
@@ -136,7 +177,7 @@ namespace NorleNo.Tests.Debugger
             return m_shell.Run(() =>
             {
                 CyFileEditor doc = Assert.IsType<CyFileEditor>(m_shell.Framework.SelectedDocument);
-                Assert.Equal(Firmware.Source, doc.CanonicalName);
+                Assert.Equal(Source, doc.CanonicalName);
                 var marker = doc.SyntaxEditor.Document.SpanIndicatorLayers.Cast<ActiproSoftware.SyntaxEditor.SpanIndicatorLayer>()
                     .Single(l => l.Key == "CurrentLine");
                 Assert.Equal(1, marker.Count);
@@ -149,6 +190,8 @@ namespace NorleNo.Tests.Debugger
             if (m_shell.Run(() => Backend.RunStatus != CyAutoDbgRunState.READY))
                 m_shell.Run(() => m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("Debug", "Stop Debugging")));
             Backend.OnDebugStateChanged -= Halted;
+            if (m_project)
+                m_shell.Run(() => CyPrjMgr.GetAppPlugin().CloseWorkspace());
         }
     }
 
@@ -184,6 +227,97 @@ namespace NorleNo.Tests.Debugger
 
                 m_shell.Run(() => m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("Debug", "Stop Debugging")));
                 Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => Session.Backend.RunStatus == CyAutoDbgRunState.READY));
+            }
+        }
+    }
+
+    // J47/J48: with the target's project open, Debug > New Breakpoint > File Line puts a
+    // breakpoint on add()'s return; the Breakpoints window gives it a condition; Continue stops
+    // there only when the condition holds, and the Locals and Registers windows show that frame.
+    [Collection("Shell")]
+    public class BreakpointTests
+    {
+        private readonly ShellFixture m_shell;
+        public BreakpointTests(ShellFixture shell) { m_shell = shell; }
+
+        /// <summary>The text of the cell after the one that reads name, in the table's rows.</summary>
+        private static string ValueOf(CyTableViewBase table, string name)
+        {
+            var cells = table.Rows.Cast<CyTableViewRow>().SelectMany(r => r.Cells.Cast<CyTableViewCell>()).Select(c => c.Value == null ? null : c.Value.ToString()).ToList();
+            return cells[cells.IndexOf(name) + 1];
+        }
+
+        [Fact]
+        public void ConditionalBreakpointStopsWhenItHoldsAndTheWindowsShowThatFrame()
+        {
+            using (var session = new Session(m_shell, true))
+            {
+                m_shell.WithDialog<CyBreakpointFileLineForm>(() => m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("Debug", "Bpt File Line")), form =>
+                {
+                    form.Controls.Find("m_txtFile", true).Single().Text = session.Source;
+                    form.Controls.Find("m_txtLine", true).Single().Text = "6";
+                    ((Button)form.Controls.Find("m_btnOk", true).Single()).PerformClick();
+                });
+                Assert.True(m_shell.Run(() => m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("Debug", "Breakpoints"))));
+                CyBreakpointMgrView view = session.Find<CyBreakpointMgrView>();
+                ListView list = view.Controls.Find("m_listview", true).OfType<ListView>().Single();
+                var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                var menu = (ActiproSoftware.UIStudio.Bar.PopupMenu)typeof(CyBreakpointMgrView).GetField("m_menu", flags).GetValue(view);
+                m_shell.WithDialog<CyBreakpointConditionForm>(() =>
+                {
+                    // A right click on the breakpoint opens its menu; Condition... is chosen there.
+                    list.Items[0].Selected = true;
+                    typeof(Control).GetMethod("OnMouseClick", flags).Invoke(list, new object[] { new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0) });
+                    menu.Close();
+                    m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("Breakpoint", "Condition"));
+                }, form =>
+                {
+                    form.Controls.Find("m_txtCondition", true).Single().Text = "sum == 9";
+                    ((Button)form.Controls.Find("m_btnOk", true).Single()).PerformClick();
+                });
+
+                session.Run(Session.Continue);
+                Assert.Equal(6, session.StopLine());
+                Assert.True(m_shell.Run(() => m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("Debug", "Locals"))));
+                Assert.Equal("0x00000009", m_shell.Run(() => ValueOf(session.Find<CyLocalsView>().Controls.OfType<CyTableViewBase>().First(), "sum")));
+                Assert.True(m_shell.Run(() => m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("Debug", "Registers"))));
+                Assert.Equal("0x00000052", m_shell.Run(() => ValueOf(session.Find<CyRegistersView>().Controls.OfType<CyTableViewBase>().First(), "pc=")));
+            }
+        }
+    }
+
+    // J15: in the source editor of the stopped session, Insert Breakpoint on the caret's line
+    // makes Continue stop there, and Run to Cursor runs to the caret's line.
+    [Collection("Shell")]
+    public class EditorDebugActionTests
+    {
+        private readonly ShellFixture m_shell;
+        public EditorDebugActionTests(ShellFixture shell) { m_shell = shell; }
+
+        private void AtLine(int line, string command)
+        {
+            Assert.True(m_shell.Run(() =>
+            {
+                var editor = ((CyFileEditor)m_shell.Framework.SelectedDocument).SyntaxEditor;
+                editor.SelectedView.GoToLine(line - 1);
+                // The editor's commands are offered to the control that has the focus.
+                editor.Focus();
+                Application.DoEvents();
+                return m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("FileEdit", command));
+            }), command);
+        }
+
+        [Fact]
+        public void InsertBreakpointAndRunToCursorStopAtTheCaretsLine()
+        {
+            using (var session = new Session(m_shell, true))
+            {
+                AtLine(15, "InsertBreakpoint");
+                session.Run(Session.Continue);
+                Assert.Equal(15, session.StopLine());
+                AtLine(6, "RunToCursor");
+                session.WaitForHalt();
+                Assert.Equal(6, session.StopLine());
             }
         }
     }

@@ -37,6 +37,8 @@ namespace NorleNo.Common.Transport.PPDeviceIO
             // Hooked up before the selection is set at the end of the constructor, so that
             // assignment shows the settings panel and applies the association.
             m_cboProtocol.SelectedIndexChanged += m_cboProtocol_SelectedIndexChanged;
+            // Mono writes a flags value together with the names of the enum's zero aliases.
+            m_cboProtocol.Format += (sender, e) => e.Value = Enum.GetName(typeof(CyTransferProtocol), e.ListItem);
 
             foreach (var pair in m_settings)
             {
