@@ -45,6 +45,24 @@ namespace NorleNo.Common.Debugger
 
         #region Methods
 
+        /// <summary>
+        /// Mono names an enum value by any of its aliases, so the access types are shown in the
+        /// dialog's own words.
+        /// </summary>
+        internal static void ShowWatchTypes(ComboBox box)
+        {
+            box.FormattingEnabled = true;
+            box.Format += (sender, e) =>
+            {
+                switch ((CyAutoDbgWatchType)e.ListItem)
+                {
+                    case CyAutoDbgWatchType.READ: e.Value = zalroviomsg.breakpoint_watch_read; break;
+                    case CyAutoDbgWatchType.WRITE: e.Value = zalroviomsg.breakpoint_watch_write; break;
+                    default: e.Value = zalroviomsg.breakpoint_watch_access; break;
+                }
+            };
+        }
+
         private void PopulateList()
         {
             GarneZaPlugin.GetAppPlugin();
@@ -53,6 +71,7 @@ namespace NorleNo.Common.Debugger
             m_cboBreakOn.Items.Add(CyAutoDbgWatchType.Write);
             m_cboBreakOn.Items.Add(CyAutoDbgWatchType.Read);
             m_cboBreakOn.Items.Add(CyAutoDbgWatchType.ReadWrite);
+            ShowWatchTypes(m_cboBreakOn);
 
             // Selecting the first item makes sure SelectedItem is never null when OK casts it.
             if (m_cboBreakOn.Items.Count > 0)

@@ -68,6 +68,7 @@ namespace NorleNo.Common.Debugger
             m_cboBreakOn.Items.Add(CyAutoDbgWatchType.ReadOrWrite);
             m_cboBreakOn.Items.Add(CyAutoDbgWatchType.Read);
             m_cboBreakOn.Items.Add(CyAutoDbgWatchType.Write);
+            CyBreakpointWatchForm.ShowWatchTypes(m_cboBreakOn);
 
             // do not hard-code the default ram end address here!
             GarneZaPlugin plugin = GarneZaPlugin.GetAppPlugin();

@@ -392,7 +392,8 @@ namespace ActiproSoftware.SyntaxEditor
                 if (line >= 0) { offset = m_document.Lines[line].StartOffset; pos = new DocumentPosition(line, 0); }
             }
             var docLine = m_document.Lines[pos.Line];
-            int ti = m_document.Tokens.IndexOf(offset);
+            // Past the end of the text there is no token.
+            int ti = offset < m_document.Length ? m_document.Tokens.IndexOf(offset) : -1;
             return new SyntaxEditorHitTestResult(inMargin ? SyntaxEditorHitTestTarget.IndicatorMarginArea : SyntaxEditorHitTestTarget.Text,
                 offset, docLine, ti, ti >= 0 ? m_document.Tokens[ti] : null, pos);
         }

@@ -320,5 +320,25 @@ namespace NorleNo.Tests.Debugger
                 Assert.Equal(6, session.StopLine());
             }
         }
+
+        // The probe's breakpoint unit has four comparators: with four breakpoints set, Step Out
+        // (which needs a fifth at the return address) fails in gdb after its ^running, with no
+        // *stopped to follow; the program reports that and stays stopped where it was.
+        [Fact]
+        public void StepNeedingAFifthHardwareBreakpointReportsItAndStaysStopped()
+        {
+            using (var session = new Session(m_shell, true))
+            {
+                foreach (int line in new[] { 5, 6, 11, 15 })
+                    AtLine(line, "InsertBreakpoint");
+                session.Run(Session.Continue);
+                Assert.Equal(11, session.StopLine());
+                session.Run(Session.Continue);
+                Assert.Equal(5, session.StopLine());
+                session.Run(CyCommandID.ObtainID("Debug", "Step Out"));
+                Assert.Equal(5, session.StopLine());
+                Assert.Equal(CyAutoDbgRunState.HALTED, m_shell.Run(() => Session.Backend.RunStatus));
+            }
+        }
     }
 }
