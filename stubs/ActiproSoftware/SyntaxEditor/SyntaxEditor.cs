@@ -399,6 +399,8 @@ namespace ActiproSoftware.SyntaxEditor
             }
             var docLine = m_document.Lines[pos.Line];
             int ti = m_document.Tokens.IndexOf(offset);
+            // Past the end of a line or below the text no token is hit.
+            if (ti >= 0 && (offset >= m_document.Tokens[ti].EndOffset || m_document[offset] == '\n')) ti = -1;
             return new SyntaxEditorHitTestResult(inMargin ? SyntaxEditorHitTestTarget.IndicatorMarginArea : SyntaxEditorHitTestTarget.Text,
                 offset, docLine, ti, ti >= 0 ? m_document.Tokens[ti] : null, pos);
         }
@@ -700,6 +702,7 @@ namespace ActiproSoftware.SyntaxEditor
             public EditorTextBox(SyntaxEditor owner)
             {
                 m_owner = owner;
+                m_hover.Tick += (sender, e) => { m_hover.Stop(); if (IsHandleCreated) OnMouseHover(EventArgs.Empty); };
                 AcceptsTab = true;
                 WordWrap = false;
                 DetectUrls = false;
@@ -790,6 +793,24 @@ namespace ActiproSoftware.SyntaxEditor
                 m_owner.OnViewMouseMove(m_owner.ViewArgs(this, e));
                 m_owner.OnMouseMove(e);
                 ResetMouseEventArgs();
+                // Mono raises MouseHover once per entry (ResetMouseEventArgs does not re-arm it):
+                // each rest of the mouse is a hover.
+                m_hover.Stop();
+                m_hover.Start();
+            }
+
+            private readonly Timer m_hover = new Timer { Interval = SystemInformation.MouseHoverTime };
+
+            protected override void OnMouseLeave(EventArgs e)
+            {
+                base.OnMouseLeave(e);
+                m_hover.Stop();
+            }
+
+            protected override void Dispose(bool disposing)
+            {
+                if (disposing) m_hover.Dispose();
+                base.Dispose(disposing);
             }
 
             protected override void OnMouseHover(EventArgs e)
