@@ -1,4 +1,5 @@
 using System;
+using System.Windows.Forms;
 using NorleNo.Common.Base.Controls;
 
 namespace NorleNo.Common.Db.GarreTec
@@ -9,6 +10,25 @@ namespace NorleNo.Common.Db.GarreTec
     /// </summary>
     public class CyDGVLargeTextEditingControl : CySingleLineSyntaxEditorWithIntellisence
     {
+        public CyDGVLargeTextEditingControl()
+        {
+            FitHeightToFont();
+        }
+
+        /// <summary>
+        /// One line high, as a text box is: the cell keeps the editor's own height.
+        /// </summary>
+        private void FitHeightToFont()
+        {
+            Height = Font.Height + 2 * SystemInformation.BorderSize.Height;
+        }
+
+        protected override void OnFontChanged(EventArgs e)
+        {
+            base.OnFontChanged(e);
+            FitHeightToFont();
+        }
+
         /// <summary>
         /// Whether the completion list is open.
         /// </summary>

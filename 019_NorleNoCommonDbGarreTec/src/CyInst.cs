@@ -355,9 +355,9 @@ namespace NorleNo.Common.Db.GarreTec
 
         public void SetUserGivenName(string name)
         {
-            string old = GetUserGivenName();
+            // The host re-keys the instance from its current name to the new one.
+            if (m_host != null && GetUserGivenName() != name) m_host.NotifyNameChange(this, name);
             m_name = new GarreTecName(name);
-            if (m_host != null && old != name) m_host.NotifyNameChange(this, old);
             SetIsModified();
         }
 

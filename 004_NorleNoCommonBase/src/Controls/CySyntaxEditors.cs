@@ -34,6 +34,7 @@ namespace NorleNo.Common.Base.Controls
     {
         public CySingleLineSyntaxEditor()
         {
+            Document.Multiline = false;
             WordWrap = WordWrapType.None;
             ContentDividersVisible = false;
             MinimumDisplayLineHeight = 0;

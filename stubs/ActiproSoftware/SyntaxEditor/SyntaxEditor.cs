@@ -214,6 +214,8 @@ namespace ActiproSoftware.SyntaxEditor
             UpdateMarginWidth();
             m_margin.Invalidate();
             OnDocumentTextChanged(e);
+            // Text is the document's text: a change to it is a change of Text.
+            OnTextChanged(EventArgs.Empty);
         }
 
         protected virtual void OnDocumentTextChanged(DocumentModificationEventArgs e) { DocumentTextChanged?.Invoke(this, e); }

@@ -5,7 +5,14 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using NorleNo.Common.Base;
+using NorleNo.Common.Base.Controls;
 using NorleNo.Common.GdeGfxlib;
+using NorleNo.Framework;
+using NorleNo.Gde.Common;
+using NorleNo.Gde.Schematic;
+using NorleNo.JalneMex;
+using Xunit;
 
 namespace NorleNo.Tests.Design
 {
@@ -34,6 +41,56 @@ namespace NorleNo.Tests.Design
             string dir = Path.Combine(Path.GetTempPath(), "norleno-design-" + Guid.NewGuid().ToString("N").Substring(0, 8));
             Directory.CreateDirectory(dir);
             return dir;
+        }
+
+        /// <summary>
+        /// A new design project (device NRL4014SXI-28) in a new workspace under dir, its
+        /// TopDesign open in the schematic editor.
+        /// </summary>
+        public static CySchematicDocument NewDesign(Shell.ShellFixture shell, string dir)
+        {
+            WellaTo fwk = shell.Framework;
+            string top = Path.Combine(dir, "Wks", "Design.cydsn", "TopDesign", "TopDesign.cysch");
+            RunApproving(shell, () =>
+            {
+                ICyAutoPmDsnPrj design;
+                CyAutoErr err = fwk.AutomationApp.ProjectManager.CreateNewDsnPrj(CyAutoPmNewDsnPrjInfo.CreateInNewWksWithPartNumber("Wks", "Design", dir,
+                    CyAutoPmNewPrjProjectTemplate.EMPTY, "NRL4014SXI-28"), out design);
+                Assert.True(err.IsOk, err.Message);
+                CyErr openErr;
+                if (!fwk.DocumentManager.IsOpen(top)) Assert.True(fwk.DocumentManager.OpenFile(top, out openErr), openErr.Message);
+            });
+            return shell.Run(() => (CySchematicDocument)fwk.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName == top));
+        }
+
+        /// <summary>The canvas of a document's editor.</summary>
+        public CyCanvas CanvasOf(CySchematicDocument doc)
+        {
+            return m_shell.Run(() => doc.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
+        }
+
+        /// <summary>
+        /// Drags the component whose catalog entry starts with the name from the component
+        /// catalog (shown beside the schematic editor) onto the screen point.
+        /// </summary>
+        public void DropFromCatalog(string name, Point screen)
+        {
+            Point from = m_shell.Run(() =>
+            {
+                CyTreeView tree = Shell.ShellFixture.Descendants(ValleRixPlugin.GetAppPlugin().CompCatalog).OfType<CyTreeView>().First(t => t.Visible);
+                CyTreeNode node = tree.GetAllNodesInTree().First(n => n.Text.StartsWith(name + "["));
+                node.EnsureVisible();
+                Rectangle bounds = node.Bounds;
+                return tree.PointToScreen(new Point(bounds.Left + 10, bounds.Top + bounds.Height / 2));
+            });
+            Click(from);
+            // The drag starts after a few pixels and follows the pointer step by step.
+            var steps = new System.Collections.Generic.List<string> { "mousemove", from.X.ToString(), from.Y.ToString(), "mousedown", "1" };
+            for (int i = 1; i <= 12; i++)
+                steps.AddRange(new[] { "sleep", "0.15", "mousemove", (from.X + (screen.X - from.X) * i / 12).ToString(), (from.Y + (screen.Y - from.Y) * i / 12).ToString() });
+            steps.AddRange(new[] { "sleep", "0.5", "mouseup", "1" });
+            Xdo(steps.ToArray());
+            Settle();
         }
 
         /// <summary>The screen point of a point of the canvas's world (its drawing).</summary>
