@@ -291,8 +291,8 @@ namespace NorleNo.Device.FitLib.DesignWideResources
         void GetPinDetails(CyPin pin, out string portName, out string pinNumber, out string portBit, out string routingSelect, out string adcMask);
     }
 
-    /// <summary>The system settings model as the other models read it.</summary>
-    public interface ICySystemModel : ICyResourceModel
+    /// <summary>The system settings model as the other models and the debugger read it.</summary>
+    public interface ICySystemModel : ICyResourceModel, NorleNo.Common.ProjMgmt.Toolchains.IZalroVioConfigurationQuery
     {
         CyDocLoc CreateDocLoc(string officalName);
         CyDocLoc CreateDocLoc(Systems.CySystemModelDocLocIssue reason);

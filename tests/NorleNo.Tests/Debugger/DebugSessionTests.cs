@@ -86,7 +86,10 @@ namespace NorleNo.Tests.Debugger
             Dir = Path.Combine(Path.GetTempPath(), "norleno-debug-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Dir);
             if (withProject)
-                Dir = NewProject(Dir);
+            {
+                Dir = NewProject(shell, Dir);
+                m_project = true;
+            }
             Firmware.Build(Dir);
             // The fixture's install holds a copy of the program in bin/ without the GDB stub's start
             // beside it: that start runs the one the build placed beside the tests' program.
@@ -114,10 +117,10 @@ namespace NorleNo.Tests.Debugger
         public string Source { get { return Path.Combine(Dir, "main.c"); } }
 
         /// <summary>Makes the project in dir and returns its folder, which holds its main.c.</summary>
-        private string NewProject(string dir)
+        public static string NewProject(ShellFixture shell, string dir)
         {
-            ICyDcDevice device = m_shell.Run(() => CyDcPlugin.GetAppPlugin().DeviceCatalog.GetDevices().First(d => d.PartNumber == "NRL4014SXI-28"));
-            m_shell.WithDialog<CyWizard<CyNewPrjWizardData>>(() => m_shell.Framework.RaiseCommand(CyPrjMgr.NewProjectId), wizard =>
+            ICyDcDevice device = shell.Run(() => CyDcPlugin.GetAppPlugin().DeviceCatalog.GetDevices().First(d => d.PartNumber == "NRL4014SXI-28"));
+            shell.WithDialog<CyWizard<CyNewPrjWizardData>>(() => shell.Framework.RaiseCommand(CyPrjMgr.NewProjectId), wizard =>
             {
                 CyNewPrjWizardOutputData output = wizard.Data.OutputData;
                 output.TargetTypeChosen = CyNewPrjWizardOutputData.TargetType.TARGET_DEVICE;
@@ -129,8 +132,7 @@ namespace NorleNo.Tests.Debugger
                 output.ProjectFileName = "Debug";
                 wizard.DialogResult = DialogResult.OK;
             });
-            m_project = true;
-            return m_shell.Run(() => GarneZaPlugin.GetAppPlugin().ProjectData.ProjectDir);
+            return shell.Run(() => GarneZaPlugin.GetAppPlugin().ProjectData.ProjectDir);
         }
 
         private bool m_project;

@@ -10,7 +10,7 @@ using Xunit;
 namespace NorleNo.Tests.Debugger
 {
     // J53: Tools > Options holds the debugger's pages (General, Font) and the port configuration
-    // page under one node; OK on the General page stores a changed debugger setting.
+    // page (with the probe's I2C bridge) under one node; OK on the General page stores a changed debugger setting.
     [Collection("Shell")]
     public class DebuggerOptionsTests
     {
@@ -31,7 +31,7 @@ namespace NorleNo.Tests.Debugger
         {
             GarneZaSettings settings = CyApp.AquireSettings<GarneZaSettings>();
             bool before = settings.AutoResetAfterProgram;
-            string[] pages = null;
+            string[] pages = null, ports = null;
             try
             {
                 m_shell.WithDialog<CyOptionsDialog>(() => m_shell.Framework.RaiseCommand(CyCommandIDs.ToolsOptions), dialog =>
@@ -39,6 +39,8 @@ namespace NorleNo.Tests.Debugger
                     TreeView tree = dialog.Controls.OfType<TreeView>().Single();
                     TreeNode debugger = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == "Debugger");
                     pages = debugger.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
+                    // The probe's I2C bridge has its page under Port Configuration.
+                    ports = debugger.Nodes[pages.Length - 1].Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
                     tree.SelectedNode = debugger.Nodes[pages.Length - 1];
                     tree.SelectedNode = debugger.Nodes[0];
                     CheckBox reset = Descendants(dialog).OfType<CheckBox>().Single(c => c.Name == "m_chkReset");
@@ -46,6 +48,7 @@ namespace NorleNo.Tests.Debugger
                     Descendants(dialog).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
                 });
                 Assert.Equal(new[] { "General", "Font", "Port Configuration" }, pages);
+                Assert.Equal(new[] { "Bridge" }, ports);
                 Assert.Equal(!before, settings.AutoResetAfterProgram);
             }
             finally

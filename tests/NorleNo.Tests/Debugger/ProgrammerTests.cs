@@ -4,14 +4,17 @@ using System.Threading;
 using NorleNo.Common.Base;
 using NorleNo.Common.Debugger;
 using NorleNo.Common.Debugger.Extensions.Debugger;
+using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.Transport;
+using NorleNo.Framework;
 using NorleNo.Tests.Shell;
 using Xunit;
 
 namespace NorleNo.Tests.Debugger
 {
-    // J50: behind the build's expiry check, the probe's target (stubs/PP_PC_Wrapper, found through
-    // the registry by PP_Accessor) is programmed with a hex file.
+    // J50: Debug > Program builds the project first, which ends at the build's expiry check; behind
+    // that check, the probe's target (stubs/PP_PC_Wrapper, found through the registry by
+    // PP_Accessor) is programmed with a hex file.
     [Collection("Shell")]
     public class ProgrammerTests
     {
@@ -27,6 +30,27 @@ namespace NorleNo.Tests.Debugger
             hw.EnumerateAllChannels(false, out changed);
             return hw.ChannelManagers.SelectMany(m => m.Channels).Where(c => c.IsAcquired)
                 .SelectMany(c => c.Targets).OfType<ICySupportedTarget>().FirstOrDefault();
+        }
+
+        [Fact]
+        public void ProgramFromTheDebugMenuEndsAtTheExpiryCheck()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "norleno-program-" + Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            CyPrjMgr prjMgr = m_shell.Run(() => CyPrjMgr.GetAppPlugin());
+            try
+            {
+                Session.NewProject(m_shell, dir);
+                Assert.True(m_shell.Run(() => m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("Debug", "Programmer"))));
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => prjMgr.NoticeSet.Msgs.Any(m =>
+                    m.MsgType == CyStsMsgType.ERROR && (m.MsgSummary ?? "").Contains(CyPrjMgmtResource.GenericErrorText))));
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => !GarneZaPlugin.GetAppPlugin().DebugInterfaceMgr.IsProgramming));
+                Assert.Empty(Directory.GetFiles(dir, "*.hex", SearchOption.AllDirectories));
+            }
+            finally
+            {
+                m_shell.Run(() => prjMgr.CloseWorkspace());
+            }
         }
 
         /// <summary>Selects the probe's target and programs the hex file into it.</summary>
