@@ -617,30 +617,7 @@ namespace NorleNo.Common.Base.Controls
         /// </summary>
         public static int AlphaNumericComparer(CyTableViewCell cell1, CyTableViewCell cell2)
         {
-            string a = CellText(cell1);
-            string b = CellText(cell2);
-            int i = 0, j = 0;
-            while (i < a.Length && j < b.Length)
-            {
-                if (char.IsDigit(a[i]) && char.IsDigit(b[j]))
-                {
-                    int si = i, sj = j;
-                    while (i < a.Length && char.IsDigit(a[i])) i++;
-                    while (j < b.Length && char.IsDigit(b[j])) j++;
-                    string na = a.Substring(si, i - si).TrimStart('0');
-                    string nb = b.Substring(sj, j - sj).TrimStart('0');
-                    int c = na.Length != nb.Length ? na.Length.CompareTo(nb.Length) : string.CompareOrdinal(na, nb);
-                    if (c != 0) return c;
-                }
-                else
-                {
-                    int c = char.ToUpperInvariant(a[i]).CompareTo(char.ToUpperInvariant(b[j]));
-                    if (c != 0) return c;
-                    i++;
-                    j++;
-                }
-            }
-            return (a.Length - i).CompareTo(b.Length - j);
+            return CyBasic.CompareAlphaNumericStrings(CellText(cell1), CellText(cell2));
         }
 
         private static string CellText(CyTableViewCell cell)
@@ -650,9 +627,10 @@ namespace NorleNo.Common.Base.Controls
             return (text != null ? text.Text : cell.Value.ToString()) ?? string.Empty;
         }
 
-        /// <summary>A path of row indexes that names the row, e.g. "2/0".</summary>
+        /// <summary>A path of row indexes that names the row, e.g. "2/0"; null for no row (an empty selection).</summary>
         public virtual string MakeId(CyTableViewRow row)
         {
+            if (row == null) return null;
             string id = row.Index.ToString();
             for (CyTableViewRow parent = row.ParentRow; parent != null; parent = parent.ParentRow)
             {
@@ -678,16 +656,20 @@ namespace NorleNo.Common.Base.Controls
 
         internal void RaiseCurrentCellChangedEvent(CyHitTestInfo info)
         {
-            if (IsCurrentCellInEditMode)
-            {
-                EndEdit();
-            }
+            // The edit, if any, is of the cell that was current before.
+            EndEdit();
             if (m_selector != null)
             {
                 m_selector.OnCurrentCellChanged(info);
             }
             Invalidate(RowHeaderArea());
             OnCurrentCellChanged(new CyTableViewCellEventArgs(info.Cell));
+            // OnEnter: the cell the user enters begins its edit, so one click toggles a check box
+            // or drops a combo box down.
+            if ((CellEditMode & CyTableViewEditModes.OnEnter) != 0 && CurrentCell != null && ContainsFocus)
+            {
+                BeginEdit(true);
+            }
         }
 
         public void EnsureCurrentCellVisible(CyScrollPosition position)
@@ -1716,6 +1698,13 @@ namespace NorleNo.Common.Base.Controls
                 }
             }
             m_navigator.OnMouseClick(args, ModifierKeys);
+            // OnEnter: a click on the current cell begins its edit too (entering another cell
+            // already has).
+            if (e.Button == MouseButtons.Left && info.Cell != null && info.Cell == CurrentCell && false == IsCurrentCellInEditMode &&
+                (CellEditMode & CyTableViewEditModes.OnEnter) != 0)
+            {
+                BeginEdit(true);
+            }
             if (m_selector != null) m_selector.OnMouseClick(args, ModifierKeys);
             CyTableViewElement element = ElementOf(info);
             if (element != null) element.RaiseEvent(CyTableViewElement.CyElementMouseEvent.MouseClick, args);
@@ -1832,7 +1821,8 @@ namespace NorleNo.Common.Base.Controls
         protected override void OnKeyDown(KeyEventArgs e)
         {
             base.OnKeyDown(e);
-            if (e.Handled || IsCurrentCellInEditMode) return;
+            // A cell that edits itself (no editing control) still gets its keys from the table.
+            if (e.Handled || (IsCurrentCellInEditMode && EditingControl != null)) return;
             bool handled = false;
             switch (e.KeyCode)
             {

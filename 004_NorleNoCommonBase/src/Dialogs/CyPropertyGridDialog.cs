@@ -11,42 +11,40 @@ namespace NorleNo.Common.Base.Dialogs
     public class CyPropertyGridDialog : CyDialog
     {
         public CyPropertyGridDialog(object selected)
+            : this(new PropertyGrid { ToolbarVisible = false, SelectedObject = selected })
         {
             Text = "Properties";
-            FormBorderStyle = FormBorderStyle.Sizable;
-            StartPosition = FormStartPosition.CenterParent;
-            ShowInTaskbar = false;
-            MinimizeBox = false;
             ClientSize = new Size(420, 460);
-
-            PropertyGrid grid = new PropertyGrid();
-            grid.Dock = DockStyle.Fill;
-            grid.ToolbarVisible = false;
-            grid.SelectedObject = selected;
-
-            FlowLayoutPanel buttons = new FlowLayoutPanel();
-            buttons.Dock = DockStyle.Bottom;
-            buttons.FlowDirection = FlowDirection.RightToLeft;
-            buttons.AutoSize = true;
-            Button cancel = new Button();
-            cancel.Text = "Cancel";
-            cancel.DialogResult = DialogResult.Cancel;
-            Button ok = new Button();
-            ok.Text = "OK";
-            ok.DialogResult = DialogResult.OK;
-            buttons.Controls.Add(cancel);
-            buttons.Controls.Add(ok);
-            AcceptButton = ok;
-            CancelButton = cancel;
-
-            Controls.Add(grid);
-            Controls.Add(buttons);
         }
 
         public CyPropertyGridDialog(object selected, string helpTopic)
             : this(selected)
         {
             AddHelp(helpTopic);
+        }
+
+        /// <summary>A sizable dialog that shows content above OK and Cancel.</summary>
+        protected CyPropertyGridDialog(Control content)
+        {
+            FormBorderStyle = FormBorderStyle.Sizable;
+            StartPosition = FormStartPosition.CenterParent;
+            ShowInTaskbar = false;
+            MinimizeBox = false;
+            content.Dock = DockStyle.Fill;
+
+            FlowLayoutPanel buttons = new FlowLayoutPanel();
+            buttons.Dock = DockStyle.Bottom;
+            buttons.FlowDirection = FlowDirection.RightToLeft;
+            buttons.AutoSize = true;
+            Button cancel = new CyCancelButton();
+            Button ok = new CyOkButton();
+            buttons.Controls.Add(cancel);
+            buttons.Controls.Add(ok);
+            AcceptButton = ok;
+            CancelButton = cancel;
+
+            Controls.Add(content);
+            Controls.Add(buttons);
         }
     }
 }

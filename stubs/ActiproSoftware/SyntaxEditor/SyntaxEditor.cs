@@ -26,6 +26,7 @@ namespace ActiproSoftware.SyntaxEditor
         private bool m_recolorQueued, m_coloring;
         private int m_suspendPainting;
         private char m_typedChar;
+        private Keys m_keyData;
         private bool m_indicatorMarginVisible = true, m_lineNumberMarginVisible;
         private WordWrapType m_wordWrap;
         private ScrollBarType m_scrollBarType = ScrollBarType.Both;
@@ -184,12 +185,14 @@ namespace ActiproSoftware.SyntaxEditor
                     m_document.IndicatorsChanged -= Document_IndicatorsChanged;
                     m_document.ReadOnlyChanged -= Document_ReadOnlyChanged;
                     m_document.ModifiedChanged -= Document_IndicatorsChanged;
+                    m_document.Outlining.Changed -= Outlining_Changed;
                 }
                 m_document = value;
                 m_document.TextChanged += Document_TextChanged;
                 m_document.IndicatorsChanged += Document_IndicatorsChanged;
                 m_document.ReadOnlyChanged += Document_ReadOnlyChanged;
                 m_document.ModifiedChanged += Document_IndicatorsChanged;
+                m_document.Outlining.Changed += Outlining_Changed;
                 m_syncing = true;
                 try { m_box.Text = m_document.Text; m_box.ReadOnly = m_document.ReadOnly; }
                 finally { m_syncing = false; }
@@ -201,6 +204,7 @@ namespace ActiproSoftware.SyntaxEditor
 
         private void Document_ReadOnlyChanged(object sender, EventArgs e) { m_box.ReadOnly = m_document.ReadOnly; }
         private void Document_IndicatorsChanged(object sender, EventArgs e) { MarkDirty(0); m_margin.Invalidate(); }
+        private void Outlining_Changed(object sender, EventArgs e) { m_margin.Invalidate(); }
 
         private void Document_TextChanged(object sender, DocumentModificationEventArgs e)
         {
@@ -227,6 +231,8 @@ namespace ActiproSoftware.SyntaxEditor
                 else
                 {
                     m_box.Select(mod.Offset, mod.DeletedLength);
+                    // Mono's box fails replacing a selection with several lines: remove, then insert.
+                    if (mod.DeletedLength > 0) { m_box.SelectedText = string.Empty; m_box.Select(mod.Offset, 0); }
                     m_box.SelectedText = mod.InsertedText;
                 }
                 if (m_box.TextLength != m_document.Length || m_box.Text != m_document.Text) m_box.Text = m_document.Text;
@@ -392,8 +398,9 @@ namespace ActiproSoftware.SyntaxEditor
                 if (line >= 0) { offset = m_document.Lines[line].StartOffset; pos = new DocumentPosition(line, 0); }
             }
             var docLine = m_document.Lines[pos.Line];
-            // Past the end of the text there is no token.
-            int ti = offset < m_document.Length ? m_document.Tokens.IndexOf(offset) : -1;
+            int ti = m_document.Tokens.IndexOf(offset);
+            // Past the end of a line or below the text no token is hit.
+            if (ti >= 0 && (offset >= m_document.Tokens[ti].EndOffset || m_document[offset] == '\n')) ti = -1;
             return new SyntaxEditorHitTestResult(inMargin ? SyntaxEditorHitTestTarget.IndicatorMarginArea : SyntaxEditorHitTestTarget.Text,
                 offset, docLine, ti, ti >= 0 ? m_document.Tokens[ti] : null, pos);
         }
@@ -459,26 +466,29 @@ namespace ActiproSoftware.SyntaxEditor
             try
             {
                 var lang = m_document.Language;
-                m_box.Select(start, end - start);
-                m_box.SelectionColor = m_box.ForeColor;
-                m_box.SelectionBackColor = m_box.BackColor;
-                m_box.SelectionFont = m_box.Font;
+                FormatRange(start, end, () =>
+                {
+                    m_box.SelectionColor = m_box.ForeColor;
+                    m_box.SelectionBackColor = m_box.BackColor;
+                    m_box.SelectionFont = m_box.Font;
+                });
                 var tokens = m_document.Tokens;
                 for (int i = Math.Max(0, tokens.IndexOf(start)); i < tokens.Count; i++)
                 {
                     var t = tokens[i];
                     if (t.StartOffset >= end) break;
                     if (t.EndOffset <= start || t.Length == 0) continue;
-                    // A line break has nothing to colour (and Mono's box fails on one ending a selection).
-                    int length = m_document.GetSubstring(t.StartOffset, t.Length).TrimEnd('\r', '\n').Length;
+                    // A bare line break has nothing to colour (and Mono's box fails on an empty line's one).
                     if (m_document.GetSubstring(t.StartOffset, t.Length).Trim('\r', '\n').Length == 0) continue;
                     var style = lang.GetHighlightingStyle(t);
                     if (style == null || (style.ForeColor.IsEmpty && style.BackColor.IsEmpty && style.Bold != ComponentModel.DefaultableBoolean.True && style.Italic != ComponentModel.DefaultableBoolean.True)) continue;
-                    m_box.Select(t.StartOffset, length);
-                    if (!style.ForeColor.IsEmpty) m_box.SelectionColor = style.ForeColor;
-                    if (!style.BackColor.IsEmpty) m_box.SelectionBackColor = style.BackColor;
                     var fs = (style.Bold == ComponentModel.DefaultableBoolean.True ? FontStyle.Bold : 0) | (style.Italic == ComponentModel.DefaultableBoolean.True ? FontStyle.Italic : 0);
-                    if (fs != FontStyle.Regular) m_box.SelectionFont = FontFor(fs);
+                    FormatRange(t.StartOffset, t.EndOffset, () =>
+                    {
+                        if (!style.ForeColor.IsEmpty) m_box.SelectionColor = style.ForeColor;
+                        if (!style.BackColor.IsEmpty) m_box.SelectionBackColor = style.BackColor;
+                        if (fs != FontStyle.Regular) m_box.SelectionFont = FontFor(fs);
+                    });
                 }
                 var range = new TextRange(start, end);
                 foreach (SpanIndicatorLayer layer in m_document.SpanIndicatorLayers)
@@ -493,15 +503,30 @@ namespace ActiproSoftware.SyntaxEditor
             }
         }
 
+        /// <summary>Selects the text from..to line by line, leaving out the line breaks, and formats each
+        /// piece: Mono's box, formatting over a line break again, leaves a mark past that line's end, and
+        /// a click past the line's end then lands on the next line.</summary>
+        private void FormatRange(int from, int to, Action format)
+        {
+            to = Math.Min(to, m_document.Length);
+            while (from < to)
+            {
+                int end = from;
+                while (end < to && m_document[end] != '\n') end++;
+                if (end > from) { m_box.Select(from, end - from); format(); }
+                from = end + 1;
+            }
+        }
+
         private void ApplyIndicator(SpanIndicator ind)
         {
             var r = ind.Resolve();
             if (r.ForeColor.IsEmpty && r.BackColor.IsEmpty) return;
-            var range = ind.TextRange;
-            m_box.Select(range.FirstOffset, Math.Max(range.Length, ind is LineIndicator ? 0 : 0));
-            if (range.Length == 0) return;
-            if (!r.ForeColor.IsEmpty) m_box.SelectionColor = r.ForeColor;
-            if (!r.BackColor.IsEmpty) m_box.SelectionBackColor = r.BackColor;
+            FormatRange(ind.TextRange.FirstOffset, ind.TextRange.LastOffset, () =>
+            {
+                if (!r.ForeColor.IsEmpty) m_box.SelectionColor = r.ForeColor;
+                if (!r.BackColor.IsEmpty) m_box.SelectionBackColor = r.BackColor;
+            });
         }
 
         [DllImport("user32.dll")]
@@ -528,6 +553,9 @@ namespace ActiproSoftware.SyntaxEditor
         public void Print(bool showDialog, bool useExtendedDialog)
         {
             var doc = PrintSettings.PrintDocument;
+            // Mono's print preview leaves its controller on the document, which then neither prints
+            // nor previews again: each use sets its own.
+            doc.PrintController = new StandardPrintController();
             if (showDialog)
             {
                 using (var d = new PrintDialog { Document = doc, UseEXDialog = useExtendedDialog })
@@ -538,6 +566,7 @@ namespace ActiproSoftware.SyntaxEditor
 
         public void PrintPreview()
         {
+            PrintSettings.PrintDocument.PrintController = null;
             using (var d = new PrintPreviewDialog { Document = PrintSettings.PrintDocument }) d.ShowDialog(FindForm());
         }
 
@@ -587,6 +616,12 @@ namespace ActiproSoftware.SyntaxEditor
                 case Keys.Control | Keys.V:
                 case Keys.Shift | Keys.Insert: view.PasteFromClipboard(); return true;
                 case Keys.Control | Keys.A: view.Selection.SelectAll(); return true;
+                case Keys.Control | Keys.Space:
+                    // Types no text; the language hears the key typed (Ctrl+Space asks for completion).
+                    var space = new KeyTypingEventArgs('\0', keyData);
+                    OnKeyTyping(space);
+                    if (!space.Cancel) OnKeyTyped(new KeyTypedEventArgs('\0', keyData));
+                    return true;
                 case Keys.Tab:
                 case Keys.Shift | Keys.Tab:
                     if (!AcceptsTab) return false;
@@ -641,6 +676,8 @@ namespace ActiproSoftware.SyntaxEditor
             return menu;
         }
 
+        internal void FocusText() { m_box.Focus(); }
+
         protected override void OnGotFocus(EventArgs e)
         {
             base.OnGotFocus(e);
@@ -689,6 +726,7 @@ namespace ActiproSoftware.SyntaxEditor
 
             protected override void OnKeyDown(KeyEventArgs e)
             {
+                m_owner.m_keyData = e.KeyData;
                 m_owner.OnKeyDown(e);
                 base.OnKeyDown(e);
             }
@@ -701,7 +739,7 @@ namespace ActiproSoftware.SyntaxEditor
                 if (e.Handled) return;
                 if (m_owner.SelectedView.FindReplace.IncrementalSearch.ProcessChar(e.KeyChar)) { e.Handled = true; return; }
                 if (e.KeyChar < ' ' || m_owner.m_document.ReadOnly) { base.OnKeyPress(e); return; }
-                var typing = new KeyTypingEventArgs(e.KeyChar, Control.ModifierKeys);
+                var typing = new KeyTypingEventArgs(e.KeyChar, m_owner.m_keyData);
                 m_owner.OnKeyTyping(typing);
                 if (typing.Cancel) { e.Handled = true; return; }
                 m_owner.m_typedChar = e.KeyChar;
@@ -715,7 +753,7 @@ namespace ActiproSoftware.SyntaxEditor
                 m_owner.PullFromBox();
                 char c = m_owner.m_typedChar;
                 m_owner.m_typedChar = '\0';
-                if (c != '\0') m_owner.OnKeyTyped(new KeyTypedEventArgs(c, Control.ModifierKeys));
+                if (c != '\0') m_owner.OnKeyTyped(new KeyTypedEventArgs(c, m_owner.m_keyData));
             }
 
             protected override void OnSelectionChanged(EventArgs e)
@@ -824,6 +862,10 @@ namespace ActiproSoftware.SyntaxEditor
                 foreach (SpanIndicatorLayer layer in doc.SpanIndicatorLayers) foreach (SpanIndicator i in layer) if (i.HasGlyph) glyphs.Add(i);
                 foreach (LineIndicator i in doc.LineIndicators) if (i.HasGlyph) glyphs.Add(i);
                 glyphs.Sort((a, b) => a.DisplayPriority.CompareTo(b.DisplayPriority));
+                // The first outlining node of a line gets a box at the margin's edge: minus while expanded, plus collapsed.
+                var folds = new Dictionary<int, OutliningNode>();
+                foreach (var n in doc.Outlining.RootNode.Descendants())
+                    if (!folds.ContainsKey(doc.Lines.IndexOf(n.StartOffset))) folds[doc.Lines.IndexOf(n.StartOffset)] = n;
                 for (int line = first; line < doc.Lines.Count; line++)
                 {
                     var dl = doc.Lines[line];
@@ -836,6 +878,13 @@ namespace ActiproSoftware.SyntaxEditor
                         var bounds = new Rectangle(glyphX + 2, y + Math.Max(0, (lh - 14) / 2), 14, Math.Min(14, lh));
                         foreach (var g in glyphs)
                             if (doc.Lines.IndexOf(g.TextRange.FirstOffset) == line) g.DrawGlyph(e, bounds);
+                        if (folds.TryGetValue(line, out var fold))
+                        {
+                            var mark = new Rectangle(Width - 13, y + Math.Max(0, (lh - 8) / 2), 8, 8);
+                            e.Graphics.DrawRectangle(Pens.Gray, mark);
+                            e.Graphics.DrawLine(Pens.Black, mark.Left + 2, mark.Top + 4, mark.Right - 2, mark.Top + 4);
+                            if (!fold.Expanded) e.Graphics.DrawLine(Pens.Black, mark.Left + 4, mark.Top + 2, mark.Left + 4, mark.Bottom - 2);
+                        }
                         if (doc.LineModificationMarkingEnabled && line < doc.LineMarks.Count && doc.LineMarks[line] != 0)
                             using (var b = new SolidBrush(doc.LineMarks[line] == 1 ? r.LineModificationMarkingUnsavedColor : r.LineModificationMarkingSavedColor))
                                 e.Graphics.FillRectangle(b, Width - 3, y, 3, lh);

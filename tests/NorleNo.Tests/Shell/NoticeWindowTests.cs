@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Windows.Forms;
+using NorleNo.Common;
 using NorleNo.Common.Base;
 using NorleNo.Framework;
 using NorleNo.Framework.NoticeWindow;
@@ -18,14 +19,13 @@ namespace NorleNo.Tests.Shell
         [Fact]
         public void NoticesAreListedFilteredAndGoToOpensTheirLocation()
         {
-            string file = TextFiles.Create("notice.txt", "one\ntwo\n");
+            string file = ShellFixture.TempFile("notice.c", "int one;\nint two;\n");
             m_shell.Run(() =>
             {
                 WellaTo fwk = m_shell.Framework;
-                TextFiles.Register(fwk);
                 CyNoticeWindow window = fwk.ToolWindows.OfType<CyNoticeWindow>().Single();
                 CyStsMsgMgr msgMgr = CyApp.CurrentMsgMgr;
-                CyDocLoc loc = new CyDocLoc(file, string.Empty, "2", "notice.txt line 2");
+                CyDocLoc loc = new CyDocLoc(file, string.Empty, "2", "notice.c line 2");
                 using (CyStsMsgNoticeSet set = new CyStsMsgNoticeSet(msgMgr))
                 {
                     msgMgr.ShowNotice(set, null, "Test", "E1", "An error", "", new[] { loc }, this, CyStsMsgLevel.LEVEL_1, CyStsMsgType.ERROR);
@@ -45,12 +45,12 @@ namespace NorleNo.Tests.Shell
                     Assert.True(fwk.RaiseCommand(errors));
                     Assert.Equal(3, window.DisplayedNotices.Count());
 
-                    ListView list = Descendants(window).OfType<ListView>().Single();
+                    ListView list = ShellFixture.Descendants(window).OfType<ListView>().Single();
                     list.Items.Cast<ListViewItem>().Single(i => ((CyStsMsg)i.Tag).MsgSummary == "An error").Selected = true;
                     Assert.True(fwk.RaiseCommand(CyCommandID.ObtainID("Error List", "GoTo")));
-                    TextDocument doc = (TextDocument)fwk.DocumentManager.GetSelectedDocument();
+                    CyFileEditor doc = Assert.IsType<CyFileEditor>(fwk.DocumentManager.GetSelectedDocument());
                     Assert.Equal(file, doc.CanonicalName);
-                    Assert.Equal("2", doc.ShownLocs.Single().FileLoc);
+                    Assert.Equal(1, doc.SyntaxEditor.Caret.DocumentPosition.Line);
 
                     set.Clear();
                     set.NoticeMgr.Display(CyStsMsgNoticeReasons.Build, false);
@@ -58,15 +58,6 @@ namespace NorleNo.Tests.Shell
                 Assert.Empty(window.DisplayedNotices);
                 Assert.True(fwk.RaiseCommand(CyCommandIDs.WindowCloseAllDocuments));
             });
-        }
-
-        private static System.Collections.Generic.IEnumerable<Control> Descendants(Control c)
-        {
-            foreach (Control child in c.Controls)
-            {
-                yield return child;
-                foreach (Control d in Descendants(child)) yield return d;
-            }
         }
     }
 }

@@ -1,10 +1,10 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using ActiproSoftware.UIStudio.Bar;
 using NorleNo.Branding;
 using NorleNo.Common.Base;
+using NorleNo.Common.Base.Controls;
 using NorleNo.Common.ProjMgmt;
 using NorleNo.Framework;
 using Xunit;
@@ -19,15 +19,6 @@ namespace NorleNo.Tests.Shell
         private readonly ShellFixture m_shell;
         public StartPageTests(ShellFixture shell) { m_shell = shell; }
 
-        private static IEnumerable<Control> Descendants(Control c)
-        {
-            foreach (Control child in c.Controls)
-            {
-                yield return child;
-                foreach (Control d in Descendants(child)) yield return d;
-            }
-        }
-
         [Fact]
         public void RecentProjectsAreListedAndAMissingKitProjectIsReported()
         {
@@ -35,28 +26,29 @@ namespace NorleNo.Tests.Shell
             CyStartPagePlugin plugin = CyStartPagePlugin.GetAppPlugin();
             CyPrjMgmtSettings settings = CyApp.AquireSettings<CyPrjMgmtSettings>();
             CyRecentlyUsedList before = settings.RecentPrjs;
-            string workspace = TextFiles.Create("Recent.cywrk", string.Empty);
+            string workspace = ShellFixture.TempFile("Recent.cywrk", string.Empty);
             try
             {
                 m_shell.Run(() =>
                 {
                     Assert.NotNull(plugin.StartPage);
                     settings.RecentPrjs = new CyRecentlyUsedList(before).Add(workspace);
-                    Assert.Contains(Descendants(plugin.StartPage).OfType<CyTopicBox>(), b => b.ContainsNodeWithData(workspace));
+                    Assert.Contains(ShellFixture.Descendants(plugin.StartPage).OfType<CyTopicBox>(), b => b.ContainsNodeWithData(workspace));
                 });
 
-                // No one answers messages in the tests: the report goes to the Output window.
+                // The report is a message the user closes.
                 string missing = Path.Combine(Path.GetDirectoryName(workspace), "Kit", "Kit.cywrk");
-                m_shell.Run(() =>
+                m_shell.WithDialog<CyMessageBox>(() =>
                 {
                     BarCommand open = fwk.GetCommand(CyStartPagePlugin.OpenPrjId);
                     open.Tag = missing;
-                    Assert.True(fwk.RaiseCommand(open));
-                    string text;
-                    Assert.True(fwk.AutomationApp.OutputWindow.GetAllText(out text).IsOk);
-                    Assert.Contains("The sample project cannot be opened.", text);
-                    Assert.False(fwk.DocumentManager.IsOpen(missing));
+                    fwk.RaiseCommand(open);
+                }, box =>
+                {
+                    Assert.Contains(ShellFixture.Descendants(box).OfType<Label>(), l => l.Text.Contains("The sample project cannot be opened."));
+                    box.AcceptButton.PerformClick();
                 });
+                Assert.False(m_shell.Run(() => fwk.DocumentManager.IsOpen(missing)));
             }
             finally
             {
