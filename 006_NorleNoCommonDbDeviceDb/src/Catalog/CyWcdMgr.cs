@@ -34,11 +34,12 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         public CyWcdMgr()
         {
             Settings = new CyWcdSettings();
+            ParcelCollection = new CyWcdParcelCollection(DateTime.MinValue, TopManifestUrl);
         }
 
         public CyWcdSettings Settings { get; private set; }
 
-        /// <summary>The parcels of the last manifest read; null until one was read.</summary>
+        /// <summary>The parcels of the last manifest read; none until one was read.</summary>
         public CyWcdParcelCollection ParcelCollection { get; private set; }
 
         /// <summary>Set once the first manifest check has ended, well or not.</summary>

@@ -1308,7 +1308,8 @@ namespace NorleNo.Gde.Common
         {
             get
             {
-                return ActiveGdePage.Editor;
+                // None while a reload has taken the pages away and not yet put them back.
+                return ActiveGdePage == null ? null : ActiveGdePage.Editor;
             }
         }
         

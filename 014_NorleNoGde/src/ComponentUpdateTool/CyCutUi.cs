@@ -873,6 +873,8 @@ namespace NorleNo.Gde.ComponentUpdateTool
 
                 m_updatingMessage.Visible = false;
                 m_borderPanel.Visible = true;
+                // The table is shown: the choices made in it can go on to the summary.
+                NextButtonEnabled = ActiproSoftware.Wizard.WizardButtonEnabledDefault.Default;
             }
             #endregion
 

@@ -1,0 +1,115 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using NorleNo.Common.Base;
+using NorleNo.Common.Db.GarreTec;
+using NorleNo.Common.ProjMgmt;
+using NorleNo.Framework;
+using NorleNo.Gde.Schematic;
+using NorleNo.JalneMex;
+using Xunit;
+
+namespace NorleNo.Tests.DesignTools
+{
+    // J36: a design project whose TopDesign holds an instance of Gizmo_v1_0, from a library of the
+    // workspace that also has Gizmo_v2_0; Project > Component Update Tool lists the instance at 1.0
+    // with 2.0 offered, and Next, Finish change it to Gizmo_v2_0 in the saved schematic.
+    [Collection("Shell")]
+    public class ComponentUpdateToolTests
+    {
+        private readonly Shell.ShellFixture m_shell;
+        public ComponentUpdateToolTests(Shell.ShellFixture shell) { m_shell = shell; }
+
+        [Fact]
+        public void UpdateToolListsTheOlderInstanceAndUpdatesIt()
+        {
+            string dir = Design.DesignUi.NewFolder();
+            WellaTo fwk = m_shell.Framework;
+            string top = null;
+            Design.DesignUi.RunApproving(m_shell, () =>
+            {
+                ICyAutoPmPrjMgr pm = fwk.AutomationApp.ProjectManager;
+                ICyAutoPmDsnPrj design;
+                CyAutoErr err = pm.CreateNewDsnPrj(CyAutoPmNewDsnPrjInfo.CreateInNewWksWithPartNumber("Wks", "Design", dir,
+                    CyAutoPmNewPrjProjectTemplate.EMPTY, "NRL4014SXI-28"), out design);
+                Assert.True(err.IsOk, err.Message);
+                ICyAutoPmLibPrj lib;
+                err = pm.CreateNewLibPrj(CyAutoPmNewLibPrjInfo.CreateInCurrentWks("Lib"), out lib);
+                Assert.True(err.IsOk, err.Message);
+                foreach (string version in new[] { "Gizmo_v1_0", "Gizmo_v2_0" })
+                {
+                    ICyAutoPmItem symbol;
+                    err = ((ICyAutoPmPrj)lib).CreateNewCompItem(new CyAutoPmNewSymbolInfo(version), out symbol);
+                    Assert.True(err.IsOk, err.Message);
+                }
+                err = ((ICyAutoPmPrj)design).SetUserDependencies(new List<CyAutoPmPrjDep> { new CyAutoPmPrjDep(((ICyAutoPmPrj)lib).CanonicalName, false, true) });
+                Assert.True(err.IsOk, err.Message);
+                fwk.DocumentManager.SaveAll();
+                // The design project reads the library it depends on when the workspace opens.
+                string wks = CyPrjMgr.GetAppPlugin().CurrentWrkspc.CanonicalName;
+                CyPrjMgr.GetAppPlugin().CloseWorkspace();
+                ICyAutoPmWks reopened;
+                err = pm.OpenWks(wks, out reopened);
+                Assert.True(err.IsOk, err.Message);
+
+                // An instance of the older version in TopDesign, placed by the editor's method that a
+                // drop from the component catalog calls.
+                top = Path.Combine(dir, "Wks", "Design.cydsn", "TopDesign", "TopDesign.cysch");
+                CyErr openErr;
+                Assert.True(fwk.DocumentManager.OpenFile(top, out openErr), openErr.Message);
+                var doc = (CySchematicDocument)fwk.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName == top);
+                CyInst inst;
+                CyErr placed = ((CySchematicEditor)doc.ActiveEditor).AddInst(Path.Combine(dir, "Wks", "Lib.cylib", "Gizmo_v1_0", "Gizmo_v1_0.cysym"),
+                    null, new PointF(100, 100), out inst);
+                Assert.True(placed.IsOk, placed.Message);
+                fwk.DocumentManager.SaveAll();
+            }, f =>
+            {
+                // Placing a component without a schematic of its own asks to make this the top
+                // design: OK.
+                Button ok = Controls(f).OfType<Button>().FirstOrDefault(b => b.Text == "OK");
+                if (ok == null || !Controls(f).Any(c => c.Text.Contains("top design"))) return false;
+                ok.PerformClick();
+                return true;
+            });
+            try
+            {
+                string listed = null;
+                m_shell.WithDialog(() => fwk.RaiseCommand(CyPrjMgr.LaunchCutCmdId), f => f.Text == "Component Update Tool", dialog =>
+                {
+                    var wizard = Controls(dialog).OfType<ActiproSoftware.Wizard.Wizard>().Single();
+                    // The table is filled once the manifest check and the elaboration have ended.
+                    for (int i = 0; i < 100 && !wizard.NextButton.Enabled; i++) { System.Threading.Thread.Sleep(100); Application.DoEvents(); }
+                    Assert.True(wizard.NextButton.Enabled);
+                    var table = Controls(dialog).OfType<NorleNo.Common.Base.Controls.CyTableView<NorleNo.Common.Base.Controls.CyTableViewRowSelector>>().Single();
+                    listed = string.Join("; ", table.GetAllRows().Select(r => string.Join("|", r.Cells.OfType<NorleNo.Common.Base.Controls.CyTableViewTextCell>().Select(c => c.Text))));
+                    wizard.NextButton.PerformClick();
+                    wizard.FinishButton.PerformClick();
+                });
+                Assert.Contains("Gizmo|1.0", listed);
+                Assert.Equal("Gizmo_v2_0", m_shell.Run(() =>
+                {
+                    var reopened = GarreTecFactory.GetAppPlugin().SchematicFactory.AcquireUnsharedModel(top);
+                    Assert.True(reopened.IsOk, reopened.Error.Message);
+                    return reopened.Value.Insts.Single().ComponentName;
+                }));
+            }
+            finally
+            {
+                m_shell.RunAcceptingQuestions(() => CyPrjMgr.GetAppPlugin().CloseWorkspace());
+            }
+        }
+
+        static IEnumerable<Control> Controls(Control c)
+        {
+            foreach (Control child in c.Controls)
+            {
+                yield return child;
+                foreach (Control below in Controls(child))
+                    yield return below;
+            }
+        }
+    }
+}
