@@ -88,6 +88,18 @@ namespace NorleNo.Common.Db.GarreTec
             m_sharedMaster = copy.m_sharedMaster;
             m_undoObjId = copy.m_undoObjId;
             m_terminals = new CyVector<CyInstTerminal>();
+            if (copy.m_carton != null && copy.Shape != null && m_sharedMaster != null)
+            {
+                // A copy of an instance shape has no children: the copy is built again from the
+                // symbol where the original stands, its texts as the original shows them.
+                var terminals = new List<CyInstTerminal>();
+                foreach (CyInstTerminal t in copy.m_terminals) terminals.Add((CyInstTerminal)t.CopyForUndo());
+                RebuildShape(copy.Shape, copy.m_carton, terminals);
+                var shown = new Dictionary<string, string>();
+                copy.Shape.Apply(s => { CyAnnotation a = s as CyAnnotation; if (a != null && a.EditText != null) shown[a.EditText] = a.DisplayText; });
+                Shape.Apply(s => { CyAnnotation a = s as CyAnnotation; string text; if (a != null && a.EditText != null && shown.TryGetValue(a.EditText, out text)) a.JamDisplayText(text); });
+                return;
+            }
             if (copy.m_carton != null)
             {
                 CyShape shape = copy.m_carton.Shape == null ? null : (CyShape)copy.m_carton.Shape.Clone();
@@ -198,12 +210,35 @@ namespace NorleNo.Common.Db.GarreTec
         }
 
         /// <summary>
+        /// Builds the shape again from the symbol, placed as the given shape is (whose children
+        /// are neither copied nor saved), for the given terminals of the instance.
+        /// </summary>
+        private void RebuildShape(CyInstShape placed, CyCarton carton, IList<CyInstTerminal> terminals)
+        {
+            BuildShape(placed.GetTransformCopy());
+            m_carton.ShapeName = carton.ShapeName;
+            m_carton.pvt_SetSheet(carton.Sheet);
+            CyVector<CyInstTerminal> built = m_terminals;
+            m_terminals = new CyVector<CyInstTerminal>();
+            foreach (CyInstTerminal t in terminals)
+            {
+                t.pvt_SetInstance(this);
+                foreach (CyInstTerminal b in built)
+                {
+                    if (b.UserGivenName == t.UserGivenName) t.TermShape = b.TermShape;
+                }
+                m_terminals.Add(t);
+            }
+        }
+
+        /// <summary>
         /// Builds the instance shape and terminals from the symbol: a copy of every symbol shape,
         /// and for each symbol terminal an instance terminal with a copy of its shape.
         /// </summary>
-        private void BuildShape()
+        private void BuildShape(Matrix transform = null)
         {
             CyInstShape shape = new CyInstShape();
+            if (transform != null) shape.TransformMultiply(transform, MatrixOrder.Append);
             shape.pvt_SetInstance(this);
             m_terminals = new CyVector<CyInstTerminal>();
             if (m_sharedMaster != null)
@@ -579,6 +614,24 @@ namespace NorleNo.Common.Db.GarreTec
         {
             m_params.EvaluateParams(context, context, m_sharedMaster == null ? null : m_sharedMaster.ParamDefSet, null);
             if (Shape != null) Shape.Evaluate(m_host as CySsModel);
+            EvaluateAnnotations(context);
+        }
+
+        /// <summary>
+        /// The symbol's texts on the instance (`=$INSTANCE_NAME` ...) show their values in the
+        /// instance's context.
+        /// </summary>
+        private void EvaluateAnnotations(ICyExprContext context)
+        {
+            if (Shape == null) return;
+            CyParamDefSet defs = m_sharedMaster == null ? null : m_sharedMaster.ParamDefSet;
+            CyExprTypeMgr typeMgr = defs != null && defs.Document != null && defs.Document.Project != null ? defs.Document.Project.AggTypeMgr : new CyExprTypeMgr(string.Empty);
+            ICyExprEval eval = CyExprEval.Create(typeMgr);
+            Shape.Apply(s =>
+            {
+                CyAnnotation ann = s as CyAnnotation;
+                if (ann != null && !string.IsNullOrEmpty(ann.EditText)) ann.JamDisplayText(eval.Interpolate(ann.EditText, context));
+            });
         }
 
         /// <summary>
@@ -876,18 +929,30 @@ namespace NorleNo.Common.Db.GarreTec
         /// </summary>
         public CyErr PostDeserializeFixup(CyInstBindContext context)
         {
+            return PostDeserializeFixup(context, true);
+        }
+
+        private CyErr PostDeserializeFixup(CyInstBindContext context, bool onSheet)
+        {
             CyRsltOrErr<CySymbol> sym = GetSymbol(m_componentName, context);
             if (sym.IsOk) m_sharedMaster = sym.Value;
             m_bindStatus = sym.IsOk ? CyErr.Ok : sym.Error;
+            if (sym.IsOk && Shape != null && Shape.ShapeCount == 0) RebuildShape(Shape, m_carton, new List<CyInstTerminal>(m_terminals));
+            // The loaded instance joins its schematic as an inserted one does: its shape on its
+            // sheet, its terminals' connections.
+            if (m_host == null) pvt_setHost(m_undoHost as ICyInstHost);
+            CySsModel model = onSheet ? m_host as CySsModel : null;
             if (m_carton != null)
             {
                 m_carton.pvt_SetOwner(this);
+                if (model != null) model.InsertCarton(m_carton);
                 if (Shape != null) Shape.pvt_SetInstance(this);
             }
             foreach (CyInstTerminal t in m_terminals)
             {
                 t.pvt_SetInstance(this);
                 t.PostDeserializeFixup();
+                if (model != null) t.AcceptOwner();
             }
             if (sym.IsOk) EvaluateParams(CreateLocalContext(context, null));
             return CyErr.Ok;
@@ -895,7 +960,7 @@ namespace NorleNo.Common.Db.GarreTec
 
         public void PostDeserializeFixupForInstOnDisabledSheet(CyInstBindContext context)
         {
-            PostDeserializeFixup(context);
+            PostDeserializeFixup(context, false);
         }
 
         /// <summary>
