@@ -412,8 +412,14 @@ namespace NorleNo.Common.GdeGfxlib
         #endregion
 
         #region Hit testing
+        /// <summary>
+        /// The shape under the client point; edit handles being pressed or dragged keep the
+        /// pointer until the button is released, wherever the drag has taken it.
+        /// </summary>
         public CyShape GetItemAt(Point clientPoint)
         {
+            CyEditHandleShape handles = m_activeShape as CyEditHandleShape;
+            if (handles != null && handles.IsEditing) return handles;
             return GetItemAtWorld(ClientToWorld(clientPoint));
         }
 
@@ -818,8 +824,9 @@ namespace NorleNo.Common.GdeGfxlib
         {
             Focus();
             UpdateActiveShape(e.Location);
-            if (m_activeShape != null) m_activeShape.pvt_OnMouseDown(e);
+            // The editor sees the press first (its mode, its selection), then the shape under it.
             base.OnMouseDown(e);
+            if (m_activeShape != null) m_activeShape.pvt_OnMouseDown(e);
         }
 
         protected override void OnMouseUp(MouseEventArgs e)

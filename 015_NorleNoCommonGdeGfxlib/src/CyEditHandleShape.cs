@@ -193,6 +193,9 @@ namespace NorleNo.Common.GdeGfxlib
             SizeAdjuster adjustToBeGridded, 
             GridAdjuster adjustForGrid)
         {
+            // The handles stand for the shapes they surround: a press on them is a press on a
+            // selected shape, which starts the editor's move and leaves the drag to the handles.
+            pvt_Selected = true;
             m_showSelectionBounds = false;
             m_gridSizeAdjuster = adjustToBeGridded;
             m_gridAdjuster = adjustForGrid;

@@ -13,7 +13,7 @@ namespace NorleNo.Gde.Udb
 {
     /// <summary>
     /// Editor factory of UDB documents (.cyudb): a new UDB model is named after its component and
-    /// starts with one empty page; existing ones are loaded from their file.
+    /// starts with one empty page and its Verilog sheet; existing ones are loaded from their file.
     /// </summary>
     public class CyUdbEditorFactory : ValleRixDocumentFactory<CyUdbModel>
     {
@@ -84,7 +84,9 @@ namespace NorleNo.Gde.Udb
 
             var model = new CyUdbModel(compName, compMgr, canonicalName);
             model.InsertSheetTemplate(new CySheetTemplateUndoProxy(UdbSheetTemplate));
-            CySheet.CreateSheet(model.SheetMgr, string.Empty);
+            CySheet page = CySheet.CreateSheet(model.SheetMgr, string.Empty);
+            CyUdbCodeSheet.CreateSheet(model.SheetMgr);
+            model.SheetMgr.ActiveSheet = page;
             return new CyRsltOrErr<CyUdbModel>(model);
         }
 
