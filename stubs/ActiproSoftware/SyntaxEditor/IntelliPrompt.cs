@@ -40,6 +40,19 @@ namespace ActiproSoftware.SyntaxEditor
         }
         protected override bool ShowWithoutActivation { get { return true; } }
 
+        /// <summary>A caption-less popup: a window manager leaves it alone (under Mono it is not
+        /// managed), so it never takes the keyboard focus from the editor.</summary>
+        protected override CreateParams CreateParams
+        {
+            get
+            {
+                var cp = base.CreateParams;
+                cp.Style = (cp.Style | unchecked((int)0x80000000)) & ~0x00C00000;
+                cp.ExStyle |= 0x08000080;
+                return cp;
+            }
+        }
+
         /// <summary>Shows the window over the editor's form. Mono activates a shown window all the same,
         /// so the focus goes back to the editor's text and the window is raised over the form again.</summary>
         public void ShowFor(SyntaxEditor editor)
