@@ -20,7 +20,7 @@ namespace NorleNo.Tests.Debugger
 {
     /// <summary>
     /// A small C program built with arm-none-eabi-gcc for the probe stand-in's Cortex-M0 (flash at
-    /// 0, RAM at 0x20000000), and the hex file the programmer writes into it.
+    /// 0, 2 KB of RAM at 0x20000000), and the hex file the programmer writes into it.
     /// </summary>
     internal static class Firmware
     {
@@ -43,7 +43,7 @@ namespace NorleNo.Tests.Debugger
             "    }\n" +                                     // 16
             "}\n" +                                         // 17
             "\n" +
-            "__attribute__((section(\".vectors\"), used)) static const void *vectors[] = { (void *)0x20001000, (void *)main };\n";
+            "__attribute__((section(\".vectors\"), used)) static const void *vectors[] = { (void *)0x20000800, (void *)main };\n";
 
         /// <summary>Writes main.c into dir and builds fw.elf and fw.hex there.</summary>
         public static void Build(string dir)
@@ -85,30 +85,39 @@ namespace NorleNo.Tests.Debugger
             m_shell = shell;
             Dir = Path.Combine(Path.GetTempPath(), "norleno-debug-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Dir);
-            if (withProject)
+            try
             {
-                Dir = NewProject(shell, Dir);
-                m_project = true;
+                if (withProject)
+                {
+                    Dir = NewProject(shell, Dir);
+                    m_project = true;
+                }
+                Firmware.Build(Dir);
+                // The fixture's install holds a copy of the program in bin/ without the GDB stub's
+                // start beside it: that start runs the one the build placed beside the tests' program.
+                string stub = Path.Combine(shell.App.InstallLocation, "bin", "NorleNoGdbStub");
+                string built = Path.Combine(Path.GetDirectoryName(typeof(GarneZaPlugin).Assembly.Location), "NorleNoGdbStub");
+                if (stub != built)
+                {
+                    File.WriteAllText(stub, "#!/bin/sh\nexec \"" + built + "\" \"$@\"\n");
+                    Process.Start("chmod", "+x \"" + stub + "\"").WaitForExit();
+                }
+                ProgrammerTests.Program(shell, Path.Combine(Dir, "fw.hex"));
+                shell.Run(() => GarneZaPlugin.GetAppPlugin().HardwareManager.ReleaseTarget());
+                Backend.OnDebugStateChanged += Halted;
+                shell.WithDialog<CyAttachDebugForm>(() => shell.Framework.RaiseCommand(Attach), form =>
+                {
+                    form.Controls.Find("m_txtDebug", true).Single().Text = Path.Combine(Dir, "fw.elf");
+                    ((Button)form.Controls.Find("m_btnOk", true).Single()).PerformClick();
+                });
+                WaitForHalt();
             }
-            Firmware.Build(Dir);
-            // The fixture's install holds a copy of the program in bin/ without the GDB stub's start
-            // beside it: that start runs the one the build placed beside the tests' program.
-            string stub = Path.Combine(shell.App.InstallLocation, "bin", "NorleNoGdbStub");
-            string built = Path.Combine(Path.GetDirectoryName(typeof(GarneZaPlugin).Assembly.Location), "NorleNoGdbStub");
-            if (stub != built)
+            catch
             {
-                File.WriteAllText(stub, "#!/bin/sh\nexec \"" + built + "\" \"$@\"\n");
-                Process.Start("chmod", "+x \"" + stub + "\"").WaitForExit();
+                // A session that failed to start leaves no debugger, project or handler behind.
+                Dispose();
+                throw;
             }
-            ProgrammerTests.Program(shell, Path.Combine(Dir, "fw.hex"));
-            shell.Run(() => GarneZaPlugin.GetAppPlugin().HardwareManager.ReleaseTarget());
-            Backend.OnDebugStateChanged += Halted;
-            shell.WithDialog<CyAttachDebugForm>(() => shell.Framework.RaiseCommand(Attach), form =>
-            {
-                form.Controls.Find("m_txtDebug", true).Single().Text = Path.Combine(Dir, "fw.elf");
-                ((Button)form.Controls.Find("m_btnOk", true).Single()).PerformClick();
-            });
-            WaitForHalt();
         }
 
         /// <summary>The folder of main.c and the firmware built from it.</summary>
@@ -193,7 +202,8 @@ namespace NorleNo.Tests.Debugger
                 m_shell.Run(() => m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("Debug", "Stop Debugging")));
             Backend.OnDebugStateChanged -= Halted;
             if (m_project)
-                m_shell.Run(() => CyPrjMgr.GetAppPlugin().CloseWorkspace());
+                // The new project's schematic is left modified: its question is answered.
+                m_shell.RunAcceptingQuestions(() => CyPrjMgr.GetAppPlugin().CloseWorkspace());
         }
     }
 
@@ -281,9 +291,11 @@ namespace NorleNo.Tests.Debugger
                 session.Run(Session.Continue);
                 Assert.Equal(6, session.StopLine());
                 Assert.True(m_shell.Run(() => m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("Debug", "Locals"))));
-                Assert.Equal("0x00000009", m_shell.Run(() => ValueOf(session.Find<CyLocalsView>().Controls.OfType<CyTableViewBase>().First(), "sum")));
+                CyLocalsView locals = session.Find<CyLocalsView>();
+                Assert.Equal("0x00000009", m_shell.Run(() => ValueOf(locals.Controls.OfType<CyTableViewBase>().First(), "sum")));
                 Assert.True(m_shell.Run(() => m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("Debug", "Registers"))));
-                Assert.Equal("0x00000052", m_shell.Run(() => ValueOf(session.Find<CyRegistersView>().Controls.OfType<CyTableViewBase>().First(), "pc=")));
+                CyRegistersView registers = session.Find<CyRegistersView>();
+                Assert.Equal("0x00000052", m_shell.Run(() => ValueOf(registers.Controls.OfType<CyTableViewBase>().First(), "pc=")));
             }
         }
     }

@@ -49,7 +49,7 @@ namespace NorleNo.Tests.Debugger
             }
             finally
             {
-                m_shell.Run(() => prjMgr.CloseWorkspace());
+                m_shell.RunAcceptingQuestions(() => prjMgr.CloseWorkspace());
             }
         }
 

@@ -136,7 +136,7 @@ namespace NorleNo.Tests.Shell
         /// </summary>
         private object RunStep(Delegate step, bool accept)
         {
-            if (m_dialogsExpected > 0)
+            if (m_dialogsExpected > 0 || !Framework.Form.InvokeRequired)
                 return Framework.Form.Invoke(step);
             IAsyncResult done = Framework.Form.BeginInvoke(step);
             string unanswered = null;
