@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt.Customizer;
 using NorleNo.Common.ProjMgmt.Library;
@@ -45,7 +46,7 @@ namespace NorleNo.Common.Db.GarreTec
             CyRsltOrErr<object> rslt;
             if (master.HasRepresentation(CyComponentRepTypeEnums.CUSTOMIZER_SRC) && context.ComponentManager != null)
             {
-                rslt = CyCustomizerLoader.GetSrcBasedCustomizer(context.ComponentManager, new CyCompName(compName).ComponentName);
+                rslt = CyCustomizerLoader.GetSrcBasedCustomizer(GetOwner(context, master), new CyCompName(compName).ComponentName);
             }
             else if (master.HasRepresentation(CyComponentRepTypeEnums.CUSTOMIZER_DLL))
             {
@@ -56,6 +57,25 @@ namespace NorleNo.Common.Db.GarreTec
                 rslt = new CyRsltOrErr<object>((object)null);
             }
             return rslt.IsOk ? new CyInstCustomizerProvider(rslt.Value, CyErr.Ok) : new CyInstCustomizerProvider(null, rslt.Error);
+        }
+
+        /// <summary>
+        /// The project whose folder holds the component: the design's own, or a library on its
+        /// search path. Its customizer sources are built together.
+        /// </summary>
+        private static ICyComponentManager GetOwner(CyInstBindContext context, CyComponentMaster master)
+        {
+            foreach (string path in context.Library.SearchPath)
+            {
+                CyRsltOrErr<CyPrjMgmtProject> prj = CyPrjMgmtPrjFactory.GetAppPlugin().GetProjectInstance(path, false);
+                ICyComponentManager owner = prj.IsOk ? prj.Value as ICyComponentManager : null;
+                if (owner != null && CyPathUtil.MakeSlashesUniform(master.ComponentDir).StartsWith(
+                    CyPathUtil.MakeSlashesUniform(owner.VirtualDirectoryName).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
+                {
+                    return owner;
+                }
+            }
+            return context.ComponentManager;
         }
 
         /// <summary>The customizer of a design-wide component, or null.</summary>

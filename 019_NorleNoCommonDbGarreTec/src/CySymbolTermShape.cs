@@ -35,6 +35,11 @@ namespace NorleNo.Common.Db.GarreTec
             return new CySymbolTermShape(this, helper);
         }
 
+        protected override bool ContactOnRight
+        {
+            get { return Direction == CyTermDir.OUTPUT; }
+        }
+
         protected override CyStyle[] GetTerminalStyles(ICyShapePreferences prefs, CyArtSupplies supplies)
         {
             bool isBus = Terminal != null && Terminal.FullName.IsNotScalar;

@@ -60,7 +60,9 @@ namespace NorleNo.Common.Db.GarreTec
             if (m_annotation != null)
             {
                 m_annotation.Boss = this;
-                PointF labelPos = putTermNameNearTerminal ? new PointF(x + PinLength + 2.0f, y - CySsModel.UserBaseUnit) : new PointF(x, y - 2.0f * CySsModel.UserBaseUnit);
+                PointF labelPos = !putTermNameNearTerminal ? new PointF(x, y - 2.0f * CySsModel.UserBaseUnit)
+                    : ContactOnRight ? new PointF(x - PinLength - 2.0f - m_annotation.EditBounds.Width, y - CySsModel.UserBaseUnit)
+                    : new PointF(x + PinLength + 2.0f, y - CySsModel.UserBaseUnit);
                 m_annotation.MoveTo(labelPos);
             }
         }
@@ -130,7 +132,18 @@ namespace NorleNo.Common.Db.GarreTec
                         new PointF(PinLength / 2.0f + MarkSize, 0.0f), new PointF(PinLength / 2.0f, MarkSize) });
                     break;
             }
+            // A pin whose contact is on its right is the mirror image.
+            if (ContactOnRight) m_gpath.Transform(new Matrix(-1.0f, 0.0f, 0.0f, 1.0f, 0.0f, 0.0f));
             m_gpath.Transform(Transform);
+        }
+
+        /// <summary>
+        /// Whether the pin reaches left from its contact (a symbol's output, on the right of the
+        /// body, its name inside).
+        /// </summary>
+        protected virtual bool ContactOnRight
+        {
+            get { return false; }
         }
 
         /// <summary>

@@ -32,7 +32,7 @@ namespace NorleNo.Common.ProjMgmt.Customizer
             "System.Windows.Forms.dll",
             "System.Drawing.dll",
             "System.Numerics.dll",
-            "System.XML.dll"
+            "System.Xml.dll"
         };
 
         /// <summary>
@@ -41,8 +41,8 @@ namespace NorleNo.Common.ProjMgmt.Customizer
         /// </summary>
         public static readonly string[] CyAssemblies =
         {
-            Path.Combine(CyApp.Current.InstallLocation, "bin", "cyvoro.dll"),
-            Path.Combine(CyApp.Current.InstallLocation, "bin", "cydstoolkit.dll")
+            // The customizer API and the toolkit are parts of the program's one assembly.
+            Path.Combine(CyApp.Current.InstallLocation, "bin", "NorleNo.exe")
         };
 
         /// <summary>
