@@ -184,8 +184,15 @@ namespace NorleNo.Gde.Udb
 
         private void ValueChanged(object sender, EventArgs e)
         {
-            ValueChanged();
+            // Under Mono, the operand list changes made here (the entry 1 put in and taken out)
+            // raise the change again without end: the call running already reads the result.
+            if (m_inValueChanged) return;
+            m_inValueChanged = true;
+            try { ValueChanged(); }
+            finally { m_inValueChanged = false; }
         }
+
+        private bool m_inValueChanged;
 
         /// <summary>
         /// Adds one item per enum value in declaration order, using the given display text, and

@@ -47,10 +47,14 @@ namespace NorleNo.Gde.Udb
             }
         }
 
-        /// <summary>Connects the buttons to the table: add, delete and move the selected row.</summary>
+        /// <summary>
+        /// Connects the buttons to the table: add, delete and move the selected row. The table
+        /// fills the place the dialog puts it in.
+        /// </summary>
         public static void SetupTableAndButtons(ICyUdbTableDialog dialog)
         {
             CyTableView<CyTableViewCellSelector> table = dialog.Table;
+            table.Dock = System.Windows.Forms.DockStyle.Fill;
             dialog.ButtonRowAdd.Click += (s, e) =>
             {
                 if (table.UserAddRowPlaceHolderCreator == null) return;
