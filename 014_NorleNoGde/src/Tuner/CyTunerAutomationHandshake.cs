@@ -6,9 +6,10 @@ namespace NorleNo.Gde.Tuner
 {
     /// <summary>
     /// Hands the tuner of a tuner thread to the automation caller that started it: the caller
-    /// prepares, starts the thread and waits; the thread signals once its tuner is loaded.
+    /// prepares, starts the thread and waits; the thread signals once its tuner is loaded (from
+    /// the tuner's application domain).
     /// </summary>
-    internal class CyTunerAutomationHandshake : IDisposable
+    internal class CyTunerAutomationHandshake : MarshalByRefObject, IDisposable
     {
         private readonly ManualResetEvent m_loaded = new ManualResetEvent(false);
         private CyTunerProviderBase_v2 m_tuner;

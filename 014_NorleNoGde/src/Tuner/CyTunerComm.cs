@@ -10,11 +10,17 @@ using NorleNo.JalneMex;
 namespace NorleNo.Gde.Tuner
 {
     /// <summary>
-    /// What a tuner uses to talk to the target: the SPI and I2C ports of the transport plugin, the
-    /// one selected, and reads and writes through it.
+    /// What a tuner uses to talk to the target: the I2C and SPI ports of the transport plugin's
+    /// channels ("channel - I2C"), the one selected, and reads and writes through it. The tuner
+    /// runs in an application domain of its own and calls this one across it. It also holds the
+    /// bus settings its port's handler is made with (the target's I2C address and sub-address
+    /// size, the SPI shift direction, mode and frequency).
     /// </summary>
-    public class CyTunerComm : ICyTunerCommApi_v2
+    public class CyTunerComm : MarshalByRefObject, ICyTunerCommApi_v2, ICyI2cSettings, ICySpiSettings
     {
+        private static readonly CyAutoDbgProtocol[] TunerProtocols = { CyAutoDbgProtocol.I2C, CyAutoDbgProtocol.SPI };
+
+        private CyPort m_port;
         private CyTunerCommChannel m_channel;
 
         public event CyTunerStatusChangedDelegate StatusChangedEvent;
@@ -25,7 +31,7 @@ namespace NorleNo.Gde.Tuner
             if (handler != null) handler(message);
         }
 
-        private static IEnumerable<IBrinoVexChannel> Channels()
+        private static IEnumerable<CyPort> Ports()
         {
             BrinoVexPlugin plugin = BrinoVexPlugin.GetAppPlugin();
             if (plugin == null) yield break;
@@ -33,7 +39,7 @@ namespace NorleNo.Gde.Tuner
             {
                 foreach (IBrinoVexChannel channel in mgr.Channels)
                 {
-                    if (channel is ICySpiChannel || channel is ICyI2cChannel) yield return channel;
+                    foreach (CyPort port in CyPort.CreateTranportFromChannel(channel, TunerProtocols)) yield return port;
                 }
             }
         }
@@ -41,28 +47,47 @@ namespace NorleNo.Gde.Tuner
         public IList<string> GetPorts()
         {
             var ports = new List<string>();
-            foreach (IBrinoVexChannel channel in Channels()) ports.Add(channel.Name);
+            foreach (CyPort port in Ports()) ports.Add(port.Name);
             return ports;
         }
 
+        /// <summary>
+        /// Takes the port's channel (the transport handler of the port's protocol needs it) and
+        /// gives back the one selected before.
+        /// </summary>
         public int SelectPort(string port)
         {
-            foreach (IBrinoVexChannel channel in Channels())
+            foreach (CyPort candidate in Ports())
             {
-                if (channel.Name != port) continue;
-                ICySpiChannel spi = channel as ICySpiChannel;
-                m_channel = spi != null
-                    ? (CyTunerCommChannel)new CySpiTunerCommChannel(spi, OnStatusChanged)
-                    : new CyI2cTunerCommChannel((ICyI2cChannel)channel, OnStatusChanged);
+                if (candidate.Name != port) continue;
+                Release();
+                CyErr err = candidate.Channel.IsAcquired ? CyErr.Ok : candidate.AcquireChannel();
+                if (err.IsNotOk)
+                {
+                    OnStatusChanged(err.Message);
+                    return -1;
+                }
+                m_port = candidate;
+                CyTunerCommChannel.CommSettings = this;
+                m_channel = candidate.Protocol == CyAutoDbgProtocol.SPI
+                    ? (CyTunerCommChannel)new CySpiTunerCommChannel((ICySpiChannel)candidate.Channel, OnStatusChanged)
+                    : new CyI2cTunerCommChannel((ICyI2cChannel)candidate.Channel, OnStatusChanged);
                 return 0;
             }
             OnStatusChanged(string.Format("The port '{0}' was not found.", port));
             return -1;
         }
 
+        private void Release()
+        {
+            if (m_port != null) m_port.UnacquireChannel();
+            m_port = null;
+            m_channel = null;
+        }
+
         public string SelectedPort
         {
-            get { return m_channel == null ? string.Empty : m_channel.Name; }
+            get { return m_port == null ? string.Empty : m_port.Name; }
         }
 
         /// <summary>Selects the first port when none is selected yet.</summary>
@@ -70,7 +95,7 @@ namespace NorleNo.Gde.Tuner
         {
             if (m_channel != null) return 0;
             foreach (string port in GetPorts()) return SelectPort(port);
-            OnStatusChanged("No SPI or I2C port is available.");
+            OnStatusChanged("No I2C or SPI port is available.");
             return -1;
         }
 
@@ -109,7 +134,14 @@ namespace NorleNo.Gde.Tuner
         }
 
         public int Connect() { return m_channel == null ? NoPort() : m_channel.Connect(); }
-        public int Disconnect() { return m_channel == null ? NoPort() : m_channel.Disconnect(); }
+
+        /// <summary>Ends the connection and gives the port's channel back.</summary>
+        public int Disconnect()
+        {
+            int result = m_channel == null ? NoPort() : m_channel.Disconnect();
+            Release();
+            return result;
+        }
 
         public int ReadData(int addr, ref byte[] data, int size)
         {
@@ -140,5 +172,25 @@ namespace NorleNo.Gde.Tuner
         public string SummaryInfo { get { return m_channel == null ? string.Empty : m_channel.SummaryInfo; } }
         public string ExtendedSummaryInfo { get { return SelectedPort + Environment.NewLine + SummaryInfo; } }
         public bool IsStreamingBased { get { return false; } }
+
+        public int SelectedI2cAddress { get; set; } = 8;
+
+        /// <summary>0 none, 1 one byte, 2 two bytes.</summary>
+        public int SelectedI2cMemoryOffsetSize { get; set; } = 1;
+
+        public int SelectedSPIShiftDirection { get; set; }
+        public int SelectedSPIMode { get; set; }
+        public int SelectedSPIFrequency { get; set; }
+
+        /// <summary>The settings hold for this tuner's session only.</summary>
+        public void Save()
+        {
+        }
+
+        /// <summary>A tuner may stay open for long; its domain holds this object as long.</summary>
+        public override object InitializeLifetimeService()
+        {
+            return null;
+        }
     }
 }

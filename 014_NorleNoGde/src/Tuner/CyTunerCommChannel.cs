@@ -13,7 +13,7 @@ namespace NorleNo.Gde.Tuner
     /// </summary>
     internal abstract class CyTunerCommChannel
     {
-        /// <summary>The settings the next channel's handler is made with (set when configuring).</summary>
+        /// <summary>The settings the next channel's handler is made with (the tuner's comm, set as it selects a port).</summary>
         internal static IBrinoVexSettings CommSettings { get; set; }
 
         private readonly IBrinoVexChannel m_channel;

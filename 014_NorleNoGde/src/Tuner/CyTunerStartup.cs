@@ -277,11 +277,18 @@ namespace NorleNo.Gde.Tuner
         private static void _StartTuner(object data)
         {
             AppDomain tunerAppDomain = null;
+            ResolveEventHandler resolveTuner = null;
             CyTunerActive activeTuners = ValleRixPlugin.GetAppPlugin().ActiveTuners;
 
             try
             {
                 CyTunerStartData tunerData = (CyTunerStartData)data;
+
+                // The tuner's own objects reach this domain too (the handler of the status event
+                // it subscribes to), which finds the tuner's assembly only at the tuner's path.
+                resolveTuner = (sender, args) => AssemblyName.GetAssemblyName(tunerData.AssemblyPath).Name == new AssemblyName(args.Name).Name
+                    ? Assembly.LoadFrom(tunerData.AssemblyPath) : null;
+                AppDomain.CurrentDomain.AssemblyResolve += resolveTuner;
 
                 Type loaderType = typeof(CyTunerAssemblyLoader);
                 AppDomain currentDomain = AppDomain.CurrentDomain;
@@ -320,6 +327,7 @@ namespace NorleNo.Gde.Tuner
             }
             finally
             {
+                AppDomain.CurrentDomain.AssemblyResolve -= resolveTuner;
                 if (null != tunerAppDomain)
                 {
                     try
