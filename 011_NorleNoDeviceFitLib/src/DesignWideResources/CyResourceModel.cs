@@ -186,13 +186,13 @@ namespace NorleNo.Device.FitLib.DesignWideResources
         /// <summary>Follows a new elaboration of the design.</summary>
         protected virtual void ReloadDesignInfo(CyFullDesign design)
         {
-            OnModelChanged(EventArgs.Empty);
-            PublishErrors();
         }
 
         protected virtual void ReloadElabInfo(CyElabInfo eInfo)
         {
             ReloadDesignInfo(eInfo.Design);
+            OnModelChanged(EventArgs.Empty);
+            PublishErrors();
         }
 
         public virtual void SaveAllDataInDWRMgr()

@@ -1,20 +1,27 @@
 using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
+using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.ProjMgmt;
 using NorleNo.Device.FitLib.DesignWideResources;
 using NorleNo.Device.FitLib.DesignWideResources.Clocks;
+using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Framework;
+using NorleNo.Gde.Schematic;
+using NorleNo.JalneMex;
 using NorleNo.Tests.Shell;
 using Xunit;
 
 namespace NorleNo.Tests.Devices
 {
     // J41: the project's design-wide resources open in their editor from the project's Open DWR
-    // command, on a device with EEPROM; each tab that a design without components can edit takes
-    // an edit through its controls, File > Save All writes them, and they are shown again after
-    // the workspace is closed and opened.
+    // command, on a device with EEPROM, for a design holding a pins, an interrupt and a DMA
+    // component; each tab takes an edit through its controls, File > Save All writes them, and
+    // they are shown again after the workspace is closed and opened.
     [Collection("Shell")]
     public class DesignWideResourcesTests
     {
@@ -44,6 +51,56 @@ namespace NorleNo.Tests.Devices
             return ShellFixture.Descendants(page).ToList();
         }
 
+        /// <summary>
+        /// Components of the project (Add Component Item: a symbol each) placed on TopDesign as a
+        /// drop from the component catalog places them, saved, and the design elaborated.
+        /// </summary>
+        private void PlaceComponents(CyPrjMgmtProjectPrivoNoExe project, params string[] names)
+        {
+            Design.DesignUi.RunApproving(m_shell, () =>
+            {
+                WellaTo fwk = m_shell.Framework;
+                var prj = (ICyAutoPmPrj)project.CreateAutomationPrjMgmtItemProxy();
+                string top = Directory.GetFiles(project.VirtualDirectoryName, "TopDesign.cysch", SearchOption.AllDirectories).Single();
+                CyErr err;
+                Assert.True(fwk.DocumentManager.OpenFile(top, out err), err.Message);
+                var doc = (CySchematicDocument)fwk.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName == top);
+                float x = 100;
+                foreach (string name in names)
+                {
+                    ICyAutoPmItem symbol;
+                    CyAutoErr autoErr = prj.CreateNewCompItem(new CyAutoPmNewSymbolInfo(name), out symbol);
+                    Assert.True(autoErr.IsOk, autoErr.Message);
+                    CyInst inst;
+                    err = ((CySchematicEditor)doc.ActiveEditor).AddInst(symbol.CanonicalName, null, new PointF(x += 100, 100), out inst);
+                    Assert.True(err.IsOk, err.Message);
+                }
+                fwk.DocumentManager.SaveAll();
+            }, f =>
+            {
+                // Placing a component without a schematic of its own asks to make this the top
+                // design: OK.
+                Button ok = ShellFixture.Descendants(f).OfType<Button>().FirstOrDefault(b => b.Text == "OK");
+                if (ok != null) ok.PerformClick();
+                return false;
+            });
+            Elaborate(project);
+        }
+
+        /// <summary>
+        /// The background elaborator's pass over the project, which under a test runner does not
+        /// follow the workspace by itself; its clients (the resource models) take the design.
+        /// </summary>
+        private void Elaborate(CyPrjMgmtProjectPrivoNoExe project)
+        {
+            m_shell.Run(() =>
+            {
+                CyErr err;
+                string top = Directory.GetFiles(project.VirtualDirectoryName, "TopDesign.cysch", SearchOption.AllDirectories).Single();
+                Assert.NotNull(CyBGElaborator.GetAppPlugin().DoFullElaborationAndNotifyClients(project, top, out err));
+            });
+        }
+
         private static CyTableViewRow Row(CyTableViewBase table, string name)
         {
             return table.GetAllRows().Single(r => r.Cells[0].Value != null && r.Cells[0].Value.ToString() == name);
@@ -52,14 +109,23 @@ namespace NorleNo.Tests.Devices
         [Fact]
         public void TabsTakeEditsThatAreSavedAndShownAfterReopening()
         {
-            DevicesProject.New(m_shell, "NRL4025SXI-28", "Dwr");
+            CyPrjMgmtProjectPrivoNoExe project = DevicesProject.New(m_shell, "NRL4025SXI-28", "Dwr");
             try
             {
+                PlaceComponents(project, "cy_pins_v1_0", "cy_isr_v1_0", "cy_dma_v1_0");
                 m_shell.Run(() =>
                 {
-                    // Pins, interrupts and DMA list the design's components: this design has none.
-                    foreach (string empty in new[] { "Pins", "Interrupts", "DMA" })
-                        Assert.NotEmpty(ShowTab(empty));
+                    // Pins: the pins component goes to P0[2] (typed into its Port cell).
+                    CyTableViewBase pins = ShowTab("Pins").OfType<CyTableViewBase>().Single();
+                    pins.Rows.Single().Cells[pins.Columns["Port"].Index].Value = "P0[2]";
+
+                    // Interrupts: the interrupt's priority 1.
+                    CyTableViewBase irqs = ShowTab("Interrupts").OfType<CyTableViewBase>().Single();
+                    Assert.Equal("cy_isr_v1_0_1", irqs.Rows.Single().Cells[0].Value.ToString());
+                    irqs.Rows.Single().Cells[irqs.Columns.Single(c => c.Name.EndsWith("Priority")).Index].Value = "1";
+
+                    // DMA lists the channel; its priority and channel come from the fitter.
+                    Assert.Equal("cy_dma_v1_0_1", ShowTab("DMA").OfType<CyTableViewBase>().Single().Rows.Single().Cells[0].Value.ToString());
 
                     // Flash security: rows 0 to 15 fully protected.
                     List<Control> flash = ShowTab("Flash Security");
@@ -95,10 +161,15 @@ namespace NorleNo.Tests.Devices
                 });
 
                 m_shell.Run(() => Assert.True(m_shell.Framework.RaiseCommand(CyCommandIDs.FileSaveAll)));
-                DevicesProject.Reopen(m_shell);
+                Elaborate(DevicesProject.Reopen(m_shell));
 
                 m_shell.Run(() =>
                 {
+                    CyTableViewBase pins = ShowTab("Pins").OfType<CyTableViewBase>().Single();
+                    Assert.Equal("P0[2]", pins.Rows.Single().Cells[pins.Columns["Port"].Index].Value.ToString());
+                    CyTableViewBase irqs = ShowTab("Interrupts").OfType<CyTableViewBase>().Single();
+                    Assert.Equal("1", irqs.Rows.Single().Cells[irqs.Columns.Single(c => c.Name.EndsWith("Priority")).Index].Value.ToString());
+
                     CyTableViewBase clocks = ShowTab("Clocks").OfType<CyTableViewBase>().Single();
                     CyTableViewRow clock = Row(clocks, "Design Wide");
                     Assert.Equal("MyClock", clock.Cells[1].Value.ToString());

@@ -24,6 +24,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Interrupts
 			DwrTv.IrqEnabledChanged += DwrTv_EnabledChanged;
 			DwrTv.IrqPriorityChanged += DwrTv_PriorityChanged;
 			DwrTv.IrqSlotChanged += DwrTv_SlotChanged;
+			UpdateData(false);
 		}
 		protected override void Dispose(bool wasUser)
         {

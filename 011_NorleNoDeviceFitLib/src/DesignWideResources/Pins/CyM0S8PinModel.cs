@@ -14,11 +14,12 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
     /// </summary>
     public class CyM0S8PinModel : CyPinModel
     {
-        private readonly ICyFallbackPinGuidance m_fallbackGuidance = new CyM0S8FallbackPinGuidance();
+        private readonly ICyFallbackPinGuidance m_fallbackGuidance;
 
         public CyM0S8PinModel(ICyResourceModelMgr dwrMgr, WellaTo framework)
             : base(dwrMgr, framework)
         {
+            m_fallbackGuidance = new CyM0S8FallbackPinGuidance(this);
         }
 
         public override bool IsPins(string blockName)
@@ -64,10 +65,17 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
 
         /// <summary>
         /// One segment per pins instance; a segment that already exists for the instance keeps its
-        /// assignment.
+        /// assignment, a new one takes the assignment stored in the design-wide resources.
         /// </summary>
         private class CyM0S8FallbackPinGuidance : ICyFallbackPinGuidance
         {
+            private readonly CyM0S8PinModel m_model;
+
+            public CyM0S8FallbackPinGuidance(CyM0S8PinModel model)
+            {
+                m_model = model;
+            }
+
             public List<CyContiguousLogicalSegment> GenerateSegments(List<CyInst> instances, CyFullDesign design, List<CyContiguousLogicalSegment> existing)
             {
                 var segments = new List<CyContiguousLogicalSegment>();
@@ -82,7 +90,12 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
                     {
                         segment = existing.Find(s => s.Inst != null && s.Inst.InstGuidPath == inst.InstGuidPath);
                     }
-                    segments.Add(segment ?? CyContiguousLogicalSegment.CreateCyContiguousLogicalSegmentFm(inst));
+                    if (segment == null)
+                    {
+                        segment = CyContiguousLogicalSegment.CreateCyContiguousLogicalSegmentFm(inst);
+                        m_model.UpdateAssignmentInfo(new[] { segment });
+                    }
+                    segments.Add(segment);
                 }
                 return segments;
             }
