@@ -54,6 +54,14 @@ namespace ActiproSoftware.UIStudio.Dock
             page.Controls.Remove(w);
             TabPages.Remove(page);
             page.Dispose();
+            // Mono keeps the selected index when the removed page was not the last one, and
+            // leaves the page that now holds that index hidden.
+            if (SelectedTab != null && !SelectedTab.Visible)
+            {
+                int selected = SelectedIndex;
+                SelectedIndex = -1;
+                SelectedIndex = selected;
+            }
             if (w.Group == this) w.Group = null;
         }
 

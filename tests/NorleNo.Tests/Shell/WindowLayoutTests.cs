@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using ActiproSoftware.UIStudio.Dock;
+using NorleNo.Common;
 using NorleNo.Common.Base;
 using NorleNo.Framework;
 using NorleNo.Framework.Properties;
@@ -72,6 +73,40 @@ namespace NorleNo.Tests.Shell
             {
                 Assert.True(fwk.RaiseCommand(WellaTo.ResetLayoutId));
                 Assert.Equal(ToolWindowState.Docked, notices.State);
+            });
+        }
+
+        // Window > New Vertical Tab Group on the first of two files, then Move to Previous Tab
+        // Group: the file left behind stays shown in its group (under Mono it was left hidden).
+        [Fact]
+        public void TabGroupsKeepTheirSelectedFileShown()
+        {
+            string a = ShellFixture.TempFile("a.c", "int a;\n");
+            string b = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(a), "b.c");
+            System.IO.File.WriteAllText(b, "int b;\n");
+            WellaTo fwk = m_shell.Framework;
+            m_shell.Run(() =>
+            {
+                CyErr err;
+                Assert.True(fwk.DocumentManager.OpenFile(a, out err));
+                Assert.True(fwk.DocumentManager.OpenFile(b, out err));
+                var edA = fwk.DocumentManager.GetOpenDocuments().OfType<CyFileEditor>().Single(d => d.CanonicalName == a);
+                var edB = fwk.DocumentManager.GetOpenDocuments().OfType<CyFileEditor>().Single(d => d.CanonicalName == b);
+                try
+                {
+                    edA.Activate();
+                    Assert.True(fwk.RaiseCommand(CyCommandIDs.WindowNewVerticalTabGroup));
+                    Assert.NotSame(edA.Parent.Parent, edB.Parent.Parent);
+                    Assert.True(edA.Visible && edA.Parent.Visible);
+                    Assert.True(edB.Visible && edB.Parent.Visible);
+                    Assert.True(fwk.RaiseCommand(CyCommandIDs.WindowMoveToPreviousTabGroup));
+                    Assert.Same(edA.Parent.Parent, edB.Parent.Parent);
+                    Assert.True(edA.Visible && edA.Parent.Visible);
+                }
+                finally
+                {
+                    fwk.RaiseCommand(CyCommandIDs.WindowCloseAllDocuments);
+                }
             });
         }
     }
