@@ -113,11 +113,10 @@ namespace NorleNo.Tests.Shell
         {
             WellaTo fwk = m_shell.Framework;
             ActiproSoftware.UIStudio.Bar.BarCommand releaseNotes = m_shell.Run(() => fwk.Commands.Cast<ActiproSoftware.UIStudio.Bar.BarCommand>().Single(c => c.Text == "&Release Notes"));
-            m_shell.WithDialog<CyMessageBox>(() => fwk.RaiseCommand(releaseNotes), box =>
-            {
-                Assert.Contains(ShellFixture.Descendants(box), c => (c is Label || c is TextBoxBase) && c.Text.Contains("release_notes.pdf"));
-                box.AcceptButton.PerformClick();
-            });
+            // The document manager and the help command each report it (two message boxes).
+            m_shell.RunAcceptingQuestions(() => fwk.RaiseCommand(releaseNotes));
+            string text = m_shell.Run(() => { string t; fwk.AutomationApp.OutputWindow.GetAllText(out t); return t; });
+            Assert.Contains("release_notes.pdf: Unable to open file", text);
         }
     }
 }
