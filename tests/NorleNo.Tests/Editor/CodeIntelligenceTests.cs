@@ -50,7 +50,7 @@ namespace NorleNo.Tests.Editor
         private static void Xdotool(params string[] args)
         {
             using (var p = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("xdotool", string.Join(" ", args)) { UseShellExecute = false }))
-                p.WaitForExit();
+                Assert.True(p.WaitForExit(10000));
         }
 
         [Fact]

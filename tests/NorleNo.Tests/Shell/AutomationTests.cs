@@ -63,7 +63,7 @@ namespace NorleNo.Tests.Shell
             CyAutoErr err = CyAutoLauncher.LaunchCreator(Path.Combine(bin, "NorleNo.Tests.dll"), typeof(AutomationClient), result,
                 new[] { "-f", Path.Combine(root, "install", "conf", "NorleNo.exe.plugins") });
             Assert.True(err.IsOk, err.Message);
-            Assert.True(result.Wait(120000));
+            Assert.True(result.Wait(60000));
             Assert.Null(result.Error);
             Assert.Contains("Automation client was here", result.OutputText);
             Assert.Equal(0, result.NoticeCount);
