@@ -56,7 +56,8 @@ namespace NorleNo.Tests.Devices
                 Directory.Delete(dir, true);
             }
         }
-            // A netlist of cells (each a behavioral module of the cell library, its ports declared by
+
+        // A netlist of cells (each a behavioral module of the cell library, its ports declared by
         // the library's primitive of the same name) annotated from an SDF: the graph edges take
         // the IOPATH and INTERCONNECT delays, and the report's input-to-output paths add them up.
         [Fact]
