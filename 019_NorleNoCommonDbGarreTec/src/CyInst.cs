@@ -10,6 +10,7 @@ using NorleNo.Common.GdeGfxlib;
 using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.ProjMgmt.Library;
 using NorleNo.Common.ProjMgmt.Model;
+using NorleNo.Extensions.Common;
 using NorleNo.Extensions.Gde;
 using NorleNo.Framework;
 
@@ -87,6 +88,18 @@ namespace NorleNo.Common.Db.GarreTec
             m_sharedMaster = copy.m_sharedMaster;
             m_undoObjId = copy.m_undoObjId;
             m_terminals = new CyVector<CyInstTerminal>();
+            if (copy.m_carton != null && copy.Shape != null && m_sharedMaster != null)
+            {
+                // A copy of an instance shape has no children: the copy is built again from the
+                // symbol where the original stands, its texts as the original shows them.
+                var terminals = new List<CyInstTerminal>();
+                foreach (CyInstTerminal t in copy.m_terminals) terminals.Add((CyInstTerminal)t.CopyForUndo());
+                RebuildShape(copy.Shape, copy.m_carton, terminals);
+                var shown = new Dictionary<string, string>();
+                copy.Shape.Apply(s => { CyAnnotation a = s as CyAnnotation; if (a != null && a.EditText != null) shown[a.EditText] = a.DisplayText; });
+                Shape.Apply(s => { CyAnnotation a = s as CyAnnotation; string text; if (a != null && a.EditText != null && shown.TryGetValue(a.EditText, out text)) a.JamDisplayText(text); });
+                return;
+            }
             if (copy.m_carton != null)
             {
                 CyShape shape = copy.m_carton.Shape == null ? null : (CyShape)copy.m_carton.Shape.Clone();
@@ -197,12 +210,35 @@ namespace NorleNo.Common.Db.GarreTec
         }
 
         /// <summary>
+        /// Builds the shape again from the symbol, placed as the given shape is (whose children
+        /// are neither copied nor saved), for the given terminals of the instance.
+        /// </summary>
+        private void RebuildShape(CyInstShape placed, CyCarton carton, IList<CyInstTerminal> terminals)
+        {
+            BuildShape(placed.GetTransformCopy());
+            m_carton.ShapeName = carton.ShapeName;
+            m_carton.pvt_SetSheet(carton.Sheet);
+            CyVector<CyInstTerminal> built = m_terminals;
+            m_terminals = new CyVector<CyInstTerminal>();
+            foreach (CyInstTerminal t in terminals)
+            {
+                t.pvt_SetInstance(this);
+                foreach (CyInstTerminal b in built)
+                {
+                    if (b.UserGivenName == t.UserGivenName) t.TermShape = b.TermShape;
+                }
+                m_terminals.Add(t);
+            }
+        }
+
+        /// <summary>
         /// Builds the instance shape and terminals from the symbol: a copy of every symbol shape,
         /// and for each symbol terminal an instance terminal with a copy of its shape.
         /// </summary>
-        private void BuildShape()
+        private void BuildShape(Matrix transform = null)
         {
             CyInstShape shape = new CyInstShape();
+            if (transform != null) shape.TransformMultiply(transform, MatrixOrder.Append);
             shape.pvt_SetInstance(this);
             m_terminals = new CyVector<CyInstTerminal>();
             if (m_sharedMaster != null)
@@ -247,12 +283,15 @@ namespace NorleNo.Common.Db.GarreTec
         }
 
         /// <summary>
-        /// The name the parameter set gives the instance (its INSTANCE_NAME), else its own.
+        /// The name the parameter set gives the instance (a plain INSTANCE_NAME), else its own.
         /// </summary>
         public string GetUserGivenName(CyParamSet paramSet)
         {
+            // The name parameter names the instance when it holds a plain name; its default is an
+            // expression that asks for the instance's name (this function).
             CyParam nameParam = paramSet == null ? null : paramSet[InstanceNameParam];
-            return nameParam != null && !string.IsNullOrEmpty(nameParam.ValueAsString) ? nameParam.ValueAsString : GetUserGivenName();
+            return nameParam != null && !string.IsNullOrEmpty(nameParam.Expression) && !nameParam.Expression.Contains("`")
+                ? nameParam.Expression : GetUserGivenName();
         }
 
         /// <summary>
@@ -351,9 +390,9 @@ namespace NorleNo.Common.Db.GarreTec
 
         public void SetUserGivenName(string name)
         {
-            string old = GetUserGivenName();
+            // The host re-keys the instance from its current name to the new one.
+            if (m_host != null && GetUserGivenName() != name) m_host.NotifyNameChange(this, name);
             m_name = new GarreTecName(name);
-            if (m_host != null && old != name) m_host.NotifyNameChange(this, old);
             SetIsModified();
         }
 
@@ -575,6 +614,24 @@ namespace NorleNo.Common.Db.GarreTec
         {
             m_params.EvaluateParams(context, context, m_sharedMaster == null ? null : m_sharedMaster.ParamDefSet, null);
             if (Shape != null) Shape.Evaluate(m_host as CySsModel);
+            EvaluateAnnotations(context);
+        }
+
+        /// <summary>
+        /// The symbol's texts on the instance (`=$INSTANCE_NAME` ...) show their values in the
+        /// instance's context.
+        /// </summary>
+        private void EvaluateAnnotations(ICyExprContext context)
+        {
+            if (Shape == null) return;
+            CyParamDefSet defs = m_sharedMaster == null ? null : m_sharedMaster.ParamDefSet;
+            CyExprTypeMgr typeMgr = defs != null && defs.Document != null && defs.Document.Project != null ? defs.Document.Project.AggTypeMgr : new CyExprTypeMgr(string.Empty);
+            ICyExprEval eval = CyExprEval.Create(typeMgr);
+            Shape.Apply(s =>
+            {
+                CyAnnotation ann = s as CyAnnotation;
+                if (ann != null && !string.IsNullOrEmpty(ann.EditText)) ann.JamDisplayText(eval.Interpolate(ann.EditText, context));
+            });
         }
 
         /// <summary>
@@ -668,78 +725,54 @@ namespace NorleNo.Common.Db.GarreTec
         }
 
         /// <summary>
-        /// Opens the parameter editor of the instance (the component's own when it has one).
+        /// Opens the parameter editor of the instance: the component's customizer when it edits
+        /// the parameters itself, else the default tabbed editor (no editor when the customizer
+        /// asks for none). The callbacks run around it (undo session of the caller).
         /// </summary>
         public static void LaunchInstParamEditor(CyInst inst, CyInstBindContext context, WellaTo framework,
             ICyParamEditHook_v1 customizer, MethodInvoker preCallback, MethodInvoker postCallback)
         {
-            ZalroVio.SuppressUnused(framework);
-            ZalroVio.SuppressUnused(customizer);
-            if (preCallback != null) preCallback();
-            try
+            using (CyInstMgr mgr = new CyInstMgr(inst, context, framework))
             {
-                inst.EditParams(context);
+                CyCompDevParamEditorMode mode = customizer == null ? CyCompDevParamEditorMode.DEFAULT : customizer.GetEditorMode();
+                if (mode == CyCompDevParamEditorMode.NONE) return;
+                ICyInstEdit_v1 edit = mgr.GetInstEditV1();
+                if (preCallback != null) preCallback();
+                try
+                {
+                    if (mode == CyCompDevParamEditorMode.COMPLETE)
+                    {
+                        customizer.EditParams(edit, mgr.GetTerminalQueryV1(), null);
+                    }
+                    else
+                    {
+                        ICyTabbedParamEditor editor = edit.CreateTabbedParamEditor();
+                        if (editor != null)
+                        {
+                            editor.AddAllDefaultPages();
+                            editor.ShowDialog();
+                            IDisposable disposable = editor as IDisposable;
+                            if (disposable != null) disposable.Dispose();
+                        }
+                    }
+                }
+                catch (Exception e)
+                {
+                    sdb.CustomizerBug(CyApp.CurrentMsgMgr, inst.ComponentName, "EditParams", e.Message);
+                }
+                finally
+                {
+                    if (postCallback != null) postCallback();
+                }
             }
-            finally
-            {
-                if (postCallback != null) postCallback();
-            }
-        }
-
-        public void EditParams()
-        {
-            EditParams(new CyEditorInstBindContext(m_host));
         }
 
         /// <summary>
-        /// A table of the visible parameters' expressions; OK applies the edits.
+        /// Opens the parameter editor as the document holding the instance launches it.
         /// </summary>
-        private void EditParams(CyInstBindContext context)
+        public void EditParams()
         {
-            using (Form form = new Form())
-            using (DataGridView grid = new DataGridView())
-            using (Button ok = new Button())
-            using (Button cancel = new Button())
-            {
-                form.Text = string.Format("Configure '{0}' ({1})", GetUserGivenName(), m_componentName);
-                form.Size = new Size(520, 420);
-                form.StartPosition = FormStartPosition.CenterParent;
-                grid.Dock = DockStyle.Top;
-                grid.Height = 330;
-                grid.AllowUserToAddRows = false;
-                grid.AllowUserToDeleteRows = false;
-                grid.RowHeadersVisible = false;
-                grid.Columns.Add("Name", "Name");
-                grid.Columns.Add("Value", "Value");
-                grid.Columns[0].ReadOnly = true;
-                grid.Columns[0].Width = 200;
-                grid.Columns[1].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
-                foreach (CyParam p in m_params.Params)
-                {
-                    if (!IsParamVisible(context, p.CanonicalName, null)) continue;
-                    int row = grid.Rows.Add(p.DisplayName, p.Expression);
-                    grid.Rows[row].Tag = p.CanonicalName;
-                    grid.Rows[row].Cells[1].ReadOnly = IsParamReadonly(context, p.CanonicalName, null);
-                }
-                ok.Text = "OK";
-                ok.DialogResult = DialogResult.OK;
-                ok.Location = new Point(330, 345);
-                cancel.Text = "Cancel";
-                cancel.DialogResult = DialogResult.Cancel;
-                cancel.Location = new Point(415, 345);
-                form.Controls.Add(grid);
-                form.Controls.Add(ok);
-                form.Controls.Add(cancel);
-                form.AcceptButton = ok;
-                form.CancelButton = cancel;
-                if (form.ShowDialog() != DialogResult.OK) return;
-                CyParamSet edits = new CyParamSet();
-                foreach (DataGridViewRow row in grid.Rows)
-                {
-                    edits.Add(new CyParam((string)row.Tag, Convert.ToString(row.Cells[1].Value)));
-                }
-                pvt_SetParams(edits, context, true);
-            }
+            if (m_host != null && m_host.EditInstParamDelegate != null) m_host.EditInstParamDelegate(this);
         }
 
         public static string GenerateCustomizerExceptionMsg(CyInst inst, Exception e, string method, bool isWarning = false)
@@ -896,18 +929,30 @@ namespace NorleNo.Common.Db.GarreTec
         /// </summary>
         public CyErr PostDeserializeFixup(CyInstBindContext context)
         {
+            return PostDeserializeFixup(context, true);
+        }
+
+        private CyErr PostDeserializeFixup(CyInstBindContext context, bool onSheet)
+        {
             CyRsltOrErr<CySymbol> sym = GetSymbol(m_componentName, context);
             if (sym.IsOk) m_sharedMaster = sym.Value;
             m_bindStatus = sym.IsOk ? CyErr.Ok : sym.Error;
+            if (sym.IsOk && Shape != null && Shape.ShapeCount == 0) RebuildShape(Shape, m_carton, new List<CyInstTerminal>(m_terminals));
+            // The loaded instance joins its schematic as an inserted one does: its shape on its
+            // sheet, its terminals' connections.
+            if (m_host == null) pvt_setHost(m_undoHost as ICyInstHost);
+            CySsModel model = onSheet ? m_host as CySsModel : null;
             if (m_carton != null)
             {
                 m_carton.pvt_SetOwner(this);
+                if (model != null) model.InsertCarton(m_carton);
                 if (Shape != null) Shape.pvt_SetInstance(this);
             }
             foreach (CyInstTerminal t in m_terminals)
             {
                 t.pvt_SetInstance(this);
                 t.PostDeserializeFixup();
+                if (model != null) t.AcceptOwner();
             }
             if (sym.IsOk) EvaluateParams(CreateLocalContext(context, null));
             return CyErr.Ok;
@@ -915,7 +960,7 @@ namespace NorleNo.Common.Db.GarreTec
 
         public void PostDeserializeFixupForInstOnDisabledSheet(CyInstBindContext context)
         {
-            PostDeserializeFixup(context);
+            PostDeserializeFixup(context, false);
         }
 
         /// <summary>
