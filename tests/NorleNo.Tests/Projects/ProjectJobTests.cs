@@ -141,6 +141,50 @@ namespace NorleNo.Tests.Projects
             }
         }
 
+        // J18: Project > Add > Existing Item puts a file chosen in the file dialog into the
+        // selected project; Add > Existing Project puts a project from disk into the workspace.
+        [Fact]
+        public void ExistingItemAndProjectAreAdded()
+        {
+            string dir = NewFolder("existing");
+            try
+            {
+                CyPrjMgmtProjectPrivoNoExe project = NewDesignProject(dir, "Host");
+                string extra = Path.Combine(dir, "extra.c");
+                File.WriteAllText(extra, "int extra;\n");
+                Select(project);
+                ChooseInFileDialog(CyPrjMgr.AddExistingItemId, extra);
+                WaitUntil(() => project.FindItemByCanonicalName<CyPrjMgmtFile>(CyAbsPath.Convert(extra).Value, false) != null);
+
+                // A project from disk: the example project the install ships, copied.
+                string example = Path.Combine(Shell.Run(() => CyApp.GetCurrentApp().InstallLocation), "examples", "sampleprojects", "EmptyDesign", "EmptyDesign.cydsn");
+                string copy = Path.Combine(dir, "EmptyDesign.cydsn");
+                Directory.CreateDirectory(Path.Combine(copy, "TopDesign"));
+                foreach (string file in Directory.GetFiles(example, "*", SearchOption.AllDirectories))
+                    File.Copy(file, copy + file.Substring(example.Length));
+                Select(Shell.Run(() => (CyPrjMgmtItem)PrjMgr.CurrentWrkspc));
+                ChooseInFileDialog(CyPrjMgr.AddExistingPrjId, Path.Combine(copy, "EmptyDesign.cyprj"));
+                WaitUntil(() => PrjMgr.CurrentWrkspc.AllProjects.Any(p => p.DisplayName == "EmptyDesign"));
+            }
+            finally
+            {
+                CloseWorkspace();
+            }
+        }
+
+        /// <summary>Runs a command that asks for a file, and chooses that file in its dialog.</summary>
+        private void ChooseInFileDialog(CyCommandID command, string path)
+        {
+            Post(() => Fwk.RaiseCommand(command));
+            Form dialog = WaitForForm(f => f.Modal && AllControls(f).OfType<Button>().Any(b => b.Visible && b.Text.Replace("&", "") == "Open"));
+            Shell.Run(() =>
+            {
+                AllControls(dialog).OfType<ComboBox>().First(c => c.Visible && c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+                ButtonOf(dialog, "Open").PerformClick();
+            });
+            WaitClosed(dialog);
+        }
+
         // J18: Edit > Copy and Paste of a file in the explorer, Delete of the copy.
         [Fact]
         public void ExplorerCopiesPastesAndDeletesAFile()
