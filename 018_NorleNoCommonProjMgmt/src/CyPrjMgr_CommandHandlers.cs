@@ -700,8 +700,13 @@ namespace NorleNo.Common.ProjMgmt
         #region components, DWR
         private void ImportComponentClicked(object sender, CyCommandClickedEventArgs e)
         {
+            // The selected project (or the active one) is the target the dialog starts with.
+            var item = CommandItem(true);
+            var destination = item as ICyComponentManager ?? (item != null ? item.Project as ICyComponentManager : null);
+            if (destination == null)
+                return;
             using (var dlg = new CyImportComponentDialog(DesignerFramework))
-                dlg.ShowDialog(DesignerFramework.Form);
+                dlg.ImportComponent(destination, null, null);
             ExplorerWindow.UpdateView();
         }
 

@@ -101,7 +101,12 @@ namespace ActiproSoftware.UIStudio.Bar
             DefaultCommandLinks = new BarCommandLinkCollection();
         }
         public BarCommandLinkCollection DefaultCommandLinks { get; }
-        public override BarCommandLink CreateCommandLink() { return new BarPopupButtonLink(this); }
+        public override BarCommandLink CreateCommandLink()
+        {
+            var link = new BarPopupButtonLink(this);
+            link.CommandLinks.AddRange(DefaultCommandLinks.CloneToArray());
+            return link;
+        }
     }
 
     /// <summary>A button with a drop-down menu beside it.</summary>
