@@ -55,6 +55,58 @@ namespace NorleNo.Tests.Projects
             }
         }
 
+        // J25: Add Component Item makes a component; its context menu's Export Component > To
+        // New Archive writes a .cycomp; Import Component from that archive puts the component
+        // into the project of another workspace.
+        [Fact]
+        public void ComponentIsExportedAndImported()
+        {
+            string dir = NewFolder("component");
+            string archive = Path.Combine(dir, "Counter.cycomp");
+            try
+            {
+                CyPrjMgmtProjectPrivoNoExe source = NewDesignProject(dir, "Source");
+                Shell.Run(() => PrjMgr.ExplorerWindow.SelectedWrkspcViewMode = NorleNo.Common.ProjMgmt.GUI.CyWrkspcViewMode.Components);
+                Select(source);
+                // Project > Add Component Item (its context menu twin exists once a menu is built).
+                Post(() => MenuItem("Project", CyPrjMgmtResource.CmdTextAddBlockItem).PerformClick());
+                Form add = WaitForForm(f => f is NorleNo.Common.ProjMgmt.GUI.CyNewComponentItemDialog);
+                Shell.Run(() => ButtonOf(add, "Create new").PerformClick());
+                WaitClosed(add);
+                CyPrjMgmtComponent component = Shell.Run(() => source.AllItems<CyPrjMgmtComponent>(SearchOption.AllDirectories).Single(c => c.DisplayName == "Component01"));
+                Shell.Run(() => Fwk.RaiseCommand(CyCommandIDs.FileSaveAll));
+                Select(component);
+                Assert.Equal(new[] { "To New Archive...", "To Existing Archive..." },
+                    Shell.Run(() => ((ActiproSoftware.UIStudio.Bar.BarPopupButtonLink)Fwk.GetCommand(CyPrjMgr.ExportComponentCmdId).CreateCommandLink()).CommandLinks.Cast<ActiproSoftware.UIStudio.Bar.BarCommandLink>().Select(l => l.Text).ToArray()));
+                Post(() => Fwk.RaiseCommand(CyPrjMgr.ExportNewComponentCmdId));
+                Form save = WaitForForm(f => f.Modal && AllControls(f).OfType<Button>().Any(b => b.Visible && b.Text.Replace("&", "") == "Save"));
+                Shell.Run(() =>
+                {
+                    AllControls(save).OfType<ComboBox>().First(c => c.Visible && c.DropDownStyle == ComboBoxStyle.DropDown).Text = archive;
+                    ButtonOf(save, "Save").PerformClick();
+                });
+                WaitUntil(() => File.Exists(archive));
+                CloseWorkspace();
+
+                CyPrjMgmtProjectPrivoNoExe target = NewDesignProject(dir, "Target");
+                Select(target);
+                Post(() => Fwk.RaiseCommand(CyPrjMgr.ImportComponentId));
+                Form import = WaitForForm(f => f is NorleNo.Common.ProjMgmt.GUI.CyImportComponentDialog);
+                Shell.Run(() =>
+                {
+                    AllControls(import).OfType<RadioButton>().Single(r => r.Text == CyPrjMgmtResource.ImportFromArchiveText).Checked = true;
+                    AllControls(import).OfType<TextBox>().Single(t => t.Enabled && t.Visible).Text = archive;
+                    ButtonOf(import, "OK").PerformClick();
+                });
+                WaitUntil(() => target.AllItems<CyPrjMgmtComponent>(SearchOption.AllDirectories).Any(c => c.DisplayName == "Component01"));
+            }
+            finally
+            {
+                CloseWorkspace();
+                Shell.Run(() => PrjMgr.ExplorerWindow.SelectedWrkspcViewMode = NorleNo.Common.ProjMgmt.GUI.CyWrkspcViewMode.Source);
+            }
+        }
+
         /// <summary>Project > Export to IDE for the active project: the result the wizard shows.</summary>
         private string Export(string ide)
         {
