@@ -107,6 +107,61 @@ namespace NorleNo.Tests.Projects
             }
         }
 
+        // J28: a component's C# Customizer File (Project > Add Component Item) is compiled with
+        // Mono's compiler when the workspace opens again and its source is trusted.
+        [Fact]
+        public void CustomizerSourceIsBuiltWhenTheWorkspaceOpens()
+        {
+            string dir = NewFolder("customizer");
+            try
+            {
+                CyPrjMgmtProjectPrivoNoExe project = NewDesignProject(dir, "Custom");
+                string wrkspc = Shell.Run(() => PrjMgr.CurrentWrkspc.CanonicalName.ToString());
+                Shell.Run(() => PrjMgr.ExplorerWindow.SelectedWrkspcViewMode = NorleNo.Common.ProjMgmt.GUI.CyWrkspcViewMode.Components);
+                Select(project);
+                AddComponentItem(null);
+                Select(Shell.Run(() => project.AllItems<CyPrjMgmtComponent>(SearchOption.AllDirectories).Single(c => c.DisplayName == "Component01")));
+                AddComponentItem("C# Customizer File");
+                Shell.Run(() => Fwk.RaiseCommand(CyCommandIDs.FileSaveAll));
+                Shell.RunAcceptingQuestions(() => Fwk.RaiseCommand(CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameCloseWksp)));
+
+                // File > Recent Projects; where it asks whether to trust the project's code: Yes.
+                Post(() => MenuItem("File", "Recent Projects").DropDownItems.Cast<ToolStripItem>().First(i => i.Text.EndsWith(wrkspc)).PerformClick());
+                WaitUntil(() =>
+                {
+                    Form trust = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Modal && AllControls(f).OfType<Button>().Any(b => b.Visible && b.Text.Replace("&", "") == "Yes"));
+                    if (trust != null)
+                        ButtonOf(trust, "Yes").PerformClick();
+                    string text;
+                    Fwk.AutomationApp.OutputWindow.GetAllText(out text);
+                    return text.Contains("Customizer build status: Custom, Build status succeeded.");
+                });
+            }
+            finally
+            {
+                CloseWorkspace();
+                Shell.Run(() => PrjMgr.ExplorerWindow.SelectedWrkspcViewMode = NorleNo.Common.ProjMgmt.GUI.CyWrkspcViewMode.Source);
+            }
+        }
+
+        /// <summary>Project > Add Component Item: the template of that caption (else the first), Create new.</summary>
+        private void AddComponentItem(string template)
+        {
+            Post(() => MenuItem("Project", CyPrjMgmtResource.CmdTextAddBlockItem).PerformClick());
+            Form add = WaitForForm(f => f is NorleNo.Common.ProjMgmt.GUI.CyNewComponentItemDialog);
+            Shell.Run(() =>
+            {
+                if (template != null)
+                {
+                    CyTableViewBase rows = AllControls(add).OfType<CyTableViewBase>().First();
+                    rows.CurrentCell = rows.GetAllRows(CyTableViewStates.None, CyTableViewStates.None)
+                        .SelectMany(r => r.Cells.Cast<CyTableViewCell>()).First(c => (c.Value as string) == template);
+                }
+                ButtonOf(add, "Create new").PerformClick();
+            });
+            WaitClosed(add);
+        }
+
         /// <summary>Project > Export to IDE for the active project: the result the wizard shows.</summary>
         private string Export(string ide)
         {
