@@ -1,62 +1,41 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using NorleNo.JalneMex;
 using Xunit;
 
 namespace NorleNo.Tests.DesignTools
 {
     /// <summary>What the client saw in the program started with -.archedit.</summary>
-    public class ArchEditResult : MarshalByRefObject
+    public class ArchEditResult : Shell.AutomationResult
     {
-        private readonly ManualResetEvent m_done = new ManualResetEvent(false);
         public string Folder { get; set; }
         public string Document { get; set; }
         public bool IsDiagram { get; set; }
         public string Sheets { get; set; }
-        public string Error { get; set; }
-        public void Finish() { m_done.Set(); }
-        public bool Wait(int milliseconds) { return m_done.WaitOne(milliseconds); }
     }
 
     /// <summary>
     /// A user of the program started with -.archedit: a library project, and in it a component's
     /// misc file named m0s8.cyarch, which the architecture editor makes and opens.
     /// </summary>
-    public class ArchEditClient : MarshalByRefObject, ICyAutoPlugin
+    public class ArchEditClient : Shell.AutomationClient
     {
-        public void Initialize(ICyAutoAppInit init) { }
-
-        public void Execute(ICyAutoApp app)
+        protected override void Drive(ICyAutoApp app, Shell.AutomationResult shared)
         {
-            var result = (ArchEditResult)AppDomain.CurrentDomain.GetData(CyAutoLauncher.AUTOMATION_SHARED_DATA);
-            try
-            {
-                ICyAutoPmLibPrj prj;
-                CyAutoErr err = app.ProjectManager.CreateNewLibPrj(CyAutoPmNewLibPrjInfo.CreateInNewWks("Wks", "Lib", result.Folder), out prj);
-                if (err.IsNotOk) throw new InvalidOperationException(err.Message);
-                ICyAutoPmItem item;
-                err = ((ICyAutoPmPrj)prj).CreateNewCompItem(new CyAutoPmNewMiscInfo("m0s8", "m0s8.cyarch"), out item);
-                if (err.IsNotOk) throw new InvalidOperationException(err.Message);
-                ICyAutoFwkDoc doc = app.DocumentManager.OpenedDocuments.FirstOrDefault(d => d.FileName.EndsWith("m0s8.cyarch"));
-                result.Document = doc == null ? null : doc.FileName;
-                result.IsDiagram = doc != null && doc.IsSchematicDocument;
-                if (result.IsDiagram)
-                    result.Sheets = string.Join(",", ((ICyAutoGdeDoc)doc).Sheets.Select(s => s.SheetName));
-            }
-            catch (Exception e)
-            {
-                result.Error = e.ToString();
-            }
-            finally
-            {
-                result.Finish();
-                app.Exit();
-            }
+            var result = (ArchEditResult)shared;
+            ICyAutoPmLibPrj prj;
+            CyAutoErr err = app.ProjectManager.CreateNewLibPrj(CyAutoPmNewLibPrjInfo.CreateInNewWks("Wks", "Lib", result.Folder), out prj);
+            if (err.IsNotOk) throw new InvalidOperationException(err.Message);
+            ICyAutoPmItem item;
+            err = ((ICyAutoPmPrj)prj).CreateNewCompItem(new CyAutoPmNewMiscInfo("m0s8", "m0s8.cyarch"), out item);
+            if (err.IsNotOk) throw new InvalidOperationException(err.Message);
+            ICyAutoFwkDoc doc = app.DocumentManager.OpenedDocuments.FirstOrDefault(d => d.FileName.EndsWith("m0s8.cyarch"));
+            result.Document = doc == null ? null : doc.FileName;
+            result.IsDiagram = doc != null && doc.IsSchematicDocument;
+            if (result.IsDiagram)
+                result.Sheets = string.Join(",", ((ICyAutoGdeDoc)doc).Sheets.Select(s => s.SheetName));
         }
-
-        public void Cleanup() { }
     }
 
     // J39: the architecture editor is the program's only with -.archedit on its command line; a
@@ -68,15 +47,8 @@ namespace NorleNo.Tests.DesignTools
         [Fact]
         public void ArchEditSwitchMakesAndOpensADiagram()
         {
-            string bin = Path.GetDirectoryName(typeof(Shell.ShellFixture).Assembly.Location).TrimEnd(Path.DirectorySeparatorChar);
-            string root = Shell.ShellFixture.FindRoot();
-            Shell.ShellFixture.PrepareInstall(Path.GetDirectoryName(bin), Path.Combine(bin, "NorleNo.exe"), root);
             var result = new ArchEditResult { Folder = Design.DesignUi.NewFolder() };
-            CyAutoErr err = CyAutoLauncher.LaunchCreator(Path.Combine(bin, "NorleNo.Tests.dll"), typeof(ArchEditClient), result,
-                new[] { "-f", Path.Combine(root, "install", "conf", "NorleNo.exe.plugins"), "-.archedit" });
-            Assert.True(err.IsOk, err.Message);
-            Assert.True(result.Wait(120000));
-            Assert.Null(result.Error);
+            Shell.AutomationTests.Launch(typeof(ArchEditClient), result, "-.archedit");
             Assert.True(result.IsDiagram, result.Document ?? "no m0s8.cyarch open");
             Assert.Equal("Architecture", result.Sheets);
             Assert.StartsWith("CyAr", File.ReadAllText(result.Document).Substring(0, 4));

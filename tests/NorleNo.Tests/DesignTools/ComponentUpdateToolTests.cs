@@ -69,8 +69,8 @@ namespace NorleNo.Tests.DesignTools
             {
                 // Placing a component without a schematic of its own asks to make this the top
                 // design: OK.
-                Button ok = Controls(f).OfType<Button>().FirstOrDefault(b => b.Text == "OK");
-                if (ok == null || !Controls(f).Any(c => c.Text.Contains("top design"))) return false;
+                Button ok = Shell.ShellFixture.Descendants(f).OfType<Button>().FirstOrDefault(b => b.Text == "OK");
+                if (ok == null || !Shell.ShellFixture.Descendants(f).Any(c => c.Text.Contains("top design"))) return false;
                 ok.PerformClick();
                 return true;
             });
@@ -79,11 +79,11 @@ namespace NorleNo.Tests.DesignTools
                 string listed = null;
                 m_shell.WithDialog(() => fwk.RaiseCommand(CyPrjMgr.LaunchCutCmdId), f => f.Text == "Component Update Tool", dialog =>
                 {
-                    var wizard = Controls(dialog).OfType<ActiproSoftware.Wizard.Wizard>().Single();
+                    var wizard = Shell.ShellFixture.Descendants(dialog).OfType<ActiproSoftware.Wizard.Wizard>().Single();
                     // The table is filled once the manifest check and the elaboration have ended.
                     for (int i = 0; i < 100 && !wizard.NextButton.Enabled; i++) { System.Threading.Thread.Sleep(100); Application.DoEvents(); }
                     Assert.True(wizard.NextButton.Enabled);
-                    var table = Controls(dialog).OfType<NorleNo.Common.Base.Controls.CyTableView<NorleNo.Common.Base.Controls.CyTableViewRowSelector>>().Single();
+                    var table = Shell.ShellFixture.Descendants(dialog).OfType<NorleNo.Common.Base.Controls.CyTableView<NorleNo.Common.Base.Controls.CyTableViewRowSelector>>().Single();
                     listed = string.Join("; ", table.GetAllRows().Select(r => string.Join("|", r.Cells.OfType<NorleNo.Common.Base.Controls.CyTableViewTextCell>().Select(c => c.Text))));
                     wizard.NextButton.PerformClick();
                     wizard.FinishButton.PerformClick();
@@ -99,16 +99,6 @@ namespace NorleNo.Tests.DesignTools
             finally
             {
                 m_shell.RunAcceptingQuestions(() => CyPrjMgr.GetAppPlugin().CloseWorkspace());
-            }
-        }
-
-        static IEnumerable<Control> Controls(Control c)
-        {
-            foreach (Control child in c.Controls)
-            {
-                yield return child;
-                foreach (Control below in Controls(child))
-                    yield return below;
             }
         }
     }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using NorleNo.JalneMex;
 using Xunit;
@@ -17,7 +18,10 @@ namespace NorleNo.Tests.Shell
         public bool Wait(int milliseconds) { return m_done.WaitOne(milliseconds); }
     }
 
-    /// <summary>An automation client: it writes to the program's output, reads it back and exits.</summary>
+    /// <summary>
+    /// An automation client: it drives the program (here: writes to the program's output and reads
+    /// it back), hands back what it saw and exits.
+    /// </summary>
     public class AutomationClient : MarshalByRefObject, ICyAutoPlugin
     {
         public void Initialize(ICyAutoAppInit init) { }
@@ -27,12 +31,7 @@ namespace NorleNo.Tests.Shell
             AutomationResult result = (AutomationResult)AppDomain.CurrentDomain.GetData(CyAutoLauncher.AUTOMATION_SHARED_DATA);
             try
             {
-                app.Log("Automation client was here");
-                string text;
-                CyAutoErr err = app.OutputWindow.GetAllText(out text);
-                result.OutputText = err.IsOk ? text : err.Message;
-                app.NoticeWindow.DisplayErrors = false;
-                result.NoticeCount = app.NoticeWindow.DisplayedNotices.Count;
+                Drive(app, result);
             }
             catch (Exception e)
             {
@@ -45,6 +44,16 @@ namespace NorleNo.Tests.Shell
             }
         }
 
+        protected virtual void Drive(ICyAutoApp app, AutomationResult result)
+        {
+            app.Log("Automation client was here");
+            string text;
+            CyAutoErr err = app.OutputWindow.GetAllText(out text);
+            result.OutputText = err.IsOk ? text : err.Message;
+            app.NoticeWindow.DisplayErrors = false;
+            result.NoticeCount = app.NoticeWindow.DisplayedNotices.Count;
+        }
+
         public void Cleanup() { }
     }
 
@@ -53,18 +62,27 @@ namespace NorleNo.Tests.Shell
     [Collection("Automation")]
     public class AutomationTests
     {
-        [Fact]
-        public void LauncherStartsTheProgramAndTheClientDrivesIt()
+        /// <summary>
+        /// Starts the program (with the switches given) and the client in it, and waits until the
+        /// client has handed back its result without error.
+        /// </summary>
+        public static void Launch(Type client, AutomationResult result, params string[] switches)
         {
             string bin = Path.GetDirectoryName(typeof(ShellFixture).Assembly.Location).TrimEnd(Path.DirectorySeparatorChar);
             string root = ShellFixture.FindRoot();
             ShellFixture.PrepareInstall(Path.GetDirectoryName(bin), Path.Combine(bin, "NorleNo.exe"), root);
-            AutomationResult result = new AutomationResult();
-            CyAutoErr err = CyAutoLauncher.LaunchCreator(Path.Combine(bin, "NorleNo.Tests.dll"), typeof(AutomationClient), result,
-                new[] { "-f", Path.Combine(root, "install", "conf", "NorleNo.exe.plugins") });
+            CyAutoErr err = CyAutoLauncher.LaunchCreator(Path.Combine(bin, "NorleNo.Tests.dll"), client, result,
+                new[] { "-f", Path.Combine(root, "install", "conf", "NorleNo.exe.plugins") }.Concat(switches).ToArray());
             Assert.True(err.IsOk, err.Message);
             Assert.True(result.Wait(60000));
             Assert.Null(result.Error);
+        }
+
+        [Fact]
+        public void LauncherStartsTheProgramAndTheClientDrivesIt()
+        {
+            AutomationResult result = new AutomationResult();
+            Launch(typeof(AutomationClient), result);
             Assert.Contains("Automation client was here", result.OutputText);
             Assert.Equal(0, result.NoticeCount);
         }
