@@ -117,6 +117,28 @@ namespace NorleNo.Tests.DesignTools
             return (T)m_shell.Framework.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName == file);
         }
 
+        // What a tuner talks through: the probe's I2C bridge, a port of its own; with no device
+        // behind it a read fails with the probe's reason, and Disconnect gives the port back.
+        [Fact]
+        public void ATunerReadsThroughTheProbesI2cBridge()
+        {
+            m_shell.Run(() =>
+            {
+                var comm = new NorleNo.Gde.Tuner.CyTunerComm();
+                string status = null;
+                comm.StatusChangedEvent += message => status = message;
+                string port = comm.GetPorts().Single(p => p.EndsWith(" - I2C"));
+                Assert.Equal(0, comm.SelectPort(port));
+                Assert.Equal(port, comm.SelectedPort);
+                Assert.Equal(0, comm.Connect());
+                byte[] data = new byte[1];
+                Assert.Equal(-1, comm.ReadData(0, ref data, 1));
+                Assert.Contains("No I2C device", status);
+                comm.Disconnect();
+                Assert.Equal(string.Empty, comm.SelectedPort);
+            });
+        }
+
         /// <summary>Where the tuner's window is, if it is open.</summary>
         private static Point? TunerWindow()
         {
