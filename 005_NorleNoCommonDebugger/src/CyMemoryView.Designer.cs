@@ -81,7 +81,9 @@ namespace NorleNo.Common.Debugger
             this.m_grid.ColumnHeadersDefaultCellStyle = headerCellStyle;
             this.m_grid.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
             this.m_grid.DisplayHoverTime = 60000;
-            this.m_grid.EditMode = System.Windows.Forms.DataGridViewEditMode.EditOnEnter;
+            // A cell is edited once a key is typed in it: under Mono a cell that is always in edit
+            // shows no value and writes it back to the target whenever the grid loses the focus.
+            this.m_grid.EditMode = System.Windows.Forms.DataGridViewEditMode.EditOnKeystrokeOrF2;
             this.m_grid.Name = "m_grid";
             this.m_grid.ReadOnly = true;
             this.m_grid.RowTemplate.Height = 20;

@@ -504,10 +504,12 @@ namespace NorleNo.Common.Debugger {
         }
 
         protected override void HandleMouseClickedTable(object sender, CyTableViewMouseEventArgs e) {
-            base.HandleMouseClickedTable(sender, e);
-
-            if (e.Info.Row == m_blankRow) {
+            // The blank row has its text cell alone, without the value cell the base moves to.
+            if (e.Info != null && e.Info.Row == m_blankRow) {
                 m_tree.BeginEdit(false); // this lets user just start typing to add watchpoint text
+            }
+            else {
+                base.HandleMouseClickedTable(sender, e);
             }
         }
 

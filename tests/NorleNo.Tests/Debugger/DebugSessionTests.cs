@@ -253,7 +253,7 @@ namespace NorleNo.Tests.Debugger
         public BreakpointTests(ShellFixture shell) { m_shell = shell; }
 
         /// <summary>The text of the cell after the one that reads name, in the table's rows.</summary>
-        private static string ValueOf(CyTableViewBase table, string name)
+        internal static string ValueOf(CyTableViewBase table, string name)
         {
             var cells = table.Rows.Cast<CyTableViewRow>().SelectMany(r => r.Cells.Cast<CyTableViewCell>()).Select(c => c.Value == null ? null : c.Value.ToString()).ToList();
             return cells[cells.IndexOf(name) + 1];
@@ -296,6 +296,40 @@ namespace NorleNo.Tests.Debugger
                 Assert.True(m_shell.Run(() => m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("Debug", "Registers"))));
                 CyRegistersView registers = session.Find<CyRegistersView>();
                 Assert.Equal("0x00000052", m_shell.Run(() => ValueOf(registers.Controls.OfType<CyTableViewBase>().First(), "pc=")));
+            }
+        }
+    }
+
+    // J48: in Debug > Windows > Watch 1, a click on the blank row starts an expression there (that
+    // click killed the program: the blank row has no value cell); "counter" typed there shows the
+    // global's value.
+    [Collection("Shell")]
+    public class WatchTests
+    {
+        private readonly ShellFixture m_shell;
+        public WatchTests(ShellFixture shell) { m_shell = shell; }
+
+        [Fact]
+        public void ExpressionTypedInTheWatchWindowsBlankRowShowsItsValue()
+        {
+            using (var session = new Session(m_shell))
+            {
+                Assert.True(m_shell.Run(() => m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("WatchMenu", "1"))));
+                CyWatchView watch = session.Find<CyWatchView>();
+                m_shell.Run(() =>
+                {
+                    CyTableViewBase table = watch.Controls.OfType<CyTableViewBase>().First();
+                    var blank = Enumerable.Range(0, 200).Select(y => new System.Drawing.Point(20, y))
+                        .First(p => table.HitTest(p, CyTableViewBase.CyHitTestSource.Mouse).Row != null);
+                    var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                    typeof(Control).GetMethod("OnMouseClick", flags).Invoke(table, new object[] { new MouseEventArgs(MouseButtons.Left, 1, blank.X, blank.Y, 0) });
+                    // Typed, then Enter.
+                    table.EditingControl.EditingControlFormattedValue = "counter";
+                    table.NotifyCurrentCellDirty(true);
+                    table.EndEdit();
+                });
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () =>
+                    BreakpointTests.ValueOf(watch.Controls.OfType<CyTableViewBase>().First(), "counter") == "0x00000000"));
             }
         }
     }
