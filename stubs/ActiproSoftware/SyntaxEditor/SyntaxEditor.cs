@@ -526,7 +526,9 @@ namespace ActiproSoftware.SyntaxEditor
             if (r.ForeColor.IsEmpty && r.BackColor.IsEmpty) return;
             FormatRange(ind.TextRange.FirstOffset, ind.TextRange.LastOffset, () =>
             {
-                if (!r.ForeColor.IsEmpty) m_box.SelectionColor = r.ForeColor;
+                // A fore colour chosen to stand on a back colour is left out where the box draws
+                // none (Mono), or the text would vanish (white on white).
+                if (!r.ForeColor.IsEmpty && (r.BackColor.IsEmpty || Environment.OSVersion.Platform == PlatformID.Win32NT)) m_box.SelectionColor = r.ForeColor;
                 if (!r.BackColor.IsEmpty) m_box.SelectionBackColor = r.BackColor;
             });
         }
@@ -879,7 +881,13 @@ namespace ActiproSoftware.SyntaxEditor
                     {
                         var bounds = new Rectangle(glyphX + 2, y + Math.Max(0, (lh - 14) / 2), 14, Math.Min(14, lh));
                         foreach (var g in glyphs)
-                            if (doc.Lines.IndexOf(g.TextRange.FirstOffset) == line) g.DrawGlyph(e, bounds);
+                            if (doc.Lines.IndexOf(g.TextRange.FirstOffset) == line)
+                            {
+                                // Mono's box draws no back colour: the marked line's colour shows here.
+                                Color mark = g.Resolve().BackColor;
+                                if (!mark.IsEmpty) using (var b = new SolidBrush(mark)) e.Graphics.FillRectangle(b, bounds);
+                                g.DrawGlyph(e, bounds);
+                            }
                         if (folds.TryGetValue(line, out var fold))
                         {
                             var mark = new Rectangle(Width - 13, y + Math.Max(0, (lh - 8) / 2), 8, 8);
