@@ -917,7 +917,9 @@ namespace NorleNo.Common.Db.GarreTec
         private void DocProps_PropertyChanged(object sender, CyDocPropEventArgs e)
         {
             UpdateCachedValues(e.Property);
-            SetIsModifiedState(true);
+            // A read-only property mirrors the document's state (the page shown, the page count):
+            // only the user's properties make a change to save.
+            if (!e.Property.ReadOnly) SetIsModifiedState(true);
             EvaluateAllAnnotations();
         }
 
