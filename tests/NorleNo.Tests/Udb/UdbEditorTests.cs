@@ -1,0 +1,135 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using NorleNo.Common.Base;
+using NorleNo.Common.Base.Controls;
+using NorleNo.Common.Db.GarreTec.Udb;
+using NorleNo.Common.GdeGfxlib;
+using NorleNo.Framework;
+using NorleNo.Gde.Udb;
+using NorleNo.JalneMex;
+using NorleNo.Tests.Design;
+using Xunit;
+
+namespace NorleNo.Tests.Udb
+{
+    // J33: a UDB document of a new library project; two FSM states placed from the palette's
+    // "Add FSM state" with a click each, a transition drawn from the first state's side handle
+    // to the second (its dialog accepted), the first made the start state in its dialog, and the
+    // Verilog sheet then shows the state machine's module.
+    [Collection("Shell")]
+    public class UdbEditorTests
+    {
+        private readonly Shell.ShellFixture m_shell;
+        public UdbEditorTests(Shell.ShellFixture shell) { m_shell = shell; }
+
+        [Fact]
+        public void StatesTransitionAndVerilogFromTheMouse()
+        {
+            string dir = DesignUi.NewFolder();
+            WellaTo fwk = m_shell.Framework;
+            string file = Path.Combine(dir, "Wks", "Lib.cylib", "Counter", "Counter.cyudb");
+            DesignUi.RunApproving(m_shell, () =>
+            {
+                ICyAutoPmLibPrj prj;
+                CyAutoErr err = fwk.AutomationApp.ProjectManager.CreateNewLibPrj(CyAutoPmNewLibPrjInfo.CreateInNewWks("Wks", "Lib", dir), out prj);
+                Assert.True(err.IsOk, err.Message);
+                ICyAutoPmItem item;
+                err = ((ICyAutoPmPrj)prj).CreateNewCompItem(new CyAutoPmNewUdbInfo("Counter"), out item);
+                Assert.True(err.IsOk, err.Message);
+            });
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                var doc = m_shell.Run(() => (CyUdbDocument)fwk.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName == file));
+                CyCanvas canvas = m_shell.Run(() => doc.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
+                CyUdbModel model = doc.Model;
+
+                ToolStripItem addState = m_shell.Run(() => Shell.ShellFixture.Descendants(fwk.Form).OfType<ToolStrip>()
+                    .SelectMany(s => s.Items.Cast<ToolStripItem>()).First(i => i.Visible && i.ToolTipText == "Add FSM state"));
+                Point addStateAt = m_shell.Run(() => addState.Owner.PointToScreen(new Point(addState.Bounds.X + addState.Bounds.Width / 2, addState.Bounds.Y + addState.Bounds.Height / 2)));
+                foreach (Point at in new[] { new Point(200, 150), new Point(500, 350) })
+                {
+                    ui.Click(addStateAt);
+                    ui.Click(ui.ScreenOfClient(canvas, at));
+                }
+                CyUdbFsmState[] states = m_shell.Run(() => model.GetFsmStates().OrderBy(s => s.Shape.EditBounds.X).ToArray());
+                Assert.Equal(2, states.Length);
+
+                // From the first state's east handle (shown while the pointer is over the state)
+                // to the middle of the second; the transition's dialog is accepted.
+                RectangleF from = m_shell.Run(() => states[0].Shape.EditBounds);
+                RectangleF to = m_shell.Run(() => states[1].Shape.EditBounds);
+                Point handle = ui.ScreenOf(canvas, new PointF(from.Right, from.Top + from.Height / 2));
+                Point target = ui.ScreenOf(canvas, new PointF(to.Left + to.Width / 2, to.Top + to.Height / 2));
+                ui.MoveTo(ui.ScreenOf(canvas, new PointF(from.Left + from.Width / 2, from.Top + from.Height / 2)));
+                Xdo("mousemove", handle.X, handle.Y, "sleep", "0.3", "mousedown", "1", "sleep", "0.2",
+                    "mousemove", (handle.X + target.X) / 2, (handle.Y + target.Y) / 2, "sleep", "0.2",
+                    "mousemove", target.X, target.Y, "sleep", "0.2", "mouseup", "1", "sleep", "0.5");
+                m_shell.WithDialog<CyUdbFsmTransDialog>(() => Application.DoEvents(), d => Ok(d).PerformClick());
+                ui.Settle();
+                CyUdbFsmTransition trans = m_shell.Run(() => model.GetFsmTransitions().Single());
+
+                // A double click on the first state opens its dialog: it becomes the start state,
+                // from which the second is reached.
+                ui.Click(ui.ScreenOfClient(canvas, new Point(600, 100)));
+                Point first = ui.ScreenOf(canvas, new PointF(from.Left + from.Width / 2, from.Top + from.Height * 3 / 4));
+                Xdo("mousemove", first.X, first.Y, "sleep", "0.3", "click", "--repeat", "2", "--delay", "80", "1", "sleep", "0.3");
+                m_shell.WithDialog<CyUdbFsmStateDialog>(() => Application.DoEvents(), d =>
+                {
+                    d.IsStartState = true;
+                    Ok(d).PerformClick();
+                });
+                Assert.True(m_shell.Run(() => states[0].IsStartState));
+
+                // The Verilog sheet's tab.
+                TabControl pages = m_shell.Run(() => Shell.ShellFixture.Descendants(doc).OfType<TabControl>()
+                    .First(t => t.TabPages.Cast<TabPage>().Any(p => p.Text == "Verilog")));
+                Point tab = m_shell.Run(() =>
+                {
+                    int index = pages.TabPages.Cast<TabPage>().ToList().FindIndex(p => p.Text == "Verilog");
+                    Rectangle r = pages.GetTabRect(index);
+                    return pages.PointToScreen(new Point(r.X + r.Width / 2, r.Y + r.Height / 2));
+                });
+                ui.Click(tab);
+                string verilog = m_shell.Run(() => Shell.ShellFixture.Descendants(doc).OfType<CySyntaxEditor>()
+                    .Single(s => s.Visible).Document.Text);
+                Assert.True(verilog.Contains("module Counter"), verilog);
+                Assert.Contains(states[0].StateName.CanonicalName + " :", verilog);
+                Assert.Contains(states[1].StateName.CanonicalName + " :", verilog);
+                Assert.DoesNotContain("Errors were encountered", verilog);
+                // The transition goes from the first state to the second.
+                Assert.Equal(states[0].StateName.CanonicalName, m_shell.Run(() => trans.FirstStartState.StateName.CanonicalName));
+                Assert.Equal(states[1].StateName.CanonicalName, m_shell.Run(() => trans.FirstEndState.StateName.CanonicalName));
+            }
+            finally
+            {
+                DesignUi.Park();
+                // The questions on closing (save, make writable) are answered as Enter does.
+                m_shell.RunAcceptingQuestions(() =>
+                {
+                    fwk.RaiseCommand(CyCommandIDs.WindowCloseAllDocuments);
+                    NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace();
+                });
+            }
+        }
+
+        static Button Ok(Form dialog)
+        {
+            return Shell.ShellFixture.Descendants(dialog).OfType<Button>().Single(b => b.Text == "OK");
+        }
+
+        static void Xdo(params object[] args)
+        {
+            var info = new ProcessStartInfo("xdotool", string.Join(" ", args)) { UseShellExecute = false };
+            using (Process p = Process.Start(info))
+            {
+                Assert.True(p.WaitForExit(20000));
+                Assert.Equal(0, p.ExitCode);
+            }
+        }
+    }
+}
