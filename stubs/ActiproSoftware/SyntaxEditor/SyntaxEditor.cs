@@ -32,6 +32,19 @@ namespace ActiproSoftware.SyntaxEditor
         private ScrollBarType m_scrollBarType = ScrollBarType.Both;
         private readonly Dictionary<FontStyle, Font> m_fonts = new Dictionary<FontStyle, Font>();
 
+        /// <summary>
+        /// Mono's text box, once a line in its font measured otherwise than its characters one by
+        /// one (a tab after text does), places each character by measuring the line up to it and
+        /// then adds every tab's width again: text after a tab and a change of colour stood a tab
+        /// too far. With its measuring tab stops 1 pixel apart, a tab is counted (nearly) once.
+        /// </summary>
+        static SyntaxEditor()
+        {
+            var renderer = typeof(Control).Assembly.GetType("System.Windows.Forms.TextBoxTextRenderer");
+            var format = renderer?.GetField("sf_nonprinting", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)?.GetValue(null) as StringFormat;
+            format?.SetTabStops(0, new float[] { 1 });
+        }
+
         public SyntaxEditor()
         {
             m_box = new EditorTextBox(this) { Dock = DockStyle.Fill };

@@ -260,6 +260,32 @@ namespace NorleNo.Tests.Editor
             }
         }
 
+        // A tab-indented line stands where a space-indented one does: the text after the tab
+        // and a change of colour is not drawn a tab further (a tab after text came first).
+        [Fact]
+        public void TextAfterATabStandsWhereSpacesPutIt()
+        {
+            string dir = MakeDir();
+            string c = Path.Combine(dir, "tabs.c");
+            File.WriteAllText(c, "int a;\t/* a */\n\tint x;\n        int x;\n");
+            try
+            {
+                CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
+                m_shell.Pump();
+                m_shell.Run(() =>
+                {
+                    RichTextBox box = ShellFixture.Descendants(ed).OfType<RichTextBox>().Single();
+                    int tabbed = box.Text.IndexOf("\tint x") + 5, spaced = box.Text.IndexOf("        int x") + 12;
+                    Assert.InRange(box.GetPositionFromCharIndex(tabbed).X - box.GetPositionFromCharIndex(spaced).X, -2, 2);
+                });
+            }
+            finally
+            {
+                CloseAll(m_shell);
+                Directory.Delete(dir, true);
+            }
+        }
+
         private static System.Collections.Generic.IEnumerable<Button> AllButtons(Control root)
         {
             foreach (Control c in root.Controls)
