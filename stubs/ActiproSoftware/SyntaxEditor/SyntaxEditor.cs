@@ -32,6 +32,19 @@ namespace ActiproSoftware.SyntaxEditor
         private ScrollBarType m_scrollBarType = ScrollBarType.Both;
         private readonly Dictionary<FontStyle, Font> m_fonts = new Dictionary<FontStyle, Font>();
 
+        /// <summary>
+        /// Mono's text box, once a line in its font measured otherwise than its characters one by
+        /// one (a tab after text does), places each character by measuring the line up to it and
+        /// then adds every tab's width again: text after a tab and a change of colour stood a tab
+        /// too far. With its measuring tab stops 1 pixel apart, a tab is counted (nearly) once.
+        /// </summary>
+        static SyntaxEditor()
+        {
+            var renderer = typeof(Control).Assembly.GetType("System.Windows.Forms.TextBoxTextRenderer");
+            var format = renderer?.GetField("sf_nonprinting", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)?.GetValue(null) as StringFormat;
+            format?.SetTabStops(0, new float[] { 1 });
+        }
+
         public SyntaxEditor()
         {
             m_box = new EditorTextBox(this) { Dock = DockStyle.Fill };
@@ -526,7 +539,9 @@ namespace ActiproSoftware.SyntaxEditor
             if (r.ForeColor.IsEmpty && r.BackColor.IsEmpty) return;
             FormatRange(ind.TextRange.FirstOffset, ind.TextRange.LastOffset, () =>
             {
-                if (!r.ForeColor.IsEmpty) m_box.SelectionColor = r.ForeColor;
+                // A fore colour chosen to stand on a back colour is left out where the box draws
+                // none (Mono), or the text would vanish (white on white).
+                if (!r.ForeColor.IsEmpty && (r.BackColor.IsEmpty || Environment.OSVersion.Platform == PlatformID.Win32NT)) m_box.SelectionColor = r.ForeColor;
                 if (!r.BackColor.IsEmpty) m_box.SelectionBackColor = r.BackColor;
             });
         }
@@ -879,7 +894,13 @@ namespace ActiproSoftware.SyntaxEditor
                     {
                         var bounds = new Rectangle(glyphX + 2, y + Math.Max(0, (lh - 14) / 2), 14, Math.Min(14, lh));
                         foreach (var g in glyphs)
-                            if (doc.Lines.IndexOf(g.TextRange.FirstOffset) == line) g.DrawGlyph(e, bounds);
+                            if (doc.Lines.IndexOf(g.TextRange.FirstOffset) == line)
+                            {
+                                // Mono's box draws no back colour: the marked line's colour shows here.
+                                Color mark = g.Resolve().BackColor;
+                                if (!mark.IsEmpty) using (var b = new SolidBrush(mark)) e.Graphics.FillRectangle(b, bounds);
+                                g.DrawGlyph(e, bounds);
+                            }
                         if (folds.TryGetValue(line, out var fold))
                         {
                             var mark = new Rectangle(Width - 13, y + Math.Max(0, (lh - 8) / 2), 8, 8);
