@@ -81,6 +81,8 @@ namespace NorleNo.Gde.Symbol
             {
                 return new CyRsltOrErr<CySymbol>(new CyErr("Unable to load {0}. " + symbol.Error.Message, canonicalName));
             }
+            // The template is not saved with the symbol: a loaded symbol gets it as a new one does.
+            if (symbol.Value.SheetMgr.Template == null) symbol.Value.InsertSheetTemplate(new CySheetTemplateUndoProxy(SymbolSheetTemplate));
             return symbol;
         }
     }
