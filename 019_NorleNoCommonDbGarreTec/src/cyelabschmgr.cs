@@ -264,6 +264,7 @@ namespace NorleNo.Common.Db.GarreTec
                 {
                     m_liveEditedSchematics[canonicalName] = sch;
                     sch.ModelUpdated += ssModelUpdated;
+                    sch.IsModifiedChanged += ssModelUpdated;
                 }
             }
         }
@@ -292,6 +293,7 @@ namespace NorleNo.Common.Db.GarreTec
                     // The handler is detached only when this call removed the entry, to match the
                     // single attach in RegisterSchematic.
                     sch.ModelUpdated -= ssModelUpdated;
+                    sch.IsModifiedChanged -= ssModelUpdated;
                 }
                 if (didRemoveLive || didRemoveCache)
                 {
