@@ -234,10 +234,10 @@ namespace NorleNo.Tests.Devices
                 {
                     string dir = project.VirtualDirectoryName;
                     string schematic = Directory.GetFiles(dir, "TopDesign.cysch", SearchOption.AllDirectories).Single();
-                    var options = new CyHdlOptions(project.SelectedDevice, project, CyApp.CurrentMsgMgr, dir, schematic, project.GetFitterDBCanonicalName(),
+                    var options = new CyHdlOptions(project.SelectedDevice, project, new CyStsMsgMgr(CyStsMsgLevel.LEVEL_9, CyStsMsgType.ALL), dir, schematic, project.GetFitterDBCanonicalName(),
                         Path.Combine(dir, "Hdl.ctl"), Path.Combine(dir, "Hdl.v"), Path.Combine(dir, "Hdl.sdc"));
                     CyRsltOrErr<NorleNo.Common.Db.GarreTec.CyFullDesign> design = CyHdlGenerator.ElaborateDesign(options);
-                    Assert.True(design.IsOk);
+                    Assert.True(design.IsOk, design.ToString());
                     var verilog = new StringWriter();
                     Assert.True(CyHdlGenerator.GenerateVerilogFromSchematic(design.Value, options, null, verilog).IsOk);
                     string[] lines = verilog.ToString().Split('\n').Select(l => l.Trim()).ToArray();

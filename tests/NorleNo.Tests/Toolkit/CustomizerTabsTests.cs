@@ -92,10 +92,10 @@ namespace NorleNo.Tests.Toolkit
                 {
                     var project = Assert.IsType<CyPrjMgmtProjectPrivoNoExe>(CyPrjMgr.GetAppPlugin().CurrentWrkspc.CurrentProject);
                     string dir = project.VirtualDirectoryName;
-                    var options = new CyHdlOptions(project.SelectedDevice, project, CyApp.CurrentMsgMgr, dir, doc.CanonicalName, project.GetFitterDBCanonicalName(),
+                    var options = new CyHdlOptions(project.SelectedDevice, project, new CyStsMsgMgr(CyStsMsgLevel.LEVEL_9, CyStsMsgType.ALL), dir, doc.CanonicalName, project.GetFitterDBCanonicalName(),
                         Path.Combine(dir, "Design.ctl"), Path.Combine(dir, "Design.v"), Path.Combine(dir, "Design.sdc"));
                     CyRsltOrErr<CyFullDesign> design = CyHdlGenerator.ElaborateDesign(options);
-                    Assert.True(design.IsOk);
+                    Assert.True(design.IsOk, design.ToString());
                     var verilog = new StringWriter();
                     Assert.True(CyHdlGenerator.GenerateVerilogFromSchematic(design.Value, options, null, verilog).IsOk);
                     Assert.Matches(new Regex(@"assign \S+ = \S+ \^ \S+;"), verilog.ToString());

@@ -42,7 +42,7 @@ namespace NorleNo.Tests.Udb
                     Assert.True(err.IsOk, err.Message);
                     Assert.Equal(new[] { "Buffer_v1_0" }, design.ElabRoot.Insts.Select(i => i.ComponentName).ToArray());
                     string dir = project.VirtualDirectoryName;
-                    var options = new CyHdlOptions(project.SelectedDevice, project, CyApp.CurrentMsgMgr, dir, doc.CanonicalName, project.GetFitterDBCanonicalName(),
+                    var options = new CyHdlOptions(project.SelectedDevice, project, new CyStsMsgMgr(CyStsMsgLevel.LEVEL_9, CyStsMsgType.ALL), dir, doc.CanonicalName, project.GetFitterDBCanonicalName(),
                         Path.Combine(dir, "d.ctl"), Path.Combine(dir, "d.v"), Path.Combine(dir, "d.sdc"));
                     var verilog = new StringWriter();
                     Assert.True(CyHdlGenerator.GenerateVerilogFromSchematic(design, options, null, verilog).IsOk);
