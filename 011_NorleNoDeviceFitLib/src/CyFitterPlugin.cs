@@ -55,6 +55,10 @@ namespace NorleNo.Device.FitLib
                     prjMgr.RegisterFitter(arch, new CyM0S8Fitter(new CyM0S8ResourceFactory(m_framework)));
                 }
             }
+            if (prjMgr != null)
+            {
+                prjMgr.RegisterPinImageProvider(new CyPinImageProvider());
+            }
 
             if (m_framework != null && prjMgr != null)
             {
@@ -81,6 +85,15 @@ namespace NorleNo.Device.FitLib
 
         public void Closed()
         {
+        }
+
+        /// <summary>The datasheet's pin layout: the pin editor's diagram of the project's package.</summary>
+        private class CyPinImageProvider : NorleNo.Common.ProjMgmt.DatasheetGen.ICyPinImageProvider
+        {
+            public NorleNo.Common.GdeGfxlib.CyCanvas GetImage(NorleNo.Common.ProjMgmt.DWR.CyDWRMgr dwrMgr)
+            {
+                return NorleNo.Device.FitLib.DesignWideResources.Pins.CyPinEditor.PopulatePinCanvas(dwrMgr);
+            }
         }
     }
 }

@@ -110,6 +110,8 @@ namespace NorleNo.Device.FitLib.Models
         {
             var ret = new EvreRenOptions(proj, workingDir);
             ret.InitDefaults();
+            // InitDefaults clears the project the constructor set.
+            ret.TopProject = proj;
             ret.InitFromProject();
 
             return ret;

@@ -377,6 +377,7 @@ namespace NorleNo.Gde.Common
                 // SheetTemplateHelper is the schematic factory, so sheet-template handling depends
                 // on PostPluginsLoadedInit having run.
                 prjMgr.SheetTemplateHelper = m_schematicFactory;
+                prjMgr.RegisterSchematicImageProvider(new CySchematicImageProvider(m_framework));
 
                 prjMgr.RegisterComponentItemTemplate(new CyComponentItemListViewItem(
                     ValleRixResource.NewSymbolIcon,
