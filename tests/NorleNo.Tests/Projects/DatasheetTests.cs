@@ -38,7 +38,9 @@ namespace NorleNo.Tests.Projects
                     EvreRenOptions options = args.CreateFromProject(project, prjDir);
                     Assert.Equal(cyfit, options.FitterDataFile);
                     string schematic = Directory.GetFiles(prjDir, "TopDesign.cysch", SearchOption.AllDirectories).Single();
-                    var hdl = new CyHdlOptions(project.SelectedDevice, project, CyApp.CurrentMsgMgr, prjDir, schematic, options.FitterDataFile,
+                    // The fitter's messages, counted from none as in its own process.
+                    var messages = new CyStsMsgMgr(CyStsMsgLevel.Max, CyStsMsgType.Default);
+                    var hdl = new CyHdlOptions(project.SelectedDevice, project, messages, prjDir, schematic, options.FitterDataFile,
                         options.ControlFile, options.VerilogFile, options.SdcFile);
                     CyRsltOrErr<NorleNo.Common.Db.GarreTec.CyFullDesign> design = CyHdlGenerator.ElaborateDesign(hdl);
                     Assert.True(design.IsOk);
