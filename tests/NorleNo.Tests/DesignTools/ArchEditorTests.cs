@@ -35,6 +35,8 @@ namespace NorleNo.Tests.DesignTools
             result.IsDiagram = doc != null && doc.IsSchematicDocument;
             if (result.IsDiagram)
                 result.Sheets = string.Join(",", ((ICyAutoGdeDoc)doc).Sheets.Select(s => s.SheetName));
+            // Exit asks whether to save what is modified: a question nobody answers keeps the program running.
+            foreach (ICyAutoFwkDoc open in app.DocumentManager.OpenedDocuments) open.Save();
         }
     }
 

@@ -10,9 +10,23 @@ using Xunit;
 // Text layout of the graphics library under Mono is not safe on two threads at once: tests that
 // make windows must not run side by side.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("NorleNo.Tests.Shell.AutomationFirst", "NorleNo.Tests")]
 
 namespace NorleNo.Tests.Shell
 {
+    /// <summary>
+    /// The automation tests start the program once more in this process: they run before the
+    /// shared program starts, so that two programs never share the display's connection.
+    /// </summary>
+    public class AutomationFirst : ITestCollectionOrderer
+    {
+        public System.Collections.Generic.IEnumerable<Xunit.Abstractions.ITestCollection> OrderTestCollections(
+            System.Collections.Generic.IEnumerable<Xunit.Abstractions.ITestCollection> collections)
+        {
+            return collections.OrderBy(c => c.DisplayName == "Automation" ? 0 : 1);
+        }
+    }
+
     /// <summary>
     /// The program as its start builds it (NorleNoProgram.StartFramework with the repo's plugin
     /// list), on a UI thread of its own with a message loop; tests run their steps on it.
@@ -228,8 +242,17 @@ namespace NorleNo.Tests.Shell
 
         public void Dispose()
         {
-            Framework.Form.BeginInvoke(new MethodInvoker(Application.ExitThread));
-            m_ui.Join(5000);
+            // The program asks about changed files as it ends; they are saved, so that it really ends
+            // before another program starts in this process.
+            try
+            {
+                RunStep(new MethodInvoker(Application.ExitThread), true);
+            }
+            catch (InvalidOperationException)
+            {
+                // The form's handle is gone while the step ends: the program is closing.
+            }
+            m_ui.Join(30000);
         }
     }
 
