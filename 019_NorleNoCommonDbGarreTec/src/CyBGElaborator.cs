@@ -125,7 +125,6 @@ namespace NorleNo.Common.Db.GarreTec
                 RfrMgr.RegisterAsReceivingClient(CyRfrMgrAction.TopComponentChanged, this);
                 RfrMgr.RegisterAsReceivingClient(CyRfrMgrAction.LibraryDependenciesChanged, this);
                 RfrMgr.RegisterAsReceivingClient(CyRfrMgrAction.ModelRefreshed, this);
-                RfrMgr.RegisterAsReceivingClient(CyRfrMgrAction.SchematicChange, this);
                 mgr.EventUnloadWrkspc += mgr_EventUnloadWrkspc;
                 mgr.EventLoadWrkspc += mgr_EventLoadWrkspc;
             }
@@ -1258,7 +1257,6 @@ namespace NorleNo.Common.Db.GarreTec
                 case CyRfrMgrAction.DeviceChanged:
                 case CyRfrMgrAction.BuildSettingsChanged:
                 case CyRfrMgrAction.TopComponentChanged:
-                case CyRfrMgrAction.SchematicChange:
                     if (RfrMgr.RefreshRequired(rfrInfos, m_rfrRelatedProjs))
                     {
                         foreach (ICyRfrTkt tkt in rfrInfos)
