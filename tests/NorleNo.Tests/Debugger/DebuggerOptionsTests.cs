@@ -17,15 +17,6 @@ namespace NorleNo.Tests.Debugger
         private readonly ShellFixture m_shell;
         public DebuggerOptionsTests(ShellFixture shell) { m_shell = shell; }
 
-        private static IEnumerable<Control> Descendants(Control c)
-        {
-            foreach (Control child in c.Controls)
-            {
-                yield return child;
-                foreach (Control d in Descendants(child)) yield return d;
-            }
-        }
-
         [Fact]
         public void DebuggerPagesAreShownAndOkStoresTheGeneralPage()
         {
@@ -43,9 +34,9 @@ namespace NorleNo.Tests.Debugger
                     ports = debugger.Nodes[pages.Length - 1].Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
                     tree.SelectedNode = debugger.Nodes[pages.Length - 1];
                     tree.SelectedNode = debugger.Nodes[0];
-                    CheckBox reset = Descendants(dialog).OfType<CheckBox>().Single(c => c.Name == "m_chkReset");
+                    CheckBox reset = ShellFixture.Descendants(dialog).OfType<CheckBox>().Single(c => c.Name == "m_chkReset");
                     reset.Checked = !reset.Checked;
-                    Descendants(dialog).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+                    ShellFixture.Descendants(dialog).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
                 });
                 Assert.Equal(new[] { "General", "Font", "Port Configuration" }, pages);
                 Assert.Equal(new[] { "Bridge" }, ports);

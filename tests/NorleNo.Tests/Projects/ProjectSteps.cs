@@ -66,11 +66,7 @@ namespace NorleNo.Tests.Projects
 
         protected static IEnumerable<Control> AllControls(Control parent)
         {
-            foreach (Control c in parent.Controls)
-            {
-                yield return c;
-                foreach (Control d in AllControls(c)) yield return d;
-            }
+            return NorleNo.Tests.Shell.ShellFixture.Descendants(parent);
         }
 
         protected static Button ButtonOf(Control root, string text)
