@@ -79,6 +79,8 @@ namespace NorleNo.Common.Base
             }
             m_undo.Add(new CyUndoEntry<T>(action, obj, isModified, helper));
             m_redo.Clear();
+            // The change leaves the host modified; undoing it restores the state recorded here.
+            if (m_manageModified && action != CyUndoAction.NOOP) m_host.SetIsModifiedState(true);
         }
 
         /// <summary>Records a copy of obj taken before it is modified.</summary>

@@ -183,7 +183,8 @@ namespace NorleNo.Common.Db.GarreTec
             {
                 foreach (KeyValuePair<string, string> entry in paramValues) inst.SetParamExpr(entry.Key, entry.Value);
             }
-            inst.m_name = new GarreTecName(sym.Value.DefaultInstanceName + "_1");
+            // A plain INSTANCE_NAME among the values names the instance.
+            inst.m_name = new GarreTecName(inst.GetUserGivenName(inst.m_params) ?? sym.Value.DefaultInstanceName + "_1");
             inst.BuildShape();
             err = CyErr.Ok;
             return inst;

@@ -186,6 +186,15 @@ namespace NorleNo.Common.Db.GarreTec
         /// </summary>
         public void Evaluate(ICyExprEval eval, ICyExprContext context)
         {
+            Evaluate(eval, context, context);
+        }
+
+        /// <summary>
+        /// Evaluates the expression in the context and runs the validators in the validation
+        /// context (which sees the other parameters, as a formal's validator may name a local).
+        /// </summary>
+        public void Evaluate(ICyExprEval eval, ICyExprContext context, ICyExprContext validationContext)
+        {
             m_errors.Clear();
             m_warnings.Clear();
             m_infos.Clear();
@@ -220,7 +229,7 @@ namespace NorleNo.Common.Db.GarreTec
             {
                 foreach (CyParamValidator validator in m_def.Validators)
                 {
-                    string msg = validator.Check(eval, context);
+                    string msg = validator.Check(eval, validationContext);
                     if (msg == null) continue;
                     switch (validator.FailureType)
                     {

@@ -183,7 +183,7 @@ namespace NorleNo.Common.Db.GarreTec
             foreach (CyParam p in m_params)
             {
                 if (defs != null && defs.ContainsParamDef(p.CanonicalName)) p.pvt_SetDefinition(defs[p.CanonicalName]);
-                p.Evaluate(eval, p.IsFormal ? formalContext : localContext);
+                p.Evaluate(eval, p.IsFormal ? formalContext : localContext, localContext);
             }
         }
     }
