@@ -29,35 +29,20 @@ namespace NorleNo.Tests.Udb
         [Fact]
         public void StatesTransitionAndVerilogFromTheMouse()
         {
-            string dir = DesignUi.NewFolder();
-            WellaTo fwk = m_shell.Framework;
-            string file = Path.Combine(dir, "Wks", "Lib.cylib", "Counter", "Counter.cyudb");
-            DesignUi.RunApproving(m_shell, () =>
-            {
-                ICyAutoPmLibPrj prj;
-                CyAutoErr err = fwk.AutomationApp.ProjectManager.CreateNewLibPrj(CyAutoPmNewLibPrjInfo.CreateInNewWks("Wks", "Lib", dir), out prj);
-                Assert.True(err.IsOk, err.Message);
-                ICyAutoPmItem item;
-                err = ((ICyAutoPmPrj)prj).CreateNewCompItem(new CyAutoPmNewUdbInfo("Counter"), out item);
-                Assert.True(err.IsOk, err.Message);
-            });
+            CyUdbDocument doc = NewUdb("Counter");
             try
             {
                 var ui = new DesignUi(m_shell);
-                var doc = m_shell.Run(() => (CyUdbDocument)fwk.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName == file));
                 CyCanvas canvas = m_shell.Run(() => doc.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
                 CyUdbModel model = doc.Model;
 
-                ToolStripItem addState = m_shell.Run(() => Shell.ShellFixture.Descendants(fwk.Form).OfType<ToolStrip>()
-                    .SelectMany(s => s.Items.Cast<ToolStripItem>()).First(i => i.Visible && i.ToolTipText == "Add FSM state"));
-                Point addStateAt = m_shell.Run(() => addState.Owner.PointToScreen(new Point(addState.Bounds.X + addState.Bounds.Width / 2, addState.Bounds.Y + addState.Bounds.Height / 2)));
                 foreach (Point at in new[] { new Point(200, 150), new Point(500, 350) })
                 {
-                    ui.Click(addStateAt);
+                    ui.Click(PaletteItem("Add FSM state"));
                     ui.Click(ui.ScreenOfClient(canvas, at));
                 }
+                Assert.True(Eventually(() => model.GetFsmStates().Count() == 2));
                 CyUdbFsmState[] states = m_shell.Run(() => model.GetFsmStates().OrderBy(s => s.Shape.EditBounds.X).ToArray());
-                Assert.Equal(2, states.Length);
 
                 // From the first state's east handle (shown while the pointer is over the state)
                 // to the middle of the second; the transition's dialog is accepted.
@@ -70,7 +55,8 @@ namespace NorleNo.Tests.Udb
                     "mousemove", (handle.X + target.X) / 2, (handle.Y + target.Y) / 2, "sleep", "0.2",
                     "mousemove", target.X, target.Y, "sleep", "0.2", "mouseup", "1", "sleep", "0.5");
                 m_shell.WithDialog<CyUdbFsmTransDialog>(() => Application.DoEvents(), d => Ok(d).PerformClick());
-                ui.Settle();
+                // The transition is made once the dialog's caller has run on (not when it closes).
+                Assert.True(Eventually(() => model.GetFsmTransitions().Count() == 1));
                 CyUdbFsmTransition trans = m_shell.Run(() => model.GetFsmTransitions().Single());
 
                 // A double click on the first state opens its dialog: it becomes the start state,
@@ -83,20 +69,11 @@ namespace NorleNo.Tests.Udb
                     d.IsStartState = true;
                     Ok(d).PerformClick();
                 });
-                Assert.True(m_shell.Run(() => states[0].IsStartState));
+                // The dialog's result reaches the state when the code that opened it runs on after
+                // the dialog's own loop has ended.
+                Assert.True(Eventually(() => states[0].IsStartState));
 
-                // The Verilog sheet's tab.
-                TabControl pages = m_shell.Run(() => Shell.ShellFixture.Descendants(doc).OfType<TabControl>()
-                    .First(t => t.TabPages.Cast<TabPage>().Any(p => p.Text == "Verilog")));
-                Point tab = m_shell.Run(() =>
-                {
-                    int index = pages.TabPages.Cast<TabPage>().ToList().FindIndex(p => p.Text == "Verilog");
-                    Rectangle r = pages.GetTabRect(index);
-                    return pages.PointToScreen(new Point(r.X + r.Width / 2, r.Y + r.Height / 2));
-                });
-                ui.Click(tab);
-                string verilog = m_shell.Run(() => Shell.ShellFixture.Descendants(doc).OfType<CySyntaxEditor>()
-                    .Single(s => s.Visible).Document.Text);
+                string verilog = VerilogOf(ui, doc);
                 Assert.True(verilog.Contains("module Counter"), verilog);
                 Assert.Contains(states[0].StateName.CanonicalName + " :", verilog);
                 Assert.Contains(states[1].StateName.CanonicalName + " :", verilog);
@@ -107,14 +84,102 @@ namespace NorleNo.Tests.Udb
             }
             finally
             {
-                DesignUi.Park();
-                // The questions on closing (save, make writable) are answered as Enter does.
-                m_shell.RunAcceptingQuestions(() =>
-                {
-                    fwk.RaiseCommand(CyCommandIDs.WindowCloseAllDocuments);
-                    NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace();
-                });
+                Close();
             }
+        }
+
+        // J33: a control register placed from the palette; the Verilog sheet instantiates the
+        // system library's control register under the register's name, its outputs on the bits'
+        // wires (the generator failed while the library had no such component).
+        [Fact]
+        public void ControlRegisterVerilogFromThePalette()
+        {
+            CyUdbDocument doc = NewUdb("Regs");
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CyCanvas canvas = m_shell.Run(() => doc.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
+                ui.Click(PaletteItem("Add control register"));
+                ui.Click(ui.ScreenOfClient(canvas, new Point(200, 150)));
+                Assert.True(Eventually(() => doc.Model.ControlRegisters.Count() == 1));
+                CyUdbControlReg reg = m_shell.Run(() => doc.Model.ControlRegisters.Single());
+
+                string verilog = VerilogOf(ui, doc);
+                Assert.True(verilog.Contains("CyControlReg_v1_0 " + reg.InstName.CanonicalName + " ("), verilog);
+                Assert.Contains(".control_0(" + m_shell.Run(() => reg.GetBit(0).Alias.CanonicalName) + ")", verilog);
+                Assert.DoesNotContain("Errors were encountered", verilog);
+            }
+            finally
+            {
+                Close();
+            }
+        }
+
+        /// <summary>A UDB document made with Add Component Item in a new library project, open.</summary>
+        CyUdbDocument NewUdb(string name)
+        {
+            string dir = DesignUi.NewFolder();
+            WellaTo fwk = m_shell.Framework;
+            string file = Path.Combine(dir, "Wks", "Lib.cylib", name, name + ".cyudb");
+            DesignUi.RunApproving(m_shell, () =>
+            {
+                ICyAutoPmLibPrj prj;
+                CyAutoErr err = fwk.AutomationApp.ProjectManager.CreateNewLibPrj(CyAutoPmNewLibPrjInfo.CreateInNewWks("Wks", "Lib", dir), out prj);
+                Assert.True(err.IsOk, err.Message);
+                ICyAutoPmItem item;
+                err = ((ICyAutoPmPrj)prj).CreateNewCompItem(new CyAutoPmNewUdbInfo(name), out item);
+                Assert.True(err.IsOk, err.Message);
+            });
+            return m_shell.Run(() => (CyUdbDocument)fwk.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName == file));
+        }
+
+        /// <summary>The screen point of the design palette's item with the tool tip.</summary>
+        Point PaletteItem(string toolTip)
+        {
+            return m_shell.Run(() =>
+            {
+                ToolStripItem item = Shell.ShellFixture.Descendants(m_shell.Framework.Form).OfType<ToolStrip>()
+                    .SelectMany(s => s.Items.Cast<ToolStripItem>()).First(i => i.Visible && i.ToolTipText == toolTip);
+                return item.Owner.PointToScreen(new Point(item.Bounds.X + item.Bounds.Width / 2, item.Bounds.Y + item.Bounds.Height / 2));
+            });
+        }
+
+        /// <summary>The text of the document's Verilog sheet, shown by a click on its tab.</summary>
+        string VerilogOf(DesignUi ui, CyUdbDocument doc)
+        {
+            TabControl pages = m_shell.Run(() => Shell.ShellFixture.Descendants(doc).OfType<TabControl>()
+                .First(t => t.TabPages.Cast<TabPage>().Any(p => p.Text == "Verilog")));
+            Point tab = m_shell.Run(() =>
+            {
+                int index = pages.TabPages.Cast<TabPage>().ToList().FindIndex(p => p.Text == "Verilog");
+                Rectangle r = pages.GetTabRect(index);
+                return pages.PointToScreen(new Point(r.X + r.Width / 2, r.Y + r.Height / 2));
+            });
+            ui.Click(tab);
+            return m_shell.Run(() => Shell.ShellFixture.Descendants(doc).OfType<CySyntaxEditor>()
+                .Single(s => s.Visible).Document.Text);
+        }
+
+        /// <summary>Whether the condition (read on the UI thread) holds within 5 s.</summary>
+        bool Eventually(Func<bool> condition)
+        {
+            for (int i = 0; i < 50; i++)
+            {
+                if (m_shell.Run(condition)) return true;
+                System.Threading.Thread.Sleep(100);
+            }
+            return false;
+        }
+
+        void Close()
+        {
+            DesignUi.Park();
+            // The questions on closing (save, make writable) are answered as Enter does.
+            m_shell.RunAcceptingQuestions(() =>
+            {
+                m_shell.Framework.RaiseCommand(CyCommandIDs.WindowCloseAllDocuments);
+                NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace();
+            });
         }
 
         static Button Ok(Form dialog)
