@@ -74,8 +74,28 @@ namespace NorleNo.Tests.Shell
             CyAutoErr err = CyAutoLauncher.LaunchCreator(Path.Combine(bin, "NorleNo.Tests.dll"), client, result,
                 new[] { "-f", Path.Combine(root, "install", "conf", "NorleNo.exe.plugins") }.Concat(switches).ToArray());
             Assert.True(err.IsOk, err.Message);
-            Assert.True(result.Wait(60000));
+            // The program's first project on a machine builds the component customizers and tells
+            // the user so once (prj.M0275): answered OK, as a user would.
+            DateTime end = DateTime.Now.AddSeconds(120);
+            while (!result.Wait(500) && DateTime.Now < end)
+            {
+                if (Xdo("search", "--onlyvisible", "--name", "^prj\\.M0275$") != "")
+                    foreach (string ok in Xdo("search", "--onlyvisible", "--name", "^OK$").Split('\n'))
+                        Xdo("mousemove", "--window", ok, "5", "5", "click", "1");
+            }
+            Assert.True(result.Wait(0));
             Assert.Null(result.Error);
+        }
+
+        private static string Xdo(params string[] args)
+        {
+            var info = new System.Diagnostics.ProcessStartInfo("xdotool", string.Join(" ", args)) { UseShellExecute = false, RedirectStandardOutput = true };
+            using (var p = System.Diagnostics.Process.Start(info))
+            {
+                string output = p.StandardOutput.ReadToEnd();
+                p.WaitForExit(10000);
+                return output.Trim();
+            }
         }
 
         [Fact]
