@@ -147,9 +147,13 @@ namespace NorleNo.Common.Base
             using (PrintPreviewDialog dialog = new PrintPreviewDialog())
             using (CyApp.CyHelpProvider help = string.IsNullOrEmpty(helpTopic) ? null : CyApp.CreateHelpProvider(dialog, helpTopic))
             {
+                // The preview leaves its own print controller on the document: put the one it
+                // had back, or a later preview shows nothing and a print goes to no printer.
+                PrintController controller = m_document.PrintController;
                 dialog.Document = m_document;
                 dialog.Text = documentName;
                 dialog.ShowDialog(owner);
+                m_document.PrintController = controller;
             }
         }
 

@@ -335,10 +335,12 @@ namespace NorleNo.Common.GdeGfxlib
         {
             if (shape.Canvas != null) shape.Canvas.Remove(shape);
             index = Math.Max(0, Math.Min(index, layer.Count));
-            shape.pvt_SetLayer(layer, true);
             shape.pvt_SetZorder(index);
             layer.AddAt(index, shape);
             Renumber(layer, index);
+            // The shape has its place when it hears of its layer, so a label it brings along
+            // (a wire's or terminal's) goes just above it (Zorder + 1).
+            shape.pvt_SetLayer(layer, true);
             shape.pvt_SetBoundsAndRefresh();
             InvalidateWorld(shape.MaxDisplayBounds);
             CyBasic.RaiseEvent(ShapeAdded, this, new CyShapeEventArgs(shape));

@@ -35,6 +35,7 @@ namespace NorleNo.Gde.Common
         private readonly string m_saveAsFilters;
         private DateTime m_timeStamp;
         private CyPrintDocumentHelper m_printHelper;
+        private bool m_pageSetUp;
         private StatusBarLabelPanel m_coordinatesPanel;
         private readonly ICyShapePreferences m_pref;
 
@@ -98,6 +99,7 @@ namespace NorleNo.Gde.Common
             // event
             Framework.RegisterCommandHandler(CyCommandIDs.FilePrint, this, PrintFileClicked, true);
             Framework.RegisterCommandHandler(CyCommandIDs.FilePrintPreview, this, PrintPreviewClicked, true);
+            Framework.RegisterCommandHandler(CyCommandIDs.PrintPageSetup, this, PrintPageSetupClicked, true);
             Framework.RegisterCommandHandler(CyCommandIDs.EditUndo, this, UndoClicked, true);
             Framework.RegisterCommandHandler(CyCommandIDs.EditRedo, this, RedoClicked, true);
             Framework.RegisterCommandHandler(ValleRixDocumentFactory<T>.AddPageId, this, AddPageClicked, true);
@@ -928,13 +930,24 @@ namespace NorleNo.Gde.Common
         }
 
         /// <summary>
+        /// File > Page Setup: the page setup dialog over the document's paper, which the print
+        /// and print preview then keep instead of the template's.
+        /// </summary>
+        private void PrintPageSetupClicked(object sender, CyCommandClickedEventArgs e)
+        {
+            InitPrintDocFromModel(m_model);
+            m_pageSetUp = true;
+            m_printHelper.PageSetup(!string.IsNullOrEmpty(CanonicalName) ? CanonicalName : ShortName);
+        }
+
+        /// <summary>
         /// Paper size is given in hundredths of an inch, so the template's sheet size is multiplied
         /// by 100. The page is landscape when the sheet is wider than it is tall. Margins are zero
         /// so that the whole sheet area is used.
         /// </summary>
         private void InitPrintDocFromModel(T model)
         {
-            if (null != model && null != model.SheetMgr.Template)
+            if (!m_pageSetUp && null != model && null != model.SheetMgr.Template)
             {
                 CySheetTemplate template = model.SheetMgr.Template;
                 m_printHelper.Landscape = template.SheetSize.Width > template.SheetSize.Height;
@@ -1445,7 +1458,8 @@ namespace NorleNo.Gde.Common
             {
                 retVal = m_undoStack.RedoCount > 0;
             }
-            else if (ReferenceEquals(commandId, CyCommandIDs.FilePrint) || ReferenceEquals(commandId, CyCommandIDs.FilePrintPreview))
+            else if (ReferenceEquals(commandId, CyCommandIDs.FilePrint) || ReferenceEquals(commandId, CyCommandIDs.FilePrintPreview)
+                || ReferenceEquals(commandId, CyCommandIDs.PrintPageSetup))
             {
                 retVal = true;
             }
