@@ -2056,7 +2056,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Componenet item impl group.
+        ///   Looks up a localized string similar to Implementation.
         /// </summary>
         public static string ComponenetItemImplGroup {
             get {
@@ -2065,7 +2065,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Componenet item misc group.
+        ///   Looks up a localized string similar to Miscellaneous.
         /// </summary>
         public static string ComponenetItemMiscGroup {
             get {
@@ -2119,7 +2119,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Component item api group.
+        ///   Looks up a localized string similar to API.
         /// </summary>
         public static string ComponentItemApiGroup {
             get {
@@ -2128,7 +2128,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Component item library group.
+        ///   Looks up a localized string similar to Library.
         /// </summary>
         public static string ComponentItemLibGroup {
             get {
@@ -2137,7 +2137,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Component item symbol group.
+        ///   Looks up a localized string similar to Symbol.
         /// </summary>
         public static string ComponentItemSymbolGroup {
             get {
@@ -3522,7 +3522,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Group format: {0}..
+        ///   Looks up a localized string similar to {0} Files.
         /// </summary>
         public static string GroupFormatString {
             get {

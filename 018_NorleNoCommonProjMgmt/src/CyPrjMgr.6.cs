@@ -244,6 +244,7 @@ namespace NorleNo.Common.ProjMgmt
             }
             else
             {
+                Common.CyPrjMgmtCommon.LastCreateCancelled = false;
                 bool createdComponent = selectedTpl.CreateNewComponentItem(componentItemCanonicalName, compManager, container, info);
                 
                 if (!createdComponent)
@@ -251,6 +252,9 @@ namespace NorleNo.Common.ProjMgmt
                     CleanUpComponent(deviceFolderCreated, familyFolderCreated, architectureFolderCreated,
                                      componentFolderCreated, devicePath, familyPath, architecturePath,
                                      componentPath, dp, fam, arch, comp, compManager);
+                    // The user cancelled (the symbol wizard, an overwrite): no item and no error.
+                    if (Common.CyPrjMgmtCommon.LastCreateCancelled)
+                        return CyErr.Ok;
                     return new CyErr(String.Format("Unable create new file '{0}' in component {1}.",
                         componentItemCanonicalName, info.ComponentName));
                 }

@@ -116,9 +116,16 @@ namespace NorleNo.Common.ProjMgmt.Common
             return CyErr.Ok;
         }
 
+        /// <summary>
+        /// Set by CreateOnDisk: its null file came from the user's cancel (a wizard closed, an
+        /// overwrite declined), which is no failure: the factory gave no document and no error.
+        /// </summary>
+        internal static bool LastCreateCancelled;
+
         public static CyPrjMgmtFile CreateOnDisk(string canonicalName, ICyFileContainer container, WellaTo framework, ICyEditorFactory factory = null)
         {
             CyErr lastError = CyErr.Ok;
+            LastCreateCancelled = false;
 
             // A failed existence check is treated like an existing file, so the user is still
             // asked before anything is overwritten.
@@ -140,6 +147,7 @@ namespace NorleNo.Common.ProjMgmt.Common
                 }
                 else
                 {
+                    LastCreateCancelled = true;
                     return null;
                 }
             }
@@ -153,6 +161,7 @@ namespace NorleNo.Common.ProjMgmt.Common
             ICyDocument srDocument = framework.DocumentManager.NewFile(Path.GetFileName(canonicalName), canonicalName, out lastError, factory);
             if (srDocument == null)
             {
+                LastCreateCancelled = lastError.IsOk;
                 return null;
             }
 

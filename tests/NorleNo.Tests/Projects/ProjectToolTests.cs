@@ -107,6 +107,46 @@ namespace NorleNo.Tests.Projects
             }
         }
 
+        // J25: Project > Add Component Item, Symbol Wizard, Create new, then Cancel in the wizard:
+        // no error shows, and no component is left in the project or on disk.
+        [Fact]
+        public void CancelledSymbolWizardLeavesNoComponent()
+        {
+            string dir = NewFolder("wizard");
+            try
+            {
+                CyPrjMgmtProjectPrivoNoExe project = NewDesignProject(dir, "Wizard");
+                Shell.Run(() => PrjMgr.ExplorerWindow.SelectedWrkspcViewMode = NorleNo.Common.ProjMgmt.GUI.CyWrkspcViewMode.Components);
+                Select(project);
+                bool done = false;
+                Post(() => { MenuItem("Project", CyPrjMgmtResource.CmdTextAddBlockItem).PerformClick(); done = true; });
+                Form add = WaitForForm(f => f is NorleNo.Common.ProjMgmt.GUI.CyNewComponentItemDialog);
+                Shell.Run(() =>
+                {
+                    CyTableViewBase rows = AllControls(add).OfType<CyTableViewBase>().First();
+                    rows.CurrentCell = rows.GetAllRows(CyTableViewStates.None, CyTableViewStates.None)
+                        .SelectMany(r => r.Cells.Cast<CyTableViewCell>()).First(c => (c.Value as string) == "Symbol Wizard");
+                    ButtonOf(add, "Create new").PerformClick();
+                });
+                Form wizard = WaitForForm(f => f is NorleNo.Gde.Symbol.Symbolwizard.CySymbolWizard);
+                Assert.False(done);
+                Shell.Run(() => ButtonOf(wizard, "Cancel").PerformClick());
+                Form shown = null;
+                WaitUntil(() => done || (shown = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f != Fwk.Form && f != add && f != wizard)) != null);
+                string text = shown == null ? null : Shell.Run(() => string.Join(" ", AllControls(shown).Select(c => c.Text)));
+                if (shown != null)
+                    Shell.Run(() => shown.Close());
+                Assert.Null(text);
+                Assert.DoesNotContain("Component01", Shell.Run(() => project.AllItems<CyPrjMgmtComponent>(SearchOption.AllDirectories).Select(c => c.DisplayName).ToList()));
+                Assert.False(Directory.Exists(Path.Combine(Shell.Run(() => project.VirtualDirectoryName), "Component01")));
+            }
+            finally
+            {
+                CloseWorkspace();
+                Shell.Run(() => PrjMgr.ExplorerWindow.SelectedWrkspcViewMode = NorleNo.Common.ProjMgmt.GUI.CyWrkspcViewMode.Source);
+            }
+        }
+
         // J28: a component's C# Customizer File (Project > Add Component Item) is compiled with
         // Mono's compiler when the workspace opens again and its source is trusted.
         [Fact]
