@@ -73,9 +73,10 @@ namespace NorleNo.Gde.Schematic
 
             framework.SelectedDocumentChanged += (s, e) => PerformUpdate();
             CyRfrMgr rfrMgr = CyApp.GetCurrentApp().RfrMgr;
-            rfrMgr.RegisterAsReceivingClient(CyRfrMgrAction.SYMMASTER_ADD, this);
-            rfrMgr.RegisterAsReceivingClient(CyRfrMgrAction.SYMMASTER_DELETE, this);
-            rfrMgr.RegisterAsReceivingClient(CyRfrMgrAction.BLOCKMGR_CONFIGCHANGED, this);
+            // A library raises these once it has taken in a component added, removed or renamed,
+            // and once it has refreshed after its dependencies changed.
+            rfrMgr.RegisterAsReceivingClient(CyRfrMgrAction.COMPONENT_ADD_REMOVE_RENAME, this);
+            rfrMgr.RegisterAsReceivingClient(CyRfrMgrAction.REFRESH_CHANGE_NOTIFICATION, this);
         }
 
         private BarCommandLink ToolbarCommand(CyCommandID id, string text, int imageIndex, CyUniqueID imageStripID,

@@ -345,7 +345,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         private void PostSearchPathUpdate()
         {
             ICyProjectMarker projMarker = m_parentProject.Project.GetAsMarker();
-            m_parentProject.SendPrjEvent(CyRfrMgrAction.PROJECT_UPDATE, projMarker);
+            CyApp.GetCurrentApp().RfrMgr.RaiseEvent(CyRfrMgrAction.COMPONENT_STRUCTURE_CHANGE, projMarker);
         }
         #endregion
 
