@@ -83,6 +83,97 @@ namespace NorleNo.Tests.Design
             }
         }
 
+        // J34: while TopDesign stays the selected document, the catalog follows a component of
+        // the design renamed, and takes in a library project's components once Project > Project
+        // Dependencies makes the design depend on it. Reopened, the design is not modified.
+        [Fact]
+        public void CatalogFollowsComponentChangesAndDependencies()
+        {
+            try
+            {
+                CySchematicDocument doc = DesignUi.NewDesign(m_shell, DesignUi.NewFolder());
+                var ui = new DesignUi(m_shell);
+                ICyAutoPmPrjMgr pm = m_shell.Framework.AutomationApp.ProjectManager;
+                ICyAutoPmPrj design = m_shell.Run(() => pm.CurrentWks.AllProjects.Single());
+                ICyAutoPmItem mineSch = null;
+                DesignUi.RunApproving(m_shell, () =>
+                {
+                    ICyAutoPmLibPrj lib;
+                    Assert.True(pm.CreateNewLibPrj(CyAutoPmNewLibPrjInfo.CreateInCurrentWks("Parts", new string[0]), out lib).IsOk);
+                    ICyAutoPmItem item;
+                    foreach (ICyAutoPmPrj prj in new[] { (ICyAutoPmPrj)lib, design })
+                    {
+                        string name = prj == design ? "Mine" : "LibPart";
+                        Assert.True(prj.CreateNewCompItem(new CyAutoPmNewSymbolInfo(name), out item).IsOk);
+                        Assert.True(prj.CreateNewCompItem(new CyAutoPmNewSchInfo(name), out item).IsOk);
+                        if (prj == design) mineSch = item;
+                    }
+                    m_shell.Framework.SetSelectedDocument(doc.CanonicalName);
+                }, f =>
+                {
+                    // A new schematic asks for its sheet template: the default.
+                    if (f.Text == "Choose Sheet Template") f.AcceptButton.PerformClick();
+                    return false;
+                });
+                Assert.Contains("Mine", CatalogEntries(doc));
+                Assert.DoesNotContain("LibPart", CatalogEntries(doc));
+
+                DesignUi.RunApproving(m_shell, () => Assert.True(((ICyAutoPmItem)mineSch.Parent).RenameItem("Yours").IsOk));
+                ui.Settle();
+                string[] renamed = CatalogEntries(doc);
+                Assert.Contains("Yours", renamed);
+                Assert.DoesNotContain("Mine", renamed);
+
+                m_shell.WithDialog<NorleNo.Common.ProjMgmt.GUI.CyDependenciesDialog>(
+                    () => m_shell.Framework.RaiseCommand(CyPrjMgr.ProjectDependenciesProjectMenuId), dialog =>
+                {
+                    Assert.Equal("Design", dialog.Controls.Find("m_projectsComboBox", true).OfType<ComboBox>().Single().Text);
+                    CyTableViewCell parts = Shell.ShellFixture.Descendants(dialog).OfType<CyTableView<CyTableViewRowSelector>>()
+                        .SelectMany(t => t.Rows.Cast<CyTableViewRow>()).Single(r => ((CyTableViewTextCell)r.Cells[0]).Text == "Parts").Cells[1];
+                    Rectangle cell = parts.ClientBounds();
+                    Point pt = parts.OwningTable.PointToScreen(new Point(cell.Left + cell.Width / 2, cell.Top + cell.Height / 2));
+                    // The box takes a click once the pointer has come over it.
+                    ui.MoveTo(pt);
+                    ui.Click(pt);
+                    Assert.True(((CyTableViewCheckBoxCell)parts).Checked);
+                    dialog.AcceptButton.PerformClick();
+                });
+                ui.Settle();
+                Assert.Contains("LibPart", CatalogEntries(doc));
+
+                // The design's dependency loading as the workspace opens leaves the design unmodified.
+                string wks = m_shell.Run(() => CyPrjMgr.GetAppPlugin().CurrentWrkspc.CanonicalName.ToString());
+                DesignUi.RunApproving(m_shell, () => m_shell.Framework.RaiseCommand(NorleNo.Framework.CyCommandIDs.FileSaveAll));
+                m_shell.RunAcceptingQuestions(() => CyPrjMgr.GetAppPlugin().CloseWorkspace());
+                DesignUi.RunApproving(m_shell, () =>
+                {
+                    ICyAutoPmWks reopened;
+                    Assert.True(pm.OpenWks(wks, out reopened).IsOk);
+                });
+                ui.Settle();
+                Assert.False(m_shell.Run(() => CyPrjMgr.GetAppPlugin().CurrentWrkspc.AllProjects.Single(p => p.DisplayName == "Design").IsModified));
+            }
+            finally
+            {
+                DesignUi.Park();
+                m_shell.RunAcceptingQuestions(() => CyPrjMgr.GetAppPlugin().CloseWorkspace());
+            }
+        }
+
+        /// <summary>
+        /// The component entries the catalog lists now, TopDesign being still the selected
+        /// document (nothing else rebuilds the catalog).
+        /// </summary>
+        private string[] CatalogEntries(CySchematicDocument top)
+        {
+            return m_shell.Run(() =>
+            {
+                Assert.Same(top, m_shell.Framework.SelectedDocument);
+                return Shell.ShellFixture.Descendants(ValleRixPlugin.GetAppPlugin().CompCatalog).OfType<CyTreeView>()
+                    .SelectMany(t => t.GetAllNodesInTree()).Select(n => n.Text).ToArray();
+            });
+        }
+
         /// <summary>The component entries the catalog lists while the schematic is the selected document.</summary>
         private string[] CatalogEntries(string schematic)
         {
