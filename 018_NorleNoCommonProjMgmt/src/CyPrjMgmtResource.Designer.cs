@@ -312,7 +312,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Archiver results dest.
+        ///   Looks up a localized string similar to Destination:.
         /// </summary>
         public static string Archiver_ResultsDest {
             get {
@@ -321,7 +321,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Archiver results failed.
+        ///   Looks up a localized string similar to The archive was not created:.
         /// </summary>
         public static string Archiver_ResultsFailed {
             get {
@@ -330,7 +330,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Archiver results level: {0}..
+        ///   Looks up a localized string similar to Level: {0}..
         /// </summary>
         public static string Archiver_ResultsLevel {
             get {
@@ -339,7 +339,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Archiver results missing files.
+        ///   Looks up a localized string similar to These files were not found and are not in the archive:.
         /// </summary>
         public static string Archiver_ResultsMissingFiles {
             get {
@@ -348,7 +348,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Archiver results missing projects.
+        ///   Looks up a localized string similar to These projects were not found and are not in the archive:.
         /// </summary>
         public static string Archiver_ResultsMissingProjects {
             get {
@@ -357,7 +357,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Archiver results source.
+        ///   Looks up a localized string similar to Source:.
         /// </summary>
         public static string Archiver_ResultsSource {
             get {
@@ -366,7 +366,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Archiver results succeeded.
+        ///   Looks up a localized string similar to The archive was created..
         /// </summary>
         public static string Archiver_ResultsSucceeded {
             get {
@@ -375,7 +375,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Archiver results zip: {0}..
+        ///   Looks up a localized string similar to Compressed (zip): {0}..
         /// </summary>
         public static string Archiver_ResultsZip {
             get {
@@ -429,7 +429,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Archiver success label.
+        ///   Looks up a localized string similar to The archive was created..
         /// </summary>
         public static string ArchiverSuccessLabel {
             get {
@@ -438,7 +438,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Archiving files label.
+        ///   Looks up a localized string similar to Archiving {0}files....
         /// </summary>
         public static string ArchivingFilesLabel {
             get {
@@ -2191,7 +2191,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Copying files label.
+        ///   Looks up a localized string similar to Copying {0}files....
         /// </summary>
         public static string CopyingFilesLabel {
             get {

@@ -189,7 +189,9 @@ namespace NorleNo.Common.ProjMgmt.GUI
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(8F, 16F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.AutoScroll = true;
+            // No scrolling: under Mono an auto-scrolling form keeps its first height for the
+            // anchors, so the shrunk browser hid its buttons below the list.
+            this.AutoScroll = false;
             this.ClientSize = new System.Drawing.Size(663, 455);
             this.Controls.Add(m_layoutPanel);
             this.Controls.Add(m_createNewButton);

@@ -1,4 +1,4 @@
-; Component `$COMPONENT_NAME`: 8051 assembly API
+; 8051 assembly
 $NOMOD51
 
     END

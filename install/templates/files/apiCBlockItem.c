@@ -1,5 +1,5 @@
 /* ========================================
- * `$COMPONENT_NAME`: API source
+ * Copyright YOUR COMPANY, THE YEAR
  * ========================================
 */
 #include <stdint.h>

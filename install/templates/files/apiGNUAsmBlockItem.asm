@@ -1,4 +1,4 @@
-/* Component `$COMPONENT_NAME`: GNU ARM assembly API */
+/* GNU ARM assembly */
     .syntax unified
     .text
     .thumb

@@ -1,5 +1,5 @@
 /* ========================================
- * `$COMPONENT_NAME`: API header
+ * Copyright YOUR COMPANY, THE YEAR
  * ========================================
 */
 #include <stdint.h>

@@ -1,4 +1,4 @@
-; Component `$COMPONENT_NAME`: MDK ARM assembly API
+; MDK ARM assembly
     AREA    |.text|, CODE, READONLY
     THUMB
 

@@ -258,6 +258,10 @@ namespace NorleNo.Tests.Projects
                     TreeNode example = list.Nodes.Cast<TreeNode>().Single(n => n.Text == "EmptyDesign");
                     // Under the filter box, not covered by it.
                     Assert.True(AllControls(browser).OfType<TextBox>().All(t => !t.Bounds.IntersectsWith(list.Bounds) || t.Parent != list.Parent));
+                    // Its buttons show inside the browser, below the list's panel.
+                    Button create = ButtonOf(browser, "Create Project");
+                    Assert.True(browser.ClientRectangle.Contains(create.Bounds), create.Bounds + " outside " + browser.ClientRectangle);
+                    Assert.True(browser.Controls.Cast<Control>().Where(c => c != create && c.Bounds.IntersectsWith(create.Bounds)).All(c => c is Button), "the button is covered");
                     list.SelectedNode = example;
                 });
                 Post(() => ButtonOf(browser, "Create Project").PerformClick());
