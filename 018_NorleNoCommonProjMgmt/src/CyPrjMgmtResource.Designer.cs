@@ -501,7 +501,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Assembly tool.
+        ///   Looks up a localized string similar to Assembler.
         /// </summary>
         public static string AssemblyToolName {
             get {
@@ -701,7 +701,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to C cpp compiler tool.
+        ///   Looks up a localized string similar to Compiler.
         /// </summary>
         public static string C_Cpp_CompilerToolName {
             get {
@@ -1901,7 +1901,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Code generate skip.
+        ///   Looks up a localized string similar to Builds without generating the design's code again..
         /// </summary>
         public static string CodeGenSkipDesc {
             get {
@@ -1910,7 +1910,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Code generate skip.
+        ///   Looks up a localized string similar to Code generation is skipped (Skip Code Generation is set)..
         /// </summary>
         public static string CodeGenSkipMsg {
             get {
@@ -1919,7 +1919,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Code generate skip.
+        ///   Looks up a localized string similar to Skip Code Generation.
         /// </summary>
         public static string CodeGenSkipName {
             get {
@@ -1928,7 +1928,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Code generate tool.
+        ///   Looks up a localized string similar to Code Generation.
         /// </summary>
         public static string CodeGenToolName {
             get {
@@ -2434,7 +2434,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Customizer tool.
+        ///   Looks up a localized string similar to Customizer.
         /// </summary>
         public static string CustomizerToolName {
             get {
@@ -2452,7 +2452,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Debug page.
+        ///   Looks up a localized string similar to Debug.
         /// </summary>
         public static string DebugPageName {
             get {
@@ -3279,7 +3279,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to General page.
+        ///   Looks up a localized string similar to General.
         /// </summary>
         public static string GeneralPageName {
             get {
@@ -4300,7 +4300,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Library generate tool.
+        ///   Looks up a localized string similar to Library Generation.
         /// </summary>
         public static string LibraryGenToolName {
             get {
@@ -4327,7 +4327,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Linker tool.
+        ///   Looks up a localized string similar to Linker.
         /// </summary>
         public static string LinkerToolName {
             get {
@@ -4654,7 +4654,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to No keil registration dialog.
+        ///   Looks up a localized string similar to Don't show the Keil registration dialog.
         /// </summary>
         public static string NoKeilRegistrationDialog {
             get {
