@@ -312,7 +312,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Archiver results dest.
+        ///   Looks up a localized string similar to Destination:.
         /// </summary>
         public static string Archiver_ResultsDest {
             get {
@@ -321,7 +321,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Archiver results failed.
+        ///   Looks up a localized string similar to The archive was not created:.
         /// </summary>
         public static string Archiver_ResultsFailed {
             get {
@@ -330,7 +330,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Archiver results level: {0}..
+        ///   Looks up a localized string similar to Level: {0}..
         /// </summary>
         public static string Archiver_ResultsLevel {
             get {
@@ -339,7 +339,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Archiver results missing files.
+        ///   Looks up a localized string similar to These files were not found and are not in the archive:.
         /// </summary>
         public static string Archiver_ResultsMissingFiles {
             get {
@@ -348,7 +348,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Archiver results missing projects.
+        ///   Looks up a localized string similar to These projects were not found and are not in the archive:.
         /// </summary>
         public static string Archiver_ResultsMissingProjects {
             get {
@@ -357,7 +357,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Archiver results source.
+        ///   Looks up a localized string similar to Source:.
         /// </summary>
         public static string Archiver_ResultsSource {
             get {
@@ -366,7 +366,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Archiver results succeeded.
+        ///   Looks up a localized string similar to The archive was created..
         /// </summary>
         public static string Archiver_ResultsSucceeded {
             get {
@@ -375,7 +375,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Archiver results zip: {0}..
+        ///   Looks up a localized string similar to Compressed (zip): {0}..
         /// </summary>
         public static string Archiver_ResultsZip {
             get {
@@ -429,7 +429,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Archiver success label.
+        ///   Looks up a localized string similar to The archive was created..
         /// </summary>
         public static string ArchiverSuccessLabel {
             get {
@@ -438,7 +438,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Archiving files label.
+        ///   Looks up a localized string similar to Archiving {0}files....
         /// </summary>
         public static string ArchivingFilesLabel {
             get {
@@ -501,7 +501,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Assembly tool.
+        ///   Looks up a localized string similar to Assembler.
         /// </summary>
         public static string AssemblyToolName {
             get {
@@ -701,7 +701,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to C cpp compiler tool.
+        ///   Looks up a localized string similar to Compiler.
         /// </summary>
         public static string C_Cpp_CompilerToolName {
             get {
@@ -1901,7 +1901,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Code generate skip.
+        ///   Looks up a localized string similar to Builds without generating the design's code again..
         /// </summary>
         public static string CodeGenSkipDesc {
             get {
@@ -1910,7 +1910,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Code generate skip.
+        ///   Looks up a localized string similar to Code generation is skipped (Skip Code Generation is set)..
         /// </summary>
         public static string CodeGenSkipMsg {
             get {
@@ -1919,7 +1919,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Code generate skip.
+        ///   Looks up a localized string similar to Skip Code Generation.
         /// </summary>
         public static string CodeGenSkipName {
             get {
@@ -1928,7 +1928,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Code generate tool.
+        ///   Looks up a localized string similar to Code Generation.
         /// </summary>
         public static string CodeGenToolName {
             get {
@@ -2056,7 +2056,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Componenet item impl group.
+        ///   Looks up a localized string similar to Implementation.
         /// </summary>
         public static string ComponenetItemImplGroup {
             get {
@@ -2065,7 +2065,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Componenet item misc group.
+        ///   Looks up a localized string similar to Miscellaneous.
         /// </summary>
         public static string ComponenetItemMiscGroup {
             get {
@@ -2119,7 +2119,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Component item api group.
+        ///   Looks up a localized string similar to API.
         /// </summary>
         public static string ComponentItemApiGroup {
             get {
@@ -2128,7 +2128,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Component item library group.
+        ///   Looks up a localized string similar to Library.
         /// </summary>
         public static string ComponentItemLibGroup {
             get {
@@ -2137,7 +2137,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Component item symbol group.
+        ///   Looks up a localized string similar to Symbol.
         /// </summary>
         public static string ComponentItemSymbolGroup {
             get {
@@ -2191,7 +2191,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Copying files label.
+        ///   Looks up a localized string similar to Copying {0}files....
         /// </summary>
         public static string CopyingFilesLabel {
             get {
@@ -2434,7 +2434,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Customizer tool.
+        ///   Looks up a localized string similar to Customizer.
         /// </summary>
         public static string CustomizerToolName {
             get {
@@ -2452,7 +2452,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Debug page.
+        ///   Looks up a localized string similar to Debug.
         /// </summary>
         public static string DebugPageName {
             get {
@@ -3279,7 +3279,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to General page.
+        ///   Looks up a localized string similar to General.
         /// </summary>
         public static string GeneralPageName {
             get {
@@ -3522,7 +3522,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Group format: {0}..
+        ///   Looks up a localized string similar to {0} Files.
         /// </summary>
         public static string GroupFormatString {
             get {
@@ -4300,7 +4300,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Library generate tool.
+        ///   Looks up a localized string similar to Library Generation.
         /// </summary>
         public static string LibraryGenToolName {
             get {
@@ -4327,7 +4327,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Linker tool.
+        ///   Looks up a localized string similar to Linker.
         /// </summary>
         public static string LinkerToolName {
             get {
@@ -4654,7 +4654,7 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to No keil registration dialog.
+        ///   Looks up a localized string similar to Don't show the Keil registration dialog.
         /// </summary>
         public static string NoKeilRegistrationDialog {
             get {
