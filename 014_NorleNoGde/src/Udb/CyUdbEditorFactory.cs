@@ -92,7 +92,11 @@ namespace NorleNo.Gde.Udb
 
         public override CyRsltOrErr<CyUdbModel> LoadExistingModel(string canonicalName)
         {
-            return LoadExistingModel<CyUdbModel>(canonicalName);
+            CyRsltOrErr<CyUdbModel> model = LoadExistingModel<CyUdbModel>(canonicalName);
+            // The template is not saved with the document: a loaded one gets it as a new one does
+            // (its page is centred on the origin, where the items were placed).
+            if (model.IsOk && model.Value.SheetMgr.Template == null) model.Value.InsertSheetTemplate(new CySheetTemplateUndoProxy(UdbSheetTemplate));
+            return model;
         }
     }
 }

@@ -115,6 +115,38 @@ namespace NorleNo.Tests.Udb
             }
         }
 
+        // J33: a saved UDB document opened again shows its items on its page (the page was
+        // placed where a new document's is only for new documents).
+        [Fact]
+        public void SavedItemsAreOnThePageWhenOpenedAgain()
+        {
+            CyUdbDocument doc = NewUdb("Kept");
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CyCanvas canvas = m_shell.Run(() => doc.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
+                ui.Click(PaletteItem("Add control register"));
+                ui.Click(ui.ScreenOfClient(canvas, new Point(200, 150)));
+                Assert.True(Eventually(() => doc.Model.ControlRegisters.Count() == 1));
+                ui.Key("ctrl+s");
+                Assert.False(m_shell.Run(() => doc.IsModified));
+                string file = doc.CanonicalName;
+                m_shell.Run(() => m_shell.Framework.DocumentManager.Close(doc));
+
+                CyErr err = null;
+                Assert.True(m_shell.Run(() => m_shell.Framework.DocumentManager.OpenFile(file, out err)), err == null ? file : err.Message);
+                doc = m_shell.Run(() => (CyUdbDocument)m_shell.Framework.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName == file));
+                CyUdbDocument opened = doc;
+                RectangleF page = m_shell.Run(() => opened.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First().PageBounds);
+                RectangleF reg = m_shell.Run(() => opened.Model.ControlRegisters.Single().Shape.EditBounds);
+                Assert.True(page.Contains(reg), page + " " + reg);
+            }
+            finally
+            {
+                Close();
+            }
+        }
+
         /// <summary>A UDB document made with Add Component Item in a new library project, open.</summary>
         CyUdbDocument NewUdb(string name)
         {
