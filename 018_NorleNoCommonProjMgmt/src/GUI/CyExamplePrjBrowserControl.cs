@@ -81,6 +81,10 @@ namespace NorleNo.Common.ProjMgmt.GUI
             if (!string.IsNullOrEmpty(data.OutputData.ExampleFilterText))
                 m_filterBox.Text = data.OutputData.ExampleFilterText;
             Populate();
+            // The example chosen in the browser (or on an earlier visit of this page) stays chosen.
+            foreach (TreeNode node in m_tree.Nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(n.Nodes.Cast<TreeNode>())))
+                if (node.Tag != null && node.Tag == data.OutputData.NewPrjItem)
+                    m_tree.SelectedNode = node;
         }
 
         protected override void OnHandleCreated(EventArgs e)
@@ -187,19 +191,22 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// </summary>
         public void CreateNewClicked()
         {
-            if (SelectedProj == null && SelectedWrkspc == null)
+            // Taken before the browser closes, which clears the tree's selection.
+            var selectedProj = SelectedProj;
+            var selectedWrkspc = SelectedWrkspc;
+            if (selectedProj == null && selectedWrkspc == null)
                 return;
             if (DirectToNewPrjWiz != null)
                 DirectToNewPrjWiz(this, EventArgs.Empty);
 
             var prjMgr = CyPrjMgr.GetAppPlugin();
-            if (SelectedWrkspc != null)
+            if (selectedWrkspc != null)
             {
-                prjMgr.ShowNewPrjDialog(null, SelectedWrkspc, KeywordFilterText);
+                prjMgr.ShowNewPrjDialog(null, selectedWrkspc, KeywordFilterText);
             }
             else
             {
-                var info = new CyExamplePrjInfo(SelectedProj, null, CyWkspAction.AddToNewWksp, null);
+                var info = new CyExamplePrjInfo(selectedProj, null, CyWkspAction.AddToNewWksp, null);
                 prjMgr.ShowNewPrjDialog(info, null, KeywordFilterText);
             }
         }

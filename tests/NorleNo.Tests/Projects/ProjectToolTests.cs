@@ -266,12 +266,12 @@ namespace NorleNo.Tests.Projects
                 });
                 Post(() => ButtonOf(browser, "Create Project").PerformClick());
                 Form wizard = WaitForForm(f => f is NorleNo.Common.Base.Dialogs.CyWizard<NorleNo.Common.ProjMgmt.GUI.CyNewPrjWizardData>);
-                Shell.Run(() => ButtonOf(wizard, "Next >").PerformClick());
-                Shell.Run(() => ButtonOf(wizard, "Next >").PerformClick());
+                // The wizard opens on the names and location; its example page before, on the
+                // example chosen in the browser.
+                Shell.Run(() => ButtonOf(wizard, "< Back").PerformClick());
                 Shell.Run(() =>
                 {
-                    AllControls(wizard).OfType<TreeView>().Single(t => t.Visible).SelectedNode =
-                        AllControls(wizard).OfType<TreeView>().Single(t => t.Visible).Nodes.Cast<TreeNode>().Single(n => n.Text == "EmptyDesign");
+                    Assert.Equal("EmptyDesign", AllControls(wizard).OfType<TreeView>().Single(t => t.Visible).SelectedNode?.Text);
                     ButtonOf(wizard, "Next >").PerformClick();
                 });
                 Shell.Run(() => ButtonOf(wizard, "Finish").PerformClick());
