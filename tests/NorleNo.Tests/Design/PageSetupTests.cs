@@ -20,7 +20,11 @@ namespace NorleNo.Tests.Design
         {
             try
             {
-                DesignUi.NewDesign(m_shell, DesignUi.NewFolder());
+                var doc = DesignUi.NewDesign(m_shell, DesignUi.NewFolder());
+                // A click on the schematic makes it the document the File menu acts on.
+                var ui = new DesignUi(m_shell);
+                var canvas = ui.CanvasOf(doc);
+                ui.Click(ui.ScreenOfClient(canvas, m_shell.Run(() => new System.Drawing.Point(canvas.Width / 2, canvas.Height / 2))));
                 bool landscape = false;
                 ToolStripMenuItem pageSetup = EditorDocumentTests.MenuItem(m_shell, "&File", "Pa&ge Setup...");
                 m_shell.WithDialog(() => pageSetup.PerformClick(), f => f.Text == "Page Setup", f =>
