@@ -42,8 +42,9 @@ namespace NorleNo.Tests.Debugger
             {
                 Session.NewProject(m_shell, dir);
                 Assert.True(m_shell.Run(() => m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("Debug", "Programmer"))));
-                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => prjMgr.NoticeSet.Msgs.Any(m =>
-                    m.MsgType == CyStsMsgType.ERROR && (m.MsgSummary ?? "").Contains(CyPrjMgmtResource.GenericErrorText))));
+                // The build's thread inserts notices under the message manager's lock.
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => { lock (prjMgr.NoticeSet.MsgMgr.Lock) return prjMgr.NoticeSet.Msgs.Any(m =>
+                    m.MsgType == CyStsMsgType.ERROR && (m.MsgSummary ?? "").Contains(CyPrjMgmtResource.GenericErrorText)); }));
                 Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => !GarneZaPlugin.GetAppPlugin().DebugInterfaceMgr.IsProgramming));
                 Assert.Empty(Directory.GetFiles(dir, "*.hex", SearchOption.AllDirectories));
             }
