@@ -94,14 +94,13 @@ namespace NorleNo.Common.Base.Controls
                 {
                     case CyTableViewSizeMode.AutoSizeAllCells:
                     case CyTableViewSizeMode.AutoSizeAllCellsOrFill:
+                    // The debugger's hover pop-up sizes its columns so, and to the values it shows.
+                    case CyTableViewSizeMode.AutoSizeBasedOnHeaders:
                         width = Math.Max(HeaderWidth(g, column), CellsWidth(g, column));
                         break;
                     case CyTableViewSizeMode.AutoSizeAllCellsExceptHeader:
                     case CyTableViewSizeMode.AutoSizeAllCellsExceptHeaderOrFill:
                         width = CellsWidth(g, column);
-                        break;
-                    case CyTableViewSizeMode.AutoSizeBasedOnHeaders:
-                        width = HeaderWidth(g, column);
                         break;
                     case CyTableViewSizeMode.Fill:
                         width = column.MinWidth;

@@ -316,7 +316,8 @@ namespace ActiproSoftware.UIStudio.Dock
                 if (w.FloatForm == form && e.CloseReason == CloseReason.UserClosing)
                 {
                     e.Cancel = true;
-                    w.Close(TabbedMdiWindowCloseReason.User);
+                    // After the close click Mono's title bar still uses the form: it is disposed later.
+                    form.BeginInvoke(new MethodInvoker(() => w.Close(TabbedMdiWindowCloseReason.User)));
                 }
             };
             if (m_host == null || m_host.Visible) form.Show();
