@@ -485,11 +485,6 @@ namespace NorleNo.Common.Debugger
             }
         }
 
-        void ICyIntelliPromptControl.Clear()
-        {
-            Dispose();
-        }
-
         event EventHandler ICyIntelliPromptControl.SizeChanged
         {
             add

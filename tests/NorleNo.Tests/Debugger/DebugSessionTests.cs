@@ -334,6 +334,40 @@ namespace NorleNo.Tests.Debugger
         }
     }
 
+    // J48: with the target stopped in main, the mouse resting on a local in main.c shows the local
+    // in a pop-up whose columns hold its value whole (they took their headers' width alone).
+    [Collection("Shell")]
+    public class HoverTests
+    {
+        private readonly ShellFixture m_shell;
+        public HoverTests(ShellFixture shell) { m_shell = shell; }
+
+        [Fact]
+        public void MouseRestingOnALocalShowsItsWholeValue()
+        {
+            using (var session = new Session(m_shell))
+            {
+                CyFileEditor ed = m_shell.Run(() => (CyFileEditor)m_shell.Framework.SelectedDocument);
+                var at = m_shell.Run(() =>
+                {
+                    RichTextBox box = ShellFixture.Descendants(ed.SyntaxEditor).OfType<RichTextBox>().Single();
+                    System.Drawing.Point p = box.PointToScreen(box.GetPositionFromCharIndex(ed.SyntaxEditor.Document.Text.IndexOf("total = 0") + 2));
+                    return new { X = p.X, Y = p.Y + box.Font.Height / 2 };
+                });
+                foreach (int x in new[] { at.X - 4, at.X })
+                    using (Process p = Process.Start(new ProcessStartInfo("xdotool", "mousemove " + x + " " + at.Y) { UseShellExecute = false }))
+                        Assert.True(p.WaitForExit(10000));
+                Func<CyTableViewBase> table = () => ed.Controls.OfType<ZalroVioIntelliPromptDisplay>().SelectMany(c => c.Controls.OfType<CyTableViewBase>()).FirstOrDefault();
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => table() != null && BreakpointTests.ValueOf(table(), "total") == "0x00000000"));
+                m_shell.Run(() =>
+                {
+                    CyTableViewCell cell = table().Rows.Cast<CyTableViewRow>().SelectMany(r => r.Cells.Cast<CyTableViewCell>()).First(c => "0x00000000".Equals(c.Value));
+                    Assert.InRange(TextRenderer.MeasureText("0x00000000", table().Font).Width, 1, cell.Bounds.Width);
+                });
+            }
+        }
+    }
+
     // J15: in the source editor of the stopped session, Insert Breakpoint on the caret's line
     // makes Continue stop there, and Run to Cursor runs to the caret's line.
     [Collection("Shell")]
