@@ -125,6 +125,9 @@ namespace NorleNo.Gde.Symbol
 
             m_fwk.ClipboardContentsChanged -= m_fwk_ClipboardContentsChanged;
 
+            // Taken off the dialog first: a Cancel click (no validation) leaves the dialog a
+            // postponed validation chain, and Mono then throws when a nested page is removed.
+            Controls.Clear();
             ClearUI();
         }
 

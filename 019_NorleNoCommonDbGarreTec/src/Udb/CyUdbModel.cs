@@ -2770,8 +2770,9 @@ namespace NorleNo.Common.Db.GarreTec.Udb
                 insts.AddRange(m_count7s.Select(c7 => new CyUdbInst(c7)));
                 insts.AddRange(m_statusIntRegs.Select(si => new CyUdbInst(si)));
                 insts.AddRange(m_statusRegs.Select(sr => new CyUdbInst(sr)));
-            
-                return insts;
+
+                // An item made while the library lacked its component has no component name.
+                return insts.Where(inst => inst.ComponentName != null).ToList();
             }
         }
 
