@@ -110,10 +110,10 @@ namespace NorleNo.Tests.Design
             Settle();
         }
 
-        public void Click(Point screen, int count = 1)
+        public void Click(Point screen, int count = 1, int button = 1)
         {
             Xdo("mousemove", screen.X.ToString(), screen.Y.ToString(), "sleep", "0.2",
-                "click", "--repeat", count.ToString(), "--delay", "80", "1");
+                "click", "--repeat", count.ToString(), "--delay", "80", button.ToString());
             Settle();
         }
 

@@ -87,5 +87,70 @@ namespace NorleNo.Tests.Design
                 });
             }
         }
+        // A click in the Symbol Parameters table and then Cancel close the dialog alone: Mono
+        // threw on disposing it (a postponed validation chain), which ran Application.Exit and
+        // asked to save before closing the main window.
+        [Fact]
+        public void SymbolParametersCancelClosesOnlyTheDialog()
+        {
+            string dir = DesignUi.NewFolder();
+            WellaTo fwk = m_shell.Framework;
+            string file = Path.Combine(dir, "Wks", "Lib.cylib", "Comp", "Comp.cysym");
+            DesignUi.RunApproving(m_shell, () =>
+            {
+                ICyAutoPmLibPrj prj;
+                CyAutoErr err = fwk.AutomationApp.ProjectManager.CreateNewLibPrj(CyAutoPmNewLibPrjInfo.CreateInNewWks("Wks", "Lib", dir), out prj);
+                Assert.True(err.IsOk, err.Message);
+                ICyAutoPmItem item;
+                err = ((ICyAutoPmPrj)prj).CreateNewCompItem(new CyAutoPmNewSymbolInfo("Comp"), out item);
+                Assert.True(err.IsOk, err.Message);
+            });
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                var doc = m_shell.Run(() => (CySymbolDocument)fwk.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName == file));
+                CyCanvas canvas = m_shell.Run(() => doc.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
+                // The canvas's menu opens at the pointer: Paste, Select All, Zoom, Symbol Parameters...
+                Point at = ui.ScreenOfClient(canvas, new Point(300, 200));
+                ui.Click(at, 1, 3);
+                ui.Click(new Point(at.X + 115, at.Y + 85));
+                CySymParamDefEditUI dialog = null;
+                for (int i = 0; i < 50 && dialog == null; i++)
+                {
+                    System.Threading.Thread.Sleep(100);
+                    dialog = m_shell.Run(() => System.Windows.Forms.Application.OpenForms.OfType<CySymParamDefEditUI>().FirstOrDefault(f => f.Visible));
+                }
+                Assert.NotNull(dialog);
+                ui.Settle();
+                var table = m_shell.Run(() => Shell.ShellFixture.Descendants(dialog).OfType<NorleNo.Common.Base.Controls.CyTableView<NorleNo.Common.Base.Controls.CyTableViewMultiRowSelector>>().First(t => t.Visible));
+                // The INSTANCE_NAME row, then its type cell's drop-down button.
+                int width = m_shell.Run(() => table.Width);
+                ui.Click(ui.ScreenOfClient(table, new Point(width / 4, 90)));
+                ui.Click(ui.ScreenOfClient(table, new Point(width - 74, 90)));
+                var cancel = m_shell.Run(() => dialog.Controls.Find("m_cyCancelButton", true).Single());
+                ui.Click(ui.ScreenOfClient(cancel, new Point(20, 10)));
+                for (int i = 0; i < 20 && m_shell.Run(() => dialog.Visible); i++) ui.Settle();
+                System.Windows.Forms.Form[] others = m_shell.Run(() => System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>()
+                    .Where(f => f.Visible && f != fwk.Form).ToArray());
+                foreach (var f in others) m_shell.Run(() => f.Close());
+                Assert.Empty(others.Select(f => f.Text));
+                Assert.False(m_shell.Run(() => fwk.IsClosing || fwk.Form.IsDisposed || !fwk.Form.Visible));
+            }
+            finally
+            {
+                DesignUi.Park();
+                DesignUi.RunApproving(m_shell, () =>
+                {
+                    fwk.RaiseCommand(CyCommandIDs.WindowCloseAllDocuments);
+                    NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace();
+                }, f =>
+                {
+                    var no = f.Controls.Find("m_noButton", true).OfType<System.Windows.Forms.Button>().FirstOrDefault();
+                    if (no == null) return false;
+                    no.PerformClick();
+                    return true;
+                });
+            }
+        }
     }
 }

@@ -117,6 +117,38 @@ namespace NorleNo.Tests.Udb
 
         // J33: a saved UDB document opened again shows its items on its page (the page was
         // placed where a new document's is only for new documents).
+        // A control register saved while the library lacked its component (no component name):
+        // the workspace opens again, and the component update tool's check of its projects (on
+        // the workspace's opening) passes over the register instead of killing the program.
+        [Fact]
+        public void WorkspaceOpensWithARegisterWhoseComponentIsMissing()
+        {
+            CyUdbDocument doc = NewUdb("Bare");
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CyCanvas canvas = m_shell.Run(() => doc.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
+                ui.Click(PaletteItem("Add control register"));
+                ui.Click(ui.ScreenOfClient(canvas, new Point(200, 150)));
+                Assert.True(Eventually(() => doc.Model.ControlRegisters.Count() == 1));
+                m_shell.Run(() => doc.Model.ControlRegisters.Single().ComponentName = null);
+                ui.Key("ctrl+s");
+                Assert.False(m_shell.Run(() => doc.IsModified));
+                var pm = NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin();
+                string wks = m_shell.Run(() => pm.CurrentWrkspc.CanonicalName);
+                Close();
+
+                ICyAutoPmWks reopened = null;
+                CyAutoErr err = m_shell.Run(() => m_shell.Framework.AutomationApp.ProjectManager.OpenWks(wks, out reopened));
+                Assert.True(err.IsOk, err.Message);
+                Assert.Equal(wks, m_shell.Run(() => pm.CurrentWrkspc.CanonicalName));
+            }
+            finally
+            {
+                Close();
+            }
+        }
+
         [Fact]
         public void SavedItemsAreOnThePageWhenOpenedAgain()
         {
