@@ -86,7 +86,7 @@ namespace NorleNo.Tests.DesignTools
                 // the command.
                 RectangleF bounds = m_shell.Run(() => inst.Shape.EditBounds);
                 ui.Click(ui.ScreenOf(canvas, new PointF(bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2)));
-                Xdo("click", "3", "sleep", "1", "key", "Escape");
+                Shell.ShellFixture.Xdo("click", "3", "sleep", "1", "key", "Escape");
                 ui.Settle();
                 Assert.True(m_shell.Run(() => fwk.GetCommand(CySchematicEditorFactory.LaunchTunerId).Enabled));
                 m_shell.Run(() => fwk.RaiseCommand(CySchematicEditorFactory.LaunchTunerId));
@@ -96,9 +96,9 @@ namespace NorleNo.Tests.DesignTools
                 Point? tuner = null;
                 Assert.True(WaitFor(() => (tuner = TunerWindow()) != null));
                 Thread.Sleep(500);
-                Xdo("mousemove", (tuner.Value.X + 310).ToString(), (tuner.Value.Y + 139).ToString(), "click", "--repeat", "2", "--delay", "100", "1");
-                Xdo("key", "ctrl+a", "type", "Tuned");
-                Xdo("key", "Return", "mousemove", (tuner.Value.X + 287).ToString(), (tuner.Value.Y + 337).ToString(), "click", "1");
+                Shell.ShellFixture.Xdo("mousemove", (tuner.Value.X + 310).ToString(), (tuner.Value.Y + 139).ToString(), "click", "--repeat", "2", "--delay", "100", "1");
+                Shell.ShellFixture.Xdo("key", "ctrl+a", "type", "Tuned");
+                Shell.ShellFixture.Xdo("key", "Return", "mousemove", (tuner.Value.X + 287).ToString(), (tuner.Value.Y + 337).ToString(), "click", "1");
                 Assert.True(WaitFor(() => Name(inst) == "Tuned"), "INSTANCE_NAME: " + Name(inst));
             }
             finally
@@ -106,7 +106,7 @@ namespace NorleNo.Tests.DesignTools
                 // A tuner left open (the test failed) is cancelled.
                 Point? left = TunerWindow();
                 if (left != null)
-                    Xdo("mousemove", (left.Value.X + 372).ToString(), (left.Value.Y + 337).ToString(), "click", "1");
+                    Shell.ShellFixture.Xdo("mousemove", (left.Value.X + 372).ToString(), (left.Value.Y + 337).ToString(), "click", "1");
                 Design.DesignUi.Park();
                 m_shell.RunAcceptingQuestions(() => CyPrjMgr.GetAppPlugin().CloseWorkspace());
             }
@@ -142,9 +142,9 @@ namespace NorleNo.Tests.DesignTools
         /// <summary>Where the tuner's window is, if it is open.</summary>
         private static Point? TunerWindow()
         {
-            string window = Xdo("search", "--onlyvisible", "--name", "^Tuner$");
+            string window = Shell.ShellFixture.Xdo("search", "--onlyvisible", "--name", "^Tuner$");
             if (window.Length == 0) return null;
-            string[] geometry = Xdo("getwindowgeometry", "--shell", window.Split('\n')[0]).Split('\n');
+            string[] geometry = Shell.ShellFixture.Xdo("getwindowgeometry", "--shell", window.Split('\n')[0]).Split('\n');
             return new Point(int.Parse(geometry.Single(l => l.StartsWith("X=")).Substring(2)), int.Parse(geometry.Single(l => l.StartsWith("Y=")).Substring(2)));
         }
 
@@ -162,17 +162,6 @@ namespace NorleNo.Tests.DesignTools
                 m_shell.Pump();
             }
             return false;
-        }
-
-        private static string Xdo(params string[] args)
-        {
-            var info = new ProcessStartInfo("xdotool", string.Join(" ", args)) { UseShellExecute = false, RedirectStandardOutput = true };
-            using (Process p = Process.Start(info))
-            {
-                string output = p.StandardOutput.ReadToEnd();
-                p.WaitForExit();
-                return output.Trim();
-            }
         }
     }
 }

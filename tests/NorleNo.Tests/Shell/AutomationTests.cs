@@ -79,24 +79,14 @@ namespace NorleNo.Tests.Shell
             DateTime end = DateTime.Now.AddSeconds(120);
             while (!result.Wait(500) && DateTime.Now < end)
             {
-                if (Xdo("search", "--onlyvisible", "--name", "^prj\\.M0275$") != "")
-                    foreach (string ok in Xdo("search", "--onlyvisible", "--name", "^OK$").Split('\n'))
-                        Xdo("mousemove", "--window", ok, "5", "5", "click", "1");
+                if (ShellFixture.Xdo("search", "--onlyvisible", "--name", "^prj\\.M0275$") != "")
+                    foreach (string ok in ShellFixture.Xdo("search", "--onlyvisible", "--name", "^OK$").Split('\n'))
+                        ShellFixture.Xdo("mousemove", "--window", ok, "5", "5", "click", "1");
             }
             Assert.True(result.Wait(0));
             Assert.Null(result.Error);
         }
 
-        private static string Xdo(params string[] args)
-        {
-            var info = new System.Diagnostics.ProcessStartInfo("xdotool", string.Join(" ", args)) { UseShellExecute = false, RedirectStandardOutput = true };
-            using (var p = System.Diagnostics.Process.Start(info))
-            {
-                string output = p.StandardOutput.ReadToEnd();
-                p.WaitForExit(10000);
-                return output.Trim();
-            }
-        }
 
         [Fact]
         public void LauncherStartsTheProgramAndTheClientDrivesIt()

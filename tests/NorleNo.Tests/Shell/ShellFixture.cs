@@ -108,6 +108,18 @@ namespace NorleNo.Tests.Shell
             }
         }
 
+        /// <summary>Runs xdotool on the program's X display and gives back what it printed.</summary>
+        public static string Xdo(params string[] args)
+        {
+            var info = new System.Diagnostics.ProcessStartInfo("xdotool", string.Join(" ", args)) { UseShellExecute = false, RedirectStandardOutput = true };
+            using (var p = System.Diagnostics.Process.Start(info))
+            {
+                string output = p.StandardOutput.ReadToEnd();
+                Assert.True(p.WaitForExit(20000));
+                return output.Trim();
+            }
+        }
+
         /// <summary>Every control below c, depth first.</summary>
         public static System.Collections.Generic.IEnumerable<Control> Descendants(Control c)
         {

@@ -60,13 +60,13 @@ namespace NorleNo.Tests.Udb
                 // The canvas's menu (a right click on empty canvas): Generate symbol.
                 Point empty = ui.ScreenOfClient(canvas, new Point(500, 400));
                 ui.MoveTo(empty);
-                Xdo("click", "3");
+                Shell.ShellFixture.Xdo("click", "3");
                 ui.Settle();
                 ToolStripItem generate = m_shell.Run(() => ToolStripDropDowns()
                     .SelectMany(t => t.Items.Cast<ToolStripItem>()).First(i => i.Visible && i.Text == "Generate symbol"));
                 Point at = m_shell.Run(() => generate.Owner.PointToScreen(new Point(generate.Bounds.X + generate.Bounds.Width / 2, generate.Bounds.Y + generate.Bounds.Height / 2)));
                 ui.MoveTo(at);
-                Xdo("click", "1");
+                Shell.ShellFixture.Xdo("click", "1");
                 DesignUi.RunApproving(m_shell, () => Application.DoEvents());
                 ui.Settle();
                 var sym = m_shell.Run(() => fwk.DocumentManager.GetOpenDocuments().OfType<CySymbolDocument>().Single(d => d.CanonicalName == Path.Combine(comp, "Comp.cysym")));
@@ -100,14 +100,6 @@ namespace NorleNo.Tests.Udb
             var all = field == null ? null : field.GetValue(null) as System.Collections.IEnumerable;
             return all == null ? Enumerable.Empty<ToolStrip>() : all.Cast<object>().Select(o => o is System.WeakReference ? ((System.WeakReference)o).Target : o)
                 .OfType<ToolStripDropDown>().Where(d => d.Visible).Cast<ToolStrip>().ToList();
-        }
-
-        static void Xdo(params string[] args)
-        {
-            using (var p = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("xdotool", string.Join(" ", args)) { UseShellExecute = false }))
-            {
-                Assert.True(p.WaitForExit(20000));
-            }
         }
     }
 }
