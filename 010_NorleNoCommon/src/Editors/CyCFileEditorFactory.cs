@@ -59,8 +59,8 @@ namespace NorleNo.Common.Editors
                 CyPrjMgmtProjectPrivoNoExe project = parent as CyPrjMgmtProjectPrivoNoExe;
                 if (file != null && project != null)
                 {
-                    if (file.BuildType.FileType == CyFileType.Src ||
-                        file.BuildType.FileType == CyFileType.Inc)
+                    if (file.BuildType.FileType == CyFileType.SOURCE_C ||
+                        file.BuildType.FileType == CyFileType.HEADER)
                     {
                         // Only the first usable processor is checked; an 8051 there switches the
                         // definition, any other type keeps the default.

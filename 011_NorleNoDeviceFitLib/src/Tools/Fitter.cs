@@ -277,7 +277,7 @@ namespace NorleNo.Device.FitLib.Tools
             }
 
             if (build == CyBuildType.SOURCE_C)
-                return new CyBuildType(CyFileType.HARD_C, types);
+                return new CyBuildType(CyFileType.SOURCE_C, types);
 
             // make no changes
             return build;

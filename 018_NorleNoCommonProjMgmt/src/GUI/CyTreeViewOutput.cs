@@ -282,7 +282,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         {
             // Only C and assembly sources can have listing files, so only those are looked up.
             List<CyPrjMgmtFile> protoFiles = proj.GetFilesByAction(context,
-                new CyFileType[] { CyFileType.CFile, CyFileType.AsmFile });
+                new CyFileType[] { CyFileType.SOURCE_C, CyFileType.SOURCE_ASM });
 
             // add "built" files (text files, objects, hex filters so forth)
             foreach (string builtPath in toolchain.GetBuildOutputConfigBasedFiles(proj, context) ??

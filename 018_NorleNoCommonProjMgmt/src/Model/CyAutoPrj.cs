@@ -390,7 +390,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                     // This is a direct cast, so a project of another type throws inside SafeCall
                     // rather than returning null.
                     CyPrjMgmtProjectPrivoNoExe prj = (CyPrjMgmtProjectPrivoNoExe)GetProject();
-                    var fileTypes = new List<CyFileType>() { CyFileType.CYBINARY, CyFileType.CLIBRARY };
+                    var fileTypes = new List<CyFileType>() { CyFileType.OBJECT, CyFileType.LIBRARY };
                     appFiles.AddRange(CyIDEExportManager.GetAppFilesFiltered(prj, fileTypes, prj.GetCurrentToolchain()));
                     return CyAutoErr.Ok;
                 });

@@ -380,7 +380,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 // Only files that build under this context are counted.
                 if (file.BuildType.IsValidFor(m_buildContext))
                 {
-                    if (file.BuildType.FileType == CyFileType.CFILE)
+                    if (file.BuildType.FileType == CyFileType.SOURCE_C)
                     {
                         // Check for internal fileset
                         if (file.VirtualName.Contains(CyPrjMgmtResource.GeneratedFilesDirName))
@@ -392,7 +392,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                             userCFiles.Add(file);
                         }
                     }
-                    else if (file.BuildType.FileType == CyFileType.AFILE)
+                    else if (file.BuildType.FileType == CyFileType.SOURCE_ASM)
                     {
                         // We ignore the generated assembly files
                         if (!file.VirtualName.Contains(CyPrjMgmtResource.GeneratedFilesDirName))

@@ -33,17 +33,17 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// Shared instances returned from several factories. They cannot be changed through public
         /// members, because the lists are read-only and there are no setters.
         /// </summary>
-        public static readonly CyBuildType NONE = new CyBuildType(CyFileType.CUST_FILE_TYPE_None);
-        public static readonly CyBuildType SOURCE_C = new CyBuildType(CyFileType.CUST_FILE_TYPE_SourceC);
-        public static readonly CyBuildType HEADER = new CyBuildType(CyFileType.CUST_FILE_TYPE_Header);
-        public static readonly CyBuildType DOC = new CyBuildType(CyFileType.CUST_FILE_TYPE_Doc);
-        public static readonly CyBuildType SOURCE_ASM_ARM_GCC = new CyBuildType(CyFileType.CUST_FILE_TYPE_SourceAsm,
+        public static readonly CyBuildType NONE = new CyBuildType(CyFileType.OTHER);
+        public static readonly CyBuildType SOURCE_C = new CyBuildType(CyFileType.SOURCE_C);
+        public static readonly CyBuildType HEADER = new CyBuildType(CyFileType.HEADER);
+        public static readonly CyBuildType DOC = new CyBuildType(CyFileType.DOC);
+        public static readonly CyBuildType SOURCE_ASM_ARM_GCC = new CyBuildType(CyFileType.SOURCE_ASM,
                                                                                 toolchains: new string[] { "ARM GCC Generic" });
-        public static readonly CyBuildType SOURCE_ASM_ARM_MDK = new CyBuildType(CyFileType.CUST_FILE_TYPE_SourceAsm,
+        public static readonly CyBuildType SOURCE_ASM_ARM_MDK = new CyBuildType(CyFileType.SOURCE_ASM,
                                                                                 toolchains: new string[] { "ARM MDK Generic" });
-        public static readonly CyBuildType SOURCE_ASM_ARM_IAR = new CyBuildType(CyFileType.CUST_FILE_TYPE_SourceAsm,
+        public static readonly CyBuildType SOURCE_ASM_ARM_IAR = new CyBuildType(CyFileType.SOURCE_ASM,
                                                                                 toolchains: new string[] { "ARM IAR Generic" });
-        public static readonly CyBuildType SOURCE_ASM_8051_PK51 = new CyBuildType(CyFileType.CUST_FILE_TYPE_SourceAsm,
+        public static readonly CyBuildType SOURCE_ASM_8051_PK51 = new CyBuildType(CyFileType.SOURCE_ASM,
                                                                                   toolchains: new string[] { "DP8051 Keil Generic" });
 
         public CyFileType FileType { get { return m_fileType; } }
@@ -83,17 +83,17 @@ namespace NorleNo.Common.ProjMgmt.Model
         {
             get
             {
-                return (CyFileType.CUST_FILE_TYPE_SourceAsm == FileType || CyFileType.CUST_FILE_TYPE_SourceC == FileType);
+                return (CyFileType.SOURCE_ASM == FileType || CyFileType.SOURCE_C == FileType);
             }
         }
         public bool IsBuildableFileType
         {
             get
             {
-                return (CyFileType.CUST_FILE_TYPE_SourceAsm == FileType || 
-                        CyFileType.CUST_FILE_TYPE_SourceC == FileType || 
-                        CyFileType.CUST_FILE_TYPE_Object == FileType  ||
-                        CyFileType.CUST_FILE_TYPE_Library == FileType);
+                return (CyFileType.SOURCE_ASM == FileType || 
+                        CyFileType.SOURCE_C == FileType || 
+                        CyFileType.OBJECT == FileType  ||
+                        CyFileType.LIBRARY == FileType);
             }
         }
 
@@ -326,7 +326,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// The text built here is what BeforeSerializeV2 stores, so this is the saved format. It
         /// has five fields joined by ';': file type, processor types, cores, toolchain GUIDs and
         /// configurations. Each field is a ','-separated list, or empty for "no restriction".
-        /// Example: SOURCE_C gives "CUST_FILE_TYPE_SourceC;;;;", which splits back into exactly
+        /// Example: SOURCE_C gives "SOURCE_C;;;;", which splits back into exactly
         /// five parts.
         /// </summary>
         public override string ToString()
@@ -451,12 +451,12 @@ namespace NorleNo.Common.ProjMgmt.Model
         {
             switch(fileType)
             {
-                case CyFileType.CUST_FILE_TYPE_Header:
-                case CyFileType.CUST_FILE_TYPE_SourceC:
+                case CyFileType.HEADER:
+                case CyFileType.SOURCE_C:
                     return CyCommentStyle.CUST_TOOLCHAIN_COMMENT_STYLE_LINE;
-                case CyFileType.CUST_FILE_TYPE_SourceAsm:
+                case CyFileType.SOURCE_ASM:
                     return CyCommentStyle.CUST_TOOLCHAIN_COMMENT_STYLE_BLOCK;
-                case CyFileType.CUST_FILE_TYPE_Linker:
+                case CyFileType.LINKER_SCRIPT:
                     switch (toolchainGenericName)
                     {
                         case "ARM GCC Generic":
@@ -468,10 +468,10 @@ namespace NorleNo.Common.ProjMgmt.Model
                         default:
                             return CyCommentStyle.CUST_TOOLCHAIN_COMMENT_STYLE_NONE;
                     }
-                case CyFileType.CUST_FILE_TYPE_None:
-                case CyFileType.CUST_FILE_TYPE_Object:
-                case CyFileType.CUST_FILE_TYPE_Library:
-                case CyFileType.CUST_FILE_TYPE_Doc:
+                case CyFileType.OTHER:
+                case CyFileType.OBJECT:
+                case CyFileType.LIBRARY:
+                case CyFileType.DOC:
                 default:
                     return CyCommentStyle.CUST_TOOLCHAIN_COMMENT_STYLE_NONE;
             }
@@ -491,19 +491,19 @@ namespace NorleNo.Common.ProjMgmt.Model
             {
                 case ".c": return SOURCE_C;
                 case ".h": return HEADER;
-                case ".s": return new CyBuildType(CyFileType.CUST_FILE_TYPE_SourceAsm);
-                case ".asm": return new CyBuildType(CyFileType.CUST_FILE_TYPE_SourceAsm,
+                case ".s": return new CyBuildType(CyFileType.SOURCE_ASM);
+                case ".asm": return new CyBuildType(CyFileType.SOURCE_ASM,
                                                     new List<CyDcProcessorType>() { CyDcProcessorType.DP8051 },
                                                     toolchains: new string[] { "DP8051 Keil Generic" });
-                case ".ld": return new CyBuildType(CyFileType.CUST_FILE_TYPE_Linker, toolchains: new string[] { "ARM GCC Generic" });
-                case ".scat": return new CyBuildType(CyFileType.CUST_FILE_TYPE_Linker, toolchains: new string[] { "ARM MDK Generic" });
-                case ".icf": return new CyBuildType(CyFileType.CUST_FILE_TYPE_Linker, toolchains: new string[] { "ARM IAR Generic" });
-                case ".o": return new CyBuildType(CyFileType.CUST_FILE_TYPE_Object);
-                case ".a": return new CyBuildType(CyFileType.CUST_FILE_TYPE_Library);
-                case ".obj": return new CyBuildType(CyFileType.CUST_FILE_TYPE_Object,
+                case ".ld": return new CyBuildType(CyFileType.LINKER_SCRIPT, toolchains: new string[] { "ARM GCC Generic" });
+                case ".scat": return new CyBuildType(CyFileType.LINKER_SCRIPT, toolchains: new string[] { "ARM MDK Generic" });
+                case ".icf": return new CyBuildType(CyFileType.LINKER_SCRIPT, toolchains: new string[] { "ARM IAR Generic" });
+                case ".o": return new CyBuildType(CyFileType.OBJECT);
+                case ".a": return new CyBuildType(CyFileType.LIBRARY);
+                case ".obj": return new CyBuildType(CyFileType.OBJECT,
                                                     new List<CyDcProcessorType>() { CyDcProcessorType.DP8051 },
                                                     toolchains: new string[] { "DP8051 Keil Generic" });
-                case ".lib": return new CyBuildType(CyFileType.CUST_FILE_TYPE_Library,
+                case ".lib": return new CyBuildType(CyFileType.LIBRARY,
                                                     new List<CyDcProcessorType>() { CyDcProcessorType.DP8051 },
                                                     toolchains: new string[] { "DP8051 Keil Generic" });
                 default: return NONE;
@@ -555,7 +555,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             var processors = GetBuildTypeProcessors(template);
             var toolchains = GetBuildTypeToolchain(template);
             var configs = GetBuildTypeConfigs(config);
-            return new CyBuildType(CyFileType.CUST_FILE_TYPE_Library, processors, toolchains: toolchains, configurations: configs);
+            return new CyBuildType(CyFileType.LIBRARY, processors, toolchains: toolchains, configurations: configs);
         }
         private static string[] GetBuildTypeConfigs(CyAutomation.CyAutoPmLibTplConfig config)
         {
@@ -644,20 +644,20 @@ namespace NorleNo.Common.ProjMgmt.Model
         {
             switch (value)
             {
-                case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_0: return CyFileType.CUST_FILE_TYPE_None;
+                case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_0: return CyFileType.OTHER;
 
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_1_ASM_ARM_8051_PK51:
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_2_ASM_ARM_GCC:
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_3_ASM_ARM_MDK:
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_9_ASM_ARM_IAR:
-                    return CyFileType.CUST_FILE_TYPE_SourceAsm;
+                    return CyFileType.SOURCE_ASM;
 
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_4_SOURCE_C:
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_5_SOURCE_C_CUSTOMIZER:
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_6_SOURCE_C_EXTENDED:
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_7_SOURCE_C_TESTFAWXURE:
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_8_SOURCE_C_COMP:
-                    return CyFileType.CUST_FILE_TYPE_SourceC;
+                    return CyFileType.SOURCE_C;
     
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_10_LIB_8051_PK51_MLIB:
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_11_LIB_8051_PK51_MLIB_DEBUG:
@@ -713,7 +713,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_61_LIB_PRS_MDK_MD:
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_62_LIB_PRS_MDK_MD_DEBUG:
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_63_LIB_PRS_MDK_MD_RELEASE:
-                    return CyFileType.CUST_FILE_TYPE_Library;
+                    return CyFileType.LIBRARY;
 
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_64_LINKER_ARM_GCC:
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_65_LINKER_ARM_MDK:
@@ -730,10 +730,10 @@ namespace NorleNo.Common.ProjMgmt.Model
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_76_LINKER_ARM_GCC_COMP:
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_77_LINKER_ARM_MDK_COMP:
                 case NorleNo.Extensions.Common.CyCustBuildTypeEnum.CY_CUST_BUILD_TYPE_78_LINKER_ARM_IAR_COMP:
-                    return CyFileType.CUST_FILE_TYPE_Linker;
+                    return CyFileType.LINKER_SCRIPT;
 
                 default:
-                    return CyFileType.CUST_FILE_TYPE_None;
+                    return CyFileType.OTHER;
             }
         }
 

@@ -55,11 +55,11 @@ namespace NorleNo.Common.ProjMgmt.Model
         {
             get
             {
-                if (BuildType.FileType == CyFileType.C)
+                if (BuildType.FileType == CyFileType.SOURCE_C)
                 {
                     return CyPropertyPagesEnums.Compile;
                 }
-                else if (BuildType.FileType == CyFileType.ASM)
+                else if (BuildType.FileType == CyFileType.SOURCE_ASM)
                 {
                     return CyPropertyPagesEnums.Asm;
                 }

@@ -2068,7 +2068,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         {
             var toolchain = CyToolchainMgr.GetAppPlugin().GetToolchain(buildContext.ToolchainID);
             var allCompileFiles = new List<CyPrjMgmtFile>();
-            allCompileFiles.AddRange (GetFilesByAction(buildContext, CyFileType.CYFILETYPE_C, CyFileType.CYFILETYPE_CPP));
+            allCompileFiles.AddRange (GetFilesByAction(buildContext, CyFileType.SOURCE_C));
             ICyEnumerable<CyPrjMgmtFile> rebuildCompileFiles = GetCompileFiles(oldDeps, allCompileFiles, toolchain, buildContext);
             return rebuildCompileFiles;
         }

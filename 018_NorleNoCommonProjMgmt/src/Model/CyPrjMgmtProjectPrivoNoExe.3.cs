@@ -484,14 +484,14 @@ namespace NorleNo.Common.ProjMgmt.Model
         // NOTE: This code is very similar to a copy in AbsLibraryToolchain.GetLibraries...
         internal static Boolean StaticLibBuildTypeMatches(CyBuildType buildType, CyBuildContext context)
         {
-            return buildType.FileType == CyFileType.STATIC_LIB
+            return buildType.FileType == CyFileType.LIBRARY
                 && buildType.IsValidFor(context);
         }
 
         // NOTE: This code is very similar to a copy in AbsLibraryToolchain.GetLibraries...
         internal static Boolean LinkerFileBuildTypeMatches(CyBuildType buildType, CyBuildContext context)
         {
-            return buildType.FileType == CyFileType.LINK_FILE
+            return buildType.FileType == CyFileType.LINKER_SCRIPT
                 && buildType.IsValidFor(context);
         }
 

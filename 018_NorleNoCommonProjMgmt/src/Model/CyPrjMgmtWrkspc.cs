@@ -1973,7 +1973,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             }
 
             //is the file itself is a compilable type
-            if (file.BuildType.FileType != CyFileType.Compile && file.BuildType.FileType != CyFileType.Lib)
+            if (file.BuildType.FileType != CyFileType.SOURCE_C && file.BuildType.FileType != CyFileType.LIBRARY)
             {
                 return false;
             }

@@ -328,7 +328,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             CyErr err;
 
             // Get the list of expected object files
-            List<CyPrjMgmtFile> objects = GetFilesByAction(buildContext, CyFileType.ASSEMBLE, CyFileType.COMPILE);
+            List<CyPrjMgmtFile> objects = GetFilesByAction(buildContext, CyFileType.SOURCE_ASM, CyFileType.SOURCE_C);
             string objFileExt = tc.ObjectFileExt;
             List<string> expectedObjFiles = new List<string>();
             string expandOutputDir = tc.GetExpandedOutputDir(this, buildContext, string.Empty);

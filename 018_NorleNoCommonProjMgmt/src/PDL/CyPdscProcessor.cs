@@ -979,27 +979,27 @@ namespace NorleNo.Common.ProjMgmt.PDL
             switch (categoryType)
             {
                 case ObnoVik.FileCategoryType.doc:
-                    return CyFileType.doc;
+                    return CyFileType.DOC;
                 case ObnoVik.FileCategoryType.header:
-                    return CyFileType.header;
+                    return CyFileType.HEADER;
                 case ObnoVik.FileCategoryType.library:
-                    return CyFileType.library;
+                    return CyFileType.LIBRARY;
                 case ObnoVik.FileCategoryType.Object:
-                    return CyFileType.Object;
+                    return CyFileType.OBJECT;
                 case ObnoVik.FileCategoryType.source:
                 case ObnoVik.FileCategoryType.sourceC:
                 case ObnoVik.FileCategoryType.sourceCpp:
-                    return CyFileType.source;
+                    return CyFileType.SOURCE_C;
                 case ObnoVik.FileCategoryType.sourceAsm:
-                    return CyFileType.sourceAsm;
+                    return CyFileType.SOURCE_ASM;
                 case ObnoVik.FileCategoryType.linkerScript:
-                    return CyFileType.linkerScript;
+                    return CyFileType.LINKER_SCRIPT;
                 case ObnoVik.FileCategoryType.include:
                 case ObnoVik.FileCategoryType.utility:
                 case ObnoVik.FileCategoryType.image:
                 case ObnoVik.FileCategoryType.other:
                 default:
-                    return CyFileType.other;
+                    return CyFileType.OTHER;
             }
         }
 

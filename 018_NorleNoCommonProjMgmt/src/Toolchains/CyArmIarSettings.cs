@@ -334,7 +334,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
                         // The lookup key must match the build type the shared-code archives were
                         // built under, so the toolchain name here has to stay in step with those
                         // archives.
-                        var buildType = new CyBuildType(CyFileType.LIB, processorList, null, new[] { "ARM IAR Generic", }, null);
+                        var buildType = new CyBuildType(CyFileType.LIBRARY, processorList, null, new[] { "ARM IAR Generic", }, null);
                         foreach (var codeShareArchive in privonoExe.GetExportedCodeShareArchives())
                         {
                             ISet<string> symbols;

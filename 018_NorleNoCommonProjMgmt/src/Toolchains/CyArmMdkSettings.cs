@@ -565,7 +565,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
                     // This build type is the key for the archive's Symbols and RenamedSymbols
                     // lookups. An archive stored under a different processor list or build name
                     // yields no symbols, and the loop below adds nothing for it.
-                    var buildType = new CyBuildType(CyFileType.ARM_MDK, new List<CyDcProcessorType> {proc.Type},
+                    var buildType = new CyBuildType(CyFileType.LIBRARY, new List<CyDcProcessorType> {proc.Type},
                         null, new List<string> { "ARM MDK Generic" }, null);
 
                     // Add the exported symbols option

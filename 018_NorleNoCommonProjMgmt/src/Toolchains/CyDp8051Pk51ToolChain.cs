@@ -986,7 +986,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
                 string srcfile = Path.ChangeExtension(file.VirtualName, ".src");
                 CyAbsPath srcFileAbs = CyAbsPath.Convert(srcfile).Value;
                 CyPrjMgmtFile srcToAssemble = new CyPrjMgmtFile(srcFileAbs,
-                    new CyBuildType(CyFileType.Source,new CyDcProcessorType[] { CyDcProcessorType.DP8051 },
+                    new CyBuildType(CyFileType.SOURCE_C,new CyDcProcessorType[] { CyDcProcessorType.DP8051 },
                         null, new string[] { GENERIC_NAME }, null), false);
 
                 // The temporary file gets the C file's parent so that its compile arguments are

@@ -134,21 +134,21 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
             }
             switch (btype.FileType)
             {
-                case CyFileType.Header:
+                case CyFileType.HEADER:
                     return ObnoVik.FileCategoryType.header;
-                case CyFileType.StaticLib:
+                case CyFileType.LIBRARY:
                     return ObnoVik.FileCategoryType.library;
-                case CyFileType.Object:
+                case CyFileType.OBJECT:
                     return ObnoVik.FileCategoryType.Object;
-                case CyFileType.SourceC:
+                case CyFileType.SOURCE_C:
                     return ObnoVik.FileCategoryType.sourceC;
-                case CyFileType.SourceAsm:
+                case CyFileType.SOURCE_ASM:
                     return ObnoVik.FileCategoryType.sourceAsm;
-                case CyFileType.Linker:
+                case CyFileType.LINKER_SCRIPT:
                     return ObnoVik.FileCategoryType.linkerScript;
-                case CyFileType.Doc:
+                case CyFileType.DOC:
                     return ObnoVik.FileCategoryType.doc;
-                case CyFileType.Other:
+                case CyFileType.OTHER:
                     return ObnoVik.FileCategoryType.other;
                 default:
                     return ObnoVik.FileCategoryType.other;
@@ -737,7 +737,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
             IList<string> ret;
             // Only C and assembly sources are split per toolchain. Everything else, and sources
             // without a toolchain list, yields one empty name, meaning no toolchain subfolder.
-            if (file.BuildType.FileType == CyFileType.SourceC || file.BuildType.FileType == CyFileType.SourceAsm)
+            if (file.BuildType.FileType == CyFileType.SOURCE_C || file.BuildType.FileType == CyFileType.SOURCE_ASM)
             {
                 if (file.BuildType.Toolchains != null)
                 {

@@ -290,7 +290,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.Make
                 {
                     switch (appProjFile.BuildType.FileType)
                     {
-                        case CyFileType.C:
+                        case CyFileType.SOURCE_C:
                             if (cFileCount == 0)
                             {
                                 sw.Write(GetDepsCommands(".o", APP_C_SOURCE + "_" + procSerializationName, procSerializationName));
@@ -298,7 +298,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.Make
                             cFileCount++;
                             break;
 
-                        case CyFileType.ASM:
+                        case CyFileType.SOURCE_ASM:
                             if (asmFileCount == 0)
                             {
                                 sw.Write(GetDepsCommands(".o", APP_ASM_SOURCE + "_" + procSerializationName, procSerializationName));
@@ -410,7 +410,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.Make
 
                         switch (sourceFile.BuildType.FileType)
                         {
-                            case CyFileType.C:
+                            case CyFileType.SOURCE_C:
                                 if (cSourcePath.Count != 0 && cSourcePath.ContainsKey(sourceRelDir))
                                 {
                                     continue;
@@ -423,7 +423,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.Make
                                 cSourcePath.Add(sourceRelDir, sourceFile.CanonicalName.Extension);
                                 break;
 
-                            case CyFileType.ASM:
+                            case CyFileType.SOURCE_ASM:
                                 if (asmSourcePath.Count != 0 && asmSourcePath.ContainsKey(sourceRelDir))
                                 {
                                     continue;
@@ -745,7 +745,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.Make
                         string name = context.Processor.GetSerializationName();
 
                         List<CyPrjMgmtFile> genFilesList = new List<CyPrjMgmtFile>();
-                        List<CyPrjMgmtFile> sourceFiles = project.GetFilesByAction(context, new CyFileType[] { CyFileType.C, CyFileType.ASM });
+                        List<CyPrjMgmtFile> sourceFiles = project.GetFilesByAction(context, new CyFileType[] { CyFileType.SOURCE_C, CyFileType.SOURCE_ASM });
 
                         // Go through library file suffixes (i.e. in PrivoNo 6 there are two - _cm0p, _cm4)
                         for (int i = 0; i < m_outNameSuffixes.Count; i++)
@@ -763,7 +763,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.Make
                             List<CyPrjMgmtFile> sepFiles = new List<CyPrjMgmtFile>();
                             foreach (CyPrjMgmtFile fileToBuild in resolvedFileToPath.Keys)
                             {
-                                if (fileToBuild.BuildType.FileType == CyFileType.Library)
+                                if (fileToBuild.BuildType.FileType == CyFileType.LIBRARY)
                                 {
                                     pdlLibrariesToLink.Add(fileToBuild.CanonicalName);
                                 }
@@ -1104,15 +1104,15 @@ namespace NorleNo.Common.ProjMgmt.IDE.Make
                         {
                             switch (prjMgmtFile.BuildType.FileType)
                             {
-                                case CyFileType.C:
+                                case CyFileType.SOURCE_C:
                                     cSourcePath.Add(appFilePath.Value);
                                     break;
 
-                                case CyFileType.ASM:
+                                case CyFileType.SOURCE_ASM:
                                     asmSourcePath.Add(appFilePath.Value);
                                     break;
 
-                                case CyFileType.Library:
+                                case CyFileType.LIBRARY:
                                     libFilesPath.Add(appFilePath.Value);
                                     break;
                             }
