@@ -258,6 +258,9 @@ namespace NorleNo.Common.ProjMgmt
 
             if (DesignerFramework != null) 
             {
+                // A workspace loaded from disk joins the document manager as the wizard's new one
+                // does, so Save All and the close prompts include it.
+                DesignerFramework.DocumentManager.AddOpenedFile(workspace, CyErr.Ok);
                 var tempObj = CurrentWrkspc.GetCustomData(typeof(CyBookmarkData).GUID);
                 if (tempObj != null)
                 {
