@@ -62,13 +62,10 @@ namespace NorleNo.Tests.Projects
                     PrjMgr.ExplorerWindow.SelectedTree.SelectedNode.EndEdit(CyNodeLabelEditResult.Commit);
                 });
                 Shell.RunAcceptingQuestions(() => Fwk.RaiseCommand(CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameCloseWksp)));
+                Shell.Run(() => Assert.Null(PrjMgr.CurrentWrkspc));
+                OpenRecent(wrkspc);
                 Shell.Run(() =>
                 {
-                    Assert.Null(PrjMgr.CurrentWrkspc);
-
-                    ToolStripMenuItem recent = MenuItem("File", "Recent Projects");
-                    ToolStripItem entry = recent.DropDownItems.Cast<ToolStripItem>().First(i => i.Text.EndsWith(wrkspc));
-                    entry.PerformClick();
                     CyPrjMgmtProject reopened = PrjMgr.CurrentWrkspc.CurrentProject;
                     Assert.Equal("Blinky", reopened.DisplayName);
                     Assert.NotNull(PrjMgr.ExplorerWindow.FindNodeForItem(reopened));
@@ -142,14 +139,19 @@ namespace NorleNo.Tests.Projects
         }
 
         // J18: Project > Add > Existing Item puts a file chosen in the file dialog into the
-        // selected project; Add > Existing Project puts a project from disk into the workspace.
+        // selected project; Add > Existing Project puts a project from disk into the workspace,
+        // one opened from disk (Recent Projects): Save All saves it, and opened again it lists the
+        // project.
         [Fact]
         public void ExistingItemAndProjectAreAdded()
         {
             string dir = NewFolder("existing");
             try
             {
-                CyPrjMgmtProjectPrivoNoExe project = NewDesignProject(dir, "Host");
+                NewDesignProject(dir, "Host");
+                string wrkspc = Shell.Run(() => PrjMgr.CurrentWrkspc.CanonicalName.ToString());
+                CloseWorkspace();
+                CyPrjMgmtProject project = OpenRecent(wrkspc).CurrentProject;
                 string extra = Path.Combine(dir, "extra.c");
                 File.WriteAllText(extra, "int extra;\n");
                 Select(project);
@@ -165,6 +167,10 @@ namespace NorleNo.Tests.Projects
                 Select(Shell.Run(() => (CyPrjMgmtItem)PrjMgr.CurrentWrkspc));
                 ChooseInFileDialog(CyPrjMgr.AddExistingPrjId, Path.Combine(copy, "EmptyDesign.cyprj"));
                 WaitUntil(() => PrjMgr.CurrentWrkspc.AllProjects.Any(p => p.DisplayName == "EmptyDesign"));
+                Shell.Run(() => Assert.True(Fwk.RaiseCommand(CyCommandIDs.FileSaveAll)));
+                // Nothing is left to ask about when the workspace closes.
+                Shell.Run(() => Assert.True(PrjMgr.CloseWorkspace()));
+                Assert.Contains(OpenRecent(wrkspc).AllProjects, p => p.DisplayName == "EmptyDesign");
             }
             finally
             {
@@ -183,6 +189,51 @@ namespace NorleNo.Tests.Projects
                 ButtonOf(dialog, "Open").PerformClick();
             });
             WaitClosed(dialog);
+        }
+
+        // J21: a C file's Properties > File type lists each file type once; DOC chosen there is
+        // the file's type after Save All and the workspace opened again.
+        [Fact]
+        public void FileTypeIsChosenOnceAndKept()
+        {
+            string dir = NewFolder("filetype");
+            try
+            {
+                CyPrjMgmtProject project = NewDesignProject(dir, "Types");
+                string main = Path.Combine(project.VirtualDirectoryName, "main.c");
+                Select(Shell.Run(() => project.FindItemByCanonicalName<CyPrjMgmtFile>(CyAbsPath.Convert(main).Value, false)));
+                Post(() => Fwk.RaiseCommand(CyPrjMgr.PropertiesContextMenuId));
+                Form dialog = WaitForForm(f => f is NorleNo.Common.Base.Dialogs.CyPropertyGridDialog);
+                // The File type row: what its drop-down offers; a double click on its value goes
+                // to the next one, from SOURCE_C three times to DOC.
+                System.Drawing.Point value = Shell.Run(() =>
+                {
+                    PropertyGrid grid = AllControls(dialog).OfType<PropertyGrid>().Single();
+                    GridItem root = grid.SelectedGridItem;
+                    while (root.Parent != null)
+                        root = root.Parent;
+                    GridItem type = root.GridItems.Cast<GridItem>().SelectMany(g => g.GridItems.Cast<GridItem>()).Single(g => g.Label == "File type");
+                    grid.SelectedGridItem = type;
+                    var converter = type.PropertyDescriptor.Converter;
+                    Assert.Equal(new[] { "HEADER", "LIBRARY", "OBJECT", "SOURCE_C", "SOURCE_ASM", "LINKER_SCRIPT", "DOC", "OTHER" },
+                        converter.GetStandardValues((System.ComponentModel.ITypeDescriptorContext)type).Cast<object>().Select(v => converter.ConvertToString(v)));
+                    TextBox box = AllControls(grid).OfType<TextBox>().Single(t => t.Visible);
+                    return box.PointToScreen(new System.Drawing.Point(box.Width / 2, box.Height / 2));
+                });
+                for (int i = 0; i < 3; i++)
+                    ShellFixture.Xdo("mousemove", value.X.ToString(), value.Y.ToString(), "click", "--repeat", "2", "--delay", "80", "1", "sleep", "0.5");
+                Shell.Run(() => ButtonOf(dialog, "OK").PerformClick());
+                WaitClosed(dialog);
+                string wrkspc = Shell.Run(() => PrjMgr.CurrentWrkspc.CanonicalName.ToString());
+                Shell.Run(() => Assert.True(Fwk.RaiseCommand(CyCommandIDs.FileSaveAll)));
+                CloseWorkspace();
+                CyPrjMgmtWrkspc reopened = OpenRecent(wrkspc);
+                Shell.Run(() => Assert.Equal(CyFileType.DOC, reopened.FindItemByCanonicalName<CyPrjMgmtFile>(CyAbsPath.Convert(main).Value, true).BuildType.FileType));
+            }
+            finally
+            {
+                CloseWorkspace();
+            }
         }
 
         // J18: Edit > Copy and Paste of a file in the explorer, Delete of the copy.

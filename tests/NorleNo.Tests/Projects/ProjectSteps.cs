@@ -153,6 +153,17 @@ namespace NorleNo.Tests.Projects
             WaitUntil(() => PrjMgr.ExplorerWindow.SelectedTree.Focus() && PrjMgr.ExplorerWindow.SelectedTree.ContainsFocus);
         }
 
+        /// <summary>File > Recent Projects, the entry of the workspace.</summary>
+        protected CyPrjMgmtWrkspc OpenRecent(string wrkspc)
+        {
+            return Shell.Run(() =>
+            {
+                ToolStripMenuItem recent = MenuItem("File", "Recent Projects");
+                recent.DropDownItems.Cast<ToolStripItem>().First(i => i.Text.EndsWith(wrkspc)).PerformClick();
+                return PrjMgr.CurrentWrkspc;
+            });
+        }
+
         protected void CloseWorkspace()
         {
             Shell.RunAcceptingQuestions(() => PrjMgr.CloseWorkspace());
