@@ -12,16 +12,16 @@ using NorleNo.Device.FitLib.DesignWideResources.Clocks;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Framework;
 using NorleNo.Gde.Schematic;
-using NorleNo.JalneMex;
 using NorleNo.Tests.Shell;
 using Xunit;
 
 namespace NorleNo.Tests.Devices
 {
     // J41: the project's design-wide resources open in their editor from the project's Open DWR
-    // command, on a device with EEPROM, for a design holding a pins, an interrupt and a DMA
-    // component; each tab takes an edit through its controls, File > Save All writes them, and
-    // they are shown again after the workspace is closed and opened.
+    // command, on a device with EEPROM, for a design holding the system library's pins, interrupt
+    // and DMA components placed from the component catalog; each tab takes an edit through its
+    // controls, File > Save All writes them, and they are shown again after the workspace is
+    // closed and opened.
     [Collection("Shell")]
     public class DesignWideResourcesTests
     {
@@ -52,37 +52,28 @@ namespace NorleNo.Tests.Devices
         }
 
         /// <summary>
-        /// Components of the project (Add Component Item: a symbol each) placed on TopDesign as a
-        /// drop from the component catalog places them, saved, and the design elaborated.
+        /// The system library's components dragged from the component catalog onto TopDesign,
+        /// saved, and the design elaborated.
         /// </summary>
         private void PlaceComponents(CyPrjMgmtProjectPrivoNoExe project, params string[] names)
         {
-            Design.DesignUi.RunApproving(m_shell, () =>
+            WellaTo fwk = m_shell.Framework;
+            string top = Directory.GetFiles(project.VirtualDirectoryName, "TopDesign.cysch", SearchOption.AllDirectories).Single();
+            var doc = m_shell.Run(() =>
             {
-                WellaTo fwk = m_shell.Framework;
-                var prj = (ICyAutoPmPrj)project.CreateAutomationPrjMgmtItemProxy();
-                string top = Directory.GetFiles(project.VirtualDirectoryName, "TopDesign.cysch", SearchOption.AllDirectories).Single();
                 CyErr err;
-                Assert.True(fwk.DocumentManager.OpenFile(top, out err), err.Message);
-                var doc = (CySchematicDocument)fwk.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName == top);
-                float x = 100;
-                foreach (string name in names)
-                {
-                    ICyAutoPmItem symbol;
-                    CyAutoErr autoErr = prj.CreateNewCompItem(new CyAutoPmNewSymbolInfo(name), out symbol);
-                    Assert.True(autoErr.IsOk, autoErr.Message);
-                    CyInst inst;
-                    err = ((CySchematicEditor)doc.ActiveEditor).AddInst(symbol.CanonicalName, null, new PointF(x += 100, 100), out inst);
-                    Assert.True(err.IsOk, err.Message);
-                }
-                fwk.DocumentManager.SaveAll();
-            }, f =>
+                if (!fwk.DocumentManager.IsOpen(top)) Assert.True(fwk.DocumentManager.OpenFile(top, out err), err.Message);
+                return (CySchematicDocument)fwk.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName == top);
+            });
+            var ui = new Design.DesignUi(m_shell);
+            var canvas = ui.CanvasOf(doc);
+            for (int i = 0; i < names.Length; i++)
+                ui.DropFromCatalog(names[i], ui.ScreenOfClient(canvas, new Point(200 + 150 * i, 200)));
+            Design.DesignUi.Park();
+            m_shell.Run(() =>
             {
-                // Placing a component without a schematic of its own asks to make this the top
-                // design: OK.
-                Button ok = ShellFixture.Descendants(f).OfType<Button>().FirstOrDefault(b => b.Text == "OK");
-                if (ok != null) ok.PerformClick();
-                return false;
+                Assert.Equal(names.Length, doc.Model.Insts.Count());
+                fwk.DocumentManager.SaveAll();
             });
             Elaborate(project);
         }
@@ -112,7 +103,7 @@ namespace NorleNo.Tests.Devices
             CyPrjMgmtProjectPrivoNoExe project = DevicesProject.New(m_shell, "NRL4025SXI-28", "Dwr");
             try
             {
-                PlaceComponents(project, "cy_pins_v1_0", "cy_isr_v1_0", "cy_dma_v1_0");
+                PlaceComponents(project, "cy_pins", "cy_isr", "cy_dma");
                 m_shell.Run(() =>
                 {
                     // Pins: the pins component goes to P0[2] (typed into its Port cell).

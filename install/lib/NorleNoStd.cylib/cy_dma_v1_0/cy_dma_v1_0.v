@@ -1,0 +1,3 @@
+module `$COMPONENT_NAME`;
+// A DMA component: its channel and priority come from the fitter (Design Wide Resources, DMA).
+endmodule

@@ -1,0 +1,3 @@
+module `$COMPONENT_NAME`;
+// A pins component: its pins take their ports in the Design Wide Resources.
+endmodule
