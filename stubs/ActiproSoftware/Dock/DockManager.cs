@@ -432,7 +432,7 @@ namespace ActiproSoftware.UIStudio.Dock
                     if (tw.Group == null || tw.Group.IsDocumentGroup)
                     {
                         var last = tw.LastGroup;
-                        if (last != null && last.Parent == SidePanel(last.Side)) DockInSide(tw, last.Side, last, null, false);
+                        if (last != null && !last.IsDocumentGroup && last.Parent == SidePanel(last.Side)) DockInSide(tw, last.Side, last, null, false);
                         else DockInSide(tw, tw.LastSide, SidePanel(tw.LastSide).Controls.OfType<TabGroup>().FirstOrDefault(), null, false);
                     }
                     break;

@@ -51,7 +51,7 @@ namespace NorleNo.Tests.Shell
             });
         }
 
-        // A tool window's own menu (Floating, Dockable, Auto Hide) on the focused notice window;
+        // A tool window's own menu (Floating, Dockable, Auto Hide, Tabbed Document) on the focused notice window;
         // Reset Layout docks it again.
         [Fact]
         public void AToolWindowFloatsDocksAndAutoHidesUntilReset()
@@ -69,6 +69,8 @@ namespace NorleNo.Tests.Shell
             command(CyCommandIDs.WindowFloating, ToolWindowState.Floating);
             command(CyCommandIDs.WindowDockable, ToolWindowState.Docked);
             command(CyCommandIDs.WindowAutoHide, ToolWindowState.AutoHide);
+            // Reset from a tabbed document (it threw, the document group having no side).
+            command(CyCommandIDs.WindowTabbedDocument, ToolWindowState.TabbedDocument);
             m_shell.Run(() =>
             {
                 Assert.True(fwk.RaiseCommand(WellaTo.ResetLayoutId));
