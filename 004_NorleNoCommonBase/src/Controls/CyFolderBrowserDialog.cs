@@ -22,7 +22,10 @@ namespace NorleNo.Common.Base.Controls
                 {
                     dialog.SelectedPath = SelectedPath;
                     dialog.Description = Description;
-                    return dialog.ShowDialog(owner);
+                    DialogResult dialogResult = dialog.ShowDialog(owner);
+                    if (dialogResult == DialogResult.OK)
+                        SelectedPath = dialog.SelectedPath;
+                    return dialogResult;
                 }
             }
 

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using NorleNo.Framework;
 using NorleNo.Framework.FindReplace;
 using Xunit;
@@ -29,6 +30,12 @@ namespace NorleNo.Tests.Shell
                 Assert.NotNull(request);
                 fwk.FindReplaceManager.ProcessRequest(request);
             });
+            return Results();
+        }
+
+        private string[] Results()
+        {
+            WellaTo fwk = m_shell.Framework;
             string[] lines = null;
             for (int i = 0; i < 200; i++)
             {
@@ -57,9 +64,46 @@ namespace NorleNo.Tests.Shell
             Assert.DoesNotContain(found, l => l.Contains("c.log"));
 
             RunRequest(CyFindReplaceState.REPLACE_IN_FILES, CyFindReplaceOperation.REPLACE_ALL, dir, "pin");
+            // The box that tells how many were replaced is closed (left open, it holds the main window).
+            m_shell.WithDialog(() => { }, f => f.Text == "Find and Replace", f => f.Close());
             Assert.Equal("a pin\nno\nNeedle\n", File.ReadAllText(a));
             Assert.Equal("pin and pin\n", File.ReadAllText(Path.Combine(dir, "b.txt")));
             Assert.Equal("needle\n", File.ReadAllText(Path.Combine(dir, "c.log")));
+        }
+
+        // Find in Files > "..." > a folder picked in Browse For Folder > OK: Look in shows it
+        // (the picker gave back an empty path) and Find All lists its hits.
+        [Fact]
+        public void FindInFilesSearchesAFolderChosenWithTheFolderPicker()
+        {
+            string name = "norleno-fif-" + Guid.NewGuid().ToString("N");
+            string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), name);
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "a.c"), "int needle;\n");
+            try
+            {
+                Assert.True(m_shell.Run(() => m_shell.Framework.RaiseCommand(CyCommandIDs.EditFindInFiles)));
+                Control ui = m_shell.Run(() => Application.OpenForms.Cast<Form>().SelectMany(ShellFixture.Descendants).OfType<CyFindReplaceControl>().Single(c => c.Visible));
+                Func<string, Control> named = n => ShellFixture.Descendants(ui).Single(c => c.Name == n);
+                m_shell.Run(() => { named("m_findComboBox").Text = "needle"; m_shell.Framework.FindReplaceManager.GetResultsWindow(CyFindReplaceMgr.RESULT_WINDOW_1_ID).Clear(); });
+                m_shell.WithDialog(() => ((Button)named("m_scopeFolderBrowseButton")).PerformClick(), f => f.Text == "Browse For Folder", f =>
+                {
+                    TreeView tree = ShellFixture.Descendants(f).OfType<TreeView>().Single();
+                    TreeNode personal = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Personal");
+                    personal.Expand();
+                    tree.SelectedNode = personal.Nodes.Cast<TreeNode>().Single(n => n.Text == name);
+                    ShellFixture.Descendants(f).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+                });
+                Assert.Equal(dir, m_shell.Run(() => named("m_scopeComboBox").Text));
+                m_shell.Run(() => ShellFixture.Descendants(ui).OfType<Button>().Single(b => b.Visible && Equals(b.Tag, CyFindReplaceOperation.FIND_ALL)).PerformClick());
+                string[] found = Results();
+                Assert.Contains(Path.Combine(dir, "a.c") + " - (Line 1): int needle;", found);
+                Assert.Contains("Matches found: 1", found);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
     }
 }
