@@ -286,6 +286,28 @@ namespace NorleNo.Tests.Editor
             }
         }
 
+        // Return after an indented statement of a C file keeps the statement's indent, each time.
+        [Fact]
+        public void ReturnKeepsTheIndentOfAnIndentedStatement()
+        {
+            string dir = MakeDir();
+            string c = Path.Combine(dir, "indent.c");
+            File.WriteAllText(c, "int f(void)\n{\n    int a;\n}\n");
+            try
+            {
+                CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
+                Document doc = ed.SyntaxEditor.Document;
+                m_shell.Run(() => ed.SyntaxEditor.Caret.Offset = doc.Text.IndexOf(";") + 1);
+                CodeIntelligenceTests.Keys(m_shell, ed, "key", "Return b semicolon Return c semicolon Return");
+                m_shell.Run(() => Assert.Equal(new[] { 4, 4, 4, 4 }, Enumerable.Range(2, 4).Select(i => doc.Lines[i].IndentAmount)));
+            }
+            finally
+            {
+                CloseAll(m_shell);
+                Directory.Delete(dir, true);
+            }
+        }
+
         private static System.Collections.Generic.IEnumerable<Button> AllButtons(Control root)
         {
             foreach (Control c in root.Controls)
