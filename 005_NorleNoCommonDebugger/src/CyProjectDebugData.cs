@@ -142,7 +142,7 @@ namespace NorleNo.Common.Debugger
 
         #region Build and files
 
-        /// <summary>A debug file picked by the user; used instead of the project's output.</summary>
+        /// <summary>A debug file picked by the user; used instead of the project's output unless it is the project.</summary>
         public string TempDebugFile { get; set; }
 
         public bool BuildInProgress
@@ -197,7 +197,9 @@ namespace NorleNo.Common.Debugger
         public string GetDebugFile(CyDcProcessor processor)
         {
             CyPrjMgmtProjectPrivoNoExe prj = DesignProject;
-            if (!string.IsNullOrEmpty(TempDebugFile) || prj == null)
+            // The open project or its workspace picked as the file stands for the project's own.
+            bool own = prj != null && (TempDebugFile == ProjectPath || TempDebugFile == m_prjMgr.CurrentWrkspc.CanonicalName.ToString());
+            if (!string.IsNullOrEmpty(TempDebugFile) && !own || prj == null)
             {
                 return TempDebugFile ?? string.Empty;
             }

@@ -11,6 +11,7 @@ using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.Debugger;
 using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.ProjMgmt.GUI;
+using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Framework;
 using NorleNo.JalneMex;
 using NorleNo.Tests.Shell;
@@ -78,9 +79,10 @@ namespace NorleNo.Tests.Debugger
 
         /// <summary>
         /// Programs the firmware and attaches to it with Debug > Attach to Target; with a project
-        /// (File > New > Project for the target's device), the breakpoint commands are offered.
+        /// (File > New > Project for the target's device), the breakpoint commands are offered;
+        /// projectFile keeps the project file the dialog proposes, with the ELF in the project's output.
         /// </summary>
-        public Session(ShellFixture shell, bool withProject = false)
+        public Session(ShellFixture shell, bool withProject = false, bool projectFile = false)
         {
             m_shell = shell;
             Dir = Path.Combine(Path.GetTempPath(), "norleno-debug-" + Guid.NewGuid().ToString("N"));
@@ -93,6 +95,14 @@ namespace NorleNo.Tests.Debugger
                     m_project = true;
                 }
                 Firmware.Build(Dir);
+                if (projectFile)
+                    shell.Run(() =>
+                    {
+                        var prj = (CyPrjMgmtProjectPrivoNoExe)CyPrjMgr.GetAppPlugin().CurrentWrkspc.CurrentProject;
+                        string elf = prj.GetCurrentToolchain().GetDebugTargetFile(prj, prj.GetBuildContexts().Last());
+                        Directory.CreateDirectory(Path.GetDirectoryName(elf));
+                        File.Copy(Path.Combine(Dir, "fw.elf"), elf);
+                    });
                 // The fixture's install holds a copy of the program in bin/ without the GDB stub's
                 // start beside it: that start runs the one the build placed beside the tests' program.
                 string stub = Path.Combine(shell.App.InstallLocation, "bin", "NorleNoGdbStub");
@@ -107,7 +117,11 @@ namespace NorleNo.Tests.Debugger
                 Backend.OnDebugStateChanged += Halted;
                 shell.WithDialog<CyAttachDebugForm>(() => shell.Framework.RaiseCommand(Attach), form =>
                 {
-                    form.Controls.Find("m_txtDebug", true).Single().Text = Path.Combine(Dir, "fw.elf");
+                    Control file = form.Controls.Find("m_txtDebug", true).Single();
+                    if (projectFile)
+                        Assert.EndsWith(".cyprj", file.Text);
+                    else
+                        file.Text = Path.Combine(Dir, "fw.elf");
                     ((Button)form.Controls.Find("m_btnOk", true).Single()).PerformClick();
                 });
                 WaitForHalt();
@@ -240,6 +254,15 @@ namespace NorleNo.Tests.Debugger
                 m_shell.Run(() => m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("Debug", "Stop Debugging")));
                 Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => Session.Backend.RunStatus == CyAutoDbgRunState.READY));
             }
+        }
+
+        // With a project open, the dialog proposes the project file: kept, the project's own ELF
+        // is debugged (the .cyprj was read as the ELF) and the attach stops at main in main.c.
+        [Fact]
+        public void AttachWithTheProposedProjectFileStopsAtMain()
+        {
+            using (var session = new Session(m_shell, true, true))
+                Assert.Equal(10, session.StopLine());
         }
     }
 
