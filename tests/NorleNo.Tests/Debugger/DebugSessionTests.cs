@@ -214,7 +214,8 @@ namespace NorleNo.Tests.Debugger
         {
             if (m_shell.Run(() => Backend.RunStatus != CyAutoDbgRunState.READY))
                 m_shell.Run(() => m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("Debug", "Stop Debugging")));
-            Backend.OnDebugStateChanged -= Halted;
+            // On the UI thread: a failed start may hold the backend's lock there behind a message.
+            m_shell.Run(() => Backend.OnDebugStateChanged -= Halted);
             if (m_project)
                 // The new project's schematic is left modified: its question is answered.
                 m_shell.RunAcceptingQuestions(() => CyPrjMgr.GetAppPlugin().CloseWorkspace());
