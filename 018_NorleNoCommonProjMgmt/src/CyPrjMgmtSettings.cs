@@ -222,7 +222,7 @@ namespace NorleNo.Common.ProjMgmt {
 
         [System.Configuration.UserScopedSettingAttribute()]
         [System.Configuration.DefaultSettingValueAttribute("")]
-        public string IARArmGenericPlatLoc {
+        public string IarArmGenericPlatLoc {
             get {
                 return ((string)(this["IarArmGenericPlatLoc"]));
             }
