@@ -117,7 +117,6 @@ namespace NorleNo.Common.ProjMgmt.GUI
 
             var textBox = new TextBox()
                 {
-                    Size = new Size(544, 22),
                     TabIndex = index * 2,
                     ReadOnly = !toolchain.IsGeneric,
                     Tag = toolchain,
@@ -359,7 +358,6 @@ namespace NorleNo.Common.ProjMgmt.GUI
             // m_tableLayout
             // 
             this.m_tableLayout.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
-            this.m_tableLayout.AutoScroll = true;
             this.m_tableLayout.ColumnCount = 2;
             this.m_tableLayout.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
             this.m_tableLayout.ColumnStyles.Add(new ColumnStyle());

@@ -40,7 +40,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
             // The list is produced lazily on each enumeration.
             get
             {
-                yield return CyDcProcessorType.DP8051;
+                yield return CyDcProcessorType.CortexM0p;
                 yield return CyDcProcessorType.CortexM0;
                 yield return CyDcProcessorType.CortexM3;
                 yield return CyDcProcessorType.CortexM3;

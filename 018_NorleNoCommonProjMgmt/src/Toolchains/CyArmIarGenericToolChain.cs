@@ -95,7 +95,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
         {
             get
             {
-                yield return CyDcProcessorType.DP8051;
+                yield return CyDcProcessorType.CortexM0p;
                 yield return CyDcProcessorType.CortexM0;
                 yield return CyDcProcessorType.CortexM3;
                 yield return CyDcProcessorType.CortexM3;

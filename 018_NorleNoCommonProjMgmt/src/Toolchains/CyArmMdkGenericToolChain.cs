@@ -49,7 +49,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
         public override string DefaultBinLocation { get { return @"C:\Keil\ARM\ARMCC\bin"; } }
         public override IEnumerable<CyDcProcessorType> SupportedProcessorTypes {
             get {
-                yield return CyDcProcessorType.DP8051;
+                yield return CyDcProcessorType.CortexM3;
                 yield return CyDcProcessorType.CortexM0;
             }
         }

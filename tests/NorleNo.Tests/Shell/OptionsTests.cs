@@ -1,6 +1,9 @@
 using System.Linq;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
+using NorleNo.Common.Base.Controls;
+using NorleNo.Common.ProjMgmt.GUI;
+using NorleNo.Common.ProjMgmt.Toolchains;
 using NorleNo.Framework;
 using NorleNo.Framework.Properties;
 using Xunit;
@@ -43,6 +46,34 @@ namespace NorleNo.Tests.Shell
             ChangeRightClickOption(true);
             Assert.Equal(!before, settings.RightClickSelectPage);
             settings.RightClickSelectPage = before;
+        }
+
+        // J29: each Project Manager toolchain page lists its own family's toolchains, each with its
+        // path box and browse button inside the page; Reset on the ARM page (whose IAR toolchain's
+        // setting once went by another key) clears the paths and the program goes on.
+        [Fact]
+        public void ToolchainPagesShowTheirOwnToolchainsAndResetClearsThePaths()
+        {
+            m_shell.WithDialog<CyOptionsDialog>(() => m_shell.Framework.RaiseCommand(CyCommandIDs.ToolsOptions), dialog =>
+            {
+                TreeView tree = dialog.Controls.OfType<TreeView>().Single();
+                TreeNode projects = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == "Project Manager");
+                TextBox gcc = null;
+                foreach (string family in new[] { "8051", "ARM" })
+                {
+                    tree.SelectedNode = projects.Nodes.Cast<TreeNode>().Single(n => n.Text == family);
+                    Control page = ShellFixture.Descendants(dialog).OfType<CyToolchainPropertyEditor>().Single(p => p.Visible);
+                    Control[] rows = ShellFixture.Descendants(page).Where(c => c is TextBox || c is CyBrowseButton).ToArray();
+                    Assert.Equal(family == "ARM" ? "ARM GCC Generic,ARM GCC Generic,ARM MDK Generic,ARM MDK Generic" : "DP8051 Keil Generic,DP8051 Keil Generic",
+                        string.Join(",", rows.Select(c => ((ICyToolChain)c.Tag).Name).OrderBy(n => n)));
+                    Assert.All(rows, c => Assert.True(page.ClientRectangle.Contains(page.RectangleToClient(c.RectangleToScreen(c.ClientRectangle))), c.Bounds.ToString()));
+                    gcc = rows.OfType<TextBox>().First();
+                }
+                gcc.Text = "/opt/arm-gcc/bin";
+                ShellFixture.Descendants(dialog).OfType<Button>().Single(b => b.Text == "Reset").PerformClick();
+                Assert.Equal("", gcc.Text);
+                ShellFixture.Descendants(dialog).OfType<Button>().Single(b => b.Text == "Cancel").PerformClick();
+            });
         }
     }
 }
