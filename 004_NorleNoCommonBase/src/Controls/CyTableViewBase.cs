@@ -1168,6 +1168,9 @@ namespace NorleNo.Common.Base.Controls
         protected override void OnFontChanged(EventArgs e)
         {
             base.OnFontChanged(e);
+            // An alternating row style copied from the default cell style follows the grid's font too.
+            if (AlternatingRowStyle != null && AlternatingRowStyle.Font == m_defaultCellStyle.Font)
+                AlternatingRowStyle.Font = Font;
             m_defaultCellStyle.Font = Font;
         }
 

@@ -44,6 +44,9 @@ namespace NorleNo.Tests.Devices
                 m_shell.WithDialog<CyDeviceSelector>(() => m_shell.Framework.RaiseCommand(CyPrjMgr.DeviceSelectorPrjMenuCommandId), selector =>
                 {
                     listed = ((ICyAutoDevSelClient)selector).CandidateDevices.Values.SelectMany(l => l).Select(d => d.PartNumber).ToList();
+                    // Every row (the alternating ones too) is drawn in the grid's font.
+                    CyDevSelTV grid = ShellFixture.Descendants(selector).OfType<CyDevSelTV>().Single();
+                    Assert.All(grid.Rows, r => Assert.Same(grid.Font, r.InheritedStyle.Font));
                     selector.SelectedDevice = device;
                     Ok(selector).PerformClick();
                 });
