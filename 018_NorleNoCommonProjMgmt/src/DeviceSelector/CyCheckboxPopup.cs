@@ -259,7 +259,8 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
             // added and the height becomes 200.
             int vertScrollBarWidth = m_maxHeight < m_listBox.PreferredHeight ? SystemInformation.VerticalScrollBarWidth : 0;
             m_listBox.Width = widthOfCheckBox + checkBox.Margin.Left + checkBox.Margin.Right + maxTextItemWidth + vertScrollBarWidth;
-            m_listBox.Height = Math.Min(m_listBox.PreferredHeight, m_maxHeight);
+            // Every item's height and the border (Mono's PreferredHeight counts fewer rows).
+            m_listBox.Height = Math.Min(m_listBox.ItemHeight * m_listBox.Items.Count + m_listBox.Height - m_listBox.ClientSize.Height, m_maxHeight);
             // The form is sized exactly to the list so no border space surrounds it.
             this.Size = m_listBox.Size;
         }

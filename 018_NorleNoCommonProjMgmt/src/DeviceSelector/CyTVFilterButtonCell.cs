@@ -132,7 +132,17 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
                  
                 // Set before Show so a click during the show cannot open a second popup.
                 m_popupVisible = true;
-                popup.Show(OwningTable);
+                // Shown inside the table's form, without a caption: under a window manager a
+                // top-level popup beside the modal selector never gets the focus, and Mono closes
+                // no form while another, modal one is active. It is shown (its list taking the
+                // focus) once the click is handled.
+                Form form = OwningTable.FindForm();
+                popup.TopLevel = false;
+                popup.FormBorderStyle = FormBorderStyle.None;
+                popup.Location = form.PointToClient(popup.Location);
+                form.Controls.Add(popup);
+                popup.BringToFront();
+                OwningTable.BeginInvoke(new Action(popup.Show));
 
                 OwningTable.Cursor = Cursors.Default;
             }

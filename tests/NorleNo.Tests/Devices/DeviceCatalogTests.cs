@@ -1,5 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.ProjMgmt.DeviceSelector;
@@ -52,6 +55,49 @@ namespace NorleNo.Tests.Devices
                 });
                 Assert.Equal(catalog.GetDevices().Select(d => d.PartNumber).OrderBy(p => p), listed.OrderBy(p => p));
                 m_shell.Run(() => Assert.Equal("NRL4025SXI-28", project.SelectedDevice.PartNumber));
+            }
+            finally
+            {
+                DevicesProject.Close(m_shell);
+            }
+        }
+
+        // Lets the selector's loop run until done (the steps below run inside it).
+        private static void PumpUntil(System.Func<bool> done)
+        {
+            for (int i = 0; i < 500 && !done(); i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            Assert.True(done());
+        }
+
+        // J20/J40: a click on a column's cell in the filter row opens its pop-up with every value in
+        // sight; a value unchecked there (keys, Return) hides that value's devices.
+        [Fact]
+        public void UncheckingAFilterValueFiltersTheDeviceList()
+        {
+            DevicesProject.New(m_shell, "NRL4014SXI-28", "Filter");
+            try
+            {
+                m_shell.WithDialog<CyDeviceSelector>(() => m_shell.Framework.RaiseCommand(CyPrjMgr.DeviceSelectorPrjMenuCommandId), selector =>
+                {
+                    CyDevSelTV grid = ShellFixture.Descendants(selector).OfType<CyDevSelTV>().Single();
+                    CyTVFilterButtonCell filter = grid.GetAllCells().OfType<CyTVFilterButtonCell>().First(c => c.Filterable);
+                    System.Drawing.Rectangle cell = grid.RectangleToScreen(filter.ClientBounds());
+                    Task<string> click = Task.Run(() => ShellFixture.Xdo("mousemove", (cell.X + cell.Width / 2).ToString(), (cell.Y + cell.Height / 2).ToString(), "click", "1"));
+                    Form popup = null;
+                    PumpUntil(() => click.IsCompleted && (popup = Application.OpenForms.Cast<Form>().Concat(ShellFixture.Descendants(selector).OfType<Form>())
+                        .FirstOrDefault(f => f.Visible && f.GetType().Name.StartsWith("CyCheckboxPopup"))) != null);
+                    CheckedListBox values = popup.Controls.OfType<CheckedListBox>().Single();
+                    Assert.True(values.ClientSize.Height >= values.ItemHeight * values.Items.Count, values.ClientSize.Height + " for " + values.Items.Count);
+                    Task<string> keys = Task.Run(() => ShellFixture.Xdo("sleep", "0.5", "key", "Down", "space", "Return"));
+                    PumpUntil(() => keys.IsCompleted && !popup.Visible);
+                    Assert.Equal(filter.ItemsCount - 1, filter.CheckedValuesCount);
+                    Assert.InRange(grid.VisibleDeviceCount, 1, grid.TotalDeviceCount - 1);
+                    selector.Close();
+                });
             }
             finally
             {
