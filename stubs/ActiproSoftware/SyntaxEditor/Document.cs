@@ -40,7 +40,9 @@ namespace ActiproSoftware.SyntaxEditor
         public LineIndicatorCollection LineIndicators { get; }
         public object LanguageData { get; set; }
         public string Filename { get; set; }
-        public int TabSize { get; set; }
+        private int m_tabSize;
+        /// <summary>The columns a tab stands for; the editor shows its tabs that wide again.</summary>
+        public int TabSize { get { return m_tabSize; } set { m_tabSize = value; OnIndicatorsChanged(); } }
         /// <summary>The number shown for the first line in the line number margin.</summary>
         public int AutoLineNumberingBase { get; set; } = 1;
         public bool AutoConvertTabsToSpaces { get; set; }

@@ -31,6 +31,7 @@ namespace ActiproSoftware.SyntaxEditor
         private WordWrapType m_wordWrap;
         private ScrollBarType m_scrollBarType = ScrollBarType.Both;
         private readonly Dictionary<FontStyle, Font> m_fonts = new Dictionary<FontStyle, Font>();
+        private Font m_tabFont;
 
         /// <summary>
         /// Mono's text box, once a line in its font measured otherwise than its characters one by
@@ -505,6 +506,11 @@ namespace ActiproSoftware.SyntaxEditor
                         if (fs != FontStyle.Regular) m_box.SelectionFont = FontFor(fs);
                     });
                 }
+                // Mono's box draws a tab 8 spaces of its font wide: a tab's font has a space TabSize/8 as wide.
+                float tabEm = m_box.Font.Size * m_document.TabSize / 8f;
+                if (m_tabFont?.Size != tabEm || m_tabFont.Name != m_box.Font.Name) m_tabFont = new Font(m_box.Font.FontFamily, tabEm, m_box.Font.Unit);
+                string text = m_document.GetSubstring(start, end - start);
+                for (int i = text.IndexOf('\t'); i >= 0; i = text.IndexOf('\t', i + 1)) { m_box.Select(start + i, 1); m_box.SelectionFont = m_tabFont; }
                 var range = new TextRange(start, end);
                 foreach (SpanIndicatorLayer layer in m_document.SpanIndicatorLayers)
                     if (layer.Visible) foreach (SpanIndicator ind in layer.GetIndicatorsForTextRange(range)) ApplyIndicator(ind);

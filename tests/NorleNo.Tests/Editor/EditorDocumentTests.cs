@@ -260,14 +260,14 @@ namespace NorleNo.Tests.Editor
             }
         }
 
-        // A tab-indented line stands where a space-indented one does: the text after the tab
+        // A tab-indented line stands where one indented by TabSize (4) spaces does: the text after the tab
         // and a change of colour is not drawn a tab further (a tab after text came first).
         [Fact]
         public void TextAfterATabStandsWhereSpacesPutIt()
         {
             string dir = MakeDir();
             string c = Path.Combine(dir, "tabs.c");
-            File.WriteAllText(c, "int a;\t/* a */\n\tint x;\n        int x;\n");
+            File.WriteAllText(c, "int a;\t/* a */\n\tint x;\n    int x;\n");
             try
             {
                 CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
@@ -275,7 +275,7 @@ namespace NorleNo.Tests.Editor
                 m_shell.Run(() =>
                 {
                     RichTextBox box = ShellFixture.Descendants(ed).OfType<RichTextBox>().Single();
-                    int tabbed = box.Text.IndexOf("\tint x") + 5, spaced = box.Text.IndexOf("        int x") + 12;
+                    int tabbed = box.Text.IndexOf("\tint x") + 5, spaced = box.Text.IndexOf("    int x") + 8;
                     Assert.InRange(box.GetPositionFromCharIndex(tabbed).X - box.GetPositionFromCharIndex(spaced).X, -2, 2);
                 });
             }
@@ -286,23 +286,35 @@ namespace NorleNo.Tests.Editor
             }
         }
 
-        // Return after an indented statement of a C file keeps the statement's indent, each time.
+        // Return after an indented statement of a C file keeps the statement's indent, each time,
+        // as it is drawn too (the new lines' indent is a tab).
         [Fact]
         public void ReturnKeepsTheIndentOfAnIndentedStatement()
         {
             string dir = MakeDir();
             string c = Path.Combine(dir, "indent.c");
             File.WriteAllText(c, "int f(void)\n{\n    int a;\n}\n");
+            var settings = CyApp.AquireSettings<NorleNo.Common.Editors.Properties.CyFileEditorSettings>();
+            m_shell.Run(() => settings.SoftTabs_v1 = false);
             try
             {
                 CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
                 Document doc = ed.SyntaxEditor.Document;
                 m_shell.Run(() => ed.SyntaxEditor.Caret.Offset = doc.Text.IndexOf(";") + 1);
                 CodeIntelligenceTests.Keys(m_shell, ed, "key", "Return b semicolon Return c semicolon Return");
-                m_shell.Run(() => Assert.Equal(new[] { 4, 4, 4, 4 }, Enumerable.Range(2, 4).Select(i => doc.Lines[i].IndentAmount)));
+                m_shell.Pump();
+                m_shell.Run(() =>
+                {
+                    Assert.Equal(new[] { 4, 4, 4, 4 }, Enumerable.Range(2, 4).Select(i => doc.Lines[i].IndentAmount));
+                    // and each new line's indent is drawn as wide as the 4 spaces before `int a;`
+                    RichTextBox box = ShellFixture.Descendants(ed).OfType<RichTextBox>().Single();
+                    var xs = Enumerable.Range(2, 4).Select(i => box.GetPositionFromCharIndex(doc.Lines[i].StartOffset + doc.Lines[i].Text.Length - doc.Lines[i].Text.TrimStart().Length).X).ToList();
+                    Assert.All(xs, x => Assert.InRange(x - xs[0], -2, 2));
+                });
             }
             finally
             {
+                m_shell.Run(() => settings.SoftTabs_v1 = true);
                 CloseAll(m_shell);
                 Directory.Delete(dir, true);
             }
