@@ -31,7 +31,7 @@ namespace ActiproSoftware.SyntaxEditor
         private WordWrapType m_wordWrap;
         private ScrollBarType m_scrollBarType = ScrollBarType.Both;
         private readonly Dictionary<FontStyle, Font> m_fonts = new Dictionary<FontStyle, Font>();
-        private Font m_tabFont;
+        private readonly Dictionary<float, Font> m_tabFonts = new Dictionary<float, Font>();
 
         /// <summary>
         /// Mono's text box, once a line in its font measured otherwise than its characters one by
@@ -162,6 +162,7 @@ namespace ActiproSoftware.SyntaxEditor
                 if (m_box == null) return;
                 m_box.Font = value;
                 m_fonts.Clear();
+                m_tabFonts.Clear();
                 UpdateMarginWidth();
                 Recolor(true);
             }
@@ -506,11 +507,18 @@ namespace ActiproSoftware.SyntaxEditor
                         if (fs != FontStyle.Regular) m_box.SelectionFont = FontFor(fs);
                     });
                 }
-                // Mono's box draws a tab 8 spaces of its font wide: a tab's font has a space TabSize/8 as wide.
-                float tabEm = m_box.Font.Size * m_document.TabSize / 8f;
-                if (m_tabFont?.Size != tabEm || m_tabFont.Name != m_box.Font.Name) m_tabFont = new Font(m_box.Font.FontFamily, tabEm, m_box.Font.Unit);
+                // Mono's box draws a tab 8 spaces of its font wide: a tab's font has a space n/8 as wide,
+                // n the columns to the next tab stop (every TabSize columns).
                 string text = m_document.GetSubstring(start, end - start);
-                for (int i = text.IndexOf('\t'); i >= 0; i = text.IndexOf('\t', i + 1)) { m_box.Select(start + i, 1); m_box.SelectionFont = m_tabFont; }
+                for (int i = text.IndexOf('\t'); i >= 0; i = text.IndexOf('\t', i + 1))
+                {
+                    int from = m_document.Lines[m_document.Lines.IndexOf(start + i)].StartOffset, col = 0;
+                    foreach (char c in m_document.GetSubstring(from, start + i - from)) col += c == '\t' ? m_document.TabSize - col % m_document.TabSize : 1;
+                    float em = m_box.Font.Size * (m_document.TabSize - col % m_document.TabSize) / 8f;
+                    if (!m_tabFonts.TryGetValue(em, out var f)) m_tabFonts[em] = f = new Font(m_box.Font.FontFamily, em, m_box.Font.Unit);
+                    m_box.Select(start + i, 1);
+                    m_box.SelectionFont = f;
+                }
                 var range = new TextRange(start, end);
                 foreach (SpanIndicatorLayer layer in m_document.SpanIndicatorLayers)
                     if (layer.Visible) foreach (SpanIndicator ind in layer.GetIndicatorsForTextRange(range)) ApplyIndicator(ind);

@@ -260,14 +260,15 @@ namespace NorleNo.Tests.Editor
             }
         }
 
-        // A tab-indented line stands where one indented by TabSize (4) spaces does: the text after the tab
-        // and a change of colour is not drawn a tab further (a tab after text came first).
+        // A tab-indented line (or 2 spaces and a tab) stands where one indented by TabSize (4) spaces
+        // does: the text after the tab and a change of colour is not drawn a tab further (a tab after
+        // text came first).
         [Fact]
         public void TextAfterATabStandsWhereSpacesPutIt()
         {
             string dir = MakeDir();
             string c = Path.Combine(dir, "tabs.c");
-            File.WriteAllText(c, "int a;\t/* a */\n\tint x;\n    int x;\n");
+            File.WriteAllText(c, "int a;\t/* a */\n\tint x;\n    int x;\n  \tint x;\n");
             try
             {
                 CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
@@ -277,6 +278,7 @@ namespace NorleNo.Tests.Editor
                     RichTextBox box = ShellFixture.Descendants(ed).OfType<RichTextBox>().Single();
                     int tabbed = box.Text.IndexOf("\tint x") + 5, spaced = box.Text.IndexOf("    int x") + 8;
                     Assert.InRange(box.GetPositionFromCharIndex(tabbed).X - box.GetPositionFromCharIndex(spaced).X, -2, 2);
+                    Assert.InRange(box.GetPositionFromCharIndex(box.Text.IndexOf("  \tint x") + 7).X - box.GetPositionFromCharIndex(spaced).X, -2, 2);
                 });
             }
             finally
