@@ -1304,7 +1304,7 @@ namespace NorleNo.Framework {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Page.
+        ///   Looks up a localized string similar to Zoom to Page.
         /// </summary>
         public static string ZoomToPageText {
             get {
@@ -1322,7 +1322,7 @@ namespace NorleNo.Framework {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Selection.
+        ///   Looks up a localized string similar to Zoom to Selection.
         /// </summary>
         public static string ZoomToSelectionText {
             get {

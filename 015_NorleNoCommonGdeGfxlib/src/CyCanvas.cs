@@ -447,6 +447,9 @@ namespace NorleNo.Common.GdeGfxlib
             CyShape best = null;
             foreach (CyShape s in items)
             {
+                // A locked shape (neither selectable nor editable: the page, a template's
+                // drawing) is only shown; a press on it is a press on the empty canvas.
+                if (!s.Selectable && !s.Editable) continue;
                 if (s.Visible && (best == null || s.Zorder > best.Zorder) && s.IsHitting(pt)) best = s;
             }
             return best;

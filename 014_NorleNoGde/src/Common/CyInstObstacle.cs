@@ -4,6 +4,7 @@ using System.Drawing;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.GdeGfxlib;
+using CyRubberBandRouter = NorleNo.Common.Base.RubberBandRouter.CyRubberBandRouter;
 
 namespace NorleNo.Gde.Common
 {
@@ -28,9 +29,12 @@ namespace NorleNo.Gde.Common
         {
             get
             {
+                // The corners lie on the router's grid (it refuses any other obstacle), the
+                // nearest grid lines, so pin ends on the edges stay there.
                 RectangleF r = Shape.EditPreviewEditBounds();
-                int left = (int)Math.Floor(r.Left), top = (int)Math.Floor(r.Top);
-                int right = (int)Math.Ceiling(r.Right), bottom = (int)Math.Ceiling(r.Bottom);
+                const int g = CyRubberBandRouter.GRID_UNIT;
+                int left = (int)Math.Round(r.Left / g) * g, top = (int)Math.Round(r.Top / g) * g;
+                int right = (int)Math.Round(r.Right / g) * g, bottom = (int)Math.Round(r.Bottom / g) * g;
                 return new CyRectangularObstacle(true, new CyVertex(left, top), new CyVertex(left, bottom),
                     new CyVertex(right, bottom), new CyVertex(right, top));
             }

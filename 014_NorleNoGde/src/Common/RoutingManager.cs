@@ -27,7 +27,10 @@ namespace NorleNo.Gde.Common
         public bool Succeeded { get; private set; }
         public string ErrorMessage { get; private set; }
 
-        /// <summary>True for the empty result sent when the router thread stops.</summary>
+        /// <summary>
+        /// True for the last result of the router thread: the route of the drop, or an empty one
+        /// when the thread stops without routing.
+        /// </summary>
         public bool Final { get; private set; }
     }
 
@@ -36,7 +39,8 @@ namespace NorleNo.Gde.Common
     /// the connections and obstacles of a move into <see cref="Data"/>, resets
     /// <see cref="RouterBusy"/> and sets <see cref="CalculateRoute"/>; the thread routes, calls
     /// the editor back with the result and sets <see cref="RouterBusy"/> again. Setting
-    /// <see cref="Dropped"/> and signalling ends the thread.
+    /// <see cref="Dropped"/> and signalling routes a last time and ends the thread (with
+    /// <see cref="NeverMind"/> set too, it ends without routing).
     /// </summary>
     public class RoutingManager
     {
@@ -151,7 +155,7 @@ namespace NorleNo.Gde.Common
                 while (true)
                 {
                     m_calculateRoute.WaitOne();
-                    if (m_dropped) break;
+                    if (m_dropped && m_neverMind) break;
 
                     List<KeyValuePair<CyVertex, CyVertex>> connections;
                     List<CyLineObstacle> lines;
@@ -164,13 +168,15 @@ namespace NorleNo.Gde.Common
                     m_router = null;
 
                     m_latestRouteSucceeded = !failed;
+                    // The pass asked for at the drop is the last: its routes are the final result.
+                    bool final = m_dropped;
                     if (!m_neverMind && m_callback != null)
                     {
                         List<List<CyEdge>> routes = failed ? new List<List<CyEdge>>() : router.GetRoutes().ToList();
-                        m_callback(new CyRbrRoute(routes, !failed, router.FailureMessage, false));
+                        m_callback(new CyRbrRoute(routes, !failed, router.FailureMessage, final));
                     }
                     m_routerBusy.Set();
-                    if (m_dropped) break;
+                    if (final) return;
                 }
                 if (m_callback != null) m_callback(new CyRbrRoute(null, m_latestRouteSucceeded, null, true));
             }

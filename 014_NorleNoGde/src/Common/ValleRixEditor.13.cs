@@ -32,10 +32,14 @@ namespace NorleNo.Gde.Common
         /// <summary>Gets the mouse position in screen coordinates.</summary>
         protected static Point MousePosition { get { return Control.MousePosition; } }
 
-        /// <summary>Sets the cursor shown over the canvas.</summary>
+        /// <summary>
+        /// Sets the cursor shown over the canvas, and the current one (which Mono does not take
+        /// from the control under the pointer), as the rubber banding reads it back.
+        /// </summary>
         protected void ChangeCursor(Cursor cursor)
         {
             if (Canvas != null) Canvas.Cursor = cursor;
+            Cursor.Current = cursor;
         }
 
         /// <summary>

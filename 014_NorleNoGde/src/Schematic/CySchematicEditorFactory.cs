@@ -206,6 +206,10 @@ namespace NorleNo.Gde.Schematic
                 // as it stands.
                 return new CyRsltOrErr<CySchematic>(new CyErr("Unable to load {0}. " + schematic.Error.Message, canonicalName));
             }
+            // The template is not saved with the document: a loaded one gets the one a new one
+            // gets without the picker.
+            if (schematic.Value.SheetMgr.Template == null)
+                schematic.Value.InsertSheetTemplate(new CySheetTemplateUndoProxy(m_defaultTemplate ?? CySheetTemplatePicker.DefaultDefaultTemplate));
             return schematic;
         }
 

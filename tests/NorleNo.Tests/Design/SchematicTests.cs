@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -115,6 +116,191 @@ namespace NorleNo.Tests.Design
                     no.PerformClick();
                     return true;
                 });
+            }
+        }
+        /// <summary>
+        /// A new design with Xor2 and And2 from the catalog, Xor2's output wired (W) to And2's
+        /// input a.
+        /// </summary>
+        private CySchematicDocument WiredXorAnd(DesignUi ui, out CyInst xor, out CyInst and)
+        {
+            CySchematicDocument doc = DesignUi.NewDesign(m_shell, DesignUi.NewFolder());
+            CyCanvas canvas = ui.CanvasOf(doc);
+            ui.DropFromCatalog("Xor2", ui.ScreenOfClient(canvas, new Point(200, 200)));
+            ui.DropFromCatalog("And2", ui.ScreenOfClient(canvas, new Point(450, 200)));
+            CyInst[] insts = m_shell.Run(() => doc.Model.Insts.ToArray());
+            xor = insts.Single(i => i.ComponentName == "Xor2_v1_0");
+            and = insts.Single(i => i.ComponentName == "And2_v1_0");
+            PointF from = ContactOf(xor, "y"), to = ContactOf(and, "a");
+            ui.Click(ui.ScreenOfClient(canvas, new Point(300, 400)));
+            ui.Key("w");
+            ui.Click(ui.ScreenOf(canvas, from));
+            ui.Click(ui.ScreenOf(canvas, to), 2);
+            ui.Key("Escape");
+            Assert.Equal(1, m_shell.Run(() => doc.Model.WireCount));
+            return doc;
+        }
+
+        private PointF ContactOf(CyInst inst, string terminal)
+        {
+            return m_shell.Run(() => inst.Terminals.Single(t => t.UserGivenName == terminal).TermShape.ContactPoint);
+        }
+
+        private string[] WiredTerminals(CySchematic model)
+        {
+            return m_shell.Run(() => model.Wires.SelectMany(w => w.WireShape.OfType<CyTermShape>()).Select(t => t.Terminal.CanonicalName).OrderBy(n => n).ToArray());
+        }
+
+        // J30: an instance wired to another, dragged away, keeps its wire (routed anew to its
+        // new place) and is saved there.
+        [Fact]
+        public void WiredInstanceMovedKeepsItsWireAndIsSaved()
+        {
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CyInst xor, and;
+                CySchematicDocument doc = WiredXorAnd(ui, out xor, out and);
+                CyCanvas canvas = ui.CanvasOf(doc);
+                string[] wired = WiredTerminals(doc.Model);
+                PointF before = ContactOf(xor, "y");
+                RectangleF body = m_shell.Run(() => xor.Shape.EditBounds);
+                Point grab = ui.ScreenOf(canvas, new PointF(body.Left + body.Width / 3, body.Top + body.Height / 2));
+                ui.Click(ui.ScreenOfClient(canvas, new Point(300, 400)));
+                ui.Drag(grab, new Point(grab.X + 2, grab.Y + 122));
+                ui.Settle();
+
+                PointF after = ContactOf(xor, "y");
+                Assert.True(after.Y > before.Y + 30, "Xor2 moved down: " + before + " -> " + after);
+                Assert.Equal(before.X, after.X);
+                Assert.Equal(wired, WiredTerminals(doc.Model));
+
+                Assert.True(m_shell.Run(() => doc.IsModified));
+                ui.Key("ctrl+s");
+                Assert.False(m_shell.Run(() => doc.IsModified));
+                string file = doc.CanonicalName;
+                WellaTo fwk = m_shell.Framework;
+                CySchematic reopened = m_shell.Run(() =>
+                {
+                    fwk.DocumentManager.Close(doc);
+                    CyErr openErr;
+                    Assert.True(fwk.DocumentManager.OpenFile(file, out openErr), openErr.Message);
+                    return ((CySchematicDocument)fwk.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName == file)).Model;
+                });
+                Assert.Equal(after, ContactOf(m_shell.Run(() => reopened.Insts.Single(i => i.ComponentName == "Xor2_v1_0")), "y"));
+                Assert.Equal(wired, WiredTerminals(reopened));
+            }
+            finally
+            {
+                DesignUi.Park();
+                m_shell.RunAcceptingQuestions(() => NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace());
+            }
+        }
+
+        // J30: a click on Xor2 and, within the double-click time, a press that drags it while
+        // its wire is rubber-banded: the program stays idle while the button is held (it spun,
+        // posting the routing state to the status bar on every idle pass) and the dropped
+        // instance keeps its wire.
+        [Fact]
+        public void ClickDragOfAnInstanceDoesNotHang()
+        {
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CyInst xor, and;
+                CySchematicDocument doc = WiredXorAnd(ui, out xor, out and);
+                CyCanvas canvas = ui.CanvasOf(doc);
+                string[] wired = WiredTerminals(doc.Model);
+                PointF before = ContactOf(xor, "y");
+                Point from = ui.ScreenOf(canvas, m_shell.Run(() => Centre(xor.Shape.EditBounds)));
+                Shell.ShellFixture.Xdo("mousemove", from.X.ToString(), from.Y.ToString(), "sleep", "0.2", "click", "1", "sleep", "0.1",
+                    "mousedown", "1", "sleep", "0.1", "mousemove", from.X.ToString(), (from.Y + 60).ToString(), "sleep", "0.1",
+                    "mousemove", from.X.ToString(), (from.Y + 120).ToString(), "sleep", "1");
+                ui.Settle();
+                int idles = 0;
+                EventHandler count = (s, e) => idles++;
+                m_shell.Run(() => Application.Idle += count);
+                System.Threading.Thread.Sleep(1000);
+                m_shell.Run(() => Application.Idle -= count);
+                Shell.ShellFixture.Xdo("mouseup", "1");
+                ui.Settle();
+                Assert.True(idles < 100, idles + " idle passes in a second");
+                Assert.True(ContactOf(xor, "y").Y > before.Y + 30, "Xor2 moved down");
+                Assert.Equal(wired, WiredTerminals(doc.Model));
+            }
+            finally
+            {
+                DesignUi.Park();
+                m_shell.Run(() =>
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
+                        if (f != m_shell.Framework.Form && f.Visible) f.Close();
+                });
+                m_shell.RunAcceptingQuestions(() => NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace());
+            }
+        }
+
+        private static PointF Centre(RectangleF r)
+        {
+            return new PointF(r.Left + r.Width / 2, r.Top + r.Height / 2);
+        }
+
+        // J35: the canvas's Change template on the TopDesign the new project brought: the picked
+        // template is the sheet's, and one undo puts the earlier one back.
+        [Fact]
+        public void ChangeTemplateOnTopDesign()
+        {
+            try
+            {
+                CySchematicDocument doc = DesignUi.NewDesign(m_shell, DesignUi.NewFolder());
+                var ui = new DesignUi(m_shell);
+                CySheetTemplate before = m_shell.Run(() => doc.Model.SheetMgr.Template);
+                Assert.NotNull(before);
+                CySheetTemplate picked = null;
+                m_shell.WithDialog<CySheetTemplatePicker>(() => m_shell.Framework.RaiseCommand(CySchematicEditorFactory.ChangeTemplateId), picker =>
+                {
+                    picked = picker.SheetTemplate;
+                    picker.AcceptButton.PerformClick();
+                });
+                Assert.True(picked == m_shell.Run(() => doc.Model.SheetMgr.Template), "picked " + picked.ActiveSheet + ", before " + before.ActiveSheet);
+                Assert.True(m_shell.Run(() => doc.IsModified));
+                m_shell.Run(() => m_shell.Framework.RaiseCommand(CyCommandIDs.EditUndo));
+                Assert.True(before == m_shell.Run(() => doc.Model.SheetMgr.Template), "after undo");
+            }
+            finally
+            {
+                DesignUi.Park();
+                m_shell.RunAcceptingQuestions(() => NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace());
+            }
+        }
+
+        // J30: View > Zoom to Page fits the page (the sheet keeps the page fit); a Ctrl+click on
+        // the empty canvas zooms in there.
+        [Fact]
+        public void ZoomToPageAndCtrlClickZoomIn()
+        {
+            try
+            {
+                CySchematicDocument doc = DesignUi.NewDesign(m_shell, DesignUi.NewFolder());
+                var ui = new DesignUi(m_shell);
+                CyCanvas canvas = ui.CanvasOf(doc);
+                m_shell.Run(() => m_shell.Framework.RaiseCommand(WellaTo.ViewZoomTo400));
+                Assert.Equal(4f, m_shell.Run(() => canvas.ZoomScale));
+                m_shell.Run(() => m_shell.Framework.RaiseCommand(WellaTo.ViewZoomToPage));
+                float page = m_shell.Run(() => canvas.ZoomScale);
+                Assert.True(page < 1f, "page fit at " + page);
+                Assert.Equal(CyZoomCommandProxy.ZoomToPageText, m_shell.Run(() => doc.Model.SheetMgr.ActiveSheet.ZoomScale));
+
+                Point at = ui.ScreenOfClient(canvas, new Point(300, 300));
+                Shell.ShellFixture.Xdo("mousemove", at.X.ToString(), at.Y.ToString(), "sleep", "0.2", "keydown", "ctrl", "click", "1", "keyup", "ctrl");
+                ui.Settle();
+                float zoomed = m_shell.Run(() => canvas.ZoomScale);
+                Assert.True(zoomed > page * 1.05f, "zoomed in from " + page + " to " + zoomed);
+            }
+            finally
+            {
+                DesignUi.Park();
+                m_shell.RunAcceptingQuestions(() => NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace());
             }
         }
     }
