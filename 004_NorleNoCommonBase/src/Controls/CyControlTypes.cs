@@ -78,6 +78,10 @@ namespace NorleNo.Common.Base.Controls
 		AutoSizeAllCellsOrFill,
 		AutoSizeAllCellsExceptHeaderOrFill,
 		AutoSizeBasedOnHeaders,
+		// The width its header needs, at least MinWidth, not resized by the user.
+		FixedSize,
+		// Other name in use: the room left, at least MinWidth.
+		FillWithMinSize = Fill,
 		// Other names in use for sizing to the content of all cells.
 		AutoSize = AutoSizeAllCells,
 		AutoFit = AutoSizeAllCells,

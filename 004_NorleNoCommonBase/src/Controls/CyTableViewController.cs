@@ -105,6 +105,9 @@ namespace NorleNo.Common.Base.Controls
                     case CyTableViewSizeMode.Fill:
                         width = column.MinWidth;
                         break;
+                    case CyTableViewSizeMode.FixedSize:
+                        width = HeaderWidth(g, column);
+                        break;
                 }
                 width = Math.Max(width, column.MinWidth);
                 widths[column] = width;

@@ -108,6 +108,10 @@ namespace NorleNo.Tests.Devices
                 {
                     // Pins: the pins component goes to P0[2] (typed into its Port cell).
                     CyTableViewBase pins = ShowTab("Pins").OfType<CyTableViewBase>().Single();
+                    // Its name is shown: the name column is as wide as the name drawn in its font.
+                    CyTableViewColumn name = pins.Columns["Signal"];
+                    Assert.Equal("cy_pins_v1_0_1", pins.Rows.Single().Cells[name.Index].Value);
+                    Assert.InRange(name.Bounds.Width, TextRenderer.MeasureText("cy_pins_v1_0_1", name.DefaultCellStyle.Font).Width, 2000);
                     pins.Rows.Single().Cells[pins.Columns["Port"].Index].Value = "P0[2]";
 
                     // Interrupts: the interrupt's priority 1.

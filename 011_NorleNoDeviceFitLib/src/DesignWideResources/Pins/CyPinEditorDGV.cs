@@ -32,7 +32,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
             m_beginCursorImagePtr = ralrilor.BeginPanImage.GetHicon();
             m_beginPanCursor = new Cursor(m_beginCursorImagePtr);
 
-            RowSizeMode = CyTableViewSizeMode.Fixed;
+            RowSizeMode = CyTableViewSizeMode.FixedSize;
             HideSelection = true;
 
             CurrentCellRequired = false;
@@ -59,7 +59,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
                 },
                 Name = AssignmentStateColName,
                 MinWidth = 26,
-                SizeMode = CyTableViewSizeMode.Fixed,
+                SizeMode = CyTableViewSizeMode.FixedSize,
                 SortAutomatically = true,
                 Comparer = SortByPinGuidance
             };
@@ -70,7 +70,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
                 HeaderCell = {ToolTipText = ralrilor.PinEditor_NameTooltip, Text = ralrilor.PinEditor_HeaderText_TerminalName},
                 Readonly = true,
                 Name = IONameColName,
-                SizeMode = CyTableViewSizeMode.Fill,
+                SizeMode = CyTableViewSizeMode.FillWithMinSize,
                 SortAutomatically = true,
                 DefaultCellStyle = new CyTableViewStyle {Font = CellFont}
             };
@@ -82,7 +82,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
                 Readonly = false,                 
                 Name = PortAssignmentColName,
                 MinWidth = 75,
-                SizeMode = CyTableViewSizeMode.Fixed,
+                SizeMode = CyTableViewSizeMode.FixedSize,
                 SortAutomatically = true,
                 DefaultCellStyle = new CyTableViewStyle {Font = CellFont},
             };
@@ -94,7 +94,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
                 Readonly = false,
                 Name = PinAssignmentColName,
                 MinWidth = 75,
-                SizeMode = CyTableViewSizeMode.Fixed,
+                SizeMode = CyTableViewSizeMode.FixedSize,
                 SortAutomatically = true,
                 Comparer = PinNumberComparer,
                 DefaultCellStyle = new CyTableViewStyle {Font = CellFont}
@@ -106,7 +106,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
                 HeaderCell = {ToolTipText = ralrilor.PinEditor_LockedTooltip, Text = ralrilor.PinEditor_HeaderText_Locked},
                 Readonly = false,
                 Name = LockedColName,
-                SizeMode = CyTableViewSizeMode.Fixed,
+                SizeMode = CyTableViewSizeMode.FixedSize,
                 SortAutomatically = true,
                 DefaultCellStyle = new CyTableViewStyle
                                        {
