@@ -1,13 +1,42 @@
 using System;
+using System.ComponentModel;
+using System.Drawing.Design;
+using System.Windows.Forms;
+using System.Windows.Forms.Design;
 using NorleNo.Common.Base;
 
 namespace NorleNo.Common.Db.GarreTec
 {
     /// <summary>
-    /// Values of the formal parameters given with a catalog placement of a symbol.
+    /// Edits the catalog placements of a symbol in the property grid with the placement dialog
+    /// (one path per line); a placement kept keeps its formal parameter values. Also gives the
+    /// values of the formal parameters given with a catalog placement.
     /// </summary>
-    public static class CyCatalogPlacementEditor
+    public class CyCatalogPlacementEditor : UITypeEditor
     {
+        public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
+        {
+            return UITypeEditorEditStyle.Modal;
+        }
+
+        public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
+        {
+            var placements = (CyDictionary<string, CyDictionary<string, string>>)value;
+            var editor = new CySchMacroCatalogPlacementEditor(null, new CyVector<string>(placements.Keys));
+            var editorService = (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));
+            if (editorService.ShowDialog(editor) != DialogResult.OK)
+            {
+                return value;
+            }
+            var result = new CyDictionary<string, CyDictionary<string, string>>();
+            foreach (string placement in editor.Data)
+            {
+                CyDictionary<string, string> parameters;
+                result[placement] = placements.TryGetValue(placement, out parameters) ? parameters : new CyDictionary<string, string>();
+            }
+            return result;
+        }
+
         /// <summary>
         /// The value kept for a parameter entered as text: an enumerated parameter keeps the
         /// item's name for an item given by its display name; any other text is kept as it is.

@@ -99,7 +99,7 @@ namespace NorleNo.Common.Db.GarreTec
 
         public override UITypeEditor TypeEditor
         {
-            get { return null; }
+            get { return new CyCatalogPlacementEditor(); }
         }
 
         public override object ExpressionValue

@@ -2,6 +2,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using NorleNo.Common.Base;
+using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.GdeGfxlib;
 using NorleNo.Framework;
@@ -87,6 +88,107 @@ namespace NorleNo.Tests.Design
                 });
             }
         }
+        /// <summary>The first visible form besides the main one that matches, once it shows.</summary>
+        private System.Windows.Forms.Form WaitForForm(System.Func<System.Windows.Forms.Form, bool> match)
+        {
+            System.Windows.Forms.Form form = null;
+            for (int i = 0; i < 100 && form == null; i++)
+            {
+                System.Threading.Thread.Sleep(100);
+                form = m_shell.Run(() => System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().FirstOrDefault(f => f.Visible && f != m_shell.Framework.Form && match(f)));
+            }
+            Assert.NotNull(form);
+            return form;
+        }
+
+        // Issue 25: the symbol's Properties (its canvas's menu) set its catalog placement in
+        // the Doc.CatalogPlacement row's placement dialog; saved, the component catalog lists
+        // the component (a symbol and its Verilog in a design project) under that category.
+        [Fact]
+        public void CatalogPlacementSetInPropertiesPlacesTheComponentInTheCatalog()
+        {
+            string dir = DesignUi.NewFolder();
+            WellaTo fwk = m_shell.Framework;
+            string file = Path.Combine(dir, "Wks", "Design.cydsn", "Placed", "Placed.cysym");
+            string top = Path.Combine(dir, "Wks", "Design.cydsn", "TopDesign", "TopDesign.cysch");
+            DesignUi.RunApproving(m_shell, () =>
+            {
+                ICyAutoPmDsnPrj prj;
+                CyAutoErr err = fwk.AutomationApp.ProjectManager.CreateNewDsnPrj(CyAutoPmNewDsnPrjInfo.CreateInNewWksWithPartNumber("Wks", "Design", dir,
+                    CyAutoPmNewPrjProjectTemplate.EMPTY, "NRL4014SXI-28"), out prj);
+                Assert.True(err.IsOk, err.Message);
+                ICyAutoPmItem item;
+                err = ((ICyAutoPmPrj)prj).CreateNewCompItem(new CyAutoPmNewVerilogInfo("Placed"), out item);
+                Assert.True(err.IsOk, err.Message);
+                err = ((ICyAutoPmPrj)prj).CreateNewCompItem(new CyAutoPmNewSymbolInfo("Placed"), out item);
+                Assert.True(err.IsOk, err.Message);
+            });
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                var doc = m_shell.Run(() => (CySymbolDocument)fwk.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName == file));
+                CyCanvas canvas = m_shell.Run(() => doc.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
+                // The canvas's menu: Paste, Select All, Zoom, Symbol Parameters..., Properties.
+                Point at = ui.ScreenOfClient(canvas, new Point(300, 200));
+                ui.Click(at, 1, 3);
+                ui.Click(new Point(at.X + 63, at.Y + 105));
+                var properties = WaitForForm(f => f is NorleNo.Common.Base.Dialogs.CyPropertyGridDialog);
+                // The Doc.CatalogPlacement row chosen, then its "..." button.
+                Point button = m_shell.Run(() =>
+                {
+                    var grid = Shell.ShellFixture.Descendants(properties).OfType<System.Windows.Forms.PropertyGrid>().Single();
+                    System.Windows.Forms.GridItem root = grid.SelectedGridItem;
+                    while (root.Parent != null) root = root.Parent;
+                    grid.SelectedGridItem = root.GridItems.Cast<System.Windows.Forms.GridItem>().SelectMany(g => g.GridItems.Cast<System.Windows.Forms.GridItem>())
+                        .Single(g => g.Label == CySymbol.CatalogPlacementKey);
+                    var dots = Shell.ShellFixture.Descendants(grid).OfType<System.Windows.Forms.Button>().Single(b => b.Visible);
+                    return dots.PointToScreen(new Point(dots.Width / 2, dots.Height / 2));
+                });
+                ui.Click(button);
+                var placement = WaitForForm(f => f is CySchMacroCatalogPlacementEditor);
+                ui.Click(ui.ScreenOfClient(m_shell.Run(() => Shell.ShellFixture.Descendants(placement).OfType<System.Windows.Forms.TextBox>().Single()), new Point(20, 10)));
+                Shell.ShellFixture.Xdo("type", "--delay", "50", "Galdenia/Digital/Counters/");
+                ui.Settle();
+                m_shell.Run(() => Shell.ShellFixture.Descendants(placement).OfType<System.Windows.Forms.Button>().Single(b => b.Text == "OK").PerformClick());
+                m_shell.Run(() => Shell.ShellFixture.Descendants(properties).OfType<System.Windows.Forms.Button>().First(b => b.Visible && b.Text.Replace("&", "") == "OK").PerformClick());
+                ui.Settle();
+                ui.Click(ui.ScreenOfClient(canvas, new Point(500, 350)));
+                ui.Key("ctrl+s");
+                Assert.False(m_shell.Run(() => doc.IsModified));
+                CyErr openErr = null;
+                Assert.True(m_shell.Run(() => fwk.DocumentManager.OpenFile(top, out openErr)), openErr?.Message);
+
+                // The catalog's Galdenia tab: Digital > Counters > Placed.
+                var tabs = m_shell.Run(() => Shell.ShellFixture.Descendants(ValleRixPlugin.GetAppPlugin().CompCatalog).OfType<ActiproSoftware.UIStudio.TabStrip.TabStrip>().Single());
+                for (int i = 0; i < 20 && !m_shell.Run(() => tabs.Pages.Cast<ActiproSoftware.UIStudio.TabStrip.TabStripPage>().Any(p => p.Text == "Galdenia")); i++) ui.Settle();
+                Assert.Equal("Galdenia Symbol toolbox/Digital/Counters/Placed", m_shell.Run(() =>
+                {
+                    var page = tabs.Pages.Cast<ActiproSoftware.UIStudio.TabStrip.TabStripPage>().Single(p => p.Text == "Galdenia");
+                    CyTreeView tree = Shell.ShellFixture.Descendants(page).OfType<CyTreeView>().First();
+                    CyTreeNode node = tree.GetAllNodesInTree().Single(n => n.Text.StartsWith("Placed"));
+                    string path = node.Text;
+                    for (CyTreeNode parent = node.Parent; parent != null; parent = parent.Parent)
+                        path = parent.Text + "/" + path;
+                    return path;
+                }));
+            }
+            finally
+            {
+                DesignUi.Park();
+                DesignUi.RunApproving(m_shell, () =>
+                {
+                    fwk.RaiseCommand(CyCommandIDs.WindowCloseAllDocuments);
+                    NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace();
+                }, f =>
+                {
+                    var no = Shell.ShellFixture.Descendants(f).OfType<System.Windows.Forms.Button>().FirstOrDefault(b => b.Name == "m_noButton" || b.Text.Replace("&", "") == "No");
+                    // (Each question, for the documents and then for the project.)
+                    if (no != null) no.PerformClick();
+                    return false;
+                });
+            }
+        }
+
         // A click in the Symbol Parameters table and then Cancel close the dialog alone: Mono
         // threw on disposing it (a postponed validation chain), which ran Application.Exit and
         // asked to save before closing the main window.
