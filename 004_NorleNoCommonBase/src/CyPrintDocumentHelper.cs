@@ -22,6 +22,7 @@ namespace NorleNo.Common.Base
         private int m_currentPage;
         private int m_nextPage;
         private int m_lastPage;
+        private bool m_previewing;
 
         public CyPrintDocumentHelper(CyPrintPage printPage)
             : this(printPage, null, 0, 1)
@@ -39,6 +40,7 @@ namespace NorleNo.Common.Base
             m_currentPage = currentPage;
             m_document.BeginPrint += Document_BeginPrint;
             m_document.PrintPage += Document_PrintPage;
+            m_document.QueryPageSettings += Document_QueryPageSettings;
         }
 
         public bool Landscape
@@ -152,7 +154,9 @@ namespace NorleNo.Common.Base
                 PrintController controller = m_document.PrintController;
                 dialog.Document = m_document;
                 dialog.Text = documentName;
+                m_previewing = true;
                 dialog.ShowDialog(owner);
+                m_previewing = false;
                 m_document.PrintController = controller;
             }
         }
@@ -187,6 +191,18 @@ namespace NorleNo.Common.Base
             }
         }
 
+        /// <summary>
+        /// Mono's preview draws a page on an image of the paper's sides as they are, not turned
+        /// for landscape: a previewed landscape page is a portrait page of turned sides.
+        /// </summary>
+        private void Document_QueryPageSettings(object sender, QueryPageSettingsEventArgs e)
+        {
+            if (!m_previewing || !e.PageSettings.Landscape) return;
+            PaperSize paper = e.PageSettings.PaperSize;
+            e.PageSettings.PaperSize = new PaperSize(paper.PaperName, paper.Height, paper.Width);
+            e.PageSettings.Landscape = false;
+        }
+
         private void Document_PrintPage(object sender, PrintPageEventArgs e)
         {
             bool more = m_printPage(m_nextPage, e);
@@ -198,6 +214,7 @@ namespace NorleNo.Common.Base
         {
             m_document.BeginPrint -= Document_BeginPrint;
             m_document.PrintPage -= Document_PrintPage;
+            m_document.QueryPageSettings -= Document_QueryPageSettings;
             m_document.Dispose();
         }
     }

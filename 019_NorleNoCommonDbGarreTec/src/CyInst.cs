@@ -1039,6 +1039,9 @@ namespace NorleNo.Common.Db.GarreTec
             {
                 string newName = sch.GetAvailableHdlName(CySsModel.GetPrefix(GetUserGivenName()));
                 nameMap.Add(CyNamespace.HDL, GetUserGivenName(), newName);
+                // A name given in Configure is the name parameter's plain expression: it follows.
+                CyParam nameParam = m_params[InstanceNameParam];
+                if (nameParam != null && nameParam.Expression == GetUserGivenName()) nameParam.Expression = newName;
                 m_name = new GarreTecName(newName);
             }
             if (m_carton != null)

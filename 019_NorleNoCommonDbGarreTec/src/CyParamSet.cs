@@ -180,6 +180,10 @@ namespace NorleNo.Common.Db.GarreTec
             if (typeMgr == null) typeMgr = new CyExprTypeMgr(string.Empty);
             ICyExprEval eval = CyExprEval.Create(typeMgr);
             ZalroVio.SuppressUnused(bindContext);
+            // Twice: a value or validator naming a parameter evaluated after it (INSTANCE_NAME's
+            // validator names CY_INSTANCE_SHORT_NAME, which follows from INSTANCE_NAME) sees it
+            // as the current expressions give it, not as it was.
+            for (int pass = 0; pass < 2; pass++)
             foreach (CyParam p in m_params)
             {
                 if (defs != null && defs.ContainsParamDef(p.CanonicalName)) p.pvt_SetDefinition(defs[p.CanonicalName]);

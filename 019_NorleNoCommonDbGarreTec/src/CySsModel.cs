@@ -262,6 +262,16 @@ namespace NorleNo.Common.Db.GarreTec
             EvaluateAllAnnotations();
         }
 
+        /// <summary>
+        /// The component of a document file: the folder it is in when it is named as its folder
+        /// (a renamed component's files still hold the old name), else the name it holds.
+        /// </summary>
+        internal static string GetCompName(string path, string held)
+        {
+            string folder = string.IsNullOrEmpty(path) ? null : Path.GetFileName(Path.GetDirectoryName(path));
+            return !string.IsNullOrEmpty(folder) && string.Equals(Path.GetFileNameWithoutExtension(path), folder, StringComparison.OrdinalIgnoreCase) ? folder : held;
+        }
+
         public ICyComponentManager Project
         {
             get
@@ -1421,6 +1431,7 @@ namespace NorleNo.Common.Db.GarreTec
         public CyErr PostDeserializeFixup(string path, CyInstBindContext bindContext, CyParamSet schDocParams)
         {
             if (path != null) m_fileName = path;
+            if (path != null) m_compName = GetCompName(path, m_compName);
             m_sheetMgr.pvt_SetModel(this);
             CyErr err = PostDeserializeFixup_DoWork(path, bindContext, schDocParams);
             SetIsModifiedState(false);
@@ -1449,6 +1460,7 @@ namespace NorleNo.Common.Db.GarreTec
         public CyErr PostDeserializeFixupForCut(string path)
         {
             if (path != null) m_fileName = path;
+            if (path != null) m_compName = GetCompName(path, m_compName);
             m_sheetMgr.pvt_SetModel(this);
             foreach (CyCrate crate in m_crates) InsertCarton(crate);
             return CyErr.Ok;

@@ -58,6 +58,7 @@ namespace NorleNo.Common.Db.GarreTec
         internal void pvt_SetFileName(string fileName)
         {
             m_fileName = fileName;
+            m_compName = CySsModel.GetCompName(fileName, m_compName);
         }
 
         public ICyComponentManager Project

@@ -33,7 +33,8 @@ namespace NorleNo.Gde.Common
             m_templates.Items.Add(DefaultDefaultTemplate);
             foreach (CySheetTemplate template in GetSheetTemplatesFromDisk())
             {
-                m_templates.Items.Add(template);
+                // A template like the built-in one (the folder's Default) is listed once.
+                if (!IsMatchingTemplate(template, DefaultDefaultTemplate)) m_templates.Items.Add(template);
             }
             m_templates.SelectedIndex = 0;
 
