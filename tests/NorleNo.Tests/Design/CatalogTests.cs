@@ -160,6 +160,45 @@ namespace NorleNo.Tests.Design
             }
         }
 
+        // J34: a component of the design (a symbol with a schematic) renamed from Mine to Yours
+        // is listed as Yours and dragged from the catalog onto TopDesign is placed as Yours.
+        [Fact]
+        public void RenamedComponentIsPlacedUnderItsNewName()
+        {
+            try
+            {
+                CySchematicDocument doc = DesignUi.NewDesign(m_shell, DesignUi.NewFolder());
+                var ui = new DesignUi(m_shell);
+                ICyAutoPmPrj design = m_shell.Run(() => m_shell.Framework.AutomationApp.ProjectManager.CurrentWks.AllProjects.Single());
+                ICyAutoPmItem symbol = null;
+                DesignUi.RunApproving(m_shell, () =>
+                {
+                    ICyAutoPmItem item;
+                    Assert.True(design.CreateNewCompItem(new CyAutoPmNewSymbolInfo("Mine"), out symbol).IsOk);
+                    Assert.True(design.CreateNewCompItem(new CyAutoPmNewSchInfo("Mine"), out item).IsOk);
+                    m_shell.Framework.RaiseCommand(NorleNo.Framework.CyCommandIDs.FileSaveAll);
+                    // Renamed closed, as after a restart: its files are read again.
+                    foreach (var mine in m_shell.Framework.DocumentManager.GetOpenDocuments().Where(d => d.CanonicalName != null && d.CanonicalName.Contains("Mine")).ToArray())
+                        m_shell.Framework.DocumentManager.Close(mine);
+                    Assert.True(((ICyAutoPmItem)symbol.Parent).RenameItem("Yours").IsOk);
+                    m_shell.Framework.SetSelectedDocument(doc.CanonicalName);
+                }, f =>
+                {
+                    if (f.Text == "Choose Sheet Template") f.AcceptButton.PerformClick();
+                    return false;
+                });
+                ui.Settle();
+                Assert.Contains("Yours", CatalogEntries(doc));
+                ui.DropFromCatalog("Yours", ui.ScreenOfClient(ui.CanvasOf(doc), new Point(300, 200)));
+                Assert.Equal("Yours", m_shell.Run(() => doc.Model.Insts.Single().ComponentName));
+            }
+            finally
+            {
+                DesignUi.Park();
+                m_shell.RunAcceptingQuestions(() => CyPrjMgr.GetAppPlugin().CloseWorkspace());
+            }
+        }
+
         /// <summary>
         /// The component entries the catalog lists now, TopDesign being still the selected
         /// document (nothing else rebuilds the catalog).

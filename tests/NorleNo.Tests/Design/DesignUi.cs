@@ -70,7 +70,7 @@ namespace NorleNo.Tests.Design
         }
 
         /// <summary>
-        /// Drags the component whose catalog entry starts with the name from the component
+        /// Drags the component whose catalog entry is the name (with its version) from the component
         /// catalog (shown beside the schematic editor) onto the screen point.
         /// </summary>
         public void DropFromCatalog(string name, Point screen)
@@ -78,7 +78,7 @@ namespace NorleNo.Tests.Design
             Point from = m_shell.Run(() =>
             {
                 CyTreeView tree = Shell.ShellFixture.Descendants(ValleRixPlugin.GetAppPlugin().CompCatalog).OfType<CyTreeView>().First(t => t.Visible);
-                CyTreeNode node = tree.GetAllNodesInTree().First(n => n.Text.StartsWith(name + "["));
+                CyTreeNode node = tree.GetAllNodesInTree().First(n => n.Text.StartsWith(name + "[") || n.Text == name);
                 node.EnsureVisible();
                 Rectangle bounds = node.Bounds;
                 return tree.PointToScreen(new Point(bounds.Left + 10, bounds.Top + bounds.Height / 2));

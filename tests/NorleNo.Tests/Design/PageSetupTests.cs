@@ -8,7 +8,7 @@ namespace NorleNo.Tests.Design
 {
     // J35: File > Page Setup on a new design's TopDesign opens the page setup dialog; the
     // orientation chosen there (the other one than offered) is the one File > Print Preview then
-    // shows.
+    // shows, its pages drawn turned so.
     [Collection("Shell")]
     public class PageSetupTests
     {
@@ -41,6 +41,15 @@ namespace NorleNo.Tests.Design
                     // The preview is made as the dialog is first drawn.
                     for (int i = 0; i < 10; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(50); }
                     Assert.Equal(landscape, f.Document.DefaultPageSettings.Landscape);
+                    // The page as the preview draws it (the document printed as it is shown) is
+                    // turned as chosen.
+                    var drawn = new System.Drawing.Printing.PreviewPrintController();
+                    var shown = f.Document.PrintController;
+                    f.Document.PrintController = drawn;
+                    f.Document.Print();
+                    f.Document.PrintController = shown;
+                    System.Drawing.Image page = drawn.GetPreviewPageInfo()[0].Image;
+                    Assert.Equal(landscape, page.Width > page.Height);
                     document = f.Document;
                     f.Close();
                 });
