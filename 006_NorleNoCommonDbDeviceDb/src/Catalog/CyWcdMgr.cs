@@ -33,7 +33,9 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
 
         public CyWcdMgr()
         {
-            Settings = new CyWcdSettings();
+            // A service that takes the request but never answers ends the check after 5 s (not
+            // the web request's 100 s), so the tools waiting for the manifest go on.
+            Settings = new CyWcdSettings { WebClientTimeout = 5000 };
             ParcelCollection = new CyWcdParcelCollection(DateTime.MinValue, TopManifestUrl);
         }
 

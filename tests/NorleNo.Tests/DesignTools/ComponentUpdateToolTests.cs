@@ -1,9 +1,11 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
+using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.ProjMgmt;
 using NorleNo.Framework;
@@ -98,6 +100,44 @@ namespace NorleNo.Tests.DesignTools
             }
             finally
             {
+                m_shell.RunAcceptingQuestions(() => CyPrjMgr.GetAppPlugin().CloseWorkspace());
+            }
+        }
+
+        // J36 without the service: the manifest's address takes the request but never answers (as
+        // a stopped service's port does); Project > Component Update Tool still lists the project.
+        [Fact]
+        public void UpdateToolListsTheProjectWhenTheServiceDoesNotAnswer()
+        {
+            string dir = Design.DesignUi.NewFolder();
+            WellaTo fwk = m_shell.Framework;
+            var silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            silent.Start();
+            Environment.SetEnvironmentVariable(CyWcdMgr.TopManifestUrlSetting,
+                "http://localhost:" + ((System.Net.IPEndPoint)silent.LocalEndpoint).Port + "/wcd/manifest.cywcd");
+            try
+            {
+                m_shell.RunAcceptingQuestions(() =>
+                {
+                    ICyAutoPmDsnPrj design;
+                    CyAutoErr err = fwk.AutomationApp.ProjectManager.CreateNewDsnPrj(CyAutoPmNewDsnPrjInfo.CreateInNewWksWithPartNumber("Wks", "Design", dir,
+                        CyAutoPmNewPrjProjectTemplate.EMPTY, "NRL4014SXI-28"), out design);
+                    Assert.True(err.IsOk, err.Message);
+                });
+                string listed = null;
+                m_shell.WithDialog(() => fwk.RaiseCommand(CyPrjMgr.LaunchCutCmdId), f => f.Text == "Component Update Tool", dialog =>
+                {
+                    var wizard = Shell.ShellFixture.Descendants(dialog).OfType<ActiproSoftware.Wizard.Wizard>().Single();
+                    for (int i = 0; i < 150 && !wizard.NextButton.Enabled; i++) { System.Threading.Thread.Sleep(100); Application.DoEvents(); }
+                    var table = Shell.ShellFixture.Descendants(dialog).OfType<NorleNo.Common.Base.Controls.CyTableView<NorleNo.Common.Base.Controls.CyTableViewRowSelector>>().Single();
+                    listed = string.Join("; ", table.GetAllRows().SelectMany(r => r.Cells.OfType<NorleNo.Common.Base.Controls.CyTableViewTextCell>()).Select(c => c.Text));
+                });
+                Assert.Contains("TopDesign.cysch", listed);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable(CyWcdMgr.TopManifestUrlSetting, null);
+                silent.Stop();
                 m_shell.RunAcceptingQuestions(() => CyPrjMgr.GetAppPlugin().CloseWorkspace());
             }
         }
