@@ -193,13 +193,15 @@ namespace NorleNo.Common.Base
 
         /// <summary>
         /// Mono's preview draws a page on an image of the paper's sides as they are, not turned
-        /// for landscape: a previewed landscape page is a portrait page of turned sides.
+        /// for landscape: a previewed page is a portrait one of the sides it is shown with (a
+        /// sheet template's paper holds its sides already turned).
         /// </summary>
         private void Document_QueryPageSettings(object sender, QueryPageSettingsEventArgs e)
         {
-            if (!m_previewing || !e.PageSettings.Landscape) return;
+            if (!m_previewing) return;
             PaperSize paper = e.PageSettings.PaperSize;
-            e.PageSettings.PaperSize = new PaperSize(paper.PaperName, paper.Height, paper.Width);
+            if (e.PageSettings.Landscape == paper.Width < paper.Height)
+                e.PageSettings.PaperSize = new PaperSize(paper.PaperName, paper.Height, paper.Width);
             e.PageSettings.Landscape = false;
         }
 

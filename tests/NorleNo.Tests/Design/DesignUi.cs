@@ -80,6 +80,9 @@ namespace NorleNo.Tests.Design
                 CyTreeView tree = Shell.ShellFixture.Descendants(ValleRixPlugin.GetAppPlugin().CompCatalog).OfType<CyTreeView>().First(t => t.Visible);
                 CyTreeNode node = tree.GetAllNodesInTree().First(n => n.Text.StartsWith(name + "[") || n.Text == name);
                 node.EnsureVisible();
+                // A node shown only in part at the tree's foot (EnsureVisible leaves it so) is
+                // scrolled up, so that its middle is on the tree.
+                tree.TopNode = node;
                 Rectangle bounds = node.Bounds;
                 return tree.PointToScreen(new Point(bounds.Left + 10, bounds.Top + bounds.Height / 2));
             });
