@@ -3368,7 +3368,7 @@ namespace NorleNo.Framework
         /// the latest is tracked. A document without a canonical name shows its ShortName instead
         /// of a path.
         /// </summary>
-        private void UpdateSelectedDocTitle()
+        internal void UpdateSelectedDocTitle()
         {
             if (m_titleText != null && !m_titleText.IsDisposed) { m_titleText.Dispose(); }
             string add = string.Empty;

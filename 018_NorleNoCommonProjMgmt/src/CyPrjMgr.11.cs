@@ -480,6 +480,7 @@ namespace NorleNo.Common.ProjMgmt
             if (prjPlugin.DesignerFramework.DocumentManager.TryGetDocument(oldCanName, out doc))
             {
                 doc.RenameDoc(newCanName, true);
+                prjPlugin.DesignerFramework.UpdateSelectedDocTitle();
             }
         }
 

@@ -177,10 +177,12 @@ namespace NorleNo.Tests.Design
                     Assert.True(design.CreateNewCompItem(new CyAutoPmNewSymbolInfo("Mine"), out symbol).IsOk);
                     Assert.True(design.CreateNewCompItem(new CyAutoPmNewSchInfo("Mine"), out item).IsOk);
                     m_shell.Framework.RaiseCommand(NorleNo.Framework.CyCommandIDs.FileSaveAll);
-                    // Renamed closed, as after a restart: its files are read again.
-                    foreach (var mine in m_shell.Framework.DocumentManager.GetOpenDocuments().Where(d => d.CanonicalName != null && d.CanonicalName.Contains("Mine")).ToArray())
+                    // The symbol renamed closed, as after a restart: its files are read again. The
+                    // selected schematic stays open: the title names its new path at once.
+                    foreach (var mine in m_shell.Framework.DocumentManager.GetOpenDocuments().Where(d => d.CanonicalName != null && d.CanonicalName.EndsWith("Mine.cysym")).ToArray())
                         m_shell.Framework.DocumentManager.Close(mine);
                     Assert.True(((ICyAutoPmItem)symbol.Parent).RenameItem("Yours").IsOk);
+                    Assert.EndsWith("Yours.cysch]", m_shell.Framework.Form.Text);
                     m_shell.Framework.SetSelectedDocument(doc.CanonicalName);
                 }, f =>
                 {
