@@ -42,11 +42,16 @@ namespace NorleNo.Tests.Addins
             mgr.ManifestCheckComplete += read;
             try
             {
-                // A check still running from the start is not started again: ask until one ends.
-                for (int i = 0; i < 100 && err == null; i++)
+                // A check still running (from the start, or an earlier test's address) is not
+                // started again: ask until one ends, then once more for a check of this address.
+                for (int round = 0; round < 2; round++)
                 {
-                    mgr.BeginManifestUpdate();
-                    Thread.Sleep(200);
+                    err = null;
+                    for (int i = 0; i < 100 && err == null; i++)
+                    {
+                        mgr.BeginManifestUpdate();
+                        Thread.Sleep(200);
+                    }
                 }
             }
             finally
