@@ -107,7 +107,7 @@ namespace UpdateManager
             for (int i = 0; i < available.Length; i++)
             {
                 ListViewItem item = m_products.Items[i];
-                item.SubItems[2].Text = string.IsNullOrEmpty(available[i]) ? "Up to date" : available[i];
+                item.SubItems[2].Text = available[i] == null ? "Check failed" : string.IsNullOrEmpty(available[i]) ? "Up to date" : available[i];
                 item.Tag = string.IsNullOrEmpty(files[i]) ? null : files[i];
                 item.Checked = item.Tag != null;
                 if (item.Tag != null) updates++;

@@ -447,4 +447,24 @@ namespace NorleNo.Tests.Debugger
             }
         }
     }
+
+    // J51: GDB's detach through the stub, started as README says: the stub answers the "D" packet
+    // (sent for "detach" and MI's -target-detach alike) with OK and GDB leaves the target ("Remote
+    // doesn't know how to detach" when the stub answered with the empty "not supported" packet).
+    [Collection("Shell")]
+    public class GdbStubTests
+    {
+        [Fact]
+        public void DetachLeavesTheTarget()
+        {
+            string stub = Path.Combine(Path.GetDirectoryName(typeof(GarneZaPlugin).Assembly.Location), "NorleNoGdbStub");
+            var psi = new ProcessStartInfo("gdb-multiarch", "-nx -batch -ex \"set remotetimeout 30\" -ex \"target remote | " + stub +
+                " -t PPIO:SIM-PROBE-1:1\" -ex detach") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            using (Process gdb = Process.Start(psi))
+            {
+                Assert.True(gdb.WaitForExit(60000), "gdb did not end");
+                Assert.Contains("[Inferior 1 (Remote target) detached]", gdb.StandardOutput.ReadToEnd() + gdb.StandardError.ReadToEnd());
+            }
+        }
+    }
 }

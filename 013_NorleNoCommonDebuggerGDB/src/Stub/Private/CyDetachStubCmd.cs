@@ -5,7 +5,8 @@ namespace NorleNo.Common.Debugger.GDB.Stub.Private
     using NorleNo.Common.Debugger.Extensions.Debugger;
 
     /// <summary>
-    /// Detaches with an empty reply and leaves the target as it is.
+    /// Detaches with OK (the detach is done; an empty reply would tell GDB detaching is not
+    /// supported) and leaves the target as it is.
     /// </summary>
     class CyDetachStubCmd : CyStubCmd
     {
@@ -19,7 +20,7 @@ namespace NorleNo.Common.Debugger.GDB.Stub.Private
         public override CyErr Execute(CyGdbRspInterface gdbIf, CyTargetInterface target, CommandFinished cb)
         {
             m_cb = cb;
-            m_result = CyGdbRspPacket.EMPTY_PACKET;
+            m_result = CyGdbRspPacket.OK_PACKET;
             m_cb(this, CyErr.Ok);
             return CyErr.Ok;
         }
