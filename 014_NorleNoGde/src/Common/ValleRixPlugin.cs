@@ -35,7 +35,7 @@ using NorleNo.Gde.Udb;
 
 namespace NorleNo.Gde.Common
 {
-    public class ValleRixPlugin : ICyPlugin, ICyCommandTarget, ICyBGElabClient
+    public class ValleRixPlugin : ICyPlugin, ICyCommandTarget, ICyBGElabClient, ICyGetUsedComponentNames
     {
         #region Private Variables
 
@@ -378,6 +378,7 @@ namespace NorleNo.Gde.Common
                 // on PostPluginsLoadedInit having run.
                 prjMgr.SheetTemplateHelper = m_schematicFactory;
                 prjMgr.RegisterSchematicImageProvider(new CySchematicImageProvider(m_framework));
+                prjMgr.RegisterUsedComponentProvider(this);
 
                 prjMgr.RegisterComponentItemTemplate(new CyComponentItemListViewItem(
                     ValleRixResource.NewSymbolIcon,
@@ -1249,6 +1250,27 @@ namespace NorleNo.Gde.Common
                 }
             }
             return null;
+        }
+
+        /// <summary>
+        /// The component names of the instances the schematic places (one per instance), read
+        /// from its open document or from the file opened privately; none when it can't be opened.
+        /// </summary>
+        public IEnumerable<string> UsedComponents(string canonicalScmFile)
+        {
+            var names = new List<string>();
+            CyErr err;
+            using (ICyPrivateDocProxy proxy = m_framework.DocumentManager.CreatePrivateDocument(canonicalScmFile, out err))
+            {
+                if (err.IsOk)
+                {
+                    foreach (CyInst inst in ((CySchematicDocument)proxy.Document).Model.Insts)
+                    {
+                        names.Add(inst.ComponentName);
+                    }
+                }
+            }
+            return names;
         }
 
         private void CreateCommandAndGuiElements()

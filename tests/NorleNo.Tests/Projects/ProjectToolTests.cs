@@ -55,9 +55,10 @@ namespace NorleNo.Tests.Projects
             }
         }
 
-        // J25: Add Component Item makes a component; its context menu's Export Component > To
-        // New Archive writes a .cycomp; Import Component from that archive puts the component
-        // into the project of another workspace.
+        // J25: Add Component Item makes a component whose schematic places And2 from the
+        // catalog; its context menu's Export Component > To New Archive writes a .cycomp;
+        // Import Component from that archive puts the component, schematic and all, into the
+        // project of another workspace.
         [Fact]
         public void ComponentIsExportedAndImported()
         {
@@ -69,11 +70,11 @@ namespace NorleNo.Tests.Projects
                 Shell.Run(() => PrjMgr.ExplorerWindow.SelectedWrkspcViewMode = NorleNo.Common.ProjMgmt.GUI.CyWrkspcViewMode.Components);
                 Select(source);
                 // Project > Add Component Item (its context menu twin exists once a menu is built).
-                Post(() => MenuItem("Project", CyPrjMgmtResource.CmdTextAddBlockItem).PerformClick());
-                Form add = WaitForForm(f => f is NorleNo.Common.ProjMgmt.GUI.CyNewComponentItemDialog);
-                Shell.Run(() => ButtonOf(add, "Create new").PerformClick());
-                WaitClosed(add);
+                AddComponentItem("Schematic");
                 CyPrjMgmtComponent component = Shell.Run(() => source.AllItems<CyPrjMgmtComponent>(SearchOption.AllDirectories).Single(c => c.DisplayName == "Component01"));
+                var ui = new Design.DesignUi(Shell);
+                var schematic = Shell.Run(() => (NorleNo.Gde.Schematic.CySchematicDocument)Fwk.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName.EndsWith("Component01.cysch")));
+                ui.DropFromCatalog("And2", ui.ScreenOfClient(ui.CanvasOf(schematic), new System.Drawing.Point(300, 200)));
                 Shell.Run(() => Fwk.RaiseCommand(CyCommandIDs.FileSaveAll));
                 Select(component);
                 Assert.Equal(new[] { "To New Archive...", "To Existing Archive..." },
@@ -99,9 +100,13 @@ namespace NorleNo.Tests.Projects
                     ButtonOf(import, "OK").PerformClick();
                 });
                 WaitUntil(() => target.AllItems<CyPrjMgmtComponent>(SearchOption.AllDirectories).Any(c => c.DisplayName == "Component01"));
+                string imported = Shell.Run(() => target.AllItems<CyPrjMgmtComponent>(SearchOption.AllDirectories).Single(c => c.DisplayName == "Component01")
+                    .AllItems<CyPrjMgmtFile>(SearchOption.AllDirectories).Single(f => f.VirtualName.EndsWith(".cysch")).VirtualName);
+                Assert.Contains("And2_v1_0", File.ReadAllText(imported));
             }
             finally
             {
+                Design.DesignUi.Park();
                 CloseWorkspace();
                 Shell.Run(() => PrjMgr.ExplorerWindow.SelectedWrkspcViewMode = NorleNo.Common.ProjMgmt.GUI.CyWrkspcViewMode.Source);
             }
