@@ -77,7 +77,8 @@ namespace NorleNo.Device.FitLib.DesignWideResources
     {
         public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
         {
-            return sourceType == typeof(string) || base.CanConvertFrom(context, sourceType);
+            // A drop-down's chosen item is a CyPriority, which ConvertFrom takes as it is.
+            return sourceType == typeof(string) || sourceType == typeof(CyPriority) || base.CanConvertFrom(context, sourceType);
         }
 
         /// <summary>Reads "Default (n)", "Default" or a number; anything else is an unknown priority.</summary>

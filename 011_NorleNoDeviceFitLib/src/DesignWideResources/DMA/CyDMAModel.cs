@@ -178,9 +178,26 @@ namespace NorleNo.Device.FitLib.DesignWideResources.DMA
 
         public virtual void SetPriority(string guidPath, CyPriority priority) // lookup by guid_inst
         {
+            // Kept per instance as the interrupt model keeps an interrupt's priority: "Default" or
+            // the number, written back (marking the document changed) only when it differs.
+            var data = GetStoredData(CyResourceDWRKey.DMA);
+            string value = priority.IsDefault ? "Default" : priority.Priority.ToString();
+            CyResourceEntry entry;
+            if (!data.TryGetValue(guidPath, out entry) || entry.GetValueAs<string>() != value)
+            {
+                data[guidPath] = new CyResourceEntry(value);
+                SetDataInDWRMgr(CyResourceDWRKey.DMA, data, GetAllInstGuidsToHierNames());
+            }
         }
         public virtual CyPriority GetPriority(string id) // lookup by guid_inst
         {
+            // A priority chosen for the instance comes before the fitter's.
+            CyResourceEntry entry;
+            if (GetStoredData(CyResourceDWRKey.DMA).TryGetValue(id, out entry))
+            {
+                string stored = entry.GetValueAs<string>();
+                return stored == "Default" ? new CyPriority(m_info.Default, true) : new CyPriority(int.Parse(stored), false);
+            }
             CyPair<int, int> d = GetChannelAndPriorityData(id);
             // With no fitter result the priority is 0 and marked default; the third argument is
             // set only on this path.
