@@ -119,7 +119,7 @@ namespace NorleNo.Tests.Devices
                     Assert.Equal("cy_isr_v1_0_1", irqs.Rows.Single().Cells[0].Value.ToString());
                     irqs.Rows.Single().Cells[irqs.Columns.Single(c => c.Name.EndsWith("Priority")).Index].Value = "1";
 
-                    // DMA lists the channel; its priority and channel come from the fitter.
+                    // DMA lists the DMA instance (its priority: DmaPriorityChosenIsKeptAfterReopening).
                     Assert.Equal("cy_dma_v1_0_1", ShowTab("DMA").OfType<CyTableViewBase>().Single().Rows.Single().Cells[0].Value.ToString());
 
                     // Flash security: rows 0 to 15 fully protected.
@@ -182,6 +182,39 @@ namespace NorleNo.Tests.Devices
 
                     Assert.True(ShowTab("EEPROM").OfType<CheckBox>().Single(c => c.Text.StartsWith("Include EEPROM")).Checked);
                 });
+            }
+            finally
+            {
+                DevicesProject.Close(m_shell);
+            }
+        }
+
+        [Fact]
+        public void DmaPriorityChosenIsKeptAfterReopening()
+        {
+            CyPrjMgmtProjectPrivoNoExe project = DevicesProject.New(m_shell, "NRL4025SXI-28", "Dma");
+            try
+            {
+                PlaceComponents(project, "cy_dma");
+                // Priority 2 and then the default, each chosen in the priority drop-down (its item
+                // is what the cell takes), marks the resources changed and is shown after reopening.
+                foreach (string chosen in new[] { "2", "Default (" })
+                {
+                    m_shell.Run(() =>
+                    {
+                        CyTableViewBase dma = ShowTab("DMA").OfType<CyTableViewBase>().Single();
+                        var cell = (CyTableViewComboBoxCell)dma.Rows.Single().Cells[dma.Columns["Priority"].Index];
+                        cell.Value = cell.Items.Single(i => i.ToString().StartsWith(chosen));
+                        Assert.True(m_shell.Framework.DocumentManager.Documents.OfType<CyDWREditor>().Single().IsModified);
+                        Assert.True(m_shell.Framework.RaiseCommand(CyCommandIDs.FileSaveAll));
+                    });
+                    Elaborate(DevicesProject.Reopen(m_shell));
+                    m_shell.Run(() =>
+                    {
+                        CyTableViewBase dma = ShowTab("DMA").OfType<CyTableViewBase>().Single();
+                        Assert.StartsWith(chosen, dma.Rows.Single().Cells[dma.Columns["Priority"].Index].Value.ToString());
+                    });
+                }
             }
             finally
             {
