@@ -12,7 +12,8 @@ namespace NorleNo.Device.FitLib.DesignWideResources.DMA
 {
     /// <summary>
     /// DMA resource model: holds the channel and priority the fitter assigned to each DMA instance,
-    /// keyed by hierarchical name, and reports priorities outside the device's range.
+    /// keyed by hierarchical name, keeps the priority chosen for an instance (which comes first),
+    /// and reports chosen priorities outside the device's range.
     /// </summary>
     public class CyDMAModel : CyNameGUIDXrefResourceModel, ICyDMAModel, IGarreTecDmaQuery
     {
