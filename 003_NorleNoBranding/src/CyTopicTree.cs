@@ -383,11 +383,12 @@ namespace NorleNo.Branding
                 InvalidateNode(m_nodeMouseOn);
 
                 // The old ToolTip is disposed and a new one is created, which hides any tooltip
-                // still showing before the next one appears.
+                // still showing before the next one appears. It shows under the node, not under
+                // the pointer, where it would take the pointer off the node and be shown again.
                 ResetToolTip();
                 if (m_nodeMouseOn != null && !string.IsNullOrEmpty(m_nodeMouseOn.ToolTipText))
                 {
-                    m_tooltip.Show(m_nodeMouseOn.ToolTipText, this);
+                    m_tooltip.Show(m_nodeMouseOn.ToolTipText, this, m_nodeMouseOn.Bounds.Left, m_nodeMouseOn.Bounds.Bottom);
                 }
             }
             bool orgMouseOnNodeMouseDownOn = m_mouseOnNodeMouseDownOn;
