@@ -342,7 +342,11 @@ namespace ActiproSoftware.SyntaxEditor
             bool surround = (type & CodeSnippetTypes.SurroundsWith) != 0 && selection.Length > 0;
             var list = m_editor.IntelliPrompt.MemberList;
             list.Clear();
-            foreach (var s in snippets) list.Add(new IntelliPromptMemberListItem(s.Title, -1, s.Description, Expand(s.CodeText, surround ? selection.Text : string.Empty), null));
+            foreach (var s in snippets)
+            {
+                var code = Expand(s.CodeText, surround ? selection.Text : string.Empty, surround ? selection.FirstOffset : offset);
+                list.Add(new IntelliPromptMemberListItem(s.Title, -1, s.Description, code[0], code[1]));
+            }
             list.CyShow(surround ? selection.FirstOffset : offset, surround ? selection.Length : 0, labelText, true);
             return true;
         }
@@ -355,15 +359,22 @@ namespace ActiproSoftware.SyntaxEditor
             if (word.Length == 0) return false;
             var s = All(folders).FirstOrDefault(x => x.Shortcut == word);
             if (s == null) return false;
-            string code = Expand(s.CodeText, string.Empty);
-            m_editor.Document.ReplaceText(DocumentModificationType.AutoReplace, new TextRange(r.FirstOffset, m_editor.CaretOffset), code);
-            m_editor.SetSelection(r.FirstOffset + code.Length, r.FirstOffset + code.Length);
+            var code = Expand(s.CodeText, string.Empty, r.FirstOffset);
+            m_editor.Document.ReplaceText(DocumentModificationType.AutoReplace, new TextRange(r.FirstOffset, m_editor.CaretOffset), code[0] + code[1]);
+            m_editor.SetSelection(r.FirstOffset + code[0].Length, r.FirstOffset + code[0].Length);
             return true;
         }
 
-        private static string Expand(string code, string selected)
+        /// <summary>The snippet for the place offset: its later lines take the indent of the line there,
+        /// and it is split at $end$ into the text before the caret and the text after it.</summary>
+        private string[] Expand(string code, string selected, int offset)
         {
-            return (code ?? string.Empty).Replace("$end$", string.Empty).Replace("$selected$", selected);
+            var line = m_editor.Document.Lines[m_editor.Document.Lines.IndexOf(offset)];
+            string before = m_editor.Document.GetSubstring(line.StartOffset, offset - line.StartOffset);
+            code = Document.Normalize(code ?? string.Empty).Replace("\n", "\n" + before.Substring(0, before.Length - before.TrimStart(' ', '\t').Length));
+            int end = code.IndexOf("$end$");
+            if (end < 0) end = code.Length; else code = code.Remove(end, "$end$".Length);
+            return new[] { code.Substring(0, end).Replace("$selected$", selected), code.Substring(end).Replace("$selected$", selected) };
         }
 
         private static IEnumerable<CodeSnippet> All(IEnumerable<CodeSnippetFolder> folders)

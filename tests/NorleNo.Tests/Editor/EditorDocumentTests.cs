@@ -322,6 +322,39 @@ namespace NorleNo.Tests.Editor
             }
         }
 
+        // Edit > Snippets > Insert Snippet on an indented line: the snippet's later lines take the
+        // line's indent, and the caret stands where the snippet's $end$ was.
+        [Fact]
+        public void InsertedSnippetTakesTheLineIndentAndPutsTheCaretAtItsEnd()
+        {
+            string dir = MakeDir();
+            string c = Path.Combine(dir, "snippet.c");
+            File.WriteAllText(c, "void f(void)\n{\n    \n}\n");
+            try
+            {
+                CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
+                Document doc = ed.SyntaxEditor.Document;
+                m_shell.Run(() => { ed.SyntaxEditor.Caret.Offset = doc.Text.IndexOf("    \n") + 4; ed.SyntaxEditor.Focus(); });
+                Menu(m_shell, "&Edit", "&Snippets", "&Insert Snippet...");
+                IntelliPromptMemberList snippets = ed.SyntaxEditor.IntelliPrompt.MemberList;
+                Assert.True(m_shell.Run(() => snippets.Visible));
+                var titles = m_shell.Run(() => snippets.Cast<IntelliPromptMemberListItem>().Select(i => i.Text).ToList());
+                for (int i = 0; i < titles.IndexOf("for"); i++)
+                    CodeIntelligenceTests.Keys(m_shell, ed, "key", "Down");
+                CodeIntelligenceTests.Keys(m_shell, ed, "key", "Return");
+                m_shell.Run(() =>
+                {
+                    Assert.Equal("void f(void)\n{\n    for (i = 0; i < ; i++)\n    {\n        \n    }\n}\n", doc.Text);
+                    Assert.Equal(doc.Text.IndexOf("< ") + 2, ed.SyntaxEditor.Caret.Offset);
+                });
+            }
+            finally
+            {
+                CloseAll(m_shell);
+                Directory.Delete(dir, true);
+            }
+        }
+
         private static System.Collections.Generic.IEnumerable<Button> AllButtons(Control root)
         {
             foreach (Control c in root.Controls)
