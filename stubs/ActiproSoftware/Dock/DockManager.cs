@@ -97,13 +97,21 @@ namespace ActiproSoftware.UIStudio.Dock
             set
             {
                 m_host?.Controls.Remove(m_root);
+                if (m_host != null) m_host.VisibleChanged -= Host_VisibleChanged;
                 m_host = value;
                 if (m_host != null)
                 {
                     m_host.Controls.Add(m_root);
                     m_root.BringToFront();
+                    m_host.VisibleChanged += Host_VisibleChanged;
                 }
             }
+        }
+
+        /// <summary>A window floated while the host was hidden (a layout loaded at the start) shows with it.</summary>
+        private void Host_VisibleChanged(object sender, EventArgs e)
+        {
+            if (m_host.Visible) foreach (ToolWindow w in ToolWindows) if (w.FloatForm != null && !w.FloatForm.Visible) w.FloatForm.Show();
         }
 
         // ---- queries ----
@@ -350,7 +358,7 @@ namespace ActiproSoftware.UIStudio.Dock
             w.LastSide = side;
             w.SetStateQuiet(ToolWindowState.AutoHide);
             var button = new ToolStripButton(w.TabText) { Tag = w };
-            button.Click += (s, e) => { if (m_flyoutWindow == w) HideFlyout(); else ShowFlyout(w); };
+            button.Click += (s, e) => { if (m_flyoutWindow == w) HideFlyout(); else ActivateWindow(w, true); };
             m_autoHideStrips[side].Items.Add(button);
             UpdateSides();
         }
