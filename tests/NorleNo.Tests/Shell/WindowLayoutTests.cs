@@ -1,8 +1,13 @@
 using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using ActiproSoftware.UIStudio.Dock;
 using NorleNo.Common;
 using NorleNo.Common.Base;
+using NorleNo.Common.ProjMgmt.GUI;
 using NorleNo.Framework;
 using NorleNo.Framework.Properties;
 using Xunit;
@@ -76,6 +81,108 @@ namespace NorleNo.Tests.Shell
                 Assert.True(fwk.RaiseCommand(WellaTo.ResetLayoutId));
                 Assert.Equal(ToolWindowState.Docked, notices.State);
             });
+        }
+
+        // Workspace Explorer left floating shows at the next start, which loads the layout the
+        // program saved before its main window is shown (it stayed hidden until View > Workspace Explorer).
+        [Fact]
+        public void AFloatingToolWindowShowsAgainAtTheNextStart()
+        {
+            WellaTo fwk = m_shell.Framework;
+            try
+            {
+                m_shell.Run(() =>
+                {
+                    // Floating of the menu a right click on the window's tab opens.
+                    CyToolWindow explorer = fwk.ToolWindows.OfType<CyExplorerWindow>().Single();
+                    Assert.NotNull(explorer.CreateContextMenu());
+                    explorer.Activate(true);
+                    Assert.True(fwk.RaiseCommand(CyCommandIDs.WindowFloating));
+                    fwk.UnitTestForceSaveOfLayoutInfo();
+                    // Docked here again, so that the only window of that name at the top is the next start's.
+                    Assert.True(fwk.RaiseCommand(CyCommandIDs.WindowDockable));
+                });
+                string bin = Path.GetDirectoryName(typeof(ShellFixture).Assembly.Location);
+                using (Process program = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" -f \"{1}\"",
+                    Path.Combine(bin, "NorleNo.exe"), Path.Combine(m_shell.Root, "install", "conf", "NorleNo.exe.plugins"))) { UseShellExecute = false }))
+                {
+                    try
+                    {
+                        string shown = "";
+                        DateTime end = DateTime.Now.AddSeconds(120);
+                        while (shown == "" && DateTime.Now < end && !program.HasExited)
+                        {
+                            System.Threading.Thread.Sleep(500);
+                            shown = ShellFixture.Xdo("search", "--onlyvisible", "--maxdepth", "1", "--name", "\"^Workspace Explorer$\"");
+                        }
+                        Assert.NotEqual("", shown);
+                    }
+                    finally
+                    {
+                        if (!program.HasExited) program.Kill();
+                        program.WaitForExit();
+                    }
+                }
+            }
+            finally
+            {
+                m_shell.Run(() =>
+                {
+                    Assert.True(fwk.RaiseCommand(WellaTo.ResetLayoutId));
+                    CyApp.AquireSettings<BrisaTorSettings>().Save();
+                });
+            }
+        }
+
+        // An auto-hidden window opened by a click on its strip tab closes on a click in a document
+        // (it stayed open: it never had the focus it closes on losing).
+        [Fact]
+        public void AFlyoutOpenedFromItsStripClosesOnAClickInADocument()
+        {
+            string file = ShellFixture.TempFile("flyout.c", "int a;\n");
+            WellaTo fwk = m_shell.Framework;
+            CyToolWindow output = m_shell.Run(() => fwk.ToolWindows.OfType<CyOutputToolWindow>().Single());
+            Func<bool> open = () => output.FindForm() != null && output.Visible;
+            Action<Func<Point>> click = at =>
+            {
+                Point p = m_shell.Run(at);
+                ShellFixture.Xdo("windowfocus", "--sync", m_shell.Run(() => fwk.Form.Handle).ToString());
+                ShellFixture.Xdo("mousemove", p.X.ToString(), p.Y.ToString(), "click", "1");
+            };
+            try
+            {
+                m_shell.Run(() =>
+                {
+                    CyErr err;
+                    Assert.True(fwk.DocumentManager.OpenFile(file, out err));
+                    // Auto Hide of the menu a right click on the window's tab opens.
+                    Assert.NotNull(output.CreateContextMenu());
+                    output.Activate(true);
+                    Assert.True(fwk.RaiseCommand(CyCommandIDs.WindowAutoHide));
+                    Assert.False(open());
+                });
+                click(() =>
+                {
+                    ToolStrip strip = ShellFixture.Descendants(fwk.Form).OfType<ToolStrip>().Single(s => s.Items.Cast<ToolStripItem>().Any(i => i.Tag == output));
+                    Rectangle tab = strip.Items.Cast<ToolStripItem>().Single(i => i.Tag == output).Bounds;
+                    return strip.PointToScreen(new Point(tab.X + tab.Width / 2, tab.Y + tab.Height / 2));
+                });
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, open));
+                click(() =>
+                {
+                    Control editor = fwk.DocumentManager.GetOpenDocuments().OfType<CyFileEditor>().Single(d => d.CanonicalName == file);
+                    return editor.PointToScreen(new Point(editor.Width / 2, editor.Height / 4));
+                });
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => !open()));
+            }
+            finally
+            {
+                m_shell.Run(() =>
+                {
+                    fwk.RaiseCommand(CyCommandIDs.WindowCloseAllDocuments);
+                    Assert.True(fwk.RaiseCommand(WellaTo.ResetLayoutId));
+                });
+            }
         }
 
         // Window > New Vertical Tab Group on the first of two files, then Move to Previous Tab
