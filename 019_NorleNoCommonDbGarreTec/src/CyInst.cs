@@ -601,8 +601,10 @@ namespace NorleNo.Common.Db.GarreTec
         {
             foreach (CyParam p in newParams.Params) SetParamExpr(p.CanonicalName, p.Expression);
             CyParam nameParam = m_params[InstanceNameParam];
+            GarreTecName assignable;
+            // A name that is malformed or in use is not given: the name parameter's validator refuses it.
             if (nameParam != null && !string.IsNullOrEmpty(nameParam.Expression) && nameParam.Expression != GetUserGivenName()
-                && !nameParam.Expression.Contains("`"))
+                && !nameParam.Expression.Contains("`") && IsAssignableName(nameParam.Expression, out assignable).IsOk)
             {
                 SetUserGivenName(nameParam.Expression);
             }

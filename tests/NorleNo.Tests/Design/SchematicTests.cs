@@ -309,9 +309,10 @@ namespace NorleNo.Tests.Design
             }
         }
 
-        // J31: in Configure of an And2 placed from the catalog, a name that is no name (9bad) is
-        // refused with the fault named when the name box is left, and a valid one (AndA) is
-        // taken and names the instance on OK.
+        // J31: in Configure of an And2 placed from the catalog beside another, a name that is
+        // no name (9bad) and the other's name are refused with the fault named when the name box
+        // is left, and a valid one (AndA) is taken and names the instance on OK; the other keeps
+        // its name.
         [Fact]
         public void ConfigureRefusesAnInvalidNameAndTakesAValidOne()
         {
@@ -322,6 +323,9 @@ namespace NorleNo.Tests.Design
                 CyCanvas canvas = ui.CanvasOf(doc);
                 ui.DropFromCatalog("And2", ui.ScreenOfClient(canvas, new Point(300, 200)));
                 CyInst inst = m_shell.Run(() => doc.Model.Insts.Single());
+                ui.DropFromCatalog("And2", ui.ScreenOfClient(canvas, new Point(300, 400)));
+                CyInst other = m_shell.Run(() => doc.Model.Insts.Single(i => i != inst));
+                string ownName = m_shell.Run(() => inst.GetUserGivenName()), otherName = m_shell.Run(() => other.GetUserGivenName());
                 RectangleF bounds = m_shell.Run(() => inst.Shape.EditBounds);
                 ui.Click(ui.ScreenOf(canvas, new PointF(bounds.Left + bounds.Width / 2, bounds.Top + bounds.Height / 2)), 2);
                 CyParamEditor dialog = null;
@@ -337,30 +341,13 @@ namespace NorleNo.Tests.Design
                     // over the dialog, answered with its OK button.
                     Shell.ShellFixture.Xdo("key", "ctrl+a", "type", "9bad");
                     Shell.ShellFixture.Xdo("key", "Tab");
-                    Form box = null;
-                    for (int i = 0; i < 30 && box == null; i++)
-                    {
-                        System.Threading.Thread.Sleep(200);
-                        box = m_shell.Run(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f != dialog && f != m_shell.Framework.Form));
-                    }
-                    Assert.NotNull(box);
-                    string refusal = m_shell.Run(() => string.Join(" ", Shell.ShellFixture.Descendants(box).Select(c => c.Text)));
-                    // Without a window manager the name box loses the focus again as the box
-                    // closes, and is refused again: each refusal is answered.
-                    for (int i = 0; i < 5 && box != null; i++)
-                    {
-                        Form answered = box;
-                        m_shell.Run(() => Shell.ShellFixture.Descendants(answered).OfType<Button>().First(b => b.Text.Replace("&", "") == "OK").PerformClick());
-                        System.Threading.Thread.Sleep(700);
-                        box = m_shell.Run(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f != dialog && f != m_shell.Framework.Form));
-                    }
-                    Assert.Null(box);
-                    Assert.Contains("Invalid Parameter: '9bad'", refusal);
+                    Assert.Contains("Invalid Parameter: '9bad'", AnswerRefusal(dialog));
+                    Rename(dialog, "9bad", otherName);
+                    Assert.Contains("'" + otherName + "'", AnswerRefusal(dialog));
+                    Assert.True(m_shell.Run(() => dialog.Visible));
+                    Assert.Equal(new[] { ownName, otherName }, m_shell.Run(() => new[] { inst.GetUserGivenName(), other.GetUserGivenName() }));
 
-                    Point name = m_shell.Run(() => { TextBox t = Shell.ShellFixture.Descendants(dialog).OfType<TextBox>().First(b => b.Text == "9bad"); return t.PointToScreen(new Point(t.Width / 2, t.Height / 2)); });
-                    Shell.ShellFixture.Xdo("mousemove", name.X.ToString(), name.Y.ToString(), "sleep", "0.3", "click", "1");
-                    Shell.ShellFixture.Xdo("key", "ctrl+a", "type", "AndA");
-                    Shell.ShellFixture.Xdo("key", "Tab");
+                    Rename(dialog, otherName, "AndA");
                     System.Threading.Thread.Sleep(1500);
                     Assert.False(m_shell.Run(() => Application.OpenForms.Cast<Form>().Any(f => f.Visible && f != dialog && f != m_shell.Framework.Form)));
                     Point dialogOk = m_shell.Run(() => { Button ok = Shell.ShellFixture.Descendants(dialog).OfType<Button>().Single(b => b.Text.Replace("&", "") == "OK"); return ok.PointToScreen(new Point(ok.Width / 2, ok.Height / 2)); });
@@ -377,7 +364,8 @@ namespace NorleNo.Tests.Design
                     });
                     ui.Settle();
                 }
-                Assert.Equal("AndA", m_shell.Run(() => doc.Model.Insts.Single().GetUserGivenName()));
+                Assert.Equal("AndA", m_shell.Run(() => inst.GetUserGivenName()));
+                Assert.Equal(otherName, m_shell.Run(() => other.GetUserGivenName()));
             }
             finally
             {
@@ -391,6 +379,43 @@ namespace NorleNo.Tests.Design
                     return true;
                 });
             }
+        }
+
+        /// <summary>
+        /// The text of the message box refusing a name over the dialog, answered with OK.
+        /// </summary>
+        private string AnswerRefusal(Form dialog)
+        {
+            Form box = null;
+            for (int i = 0; i < 30 && box == null; i++)
+            {
+                System.Threading.Thread.Sleep(200);
+                box = m_shell.Run(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f != dialog && f != m_shell.Framework.Form));
+            }
+            Assert.NotNull(box);
+            string refusal = m_shell.Run(() => string.Join(" ", Shell.ShellFixture.Descendants(box).Select(c => c.Text)));
+            // Without a window manager the name box loses the focus again as the box
+            // closes, and is refused again: each refusal is answered.
+            for (int i = 0; i < 5 && box != null; i++)
+            {
+                Form answered = box;
+                m_shell.Run(() => Shell.ShellFixture.Descendants(answered).OfType<Button>().First(b => b.Text.Replace("&", "") == "OK").PerformClick());
+                System.Threading.Thread.Sleep(700);
+                box = m_shell.Run(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f != dialog && f != m_shell.Framework.Form));
+            }
+            Assert.Null(box);
+            return refusal;
+        }
+
+        /// <summary>
+        /// Clicks the dialog's name box showing the name and types another in it, then Tab.
+        /// </summary>
+        private void Rename(Form dialog, string shown, string typed)
+        {
+            Point name = m_shell.Run(() => { TextBox t = Shell.ShellFixture.Descendants(dialog).OfType<TextBox>().First(b => b.Text == shown); return t.PointToScreen(new Point(t.Width / 2, t.Height / 2)); });
+            Shell.ShellFixture.Xdo("mousemove", name.X.ToString(), name.Y.ToString(), "sleep", "0.3", "click", "1");
+            Shell.ShellFixture.Xdo("key", "ctrl+a", "type", typed);
+            Shell.ShellFixture.Xdo("key", "Tab");
         }
     }
 }
