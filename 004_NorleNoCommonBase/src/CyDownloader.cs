@@ -58,6 +58,18 @@ namespace NorleNo.Common.Base
         public readonly int TotalFilesToDownload;
 
         /// <summary>
+        /// Under Mono, removing NetworkAvailabilityChanged's last handler closes the netlink socket
+        /// NetworkChange listens on by its descriptor number and leaves the socket's handle to close
+        /// that number again when the garbage collector finalizes it, closing whatever file has the
+        /// number by then (a debug session's log or GDB's pipes). A handler kept for the program's
+        /// life keeps the socket open, so it is closed once, with the program.
+        /// </summary>
+        static CyDownloader()
+        {
+            NetworkChange.NetworkAvailabilityChanged += delegate { };
+        }
+
+        /// <summary>
         /// Creates a downloader for the given files.
         /// </summary>
         /// <param name="targetPath">Target directory where to download it</param>
