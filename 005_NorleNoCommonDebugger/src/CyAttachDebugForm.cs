@@ -261,6 +261,8 @@ namespace NorleNo.Common.Debugger
             // Resumed in reverse order of suspension, after the selection is final.
             m_tblTargets.ResumeBoundsUpdates();
             m_tblTargets.ResumeLayout();
+            // An empty list raises no SelectionChanged: OK follows the selection here too.
+            Selection_SelectionChanged(this, null);
 
             Cursor = Cursors.Default;
         }

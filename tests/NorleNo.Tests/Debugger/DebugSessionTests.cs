@@ -140,9 +140,9 @@ namespace NorleNo.Tests.Debugger
         public string Source { get { return Path.Combine(Dir, "main.c"); } }
 
         /// <summary>Makes the project in dir and returns its folder, which holds its main.c.</summary>
-        public static string NewProject(ShellFixture shell, string dir)
+        public static string NewProject(ShellFixture shell, string dir, string part = "NRL4014SXI-28")
         {
-            ICyDcDevice device = shell.Run(() => CyDcPlugin.GetAppPlugin().DeviceCatalog.GetDevices().First(d => d.PartNumber == "NRL4014SXI-28"));
+            ICyDcDevice device = shell.Run(() => CyDcPlugin.GetAppPlugin().DeviceCatalog.GetDevices().First(d => d.PartNumber == part));
             shell.WithDialog<CyWizard<CyNewPrjWizardData>>(() => shell.Framework.RaiseCommand(CyPrjMgr.NewProjectId), wizard =>
             {
                 CyNewPrjWizardOutputData output = wizard.Data.OutputData;
@@ -254,6 +254,26 @@ namespace NorleNo.Tests.Debugger
 
                 m_shell.Run(() => m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("Debug", "Stop Debugging")));
                 Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => Session.Backend.RunStatus == CyAutoDbgRunState.READY));
+            }
+        }
+
+        // A project on a device that the probe's target does not match: Attach to Target lists no
+        // target and offers no OK (OK on the empty list ended the program).
+        [Fact]
+        public void AttachWithNoTargetOfTheProjectsDeviceOffersNoOk()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "norleno-attach-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                Session.NewProject(m_shell, dir, "NRL4025SXI-28");
+                m_shell.WithDialog<CyAttachDebugForm>(() => m_shell.Framework.RaiseCommand(Session.Attach),
+                    form => Assert.False(form.Controls.Find("m_btnOk", true).Single().Enabled));
+            }
+            finally
+            {
+                m_shell.RunAcceptingQuestions(() => CyPrjMgr.GetAppPlugin().CloseWorkspace());
+                Directory.Delete(dir, true);
             }
         }
 
