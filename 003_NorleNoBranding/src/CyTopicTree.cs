@@ -374,6 +374,12 @@ namespace NorleNo.Branding
         /// </summary>
         private void SetMouseOnNodeMouseDownOn(TreeNode hitNode)
         {
+            // Under Mono a tree hidden by the click that opened a workspace still gets the
+            // pointer's moves. Hidden, it hovers no node, so no tooltip stays over the documents.
+            if (!this.Visible)
+            {
+                hitNode = null;
+            }
             TreeNode oldMouseOnNode;
             if (m_nodeMouseOn != hitNode)
             {
