@@ -55,5 +55,43 @@ namespace NorleNo.Tests.Shell
                 m_shell.Run(() => settings.RecentPrjs = before);
             }
         }
+
+        // Issue 28 item 3: a Recent Projects entry shows its path in a tooltip while the pointer
+        // rests on it; clicking it opens the workspace and leaves no tooltip over the documents.
+        [Fact]
+        public void OpeningARecentProjectLeavesNoTooltip()
+        {
+            var ui = new Design.DesignUi(m_shell);
+            CyPrjMgmtSettings settings = CyApp.AquireSettings<CyPrjMgmtSettings>();
+            CyRecentlyUsedList before = m_shell.Run(() => settings.RecentPrjs);
+            string dir = Design.DesignUi.NewFolder();
+            string name = Path.GetFileName(dir);
+            try
+            {
+                Design.DesignUi.NewDesign(m_shell, dir);
+                m_shell.RunAcceptingQuestions(() => CyPrjMgr.GetAppPlugin().CloseWorkspace());
+                m_shell.Run(() => CyStartPagePlugin.GetAppPlugin().Show());
+                ui.Settle();
+                TreeNode node = m_shell.Run(() => ShellFixture.Descendants(CyStartPagePlugin.GetAppPlugin().StartPage).OfType<TreeView>()
+                    .SelectMany(CyBasic.GetAllNodesInTree).First(n => (n.ToolTipText ?? string.Empty).Contains(name)));
+                System.Drawing.Point at = m_shell.Run(() => node.TreeView.PointToScreen(new System.Drawing.Point(node.Bounds.Left + 10, node.Bounds.Top + node.Bounds.Height / 2)));
+                ui.MoveTo(new System.Drawing.Point(at.X - 3, at.Y));
+                ui.MoveTo(at);
+                // The tooltip is a window of its own, named by its text, the workspace's path (the
+                // main window's title names it too).
+                string tooltip = "^" + m_shell.Run(() => node.ToolTipText) + "$";
+                Assert.NotEqual(string.Empty, ShellFixture.Xdo("search", "--onlyvisible", "--name", tooltip));
+                ui.Click(at);
+                Assert.True(m_shell.Run(() => CyPrjMgr.GetAppPlugin().CurrentWrkspc != null));
+                ui.Settle();
+                Assert.Equal(string.Empty, ShellFixture.Xdo("search", "--onlyvisible", "--name", tooltip));
+            }
+            finally
+            {
+                m_shell.RunAcceptingQuestions(() => CyPrjMgr.GetAppPlugin().CloseWorkspace());
+                m_shell.Run(() => settings.RecentPrjs = before);
+                Design.DesignUi.Park();
+            }
+        }
     }
 }
