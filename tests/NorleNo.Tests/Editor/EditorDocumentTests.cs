@@ -303,8 +303,14 @@ namespace NorleNo.Tests.Editor
                 CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
                 Document doc = ed.SyntaxEditor.Document;
                 m_shell.Run(() => ed.SyntaxEditor.Caret.Offset = doc.Text.IndexOf(";") + 1);
+                int lines = m_shell.Run(() => doc.Lines.Count);
                 CodeIntelligenceTests.Keys(m_shell, ed, "key", "Return b semicolon Return c semicolon Return");
-                m_shell.Pump();
+                // A loaded display may hand on the last keys after the first pump.
+                for (int i = 0; i < 50 && m_shell.Run(() => doc.Lines.Count) < lines + 3; i++)
+                {
+                    System.Threading.Thread.Sleep(100);
+                    m_shell.Pump();
+                }
                 m_shell.Run(() =>
                 {
                     Assert.Equal(new[] { 4, 4, 4, 4 }, Enumerable.Range(2, 4).Select(i => doc.Lines[i].IndentAmount));
