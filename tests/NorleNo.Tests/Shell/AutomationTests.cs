@@ -83,10 +83,22 @@ namespace NorleNo.Tests.Shell
                     foreach (string ok in ShellFixture.Xdo("search", "--onlyvisible", "--name", "^OK$").Split('\n'))
                         ShellFixture.Xdo("mousemove", "--window", ok, "5", "5", "click", "1");
             }
+            // The program ends after the client has handed its result back: the next test starts
+            // a program in this process only once the launcher's thread ("PrivoNo Creator GUI")
+            // is gone, so that no two programs draw in one process at once.
+            for (int i = 0; i < 120 && Directory.GetDirectories("/proc/self/task").Any(t => ThreadName(t) == "PrivoNo Creator"); i++)
+                Thread.Sleep(500);
             Assert.True(result.Wait(0));
             Assert.Null(result.Error);
         }
 
+
+        /// <summary>A thread's name as the system keeps it (15 characters); "" for one ended.</summary>
+        private static string ThreadName(string task)
+        {
+            try { return File.ReadAllText(Path.Combine(task, "comm")).Trim(); }
+            catch (IOException) { return ""; }
+        }
 
         [Fact]
         public void LauncherStartsTheProgramAndTheClientDrivesIt()
