@@ -57,7 +57,7 @@ namespace NorleNo.Tests.Addins
                     for (int i = 0; i < 300 && !(Directory.Exists(pending) && Directory.GetFiles(pending, "*", SearchOption.AllDirectories).Length == files); i++)
                         System.Threading.Thread.Sleep(100);
                     Assert.Equal(files, Directory.GetFiles(pending, "*", SearchOption.AllDirectories).Length);
-                    m_shell.Framework.UpdateCommandValidity();
+                    m_shell.Run(() => m_shell.Framework.UpdateCommandValidity());
                     Assert.False(m_shell.Framework.GetCommand(CyWcdSettings.UpdateDeviceSupportCmdId).Enabled);
                 }
                 // The program's next start takes the device data in: its device catalog lists the new part.
