@@ -249,8 +249,22 @@ namespace NorleNo.Tests.Shell
             }
         }
 
-        /// <summary>Lets the UI thread handle what is queued (posted calls, idle passes).</summary>
-        public void Pump() { Run(() => Application.DoEvents()); }
+        /// <summary>
+        /// Lets the UI thread handle what is queued (posted calls, idle passes). From the test's
+        /// thread the program's own loop does it, as for a user: keys handed on by
+        /// Application.DoEvents skip the command-key pass (ProcessCmdKey), so under load a Return
+        /// was typed as a plain new line and a shortcut was lost.
+        /// </summary>
+        public void Pump()
+        {
+            if (!Framework.Form.InvokeRequired)
+            {
+                Application.DoEvents();
+                return;
+            }
+            Thread.Sleep(50);
+            Run(() => { });
+        }
 
         public void Dispose()
         {
