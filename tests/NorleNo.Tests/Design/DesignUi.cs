@@ -144,6 +144,20 @@ namespace NorleNo.Tests.Design
             Settle();
         }
 
+        /// <summary>
+        /// Saves the document with ctrl+s and waits (at most 30 s) until the program has saved it:
+        /// under load the keys reach the program later than <see cref="Settle"/> waits.
+        /// </summary>
+        public void Save(ICyLoadedFile doc)
+        {
+            Key("ctrl+s");
+            for (int i = 0; i < 300 && m_shell.Run(() => doc.IsModified); i++)
+            {
+                Thread.Sleep(100);
+                m_shell.Pump();
+            }
+        }
+
         /// <summary>Lets the program handle what the display has sent.</summary>
         public void Settle()
         {

@@ -90,7 +90,7 @@ namespace NorleNo.Tests.Design
                 ui.Click(ui.ScreenOf(canvas, m_shell.Run(() => wire.WireShape.GetWireMidPoint())));
                 Assert.True(m_shell.Run(() => wire.WireShape.Selected));
 
-                ui.Key("ctrl+s");
+                ui.Save(doc);
                 Assert.True(File.Exists(file));
                 Assert.False(m_shell.Run(() => doc.IsModified));
                 m_shell.Run(() => fwk.DocumentManager.Close(doc));
@@ -181,7 +181,7 @@ namespace NorleNo.Tests.Design
                 Assert.Equal(wired, WiredTerminals(doc.Model));
 
                 Assert.True(m_shell.Run(() => doc.IsModified));
-                ui.Key("ctrl+s");
+                ui.Save(doc);
                 Assert.False(m_shell.Run(() => doc.IsModified));
                 string file = doc.CanonicalName;
                 WellaTo fwk = m_shell.Framework;

@@ -55,7 +55,7 @@ namespace NorleNo.Tests.Design
                 Assert.All(pins, pin => Assert.Equal(CyTermDir.INPUT, m_shell.Run(() => pin.Direction)));
 
                 ui.Click(ui.ScreenOfClient(canvas, new Point(500, 350)));
-                ui.Key("ctrl+s");
+                ui.Save(doc);
                 Assert.False(m_shell.Run(() => doc.IsModified));
                 Assert.True(File.Exists(file));
 
@@ -153,7 +153,7 @@ namespace NorleNo.Tests.Design
                 m_shell.Run(() => Shell.ShellFixture.Descendants(properties).OfType<System.Windows.Forms.Button>().First(b => b.Visible && b.Text.Replace("&", "") == "OK").PerformClick());
                 ui.Settle();
                 ui.Click(ui.ScreenOfClient(canvas, new Point(500, 350)));
-                ui.Key("ctrl+s");
+                ui.Save(doc);
                 Assert.False(m_shell.Run(() => doc.IsModified));
                 CyErr openErr = null;
                 Assert.True(m_shell.Run(() => fwk.DocumentManager.OpenFile(top, out openErr)), openErr?.Message);

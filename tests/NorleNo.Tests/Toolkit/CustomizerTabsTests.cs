@@ -79,7 +79,7 @@ namespace NorleNo.Tests.Toolkit
                 }
 
                 ui.Click(ui.ScreenOfClient(canvas, new Point(500, 400)));
-                ui.Key("ctrl+s");
+                ui.Save(doc);
                 Assert.False(m_shell.Run(() => doc.IsModified));
                 string file = m_shell.Run(() => doc.CanonicalName);
                 m_shell.Run(() => m_shell.Framework.DocumentManager.Close(doc));

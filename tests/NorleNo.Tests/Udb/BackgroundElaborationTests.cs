@@ -31,7 +31,7 @@ namespace NorleNo.Tests.Udb
                 var ui = new DesignUi(m_shell);
                 CyBGElaborator bge = m_shell.Run(() => CyBGElaborator.GetAppPlugin());
                 ui.DropFromCatalog("Buffer", ui.ScreenOfClient(ui.CanvasOf(doc), new Point(300, 200)));
-                ui.Key("ctrl+s");
+                ui.Save(doc);
                 Assert.False(m_shell.Run(() => doc.IsModified));
 
                 m_shell.Run(() =>

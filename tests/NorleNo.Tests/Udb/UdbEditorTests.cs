@@ -132,7 +132,7 @@ namespace NorleNo.Tests.Udb
                 ui.Click(ui.ScreenOfClient(canvas, new Point(200, 150)));
                 Assert.True(Eventually(() => doc.Model.ControlRegisters.Count() == 1));
                 m_shell.Run(() => doc.Model.ControlRegisters.Single().ComponentName = null);
-                ui.Key("ctrl+s");
+                ui.Save(doc);
                 Assert.False(m_shell.Run(() => doc.IsModified));
                 var pm = NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin();
                 string wks = m_shell.Run(() => pm.CurrentWrkspc.CanonicalName);
@@ -160,7 +160,7 @@ namespace NorleNo.Tests.Udb
                 ui.Click(PaletteItem("Add control register"));
                 ui.Click(ui.ScreenOfClient(canvas, new Point(200, 150)));
                 Assert.True(Eventually(() => doc.Model.ControlRegisters.Count() == 1));
-                ui.Key("ctrl+s");
+                ui.Save(doc);
                 Assert.False(m_shell.Run(() => doc.IsModified));
                 string file = doc.CanonicalName;
                 m_shell.Run(() => m_shell.Framework.DocumentManager.Close(doc));
