@@ -111,6 +111,9 @@ namespace NorleNo.Tests.Projects
                 Shell.Run(() =>
                 {
                     CyPrjMgmtTreeView tree = PrjMgr.ExplorerWindow.SelectedTree;
+                    // The new file's editor opens after the dialog and takes the focus after Select
+                    // has returned; Rename is valid only for the explorer that has the focus.
+                    Assert.True(tree.Focus());
                     Assert.True(Fwk.RaiseCommand(CyPrjMgr.RenameId));
                     CyTreeNode node = tree.SelectedNode;
                     CyTableViewBase rows = AllControls(tree).OfType<CyTableViewBase>().First();
