@@ -327,14 +327,11 @@ namespace NorleNo.Tests.Design
                 CyInst other = m_shell.Run(() => doc.Model.Insts.Single(i => i != inst));
                 string ownName = m_shell.Run(() => inst.GetUserGivenName()), otherName = m_shell.Run(() => other.GetUserGivenName());
                 RectangleF bounds = m_shell.Run(() => inst.Shape.EditBounds);
-                // The dialog is modal: it opens in the program's own loop, not in a Pump step
-                // (which would wait on it), so the test only waits and looks.
-                Point centre = ui.ScreenOf(canvas, new PointF(bounds.Left + bounds.Width / 2, bounds.Top + bounds.Height / 2));
-                Shell.ShellFixture.Xdo("mousemove", centre.X.ToString(), centre.Y.ToString(), "sleep", "0.2", "click", "--repeat", "2", "--delay", "80", "1");
+                ui.Click(ui.ScreenOf(canvas, new PointF(bounds.Left + bounds.Width / 2, bounds.Top + bounds.Height / 2)), 2);
                 CyParamEditor dialog = null;
-                for (int i = 0; i < 90 && dialog == null; i++)
+                for (int i = 0; i < 30 && dialog == null; i++)
                 {
-                    System.Threading.Thread.Sleep(200);
+                    ui.Settle();
                     dialog = m_shell.Run(() => Application.OpenForms.OfType<CyParamEditor>().SingleOrDefault(f => f.Visible));
                 }
                 Assert.NotNull(dialog);

@@ -42,8 +42,7 @@ namespace NorleNo.Tests.Editor
                 // has handed it on: the caret is put back once the click has moved it from 0.
                 shell.Run(() => ed.SyntaxEditor.Caret.Offset = 0);
                 Xdotool("mousemove", at.X.ToString(), at.Y.ToString(), "click", "1");
-                for (int i = 0; i < 50 && shell.Run(() => ed.SyntaxEditor.Caret.Offset) == 0; i++)
-                    System.Threading.Thread.Sleep(100);
+                EditorDocumentTests.WaitFor(shell, () => ed.SyntaxEditor.Caret.Offset != 0);
                 shell.Run(() => { ed.SyntaxEditor.Caret.Offset = at.Caret; ed.SyntaxEditor.Focus(); });
             }
             else

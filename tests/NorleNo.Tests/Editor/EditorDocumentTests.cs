@@ -306,11 +306,7 @@ namespace NorleNo.Tests.Editor
                 int lines = m_shell.Run(() => doc.Lines.Count);
                 CodeIntelligenceTests.Keys(m_shell, ed, "key", "Return b semicolon Return c semicolon Return");
                 // A loaded display may hand on the last keys after the first pump.
-                for (int i = 0; i < 50 && m_shell.Run(() => doc.Lines.Count) < lines + 3; i++)
-                {
-                    System.Threading.Thread.Sleep(100);
-                    m_shell.Pump();
-                }
+                WaitFor(m_shell, () => doc.Lines.Count >= lines + 3);
                 m_shell.Run(() =>
                 {
                     Assert.Equal(new[] { 4, 4, 4, 4 }, Enumerable.Range(2, 4).Select(i => doc.Lines[i].IndentAmount));

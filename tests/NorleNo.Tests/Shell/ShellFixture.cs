@@ -253,7 +253,8 @@ namespace NorleNo.Tests.Shell
         /// Lets the UI thread handle what is queued (posted calls, idle passes). From the test's
         /// thread the program's own loop does it, as for a user: keys handed on by
         /// Application.DoEvents skip the command-key pass (ProcessCmdKey), so under load a Return
-        /// was typed as a plain new line and a shortcut was lost.
+        /// was typed as a plain new line and a shortcut was lost; and a modal dialog that input
+        /// opened inside the step made the step wait on it.
         /// </summary>
         public void Pump()
         {

@@ -41,15 +41,12 @@ namespace NorleNo.Tests.Toolkit
                 CyInst inst = m_shell.Run(() => doc.Model.Insts.Single());
 
                 RectangleF bounds = m_shell.Run(() => inst.Shape.EditBounds);
-                // The dialog is modal: it opens in the program's own loop, not in a Pump step
-                // (which would wait on it), so the test only waits and looks.
-                Point centre = ui.ScreenOf(canvas, new PointF(bounds.Left + bounds.Width / 2, bounds.Top + bounds.Height / 2));
-                ShellFixture.Xdo("mousemove", centre.X.ToString(), centre.Y.ToString(), "sleep", "0.2", "click", "--repeat", "2", "--delay", "80", "1");
+                ui.Click(ui.ScreenOf(canvas, new PointF(bounds.Left + bounds.Width / 2, bounds.Top + bounds.Height / 2)), 2);
                 // The first use of the library's customizer builds it.
                 CyParamEditor dialog = null;
-                for (int i = 0; i < 180 && dialog == null; i++)
+                for (int i = 0; i < 60 && dialog == null; i++)
                 {
-                    System.Threading.Thread.Sleep(200);
+                    ui.Settle();
                     dialog = m_shell.Run(() => Application.OpenForms.OfType<CyParamEditor>().SingleOrDefault(f => f.Visible));
                 }
                 Assert.NotNull(dialog);
