@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Threading;
 using NorleNo.JalneMex;
 using Xunit;
@@ -71,27 +72,53 @@ namespace NorleNo.Tests.Shell
             string bin = Path.GetDirectoryName(typeof(ShellFixture).Assembly.Location).TrimEnd(Path.DirectorySeparatorChar);
             string root = ShellFixture.FindRoot();
             ShellFixture.PrepareInstall(Path.GetDirectoryName(bin), Path.Combine(bin, "NorleNo.exe"), root);
-            CyAutoErr err = CyAutoLauncher.LaunchCreator(Path.Combine(bin, "NorleNo.Tests.dll"), client, result,
-                new[] { "-f", Path.Combine(root, "install", "conf", "NorleNo.exe.plugins") }.Concat(switches).ToArray());
-            Assert.True(err.IsOk, err.Message);
-            // The program's first project on a machine builds the component customizers and tells
-            // the user so once (prj.M0275): answered OK, as a user would.
-            DateTime end = DateTime.Now.AddSeconds(120);
-            while (!result.Wait(500) && DateTime.Now < end)
+            // Mono ends a program on an exception in its window procedures (printed, not shown):
+            // what the program prints goes to a file while it runs, to be named if it ends early.
+            string printed = Path.GetTempFileName();
+            int stdout = dup(1);
+            using (var file = new FileStream(printed, FileMode.Create))
+                dup2((int)file.SafeFileHandle.DangerousGetHandle(), 1);
+            bool seen = false, running = true;
+            try
             {
-                if (ShellFixture.Xdo("search", "--onlyvisible", "--name", "^prj\\.M0275$") != "")
-                    foreach (string ok in ShellFixture.Xdo("search", "--onlyvisible", "--name", "^OK$").Split('\n'))
-                        ShellFixture.Xdo("mousemove", "--window", ok, "5", "5", "click", "1");
+                CyAutoErr err = CyAutoLauncher.LaunchCreator(Path.Combine(bin, "NorleNo.Tests.dll"), client, result,
+                    new[] { "-f", Path.Combine(root, "install", "conf", "NorleNo.exe.plugins") }.Concat(switches).ToArray());
+                Assert.True(err.IsOk, err.Message);
+                // The program's first project on a machine builds the component customizers and tells
+                // the user so once (prj.M0275): answered OK, as a user would.
+                DateTime end = DateTime.Now.AddSeconds(120);
+                while (!result.Wait(500) && DateTime.Now < end && (running = ProgramRunning()) | !seen)
+                {
+                    seen |= running;
+                    if (ShellFixture.Xdo("search", "--onlyvisible", "--name", "^prj\\.M0275$") != "")
+                        foreach (string ok in ShellFixture.Xdo("search", "--onlyvisible", "--name", "^OK$").Split('\n'))
+                            ShellFixture.Xdo("mousemove", "--window", ok, "5", "5", "click", "1");
+                }
+                // The program ends after the client has handed its result back: the next test starts
+                // a program in this process only once the launcher's thread ("PrivoNo Creator GUI")
+                // is gone, so that no two programs draw in one process at once.
+                for (int i = 0; i < 120 && ProgramRunning(); i++)
+                    Thread.Sleep(500);
             }
-            // The program ends after the client has handed its result back: the next test starts
-            // a program in this process only once the launcher's thread ("PrivoNo Creator GUI")
-            // is gone, so that no two programs draw in one process at once.
-            for (int i = 0; i < 120 && Directory.GetDirectories("/proc/self/task").Any(t => ThreadName(t) == "PrivoNo Creator"); i++)
-                Thread.Sleep(500);
-            Assert.True(result.Wait(0));
+            finally
+            {
+                dup2(stdout, 1);
+                close(stdout);
+            }
+            Assert.True(result.Wait(0), (running ? "The client handed back no result in 120 s." : "The program ended before the client handed back its result.")
+                + " The program printed:\n" + File.ReadAllText(printed));
             Assert.Null(result.Error);
         }
 
+        [DllImport("libc")] private static extern int dup(int fd);
+        [DllImport("libc")] private static extern int dup2(int fd, int fd2);
+        [DllImport("libc")] private static extern int close(int fd);
+
+        /// <summary>Whether the launcher's thread, which runs the program, is there.</summary>
+        private static bool ProgramRunning()
+        {
+            return Directory.GetDirectories("/proc/self/task").Any(t => ThreadName(t) == "PrivoNo Creator");
+        }
 
         /// <summary>A thread's name as the system keeps it (15 characters); "" for one ended.</summary>
         private static string ThreadName(string task)
