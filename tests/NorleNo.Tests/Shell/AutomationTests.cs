@@ -105,8 +105,10 @@ namespace NorleNo.Tests.Shell
                 dup2(stdout, 1);
                 close(stdout);
             }
+            string text = File.ReadAllText(printed);
+            File.Delete(printed);
             Assert.True(result.Wait(0), (running ? "The client handed back no result in 120 s." : "The program ended before the client handed back its result.")
-                + " The program printed:\n" + File.ReadAllText(printed));
+                + " The program printed:\n" + text);
             Assert.Null(result.Error);
         }
 
