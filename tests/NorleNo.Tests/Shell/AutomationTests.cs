@@ -78,7 +78,7 @@ namespace NorleNo.Tests.Shell
             int stdout = dup(1);
             using (var file = new FileStream(printed, FileMode.Create))
                 dup2((int)file.SafeFileHandle.DangerousGetHandle(), 1);
-            bool seen = false, running = true;
+            bool seen = false;
             try
             {
                 CyAutoErr err = CyAutoLauncher.LaunchCreator(Path.Combine(bin, "NorleNo.Tests.dll"), client, result,
@@ -87,8 +87,12 @@ namespace NorleNo.Tests.Shell
                 // The program's first project on a machine builds the component customizers and tells
                 // the user so once (prj.M0275): answered OK, as a user would.
                 DateTime end = DateTime.Now.AddSeconds(120);
-                while (!result.Wait(500) && DateTime.Now < end && (running = ProgramRunning()) | !seen)
+                while (!result.Wait(500) && DateTime.Now < end)
                 {
+                    // A program that has ended hands back no result any more.
+                    bool running = ProgramRunning();
+                    if (seen && !running)
+                        break;
                     seen |= running;
                     if (ShellFixture.Xdo("search", "--onlyvisible", "--name", "^prj\\.M0275$") != "")
                         foreach (string ok in ShellFixture.Xdo("search", "--onlyvisible", "--name", "^OK$").Split('\n'))
@@ -107,7 +111,7 @@ namespace NorleNo.Tests.Shell
             }
             string text = File.ReadAllText(printed);
             File.Delete(printed);
-            Assert.True(result.Wait(0), (running ? "The client handed back no result in 120 s." : "The program ended before the client handed back its result.")
+            Assert.True(result.Wait(0), (ProgramRunning() ? "The client handed back no result in 120 s." : "The program ended before the client handed back its result.")
                 + " The program printed:\n" + text);
             Assert.Null(result.Error);
         }
