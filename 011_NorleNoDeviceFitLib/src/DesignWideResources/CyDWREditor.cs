@@ -38,7 +38,24 @@ namespace NorleNo.Device.FitLib.DesignWideResources
             ShortName = Path.GetFileName(dwrMgr.CanonicalName);
 
             m_tabs = new TabControl { Dock = DockStyle.Fill, ImageList = new ImageList() };
-            foreach (ICyResourceEditor editor in dwrMgr.CreateResourceEditors(CanonicalName))
+            CreateTabs();
+            m_tabs.Deselecting += Tabs_Deselecting;
+            m_tabs.Selected += Tabs_Selected;
+            Controls.Add(m_tabs);
+            m_dwrMgr.DataChanged += DwrMgr_DataChanged;
+            m_dwrMgr.SelectedDeviceChanged += DwrMgr_SelectedDeviceChanged;
+
+            if (SelectedEditor != null)
+            {
+                SelectedEditor.Shown();
+                DisplayToolbar(SelectedEditor);
+            }
+        }
+
+        /// <summary>One tab for each editor the manager makes for its device.</summary>
+        private void CreateTabs()
+        {
+            foreach (ICyResourceEditor editor in m_dwrMgr.CreateResourceEditors(CanonicalName))
             {
                 editor.Parent = this;
                 m_editors.Add(editor);
@@ -52,16 +69,28 @@ namespace NorleNo.Device.FitLib.DesignWideResources
                 page.Controls.Add(editor.DisplayControl);
                 m_tabs.TabPages.Add(page);
             }
+        }
+
+        /// <summary>
+        /// The manager has made new models for the new device (the old ones are disposed after
+        /// this event): the tabs are made again for it, and the tab of the same resource stays
+        /// shown where the new device has one.
+        /// </summary>
+        private void DwrMgr_SelectedDeviceChanged(object sender, CyDeviceEventArgs e)
+        {
+            string shown = SelectedEditor == null ? null : SelectedEditor.ResourceName;
+            Tabs_Deselecting(m_tabs, null);
+            m_tabs.Selected -= Tabs_Selected;
+            m_tabs.Deselecting -= Tabs_Deselecting;
+            m_tabs.TabPages.Cast<TabPage>().ToList().ForEach(page => page.Dispose());
+            m_tabs.ImageList.Images.Clear();
+            m_editors.ForEach(editor => editor.Dispose());
+            m_editors.Clear();
+            CreateTabs();
+            SelectEditor(shown);
             m_tabs.Deselecting += Tabs_Deselecting;
             m_tabs.Selected += Tabs_Selected;
-            Controls.Add(m_tabs);
-            m_dwrMgr.DataChanged += DwrMgr_DataChanged;
-
-            if (SelectedEditor != null)
-            {
-                SelectedEditor.Shown();
-                DisplayToolbar(SelectedEditor);
-            }
+            Tabs_Selected(m_tabs, null);
         }
 
         private ICyResourceEditor SelectedEditor
@@ -135,6 +164,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources
                     HideToolbar(SelectedEditor);
                 }
                 m_dwrMgr.DataChanged -= DwrMgr_DataChanged;
+                m_dwrMgr.SelectedDeviceChanged -= DwrMgr_SelectedDeviceChanged;
                 m_editors.ForEach(editor => editor.Dispose());
                 m_editors.Clear();
             }

@@ -5,8 +5,10 @@ using System.Linq;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
+using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.ProjMgmt;
+using NorleNo.Common.ProjMgmt.DeviceSelector;
 using NorleNo.Device.FitLib.DesignWideResources;
 using NorleNo.Device.FitLib.DesignWideResources.Clocks;
 using NorleNo.Common.ProjMgmt.Model;
@@ -215,6 +217,45 @@ namespace NorleNo.Tests.Devices
                         Assert.StartsWith(chosen, dma.Rows.Single().Cells[dma.Columns["Priority"].Index].Value.ToString());
                     });
                 }
+            }
+            finally
+            {
+                DevicesProject.Close(m_shell);
+            }
+        }
+
+        // J41/J20: with the editor open on its Pins tab, a device chosen in Project > Device
+        // Selector is shown at once: the Pins tab stays shown, the tabs follow the device (EEPROM
+        // only on NRL4025SXI-28), and an edit made after the change is saved.
+        [Fact]
+        public void OpenEditorFollowsTheDeviceChosenInTheDeviceSelector()
+        {
+            DevicesProject.New(m_shell, "NRL4025SXI-28", "Switch");
+            try
+            {
+                m_shell.Run(() => ShowTab("Pins"));
+                foreach (string part in new[] { "NRL4014SXI-28", "NRL4025SXI-28" })
+                {
+                    m_shell.WithDialog<CyDeviceSelector>(() => m_shell.Framework.RaiseCommand(CyPrjMgr.DeviceSelectorPrjMenuCommandId), selector =>
+                    {
+                        selector.SelectedDevice = CyDcPlugin.GetAppPlugin().DeviceCatalog.GetDevice(part);
+                        ShellFixture.Descendants(selector).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+                    });
+                    m_shell.Run(() =>
+                    {
+                        CyDWREditor editor = m_shell.Framework.DocumentManager.Documents.OfType<CyDWREditor>().Single();
+                        TabControl tabs = ShellFixture.Descendants(editor).OfType<TabControl>().First();
+                        Assert.Equal("Pins", tabs.SelectedTab.Text);
+                        Assert.Equal(part == "NRL4025SXI-28", tabs.TabPages.Cast<TabPage>().Any(p => p.Text == "EEPROM"));
+                    });
+                }
+                m_shell.Run(() =>
+                {
+                    ShowTab("EEPROM").OfType<CheckBox>().Single(c => c.Text.StartsWith("Include EEPROM")).Checked = true;
+                    Assert.True(m_shell.Framework.RaiseCommand(CyCommandIDs.FileSaveAll));
+                });
+                DevicesProject.Reopen(m_shell);
+                m_shell.Run(() => Assert.True(ShowTab("EEPROM").OfType<CheckBox>().Single(c => c.Text.StartsWith("Include EEPROM")).Checked));
             }
             finally
             {
