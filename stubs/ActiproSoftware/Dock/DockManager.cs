@@ -108,10 +108,13 @@ namespace ActiproSoftware.UIStudio.Dock
             }
         }
 
-        /// <summary>A window floated while the host was hidden (a layout loaded at the start) shows with it.</summary>
+        /// <summary>
+        /// A window floated while the host was hidden (a layout loaded at the start) shows with it, once the
+        /// host is mapped (Mono raises VisibleChanged before): a window manager then keeps it above its owner.
+        /// </summary>
         private void Host_VisibleChanged(object sender, EventArgs e)
         {
-            if (m_host.Visible) foreach (ToolWindow w in ToolWindows) if (w.FloatForm != null && !w.FloatForm.Visible) w.FloatForm.Show();
+            if (m_host.Visible) m_host.BeginInvoke(new MethodInvoker(() => { foreach (ToolWindow w in ToolWindows) if (w.FloatForm != null && !w.FloatForm.Visible && m_host.Visible) w.FloatForm.Show(); }));
         }
 
         // ---- queries ----

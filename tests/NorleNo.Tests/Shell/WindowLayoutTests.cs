@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using ActiproSoftware.UIStudio.Dock;
 using NorleNo.Common;
@@ -84,7 +85,9 @@ namespace NorleNo.Tests.Shell
         }
 
         // Workspace Explorer left floating shows at the next start, which loads the layout the
-        // program saved before its main window is shown (it stayed hidden until View > Workspace Explorer).
+        // program saved before its main window is shown (it stayed hidden until View > Workspace Explorer),
+        // above the main window: that start runs on a display of its own with a window manager (the tests'
+        // display has none), which stacked the main window over it (it was shown before the main window).
         [Fact]
         public void AFloatingToolWindowShowsAgainAtTheNextStart()
         {
@@ -99,28 +102,45 @@ namespace NorleNo.Tests.Shell
                     explorer.Activate(true);
                     Assert.True(fwk.RaiseCommand(CyCommandIDs.WindowFloating));
                     fwk.UnitTestForceSaveOfLayoutInfo();
-                    // Docked here again, so that the only window of that name at the top is the next start's.
-                    Assert.True(fwk.RaiseCommand(CyCommandIDs.WindowDockable));
                 });
                 string bin = Path.GetDirectoryName(typeof(ShellFixture).Assembly.Location);
-                using (Process program = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" -f \"{1}\"",
-                    Path.Combine(bin, "NorleNo.exe"), Path.Combine(m_shell.Root, "install", "conf", "NorleNo.exe.plugins"))) { UseShellExecute = false }))
+                using (Process xvfb = Process.Start(new ProcessStartInfo("Xvfb", "-displayfd 1 -screen 0 1400x900x24") { UseShellExecute = false, RedirectStandardOutput = true }))
                 {
-                    try
+                    string display = ":" + xvfb.StandardOutput.ReadLine();
+                    Func<string, string, bool, Process> start = (file, args, output) =>
                     {
-                        string shown = "";
-                        DateTime end = DateTime.Now.AddSeconds(120);
-                        while (shown == "" && DateTime.Now < end && !program.HasExited)
+                        var info = new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = output };
+                        info.EnvironmentVariables["DISPLAY"] = display;
+                        return Process.Start(info);
+                    };
+                    Func<string, string> xprop = args => { using (Process p = start("xprop", args, true)) return p.StandardOutput.ReadToEnd(); };
+                    using (Process wm = start("openbox", "", false))
+                    {
+                        while (!xprop("-root _NET_SUPPORTING_WM_CHECK").Contains("#") && !wm.HasExited)
+                            System.Threading.Thread.Sleep(100);
+                        Process program = start("mono", string.Format("\"{0}\" -f \"{1}\"",
+                            Path.Combine(bin, "NorleNo.exe"), Path.Combine(m_shell.Root, "install", "conf", "NorleNo.exe.plugins")), false);
+                        try
                         {
-                            System.Threading.Thread.Sleep(500);
-                            shown = ShellFixture.Xdo("search", "--onlyvisible", "--maxdepth", "1", "--name", "\"^Workspace Explorer$\"");
+                            // Bottom first: the main window and the floating window, once both are shown.
+                            string[] stacking = { };
+                            DateTime end = DateTime.Now.AddSeconds(120);
+                            while (stacking.Length < 2 && DateTime.Now < end && !program.HasExited)
+                            {
+                                System.Threading.Thread.Sleep(500);
+                                stacking = Regex.Matches(xprop("-root _NET_CLIENT_LIST_STACKING"), "0x[0-9a-f]+").Cast<Match>().Select(m => m.Value).ToArray();
+                            }
+                            Assert.Equal(2, stacking.Length);
+                            Assert.Contains("\"Workspace Explorer\"", xprop("-id " + stacking[1] + " WM_NAME"));
                         }
-                        Assert.NotEqual("", shown);
-                    }
-                    finally
-                    {
-                        if (!program.HasExited) program.Kill();
-                        program.WaitForExit();
+                        finally
+                        {
+                            foreach (Process p in new[] { program, wm, xvfb })
+                            {
+                                if (!p.HasExited) p.Kill();
+                                p.WaitForExit();
+                            }
+                        }
                     }
                 }
             }
