@@ -122,16 +122,16 @@ namespace NorleNo.Tests.Shell
                             Path.Combine(bin, "NorleNo.exe"), Path.Combine(m_shell.Root, "install", "conf", "NorleNo.exe.plugins")), false);
                         try
                         {
-                            // Bottom first: the main window and the floating window, once both are shown.
-                            string[] stacking = { };
+                            // Bottom first: the windows' names, until the main window and the floating window are both shown.
+                            string[] names = { };
+                            Func<string, int> index = name => Array.FindIndex(names, n => n.Contains(name));
                             DateTime end = DateTime.Now.AddSeconds(120);
-                            while (stacking.Length < 2 && DateTime.Now < end && !program.HasExited)
+                            while ((index("\"Workspace Explorer\"") < 0 || index("PrivoNo Creator") < 0) && DateTime.Now < end && !program.HasExited)
                             {
                                 System.Threading.Thread.Sleep(500);
-                                stacking = Regex.Matches(xprop("-root _NET_CLIENT_LIST_STACKING"), "0x[0-9a-f]+").Cast<Match>().Select(m => m.Value).ToArray();
+                                names = Regex.Matches(xprop("-root _NET_CLIENT_LIST_STACKING"), "0x[0-9a-f]+").Cast<Match>().Select(m => xprop("-id " + m.Value + " WM_NAME")).ToArray();
                             }
-                            Assert.Equal(2, stacking.Length);
-                            Assert.Contains("\"Workspace Explorer\"", xprop("-id " + stacking[1] + " WM_NAME"));
+                            Assert.True(index("\"Workspace Explorer\"") > index("PrivoNo Creator"), string.Join(" ", names));
                         }
                         finally
                         {
