@@ -95,7 +95,9 @@ namespace NorleNo.Common.Base
             SettingsPropertyCollection one = new SettingsPropertyCollection();
             one.Add(property);
             string previous = PreviousFile(context);
-            return ToValues(previous == null ? new Dictionary<string, string>() : Load(previous), one)[property.Name];
+            Dictionary<string, string> old = previous == null ? new Dictionary<string, string>() : Load(previous);
+            // None when no earlier version's file holds the setting (not the setting's default).
+            return old.ContainsKey(property.Name) ? ToValues(old, one)[property.Name] : null;
         }
 
         public void Reset(SettingsContext context)

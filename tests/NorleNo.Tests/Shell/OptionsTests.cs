@@ -1,7 +1,10 @@
+using System;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
+using NorleNo.Common.Editors.Properties;
 using NorleNo.Common.ProjMgmt.GUI;
 using NorleNo.Common.ProjMgmt.Toolchains;
 using NorleNo.Framework;
@@ -74,6 +77,35 @@ namespace NorleNo.Tests.Shell
                 Assert.Equal("", gcc.Text);
                 ShellFixture.Descendants(dialog).OfType<Button>().Single(b => b.Text == "Cancel").PerformClick();
             });
+        }
+
+        // Issue 33: at this version's first start the editor's soft tabs are on; soft tabs an
+        // earlier version saved off (in its own version's settings folder) are carried over.
+        [Fact]
+        public void SoftTabsAreOnAtAFirstStartAndAnEarlierVersionsValueIsCarriedOver()
+        {
+            string config = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "norleno-config-" + Guid.NewGuid().ToString("N"))).FullName;
+            // The editor's settings as the program makes them at its start, its settings under config.
+            Func<bool> firstStart = () => m_shell.Run(() =>
+            {
+                string before = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+                try { return new CyFileEditorSettings().SoftTabs_v1; }
+                finally { Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", before); }
+            });
+            try
+            {
+                Assert.True(firstStart());
+                string earlier = Path.Combine(config, "NorleNo", "0.9", "settings");
+                Directory.CreateDirectory(earlier);
+                File.WriteAllText(Path.Combine(earlier, typeof(CyFileEditorSettings).FullName + ".xml"),
+                    "<settings><setting name=\"SoftTabs\">False</setting></settings>");
+                Assert.False(firstStart());
+            }
+            finally
+            {
+                Directory.Delete(config, true);
+            }
         }
     }
 }
