@@ -477,6 +477,8 @@ namespace ActiproSoftware.SyntaxEditor
         private void ColorRange(int start, int end)
         {
             if (end <= start) return;
+            // The line most of which shows at the top (the wheel scrolls by pixels).
+            int top = m_document.Lines.IndexOf(m_box.GetCharIndexFromPosition(new Point(1, LineHeight / 2)));
             bool syncing = m_syncing;
             m_syncing = true;
             SetRedraw(false);
@@ -523,7 +525,8 @@ namespace ActiproSoftware.SyntaxEditor
                 foreach (SpanIndicatorLayer layer in m_document.SpanIndicatorLayers)
                     if (layer.Visible) foreach (SpanIndicator ind in layer.GetIndicatorsForTextRange(range)) ApplyIndicator(ind);
                 foreach (LineIndicator ind in m_document.LineIndicators) if (ind.TextRange.OverlapsWith(range)) ApplyIndicator(ind);
-                SelectBox(m_anchor, m_caret);
+                // Mono's box scrolled to each selection: the line that was at the top goes back there, then the caret is selected.
+                ScrollLineToTop(top);
             }
             finally
             {

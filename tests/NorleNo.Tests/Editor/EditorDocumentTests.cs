@@ -357,6 +357,48 @@ namespace NorleNo.Tests.Editor
             }
         }
 
+        // Typing in a scrolled file leaves the view where it was, the caret's line in sight: mid-file
+        // after the wheel, and near the end (the box scrolled to each range that it coloured).
+        [Fact]
+        public void TypingKeepsTheViewOfAScrolledFile()
+        {
+            string dir = MakeDir();
+            string c = Path.Combine(dir, "long.c");
+            File.WriteAllText(c, string.Concat(Enumerable.Range(1, 72).Select(i => "int v" + i + " = " + i + "; /* line */\n")));
+            try
+            {
+                CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
+                Document doc = ed.SyntaxEditor.Document;
+                RichTextBox box = m_shell.Run(() => ShellFixture.Descendants(ed).OfType<RichTextBox>().Single());
+                var at = m_shell.Run(() => new { Window = (long)ed.FindForm().Handle, Middle = box.PointToScreen(new System.Drawing.Point(box.Width / 2, box.Height / 2)) });
+                ShellFixture.Xdo("windowfocus", "--sync", at.Window.ToString());
+                ShellFixture.Xdo("mousemove", at.Middle.X.ToString(), at.Middle.Y.ToString(), "click", "--repeat", "4", "--delay", "60", "5", "click", "1");
+                Assert.True(WaitFor(m_shell, () => box.GetPositionFromCharIndex(0).Y < 0 && ed.SyntaxEditor.Caret.Offset != 0));
+                Action<string> typeKeepsTheView = text =>
+                {
+                    int top = m_shell.Run(() => box.GetPositionFromCharIndex(0).Y), length = m_shell.Run(() => doc.Length);
+                    ShellFixture.Xdo("type", "--delay", "60", text);
+                    Assert.True(WaitFor(m_shell, () => doc.Length == length + text.Length));
+                    m_shell.Pump();
+                    m_shell.Run(() =>
+                    {
+                        int h = box.Font.Height;
+                        Assert.InRange(box.GetPositionFromCharIndex(0).Y - top, -h / 2, h / 2);
+                        Assert.InRange(box.GetPositionFromCharIndex(ed.SyntaxEditor.Caret.Offset).Y, 0, box.ClientSize.Height - h);
+                    });
+                };
+                typeKeepsTheView("ef");
+                ShellFixture.Xdo("key", "--delay", "60", "ctrl+End", "Up", "Up", "Up");
+                Assert.True(WaitFor(m_shell, () => doc.Lines.IndexOf(ed.SyntaxEditor.Caret.Offset) == 69));
+                typeKeepsTheView("gh");
+            }
+            finally
+            {
+                CloseAll(m_shell);
+                Directory.Delete(dir, true);
+            }
+        }
+
         private static System.Collections.Generic.IEnumerable<Button> AllButtons(Control root)
         {
             foreach (Control c in root.Controls)
