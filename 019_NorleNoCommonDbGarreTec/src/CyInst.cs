@@ -730,10 +730,11 @@ namespace NorleNo.Common.Db.GarreTec
         /// <summary>
         /// Opens the parameter editor of the instance: the component's customizer when it edits
         /// the parameters itself, else the default tabbed editor (no editor when the customizer
-        /// asks for none). The callbacks run around it (undo session of the caller).
+        /// asks for none). The callbacks run around it (undo session of the caller); the closing one
+        /// is given the dialog's result, Cancel when the editing is to be given back.
         /// </summary>
         public static void LaunchInstParamEditor(CyInst inst, CyInstBindContext context, WellaTo framework,
-            ICyParamEditHook_v1 customizer, MethodInvoker preCallback, MethodInvoker postCallback)
+            ICyParamEditHook_v1 customizer, MethodInvoker preCallback, Action<DialogResult> postCallback)
         {
             using (CyInstMgr mgr = new CyInstMgr(inst, context, framework))
             {
@@ -741,11 +742,12 @@ namespace NorleNo.Common.Db.GarreTec
                 if (mode == CyCompDevParamEditorMode.NONE) return;
                 ICyInstEdit_v1 edit = mgr.GetInstEditV1();
                 if (preCallback != null) preCallback();
+                DialogResult result = DialogResult.OK;
                 try
                 {
                     if (mode == CyCompDevParamEditorMode.COMPLETE)
                     {
-                        customizer.EditParams(edit, mgr.GetTerminalQueryV1(), null);
+                        result = customizer.EditParams(edit, mgr.GetTerminalQueryV1(), null);
                     }
                     else
                     {
@@ -753,7 +755,7 @@ namespace NorleNo.Common.Db.GarreTec
                         if (editor != null)
                         {
                             editor.AddAllDefaultPages();
-                            editor.ShowDialog();
+                            result = editor.ShowDialog();
                             IDisposable disposable = editor as IDisposable;
                             if (disposable != null) disposable.Dispose();
                         }
@@ -765,7 +767,7 @@ namespace NorleNo.Common.Db.GarreTec
                 }
                 finally
                 {
-                    if (postCallback != null) postCallback();
+                    if (postCallback != null) postCallback(result);
                 }
             }
         }

@@ -283,12 +283,6 @@ namespace NorleNo.Common.Db.GarreTec
             {
                 //Validate
                 e.Cancel = !CanCommitChanges();
-                
-                //Prevent apply button from sticking and causing isDirtyCheck to return positive.
-                if (m_applyButton.Enabled == false) //OK will become enabled when no changes exist
-                {
-                    DialogResult = DialogResult.Cancel;
-                }
             }
             base.OnFormClosing(e);
         }

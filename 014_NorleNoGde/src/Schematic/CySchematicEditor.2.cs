@@ -74,9 +74,12 @@ namespace NorleNo.Gde.Schematic
                 supporter.StartingUndoableModify(inst);
             };
 
-            MethodInvoker postCallback = () =>
+            // A cancelled dialog gives back what it changed: its session is rolled back.
+            Action<DialogResult> postCallback = result =>
             {
                 supporter.FinishedUndoableModify();
+                if (pvt_scope is ICyUndoSession)
+                    ((ICyUndoSession)pvt_scope).Cancel = result == DialogResult.Cancel;
                 if (pvt_scope != null)
                     pvt_scope.Dispose();
                 supporter.PublishNotices();

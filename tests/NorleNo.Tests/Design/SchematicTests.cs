@@ -364,7 +364,7 @@ namespace NorleNo.Tests.Design
                     });
                     ui.Settle();
                 }
-                Assert.Equal("AndA", m_shell.Run(() => inst.GetUserGivenName()));
+                Assert.Equal("AndA", m_shell.Run(() => doc.Model.Insts.Single(i => i != other).GetUserGivenName()));
                 Assert.Equal(otherName, m_shell.Run(() => other.GetUserGivenName()));
             }
             finally
@@ -378,6 +378,66 @@ namespace NorleNo.Tests.Design
                     no.PerformClick();
                     return true;
                 });
+            }
+        }
+
+        // J31: Configure of an And2 beside a Xor2, the Xor2's name refused, then Cancel: the And2
+        // shows, keeps and saves the name it had (the refused name stayed in its INSTANCE_NAME).
+        [Fact]
+        public void ConfigureCancelledAfterARefusedNameKeepsTheName()
+        {
+            try
+            {
+                CySchematicDocument doc = DesignUi.NewDesign(m_shell, DesignUi.NewFolder());
+                var ui = new DesignUi(m_shell);
+                CyCanvas canvas = ui.CanvasOf(doc);
+                ui.DropFromCatalog("And2", ui.ScreenOfClient(canvas, new Point(300, 200)));
+                ui.DropFromCatalog("Xor2", ui.ScreenOfClient(canvas, new Point(300, 400)));
+                Func<CySchematic, CyInst> and2 = model => model.Insts.Single(i => i.ComponentName == "And2_v1_0");
+                CyInst inst = m_shell.Run(() => and2(doc.Model));
+                string ownName = m_shell.Run(() => inst.GetUserGivenName()), ownExpr = m_shell.Run(() => inst.GetParamByName("INSTANCE_NAME").Expression);
+                string otherName = m_shell.Run(() => doc.Model.Insts.Single(i => i != inst).GetUserGivenName());
+                RectangleF bounds = m_shell.Run(() => inst.Shape.EditBounds);
+                ui.Click(ui.ScreenOf(canvas, new PointF(bounds.Left + bounds.Width / 2, bounds.Top + bounds.Height / 2)), 2);
+                CyParamEditor dialog = null;
+                for (int i = 0; i < 30 && dialog == null; i++)
+                {
+                    ui.Settle();
+                    dialog = m_shell.Run(() => Application.OpenForms.OfType<CyParamEditor>().SingleOrDefault(f => f.Visible));
+                }
+                Assert.NotNull(dialog);
+                Shell.ShellFixture.Xdo("key", "ctrl+a", "type", otherName);
+                Shell.ShellFixture.Xdo("key", "Tab");
+                Assert.Contains("'" + otherName + "'", AnswerRefusal(dialog));
+                Point cancel = m_shell.Run(() => { Button b = Shell.ShellFixture.Descendants(dialog).OfType<Button>().Single(c => c.Text == "Cancel"); return b.PointToScreen(new Point(b.Width / 2, b.Height / 2)); });
+                Shell.ShellFixture.Xdo("mousemove", cancel.X.ToString(), cancel.Y.ToString(), "sleep", "0.3", "click", "1");
+                for (int i = 0; i < 30 && m_shell.Run(() => dialog.Visible); i++) ui.Settle();
+                Assert.False(m_shell.Run(() => dialog.Visible));
+
+                inst = m_shell.Run(() => and2(doc.Model));
+                Assert.Equal(new[] { ownName, ownExpr }, m_shell.Run(() => new[] { inst.GetUserGivenName(), inst.GetParamByName("INSTANCE_NAME").Expression }));
+                var shown = new System.Collections.Generic.List<string>();
+                m_shell.Run(() => inst.Shape.Apply(s => { if (s is CyAnnotation) shown.Add(((CyAnnotation)s).DisplayText); }));
+                Assert.Contains(ownName, shown);
+                Assert.DoesNotContain(otherName, shown);
+                ui.Click(ui.ScreenOfClient(canvas, new Point(600, 300)));
+                ui.Save(doc);
+                Assert.False(m_shell.Run(() => doc.IsModified));
+                string file = doc.CanonicalName;
+                WellaTo fwk = m_shell.Framework;
+                CyInst saved = m_shell.Run(() =>
+                {
+                    fwk.DocumentManager.Close(doc);
+                    CyErr openErr;
+                    Assert.True(fwk.DocumentManager.OpenFile(file, out openErr), openErr.Message);
+                    return and2(((CySchematicDocument)fwk.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName == file)).Model);
+                });
+                Assert.Equal(new[] { ownName, ownExpr }, m_shell.Run(() => new[] { saved.GetUserGivenName(), saved.GetParamByName("INSTANCE_NAME").Expression }));
+            }
+            finally
+            {
+                DesignUi.Park();
+                m_shell.RunAcceptingQuestions(() => NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace());
             }
         }
 
