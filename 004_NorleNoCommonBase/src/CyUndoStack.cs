@@ -165,7 +165,9 @@ namespace NorleNo.Common.Base
             {
                 throw new InvalidOperationException("StopSession without StartSession");
             }
-            m_host.StoppingSession(m_sessionDepth > 1);
+            // The session is still open while the host is told: what the host records then (the
+            // schematic's wire clean-up) is part of this session, and is undone with it.
+            m_host.StoppingSession(IsInSession);
             m_sessionDepth--;
             if (stopData != null && updateAfterStop != null)
             {

@@ -417,5 +417,52 @@ namespace NorleNo.Tests.Design
             Shell.ShellFixture.Xdo("key", "ctrl+a", "type", typed);
             Shell.ShellFixture.Xdo("key", "Tab");
         }
+
+        // J30 (issue 34): a wire drawn with W from And2's y, bent in open space on y's line
+        // (its first piece and the next join into one) to Xor2's a, then a wire from a point on
+        // it, bent, to Xor2's b: each Ctrl+Z gives back the sheet as it was before, each Ctrl+Y
+        // the wire again (an NRE ended the program).
+        [Fact]
+        public void BentAndJoinedWiresUndoAndRedo()
+        {
+            try
+            {
+                CySchematicDocument doc = DesignUi.NewDesign(m_shell, DesignUi.NewFolder());
+                var ui = new DesignUi(m_shell);
+                CyCanvas canvas = ui.CanvasOf(doc);
+                ui.DropFromCatalog("And2", ui.ScreenOfClient(canvas, new Point(200, 200)));
+                ui.DropFromCatalog("Xor2", ui.ScreenOfClient(canvas, new Point(500, 350)));
+                CyInst[] insts = m_shell.Run(() => doc.Model.Insts.ToArray());
+                PointF y = ContactOf(insts.Single(i => i.ComponentName == "And2_v1_0"), "y");
+                CyInst xor = insts.Single(i => i.ComponentName == "Xor2_v1_0");
+                Func<string[]> segments = () => m_shell.Run(() => doc.Model.Wires.Select(w => w.WireShape.Point1 + "-" + w.WireShape.Point2).OrderBy(n => n).ToArray());
+                string[] before = segments();
+                foreach (var wire in new[] { new { From = y, Bend = new PointF(y.X + 60, y.Y), To = ContactOf(xor, "a") },
+                    new { From = new PointF(y.X + 30, y.Y), Bend = new PointF(y.X + 30, ContactOf(xor, "b").Y), To = ContactOf(xor, "b") } })
+                {
+                    ui.Click(ui.ScreenOfClient(canvas, new Point(300, 500)));
+                    ui.Key("w");
+                    ui.Click(ui.ScreenOf(canvas, wire.From));
+                    Point bend = ui.ScreenOf(canvas, wire.Bend);
+                    ui.Click(bend);
+                    ui.MoveTo(new Point(bend.X + 4, bend.Y));
+                    ui.Click(ui.ScreenOf(canvas, wire.To), 2);
+                    ui.Key("Escape");
+                    string[] drawn = segments();
+                    Assert.NotEqual(before, drawn);
+                    ui.Key("ctrl+z");
+                    Assert.Equal(before, segments());
+                    ui.Key("ctrl+y");
+                    Assert.Equal(drawn, segments());
+                    before = drawn;
+                }
+                Assert.True(m_shell.Run(() => m_shell.Framework.Form.Visible));
+            }
+            finally
+            {
+                DesignUi.Park();
+                m_shell.RunAcceptingQuestions(() => NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace());
+            }
+        }
     }
 }
