@@ -26,7 +26,10 @@ namespace NorleNo.Tests.Editor
 
         /// <summary>Types text (type) or presses a key (key, xdotool's name) in the editor, as the
         /// keyboard does through the X server. With no list open, the editor is clicked first (and
-        /// the caret put back), as a user does before typing: that also ends a menu left active.</summary>
+        /// the caret put back), as a user does before typing: that also ends a menu left active.
+        /// It returns once the editor has had every key's release: under load the last keys came
+        /// after xdotool had ended, so the next call put the caret back before them (Ctrl+Space
+        /// between "t" and "w").</summary>
         internal static void Keys(ShellFixture shell, CyFileEditor ed, string how, string keys)
         {
             var at = shell.Run(() =>
@@ -39,16 +42,23 @@ namespace NorleNo.Tests.Editor
             if (!at.Open)
             {
                 // The click (on the last line shown) moves the caret, maybe only after the display
-                // has handed it on: the caret is put back once the click has moved it from 0.
-                shell.Run(() => ed.SyntaxEditor.Caret.Offset = 0);
+                // has handed it on: the caret is put back once the editor has had the click's
+                // release. (A click soon after the last one is a double click, which moves no caret.)
+                int clicked = 0;
+                MouseEventHandler click = (sender, e) => clicked++;
+                shell.Run(() => ed.SyntaxEditor.MouseUp += click);
                 Xdotool("mousemove", at.X.ToString(), at.Y.ToString(), "click", "1");
-                EditorDocumentTests.WaitFor(shell, () => ed.SyntaxEditor.Caret.Offset != 0);
-                shell.Run(() => { ed.SyntaxEditor.Caret.Offset = at.Caret; ed.SyntaxEditor.Focus(); });
+                EditorDocumentTests.WaitFor(shell, () => clicked > 0);
+                shell.Run(() => { ed.SyntaxEditor.MouseUp -= click; ed.SyntaxEditor.Caret.Offset = at.Caret; ed.SyntaxEditor.Focus(); });
             }
             else
                 shell.Run(() => ed.SyntaxEditor.Focus());
+            int released = 0;
+            KeyEventHandler up = (sender, e) => released++;
+            shell.Run(() => ed.SyntaxEditor.KeyUp += up);
             Xdotool(how, "--delay", "60", keys);
-            shell.Pump();
+            EditorDocumentTests.WaitFor(shell, () => released >= (how == "type" ? keys.Length : keys.Split(' ', '+').Length));
+            shell.Run(() => ed.SyntaxEditor.KeyUp -= up);
         }
 
         private static void Xdotool(params string[] args)
