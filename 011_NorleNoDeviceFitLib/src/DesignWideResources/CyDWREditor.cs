@@ -44,12 +44,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources
             Controls.Add(m_tabs);
             m_dwrMgr.DataChanged += DwrMgr_DataChanged;
             m_dwrMgr.SelectedDeviceChanged += DwrMgr_SelectedDeviceChanged;
-
-            if (SelectedEditor != null)
-            {
-                SelectedEditor.Shown();
-                DisplayToolbar(SelectedEditor);
-            }
+            Tabs_Selected(m_tabs, null);
         }
 
         /// <summary>One tab for each editor the manager makes for its device.</summary>
