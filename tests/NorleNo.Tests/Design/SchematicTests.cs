@@ -326,15 +326,7 @@ namespace NorleNo.Tests.Design
                 ui.DropFromCatalog("And2", ui.ScreenOfClient(canvas, new Point(300, 400)));
                 CyInst other = m_shell.Run(() => doc.Model.Insts.Single(i => i != inst));
                 string ownName = m_shell.Run(() => inst.GetUserGivenName()), otherName = m_shell.Run(() => other.GetUserGivenName());
-                RectangleF bounds = m_shell.Run(() => inst.Shape.EditBounds);
-                ui.Click(ui.ScreenOf(canvas, new PointF(bounds.Left + bounds.Width / 2, bounds.Top + bounds.Height / 2)), 2);
-                CyParamEditor dialog = null;
-                for (int i = 0; i < 30 && dialog == null; i++)
-                {
-                    ui.Settle();
-                    dialog = m_shell.Run(() => Application.OpenForms.OfType<CyParamEditor>().SingleOrDefault(f => f.Visible));
-                }
-                Assert.NotNull(dialog);
+                CyParamEditor dialog = OpenConfigure(ui, canvas, inst);
                 try
                 {
                     // The name box has the focus; Tab leaves it. The refusal is a message box
@@ -397,15 +389,7 @@ namespace NorleNo.Tests.Design
                 CyInst inst = m_shell.Run(() => and2(doc.Model));
                 string ownName = m_shell.Run(() => inst.GetUserGivenName()), ownExpr = m_shell.Run(() => inst.GetParamByName("INSTANCE_NAME").Expression);
                 string otherName = m_shell.Run(() => doc.Model.Insts.Single(i => i != inst).GetUserGivenName());
-                RectangleF bounds = m_shell.Run(() => inst.Shape.EditBounds);
-                ui.Click(ui.ScreenOf(canvas, new PointF(bounds.Left + bounds.Width / 2, bounds.Top + bounds.Height / 2)), 2);
-                CyParamEditor dialog = null;
-                for (int i = 0; i < 30 && dialog == null; i++)
-                {
-                    ui.Settle();
-                    dialog = m_shell.Run(() => Application.OpenForms.OfType<CyParamEditor>().SingleOrDefault(f => f.Visible));
-                }
-                Assert.NotNull(dialog);
+                CyParamEditor dialog = OpenConfigure(ui, canvas, inst);
                 Shell.ShellFixture.Xdo("key", "ctrl+a", "type", otherName);
                 Shell.ShellFixture.Xdo("key", "Tab");
                 Assert.Contains("'" + otherName + "'", AnswerRefusal(dialog));
@@ -439,6 +423,22 @@ namespace NorleNo.Tests.Design
                 DesignUi.Park();
                 m_shell.RunAcceptingQuestions(() => NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace());
             }
+        }
+
+        /// <summary>
+        /// Configure of the instance, opened by a double click on it: its dialog, once shown.
+        /// </summary>
+        private CyParamEditor OpenConfigure(DesignUi ui, CyCanvas canvas, CyInst inst)
+        {
+            ui.Click(ui.ScreenOf(canvas, m_shell.Run(() => Centre(inst.Shape.EditBounds))), 2);
+            CyParamEditor dialog = null;
+            for (int i = 0; i < 30 && dialog == null; i++)
+            {
+                ui.Settle();
+                dialog = m_shell.Run(() => Application.OpenForms.OfType<CyParamEditor>().SingleOrDefault(f => f.Visible));
+            }
+            Assert.NotNull(dialog);
+            return dialog;
         }
 
         /// <summary>
