@@ -105,7 +105,11 @@ namespace PP_PC_Wrapper
                 var clock = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Left = 90, Width = 100 };
                 clock.Items.AddRange(I2C_CLOCKS);
                 clock.SelectedItem = m_i2cClock;
-                clock.SelectedIndexChanged += (sender, e) => m_i2cClock = (string)clock.SelectedItem;
+                clock.SelectedIndexChanged += (sender, e) =>
+                {
+                    m_i2cClock = (string)clock.SelectedItem;
+                    OnControlChanged?.Invoke(portType, protocol);
+                };
                 control.Controls.Add(new Label { Text = "I2C clock:", Top = 3, Width = 85 });
                 control.Controls.Add(clock);
             }

@@ -1,8 +1,11 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using NorleNo.Common.Base;
 using NorleNo.Common.Debugger.Properties;
+using NorleNo.Common.Transport.PPDeviceIO;
 using NorleNo.Framework;
 using NorleNo.Tests.Shell;
 using Xunit;
@@ -10,7 +13,8 @@ using Xunit;
 namespace NorleNo.Tests.Debugger
 {
     // J53: Tools > Options holds the debugger's pages (General, Font) and the port configuration
-    // page (with the probe's I2C bridge) under one node; OK on the General page stores a changed debugger setting.
+    // page (with the probe's I2C bridge) under one node; OK on the General page stores a changed debugger setting,
+    // and OK on the Bridge page writes the chosen I2C clock to ppdeviceio.xml, which the next start reads.
     [Collection("Shell")]
     public class DebuggerOptionsTests
     {
@@ -46,6 +50,32 @@ namespace NorleNo.Tests.Debugger
             {
                 settings.AutoResetAfterProgram = before;
                 settings.Save();
+            }
+        }
+
+        [Fact]
+        public void OkOnTheBridgePageWritesTheChosenClock()
+        {
+            string file = CyPortSettingsControl.SettingsFilePath, chosen = null;
+            File.Delete(file);
+            try
+            {
+                m_shell.WithDialog<CyOptionsDialog>(() => m_shell.Framework.RaiseCommand(CyCommandIDs.ToolsOptions), dialog =>
+                {
+                    TreeView tree = dialog.Controls.OfType<TreeView>().Single();
+                    TreeNode debugger = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == "Debugger");
+                    tree.SelectedNode = debugger.Nodes[debugger.Nodes.Count - 1].Nodes[0];
+                    ComboBox clock = ShellFixture.Descendants(dialog).OfType<ComboBox>().Single(c => c.Items.Contains("400 kHz"));
+                    clock.SelectedIndex = (clock.SelectedIndex + 1) % clock.Items.Count;
+                    chosen = (string)clock.SelectedItem;
+                    ShellFixture.Descendants(dialog).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+                });
+                Assert.True(File.Exists(file));
+                Assert.Equal(chosen, (string)XElement.Load(file).Attribute("i2cClock"));
+            }
+            finally
+            {
+                File.Delete(file);
             }
         }
     }
