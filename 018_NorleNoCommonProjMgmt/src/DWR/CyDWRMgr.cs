@@ -123,6 +123,8 @@ namespace NorleNo.Common.ProjMgmt.DWR
                 CyApp.GetCurrentApp().RfrMgr.RaiseEvent(CyRfrMgrAction.PROJECT,
                          m_owningPrj,
                          CySsModelRefreshReasons.DWR_UPDATE);
+                // The models are generated for the device: the explorer's node lists its editors.
+                CyApp.GetCurrentApp().RfrMgr.RaiseEvent(CyRfrMgrAction.DWR_Generate_Completed, m_owningPrj);
             }
 
             CyBasic.RaiseEvent(m_selectedDeviceChanged, this, e);

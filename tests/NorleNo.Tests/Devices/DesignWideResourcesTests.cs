@@ -226,11 +226,12 @@ namespace NorleNo.Tests.Devices
 
         // J41/J20: with the editor open on its Pins tab, a device chosen in Project > Device
         // Selector is shown at once: the Pins tab stays shown, the tabs follow the device (EEPROM
-        // only on NRL4025SXI-28), and an edit made after the change is saved.
+        // only on NRL4025SXI-28), the Workspace Explorer's Design Wide Resources node lists the
+        // same tabs, and an edit made after the change is saved.
         [Fact]
         public void OpenEditorFollowsTheDeviceChosenInTheDeviceSelector()
         {
-            DevicesProject.New(m_shell, "NRL4025SXI-28", "Switch");
+            CyPrjMgmtProjectPrivoNoExe project = DevicesProject.New(m_shell, "NRL4025SXI-28", "Switch");
             try
             {
                 m_shell.Run(() => ShowTab("Pins"));
@@ -247,6 +248,9 @@ namespace NorleNo.Tests.Devices
                         TabControl tabs = ShellFixture.Descendants(editor).OfType<TabControl>().First();
                         Assert.Equal("Pins", tabs.SelectedTab.Text);
                         Assert.Equal(part == "NRL4025SXI-28", tabs.TabPages.Cast<TabPage>().Any(p => p.Text == "EEPROM"));
+                        CyPrjMgmtItem dwr = project.FindItemByName<CyPrjMgmtItem>(project.DWRMgr.CanonicalName);
+                        Assert.Equal(tabs.TabPages.Cast<TabPage>().Select(p => p.Text),
+                            CyPrjMgr.GetAppPlugin().ExplorerWindow.FindNodeForItem(dwr).Nodes.Select(n => n.Text));
                     });
                 }
                 m_shell.Run(() =>
