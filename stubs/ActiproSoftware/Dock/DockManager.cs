@@ -394,7 +394,9 @@ namespace ActiproSoftware.UIStudio.Dock
             w.Leave += Flyout_Leave;
         }
 
-        private void Flyout_Leave(object sender, EventArgs e) { HideFlyout(); }
+        // The window leaves the flyout once the focus has moved: taken out of the form during Leave, it
+        // took the focus out with it, Mono gave none to the clicked document, and typed keys were lost.
+        private void Flyout_Leave(object sender, EventArgs e) { m_flyout.BeginInvoke(new MethodInvoker(() => { if (m_flyoutWindow == sender) HideFlyout(); })); }
 
         private void HideFlyout()
         {
@@ -660,6 +662,7 @@ namespace ActiproSoftware.UIStudio.Dock
                 if (w.FloatForm != null)
                 {
                     var we = WindowElement(floating, w);
+                    we.SetAttribute("Side", w.LastSide.ToString());
                     we.SetAttribute("X", w.FloatingLocation.X.ToString());
                     we.SetAttribute("Y", w.FloatingLocation.Y.ToString());
                 }
@@ -768,6 +771,7 @@ namespace ActiproSoftware.UIStudio.Dock
                 case "Floating":
                     w.FloatingLocation = new Point(IntAttr(we, "X", 100), IntAttr(we, "Y", 100));
                     ShowFloating(w);
+                    w.LastSide = side;
                     break;
                 case "AutoHide": ShowAutoHidden(w, side); break;
                 case "Documents": ShowAsDocument(w, null, -1); break;

@@ -155,9 +155,10 @@ namespace NorleNo.Tests.Shell
         }
 
         // An auto-hidden window opened by a click on its strip tab closes on a click in a document
-        // (it stayed open: it never had the focus it closes on losing).
+        // (it stayed open: it never had the focus it closes on losing), and keys then go into the
+        // document (they were lost: the window left the flyout while the focus moved).
         [Fact]
-        public void AFlyoutOpenedFromItsStripClosesOnAClickInADocument()
+        public void AFlyoutOpenedFromItsStripClosesOnAClickInADocumentThatThenTakesKeys()
         {
             string file = ShellFixture.TempFile("flyout.c", "int a;\n");
             WellaTo fwk = m_shell.Framework;
@@ -194,14 +195,13 @@ namespace NorleNo.Tests.Shell
                     return editor.PointToScreen(new Point(editor.Width / 2, editor.Height / 4));
                 });
                 Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => !open()));
+                ShellFixture.Xdo("type", "--delay", "60", "xyz");
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => fwk.DocumentManager.GetOpenDocuments().OfType<CyFileEditor>().Single(d => d.CanonicalName == file).SyntaxEditor.Document.Text.Contains("xyz")));
             }
             finally
             {
-                m_shell.Run(() =>
-                {
-                    fwk.RaiseCommand(CyCommandIDs.WindowCloseAllDocuments);
-                    Assert.True(fwk.RaiseCommand(WellaTo.ResetLayoutId));
-                });
+                Editor.EditorDocumentTests.CloseAll(m_shell);
+                m_shell.Run(() => Assert.True(fwk.RaiseCommand(WellaTo.ResetLayoutId)));
             }
         }
 
