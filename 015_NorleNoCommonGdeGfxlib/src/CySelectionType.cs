@@ -15,12 +15,12 @@ namespace NorleNo.Common.GdeGfxlib
         Add = ADD,
         EXTENDED = ADD,
         Silent = ADD,
+        NewSelection = ADD,
 
         Remove = REMOVE,
 
         Replace = REPLACE,
         New = REPLACE,
-        NewSelection = REPLACE,
         Select = REPLACE,
         SetSelect = REPLACE,
         All = REPLACE,

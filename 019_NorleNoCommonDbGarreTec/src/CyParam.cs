@@ -52,6 +52,12 @@ namespace NorleNo.Common.Db.GarreTec
             m_name = src.m_name;
             m_expression = src.m_expression;
             m_def = src.m_def;
+            // The copy keeps the last evaluation's value and messages: an instance's undo copy is
+            // put back evaluated as it was.
+            m_value = src.m_value;
+            m_errors = new List<string>(src.m_errors);
+            m_warnings = new List<string>(src.m_warnings);
+            m_infos = new List<string>(src.m_infos);
         }
 
         /// <summary>

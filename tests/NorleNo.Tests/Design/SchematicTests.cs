@@ -245,6 +245,47 @@ namespace NorleNo.Tests.Design
             }
         }
 
+        // J30: Xor2 with a wire from its y to open space, dragged by its body, moves with the
+        // wire's end on y (the wire took Xor2's place in the selection and moved alone); one
+        // Ctrl+Z puts both back.
+        [Fact]
+        public void InstanceWithAWireToOpenSpaceDraggedMovesAndUndoes()
+        {
+            try
+            {
+                CySchematicDocument doc = DesignUi.NewDesign(m_shell, DesignUi.NewFolder());
+                var ui = new DesignUi(m_shell);
+                CyCanvas canvas = ui.CanvasOf(doc);
+                ui.DropFromCatalog("Xor2", ui.ScreenOfClient(canvas, new Point(200, 200)));
+                Func<CyInst> xor = () => m_shell.Run(() => doc.Model.Insts.Single());
+                Func<PointF[]> ends = () => m_shell.Run(() => doc.Model.Wires.SelectMany(w => new[] { w.WireShape.Point1, w.WireShape.Point2 }).ToArray());
+                PointF y = ContactOf(xor(), "y");
+                ui.Click(ui.ScreenOfClient(canvas, new Point(300, 400)));
+                ui.Key("w");
+                ui.Click(ui.ScreenOf(canvas, y));
+                ui.Click(ui.ScreenOf(canvas, new PointF(y.X + 80, y.Y)), 2);
+                ui.Key("Escape");
+                PointF[] before = ends();
+                Assert.Contains(y, before);
+
+                Point grab = ui.ScreenOf(canvas, m_shell.Run(() => Centre(xor().Shape.EditBounds)));
+                ui.Click(ui.ScreenOfClient(canvas, new Point(300, 400)));
+                ui.Drag(grab, new Point(grab.X, grab.Y + 120));
+                PointF moved = ContactOf(xor(), "y");
+                Assert.True(moved.Y > y.Y + 30, "Xor2 moved down: " + y + " -> " + moved);
+                Assert.Contains(moved, ends());
+
+                ui.Key("ctrl+z");
+                Assert.Equal(y, ContactOf(xor(), "y"));
+                Assert.Equal(before, ends());
+            }
+            finally
+            {
+                DesignUi.Park();
+                m_shell.RunAcceptingQuestions(() => NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace());
+            }
+        }
+
         private static PointF Centre(RectangleF r)
         {
             return new PointF(r.Left + r.Width / 2, r.Top + r.Height / 2);
@@ -374,7 +415,8 @@ namespace NorleNo.Tests.Design
         }
 
         // J31: Configure of an And2 beside a Xor2, the Xor2's name refused, then Cancel: the And2
-        // shows, keeps and saves the name it had (the refused name stayed in its INSTANCE_NAME).
+        // shows, keeps and saves the name it had (the refused name stayed in its INSTANCE_NAME),
+        // and its next Configure has the first one's title.
         [Fact]
         public void ConfigureCancelledAfterARefusedNameKeepsTheName()
         {
@@ -390,6 +432,7 @@ namespace NorleNo.Tests.Design
                 string ownName = m_shell.Run(() => inst.GetUserGivenName()), ownExpr = m_shell.Run(() => inst.GetParamByName("INSTANCE_NAME").Expression);
                 string otherName = m_shell.Run(() => doc.Model.Insts.Single(i => i != inst).GetUserGivenName());
                 CyParamEditor dialog = OpenConfigure(ui, canvas, inst);
+                string title = m_shell.Run(() => dialog.Text);
                 Shell.ShellFixture.Xdo("key", "ctrl+a", "type", otherName);
                 Shell.ShellFixture.Xdo("key", "Tab");
                 Assert.Contains("'" + otherName + "'", AnswerRefusal(dialog));
@@ -404,6 +447,11 @@ namespace NorleNo.Tests.Design
                 m_shell.Run(() => inst.Shape.Apply(s => { if (s is CyAnnotation) shown.Add(((CyAnnotation)s).DisplayText); }));
                 Assert.Contains(ownName, shown);
                 Assert.DoesNotContain(otherName, shown);
+                // The next Configure is titled as the first (it named the component: the instance
+                // put back had no evaluated parameters).
+                dialog = OpenConfigure(ui, canvas, inst);
+                Assert.Equal(title, m_shell.Run(() => { dialog.Close(); return dialog.Text; }));
+                ui.Settle();
                 ui.Click(ui.ScreenOfClient(canvas, new Point(600, 300)));
                 ui.Save(doc);
                 Assert.False(m_shell.Run(() => doc.IsModified));
