@@ -44,13 +44,13 @@ namespace NorleNo.Common.Base
         Both,
         Write,
         PerInstance,
-        XML,
+        XML = USER,
         Xml = XML,
-        Global,
-        LOCALONLY,
-        External,
-        OutputOnly,
-        SaveUser,
+        Global = USER,
+        LOCALONLY = USER,
+        External = USER,
+        OutputOnly = USER,
+        SaveUser = USER,
     }
 
     [Flags]

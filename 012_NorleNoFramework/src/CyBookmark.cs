@@ -14,6 +14,7 @@ namespace NorleNo.Framework
     /// Bookmarks are saved with the project (CyBookmarkData) relative to its folder.
     /// </summary>
     [Guid("5B0F6C3E-2D0A-4C21-9E47-7C1D2B8A4F60")]
+    [CyTypeMapper]
     public class CyBookmark : CyMarginIndicator, ICySerializableMarginIndicator
     {
         private const string FilenameTag = "filename";

@@ -373,6 +373,7 @@ namespace NorleNo.Common.ProjMgmt
                 if (!CheckCancelBuild(true)) 
                     return false;
 
+                GetNodeState();
                 UpdateWorkspaceDocs();
 
                 var close = GetDocsToClose(CurrentWrkspc);

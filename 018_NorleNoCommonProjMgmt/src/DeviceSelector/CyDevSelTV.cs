@@ -1384,7 +1384,6 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
             // visible column lists, and dropped when the value is empty. Any filter entry on a
             // mapped column is dropped outright, and the sort entry is renamed, or removed when
             // the value is empty.
-            colNameMap[COLUMN_NAME_FAMILY] = "Architecture";
             colNameMap["TEMPERATUREGRADE"] = "AUTOMOTIVE_QUALIFIED"; // Changed Name
 
             if (state.ContainsKey(State_ColumnOrder))

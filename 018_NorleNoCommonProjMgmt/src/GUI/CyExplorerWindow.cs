@@ -562,6 +562,8 @@ namespace NorleNo.Common.ProjMgmt.GUI
                         string id = NodeIdMaker(node);
                         if (expanded != null && expanded.Contains(id))
                             node.Expand();
+                        else if (expanded != null)
+                            node.Collapse();
                         if (id == selected)
                             pair.Value.SelectedNode = node;
                     }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using NorleNo.Common;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Db.DeviceDb.Catalog;
@@ -232,6 +233,50 @@ namespace NorleNo.Tests.Projects
                 CloseWorkspace();
                 CyPrjMgmtWrkspc reopened = OpenRecent(wrkspc);
                 Shell.Run(() => Assert.Equal(CyFileType.DOC, reopened.FindItemByCanonicalName<CyPrjMgmtFile>(CyAbsPath.Convert(main).Value, true).BuildType.FileType));
+            }
+            finally
+            {
+                CloseWorkspace();
+            }
+        }
+
+        // J47/J13/J16: breakpoints (Debug > Toggle Breakpoint), a bookmark (Edit > Toggle Bookmark)
+        // in main.c and a folder collapsed in the explorer are back after Save All, Close
+        // Workspace and Recent Projects (the user files kept none of them).
+        [Fact]
+        public void BreakpointsBookmarkAndExplorerStateAreBackWhenTheWorkspaceOpensAgain()
+        {
+            string dir = NewFolder("saved");
+            try
+            {
+                CyPrjMgmtProject project = NewDesignProject(dir, "Saved");
+                string main = Path.Combine(project.VirtualDirectoryName, "main.c");
+                string wrkspc = Shell.Run(() => PrjMgr.CurrentWrkspc.CanonicalName.ToString());
+                Func<CyPrjMgmtWrkspc, CyTreeNode> headers = w => PrjMgr.ExplorerWindow.FindNodeForItem(
+                    w.CurrentProject.AllItems<CyPrjMgmtFolder>(SearchOption.AllDirectories).Single(f => f.DisplayName == "Header Files"));
+                Shell.Run(() =>
+                {
+                    CyFileEditor ed = Editor.EditorDocumentTests.Open(Fwk, main);
+                    foreach (int line in new[] { 14, 16 })
+                    {
+                        ed.GoTo(0, line);
+                        Assert.True(Fwk.RaiseCommand(CyCommandID.ObtainID("Debug", "Bpt Toggle")));
+                    }
+                    ed.GoTo(0, 12);
+                    Assert.True(Fwk.RaiseCommand(CyCommandIDs.EditToggleBookmarkId));
+                    headers(PrjMgr.CurrentWrkspc).Collapse();
+                    Assert.True(Fwk.RaiseCommand(CyCommandIDs.FileSaveAll));
+                });
+                Shell.RunAcceptingQuestions(() => Fwk.RaiseCommand(CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameCloseWksp)));
+                CyPrjMgmtWrkspc reopened = OpenRecent(wrkspc);
+                Shell.Run(() =>
+                {
+                    Assert.True(Fwk.RaiseCommand(CyCommandID.ObtainID("Debug", "Breakpoints")));
+                    Control view = Application.OpenForms.Cast<Form>().SelectMany(f => AllControls(f)).OfType<NorleNo.Common.Debugger.CyBreakpointMgrView>().First();
+                    Assert.Equal(new[] { "main.c:14", "main.c:16" }, AllControls(view).OfType<ListView>().Single().Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text));
+                    Assert.Single(Editor.EditorDocumentTests.Open(Fwk, main).GetIndicatorsAt<CyBookmark>(12));
+                    Assert.False(headers(reopened).IsExpanded);
+                });
             }
             finally
             {
