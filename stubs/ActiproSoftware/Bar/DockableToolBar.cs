@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace ActiproSoftware.UIStudio.Bar
@@ -58,7 +59,14 @@ namespace ActiproSoftware.UIStudio.Bar
         public int DockedColumn { get { return m_dockedColumn; } set { m_dockedColumn = value; Relayout(); } }
         public DockableToolBarPosition Position { get { return m_position; } set { m_position = value; Relayout(); } }
 
-        protected virtual ToolStrip CreateStrip() { return new ToolStrip { GripStyle = ToolStripGripStyle.Visible }; }
+        protected virtual ToolStrip CreateStrip() { return new BarStrip { GripStyle = ToolStripGripStyle.Visible }; }
+
+        /// <summary>Opens an item by its letter only with Alt, as a Windows tool bar does (Mono's
+        /// ToolStrip takes a plain letter typed in any control of the form).</summary>
+        private sealed class BarStrip : ToolStrip
+        {
+            protected override bool ProcessMnemonic(char charCode) { return ModifierKeys == Keys.Alt && base.ProcessMnemonic(charCode); }
+        }
 
         /// <summary>Puts the default links back.</summary>
         public virtual void Reset()
@@ -130,7 +138,22 @@ namespace ActiproSoftware.UIStudio.Bar
     public class MenuBar : DockableToolBar
     {
         public MenuBar(string key) : base(key) { RequiresFullRow = true; }
-        protected override ToolStrip CreateStrip() { return new MenuStrip(); }
+        protected override ToolStrip CreateStrip() { return new MenuBarStrip(); }
+
+        /// <summary>Opens a menu by its letter only with Alt or while the bar is active with an item
+        /// selected, as a Windows menu bar does (Mono's MenuStrip takes a plain letter typed in any
+        /// control of the form, and stays active, with no item selected, after a menu opened by a
+        /// click is closed by a click elsewhere).</summary>
+        private sealed class MenuBarStrip : MenuStrip
+        {
+            private bool m_active;
+            protected override void OnMenuActivate(EventArgs e) { m_active = true; base.OnMenuActivate(e); }
+            protected override void OnMenuDeactivate(EventArgs e) { m_active = false; base.OnMenuDeactivate(e); }
+            protected override bool ProcessMnemonic(char charCode)
+            {
+                return (ModifierKeys == Keys.Alt || m_active && Items.Cast<ToolStripItem>().Any(i => i.Selected)) && base.ProcessMnemonic(charCode);
+            }
+        }
     }
 
     /// <summary>A tool bar control placed by the caller (not docked by the manager).</summary>
@@ -157,6 +180,9 @@ namespace ActiproSoftware.UIStudio.Bar
         }
 
         public BarCommandLinkCollection CommandLinks { get; }
+
+        /// <summary>Opens an item by its letter only with Alt, as a Windows tool bar does.</summary>
+        protected override bool ProcessMnemonic(char charCode) { return ModifierKeys == Keys.Alt && base.ProcessMnemonic(charCode); }
 
         /// <summary>Whether the buttons run across or down the bar.</summary>
         public new Orientation Orientation

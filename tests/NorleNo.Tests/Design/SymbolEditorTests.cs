@@ -88,6 +88,58 @@ namespace NorleNo.Tests.Design
                 });
             }
         }
+        // Issue 38.4: on the canvas of a symbol made with Project > Add Block Item, the letters E and
+        // T open no menu (Mono's menu bar took them as the Edit and Tools menus' letters); Alt+E does.
+        [Fact]
+        public void LetterOnTheCanvasOpensNoMenu()
+        {
+            string dir = DesignUi.NewFolder();
+            WellaTo fwk = m_shell.Framework;
+            var prjMgr = NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin();
+            DesignUi.RunApproving(m_shell, () =>
+            {
+                ICyAutoPmLibPrj prj;
+                CyAutoErr err = fwk.AutomationApp.ProjectManager.CreateNewLibPrj(CyAutoPmNewLibPrjInfo.CreateInNewWks("Wks", "Lib", dir), out prj);
+                Assert.True(err.IsOk, err.Message);
+            });
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                m_shell.Run(() => prjMgr.ExplorerWindow.SelectedWrkspcViewMode = NorleNo.Common.ProjMgmt.GUI.CyWrkspcViewMode.Components);
+                var addItem = Editor.EditorDocumentTests.MenuItem(m_shell, "Project", "Add Block Item");
+                m_shell.WithDialog<NorleNo.Common.ProjMgmt.GUI.CyNewComponentItemDialog>(() => addItem.PerformClick(), add =>
+                    Shell.ShellFixture.Descendants(add).OfType<System.Windows.Forms.Button>().First(b => b.Visible && b.Text == "Create new").PerformClick());
+                var doc = m_shell.Run(() => fwk.DocumentManager.GetOpenDocuments().OfType<CySymbolDocument>().Single());
+                CyCanvas canvas = m_shell.Run(() => doc.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
+                ui.Click(ui.ScreenOfClient(canvas, new Point(300, 200)));
+                string[] opened = new[] { "e", "t", "alt+e" }.Select(key =>
+                {
+                    ui.Key(key);
+                    string menus = m_shell.Run(() => string.Join(",", fwk.Form.MainMenuStrip.Items.OfType<System.Windows.Forms.ToolStripMenuItem>()
+                        .Where(i => i.DropDown.Visible).Select(i => i.Text)));
+                    ui.Key("Escape", "Escape");
+                    return menus;
+                }).ToArray();
+                Assert.Equal(new[] { "", "", "&Edit" }, opened);
+            }
+            finally
+            {
+                DesignUi.Park();
+                DesignUi.RunApproving(m_shell, () =>
+                {
+                    fwk.RaiseCommand(CyCommandIDs.WindowCloseAllDocuments);
+                    prjMgr.CloseWorkspace();
+                    prjMgr.ExplorerWindow.SelectedWrkspcViewMode = NorleNo.Common.ProjMgmt.GUI.CyWrkspcViewMode.Source;
+                }, f =>
+                {
+                    var no = f.Controls.Find("m_noButton", true).OfType<System.Windows.Forms.Button>().FirstOrDefault();
+                    if (no == null) return false;
+                    no.PerformClick();
+                    return true;
+                });
+            }
+        }
+
         /// <summary>The first visible form besides the main one that matches, once it shows.</summary>
         private System.Windows.Forms.Form WaitForForm(System.Func<System.Windows.Forms.Form, bool> match)
         {
