@@ -14,7 +14,7 @@ namespace ActiproSoftware.UIStudio.Bar
 {
     public enum BarCustomizeMode { None, CustomizeDialog }
 
-    public class BarManager : Component
+    public class BarManager : Component, IMessageFilter
     {
         private Control m_host;
         private ImageList m_imageList;
@@ -85,12 +85,14 @@ namespace ActiproSoftware.UIStudio.Bar
                 if (m_host != null)
                 {
                     m_host.KeyDown -= Host_KeyDown;
+                    Application.RemoveMessageFilter(this);
                     foreach (var p in m_panels.Values) m_host.Controls.Remove(p);
                 }
                 m_host = value;
                 if (m_host == null) return;
                 if (m_host is Form f) f.KeyPreview = true;
                 m_host.KeyDown += Host_KeyDown;
+                Application.AddMessageFilter(this);
                 m_host.VisibleChanged += (s, e) => LayoutBars();
                 foreach (var pos in new[] { DockableToolBarPosition.Left, DockableToolBarPosition.Right, DockableToolBarPosition.Bottom, DockableToolBarPosition.Top })
                 {
@@ -211,6 +213,15 @@ namespace ActiproSoftware.UIStudio.Bar
         private void Host_KeyDown(object sender, KeyEventArgs e)
         {
             if (ProcessShortcut(e.KeyData)) { e.Handled = true; e.SuppressKeyPress = true; }
+        }
+
+        /// <summary>While a chord waits, takes the next key before the control with the focus, which
+        /// may take it itself (the editor's Ctrl+X) so that the host never raises its KeyDown.</summary>
+        bool IMessageFilter.PreFilterMessage(ref Message m)
+        {
+            const int WM_KEYDOWN = 0x100, WM_SYSKEYDOWN = 0x104;
+            return m_pendingChord != Keys.None && (m.Msg == WM_KEYDOWN || m.Msg == WM_SYSKEYDOWN)
+                && ProcessShortcut((Keys)(int)m.WParam | Control.ModifierKeys);
         }
 
         private bool ModeMatches(BarKeyboardShortcut sc) { return sc.Mode == null || sc.Mode == SelectedMode; }
@@ -404,7 +415,7 @@ namespace ActiproSoftware.UIStudio.Bar
         {
             if (disposing)
             {
-                if (m_host != null) m_host.KeyDown -= Host_KeyDown;
+                if (m_host != null) { m_host.KeyDown -= Host_KeyDown; Application.RemoveMessageFilter(this); }
                 foreach (DockableToolBar t in DockableToolBars) t.Dispose();
             }
             base.Dispose(disposing);
