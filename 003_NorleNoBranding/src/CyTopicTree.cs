@@ -310,6 +310,7 @@ namespace NorleNo.Branding
                 TreeNode nodeMouseOn = m_nodeMouseOn;
                 m_nodeMouseOn = null;
                 InvalidateNode(nodeMouseOn);
+                ResetToolTip();
             }
             base.OnMouseLeave(e);
         }
