@@ -378,7 +378,8 @@ namespace NorleNo.Common.ProjMgmt
 
                 var close = GetDocsToClose(CurrentWrkspc);
 
-                if (!DesignerFramework.DocumentManager.PromptShouldClose(close))
+                // On exit the framework's close has asked about the modified files already.
+                if (!DesignerFramework.IsClosing && !DesignerFramework.DocumentManager.PromptShouldClose(close))
                     return false;
 
                 using (new CyStatusBarMessageSection(DesignerFramework, CyPrjMgmtResource.ClosingWorkspace))

@@ -97,7 +97,7 @@ namespace NorleNo.Common.ProjMgmt
         #region ICyPlugin closing
         /// <summary>
         /// The program closes only when the open workspace closes (the user may keep it open when
-        /// asked to save its changes).
+        /// asked to cancel a running build; the framework's close has asked about the changes).
         /// </summary>
         public CyClosingResult Closing()
         {

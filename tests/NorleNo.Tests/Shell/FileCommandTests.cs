@@ -7,6 +7,7 @@ using NorleNo.Common;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Base.Dialogs;
+using NorleNo.Common.ProjMgmt;
 using NorleNo.Framework;
 using Xunit;
 
@@ -125,6 +126,76 @@ namespace NorleNo.Tests.Shell
             }
             finally
             {
+                m_shell.Run(() =>
+                {
+                    foreach (CyFileEditor ed in docs.GetOpenDocuments().OfType<CyFileEditor>())
+                        ed.SyntaxEditor.Document.Modified = false;
+                    fwk.RaiseCommand(CyCommandIDs.WindowCloseAllDocuments);
+                });
+            }
+        }
+
+        /// <summary>File > Exit, each question answered by the button named; gives the number asked.</summary>
+        private int Exit(string answer)
+        {
+            int asked = 0;
+            Form last = null;
+            IAsyncResult exit = m_shell.Framework.Form.BeginInvoke(new Action(() => m_shell.Framework.RaiseCommand(CyCommandIDs.FileExit)));
+            while (!exit.AsyncWaitHandle.WaitOne(100))
+                m_shell.Run(() =>
+                {
+                    Form question = Application.OpenForms.OfType<CyFileListDialog>().FirstOrDefault(f => f.Visible && f != last);
+                    if (question == null)
+                        return;
+                    asked++;
+                    last = question;
+                    ShellFixture.Descendants(question).OfType<Button>().Single(b => b.Text.Replace("&", "") == answer).PerformClick();
+                });
+            m_shell.Framework.Form.EndInvoke(exit);
+            return asked;
+        }
+
+        // File > Exit asks once about the changed files, a changed C file of the open workspace among
+        // them: No closes the workspace leaving the file as it is on disk (its close asked again);
+        // Cancel keeps the program.
+        [Fact]
+        public void ExitAsksOnceAboutChangedFiles()
+        {
+            string loose = ShellFixture.TempFile("loose.c", "int l;\n");
+            string prj = Path.Combine(Path.GetDirectoryName(loose), "EmptyDesign.cydsn");
+            string example = Path.Combine(m_shell.Run(() => CyApp.GetCurrentApp().InstallLocation), "examples", "sampleprojects", "EmptyDesign", "EmptyDesign.cydsn");
+            foreach (string file in Directory.GetFiles(example, "*", SearchOption.AllDirectories))
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(prj + file.Substring(example.Length)));
+                File.Copy(file, prj + file.Substring(example.Length));
+            }
+            string main = Path.Combine(prj, "main.c");
+            string text = File.ReadAllText(main);
+            WellaTo fwk = m_shell.Framework;
+            CyDocumentManager docs = fwk.DocumentManager;
+            // The shared program must go on: after the program's own closing steps its window stays.
+            FormClosingEventHandler stay = (sender, e) => e.Cancel = true;
+            fwk.Form.FormClosing += stay;
+            try
+            {
+                ChooseFile(() => fwk.RaiseCommand(CyPrjMgr.OpenWkspId), Path.Combine(prj, "EmptyDesign.cyprj"));
+                ChooseFile(() => fwk.RaiseCommand(CyCommandIDs.FileOpen), main);
+                ChooseFile(() => fwk.RaiseCommand(CyCommandIDs.FileOpen), loose);
+                m_shell.Run(() =>
+                {
+                    Assert.NotNull(CyPrjMgr.GetAppPlugin().CurrentWrkspc);
+                    foreach (CyFileEditor ed in docs.GetOpenDocuments().OfType<CyFileEditor>())
+                        ed.SyntaxEditor.SelectedView.InsertText("int x;\n");
+                });
+                Assert.Equal(1, Exit("No"));
+                Assert.Null(m_shell.Run(() => CyPrjMgr.GetAppPlugin().CurrentWrkspc));
+                Assert.Equal(text, File.ReadAllText(main));
+                Assert.Equal(1, Exit("Cancel"));
+                Assert.False(m_shell.Run(() => fwk.IsClosing || !docs.IsOpen(loose)));
+            }
+            finally
+            {
+                fwk.Form.FormClosing -= stay;
                 m_shell.Run(() =>
                 {
                     foreach (CyFileEditor ed in docs.GetOpenDocuments().OfType<CyFileEditor>())
