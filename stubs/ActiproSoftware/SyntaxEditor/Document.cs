@@ -42,7 +42,7 @@ namespace ActiproSoftware.SyntaxEditor
         public string Filename { get; set; }
         private int m_tabSize;
         /// <summary>The columns a tab stands for; the editor shows its tabs that wide again.</summary>
-        public int TabSize { get { return m_tabSize; } set { m_tabSize = value; OnIndicatorsChanged(); } }
+        public int TabSize { get { return m_tabSize; } set { m_tabSize = value; OnIndicatorsChanged(new TextRange(0, Length)); } }
         /// <summary>The number shown for the first line in the line number margin.</summary>
         public int AutoLineNumberingBase { get; set; } = 1;
         public bool AutoConvertTabsToSpaces { get; set; }
@@ -57,10 +57,11 @@ namespace ActiproSoftware.SyntaxEditor
         public event DocumentModificationEventHandler TextChanged;
         public event EventHandler ModifiedChanged;
         public event EventHandler ReadOnlyChanged;
-        /// <summary>Raised when an indicator was added or removed.</summary>
-        public event EventHandler IndicatorsChanged;
+        /// <summary>Raised when an indicator was added or removed (with the range it marks), or the tab
+        /// size changed (with the whole text).</summary>
+        public event EventHandler<TextRangeEventArgs> IndicatorsChanged;
 
-        internal void OnIndicatorsChanged() { IndicatorsChanged?.Invoke(this, EventArgs.Empty); }
+        internal void OnIndicatorsChanged(TextRange range) { IndicatorsChanged?.Invoke(this, new TextRangeEventArgs(range)); }
 
         public int Length { get { return m_text.Length; } }
 
@@ -226,7 +227,7 @@ namespace ActiproSoftware.SyntaxEditor
             LineIndicators.OnModified(mod);
             if (recordUndo) UndoRedo.Record(mod);
             Modified = true;
-            Reparse();
+            Reparse(mod);
             m_language.RaiseDocumentTextChanged(this, args);
             TextChanged?.Invoke(this, args);
         }
@@ -292,15 +293,20 @@ namespace ActiproSoftware.SyntaxEditor
         // ---- parsing ----
 
         /// <summary>Lexes the text with the language, then rebuilds outlining and runs the semantic parse.</summary>
-        public void Reparse()
+        public void Reparse() { Reparse(null); }
+
+        /// <summary>After a change the language lexes from the changed line on, as far as it answers: its
+        /// tokens replace the old ones there, and the old ones after move with the change.</summary>
+        private void Reparse(DocumentModification mod)
         {
-            Tokens.Clear();
             if (LexicalParsingEnabled && m_language != null)
             {
-                var target = new TokenCollector(Tokens);
-                m_language.PerformLexicalParse(this, new TextRange(0, Length), target);
-                Tokens.Sort();
+                int shift = mod == null ? 0 : mod.InsertedLength - mod.DeletedLength;
+                var target = new TokenCollector(Tokens, shift);
+                var range = mod == null ? new TextRange(0, Length) : new TextRange(Lines[Lines.IndexOf(mod.Offset)].StartOffset, mod.InsertionEndOffset);
+                Tokens.Replace(m_language.PerformLexicalParse(this, range, target), target.Parsed, shift);
             }
+            else Tokens.Clear();
             if (Outlining.Mode == OutliningMode.Automatic) Outlining.Rebuild();
             if (SemanticParsingEnabled && m_language != null)
                 m_language.PerformSemanticParse(this, new TextRange(0, Length), SemanticParseFlags.None);
@@ -309,11 +315,18 @@ namespace ActiproSoftware.SyntaxEditor
         private sealed class TokenCollector : ILexicalParseTarget
         {
             private readonly TokenCollection m_tokens;
-            public TokenCollector(TokenCollection tokens) { m_tokens = tokens; }
+            private readonly int m_shift;
+            internal readonly List<IToken> Parsed = new List<IToken>();
+            public TokenCollector(TokenCollection tokens, int shift) { m_tokens = tokens; m_shift = shift; }
             public void OnPreParse(int startOffset) { }
-            public void OnTokenParsed(IToken token, int length) { if (token != null) m_tokens.Add(token); }
+            public void OnTokenParsed(IToken token, int length) { if (token != null) Parsed.Add(token); }
             public void OnPostParse() { }
-            public bool HasStateChangedAtOffset(int offset, ILexicalState state) { return false; }
+            /// <summary>Whether no token (of the text before the change) started at the offset in that state.</summary>
+            public bool HasStateChangedAtOffset(int offset, ILexicalState state)
+            {
+                var old = m_tokens.GetTokenAtOffset(offset - m_shift);
+                return old == null || old.StartOffset != offset - m_shift || old.LexicalState != state;
+            }
         }
 
         public void Dispose()

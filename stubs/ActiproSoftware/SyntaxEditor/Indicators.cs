@@ -115,20 +115,19 @@ namespace ActiproSoftware.SyntaxEditor
             indicator.TextRange = range.Normalized;
             indicator.Layer = this;
             m_list.Add(indicator);
-            Document?.OnIndicatorsChanged();
+            Document?.OnIndicatorsChanged(indicator.TextRange);
             return true;
         }
 
         public void Remove(SpanIndicator indicator)
         {
-            if (indicator != null && m_list.Remove(indicator)) { indicator.Layer = null; Document?.OnIndicatorsChanged(); }
+            if (indicator != null && m_list.Remove(indicator)) { indicator.Layer = null; Document?.OnIndicatorsChanged(indicator.TextRange); }
         }
 
         public void Clear()
         {
-            foreach (var i in m_list) i.Layer = null;
+            foreach (var i in m_list) { i.Layer = null; Document?.OnIndicatorsChanged(i.TextRange); }
             m_list.Clear();
-            Document?.OnIndicatorsChanged();
         }
 
         public bool Contains(SpanIndicator indicator) { return m_list.Contains(indicator); }
@@ -165,7 +164,7 @@ namespace ActiproSoftware.SyntaxEditor
             m_list.Sort((a, b) => a.DisplayPriority.CompareTo(b.DisplayPriority));
         }
 
-        public void Remove(SpanIndicatorLayer layer) { m_list.Remove(layer); m_doc.OnIndicatorsChanged(); }
+        public void Remove(SpanIndicatorLayer layer) { m_list.Remove(layer); m_doc.OnIndicatorsChanged(new TextRange(0, m_doc.Length)); }
         public bool Contains(string key) { return this[key] != null; }
         public bool Contains(SpanIndicatorLayer layer) { return m_list.Contains(layer); }
         internal void OnModified(DocumentModification mod) { foreach (var l in m_list) l.OnModified(mod); }
@@ -190,15 +189,15 @@ namespace ActiproSoftware.SyntaxEditor
             indicator.TextRange = new TextRange(line.StartOffset, line.EndOffset);
             indicator.Document = m_doc;
             m_list.Add(indicator);
-            m_doc.OnIndicatorsChanged();
+            m_doc.OnIndicatorsChanged(indicator.TextRange);
         }
 
         public void Remove(LineIndicator indicator)
         {
-            if (m_list.Remove(indicator)) m_doc.OnIndicatorsChanged();
+            if (m_list.Remove(indicator)) m_doc.OnIndicatorsChanged(indicator.TextRange);
         }
 
-        public void Clear() { m_list.Clear(); m_doc.OnIndicatorsChanged(); }
+        public void Clear() { foreach (var i in m_list) m_doc.OnIndicatorsChanged(i.TextRange); m_list.Clear(); }
         public bool Contains(LineIndicator indicator) { return m_list.Contains(indicator); }
 
         public LineIndicator[] GetIndicatorsForDocumentLine(int lineIndex)

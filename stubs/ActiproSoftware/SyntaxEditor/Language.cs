@@ -59,6 +59,8 @@ namespace ActiproSoftware.SyntaxEditor
         void OnPreParse(int startOffset);
         void OnTokenParsed(IToken token, int length);
         void OnPostParse();
+        /// <summary>Whether the text at the offset, lexed in the state, gives other tokens than before (a lexer may stop where not).</summary>
+        bool HasStateChangedAtOffset(int offset, ILexicalState state);
     }
 
     /// <summary>The document's tokens in offset order.</summary>
@@ -70,9 +72,18 @@ namespace ActiproSoftware.SyntaxEditor
         public Document Document { get { return m_doc; } }
         public int Count { get { return m_list.Count; } }
         public IToken this[int index] { get { return m_list[index]; } }
-        internal void Add(IToken t) { m_list.Add(t); }
         internal void Clear() { m_list.Clear(); }
-        internal void Sort() { m_list.Sort((a, b) => a.StartOffset.CompareTo(b.StartOffset)); }
+
+        /// <summary>Puts the tokens lexed over a range in place of the old ones from its start on; the old
+        /// ones from its end on (before a change that moved them by shift) are kept, moved.</summary>
+        internal void Replace(TextRange lexed, List<IToken> tokens, int shift)
+        {
+            tokens.Sort((a, b) => a.StartOffset.CompareTo(b.StartOffset));
+            var after = m_list.FindAll(t => t.StartOffset >= lexed.EndOffset - shift).ConvertAll(t => t.Clone(t.StartOffset + shift, t.Length));
+            m_list.RemoveAll(t => t.StartOffset >= lexed.StartOffset);
+            m_list.AddRange(tokens);
+            m_list.AddRange(after);
+        }
 
         /// <summary>The index of the token that holds the offset (the last token before it when none does).</summary>
         public int IndexOf(int offset)

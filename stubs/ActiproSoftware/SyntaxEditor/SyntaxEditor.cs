@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Printing;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
@@ -22,7 +23,8 @@ namespace ActiproSoftware.SyntaxEditor
         private Document m_document;
         private int m_anchor, m_caret;
         private bool m_syncing, m_fromBox;
-        private int m_dirtyStart = -1;
+        private readonly List<TextRange> m_dirty = new List<TextRange>();
+        private List<IToken> m_tokensBefore = new List<IToken>();
         private bool m_recolorQueued, m_coloring;
         private int m_suspendPainting;
         private char m_typedChar;
@@ -32,6 +34,9 @@ namespace ActiproSoftware.SyntaxEditor
         private ScrollBarType m_scrollBarType = ScrollBarType.Both;
         private readonly Dictionary<FontStyle, Font> m_fonts = new Dictionary<FontStyle, Font>();
         private readonly Dictionary<float, Font> m_tabFonts = new Dictionary<float, Font>();
+
+        /// <summary>Mono's text box's vertical scroll bar, which scrolls its view without moving its caret.</summary>
+        private static readonly System.Reflection.FieldInfo s_vscroll = typeof(TextBoxBase).GetField("vscroll", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 
         /// <summary>
         /// Mono's text box, once a line in its font measured otherwise than its characters one by
@@ -196,36 +201,44 @@ namespace ActiproSoftware.SyntaxEditor
                 if (value == null || value == m_document) return;
                 if (m_document != null)
                 {
+                    m_document.TextChanging -= Document_TextChanging;
                     m_document.TextChanged -= Document_TextChanged;
                     m_document.IndicatorsChanged -= Document_IndicatorsChanged;
                     m_document.ReadOnlyChanged -= Document_ReadOnlyChanged;
-                    m_document.ModifiedChanged -= Document_IndicatorsChanged;
+                    m_document.ModifiedChanged -= Outlining_Changed;
                     m_document.Outlining.Changed -= Outlining_Changed;
                 }
                 m_document = value;
+                m_document.TextChanging += Document_TextChanging;
                 m_document.TextChanged += Document_TextChanged;
                 m_document.IndicatorsChanged += Document_IndicatorsChanged;
                 m_document.ReadOnlyChanged += Document_ReadOnlyChanged;
-                m_document.ModifiedChanged += Document_IndicatorsChanged;
+                // A change of the modified state shows only in the margin's line marks.
+                m_document.ModifiedChanged += Outlining_Changed;
                 m_document.Outlining.Changed += Outlining_Changed;
                 m_syncing = true;
                 try { m_box.Text = m_document.Text; m_box.ReadOnly = m_document.ReadOnly; }
                 finally { m_syncing = false; }
                 m_anchor = m_caret = 0;
-                MarkDirty(0);
+                MarkDirty(0, m_document.Length);
                 DocumentChanged?.Invoke(this, EventArgs.Empty);
             }
         }
 
         private void Document_ReadOnlyChanged(object sender, EventArgs e) { m_box.ReadOnly = m_document.ReadOnly; }
-        private void Document_IndicatorsChanged(object sender, EventArgs e) { MarkDirty(0); m_margin.Invalidate(); }
+        private void Document_IndicatorsChanged(object sender, TextRangeEventArgs e) { MarkDirty(e.TextRange.FirstOffset, e.TextRange.LastOffset); m_margin.Invalidate(); }
         private void Outlining_Changed(object sender, EventArgs e) { m_margin.Invalidate(); }
+
+        private void Document_TextChanging(object sender, DocumentModificationEventArgs e) { m_tokensBefore = m_document.Tokens.Cast<IToken>().ToList(); }
 
         private void Document_TextChanged(object sender, DocumentModificationEventArgs e)
         {
             var mod = e.Modification;
             if (!m_fromBox) PushToBox(mod);
-            MarkDirty(m_document.Lines[m_document.Lines.IndexOf(mod.Offset)].StartOffset);
+            // Text still to colour moves with the change; the changed lines are coloured up to where the tokens are as before.
+            for (int i = 0; i < m_dirty.Count; i++)
+                m_dirty[i] = new TextRange(SpanIndicator.ShiftOffset(m_dirty[i].FirstOffset, mod, true), SpanIndicator.ShiftOffset(m_dirty[i].LastOffset, mod, true));
+            MarkDirty(m_document.Lines[m_document.Lines.IndexOf(mod.Offset)].StartOffset, ChangedTokensEnd(mod));
             UpdateMarginWidth();
             m_margin.Invalidate();
             OnDocumentTextChanged(e);
@@ -251,6 +264,8 @@ namespace ActiproSoftware.SyntaxEditor
                     // Mono's box fails replacing a selection with several lines: remove, then insert.
                     if (mod.DeletedLength > 0) { m_box.SelectedText = string.Empty; m_box.Select(mod.Offset, 0); }
                     m_box.SelectedText = mod.InsertedText;
+                    // Mono's box, inserting line breaks, leaves the lines after them drawn where they were.
+                    if (mod.InsertedText.IndexOf('\n') >= 0) m_box.Invalidate();
                 }
                 if (m_box.TextLength != m_document.Length || m_box.Text != m_document.Text) m_box.Text = m_document.Text;
                 int a = SpanIndicator.ShiftOffset(m_anchor, mod, true);
@@ -319,7 +334,8 @@ namespace ActiproSoftware.SyntaxEditor
 
         private void ReadSelectionFromBox()
         {
-            int s = m_box.SelectionStart, l = m_box.SelectionLength;
+            // Mono's SelectionLength counts each line break twice: the selected text is as long as the document's.
+            int s = m_box.SelectionStart, l = m_box.SelectedText.Length;
             if (Math.Min(m_anchor, m_caret) == s && Math.Abs(m_caret - m_anchor) == l) return;
             if (l == 0) m_anchor = m_caret = s;
             else if (m_anchor == s) m_caret = s + l;
@@ -446,25 +462,53 @@ namespace ActiproSoftware.SyntaxEditor
 
         // ---- colouring ----
 
-        private void MarkDirty(int from)
+        private void MarkDirty(int from, int to)
         {
-            m_dirtyStart = m_dirtyStart < 0 ? from : Math.Min(m_dirtyStart, from);
+            if (to > from && !m_dirty.Exists(r => r.Contains(new TextRange(from, to)))) m_dirty.Add(new TextRange(from, to));
             if (m_recolorQueued || !m_box.IsHandleCreated) return;
             m_recolorQueued = true;
             m_box.BeginInvoke(new MethodInvoker(() => { m_recolorQueued = false; Recolor(false); }));
         }
 
-        /// <summary>Colours the dirty text that is visible (all: the whole visible text).</summary>
+        /// <summary>The end of what a change altered of the tokens: the tokens after it that are as before
+        /// (moved by the change) keep their colours.</summary>
+        private int ChangedTokensEnd(DocumentModification mod)
+        {
+            var now = m_document.Tokens;
+            int shift = mod.InsertedLength - mod.DeletedLength, i = m_tokensBefore.Count - 1, j = now.Count - 1;
+            for (; i >= 0 && j >= 0; i--, j--)
+            {
+                IToken was = m_tokensBefore[i], t = now[j];
+                if (was.EndOffset + shift != t.EndOffset || was.Key != t.Key || was.LexicalState != t.LexicalState) break;
+                // The token that holds the change is as before after it.
+                if (was.StartOffset < mod.DeletionEndOffset) return mod.InsertionEndOffset;
+                if (was.StartOffset + shift != t.StartOffset) break;
+            }
+            return Math.Max(mod.InsertionEndOffset, j >= 0 ? now[j].EndOffset : 0);
+        }
+
+        /// <summary>Colours the dirty text that is visible (all: the whole visible text). Mono's box scrolls
+        /// to each range it selects: text out of sight is coloured once it shows.</summary>
         internal void Recolor(bool all)
         {
-            if (all) m_dirtyStart = 0;
-            if (m_dirtyStart < 0 || m_suspendPainting > 0 || m_coloring || !m_box.IsHandleCreated) return;
-            int end = Math.Min(m_document.Length, LastVisibleOffset + 2000);
-            int start = Math.Min(m_dirtyStart, end);
-            if (start >= end && end < m_document.Length) return;
-            m_dirtyStart = end < m_document.Length ? end : -1;
+            if (all) m_dirty.Add(new TextRange(0, m_document.Length));
+            // While the box's text or selection is set (which scrolls it), the colouring waits its turn.
+            if (m_syncing) { MarkDirty(0, 0); return; }
+            if (m_dirty.Count == 0 || m_suspendPainting > 0 || m_coloring || !m_box.IsHandleCreated) return;
+            int first = m_document.Lines[m_document.Lines.IndexOf(FirstVisibleOffset)].StartOffset;
+            int last = m_document.Lines[m_document.Lines.IndexOf(LastVisibleOffset)].EndOffset;
+            var dirty = m_dirty.ToArray();
+            m_dirty.Clear();
             m_coloring = true;
-            try { ColorRange(start, end); }
+            try
+            {
+                foreach (var r in dirty)
+                {
+                    if (r.FirstOffset < first) m_dirty.Add(new TextRange(r.FirstOffset, Math.Min(r.LastOffset, first)));
+                    if (r.LastOffset > last) m_dirty.Add(new TextRange(Math.Max(r.FirstOffset, last), r.LastOffset));
+                    ColorRange(Math.Max(r.FirstOffset, first), Math.Min(r.LastOffset, last));
+                }
+            }
             finally { m_coloring = false; }
         }
 
@@ -477,8 +521,9 @@ namespace ActiproSoftware.SyntaxEditor
         private void ColorRange(int start, int end)
         {
             if (end <= start) return;
-            // The line most of which shows at the top (the wheel scrolls by pixels).
-            int top = m_document.Lines.IndexOf(m_box.GetCharIndexFromPosition(new Point(1, LineHeight / 2)));
+            // Where the view is (the wheel scrolls by pixels): Mono's box scrolls to each selection.
+            var bar = s_vscroll?.GetValue(m_box) as ScrollBar;
+            int top = bar?.Value ?? 0;
             bool syncing = m_syncing;
             m_syncing = true;
             SetRedraw(false);
@@ -525,8 +570,9 @@ namespace ActiproSoftware.SyntaxEditor
                 foreach (SpanIndicatorLayer layer in m_document.SpanIndicatorLayers)
                     if (layer.Visible) foreach (SpanIndicator ind in layer.GetIndicatorsForTextRange(range)) ApplyIndicator(ind);
                 foreach (LineIndicator ind in m_document.LineIndicators) if (ind.TextRange.OverlapsWith(range)) ApplyIndicator(ind);
-                // Mono's box scrolled to each selection: the line that was at the top goes back there, then the caret is selected.
-                ScrollLineToTop(top);
+                // The caret is selected, and the view goes back where it was (the caret may be out of sight).
+                SelectBox(m_anchor, m_caret);
+                if (bar != null && bar.Value != top) bar.Value = top;
             }
             finally
             {
@@ -860,7 +906,7 @@ namespace ActiproSoftware.SyntaxEditor
             protected override void OnHandleCreated(EventArgs e)
             {
                 base.OnHandleCreated(e);
-                m_owner.MarkDirty(0);
+                m_owner.MarkDirty(0, m_owner.m_document.Length);
             }
 
             protected override void OnResize(EventArgs e)

@@ -128,5 +128,11 @@ namespace ActiproSoftware.SyntaxEditor
         public DocumentModification Modification { get; }
     }
 
+    public class TextRangeEventArgs : EventArgs
+    {
+        public TextRangeEventArgs(TextRange textRange) { TextRange = textRange; }
+        public TextRange TextRange { get; }
+    }
+
     public delegate void DocumentModificationEventHandler(object sender, DocumentModificationEventArgs e);
 }

@@ -399,6 +399,76 @@ namespace NorleNo.Tests.Editor
             }
         }
 
+        // Keys typed mid-way in a long file recolour only the text they changed and what its colour
+        // reaches (an opened comment, up to the next */): no other line is selected, nor drawn.
+        [Fact]
+        public void TypingInALongFileRecoloursOnlyWhatTheKeysChanged()
+        {
+            string dir = MakeDir();
+            string c = Path.Combine(dir, "big.c");
+            File.WriteAllText(c, string.Concat(Enumerable.Range(1, 2000).Select(i => "int v" + i + " = " + i + "; /* line */\n")));
+            try
+            {
+                CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
+                Document doc = ed.SyntaxEditor.Document;
+                RichTextBox box = m_shell.Run(() => ShellFixture.Descendants(ed).OfType<RichTextBox>().Single());
+                m_shell.Run(() => ed.GoTo(0, 1001));
+                CodeIntelligenceTests.Keys(m_shell, ed, "key", "End");
+                m_shell.Pump();
+                int first = int.MaxValue, last = 0, length = m_shell.Run(() => doc.Length);
+                // Where the box is made to select (and to scroll to): the start of each selection.
+                EventHandler selected = (sender, e) => { first = Math.Min(first, box.SelectionStart); last = Math.Max(last, box.SelectionStart); };
+                m_shell.Run(() => box.SelectionChanged += selected);
+                ShellFixture.Xdo("type", "--delay", "60", "/*");
+                Assert.True(WaitFor(m_shell, () => doc.Length == length + 2));
+                m_shell.Pump();
+                m_shell.Run(() =>
+                {
+                    box.SelectionChanged -= selected;
+                    Assert.InRange(first, doc.Lines[1000].StartOffset, doc.Lines[1000].EndOffset);
+                    Assert.InRange(last, first, doc.Lines[1001].EndOffset);
+                    // The next line, up to its */, is drawn as the comment it now is.
+                    box.Select(doc.Lines[1000].EndOffset - 2, 2);
+                    System.Drawing.Color comment = box.SelectionColor;
+                    box.Select(doc.Lines[1001].StartOffset, 3);
+                    Assert.Equal(comment, box.SelectionColor);
+                });
+            }
+            finally
+            {
+                CloseAll(m_shell);
+                Directory.Delete(dir, true);
+            }
+        }
+
+        // Lines selected with Shift+Down are what the box highlights (it counts each line break of its
+        // selection twice): commented and cut without the next line's first characters.
+        [Fact]
+        public void LinesSelectedWithShiftDownAreCommentedAndCutExactly()
+        {
+            string dir = MakeDir();
+            string c = Path.Combine(dir, "six.c");
+            File.WriteAllText(c, string.Concat(Enumerable.Range(1, 6).Select(i => "int a" + i + " = " + i + ";\n")));
+            try
+            {
+                CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
+                Document doc = ed.SyntaxEditor.Document;
+                m_shell.Run(() => ed.GoTo(0, 2));
+                CodeIntelligenceTests.Keys(m_shell, ed, "key", "shift+Down shift+Down");
+                Assert.Equal("int a2 = 2;\nint a3 = 3;\n", m_shell.Run(() => ed.SyntaxEditor.SelectedView.Selection.Text));
+                Menu(m_shell, "&Edit", "Ad&vanced", "&Comment Selection");
+                Assert.Equal("int a1 = 1;\n//int a2 = 2;\n//int a3 = 3;\nint a4 = 4;\n", m_shell.Run(() => doc.GetSubstring(0, doc.Lines[4].StartOffset)));
+                m_shell.Run(() => ed.GoTo(0, 2));
+                CodeIntelligenceTests.Keys(m_shell, ed, "key", "shift+Down shift+Down ctrl+x");
+                Assert.Equal("int a1 = 1;\nint a4 = 4;\n", m_shell.Run(() => doc.GetSubstring(0, doc.Lines[2].StartOffset)));
+            }
+            finally
+            {
+                CloseAll(m_shell);
+                Directory.Delete(dir, true);
+            }
+        }
+
         private static System.Collections.Generic.IEnumerable<Button> AllButtons(Control root)
         {
             foreach (Control c in root.Controls)

@@ -233,19 +233,25 @@ namespace ActiproSoftware.SyntaxEditor.Addons.Dynamic
 
         public override TextRange PerformLexicalParse(Document document, TextRange parseTextRange, ILexicalParseTarget parseTarget)
         {
-            parseTarget.OnPreParse(0);
             string text = document.Text;
             var stack = new Stack<DynamicLexicalState>();
             var state = DefaultLexicalState;
+            // The range is lexed from a line start before it where the text was lexed in the default state.
+            int pos = state == null ? 0 : parseTextRange.StartOffset, defaultStart = -1;
+            for (IToken t; pos > 0 && ((t = document.Tokens.GetTokenAtOffset(pos)) == null || t.StartOffset != pos || t.LexicalState != state); )
+                pos = document.Lines[document.Lines.IndexOf(pos - 1)].StartOffset;
+            int start = pos;
+            parseTarget.OnPreParse(start);
             if (state == null)
             {
                 if (text.Length > 0) parseTarget.OnTokenParsed(new DynamicToken(this, null, "DefaultToken", 0, 0, text.Length, null), text.Length);
                 parseTarget.OnPostParse();
                 return new TextRange(0, text.Length);
             }
-            int pos = 0, defaultStart = -1;
             while (pos < text.Length)
             {
+                // Past the range, at a line start in the default state, the text on is lexed as before.
+                if (pos >= parseTextRange.EndOffset && pos > 0 && text[pos - 1] == '\n' && stack.Count == 0 && !parseTarget.HasStateChangedAtOffset(pos, state)) break;
                 int len;
                 PatternGroup hit = null;
                 DynamicLexicalState next = null;
@@ -274,7 +280,7 @@ namespace ActiproSoftware.SyntaxEditor.Addons.Dynamic
             }
             Flush(parseTarget, state, ref defaultStart, pos);
             parseTarget.OnPostParse();
-            return new TextRange(0, text.Length);
+            return new TextRange(start, pos);
         }
 
         private void Flush(ILexicalParseTarget target, DynamicLexicalState state, ref int start, int end)
