@@ -151,6 +151,11 @@ namespace ActiproSoftware.UIStudio.Bar
             protected override void OnMenuDeactivate(EventArgs e) { m_active = false; base.OnMenuDeactivate(e); }
             protected override bool ProcessMnemonic(char charCode)
             {
+                // Left so active, Mono's strip still counts its menus as dropped down and would open the
+                // letter's menu twice, the second time giving the menu the focus, which it keeps when
+                // closed (an Alt+letter sent to it then kills the program): the item is selected first.
+                if (ModifierKeys == Keys.Alt && m_active && !Items.Cast<ToolStripItem>().Any(i => i.Selected))
+                    Items.Cast<ToolStripItem>().FirstOrDefault(i => i.Enabled && i.Visible && IsMnemonic(charCode, i.Text))?.Select();
                 return (ModifierKeys == Keys.Alt || m_active && Items.Cast<ToolStripItem>().Any(i => i.Selected)) && base.ProcessMnemonic(charCode);
             }
         }
