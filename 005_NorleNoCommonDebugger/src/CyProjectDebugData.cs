@@ -250,9 +250,13 @@ namespace NorleNo.Common.Debugger
             set { SetCustomData(value); }
         }
 
+        /// <summary>
+        /// A project with no watches kept yet gives an empty list, which the watch windows fill
+        /// and set back when a debug session ends.
+        /// </summary>
         public CyWatchedVariableList WatchedVariables
         {
-            get { return GetCustomData<CyWatchedVariableList>(); }
+            get { return Project == null ? null : GetCustomData<CyWatchedVariableList>() ?? new CyWatchedVariableList(); }
             set { SetCustomData(value); }
         }
 

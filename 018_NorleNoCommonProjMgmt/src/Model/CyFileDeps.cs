@@ -15,6 +15,7 @@ namespace NorleNo.Common.ProjMgmt.Model
     /// read from the dependency files compilers write, kept with the project to tell whether a
     /// target is out of date. Relative paths are taken from CanonicalAnchor.
     /// </summary>
+    [System.Runtime.InteropServices.Guid("4185BD7F-C968-458D-B8D2-CC98DC075EC9"), CyTypeMapper]
     public class CyFileDeps : IXmlSerializable
     {
         private const string TAG_TARGET = "target";
@@ -231,20 +232,27 @@ namespace NorleNo.Common.ProjMgmt.Model
             return null;
         }
 
+        /// <summary>
+        /// Reads the element WriteXml writes and moves past it (CyConfigDependencies reads on from
+        /// there, so an entry with no targets still has its own element).
+        /// </summary>
         public void ReadXml(XmlReader reader)
         {
             m_deps.Clear();
-            reader.MoveToContent();
-            while (reader.NodeType == XmlNodeType.Element && reader.LocalName == TAG_TARGET)
+            CyPrjMgmtSerializeValues.ReadTyped(reader, typeof(CyFileDeps), 1, null, (r, v) =>
             {
-                string target = reader["name"];
-                var deps = CyPrjMgmtSerializeValues.ReadList(reader);
+                if (r.LocalName != TAG_TARGET)
+                    return false;
+                string target = r["name"];
+                var deps = CyPrjMgmtSerializeValues.ReadList(r);
                 AddDependencies(target, deps);
-            }
+                return true;
+            });
         }
 
         public void WriteXml(XmlWriter writer)
         {
+            CyXmlSerializableTools.WriteTypeStartElement(writer, typeof(CyFileDeps), 1);
             foreach (var pair in m_deps)
             {
                 writer.WriteStartElement(TAG_TARGET);
@@ -253,6 +261,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                     CyPrjMgmtSerializeValues.WriteValue(writer, TAG_DEP, dep);
                 writer.WriteEndElement();
             }
+            writer.WriteEndElement();
         }
         #endregion
     }
