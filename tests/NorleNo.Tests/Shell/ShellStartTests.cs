@@ -67,7 +67,7 @@ namespace NorleNo.Tests.Shell
                 // (Checked before Alt+W: a program that died would leave the tests after this one waiting.)
                 Assert.False(m_shell.Run(() => bar.Items.OfType<ToolStripMenuItem>().Any(i => i.DropDown.Focused)));
                 ui.Key("alt+w");
-                Assert.True(m_shell.Run(() => menu("&Window").DropDown.Visible));
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => menu("&Window").DropDown.Visible));
             }
             finally
             {
