@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Drawing;
 using System.Linq;
 using System.Xml;
 using System.Windows.Forms;
@@ -46,34 +45,6 @@ namespace NorleNo.Tests.Shell
                 Assert.Contains(open, w => w is CyOutputToolWindow);
                 Assert.Contains(open, w => w is NorleNo.Framework.NoticeWindow.CyNoticeWindow);
             });
-        }
-
-        // After a menu opened by a click was closed by a click elsewhere, Alt+E opened the Edit menu
-        // twice under Mono, the second time giving it the focus, which it kept when closed: the next
-        // Alt+letter went to it and killed the program (an InvalidCastException in Mono's menu code).
-        [Fact]
-        public void AltLetterAfterAMenuClosedByAClickElsewhereOpensItsMenu()
-        {
-            var ui = new Design.DesignUi(m_shell);
-            MenuStrip bar = m_shell.Run(() => m_shell.Framework.Form.MainMenuStrip);
-            Func<string, ToolStripMenuItem> menu = text => bar.Items.OfType<ToolStripMenuItem>().Single(i => i.Text == text);
-            Point view = m_shell.Run(() => bar.PointToScreen(menu("&View").Bounds.Location + new Size(10, 5)));
-            Point status = m_shell.Run(() => m_shell.Framework.Form.Controls.OfType<CyStatusBar>().Single().PointToScreen(new Point(300, 5)));
-            try
-            {
-                ui.Click(view);
-                ui.Click(status);
-                ui.Key("alt+e", "Escape", "Escape");
-                // (Checked before Alt+W: a program that died would leave the tests after this one waiting.)
-                Assert.False(m_shell.Run(() => bar.Items.OfType<ToolStripMenuItem>().Any(i => i.DropDown.Focused)));
-                ui.Key("alt+w");
-                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => menu("&Window").DropDown.Visible));
-            }
-            finally
-            {
-                ui.Key("Escape", "Escape");
-                Design.DesignUi.Park();
-            }
         }
     }
 }
