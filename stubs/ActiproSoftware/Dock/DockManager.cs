@@ -362,6 +362,7 @@ namespace ActiproSoftware.UIStudio.Dock
             w.SetStateQuiet(ToolWindowState.AutoHide);
             var button = new ToolStripButton(w.TabText) { Tag = w };
             button.Click += (s, e) => { if (m_flyoutWindow == w) HideFlyout(); else ActivateWindow(w, true); };
+            button.MouseUp += (s, e) => { if (e.Button == MouseButtons.Right) OnTabContextMenu(w, Cursor.Position); };
             m_autoHideStrips[side].Items.Add(button);
             UpdateSides();
         }
