@@ -314,9 +314,15 @@ namespace NorleNo.Common.Base.Controls
             get { return m_cells.Count; }
         }
 
+        /// <summary>The cell that covers that column: a cell that spans all columns covers its own and every later one.</summary>
         public CyTableViewCell this[int index]
         {
-            get { return m_cells[index]; }
+            get
+            {
+                for (int i = 0; i < index && i < m_cells.Count; i++)
+                    if (m_cells[i].SpansAllColumns) return m_cells[i];
+                return m_cells[index];
+            }
         }
 
         /// <summary>The cell under the owning table's column of that name.</summary>

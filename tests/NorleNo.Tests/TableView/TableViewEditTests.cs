@@ -1,7 +1,14 @@
 using System;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using NorleNo.Framework;
 using NorleNo.Common.Base.Controls;
+using NorleNo.Common.Debugger;
+using NorleNo.Common.ProjMgmt;
+using NorleNo.Common.ProjMgmt.GUI;
+using NorleNo.Tests.Design;
+using NorleNo.Tests.Projects;
 using NorleNo.Tests.Shell;
 using Xunit;
 
@@ -107,6 +114,92 @@ namespace NorleNo.Tests.TableView
                 table.Sort(table.Columns[0], CyTableViewSortDirection.Descending);
                 Assert.Equal(new object[] { "filter", 3, 2, 1 }, table.Rows.Cast<CyTableViewRow>().Select(r => r.Cells[0].Value).ToArray());
             });
+        }
+
+        /// <summary>The screen point of a cell of the table, found as the mouse finds it.</summary>
+        internal static Point At(ShellFixture shell, CyTableViewBase table, CyTableViewCell cell)
+        {
+            return shell.Run(() =>
+            {
+                for (int y = 2; y < table.ClientSize.Height; y += 3)
+                    for (int x = 8; x < table.ClientSize.Width; x += 8)
+                        if (table.HitTest(new Point(x, y), CyTableViewBase.CyHitTestSource.Mouse).Cell == cell)
+                            return table.PointToScreen(new Point(x, y));
+                throw new Xunit.Sdk.XunitException("the cell is not shown");
+            });
+        }
+
+        // J48: in Watch 1 of a debug session, End from a watch's value cell, and Delete on the
+        // watch just above the blank "(enter an expression)" row, move onto the blank row, whose
+        // one cell spans the columns (both ended the program: that row has no value cell).
+        [Fact]
+        public void EndAndDeleteNextToTheWatchWindowsBlankRowMoveOntoIt()
+        {
+            using (var session = new NorleNo.Tests.Debugger.Session(m_shell))
+            {
+                var ui = new DesignUi(m_shell);
+                Assert.True(m_shell.Run(() => m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("WatchMenu", "1"))));
+                CyTableViewBase table = m_shell.Run(() => session.Find<CyWatchView>().Controls.OfType<CyTableViewBase>().First());
+                Func<CyTableViewRow[]> rows = () => m_shell.Run(() => table.Rows.Cast<CyTableViewRow>().ToArray());
+                foreach (string watch in new[] { "counter", "total" })
+                {
+                    ui.Click(At(m_shell, table, rows().Last().Cells[0]));
+                    ShellFixture.Xdo("type", watch);
+                    ui.Key("Return");
+                }
+                // Watches kept from earlier sessions come first; the blank row is last.
+                CyTableViewRow[] all = rows();
+                CyTableViewRow blank = all.Last(), total = all[all.Length - 2];
+                // A click on a value begins its edit; Escape leaves it, the cell stays current.
+                ui.Click(At(m_shell, table, all[0].Cells[1]));
+                ui.Key("Escape", "End");
+                Assert.Same(blank, m_shell.Run(() => table.CurrentCell.OwningRow));
+                ui.Click(At(m_shell, table, total.Cells[1]));
+                ui.Key("Escape", "Delete");
+                Assert.Equal(all.Where(r => r != total), rows());
+                Assert.Same(blank, m_shell.Run(() => table.CurrentCell.OwningRow));
+            }
+        }
+    }
+
+    // J18/J32: in Add Component Item, Down from a template's description onto the next group's
+    // header row (one cell spanning the columns) moves onto it, and on to the group's first
+    // template (it ended the program).
+    [Collection("Shell")]
+    public class TemplateTableKeyTests : ProjectSteps
+    {
+        public TemplateTableKeyTests(ShellFixture shell) : base(shell) { }
+
+        [Fact]
+        public void DownOntoAGroupRowInAddComponentItemMovesOntoIt()
+        {
+            string dir = NewFolder("groups");
+            try
+            {
+                var project = NewDesignProject(dir, "Groups");
+                Shell.Run(() => PrjMgr.ExplorerWindow.SelectedWrkspcViewMode = CyWrkspcViewMode.Components);
+                Select(project);
+                Post(() => MenuItem("Project", CyPrjMgmtResource.CmdTextAddBlockItem).PerformClick());
+                Form add = WaitForForm(f => f is CyNewComponentItemDialog);
+                var ui = new DesignUi(Shell);
+                CyTableViewBase table = Shell.Run(() => AllControls(add).OfType<CyTableViewBase>().First());
+                CyTableViewRow wizard = Shell.Run(() => table.GetAllRows(CyTableViewStates.None, CyTableViewStates.None)
+                    .First(r => (r.Cells[0].Value as string) == "Symbol Wizard"));
+                CyTableViewRow group = Shell.Run(() => (CyTableViewRow)wizard.GetNextItem());
+                Assert.Equal(1, Shell.Run(() => group.Cells.Count));
+                ui.Click(TableViewEditTests.At(Shell, table, wizard.Cells[1]));
+                ui.Key("Down");
+                Assert.Same(group, Shell.Run(() => table.CurrentCell.OwningRow));
+                ui.Key("Down");
+                Assert.Same(Shell.Run(() => group.GetNextItem()), Shell.Run(() => table.CurrentCell.OwningRow));
+                Shell.Run(() => add.Close());
+                WaitClosed(add);
+            }
+            finally
+            {
+                CloseWorkspace();
+                Shell.Run(() => PrjMgr.ExplorerWindow.SelectedWrkspcViewMode = CyWrkspcViewMode.Source);
+            }
         }
     }
 }
