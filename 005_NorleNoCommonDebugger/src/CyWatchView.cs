@@ -215,15 +215,13 @@ namespace NorleNo.Common.Debugger {
             }
 
             // Expression rows are shown read-only, with the disabled background kept the same as
-            // the normal one, and they skip the base refresh.
+            // the normal one; their value is asked for again like any other row's.
             if (m_backendWrapper.IsExpression(BuildFullName(row, true))) {
                 row.DefaultCellStyle.ShowDisabledOnReadonly = true;
                 row.DefaultCellStyle.DisabledBackColor = row.DefaultCellStyle.BackColor;
 
                 row.Readonly = true;
                 row.Cells[4].Readonly = true;
-
-                return;
             }
 
             base.RefreshRow(row);

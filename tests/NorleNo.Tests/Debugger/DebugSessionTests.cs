@@ -378,6 +378,36 @@ namespace NorleNo.Tests.Debugger
         }
     }
 
+    // J48: an expression watch shows its expression's value at each stop (it kept its first value).
+    [Collection("Shell")]
+    public class ExpressionWatchTests
+    {
+        private readonly ShellFixture m_shell;
+        public ExpressionWatchTests(ShellFixture shell) { m_shell = shell; }
+
+        [Fact]
+        public void ExpressionWatchFollowsEachStop()
+        {
+            using (var session = new Session(m_shell))
+            {
+                session.Run(Session.StepOver);
+                session.Run(Session.StepOver);
+                Assert.True(m_shell.Run(() => m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("WatchMenu", "1"))));
+                CyWatchView watch = session.Find<CyWatchView>();
+                Func<CyTableViewBase> table = () => watch.Controls.OfType<CyTableViewBase>().First();
+                m_shell.Run(() => watch.AddWatch("total + 1"));
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => BreakpointTests.ValueOf(table(), "total+1") == "0x00000001"),
+                    m_shell.Run(() => BreakpointTests.ValueOf(table(), "total+1")));
+                session.Run(Session.StepOver);
+                Assert.Equal(15, session.StopLine());
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => BreakpointTests.ValueOf(table(), "total+1") == "0x00000004"),
+                    m_shell.Run(() => BreakpointTests.ValueOf(table(), "total+1")));
+                // Watch > Clear All: the session's end keeps no watch for the next session.
+                m_shell.Run(() => watch.DoClearAll());
+            }
+        }
+    }
+
     // J48: with the target stopped in main, the mouse resting on a local in main.c shows the local
     // in a pop-up whose columns hold its value whole (they took their headers' width alone).
     [Collection("Shell")]
