@@ -245,6 +245,7 @@ namespace NorleNo.Common.ProjMgmt
             // bookmarks are restored.
             LoadingWorkspace = true;
             CurrentWrkspc = workspace;
+            Settings.LastLoadedWkspOrPrj = workspace.VirtualName;
             AutoArchive();
 
             OnLoadWrkspc(workspace);

@@ -341,6 +341,8 @@ namespace NorleNo.Common.ProjMgmt
         private void DesignerFramework_Idle(object sender, EventArgs e)
         {
             DesignerFramework.Idle -= DesignerFramework_Idle;
+            if (Settings.ReloadWrkspc)
+                OpenItem(Settings.LastLoadedWkspOrPrj);
             CheckDocFileUpdates();
         }
 

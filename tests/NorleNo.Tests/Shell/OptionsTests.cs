@@ -1,9 +1,12 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
+using NorleNo.Branding;
 using NorleNo.Common.Base.Controls;
+using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.Editors.Properties;
 using NorleNo.Common.ProjMgmt.GUI;
 using NorleNo.Common.ProjMgmt.Toolchains;
@@ -105,6 +108,59 @@ namespace NorleNo.Tests.Shell
             finally
             {
                 Directory.Delete(config, true);
+            }
+        }
+
+        // Issue 44 item 2: with Project Manager > General "Reload workspace" ticked, the next start
+        // opens the workspace that was open last (here opened from the Start Page's Recent Projects
+        // after another was created); nothing read the setting, and opening wrote no last workspace.
+        [Fact]
+        public void ANextStartWithReloadWorkspaceTickedOpensTheWorkspaceOpenedLast()
+        {
+            var ui = new Design.DesignUi(m_shell);
+            CyPrjMgmtSettings settings = CyApp.AquireSettings<CyPrjMgmtSettings>();
+            CyRecentlyUsedList before = m_shell.Run(() => settings.RecentPrjs);
+            string dir = Design.DesignUi.NewFolder();
+            string other = Path.Combine(dir, "Wks", "Other.cywrk");
+            Process program = null;
+            try
+            {
+                Design.DesignUi.NewDesign(m_shell, dir);
+                m_shell.RunAcceptingQuestions(() => CyPrjMgr.GetAppPlugin().CloseWorkspace());
+                File.Copy(Path.Combine(dir, "Wks", "Wks.cywrk"), other);
+                m_shell.Run(() => settings.RecentPrjs = new CyRecentlyUsedList(before).Add(other));
+                m_shell.Run(() => CyStartPagePlugin.GetAppPlugin().Show());
+                ui.Settle();
+                ui.Click(m_shell.Run(() =>
+                {
+                    TreeNode node = ShellFixture.Descendants(CyStartPagePlugin.GetAppPlugin().StartPage).OfType<TreeView>()
+                        .SelectMany(CyBasic.GetAllNodesInTree).First(n => n.ToolTipText == other);
+                    return node.TreeView.PointToScreen(new System.Drawing.Point(node.Bounds.Left + 10, node.Bounds.Top + node.Bounds.Height / 2));
+                }));
+                Assert.Equal("Other", m_shell.Run(() => CyPrjMgr.GetAppPlugin().CurrentWrkspc.DisplayName));
+                m_shell.WithDialog<CyOptionsDialog>(() => m_shell.Framework.RaiseCommand(CyCommandIDs.ToolsOptions), dialog =>
+                {
+                    TreeView tree = dialog.Controls.OfType<TreeView>().Single();
+                    tree.SelectedNode = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == "Project Manager").Nodes.Cast<TreeNode>().Single(n => n.Text == "General");
+                    ShellFixture.Descendants(dialog).OfType<CheckBox>().Single(c => c.Text == "Reload workspace").Checked = true;
+                    ShellFixture.Descendants(dialog).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+                });
+                // The workspace closed here, the title that names it is the next start's.
+                m_shell.RunAcceptingQuestions(() => CyPrjMgr.GetAppPlugin().CloseWorkspace());
+                program = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" -f \"{1}\"",
+                    Path.Combine(Path.GetDirectoryName(typeof(ShellFixture).Assembly.Location), "NorleNo.exe"),
+                    Path.Combine(m_shell.Root, "install", "conf", "NorleNo.exe.plugins"))) { UseShellExecute = false });
+                string title = string.Empty;
+                for (DateTime end = DateTime.Now.AddSeconds(120); title == string.Empty && DateTime.Now < end && !program.HasExited; System.Threading.Thread.Sleep(500))
+                    title = ShellFixture.Xdo("search", "--name", "\"^[A-Za-z]+ - PrivoNo Creator\"", "getwindowname");
+                Assert.StartsWith("Other - ", title);
+            }
+            finally
+            {
+                if (program != null && !program.HasExited) { program.Kill(); program.WaitForExit(); }
+                m_shell.Run(() => { settings.ReloadWrkspc = false; settings.RecentPrjs = before; settings.Save(); });
+                m_shell.RunAcceptingQuestions(() => CyPrjMgr.GetAppPlugin().CloseWorkspace());
+                Design.DesignUi.Park();
             }
         }
     }
