@@ -500,6 +500,7 @@ namespace ActiproSoftware.SyntaxEditor
             var dirty = m_dirty.ToArray();
             m_dirty.Clear();
             m_coloring = true;
+            m_box.Built = m_box.Text;
             try
             {
                 foreach (var r in dirty)
@@ -509,7 +510,7 @@ namespace ActiproSoftware.SyntaxEditor
                     ColorRange(Math.Max(r.FirstOffset, first), Math.Min(r.LastOffset, last));
                 }
             }
-            finally { m_coloring = false; }
+            finally { m_coloring = false; m_box.Built = null; }
         }
 
         private Font FontFor(FontStyle style)
@@ -791,6 +792,11 @@ namespace ActiproSoftware.SyntaxEditor
                 ScrollBars = RichTextBoxScrollBars.Both;
             }
 
+            /// <summary>The box's text while it is coloured (which changes no text): Mono's box builds its
+            /// whole text anew on each selection, for each token coloured.</summary>
+            internal string Built;
+            public override string Text { get { return Built ?? base.Text; } set { base.Text = value; } }
+
             protected override bool IsInputKey(Keys keyData)
             {
                 if ((keyData & Keys.KeyCode) == Keys.Tab) return AcceptsTab;
@@ -937,7 +943,7 @@ namespace ActiproSoftware.SyntaxEditor
                 if (!box.IsHandleCreated) return;
                 int lh = m_owner.LineHeight;
                 int first = doc.Lines.IndexOf(m_owner.FirstVisibleOffset);
-                int glyphX = m_owner.m_lineNumberMarginVisible ? Width - 20 - m_owner.m_selectionMarginWidth : 0;
+                int glyphX = m_owner.m_lineNumberMarginVisible ? Width - (m_owner.m_indicatorMarginVisible ? 20 : 0) - m_owner.m_selectionMarginWidth : 0;
                 var glyphs = new List<SpanIndicator>();
                 foreach (SpanIndicatorLayer layer in doc.SpanIndicatorLayers) foreach (SpanIndicator i in layer) if (i.HasGlyph) glyphs.Add(i);
                 foreach (LineIndicator i in doc.LineIndicators) if (i.HasGlyph) glyphs.Add(i);

@@ -441,6 +441,40 @@ namespace NorleNo.Tests.Editor
             }
         }
 
+        // Letters typed mid-way in a 2,000-line file are coloured without the box building its whole
+        // text again for each token: Mono builds it on each selection, then raises SelectionChanged,
+        // where each new string read is a build (a few a key, not one per selection).
+        [Fact]
+        public void TypingInALongFileBuildsItsTextAFewTimesAKey()
+        {
+            string dir = MakeDir();
+            string c = Path.Combine(dir, "long.c");
+            File.WriteAllText(c, string.Concat(Enumerable.Range(1, 2000).Select(i => "int v" + i + " = " + i + "; /* line */\n")));
+            try
+            {
+                CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
+                Document doc = ed.SyntaxEditor.Document;
+                RichTextBox box = m_shell.Run(() => ShellFixture.Descendants(ed).OfType<RichTextBox>().Single());
+                m_shell.Run(() => ed.GoTo(0, 1000));
+                CodeIntelligenceTests.Keys(m_shell, ed, "key", "End Return");
+                m_shell.Pump();
+                int length = m_shell.Run(() => doc.Length), builds = 0;
+                string last = null;
+                EventHandler selected = (sender, e) => { string text = box.Text; if (!ReferenceEquals(text, last)) builds++; last = text; };
+                m_shell.Run(() => box.SelectionChanged += selected);
+                ShellFixture.Xdo("type", "--delay", "100", "abcde");
+                Assert.True(WaitFor(m_shell, () => doc.Length == length + 5));
+                m_shell.Pump();
+                m_shell.Run(() => box.SelectionChanged -= selected);
+                Assert.InRange(builds, 1, 3 * 5);
+            }
+            finally
+            {
+                CloseAll(m_shell);
+                Directory.Delete(dir, true);
+            }
+        }
+
         // Lines selected with Shift+Down are what the box highlights (it counts each line break of its
         // selection twice): commented and cut without the next line's first characters.
         [Fact]
