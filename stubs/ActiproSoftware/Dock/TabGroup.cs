@@ -114,6 +114,8 @@ namespace ActiproSoftware.UIStudio.Dock
                 }
                 else if (e.Button == MouseButtons.Middle)
                     w.Close(TabbedMdiWindowCloseReason.User);
+                else if (e.Button == MouseButtons.Left)
+                    w.Activate(true);
                 return;
             }
         }

@@ -141,6 +141,19 @@ namespace ActiproSoftware.UIStudio.Dock
             DockManager?.OnWindowEntered(this);
         }
 
+        /// <summary>
+        /// Mono's form, activated by a click into a box of this window, selects the window again: that
+        /// empties the active control of the user control inside, which then selects its first box. The
+        /// focus goes back to the box that had it (the clicked one).
+        /// </summary>
+        protected override void WndProc(ref Message m)
+        {
+            const int WM_SETFOCUS = 0x0007;
+            var lost = m.Msg == WM_SETFOCUS ? FromHandle(m.WParam) : null;
+            if (lost != null && lost != this && Contains(lost) && lost.Focus()) return;
+            base.WndProc(ref m);
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing) DockManager?.Unregister(this);

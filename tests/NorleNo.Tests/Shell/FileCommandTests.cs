@@ -135,6 +135,101 @@ namespace NorleNo.Tests.Shell
             }
         }
 
+        /// <summary>Gives the main window the keyboard, then clicks the screen point the step gives.</summary>
+        private void Click(Func<System.Drawing.Point> at)
+        {
+            System.Drawing.Point p = m_shell.Run(at);
+            ShellFixture.Xdo("windowfocus", "--sync", m_shell.Run(() => m_shell.Framework.Form.Handle).ToString());
+            ShellFixture.Xdo("mousemove", p.X.ToString(), p.Y.ToString(), "click", "1", "sleep", "0.5");
+        }
+
+        // With two C files open, a click on the first one's tab gives it the keyboard: QQ and Ctrl+S
+        // reach the file (they went nowhere until a click into the text).
+        [Fact]
+        public void AClickOnADocumentTabGivesItTheKeyboard()
+        {
+            string a = ShellFixture.TempFile("a.c", "int a;\n");
+            try
+            {
+                CyFileEditor edA = m_shell.Run(() => Editor.EditorDocumentTests.Open(m_shell.Framework, a));
+                m_shell.Run(() => Editor.EditorDocumentTests.Open(m_shell.Framework, ShellFixture.TempFile("b.c", "int b;\n")));
+                Click(() =>
+                {
+                    var tabs = (TabControl)edA.Parent.Parent;
+                    var tab = tabs.GetTabRect(tabs.TabPages.IndexOf((TabPage)edA.Parent));
+                    return tabs.PointToScreen(new System.Drawing.Point(tab.X + tab.Width / 2, tab.Y + tab.Height / 2));
+                });
+                ShellFixture.Xdo("type", "--delay", "60", "QQ");
+                // Ctrl+S once the program's idle pass has enabled File > Save for the changed file.
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => edA.IsModified && m_shell.Framework.GetCommand(CyCommandIDs.FileSave).Enabled));
+                ShellFixture.Xdo("key", "ctrl+s");
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => File.ReadAllText(a) == "QQint a;\n"));
+            }
+            finally
+            {
+                Editor.EditorDocumentTests.CloseAll(m_shell);
+            }
+        }
+
+        [System.Runtime.InteropServices.DllImport("libX11.so.6")] private static extern IntPtr XOpenDisplay(string name);
+        [System.Runtime.InteropServices.DllImport("libX11.so.6")] private static extern IntPtr XDefaultRootWindow(IntPtr display);
+        [System.Runtime.InteropServices.DllImport("libX11.so.6")] private static extern IntPtr XInternAtom(IntPtr display, string name, bool onlyIfExists);
+        [System.Runtime.InteropServices.DllImport("libX11.so.6")] private static extern int XChangeProperty(IntPtr display, IntPtr window, IntPtr property, IntPtr type, int format, int mode, IntPtr[] data, int count);
+        [System.Runtime.InteropServices.DllImport("libX11.so.6")] private static extern int XDeleteProperty(IntPtr display, IntPtr window, IntPtr property);
+        [System.Runtime.InteropServices.DllImport("libX11.so.6")] private static extern int XFlush(IntPtr display);
+        [System.Runtime.InteropServices.DllImport("libX11.so.6")] private static extern int XCloseDisplay(IntPtr display);
+
+        /// <summary>
+        /// What a window manager does as a click goes into a window that is not the active one (the
+        /// tests' display runs none): it names the window the active one on the root window, and the
+        /// program activates its form. The name is then taken away again, as before.
+        /// </summary>
+        private void WindowManagerActivates(Form form)
+        {
+            bool activated = false;
+            EventHandler done = (sender, e) => activated = true;
+            IntPtr window = m_shell.Run(() => { form.Activated += done; return form.Handle; });
+            IntPtr display = XOpenDisplay(null), root = XDefaultRootWindow(display), active = XInternAtom(display, "_NET_ACTIVE_WINDOW", false);
+            XChangeProperty(display, root, active, (IntPtr)33 /* WINDOW */, 32, 0, new[] { window }, 1);
+            XFlush(display);
+            Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => activated));
+            m_shell.Run(() => form.Activated -= done);
+            XDeleteProperty(display, root, active);
+            XCloseDisplay(display);
+        }
+
+        // Edit > Replace, abc into Find what, a click into Replace with, XYZ: the first click into a box
+        // of the floating tool window puts the caret there (XYZ went into Find what: the window, selected
+        // again as its form was activated, selected its first box).
+        [Fact]
+        public void TheFirstClickIntoABoxOfAToolWindowFocusesIt()
+        {
+            WellaTo fwk = m_shell.Framework;
+            var replace = m_shell.Run(() =>
+            {
+                Editor.EditorDocumentTests.Open(fwk, ShellFixture.TempFile("f.c", "int f;\n"));
+                Assert.True(fwk.RaiseCommand(CyCommandIDs.EditReplace));
+                return fwk.ToolWindows.OfType<NorleNo.Framework.FindReplace.CyFindReplaceToolwindow>().Single();
+            });
+            Func<string, ComboBox> box = name => ShellFixture.Descendants(replace).OfType<ComboBox>().Single(c => c.Name == name);
+            try
+            {
+                ShellFixture.Xdo("windowfocus", "--sync", m_shell.Run(() => fwk.Form.Handle).ToString());
+                ShellFixture.Xdo("type", "--delay", "60", "abc");
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => box("m_findComboBox").Text == "abc"));
+                Click(() => box("m_replaceComboBox").PointToScreen(new System.Drawing.Point(10, box("m_replaceComboBox").Height / 2)));
+                WindowManagerActivates(m_shell.Run(() => replace.FindForm()));
+                ShellFixture.Xdo("type", "--delay", "60", "XYZ");
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => box("m_replaceComboBox").Text == "XYZ"));
+                Assert.Equal("abc", m_shell.Run(() => box("m_findComboBox").Text));
+            }
+            finally
+            {
+                m_shell.Run(() => replace.Close());
+                Editor.EditorDocumentTests.CloseAll(m_shell);
+            }
+        }
+
         /// <summary>File > Exit, each question answered by the button named; gives the number asked.</summary>
         private int Exit(string answer)
         {
