@@ -1,13 +1,17 @@
 using System;
 using System.IO;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using NorleNo.Common.Base;
 using NorleNo.Common.Base.Dialogs;
+using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.ProjMgmt.GUI;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Framework;
+using NorleNo.Gde.Schematic;
 using NorleNo.Tests.Shell;
 using Xunit;
 
@@ -38,6 +42,33 @@ namespace NorleNo.Tests.Devices
                 wizard.DialogResult = DialogResult.OK;
             });
             return shell.Run(() => Assert.IsType<CyPrjMgmtProjectPrivoNoExe>(CyPrjMgr.GetAppPlugin().CurrentWrkspc.CurrentProject));
+        }
+
+        /// <summary>
+        /// Drops the components from the Component Catalog onto the top schematic, saves, and lets
+        /// the background elaborator (which under a test runner does not follow the workspace) do
+        /// its pass over the project.
+        /// </summary>
+        public static void Place(ShellFixture shell, CyPrjMgmtProjectPrivoNoExe project, int at, params string[] names)
+        {
+            string top = Directory.GetFiles(project.VirtualDirectoryName, "TopDesign.cysch", SearchOption.AllDirectories).Single();
+            var doc = shell.Run(() =>
+            {
+                CyErr err;
+                if (!shell.Framework.DocumentManager.IsOpen(top)) Assert.True(shell.Framework.DocumentManager.OpenFile(top, out err), err.Message);
+                return (CySchematicDocument)shell.Framework.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName == top);
+            });
+            var ui = new Design.DesignUi(shell);
+            for (int i = 0; i < names.Length; i++)
+                ui.DropFromCatalog(names[i], ui.ScreenOfClient(ui.CanvasOf(doc), new Point(200 + 150 * (at + i), 200)));
+            Design.DesignUi.Park();
+            shell.Run(() =>
+            {
+                Assert.Equal(at + names.Length, doc.Model.Insts.Count());
+                shell.Framework.DocumentManager.SaveAll();
+                CyErr err;
+                Assert.NotNull(CyBGElaborator.GetAppPlugin().DoFullElaborationAndNotifyClients(project, top, out err));
+            });
         }
 
         public static void Close(ShellFixture shell)

@@ -3,19 +3,83 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Db.DeviceDb.Catalog;
+using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Common.ProjMgmt.Toolchains;
 using NorleNo.Device.FitLib.DesignWideResources.Resources;
 using NorleNo.Device.FitLib.Models;
 using NorleNo.Framework;
+using NorleNo.JalneMex;
+using NorleNo.Tests.Addins;
 using NorleNo.Tests.Shell;
 using Xunit;
 
 namespace NorleNo.Tests.Devices
 {
+    /// <summary>
+    /// Issue 44, in the program as started (where the background elaborator follows the workspace):
+    /// opens the workspace named by WorkspaceSetting, waits for the meter to count its pin, changes
+    /// the project's device and writes what the meter then shows and whether the elaborator did a
+    /// pass again (each pass writes its "GetMaster (TopDesign)" time to the Output window).
+    /// </summary>
+    public class DeviceChangeClient : MarshalByRefObject, ICyAutoPlugin
+    {
+        public const string WorkspaceSetting = "NORLENO_TEST_WORKSPACE";
+
+        public void Initialize(ICyAutoAppInit init) { }
+
+        private static string Meter(ICyAutoApp app)
+        {
+            string io = null, irq = null;
+            for (int i = 0; i < 100 && io != "1 / 23"; i++, Thread.Sleep(200))
+            {
+                app.ResourceMeter.GetDisplayValue(out io, "System", "Digital/Analog IO");
+                app.ResourceMeter.GetDisplayValue(out irq, "System", "Interrupts");
+            }
+            return io + ", " + irq;
+        }
+
+        private static int Passes(ICyAutoApp app)
+        {
+            string text;
+            app.OutputWindow.GetAllText(out text);
+            return text.Split('\n').Count(l => l.Contains("GetMaster (TopDesign)"));
+        }
+
+        public void Execute(ICyAutoApp app)
+        {
+            var seen = new List<string>();
+            try
+            {
+                ICyAutoPmWks wks;
+                seen.Add(app.ProjectManager.OpenWks(Environment.GetEnvironmentVariable(WorkspaceSetting), out wks).IsOk + ": " + Meter(app));
+                int passes = Passes(app);
+                ICyAutoPmDsnPrj project = (ICyAutoPmDsnPrj)wks.AllProjects.Single();
+                seen.Add(project.SetPartNumber("NRL4014SXI-28").IsOk.ToString());
+                for (int i = 0; i < 300 && Passes(app) == passes; i++)
+                    Thread.Sleep(100);
+                seen.Add(project.PartNumber + " elaborated " + (Passes(app) > passes) + ": " + Meter(app));
+                // The project changed with its device: saved, so that the program ends unasked.
+                app.DocumentManager.SaveAll();
+            }
+            catch (Exception e)
+            {
+                seen.Add(e.ToString());
+            }
+            finally
+            {
+                File.WriteAllLines(Environment.GetEnvironmentVariable(DeviceSupportService.OutputSetting), seen);
+                app.Exit();
+            }
+        }
+
+        public void Cleanup() { }
+    }
+
     // J42: the resource windows show what a build leaves (the build itself stops at the expiry
     // check): View > Memory Usage the linker map of the project's output folder, View > Resource
     // Meter the placement of the project's fit result.
@@ -100,6 +164,35 @@ namespace NorleNo.Tests.Devices
             }
         }
 
+        // Issue 44: the meter counts the design's pins and interrupts as soon as the elaborator has
+        // put them into the resource models (its ModelRefreshed is the meter's ResourceInfoReceived).
+        private string Meter(string name)
+        {
+            return m_shell.Run(() => m_shell.Framework.ToolWindows.OfType<CyResourceWindowHardware>().Single().Controls.OfType<CyTableViewBase>().Single()
+                .Rows.Cast<CyTableViewRow>().SelectMany(r => r.Rows.Cast<CyTableViewRow>())
+                .Select(r => ((CyTableViewProgressCell)r.Cells[1]).Text + "|" + ((CyUsedResourceData)r.Tag).DisplayName)
+                .Single(t => t.EndsWith("|" + name)).Split('|')[0]);
+        }
+
+        [Fact]
+        public void ResourceMeterCountsThePlacedPinsAndInterrupts()
+        {
+            CyPrjMgmtProjectPrivoNoExe project = DevicesProject.New(m_shell, "NRL4025SXI-28", "Placed");
+            try
+            {
+                ShowWindow<CyResourceWindowHardware>(CyResourceWindowHardware.ResourceMeterId);
+                Assert.Equal("0 / 23", Meter("Digital/Analog IO"));
+                DevicesProject.Place(m_shell, project, 0, "cy_pins", "cy_isr");
+                Assert.Equal(new[] { "1 / 23", "1 / 32" }, new[] { Meter("Digital/Analog IO"), Meter("Interrupts") });
+                DevicesProject.Place(m_shell, project, 2, "cy_pins");
+                Assert.Equal(new[] { "2 / 23", "1 / 32" }, new[] { Meter("Digital/Analog IO"), Meter("Interrupts") });
+            }
+            finally
+            {
+                DevicesProject.Close(m_shell);
+            }
+        }
+
         [Fact]
         public void ResourceMeterShowsThePlacementOfTheFitResult()
         {
@@ -136,6 +229,19 @@ namespace NorleNo.Tests.Devices
             {
                 DevicesProject.Close(m_shell);
             }
+        }
+
+        // Issue 44: at the next start the reopened workspace's meter counts the pin and interrupt,
+        // and a device change from the Device Selector has the elaborator run for the project again.
+        [Fact]
+        public void AReopenedProjectIsElaboratedAgainAfterADeviceChange()
+        {
+            CyPrjMgmtProjectPrivoNoExe project = DevicesProject.New(m_shell, "NRL4025SXI-28", "Device");
+            DevicesProject.Place(m_shell, project, 0, "cy_pins", "cy_isr");
+            Environment.SetEnvironmentVariable(DeviceChangeClient.WorkspaceSetting, m_shell.Run(() => CyPrjMgr.GetAppPlugin().CurrentWrkspc.CanonicalName));
+            DevicesProject.Close(m_shell);
+            Assert.Equal(new[] { "True: 1 / 23, 1 / 32", "True", "NRL4014SXI-28 elaborated True: 1 / 23, 1 / 32" },
+                DeviceSupportService.StartProgram<DeviceChangeClient>(m_shell).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries));
         }
     }
 }
