@@ -23,6 +23,7 @@ namespace ActiproSoftware.UIStudio.Bar
         private Keys m_pendingChord = Keys.None;
         private readonly Dictionary<DockableToolBarPosition, ToolStripPanel> m_panels = new Dictionary<DockableToolBarPosition, ToolStripPanel>();
         private Dictionary<string, BarState> m_baseline = new Dictionary<string, BarState>();
+        private bool m_inLayout, m_layoutPosted, m_barsChanged;
 
         public BarManager()
         {
@@ -119,8 +120,8 @@ namespace ActiproSoftware.UIStudio.Bar
             ApplyRenderer(bar.Strip);
             foreach (BarCommandLink l in bar.CommandLinks) l.OwnerManager = this;
             bar.RebuildItems();
-            bar.Strip.SizeChanged += (s, e) => SizePanels();
-            bar.Strip.LocationChanged += (s, e) => SizePanels();
+            bar.Strip.SizeChanged += (s, e) => LayoutLater(false);
+            bar.Strip.LocationChanged += (s, e) => LayoutLater(false);
             if (bar is MenuBar && m_host is Form f) f.MainMenuStrip = (MenuStrip)bar.Strip;
             LayoutBars();
         }
@@ -142,6 +143,8 @@ namespace ActiproSoftware.UIStudio.Bar
         {
             if (m_host == null) return;
             var bars = DockableToolBars.Cast<DockableToolBar>().ToList();
+            m_inLayout = true;
+            m_barsChanged = false;
             foreach (var p in m_panels.Values) p.SuspendLayout();
             try
             {
@@ -160,20 +163,40 @@ namespace ActiproSoftware.UIStudio.Bar
             finally
             {
                 foreach (var p in m_panels.Values) p.ResumeLayout(true);
+                SizePanels();
             }
-            SizePanels();
+        }
+
+        /// <summary>Places the bars again (bars false: only sizes the panels) once the message being
+        /// handled is done, so that the many changes of a reset lay the form out once, not once each.</summary>
+        internal void LayoutLater(bool bars)
+        {
+            if (m_inLayout || m_host == null) return;
+            m_barsChanged |= bars;
+            if (!m_host.IsHandleCreated) { if (m_barsChanged) LayoutBars(); else SizePanels(); return; }
+            if (m_layoutPosted) return;
+            m_layoutPosted = true;
+            m_host.BeginInvoke(new MethodInvoker(() =>
+            {
+                m_layoutPosted = false;
+                if (m_barsChanged) LayoutBars(); else SizePanels();
+            }));
         }
 
         /// <summary>Sizes each side panel to the strips it holds (the panels do not always grow by themselves).</summary>
         private void SizePanels()
         {
+            m_inLayout = true;
             foreach (var p in m_panels.Values)
             {
-                int extent = 0;
+                // An X window is at least a pixel wide: Mono gives that size back to an empty panel set
+                // to 0, which laid the form out again each time.
+                int extent = 1;
                 foreach (Control c in p.Controls)
                     extent = Math.Max(extent, p.Orientation == Orientation.Horizontal ? c.Bottom : c.Right);
                 if (p.Orientation == Orientation.Horizontal) p.Height = extent; else p.Width = extent;
             }
+            m_inLayout = false;
         }
 
         // ---- commands ----
@@ -216,12 +239,21 @@ namespace ActiproSoftware.UIStudio.Bar
         }
 
         /// <summary>While a chord waits, takes the next key before the control with the focus, which
-        /// may take it itself (the editor's Ctrl+X) so that the host never raises its KeyDown.</summary>
+        /// may take it itself (the editor's Ctrl+X) so that the host never raises its KeyDown. A key
+        /// for a floating tool window (a form of its own, owned by the host's) makes that form watch
+        /// its keys as the host does, so that shortcuts work there too.</summary>
         bool IMessageFilter.PreFilterMessage(ref Message m)
         {
             const int WM_KEYDOWN = 0x100, WM_SYSKEYDOWN = 0x104;
-            return m_pendingChord != Keys.None && (m.Msg == WM_KEYDOWN || m.Msg == WM_SYSKEYDOWN)
-                && ProcessShortcut((Keys)(int)m.WParam | Control.ModifierKeys);
+            if (m.Msg != WM_KEYDOWN && m.Msg != WM_SYSKEYDOWN) return false;
+            Form form = Control.FromChildHandle(m.HWnd)?.FindForm();
+            if (form != null && form.Owner == m_host?.FindForm() && !form.Modal && form.Controls.OfType<Dock.ToolWindow>().Any())
+            {
+                form.KeyPreview = true;
+                form.KeyDown -= Host_KeyDown;
+                form.KeyDown += Host_KeyDown;
+            }
+            return m_pendingChord != Keys.None && ProcessShortcut((Keys)(int)m.WParam | Control.ModifierKeys);
         }
 
         private bool ModeMatches(BarKeyboardShortcut sc) { return sc.Mode == null || sc.Mode == SelectedMode; }

@@ -96,7 +96,7 @@ namespace ActiproSoftware.UIStudio.Bar
             BarCommandLink.Fill(Strip.Items, CommandLinks, Strip is MenuStrip, BarManager);
         }
 
-        internal void Relayout() { BarManager?.LayoutBars(); }
+        internal void Relayout() { BarManager?.LayoutLater(true); }
 
         /// <summary>Shows the strip floating (called by the manager for Position Float).</summary>
         internal void ShowFloating(Control host)

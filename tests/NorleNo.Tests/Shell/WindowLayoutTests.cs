@@ -205,6 +205,32 @@ namespace NorleNo.Tests.Shell
             }
         }
 
+        // Window > Reset Layout with a 2,000-line file open sizes the tool bars' panels of the form (each
+        // size lays the form out, the editor too) a few times: it was once per tool bar change, for minutes.
+        [Fact]
+        public void ResetLayoutWithALongFileOpenSizesTheBarsFewTimes()
+        {
+            string file = ShellFixture.TempFile("long.c", string.Concat(Enumerable.Range(0, 2000).Select(i => "int v" + i + " = " + i + ";\n")));
+            WellaTo fwk = m_shell.Framework;
+            int sized = 0;
+            try
+            {
+                m_shell.Run(() =>
+                {
+                    Editor.EditorDocumentTests.Open(fwk, file);
+                    foreach (ToolStripPanel panel in fwk.Form.Controls.OfType<ToolStripPanel>())
+                        panel.SizeChanged += (s, e) => sized++;
+                });
+                Editor.EditorDocumentTests.Menu(m_shell, "&Window", "&Reset Layout");
+                m_shell.Pump();
+                Assert.InRange(sized, 0, 2);
+            }
+            finally
+            {
+                Editor.EditorDocumentTests.CloseAll(m_shell);
+            }
+        }
+
         // Window > New Vertical Tab Group on the first of two files, then Move to Previous Tab
         // Group: the file left behind stays shown in its group (under Mono it was left hidden).
         [Fact]
