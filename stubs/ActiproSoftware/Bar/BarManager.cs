@@ -173,15 +173,13 @@ namespace ActiproSoftware.UIStudio.Bar
         {
             if (m_inLayout || m_host == null) return;
             m_barsChanged |= bars;
-            if (!m_host.IsHandleCreated) { if (m_barsChanged) LayoutBars(); else SizePanels(); return; }
+            if (!m_host.IsHandleCreated) { LayoutNow(); return; }
             if (m_layoutPosted) return;
             m_layoutPosted = true;
-            m_host.BeginInvoke(new MethodInvoker(() =>
-            {
-                m_layoutPosted = false;
-                if (m_barsChanged) LayoutBars(); else SizePanels();
-            }));
+            m_host.BeginInvoke(new MethodInvoker(() => { m_layoutPosted = false; LayoutNow(); }));
         }
+
+        private void LayoutNow() { if (m_barsChanged) LayoutBars(); else SizePanels(); }
 
         /// <summary>Sizes each side panel to the strips it holds (the panels do not always grow by themselves).</summary>
         private void SizePanels()

@@ -140,7 +140,7 @@ namespace NorleNo.Tests.Shell
         {
             System.Drawing.Point p = m_shell.Run(at);
             ShellFixture.Xdo("windowfocus", "--sync", m_shell.Run(() => m_shell.Framework.Form.Handle).ToString());
-            ShellFixture.Xdo("mousemove", p.X.ToString(), p.Y.ToString(), "click", "1", "sleep", "0.5");
+            new Design.DesignUi(m_shell).Click(p);
         }
 
         // With two C files open, a click on the first one's tab gives it the keyboard: QQ and Ctrl+S
