@@ -401,12 +401,16 @@ namespace NorleNo.Tests.Editor
 
         // Keys typed mid-way in a long file recolour only the text they changed and what its colour
         // reaches (an opened comment, up to the next */): no other line is selected, nor drawn.
+        // Inline diagnostics are off: their marks come from a background parse, some time after the
+        // keys (the "/" alone marked an error until the parse of "/*" answers), each recolouring a range.
         [Fact]
         public void TypingInALongFileRecoloursOnlyWhatTheKeysChanged()
         {
             string dir = MakeDir();
             string c = Path.Combine(dir, "big.c");
             File.WriteAllText(c, string.Concat(Enumerable.Range(1, 2000).Select(i => "int v" + i + " = " + i + "; /* line */\n")));
+            var settings = CyApp.AquireSettings<NorleNo.Common.Editors.Properties.CyFileEditorSettings>();
+            m_shell.Run(() => settings.EnableInlineDiagnostics = false);
             try
             {
                 CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
@@ -436,6 +440,7 @@ namespace NorleNo.Tests.Editor
             }
             finally
             {
+                m_shell.Run(() => settings.EnableInlineDiagnostics = true);
                 CloseAll(m_shell);
                 Directory.Delete(dir, true);
             }
