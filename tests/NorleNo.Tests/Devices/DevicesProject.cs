@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Drawing;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Dialogs;
@@ -69,6 +70,12 @@ namespace NorleNo.Tests.Devices
                 CyErr err;
                 Assert.NotNull(CyBGElaborator.GetAppPlugin().DoFullElaborationAndNotifyClients(project, top, out err));
             });
+            // The clients are told by a ModelRefreshed ticket, held back while a pass of the
+            // background elaborator (which the save starts) holds the tickets. That pass posts the
+            // held tickets to the UI thread as it ends, before it goes quiet: the steps posted
+            // after that run after the clients were told.
+            for (int i = 0; shell.App.RfrMgr.HandShake.ServerState != CyRfrMgr.CyServerState.QUIET; i++, Thread.Sleep(50))
+                Assert.True(i < 600, "The background elaborator's pass does not end.");
         }
 
         public static void Close(ShellFixture shell)
