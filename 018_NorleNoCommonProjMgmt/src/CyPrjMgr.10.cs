@@ -403,6 +403,9 @@ namespace NorleNo.Common.ProjMgmt
                     ClearBuildOutput();
 
                     ExplorerWindow.PostCloseWorkspace();
+                    // Cleared before the held tickets are delivered: a ticket about a project of
+                    // this workspace, disposed above, then finds no current project.
+                    CurrentWrkspc = null;
                 }
             }
             finally 
@@ -410,8 +413,6 @@ namespace NorleNo.Common.ProjMgmt
                 RfrMgr.HandShake.RequestResume(this);
                 ClosingWorkspace = false;
             }
-            
-            CurrentWrkspc = null;
 
             return true;
         }

@@ -2,15 +2,21 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using NorleNo.Common.Base;
+using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Db.DeviceDb.Arch;
+using NorleNo.Common.Db.GarreTec;
+using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.ProjMgmt.Model;
+using NorleNo.Device.FitLib.DesignWideResources.Resources;
 using NorleNo.Device.FitLib.Tools;
 using NorleNo.Device.FitLib.Tools.Placer;
 using NorleNo.Device.FitLib.Tools.Router;
 using NorleNo.Device.FitLib.Tools.TimingAnalyzer;
 using NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog;
+using NorleNo.Framework;
 using NorleNo.Tests.Shell;
 using Xunit;
 
@@ -257,6 +263,32 @@ namespace NorleNo.Tests.Devices
             {
                 DevicesProject.Close(m_shell);
             }
+        }
+
+        // Close Workspace with the Resource Meter open, just after an elaboration: the background
+        // elaborator's pass holds the elaboration's refresh back, and the end of the pass, on its
+        // own thread, posts the delivery to the UI thread, which the close may come before. The
+        // close then delivers it, and the meter must not read the project the close disposed.
+        [Fact]
+        public void ClosingTheWorkspaceRightAfterAnElaborationLeavesTheResourceMeterEmpty()
+        {
+            CyPrjMgmtProjectPrivoNoExe project = DevicesProject.New(m_shell, "NRL4014SXI-28", "Closing");
+            m_shell.Run(() => Assert.True(m_shell.Framework.RaiseCommand(CyResourceWindowHardware.ResourceMeterId)));
+            m_shell.RunAcceptingQuestions(() =>
+            {
+                string top = Directory.GetFiles(project.VirtualDirectoryName, "TopDesign.cysch", SearchOption.AllDirectories).Single();
+                IDisposable pass = m_shell.App.RfrMgr.SuspendDistributeTkts("elaborator pass");
+                CyErr err;
+                Assert.NotNull(CyBGElaborator.GetAppPlugin().DoFullElaborationAndNotifyClients(project, top, out err));
+                Task.Run(() => pass.Dispose()).Wait();
+                m_shell.Framework.RaiseCommand(CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameCloseWksp));
+            });
+            m_shell.Run(() =>
+            {
+                Assert.Null(CyPrjMgr.GetAppPlugin().CurrentWrkspc);
+                var meter = m_shell.Framework.ToolWindows.OfType<CyResourceWindowHardware>().Single();
+                Assert.Empty(meter.Controls.OfType<CyTableViewBase>().Single().Rows.Cast<CyTableViewRow>());
+            });
         }
     }
 }
