@@ -418,6 +418,9 @@ namespace NorleNo.Tests.Editor
                 RichTextBox box = m_shell.Run(() => ShellFixture.Descendants(ed).OfType<RichTextBox>().Single());
                 m_shell.Run(() => ed.GoTo(0, 1001));
                 CodeIntelligenceTests.Keys(m_shell, ed, "key", "End");
+                // The line in the middle of the view: the next line, which the comment reaches, is in
+                // sight (text out of sight is coloured once it shows).
+                m_shell.Run(() => ed.SyntaxEditor.SelectedView.EnsureVisible(doc.Lines[1000].StartOffset, true));
                 m_shell.Pump();
                 int first = int.MaxValue, last = 0, length = m_shell.Run(() => doc.Length);
                 // Where the box is made to select (and to scroll to): the start of each selection.
