@@ -371,6 +371,9 @@ namespace ActiproSoftware.SyntaxEditor
 
         internal int LineHeight { get { return m_box.Font.Height; } }
 
+        /// <summary>The room of the indicator margin (its glyphs), none while it is hidden.</summary>
+        private int IndicatorMarginWidth { get { return m_indicatorMarginVisible ? 20 : 0; } }
+
         internal int OffsetAt(Point clientPoint)
         {
             return Math.Min(m_document.Length, m_box.GetCharIndexFromPosition(new Point(clientPoint.X - m_box.Left, clientPoint.Y - m_box.Top)));
@@ -453,7 +456,7 @@ namespace ActiproSoftware.SyntaxEditor
         private void UpdateMarginWidth()
         {
             if (m_margin == null) return;
-            int w = (m_indicatorMarginVisible ? 20 : 0) + (UserMarginVisible ? UserMarginWidth : 0) + m_selectionMarginWidth;
+            int w = IndicatorMarginWidth + (UserMarginVisible ? UserMarginWidth : 0) + m_selectionMarginWidth;
             if (m_lineNumberMarginVisible && m_document != null)
                 w += TextRenderer.MeasureText(m_document.Lines.Count.ToString() + "0", LineNumberMarginFont).Width;
             m_margin.Width = w;
@@ -943,7 +946,7 @@ namespace ActiproSoftware.SyntaxEditor
                 if (!box.IsHandleCreated) return;
                 int lh = m_owner.LineHeight;
                 int first = doc.Lines.IndexOf(m_owner.FirstVisibleOffset);
-                int glyphX = m_owner.m_lineNumberMarginVisible ? Width - (m_owner.m_indicatorMarginVisible ? 20 : 0) - m_owner.m_selectionMarginWidth : 0;
+                int glyphX = m_owner.m_lineNumberMarginVisible ? Width - m_owner.IndicatorMarginWidth - m_owner.m_selectionMarginWidth : 0;
                 var glyphs = new List<SpanIndicator>();
                 foreach (SpanIndicatorLayer layer in doc.SpanIndicatorLayers) foreach (SpanIndicator i in layer) if (i.HasGlyph) glyphs.Add(i);
                 foreach (LineIndicator i in doc.LineIndicators) if (i.HasGlyph) glyphs.Add(i);
