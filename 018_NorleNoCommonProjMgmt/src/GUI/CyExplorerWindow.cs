@@ -525,14 +525,16 @@ namespace NorleNo.Common.ProjMgmt.GUI
             private CyWrkspcViewMode m_mode;
 
             /// <summary>
-            /// A node's id is the path of the names of the items from the root to the node.
+            /// A node's id is the path of the names of the items from the root to the node; the
+            /// workspace's own name is left out, so a workspace copied elsewhere or archived under
+            /// another name keeps its state.
             /// </summary>
             public static string NodeIdMaker(CyTreeNode node)
             {
                 if (node == null)
                     return string.Empty;
                 var item = node.Tag as CyPrjMgmtItem;
-                string own = item != null ? item.VirtualName : node.Text;
+                string own = item is CyPrjMgmtWrkspc ? string.Empty : item != null ? item.DisplayName : node.Text;
                 return node.Parent != null ? NodeIdMaker(node.Parent) + "\\" + own : own;
             }
 

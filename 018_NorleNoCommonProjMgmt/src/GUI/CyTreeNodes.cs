@@ -118,6 +118,24 @@ namespace NorleNo.Common.ProjMgmt.GUI
         public CyTreeWorkSpaceNode(CyPrjMgmtItem item)
             : base(item)
         {
+            // Save leaves the tree as it is, so the node drops its '*' here, as a project's does.
+            ((CyPrjMgmtWrkspc)item).EventSaved += wrkspc_Saved;
+        }
+
+        private void wrkspc_Saved(object sender, EventArgs e)
+        {
+            CyApp app = CyApp.GetCurrentApp();
+            if (app.InvokeRequired)
+                app.BeginInvoke(new Action(UpdateName));
+            else
+                UpdateName();
+        }
+
+        protected override void Dispose(bool isDisposing)
+        {
+            if (isDisposing)
+                ((CyPrjMgmtWrkspc)Tag).EventSaved -= wrkspc_Saved;
+            base.Dispose(isDisposing);
         }
 
         public override string CollapsedImageKey

@@ -284,6 +284,57 @@ namespace NorleNo.Tests.Projects
             }
         }
 
+        // Issue 50 item 2 (J17): a workspace folder copied elsewhere after it was closed, opened
+        // from there (Project > Open Workspace), shows its project expanded as it was saved; the
+        // saved node names held the old folder's paths, so every node stayed collapsed.
+        [Fact]
+        public void WorkspaceCopiedToAnotherFolderOpensWithItsExplorerAsSaved()
+        {
+            string dir = NewFolder("moved");
+            string copy = NewFolder("moved-copy");
+            try
+            {
+                NewDesignProject(dir, "Moved");
+                CloseWorkspace();
+                foreach (string file in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(copy + file.Substring(dir.Length)));
+                    File.Copy(file, copy + file.Substring(dir.Length));
+                }
+                ChooseInFileDialog(CyPrjMgr.OpenWkspId, Path.Combine(copy, "Moved", "Moved.cywrk"));
+                WaitUntil(() => PrjMgr.CurrentWrkspc != null && PrjMgr.CurrentWrkspc.CurrentProject != null);
+                Shell.Run(() => Assert.True(PrjMgr.ExplorerWindow.FindNodeForItem(PrjMgr.CurrentWrkspc.CurrentProject).IsExpanded));
+            }
+            finally
+            {
+                CloseWorkspace();
+            }
+        }
+
+        // Issue 50 item 3 (J16): after a second project is pasted into the workspace, File > Save
+        // All takes the '*' off the workspace node as off the projects' nodes.
+        [Fact]
+        public void WorkspaceNodeLosesItsStarAfterSaveAll()
+        {
+            string dir = NewFolder("star");
+            try
+            {
+                CyPrjMgmtProject project = NewDesignProject(dir, "Star");
+                Select(project);
+                Shell.Run(() => Assert.True(Fwk.RaiseCommand(CyCommandIDs.EditCopy)));
+                Select(Shell.Run(() => (CyPrjMgmtItem)PrjMgr.CurrentWrkspc));
+                Shell.Run(() => Assert.True(Fwk.RaiseCommand(CyCommandIDs.EditPaste)));
+                Func<string> root = () => PrjMgr.ExplorerWindow.FindNodeForItem(PrjMgr.CurrentWrkspc).Text;
+                Shell.Run(() => Assert.StartsWith("*", root()));
+                Shell.Run(() => Assert.True(Fwk.RaiseCommand(CyCommandIDs.FileSaveAll)));
+                Assert.Equal("Workspace 'Star' (2 Projects)", Shell.Run(root));
+            }
+            finally
+            {
+                CloseWorkspace();
+            }
+        }
+
         // J18: Edit > Copy and Paste of a file in the explorer, Delete of the copy.
         [Fact]
         public void ExplorerCopiesPastesAndDeletesAFile()
