@@ -526,8 +526,14 @@ namespace NorleNo.Common.ProjMgmt.Model
             return new List<string>();
         }
 
+        /// <summary>
+        /// Gives the item (a copy being bundled) its place in the archive as its name.
+        /// </summary>
         public virtual CyErr FixupReferencesForBundling(Dictionary<string, string> archivingPaths, ref List<CyPrjMgmtProject> updatedPrjs)
         {
+            string newName;
+            if (m_canonicalName != null && archivingPaths.TryGetValue(VirtualName, out newName))
+                JamInName(CyAbsPath.Convert(newName).Value);
             return CyErr.Ok;
         }
 

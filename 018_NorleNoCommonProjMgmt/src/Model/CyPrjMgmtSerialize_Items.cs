@@ -704,7 +704,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             PdlRelVersionForLastCodeGen = project.PdlRelVersionForLastCodeGen;
             PdlIncludePaths = new SortedSet<Tuple<string, CyBuildType>>(project.PdlIncludePaths ?? new List<Tuple<string, CyBuildType>>());
             PdlDefines = new SortedSet<string>(project.PdlDefines ?? new List<string>());
-            BootComponent = project.DWRMgr != null && project.BootComponent != null ? project.BootComponent.ToString() : project.DeserializedBootCompVersion;
+            BootComponent = project.DWRMgr != null && project.DWRMgr.GetResourceModel(CyResourceType.Component) != null && project.BootComponent != null ? project.BootComponent.ToString() : project.DeserializedBootCompVersion;
             CurCompGeneration = project.CurCompGeneration;
             ComponentManager = (CyPrjMgmtComponentMgrSerialize)project.ProjectComponentMgr.CreateSerializationObject();
         }

@@ -296,6 +296,79 @@ namespace NorleNo.Tests.Projects
             }
         }
 
+        // J24: Project > Archive at Bundle level of a project that uses a library of its
+        // workspace, compressed and as a folder: the source workspace's file stays as it was; the
+        // archive's workspace file is named after the archive, lists the project and reads its
+        // dependency inside the archive.
+        [Fact]
+        public void BundleArchiveLeavesTheSourceWorkspaceAndNamesItsOwn()
+        {
+            string dir = NewFolder("bundle");
+            try
+            {
+                CyPrjMgmtProjectPrivoNoExe project = NewDesignProject(dir, "PrjA", "NRL4025SXI-28");
+                // File > New > Project: a library project added to the current workspace.
+                Post(() => Fwk.RaiseCommand(CyPrjMgr.NewProjectId));
+                Form newPrj = WaitForForm(f => f is NorleNo.Common.Base.Dialogs.CyWizard<NorleNo.Common.ProjMgmt.GUI.CyNewPrjWizardData>);
+                Shell.Run(() => AllControls(newPrj).OfType<RadioButton>().Single(r => r.Text == "&Library project").Checked = true);
+                Shell.Run(() => ButtonOf(newPrj, "Next >").PerformClick());
+                Shell.Run(() => ButtonOf(newPrj, "Next >").PerformClick());
+                Shell.Run(() =>
+                {
+                    AllControls(newPrj).OfType<ComboBox>().Single(c => c.Visible).SelectedItem = CyWkspAction.AddToCurrentWksp;
+                    AllControls(newPrj).OfType<TextBox>().Where(t => t.Visible).OrderBy(t => t.PointToScreen(System.Drawing.Point.Empty).Y).Last().Text = "LibA3";
+                    ButtonOf(newPrj, "Finish").PerformClick();
+                });
+                WaitClosed(newPrj);
+                CyPrjMgmtWrkspc wrkspc = Shell.Run(() => PrjMgr.CurrentWrkspc);
+                WaitUntil(() => wrkspc.AllProjects.Count() == 2);
+                Shell.Run(() =>
+                {
+                    Assert.True(wrkspc.AddCodeDependency(project.VirtualName, wrkspc.AllProjects.Single(p => p.DisplayName == "LibA3").VirtualName).IsOk);
+                    Fwk.RaiseCommand(CyCommandIDs.FileSaveAll);
+                });
+                string source = File.ReadAllText(wrkspc.VirtualName);
+                string archives = Path.Combine(dir, "PrjA", "Archive");
+                foreach (bool compress in new[] { true, false })
+                {
+                    Select(project);
+                    Post(() => Fwk.RaiseCommand(CyPrjMgr.ArchiveProjectId));
+                    Form wizard = WaitForForm(f => f is NorleNo.Common.ProjMgmt.GUI.CyArchivingWizard);
+                    Shell.Run(() =>
+                    {
+                        AllControls(wizard).OfType<RadioButton>().Single(r => r.Text.Replace("&", "") == "Bundle").Checked = true;
+                        AllControls(wizard).OfType<CheckBox>().Single(c => c.Text.Replace("&", "") == "Compress Archive (zip)").Checked = compress;
+                        ButtonOf(wizard, "Archive").PerformClick();
+                    });
+                    WaitUntil(() => AllControls(wizard).OfType<Button>().Any(b => b.Visible && b.Text == "OK"));
+                    Shell.Run(() =>
+                    {
+                        string result = AllControls(wizard).OfType<RichTextBox>().Single().Text;
+                        Assert.True(result.StartsWith(CyPrjMgmtResource.Archiver_ResultsSucceeded), result);
+                        ButtonOf(wizard, "OK").PerformClick();
+                    });
+                    WaitClosed(wizard);
+                    Assert.Equal(source, File.ReadAllText(wrkspc.VirtualName));
+                }
+                // Both take the first free name, the zip's and the folder's.
+                const string name = "PrjA.Bundle01";
+                string zipped;
+                using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(Path.Combine(archives, name + ".zip")))
+                using (var reader = new StreamReader(zip.GetInputStream(zip.GetEntry(name + "/" + name + ".cywrk"))))
+                    zipped = reader.ReadToEnd();
+                foreach (string archive in new[] { zipped, File.ReadAllText(Path.Combine(archives, name, name + ".cywrk")) })
+                {
+                    Assert.Contains(string.Format("name=\"{0}\" persistent=\"{1}\"", name, Path.Combine(archives, name, name + ".cywrk")), archive);
+                    Assert.Contains("<projects>\n<v>PrjA.cydsn/PrjA.cyprj</v>\n</projects>", archive.Replace("\r", ""));
+                    Assert.Contains("<wrkspc_dependency project=\"PrjA.cydsn/PrjA.cyprj\" dependency=\"LibA3.cylib/LibA3.cyprj\" />", archive);
+                }
+            }
+            finally
+            {
+                CloseWorkspace();
+            }
+        }
+
         // J29: Tools > Options > Project Manager > ARM has one row for each generic ARM toolchain.
         [Fact]
         public void ArmOptionsPageNamesEachToolchainOnce()
