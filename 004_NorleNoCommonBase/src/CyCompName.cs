@@ -18,21 +18,21 @@ namespace NorleNo.Common.Base
             CyVersion version;
             ParseCompName(componentName, out baseName, out version);
             BaseName = baseName;
-            Version = version;
+            Version = new CyCompVersion(version);
         }
 
         public CyCompName(string baseName, int major, int minor)
         {
             BaseName = baseName;
-            Version = new CyVersion(major, minor);
+            Version = new CyCompVersion(new CyVersion(major, minor));
         }
 
         public string BaseName { get; private set; }
 
         /// <summary>
-        /// The version, or null for a name without one.
+        /// The version; for a name without one, the empty version (which equals null).
         /// </summary>
-        public CyVersion Version { get; private set; }
+        public CyCompVersion Version { get; private set; }
 
         /// <summary>
         /// The full name: base name and version.
@@ -169,6 +169,70 @@ namespace NorleNo.Common.Base
         public static implicit operator string(CyCompName name)
         {
             return name == null ? null : name.ComponentName;
+        }
+    }
+
+    /// <summary>
+    /// The version of a component name. A name without one (a project's own component, "SumComp")
+    /// has the empty version: it equals null, shows as "", reads as 0.0 (as a missing version
+    /// does to CySimpleEnumSet.AddItem and GetMajorVersion()) and sorts below every version.
+    /// </summary>
+    public sealed class CyCompVersion : IComparable<CyCompVersion>
+    {
+        private readonly CyVersion m_version;
+
+        internal CyCompVersion(CyVersion version)
+        {
+            m_version = version;
+        }
+
+        private CyVersion Value { get { return m_version ?? new CyVersion(); } }
+
+        public int Major { get { return Value.Major; } }
+        public int Minor { get { return Value.Minor; } }
+        public string MajorString { get { return Value.MajorString; } }
+        public string MinorString { get { return Value.MinorString; } }
+        public string AsNumber { get { return m_version == null ? string.Empty : m_version.AsNumber; } }
+        public string AsDottedString { get { return m_version == null ? string.Empty : m_version.AsDottedString; } }
+        public string AsBracketedString { get { return m_version == null ? string.Empty : m_version.AsBracketedString; } }
+        public string AsComponentVersion { get { return m_version == null ? string.Empty : m_version.AsComponentVersion; } }
+
+        public int CompareTo(CyCompVersion other)
+        {
+            if (m_version == null || other == null)
+            {
+                return (m_version == null ? 0 : 1) - (other == null ? 0 : 1);
+            }
+            return m_version.CompareTo(other.m_version);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is CyCompVersion && this == (CyCompVersion)obj;
+        }
+
+        public override int GetHashCode()
+        {
+            return Value.GetHashCode();
+        }
+
+        /// <summary>Both empty (or null), or the same version.</summary>
+        public static bool operator ==(CyCompVersion a, CyCompVersion b)
+        {
+            bool aEmpty = ReferenceEquals(a, null) || a.m_version == null;
+            bool bEmpty = ReferenceEquals(b, null) || b.m_version == null;
+            return aEmpty || bEmpty ? aEmpty == bEmpty : a.m_version == b.m_version;
+        }
+
+        public static bool operator !=(CyCompVersion a, CyCompVersion b)
+        {
+            return !(a == b);
+        }
+
+        /// <summary>The version as the first commit's CyVersion; 0.0 for the empty version.</summary>
+        public static implicit operator CyVersion(CyCompVersion version)
+        {
+            return ReferenceEquals(version, null) ? null : version.Value;
         }
     }
 }

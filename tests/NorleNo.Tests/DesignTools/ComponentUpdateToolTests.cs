@@ -104,6 +104,60 @@ namespace NorleNo.Tests.DesignTools
             }
         }
 
+        // J36: a component of the design project itself (SumComp, a name without a version) placed
+        // on TopDesign; Project > Component Update Tool lists it, its version empty, and Next goes
+        // on to the review page.
+        [Fact]
+        public void UpdateToolListsTheProjectsOwnComponent()
+        {
+            string dir = Design.DesignUi.NewFolder();
+            WellaTo fwk = m_shell.Framework;
+            Design.DesignUi.RunApproving(m_shell, () =>
+            {
+                ICyAutoPmDsnPrj design;
+                CyAutoErr err = fwk.AutomationApp.ProjectManager.CreateNewDsnPrj(CyAutoPmNewDsnPrjInfo.CreateInNewWksWithPartNumber("Wks", "Design", dir,
+                    CyAutoPmNewPrjProjectTemplate.EMPTY, "NRL4014SXI-28"), out design);
+                Assert.True(err.IsOk, err.Message);
+                ICyAutoPmItem item;
+                Assert.True(((ICyAutoPmPrj)design).CreateNewCompItem(new CyAutoPmNewSymbolInfo("SumComp"), out item).IsOk);
+                Assert.True(((ICyAutoPmPrj)design).CreateNewCompItem(new CyAutoPmNewSchInfo("SumComp"), out item).IsOk);
+                string top = Path.Combine(dir, "Wks", "Design.cydsn", "TopDesign", "TopDesign.cysch");
+                CyErr openErr;
+                Assert.True(fwk.DocumentManager.OpenFile(top, out openErr), openErr.Message);
+                var doc = (CySchematicDocument)fwk.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName == top);
+                CyInst inst;
+                CyErr placed = ((CySchematicEditor)doc.ActiveEditor).AddInst(Path.Combine(dir, "Wks", "Design.cydsn", "SumComp", "SumComp.cysym"),
+                    null, new PointF(100, 100), out inst);
+                Assert.True(placed.IsOk, placed.Message);
+                fwk.DocumentManager.SaveAll();
+            }, f =>
+            {
+                if (f.Text == "Choose Sheet Template") f.AcceptButton.PerformClick();
+                return false;
+            });
+            try
+            {
+                string listed = null, page = null;
+                m_shell.WithDialog(() => fwk.RaiseCommand(CyPrjMgr.LaunchCutCmdId), f => f.Text == "Component Update Tool", dialog =>
+                {
+                    var wizard = Shell.ShellFixture.Descendants(dialog).OfType<ActiproSoftware.Wizard.Wizard>().Single();
+                    for (int i = 0; i < 100 && !wizard.NextButton.Enabled; i++) { System.Threading.Thread.Sleep(100); Application.DoEvents(); }
+                    var table = Shell.ShellFixture.Descendants(dialog).OfType<NorleNo.Common.Base.Controls.CyTableView<NorleNo.Common.Base.Controls.CyTableViewRowSelector>>().Single();
+                    listed = string.Join("; ", table.GetAllRows().Select(r => string.Join("|", r.Cells.OfType<NorleNo.Common.Base.Controls.CyTableViewTextCell>().Select(c => c.Text))));
+                    wizard.NextButton.PerformClick();
+                    page = wizard.SelectedPage.PageCaption;
+                    wizard.CancelButton.PerformClick();
+                });
+                // TopDesign.cysch, then its component SumComp with an empty version.
+                Assert.Contains("TopDesign.cysch; SumComp|;", listed);
+                Assert.Equal("Review pending updates", page);
+            }
+            finally
+            {
+                m_shell.RunAcceptingQuestions(() => CyPrjMgr.GetAppPlugin().CloseWorkspace());
+            }
+        }
+
         // J36 without the service: the manifest's address takes the request but never answers (as
         // a stopped service's port does); Project > Component Update Tool still lists the project.
         [Fact]
