@@ -104,7 +104,8 @@ namespace ActiproSoftware.UIStudio.Dock
             base.OnMouseUp(e);
             for (int i = 0; i < TabPages.Count; i++)
             {
-                if (!GetTabRect(i).Contains(e.Location)) continue;
+                // Mono leaves the tabs scrolled out at the left at X = -1, over the ones it shows.
+                if (GetTabRect(i).X < 0 || !GetTabRect(i).Contains(e.Location)) continue;
                 var w = TabPages[i].Controls.Count > 0 ? TabPages[i].Controls[0] as TabbedMdiWindow : null;
                 if (w == null) return;
                 if (e.Button == MouseButtons.Right)

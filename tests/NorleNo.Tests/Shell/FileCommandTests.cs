@@ -171,6 +171,33 @@ namespace NorleNo.Tests.Shell
             }
         }
 
+        // With more files open than their tab strip shows, a click on the first tab shown gives its
+        // file the keyboard (it went to a file scrolled out, whose tab Mono leaves under the shown one).
+        [Fact]
+        public void AClickOnATabOfAScrolledStripActsOnThatTabsFile()
+        {
+            CyFileEditor[] eds = Enumerable.Range(0, 8).Select(i => m_shell.Run(() =>
+                Editor.EditorDocumentTests.Open(m_shell.Framework, ShellFixture.TempFile(i + new string('x', 20) + ".c", "int a;\n")))).ToArray();
+            try
+            {
+                var tabs = m_shell.Run(() => (TabControl)eds[0].Parent.Parent);
+                // The first tab Mono draws.
+                int shown = m_shell.Run(() => (int)typeof(TabControl).GetProperty("SliderPos", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tabs));
+                Assert.True(shown > 0);
+                var clicked = m_shell.Run(() => (CyFileEditor)tabs.TabPages[shown].Controls[0]);
+                System.Drawing.Point p = m_shell.Run(() => tabs.PointToScreen(tabs.GetTabRect(shown).Location + new System.Drawing.Size(20, 10)));
+                ShellFixture.Xdo("windowfocus", "--sync", m_shell.Run(() => m_shell.Framework.Form.Handle).ToString());
+                // Without Click's pause on the tab: after it the click did not reach the tab strip.
+                ShellFixture.Xdo("mousemove", p.X.ToString(), p.Y.ToString(), "click", "1");
+                ShellFixture.Xdo("type", "--delay", "60", "QQ");
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => clicked.SyntaxEditor.Document.Text.Contains("QQ")));
+            }
+            finally
+            {
+                Editor.EditorDocumentTests.CloseAll(m_shell);
+            }
+        }
+
         [System.Runtime.InteropServices.DllImport("libX11.so.6")] private static extern IntPtr XOpenDisplay(string name);
         [System.Runtime.InteropServices.DllImport("libX11.so.6")] private static extern IntPtr XDefaultRootWindow(IntPtr display);
         [System.Runtime.InteropServices.DllImport("libX11.so.6")] private static extern IntPtr XInternAtom(IntPtr display, string name, bool onlyIfExists);
