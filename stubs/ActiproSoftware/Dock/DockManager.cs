@@ -185,7 +185,11 @@ namespace ActiproSoftware.UIStudio.Dock
                 if (m_unknownStates.TryGetValue(tw.Key, out var state))
                 {
                     m_unknownStates.Remove(tw.Key);
-                    ApplyToolWindowElement(tw, state);
+                    // Register runs in the window's base constructor: the saved state (floating shows
+                    // and focuses the window) waits until the constructors are done, for the window's
+                    // first activation or the end of the current message.
+                    tw.PendingLayout = state;
+                    if (m_host != null && m_host.IsHandleCreated) m_host.BeginInvoke(new MethodInvoker(() => ApplyPendingLayout(tw)));
                 }
             }
             else DocumentWindows.Add(w);
@@ -456,6 +460,7 @@ namespace ActiproSoftware.UIStudio.Dock
         internal void ActivateWindow(TabbedMdiWindow w, bool focus)
         {
             w.RaiseActivating();
+            if (w is ToolWindow tw) ApplyPendingLayout(tw);
             if (!w.Active) Place(w, true);
             if (w.Group != null)
             {
@@ -759,6 +764,13 @@ namespace ActiproSoftware.UIStudio.Dock
             if (!copy.HasAttribute("Side")) copy.SetAttribute("Side", side.ToString());
             copy.SetAttribute("List", ((XmlElement)e.ParentNode).Name == "Group" ? "Side" : ((XmlElement)e.ParentNode).Name);
             m_unknownStates[e.GetAttribute("Key")] = copy;
+        }
+
+        private void ApplyPendingLayout(ToolWindow w)
+        {
+            var e = w.PendingLayout;
+            w.PendingLayout = null;
+            if (e != null && !w.IsDisposed) ApplyToolWindowElement(w, e);
         }
 
         /// <summary>Shows a tool window as a saved layout element says.</summary>

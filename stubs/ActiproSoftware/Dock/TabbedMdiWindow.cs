@@ -233,6 +233,8 @@ namespace ActiproSoftware.UIStudio.Dock
         }
 
         internal ToolWindowState PlacedState { get { return m_state; } }
+        /// <summary>The saved layout element that the window is shown as once it is built.</summary>
+        internal System.Xml.XmlElement PendingLayout;
 
         internal void SetStateQuiet(ToolWindowState state)
         {

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using NorleNo.Common;
+using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Base.Dialogs;
 using NorleNo.Common.Db.DeviceDb.Catalog;
@@ -254,6 +255,50 @@ namespace NorleNo.Tests.Debugger
 
                 m_shell.Run(() => m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("Debug", "Stop Debugging")));
                 Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => Session.Backend.RunStatus == CyAutoDbgRunState.READY));
+            }
+        }
+
+        // Issue 49 item 1: the Disassembly window floated in a session; at the next start, with the
+        // workspace reloaded, the first Alt+F5 shows it floating where it was and Escape there closes
+        // it. Its saved state was applied while its base constructor ran: it took the focus before
+        // its control was set and the program ended, asking about the running debugger.
+        [Fact]
+        public void ADebugStartAfterARestartShowsTheFloatingDisassemblyWithTheKeys()
+        {
+            CyPrjMgmtSettings settings = CyApp.AquireSettings<CyPrjMgmtSettings>();
+            CyRecentlyUsedList before = m_shell.Run(() => settings.RecentPrjs);
+            Process program = null;
+            try
+            {
+                using (new Session(m_shell, true, true))
+                {
+                    Assert.True(m_shell.Run(() => m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("Debug", "Disassembly"))));
+                    m_shell.Run(() => Application.OpenForms.Cast<Form>().Single(f => f.Text == "Disassembly").Location = new System.Drawing.Point(640, 320));
+                }
+                m_shell.Run(() => { settings.ReloadWrkspc = true; settings.Save(); m_shell.Framework.UnitTestForceSaveOfLayoutInfo(); });
+                program = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" -f \"{1}\"",
+                    Path.Combine(Path.GetDirectoryName(typeof(ShellFixture).Assembly.Location), "NorleNo.exe"),
+                    Path.Combine(m_shell.Root, "install", "conf", "NorleNo.exe.plugins"))) { UseShellExecute = false });
+                Func<string, string> find = name => ShellFixture.Xdo("search", "--onlyvisible", "--name", "\"" + name + "\"").Split('\n')[0];
+                Func<Func<bool>, bool> waitFor = done =>
+                {
+                    for (DateTime end = DateTime.Now.AddSeconds(120); !done() && !program.HasExited; System.Threading.Thread.Sleep(500))
+                        if (DateTime.Now > end) return false;
+                    return !program.HasExited;
+                };
+                Assert.True(waitFor(() => find("^Debug - PrivoNo Creator") != ""));
+                ShellFixture.Xdo("windowfocus", "--sync", find("^Debug - PrivoNo Creator"), "key", "alt+F5");
+                Assert.True(waitFor(() => find("^Disassembly$") != ""));
+                Assert.Contains("Position: 640,320", ShellFixture.Xdo("getwindowgeometry", find("^Disassembly$")));
+                Assert.True(waitFor(() => find("^Debug - PrivoNo Creator.*Debugging") != ""));
+                ShellFixture.Xdo("key", "Escape");
+                Assert.True(waitFor(() => find("^Disassembly$") == ""));
+                Assert.Equal("", find("^NorleNo$"));
+            }
+            finally
+            {
+                if (program != null && !program.HasExited) { program.Kill(); program.WaitForExit(); }
+                m_shell.Run(() => { settings.ReloadWrkspc = false; settings.RecentPrjs = before; settings.Save(); });
             }
         }
 
