@@ -253,14 +253,29 @@ namespace ActiproSoftware.UIStudio.Dock
             UpdateSides();
         }
 
+        /// <summary>Shows the sides (and auto-hide strips) that hold windows at once, as a window placed there
+        /// may take the focus, and hides the empty ones once the message being handled is done: each change lays
+        /// the form out (and measures every open file again), so a reset's closes and docks do that once, not once each.</summary>
         private void UpdateSides()
+        {
+            SetSidesVisible(false);
+            if (m_host == null || !m_host.IsHandleCreated) SetSidesVisible(true);
+            else if (!m_hidePosted)
+            {
+                m_hidePosted = true;
+                m_host.BeginInvoke(new MethodInvoker(() => { m_hidePosted = false; SetSidesVisible(true); }));
+            }
+        }
+
+        private bool m_hidePosted;
+
+        private void SetSidesVisible(bool hideEmpty)
         {
             foreach (var side in Sides)
             {
-                bool any = SidePanel(side).Controls.Count > 0;
-                SidePanel(side).Visible = any;
-                m_splitters[side].Visible = any;
-                m_autoHideStrips[side].Visible = m_autoHideStrips[side].Items.Count > 0;
+                bool any = SidePanel(side).Controls.Count > 0, items = m_autoHideStrips[side].Items.Count > 0;
+                if (any || hideEmpty) SidePanel(side).Visible = m_splitters[side].Visible = any;
+                if (items || hideEmpty) m_autoHideStrips[side].Visible = items;
             }
         }
 

@@ -231,6 +231,28 @@ namespace NorleNo.Tests.Shell
             }
         }
 
+        // Issue 49 item 2: Window > Reset Layout with a 2,000-line file open sizes the file's editor a
+        // few times: each tool window closed and docked again showed or hid a side of the dock
+        // layout, which laid the form out and measured every line of the file again, for ~19 s.
+        [Fact]
+        public void ResetLayoutWithALongFileOpenSizesItsEditorFewTimes()
+        {
+            string file = ShellFixture.TempFile("f2000.c", string.Concat(Enumerable.Range(0, 2000).Select(i => "int v" + i + " = " + i + "; /* n */\n")));
+            WellaTo fwk = m_shell.Framework;
+            int sized = 0;
+            try
+            {
+                m_shell.Run(() => ShellFixture.Descendants(Editor.EditorDocumentTests.Open(fwk, file).SyntaxEditor).OfType<RichTextBox>().Single().SizeChanged += (s, e) => sized++);
+                Editor.EditorDocumentTests.Menu(m_shell, "&Window", "&Reset Layout");
+                m_shell.Pump();
+                Assert.InRange(sized, 0, 2);
+            }
+            finally
+            {
+                Editor.EditorDocumentTests.CloseAll(m_shell);
+            }
+        }
+
         // Window > New Vertical Tab Group on the first of two files, then Move to Previous Tab
         // Group: the file left behind stays shown in its group (under Mono it was left hidden).
         [Fact]
