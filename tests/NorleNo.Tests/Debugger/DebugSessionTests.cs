@@ -286,13 +286,18 @@ namespace NorleNo.Tests.Debugger
                         if (DateTime.Now > end) return false;
                     return !program.HasExited;
                 };
-                Assert.True(waitFor(() => find("^Debug - PrivoNo Creator") != ""));
-                ShellFixture.Xdo("windowfocus", "--sync", find("^Debug - PrivoNo Creator"), "key", "alt+F5");
-                Assert.True(waitFor(() => find("^Disassembly$") != ""));
+                Assert.True(waitFor(() => find("^Debug - PrivoNo Creator") != ""), "no program with the workspace");
+                // Alt+F5 again until the session starts: the command is offered once the workspace is in.
+                Assert.True(waitFor(() =>
+                {
+                    ShellFixture.Xdo("windowfocus", "--sync", find("^Debug - PrivoNo Creator"), "key", "alt+F5");
+                    System.Threading.Thread.Sleep(3000);
+                    return find("^Debug - PrivoNo Creator.*Debugging") != "";
+                }), "no debug session");
+                Assert.True(waitFor(() => find("^Disassembly$") != ""), "no Disassembly window");
                 Assert.Contains("Position: 640,320", ShellFixture.Xdo("getwindowgeometry", find("^Disassembly$")));
-                Assert.True(waitFor(() => find("^Debug - PrivoNo Creator.*Debugging") != ""));
                 ShellFixture.Xdo("key", "Escape");
-                Assert.True(waitFor(() => find("^Disassembly$") == ""));
+                Assert.True(waitFor(() => find("^Disassembly$") == ""), "Escape left the Disassembly window open");
                 Assert.Equal("", find("^NorleNo$"));
             }
             finally
