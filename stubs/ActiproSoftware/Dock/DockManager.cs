@@ -185,7 +185,11 @@ namespace ActiproSoftware.UIStudio.Dock
                 if (m_unknownStates.TryGetValue(tw.Key, out var state))
                 {
                     m_unknownStates.Remove(tw.Key);
-                    ApplyToolWindowElement(tw, state);
+                    // Register runs in the window's base constructor: the saved state (floating shows
+                    // and focuses the window) waits until the constructors are done, for the window's
+                    // first activation or the end of the current message.
+                    tw.PendingLayout = state;
+                    if (m_host != null && m_host.IsHandleCreated) m_host.BeginInvoke(new MethodInvoker(() => ApplyPendingLayout(tw)));
                 }
             }
             else DocumentWindows.Add(w);
@@ -249,14 +253,29 @@ namespace ActiproSoftware.UIStudio.Dock
             UpdateSides();
         }
 
+        /// <summary>Shows the sides (and auto-hide strips) that hold windows at once, as a window placed there
+        /// may take the focus, and hides the empty ones once the message being handled is done: each change lays
+        /// the form out (and measures every open file again), so a reset's closes and docks do that once, not once each.</summary>
         private void UpdateSides()
+        {
+            SetSidesVisible(false);
+            if (m_host == null || !m_host.IsHandleCreated) SetSidesVisible(true);
+            else if (!m_hidePosted)
+            {
+                m_hidePosted = true;
+                m_host.BeginInvoke(new MethodInvoker(() => { m_hidePosted = false; SetSidesVisible(true); }));
+            }
+        }
+
+        private bool m_hidePosted;
+
+        private void SetSidesVisible(bool hideEmpty)
         {
             foreach (var side in Sides)
             {
-                bool any = SidePanel(side).Controls.Count > 0;
-                SidePanel(side).Visible = any;
-                m_splitters[side].Visible = any;
-                m_autoHideStrips[side].Visible = m_autoHideStrips[side].Items.Count > 0;
+                bool any = SidePanel(side).Controls.Count > 0, items = m_autoHideStrips[side].Items.Count > 0;
+                if (any || hideEmpty) SidePanel(side).Visible = m_splitters[side].Visible = any;
+                if (items || hideEmpty) m_autoHideStrips[side].Visible = items;
             }
         }
 
@@ -456,6 +475,7 @@ namespace ActiproSoftware.UIStudio.Dock
         internal void ActivateWindow(TabbedMdiWindow w, bool focus)
         {
             w.RaiseActivating();
+            if (w is ToolWindow tw) ApplyPendingLayout(tw);
             if (!w.Active) Place(w, true);
             if (w.Group != null)
             {
@@ -759,6 +779,13 @@ namespace ActiproSoftware.UIStudio.Dock
             if (!copy.HasAttribute("Side")) copy.SetAttribute("Side", side.ToString());
             copy.SetAttribute("List", ((XmlElement)e.ParentNode).Name == "Group" ? "Side" : ((XmlElement)e.ParentNode).Name);
             m_unknownStates[e.GetAttribute("Key")] = copy;
+        }
+
+        private void ApplyPendingLayout(ToolWindow w)
+        {
+            var e = w.PendingLayout;
+            w.PendingLayout = null;
+            if (e != null && !w.IsDisposed) ApplyToolWindowElement(w, e);
         }
 
         /// <summary>Shows a tool window as a saved layout element says.</summary>
