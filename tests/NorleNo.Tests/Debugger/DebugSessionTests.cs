@@ -274,8 +274,16 @@ namespace NorleNo.Tests.Debugger
                 {
                     Assert.True(m_shell.Run(() => m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("Debug", "Disassembly"))));
                     m_shell.Run(() => Application.OpenForms.Cast<Form>().Single(f => f.Text == "Disassembly").Location = new System.Drawing.Point(640, 320));
+                    // The saved debug layout has it floating; closed, and the keys given to another window,
+                    // it is not shown again in the shared program's sessions (where F10 would step an instruction).
+                    m_shell.Run(() =>
+                    {
+                        m_shell.Framework.UnitTestForceSaveOfLayoutInfo();
+                        Application.OpenForms.Cast<Form>().Single(f => f.Text == "Disassembly").Controls.OfType<ActiproSoftware.UIStudio.Dock.ToolWindow>().Single().Close();
+                        ((ActiproSoftware.UIStudio.Dock.DockManager)m_shell.Framework.DockManager).ToolWindows.Cast<ActiproSoftware.UIStudio.Dock.ToolWindow>().First(w => w.TabText == "Output").Activate(true);
+                    });
                 }
-                m_shell.Run(() => { settings.ReloadWrkspc = true; settings.Save(); m_shell.Framework.UnitTestForceSaveOfLayoutInfo(); });
+                m_shell.Run(() => { settings.ReloadWrkspc = true; settings.Save(); });
                 program = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" -f \"{1}\"",
                     Path.Combine(Path.GetDirectoryName(typeof(ShellFixture).Assembly.Location), "NorleNo.exe"),
                     Path.Combine(m_shell.Root, "install", "conf", "NorleNo.exe.plugins"))) { UseShellExecute = false });
