@@ -39,12 +39,12 @@ namespace NorleNo.Common.Base
         /// </summary>
         public string ComponentName
         {
-            get { return Version == null ? BaseName : BaseName + Version.AsComponentVersion; }
+            get { return BaseName + Version.AsComponentVersion; }
         }
 
-        public string DottedVersion { get { return Version == null ? string.Empty : Version.AsDottedString; } }
-        public string BracketedVersion { get { return Version == null ? string.Empty : Version.AsBracketedString.Trim(); } }
-        public string VersionString { get { return Version == null ? string.Empty : Version.AsNumber; } }
+        public string DottedVersion { get { return Version.AsDottedString; } }
+        public string BracketedVersion { get { return Version.AsBracketedString.Trim(); } }
+        public string VersionString { get { return Version.AsNumber; } }
 
         /// <summary>
         /// The named destination of the component's section in a PDF datasheet.
@@ -126,10 +126,6 @@ namespace NorleNo.Common.Base
             if (c != 0)
             {
                 return c;
-            }
-            if (Version == null || other.Version == null)
-            {
-                return (Version == null ? 0 : 1) - (other.Version == null ? 0 : 1);
             }
             return Version.CompareTo(other.Version);
         }

@@ -258,9 +258,13 @@ namespace ActiproSoftware.UIStudio.Dock
         /// the form out (and measures every open file again), so a reset's closes and docks do that once, not once each.</summary>
         private void UpdateSides()
         {
+            if (m_host == null || !m_host.IsHandleCreated)
+            {
+                SetSidesVisible(true);
+                return;
+            }
             SetSidesVisible(false);
-            if (m_host == null || !m_host.IsHandleCreated) SetSidesVisible(true);
-            else if (!m_hidePosted)
+            if (!m_hidePosted)
             {
                 m_hidePosted = true;
                 m_host.BeginInvoke(new MethodInvoker(() => { m_hidePosted = false; SetSidesVisible(true); }));

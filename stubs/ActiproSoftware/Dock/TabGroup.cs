@@ -105,7 +105,8 @@ namespace ActiproSoftware.UIStudio.Dock
             for (int i = 0; i < TabPages.Count; i++)
             {
                 // Mono leaves the tabs scrolled out at the left at X = -1, over the ones it shows.
-                if (GetTabRect(i).X < 0 || !GetTabRect(i).Contains(e.Location)) continue;
+                var r = GetTabRect(i);
+                if (r.X < 0 || !r.Contains(e.Location)) continue;
                 var w = TabPages[i].Controls.Count > 0 ? TabPages[i].Controls[0] as TabbedMdiWindow : null;
                 if (w == null) return;
                 if (e.Button == MouseButtons.Right)
