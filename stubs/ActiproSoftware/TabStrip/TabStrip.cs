@@ -79,12 +79,12 @@ namespace ActiproSoftware.UIStudio.TabStrip
         public int Count { get { return m_owner.TabPages.Count; } }
         public TabStripPage this[int index] { get { return (TabStripPage)m_owner.TabPages[index]; } }
         public TabStripPage this[string key] { get { foreach (TabStripPage p in this) if (p.Key == key) return p; return null; } }
-        public int Add(TabStripPage page) { m_owner.TabPages.Add(page); return Count - 1; }
+        public int Add(TabStripPage page) { m_owner.KeepingFocus(() => m_owner.TabPages.Add(page)); return Count - 1; }
         public void AddRange(TabStripPage[] pages) { foreach (var p in pages) Add(p); }
-        public void Insert(int index, TabStripPage page) { m_owner.TabPages.Insert(index, page); }
-        public void Remove(TabStripPage page) { m_owner.TabPages.Remove(page); }
-        public void RemoveAt(int index) { m_owner.TabPages.RemoveAt(index); }
-        public void Clear() { m_owner.TabPages.Clear(); }
+        public void Insert(int index, TabStripPage page) { m_owner.KeepingFocus(() => m_owner.TabPages.Insert(index, page)); }
+        public void Remove(TabStripPage page) { m_owner.KeepingFocus(() => m_owner.TabPages.Remove(page)); }
+        public void RemoveAt(int index) { m_owner.KeepingFocus(() => m_owner.TabPages.RemoveAt(index)); }
+        public void Clear() { m_owner.KeepingFocus(() => m_owner.TabPages.Clear()); }
         public bool Contains(TabStripPage page) { return m_owner.TabPages.Contains(page); }
         public bool Contains(string key) { return this[key] != null; }
         public int IndexOf(TabStripPage page) { return m_owner.TabPages.IndexOf(page); }
@@ -136,7 +136,25 @@ namespace ActiproSoftware.UIStudio.TabStrip
         public TabStripPage SelectedPage
         {
             get { return SelectedTab as TabStripPage; }
-            set { SelectedTab = value; }
+            set { KeepingFocus(() => SelectedTab = value); }
+        }
+
+        /// <summary>
+        /// Mono's tab control takes the keyboard focus whenever its selected tab changes. A page that
+        /// the program adds, removes or selects leaves the focus where it was.
+        /// </summary>
+        internal void KeepingFocus(Action change)
+        {
+            Control had = ContainsFocus ? null : FocusedIn(Form.ActiveForm ?? FindForm());
+            change();
+            if (had != null && !had.IsDisposed && ContainsFocus) had.Focus();
+        }
+
+        private static Control FocusedIn(Control c)
+        {
+            if (c == null || c.Focused) return c;
+            foreach (Control k in c.Controls) if (k.ContainsFocus) return FocusedIn(k);
+            return null;
         }
 
         public event TabStripPageEventHandler SelectionChanged;
