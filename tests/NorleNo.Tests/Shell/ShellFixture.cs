@@ -229,6 +229,10 @@ namespace NorleNo.Tests.Shell
             }
             finally
             {
+                // A dialog the step closed (OK, Cancel) lets the opening call go on first with the
+                // windows as the step left them: the cleanup below also closes floating tool windows.
+                if (Run(() => dialog != null && dialog.DialogResult != DialogResult.None))
+                    opened.AsyncWaitHandle.WaitOne(10000);
                 // Whatever the step left open is closed, so the opening call returns.
                 try
                 {
