@@ -217,6 +217,7 @@ namespace ActiproSoftware.UIStudio.Dock
 
         private void RemoveFromLayout(TabbedMdiWindow w)
         {
+            if (w.Group != null || w.IsAutoHidden) LayoutCurtain.Raise(m_host);
             if (w.Group != null)
             {
                 var g = w.Group;
@@ -301,6 +302,7 @@ namespace ActiproSoftware.UIStudio.Dock
         /// <summary>Shows a tool window in a side: in the given group, or a new group placed next to another.</summary>
         private void DockInSide(ToolWindow w, DockStyle side, TabGroup joinGroup, TabGroup nextTo, bool before)
         {
+            LayoutCurtain.Raise(m_host);
             RemoveFromLayout(w);
             var panel = SidePanel(side);
             bool wasEmpty = panel.Controls.Count == 0;
@@ -355,6 +357,45 @@ namespace ActiproSoftware.UIStudio.Dock
                 }
             };
             if (m_host == null || m_host.Visible) form.Show();
+        }
+
+        /// <summary>
+        /// A control over the whole host form while a message (and what it posts) moves windows in the layout:
+        /// it paints nothing, so the screen keeps what it showed, and the finished layout is drawn once when it
+        /// goes. Under Mono each window moved or sized took its pixels along and left them where it was (nothing
+        /// clears what an X window uncovers), and tab controls repaint themselves at once (Refresh) at each size,
+        /// page and text: a reset showed its half-built layouts, and the Window menu above them.
+        /// </summary>
+        internal sealed class LayoutCurtain : Control
+        {
+            private LayoutCurtain()
+            {
+                SetStyle(ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint | ControlStyles.Opaque, true);
+                SetStyle(ControlStyles.Selectable | ControlStyles.OptimizedDoubleBuffer | ControlStyles.DoubleBuffer, false);
+                TabStop = false;
+                Visible = false;
+            }
+
+            protected override void OnPaintBackground(PaintEventArgs e) { }
+            protected override void OnPaint(PaintEventArgs e) { }
+
+            /// <summary>Lays the curtain over the host's form, if shown, until the calls that this message posts
+            /// (the empty sides hidden, the bars laid out) are done: it goes in a call posted from a posted call.</summary>
+            internal static void Raise(Control host)
+            {
+                var form = host?.FindForm();
+                if (form == null || form.IsDisposed || !form.IsHandleCreated || !form.Visible) return;
+                var curtain = form.Controls.OfType<LayoutCurtain>().FirstOrDefault();
+                if (curtain == null) form.Controls.Add(curtain = new LayoutCurtain());
+                if (curtain.Visible) return;
+                curtain.Bounds = form.ClientRectangle;
+                curtain.BringToFront();
+                curtain.Visible = true;
+                form.BeginInvoke(new MethodInvoker(() =>
+                {
+                    if (!curtain.IsDisposed) form.BeginInvoke(new MethodInvoker(() => { if (!curtain.IsDisposed) curtain.Visible = false; }));
+                }));
+            }
         }
 
         /// <summary>

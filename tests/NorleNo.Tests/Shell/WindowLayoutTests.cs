@@ -253,6 +253,51 @@ namespace NorleNo.Tests.Shell
             }
         }
 
+        // Issue 49 item 2: Window > Reset Layout draws the finished layout once: the screen keeps what it showed
+        // until the reset is done. Under Mono the tool windows closed and docked again one by one showed for about
+        // a second (each window moved took its pixels along, each tab group repainted itself at once) stacked
+        // copies of the Workspace Explorer at the left, the debug windows at the bottom, the menu bar twice. The
+        // left side is looked at: the reset first disables every command, and Mono repaints a combo box disabled
+        // at once (those of the Output and Notice List windows).
+        [Fact]
+        public void ResetLayoutShowsNoHalfBuiltLayout()
+        {
+            WellaTo fwk = m_shell.Framework;
+            m_shell.Run(() => fwk.Form.Invalidate(true));
+            System.Threading.Thread.Sleep(500);
+            m_shell.Pump();
+            m_shell.Run(() =>
+            {
+                // the side that holds the Workspace Explorer (its tab group's panel)
+                Control side = fwk.ToolWindows.OfType<ToolWindow>().Single(w => w.TabText == "Workspace Explorer").Parent.Parent.Parent;
+                Rectangle area = side.RectangleToScreen(side.ClientRectangle);
+                byte[] before = Screen(area);
+                Assert.True(fwk.RaiseCommand(WellaTo.ResetLayoutId));
+                Assert.Equal(before, Screen(area));
+            });
+            m_shell.Pump();
+        }
+
+        /// <summary>The pixels of the screen in the area (cut from xwd's dump of the screen).</summary>
+        private static byte[] Screen(Rectangle area)
+        {
+            var info = new ProcessStartInfo("xwd", "-silent -root") { UseShellExecute = false, RedirectStandardOutput = true };
+            byte[] d;
+            using (var p = Process.Start(info))
+            using (var dump = new MemoryStream())
+            {
+                p.StandardOutput.BaseStream.CopyTo(dump);
+                Assert.True(p.WaitForExit(20000));
+                d = dump.ToArray();
+            }
+            // the header's fields are 32-bit big-endian: its size, ..., bits per pixel, bytes per line, ..., colours
+            Func<int, int> field = i => d[i * 4] << 24 | d[i * 4 + 1] << 16 | d[i * 4 + 2] << 8 | d[i * 4 + 3];
+            int start = field(0) + field(19) * 12, line = field(12), bytes = field(11) / 8;
+            var pixels = new MemoryStream();
+            for (int y = area.Top; y < area.Bottom; y++) pixels.Write(d, start + y * line + area.Left * bytes, area.Width * bytes);
+            return pixels.ToArray();
+        }
+
         // Window > New Vertical Tab Group on the first of two files, then Move to Previous Tab
         // Group: the file left behind stays shown in its group (under Mono it was left hidden).
         [Fact]
