@@ -102,11 +102,12 @@ namespace ActiproSoftware.UIStudio.Dock
         protected override void OnMouseUp(MouseEventArgs e)
         {
             base.OnMouseUp(e);
-            for (int i = 0; i < TabPages.Count; i++)
+            // Mono leaves the tabs scrolled out at the left (before SliderPos) under the ones it shows, the
+            // selected one at the left edge; its own mouse down looks from SliderPos on.
+            var first = typeof(TabControl).GetProperty("SliderPos", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(this) as int?;
+            for (int i = first ?? 0; i < TabPages.Count; i++)
             {
-                // Mono leaves the tabs scrolled out at the left at X = -1, over the ones it shows.
-                var r = GetTabRect(i);
-                if (r.X < 0 || !r.Contains(e.Location)) continue;
+                if (!GetTabRect(i).Contains(e.Location)) continue;
                 var w = TabPages[i].Controls.Count > 0 ? TabPages[i].Controls[0] as TabbedMdiWindow : null;
                 if (w == null) return;
                 if (e.Button == MouseButtons.Right)

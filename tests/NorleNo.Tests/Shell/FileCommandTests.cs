@@ -191,6 +191,17 @@ namespace NorleNo.Tests.Shell
                 ShellFixture.Xdo("mousemove", p.X.ToString(), p.Y.ToString(), "click", "1");
                 ShellFixture.Xdo("type", "--delay", "60", "QQ");
                 Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => clicked.SyntaxEditor.Document.Text.Contains("QQ")));
+                // Scrolled to the end with the right arrow, the selected tab is scrolled out too (Mono leaves it at the
+                // left edge): a middle click on the tab shown closes that tab's file, not the selected one.
+                int last = m_shell.Run(() => { clicked.SyntaxEditor.Document.Modified = false; return tabs.TabCount - 1; });
+                var next = m_shell.Run(() => tabs.TabPages[last].Controls[0]);
+                p = m_shell.Run(() => tabs.PointToScreen(((System.Drawing.Rectangle)typeof(TabControl).GetProperty("RightScrollButtonArea", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tabs)).Location + new System.Drawing.Size(4, 4)));
+                ShellFixture.Xdo("mousemove", p.X.ToString(), p.Y.ToString(), "click", "--repeat", last.ToString(), "--delay", "150", "1");
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => tabs.GetTabRect(last).X < 20));
+                p = m_shell.Run(() => tabs.PointToScreen(tabs.GetTabRect(last).Location + new System.Drawing.Size(20, 10)));
+                ShellFixture.Xdo("mousemove", p.X.ToString(), p.Y.ToString(), "click", "2");
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => tabs.TabCount == last));
+                Assert.True(m_shell.Run(() => next.Parent == null && clicked.Parent != null));
             }
             finally
             {
