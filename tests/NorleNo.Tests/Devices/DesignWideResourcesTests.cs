@@ -224,6 +224,56 @@ namespace NorleNo.Tests.Devices
             }
         }
 
+        // J41 (issue 54): a pins instance on P0[3] renamed in Configure (selected on the
+        // schematic) and saved is listed on the Pins tab by its new name, once, still on P0[3]
+        // and locked (the tab kept the name of an earlier elaboration's copy).
+        [Fact]
+        public void PinsTabListsARenamedInstanceWithItsAssignment()
+        {
+            CyPrjMgmtProjectPrivoNoExe project = DevicesProject.New(m_shell, "NRL4025SXI-28", "Rename");
+            try
+            {
+                PlaceComponents(project, "cy_pins");
+                m_shell.Run(() =>
+                {
+                    CyTableViewBase pins = ShowTab("Pins").OfType<CyTableViewBase>().Single();
+                    pins.Rows.Single().Cells[pins.Columns["Port"].Index].Value = "P0[3]";
+                    Assert.True(m_shell.Framework.RaiseCommand(CyCommandIDs.FileSaveAll));
+                });
+                string top = Directory.GetFiles(project.VirtualDirectoryName, "TopDesign.cysch", SearchOption.AllDirectories).Single();
+                var doc = m_shell.Run(() =>
+                {
+                    CyErr err;
+                    Assert.True(m_shell.Framework.DocumentManager.OpenFile(top, out err), err.Message);
+                    return (CySchematicDocument)m_shell.Framework.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName == top);
+                });
+                var ui = new Design.DesignUi(m_shell);
+                RectangleF shape = m_shell.Run(() => doc.Model.Insts.Single().Shape.EditBounds);
+                ui.Click(ui.ScreenOf(ui.CanvasOf(doc), new PointF(shape.X + shape.Width / 2, shape.Y + shape.Height / 2)));
+                m_shell.WithDialog<CyParamEditor>(() => m_shell.Framework.RaiseCommand(CyInstShape.ConfigureId), dialog =>
+                {
+                    ShellFixture.Descendants(dialog).OfType<TextBox>().Single(t => t.Text == "cy_pins_v1_0_1").Text = "MyPin";
+                    // OK takes the focus (the name box checks the name as it loses it), then is clicked.
+                    Button ok = ShellFixture.Descendants(dialog).OfType<Button>().Single(b => b.Text == "OK");
+                    Assert.True(ok.Focus());
+                    ok.PerformClick();
+                });
+                Design.DesignUi.Park();
+                Assert.Equal("MyPin", m_shell.Run(() => doc.Model.Insts.Single().GetUserGivenName()));
+                m_shell.Run(() => Assert.True(m_shell.Framework.RaiseCommand(CyCommandIDs.FileSaveAll)));
+                Elaborate(project);
+                m_shell.Run(() =>
+                {
+                    CyTableViewRow row = ShowTab("Pins").OfType<CyTableViewBase>().Single().Rows.Single();
+                    Assert.Equal(new[] { "MyPin", "P0[3]", "True" }, new[] { "Signal", "Port", "Locked" }.Select(c => row.Cells[c].Value.ToString()));
+                });
+            }
+            finally
+            {
+                DevicesProject.Close(m_shell);
+            }
+        }
+
         // J41/J20: with the editor open on its Pins tab, a device chosen in Project > Device
         // Selector is shown at once: the Pins tab stays shown, the tabs follow the device (EEPROM
         // only on NRL4025SXI-28), the Workspace Explorer's Design Wide Resources node lists the

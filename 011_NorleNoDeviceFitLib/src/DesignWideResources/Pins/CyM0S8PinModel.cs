@@ -64,8 +64,9 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
         }
 
         /// <summary>
-        /// One segment per pins instance; a segment that already exists for the instance keeps its
-        /// assignment, a new one takes the assignment stored in the design-wide resources.
+        /// One segment per pins instance, made for the instance's current copy; a segment that
+        /// already existed for the instance passes on its assignment and lock, a new one takes the
+        /// assignment stored in the design-wide resources.
         /// </summary>
         private class CyM0S8FallbackPinGuidance : ICyFallbackPinGuidance
         {
@@ -85,15 +86,22 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
                     {
                         continue;
                     }
-                    CyContiguousLogicalSegment segment = null;
+                    CyContiguousLogicalSegment old = null;
                     if (existing != null)
                     {
-                        segment = existing.Find(s => s.Inst != null && s.Inst.InstGuidPath == inst.InstGuidPath);
+                        old = existing.Find(s => s.Inst != null && s.Inst.InstGuidPath == inst.InstGuidPath);
                     }
-                    if (segment == null)
+                    // Each elaboration brings new instance copies (a renamed instance keeps its GUID
+                    // path), so the segment is made for this copy; one that existed keeps its
+                    // assignment and lock.
+                    CyContiguousLogicalSegment segment = CyContiguousLogicalSegment.CreateCyContiguousLogicalSegmentFm(inst);
+                    if (old == null)
                     {
-                        segment = CyContiguousLogicalSegment.CreateCyContiguousLogicalSegmentFm(inst);
                         m_model.UpdateAssignmentInfo(new[] { segment });
+                    }
+                    else
+                    {
+                        segment.SetAssignment(old.Assignment, old.AssignmentIsLocked);
                     }
                     segments.Add(segment);
                 }
