@@ -885,6 +885,9 @@ namespace ActiproSoftware.UIStudio.Dock
                 if (root == null) return;
                 if (Enum.TryParse(root.GetAttribute("Orientation"), out Orientation o)) m_documentArea.Orientation = o;
                 var open = ActiveDocuments.Cast<TabbedMdiWindow>().ToDictionary(w => w.Key);
+                // Open windows the layout does not name (a workspace moved: its documents' keys are their old paths) join its first group.
+                var named = new HashSet<string>(root.GetElementsByTagName("Window").Cast<XmlElement>().Select(e => e.GetAttribute("Key")));
+                var was = SelectedDocument;
                 TabGroup current = null;
                 var groups = new List<TabGroup>();
                 foreach (XmlElement ge in root.ChildNodes.OfType<XmlElement>())
@@ -900,6 +903,8 @@ namespace ActiproSoftware.UIStudio.Dock
                         if (we.GetAttribute("Selected") == "true") selected = w;
                     }
                     if (g == null) continue;
+                    if (groups.Count == 1)
+                        foreach (var w in open.Values.Where(x => !named.Contains(x.Key))) { RemoveFromLayout(w); g.AddWindow(w, -1); if (selected == null && w == was) selected = w; }
                     if (selected != null) g.SelectWindow(selected);
                     if (ge.GetAttribute("Current") == "true") current = g;
                 }

@@ -18,10 +18,10 @@ namespace NorleNo.Tests.Shell
     // J3: Window > Auto Hide All and Reset Layout, a perspective of its own, the layout kept in the
     // settings for the next start; a tool window floated, docked, auto-hidden and reset.
     [Collection("Shell")]
-    public class WindowLayoutTests
+    public class WindowLayoutTests : Projects.ProjectSteps
     {
         private readonly ShellFixture m_shell;
-        public WindowLayoutTests(ShellFixture shell) { m_shell = shell; }
+        public WindowLayoutTests(ShellFixture shell) : base(shell) { m_shell = shell; }
 
         [Fact]
         public void AutoHiddenLayoutIsKeptPerPerspectiveAndInTheSettingsUntilReset()
@@ -296,6 +296,36 @@ namespace NorleNo.Tests.Shell
             var pixels = new MemoryStream();
             for (int y = area.Top; y < area.Bottom; y++) pixels.Write(d, start + y * line + area.Left * bytes, area.Width * bytes);
             return pixels.ToArray();
+        }
+
+        // Issue 53 item 3 (J17): a workspace folder copied elsewhere opens with its documents and the Start Page in
+        // one group, its TopDesign selected; the saved layout names the documents by their old paths, and only the
+        // Start Page, which it names too, went to a new group of its own.
+        [Fact]
+        public void AWorkspaceCopiedElsewhereOpensWithItsDocumentsInOneGroup()
+        {
+            string dir = NewFolder("layout"), copy = NewFolder("layout-copy");
+            try
+            {
+                Shell.Run(() => NorleNo.Branding.CyStartPagePlugin.GetAppPlugin().Show());
+                NewDesignProject(dir, "Layout");
+                CloseWorkspace();
+                foreach (string file in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(copy + file.Substring(dir.Length)));
+                    File.Copy(file, copy + file.Substring(dir.Length));
+                }
+                Shell.Run(() =>
+                {
+                    Assert.True(PrjMgr.OpenItem(Path.Combine(copy, "Layout", "Layout.cywrk")));
+                    Assert.Single(Fwk.DockManager.DockManager.ActiveDocuments.Cast<Control>().Select(w => w.Parent.Parent).Distinct());
+                    Assert.EndsWith("TopDesign.cysch", Fwk.SelectedDocument.CanonicalName);
+                });
+            }
+            finally
+            {
+                CloseWorkspace();
+            }
         }
 
         // Window > New Vertical Tab Group on the first of two files, then Move to Previous Tab
