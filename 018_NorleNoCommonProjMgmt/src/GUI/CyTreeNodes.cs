@@ -118,11 +118,13 @@ namespace NorleNo.Common.ProjMgmt.GUI
         public CyTreeWorkSpaceNode(CyPrjMgmtItem item)
             : base(item)
         {
-            // Save leaves the tree as it is, so the node drops its '*' here, as a project's does.
-            ((CyPrjMgmtWrkspc)item).EventSaved += wrkspc_Saved;
+            // Save leaves the tree as it is, and a change of the workspace's own (its Code
+            // dependencies) leaves it too, so the node redraws its '*' here, as a project's does.
+            ((CyPrjMgmtWrkspc)item).Modified += wrkspc_Changed;
+            ((CyPrjMgmtWrkspc)item).EventSaved += wrkspc_Changed;
         }
 
-        private void wrkspc_Saved(object sender, EventArgs e)
+        private void wrkspc_Changed(object sender, EventArgs e)
         {
             CyApp app = CyApp.GetCurrentApp();
             if (app.InvokeRequired)
@@ -134,7 +136,10 @@ namespace NorleNo.Common.ProjMgmt.GUI
         protected override void Dispose(bool isDisposing)
         {
             if (isDisposing)
-                ((CyPrjMgmtWrkspc)Tag).EventSaved -= wrkspc_Saved;
+            {
+                ((CyPrjMgmtWrkspc)Tag).Modified -= wrkspc_Changed;
+                ((CyPrjMgmtWrkspc)Tag).EventSaved -= wrkspc_Changed;
+            }
             base.Dispose(isDisposing);
         }
 

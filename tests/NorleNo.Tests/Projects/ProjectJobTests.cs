@@ -312,7 +312,9 @@ namespace NorleNo.Tests.Projects
         }
 
         // Issue 50 item 3 (J16): after a second project is pasted into the workspace, File > Save
-        // All takes the '*' off the workspace node as off the projects' nodes.
+        // All takes the '*' off the workspace node as off the projects' nodes. Issue 54 item 1: a
+        // change of the workspace's own (a Code dependency) shows its '*' at once, and Save All
+        // takes it off.
         [Fact]
         public void WorkspaceNodeLosesItsStarAfterSaveAll()
         {
@@ -328,6 +330,25 @@ namespace NorleNo.Tests.Projects
                 Shell.Run(() => Assert.StartsWith("*", root()));
                 Shell.Run(() => Assert.True(Fwk.RaiseCommand(CyCommandIDs.FileSaveAll)));
                 Assert.Equal("Workspace 'Star' (2 Projects)", Shell.Run(root));
+
+                // Project Dependencies, the other project's Code box alone ticked: only the workspace changes.
+                var ui = new Design.DesignUi(Shell);
+                Shell.WithDialog<CyDependenciesDialog>(() => Fwk.RaiseCommand(CyPrjMgr.ProjectDependenciesProjectMenuId), dialog =>
+                {
+                    CyTableViewCell code = ShellFixture.Descendants(dialog).OfType<CyTableView<CyTableViewRowSelector>>()
+                        .SelectMany(t => t.Rows.Cast<CyTableViewRow>()).Single(r => new[] { "Star", "Star_Copy_01" }.Contains(((CyTableViewTextCell)r.Cells[0]).Text)).Cells[2];
+                    System.Drawing.Rectangle cell = code.ClientBounds();
+                    System.Drawing.Point pt = code.OwningTable.PointToScreen(new System.Drawing.Point(cell.Left + cell.Width / 2, cell.Top + cell.Height / 2));
+                    ui.MoveTo(pt);
+                    ui.Click(pt);
+                    Assert.True(((CyTableViewCheckBoxCell)code).Checked);
+                    dialog.AcceptButton.PerformClick();
+                });
+                Shell.Run(() => Assert.False(PrjMgr.CurrentWrkspc.AllProjects.Any(p => p.IsModified)));
+                Shell.Run(() => Assert.StartsWith("*", root()));
+                Shell.Run(() => Assert.True(Fwk.RaiseCommand(CyCommandIDs.FileSaveAll)));
+                Assert.Equal("Workspace 'Star' (2 Projects)", Shell.Run(root));
+                Assert.Contains("<wrkspc_dependency ", File.ReadAllText(Shell.Run(() => PrjMgr.CurrentWrkspc.VirtualName)));
             }
             finally
             {
