@@ -224,8 +224,13 @@ namespace NorleNo.Tests.Projects
                     TextBox box = AllControls(grid).OfType<TextBox>().Single(t => t.Visible);
                     return box.PointToScreen(new System.Drawing.Point(box.Width / 2, box.Height / 2));
                 });
-                for (int i = 0; i < 3; i++)
-                    ShellFixture.Xdo("mousemove", value.X.ToString(), value.Y.ToString(), "click", "--repeat", "2", "--delay", "80", "1", "sleep", "0.5");
+                // After each double click, the value box shows the next type before another is sent: one
+                // sent sooner can reach the grid while it is being redrawn.
+                foreach (string next in new[] { "SOURCE_ASM", "LINKER_SCRIPT", "DOC" })
+                {
+                    ShellFixture.Xdo("mousemove", value.X.ToString(), value.Y.ToString(), "click", "--repeat", "2", "--delay", "80", "1");
+                    WaitUntil(() => AllControls(dialog).OfType<TextBox>().Any(t => t.Visible && t.Text == next));
+                }
                 Shell.Run(() => ButtonOf(dialog, "OK").PerformClick());
                 WaitClosed(dialog);
                 string wrkspc = Shell.Run(() => PrjMgr.CurrentWrkspc.CanonicalName.ToString());
