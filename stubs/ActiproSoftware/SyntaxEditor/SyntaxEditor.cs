@@ -35,8 +35,14 @@ namespace ActiproSoftware.SyntaxEditor
         private readonly Dictionary<FontStyle, Font> m_fonts = new Dictionary<FontStyle, Font>();
         private readonly Dictionary<float, Font> m_tabFonts = new Dictionary<float, Font>();
 
-        /// <summary>Mono's text box's vertical scroll bar, which scrolls its view without moving its caret.</summary>
-        private static readonly System.Reflection.FieldInfo s_vscroll = typeof(TextBoxBase).GetField("vscroll", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        /// <summary>Mono's text box's document, its way to set where the selection starts without scrolling to
+        /// it, and to put off measuring formatted lines until the formatting is done.</summary>
+        private const System.Reflection.BindingFlags MonoInternal = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        private static readonly System.Reflection.FieldInfo s_boxDocument = typeof(TextBoxBase).GetField("document", MonoInternal);
+        private static readonly System.Reflection.MethodInfo s_setSelectionStart = s_boxDocument?.FieldType.GetMethod("SetSelectionStart", MonoInternal, null, new[] { typeof(int), typeof(bool) }, null);
+        private static readonly System.Reflection.MethodInfo s_suspendRecalc = s_boxDocument?.FieldType.GetMethod("SuspendRecalc", MonoInternal);
+        private static readonly System.Reflection.MethodInfo s_resumeRecalc = s_boxDocument?.FieldType.GetMethod("ResumeRecalc", MonoInternal);
+        private static readonly System.Reflection.MethodInfo s_recalculate = s_boxDocument?.FieldType.GetMethod("RecalculateDocument", MonoInternal, null, new[] { typeof(Graphics), typeof(int), typeof(int), typeof(bool) }, null);
 
         /// <summary>
         /// Mono's text box, once a line in its font measured otherwise than its characters one by
@@ -490,8 +496,8 @@ namespace ActiproSoftware.SyntaxEditor
             return Math.Max(mod.InsertionEndOffset, j >= 0 ? now[j].EndOffset : 0);
         }
 
-        /// <summary>Colours the dirty text that is visible (all: the whole visible text). Mono's box scrolls
-        /// to each range it selects: text out of sight is coloured once it shows.</summary>
+        /// <summary>Colours the dirty text that is visible (all: the whole visible text). Text out of sight is
+        /// coloured once it shows.</summary>
         internal void Recolor(bool all)
         {
             if (all) m_dirty.Add(new TextRange(0, m_document.Length));
@@ -525,12 +531,15 @@ namespace ActiproSoftware.SyntaxEditor
         private void ColorRange(int start, int end)
         {
             if (end <= start) return;
-            // Where the view is (the wheel scrolls by pixels): Mono's box scrolls to each selection.
-            var bar = s_vscroll?.GetValue(m_box) as ScrollBar;
-            int top = bar?.Value ?? 0;
             bool syncing = m_syncing;
             m_syncing = true;
             SetRedraw(false);
+            // Mono's box measures a line anew at each format and takes the widest of the lines it just measured
+            // for its width: a shorter line formatted last narrowed it, which scrolled the view sideways. The
+            // lines are measured once, at the end, and the width taken from all lines.
+            var boxDocument = s_boxDocument?.GetValue(m_box);
+            s_suspendRecalc?.Invoke(boxDocument, null);
+            s_recalculate?.Invoke(boxDocument, new object[] { null, 0, int.MaxValue, true });
             try
             {
                 var lang = m_document.Language;
@@ -567,19 +576,19 @@ namespace ActiproSoftware.SyntaxEditor
                     foreach (char c in m_document.GetSubstring(from, start + i - from)) col += c == '\t' ? m_document.TabSize - col % m_document.TabSize : 1;
                     float em = m_box.Font.Size * (m_document.TabSize - col % m_document.TabSize) / 8f;
                     if (!m_tabFonts.TryGetValue(em, out var f)) m_tabFonts[em] = f = new Font(m_box.Font.FontFamily, em, m_box.Font.Unit);
-                    m_box.Select(start + i, 1);
+                    SelectQuietly(start + i, 1);
                     m_box.SelectionFont = f;
                 }
                 var range = new TextRange(start, end);
                 foreach (SpanIndicatorLayer layer in m_document.SpanIndicatorLayers)
                     if (layer.Visible) foreach (SpanIndicator ind in layer.GetIndicatorsForTextRange(range)) ApplyIndicator(ind);
                 foreach (LineIndicator ind in m_document.LineIndicators) if (ind.TextRange.OverlapsWith(range)) ApplyIndicator(ind);
-                // The caret is selected, and the view goes back where it was (the caret may be out of sight).
-                SelectBox(m_anchor, m_caret);
-                if (bar != null && bar.Value != top) bar.Value = top;
             }
             finally
             {
+                s_resumeRecalc?.Invoke(boxDocument, new object[] { true });
+                // The caret is selected again, where the view is (the caret may be out of sight).
+                SelectQuietly(Math.Min(m_anchor, m_caret), Math.Abs(m_caret - m_anchor));
                 SetRedraw(true);
                 m_syncing = syncing;
             }
@@ -595,9 +604,18 @@ namespace ActiproSoftware.SyntaxEditor
             {
                 int end = from;
                 while (end < to && m_document[end] != '\n') end++;
-                if (end > from) { m_box.Select(from, end - from); format(); }
+                if (end > from) { SelectQuietly(from, end - from); format(); }
                 from = end + 1;
             }
+        }
+
+        /// <summary>Selects text to colour. Mono's Select scrolls the box to it (moving the drawn text, then back,
+        /// for each token of a line scrolled sideways); its document's selection start and SelectionLength do not.</summary>
+        private void SelectQuietly(int start, int length)
+        {
+            if (s_setSelectionStart == null) { m_box.Select(start, length); return; }
+            s_setSelectionStart.Invoke(s_boxDocument.GetValue(m_box), new object[] { start, false });
+            m_box.SelectionLength = length;
         }
 
         private void ApplyIndicator(SpanIndicator ind)

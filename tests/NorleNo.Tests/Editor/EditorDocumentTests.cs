@@ -399,6 +399,42 @@ namespace NorleNo.Tests.Editor
             }
         }
 
+        // Typing at the end of a line wider than the editor only ever scrolls the view on: colouring
+        // scrolls it nowhere (Mono's box scrolled back to each token it selected to colour, and to a
+        // short line's width, moving the drawn text there and back at each key: the editor fell behind).
+        [Fact]
+        public void TypingAtTheEndOfALongLineNeverScrollsTheViewBack()
+        {
+            string dir = MakeDir();
+            string c = Path.Combine(dir, "wide.c");
+            File.WriteAllText(c, string.Concat(Enumerable.Range(1, 20).Select(i => "int v" + i + " = " + i + ";\n"))
+                + "int longname" + string.Concat(Enumerable.Range(0, 60).Select(i => "_w" + i.ToString("00"))));
+            try
+            {
+                CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
+                Document doc = ed.SyntaxEditor.Document;
+                RichTextBox box = m_shell.Run(() => ShellFixture.Descendants(ed).OfType<RichTextBox>().Single());
+                int start = m_shell.Run(() => doc.Lines[20].StartOffset), length = m_shell.Run(() => doc.Length), back = 0;
+                ShellFixture.Xdo("windowfocus", "--sync", m_shell.Run(() => (long)ed.FindForm().Handle).ToString());
+                m_shell.Run(() => { ed.SyntaxEditor.Focus(); ed.SyntaxEditor.Caret.Offset = length; });
+                Assert.True(WaitFor(m_shell, () => box.GetPositionFromCharIndex(start).X < 0));
+                m_shell.Pump();
+                int x = m_shell.Run(() => box.GetPositionFromCharIndex(start).X);
+                EventHandler scrolled = (sender, e) => { int now = box.GetPositionFromCharIndex(start).X; if (now > x) back++; x = now; };
+                m_shell.Run(() => box.HScroll += scrolled);
+                ShellFixture.Xdo("type", "--delay", "60", "_w60=1;");
+                Assert.True(WaitFor(m_shell, () => doc.Length == length + 7));
+                m_shell.Pump();
+                m_shell.Run(() => box.HScroll -= scrolled);
+                Assert.Equal(0, back);
+            }
+            finally
+            {
+                CloseAll(m_shell);
+                Directory.Delete(dir, true);
+            }
+        }
+
         // Keys typed mid-way in a long file recolour only the text they changed and what its colour
         // reaches (an opened comment, up to the next */): no other line is selected, nor drawn.
         // Inline diagnostics are off: their marks come from a background parse, some time after the
