@@ -138,9 +138,11 @@ namespace NorleNo.Tests.Shell
         /// <summary>Gives the main window the keyboard, then clicks the screen point the step gives.</summary>
         private void Click(Func<System.Drawing.Point> at)
         {
+            // DesignUi places the main window first: the point is taken where the window then is.
+            var ui = new Design.DesignUi(m_shell);
             System.Drawing.Point p = m_shell.Run(at);
             ShellFixture.Xdo("windowfocus", "--sync", m_shell.Run(() => m_shell.Framework.Form.Handle).ToString());
-            new Design.DesignUi(m_shell).Click(p);
+            ui.Click(p);
         }
 
         // With two C files open, a click on the first one's tab gives it the keyboard: QQ and Ctrl+S
