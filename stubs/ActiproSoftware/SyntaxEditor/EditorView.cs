@@ -140,7 +140,27 @@ namespace ActiproSoftware.SyntaxEditor
 
         public int VisibleDisplayLineCount { get { return m_editor.VisibleLineCount; } }
         public int CurrentDisplayLine { get { return Doc.Lines.IndexOf(m_editor.CaretOffset); } }
-        public bool CanPaste { get { return !Doc.ReadOnly && Clipboard.ContainsText(); } }
+        public bool CanPaste
+        {
+            get
+            {
+                if (Doc.ReadOnly) return false;
+                // Mono, waiting for the clipboard's answer, reads the key events queued and marks the keys they
+                // let go as up before it hands them on: Shift let go soon after End (the idle pass asking here
+                // between the two) had End handled without Shift, only moving the caret. The keys' state is put
+                // back, for each key to set as it is handed on.
+                var down = s_keysDown?.GetValue(s_keyboard.GetValue(null)) as byte[];
+                var was = (byte[])down?.Clone();
+                bool text = Clipboard.ContainsText();
+                if (was != null) Array.Copy(was, down, was.Length);
+                return text;
+            }
+        }
+
+        /// <summary>Mono's keyboard and its state of each key (down or up), set as it reads the key's events.</summary>
+        private static readonly System.Reflection.FieldInfo s_keyboard = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11")?.GetField("Keyboard", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+        private static readonly System.Reflection.FieldInfo s_keysDown = s_keyboard?.FieldType.GetField("key_state_table", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+
         public bool CanDelete { get { return !Doc.ReadOnly; } }
 
         /// <summary>Bounds of the character at a position, in editor client coordinates.</summary>

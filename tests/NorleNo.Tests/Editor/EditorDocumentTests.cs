@@ -159,9 +159,15 @@ namespace NorleNo.Tests.Editor
                 });
 
                 // Surround the line, selected with the keys, with the "if" snippet of
-                // install/conf/snippets.
+                // install/conf/snippets. The idle pass asks whether Paste can be (the program owns the
+                // clipboard) between Shift and End, once the keys are sent: End still selects (Mono,
+                // waiting for the clipboard, read the keys ahead and took Shift as let go).
+                m_shell.Run(() => Assert.True(fwk.RaiseCommand(CyCommandIDs.EditCopy)));
+                KeyEventHandler idle = (sender, e) => { if (e.KeyCode == Keys.ShiftKey) { System.Threading.Thread.Sleep(500); fwk.UpdateCommandValidity(); } };
                 CodeIntelligenceTests.Keys(m_shell, ed, "key", "Home");
+                m_shell.Run(() => ed.SyntaxEditor.KeyDown += idle);
                 CodeIntelligenceTests.Keys(m_shell, ed, "key", "shift+End");
+                m_shell.Run(() => ed.SyntaxEditor.KeyDown -= idle);
                 Assert.Equal("    return a + 1;", m_shell.Run(() => ed.SyntaxEditor.SelectedView.Selection.Text));
                 Menu(m_shell, "&Edit", "&Snippets", "&Surround With...");
                 IntelliPromptMemberList snippets = ed.SyntaxEditor.IntelliPrompt.MemberList;
