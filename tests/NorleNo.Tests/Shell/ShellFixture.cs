@@ -69,7 +69,16 @@ namespace NorleNo.Tests.Shell
             ready.WaitOne();
             if (failure != null)
                 throw failure;
+            // xdotool's keys go through the display's server: a key held past the server's repeat delay
+            // by a stalled machine (between xdotool's press and release) was typed again and again.
+            IntPtr display = XOpenDisplay(null);
+            XAutoRepeatOff(display);
+            XCloseDisplay(display);
         }
+
+        [System.Runtime.InteropServices.DllImport("libX11.so.6")] private static extern IntPtr XOpenDisplay(string name);
+        [System.Runtime.InteropServices.DllImport("libX11.so.6")] private static extern int XAutoRepeatOff(IntPtr display);
+        [System.Runtime.InteropServices.DllImport("libX11.so.6")] private static extern int XCloseDisplay(IntPtr display);
 
         /// <summary>The repository: the folder above the tests that holds install/.</summary>
         public static string FindRoot()
