@@ -1008,6 +1008,8 @@ namespace ActiproSoftware.SyntaxEditor
             protected override void OnMouseDown(MouseEventArgs e)
             {
                 base.OnMouseDown(e);
+                // The margin is the editor's: a click on it leaves the keyboard in the text.
+                m_owner.FocusText();
                 m_owner.OnViewMouseDown(m_owner.ViewArgs(this, e));
             }
         }

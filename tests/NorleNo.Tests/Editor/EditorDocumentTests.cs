@@ -441,6 +441,31 @@ namespace NorleNo.Tests.Editor
             }
         }
 
+        // A click in the editor's margin (where a breakpoint is set) leaves the keyboard in the text:
+        // the keys typed next reach the file (the margin kept them, and they went nowhere).
+        [Fact]
+        public void KeysTypedAfterAClickInTheMarginReachTheText()
+        {
+            string dir = MakeDir();
+            string c = Path.Combine(dir, "m.c");
+            File.WriteAllText(c, "int a;\n");
+            try
+            {
+                CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
+                Document doc = ed.SyntaxEditor.Document;
+                var ui = new Design.DesignUi(m_shell);
+                ShellFixture.Xdo("windowfocus", "--sync", m_shell.Run(() => (long)ed.FindForm().Handle).ToString());
+                ui.Click(m_shell.Run(() => ed.SyntaxEditor.PointToScreen(new System.Drawing.Point(3, ed.SyntaxEditor.Font.Height / 2))));
+                ShellFixture.Xdo("type", "--delay", "60", "QQ");
+                Assert.True(WaitFor(m_shell, () => doc.Text.Contains("QQ")));
+            }
+            finally
+            {
+                CloseAll(m_shell);
+                Directory.Delete(dir, true);
+            }
+        }
+
         // Keys typed mid-way in a long file recolour only the text they changed and what its colour
         // reaches (an opened comment, up to the next */): no other line is selected, nor drawn.
         // Inline diagnostics are off: their marks come from a background parse, some time after the
