@@ -568,8 +568,9 @@ namespace ActiproSoftware.SyntaxEditor
                     });
                 }
                 // Mono's box draws a tab 8 spaces of its font wide: a tab's font has a space n/8 as wide,
-                // n the columns to the next tab stop (every TabSize columns).
-                string text = m_document.GetSubstring(start, end - start);
+                // n the columns to the next tab stop (every TabSize columns). A change before a tab alters n:
+                // the tabs up to the end of the last line are set too.
+                string text = m_document.GetSubstring(start, m_document.Lines[m_document.Lines.IndexOf(end)].EndOffset - start);
                 for (int i = text.IndexOf('\t'); i >= 0; i = text.IndexOf('\t', i + 1))
                 {
                     int from = m_document.Lines[m_document.Lines.IndexOf(start + i)].StartOffset, col = 0;

@@ -286,6 +286,16 @@ namespace NorleNo.Tests.Editor
                     Assert.InRange(box.GetPositionFromCharIndex(tabbed).X - box.GetPositionFromCharIndex(spaced).X, -2, 2);
                     Assert.InRange(box.GetPositionFromCharIndex(box.Text.IndexOf("  \tint x") + 7).X - box.GetPositionFromCharIndex(spaced).X, -2, 2);
                 });
+                // A letter typed before a tab: the text after the tab still stands at the tab stop.
+                m_shell.Run(() => ed.SyntaxEditor.Caret.Offset = ed.SyntaxEditor.Document.Text.IndexOf("a;") + 1);
+                CodeIntelligenceTests.Keys(m_shell, ed, "key", "b");
+                Assert.True(WaitFor(m_shell, () => ed.SyntaxEditor.Document.Text.StartsWith("int ab;\t")));
+                m_shell.Pump();
+                m_shell.Run(() =>
+                {
+                    RichTextBox box = ShellFixture.Descendants(ed).OfType<RichTextBox>().Single();
+                    Assert.InRange(box.GetPositionFromCharIndex(box.Text.IndexOf("/*")).X - box.GetPositionFromCharIndex(box.Text.IndexOf("    int x") + 8).X, -2, 2);
+                });
             }
             finally
             {
