@@ -2981,16 +2981,18 @@ namespace NorleNo.Framework
 
         protected virtual void MoveToPreviousClicked(object sender, CyCommandClickedEventArgs e)
         {
-            if (m_dockManager != null && m_dockManager.SelectedDocument != null)
+            var targetedWindow = GetRightClickCommandTarget();
+            if (targetedWindow != null)
             {
-                m_dockManager.SelectedDocument.MoveToPreviousTabbedMdiContainer();
+                targetedWindow.MoveToPreviousTabbedMdiContainer();
             }
         }
 
         protected virtual void MoveToNextClicked(object sender, CyCommandClickedEventArgs e)
         {
-            if (m_dockManager != null && m_dockManager.SelectedDocument != null)
-                m_dockManager.SelectedDocument.MoveToNextTabbedMdiContainer();
+            var targetedWindow = GetRightClickCommandTarget();
+            if (targetedWindow != null)
+                targetedWindow.MoveToNextTabbedMdiContainer();
         }
 
         /// <summary>

@@ -361,5 +361,40 @@ namespace NorleNo.Tests.Shell
                 }
             });
         }
+
+        // Issue 57 item 2: Move to Next Tab Group of a tab's menu (a right click on b.c's tab, a.c selected)
+        // moves b.c; it moved the selected a.c.
+        [Fact]
+        public void MoveToNextTabGroupOfATabsMenuMovesThatTabsFile()
+        {
+            WellaTo fwk = m_shell.Framework;
+            CyFileEditor[] eds = new[] { "a.c", "b.c", "c.c" }.Select(n => m_shell.Run(() => Editor.EditorDocumentTests.Open(fwk, ShellFixture.TempFile(n, "int a;\n")))).ToArray();
+            try
+            {
+                // c.c in a group of its own, a.c selected in the first.
+                Control first = m_shell.Run(() =>
+                {
+                    Assert.True(fwk.RaiseCommand(CyCommandIDs.WindowNewVerticalTabGroup));
+                    eds[0].Activate();
+                    return eds[0].Parent.Parent;
+                });
+                Point p = m_shell.Run(() => first.PointToScreen(((TabControl)first).GetTabRect(((TabControl)first).TabPages.IndexOf((TabPage)eds[1].Parent)).Location + new Size(20, 10)));
+                ShellFixture.Xdo("windowfocus", "--sync", m_shell.Run(() => fwk.Form.Handle).ToString());
+                ShellFixture.Xdo("mousemove", p.X.ToString(), p.Y.ToString(), "click", "3");
+                ToolStrip menu = null;
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => (menu = (ToolStrip)typeof(ActiproSoftware.UIStudio.Bar.PopupMenu).GetField("m_strip",
+                    System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(eds[1].TabContextMenu)) != null && menu.Visible));
+                ToolStripItem move = m_shell.Run(() => menu.Items.Cast<ToolStripItem>().Single(i => i.Text == "Move to Ne&xt Tab Group"));
+                p = m_shell.Run(() => menu.PointToScreen(new Point(move.Bounds.X + move.Bounds.Width / 2, move.Bounds.Y + move.Bounds.Height / 2)));
+                ShellFixture.Xdo("mousemove", p.X.ToString(), p.Y.ToString(), "click", "1");
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => !menu.Visible));
+                Assert.Same(first, m_shell.Run(() => eds[0].Parent.Parent));
+                Assert.Same(m_shell.Run(() => eds[2].Parent.Parent), m_shell.Run(() => eds[1].Parent.Parent));
+            }
+            finally
+            {
+                Editor.EditorDocumentTests.CloseAll(m_shell);
+            }
+        }
     }
 }
