@@ -102,6 +102,9 @@ namespace ActiproSoftware.UIStudio.Dock
         protected override void OnMouseUp(MouseEventArgs e)
         {
             base.OnMouseUp(e);
+            // Mono's mouse down scrolls the strip on a click on its scroll arrows, which lie over the last tabs shown.
+            Func<string, object> hidden = name => typeof(TabControl).GetProperty(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(this);
+            if (hidden("ShowSlider") as bool? == true && ((hidden("LeftScrollButtonArea") as Rectangle?)?.Contains(e.Location) == true || (hidden("RightScrollButtonArea") as Rectangle?)?.Contains(e.Location) == true)) return;
             // Mono leaves the tabs scrolled out at the left (before SliderPos) under the ones it shows, the
             // selected one at the left edge; its own mouse down looks from SliderPos on.
             var first = typeof(TabControl).GetProperty("SliderPos", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(this) as int?;

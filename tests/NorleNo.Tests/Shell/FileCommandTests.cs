@@ -204,6 +204,13 @@ namespace NorleNo.Tests.Shell
                 ShellFixture.Xdo("mousemove", p.X.ToString(), p.Y.ToString(), "click", "2");
                 Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => tabs.TabCount == last));
                 Assert.True(m_shell.Run(() => next.Parent == null && clicked.Parent != null));
+                // A click of any button on the left arrow, over the last tabs shown, only scrolls the strip back to
+                // its first tab (it closed, selected or opened the menu of the tab under it).
+                p = m_shell.Run(() => tabs.PointToScreen(((System.Drawing.Rectangle)typeof(TabControl).GetProperty("LeftScrollButtonArea", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tabs)).Location + new System.Drawing.Size(4, 4)));
+                ShellFixture.Xdo("mousemove", p.X.ToString(), p.Y.ToString(), "click", "--repeat", last.ToString(), "--delay", "150", "1");
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => (int)typeof(TabControl).GetProperty("SliderPos", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tabs) == 0));
+                ShellFixture.Xdo("click", "2", "sleep", "0.5", "click", "3", "sleep", "1");
+                Assert.True(m_shell.Run(() => tabs.TabCount == last && tabs.SelectedTab == clicked.Parent && !clicked.TabContextMenu.IsOpen));
             }
             finally
             {
