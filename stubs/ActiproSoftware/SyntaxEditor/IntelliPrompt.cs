@@ -78,7 +78,9 @@ namespace ActiproSoftware.SyntaxEditor
         private Label m_label;
         private int m_offset, m_length;
 
-        internal IntelliPromptMemberList(SyntaxEditor editor) { m_editor = editor; AllowedCharacters = CharClass.AlphaNumeric; }
+        /// <summary>The list closes when the keyboard leaves its editor (a click on another tab or
+        /// control); a click in the list, in its own window, leaves the editor's form as it was.</summary>
+        internal IntelliPromptMemberList(SyntaxEditor editor) { m_editor = editor; AllowedCharacters = CharClass.AlphaNumeric; editor.Leave += (s, e) => Abort(); }
 
         public ImageList ImageList { get; set; }
         public CharClass AllowedCharacters { get; set; }

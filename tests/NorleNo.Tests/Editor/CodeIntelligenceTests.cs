@@ -129,5 +129,39 @@ namespace NorleNo.Tests.Editor
                 Directory.Delete(dir, true);
             }
         }
+
+        // A completion list closes when a click on another file's tab takes the keyboard from its
+        // editor (it stayed over the other file, and Escape there did not close it).
+        [Fact]
+        public void ACompletionListClosesOnAClickOnAnotherFilesTab()
+        {
+            string dir = EditorDocumentTests.MakeDir();
+            string other = Path.Combine(dir, "other.c"), c = Path.Combine(dir, "main.c");
+            File.WriteAllText(other, "int other;\n");
+            File.WriteAllText(c, "int counter_value;\n\nint main(void)\n{\n    \n}\n");
+            try
+            {
+                CyFileEditor edOther = m_shell.Run(() => EditorDocumentTests.Open(m_shell.Framework, other));
+                CyFileEditor ed = m_shell.Run(() => EditorDocumentTests.Open(m_shell.Framework, c));
+                IntelliPromptMemberList list = ed.SyntaxEditor.IntelliPrompt.MemberList;
+                m_shell.Run(() => ed.SyntaxEditor.Caret.Offset = ed.SyntaxEditor.Document.Text.IndexOf("    \n") + 4);
+                Keys(m_shell, ed, "type", "cou");
+                Assert.True(WaitFor(() => list.Visible), "completion list");
+                var tabs = m_shell.Run(() => (TabControl)edOther.Parent.Parent);
+                Point p = m_shell.Run(() =>
+                {
+                    Rectangle tab = tabs.GetTabRect(tabs.TabPages.IndexOf((TabPage)edOther.Parent));
+                    return tabs.PointToScreen(new Point(tab.X + tab.Width / 2, tab.Y + tab.Height / 2));
+                });
+                Xdotool("mousemove", p.X.ToString(), p.Y.ToString(), "click", "1");
+                Assert.True(WaitFor(() => tabs.SelectedTab == edOther.Parent), "other file's tab");
+                Assert.True(WaitFor(() => !list.Visible), "completion list closed");
+            }
+            finally
+            {
+                EditorDocumentTests.CloseAll(m_shell);
+                Directory.Delete(dir, true);
+            }
+        }
     }
 }
