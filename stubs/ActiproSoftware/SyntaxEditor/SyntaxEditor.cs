@@ -43,6 +43,9 @@ namespace ActiproSoftware.SyntaxEditor
         private static readonly System.Reflection.MethodInfo s_suspendRecalc = s_boxDocument?.FieldType.GetMethod("SuspendRecalc", MonoInternal);
         private static readonly System.Reflection.MethodInfo s_resumeRecalc = s_boxDocument?.FieldType.GetMethod("ResumeRecalc", MonoInternal);
         private static readonly System.Reflection.MethodInfo s_recalculate = s_boxDocument?.FieldType.GetMethod("RecalculateDocument", MonoInternal, null, new[] { typeof(Graphics), typeof(int), typeof(int), typeof(bool) }, null);
+        private static readonly System.Reflection.MethodInfo s_getLine = s_boxDocument?.FieldType.GetMethod("GetLine", MonoInternal);
+        private static readonly System.Reflection.PropertyInfo s_lineCount = s_boxDocument?.FieldType.GetProperty("Lines", MonoInternal);
+        private static readonly System.Reflection.MethodInfo s_streamline = s_getLine?.ReturnType.GetMethod("Streamline", MonoInternal);
 
         /// <summary>
         /// Mono's text box, once a line in its font measured otherwise than its characters one by
@@ -510,6 +513,10 @@ namespace ActiproSoftware.SyntaxEditor
             m_dirty.Clear();
             m_coloring = true;
             m_box.Built = m_box.Text;
+            // The lines are measured once for all the ranges coloured: each range measured its line again, which took
+            // the most time on a long line whose many marks are all set again after each key.
+            var boxDocument = s_boxDocument?.GetValue(m_box);
+            s_suspendRecalc?.Invoke(boxDocument, null);
             try
             {
                 foreach (var r in dirty)
@@ -519,7 +526,7 @@ namespace ActiproSoftware.SyntaxEditor
                     ColorRange(Math.Max(r.FirstOffset, first), Math.Min(r.LastOffset, last));
                 }
             }
-            finally { m_coloring = false; m_box.Built = null; }
+            finally { s_resumeRecalc?.Invoke(boxDocument, new object[] { true }); m_coloring = false; m_box.Built = null; }
         }
 
         private Font FontFor(FontStyle style)
@@ -583,6 +590,10 @@ namespace ActiproSoftware.SyntaxEditor
                 foreach (SpanIndicatorLayer layer in m_document.SpanIndicatorLayers)
                     if (layer.Visible) foreach (SpanIndicator ind in layer.GetIndicatorsForTextRange(range)) ApplyIndicator(ind);
                 foreach (LineIndicator ind in m_document.LineIndicators) if (ind.TextRange.OverlapsWith(range)) ApplyIndicator(ind);
+                // Mono's box, formatting text from where a piece of its format starts, leaves an empty piece there: a
+                // line's pieces piled up with each colouring (hundreds a key on a long line), and each format walks them all.
+                for (int l = m_box.GetLineFromCharIndex(start); s_streamline != null && l <= m_box.GetLineFromCharIndex(end); l++)
+                    s_streamline.Invoke(s_getLine.Invoke(boxDocument, new object[] { l + 1 }), new object[] { s_lineCount.GetValue(boxDocument) });
             }
             finally
             {

@@ -441,6 +441,50 @@ namespace NorleNo.Tests.Editor
             }
         }
 
+        // Keys typed at the end of a line of many tokens cost no more than the first: Mono's box, formatting
+        // from where a piece of its format starts, left an empty piece there, so that the pieces of the line
+        // (coloured again at each key) grew by hundreds a key, and each format walked them all.
+        [Fact]
+        public void TypingAtTheEndOfALineOfManyTokensLeavesItsFormatPiecesAsMany()
+        {
+            string dir = MakeDir();
+            string c = Path.Combine(dir, "sum.c");
+            File.WriteAllText(c, "int v = " + string.Join(" + ", Enumerable.Range(1, 33).Select(i => "a" + i)) + ";\n");
+            var settings = CyApp.AquireSettings<NorleNo.Common.Editors.Properties.CyFileEditorSettings>();
+            m_shell.Run(() => settings.EnableInlineDiagnostics = false);
+            try
+            {
+                CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
+                Document doc = ed.SyntaxEditor.Document;
+                RichTextBox box = m_shell.Run(() => ShellFixture.Descendants(ed).OfType<RichTextBox>().Single());
+                // The pieces of the line's format in Mono's box (its document's line 1).
+                const System.Reflection.BindingFlags mono = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                Func<int> pieces = () =>
+                {
+                    object boxDocument = typeof(TextBoxBase).GetField("document", mono).GetValue(box), line = boxDocument.GetType().GetMethod("GetLine", mono).Invoke(boxDocument, new object[] { 1 });
+                    int n = 0;
+                    for (object tag = line.GetType().GetField("tags", mono).GetValue(line); tag != null; tag = tag.GetType().GetField("next", mono).GetValue(tag)) n++;
+                    return n;
+                };
+                ShellFixture.Xdo("windowfocus", "--sync", m_shell.Run(() => (long)ed.FindForm().Handle).ToString());
+                m_shell.Run(() => { ed.SyntaxEditor.Focus(); ed.SyntaxEditor.Caret.Offset = doc.Lines[0].EndOffset; });
+                ShellFixture.Xdo("type", "b");
+                Assert.True(WaitFor(m_shell, () => doc.Lines[0].Text.EndsWith(";b")));
+                m_shell.Pump();
+                int first = m_shell.Run(pieces);
+                ShellFixture.Xdo("type", "--delay", "60", "bbbbbbbbbb");
+                Assert.True(WaitFor(m_shell, () => doc.Lines[0].Text.EndsWith(";bbbbbbbbbbb")));
+                m_shell.Pump();
+                Assert.Equal(first, m_shell.Run(pieces));
+            }
+            finally
+            {
+                m_shell.Run(() => settings.EnableInlineDiagnostics = true);
+                CloseAll(m_shell);
+                Directory.Delete(dir, true);
+            }
+        }
+
         // A click in the editor's margin (where a breakpoint is set) leaves the keyboard in the text:
         // the keys typed next reach the file (the margin kept them, and they went nowhere).
         [Fact]
