@@ -24,6 +24,8 @@ namespace ActiproSoftware.SyntaxEditor
         private int m_anchor, m_caret;
         private bool m_syncing, m_fromBox;
         private readonly List<TextRange> m_dirty = new List<TextRange>();
+        /// <summary>The marks coloured in the text box: their ranges and colours.</summary>
+        private readonly List<(TextRange Range, Color Fore, Color Back)> m_marked = new List<(TextRange Range, Color Fore, Color Back)>();
         private List<IToken> m_tokensBefore = new List<IToken>();
         private bool m_recolorQueued, m_coloring;
         private int m_suspendPainting;
@@ -229,6 +231,7 @@ namespace ActiproSoftware.SyntaxEditor
                 try { m_box.Text = m_document.Text; m_box.ReadOnly = m_document.ReadOnly; }
                 finally { m_syncing = false; }
                 m_anchor = m_caret = 0;
+                m_marked.Clear();
                 MarkDirty(0, m_document.Length);
                 DocumentChanged?.Invoke(this, EventArgs.Empty);
             }
@@ -244,10 +247,15 @@ namespace ActiproSoftware.SyntaxEditor
         {
             var mod = e.Modification;
             if (!m_fromBox) PushToBox(mod);
-            // Text still to colour moves with the change; the changed lines are coloured up to where the tokens are as before.
+            // Text still to colour and the marks coloured move with the change; the changed text is coloured from the token
+            // before it (the tokens before that are as before) up to where the tokens are as before.
             for (int i = 0; i < m_dirty.Count; i++)
                 m_dirty[i] = new TextRange(SpanIndicator.ShiftOffset(m_dirty[i].FirstOffset, mod, true), SpanIndicator.ShiftOffset(m_dirty[i].LastOffset, mod, true));
-            MarkDirty(m_document.Lines[m_document.Lines.IndexOf(mod.Offset)].StartOffset, ChangedTokensEnd(mod));
+            m_marked.RemoveAll(m => m.Range.LastOffset > mod.Offset && m.Range.FirstOffset < mod.DeletionEndOffset);
+            for (int i = 0; i < m_marked.Count; i++)
+                m_marked[i] = (new TextRange(SpanIndicator.ShiftOffset(m_marked[i].Range.FirstOffset, mod, true), SpanIndicator.ShiftOffset(m_marked[i].Range.LastOffset, mod, false)), m_marked[i].Fore, m_marked[i].Back);
+            int before = m_document.Tokens.IndexOf(Math.Max(0, mod.Offset - 1));
+            MarkDirty(before >= 0 ? Math.Min(m_document.Tokens[before].StartOffset, mod.Offset) : m_document.Lines[m_document.Lines.IndexOf(mod.Offset)].StartOffset, ChangedTokensEnd(mod));
             UpdateMarginWidth();
             m_margin.Invalidate();
             OnDocumentTextChanged(e);
@@ -521,12 +529,22 @@ namespace ActiproSoftware.SyntaxEditor
             {
                 foreach (var r in dirty)
                 {
+                    // A mark set again as it was (the parse sets them all again after each key) is coloured already.
+                    if (IsColoured(r)) continue;
                     if (r.FirstOffset < first) m_dirty.Add(new TextRange(r.FirstOffset, Math.Min(r.LastOffset, first)));
                     if (r.LastOffset > last) m_dirty.Add(new TextRange(Math.Max(r.FirstOffset, last), r.LastOffset));
                     ColorRange(Math.Max(r.FirstOffset, first), Math.Min(r.LastOffset, last));
                 }
             }
             finally { s_resumeRecalc?.Invoke(boxDocument, new object[] { true }); m_coloring = false; m_box.Built = null; }
+        }
+
+        /// <summary>Whether the range is that of one mark alone, coloured in the box as it is now.</summary>
+        private bool IsColoured(TextRange range)
+        {
+            var on = m_document.SpanIndicatorLayers.Cast<SpanIndicatorLayer>().Where(l => l.Visible).SelectMany(l => l.GetIndicatorsForTextRange(range))
+                .Concat(m_document.LineIndicators.Cast<LineIndicator>().Where(i => i.TextRange.OverlapsWith(range))).ToList();
+            return on.Count == 1 && on[0].TextRange.Normalized == range && m_marked.Contains((range, on[0].Resolve().ForeColor, on[0].Resolve().BackColor));
         }
 
         private Font FontFor(FontStyle style)
@@ -588,6 +606,9 @@ namespace ActiproSoftware.SyntaxEditor
                     m_box.SelectionFont = f;
                 }
                 var range = new TextRange(start, end);
+                // The marks under the text formatted above are coloured again below (if still there).
+                int lo = tokens.Count > 0 ? Math.Min(start, tokens[Math.Max(0, tokens.IndexOf(start))].StartOffset) : start, hi = tokens.Count > 0 ? Math.Max(end, tokens[tokens.IndexOf(end - 1)].EndOffset) : end;
+                m_marked.RemoveAll(m => m.Range.FirstOffset < hi && m.Range.LastOffset >= lo);
                 foreach (SpanIndicatorLayer layer in m_document.SpanIndicatorLayers)
                     if (layer.Visible) foreach (SpanIndicator ind in layer.GetIndicatorsForTextRange(range)) ApplyIndicator(ind);
                 foreach (LineIndicator ind in m_document.LineIndicators) if (ind.TextRange.OverlapsWith(range)) ApplyIndicator(ind);
@@ -634,6 +655,7 @@ namespace ActiproSoftware.SyntaxEditor
         {
             var r = ind.Resolve();
             if (r.ForeColor.IsEmpty && r.BackColor.IsEmpty) return;
+            m_marked.Add((ind.TextRange.Normalized, r.ForeColor, r.BackColor));
             FormatRange(ind.TextRange.FirstOffset, ind.TextRange.LastOffset, () =>
             {
                 // A fore colour chosen to stand on a back colour is left out where the box draws
