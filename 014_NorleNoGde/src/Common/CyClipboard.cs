@@ -19,6 +19,12 @@ namespace NorleNo.Gde.Common
         /// <summary>Gets whether the clipboard holds data in <paramref name="format"/>.</summary>
         public static bool ContainsData(string format)
         {
+            // Mono, waiting for the clipboard's answer, reads the key events queued and marks the keys they
+            // let go as up before it hands them on: Ctrl let go soon after s (the idle pass asking here
+            // whether Paste can be between the two) had s handled without Ctrl, not saving. The keys' state
+            // is put back, for each key to set as it is handed on.
+            var down = s_keysDown?.GetValue(s_keyboard.GetValue(null)) as byte[];
+            var was = (byte[])down?.Clone();
             try
             {
                 return Clipboard.ContainsData(format);
@@ -28,7 +34,15 @@ namespace NorleNo.Gde.Common
                 // Another program holds the clipboard.
                 return false;
             }
+            finally
+            {
+                if (was != null) Array.Copy(was, down, was.Length);
+            }
         }
+
+        /// <summary>Mono's keyboard and its state of each key (down or up), set as it reads the key's events.</summary>
+        static readonly System.Reflection.FieldInfo s_keyboard = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11")?.GetField("Keyboard", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+        static readonly System.Reflection.FieldInfo s_keysDown = s_keyboard?.FieldType.GetField("key_state_table", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 
         /// <summary>
         /// Gets the data in <paramref name="format"/> as a stream positioned at its start, or null

@@ -6,6 +6,7 @@ using System.Linq;
 using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.ProjMgmt.Model;
+using NorleNo.Framework;
 using NorleNo.Gde.Schematic;
 using NorleNo.Tests.Design;
 using Xunit;
@@ -31,7 +32,15 @@ namespace NorleNo.Tests.Udb
                 var ui = new DesignUi(m_shell);
                 CyBGElaborator bge = m_shell.Run(() => CyBGElaborator.GetAppPlugin());
                 ui.DropFromCatalog("Buffer", ui.ScreenOfClient(ui.CanvasOf(doc), new Point(300, 200)));
+                // The idle pass asks whether Paste can be (the program owns the clipboard, the Buffer copied)
+                // between Ctrl and s, once the keys are sent: s still saves (Mono, waiting for the clipboard,
+                // read the keys ahead and took Ctrl as let go).
+                var canvas = ui.CanvasOf(doc);
+                ui.Click(ui.ScreenOfClient(canvas, new Point(300, 200)));
+                System.Windows.Forms.KeyEventHandler idle = (sender, e) => { if (e.KeyCode == System.Windows.Forms.Keys.ControlKey) { System.Threading.Thread.Sleep(500); m_shell.Framework.UpdateCommandValidity(); } };
+                m_shell.Run(() => { Assert.True(m_shell.Framework.RaiseCommand(CyCommandIDs.EditCopy)); canvas.KeyDown += idle; });
                 ui.Save(doc);
+                m_shell.Run(() => canvas.KeyDown -= idle);
                 Assert.False(m_shell.Run(() => doc.IsModified));
 
                 m_shell.Run(() =>
