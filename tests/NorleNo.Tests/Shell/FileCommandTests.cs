@@ -165,7 +165,7 @@ namespace NorleNo.Tests.Shell
                 // Ctrl+S once the program's idle pass has enabled File > Save for the changed file.
                 Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => edA.IsModified && m_shell.Framework.GetCommand(CyCommandIDs.FileSave).Enabled));
                 ShellFixture.Xdo("key", "ctrl+s");
-                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => File.ReadAllText(a) == "QQint a;\n"));
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => File.ReadAllText(a) == "QQint a;\n"), m_shell.Run(() => edA.SyntaxEditor.Document.Text));
             }
             finally
             {
