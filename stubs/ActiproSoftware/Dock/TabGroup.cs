@@ -107,7 +107,7 @@ namespace ActiproSoftware.UIStudio.Dock
             if (hidden("ShowSlider") as bool? == true && ((hidden("LeftScrollButtonArea") as Rectangle?)?.Contains(e.Location) == true || (hidden("RightScrollButtonArea") as Rectangle?)?.Contains(e.Location) == true)) return;
             // Mono leaves the tabs scrolled out at the left (before SliderPos) under the ones it shows, the
             // selected one at the left edge; its own mouse down looks from SliderPos on.
-            var first = typeof(TabControl).GetProperty("SliderPos", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(this) as int?;
+            var first = hidden("SliderPos") as int?;
             for (int i = first ?? 0; i < TabPages.Count; i++)
             {
                 if (!GetTabRect(i).Contains(e.Location)) continue;
