@@ -542,9 +542,17 @@ namespace ActiproSoftware.SyntaxEditor
         /// <summary>Whether the range is that of one mark alone, coloured in the box as it is now.</summary>
         private bool IsColoured(TextRange range)
         {
-            var on = m_document.SpanIndicatorLayers.Cast<SpanIndicatorLayer>().Where(l => l.Visible).SelectMany(l => l.GetIndicatorsForTextRange(range))
-                .Concat(m_document.LineIndicators.Cast<LineIndicator>().Where(i => i.TextRange.OverlapsWith(range))).ToList();
-            return on.Count == 1 && on[0].TextRange.Normalized == range && m_marked.Contains((range, on[0].Resolve().ForeColor, on[0].Resolve().BackColor));
+            var on = IndicatorsIn(range).ToList();
+            if (on.Count != 1 || on[0].TextRange.Normalized != range) return false;
+            var r = on[0].Resolve();
+            return m_marked.Contains((range, r.ForeColor, r.BackColor));
+        }
+
+        /// <summary>The marks shown over the range: those of the visible layers, then the line marks.</summary>
+        private IEnumerable<SpanIndicator> IndicatorsIn(TextRange range)
+        {
+            return m_document.SpanIndicatorLayers.Cast<SpanIndicatorLayer>().Where(l => l.Visible).SelectMany(l => l.GetIndicatorsForTextRange(range))
+                .Concat(m_document.LineIndicators.Cast<LineIndicator>().Where(i => i.TextRange.OverlapsWith(range)));
         }
 
         private Font FontFor(FontStyle style)
@@ -609,12 +617,10 @@ namespace ActiproSoftware.SyntaxEditor
                 // The marks under the text formatted above are coloured again below (if still there).
                 int lo = tokens.Count > 0 ? Math.Min(start, tokens[Math.Max(0, tokens.IndexOf(start))].StartOffset) : start, hi = tokens.Count > 0 ? Math.Max(end, tokens[tokens.IndexOf(end - 1)].EndOffset) : end;
                 m_marked.RemoveAll(m => m.Range.FirstOffset < hi && m.Range.LastOffset >= lo);
-                foreach (SpanIndicatorLayer layer in m_document.SpanIndicatorLayers)
-                    if (layer.Visible) foreach (SpanIndicator ind in layer.GetIndicatorsForTextRange(range)) ApplyIndicator(ind);
-                foreach (LineIndicator ind in m_document.LineIndicators) if (ind.TextRange.OverlapsWith(range)) ApplyIndicator(ind);
+                foreach (SpanIndicator ind in IndicatorsIn(range)) ApplyIndicator(ind);
                 // Mono's box, formatting text from where a piece of its format starts, leaves an empty piece there: a
                 // line's pieces piled up with each colouring (hundreds a key on a long line), and each format walks them all.
-                for (int l = m_box.GetLineFromCharIndex(start); s_streamline != null && l <= m_box.GetLineFromCharIndex(end); l++)
+                for (int l = m_box.GetLineFromCharIndex(start), lastLine = m_box.GetLineFromCharIndex(end); s_streamline != null && l <= lastLine; l++)
                     s_streamline.Invoke(s_getLine.Invoke(boxDocument, new object[] { l + 1 }), new object[] { s_lineCount.GetValue(boxDocument) });
             }
             finally
