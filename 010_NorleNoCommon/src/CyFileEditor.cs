@@ -2255,6 +2255,7 @@ namespace NorleNo.Common
     {
       CyFileLocation0 beginLoc = docLocs.Count > 0 ? CyDocLoc.ParseFileEditorDocLoc(docLocs[0]) : null;
       CyFileLocation0 endLoc = docLocs.Count > 1 ? CyDocLoc.ParseFileEditorDocLoc(docLocs[1]) : null;
+      SetAsFocused();
       Rectangle bounds = CySyntaxEditorFindHelper.DisplayResults(m_editor, beginLoc, endLoc);
       // The caret moved to the match is no move of the user's: the idle pass must not report it
       // (the manager would start its search again).
