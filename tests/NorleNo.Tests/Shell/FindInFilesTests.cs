@@ -105,5 +105,112 @@ namespace NorleNo.Tests.Shell
                 Directory.Delete(dir, true);
             }
         }
+
+        /// <summary>Edit > Find or Replace, with Find what, Replace with (unless null) and the Look in entry given.</summary>
+        private CyFindReplaceToolwindow FindWindow(CyCommandID command, string text, string replacement, string lookIn)
+        {
+            WellaTo fwk = m_shell.Framework;
+            // The program's idle pass (which tells the window of a changed selection) runs first.
+            m_shell.Pump();
+            System.Threading.Thread.Sleep(300);
+            return m_shell.Run(() =>
+            {
+                Assert.True(fwk.RaiseCommand(command));
+                var window = fwk.ToolWindows.OfType<CyFindReplaceToolwindow>().Single();
+                Func<string, ComboBox> box = n => ShellFixture.Descendants(window).OfType<ComboBox>().Single(c => c.Name == n);
+                box("m_findComboBox").Text = text;
+                if (replacement != null)
+                    box("m_replaceComboBox").Text = replacement;
+                ComboBox scope = box("m_scopeComboBox");
+                scope.SelectedItem = scope.Items.Cast<object>().Single(i => scope.GetItemText(i).StartsWith(lookIn));
+                return window;
+            });
+        }
+
+        /// <summary>The file in front, the line and the text selected in it.</summary>
+        private string Shown()
+        {
+            var ed = (NorleNo.Common.CyFileEditor)m_shell.Framework.DocumentManager.GetSelectedDocument();
+            var sel = ed.SyntaxEditor.SelectedView.Selection;
+            return Path.GetFileName(ed.CanonicalName) + ":" + (sel.FirstEditPosition.Line + 1) + " " + sel.Text;
+        }
+
+        /// <summary>A click on a button of the window; then the match shown, and the program's idle passes, as between a user's clicks.</summary>
+        private void Click(CyFindReplaceToolwindow window, CyFindReplaceOperation operation, string shown)
+        {
+            m_shell.Run(() => ShellFixture.Descendants(window).OfType<Button>().Single(b => b.Visible && Equals(b.Tag, operation)).PerformClick());
+            Editor.EditorDocumentTests.WaitFor(m_shell, () => Shown() == shown);
+            Assert.Equal(shown, m_shell.Run(() => Shown()));
+            Thread.Sleep(500);
+            m_shell.Pump();
+        }
+
+        // Ctrl+H, count by NUM: Replace replaces the match Find Next showed (line 3) and shows the next
+        // (it replaced line 6 and showed line 8: the caret put on the match was taken, at the next
+        // idle pass, for a move of the user's, and the search began again after it).
+        [Fact]
+        public void ReplaceReplacesTheMatchShown()
+        {
+            string rep = ShellFixture.TempFile("rep.c", "int a;\nint b;\nint count = 1;\nint c;\nint d;\nint count2 = 2;\nint e;\nint count3 = 3;\n");
+            var ed = m_shell.Run(() => Editor.EditorDocumentTests.Open(m_shell.Framework, rep));
+            var window = FindWindow(CyCommandIDs.EditReplace, "count", "NUM", "Current Document");
+            try
+            {
+                Click(window, CyFindReplaceOperation.FIND_NEXT, "rep.c:3 count");
+                Click(window, CyFindReplaceOperation.REPLACE, "rep.c:6 count");
+                Click(window, CyFindReplaceOperation.REPLACE, "rep.c:8 count");
+                Assert.Equal("int a;\nint b;\nint NUM = 1;\nint c;\nint d;\nint NUM2 = 2;\nint e;\nint count3 = 3;\n", m_shell.Run(() => ed.SyntaxEditor.Document.Text));
+            }
+            finally
+            {
+                m_shell.Run(() => window.Close());
+                Editor.EditorDocumentTests.CloseAll(m_shell);
+            }
+        }
+
+        // Lines 13-21 selected, Ctrl+F Result in Selection: Find Next goes 15, 16, 18, 20 (it stayed on
+        // 15: the search began again in the match, selected as the new selection).
+        [Fact]
+        public void FindNextInTheSelectionGoesThroughItsMatches()
+        {
+            string text = string.Concat(Enumerable.Range(1, 25).Select(i => new[] { 4, 15, 16, 18, 20, 23 }.Contains(i) ? "int Result" + i + ";\n" : "int v" + i + ";\n"));
+            var ed = m_shell.Run(() => Editor.EditorDocumentTests.Open(m_shell.Framework, ShellFixture.TempFile("sel.c", text)));
+            m_shell.Run(() => ed.SyntaxEditor.SelectedView.Selection.SelectRange(new ActiproSoftware.SyntaxEditor.DocumentPosition(12, 0), new ActiproSoftware.SyntaxEditor.DocumentPosition(21, 0)));
+            var window = FindWindow(CyCommandIDs.EditFind, "Result", null, "Selection");
+            try
+            {
+                foreach (int line in new[] { 15, 16, 18, 20 })
+                    Click(window, CyFindReplaceOperation.FIND_NEXT, "sel.c:" + line + " Result");
+            }
+            finally
+            {
+                m_shell.Run(() => window.Close());
+                Editor.EditorDocumentTests.CloseAll(m_shell);
+            }
+        }
+
+        // util.c in front, Ctrl+F print_message in All Open Documents: each match found in another file
+        // brings that file to the front (the window stayed on util.c).
+        [Fact]
+        public void FindNextInAllOpenDocumentsShowsTheFileOfTheMatch()
+        {
+            Func<string, int, string> file = (name, line) => ShellFixture.TempFile(name, string.Concat(Enumerable.Range(1, 40).Select(i => i == line ? "void print_message(void);\n" : "/* " + i + " */\n")));
+            string util = file("util.c", 31);
+            // Opened again, util.c comes to the front.
+            foreach (string path in new[] { util, file("main.c", 35), file("util.h", 9), util })
+                m_shell.Run(() => Editor.EditorDocumentTests.Open(m_shell.Framework, path));
+            var window = FindWindow(CyCommandIDs.EditFind, "print_message", null, "All Open Documents");
+            try
+            {
+                Click(window, CyFindReplaceOperation.FIND_NEXT, "util.c:31 print_message");
+                Click(window, CyFindReplaceOperation.FIND_NEXT, "main.c:35 print_message");
+                Click(window, CyFindReplaceOperation.FIND_NEXT, "util.h:9 print_message");
+            }
+            finally
+            {
+                m_shell.Run(() => window.Close());
+                Editor.EditorDocumentTests.CloseAll(m_shell);
+            }
+        }
     }
 }
