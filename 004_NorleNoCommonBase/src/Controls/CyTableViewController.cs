@@ -291,7 +291,12 @@ namespace NorleNo.Common.Base.Controls
                 }
                 return false;
             }
-            Close();
+            // A handler of the stored value may have ended the edit already (the Pins table of
+            // the design-wide resources cancels it while it assigns the pin).
+            if (m_cell != null)
+            {
+                Close();
+            }
             return true;
         }
 

@@ -274,6 +274,35 @@ namespace NorleNo.Tests.Devices
             }
         }
 
+        // Issue 66: a pin's Port typed into its cell and taken with Return is assigned as the
+        // mouse pick is (it ended the program: the Pins table ends the edit while it assigns the
+        // pin, and the table then closed the ended edit again).
+        [Fact]
+        public void PortTypedIntoThePinsTableAndTakenWithReturnIsAssigned()
+        {
+            CyPrjMgmtProjectPrivoNoExe project = DevicesProject.New(m_shell, "NRL4025SXI-28", "Return");
+            try
+            {
+                PlaceComponents(project, "cy_pins");
+                CyTableViewBase pins = m_shell.Run(() => ShowTab("Pins").OfType<CyTableViewBase>().Single());
+                var ui = new Design.DesignUi(m_shell);
+                ui.Click(TableView.TableViewEditTests.At(m_shell, pins, m_shell.Run(() => pins.Rows.Single().Cells["Port"])));
+                ShellFixture.Xdo("type", "P1[6]");
+                ui.Key("Return");
+                m_shell.Run(() =>
+                {
+                    Assert.False(pins.IsCurrentCellInEditMode);
+                    CyTableViewRow row = pins.Rows.Single();
+                    Assert.Equal(new[] { "P1[6]", "True" }, new[] { "Port", "Locked" }.Select(c => row.Cells[c].Value.ToString()));
+                    Assert.True(m_shell.Framework.DocumentManager.Documents.OfType<CyDWREditor>().Single().IsModified);
+                });
+            }
+            finally
+            {
+                DevicesProject.Close(m_shell);
+            }
+        }
+
         // J41/J20: with the editor open on its Pins tab, a device chosen in Project > Device
         // Selector is shown at once: the Pins tab stays shown, the tabs follow the device (EEPROM
         // only on NRL4025SXI-28), the Workspace Explorer's Design Wide Resources node lists the
