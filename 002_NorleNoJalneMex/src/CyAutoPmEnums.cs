@@ -193,7 +193,7 @@ namespace NorleNo.JalneMex
         TextFile = Misc,
         Xml_File = Text,
         XmlFile = Text,
-        ReFile = Text,
+        ReFile = Reentrancy,
         HtmlFile = Html,
         Html_File = Html,
         DocFile = Documentation,

@@ -142,6 +142,38 @@ namespace NorleNo.Tests.Projects
             }
         }
 
+        // Issue 64 item 1: Add > New Item with the XML File template makes the file from its
+        // template (the Reentrancy File template, registered first, shared its template type).
+        [Fact]
+        public void NewXmlItemComesFromItsTemplate()
+        {
+            string dir = NewFolder("xml");
+            try
+            {
+                CyPrjMgmtProject project = NewDesignProject(dir, "Xml");
+                Select(project);
+                Post(() => Fwk.RaiseCommand(CyPrjMgr.AddNewItemId));
+                var dialog = (CyNewItemDialog)WaitForForm(f => f is CyNewItemDialog);
+                Shell.Run(() =>
+                {
+                    var table = AllControls(dialog).OfType<CyTemplateTableView<ICyItemListViewItem>>().Single();
+                    CyTableViewBase rows = AllControls(table).OfType<CyTableViewBase>().First();
+                    rows.CurrentCell = rows.GetAllRows(CyTableViewStates.None, CyTableViewStates.None)
+                        .First(r => r.Cells.Count > 0 && (r.Cells[0].Value as string) == "XML File").Cells[0];
+                    AllControls(dialog).OfType<TextBox>().Single().Text = "xmlfile.xml";
+                    dialog.AcceptButton.PerformClick();
+                });
+                WaitClosed(dialog);
+                string created = Path.Combine(project.VirtualDirectoryName, "xmlfile.xml");
+                Assert.Equal(File.ReadAllText(Path.Combine(Shell.App.InstallLocation, "templates", "files", "dummyXml.xml")), File.ReadAllText(created));
+                Assert.NotNull(Shell.Run(() => project.FindItemByCanonicalName<CyPrjMgmtFile>(CyAbsPath.Convert(created).Value, false)));
+            }
+            finally
+            {
+                CloseWorkspace();
+            }
+        }
+
         // J18: Project > Add > Existing Item puts a file chosen in the file dialog into the
         // selected project; Add > Existing Project puts a project from disk into the workspace,
         // one opened from disk (Recent Projects): Save All saves it, and opened again it lists the
