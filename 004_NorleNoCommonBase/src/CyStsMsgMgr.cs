@@ -8,8 +8,9 @@ namespace NorleNo.Common.Base
 {
     /// <summary>
     /// Routes status messages. A message shown with ShowMsg goes to the attended display (the
-    /// one that can ask the user) and is copied into every unattended display (output window,
-    /// log files); text written with Write/WriteLine goes to the unattended displays only.
+    /// one that can ask the user), unless it is a log message, and is copied into every
+    /// unattended display (output window, log files); text written with Write/WriteLine goes to
+    /// the unattended displays only.
     /// Notices are gathered per notice set and published through the notice manager.
     /// Messages whose level is above the manager's reporting level are not displayed.
     /// </summary>
@@ -341,8 +342,8 @@ namespace NorleNo.Common.Base
         /// <summary>
         /// Shows one catalogued message. The message text goes to the unattended displays; the
         /// attended display asks the user (a custom form given as custUI is shown in place of
-        /// the message box). Without an attended display the message's default answer is
-        /// returned.
+        /// the message box). Without an attended display, or for a log message (type LOG), the
+        /// message's default answer is returned.
         /// </summary>
         public CyStsMsgDisp.CyDialogResult ShowMsg(string module, string msgId, string msgText, string summary, string desc,
             Form custUI, CyStsMsgLevel level, CyStsMsgType type, CyStsMsgResult result, CyDocLoc docLoc,
@@ -374,7 +375,7 @@ namespace NorleNo.Common.Base
                     disp.DisplayMsg(this, module, msg, msg.MsgDisp, desc);
                 }
             }
-            if (attended == null)
+            if (attended == null || msg.MsgType == CyStsMsgType.LOG)
             {
                 return msg.DefaultResult;
             }

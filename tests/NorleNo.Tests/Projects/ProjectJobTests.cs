@@ -174,6 +174,42 @@ namespace NorleNo.Tests.Projects
             }
         }
 
+        // Issue 64 item 2: with Tools > Options > Source Control "Log source control actions in
+        // the Output window" ticked, Project > Close Workspace writes the actions to the Output
+        // window and shows no dialog for them.
+        [Fact]
+        public void LoggedSourceControlActionsShowNoDialog()
+        {
+            string dir = NewFolder("scc");
+            try
+            {
+                NewDesignProject(dir, "Scc");
+                Shell.WithDialog<CyOptionsDialog>(() => Fwk.RaiseCommand(CyCommandIDs.ToolsOptions), dialog =>
+                {
+                    TreeView tree = dialog.Controls.OfType<TreeView>().Single();
+                    tree.SelectedNode = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == "Source Control").Nodes[0];
+                    AllControls(dialog).OfType<CheckBox>().Single(c => c.Text == "Log source control actions in the Output window").Checked = true;
+                    ButtonOf(dialog, "OK").PerformClick();
+                });
+                Post(() => Fwk.RaiseCommand(CyCommandID.ObtainID(CyPrjMgmtResource.ProjectCategory, CyPrjMgmtResource.CmdNameCloseWksp)));
+                WaitUntil(() => PrjMgr.CurrentWrkspc == null || Application.OpenForms.Cast<Form>().Any(f => f.Visible && f != Fwk.Form));
+                Shell.Run(() =>
+                {
+                    Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f.Visible && f != Fwk.Form);
+                    string text;
+                    Fwk.AutomationApp.OutputWindow.GetAllText(out text);
+                    Assert.Contains("Finding plugin associated with item", text);
+                });
+            }
+            finally
+            {
+                var settings = CyApp.AquireSettings<NorleNo.Framework.SCCMgr.CySCCSettings>();
+                settings.LogSCCActions = false;
+                settings.Save();
+                CloseWorkspace();
+            }
+        }
+
         // J18: Project > Add > Existing Item puts a file chosen in the file dialog into the
         // selected project; Add > Existing Project puts a project from disk into the workspace,
         // one opened from disk (Recent Projects): Save All saves it, and opened again it lists the
