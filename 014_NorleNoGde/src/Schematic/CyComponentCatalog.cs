@@ -96,6 +96,21 @@ namespace NorleNo.Gde.Schematic
             Framework.RegisterCommandHandler(id, this, handler);
         }
 
+        /// <summary>
+        /// The toolbar and pop-up menu commands act on the catalog's own tree, so they are
+        /// available whenever the catalog is.
+        /// </summary>
+        public override bool IsValid(CyCommandID commandId)
+        {
+            if (commandId == m_refreshCmdId || commandId == m_expandAllCmdId || commandId == m_collapseAllCmdId ||
+                commandId == m_showAllVerCmdId || commandId == m_showLatestVerCmdId || commandId == OpenDatsheetCmdId ||
+                commandId == OpenExampleDesignId || commandId == OpenComponentUrlId || commandId == PropertiesCmdId)
+            {
+                return true;
+            }
+            return base.IsValid(commandId);
+        }
+
         protected override void ResetDock(string perspective)
         {
             CanBecomeDocument = ActiproSoftware.ComponentModel.DefaultableBoolean.False;

@@ -201,6 +201,43 @@ namespace NorleNo.Tests.Design
             }
         }
 
+        // Issue 67 item 1: the catalog's tool bar acts on its tree (Expand all opens Components,
+        // Collapse all folds it) and its pop-up menu's View ds is enabled: the catalog took none of
+        // its own commands for valid, so they were greyed and did nothing.
+        [Fact]
+        public void CatalogToolBarAndPopUpMenuCommandsAct()
+        {
+            try
+            {
+                DesignUi.NewDesign(m_shell, DesignUi.NewFolder());
+                var ui = new DesignUi(m_shell);
+                CyComponentCatalog catalog = ValleRixPlugin.GetAppPlugin().CompCatalog;
+                System.Func<bool> expanded = () => m_shell.Run(() => Shell.ShellFixture.Descendants(catalog).OfType<CyTreeView>()
+                    .SelectMany(t => t.GetAllNodesInTree()).Single(n => n.Text == "Components").IsExpanded);
+                System.Action<string> click = tip => ui.Click(m_shell.Run(() =>
+                {
+                    ToolStrip bar = Shell.ShellFixture.Descendants(catalog).OfType<ToolStrip>().Single(b => b.Items.Cast<ToolStripItem>().Any(i => i.ToolTipText == tip));
+                    Rectangle button = bar.Items.Cast<ToolStripItem>().Single(i => i.ToolTipText == tip).Bounds;
+                    return bar.PointToScreen(new Point(button.X + button.Width / 2, button.Y + button.Height / 2));
+                }));
+                click("Expand all");
+                Assert.True(expanded());
+                click("Collapse all");
+                Assert.False(expanded());
+                Assert.True(m_shell.Run(() =>
+                {
+                    var viewDs = m_shell.Framework.GetCommand(CyComponentCatalog.OpenDatsheetCmdId);
+                    m_shell.Framework.UpdateCommandValidity(viewDs);
+                    return viewDs.Enabled;
+                }));
+            }
+            finally
+            {
+                DesignUi.Park();
+                m_shell.RunAcceptingQuestions(() => CyPrjMgr.GetAppPlugin().CloseWorkspace());
+            }
+        }
+
         /// <summary>
         /// The component entries the catalog lists now, TopDesign being still the selected
         /// document (nothing else rebuilds the catalog).
