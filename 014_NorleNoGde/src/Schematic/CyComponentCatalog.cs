@@ -66,6 +66,8 @@ namespace NorleNo.Gde.Schematic
             ContextCommand(OpenExampleDesignId, symbolcatalog.OpenExampleDesign, (s, e) => OpenExampleDesign());
             ContextCommand(OpenComponentUrlId, ValleRixResource.OpenCompWebpage, (s, e) => m_control.OpenSelectedNodeUrl());
             ContextCommand(PropertiesCmdId, symbolcatalog.Properties, (s, e) => m_control.DisplaySelectedNodeProperties());
+            // View > Component Catalog (made by the schematic editor factory) shows this window.
+            framework.RegisterCommandHandler(CySchematicEditorFactory.SymbolToolboxId, this, (s, e) => UserActivate());
 
             m_control = new CyComponentCatalogControl(this) { Dock = DockStyle.Fill };
             Controls.Add(m_control);
@@ -104,7 +106,8 @@ namespace NorleNo.Gde.Schematic
         {
             if (commandId == m_refreshCmdId || commandId == m_expandAllCmdId || commandId == m_collapseAllCmdId ||
                 commandId == m_showAllVerCmdId || commandId == m_showLatestVerCmdId || commandId == OpenDatsheetCmdId ||
-                commandId == OpenExampleDesignId || commandId == OpenComponentUrlId || commandId == PropertiesCmdId)
+                commandId == OpenExampleDesignId || commandId == OpenComponentUrlId || commandId == PropertiesCmdId ||
+                commandId == CySchematicEditorFactory.SymbolToolboxId)
             {
                 return true;
             }

@@ -6,6 +6,7 @@ using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
+using NorleNo.Common.GdeGfxlib;
 using NorleNo.Gde.Common;
 using NorleNo.Gde.Schematic;
 using NorleNo.JalneMex;
@@ -230,6 +231,35 @@ namespace NorleNo.Tests.Design
                     m_shell.Framework.UpdateCommandValidity(viewDs);
                     return viewDs.Enabled;
                 }));
+            }
+            finally
+            {
+                DesignUi.Park();
+                m_shell.RunAcceptingQuestions(() => CyPrjMgr.GetAppPlugin().CloseWorkspace());
+            }
+        }
+
+        // Issue 67 item 3: View > Component Catalog, with TopDesign focused and the catalog's tab
+        // behind the Notice List's, brings the catalog to the front (it stayed greyed: nothing
+        // handled the command).
+        [Fact]
+        public void ViewComponentCatalogBringsTheCatalogToTheFront()
+        {
+            try
+            {
+                CySchematicDocument doc = DesignUi.NewDesign(m_shell, DesignUi.NewFolder());
+                var ui = new DesignUi(m_shell);
+                CyCanvas canvas = ui.CanvasOf(doc);
+                CyComponentCatalog catalog = ValleRixPlugin.GetAppPlugin().CompCatalog;
+                m_shell.Run(() =>
+                {
+                    m_shell.Framework.ToolWindows.OfType<NorleNo.Framework.NoticeWindow.CyNoticeWindow>().Single().Activate(false);
+                    canvas.Focus();
+                });
+                ui.Settle();
+                Assert.False(m_shell.Run(() => catalog.Visible));
+                EditorDocumentTests.Menu(m_shell, "&View", "Component Catalog");
+                Assert.True(EditorDocumentTests.WaitFor(m_shell, () => catalog.Visible));
             }
             finally
             {
