@@ -730,8 +730,9 @@ namespace NorleNo.Common.Db.GarreTec
         /// <summary>
         /// Opens the parameter editor of the instance: the component's customizer when it edits
         /// the parameters itself, else the default tabbed editor (no editor when the customizer
-        /// asks for none). The callbacks run around it (undo session of the caller); the closing one
-        /// is given the dialog's result, Cancel when the editing is to be given back.
+        /// asks for none). The callbacks run around it (undo session of the caller) and at its
+        /// Apply; the closing one is given the dialog's result, Cancel when the editing is to be
+        /// given back.
         /// </summary>
         public static void LaunchInstParamEditor(CyInst inst, CyInstBindContext context, WellaTo framework,
             ICyParamEditHook_v1 customizer, MethodInvoker preCallback, Action<DialogResult> postCallback)
@@ -755,6 +756,17 @@ namespace NorleNo.Common.Db.GarreTec
                         if (editor != null)
                         {
                             editor.AddAllDefaultPages();
+                            ICyExtendedParamEditor dialog = (ICyExtendedParamEditor)editor;
+                            // Apply keeps the changes made so far, as OK would (the editing is
+                            // closed and opened again), and the dialog stays.
+                            dialog.ApplyButtonPressedDelegate = () =>
+                            {
+                                if (postCallback != null) postCallback(DialogResult.OK);
+                                if (preCallback != null) preCallback();
+                                dialog.ParamDataChanged(false);
+                            };
+                            string pdfNamedDest;
+                            dialog.ViewDataSheetPressedDelegate = () => framework.DocumentManager.OpenDataSheet(GetDataSheetPath(context, inst, out pdfNamedDest), pdfNamedDest);
                             result = editor.ShowDialog();
                             IDisposable disposable = editor as IDisposable;
                             if (disposable != null) disposable.Dispose();

@@ -198,7 +198,10 @@ namespace NorleNo.Gde.Schematic
             CyParamTV.CyShouldBeOptionDelegate exprFilter
                 = editor.ParamExprFilter == null ? null : new CyParamTV.CyShouldBeOptionDelegate(editor.ParamExprFilter.Invoke);
 
-            return new CyParamTVWithDesc(editObj, tabNames, paramFilter, exprFilter) {Dock = DockStyle.Fill};
+            CyParamTVWithDesc view = new CyParamTVWithDesc(editObj, tabNames, paramFilter, exprFilter) {Dock = DockStyle.Fill};
+            // A value changed in the grid enables the dialog's Apply.
+            view.TV.ParamValueChanged += (s, e) => editor.ParamDataChanged(true);
+            return view;
         }
 
         public void AddCustomPage(string tabDisplayName, ICyParamEditingControl controlToDisplay, CyParamExprDelegate refreshParamInCustEditor, params string[] paramTabNames)

@@ -473,6 +473,61 @@ namespace NorleNo.Tests.Design
             }
         }
 
+        // Issue 67 item 2: in Configure of a Count7, Period changed to 100 enables Apply, which
+        // gives the value to the part and leaves the dialog open with Apply greyed again (Cancel
+        // then keeps it); Datasheet says the datasheet is not available, as the part's Open ds
+        // does. Apply stayed greyed and Datasheet did nothing: nothing set their delegates.
+        [Fact]
+        public void ConfigureAppliesAChangeAndItsDatasheetButtonAnswers()
+        {
+            try
+            {
+                CySchematicDocument doc = DesignUi.NewDesign(m_shell, DesignUi.NewFolder());
+                var ui = new DesignUi(m_shell);
+                CyCanvas canvas = ui.CanvasOf(doc);
+                ui.DropFromCatalog("Count7", ui.ScreenOfClient(canvas, new Point(300, 200)));
+                CyParamEditor dialog = OpenConfigure(ui, canvas, m_shell.Run(() => doc.Model.Insts.Single()));
+                Func<string, Button> button = text => Shell.ShellFixture.Descendants(dialog).OfType<Button>().Single(b => b.Text == text);
+                Func<string, Point> centre = text => m_shell.Run(() => { Button b = button(text); return b.PointToScreen(new Point(b.Width / 2, b.Height / 2)); });
+                try
+                {
+                    ui.Click(m_shell.Run(() =>
+                    {
+                        CyParamTV tv = Shell.ShellFixture.Descendants(dialog).OfType<CyParamTV>().First(t => t.Visible);
+                        Rectangle cell = tv.GetAllRows().Single(r => "Period".Equals(r.Tag)).Cells[1].ClientBounds();
+                        return tv.PointToScreen(new Point(cell.Left + cell.Width / 2, cell.Top + cell.Height / 2));
+                    }));
+                    Assert.False(m_shell.Run(() => button("Apply").Enabled));
+                    ui.Key("ctrl+a");
+                    Shell.ShellFixture.Xdo("type", "100");
+                    ui.Key("Return");
+                    Assert.True(m_shell.Run(() => button("Apply").Enabled));
+                    ui.Click(centre("Apply"));
+                    Assert.True(m_shell.Run(() => dialog.Visible && !button("Apply").Enabled));
+                    // The answer is a message box over the dialog.
+                    Point datasheet = centre("Datasheet");
+                    Shell.ShellFixture.Xdo("mousemove", datasheet.X.ToString(), datasheet.Y.ToString(), "sleep", "0.3", "click", "1");
+                    Assert.Contains("Datasheet not available", AnswerRefusal(dialog));
+                    ui.Click(centre("Cancel"));
+                    for (int i = 0; i < 30 && m_shell.Run(() => dialog.Visible); i++) ui.Settle();
+                }
+                finally
+                {
+                    m_shell.Run(() =>
+                    {
+                        foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f != m_shell.Framework.Form).Reverse().ToArray()) f.Close();
+                    });
+                    ui.Settle();
+                }
+                Assert.Equal("100", m_shell.Run(() => doc.Model.Insts.Single().GetParamByName("Period").Expression));
+            }
+            finally
+            {
+                DesignUi.Park();
+                m_shell.RunAcceptingQuestions(() => NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace());
+            }
+        }
+
         /// <summary>
         /// Configure of the instance, opened by a double click on it: its dialog, once shown.
         /// </summary>
