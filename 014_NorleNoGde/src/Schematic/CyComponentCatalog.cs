@@ -66,6 +66,8 @@ namespace NorleNo.Gde.Schematic
             ContextCommand(OpenExampleDesignId, symbolcatalog.OpenExampleDesign, (s, e) => OpenExampleDesign());
             ContextCommand(OpenComponentUrlId, ValleRixResource.OpenCompWebpage, (s, e) => m_control.OpenSelectedNodeUrl());
             ContextCommand(PropertiesCmdId, symbolcatalog.Properties, (s, e) => m_control.DisplaySelectedNodeProperties());
+            // View > Component Catalog (made by the schematic editor factory) shows this window.
+            framework.RegisterCommandHandler(CySchematicEditorFactory.SymbolToolboxId, this, (s, e) => UserActivate());
 
             m_control = new CyComponentCatalogControl(this) { Dock = DockStyle.Fill };
             Controls.Add(m_control);
@@ -94,6 +96,22 @@ namespace NorleNo.Gde.Schematic
             CyButtonCommand cmd = CyButtonCommand.Obtain(Framework, id, text);
             cmd.CanCustomizeCreate = false;
             Framework.RegisterCommandHandler(id, this, handler);
+        }
+
+        /// <summary>
+        /// The toolbar and pop-up menu commands act on the catalog's own tree, so they are
+        /// available whenever the catalog is.
+        /// </summary>
+        public override bool IsValid(CyCommandID commandId)
+        {
+            if (commandId == m_refreshCmdId || commandId == m_expandAllCmdId || commandId == m_collapseAllCmdId ||
+                commandId == m_showAllVerCmdId || commandId == m_showLatestVerCmdId || commandId == OpenDatsheetCmdId ||
+                commandId == OpenExampleDesignId || commandId == OpenComponentUrlId || commandId == PropertiesCmdId ||
+                commandId == CySchematicEditorFactory.SymbolToolboxId)
+            {
+                return true;
+            }
+            return base.IsValid(commandId);
         }
 
         protected override void ResetDock(string perspective)

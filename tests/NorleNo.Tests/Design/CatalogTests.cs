@@ -6,6 +6,7 @@ using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
+using NorleNo.Common.GdeGfxlib;
 using NorleNo.Gde.Common;
 using NorleNo.Gde.Schematic;
 using NorleNo.JalneMex;
@@ -193,6 +194,72 @@ namespace NorleNo.Tests.Design
                 Assert.Contains("Yours", CatalogEntries(doc));
                 ui.DropFromCatalog("Yours", ui.ScreenOfClient(ui.CanvasOf(doc), new Point(300, 200)));
                 Assert.Equal("Yours", m_shell.Run(() => doc.Model.Insts.Single().ComponentName));
+            }
+            finally
+            {
+                DesignUi.Park();
+                m_shell.RunAcceptingQuestions(() => CyPrjMgr.GetAppPlugin().CloseWorkspace());
+            }
+        }
+
+        // Issue 67 item 1: the catalog's tool bar acts on its tree (Expand all opens Components,
+        // Collapse all folds it) and its pop-up menu's View ds is enabled: the catalog took none of
+        // its own commands for valid, so they were greyed and did nothing.
+        [Fact]
+        public void CatalogToolBarAndPopUpMenuCommandsAct()
+        {
+            try
+            {
+                DesignUi.NewDesign(m_shell, DesignUi.NewFolder());
+                var ui = new DesignUi(m_shell);
+                CyComponentCatalog catalog = ValleRixPlugin.GetAppPlugin().CompCatalog;
+                System.Func<bool> expanded = () => m_shell.Run(() => Shell.ShellFixture.Descendants(catalog).OfType<CyTreeView>()
+                    .SelectMany(t => t.GetAllNodesInTree()).Single(n => n.Text == "Components").IsExpanded);
+                System.Action<string> click = tip => ui.Click(m_shell.Run(() =>
+                {
+                    ToolStrip bar = Shell.ShellFixture.Descendants(catalog).OfType<ToolStrip>().Single(b => b.Items.Cast<ToolStripItem>().Any(i => i.ToolTipText == tip));
+                    Rectangle button = bar.Items.Cast<ToolStripItem>().Single(i => i.ToolTipText == tip).Bounds;
+                    return bar.PointToScreen(new Point(button.X + button.Width / 2, button.Y + button.Height / 2));
+                }));
+                click("Expand all");
+                Assert.True(expanded());
+                click("Collapse all");
+                Assert.False(expanded());
+                Assert.True(m_shell.Run(() =>
+                {
+                    var viewDs = m_shell.Framework.GetCommand(CyComponentCatalog.OpenDatsheetCmdId);
+                    m_shell.Framework.UpdateCommandValidity(viewDs);
+                    return viewDs.Enabled;
+                }));
+            }
+            finally
+            {
+                DesignUi.Park();
+                m_shell.RunAcceptingQuestions(() => CyPrjMgr.GetAppPlugin().CloseWorkspace());
+            }
+        }
+
+        // Issue 67 item 3: View > Component Catalog, with TopDesign focused and the catalog's tab
+        // behind the Notice List's, brings the catalog to the front (it stayed greyed: nothing
+        // handled the command).
+        [Fact]
+        public void ViewComponentCatalogBringsTheCatalogToTheFront()
+        {
+            try
+            {
+                CySchematicDocument doc = DesignUi.NewDesign(m_shell, DesignUi.NewFolder());
+                var ui = new DesignUi(m_shell);
+                CyCanvas canvas = ui.CanvasOf(doc);
+                CyComponentCatalog catalog = ValleRixPlugin.GetAppPlugin().CompCatalog;
+                m_shell.Run(() =>
+                {
+                    m_shell.Framework.ToolWindows.OfType<NorleNo.Framework.NoticeWindow.CyNoticeWindow>().Single().Activate(false);
+                    canvas.Focus();
+                });
+                ui.Settle();
+                Assert.False(m_shell.Run(() => catalog.Visible));
+                EditorDocumentTests.Menu(m_shell, "&View", "Component Catalog");
+                Assert.True(EditorDocumentTests.WaitFor(m_shell, () => catalog.Visible));
             }
             finally
             {
