@@ -161,6 +161,14 @@ namespace ActiproSoftware.SyntaxEditor
                 m_printDocument = new PrintDocument();
                 m_printDocument.BeginPrint += (s, e) => { m_nextLine = 0; m_printDocument.DocumentName = DocumentTitle ?? m_editor.Document.Filename ?? "Document"; };
                 m_printDocument.PrintPage += PrintPage;
+                // Mono's preview draws each page as tall as the paper, whatever its orientation: a landscape page is
+                // previewed on the paper turned.
+                m_printDocument.QueryPageSettings += (s, e) =>
+                {
+                    if (!m_printDocument.PrintController.IsPreview || !e.PageSettings.Landscape) return;
+                    e.PageSettings.PaperSize = new PaperSize(e.PageSettings.PaperSize.PaperName, e.PageSettings.PaperSize.Height, e.PageSettings.PaperSize.Width);
+                    e.PageSettings.Landscape = false;
+                };
                 return m_printDocument;
             }
         }
@@ -169,7 +177,10 @@ namespace ActiproSoftware.SyntaxEditor
         {
             var doc = m_editor.Document;
             var font = m_editor.Font;
-            float lineHeight = font.GetHeight(e.Graphics);
+            // In hundredths of an inch, as the margins: the printer's and the preview's graphics measured it otherwise.
+            float lineHeight = font.GetHeight(100);
+            // Mono's printer graphics draw a unit, a hundredth of an inch, as a point (1/72 inch): the page fell off the paper.
+            if (!m_printDocument.PrintController.IsPreview && Environment.OSVersion.Platform != PlatformID.Win32NT) e.Graphics.ScaleTransform(0.72f, 0.72f);
             float y = e.MarginBounds.Top;
             if (!string.IsNullOrEmpty(DocumentTitle))
             {

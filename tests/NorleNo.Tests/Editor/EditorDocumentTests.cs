@@ -266,6 +266,40 @@ namespace NorleNo.Tests.Editor
             }
         }
 
+        // File > Print of a file longer than a page prints every line once and in order, each page going
+        // on where the last stopped (Mono's printer drew the page a third larger than measured: the lines
+        // at each page's foot fell off the paper).
+        [Fact]
+        public void FilePrintPrintsEveryLineOfALongFileOnceAndInOrder()
+        {
+            string dir = MakeDir();
+            string c = Path.Combine(dir, "lines.c");
+            File.WriteAllText(c, string.Concat(Enumerable.Range(1, 120).Select(i => "int line_" + i + " = " + i + "; /* line " + i + " */\n")));
+            string pdfs = PdfFolder();
+            DateTime start = DateTime.Now.AddSeconds(-1);
+            Func<string> written = () => Directory.Exists(pdfs)
+                ? Directory.GetFiles(pdfs, "*.pdf").FirstOrDefault(f => File.GetLastWriteTime(f) >= start && File.ReadAllText(f).TrimEnd().EndsWith("%%EOF"))
+                : null;
+            try
+            {
+                CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
+                m_shell.Run(() => ed.SyntaxEditor.Focus());
+                ToolStripMenuItem print = MenuItem(m_shell, "&File", "&Print");
+                m_shell.WithDialog(() => print.PerformClick(), f => true, f => AllButtons(f).First(b => b.Text == "OK").PerformClick());
+                Assert.True(WaitFor(m_shell, () => written() != null), "no PDF in " + pdfs);
+                string pdf = written();
+                var text = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("pdftotext", "\"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });
+                var printed = System.Text.RegularExpressions.Regex.Matches(text.StandardOutput.ReadToEnd(), @"/\* line (\d+) \*/").Cast<System.Text.RegularExpressions.Match>().Select(m => int.Parse(m.Groups[1].Value));
+                Assert.Equal(Enumerable.Range(1, 120), printed);
+                File.Delete(pdf);
+            }
+            finally
+            {
+                CloseAll(m_shell);
+                Directory.Delete(dir, true);
+            }
+        }
+
         // A tab-indented line (or 2 spaces and a tab) stands where one indented by TabSize (4) spaces
         // does: the text after the tab and a change of colour is not drawn a tab further (a tab after
         // text came first).
