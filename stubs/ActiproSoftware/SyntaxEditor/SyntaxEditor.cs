@@ -681,6 +681,17 @@ namespace ActiproSoftware.SyntaxEditor
             if (on) m_box.Invalidate();
         }
 
+        /// <summary>Measures all lines of the text box. Mono's box, changing text, takes the widest of the lines it
+        /// just measured for its width: a change to a narrower line took the horizontal scroll bar away until the text
+        /// was coloured, and the caret's line was scrolled to as if the bar were not there (hidden under it).</summary>
+        private void MeasureLines()
+        {
+            var boxDocument = s_boxDocument?.GetValue(m_box);
+            s_suspendRecalc?.Invoke(boxDocument, null);
+            s_recalculate?.Invoke(boxDocument, new object[] { null, 0, int.MaxValue, true });
+            s_resumeRecalc?.Invoke(boxDocument, new object[] { true });
+        }
+
         public void SuspendPainting() { m_suspendPainting++; }
 
         public void ResumePainting()
@@ -896,11 +907,14 @@ namespace ActiproSoftware.SyntaxEditor
             protected override void OnTextChanged(EventArgs e)
             {
                 base.OnTextChanged(e);
+                m_owner.MeasureLines();
                 if (m_owner.m_syncing) return;
                 m_owner.PullFromBox();
                 char c = m_owner.m_typedChar;
                 m_owner.m_typedChar = '\0';
                 if (c != '\0') m_owner.OnKeyTyped(new KeyTypedEventArgs(c, m_owner.m_keyData));
+                // Scrolled to with the bar there: the typed line shows above it.
+                ScrollToCaret();
             }
 
             protected override void OnSelectionChanged(EventArgs e)

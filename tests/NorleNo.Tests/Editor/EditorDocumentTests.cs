@@ -554,6 +554,40 @@ namespace NorleNo.Tests.Editor
             }
         }
 
+        // A line typed at the foot of the view of a file with a line wider than the view shows whole above
+        // the horizontal scroll bar (Mono's box, measuring only the changed line, took the bar away for a
+        // moment and scrolled as if it were not there).
+        [Fact]
+        public void ALineTypedAtTheFootOfTheViewShowsAboveTheHorizontalScrollBar()
+        {
+            string dir = MakeDir();
+            string c = Path.Combine(dir, "wide.c");
+            File.WriteAllText(c, string.Concat(Enumerable.Range(1, 100).Select(i => i == 25
+                ? "int v = " + string.Join(" + ", Enumerable.Range(1, 60).Select(n => "a" + n)) + ";\n" : "int x" + i + " = " + i + ";\n")));
+            try
+            {
+                CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
+                Document doc = ed.SyntaxEditor.Document;
+                RichTextBox box = m_shell.Run(() => ShellFixture.Descendants(ed).OfType<RichTextBox>().Single());
+                var bar = (Control)typeof(TextBoxBase).GetField("hscroll", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box);
+                new Design.DesignUi(m_shell);
+                CodeIntelligenceTests.Keys(m_shell, ed, "key", "ctrl+End Return");
+                ShellFixture.Xdo("type", "--delay", "60", "\"int w = 7;\"");
+                Assert.True(WaitFor(m_shell, () => doc.Text.EndsWith("\nint w = 7;")));
+                m_shell.Pump();
+                m_shell.Run(() =>
+                {
+                    Assert.True(bar.Visible);
+                    Assert.InRange(box.GetPositionFromCharIndex(ed.SyntaxEditor.Caret.Offset).Y + box.Font.Height, 0, bar.Top);
+                });
+            }
+            finally
+            {
+                CloseAll(m_shell);
+                Directory.Delete(dir, true);
+            }
+        }
+
         // Keys typed mid-way in a long file recolour only the text they changed and what its colour
         // reaches (an opened comment, up to the next */): no other line is selected, nor drawn.
         // Inline diagnostics are off: their marks come from a background parse, some time after the
