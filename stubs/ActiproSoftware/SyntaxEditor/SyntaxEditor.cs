@@ -442,20 +442,28 @@ namespace ActiproSoftware.SyntaxEditor
         /// <summary>What is under a point (client coordinates).</summary>
         public SyntaxEditorHitTestResult HitTest(Point location)
         {
-            bool inMargin = location.X < m_margin.Width && m_margin.Visible;
+            bool inMargin = location.X < m_margin.Width && m_margin.Visible, onFold = false;
             int offset = OffsetAt(new Point(Math.Max(location.X, m_box.Left), location.Y));
             var pos = m_document.OffsetToPosition(offset);
             if (inMargin)
             {
                 int line = LineAtY(location.Y);
                 if (line >= 0) { offset = m_document.Lines[line].StartOffset; pos = new DocumentPosition(line, 0); }
+                // The fold box of the line's first outlining node, at the margin's right edge (as drawn).
+                onFold = line >= 0 && m_indicatorMarginVisible && location.X >= m_margin.Width - 13 && FoldAt(line) != null;
             }
             var docLine = m_document.Lines[pos.Line];
             int ti = m_document.Tokens.IndexOf(offset);
             // Past the end of a line or below the text no token is hit.
             if (ti >= 0 && (offset >= m_document.Tokens[ti].EndOffset || m_document[offset] == '\n')) ti = -1;
-            return new SyntaxEditorHitTestResult(inMargin ? SyntaxEditorHitTestTarget.IndicatorMarginArea : SyntaxEditorHitTestTarget.Text,
+            return new SyntaxEditorHitTestResult(onFold ? SyntaxEditorHitTestTarget.OutliningMarginArea : inMargin ? SyntaxEditorHitTestTarget.IndicatorMarginArea : SyntaxEditorHitTestTarget.Text,
                 offset, docLine, ti, ti >= 0 ? m_document.Tokens[ti] : null, pos);
+        }
+
+        /// <summary>The first outlining node that starts on the line (null: none), whose box the margin shows.</summary>
+        private OutliningNode FoldAt(int line)
+        {
+            return m_document.Outlining.RootNode.Descendants().FirstOrDefault(n => m_document.Lines.IndexOf(n.StartOffset) == line);
         }
 
         internal int LineAtY(int y)
@@ -1064,7 +1072,11 @@ namespace ActiproSoftware.SyntaxEditor
                 base.OnMouseDown(e);
                 // The margin is the editor's: a click on it leaves the keyboard in the text.
                 m_owner.FocusText();
-                m_owner.OnViewMouseDown(m_owner.ViewArgs(this, e));
+                var args = m_owner.ViewArgs(this, e);
+                m_owner.OnViewMouseDown(args);
+                // A click on a fold box expands or collapses the fold.
+                if (!args.Cancel && args.HitTestResult.Target == SyntaxEditorHitTestTarget.OutliningMarginArea)
+                    m_owner.FoldAt(args.HitTestResult.DocumentLine.Index).ToggleExpansion();
             }
         }
     }

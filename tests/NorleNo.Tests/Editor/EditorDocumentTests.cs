@@ -588,6 +588,46 @@ namespace NorleNo.Tests.Editor
             }
         }
 
+        // A click on a fold box in the margin folds the function, as Edit > Outlining > Toggle Outlining
+        // Expansion does, and is no click for a breakpoint.
+        [Fact]
+        public void AClickOnAFoldBoxFoldsTheFunctionAndSetsNoBreakpoint()
+        {
+            string dir = MakeDir();
+            string c = Path.Combine(dir, "fold.c");
+            File.WriteAllText(c, "int counter;\n\nint add(int a)\n{\n    return a + 1;\n}\n");
+            try
+            {
+                CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
+                Document doc = ed.SyntaxEditor.Document;
+                OutliningNode body = null;
+                Assert.True(WaitFor(m_shell, () => (body = doc.Outlining.RootNode.FindNodeRecursive(doc.Text.IndexOf("return"))) != doc.Outlining.RootNode));
+                var ui = new Design.DesignUi(m_shell);
+                int clicks = 0;
+                EventHandler<CyMarginClickedEventArgs> clicked = (sender, e) => clicks++;
+                m_shell.Run(() => ed.MarginClicked += clicked);
+                // The box at the margin's right edge, on the line where the fold starts.
+                var box = m_shell.Run(() =>
+                {
+                    SyntaxEditor editor = ed.SyntaxEditor;
+                    Control margin = editor.Controls.Cast<Control>().Single(k => !(k is RichTextBox));
+                    RichTextBox text = editor.Controls.OfType<RichTextBox>().Single();
+                    int y = text.GetPositionFromCharIndex(doc.Lines[doc.Lines.IndexOf(body.StartOffset)].StartOffset).Y + text.Top + editor.Font.Height / 2;
+                    return editor.PointToScreen(new System.Drawing.Point(margin.Right - 9, y));
+                });
+                ShellFixture.Xdo("windowfocus", "--sync", m_shell.Run(() => (long)ed.FindForm().Handle).ToString());
+                ui.Click(box);
+                m_shell.Run(() => ed.MarginClicked -= clicked);
+                Assert.False(m_shell.Run(() => body.Expanded));
+                Assert.Equal(0, clicks);
+            }
+            finally
+            {
+                CloseAll(m_shell);
+                Directory.Delete(dir, true);
+            }
+        }
+
         // Keys typed mid-way in a long file recolour only the text they changed and what its colour
         // reaches (an opened comment, up to the next */): no other line is selected, nor drawn.
         // Inline diagnostics are off: their marks come from a background parse, some time after the
