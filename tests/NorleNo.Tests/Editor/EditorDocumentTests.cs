@@ -266,6 +266,40 @@ namespace NorleNo.Tests.Editor
             }
         }
 
+        // File > Print of a file longer than a page prints every line once and in order, each page going
+        // on where the last stopped (Mono's printer drew the page a third larger than measured: the lines
+        // at each page's foot fell off the paper).
+        [Fact]
+        public void FilePrintPrintsEveryLineOfALongFileOnceAndInOrder()
+        {
+            string dir = MakeDir();
+            string c = Path.Combine(dir, "lines.c");
+            File.WriteAllText(c, string.Concat(Enumerable.Range(1, 120).Select(i => "int line_" + i + " = " + i + "; /* line " + i + " */\n")));
+            string pdfs = PdfFolder();
+            DateTime start = DateTime.Now.AddSeconds(-1);
+            Func<string> written = () => Directory.Exists(pdfs)
+                ? Directory.GetFiles(pdfs, "*.pdf").FirstOrDefault(f => File.GetLastWriteTime(f) >= start && File.ReadAllText(f).TrimEnd().EndsWith("%%EOF"))
+                : null;
+            try
+            {
+                CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
+                m_shell.Run(() => ed.SyntaxEditor.Focus());
+                ToolStripMenuItem print = MenuItem(m_shell, "&File", "&Print");
+                m_shell.WithDialog(() => print.PerformClick(), f => true, f => AllButtons(f).First(b => b.Text == "OK").PerformClick());
+                Assert.True(WaitFor(m_shell, () => written() != null), "no PDF in " + pdfs);
+                string pdf = written();
+                var text = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("pdftotext", "\"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });
+                var printed = System.Text.RegularExpressions.Regex.Matches(text.StandardOutput.ReadToEnd(), @"/\* line (\d+) \*/").Cast<System.Text.RegularExpressions.Match>().Select(m => int.Parse(m.Groups[1].Value));
+                Assert.Equal(Enumerable.Range(1, 120), printed);
+                File.Delete(pdf);
+            }
+            finally
+            {
+                CloseAll(m_shell);
+                Directory.Delete(dir, true);
+            }
+        }
+
         // A tab-indented line (or 2 spaces and a tab) stands where one indented by TabSize (4) spaces
         // does: the text after the tab and a change of colour is not drawn a tab further (a tab after
         // text came first).
@@ -512,6 +546,80 @@ namespace NorleNo.Tests.Editor
                 ui.Click(m_shell.Run(() => ed.SyntaxEditor.PointToScreen(new System.Drawing.Point(3, ed.SyntaxEditor.Font.Height / 2))));
                 ShellFixture.Xdo("type", "--delay", "60", "QQ");
                 Assert.True(WaitFor(m_shell, () => doc.Text.Contains("QQ")));
+            }
+            finally
+            {
+                CloseAll(m_shell);
+                Directory.Delete(dir, true);
+            }
+        }
+
+        // A line typed at the foot of the view of a file with a line wider than the view shows whole above
+        // the horizontal scroll bar (Mono's box, measuring only the changed line, took the bar away for a
+        // moment and scrolled as if it were not there).
+        [Fact]
+        public void ALineTypedAtTheFootOfTheViewShowsAboveTheHorizontalScrollBar()
+        {
+            string dir = MakeDir();
+            string c = Path.Combine(dir, "wide.c");
+            File.WriteAllText(c, string.Concat(Enumerable.Range(1, 100).Select(i => i == 25
+                ? "int v = " + string.Join(" + ", Enumerable.Range(1, 60).Select(n => "a" + n)) + ";\n" : "int x" + i + " = " + i + ";\n")));
+            try
+            {
+                CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
+                Document doc = ed.SyntaxEditor.Document;
+                RichTextBox box = m_shell.Run(() => ShellFixture.Descendants(ed).OfType<RichTextBox>().Single());
+                var bar = (Control)typeof(TextBoxBase).GetField("hscroll", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box);
+                new Design.DesignUi(m_shell);
+                CodeIntelligenceTests.Keys(m_shell, ed, "key", "ctrl+End Return");
+                ShellFixture.Xdo("type", "--delay", "60", "\"int w = 7;\"");
+                Assert.True(WaitFor(m_shell, () => doc.Text.EndsWith("\nint w = 7;")));
+                m_shell.Pump();
+                m_shell.Run(() =>
+                {
+                    Assert.True(bar.Visible);
+                    Assert.InRange(box.GetPositionFromCharIndex(ed.SyntaxEditor.Caret.Offset).Y + box.Font.Height, 0, bar.Top);
+                });
+            }
+            finally
+            {
+                CloseAll(m_shell);
+                Directory.Delete(dir, true);
+            }
+        }
+
+        // A click on a fold box in the margin folds the function, as Edit > Outlining > Toggle Outlining
+        // Expansion does, and is no click for a breakpoint.
+        [Fact]
+        public void AClickOnAFoldBoxFoldsTheFunctionAndSetsNoBreakpoint()
+        {
+            string dir = MakeDir();
+            string c = Path.Combine(dir, "fold.c");
+            File.WriteAllText(c, "int counter;\n\nint add(int a)\n{\n    return a + 1;\n}\n");
+            try
+            {
+                CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
+                Document doc = ed.SyntaxEditor.Document;
+                OutliningNode body = null;
+                Assert.True(WaitFor(m_shell, () => (body = doc.Outlining.RootNode.FindNodeRecursive(doc.Text.IndexOf("return"))) != doc.Outlining.RootNode));
+                var ui = new Design.DesignUi(m_shell);
+                int clicks = 0;
+                EventHandler<CyMarginClickedEventArgs> clicked = (sender, e) => clicks++;
+                m_shell.Run(() => ed.MarginClicked += clicked);
+                // The box at the margin's right edge, on the line where the fold starts.
+                var box = m_shell.Run(() =>
+                {
+                    SyntaxEditor editor = ed.SyntaxEditor;
+                    Control margin = editor.Controls.Cast<Control>().Single(k => !(k is RichTextBox));
+                    RichTextBox text = editor.Controls.OfType<RichTextBox>().Single();
+                    int y = text.GetPositionFromCharIndex(doc.Lines[doc.Lines.IndexOf(body.StartOffset)].StartOffset).Y + text.Top + editor.Font.Height / 2;
+                    return editor.PointToScreen(new System.Drawing.Point(margin.Right - 9, y));
+                });
+                ShellFixture.Xdo("windowfocus", "--sync", m_shell.Run(() => (long)ed.FindForm().Handle).ToString());
+                ui.Click(box);
+                m_shell.Run(() => ed.MarginClicked -= clicked);
+                Assert.False(m_shell.Run(() => body.Expanded));
+                Assert.Equal(0, clicks);
             }
             finally
             {
