@@ -25,6 +25,7 @@ namespace ActiproSoftware.UIStudio.Dock
         private TabbedMdiWindow m_flyoutWindow;
         private TabGroup m_currentDocumentGroup;
         private TabbedMdiWindow m_lastSelectedDocument;
+        private TabbedMdiWindow m_focusedWindow;
         private ImageList m_imageList;
         private readonly Dictionary<string, XmlElement> m_unknownStates = new Dictionary<string, XmlElement>();
         private static readonly DockStyle[] Sides = { DockStyle.Left, DockStyle.Right, DockStyle.Top, DockStyle.Bottom };
@@ -98,6 +99,7 @@ namespace ActiproSoftware.UIStudio.Dock
             {
                 m_host?.Controls.Remove(m_root);
                 if (m_host != null) m_host.VisibleChanged -= Host_VisibleChanged;
+                if (m_host is Form old) old.Activated -= Form_Activated;
                 m_host = value;
                 if (m_host != null)
                 {
@@ -105,6 +107,7 @@ namespace ActiproSoftware.UIStudio.Dock
                     m_root.BringToFront();
                     m_host.VisibleChanged += Host_VisibleChanged;
                 }
+                if (m_host is Form form) form.Activated += Form_Activated;
             }
         }
 
@@ -115,6 +118,16 @@ namespace ActiproSoftware.UIStudio.Dock
         private void Host_VisibleChanged(object sender, EventArgs e)
         {
             if (m_host.Visible) m_host.BeginInvoke(new MethodInvoker(() => { foreach (ToolWindow w in ToolWindows) if (w.FloatForm != null && !w.FloatForm.Visible && m_host.Visible) w.FloatForm.Show(); }));
+        }
+
+        /// <summary>
+        /// The focus that comes back into a form (the host or a floating window's) finds the form's active
+        /// control unchanged and raises no Enter: the window it comes into is reported focused here.
+        /// </summary>
+        private void Form_Activated(object sender, EventArgs e)
+        {
+            var w = FocusedTabbedMdiWindow;
+            if (w != null && w != m_focusedWindow) OnWindowEntered(w);
         }
 
         // ---- queries ----
@@ -341,6 +354,7 @@ namespace ActiproSoftware.UIStudio.Dock
             form.Location = w.FloatingLocation != Point.Empty ? w.FloatingLocation
                 : host != null ? new Point(host.Left + 100, host.Top + 100) : new Point(100, 100);
             if (host != null) form.Owner = host;
+            form.Activated += Form_Activated;
             form.Controls.Add(w);
             w.Dock = DockStyle.Fill;
             w.FloatForm = form;
@@ -532,6 +546,8 @@ namespace ActiproSoftware.UIStudio.Dock
             if (focus)
             {
                 if (!w.SelectNextControl(null, true, true, true, true)) w.Focus();
+                // Focus given from another form raises no Enter, nor (under Mono) the form's activation.
+                if (w != m_focusedWindow && w.ContainsFocus) OnWindowEntered(w);
             }
             w.RaiseActivated();
             CheckSelectedDocument();
@@ -670,6 +686,7 @@ namespace ActiproSoftware.UIStudio.Dock
 
         internal void OnWindowEntered(TabbedMdiWindow w)
         {
+            m_focusedWindow = w;
             if (w.Group != null && w.Group.IsDocumentGroup) m_currentDocumentGroup = w.Group;
             WindowFocused?.Invoke(this, new TabbedMdiWindowEventArgs(w));
             CheckSelectedDocument();

@@ -315,6 +315,36 @@ namespace NorleNo.Tests.Debugger
             }
         }
 
+        // Issue 68: with the floating Disassembly window opened from the Debug menu, each Step Over steps
+        // one instruction. At a stop the program shows the source line and gives the focus back to the
+        // window it had as focused, which was the source file from the second stop on: the dock stand-in
+        // reported no focus coming back into a form from another (no Enter), and whole lines were stepped.
+        [Fact]
+        public void StepOverInTheFloatingDisassemblyWindowStepsOneInstructionEachTime()
+        {
+            using (var session = new Session(m_shell))
+            {
+                Assert.True(m_shell.Run(() => m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("Debug", "Disassembly"))));
+                try
+                {
+                    foreach (ulong pc in new ulong[] { 0x5e, 0x60, 0x62, 0x64 })
+                    {
+                        session.Run(Session.StepOver);
+                        Assert.Equal(pc, m_shell.Run(() => Session.Backend.StoppedLocation.Address));
+                    }
+                }
+                finally
+                {
+                    // Closed, and the keys given to another window, as the shared program's other sessions expect.
+                    m_shell.Run(() =>
+                    {
+                        Application.OpenForms.Cast<Form>().Single(f => f.Text == "Disassembly").Controls.OfType<ActiproSoftware.UIStudio.Dock.ToolWindow>().Single().Close();
+                        ((ActiproSoftware.UIStudio.Dock.DockManager)m_shell.Framework.DockManager).ToolWindows.Cast<ActiproSoftware.UIStudio.Dock.ToolWindow>().First(w => w.TabText == "Output").Activate(true);
+                    });
+                }
+            }
+        }
+
         // A project on a device that the probe's target does not match: Attach to Target lists no
         // target and offers no OK (OK on the empty list ended the program).
         [Fact]
