@@ -124,9 +124,13 @@ namespace NorleNo.Common.Db.GarreTec
             m_sheetMgr = mgr;
         }
 
+        /// <summary>
+        /// The sheet's place among its manager's sheets; a removed sheet's is where it stood (the
+        /// SheetRemoved handlers choose the next active sheet by it).
+        /// </summary>
         public int SheetIndex
         {
-            get { return m_sheetMgr == null ? -1 : m_sheetMgr.IndexOf(this); }
+            get { int index = m_sheetMgr == null ? -1 : m_sheetMgr.IndexOf(this); return index < 0 ? m_removedIndex : index; }
         }
 
         public string Name

@@ -82,7 +82,17 @@ namespace ActiproSoftware.UIStudio.TabStrip
         public int Add(TabStripPage page) { m_owner.KeepingFocus(() => m_owner.TabPages.Add(page)); return Count - 1; }
         public void AddRange(TabStripPage[] pages) { foreach (var p in pages) Add(p); }
         public void Insert(int index, TabStripPage page) { m_owner.KeepingFocus(() => m_owner.TabPages.Insert(index, page)); }
-        public void Remove(TabStripPage page) { m_owner.KeepingFocus(() => m_owner.TabPages.Remove(page)); }
+        /// <summary>
+        /// Removes the page; the selected one hands the selection to its neighbour first (Mono's tab
+        /// control, taking away the selected last page that holds the focus, looked its selected tab
+        /// up by the old index and was left broken).
+        /// </summary>
+        public void Remove(TabStripPage page)
+        {
+            int index = IndexOf(page);
+            if (index >= 0 && m_owner.SelectedTab == page && Count > 1) m_owner.SelectedPage = this[index == Count - 1 ? index - 1 : index + 1];
+            m_owner.KeepingFocus(() => m_owner.TabPages.Remove(page));
+        }
         public void RemoveAt(int index) { m_owner.KeepingFocus(() => m_owner.TabPages.RemoveAt(index)); }
         public void Clear() { m_owner.KeepingFocus(() => m_owner.TabPages.Clear()); }
         public bool Contains(TabStripPage page) { return m_owner.TabPages.Contains(page); }
