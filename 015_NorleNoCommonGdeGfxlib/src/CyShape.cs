@@ -1336,7 +1336,17 @@ namespace NorleNo.Common.GdeGfxlib
                 e.Graphics.MultiplyTransform(m, MatrixOrder.Prepend);
             }
             ApplyScaleEditMode(e.Graphics);
-            pvt_Draw(e, StyleEditing ?? CurrentStyle);
+            // The clip is handed on where the shape stands before the edit: a group draws only
+            // the parts that meet it (a preview away from its shape was not drawn).
+            using (Matrix back = GetEditMatrix())
+            {
+                back.Invert();
+                using (PaintEventArgs moved = new PaintEventArgs(e.Graphics,
+                    CyGfxMethods.ExpandForRefresh(CyGfxMethods.MakeWidthHeightPositive(CyGfxMethods.ApplyTransform(back, e.ClipRectangle)))))
+                {
+                    pvt_Draw(moved, StyleEditing ?? CurrentStyle);
+                }
+            }
             e.Graphics.Restore(state);
         }
 

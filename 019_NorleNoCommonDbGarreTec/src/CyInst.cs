@@ -1079,6 +1079,18 @@ namespace NorleNo.Common.Db.GarreTec
 
         public CyShape GetTemporaryShape(ICyPasteTarget tgt)
         {
+            // A copy read back has a shape without children (they are not saved): the preview is
+            // built from the symbol where the copy stands, as binding on paste builds it.
+            CySchematic sch = tgt as CySchematic;
+            if (sch != null && Shape != null && Shape.ShapeCount == 0)
+            {
+                CyRsltOrErr<CySymbol> sym = GetSymbol(m_componentName, new CyEditorInstBindContext(sch));
+                if (sym.IsOk)
+                {
+                    m_sharedMaster = sym.Value;
+                    RebuildShape(Shape, m_carton, new List<CyInstTerminal>(m_terminals));
+                }
+            }
             return Shape;
         }
         #endregion
