@@ -441,6 +441,7 @@ namespace NorleNo.Common.Db.GarreTec
 			// This is not reached if anything above throws, which would leave bounds and refresh
 			// suspended.
 			SuspendSetBoundsAndRefresh = false;
+			pvt_SetBoundsAndRefresh();
 		}
 
 		public override void pvt_Draw (PaintEventArgs e, CyStyle style)
