@@ -51,6 +51,8 @@ namespace NorleNo.Common.Db.GarreTec
             m_sheet = copy.m_sheet;
             m_layer = copy.m_layer;
             SetShape(copy.m_shape == null ? null : (CyShape)copy.m_shape.Clone());
+            // The copy keeps the shape's place in the drawing order, where undo puts it back.
+            if (m_shape != null) m_shape.pvt_SetZorder(copy.m_shape.Zorder);
             m_shapeTags = copy.m_shapeTags == null ? null : new CyVector<string>(copy.m_shapeTags);
             m_owner = copy.m_owner;
         }

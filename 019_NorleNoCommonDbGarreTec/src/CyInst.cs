@@ -1013,7 +1013,8 @@ namespace NorleNo.Common.Db.GarreTec
 
         public ICyUndoObj CopyForUndo()
         {
-            return new CyInst(this);
+            // The copy keeps the instance's place in the drawing order, where undo puts it back.
+            return new CyInst(this) { Zorder = Zorder };
         }
 
         public void RemoveFromHost(ICyUndoHost host)

@@ -265,14 +265,21 @@ namespace NorleNo.Common.Db.GarreTec
             CyShape shape = carton.Shape;
             if (m_canvas == null || shape == null) return;
             if (ReferenceEquals(shape.Canvas, m_canvas)) return;
-            m_canvas.Add((int)carton.Layer, shape);
+            // A shape that has a place in the drawing order (an undone change) goes back there,
+            // a new one on top.
+            CyLayer layer = m_canvas.GetLayer((int)carton.Layer);
+            m_canvas.AddAt(shape, shape.Zorder < 0 ? layer.Count : shape.Zorder, layer);
         }
 
         internal void RemoveFromCanvas(CyCarton carton)
         {
             CyShape shape = carton.Shape;
             if (m_canvas == null || shape == null) return;
-            if (ReferenceEquals(shape.Canvas, m_canvas)) m_canvas.Remove(shape);
+            if (!ReferenceEquals(shape.Canvas, m_canvas)) return;
+            // The shape keeps its place in the drawing order, where a redo puts it back.
+            int zorder = shape.Zorder;
+            m_canvas.Remove(shape);
+            shape.pvt_SetZorder(zorder);
         }
 
         /// <summary>
