@@ -128,6 +128,26 @@ namespace NorleNo.Tests.Design
             Settle();
         }
 
+        /// <summary>Clicks the item with the text in the menus open on the screen (a context menu, its submenu).</summary>
+        public void ClickMenuItem(string text)
+        {
+            Point at = Point.Empty;
+            for (int i = 0; i < 20 && at.IsEmpty; i++)
+            {
+                at = m_shell.Run(() =>
+                {
+                    var field = typeof(ToolStripManager).GetField("toolstrips", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+                    ToolStripItem item = ((System.Collections.IEnumerable)field.GetValue(null)).Cast<object>().Select(o => o is WeakReference ? ((WeakReference)o).Target : o)
+                        .OfType<ToolStripDropDown>().Where(d => d.Visible).SelectMany(d => d.Items.Cast<ToolStripItem>())
+                        .FirstOrDefault(t => t.Visible && t.Enabled && t.Text.Replace("&", "") == text);
+                    return item == null ? Point.Empty : item.Owner.PointToScreen(new Point(item.Bounds.X + item.Bounds.Width / 2, item.Bounds.Y + item.Bounds.Height / 2));
+                });
+                if (at.IsEmpty) Settle();
+            }
+            Assert.False(at.IsEmpty, "no menu item " + text);
+            Click(at);
+        }
+
         /// <summary>
         /// Puts the pointer in the screen's corner, so that it hovers over nothing the tests
         /// after this one open.

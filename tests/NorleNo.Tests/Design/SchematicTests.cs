@@ -572,5 +572,175 @@ namespace NorleNo.Tests.Design
                 m_shell.RunAcceptingQuestions(() => NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace());
             }
         }
+
+        /// <summary>A new design with the components dropped from the catalog at the canvas points.</summary>
+        private CySchematicDocument DesignWith(DesignUi ui, params Tuple<string, Point>[] parts)
+        {
+            CySchematicDocument doc = DesignUi.NewDesign(m_shell, DesignUi.NewFolder());
+            foreach (var part in parts) ui.DropFromCatalog(part.Item1, ui.ScreenOfClient(ui.CanvasOf(doc), part.Item2));
+            return doc;
+        }
+
+        private CyInst InstOf(CySchematicDocument doc, string component)
+        {
+            return m_shell.Run(() => doc.Model.Insts.Single(i => i.ComponentName == component));
+        }
+
+        // Issue 63 item 1: And2 copied with Ctrl+C and pasted with Ctrl+V on empty canvas is drawn
+        // at the pointer while it follows it (the pasted copy's shape had no parts to draw, and a
+        // preview was drawn only where it met the shape's own place).
+        [Fact]
+        public void PastedCopyIsDrawnWhileItFollowsThePointer()
+        {
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CySchematicDocument doc = DesignWith(ui, Tuple.Create("And2", new Point(200, 200)));
+                CyCanvas canvas = ui.CanvasOf(doc);
+                ui.Click(ui.ScreenOf(canvas, m_shell.Run(() => Centre(InstOf(doc, "And2_v1_0").Shape.EditBounds))));
+                ui.Key("ctrl+c");
+                Point to = ui.ScreenOfClient(canvas, new Point(520, 400));
+                var area = new Rectangle(to.X - 40, to.Y - 25, 80, 50);
+                ui.MoveTo(new Point(to.X - 60, to.Y - 40));
+                byte[] empty = Shell.WindowLayoutTests.Screen(area);
+                ui.Key("ctrl+v");
+                ui.MoveTo(new Point(to.X - 30, to.Y - 20));
+                ui.MoveTo(to);
+                Assert.NotEqual(empty, Shell.WindowLayoutTests.Screen(area));
+                ui.Click(to);
+                Assert.Equal(2, m_shell.Run(() => doc.Model.Insts.Count()));
+            }
+            finally
+            {
+                DesignUi.Park();
+                m_shell.RunAcceptingQuestions(() => NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace());
+            }
+        }
+
+        // Issue 63 item 2: Page 2, added with the page tab's Add Schematic Page and taken away
+        // with its Delete Page while its canvas has the keyboard: Page 1 is shown and selected, the
+        // editor goes on, and the saved design has one page (Mono's tab control broke, and no
+        // sheet was made active).
+        [Fact]
+        public void PageAddedAndDeletedFromItsTab()
+        {
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CySchematicDocument doc = DesignUi.NewDesign(m_shell, DesignUi.NewFolder());
+                var tabs = m_shell.Run(() => (ActiproSoftware.UIStudio.TabStrip.TabStrip)doc.ActiveEditor.DisplayControl.Parent.Parent);
+                Action<int, string> tabMenu = (page, item) =>
+                {
+                    ui.Click(m_shell.Run(() => { Rectangle r = tabs.GetTabRect(page); return tabs.PointToScreen(new Point(r.X + r.Width / 2, r.Y + r.Height / 2)); }), 1, 3);
+                    ui.ClickMenuItem(item);
+                };
+                tabMenu(0, "Add Schematic Page");
+                Assert.Equal(2, m_shell.Run(() => doc.Model.SheetMgr.SheetCount));
+                ui.Click(ui.ScreenOfClient(ui.CanvasOf(doc), new Point(300, 300)));
+                tabMenu(1, "Delete Page");
+                Assert.Equal(new[] { 1, 0 }, m_shell.Run(() => new[] { tabs.TabCount, tabs.SelectedIndex }));
+                Assert.Equal(0, m_shell.Run(() => doc.Model.SheetMgr.ActiveSheet.SheetIndex));
+                ui.DropFromCatalog("And2", ui.ScreenOfClient(ui.CanvasOf(doc), new Point(300, 300)));
+                Assert.Single(m_shell.Run(() => doc.Model.Insts.ToArray()));
+                ui.Save(doc);
+                string file = doc.CanonicalName;
+                WellaTo fwk = m_shell.Framework;
+                Assert.Equal(1, m_shell.Run(() =>
+                {
+                    fwk.DocumentManager.Close(doc);
+                    CyErr openErr;
+                    Assert.True(fwk.DocumentManager.OpenFile(file, out openErr), openErr.Message);
+                    return ((CySchematicDocument)fwk.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName == file)).Model.SheetMgr.SheetCount;
+                }));
+            }
+            finally
+            {
+                DesignUi.Park();
+                m_shell.RunAcceptingQuestions(() => NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace());
+            }
+        }
+
+        // Issue 63 item 3: Buffer turned with its menu's Shape > Rotate right has its pin names and
+        // text where undo and redo (which build it again from its symbol) put them (the texts'
+        // bounds stayed where they were before the turn, and they were drawn outside the body).
+        [Fact]
+        public void RotatedPartsTextsAreWhereUndoAndRedoPutThem()
+        {
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CySchematicDocument doc = DesignWith(ui, Tuple.Create("Buffer", new Point(300, 200)));
+                Point body = ui.ScreenOf(ui.CanvasOf(doc), m_shell.Run(() => Centre(InstOf(doc, "Buffer_v1_0").Shape.EditBounds)));
+                ui.Click(body);
+                ui.Click(body, 1, 3);
+                ui.ClickMenuItem("Shape");
+                ui.ClickMenuItem("Rotate right");
+                Func<string[]> texts = () => m_shell.Run(() =>
+                {
+                    var shown = new System.Collections.Generic.List<string>();
+                    InstOf(doc, "Buffer_v1_0").Shape.Apply(s => { var a = s as CyAnnotation; if (a != null) shown.Add(a.DisplayText + " " + Rectangle.Round(a.EditBounds)); });
+                    return shown.OrderBy(t => t).ToArray();
+                });
+                string[] turned = texts();
+                ui.Click(ui.ScreenOfClient(ui.CanvasOf(doc), new Point(600, 450)));
+                ui.Key("ctrl+z");
+                ui.Key("ctrl+y");
+                Assert.Equal(texts(), turned);
+            }
+            finally
+            {
+                DesignUi.Park();
+                m_shell.RunAcceptingQuestions(() => NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace());
+            }
+        }
+
+        // Issue 63 item 4: a rectangle drawn (R) over And2 and sent behind it with its menu's
+        // Shape > Send to back: Ctrl+Z puts it in front again, Ctrl+Y behind again; Bring to front,
+        // then Ctrl+Z puts it behind (undo put the shape on top, redo left it there).
+        [Fact]
+        public void UndoAndRedoOfSendToBackAndBringToFront()
+        {
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CySchematicDocument doc = DesignWith(ui, Tuple.Create("And2", new Point(300, 200)));
+                CyCanvas canvas = ui.CanvasOf(doc);
+                RectangleF and = m_shell.Run(() => InstOf(doc, "And2_v1_0").Shape.EditBounds);
+                ui.Click(ui.ScreenOfClient(canvas, new Point(600, 450)));
+                ui.Key("r");
+                Point corner = ui.ScreenOf(canvas, new PointF(and.Left - 40, and.Top - 40));
+                ui.Drag(corner, ui.ScreenOf(canvas, Centre(and)));
+                Func<bool> rectInFront = () => m_shell.Run(() =>
+                {
+                    var order = canvas.GetLayer((int)GarreTecLayer.Default).ItemsToArray().ToList();
+                    return order.FindIndex(s => s is CyRectangleShape) > order.FindIndex(s => s is CyInstShape);
+                });
+                Assert.True(rectInFront());
+                Action<string> reorder = command =>
+                {
+                    Point rect = new Point(corner.X + 10, corner.Y + 10);
+                    ui.Click(rect);
+                    ui.Click(rect, 1, 3);
+                    ui.ClickMenuItem("Shape");
+                    ui.ClickMenuItem(command);
+                    ui.Click(ui.ScreenOfClient(canvas, new Point(600, 450)));
+                };
+                reorder("Send to back");
+                Assert.False(rectInFront());
+                ui.Key("ctrl+z");
+                Assert.True(rectInFront());
+                ui.Key("ctrl+y");
+                Assert.False(rectInFront());
+                reorder("Bring to front");
+                Assert.True(rectInFront());
+                ui.Key("ctrl+z");
+                Assert.False(rectInFront());
+            }
+            finally
+            {
+                DesignUi.Park();
+                m_shell.RunAcceptingQuestions(() => NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace());
+            }
+        }
     }
 }

@@ -279,7 +279,7 @@ namespace NorleNo.Tests.Shell
         }
 
         /// <summary>The pixels of the screen in the area (cut from xwd's dump of the screen).</summary>
-        private static byte[] Screen(Rectangle area)
+        internal static byte[] Screen(Rectangle area)
         {
             var info = new ProcessStartInfo("xwd", "-silent -root") { UseShellExecute = false, RedirectStandardOutput = true };
             byte[] d;
