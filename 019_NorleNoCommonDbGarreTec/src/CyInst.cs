@@ -1025,7 +1025,8 @@ namespace NorleNo.Common.Db.GarreTec
 
         public ICyUndoObj CopyForUndo()
         {
-            return new CyInst(this);
+            // The copy keeps the instance's place in the drawing order, where undo puts it back.
+            return new CyInst(this) { Zorder = Zorder };
         }
 
         public void RemoveFromHost(ICyUndoHost host)
@@ -1091,6 +1092,18 @@ namespace NorleNo.Common.Db.GarreTec
 
         public CyShape GetTemporaryShape(ICyPasteTarget tgt)
         {
+            // A copy read back has a shape without children (they are not saved): the preview is
+            // built from the symbol where the copy stands, as binding on paste builds it.
+            CySchematic sch = tgt as CySchematic;
+            if (sch != null && Shape != null && Shape.ShapeCount == 0)
+            {
+                CyRsltOrErr<CySymbol> sym = GetSymbol(m_componentName, new CyEditorInstBindContext(sch));
+                if (sym.IsOk)
+                {
+                    m_sharedMaster = sym.Value;
+                    RebuildShape(Shape, m_carton, new List<CyInstTerminal>(m_terminals));
+                }
+            }
             return Shape;
         }
         #endregion
