@@ -18,11 +18,11 @@ namespace NorleNo.Common.Db.GarreTec
         public const string FormatFillCategory = "Format fill";
         public const string FormatLineCategory = "Format line";
         public const string FillColorName = "Fill color";
-        public const string ShowFillName = "Show fill";
+        public const string ShowFillName = "Show Fill";
         public const string LineColorName = "Line color";
         public const string LineWidthName = "Line width";
         public const string LineStyleName = "Line style";
-        public const string ShowLineName = "Show line";
+        public const string ShowLineName = "Show Line";
 
         static readonly string[] s_allNames = { FillColorName, ShowFillName, LineColorName, LineWidthName, LineStyleName, ShowLineName };
 

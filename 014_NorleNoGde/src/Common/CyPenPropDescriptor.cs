@@ -16,9 +16,9 @@ namespace NorleNo.Gde.Common
         public const string LineWidthName = "Line width";
         public const string LineStyleName = "Line style";
 
-        const string LineColorId = "LineColor";
-        const string LineWidthId = "LineWidth";
-        const string LineStyleId = "LineStyle";
+        const string LineColorId = LineColorName;
+        const string LineWidthId = LineWidthName;
+        const string LineStyleId = LineStyleName;
 
         static readonly string[] s_ids = { LineColorId, LineWidthId, LineStyleId };
 

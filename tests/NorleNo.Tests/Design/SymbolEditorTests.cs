@@ -140,6 +140,64 @@ namespace NorleNo.Tests.Design
             }
         }
 
+        // Issue 65.1: Format shape on a rectangle of an empty symbol opens its dialog (the
+        // rectangle's own line and fill properties were added again under other keys, and the
+        // merged grid threw on the second "Show fill"); a fill colour set there is drawn on OK.
+        [Fact]
+        public void FormatShapeSetsTheFillOfARectangle()
+        {
+            string dir = DesignUi.NewFolder();
+            WellaTo fwk = m_shell.Framework;
+            string file = Path.Combine(dir, "Wks", "Lib.cylib", "Comp", "Comp.cysym");
+            DesignUi.RunApproving(m_shell, () =>
+            {
+                ICyAutoPmLibPrj prj;
+                CyAutoErr err = fwk.AutomationApp.ProjectManager.CreateNewLibPrj(CyAutoPmNewLibPrjInfo.CreateInNewWks("Wks", "Lib", dir), out prj);
+                Assert.True(err.IsOk, err.Message);
+                ICyAutoPmItem item;
+                err = ((ICyAutoPmPrj)prj).CreateNewCompItem(new CyAutoPmNewSymbolInfo("Comp"), out item);
+                Assert.True(err.IsOk, err.Message);
+            });
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                var doc = m_shell.Run(() => (CySymbolDocument)fwk.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName == file));
+                CyCanvas canvas = m_shell.Run(() => doc.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
+                // R, a drag draws a rectangle; a click in it selects it.
+                ui.Click(ui.ScreenOfClient(canvas, new Point(500, 350)));
+                ui.Key("r");
+                ui.Drag(ui.ScreenOfClient(canvas, new Point(200, 150)), ui.ScreenOfClient(canvas, new Point(350, 250)));
+                ui.Click(ui.ScreenOfClient(canvas, new Point(275, 200)));
+                var rect = m_shell.Run(() => canvas.SelectedShapes.OfType<ValleRixRectangleShape>().Single());
+
+                m_shell.WithDialog<CyShapeFormattingDialog>(() => fwk.RaiseCommand(ValleRixPlugin.FormatShapeId), d =>
+                {
+                    var grid = Shell.ShellFixture.Descendants(d).OfType<System.Windows.Forms.PropertyGrid>().Single();
+                    System.Windows.Forms.GridItem root = grid.SelectedGridItem;
+                    while (root.Parent != null) root = root.Parent;
+                    System.Windows.Forms.GridItem fill = root.GridItems.Cast<System.Windows.Forms.GridItem>()
+                        .SelectMany(g => g.GridItems.Cast<System.Windows.Forms.GridItem>()).Single(g => g.Label == "Fill color");
+                    fill.PropertyDescriptor.SetValue(grid.SelectedObject, Color.Red);
+                    Shell.ShellFixture.Descendants(d).OfType<System.Windows.Forms.Button>().Single(b => b.Text == "OK").PerformClick();
+                });
+                Assert.Equal(Color.Red.ToArgb(), m_shell.Run(() => ((SolidBrush)rect.StyleNormal.Fill).Color.ToArgb()));
+            }
+            finally
+            {
+                DesignUi.Park();
+                DesignUi.RunApproving(m_shell, () =>
+                {
+                    fwk.RaiseCommand(CyCommandIDs.WindowCloseAllDocuments);
+                    NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace();
+                }, f =>
+                {
+                    var no = Shell.ShellFixture.Descendants(f).OfType<System.Windows.Forms.Button>().FirstOrDefault(b => b.Name == "m_noButton" || b.Text.Replace("&", "") == "No");
+                    if (no != null) no.PerformClick();
+                    return false;
+                });
+            }
+        }
+
         /// <summary>The first visible form besides the main one that matches, once it shows.</summary>
         private System.Windows.Forms.Form WaitForForm(System.Func<System.Windows.Forms.Form, bool> match)
         {
