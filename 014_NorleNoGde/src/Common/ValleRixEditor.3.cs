@@ -166,7 +166,12 @@ namespace NorleNo.Gde.Common
 			{
 				m_dragRect = CyRectangleF.Empty;
 				m_leftButtonDownHappenedInEditor = false;
-
+				// The release of a drag on edit handles is left to them (canvas_MouseUp), so the Move
+				// it began ends here, once the button is up and the handles are done.
+				if (InteractionMode == CyInteractionMode.Move && m_arrowKeysDown == Keys.None && (m_globalHandles == null || !m_globalHandles.IsEditing))
+				{
+					ResetInteractionModeToReady(true);
+				}
 			}
 			// won't move a shape before mousedown
 			if (InteractionMode != CyInteractionMode.Move || m_globalHandles == null || !m_globalHandles.IsEditing)
