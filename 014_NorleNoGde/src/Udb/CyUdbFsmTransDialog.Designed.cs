@@ -22,6 +22,7 @@ namespace NorleNo.Gde.Udb
         private IntelliPromptMemberListItem[] m_items;
         private ImageList m_imageList;
         private readonly CyUdbModel m_model;
+        private readonly ISet<string> m_originalNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
         private IContainer components;
         private CyOkButton m_btnOk;
@@ -208,6 +209,7 @@ namespace NorleNo.Gde.Udb
 
                 foreach (CyUdbNamedExpr expr in exprs)
                 {
+                    m_originalNames.Add(expr.Name.CanonicalName);
                     CyTableViewRow row = CyUdbTblDlg.CreateExprRow(expr.Name.CanonicalName, expr.Expression);
                     m_exprTable.Rows.Add(row);
                 }
@@ -324,8 +326,8 @@ namespace NorleNo.Gde.Udb
 
         public bool IsNameFiltered(string canonicalName)
         {
-            // No canonical name is ever filtered in this dialog.
-            return false;
+            // The transition's own names (those it was opened with) are no clash with itself.
+            return m_originalNames.Contains(canonicalName);
         }
 
         public CyErr IsInUseHdlName(string canonicalBaseName, bool lookingForNewName)

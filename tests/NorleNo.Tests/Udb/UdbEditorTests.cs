@@ -179,6 +179,104 @@ namespace NorleNo.Tests.Udb
             }
         }
 
+        // Issue 65.2: after a transition from the first state's side handle to the second, a drag
+        // from the second state's bottom handle to the first draws a transition too (the editor
+        // moved a selection there was none of, and then scrolled on every move).
+        [Fact]
+        public void TransitionDrawnFromTheBottomHandle()
+        {
+            CyUdbDocument doc = NewUdb("Down");
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CyCanvas canvas = m_shell.Run(() => doc.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
+                CyUdbFsmState[] states = TwoStates(ui, canvas, doc.Model);
+                RectangleF first = m_shell.Run(() => states[0].Shape.EditBounds);
+                RectangleF second = m_shell.Run(() => states[1].Shape.EditBounds);
+                DrawTransition(ui, canvas, first, new PointF(first.Right, first.Top + first.Height / 2), second);
+                m_shell.WithDialog<CyUdbFsmTransDialog>(() => Application.DoEvents(), d => Ok(d).PerformClick());
+                Assert.True(Eventually(() => doc.Model.GetFsmTransitions().Count() == 1));
+
+                DrawTransition(ui, canvas, second, new PointF(second.Left + second.Width / 2, second.Bottom), first);
+                m_shell.WithDialog<CyUdbFsmTransDialog>(() => Application.DoEvents(), d => Ok(d).PerformClick());
+                Assert.True(Eventually(() => doc.Model.GetFsmTransitions().Count() == 2));
+                Assert.Contains(m_shell.Run(() => doc.Model.GetFsmTransitions().Select(t => t.FirstStartState.StateName.CanonicalName).ToArray()),
+                    n => n == m_shell.Run(() => states[1].StateName.CanonicalName));
+            }
+            finally
+            {
+                Close();
+            }
+        }
+
+        // Issue 65.3: a transition with an action opens again and is kept on OK (its own action's
+        // name was taken for one in use).
+        [Fact]
+        public void TransitionWithAnActionIsKeptWhenOpenedAgain()
+        {
+            CyUdbDocument doc = NewUdb("Acts");
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CyCanvas canvas = m_shell.Run(() => doc.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
+                CyUdbFsmState[] states = TwoStates(ui, canvas, doc.Model);
+                RectangleF first = m_shell.Run(() => states[0].Shape.EditBounds);
+                RectangleF second = m_shell.Run(() => states[1].Shape.EditBounds);
+                DrawTransition(ui, canvas, first, new PointF(first.Right, first.Top + first.Height / 2), second);
+                m_shell.WithDialog<CyUdbFsmTransDialog>(() => Application.DoEvents(), d =>
+                {
+                    d.SetExpressions(new[] { new CyUdbNamedExpr(null, "cnt", "1'b1", CyUdbNameSrc.FsmExpr) });
+                    Ok(d).PerformClick();
+                });
+                Assert.True(Eventually(() => doc.Model.GetFsmTransitions().Count() == 1));
+                CyUdbFsmTransition trans = m_shell.Run(() => doc.Model.GetFsmTransitions().Single());
+                ui.Save(doc);
+
+                // A double click on its expression opens it again; OK keeps it.
+                Point label = ui.ScreenOf(canvas, m_shell.Run(() => trans.Shape.Peon.Center));
+                ui.Click(ui.ScreenOfClient(canvas, new Point(600, 100)));
+                Xdo("mousemove", label.X, label.Y, "sleep", "0.3", "click", "--repeat", "2", "--delay", "80", "1", "sleep", "0.3");
+                string errors = null;
+                m_shell.WithDialog<CyUdbFsmTransDialog>(() => Application.DoEvents(), d =>
+                {
+                    errors = string.Join(" ", d.Table.GetAllCells().Select(c => c.ErrorText));
+                    if (errors.Trim().Length == 0) Ok(d).PerformClick();
+                });
+                Assert.Equal("", errors.Trim());
+                Assert.Equal(new[] { "cnt" }, m_shell.Run(() => trans.Expressions.Select(x => x.Name.CanonicalName).ToArray()));
+            }
+            finally
+            {
+                Close();
+            }
+        }
+
+        /// <summary>Two FSM states placed from the palette, left to right.</summary>
+        CyUdbFsmState[] TwoStates(DesignUi ui, CyCanvas canvas, CyUdbModel model)
+        {
+            foreach (Point at in new[] { new Point(200, 150), new Point(500, 350) })
+            {
+                ui.Click(PaletteItem("Add FSM state"));
+                ui.Click(ui.ScreenOfClient(canvas, at));
+            }
+            Assert.True(Eventually(() => model.GetFsmStates().Count() == 2));
+            return m_shell.Run(() => model.GetFsmStates().OrderBy(s => s.Shape.EditBounds.X).ToArray());
+        }
+
+        /// <summary>
+        /// A drag from a handle of the state (shown while the pointer is over the state) to the
+        /// middle of another state.
+        /// </summary>
+        void DrawTransition(DesignUi ui, CyCanvas canvas, RectangleF state, PointF handleWorld, RectangleF to)
+        {
+            Point handle = ui.ScreenOf(canvas, handleWorld);
+            Point target = ui.ScreenOf(canvas, new PointF(to.Left + to.Width / 2, to.Top + to.Height / 2));
+            ui.MoveTo(ui.ScreenOf(canvas, new PointF(state.Left + state.Width / 2, state.Top + state.Height / 2)));
+            Xdo("mousemove", handle.X, handle.Y, "sleep", "0.3", "mousedown", "1", "sleep", "0.2",
+                "mousemove", (handle.X + target.X) / 2, (handle.Y + target.Y) / 2, "sleep", "0.2",
+                "mousemove", target.X, target.Y, "sleep", "0.2", "mouseup", "1", "sleep", "0.5");
+        }
+
         /// <summary>A UDB document made with Add Component Item in a new library project, open.</summary>
         CyUdbDocument NewUdb(string name)
         {
