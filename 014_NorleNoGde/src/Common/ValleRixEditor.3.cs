@@ -166,12 +166,7 @@ namespace NorleNo.Gde.Common
 			{
 				m_dragRect = CyRectangleF.Empty;
 				m_leftButtonDownHappenedInEditor = false;
-				// The release of a drag on edit handles is left to them (canvas_MouseUp), so the Move
-				// it began ends here, once the button is up and the handles are done.
-				if (InteractionMode == CyInteractionMode.Move && m_arrowKeysDown == Keys.None && (m_globalHandles == null || !m_globalHandles.IsEditing))
-				{
-					ResetInteractionModeToReady(true);
-				}
+
 			}
 			// won't move a shape before mousedown
 			if (InteractionMode != CyInteractionMode.Move || m_globalHandles == null || !m_globalHandles.IsEditing)
@@ -234,6 +229,13 @@ namespace NorleNo.Gde.Common
 			if (InteractionMode != CyInteractionMode.Move || shape == null || shape.Layer != Canvas.ForegroundLayer)
 			{
 				OnCanvasMouseUpHandler(Canvas, e);
+			}
+			else if (m_globalHandles != null && m_globalHandles.IsEditing)
+			{
+				// The edit handles end their own drag (their release handler runs after this one); the
+				// Move their press began ends here, without the cancel the mode setter makes of it.
+				m_interactionMode = CyInteractionMode.Ready;
+				SetCommandIconAndCursor();
 			}
 
 			this.Framework.UpdateCommandValidity();
