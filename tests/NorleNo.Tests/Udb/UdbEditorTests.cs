@@ -239,10 +239,11 @@ namespace NorleNo.Tests.Udb
                 string errors = null;
                 m_shell.WithDialog<CyUdbFsmTransDialog>(() => Application.DoEvents(), d =>
                 {
-                    errors = string.Join(" ", d.Table.GetAllCells().Select(c => c.ErrorText));
-                    if (errors.Trim().Length == 0) Ok(d).PerformClick();
+                    errors = string.Join(" ", d.Table.GetAllCells().Select(c => c.ErrorText)).Trim();
+                    // (OK with an error left shows it and keeps the dialog; Cancel closes it.)
+                    Shell.ShellFixture.Descendants(d).OfType<Button>().Single(b => b.Text == (errors == "" ? "OK" : "Cancel")).PerformClick();
                 });
-                Assert.Equal("", errors.Trim());
+                Assert.Equal("", errors);
                 Assert.Equal(new[] { "cnt" }, m_shell.Run(() => trans.Expressions.Select(x => x.Name.CanonicalName).ToArray()));
             }
             finally
