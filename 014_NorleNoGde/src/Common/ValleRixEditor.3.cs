@@ -230,6 +230,13 @@ namespace NorleNo.Gde.Common
 			{
 				OnCanvasMouseUpHandler(Canvas, e);
 			}
+			else if (m_globalHandles != null && m_globalHandles.IsEditing)
+			{
+				// The edit handles end their own drag (their release handler runs after this one); the
+				// Move their press began ends here, without the cancel the mode setter makes of it.
+				m_interactionMode = CyInteractionMode.Ready;
+				SetCommandIconAndCursor();
+			}
 
 			this.Framework.UpdateCommandValidity();
 		}
