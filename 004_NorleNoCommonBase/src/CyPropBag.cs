@@ -1166,7 +1166,7 @@ namespace NorleNo.Common.Base
         /// <returns></returns>
         public Object GetPropertyOwner(PropertyDescriptor pd)
         {
-            return (pd != null) ? m_props[pd.Name] : null;
+            return (pd != null) ? this : null;
         }
         #endregion
 
@@ -1210,7 +1210,7 @@ namespace NorleNo.Common.Base
                 foreach (CyPropDescriptor pd in item)
                 {
                     // Keys here are pd.Name, while CyPropBag keys by InsensitiveName.
-                    // GetPropertyOwner and GetMetaDesciptor look up by Name to match this. Two
+                    // GetMetaDesciptor looks up by Name to match this. Two
                     // properties in the first bag with the same Name would make Add throw.
                     m_props.Add(pd.Name, new CyMetaPropDescriptor(pd, this.MultipleCatetgoriesText));
                 }

@@ -146,6 +146,44 @@ namespace NorleNo.Tests.Design
         [Fact]
         public void FormatShapeSetsTheFillOfARectangle()
         {
+            FormatARectangle((ui, grid) => m_shell.Run(() =>
+            {
+                System.Windows.Forms.GridItem root = grid.SelectedGridItem;
+                while (root.Parent != null) root = root.Parent;
+                System.Windows.Forms.GridItem fill = root.GridItems.Cast<System.Windows.Forms.GridItem>()
+                    .SelectMany(g => g.GridItems.Cast<System.Windows.Forms.GridItem>()).Single(g => g.Label == "Fill color");
+                fill.PropertyDescriptor.SetValue(grid.SelectedObject, Color.Red);
+            }), rect => Assert.Equal(Color.Red.ToArgb(), m_shell.Run(() => ((SolidBrush)rect.StyleNormal.Fill).Color.ToArgb())));
+        }
+
+        // Issue 65 (Format shape): a value typed into a row and entered leaves the grid on the
+        // shape's rows (the merged bag gave a row's descriptor as the row's owner, and Mono's grid
+        // put that owner in place of the bag it shows, so its refresh showed the descriptor's own
+        // properties); OK draws the value.
+        [Fact]
+        public void FormatShapeGridKeepsTheShapesRowsAfterAnEnteredValue()
+        {
+            string[] rows = null;
+            FormatARectangle((ui, grid) =>
+            {
+                ui.Click(m_shell.Run(() =>
+                {
+                    grid.SelectedGridItem = grid.EnumerateAllItems().Single(g => g.Label == "Line width");
+                    var box = Shell.ShellFixture.Descendants(grid).OfType<System.Windows.Forms.TextBox>().Single(t => t.Visible);
+                    return box.PointToScreen(new Point(box.Width / 2, box.Height / 2));
+                }));
+                ui.Key("ctrl+a", "3", "Return");
+                rows = m_shell.Run(() => grid.EnumerateAllItems().Select(g => g.Label).ToArray());
+            }, rect => Assert.Equal(3f, m_shell.Run(() => rect.StyleNormal.Outline.Width)));
+            Assert.Contains("Line width", rows);
+        }
+
+        /// <summary>
+        /// Draws a rectangle in a new empty symbol, opens Format shape on it, lets
+        /// <paramref name="edit"/> work on the dialog's grid, clicks OK and checks the rectangle.
+        /// </summary>
+        private void FormatARectangle(System.Action<DesignUi, System.Windows.Forms.PropertyGrid> edit, System.Action<ValleRixRectangleShape> check)
+        {
             string dir = DesignUi.NewFolder();
             WellaTo fwk = m_shell.Framework;
             string file = Path.Combine(dir, "Wks", "Lib.cylib", "Comp", "Comp.cysym");
@@ -170,17 +208,14 @@ namespace NorleNo.Tests.Design
                 ui.Click(ui.ScreenOfClient(canvas, new Point(275, 200)));
                 var rect = m_shell.Run(() => canvas.SelectedShapes.OfType<ValleRixRectangleShape>().Single());
 
-                m_shell.WithDialog<CyShapeFormattingDialog>(() => fwk.RaiseCommand(ValleRixPlugin.FormatShapeId), d =>
-                {
-                    var grid = Shell.ShellFixture.Descendants(d).OfType<System.Windows.Forms.PropertyGrid>().Single();
-                    System.Windows.Forms.GridItem root = grid.SelectedGridItem;
-                    while (root.Parent != null) root = root.Parent;
-                    System.Windows.Forms.GridItem fill = root.GridItems.Cast<System.Windows.Forms.GridItem>()
-                        .SelectMany(g => g.GridItems.Cast<System.Windows.Forms.GridItem>()).Single(g => g.Label == "Fill color");
-                    fill.PropertyDescriptor.SetValue(grid.SelectedObject, Color.Red);
-                    Shell.ShellFixture.Descendants(d).OfType<System.Windows.Forms.Button>().Single(b => b.Text == "OK").PerformClick();
-                });
-                Assert.Equal(Color.Red.ToArgb(), m_shell.Run(() => ((SolidBrush)rect.StyleNormal.Fill).Color.ToArgb()));
+                // Format shape from its menu; the dialog's own loop takes the keys edit sends.
+                ui.Click(ui.ScreenOfClient(canvas, new Point(275, 200)), 1, 3);
+                ui.ClickMenuItem("Format shape");
+                var dialog = WaitForForm(f => f is CyShapeFormattingDialog);
+                edit(ui, m_shell.Run(() => Shell.ShellFixture.Descendants(dialog).OfType<System.Windows.Forms.PropertyGrid>().Single()));
+                m_shell.Run(() => Shell.ShellFixture.Descendants(dialog).OfType<System.Windows.Forms.Button>().Single(b => b.Text == "OK").PerformClick());
+                ui.Settle();
+                check(rect);
             }
             finally
             {
