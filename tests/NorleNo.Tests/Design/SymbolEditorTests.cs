@@ -142,24 +142,10 @@ namespace NorleNo.Tests.Design
 
         // Issue 65.1: Format shape on a rectangle of an empty symbol opens its dialog (the
         // rectangle's own line and fill properties were added again under other keys, and the
-        // merged grid threw on the second "Show fill"); a fill colour set there is drawn on OK.
-        [Fact]
-        public void FormatShapeSetsTheFillOfARectangle()
-        {
-            FormatARectangle((ui, grid) => m_shell.Run(() =>
-            {
-                System.Windows.Forms.GridItem root = grid.SelectedGridItem;
-                while (root.Parent != null) root = root.Parent;
-                System.Windows.Forms.GridItem fill = root.GridItems.Cast<System.Windows.Forms.GridItem>()
-                    .SelectMany(g => g.GridItems.Cast<System.Windows.Forms.GridItem>()).Single(g => g.Label == "Fill color");
-                fill.PropertyDescriptor.SetValue(grid.SelectedObject, Color.Red);
-            }), rect => Assert.Equal(Color.Red.ToArgb(), m_shell.Run(() => ((SolidBrush)rect.StyleNormal.Fill).Color.ToArgb())));
-        }
-
-        // Issue 65 (Format shape): a value typed into a row and entered leaves the grid on the
-        // shape's rows (the merged bag gave a row's descriptor as the row's owner, and Mono's grid
-        // put that owner in place of the bag it shows, so its refresh showed the descriptor's own
-        // properties); OK draws the value.
+        // merged grid threw on the second "Show fill"). A value typed into a row and entered
+        // leaves the grid on the shape's rows (the merged bag gave a row's descriptor as the row's
+        // owner, and Mono's grid put that owner in place of the bag it shows, so its refresh
+        // showed the descriptor's own properties); OK draws the value.
         [Fact]
         public void FormatShapeGridKeepsTheShapesRowsAfterAnEnteredValue()
         {

@@ -88,21 +88,7 @@ namespace NorleNo.Tests.Projects
             try
             {
                 CyPrjMgmtProject project = NewDesignProject(dir, "Items");
-                Select(project);
-                Post(() => Fwk.RaiseCommand(CyPrjMgr.AddNewItemId));
-                var dialog = (CyNewItemDialog)WaitForForm(f => f is CyNewItemDialog);
-                Shell.Run(() =>
-                {
-                    var table = AllControls(dialog).OfType<CyTemplateTableView<ICyItemListViewItem>>().Single();
-                    CyTableViewBase rows = AllControls(table).OfType<CyTableViewBase>().First();
-                    CyTableViewRow cFile = rows.GetAllRows(CyTableViewStates.None, CyTableViewStates.None)
-                        .First(r => r.Cells.Count > 0 && (r.Cells[0].Value as string) == "C File");
-                    rows.CurrentCell = cFile.Cells[0];
-                    Assert.Equal(".c", table.SelectedTemplate.FileExtension);
-                    AllControls(dialog).OfType<TextBox>().Single().Text = "blink.c";
-                    dialog.AcceptButton.PerformClick();
-                });
-                WaitClosed(dialog);
+                AddNewItem(project, "C File", ".c", "blink.c");
                 string created = Path.Combine(project.VirtualDirectoryName, "blink.c");
                 Assert.True(File.Exists(created));
 
@@ -142,6 +128,28 @@ namespace NorleNo.Tests.Projects
             }
         }
 
+        /// <summary>
+        /// Add > New Item on the project: the template of that name (whose extension is checked)
+        /// chosen, the file named, OK.
+        /// </summary>
+        private void AddNewItem(CyPrjMgmtProject project, string template, string extension, string name)
+        {
+            Select(project);
+            Post(() => Fwk.RaiseCommand(CyPrjMgr.AddNewItemId));
+            var dialog = (CyNewItemDialog)WaitForForm(f => f is CyNewItemDialog);
+            Shell.Run(() =>
+            {
+                var table = AllControls(dialog).OfType<CyTemplateTableView<ICyItemListViewItem>>().Single();
+                CyTableViewBase rows = AllControls(table).OfType<CyTableViewBase>().First();
+                rows.CurrentCell = rows.GetAllRows(CyTableViewStates.None, CyTableViewStates.None)
+                    .First(r => r.Cells.Count > 0 && (r.Cells[0].Value as string) == template).Cells[0];
+                Assert.Equal(extension, table.SelectedTemplate.FileExtension);
+                AllControls(dialog).OfType<TextBox>().Single().Text = name;
+                dialog.AcceptButton.PerformClick();
+            });
+            WaitClosed(dialog);
+        }
+
         // Issue 64 item 1: Add > New Item with the XML File template makes the file from its
         // template (the Reentrancy File template, registered first, shared its template type).
         [Fact]
@@ -151,19 +159,7 @@ namespace NorleNo.Tests.Projects
             try
             {
                 CyPrjMgmtProject project = NewDesignProject(dir, "Xml");
-                Select(project);
-                Post(() => Fwk.RaiseCommand(CyPrjMgr.AddNewItemId));
-                var dialog = (CyNewItemDialog)WaitForForm(f => f is CyNewItemDialog);
-                Shell.Run(() =>
-                {
-                    var table = AllControls(dialog).OfType<CyTemplateTableView<ICyItemListViewItem>>().Single();
-                    CyTableViewBase rows = AllControls(table).OfType<CyTableViewBase>().First();
-                    rows.CurrentCell = rows.GetAllRows(CyTableViewStates.None, CyTableViewStates.None)
-                        .First(r => r.Cells.Count > 0 && (r.Cells[0].Value as string) == "XML File").Cells[0];
-                    AllControls(dialog).OfType<TextBox>().Single().Text = "xmlfile.xml";
-                    dialog.AcceptButton.PerformClick();
-                });
-                WaitClosed(dialog);
+                AddNewItem(project, "XML File", ".xml", "xmlfile.xml");
                 string created = Path.Combine(project.VirtualDirectoryName, "xmlfile.xml");
                 Assert.Equal(File.ReadAllText(Path.Combine(Shell.App.InstallLocation, "templates", "files", "dummyXml.xml")), File.ReadAllText(created));
                 Assert.NotNull(Shell.Run(() => project.FindItemByCanonicalName<CyPrjMgmtFile>(CyAbsPath.Convert(created).Value, false)));

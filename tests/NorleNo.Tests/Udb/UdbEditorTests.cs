@@ -36,24 +36,13 @@ namespace NorleNo.Tests.Udb
                 CyCanvas canvas = m_shell.Run(() => doc.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
                 CyUdbModel model = doc.Model;
 
-                foreach (Point at in new[] { new Point(200, 150), new Point(500, 350) })
-                {
-                    ui.Click(PaletteItem("Add FSM state"));
-                    ui.Click(ui.ScreenOfClient(canvas, at));
-                }
-                Assert.True(Eventually(() => model.GetFsmStates().Count() == 2));
-                CyUdbFsmState[] states = m_shell.Run(() => model.GetFsmStates().OrderBy(s => s.Shape.EditBounds.X).ToArray());
+                CyUdbFsmState[] states = TwoStates(ui, canvas, model);
 
-                // From the first state's east handle (shown while the pointer is over the state)
-                // to the middle of the second; the transition's dialog is accepted.
+                // From the first state's east handle to the middle of the second; the transition's
+                // dialog is accepted.
                 RectangleF from = m_shell.Run(() => states[0].Shape.EditBounds);
                 RectangleF to = m_shell.Run(() => states[1].Shape.EditBounds);
-                Point handle = ui.ScreenOf(canvas, new PointF(from.Right, from.Top + from.Height / 2));
-                Point target = ui.ScreenOf(canvas, new PointF(to.Left + to.Width / 2, to.Top + to.Height / 2));
-                ui.MoveTo(ui.ScreenOf(canvas, new PointF(from.Left + from.Width / 2, from.Top + from.Height / 2)));
-                Xdo("mousemove", handle.X, handle.Y, "sleep", "0.3", "mousedown", "1", "sleep", "0.2",
-                    "mousemove", (handle.X + target.X) / 2, (handle.Y + target.Y) / 2, "sleep", "0.2",
-                    "mousemove", target.X, target.Y, "sleep", "0.2", "mouseup", "1", "sleep", "0.5");
+                DrawTransition(ui, canvas, from, new PointF(from.Right, from.Top + from.Height / 2), to);
                 m_shell.WithDialog<CyUdbFsmTransDialog>(() => Application.DoEvents(), d => Ok(d).PerformClick());
                 // The transition is made once the dialog's caller has run on (not when it closes).
                 Assert.True(Eventually(() => model.GetFsmTransitions().Count() == 1));
