@@ -47,6 +47,7 @@ namespace ActiproSoftware.SyntaxEditor
         private static readonly System.Reflection.MethodInfo s_recalculate = s_boxDocument?.FieldType.GetMethod("RecalculateDocument", MonoInternal, null, new[] { typeof(Graphics), typeof(int), typeof(int), typeof(bool) }, null);
         private static readonly System.Reflection.MethodInfo s_getLine = s_boxDocument?.FieldType.GetMethod("GetLine", MonoInternal);
         private static readonly System.Reflection.PropertyInfo s_lineCount = s_boxDocument?.FieldType.GetProperty("Lines", MonoInternal);
+        private static readonly System.Reflection.MethodInfo s_calculateScrollBars = typeof(TextBoxBase).GetMethod("CalculateScrollBars", MonoInternal);
         private static readonly System.Reflection.MethodInfo s_streamline = s_getLine?.ReturnType.GetMethod("Streamline", MonoInternal);
 
         /// <summary>
@@ -691,13 +692,18 @@ namespace ActiproSoftware.SyntaxEditor
 
         /// <summary>Measures all lines of the text box. Mono's box, changing text, takes the widest of the lines it
         /// just measured for its width: a change to a narrower line took the horizontal scroll bar away until the text
-        /// was coloured, and the caret's line was scrolled to as if the bar were not there (hidden under it).</summary>
+        /// was coloured, and the caret's line was scrolled to as if the bar were not there (hidden under it).
+        /// Mono's box sets its vertical bar's page (LargeChange) to the view's height as it was before it shows or hides
+        /// the horizontal bar: with the bar shown again the page was the height without it, and the vertical bar, resized
+        /// as the window system answered or its arrow clicked, cut its value to that page and scrolled the last line under
+        /// the bar. The bars are set once more, with the bar there.</summary>
         private void MeasureLines()
         {
             var boxDocument = s_boxDocument?.GetValue(m_box);
             s_suspendRecalc?.Invoke(boxDocument, null);
             s_recalculate?.Invoke(boxDocument, new object[] { null, 0, int.MaxValue, true });
             s_resumeRecalc?.Invoke(boxDocument, new object[] { true });
+            s_calculateScrollBars?.Invoke(m_box, null);
         }
 
         public void SuspendPainting() { m_suspendPainting++; }
