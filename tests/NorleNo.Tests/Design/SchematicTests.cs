@@ -780,15 +780,21 @@ namespace NorleNo.Tests.Design
                     ui.ClickMenuItem(command);
                     ui.Click(ui.ScreenOfClient(canvas, new Point(600, 450)));
                 };
+                // Edit > Redo is offered once the undo is done and the program's idle pass has
+                // enabled it (Ctrl+Y does nothing before), and no more once the redo is done.
+                Func<bool> redoOffered = () => m_shell.Framework.GetCommand(CyCommandIDs.EditRedo).Enabled;
                 reorder("Send to back");
                 Assert.False(rectInFront());
                 ui.Key("ctrl+z");
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, redoOffered));
                 Assert.True(rectInFront());
                 ui.Key("ctrl+y");
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => !redoOffered()));
                 Assert.False(rectInFront());
                 reorder("Bring to front");
                 Assert.True(rectInFront());
                 ui.Key("ctrl+z");
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, redoOffered));
                 Assert.False(rectInFront());
             }
             finally
