@@ -178,6 +178,30 @@ namespace NorleNo.Tests.Design
             }
         }
 
+        /// <summary>
+        /// Undoes with ctrl+z once Edit > Undo is offered (the program's idle pass offers a command some time after
+        /// the change, and a shortcut of a command not offered does nothing) and waits until Edit > Redo is offered.
+        /// </summary>
+        public void Undo()
+        {
+            Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => Offered(CyCommandIDs.EditUndo)));
+            Key("ctrl+z");
+            Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => Offered(CyCommandIDs.EditRedo)));
+        }
+
+        /// <summary>Redoes the last undo with ctrl+y once Edit > Redo is offered, and waits until it is no more.</summary>
+        public void Redo()
+        {
+            Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => Offered(CyCommandIDs.EditRedo)));
+            Key("ctrl+y");
+            Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => !Offered(CyCommandIDs.EditRedo)));
+        }
+
+        bool Offered(CyCommandID command)
+        {
+            return m_shell.Framework.GetCommand(command).Enabled;
+        }
+
         /// <summary>Lets the program handle what the display has sent.</summary>
         public void Settle()
         {

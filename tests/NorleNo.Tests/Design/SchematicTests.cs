@@ -80,9 +80,9 @@ namespace NorleNo.Tests.Design
                 Assert.Equal(pins.Select(p => p.CanonicalName).OrderBy(n => n),
                     m_shell.Run(() => wire.WireShape.OfType<CyTermShape>().Select(t => t.Terminal.CanonicalName).OrderBy(n => n).ToArray()));
 
-                ui.Key("ctrl+z");
+                ui.Undo();
                 Assert.Equal(0, m_shell.Run(() => model.WireCount));
-                ui.Key("ctrl+y");
+                ui.Redo();
                 Assert.Equal(1, m_shell.Run(() => model.WireCount));
 
                 // The selection tool: a click on the wire selects it.
@@ -275,7 +275,7 @@ namespace NorleNo.Tests.Design
                 Assert.True(moved.Y > y.Y + 30, "Xor2 moved down: " + y + " -> " + moved);
                 Assert.Contains(moved, ends());
 
-                ui.Key("ctrl+z");
+                ui.Undo();
                 Assert.Equal(y, ContactOf(xor(), "y"));
                 Assert.Equal(before, ends());
             }
@@ -613,9 +613,9 @@ namespace NorleNo.Tests.Design
                     ui.Key("Escape");
                     string[] drawn = segments();
                     Assert.NotEqual(before, drawn);
-                    ui.Key("ctrl+z");
+                    ui.Undo();
                     Assert.Equal(before, segments());
-                    ui.Key("ctrl+y");
+                    ui.Redo();
                     Assert.Equal(drawn, segments());
                     before = drawn;
                 }
@@ -738,8 +738,8 @@ namespace NorleNo.Tests.Design
                 });
                 string[] turned = texts();
                 ui.Click(ui.ScreenOfClient(ui.CanvasOf(doc), new Point(600, 450)));
-                ui.Key("ctrl+z");
-                ui.Key("ctrl+y");
+                ui.Undo();
+                ui.Redo();
                 Assert.Equal(texts(), turned);
             }
             finally
@@ -780,21 +780,15 @@ namespace NorleNo.Tests.Design
                     ui.ClickMenuItem(command);
                     ui.Click(ui.ScreenOfClient(canvas, new Point(600, 450)));
                 };
-                // Edit > Redo is offered once the undo is done and the program's idle pass has
-                // enabled it (Ctrl+Y does nothing before), and no more once the redo is done.
-                Func<bool> redoOffered = () => m_shell.Framework.GetCommand(CyCommandIDs.EditRedo).Enabled;
                 reorder("Send to back");
                 Assert.False(rectInFront());
-                ui.Key("ctrl+z");
-                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, redoOffered));
+                ui.Undo();
                 Assert.True(rectInFront());
-                ui.Key("ctrl+y");
-                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => !redoOffered()));
+                ui.Redo();
                 Assert.False(rectInFront());
                 reorder("Bring to front");
                 Assert.True(rectInFront());
-                ui.Key("ctrl+z");
-                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, redoOffered));
+                ui.Undo();
                 Assert.False(rectInFront());
             }
             finally
