@@ -179,21 +179,26 @@ namespace NorleNo.Tests.Design
         }
 
         /// <summary>
-        /// Undoes with ctrl+z once Edit > Undo is offered (the program's idle pass offers a command some time after
-        /// the change, and a shortcut of a command not offered does nothing) and waits until Edit > Redo is offered.
+        /// Presses a command's shortcut once the program offers the command: its idle pass offers a command some
+        /// time after the change, and a shortcut of a command not offered does nothing.
         /// </summary>
+        public void Shortcut(CyCommandID command, string keys)
+        {
+            Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => Offered(command)));
+            Key(keys);
+        }
+
+        /// <summary>Undoes with ctrl+z and waits until Edit > Redo is offered.</summary>
         public void Undo()
         {
-            Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => Offered(CyCommandIDs.EditUndo)));
-            Key("ctrl+z");
+            Shortcut(CyCommandIDs.EditUndo, "ctrl+z");
             Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => Offered(CyCommandIDs.EditRedo)));
         }
 
-        /// <summary>Redoes the last undo with ctrl+y once Edit > Redo is offered, and waits until it is no more.</summary>
+        /// <summary>Redoes the last undo with ctrl+y and waits until Edit > Redo is no more offered.</summary>
         public void Redo()
         {
-            Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => Offered(CyCommandIDs.EditRedo)));
-            Key("ctrl+y");
+            Shortcut(CyCommandIDs.EditRedo, "ctrl+y");
             Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => !Offered(CyCommandIDs.EditRedo)));
         }
 

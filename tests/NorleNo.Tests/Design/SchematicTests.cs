@@ -653,12 +653,12 @@ namespace NorleNo.Tests.Design
                 CySchematicDocument doc = DesignWith(ui, Tuple.Create("And2", new Point(200, 200)));
                 CyCanvas canvas = ui.CanvasOf(doc);
                 ui.Click(ui.ScreenOf(canvas, m_shell.Run(() => Centre(InstOf(doc, "And2_v1_0").Shape.EditBounds))));
-                ui.Key("ctrl+c");
+                ui.Shortcut(CyCommandIDs.EditCopy, "ctrl+c");
                 Point to = ui.ScreenOfClient(canvas, new Point(520, 400));
                 var area = new Rectangle(to.X - 40, to.Y - 25, 80, 50);
                 ui.MoveTo(new Point(to.X - 60, to.Y - 40));
                 byte[] empty = Shell.WindowLayoutTests.Screen(area);
-                ui.Key("ctrl+v");
+                ui.Shortcut(CyCommandIDs.EditPaste, "ctrl+v");
                 ui.MoveTo(new Point(to.X - 30, to.Y - 20));
                 ui.MoveTo(to);
                 Assert.NotEqual(empty, Shell.WindowLayoutTests.Screen(area));
