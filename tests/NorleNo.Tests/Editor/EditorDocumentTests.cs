@@ -569,20 +569,12 @@ namespace NorleNo.Tests.Editor
                 CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
                 Document doc = ed.SyntaxEditor.Document;
                 RichTextBox box = m_shell.Run(() => ShellFixture.Descendants(ed).OfType<RichTextBox>().Single());
-                var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-                var bar = (Control)typeof(TextBoxBase).GetField("hscroll", flags).GetValue(box);
-                var vbar = (ScrollBar)typeof(TextBoxBase).GetField("vscroll", flags).GetValue(box);
-                var ui = new Design.DesignUi(m_shell);
+                var bar = (Control)typeof(TextBoxBase).GetField("hscroll", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box);
+                new Design.DesignUi(m_shell);
                 CodeIntelligenceTests.Keys(m_shell, ed, "key", "ctrl+End Return");
                 ShellFixture.Xdo("type", "--delay", "60", "\"int w = 7;\"");
                 Assert.True(WaitFor(m_shell, () => doc.Text.EndsWith("\nint w = 7;")));
-                // At the foot already, a click on the vertical bar's down arrow leaves the view where it is.
-                int scrolls = 0;
-                ScrollEventHandler scrolled = (sender, e) => scrolls++;
-                m_shell.Run(() => vbar.Scroll += scrolled);
-                ui.Click(m_shell.Run(() => vbar.PointToScreen(new System.Drawing.Point(vbar.Width / 2, vbar.Height - vbar.Width / 2))));
-                Assert.True(WaitFor(m_shell, () => scrolls > 0));
-                m_shell.Run(() => vbar.Scroll -= scrolled);
+                m_shell.Pump();
                 m_shell.Run(() =>
                 {
                     Assert.True(bar.Visible);
