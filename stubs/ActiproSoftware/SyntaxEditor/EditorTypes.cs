@@ -180,7 +180,8 @@ namespace ActiproSoftware.SyntaxEditor
             // In hundredths of an inch, as the margins: the printer's and the preview's graphics measured it otherwise.
             float lineHeight = font.GetHeight(100);
             // Mono's printer graphics draw a unit, a hundredth of an inch, as a point (1/72 inch): the page fell off the paper.
-            if (!m_printDocument.PrintController.IsPreview && Environment.OSVersion.Platform != PlatformID.Win32NT) e.Graphics.ScaleTransform(0.72f, 0.72f);
+            // They keep their transform from one page to the next: it is set anew for each page.
+            if (!m_printDocument.PrintController.IsPreview && Environment.OSVersion.Platform != PlatformID.Win32NT) { e.Graphics.ResetTransform(); e.Graphics.ScaleTransform(0.72f, 0.72f); }
             float y = e.MarginBounds.Top;
             if (!string.IsNullOrEmpty(DocumentTitle))
             {

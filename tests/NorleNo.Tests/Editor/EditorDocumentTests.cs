@@ -300,6 +300,47 @@ namespace NorleNo.Tests.Editor
             }
         }
 
+        // Every printed page of a long file is drawn at the size of the first, with its margin and line
+        // pitch (Mono's printer graphics kept each page's transform for the next: page 2 was drawn at 72 %).
+        [Fact]
+        public void FilePrintDrawsEveryPageAtTheSizeOfTheFirst()
+        {
+            string dir = MakeDir();
+            string c = Path.Combine(dir, "pages.c");
+            File.WriteAllText(c, string.Concat(Enumerable.Range(1, 120).Select(i => "int page_" + i + " = " + i + ";\n")));
+            string pdfs = PdfFolder();
+            DateTime start = DateTime.Now.AddSeconds(-1);
+            Func<string> written = () => Directory.Exists(pdfs)
+                ? Directory.GetFiles(pdfs, "*.pdf").FirstOrDefault(f => File.GetLastWriteTime(f) >= start && File.ReadAllText(f).TrimEnd().EndsWith("%%EOF"))
+                : null;
+            try
+            {
+                CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
+                m_shell.Run(() => ed.SyntaxEditor.Focus());
+                ToolStripMenuItem print = MenuItem(m_shell, "&File", "&Print");
+                m_shell.WithDialog(() => print.PerformClick(), f => true, f => AllButtons(f).First(b => b.Text == "OK").PerformClick());
+                Assert.True(WaitFor(m_shell, () => written() != null), "no PDF in " + pdfs);
+                string pdf = written();
+                var bbox = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("pdftotext", "-bbox \"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });
+                // Each page's left margin and the pitch of its first two lines of text (after the title).
+                var pages = bbox.StandardOutput.ReadToEnd().Split(new[] { "<page" }, StringSplitOptions.None).Skip(1).Select(page =>
+                {
+                    var words = System.Text.RegularExpressions.Regex.Matches(page, "xMin=\"([\\d.]+)\" yMin=\"([\\d.]+)\"").Cast<System.Text.RegularExpressions.Match>()
+                        .Select(m => new { X = double.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture), Y = double.Parse(m.Groups[2].Value, System.Globalization.CultureInfo.InvariantCulture) }).ToList();
+                    var ys = words.Select(w => w.Y).Distinct().OrderBy(y => y).ToList();
+                    return new { Margin = Math.Round(words.Min(w => w.X)), Pitch = Math.Round(ys[2] - ys[1]) };
+                }).ToList();
+                Assert.True(pages.Count > 1, pages.Count + " page(s)");
+                Assert.All(pages, p => Assert.Equal(pages[0], p));
+                File.Delete(pdf);
+            }
+            finally
+            {
+                CloseAll(m_shell);
+                Directory.Delete(dir, true);
+            }
+        }
+
         // A tab-indented line (or 2 spaces and a tab) stands where one indented by TabSize (4) spaces
         // does: the text after the tab and a change of colour is not drawn a tab further (a tab after
         // text came first).
