@@ -224,8 +224,9 @@ namespace ActiproSoftware.SyntaxEditor
 
         public Document Document { get { return m_doc; } }
         public int Offset { get; set; }
-        public int TokenIndex { get { return m_doc.Tokens.IndexOf(Offset); } }
-        public IToken Token { get { int i = TokenIndex; return i >= 0 ? m_doc.Tokens[i] : null; } }
+        /// <summary>At the end of the text: the language's document end token, after the last token.</summary>
+        public int TokenIndex { get { return Offset == m_doc.Length ? m_doc.Tokens.Count : m_doc.Tokens.IndexOf(Offset); } }
+        public IToken Token { get { int i = TokenIndex; return i == m_doc.Tokens.Count ? m_doc.Language.CreateDocumentEndToken(m_doc.Length, null) : i >= 0 ? m_doc.Tokens[i] : null; } }
         public bool IsAtTokenStart { get { var t = Token; return t != null && t.StartOffset == Offset; } }
         public int DocumentLineIndex { get { return m_doc.Lines.IndexOf(Offset); } }
         public DocumentLine DocumentLine { get { return m_doc.Lines[DocumentLineIndex]; } }

@@ -415,6 +415,29 @@ namespace NorleNo.Tests.Editor
             }
         }
 
+        // Return after a `{` typed at the very end of the text indents the new line one level, as in the
+        // middle of a file (at the end the `{` itself was read as the token at the caret).
+        [Fact]
+        public void ReturnAfterABraceAtTheEndOfTheTextIndentsTheNextLine()
+        {
+            string dir = MakeDir();
+            string c = Path.Combine(dir, "end.c");
+            File.WriteAllText(c, "int f(int a)\n");
+            try
+            {
+                CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
+                Document doc = ed.SyntaxEditor.Document;
+                CodeIntelligenceTests.Keys(m_shell, ed, "key", "ctrl+End braceleft Return x semicolon");
+                Assert.True(WaitFor(m_shell, () => doc.Text.EndsWith("x;")), m_shell.Run(() => doc.Text));
+                Assert.Equal("    x;", m_shell.Run(() => doc.Lines[2].Text));
+            }
+            finally
+            {
+                CloseAll(m_shell);
+                Directory.Delete(dir, true);
+            }
+        }
+
         // Edit > Snippets > Insert Snippet on an indented line: the snippet's later lines take the
         // line's indent, and the caret stands where the snippet's $end$ was.
         [Fact]
