@@ -55,9 +55,7 @@ namespace NorleNo.Gde.Common
                     {
                         PointF start = new PointF((float)wire.From.X, (float)wire.From.Y);
                         PointF end = new PointF((float)wire.To.X, (float)wire.To.Y);
-                        // CyTermType.Invalid marks these wires as having no terminal type of their
-                        // own.
-                        CyWire w = RbrAddWireToModel(start, end, wireName, CyTermType.Invalid);
+                        CyWire w = RbrAddWireToModel(start, end, wireName, CyTermType.DIGITAL);
                         Debug.Assert(w.WireShape.Tag is CyCarton);
                         CyCarton carton = w.WireShape.Tag as CyCarton;
                         ICyUndoObj undo = carton.UndoObj;

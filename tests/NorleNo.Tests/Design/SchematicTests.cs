@@ -202,6 +202,31 @@ namespace NorleNo.Tests.Design
             }
         }
 
+        // J30: the wires routed anew when a wired instance is dragged are digital wires (drawn
+        // green), as the wire drawn before the move.
+        [Fact]
+        public void WiresOfAMovedInstanceKeepTheirType()
+        {
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CyInst xor, and;
+                CySchematicDocument doc = WiredXorAnd(ui, out xor, out and);
+                CyCanvas canvas = ui.CanvasOf(doc);
+                RectangleF body = m_shell.Run(() => xor.Shape.EditBounds);
+                Point grab = ui.ScreenOf(canvas, new PointF(body.Left + body.Width / 3, body.Top + body.Height / 2));
+                ui.Click(ui.ScreenOfClient(canvas, new Point(300, 400)));
+                ui.Drag(grab, new Point(grab.X + 2, grab.Y + 122));
+                Assert.True(m_shell.Run(() => doc.Model.WireCount) > 1);
+                Assert.All(m_shell.Run(() => doc.Model.Wires.Select(w => w.WireShape.Type).ToArray()), t => Assert.Equal(CyTermType.DIGITAL, t));
+            }
+            finally
+            {
+                DesignUi.Park();
+                m_shell.RunAcceptingQuestions(() => NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace());
+            }
+        }
+
         // J30: a click on Xor2 and, within the double-click time, a press that drags it while
         // its wire is rubber-banded: the program stays idle while the button is held (it spun,
         // posting the routing state to the status bar on every idle pass) and the dropped
