@@ -287,7 +287,9 @@ namespace NorleNo.Framework
             }
 
             // The map is replaced together with the text so old line numbers cannot link to new
-            // lines.
+            // lines. A selection is dropped first: Mono's box reads it over the old lines while it
+            // lays out the emptied text (scroll bar change), and threw.
+            Pane.SelectionLength = 0;
             Pane.Text = String.Empty;
             m_map = new CyDocLocMap();
         }

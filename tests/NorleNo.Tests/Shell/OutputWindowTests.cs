@@ -1,3 +1,4 @@
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
@@ -29,6 +30,38 @@ namespace NorleNo.Tests.Shell
                 Assert.True(fwk.RaiseCommand(CyCommandID.ObtainID("Output", "ClearAll")));
                 Assert.True(output.GetAllText(out text).IsOk);
                 Assert.DoesNotContain("Output window test line", text);
+            });
+        }
+
+        // Clear All with the Output's text selected (Ctrl+A) and its scroll bar down: Mono's box read the
+        // old selection while it laid out the emptied text, and the program ended.
+        [Fact]
+        public void ClearAllWithTheTextSelectedEmptiesTheOutputAndTheProgramGoesOn()
+        {
+            WellaTo fwk = m_shell.Framework;
+            RichTextBox box = null;
+            Point[] at = m_shell.Run(() =>
+            {
+                for (int i = 0; i < 60; i++)
+                    CyApp.CurrentMsgMgr.WriteLine("Output line " + i);
+                CyOutputToolWindow output = fwk.ToolWindows.OfType<CyOutputToolWindow>().Single();
+                output.Activate(true);
+                box = ShellFixture.Descendants(output).OfType<RichTextBox>().Single(b => b.Visible);
+                ToolStrip bar = ShellFixture.Descendants(output).OfType<ToolStrip>().Single();
+                Rectangle clear = bar.Items.Cast<ToolStripItem>().Single(i => i.Text == "Clear All").Bounds;
+                return new[] { box.PointToScreen(new Point(box.Width / 2, box.Height / 2)),
+                    bar.PointToScreen(new Point(clear.X + clear.Width / 2, clear.Y + clear.Height / 2)) };
+            });
+            ShellFixture.Xdo("windowfocus", "--sync", m_shell.Run(() => fwk.Form.Handle).ToString());
+            ShellFixture.Xdo("mousemove", at[0].X.ToString(), at[0].Y.ToString(), "click", "1");
+            ShellFixture.Xdo("key", "ctrl+a");
+            Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => box.SelectionStart == 0 && box.SelectionLength >= box.TextLength));
+            ShellFixture.Xdo("mousemove", at[1].X.ToString(), at[1].Y.ToString(), "click", "1");
+            Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => box.TextLength == 0));
+            m_shell.Run(() =>
+            {
+                CyApp.CurrentMsgMgr.WriteLine("Output after Clear All");
+                Assert.Contains("Output after Clear All", box.Text);
             });
         }
     }
