@@ -246,6 +246,9 @@ namespace NorleNo.Gde.Common {
                 Canvas.ShapeAdded -= canvas_ShapeAdded;
                 Canvas.KeyDown -= canvas_KeyDown;
                 Canvas.CalcToolTipOnTheFlyHandler = null;
+                // The canvas is the sheet's (undo and redo show a removed page again): it leaves
+                // the panel, which is disposed with this editor.
+                DisplayControl.Controls.Remove(Canvas);
 
                 // This removes every command handler registered in the constructor, including the
                 // null tool registrations.

@@ -715,6 +715,43 @@ namespace NorleNo.Tests.Design
             }
         }
 
+        // Issue 72 item 1: Page 2 with And2 on it, taken away with its tab's Delete Page: Ctrl+Z
+        // shows it again, drawn with its part, Ctrl+Y takes it away again, and the design saves
+        // and closes (the page's editor disposed the sheet's canvas, which undo gave back dead).
+        [Fact]
+        public void DeletedPageComesBackWithUndoAndGoesWithRedo()
+        {
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CySchematicDocument doc = DesignUi.NewDesign(m_shell, DesignUi.NewFolder());
+                var tabs = m_shell.Run(() => (ActiproSoftware.UIStudio.TabStrip.TabStrip)doc.ActiveEditor.DisplayControl.Parent.Parent);
+                Action<int, string> tabMenu = (page, item) =>
+                {
+                    ui.Click(m_shell.Run(() => { Rectangle r = tabs.GetTabRect(page); return tabs.PointToScreen(new Point(r.X + r.Width / 2, r.Y + r.Height / 2)); }), 1, 3);
+                    ui.ClickMenuItem(item);
+                };
+                tabMenu(0, "Add Schematic Page");
+                ui.DropFromCatalog("And2", ui.ScreenOfClient(ui.CanvasOf(doc), new Point(300, 300)));
+                ui.Click(ui.ScreenOfClient(ui.CanvasOf(doc), new Point(500, 400)));
+                tabMenu(1, "Delete Page");
+                ui.Undo();
+                CyCanvas canvas = ui.CanvasOf(doc);
+                Assert.Equal(new[] { 2, 1 }, m_shell.Run(() => new[] { tabs.TabCount, tabs.SelectedIndex }));
+                Assert.True(m_shell.Run(() => !canvas.IsDisposed && canvas.Visible && InstOf(doc, "And2_v1_0").Shape.Canvas == canvas));
+                ui.Redo();
+                Assert.Equal(1, m_shell.Run(() => tabs.TabCount));
+                ui.Save(doc);
+                Assert.False(m_shell.Run(() => doc.IsModified));
+                m_shell.Run(() => m_shell.Framework.DocumentManager.Close(doc));
+            }
+            finally
+            {
+                DesignUi.Park();
+                m_shell.RunAcceptingQuestions(() => NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace());
+            }
+        }
+
         // Issue 63 item 3: Buffer turned with its menu's Shape > Rotate right has its pin names and
         // text where undo and redo (which build it again from its symbol) put them (the texts'
         // bounds stayed where they were before the turn, and they were drawn outside the body).
