@@ -1333,7 +1333,13 @@ namespace NorleNo.Common.GdeGfxlib
             {
                 if (m_editRotation != 0.0f) m.RotateAt(m_editRotation, m_editRotationPt, MatrixOrder.Append);
                 m.Translate(m_editTranslation.X, m_editTranslation.Y, MatrixOrder.Append);
-                e.Graphics.MultiplyTransform(m, MatrixOrder.Prepend);
+                // The transform is set whole: Mono's MultiplyTransform also moves the clip on the
+                // screen when the view is zoomed, and a moved preview was drawn only in part.
+                using (Matrix g = e.Graphics.Transform)
+                {
+                    g.Multiply(m, MatrixOrder.Prepend);
+                    e.Graphics.Transform = g;
+                }
             }
             ApplyScaleEditMode(e.Graphics);
             // The clip is handed on where the shape stands before the edit: a group draws only

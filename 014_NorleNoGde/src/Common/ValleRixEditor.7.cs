@@ -225,7 +225,9 @@ namespace NorleNo.Gde.Common
             foreach (ICyPastable item in pasteItems)
             {
                 CyShape shape = item.GetTemporaryShape(Model);
-                shape.EditStart(true);
+                // Only the preview is drawn: the copy's own place is the copied part's, where a
+                // second drawing doubled that part's name.
+                shape.EditStart(false);
                 // Temporary shapes go onto the canvas only, in layer 2, and are kept in the
                 // pending lists. They are not inserted into the model here, so no undo entry is
                 // pushed at this point.

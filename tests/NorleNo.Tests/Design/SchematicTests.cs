@@ -672,6 +672,42 @@ namespace NorleNo.Tests.Design
             }
         }
 
+        // Issue 72 item 2: in a zoomed-out view a pasted And2 moved a few pixels at a time is drawn
+        // whole at the pointer (Mono's MultiplyTransform moved the preview's clip), and the copied
+        // And2 looks as before while the paste is pending (the copy was drawn at its place too).
+        [Fact]
+        public void PastedCopyIsDrawnWholeAfterMovesAndTheSourceAsBefore()
+        {
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CySchematicDocument doc = DesignWith(ui, Tuple.Create("And2", new Point(150, 150)));
+                CyCanvas canvas = ui.CanvasOf(doc);
+                ui.Shortcut(CyCommandIDs.ViewZoomOut, "ctrl+minus");
+                Rectangle source = m_shell.Run(() => canvas.RectangleToScreen(Rectangle.Inflate(
+                    Rectangle.Round(canvas.WorldToClient(InstOf(doc, "And2_v1_0").Shape.MaxDisplayBounds)), 4, 4)));
+                ui.Click(new Point(source.X + source.Width / 2, source.Y + source.Height / 2));
+                ui.Shortcut(CyCommandIDs.EditCopy, "ctrl+c");
+                ui.Click(ui.ScreenOfClient(canvas, new Point(520, 100)));
+                Point to = ui.ScreenOfClient(canvas, new Point(600, 400));
+                ui.MoveTo(to);
+                byte[] before = Shell.WindowLayoutTests.Screen(source);
+                ui.Shortcut(CyCommandIDs.EditPaste, "ctrl+v");
+                for (int i = 1; i <= 4; i++) ui.MoveTo(new Point(to.X + 3 * i, to.Y + 2 * i));
+                var copy = new Rectangle(to.X - source.Width, to.Y - source.Height, 2 * source.Width + 12, 2 * source.Height + 8);
+                byte[] moved = Shell.WindowLayoutTests.Screen(copy);
+                m_shell.Run(() => canvas.Refresh());
+                Assert.Equal(Shell.WindowLayoutTests.Screen(copy), moved);
+                Assert.Equal(before, Shell.WindowLayoutTests.Screen(source));
+                ui.Key("Escape");
+            }
+            finally
+            {
+                DesignUi.Park();
+                m_shell.RunAcceptingQuestions(() => NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace());
+            }
+        }
+
         // Issue 63 item 2: Page 2, added with the page tab's Add Schematic Page and taken away
         // with its Delete Page while its canvas has the keyboard: Page 1 is shown and selected, the
         // editor goes on, and the saved design has one page (Mono's tab control broke, and no
