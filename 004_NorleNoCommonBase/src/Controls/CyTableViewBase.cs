@@ -957,6 +957,8 @@ namespace NorleNo.Common.Base.Controls
             if (m_suspendBoundsCount == 0)
             {
                 OnSuspendBoundsUpdatesStateChanged(EventArgs.Empty);
+                // Rows cleared (Rows.Clear suspends too) get their placeholder row back at the end.
+                m_rowDeleter.EnsurePlaceholder();
                 if (m_boundsDirty) UpdateAllBounds();
             }
         }

@@ -58,11 +58,12 @@ namespace NorleNo.Common.Base.Controls
             return m_rows.Contains(row);
         }
 
-        /// <summary>Adds the row at the end and returns its index.</summary>
+        /// <summary>Adds the row at the end (before a table's placeholder row) and returns its index.</summary>
         public int Add(CyTableViewRow row)
         {
-            Insert(m_rows.Count, row);
-            return m_rows.Count - 1;
+            int index = (m_owningRow == null && m_rows.Count > 0 && m_rows[m_rows.Count - 1].IsPlaceholder && false == row.IsPlaceholder) ? m_rows.Count - 1 : m_rows.Count;
+            Insert(index, row);
+            return index;
         }
 
         public void AddRange(IEnumerable<CyTableViewRow> rows)

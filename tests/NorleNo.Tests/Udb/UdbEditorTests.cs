@@ -241,6 +241,36 @@ namespace NorleNo.Tests.Udb
             }
         }
 
+        // Issue 74.1: the properties panel's Inputs, Outputs and Variables tables each end with a
+        // blank row (loading a document's rows cleared it away); a name typed there adds the entry.
+        [Fact]
+        public void EachTableEndsWithABlankRowThatAddsAnEntry()
+        {
+            CyUdbDocument doc = NewUdb("Vars");
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CyTableViewBase[] tables = m_shell.Run(() => Shell.ShellFixture.Descendants(m_shell.Framework.Form).OfType<CyTableViewBase>()
+                    .Where(t => t is CyUdbInputTable || t is CyUdbOutputTable || t is CyUdbVariableTable).ToArray());
+                Assert.Equal(3, tables.Length);
+                Assert.All(tables, t => Assert.True(m_shell.Run(() => t.Rows.Count > 0 && t.Rows[t.Rows.Count - 1].IsPlaceholder), t.GetType().Name));
+                CyTableViewBase vars = tables.Single(t => t is CyUdbVariableTable);
+                Point blank = m_shell.Run(() =>
+                {
+                    Rectangle r = vars.RectangleToScreen(vars.Rows[vars.Rows.Count - 1].Cells[0].Bounds, CyTableViewBase.CyCoordinateSystem.World);
+                    return new Point(r.X + r.Width / 2, r.Y + r.Height / 2);
+                });
+                ui.Click(blank);
+                ui.Key("c", "n", "t", "Return");
+                Assert.Equal(new[] { "cnt" }, m_shell.Run(() => doc.Model.Variables.Select(v => v.Name.CanonicalName).ToArray()));
+                Assert.True(m_shell.Run(() => vars.Rows[vars.Rows.Count - 1].IsPlaceholder));
+            }
+            finally
+            {
+                Close();
+            }
+        }
+
         /// <summary>Two FSM states placed from the palette, left to right.</summary>
         CyUdbFsmState[] TwoStates(DesignUi ui, CyCanvas canvas, CyUdbModel model)
         {
