@@ -199,7 +199,7 @@ namespace NorleNo.Framework.SCCMgr
             string finalSummary1 = msgMgr.CyFormatMsg(out dLoc, "scc", "M0007", CyStsMsgFormat.DEVELOPMENT, detailsString1);
             return msgMgr.ShowMsg("scc", "M0007", finalSummary1, detailsString1, strMessage1, null, CyStsMsgLevel.INFORMATION, CyStsMsgType.OK, CyStsMsgResult.OK, dLoc);
         }
-        internal static CyStsMsgDisp.CyDialogResult PerformingAction(CyStsMsgMgr msgMgr, string action, string plugin, string context, string item)
+        internal static CyStsMsgDisp.CyDialogResult PerformingAction(CyStsMsgMgr msgMgr, string action, string context, string plugin, string item)
         {
             
             return scc.M0007(msgMgr, action, plugin, context, item);

@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
+using NorleNo.Framework;
 using NorleNo.Framework.SCCMgr;
 using Xunit;
 
@@ -37,6 +38,36 @@ namespace NorleNo.Tests.Shell
             var results = m_shell.Run(() => scc.Checkout(new[] { file }, true).ToList());
             Assert.True(results.Single().Value.IsOk);
             Assert.True((File.GetAttributes(file) & FileAttributes.ReadOnly) == 0);
+        }
+
+        // Issue 74.2: with Tools > Options > Source Control "Log source control actions in the
+        // Output window" ticked, a checkout's log line names the plugin and the context each in
+        // its place (the two were swapped).
+        [Fact]
+        public void TheCheckoutLogLineNamesThePluginAndTheContext()
+        {
+            string file = ShellFixture.TempFile("scclog.txt", "x");
+            CySCCSettings settings = CyApp.AquireSettings<CySCCSettings>();
+            bool before = m_shell.Run(() => settings.LogSCCActions);
+            try
+            {
+                m_shell.WithDialog<CyOptionsDialog>(() => m_shell.Framework.RaiseCommand(CyCommandIDs.ToolsOptions), dialog =>
+                {
+                    TreeView tree = dialog.Controls.OfType<TreeView>().Single();
+                    tree.SelectedNode = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == "Source Control").Nodes.Cast<TreeNode>().Single(n => n.Text == "General");
+                    ShellFixture.Descendants(dialog).OfType<CheckBox>().Single(c => c.Text == "Log source control actions in the Output window").Checked = true;
+                    Click(dialog, "OK");
+                });
+                CySCCMgr scc = m_shell.Run(() => CySCCMgr.GetAppPlugin());
+                m_shell.Run(() => scc.Checkout(new[] { file }, true).ToList());
+                string text = null;
+                m_shell.Run(() => m_shell.Framework.AutomationApp.OutputWindow.GetAllText(out text));
+                Assert.Contains("Performing \"Checkout\" action. Plugin: \"No source control\", context: \"" + file + "\"", text);
+            }
+            finally
+            {
+                m_shell.Run(() => settings.LogSCCActions = before);
+            }
         }
 
         private static void Click(Control c, string text)
