@@ -736,7 +736,7 @@ namespace NorleNo.Tests.Design
         // Issue 63 item 2: Page 2, added with the page tab's Add Schematic Page and taken away
         // with its Delete Page while its canvas has the keyboard: Page 1 is shown and selected, the
         // editor goes on, and the saved design has one page (Mono's tab control broke, and no
-        // sheet was made active).
+        // sheet was made active). Undo and redo of the deletion bring the page back and take it away.
         [Fact]
         public void PageAddedAndDeletedFromItsTab()
         {
@@ -752,10 +752,19 @@ namespace NorleNo.Tests.Design
                 };
                 tabMenu(0, "Add Schematic Page");
                 Assert.Equal(2, m_shell.Run(() => doc.Model.SheetMgr.SheetCount));
-                ui.Click(ui.ScreenOfClient(ui.CanvasOf(doc), new Point(300, 300)));
+                ui.DropFromCatalog("And2", ui.ScreenOfClient(ui.CanvasOf(doc), new Point(300, 300)));
+                ui.Click(ui.ScreenOfClient(ui.CanvasOf(doc), new Point(500, 400)));
                 tabMenu(1, "Delete Page");
                 Assert.Equal(new[] { 1, 0 }, m_shell.Run(() => new[] { tabs.TabCount, tabs.SelectedIndex }));
                 Assert.Equal(0, m_shell.Run(() => doc.Model.SheetMgr.ActiveSheet.SheetIndex));
+                // Issue 72 item 1: Ctrl+Z shows Page 2 again, drawn with its part, and Ctrl+Y takes
+                // it away again (the page's editor disposed the sheet's canvas, which undo gave back dead).
+                ui.Undo();
+                CyCanvas canvas = ui.CanvasOf(doc);
+                Assert.Equal(new[] { 2, 1 }, m_shell.Run(() => new[] { tabs.TabCount, tabs.SelectedIndex }));
+                Assert.True(m_shell.Run(() => !canvas.IsDisposed && canvas.Visible && InstOf(doc, "And2_v1_0").Shape.Canvas == canvas));
+                ui.Redo();
+                Assert.Equal(1, m_shell.Run(() => tabs.TabCount));
                 ui.DropFromCatalog("And2", ui.ScreenOfClient(ui.CanvasOf(doc), new Point(300, 300)));
                 Assert.Single(m_shell.Run(() => doc.Model.Insts.ToArray()));
                 ui.Save(doc);
@@ -768,43 +777,6 @@ namespace NorleNo.Tests.Design
                     Assert.True(fwk.DocumentManager.OpenFile(file, out openErr), openErr.Message);
                     return ((CySchematicDocument)fwk.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName == file)).Model.SheetMgr.SheetCount;
                 }));
-            }
-            finally
-            {
-                DesignUi.Park();
-                m_shell.RunAcceptingQuestions(() => NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace());
-            }
-        }
-
-        // Issue 72 item 1: Page 2 with And2 on it, taken away with its tab's Delete Page: Ctrl+Z
-        // shows it again, drawn with its part, Ctrl+Y takes it away again, and the design saves
-        // and closes (the page's editor disposed the sheet's canvas, which undo gave back dead).
-        [Fact]
-        public void DeletedPageComesBackWithUndoAndGoesWithRedo()
-        {
-            try
-            {
-                var ui = new DesignUi(m_shell);
-                CySchematicDocument doc = DesignUi.NewDesign(m_shell, DesignUi.NewFolder());
-                var tabs = m_shell.Run(() => (ActiproSoftware.UIStudio.TabStrip.TabStrip)doc.ActiveEditor.DisplayControl.Parent.Parent);
-                Action<int, string> tabMenu = (page, item) =>
-                {
-                    ui.Click(m_shell.Run(() => { Rectangle r = tabs.GetTabRect(page); return tabs.PointToScreen(new Point(r.X + r.Width / 2, r.Y + r.Height / 2)); }), 1, 3);
-                    ui.ClickMenuItem(item);
-                };
-                tabMenu(0, "Add Schematic Page");
-                ui.DropFromCatalog("And2", ui.ScreenOfClient(ui.CanvasOf(doc), new Point(300, 300)));
-                ui.Click(ui.ScreenOfClient(ui.CanvasOf(doc), new Point(500, 400)));
-                tabMenu(1, "Delete Page");
-                ui.Undo();
-                CyCanvas canvas = ui.CanvasOf(doc);
-                Assert.Equal(new[] { 2, 1 }, m_shell.Run(() => new[] { tabs.TabCount, tabs.SelectedIndex }));
-                Assert.True(m_shell.Run(() => !canvas.IsDisposed && canvas.Visible && InstOf(doc, "And2_v1_0").Shape.Canvas == canvas));
-                ui.Redo();
-                Assert.Equal(1, m_shell.Run(() => tabs.TabCount));
-                ui.Save(doc);
-                Assert.False(m_shell.Run(() => doc.IsModified));
-                m_shell.Run(() => m_shell.Framework.DocumentManager.Close(doc));
             }
             finally
             {

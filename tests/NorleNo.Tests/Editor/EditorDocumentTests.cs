@@ -268,7 +268,9 @@ namespace NorleNo.Tests.Editor
 
         // File > Print of a file longer than a page prints every line once and in order, each page going
         // on where the last stopped (Mono's printer drew the page a third larger than measured: the lines
-        // at each page's foot fell off the paper).
+        // at each page's foot fell off the paper), and every page is drawn at the size of the first, with
+        // its margin and line pitch (Mono's printer graphics kept each page's transform for the next: page 2
+        // was drawn at 72 %).
         [Fact]
         public void FilePrintPrintsEveryLineOfALongFileOnceAndInOrder()
         {
@@ -291,36 +293,6 @@ namespace NorleNo.Tests.Editor
                 var text = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("pdftotext", "\"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });
                 var printed = System.Text.RegularExpressions.Regex.Matches(text.StandardOutput.ReadToEnd(), @"/\* line (\d+) \*/").Cast<System.Text.RegularExpressions.Match>().Select(m => int.Parse(m.Groups[1].Value));
                 Assert.Equal(Enumerable.Range(1, 120), printed);
-                File.Delete(pdf);
-            }
-            finally
-            {
-                CloseAll(m_shell);
-                Directory.Delete(dir, true);
-            }
-        }
-
-        // Every printed page of a long file is drawn at the size of the first, with its margin and line
-        // pitch (Mono's printer graphics kept each page's transform for the next: page 2 was drawn at 72 %).
-        [Fact]
-        public void FilePrintDrawsEveryPageAtTheSizeOfTheFirst()
-        {
-            string dir = MakeDir();
-            string c = Path.Combine(dir, "pages.c");
-            File.WriteAllText(c, string.Concat(Enumerable.Range(1, 120).Select(i => "int page_" + i + " = " + i + ";\n")));
-            string pdfs = PdfFolder();
-            DateTime start = DateTime.Now.AddSeconds(-1);
-            Func<string> written = () => Directory.Exists(pdfs)
-                ? Directory.GetFiles(pdfs, "*.pdf").FirstOrDefault(f => File.GetLastWriteTime(f) >= start && File.ReadAllText(f).TrimEnd().EndsWith("%%EOF"))
-                : null;
-            try
-            {
-                CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
-                m_shell.Run(() => ed.SyntaxEditor.Focus());
-                ToolStripMenuItem print = MenuItem(m_shell, "&File", "&Print");
-                m_shell.WithDialog(() => print.PerformClick(), f => true, f => AllButtons(f).First(b => b.Text == "OK").PerformClick());
-                Assert.True(WaitFor(m_shell, () => written() != null), "no PDF in " + pdfs);
-                string pdf = written();
                 var bbox = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("pdftotext", "-bbox \"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });
                 // Each page's left margin and the pitch of its first two lines of text (after the title).
                 var pages = bbox.StandardOutput.ReadToEnd().Split(new[] { "<page" }, StringSplitOptions.None).Skip(1).Select(page =>
