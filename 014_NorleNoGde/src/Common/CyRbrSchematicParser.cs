@@ -411,9 +411,10 @@ namespace NorleNo.Gde.Common
                     {
                         rbrConnections.Add(new CyRbrAnchorPointPair(currentAnchor, adjacentTerms[0], WireName(currentAnchor)));
                     }
-                    else if (adjacentWires.Count == 1 && !adjacentWires[0].Selected)
+                    else if (adjacentWires.Count == 1 && !adjacentWires[0].Selected && !adjacentWires[0].Visited)
                     {
-                        // no deep connection; keep the name, too
+                        // no deep connection; keep the name, too. A wire another traversal has
+                        // reached is left to it, or it would be dropped twice.
                         if (currentDepth < WireRemovalDepth && !((adjacentWires[0] as CyRbrWireAnchor).HasName))
                         {
                             // The prefix ++ makes the recursive call see the new depth, and the

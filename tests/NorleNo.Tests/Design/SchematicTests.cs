@@ -227,6 +227,40 @@ namespace NorleNo.Tests.Design
             }
         }
 
+        // J30: Xor2's y wired to And2's a with the double click a little off a's end (a short
+        // wire is left selected at a), then And2 dragged down: the wire into a was dropped twice
+        // (once from a, once from the short wire) and the program ended.
+        [Fact]
+        public void InstanceAtAWiresEndDraggedWithAShortWireOnItsPin()
+        {
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CySchematicDocument doc = DesignUi.NewDesign(m_shell, DesignUi.NewFolder());
+                CyCanvas canvas = ui.CanvasOf(doc);
+                ui.DropFromCatalog("Xor2", ui.ScreenOfClient(canvas, new Point(200, 200)));
+                ui.DropFromCatalog("And2", ui.ScreenOfClient(canvas, new Point(450, 200)));
+                CyInst and = m_shell.Run(() => doc.Model.Insts.Single(i => i.ComponentName == "And2_v1_0"));
+                CyInst xor = m_shell.Run(() => doc.Model.Insts.Single(i => i.ComponentName == "Xor2_v1_0"));
+                PointF from = ContactOf(xor, "y"), to = ContactOf(and, "a");
+                ui.Click(ui.ScreenOfClient(canvas, new Point(300, 400)));
+                ui.Key("w");
+                ui.Click(ui.ScreenOf(canvas, from));
+                ui.Click(ui.ScreenOf(canvas, to) + new Size(4, -3), 2);
+                ui.Key("Escape");
+
+                Point grab = ui.ScreenOf(canvas, m_shell.Run(() => Centre(and.Shape.EditBounds)));
+                ui.Drag(grab, new Point(grab.X, grab.Y + 60));
+                Assert.True(ContactOf(and, "a").Y > to.Y + 20, "And2 moved down");
+                Assert.Contains(m_shell.Run(() => xor.Terminals.Single(t => t.UserGivenName == "y").CanonicalName), WiredTerminals(doc.Model));
+            }
+            finally
+            {
+                DesignUi.Park();
+                m_shell.RunAcceptingQuestions(() => NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace());
+            }
+        }
+
         // J30: a click on Xor2 and, within the double-click time, a press that drags it while
         // its wire is rubber-banded: the program stays idle while the button is held (it spun,
         // posting the routing state to the status bar on every idle pass) and the dropped
