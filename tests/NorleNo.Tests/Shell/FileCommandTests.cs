@@ -161,6 +161,8 @@ namespace NorleNo.Tests.Shell
                     var tab = tabs.GetTabRect(tabs.TabPages.IndexOf((TabPage)edA.Parent));
                     return tabs.PointToScreen(new System.Drawing.Point(tab.X + tab.Width / 2, tab.Y + tab.Height / 2));
                 });
+                // The keys once the text has the keyboard: a Shift pressed while the focus still moves is lost (qQ).
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => edA.SyntaxEditor.ContainsFocus));
                 ShellFixture.Xdo("type", "--delay", "60", "QQ");
                 // Ctrl+S once the program's idle pass has enabled File > Save for the changed file.
                 Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => edA.IsModified && m_shell.Framework.GetCommand(CyCommandIDs.FileSave).Enabled));
