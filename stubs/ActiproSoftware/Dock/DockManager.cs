@@ -434,6 +434,9 @@ namespace ActiproSoftware.UIStudio.Dock
 
         private void ShowAutoHidden(ToolWindow w, DockStyle side)
         {
+            // Mono leaves the focus in a window taken out of the form, where no click in the form takes it back: the
+            // document in front takes it first.
+            if (w.ContainsFocus) SelectedDocument?.Activate(true);
             RemoveFromLayout(w);
             w.IsAutoHidden = true;
             w.LastSide = side;

@@ -205,6 +205,38 @@ namespace NorleNo.Tests.Shell
             }
         }
 
+        // Issue 73 item 2: a click in the Workspace Explorer, Auto Hide of its tab's menu, a click in b.c's text: zz goes
+        // into b.c (it went nowhere, Alt+F too: the explorer left the form with the focus).
+        [Fact]
+        public void AfterAutoHideOfTheFocusedToolWindowAClickInADocumentTakesKeys()
+        {
+            WellaTo fwk = m_shell.Framework;
+            var ui = new Design.DesignUi(m_shell);
+            try
+            {
+                CyFileEditor edB = m_shell.Run(() => Editor.EditorDocumentTests.Open(fwk, ShellFixture.TempFile("b.c", "int b;\n")));
+                CyToolWindow explorer = m_shell.Run(() => fwk.ToolWindows.OfType<CyExplorerWindow>().Single());
+                ShellFixture.Xdo("windowfocus", "--sync", m_shell.Run(() => fwk.Form.Handle).ToString());
+                ui.Click(m_shell.Run(() => explorer.PointToScreen(new Point(explorer.Width / 2, explorer.Height / 3))));
+                ui.Click(m_shell.Run(() =>
+                {
+                    var tabs = (TabControl)explorer.Parent.Parent;
+                    Rectangle tab = tabs.GetTabRect(tabs.TabPages.IndexOf((TabPage)explorer.Parent));
+                    return tabs.PointToScreen(new Point(tab.X + tab.Width / 2, tab.Y + tab.Height / 2));
+                }), 1, 3);
+                ui.ClickMenuItem("Auto Hide");
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => explorer.State == ToolWindowState.AutoHide));
+                ui.Click(m_shell.Run(() => edB.PointToScreen(new Point(edB.Width / 2, edB.Height / 2))));
+                ShellFixture.Xdo("type", "--delay", "60", "zz");
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => edB.SyntaxEditor.Document.Text.Contains("zz")), m_shell.Run(() => edB.SyntaxEditor.Document.Text));
+            }
+            finally
+            {
+                Editor.EditorDocumentTests.CloseAll(m_shell);
+                m_shell.Run(() => Assert.True(fwk.RaiseCommand(WellaTo.ResetLayoutId)));
+            }
+        }
+
         // Window > Reset Layout with a 2,000-line file open sizes the tool bars' panels of the form (each
         // size lays the form out, the editor too) a few times: it was once per tool bar change, for minutes.
         [Fact]
