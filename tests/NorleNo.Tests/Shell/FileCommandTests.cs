@@ -257,7 +257,7 @@ namespace NorleNo.Tests.Shell
         /// tests' display runs none): it names the window the active one on the root window, and the
         /// program activates its form. The name is then taken away again, as before.
         /// </summary>
-        private void WindowManagerActivates(Form form)
+        internal static void WindowManagerActivates(ShellFixture m_shell, Form form)
         {
             bool activated = false;
             EventHandler done = (sender, e) => activated = true;
@@ -291,7 +291,7 @@ namespace NorleNo.Tests.Shell
                 ShellFixture.Xdo("type", "--delay", "60", "abc");
                 Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => box("m_findComboBox").Text == "abc"));
                 Click(() => box("m_replaceComboBox").PointToScreen(new System.Drawing.Point(10, box("m_replaceComboBox").Height / 2)));
-                WindowManagerActivates(m_shell.Run(() => replace.FindForm()));
+                WindowManagerActivates(m_shell, m_shell.Run(() => replace.FindForm()));
                 ShellFixture.Xdo("type", "--delay", "60", "XYZ");
                 Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => box("m_replaceComboBox").Text == "XYZ"));
                 Assert.Equal("abc", m_shell.Run(() => box("m_findComboBox").Text));

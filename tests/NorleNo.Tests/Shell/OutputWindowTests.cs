@@ -53,6 +53,8 @@ namespace NorleNo.Tests.Shell
                     bar.PointToScreen(new Point(clear.X + clear.Width / 2, clear.Y + clear.Height / 2)) };
             });
             ShellFixture.Xdo("windowfocus", "--sync", m_shell.Run(() => fwk.Form.Handle).ToString());
+            // As a window manager activates the form once a dialog has closed (the tests' display runs none).
+            FileCommandTests.WindowManagerActivates(m_shell, m_shell.Run(() => fwk.Form));
             ShellFixture.Xdo("mousemove", at[0].X.ToString(), at[0].Y.ToString(), "click", "1");
             ShellFixture.Xdo("key", "ctrl+a");
             Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => box.SelectionStart == 0 && box.SelectionLength >= box.TextLength));
