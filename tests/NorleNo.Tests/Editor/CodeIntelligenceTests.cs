@@ -56,6 +56,8 @@ namespace NorleNo.Tests.Editor
             int released = 0;
             KeyEventHandler up = (sender, e) => released++;
             shell.Run(() => ed.SyntaxEditor.KeyUp += up);
+            // The keys once the editor has the keyboard: a Ctrl or Shift pressed while the focus still moves is lost.
+            EditorDocumentTests.WaitFor(shell, () => ed.SyntaxEditor.ContainsFocus);
             Xdotool(how, "--delay", "60", keys);
             EditorDocumentTests.WaitFor(shell, () => released >= (how == "type" ? keys.Length : keys.Split(' ', '+').Length));
             shell.Run(() => ed.SyntaxEditor.KeyUp -= up);
