@@ -233,16 +233,16 @@ namespace NorleNo.Tests.Shell
         /// tests' display runs none): it names the window the active one on the root window, and the
         /// program activates its form. The name is then taken away again, as before.
         /// </summary>
-        internal static void WindowManagerActivates(ShellFixture m_shell, Form form)
+        internal static void WindowManagerActivates(ShellFixture shell, Form form)
         {
             bool activated = false;
             EventHandler done = (sender, e) => activated = true;
-            IntPtr window = m_shell.Run(() => { form.Activated += done; return form.Handle; });
+            IntPtr window = shell.Run(() => { form.Activated += done; return form.Handle; });
             IntPtr display = XOpenDisplay(null), root = XDefaultRootWindow(display), active = XInternAtom(display, "_NET_ACTIVE_WINDOW", false);
             XChangeProperty(display, root, active, (IntPtr)33 /* WINDOW */, 32, 0, new[] { window }, 1);
             XFlush(display);
-            Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => activated));
-            m_shell.Run(() => form.Activated -= done);
+            Assert.True(Editor.EditorDocumentTests.WaitFor(shell, () => activated));
+            shell.Run(() => form.Activated -= done);
             XDeleteProperty(display, root, active);
             XCloseDisplay(display);
         }
