@@ -562,12 +562,16 @@ namespace ActiproSoftware.UIStudio.Dock
             var args = new TabbedMdiWindowClosingEventArgs(w, reason);
             w.RaiseClosing(args);
             if (args.Cancel) return false;
+            bool focused = w == m_focusedWindow;
             RemoveFromLayout(w);
             w.RaiseClosed();
             if (w is DocumentWindow)
             {
                 DocumentWindows.Remove(w);
                 CheckSelectedDocument();
+                // The document then in front takes the keyboard from the focused one closed (Mono left it on the tab strip),
+                // once the closing is done (activated, a document of Close All being closed was known to the program again).
+                if (focused) m_host?.BeginInvoke(new MethodInvoker(() => SelectedDocument?.Activate(true)));
                 if (!w.IsDisposed)
                 {
                     if (m_host != null && m_host.IsHandleCreated) m_host.BeginInvoke(new MethodInvoker(w.Dispose));

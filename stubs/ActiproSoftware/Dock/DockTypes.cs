@@ -9,9 +9,11 @@ namespace ActiproSoftware.UIStudio.Dock
     public enum ToolWindowState
     {
         Default, Hide, Tabbed, Attached, AutoHide, Float, Floating,
-        TabbedDocument, Document, DockedAsDocument,
+        TabbedDocument,
         /// <summary>Docked in the host: the same state as Tabbed.</summary>
         Docked = Tabbed, ActiveDocked = Tabbed,
+        /// <summary>Shown in the document area: the same state as TabbedDocument.</summary>
+        Document = TabbedDocument, DockedAsDocument = TabbedDocument,
     }
 
     /// <summary>How a window is docked against a target (the manager's host or another window).</summary>

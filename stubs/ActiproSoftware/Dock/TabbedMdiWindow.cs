@@ -223,8 +223,6 @@ namespace ActiproSoftware.UIStudio.Dock
                     case ToolWindowState.Default: m_state = ToolWindowState.Tabbed; break;
                     case ToolWindowState.Hide: Close(TabbedMdiWindowCloseReason.ApplicationAction); return;
                     case ToolWindowState.Float: m_state = ToolWindowState.Floating; break;
-                    case ToolWindowState.Document:
-                    case ToolWindowState.DockedAsDocument: m_state = ToolWindowState.TabbedDocument; break;
                     default: m_state = value; break;
                 }
                 if (Active) DockManager?.Place(this, false);

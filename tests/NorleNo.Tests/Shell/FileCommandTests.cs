@@ -175,6 +175,30 @@ namespace NorleNo.Tests.Shell
             }
         }
 
+        // Issue 73 item 1: three C files opened with File > Open, a click in c.c's text, Ctrl+F4: b.c comes to the
+        // front with the keyboard, abc goes into it (it went nowhere: the focus was left on the tab strip).
+        [Fact]
+        public void AfterCtrlF4TheNextFileTakesTheKeys()
+        {
+            string a = ShellFixture.TempFile("a.c", "int a;\n"), b = Path.Combine(Path.GetDirectoryName(a), "b.c"), c = Path.Combine(Path.GetDirectoryName(a), "c.c");
+            File.WriteAllText(b, "int b;\n");
+            File.WriteAllText(c, "int c;\n");
+            try
+            {
+                foreach (string file in new[] { a, b, c }) ChooseFile(() => m_shell.Framework.RaiseCommand(CyCommandIDs.FileOpen), file);
+                var edB = m_shell.Run(() => m_shell.Framework.DocumentManager.GetOpenDocuments().OfType<CyFileEditor>().Single(d => d.CanonicalName == b));
+                Click(() => { var edC = (CyFileEditor)m_shell.Framework.DocumentManager.GetSelectedDocument(); return edC.PointToScreen(new System.Drawing.Point(edC.Width / 2, edC.Height / 2)); });
+                ShellFixture.Xdo("key", "ctrl+F4");
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => m_shell.Framework.DocumentManager.GetSelectedDocument() == edB));
+                ShellFixture.Xdo("type", "--delay", "60", "abc");
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => edB.SyntaxEditor.Document.Text.Contains("abc")), m_shell.Run(() => edB.SyntaxEditor.Document.Text));
+            }
+            finally
+            {
+                Editor.EditorDocumentTests.CloseAll(m_shell);
+            }
+        }
+
         // With more files open than their tab strip shows, a click on the first tab shown gives its
         // file the keyboard (it went to a file scrolled out, whose tab Mono leaves under the shown one).
         [Fact]
