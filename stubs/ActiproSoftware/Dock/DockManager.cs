@@ -435,8 +435,9 @@ namespace ActiproSoftware.UIStudio.Dock
         private void ShowAutoHidden(ToolWindow w, DockStyle side)
         {
             // Mono leaves the focus in a window taken out of the form, where no click in the form takes it back: the
-            // document in front takes it first.
-            if (w.ContainsFocus) SelectedDocument?.Activate(true);
+            // document in front takes it first. So with the focus on its tab strip (Mono's TabControl focuses itself as it
+            // selects another tab: Auto Hide All took it there from the window hidden before).
+            if (w.ContainsFocus || w.Group != null && w.Group.Focused) SelectedDocument?.Activate(true);
             RemoveFromLayout(w);
             w.IsAutoHidden = true;
             w.LastSide = side;

@@ -237,6 +237,37 @@ namespace NorleNo.Tests.Shell
             }
         }
 
+        // Window > Auto Hide All with the focus in the Workspace Explorer, a click in b.c's text: zz goes into b.c (it went
+        // nowhere: hiding the Notice List gave its tab strip the focus, which left the form with the Code Explorer).
+        [Fact]
+        public void AfterAutoHideAllAClickInADocumentTakesKeys()
+        {
+            WellaTo fwk = m_shell.Framework;
+            var ui = new Design.DesignUi(m_shell);
+            try
+            {
+                CyFileEditor edB = m_shell.Run(() => Editor.EditorDocumentTests.Open(fwk, ShellFixture.TempFile("b.c", "int b;\n")));
+                CyToolWindow explorer = m_shell.Run(() => fwk.ToolWindows.OfType<CyExplorerWindow>().Single());
+                ShellFixture.Xdo("windowfocus", "--sync", m_shell.Run(() => fwk.Form.Handle).ToString());
+                ui.Click(m_shell.Run(() => explorer.PointToScreen(new Point(explorer.Width / 2, explorer.Height / 3))));
+                ui.Click(m_shell.Run(() =>
+                {
+                    Rectangle menu = fwk.Form.MainMenuStrip.Items.OfType<ToolStripMenuItem>().Single(i => i.Text.Replace("&", "") == "Window").Bounds;
+                    return fwk.Form.MainMenuStrip.PointToScreen(new Point(menu.X + menu.Width / 2, menu.Y + menu.Height / 2));
+                }));
+                ui.ClickMenuItem("Auto Hide All");
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => explorer.State == ToolWindowState.AutoHide));
+                ui.Click(m_shell.Run(() => edB.PointToScreen(new Point(edB.Width / 2, edB.Height / 2))));
+                ShellFixture.Xdo("type", "--delay", "60", "zz");
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => edB.SyntaxEditor.Document.Text.Contains("zz")), m_shell.Run(() => edB.SyntaxEditor.Document.Text));
+            }
+            finally
+            {
+                Editor.EditorDocumentTests.CloseAll(m_shell);
+                m_shell.Run(() => Assert.True(fwk.RaiseCommand(WellaTo.ResetLayoutId)));
+            }
+        }
+
         // Window > Reset Layout with a 2,000-line file open sizes the tool bars' panels of the form (each
         // size lays the form out, the editor too) a few times: it was once per tool bar change, for minutes.
         [Fact]
