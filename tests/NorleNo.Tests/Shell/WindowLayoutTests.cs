@@ -215,7 +215,9 @@ namespace NorleNo.Tests.Shell
             try
             {
                 CyFileEditor edB = m_shell.Run(() => Editor.EditorDocumentTests.Open(fwk, ShellFixture.TempFile("b.c", "int b;\n")));
-                CyToolWindow explorer = m_shell.Run(() => fwk.ToolWindows.OfType<CyExplorerWindow>().Single());
+                // Earlier tests may leave another window (the Resource Meter) in front of the explorer in its group, the
+                // explorer's tab scrolled out of its strip: it is brought to the front first, as a click on its tab does.
+                CyToolWindow explorer = m_shell.Run(() => { var w = fwk.ToolWindows.OfType<CyExplorerWindow>().Single(); w.Activate(false); return w; });
                 ShellFixture.Xdo("windowfocus", "--sync", m_shell.Run(() => fwk.Form.Handle).ToString());
                 ui.Click(m_shell.Run(() => explorer.PointToScreen(new Point(explorer.Width / 2, explorer.Height / 3))));
                 ui.Click(m_shell.Run(() =>
@@ -247,7 +249,9 @@ namespace NorleNo.Tests.Shell
             try
             {
                 CyFileEditor edB = m_shell.Run(() => Editor.EditorDocumentTests.Open(fwk, ShellFixture.TempFile("b.c", "int b;\n")));
-                CyToolWindow explorer = m_shell.Run(() => fwk.ToolWindows.OfType<CyExplorerWindow>().Single());
+                // Earlier tests may leave another window (the Resource Meter) in front of the explorer in its group, the
+                // explorer's tab scrolled out of its strip: it is brought to the front first, as a click on its tab does.
+                CyToolWindow explorer = m_shell.Run(() => { var w = fwk.ToolWindows.OfType<CyExplorerWindow>().Single(); w.Activate(false); return w; });
                 ShellFixture.Xdo("windowfocus", "--sync", m_shell.Run(() => fwk.Form.Handle).ToString());
                 ui.Click(m_shell.Run(() => explorer.PointToScreen(new Point(explorer.Width / 2, explorer.Height / 3))));
                 ui.Click(m_shell.Run(() =>
