@@ -217,6 +217,8 @@ namespace NorleNo.Tests.Shell
                 ShellFixture.Xdo("windowfocus", "--sync", m_shell.Run(() => m_shell.Framework.Form.Handle).ToString());
                 // Without Click's pause on the tab: after it the click did not reach the tab strip.
                 ShellFixture.Xdo("mousemove", p.X.ToString(), p.Y.ToString(), "click", "1");
+                // The keys once the text has the keyboard: a Shift pressed while the focus still moves is lost (qQ).
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => clicked.SyntaxEditor.ContainsFocus));
                 ShellFixture.Xdo("type", "--delay", "60", "QQ");
                 Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => clicked.SyntaxEditor.Document.Text.Contains("QQ")));
                 // Scrolled to the end with the right arrow, the selected tab is scrolled out too (Mono leaves it at the
