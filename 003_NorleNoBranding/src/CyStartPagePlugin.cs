@@ -63,7 +63,9 @@ namespace NorleNo.Branding
             if (m_framework != null && CyApp.GetCurrentApp().IsGraphical
                 && CyApp.AquireSettings<CyDocumentManagerSettings>().ShowStartPageAtStartup)
             {
-                Show();
+                // Once the start is done: the saved window layout, applied after the plugins load,
+                // closes a start page it lists as closed.
+                CyApp.GetCurrentApp().BeginInvoke(new MethodInvoker(Show));
             }
         }
 

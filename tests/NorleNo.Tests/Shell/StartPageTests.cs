@@ -56,6 +56,31 @@ namespace NorleNo.Tests.Shell
             }
         }
 
+        // Issue 77 item 3: a Start Page closed (File > Close) opens again at the next start while Tools > Options
+        // asks for it (it did not: the layout saved at exit, applied after the plugins' last step had shown the
+        // page, listed it among the closed tool windows). The start's steps are run again after that save.
+        [Fact]
+        public void AClosedStartPageOpensAgainAtTheNextStart()
+        {
+            WellaTo fwk = m_shell.Framework;
+            CyStartPagePlugin plugin = CyStartPagePlugin.GetAppPlugin();
+            Assert.True(m_shell.Run(() => CyApp.AquireSettings<NorleNo.Framework.Properties.CyDocumentManagerSettings>().ShowStartPageAtStartup));
+            m_shell.Run(() =>
+            {
+                plugin.Show();
+                Assert.True(fwk.RaiseCommand(CyCommandIDs.FileClose));
+                Assert.False(((ActiproSoftware.UIStudio.Dock.ToolWindow)plugin.StartPage.Parent).Active);
+                fwk.UnitTestForceSaveOfLayoutInfo();
+            });
+            m_shell.Run(() =>
+            {
+                plugin.PostPluginsLoadedInit();
+                fwk.ReloadPerspectiveIfCurrent(new System.Collections.Generic.List<string> { WellaTo.DefaultPerspectiveName });
+            });
+            m_shell.Pump();
+            Assert.True(m_shell.Run(() => ((ActiproSoftware.UIStudio.Dock.ToolWindow)plugin.StartPage.Parent).IsInDocumentArea));
+        }
+
         // Issue 28 item 3: a Recent Projects entry shows its path in a tooltip while the pointer
         // rests on it; clicking it opens the workspace and leaves no tooltip over the documents.
         [Fact]
