@@ -358,7 +358,7 @@ namespace NorleNo.Framework.FindReplace {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to &amp;Replace.
+        ///   Looks up a localized string similar to Replace.
         /// </summary>
         public static string Replace {
             get {
