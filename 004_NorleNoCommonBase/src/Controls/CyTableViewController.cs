@@ -267,7 +267,9 @@ namespace NorleNo.Common.Base.Controls
             {
                 return false;
             }
-            if (false == Equals(cell.Value, value))
+            // A blank row's cell holds no value where its text box gives an empty string: the
+            // same, so nothing is stored (Escape there would make the blank row a real row).
+            if (false == Equals(cell.Value ?? string.Empty, value ?? string.Empty))
             {
                 cell.Value = value;
             }

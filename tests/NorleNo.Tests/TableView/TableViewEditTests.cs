@@ -129,6 +129,40 @@ namespace NorleNo.Tests.TableView
             });
         }
 
+        // Issue 78.3: zz typed in the blank row of Tools > Options > Gde > Sheet templates, then
+        // Escape, leave the rows as they were (an empty path row stayed above a new blank row:
+        // the blank row's cell holds no value, its text box an empty string).
+        [Fact]
+        public void EscapeInATablesBlankRowAddsNoRow()
+        {
+            var ui = new DesignUi(m_shell);
+            m_shell.Framework.Form.BeginInvoke(new Action(() => m_shell.Framework.RaiseCommand(CyCommandIDs.ToolsOptions)));
+            Form dialog = null;
+            Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => (dialog = Application.OpenForms.OfType<CyOptionsDialog>().FirstOrDefault(f => f.Visible)) != null));
+            try
+            {
+                CyTableViewBase table = m_shell.Run(() =>
+                {
+                    TreeView tree = dialog.Controls.OfType<TreeView>().Single();
+                    tree.SelectedNode = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == "Gde").Nodes.Cast<TreeNode>().Single(n => n.Text == "Sheet templates");
+                    return ShellFixture.Descendants(dialog).OfType<CyTableViewBase>().Single(t => t.Visible);
+                });
+                Func<CyTableViewRow[]> rows = () => m_shell.Run(() => table.Rows.Cast<CyTableViewRow>().ToArray());
+                CyTableViewRow[] before = rows();
+                ui.Click(At(m_shell, table, before.Last().Cells[0]));
+                ShellFixture.Xdo("type", "zz");
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => table.IsCurrentCellInEditMode && table.EditingControl.EditingControlFormattedValue.Equals("zz")));
+                ui.Key("Escape");
+                Assert.False(m_shell.Run(() => table.IsCurrentCellInEditMode));
+                Assert.Equal(before, rows());
+                Assert.True(m_shell.Run(() => before.Last().IsPlaceholder));
+            }
+            finally
+            {
+                m_shell.Run(() => dialog.Close());
+            }
+        }
+
         // J48: in Watch 1 of a debug session, End from a watch's value cell, and Delete on the
         // watch just above the blank "(enter an expression)" row, move onto the blank row, whose
         // one cell spans the columns (both ended the program: that row has no value cell).
