@@ -303,6 +303,44 @@ namespace NorleNo.Tests.Devices
             }
         }
 
+        // Issue 78: Delete on a selected row of the Directives table removes its directive as
+        // Remove Directive does (it removed the row only: the directive was still saved, and a
+        // later edit, matched to directives by row position, went to the deleted one).
+        [Fact]
+        public void DeleteOnADirectiveRowRemovesThatDirective()
+        {
+            DevicesProject.New(m_shell, "NRL4025SXI-28", "DirDelete");
+            try
+            {
+                CyTableViewBase directives = m_shell.Run(() =>
+                {
+                    CyTableViewBase table = ShowTab("Directives").OfType<CyTableViewBase>().Single();
+                    foreach (string name in new[] { "A_1", "B_1" })
+                    {
+                        Assert.True(m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("Directive", "Add")));
+                        table.EndEdit();
+                        table.Rows[table.Rows.Count - 1].Cells[0].Value = name;
+                    }
+                    return table;
+                });
+                var ui = new Design.DesignUi(m_shell);
+                ui.Click(TableView.TableViewEditTests.At(m_shell, directives, m_shell.Run(() => directives.Rows[0].Cells[2])));
+                ui.Key("Escape", "Delete");
+                m_shell.Run(() =>
+                {
+                    directives.Rows[0].Cells[2].Value = "U_1";
+                    Assert.True(m_shell.Framework.RaiseCommand(CyCommandIDs.FileSaveAll));
+                });
+                DevicesProject.Reopen(m_shell);
+                m_shell.Run(() => Assert.Equal(new[] { "B_1 U_1" },
+                    ShowTab("Directives").OfType<CyTableViewBase>().Single().Rows.Select(r => r.Cells[0].Value + " " + r.Cells[2].Value)));
+            }
+            finally
+            {
+                DevicesProject.Close(m_shell);
+            }
+        }
+
         // J41/J20: with the editor open on its Pins tab, a device chosen in Project > Device
         // Selector is shown at once: the Pins tab stays shown, the tabs follow the device (EEPROM
         // only on NRL4025SXI-28), the Workspace Explorer's Design Wide Resources node lists the

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using ActiproSoftware.UIStudio.Bar;
 using NorleNo.Common.Base;
@@ -50,6 +51,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Directives
 			InitData();
 
             DwrTv.PlaceDirTableCellTextChanged += DwrTv_PlaceDirTableCellTextChanged;
+            DwrTv.UserDeletingRows += DwrTv_UserDeletingRows;
 		}
 
 		private void InitData()
@@ -65,6 +67,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Directives
                 // Unhooks the cell event and the command handlers so the framework and view no
                 // longer call into a disposed editor.
                 DwrTv.PlaceDirTableCellTextChanged -= DwrTv_PlaceDirTableCellTextChanged;
+                DwrTv.UserDeletingRows -= DwrTv_UserDeletingRows;
 				m_framework.UnregisterAllCommandHandlers(this);
 				m_framework = null;
 			}
@@ -122,6 +125,17 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Directives
         void DwrTv_PlaceDirTableCellTextChanged(object sender, CyTableCellTextEventArgs e)
         {
             ResModel.SetDirectiveValue(e.RowIndex, e.ColName, e.ChangedValue);
+        }
+
+        // Delete on selected rows removes their directives from the model, as Remove Directive
+        // does, last first; the table then shows the model's rows in place of removing its own.
+        void DwrTv_UserDeletingRows(object sender, CyTableViewCancelableRowsEventArgs e)
+        {
+            e.Cancel = true;
+            foreach (int index in e.Rows.Select(r => r.Index).OrderByDescending(i => i).ToList())
+            {
+                ResModel.RemoveDirective(index);
+            }
         }
 
 		public void Execute(EventHandler<CyCommandClickedEventArgs> handler, object sender, CyCommandClickedEventArgs e)
