@@ -122,13 +122,19 @@ namespace NorleNo.Common.Db.GarreTec
 
         /// <summary>
         /// The value of a parameter (null when there is none); one not evaluated yet comes as its expression, which the
-        /// evaluator evaluates where it is named.
+        /// evaluator evaluates where it is named. Each lookup gives a new item: the evaluator works in place on what it
+        /// is given, so handing out the parameter's own value let `$P < 10` make P true.
         /// </summary>
         public CyExprItem Lookup(string name)
         {
             CyParam p;
             if (!TryGetParam(name, out p)) return null;
-            if (p.Value != null) return p.Value;
+            if (p.Value != null)
+            {
+                CyExprItem value = new CyExprItem(p.Value.ValueType, p.Expression ?? string.Empty);
+                value.SetValue(p.Value.GetValueAsObject());
+                return value;
+            }
             CyExprType type = p.Definition == null ? null : p.Definition.ExprType;
             return new CyExprItem(type, p.Expression ?? string.Empty, type != null && type.IsStringType);
         }

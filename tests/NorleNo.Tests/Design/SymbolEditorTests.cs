@@ -385,5 +385,84 @@ namespace NorleNo.Tests.Design
                 });
             }
         }
+
+        // Issue 79: a parameter that its validator or another parameter names keeps its own value. MyParam = 5 with the
+        // validator `$MyParam < 10` and a local Other = `$MyParam + 1`: the line under the Symbol Parameters table read
+        // "$MyParam = 2" (the lookup handed out MyParam's own value, which `<` and then `+` changed in place).
+        [Fact]
+        public void SymbolParametersKeepAValueThatAValidatorAndAnotherParameterName()
+        {
+            string dir = DesignUi.NewFolder();
+            WellaTo fwk = m_shell.Framework;
+            string file = Path.Combine(dir, "Wks", "Lib.cylib", "Comp", "Comp.cysym");
+            DesignUi.RunApproving(m_shell, () =>
+            {
+                ICyAutoPmLibPrj prj;
+                CyAutoErr err = fwk.AutomationApp.ProjectManager.CreateNewLibPrj(CyAutoPmNewLibPrjInfo.CreateInNewWks("Wks", "Lib", dir), out prj);
+                Assert.True(err.IsOk, err.Message);
+                ICyAutoPmItem item;
+                err = ((ICyAutoPmPrj)prj).CreateNewCompItem(new CyAutoPmNewSymbolInfo("Comp"), out item);
+                Assert.True(err.IsOk, err.Message);
+            });
+            var ui = new DesignUi(m_shell);
+            System.Windows.Forms.Form dialog = null;
+            try
+            {
+                var doc = m_shell.Run(() => (CySymbolDocument)fwk.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName == file));
+                m_shell.Run(() =>
+                {
+                    CyParamDefSet defs = doc.Model.ParamDefSet;
+                    CyExprType intType = doc.Model.Project.AggTypeMgr.IntType;
+                    CyParamDef.Create(defs, "MyParam", intType, "5", true);
+                    defs["MyParam"].pvt_SetValidators(new CyVector<CyParamValidator>(new[] { new CyParamValidator("$MyParam < 10", "MyParam must be below 10", CyParamValidatorType.ERROR) }));
+                    CyParamDef.Create(defs, "Other", intType, "$MyParam + 1", false);
+                });
+                CyCanvas canvas = m_shell.Run(() => doc.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
+                ui.Click(ui.ScreenOfClient(canvas, new Point(300, 200)), 1, 3);
+                ui.ClickMenuItem("Symbol Parameters...");
+                dialog = WaitForForm(f => f is CySymParamDefEditUI);
+                var tabs = m_shell.Run(() => Shell.ShellFixture.Descendants(dialog).OfType<ActiproSoftware.UIStudio.TabStrip.TabStrip>().Single());
+                ui.Click(m_shell.Run(() =>
+                {
+                    Rectangle r = tabs.GetTabRect(tabs.Pages.Cast<ActiproSoftware.UIStudio.TabStrip.TabStripPage>().ToList().FindIndex(p => p.Text == "Basic"));
+                    return tabs.PointToScreen(new Point(r.Left + r.Width / 2, r.Top + r.Height / 2));
+                }));
+                // A click on the parameter's row shows "$name = value" under the table.
+                System.Func<string, string> shown = name =>
+                {
+                    ui.Click(m_shell.Run(() =>
+                    {
+                        var table = Shell.ShellFixture.Descendants(dialog).OfType<CyTableView<CyTableViewMultiRowSelector>>().First(t => t.Visible);
+                        Rectangle b = table.GetAllRows().Single(r => r.Tag is CyParamDef && ((CyParamDef)r.Tag).CanonicalName == name).Cells[0].ClientBounds();
+                        return table.PointToScreen(new Point(b.Left + b.Width / 2, b.Top + b.Height / 2));
+                    }));
+                    return m_shell.Run(() => dialog.Controls.Find("m_valueTextBox", true).Single().Text);
+                };
+                Assert.Equal("$MyParam = 5", shown("MyParam"));
+                Assert.Equal("$Other = 6", shown("Other"));
+                Assert.Equal("$MyParam = 5", shown("MyParam"));
+            }
+            finally
+            {
+                if (dialog != null && m_shell.Run(() => dialog.Visible))
+                {
+                    var cancel = m_shell.Run(() => dialog.Controls.Find("m_cyCancelButton", true).Single());
+                    ui.Click(ui.ScreenOfClient(cancel, new Point(20, 10)));
+                    for (int i = 0; i < 20 && m_shell.Run(() => dialog.Visible); i++) ui.Settle();
+                }
+                DesignUi.Park();
+                DesignUi.RunApproving(m_shell, () =>
+                {
+                    fwk.RaiseCommand(CyCommandIDs.WindowCloseAllDocuments);
+                    NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace();
+                }, f =>
+                {
+                    var no = f.Controls.Find("m_noButton", true).OfType<System.Windows.Forms.Button>().FirstOrDefault();
+                    if (no == null) return false;
+                    no.PerformClick();
+                    return true;
+                });
+            }
+        }
     }
 }
