@@ -108,7 +108,7 @@ namespace NorleNo.Gde.Udb
             var table = new CyTableView<CyTableViewCellSelector>
                 { 
                     Dock = DockStyle.Fill,
-                    CellEditMode = CyTableViewEditModes.Programmatically,
+                    CellEditMode = CyTableViewEditModes.OnEnter,
                     ColumnHeadersVisible = true,
                     CurrentCellRequired = false,
                     RowHeadersVisible = true,

@@ -271,6 +271,54 @@ namespace NorleNo.Tests.Udb
             }
         }
 
+        // Issue 78.1: the state dialog's Variable assignments table takes a name and an expression
+        // typed into its blank row, and OK gives them to the state (the table began no edit).
+        [Fact]
+        public void AnAssignmentTypedIntoTheStateDialogIsKept()
+        {
+            CyUdbDocument doc = NewUdb("Assign");
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CyCanvas canvas = m_shell.Run(() => doc.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
+                CyUdbFsmState state = TwoStates(ui, canvas, doc.Model)[0];
+                RectangleF bounds = m_shell.Run(() => state.Shape.EditBounds);
+                ui.Click(ui.ScreenOfClient(canvas, new Point(600, 100)));
+                ui.Click(ui.ScreenOf(canvas, new PointF(bounds.Left + bounds.Width / 2, bounds.Top + bounds.Height * 3 / 4)), 2);
+                CyUdbFsmStateDialog dialog = null;
+                for (int i = 0; i < 50 && dialog == null; i++)
+                {
+                    System.Threading.Thread.Sleep(100);
+                    dialog = m_shell.Run(() => Application.OpenForms.OfType<CyUdbFsmStateDialog>().FirstOrDefault(f => f.Visible));
+                }
+                Assert.NotNull(dialog);
+                ui.Click(CellOnScreen(dialog.Table, 1, 0));
+                ui.Key("s", "t", "1", "Return");
+                Assert.True(m_shell.Run(() => dialog.Table.Rows.Count == 2), "the blank row took no name");
+                ui.Click(CellOnScreen(dialog.Table, 2, 1));
+                ui.Key("c", "l", "o", "c", "k", "Return");
+                ui.Click(ui.ScreenOfClient(m_shell.Run(() => Ok(dialog)), new Point(20, 10)));
+                Assert.True(Eventually(() => state.ExpressionCount == 1), "no assignment");
+                Assert.Equal("st1 = clock", m_shell.Run(() => state.Expressions.Select(x => x.Name.CanonicalName + " = " + x.Expression).Single()));
+            }
+            finally
+            {
+                // A dialog left open (a failed step) would keep the documents from closing.
+                m_shell.Run(() => Application.OpenForms.OfType<CyUdbFsmStateDialog>().ToList().ForEach(f => f.Close()));
+                Close();
+            }
+        }
+
+        /// <summary>The screen point in the middle of the cell of the row counted from the table's end.</summary>
+        Point CellOnScreen(CyTableViewBase table, int fromEnd, int column)
+        {
+            return m_shell.Run(() =>
+            {
+                Rectangle r = table.RectangleToScreen(table.Rows[table.Rows.Count - fromEnd].Cells[column].Bounds, CyTableViewBase.CyCoordinateSystem.World);
+                return new Point(r.X + r.Width / 2, r.Y + r.Height / 2);
+            });
+        }
+
         /// <summary>Two FSM states placed from the palette, left to right.</summary>
         CyUdbFsmState[] TwoStates(DesignUi ui, CyCanvas canvas, CyUdbModel model)
         {
