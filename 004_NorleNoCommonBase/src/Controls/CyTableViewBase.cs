@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
+using ActiproSoftware.SyntaxEditor;
 
 namespace NorleNo.Common.Base.Controls
 {
@@ -1883,9 +1884,16 @@ namespace NorleNo.Common.Base.Controls
             if (m_pendingKey != Keys.None && IsCurrentCellInEditMode && EditingControl != null && false == char.IsControl(e.KeyChar))
             {
                 TextBoxBase box = EditingControl.EditingControl as TextBoxBase;
+                SyntaxEditor editor = EditingControl.EditingControl as SyntaxEditor;
                 if (box != null)
                 {
                     box.SelectedText = e.KeyChar.ToString();
+                }
+                else if (editor != null)
+                {
+                    // A SyntaxEditor (an Expression cell) types it in place of its text, as the text box does.
+                    editor.SelectedView.Selection.SelectAll();
+                    editor.SelectedView.InsertText(e.KeyChar.ToString());
                 }
                 e.Handled = true;
             }

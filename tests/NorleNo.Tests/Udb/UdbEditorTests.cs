@@ -309,6 +309,29 @@ namespace NorleNo.Tests.Udb
             }
         }
 
+        // Issue 78.2: a key typed into a selected Expression cell that is not being edited begins
+        // the edit and is its first character (the SyntaxEditor lost it).
+        [Fact]
+        public void TheFirstKeyTypedIntoAnExpressionCellIsKept()
+        {
+            CyUdbDocument doc = NewUdb("Keys");
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CyTableViewBase vars = m_shell.Run(() => Shell.ShellFixture.Descendants(m_shell.Framework.Form).OfType<CyUdbVariableTable>().Single());
+                ui.Click(CellOnScreen(vars, 1, 0));
+                ui.Key("c", "n", "t", "Return");
+                // A click on its value begins the edit; Escape ends it, the cell stays selected.
+                ui.Click(CellOnScreen(vars, 2, 1));
+                ui.Key("Escape", "c", "l", "o", "c", "k", "Return");
+                Assert.Equal("clock", m_shell.Run(() => doc.Model.Variables.Single().Expression));
+            }
+            finally
+            {
+                Close();
+            }
+        }
+
         /// <summary>The screen point in the middle of the cell of the row counted from the table's end.</summary>
         Point CellOnScreen(CyTableViewBase table, int fromEnd, int column)
         {
