@@ -202,6 +202,8 @@ namespace ActiproSoftware.UIStudio.TabStrip
         {
             base.OnMouseDown(e);
             m_dragPage = e.Button == MouseButtons.Left ? PageAt(e.Location) : null;
+            // A right press selects the tab too (its menu's commands act on the page in front).
+            if (e.Button == MouseButtons.Right && PageAt(e.Location) != null) SelectedTab = PageAt(e.Location);
             if (AutoSetFocusOnClick && SelectedPage != null) SelectedPage.SelectNextControl(null, true, true, true, true);
         }
 

@@ -778,12 +778,8 @@ namespace NorleNo.Tests.Design
             {
                 var ui = new DesignUi(m_shell);
                 CySchematicDocument doc = DesignUi.NewDesign(m_shell, DesignUi.NewFolder());
-                var tabs = m_shell.Run(() => (ActiproSoftware.UIStudio.TabStrip.TabStrip)doc.ActiveEditor.DisplayControl.Parent.Parent);
-                Action<int, string> tabMenu = (page, item) =>
-                {
-                    ui.Click(m_shell.Run(() => { Rectangle r = tabs.GetTabRect(page); return tabs.PointToScreen(new Point(r.X + r.Width / 2, r.Y + r.Height / 2)); }), 1, 3);
-                    ui.ClickMenuItem(item);
-                };
+                var tabs = PageTabs(doc);
+                Action<int, string> tabMenu = (page, item) => TabMenu(ui, tabs, page, item);
                 tabMenu(0, "Add Schematic Page");
                 Assert.Equal(2, m_shell.Run(() => doc.Model.SheetMgr.SheetCount));
                 ui.DropFromCatalog("And2", ui.ScreenOfClient(ui.CanvasOf(doc), new Point(300, 300)));
@@ -811,6 +807,47 @@ namespace NorleNo.Tests.Design
                     Assert.True(fwk.DocumentManager.OpenFile(file, out openErr), openErr.Message);
                     return ((CySchematicDocument)fwk.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName == file)).Model.SheetMgr.SheetCount;
                 }));
+            }
+            finally
+            {
+                DesignUi.Park();
+                m_shell.RunAcceptingQuestions(() => NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace());
+            }
+        }
+
+        private ActiproSoftware.UIStudio.TabStrip.TabStrip PageTabs(CySchematicDocument doc)
+        {
+            return m_shell.Run(() => (ActiproSoftware.UIStudio.TabStrip.TabStrip)doc.ActiveEditor.DisplayControl.Parent.Parent);
+        }
+
+        /// <summary>The screen point in the middle of the page's tab.</summary>
+        private Point TabPoint(ActiproSoftware.UIStudio.TabStrip.TabStrip tabs, int page)
+        {
+            return m_shell.Run(() => { Rectangle r = tabs.GetTabRect(page); return tabs.PointToScreen(new Point(r.X + r.Width / 2, r.Y + r.Height / 2)); });
+        }
+
+        /// <summary>Right-clicks the page's tab and clicks the item of its menu.</summary>
+        private void TabMenu(DesignUi ui, ActiproSoftware.UIStudio.TabStrip.TabStrip tabs, int page, string item)
+        {
+            ui.Click(TabPoint(tabs, page), 1, 3);
+            ui.ClickMenuItem(item);
+        }
+
+        // Issue 77 item 1: with Page 1 in front, Delete Page from the Page 2 tab's menu deletes
+        // Page 2 (the tab strip selected a tab on a left press only, and the menu acts on the page
+        // in front: Page 1 was deleted).
+        [Fact]
+        public void DeletePageFromATabBehindDeletesThatPage()
+        {
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CySchematicDocument doc = DesignUi.NewDesign(m_shell, DesignUi.NewFolder());
+                var tabs = PageTabs(doc);
+                TabMenu(ui, tabs, 0, "Add Schematic Page");
+                ui.Click(TabPoint(tabs, 0));
+                TabMenu(ui, tabs, 1, "Delete Page");
+                Assert.Equal(new[] { "Page 1" }, m_shell.Run(() => tabs.TabPages.Cast<TabPage>().Select(p => p.Text).ToArray()));
             }
             finally
             {
