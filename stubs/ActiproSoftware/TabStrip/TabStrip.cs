@@ -81,7 +81,15 @@ namespace ActiproSoftware.UIStudio.TabStrip
         public TabStripPage this[string key] { get { foreach (TabStripPage p in this) if (p.Key == key) return p; return null; } }
         public int Add(TabStripPage page) { m_owner.KeepingFocus(() => m_owner.TabPages.Add(page)); return Count - 1; }
         public void AddRange(TabStripPage[] pages) { foreach (var p in pages) Add(p); }
-        public void Insert(int index, TabStripPage page) { m_owner.KeepingFocus(() => m_owner.TabPages.Insert(index, page)); }
+        /// <summary>
+        /// Inserts the page; the selected page stays selected (Mono's tab control kept the selected
+        /// index, so a page inserted before the selected one counted as selected without being shown).
+        /// </summary>
+        public void Insert(int index, TabStripPage page)
+        {
+            TabPage selected = m_owner.SelectedTab;
+            m_owner.KeepingFocus(() => { m_owner.TabPages.Insert(index, page); if (selected != null) m_owner.SelectedTab = selected; });
+        }
         /// <summary>
         /// Removes the page; the selected one hands the selection to its neighbour first (Mono's tab
         /// control, taking away the selected last page that holds the focus, looked its selected tab

@@ -856,6 +856,36 @@ namespace NorleNo.Tests.Design
             }
         }
 
+        // Issue 77 item 2: Page 1, deleted from its tab and put back with Ctrl+Z before Page 2, is
+        // the page in front and shown, and an Inverter dropped then is drawn on it (the page put
+        // back counted as selected without being shown, and the Inverter went onto it unseen).
+        [Fact]
+        public void PagePutBackByUndoIsShownAndEdited()
+        {
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CySchematicDocument doc = DesignUi.NewDesign(m_shell, DesignUi.NewFolder());
+                var tabs = PageTabs(doc);
+                TabMenu(ui, tabs, 0, "Add Schematic Page");
+                ui.Click(TabPoint(tabs, 0));
+                TabMenu(ui, tabs, 0, "Delete Page");
+                ui.Click(ui.ScreenOfClient(ui.CanvasOf(doc), new Point(500, 400)));
+                ui.Undo();
+                ui.DropFromCatalog("Inverter", ui.ScreenOfClient(ui.CanvasOf(doc), new Point(300, 300)));
+                Assert.Equal(new object[] { "Page 1", true, true }, m_shell.Run(() =>
+                {
+                    CyCanvas canvas = InstOf(doc, "Inverter_v1_0").Shape.Canvas;
+                    return new object[] { tabs.SelectedTab.Text, tabs.SelectedTab.Contains(canvas), canvas.Visible };
+                }));
+            }
+            finally
+            {
+                DesignUi.Park();
+                m_shell.RunAcceptingQuestions(() => NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace());
+            }
+        }
+
         // Issue 63 item 3: Buffer turned with its menu's Shape > Rotate right has its pin names and
         // text where undo and redo (which build it again from its symbol) put them (the texts'
         // bounds stayed where they were before the turn, and they were drawn outside the body).
