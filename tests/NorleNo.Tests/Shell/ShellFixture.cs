@@ -11,6 +11,7 @@ using Xunit;
 // make windows must not run side by side.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 [assembly: TestCollectionOrderer("NorleNo.Tests.Shell.AutomationFirst", "NorleNo.Tests")]
+[assembly: NorleNo.Tests.Shell.EmptyOutputFirst]
 
 namespace NorleNo.Tests.Shell
 {
@@ -24,6 +25,23 @@ namespace NorleNo.Tests.Shell
             System.Collections.Generic.IEnumerable<Xunit.Abstractions.ITestCollection> collections)
         {
             return collections.OrderBy(c => c.DisplayName == "Automation" ? 0 : 1);
+        }
+    }
+
+    /// <summary>
+    /// Each test starts with the Output emptied (Output > Clear All). Mono's text box measures every
+    /// line it holds at each size change (every layout change, every debug start and stop) and reads
+    /// its whole text at each line written: with the lines the tests before had left there, one step
+    /// took minutes on a slow machine (the project's CI stopped in a Reset Layout).
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Assembly)]
+    public sealed class EmptyOutputFirst : Xunit.Sdk.BeforeAfterTestAttribute
+    {
+        public override void Before(System.Reflection.MethodInfo methodUnderTest)
+        {
+            ShellFixture shell = ShellFixture.Current;
+            if (shell != null)
+                shell.Run(() => shell.Framework.RaiseCommand(CyCommandID.ObtainID("Output", "ClearAll")));
         }
     }
 
@@ -69,6 +87,7 @@ namespace NorleNo.Tests.Shell
             ready.WaitOne();
             if (failure != null)
                 throw failure;
+            Current = this;
             // xdotool's keys go through the display's server: a key held past the server's repeat delay
             // by a stalled machine (between xdotool's press and release) was typed again and again.
             IntPtr display = XOpenDisplay(null);
@@ -153,6 +172,8 @@ namespace NorleNo.Tests.Shell
         public string Root { get; private set; }
         public CyApp App { get; private set; }
         public WellaTo Framework { get; private set; }
+        /// <summary>The shared program, once started.</summary>
+        public static ShellFixture Current { get; private set; }
 
         public T Run<T>(Func<T> step) { return (T)RunStep(step, false); }
         public void Run(Action step) { RunStep(step, false); }

@@ -24,10 +24,6 @@ namespace NorleNo.Tests.Shell
         public WindowLayoutTests(ShellFixture shell) : base(shell)
         {
             m_shell = shell;
-            // Output > Clear All first: each layout change sizes the Output again, and Mono's text box
-            // then measures every line it holds. With the thousands of lines the tests before wrote
-            // there, one Reset Layout took minutes on a slow machine (the project's CI stopped here).
-            m_shell.Run(() => m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("Output", "ClearAll")));
         }
 
         [Fact]
