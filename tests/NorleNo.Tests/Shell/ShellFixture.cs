@@ -303,6 +303,7 @@ namespace NorleNo.Tests.Shell
 
         public void Dispose()
         {
+            Current = null;
             // The program asks about changed files as it ends; they are saved, so that it really ends
             // before another program starts in this process.
             try
