@@ -209,9 +209,10 @@ namespace ActiproSoftware.UIStudio.TabStrip
         protected override void OnMouseDown(MouseEventArgs e)
         {
             base.OnMouseDown(e);
-            m_dragPage = e.Button == MouseButtons.Left ? PageAt(e.Location) : null;
+            TabStripPage pressed = PageAt(e.Location);
+            m_dragPage = e.Button == MouseButtons.Left ? pressed : null;
             // A right press selects the tab too (its menu's commands act on the page in front).
-            if (e.Button == MouseButtons.Right && PageAt(e.Location) != null) SelectedTab = PageAt(e.Location);
+            if (e.Button == MouseButtons.Right && pressed != null) SelectedTab = pressed;
             if (AutoSetFocusOnClick && SelectedPage != null) SelectedPage.SelectNextControl(null, true, true, true, true);
         }
 
