@@ -25,22 +25,9 @@ namespace NorleNo.Tests.Design
         [Fact]
         public void PinPlacedWithTheInputKeyIsSavedWithTheSymbol()
         {
-            string dir = DesignUi.NewFolder();
             WellaTo fwk = m_shell.Framework;
-            string file = Path.Combine(dir, "Wks", "Lib.cylib", "Comp", "Comp.cysym");
-            DesignUi.RunApproving(m_shell, () =>
+            InANewSymbol((ui, doc, file) =>
             {
-                ICyAutoPmLibPrj prj;
-                CyAutoErr err = fwk.AutomationApp.ProjectManager.CreateNewLibPrj(CyAutoPmNewLibPrjInfo.CreateInNewWks("Wks", "Lib", dir), out prj);
-                Assert.True(err.IsOk, err.Message);
-                ICyAutoPmItem item;
-                err = ((ICyAutoPmPrj)prj).CreateNewCompItem(new CyAutoPmNewSymbolInfo("Comp"), out item);
-                Assert.True(err.IsOk, err.Message);
-            });
-            try
-            {
-                var ui = new DesignUi(m_shell);
-                var doc = m_shell.Run(() => (CySymbolDocument)fwk.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName == file));
                 CyCanvas canvas = m_shell.Run(() => doc.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
 
                 foreach (int y in new[] { 200, 250 })
@@ -70,6 +57,33 @@ namespace NorleNo.Tests.Design
                     Assert.Same(m_shell.Run(() => shape.Layer), m_shell.Run(() => shape.Annotation.Layer));
                     Assert.Equal(m_shell.Run(() => shape.Zorder) + 1, m_shell.Run(() => shape.Annotation.Zorder));
                 }
+            });
+        }
+
+        /// <summary>
+        /// Makes a library project in a new workspace with a new empty symbol Comp, lets
+        /// <paramref name="body"/> work on the symbol's open document (and its file's path),
+        /// then closes all documents and the workspace.
+        /// </summary>
+        private void InANewSymbol(System.Action<DesignUi, CySymbolDocument, string> body)
+        {
+            string dir = DesignUi.NewFolder();
+            WellaTo fwk = m_shell.Framework;
+            string file = Path.Combine(dir, "Wks", "Lib.cylib", "Comp", "Comp.cysym");
+            DesignUi.RunApproving(m_shell, () =>
+            {
+                ICyAutoPmLibPrj prj;
+                CyAutoErr err = fwk.AutomationApp.ProjectManager.CreateNewLibPrj(CyAutoPmNewLibPrjInfo.CreateInNewWks("Wks", "Lib", dir), out prj);
+                Assert.True(err.IsOk, err.Message);
+                ICyAutoPmItem item;
+                err = ((ICyAutoPmPrj)prj).CreateNewCompItem(new CyAutoPmNewSymbolInfo("Comp"), out item);
+                Assert.True(err.IsOk, err.Message);
+            });
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                var doc = m_shell.Run(() => (CySymbolDocument)fwk.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName == file));
+                body(ui, doc, file);
             }
             finally
             {
@@ -88,6 +102,7 @@ namespace NorleNo.Tests.Design
                 });
             }
         }
+
         // Issue 38.4: on the canvas of a symbol made with Project > Add Block Item, the letters E and
         // T open no menu (Mono's menu bar took them as the Edit and Tools menus' letters); Alt+E does.
         [Fact]
@@ -392,77 +407,54 @@ namespace NorleNo.Tests.Design
         [Fact]
         public void SymbolParametersKeepAValueThatAValidatorAndAnotherParameterName()
         {
-            string dir = DesignUi.NewFolder();
-            WellaTo fwk = m_shell.Framework;
-            string file = Path.Combine(dir, "Wks", "Lib.cylib", "Comp", "Comp.cysym");
-            DesignUi.RunApproving(m_shell, () =>
+            InANewSymbol((ui, doc, file) =>
             {
-                ICyAutoPmLibPrj prj;
-                CyAutoErr err = fwk.AutomationApp.ProjectManager.CreateNewLibPrj(CyAutoPmNewLibPrjInfo.CreateInNewWks("Wks", "Lib", dir), out prj);
-                Assert.True(err.IsOk, err.Message);
-                ICyAutoPmItem item;
-                err = ((ICyAutoPmPrj)prj).CreateNewCompItem(new CyAutoPmNewSymbolInfo("Comp"), out item);
-                Assert.True(err.IsOk, err.Message);
-            });
-            var ui = new DesignUi(m_shell);
-            System.Windows.Forms.Form dialog = null;
-            try
-            {
-                var doc = m_shell.Run(() => (CySymbolDocument)fwk.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName == file));
-                m_shell.Run(() =>
+                System.Windows.Forms.Form dialog = null;
+                try
                 {
-                    CyParamDefSet defs = doc.Model.ParamDefSet;
-                    CyExprType intType = doc.Model.Project.AggTypeMgr.IntType;
-                    CyParamDef.Create(defs, "MyParam", intType, "5", true);
-                    defs["MyParam"].pvt_SetValidators(new CyVector<CyParamValidator>(new[] { new CyParamValidator("$MyParam < 10", "MyParam must be below 10", CyParamValidatorType.ERROR) }));
-                    CyParamDef.Create(defs, "Other", intType, "$MyParam + 1", false);
-                });
-                CyCanvas canvas = m_shell.Run(() => doc.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
-                ui.Click(ui.ScreenOfClient(canvas, new Point(300, 200)), 1, 3);
-                ui.ClickMenuItem("Symbol Parameters...");
-                dialog = WaitForForm(f => f is CySymParamDefEditUI);
-                var tabs = m_shell.Run(() => Shell.ShellFixture.Descendants(dialog).OfType<ActiproSoftware.UIStudio.TabStrip.TabStrip>().Single());
-                ui.Click(m_shell.Run(() =>
-                {
-                    Rectangle r = tabs.GetTabRect(tabs.Pages.Cast<ActiproSoftware.UIStudio.TabStrip.TabStripPage>().ToList().FindIndex(p => p.Text == "Basic"));
-                    return tabs.PointToScreen(new Point(r.Left + r.Width / 2, r.Top + r.Height / 2));
-                }));
-                // A click on the parameter's row shows "$name = value" under the table.
-                System.Func<string, string> shown = name =>
-                {
+                    m_shell.Run(() =>
+                    {
+                        CyParamDefSet defs = doc.Model.ParamDefSet;
+                        CyExprType intType = doc.Model.Project.AggTypeMgr.IntType;
+                        CyParamDef.Create(defs, "MyParam", intType, "5", true);
+                        defs["MyParam"].pvt_SetValidators(new CyVector<CyParamValidator>(new[] { new CyParamValidator("$MyParam < 10", "MyParam must be below 10", CyParamValidatorType.ERROR) }));
+                        CyParamDef.Create(defs, "Other", intType, "$MyParam + 1", false);
+                    });
+                    CyCanvas canvas = m_shell.Run(() => doc.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
+                    ui.Click(ui.ScreenOfClient(canvas, new Point(300, 200)), 1, 3);
+                    ui.ClickMenuItem("Symbol Parameters...");
+                    dialog = WaitForForm(f => f is CySymParamDefEditUI);
+                    var tabs = m_shell.Run(() => Shell.ShellFixture.Descendants(dialog).OfType<ActiproSoftware.UIStudio.TabStrip.TabStrip>().Single());
                     ui.Click(m_shell.Run(() =>
                     {
-                        var table = Shell.ShellFixture.Descendants(dialog).OfType<CyTableView<CyTableViewMultiRowSelector>>().First(t => t.Visible);
-                        Rectangle b = table.GetAllRows().Single(r => r.Tag is CyParamDef && ((CyParamDef)r.Tag).CanonicalName == name).Cells[0].ClientBounds();
-                        return table.PointToScreen(new Point(b.Left + b.Width / 2, b.Top + b.Height / 2));
+                        Rectangle r = tabs.GetTabRect(tabs.Pages.Cast<ActiproSoftware.UIStudio.TabStrip.TabStripPage>().ToList().FindIndex(p => p.Text == "Basic"));
+                        return tabs.PointToScreen(new Point(r.Left + r.Width / 2, r.Top + r.Height / 2));
                     }));
-                    return m_shell.Run(() => dialog.Controls.Find("m_valueTextBox", true).Single().Text);
-                };
-                Assert.Equal("$MyParam = 5", shown("MyParam"));
-                Assert.Equal("$Other = 6", shown("Other"));
-                Assert.Equal("$MyParam = 5", shown("MyParam"));
-            }
-            finally
-            {
-                if (dialog != null && m_shell.Run(() => dialog.Visible))
-                {
-                    var cancel = m_shell.Run(() => dialog.Controls.Find("m_cyCancelButton", true).Single());
-                    ui.Click(ui.ScreenOfClient(cancel, new Point(20, 10)));
-                    for (int i = 0; i < 20 && m_shell.Run(() => dialog.Visible); i++) ui.Settle();
+                    // A click on the parameter's row shows "$name = value" under the table.
+                    System.Func<string, string> shown = name =>
+                    {
+                        ui.Click(m_shell.Run(() =>
+                        {
+                            var table = Shell.ShellFixture.Descendants(dialog).OfType<CyTableView<CyTableViewMultiRowSelector>>().First(t => t.Visible);
+                            Rectangle b = table.GetAllRows().Single(r => r.Tag is CyParamDef && ((CyParamDef)r.Tag).CanonicalName == name).Cells[0].ClientBounds();
+                            return table.PointToScreen(new Point(b.Left + b.Width / 2, b.Top + b.Height / 2));
+                        }));
+                        return m_shell.Run(() => dialog.Controls.Find("m_valueTextBox", true).Single().Text);
+                    };
+                    Assert.Equal("$MyParam = 5", shown("MyParam"));
+                    Assert.Equal("$Other = 6", shown("Other"));
+                    Assert.Equal("$MyParam = 5", shown("MyParam"));
                 }
-                DesignUi.Park();
-                DesignUi.RunApproving(m_shell, () =>
+                finally
                 {
-                    fwk.RaiseCommand(CyCommandIDs.WindowCloseAllDocuments);
-                    NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace();
-                }, f =>
-                {
-                    var no = f.Controls.Find("m_noButton", true).OfType<System.Windows.Forms.Button>().FirstOrDefault();
-                    if (no == null) return false;
-                    no.PerformClick();
-                    return true;
-                });
-            }
+                    if (dialog != null && m_shell.Run(() => dialog.Visible))
+                    {
+                        var cancel = m_shell.Run(() => dialog.Controls.Find("m_cyCancelButton", true).Single());
+                        ui.Click(ui.ScreenOfClient(cancel, new Point(20, 10)));
+                        for (int i = 0; i < 20 && m_shell.Run(() => dialog.Visible); i++) ui.Settle();
+                    }
+                }
+            });
         }
     }
 }
