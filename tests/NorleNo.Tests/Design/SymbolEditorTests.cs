@@ -341,22 +341,9 @@ namespace NorleNo.Tests.Design
         [Fact]
         public void SymbolParametersCancelClosesOnlyTheDialog()
         {
-            string dir = DesignUi.NewFolder();
             WellaTo fwk = m_shell.Framework;
-            string file = Path.Combine(dir, "Wks", "Lib.cylib", "Comp", "Comp.cysym");
-            DesignUi.RunApproving(m_shell, () =>
+            InANewSymbol((ui, doc, file) =>
             {
-                ICyAutoPmLibPrj prj;
-                CyAutoErr err = fwk.AutomationApp.ProjectManager.CreateNewLibPrj(CyAutoPmNewLibPrjInfo.CreateInNewWks("Wks", "Lib", dir), out prj);
-                Assert.True(err.IsOk, err.Message);
-                ICyAutoPmItem item;
-                err = ((ICyAutoPmPrj)prj).CreateNewCompItem(new CyAutoPmNewSymbolInfo("Comp"), out item);
-                Assert.True(err.IsOk, err.Message);
-            });
-            try
-            {
-                var ui = new DesignUi(m_shell);
-                var doc = m_shell.Run(() => (CySymbolDocument)fwk.DocumentManager.GetOpenDocuments().Single(d => d.CanonicalName == file));
                 CyCanvas canvas = m_shell.Run(() => doc.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
                 // The canvas's menu opens at the pointer: Paste, Select All, Zoom, Symbol Parameters...
                 Point at = ui.ScreenOfClient(canvas, new Point(300, 200));
@@ -383,22 +370,7 @@ namespace NorleNo.Tests.Design
                 foreach (var f in others) m_shell.Run(() => f.Close());
                 Assert.Empty(others.Select(f => f.Text));
                 Assert.False(m_shell.Run(() => fwk.IsClosing || fwk.Form.IsDisposed || !fwk.Form.Visible));
-            }
-            finally
-            {
-                DesignUi.Park();
-                DesignUi.RunApproving(m_shell, () =>
-                {
-                    fwk.RaiseCommand(CyCommandIDs.WindowCloseAllDocuments);
-                    NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace();
-                }, f =>
-                {
-                    var no = f.Controls.Find("m_noButton", true).OfType<System.Windows.Forms.Button>().FirstOrDefault();
-                    if (no == null) return false;
-                    no.PerformClick();
-                    return true;
-                });
-            }
+            });
         }
 
         // Issue 79: a parameter that its validator or another parameter names keeps its own value. MyParam = 5 with the
