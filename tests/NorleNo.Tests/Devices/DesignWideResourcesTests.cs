@@ -305,7 +305,9 @@ namespace NorleNo.Tests.Devices
 
         // Issue 78: Delete on a selected row of the Directives table removes its directive as
         // Remove Directive does (it removed the row only: the directive was still saved, and a
-        // later edit, matched to directives by row position, went to the deleted one).
+        // later edit, matched to directives by row position, went to the deleted one). Issue 82.3:
+        // after Delete on the last row, the row left current is not in edit, so a second Delete
+        // removes it too.
         [Fact]
         public void DeleteOnADirectiveRowRemovesThatDirective()
         {
@@ -315,7 +317,7 @@ namespace NorleNo.Tests.Devices
                 CyTableViewBase directives = m_shell.Run(() =>
                 {
                     CyTableViewBase table = ShowTab("Directives").OfType<CyTableViewBase>().Single();
-                    foreach (string name in new[] { "A_1", "B_1" })
+                    foreach (string name in new[] { "A_1", "B_1", "C_1" })
                     {
                         Assert.True(m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("Directive", "Add")));
                         table.EndEdit();
@@ -324,15 +326,15 @@ namespace NorleNo.Tests.Devices
                     return table;
                 });
                 var ui = new Design.DesignUi(m_shell);
-                ui.Click(TableView.TableViewEditTests.At(m_shell, directives, m_shell.Run(() => directives.Rows[0].Cells[2])));
-                ui.Key("Escape", "Delete");
+                ui.Click(TableView.TableViewEditTests.At(m_shell, directives, m_shell.Run(() => directives.Rows[2].Cells[2])));
+                ui.Key("Escape", "Delete", "Delete");
                 m_shell.Run(() =>
                 {
                     directives.Rows[0].Cells[2].Value = "U_1";
                     Assert.True(m_shell.Framework.RaiseCommand(CyCommandIDs.FileSaveAll));
                 });
                 DevicesProject.Reopen(m_shell);
-                m_shell.Run(() => Assert.Equal(new[] { "B_1 U_1" },
+                m_shell.Run(() => Assert.Equal(new[] { "A_1 U_1" },
                     ShowTab("Directives").OfType<CyTableViewBase>().Single().Rows.Select(r => r.Cells[0].Value + " " + r.Cells[2].Value)));
             }
             finally

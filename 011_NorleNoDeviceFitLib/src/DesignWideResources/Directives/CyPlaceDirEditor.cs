@@ -136,6 +136,9 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Directives
             {
                 ResModel.RemoveDirective(index);
             }
+            // The table dropping its last row moved the current cell to a row left, and the focused
+            // table began that cell's edit (OnEnter); Delete leaves the row selected, not in edit.
+            DwrTv.CancelEdit();
         }
 
 		public void Execute(EventHandler<CyCommandClickedEventArgs> handler, object sender, CyCommandClickedEventArgs e)
