@@ -192,6 +192,8 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Directives
 			{
 				ResModel.RemoveDirective(DwrTv.Selection.SelectedItem.Index);
 			}
+			// As after Delete: the row left is selected, not in edit.
+			DwrTv.CancelEdit();
 		}
 
 		public override Control DisplayControl
