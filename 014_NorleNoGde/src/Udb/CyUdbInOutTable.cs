@@ -153,6 +153,12 @@ namespace NorleNo.Gde.Udb
             base.OnCellValueChange(e);
         }
 
+        protected internal override void OnUserDeletingRows(CyTableViewCancelableRowsEventArgs e)
+        {
+            foreach (CyTableViewRow row in e.Rows) e.Cancel |= row.Readonly;
+            base.OnUserDeletingRows(e);
+        }
+
         protected override void OnUserDeletedRow(CyTableViewRowEventArgs e)
         {
             T item = e.Row.Tag as T;
@@ -200,6 +206,9 @@ namespace NorleNo.Gde.Udb
                         : new CyTableViewRow(new CyTableViewTextCell(false, item.Name.CanonicalName));
                     row.Tag = item;
                     row.ImageIndex = ROW_IMAGE_INDEX;
+                    // A read-only input (the clock) is neither renamed nor deleted, as the toolbar's Delete.
+                    CyUdbInput input = item as CyUdbInput;
+                    row.Readonly = input != null && input.IsReadOnly;
                     Rows.Add(row);
                 }
             }

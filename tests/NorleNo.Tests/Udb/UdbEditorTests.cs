@@ -332,6 +332,33 @@ namespace NorleNo.Tests.Udb
             }
         }
 
+        // Issue 83: in the Inputs table the read-only clock is neither deleted by the Delete key
+        // nor renamed by typing (the table took both; the toolbar's Delete refused it).
+        [Fact]
+        public void TheClockInputIsNeitherDeletedNorRenamed()
+        {
+            CyUdbDocument doc = NewUdb("Clk");
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CyTableViewBase inputs = m_shell.Run(() => Shell.ShellFixture.Descendants(m_shell.Framework.Form).OfType<CyUdbInputTable>().Single());
+                // The splitter under the Inputs is drawn down to show its rows.
+                SplitContainer split = m_shell.Run(() => (SplitContainer)inputs.Parent.Parent);
+                Point bar = m_shell.Run(() => split.PointToScreen(new Point(split.Width / 2, split.SplitterRectangle.Y + split.SplitterRectangle.Height / 2)));
+                ui.Drag(bar, new Point(bar.X, bar.Y + 100));
+                ui.Click(CellOnScreen(inputs, 2, 0));
+                ui.Key("Escape", "Delete");
+                Assert.Equal(new[] { "clock" }, m_shell.Run(() => doc.Model.Inputs.Select(i => i.Name.CanonicalName).ToArray()));
+                ui.Key("c", "l", "k", "Return");
+                Assert.Equal(new[] { "clock" }, m_shell.Run(() => doc.Model.Inputs.Select(i => i.Name.CanonicalName).ToArray()));
+                Assert.Contains("input wire clock", VerilogOf(ui, doc));
+            }
+            finally
+            {
+                Close();
+            }
+        }
+
         /// <summary>The screen point in the middle of the cell of the row counted from the table's end.</summary>
         Point CellOnScreen(CyTableViewBase table, int fromEnd, int column)
         {
