@@ -125,7 +125,11 @@ namespace NorleNo.Common.Base.Controls
             {
                 m_mouseElement = null;
             }
+            bool editing = IsCurrentCellInEditMode;
             m_navigator.OnRowRemoved(e);
+            // The cell the current cell moved to from a removed row is selected, not in edit: OnEnter
+            // begins the edit of a cell the user enters.
+            if (!editing && IsCurrentCellInEditMode) CancelEdit();
             if (AlternatingRowStyle != null) MarkAllInheritedStylesDirty();
             UpdateAllBounds();
             CyBasic.RaiseEvent(RowRemoved, this, e);

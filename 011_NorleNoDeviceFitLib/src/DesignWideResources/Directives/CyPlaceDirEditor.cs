@@ -136,9 +136,6 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Directives
             {
                 ResModel.RemoveDirective(index);
             }
-            // The table dropping its last row moved the current cell to a row left, and the focused
-            // table began that cell's edit (OnEnter); Delete leaves the row selected, not in edit.
-            DwrTv.CancelEdit();
         }
 
 		public void Execute(EventHandler<CyCommandClickedEventArgs> handler, object sender, CyCommandClickedEventArgs e)
@@ -192,8 +189,6 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Directives
 			{
 				ResModel.RemoveDirective(DwrTv.Selection.SelectedItem.Index);
 			}
-			// As after Delete: the row left is selected, not in edit.
-			DwrTv.CancelEdit();
 		}
 
 		public override Control DisplayControl
