@@ -248,7 +248,20 @@ namespace NorleNo.Device.FitLib.DesignWideResources
 
         public override bool IsModified
         {
-            get { return m_dwrMgr.IsModified; }
+            get { return m_dwrMgr.IsModified || m_editors.Any(editor => editor.ContainsUncommitedChanges); }
+        }
+
+        /// <summary>
+        /// The settings live in the manager and outlive this window: closed unsaved, the manager
+        /// is given back the file as it is on disk.
+        /// </summary>
+        public override void CloseDoc()
+        {
+            if (m_dwrMgr.IsModified)
+            {
+                m_dwrMgr.ResetInMemoryData();
+            }
+            base.CloseDoc();
         }
 
         public override void Save()

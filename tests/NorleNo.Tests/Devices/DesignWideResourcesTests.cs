@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
+using NorleNo.Common.Base.Dialogs;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.ProjMgmt;
@@ -379,6 +380,66 @@ namespace NorleNo.Tests.Devices
                 });
                 DevicesProject.Reopen(m_shell);
                 m_shell.Run(() => Assert.True(ShowTab("EEPROM").OfType<CheckBox>().Single(c => c.Text.StartsWith("Include EEPROM")).Checked));
+            }
+            finally
+            {
+                DevicesProject.Close(m_shell);
+            }
+        }
+
+        /// <summary>A directive added on the Directives tab, its name typed into the table's cell.</summary>
+        private CyTableViewBase AddDirective(string name)
+        {
+            CyTableViewBase table = ShowTab("Directives").OfType<CyTableViewBase>().Single();
+            Assert.True(m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("Directive", "Add")));
+            table.EndEdit();
+            table.Rows[table.Rows.Count - 1].Cells[0].Value = name;
+            return table;
+        }
+
+        // Issue 82 item 1: a directive added, File > Close answered No: opened again, the file is
+        // as on disk, unchanged (the settings live in the project's manager, which kept the
+        // directive and the changed state after the window closed).
+        [Fact]
+        public void NoAtCloseShowsTheFileAsOnDiskWhenOpenedAgain()
+        {
+            DevicesProject.New(m_shell, "NRL4025SXI-28", "DirNo");
+            try
+            {
+                m_shell.Run(() => AddDirective("Pin_A"));
+                m_shell.WithDialog<CyFileListDialog>(() => m_shell.Framework.RaiseCommand(CyCommandIDs.FileClose),
+                    dialog => ShellFixture.Descendants(dialog).OfType<Button>().Single(b => b.DialogResult == DialogResult.No).PerformClick());
+                m_shell.Run(() =>
+                {
+                    Assert.Empty(ShowTab("Directives").OfType<CyTableViewBase>().Single().Rows);
+                    Assert.False(m_shell.Framework.DocumentManager.Documents.OfType<CyDWREditor>().Single().IsModified);
+                });
+            }
+            finally
+            {
+                DevicesProject.Close(m_shell);
+            }
+        }
+
+        // Issue 82 item 2: a directive value typed into its cell, without Return, is a change:
+        // File > Save is offered and Ctrl+S writes it (the editor's pending edit was not asked).
+        [Fact]
+        public void ValueTypedIntoACellIsSavedByCtrlS()
+        {
+            CyPrjMgmtProjectPrivoNoExe project = DevicesProject.New(m_shell, "NRL4025SXI-28", "DirType");
+            try
+            {
+                CyTableViewBase directives = m_shell.Run(() =>
+                {
+                    CyTableViewBase table = AddDirective("Pin_A");
+                    Assert.True(m_shell.Framework.RaiseCommand(CyCommandIDs.FileSaveAll));
+                    return table;
+                });
+                var ui = new Design.DesignUi(m_shell);
+                ui.Click(TableView.TableViewEditTests.At(m_shell, directives, m_shell.Run(() => directives.Rows[0].Cells[2])));
+                ShellFixture.Xdo("type", "UDB3");
+                ui.Shortcut(CyCommandIDs.FileSave, "ctrl+s");
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => File.ReadAllText(project.DWRMgr.CanonicalName).Contains("UDB3")));
             }
             finally
             {
