@@ -892,6 +892,9 @@ namespace ActiproSoftware.SyntaxEditor
 
             protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
             {
+                // Return types its line as its character comes (OnKeyPress), behind the characters typed before
+                // it: Mono posts a key's character behind the key events it has read (as while it asks the clipboard).
+                if ((keyData & ~Keys.Shift) == Keys.Enter && m_owner.m_document.Multiline && !m_owner.IntelliPrompt.MemberList.Visible) return false;
                 if (m_owner.HandleKey(keyData)) return true;
                 return base.ProcessCmdKey(ref msg, keyData);
             }
@@ -910,6 +913,7 @@ namespace ActiproSoftware.SyntaxEditor
                 m_owner.OnKeyPress(e);
                 if (e.Handled) return;
                 if (m_owner.SelectedView.FindReplace.IncrementalSearch.ProcessChar(e.KeyChar)) { e.Handled = true; return; }
+                if (e.KeyChar == '\r' && m_owner.HandleKey(m_owner.m_keyData & Keys.Shift | Keys.Enter)) { e.Handled = true; return; }
                 if (e.KeyChar < ' ' || m_owner.m_document.ReadOnly) { base.OnKeyPress(e); return; }
                 var typing = new KeyTypingEventArgs(e.KeyChar, m_owner.m_keyData);
                 m_owner.OnKeyTyping(typing);

@@ -410,6 +410,39 @@ namespace NorleNo.Tests.Editor
             }
         }
 
+        // Return typed just after a `{` while the program asks the clipboard it owns (as its idle pass does
+        // for Edit > Paste): Mono reads the queued key events while it waits for the answer, and the Return
+        // took its line before the `{` came.
+        [Fact]
+        public void ReturnTypedWhileTheClipboardIsAskedComesAfterTheBrace()
+        {
+            string dir = MakeDir();
+            string c = Path.Combine(dir, "clip.c");
+            File.WriteAllText(c, "int f(int a)\n");
+            try
+            {
+                CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
+                Document doc = ed.SyntaxEditor.Document;
+                CodeIntelligenceTests.Keys(m_shell, ed, "key", "ctrl+End");
+                m_shell.Run(() => Clipboard.SetText("int"));
+                // The UI thread waits while the keys are sent, then asks the clipboard as the idle pass does.
+                var sent = new System.Threading.ManualResetEvent(false);
+                IAsyncResult asked = ed.BeginInvoke(new Func<bool>(() => sent.WaitOne(10000) && ed.SyntaxEditor.SelectedView.CanPaste));
+                using (var p = System.Diagnostics.Process.Start("xdotool", "key --delay 60 braceleft Return x semicolon"))
+                    p.WaitForExit();
+                System.Threading.Thread.Sleep(300);
+                sent.Set();
+                ed.EndInvoke(asked);
+                Assert.True(WaitFor(m_shell, () => doc.Text.EndsWith("x;")), m_shell.Run(() => doc.Text));
+                Assert.Equal("int f(int a)\n{\n    x;", m_shell.Run(() => doc.Text));
+            }
+            finally
+            {
+                CloseAll(m_shell);
+                Directory.Delete(dir, true);
+            }
+        }
+
         // Edit > Snippets > Insert Snippet on an indented line: the snippet's later lines take the
         // line's indent, and the caret stands where the snippet's $end$ was.
         [Fact]
