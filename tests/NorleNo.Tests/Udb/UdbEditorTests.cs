@@ -390,7 +390,12 @@ namespace NorleNo.Tests.Udb
             Point handle = ui.ScreenOf(canvas, handleWorld);
             Point target = ui.ScreenOf(canvas, new PointF(to.Left + to.Width / 2, to.Top + to.Height / 2));
             ui.MoveTo(ui.ScreenOf(canvas, new PointF(state.Left + state.Width / 2, state.Top + state.Height / 2)));
-            Xdo("mousemove", handle.X, handle.Y, "sleep", "0.3", "mousedown", "1", "sleep", "0.2",
+            // The press waits until the program has seen the pointer on the handle (its cross): Mono
+            // asks where the pointer is only when it handles a move, so a program busy as the drag
+            // began saw the pointer leap past the handle, dropped the handles, and took no drag.
+            ui.MoveTo(handle);
+            Assert.True(Eventually(() => Control.MousePosition == handle && canvas.Cursor == Cursors.Cross), "no cross pointer on the handle");
+            Xdo("mousedown", "1", "sleep", "0.2",
                 "mousemove", (handle.X + target.X) / 2, (handle.Y + target.Y) / 2, "sleep", "0.2",
                 "mousemove", target.X, target.Y, "sleep", "0.2", "mouseup", "1", "sleep", "0.5");
         }
