@@ -446,5 +446,30 @@ namespace NorleNo.Tests.Devices
                 DevicesProject.Close(m_shell);
             }
         }
+
+        // Add Directive with TopDesign.cysch in front of the .cydwr on its Directives tab is off,
+        // and raised it adds no directive to the document behind.
+        [Fact]
+        public void AddDirectiveIsOffWhileAnotherDocumentIsInFront()
+        {
+            CyPrjMgmtProjectPrivoNoExe project = DevicesProject.New(m_shell, "NRL4025SXI-28", "DirFront");
+            try
+            {
+                m_shell.Run(() =>
+                {
+                    CyTableViewBase table = ShowTab("Directives").OfType<CyTableViewBase>().Single();
+                    CyErr err;
+                    Assert.True(m_shell.Framework.DocumentManager.OpenFile(Directory.GetFiles(project.VirtualDirectoryName, "TopDesign.cysch", SearchOption.AllDirectories).Single(), out err), err.Message);
+                    m_shell.Framework.UpdateCommandValidity();
+                    Assert.False(m_shell.Framework.GetCommand(CyCommandID.ObtainID("Directive", "Add")).Enabled);
+                    m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("Directive", "Add"));
+                    Assert.Empty(table.Rows);
+                });
+            }
+            finally
+            {
+                DevicesProject.Close(m_shell);
+            }
+        }
     }
 }

@@ -146,7 +146,8 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Directives
 		public bool IsValid(CyCommandID commandId)
 		{
 			// A locked table rejects both commands; remove also needs a selected row.
-			if (Locked)
+			// Neither acts while another document is in front of this editor's .cydwr.
+			if (Locked || !ReferenceEquals(m_framework.SelectedDocument, Parent))
 			{
 				return false;
 			}
