@@ -113,7 +113,8 @@ namespace NorleNo.Device.FitLib.DesignWideResources
 			{
 				return false;
 			}
-			return IsSelectedEditor();
+			// Only the selected tab of the .cydwr in front takes the zoom commands.
+			return IsSelectedEditor() && ReferenceEquals(m_framework.SelectedDocument, Parent);
 		}
 		#endregion
 	}

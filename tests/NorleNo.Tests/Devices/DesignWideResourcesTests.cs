@@ -471,5 +471,29 @@ namespace NorleNo.Tests.Devices
                 DevicesProject.Close(m_shell);
             }
         }
+
+        // View > Zoom In with TopDesign.cysch in front of the .cydwr on its Pins tab leaves the
+        // Pins tab's zoom as it was.
+        [Fact]
+        public void ZoomInLeavesThePinsTabAloneWhileAnotherDocumentIsInFront()
+        {
+            CyPrjMgmtProjectPrivoNoExe project = DevicesProject.New(m_shell, "NRL4025SXI-28", "ZoomFront");
+            try
+            {
+                m_shell.Run(() =>
+                {
+                    NorleNoCanvas canvas = ShowTab("Pins").OfType<NorleNoCanvas>().Single();
+                    float scale = canvas.ZoomScale;
+                    CyErr err;
+                    Assert.True(m_shell.Framework.DocumentManager.OpenFile(Directory.GetFiles(project.VirtualDirectoryName, "TopDesign.cysch", SearchOption.AllDirectories).Single(), out err), err.Message);
+                    m_shell.Framework.RaiseCommand(CyCommandIDs.ViewZoomIn);
+                    Assert.Equal(scale, canvas.ZoomScale);
+                });
+            }
+            finally
+            {
+                DevicesProject.Close(m_shell);
+            }
+        }
     }
 }
