@@ -423,16 +423,7 @@ namespace NorleNo.Tests.Editor
             {
                 CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
                 Document doc = ed.SyntaxEditor.Document;
-                CodeIntelligenceTests.Keys(m_shell, ed, "key", "ctrl+End");
-                m_shell.Run(() => Clipboard.SetText("int"));
-                // The UI thread waits while the keys are sent, then asks the clipboard as the idle pass does.
-                var sent = new System.Threading.ManualResetEvent(false);
-                IAsyncResult asked = ed.BeginInvoke(new Func<bool>(() => sent.WaitOne(10000) && ed.SyntaxEditor.SelectedView.CanPaste));
-                using (var p = System.Diagnostics.Process.Start("xdotool", "key --delay 60 braceleft Return x semicolon"))
-                    p.WaitForExit();
-                System.Threading.Thread.Sleep(300);
-                sent.Set();
-                ed.EndInvoke(asked);
+                TypeWhileTheClipboardIsAsked(ed, "braceleft Return x semicolon");
                 Assert.True(WaitFor(m_shell, () => doc.Text.EndsWith("x;")), m_shell.Run(() => doc.Text));
                 Assert.Equal("int f(int a)\n{\n    x;", m_shell.Run(() => doc.Text));
             }
@@ -441,6 +432,44 @@ namespace NorleNo.Tests.Editor
                 CloseAll(m_shell);
                 Directory.Delete(dir, true);
             }
+        }
+
+        // The same for Tab typed just after an x: the tab came before the x.
+        [Fact]
+        public void TabTypedWhileTheClipboardIsAskedComesAfterTheCharacter()
+        {
+            string dir = MakeDir();
+            string c = Path.Combine(dir, "clip.c");
+            File.WriteAllText(c, "int a;\n");
+            try
+            {
+                CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
+                Document doc = ed.SyntaxEditor.Document;
+                TypeWhileTheClipboardIsAsked(ed, "x Tab y");
+                Assert.True(WaitFor(m_shell, () => doc.Text.EndsWith("y")), m_shell.Run(() => doc.Text));
+                Assert.Equal("int a;\nx   y", m_shell.Run(() => doc.Text));
+            }
+            finally
+            {
+                CloseAll(m_shell);
+                Directory.Delete(dir, true);
+            }
+        }
+
+        /// <summary>Types the keys at the end of the text while the program asks the clipboard it owns, as
+        /// its idle pass does for Edit > Paste: Mono reads the queued key events while it waits for the answer.</summary>
+        private void TypeWhileTheClipboardIsAsked(CyFileEditor ed, string keys)
+        {
+            CodeIntelligenceTests.Keys(m_shell, ed, "key", "ctrl+End");
+            m_shell.Run(() => Clipboard.SetText("int"));
+            // The UI thread waits while the keys are sent, then asks the clipboard as the idle pass does.
+            var sent = new System.Threading.ManualResetEvent(false);
+            IAsyncResult asked = ed.BeginInvoke(new Func<bool>(() => sent.WaitOne(10000) && ed.SyntaxEditor.SelectedView.CanPaste));
+            using (var p = System.Diagnostics.Process.Start("xdotool", "key --delay 60 " + keys))
+                p.WaitForExit();
+            System.Threading.Thread.Sleep(300);
+            sent.Set();
+            ed.EndInvoke(asked);
         }
 
         // Edit > Snippets > Insert Snippet on an indented line: the snippet's later lines take the
