@@ -221,7 +221,9 @@ namespace NorleNo.Device.FitLib.DesignWideResources
 
         public bool IsFocusedEditor(ICyResourceEditor editor)
         {
-            return IsSelectedEditor(editor) && ContainsFocus;
+            // Shown: its tab selected and this document the one in front (keyboard focus may stay elsewhere,
+            // in the Workspace Explorer after a double-click).
+            return IsSelectedEditor(editor) && ReferenceEquals(Framework.SelectedDocument, this);
         }
 
         public void HideToolbar(ICyResourceEditor editor)

@@ -78,6 +78,12 @@ namespace NorleNo.Device.FitLib.DesignWideResources
             return Parent != null && Parent.IsSelectedEditor(this);
         }
 
+        /// <summary>True when this editor is shown: selected, and its document is the one in front.</summary>
+        protected bool IsFocusedEditor()
+        {
+            return Parent != null && Parent.IsFocusedEditor(this);
+        }
+
         #region ICyResourceEditor
 
         public virtual bool CanPrint

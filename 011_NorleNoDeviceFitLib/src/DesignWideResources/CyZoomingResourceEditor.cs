@@ -113,8 +113,8 @@ namespace NorleNo.Device.FitLib.DesignWideResources
 			{
 				return false;
 			}
-			// Only the selected tab of the .cydwr in front takes the zoom commands.
-			return IsSelectedEditor() && ReferenceEquals(m_framework.SelectedDocument, Parent);
+			// Only the editor shown (not one behind another document) takes the zoom commands.
+			return IsFocusedEditor();
 		}
 		#endregion
 	}

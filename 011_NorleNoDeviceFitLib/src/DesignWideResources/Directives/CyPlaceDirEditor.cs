@@ -146,18 +146,18 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Directives
 		public bool IsValid(CyCommandID commandId)
 		{
 			// A locked table rejects both commands; remove also needs a selected row.
-			// Neither acts while another document is in front of this editor's .cydwr.
-			if (Locked || !ReferenceEquals(m_framework.SelectedDocument, Parent))
+			if (Locked)
 			{
 				return false;
 			}
+			// Neither acts while another document is in front of this editor's .cydwr.
 			if (commandId == AddDirectiveId)
 			{
-				return IsSelectedEditor();
+				return IsFocusedEditor();
 			}
 			if (commandId == RemoveDirectiveId)
 			{
-                return (IsSelectedEditor()) && (DwrTv.Selection.SelectedItem != null);
+                return (IsFocusedEditor()) && (DwrTv.Selection.SelectedItem != null);
 			}
 			return false;
 		}
