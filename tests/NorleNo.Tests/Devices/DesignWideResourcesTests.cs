@@ -315,17 +315,7 @@ namespace NorleNo.Tests.Devices
             DevicesProject.New(m_shell, "NRL4025SXI-28", "DirDelete");
             try
             {
-                CyTableViewBase directives = m_shell.Run(() =>
-                {
-                    CyTableViewBase table = ShowTab("Directives").OfType<CyTableViewBase>().Single();
-                    foreach (string name in new[] { "A_1", "B_1", "C_1" })
-                    {
-                        Assert.True(m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("Directive", "Add")));
-                        table.EndEdit();
-                        table.Rows[table.Rows.Count - 1].Cells[0].Value = name;
-                    }
-                    return table;
-                });
+                CyTableViewBase directives = m_shell.Run(() => { AddDirective("A_1"); AddDirective("B_1"); return AddDirective("C_1"); });
                 var ui = new Design.DesignUi(m_shell);
                 ui.Click(TableView.TableViewEditTests.At(m_shell, directives, m_shell.Run(() => directives.Rows[2].Cells[2])));
                 ui.Key("Escape", "Delete", "Delete");
@@ -447,6 +437,13 @@ namespace NorleNo.Tests.Devices
             }
         }
 
+        /// <summary>The project's TopDesign.cysch opened in front, as opening an open file brings it forward.</summary>
+        private void BringTopDesignToFront(CyPrjMgmtProjectPrivoNoExe project)
+        {
+            CyErr err;
+            Assert.True(m_shell.Framework.DocumentManager.OpenFile(Directory.GetFiles(project.VirtualDirectoryName, "TopDesign.cysch", SearchOption.AllDirectories).Single(), out err), err.Message);
+        }
+
         // Add Directive with TopDesign.cysch in front of the .cydwr on its Directives tab is off,
         // and raised it adds no directive to the document behind.
         [Fact]
@@ -458,8 +455,7 @@ namespace NorleNo.Tests.Devices
                 m_shell.Run(() =>
                 {
                     CyTableViewBase table = ShowTab("Directives").OfType<CyTableViewBase>().Single();
-                    CyErr err;
-                    Assert.True(m_shell.Framework.DocumentManager.OpenFile(Directory.GetFiles(project.VirtualDirectoryName, "TopDesign.cysch", SearchOption.AllDirectories).Single(), out err), err.Message);
+                    BringTopDesignToFront(project);
                     m_shell.Framework.UpdateCommandValidity();
                     Assert.False(m_shell.Framework.GetCommand(CyCommandID.ObtainID("Directive", "Add")).Enabled);
                     m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("Directive", "Add"));
@@ -484,8 +480,7 @@ namespace NorleNo.Tests.Devices
                 {
                     NorleNoCanvas canvas = ShowTab("Pins").OfType<NorleNoCanvas>().Single();
                     float scale = canvas.ZoomScale;
-                    CyErr err;
-                    Assert.True(m_shell.Framework.DocumentManager.OpenFile(Directory.GetFiles(project.VirtualDirectoryName, "TopDesign.cysch", SearchOption.AllDirectories).Single(), out err), err.Message);
+                    BringTopDesignToFront(project);
                     m_shell.Framework.RaiseCommand(CyCommandIDs.ViewZoomIn);
                     Assert.Equal(scale, canvas.ZoomScale);
                 });
