@@ -805,6 +805,9 @@ namespace ActiproSoftware.SyntaxEditor
                     m_document.Language.RaiseSmartIndent(this, args);
                     string indent = m_document.AutoConvertTabsToSpaces ? new string(' ', args.IndentAmount)
                         : new string('\t', args.IndentAmount / m_document.TabSize) + new string(' ', args.IndentAmount % m_document.TabSize);
+                    // Within a line's leading white space the text after the caret keeps its own: the new line takes what stood before the caret.
+                    int column = view.Selection.FirstOffset - line.StartOffset;
+                    if (column < line.Text.Length - line.Text.TrimStart().Length) indent = line.Text.Substring(0, column);
                     return TypeText('\n', keyData, "\n" + indent);
             }
             return false;

@@ -387,6 +387,30 @@ namespace NorleNo.Tests.Editor
             }
         }
 
+        // Return at the very start of an indented line leaves an empty line and moves the line down with its
+        // own indent (the new line got the indent too, ahead of the line's own spaces).
+        [Fact]
+        public void ReturnAtTheStartOfAnIndentedLineKeepsItsIndent()
+        {
+            string dir = MakeDir();
+            string c = Path.Combine(dir, "start.c");
+            File.WriteAllText(c, "int f(void)\n{\n    int a = 1;\n}\n");
+            try
+            {
+                CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
+                Document doc = ed.SyntaxEditor.Document;
+                m_shell.Run(() => ed.SyntaxEditor.Caret.Offset = doc.Text.IndexOf("    int"));
+                CodeIntelligenceTests.Keys(m_shell, ed, "key", "Return");
+                Assert.True(WaitFor(m_shell, () => doc.Text.Contains("{\n\n")), m_shell.Run(() => doc.Text));
+                Assert.Equal("int f(void)\n{\n\n    int a = 1;\n}\n", m_shell.Run(() => doc.Text));
+            }
+            finally
+            {
+                CloseAll(m_shell);
+                Directory.Delete(dir, true);
+            }
+        }
+
         // Return after a `{` typed at the very end of the text indents the new line one level, as in the
         // middle of a file (at the end the `{` itself was read as the token at the caret).
         [Fact]
