@@ -765,6 +765,9 @@ namespace ActiproSoftware.SyntaxEditor
             return new EditorViewMouseEventArgs(SelectedView, new MouseEventArgs(e.Button, e.Clicks, p.X, p.Y, e.Delta), HitTest(p));
         }
 
+        /// <summary>Tab is the text's while AcceptsTab; a subclass may refuse it (asked by the text box, as Windows Forms asks).</summary>
+        protected override bool IsInputKey(Keys keyData) { return (keyData & Keys.KeyCode) == Keys.Tab ? AcceptsTab : base.IsInputKey(keyData); }
+
         private bool HandleKey(Keys keyData)
         {
             if (IntelliPrompt.MemberList.ProcessKey(keyData)) return true;
@@ -791,7 +794,7 @@ namespace ActiproSoftware.SyntaxEditor
                     return true;
                 case Keys.Tab:
                 case Keys.Shift | Keys.Tab:
-                    if (!AcceptsTab) return false;
+                    if (!IsInputKey(keyData)) return false;
                     if (m_document.ReadOnly) return true;
                     if (keyData == (Keys.Shift | Keys.Tab)) { view.Outdent(); return true; }
                     if (view.Selection.Length > 0 && m_document.Lines.IndexOf(view.Selection.FirstOffset) != m_document.Lines.IndexOf(view.Selection.LastOffset)) { view.Indent(); return true; }
@@ -888,7 +891,7 @@ namespace ActiproSoftware.SyntaxEditor
 
             protected override bool IsInputKey(Keys keyData)
             {
-                if ((keyData & Keys.KeyCode) == Keys.Tab) return AcceptsTab;
+                if ((keyData & Keys.KeyCode) == Keys.Tab) return m_owner.IsInputKey(keyData);
                 if ((keyData & Keys.KeyCode) == Keys.Enter) return m_owner.m_document.Multiline;
                 return base.IsInputKey(keyData);
             }

@@ -332,6 +332,29 @@ namespace NorleNo.Tests.Udb
             }
         }
 
+        // Issue 87.2: Tab in an Expression cell leaves it for the next cell, as in the other cells (the
+        // SyntaxEditor typed it into the expression).
+        [Fact]
+        public void TabLeavesAnExpressionCell()
+        {
+            CyUdbDocument doc = NewUdb("TabKey");
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CyTableViewBase vars = m_shell.Run(() => Shell.ShellFixture.Descendants(m_shell.Framework.Form).OfType<CyUdbVariableTable>().Single());
+                ui.Click(CellOnScreen(vars, 1, 0));
+                ui.Key("c", "n", "t", "Return");
+                ui.Click(CellOnScreen(vars, 2, 1));
+                ui.Key("Escape", "x", "1", "ampersand", "y", "Tab", "z", "Return");
+                Assert.Equal("x1&y", m_shell.Run(() => doc.Model.Variables.Single().Expression));
+                Assert.Equal(2, m_shell.Run(() => vars.CurrentCell.ColumnIndex));
+            }
+            finally
+            {
+                Close();
+            }
+        }
+
         // Issue 83: in the Inputs table the read-only clock is neither deleted by the Delete key
         // nor renamed by typing (the table took both; the toolbar's Delete refused it).
         [Fact]
