@@ -28,6 +28,8 @@ namespace NorleNo.Device.FitLib.DesignWideResources
         private readonly TabControl m_tabs;
         private readonly List<ICyResourceEditor> m_editors = new List<ICyResourceEditor>();
         private readonly CyDockableToolBar m_toolBar;
+        /// <summary>Edit > Undo / Redo: each setting an editor gives the manager, the manager as the host.</summary>
+        private readonly CyUndoStack<ICyUndoHelper> m_undoStack;
 
         public CyDWREditor(WellaTo framework, CyDWRMgr dwrMgr, CyDockableToolBar toolBar)
             : base(framework)
@@ -45,6 +47,10 @@ namespace NorleNo.Device.FitLib.DesignWideResources
             m_dwrMgr.DataChanged += DwrMgr_DataChanged;
             m_dwrMgr.SelectedDeviceChanged += DwrMgr_SelectedDeviceChanged;
             Tabs_Selected(m_tabs, null);
+            m_undoStack = new CyUndoStack<ICyUndoHelper>(dwrMgr, true);
+            m_dwrMgr.DataChanging += DwrMgr_DataChanging;
+            Framework.RegisterCommandHandler(CyCommandIDs.EditUndo, this, (s, e) => m_undoStack.Undo());
+            Framework.RegisterCommandHandler(CyCommandIDs.EditRedo, this, (s, e) => m_undoStack.Redo());
         }
 
         /// <summary>One tab for each editor the manager makes for its device.</summary>
@@ -81,6 +87,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources
             m_tabs.ImageList.Images.Clear();
             m_editors.ForEach(editor => editor.Dispose());
             m_editors.Clear();
+            m_undoStack.Clear();
             CreateTabs();
             SelectEditor(shown);
             m_tabs.Deselecting += Tabs_Deselecting;
@@ -128,7 +135,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources
 
         /// <summary>
         /// A setting an editor gives the manager makes the file modified, so that it can be saved;
-        /// loading or replacing the whole data set does not.
+        /// loading or replacing the whole data set does not, and leaves no undo step behind.
         /// </summary>
         private void DwrMgr_DataChanged(object sender, CyDataChangeEventArgs e)
         {
@@ -136,6 +143,34 @@ namespace NorleNo.Device.FitLib.DesignWideResources
             {
                 m_dwrMgr.SetIsModifiedState(true);
             }
+            else if (e.DataChangeType == CyDWRChangeType.Replace)
+            {
+                m_undoStack.Clear();
+            }
+        }
+
+        /// <summary>A setting an editor gives the manager is one undo step: the data as it was before it.</summary>
+        private void DwrMgr_DataChanging(object sender, CyDataChangeEventArgs e)
+        {
+            if (e.DataChangeType == CyDWRChangeType.COMPONENT && !m_dwrMgr.IsInUndoApply)
+            {
+                m_undoStack.PushModify(m_dwrMgr.UndoObj);
+            }
+        }
+
+        /// <summary>Edit > Undo / Redo act on this document in front, while its shown editor allows them.</summary>
+        public override bool IsValid(CyCommandID commandId)
+        {
+            bool undoRedoValid = ReferenceEquals(Framework.SelectedDocument, this) && SelectedEditor != null && SelectedEditor.IsUndoRedoValid;
+            if (commandId == CyCommandIDs.EditUndo)
+            {
+                return undoRedoValid && m_undoStack.CanUndo;
+            }
+            if (commandId == CyCommandIDs.EditRedo)
+            {
+                return undoRedoValid && m_undoStack.CanRedo;
+            }
+            return base.IsValid(commandId);
         }
 
         protected override void OnEnter(EventArgs e)
@@ -159,6 +194,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources
                     HideToolbar(SelectedEditor);
                 }
                 m_dwrMgr.DataChanged -= DwrMgr_DataChanged;
+                m_dwrMgr.DataChanging -= DwrMgr_DataChanging;
                 m_dwrMgr.SelectedDeviceChanged -= DwrMgr_SelectedDeviceChanged;
                 m_editors.ForEach(editor => editor.Dispose());
                 m_editors.Clear();
@@ -270,6 +306,11 @@ namespace NorleNo.Device.FitLib.DesignWideResources
         {
             m_editors.ForEach(editor => editor.CommitChanges());
             m_dwrMgr.Save();
+            if (!m_dwrMgr.IsModified)
+            {
+                // Saved: undoing or redoing any step now leaves the document different from the file.
+                m_undoStack.SetAllModified();
+            }
         }
 
         public override bool ValidAsRecentFile()

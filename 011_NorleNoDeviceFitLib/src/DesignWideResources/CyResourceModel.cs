@@ -238,12 +238,13 @@ namespace NorleNo.Device.FitLib.DesignWideResources
 
         /// <summary>
         /// The manager's data changed: the model reloads when the change is its own or one it
-        /// depends on, or when the whole data set was replaced (the file reloaded).
+        /// depends on, or when the whole data set was replaced (the file reloaded) or put back by
+        /// Edit > Undo / Redo.
         /// </summary>
         public void DataChanged(IEnumerable<CyResourceType> resources, CyDWRChangeType changeType)
         {
             var list = new List<CyResourceType>(resources);
-            if (changeType == CyDWRChangeType.Replace || list.Contains(ResourceType) || DoRequireReload(list))
+            if (changeType == CyDWRChangeType.Replace || changeType == CyDWRChangeType.Undo || list.Contains(ResourceType) || DoRequireReload(list))
             {
                 ReloadDWRInfo(changeType);
                 OnModelChanged(EventArgs.Empty);

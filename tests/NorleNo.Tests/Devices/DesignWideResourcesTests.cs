@@ -490,5 +490,85 @@ namespace NorleNo.Tests.Devices
                 DevicesProject.Close(m_shell);
             }
         }
+
+        // Issue 86: a directive renamed on the Directives tab after a save, Ctrl+Z: the tab shows the
+        // name put back and the document is unmodified; Ctrl+Y brings the rename back; saved, Ctrl+Z
+        // again leaves the document modified, and Ctrl+S writes the name put back.
+        [Fact]
+        public void CtrlZTakesBackADirectiveEditAndCtrlYBringsItBack()
+        {
+            CyPrjMgmtProjectPrivoNoExe project = DevicesProject.New(m_shell, "NRL4025SXI-28", "DirUndo");
+            try
+            {
+                CyTableViewBase directives = m_shell.Run(() =>
+                {
+                    CyTableViewBase table = AddDirective("Pin_A");
+                    Assert.True(m_shell.Framework.RaiseCommand(CyCommandIDs.FileSaveAll));
+                    table.Rows[0].Cells[0].Value = "Pin_B";
+                    return table;
+                });
+                CyDWREditor editor = m_shell.Run(() => m_shell.Framework.DocumentManager.Documents.OfType<CyDWREditor>().Single());
+                var ui = new Design.DesignUi(m_shell);
+                ui.Undo();
+                m_shell.Run(() => Assert.Equal(new object[] { "Pin_A", false }, new object[] { directives.Rows[0].Cells[0].Value, editor.IsModified }));
+                ui.Redo();
+                m_shell.Run(() => Assert.Equal("Pin_B", directives.Rows[0].Cells[0].Value));
+                ui.Save(editor);
+                ui.Undo();
+                m_shell.Run(() => Assert.Equal(new object[] { "Pin_A", true }, new object[] { directives.Rows[0].Cells[0].Value, editor.IsModified }));
+                ui.Save(editor);
+                string saved = File.ReadAllText(project.DWRMgr.CanonicalName);
+                Assert.True(saved.Contains("\"Pin_A\"") && !saved.Contains("Pin_B"), saved);
+            }
+            finally
+            {
+                DevicesProject.Close(m_shell);
+            }
+        }
+
+        // Issue 86: Edit > Undo with TopDesign.cysch in front leaves the .cydwr behind alone; after
+        // a device change, Ctrl+Z takes back the edit made since and leaves no older step.
+        [Fact]
+        public void UndoLeavesTheDocumentBehindAloneAndNoStepFromBeforeADeviceChange()
+        {
+            CyPrjMgmtProjectPrivoNoExe project = DevicesProject.New(m_shell, "NRL4025SXI-28", "DirUndoDev");
+            try
+            {
+                m_shell.Run(() =>
+                {
+                    CyTableViewBase table = AddDirective("Pin_A");
+                    BringTopDesignToFront(project);
+                    m_shell.Framework.RaiseCommand(CyCommandIDs.EditUndo);
+                    Assert.Equal("Pin_A", table.Rows[0].Cells[0].Value);
+                });
+                m_shell.WithDialog<CyDeviceSelector>(() => m_shell.Framework.RaiseCommand(CyPrjMgr.DeviceSelectorPrjMenuCommandId), selector =>
+                {
+                    selector.SelectedDevice = CyDcPlugin.GetAppPlugin().DeviceCatalog.GetDevice("NRL4014SXI-28");
+                    ShellFixture.Descendants(selector).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+                });
+                CyTableViewBase directives = m_shell.Run(() =>
+                {
+                    CyErr err;
+                    Assert.True(m_shell.Framework.DocumentManager.OpenFile(project.DWRMgr.CanonicalName, out err), err.Message);
+                    CyTableViewBase table = ShowTab("Directives").OfType<CyTableViewBase>().Single();
+                    table.Rows[0].Cells[0].Value = "Pin_C";
+                    return table;
+                });
+                // The user's click on the table below its row (the device selector leaves no window active).
+                var ui = new Design.DesignUi(m_shell);
+                ui.Click(ui.ScreenOfClient(directives, m_shell.Run(() => new Point(20, directives.Height - 20))));
+                ui.Undo();
+                m_shell.Run(() =>
+                {
+                    Assert.Equal("Pin_A", directives.Rows[0].Cells[0].Value);
+                    m_shell.Framework.UpdateCommandValidity();
+                    Assert.False(m_shell.Framework.GetCommand(CyCommandIDs.EditUndo).Enabled);
+                });
+            }
+            finally
+            {
+                DevicesProject.Close(m_shell);
+            }
+        }
     }
 }
