@@ -579,7 +579,19 @@ namespace ActiproSoftware.UIStudio.Dock
                     else w.Dispose();
                 }
             }
-            else CheckSelectedDocument();
+            else
+            {
+                CheckSelectedDocument();
+                // Mono leaves the keyboard in a tool window taken out with it, where no key reaches the program: the host
+                // takes it back, as its activation after a floating window's X button does (Escape activates no form), and
+                // the document in front takes it from the host's tab strip.
+                if (w.ContainsFocus)
+                {
+                    m_host?.Focus();
+                    if (FocusedTabbedMdiWindow == null) SelectedDocument?.Activate(true);
+                    Form_Activated(m_host, EventArgs.Empty);
+                }
+            }
             return true;
         }
 

@@ -189,6 +189,37 @@ namespace NorleNo.Tests.Shell
             }
         }
 
+        // Keys in esc.c: Ctrl+F, int, Return (the match selected), Escape (the floating window closes), QQ: the letters
+        // replace the match and the status bar shows the line (the keyboard stayed in the closed window: they went nowhere).
+        [Fact]
+        public void KeysTypedAfterEscapeClosesTheFindWindowReachTheDocument()
+        {
+            var ed = m_shell.Run(() => Editor.EditorDocumentTests.Open(m_shell.Framework, ShellFixture.TempFile("esc.c", "a;\nint b;\n")));
+            Func<Func<bool>, bool> waitFor = check => Editor.EditorDocumentTests.WaitFor(m_shell, check);
+            Func<CyFindReplaceToolwindow> window = () => m_shell.Framework.ToolWindows.OfType<CyFindReplaceToolwindow>().SingleOrDefault();
+            try
+            {
+                ShellFixture.Xdo("windowfocus", "--sync", m_shell.Run(() => (long)ed.FindForm().Handle).ToString());
+                m_shell.Run(() => ed.SyntaxEditor.Focus());
+                Assert.True(waitFor(() => ed.SyntaxEditor.ContainsFocus));
+                ShellFixture.Xdo("key", "ctrl+f");
+                Assert.True(waitFor(() => window() != null && window().Active && window().ContainsFocus));
+                ShellFixture.Xdo("type", "--delay", "60", "int");
+                ShellFixture.Xdo("key", "Return");
+                Assert.True(waitFor(() => Shown() == "esc.c:2 int"));
+                ShellFixture.Xdo("key", "Escape");
+                Assert.True(waitFor(() => !window().Active));
+                ShellFixture.Xdo("type", "--delay", "60", "QQ");
+                Assert.True(waitFor(() => ed.SyntaxEditor.Document.Text == "a;\nQQ b;\n"), m_shell.Run(() => ed.SyntaxEditor.Document.Text));
+                Assert.Contains(m_shell.Run(() => m_shell.Framework.Form.Controls.OfType<CyStatusBar>().Single().Panels.Cast<ActiproSoftware.UIStudio.Bar.StatusBarPanel>().Select(p => p.Text).ToArray()), t => t.StartsWith("Ln 2"));
+            }
+            finally
+            {
+                m_shell.Run(() => window()?.Close());
+                Editor.EditorDocumentTests.CloseAll(m_shell);
+            }
+        }
+
         // util.c in front, Ctrl+F print_message in All Open Documents: each match found in another file
         // brings that file to the front (the window stayed on util.c).
         [Fact]
