@@ -355,6 +355,31 @@ namespace NorleNo.Tests.Udb
             }
         }
 
+        // A key typed over an expression longer than its narrow cell (its editor scrolled sideways to the end of the
+        // selected text) ended the program: Mono's text box, its text replaced, drew the old selection on the new text
+        // (IndexOutOfRangeException in Document.Draw).
+        [Fact]
+        public void AKeyTypedOverALongExpressionReplacesIt()
+        {
+            CyUdbDocument doc = NewUdb("Over");
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CyTableViewBase vars = m_shell.Run(() => Shell.ShellFixture.Descendants(m_shell.Framework.Form).OfType<CyUdbVariableTable>().Single());
+                ui.Click(CellOnScreen(vars, 1, 0));
+                ui.Key("c", "n", "t", "Return");
+                ui.Click(CellOnScreen(vars, 2, 1));
+                ui.Key("Escape", "a", "b", "c", "d", "e", "f", "Return");
+                ui.Click(CellOnScreen(vars, 2, 1));
+                ui.Key("Escape", "g", "Return");
+                Assert.Equal("g", m_shell.Run(() => doc.Model.Variables.Single().Expression));
+            }
+            finally
+            {
+                Close();
+            }
+        }
+
         // Issue 83: in the Inputs table the read-only clock is neither deleted by the Delete key
         // nor renamed by typing (the table took both; the toolbar's Delete refused it).
         [Fact]
