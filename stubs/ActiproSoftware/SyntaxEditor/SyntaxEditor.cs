@@ -968,8 +968,19 @@ namespace ActiproSoftware.SyntaxEditor
             {
                 var args = m_owner.ViewArgs(this, e);
                 m_owner.OnViewMouseDown(args);
-                if (!args.Cancel) base.OnMouseDown(e);
+                if (!args.Cancel) base.OnMouseDown(InText(e));
                 m_owner.OnMouseDown(e);
+            }
+
+            /// <summary>Mono's box takes a point exactly at the right edge of the text's last character, when that character is
+            /// a colour run of its own, for the place past it (it weighs the point against the width after the text, never
+            /// measured): the caret stood past the end, and Backspace, the selected text and the selection's drawing read past
+            /// the line and threw. That point is taken a pixel to the left.</summary>
+            private MouseEventArgs InText(MouseEventArgs e)
+            {
+                if (e.Button == MouseButtons.None) return e;
+                Point end = GetPositionFromCharIndex(TextLength);
+                return e.X == end.X && e.Y >= end.Y ? new MouseEventArgs(e.Button, e.Clicks, e.X - 1, e.Y, e.Delta) : e;
             }
 
             protected override void OnMouseUp(MouseEventArgs e)
@@ -981,7 +992,7 @@ namespace ActiproSoftware.SyntaxEditor
 
             protected override void OnMouseMove(MouseEventArgs e)
             {
-                base.OnMouseMove(e);
+                base.OnMouseMove(InText(e));
                 m_owner.OnViewMouseMove(m_owner.ViewArgs(this, e));
                 m_owner.OnMouseMove(e);
                 ResetMouseEventArgs();

@@ -380,6 +380,41 @@ namespace NorleNo.Tests.Udb
             }
         }
 
+        // A click exactly on the right edge of an expression's last character (a one-character token) put Mono's caret
+        // past the end of the text: Backspace then ended the program (ArgumentOutOfRangeException in UndoManager.Duplicate).
+        [Fact]
+        public void BackspaceAfterAClickAtTheEndOfAnExpressionDeletesItsLastCharacter()
+        {
+            CyUdbDocument doc = NewUdb("EndClick");
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CyTableViewBase vars = m_shell.Run(() => Shell.ShellFixture.Descendants(m_shell.Framework.Form).OfType<CyUdbVariableTable>().Single());
+                ui.Click(CellOnScreen(vars, 1, 0));
+                ui.Key("c", "n", "t", "Return");
+                ui.Click(CellOnScreen(vars, 1, 0));
+                ui.Key("d", "Return");
+                // A longer expression in the other row widens the column.
+                ui.Click(CellOnScreen(vars, 3, 1));
+                ui.Key("Escape", "a", "b", "c", "d", "e", "f", "Return");
+                ui.Click(CellOnScreen(vars, 2, 1));
+                ui.Key("Escape", "b", "Return");
+                ui.Click(CellOnScreen(vars, 2, 1));
+                Point end = m_shell.Run(() =>
+                {
+                    RichTextBox box = Shell.ShellFixture.Descendants(vars).OfType<RichTextBox>().Single(b => b.Visible);
+                    return box.PointToScreen(new Point(box.GetPositionFromCharIndex(box.TextLength).X, box.Height / 2));
+                });
+                ui.Click(end);
+                ui.Key("BackSpace", "g", "Return");
+                Assert.Equal("g", m_shell.Run(() => doc.Model.Variables.Last().Expression));
+            }
+            finally
+            {
+                Close();
+            }
+        }
+
         // Issue 83: in the Inputs table the read-only clock is neither deleted by the Delete key
         // nor renamed by typing (the table took both; the toolbar's Delete refused it).
         [Fact]
