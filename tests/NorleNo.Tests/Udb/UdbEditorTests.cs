@@ -309,6 +309,15 @@ namespace NorleNo.Tests.Udb
             }
         }
 
+        // The Variables table, with a variable cnt typed into its blank Name cell.
+        private CyTableViewBase VariablesWithCnt(DesignUi ui)
+        {
+            CyTableViewBase vars = m_shell.Run(() => Shell.ShellFixture.Descendants(m_shell.Framework.Form).OfType<CyUdbVariableTable>().Single());
+            ui.Click(CellOnScreen(vars, 1, 0));
+            ui.Key("c", "n", "t", "Return");
+            return vars;
+        }
+
         // Issue 78.2: a key typed into a selected Expression cell that is not being edited begins
         // the edit and is its first character (the SyntaxEditor lost it).
         [Fact]
@@ -318,9 +327,7 @@ namespace NorleNo.Tests.Udb
             try
             {
                 var ui = new DesignUi(m_shell);
-                CyTableViewBase vars = m_shell.Run(() => Shell.ShellFixture.Descendants(m_shell.Framework.Form).OfType<CyUdbVariableTable>().Single());
-                ui.Click(CellOnScreen(vars, 1, 0));
-                ui.Key("c", "n", "t", "Return");
+                CyTableViewBase vars = VariablesWithCnt(ui);
                 // A click on its value begins the edit; Escape ends it, the cell stays selected.
                 ui.Click(CellOnScreen(vars, 2, 1));
                 ui.Key("Escape", "c", "l", "o", "c", "k", "Return");
@@ -341,9 +348,7 @@ namespace NorleNo.Tests.Udb
             try
             {
                 var ui = new DesignUi(m_shell);
-                CyTableViewBase vars = m_shell.Run(() => Shell.ShellFixture.Descendants(m_shell.Framework.Form).OfType<CyUdbVariableTable>().Single());
-                ui.Click(CellOnScreen(vars, 1, 0));
-                ui.Key("c", "n", "t", "Return");
+                CyTableViewBase vars = VariablesWithCnt(ui);
                 ui.Click(CellOnScreen(vars, 2, 1));
                 ui.Key("Escape", "x", "1", "ampersand", "y", "Tab", "z", "Return");
                 Assert.Equal("x1&y", m_shell.Run(() => doc.Model.Variables.Single().Expression));
@@ -365,9 +370,7 @@ namespace NorleNo.Tests.Udb
             try
             {
                 var ui = new DesignUi(m_shell);
-                CyTableViewBase vars = m_shell.Run(() => Shell.ShellFixture.Descendants(m_shell.Framework.Form).OfType<CyUdbVariableTable>().Single());
-                ui.Click(CellOnScreen(vars, 1, 0));
-                ui.Key("c", "n", "t", "Return");
+                CyTableViewBase vars = VariablesWithCnt(ui);
                 ui.Click(CellOnScreen(vars, 2, 1));
                 ui.Key("Escape", "a", "b", "c", "d", "e", "f", "Return");
                 ui.Click(CellOnScreen(vars, 2, 1));
@@ -389,9 +392,7 @@ namespace NorleNo.Tests.Udb
             try
             {
                 var ui = new DesignUi(m_shell);
-                CyTableViewBase vars = m_shell.Run(() => Shell.ShellFixture.Descendants(m_shell.Framework.Form).OfType<CyUdbVariableTable>().Single());
-                ui.Click(CellOnScreen(vars, 1, 0));
-                ui.Key("c", "n", "t", "Return");
+                CyTableViewBase vars = VariablesWithCnt(ui);
                 ui.Click(CellOnScreen(vars, 1, 0));
                 ui.Key("d", "Return");
                 // A longer expression in the other row widens the column.
