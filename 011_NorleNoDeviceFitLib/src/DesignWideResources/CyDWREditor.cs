@@ -161,7 +161,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources
         /// <summary>Edit > Undo / Redo act on this document in front, while its shown editor allows them.</summary>
         public override bool IsValid(CyCommandID commandId)
         {
-            bool undoRedoValid = ReferenceEquals(Framework.SelectedDocument, this) && SelectedEditor != null && SelectedEditor.IsUndoRedoValid;
+            bool undoRedoValid = SelectedEditor != null && IsFocusedEditor(SelectedEditor) && SelectedEditor.IsUndoRedoValid;
             if (commandId == CyCommandIDs.EditUndo)
             {
                 return undoRedoValid && m_undoStack.CanUndo;

@@ -278,8 +278,11 @@ namespace ActiproSoftware.SyntaxEditor
                 // Mono's box, its text set anew while scrolled sideways, scrolls back and draws before it moves its selection
                 // to the new text: a selection (a table's expression typed over) was drawn from the old line's places on the
                 // new line, past its end (IndexOutOfRangeException in Document.Draw). The selection is emptied first.
-                if (whole) m_box.Select(0, 0);
-                if (whole) m_box.Text = mod.InsertedText;
+                if (whole)
+                {
+                    m_box.Select(0, 0);
+                    m_box.Text = mod.InsertedText;
+                }
                 else
                 {
                     m_box.Select(mod.Offset, mod.DeletedLength);
