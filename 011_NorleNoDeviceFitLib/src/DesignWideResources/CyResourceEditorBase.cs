@@ -187,9 +187,10 @@ namespace NorleNo.Device.FitLib.DesignWideResources
             set { m_locked = value; }
         }
 
+        /// <summary>Edit > Undo / Redo take no document step while an edit is not yet committed.</summary>
         public virtual bool IsUndoRedoValid
         {
-            get { return true; }
+            get { return !ContainsUncommitedChanges; }
         }
 
         public object UndoHelperObj { get; set; }

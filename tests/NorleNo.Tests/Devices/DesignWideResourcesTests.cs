@@ -570,5 +570,29 @@ namespace NorleNo.Tests.Devices
                 DevicesProject.Close(m_shell);
             }
         }
+
+        // Issue 91: a directive named, a new name typed in its cell and not committed, Ctrl+Z: the
+        // manager keeps the name and the cell its typed text, less what the cell's own undo took
+        // back (the cell opened by the click is closed by Return; the x typed then opens it).
+        [Fact]
+        public void CtrlZWhileANameIsTypedTakesNoDocumentStep()
+        {
+            CyPrjMgmtProjectPrivoNoExe project = DevicesProject.New(m_shell, "NRL4025SXI-28", "DirTyping");
+            try
+            {
+                CyTableViewBase directives = m_shell.Run(() => AddDirective("Pin_A"));
+                var ui = new Design.DesignUi(m_shell);
+                ui.Click(ui.ScreenOfClient(directives, new Point(40, 36)));
+                ui.Key("Return", "x", "y", "z");
+                ui.Key("ctrl+z");
+                m_shell.Run(() => Assert.Equal(new object[] { "Pin_A", "x" }, new object[] {
+                    ((NorleNo.Device.FitLib.DesignWideResources.Directives.CyPlaceDirModel)project.DWRMgr.GetResourceModel(CyResourceType.PlaceDir)).Directives.Single().Name,
+                    directives.EditingPanel.Controls.OfType<TextBox>().Single().Text }));
+            }
+            finally
+            {
+                DevicesProject.Close(m_shell);
+            }
+        }
     }
 }
