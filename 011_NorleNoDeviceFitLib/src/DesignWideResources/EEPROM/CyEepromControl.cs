@@ -615,6 +615,12 @@ namespace NorleNo.Device.FitLib.DesignWideResources.EEPROM
             get { return m_tv.IsCurrentCellDirty && !m_tv.IsCurrentCellInEditMode; }
         }
 
+        /// <summary>True while the open cell holds typed text not yet applied.</summary>
+        public bool IsCurrentCellBeingChanged
+        {
+            get { return m_tv.IsCurrentCellDirty && m_tv.IsCurrentCellInEditMode; }
+        }
+
         public void Update(CyEepromModel model)
         {
             CyEepromModel.SavedEepromData data = model.GetStoredData();

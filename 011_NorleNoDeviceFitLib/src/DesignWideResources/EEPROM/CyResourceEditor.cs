@@ -185,6 +185,13 @@ namespace NorleNo.Device.FitLib.DesignWideResources.EEPROM
             }
         }
 
+        /// <summary>Edit > Undo / Redo take no document step while a cell is typed in (ContainsUncommitedChanges
+        /// tells only of text left once the cell is closed).</summary>
+        public override bool IsUndoRedoValid
+        {
+            get { return m_eepromControl == null || !m_eepromControl.IsCurrentCellBeingChanged; }
+        }
+
         /// <summary>
         /// Model updates can arrive on a worker thread. The control update is marshalled to the UI
         /// thread, and EndInvoke blocks until it finishes, so the caller never sees stale control
