@@ -975,15 +975,20 @@ namespace ActiproSoftware.SyntaxEditor
                 m_owner.OnMouseDown(e);
             }
 
-            /// <summary>Mono's box takes a point exactly at the right edge of the text's last character, when that character is
-            /// a colour run of its own, for the place past it (it weighs the point against the width after the text, never
-            /// measured): the caret stood past the end, and Backspace, the selected text and the selection's drawing read past
-            /// the line and threw. That point is taken a pixel to the left.</summary>
+            /// <summary>Mono's box takes a point exactly at the right edge of a line's last character for the place past it (it
+            /// weighs the point against the width after the line, never measured), and, when that character is a colour run of
+            /// its own, a point on its right half for the place before it: the caret stood past the end of the text or on the
+            /// next line, and Backspace joined the lines or, with the selected text and the selection's drawing, read past the
+            /// line and threw. A point from the middle of that character to its right edge is taken a pixel past the line's
+            /// end: the caret goes to the end of the line.</summary>
             private MouseEventArgs InText(MouseEventArgs e)
             {
                 if (e.Button == MouseButtons.None) return e;
-                Point end = GetPositionFromCharIndex(TextLength);
-                return e.X == end.X && e.Y >= end.Y ? new MouseEventArgs(e.Button, e.Clicks, e.X - 1, e.Y, e.Delta) : e;
+                int line = GetLineFromCharIndex(GetCharIndexFromPosition(new Point(0, e.Y))), next = GetFirstCharIndexFromLine(line + 1);
+                int last = next < 0 ? TextLength : next - 1;
+                if (last <= GetFirstCharIndexFromLine(line)) return e;
+                int from = GetPositionFromCharIndex(last - 1).X, end = GetPositionFromCharIndex(last).X;
+                return 2 * e.X >= from + end && e.X <= end ? new MouseEventArgs(e.Button, e.Clicks, end + 1, e.Y, e.Delta) : e;
             }
 
             protected override void OnMouseUp(MouseEventArgs e)

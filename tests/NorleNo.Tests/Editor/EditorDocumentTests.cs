@@ -411,6 +411,35 @@ namespace NorleNo.Tests.Editor
             }
         }
 
+        // Issue 90: a click exactly on the right edge of the last character of a line other than the last put Mono's
+        // caret on the next line: Backspace joined the lines or threw (UndoManager.Duplicate) and the program closed.
+        [Fact]
+        public void BackspaceAfterAClickAtTheEndOfALineDeletesItsLastCharacter()
+        {
+            string dir = MakeDir();
+            string c = Path.Combine(dir, "edge.c");
+            File.WriteAllText(c, "int f(void)\n{\n    return;\n}\n");
+            try
+            {
+                CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
+                Document doc = ed.SyntaxEditor.Document;
+                var ui = new Design.DesignUi(m_shell);
+                ShellFixture.Xdo("windowfocus", "--sync", m_shell.Run(() => (long)ed.FindForm().Handle).ToString());
+                ui.Click(m_shell.Run(() =>
+                {
+                    RichTextBox box = ShellFixture.Descendants(ed).OfType<RichTextBox>().Single();
+                    return box.PointToScreen(box.GetPositionFromCharIndex(box.Text.IndexOf('\n')) + new System.Drawing.Size(0, box.Font.Height / 2));
+                }));
+                ui.Key("BackSpace");
+                Assert.True(WaitFor(m_shell, () => doc.Text == "int f(void\n{\n    return;\n}\n"), m_shell.Run(() => doc.Text));
+            }
+            finally
+            {
+                CloseAll(m_shell);
+                Directory.Delete(dir, true);
+            }
+        }
+
         // Return after a `{` typed at the very end of the text indents the new line one level, as in the
         // middle of a file (at the end the `{` itself was read as the token at the caret).
         [Fact]
