@@ -594,5 +594,33 @@ namespace NorleNo.Tests.Devices
                 DevicesProject.Close(m_shell);
             }
         }
+
+        // Issue 91 on the EEPROM tab, whose own report of uncommitted text is false while its cell is
+        // open: 12 committed in the first byte, 34 typed and not committed, Ctrl+Z: the model keeps 0x12.
+        [Fact]
+        public void CtrlZWhileAnEepromByteIsTypedTakesNoDocumentStep()
+        {
+            CyPrjMgmtProjectPrivoNoExe project = DevicesProject.New(m_shell, "NRL4025SXI-28", "EepromTyping");
+            try
+            {
+                CyTableViewBase bytes = m_shell.Run(() =>
+                {
+                    List<Control> tab = ShowTab("EEPROM");
+                    tab.OfType<CheckBox>().Single(c => c.Text.StartsWith("Include EEPROM")).Checked = true;
+                    return tab.OfType<CyTableViewBase>().Single();
+                });
+                var ui = new Design.DesignUi(m_shell);
+                Point first = ui.ScreenOfClient(bytes, new Point(130, 38));
+                ui.Click(first);
+                ui.Key("1", "2", "Return");
+                ui.Click(first);
+                ui.Key("3", "4", "ctrl+z");
+                m_shell.Run(() => Assert.Equal(0x12, ((NorleNo.Device.FitLib.DesignWideResources.EEPROM.CyEepromModel)project.DWRMgr.GetResourceModel(CyResourceType.EEPROM)).GetStoredData().Data[0]));
+            }
+            finally
+            {
+                DevicesProject.Close(m_shell);
+            }
+        }
     }
 }
