@@ -49,6 +49,14 @@ namespace ActiproSoftware.SyntaxEditor
         private static readonly System.Reflection.PropertyInfo s_lineCount = s_boxDocument?.FieldType.GetProperty("Lines", MonoInternal);
         private static readonly System.Reflection.MethodInfo s_calculateScrollBars = typeof(TextBoxBase).GetMethod("CalculateScrollBars", MonoInternal);
         private static readonly System.Reflection.MethodInfo s_streamline = s_getLine?.ReturnType.GetMethod("Streamline", MonoInternal);
+        /// <summary>Its caret's line and place there, a line's length before its break and its number, and its way to put the caret on a line
+        /// and the selection to it.</summary>
+        private static readonly System.Reflection.PropertyInfo s_caretLine = s_boxDocument?.FieldType.GetProperty("CaretLine", MonoInternal);
+        private static readonly System.Reflection.PropertyInfo s_caretPosition = s_boxDocument?.FieldType.GetProperty("CaretPosition", MonoInternal);
+        private static readonly System.Reflection.MethodInfo s_lineLength = s_getLine?.ReturnType.GetMethod("TextLengthWithoutEnding", MonoInternal);
+        private static readonly System.Reflection.FieldInfo s_lineNo = s_getLine?.ReturnType.GetField("line_no", MonoInternal);
+        private static readonly System.Reflection.MethodInfo s_positionCaret = s_getLine == null ? null : s_boxDocument.FieldType.GetMethod("PositionCaret", MonoInternal, null, new[] { s_getLine.ReturnType, typeof(int) }, null);
+        private static readonly System.Reflection.MethodInfo s_selectionToCaret = s_boxDocument?.FieldType.GetMethod("SetSelectionToCaret", MonoInternal);
 
         /// <summary>
         /// Mono's text box, once a line in its font measured otherwise than its characters one by
@@ -955,8 +963,29 @@ namespace ActiproSoftware.SyntaxEditor
             {
                 base.OnSelectionChanged(e);
                 if (m_owner.m_syncing) return;
+                OnItsLine();
                 m_owner.ReadSelectionFromBox();
                 m_owner.OnSelectionChanged();
+            }
+
+            /// <summary>Mono's box moves its caret by words (Ctrl+Left / Ctrl+Right, with Shift too) to the place past a line's
+            /// break: drawn at the end of that line, it stood at the next line's start, where the text typed, deleted or cut
+            /// went, and Undo then threw. That caret goes to the end of its line, or, moved over the break from there, to the
+            /// next line's start; a selection keeps its anchor.</summary>
+            private void OnItsLine()
+            {
+                object doc = s_boxDocument?.GetValue(this), line = s_caretLine?.GetValue(doc);
+                if (line == null || s_selectionToCaret == null || s_lineNo == null) return;
+                int end = (int)s_lineLength.Invoke(line, null), no = (int)s_lineNo.GetValue(line);
+                if ((int)s_caretPosition.GetValue(doc) <= end) return;
+                bool over = m_owner.m_caret == GetFirstCharIndexFromLine(no - 1) + end, empty = SelectionLength == 0;
+                m_owner.m_syncing = true; // the caret put raises SelectionChanged again
+                try
+                {
+                    s_positionCaret.Invoke(doc, over ? new[] { s_getLine.Invoke(doc, new object[] { no + 1 }), 0 } : new[] { line, end });
+                    s_selectionToCaret.Invoke(doc, new object[] { empty });
+                }
+                finally { m_owner.m_syncing = false; }
             }
 
             protected override void OnVScroll(EventArgs e)

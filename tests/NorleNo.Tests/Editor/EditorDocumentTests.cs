@@ -440,6 +440,30 @@ namespace NorleNo.Tests.Editor
             }
         }
 
+        // Ctrl+Left at the start of a line put Mono's caret past the line break before it: drawn at the end of the line
+        // before, it stood at the line's start; a letter typed went there, and Undo threw (StringBuilder.Insert): the program closed.
+        [Fact]
+        public void CtrlLeftAtTheStartOfALineGoesToTheEndOfTheLineBefore()
+        {
+            string dir = MakeDir();
+            string c = Path.Combine(dir, "word.c");
+            File.WriteAllText(c, "int f(void)\n{\n}\n");
+            try
+            {
+                CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
+                Document doc = ed.SyntaxEditor.Document;
+                CodeIntelligenceTests.Keys(m_shell, ed, "key", "ctrl+End ctrl+Left x");
+                Assert.True(WaitFor(m_shell, () => doc.Text == "int f(void)\n{\n}x\n"), m_shell.Run(() => doc.Text));
+                CodeIntelligenceTests.Keys(m_shell, ed, "key", "ctrl+z");
+                Assert.True(WaitFor(m_shell, () => doc.Text == "int f(void)\n{\n}\n"), m_shell.Run(() => doc.Text));
+            }
+            finally
+            {
+                CloseAll(m_shell);
+                Directory.Delete(dir, true);
+            }
+        }
+
         // Return after a `{` typed at the very end of the text indents the new line one level, as in the
         // middle of a file (at the end the `{` itself was read as the token at the caret).
         [Fact]
