@@ -916,7 +916,8 @@ namespace ActiproSoftware.SyntaxEditor
                 // Return types its line as its character comes (OnKeyPress), behind the characters typed before
                 // it: Mono posts a key's character behind the key events it has read (as while it asks the clipboard).
                 if ((keyData & ~Keys.Shift) == Keys.Enter && m_owner.m_document.Multiline && !m_owner.IntelliPrompt.MemberList.Visible) return false;
-                if (keyData == Keys.Tab && AcceptsTab && !m_owner.IntelliPrompt.MemberList.Visible) return false; // so does Tab, at its '\t'
+                // Tab types its tab behind them too, posted as Mono posts a character (Mono gives Tab no '\t' without an input method).
+                if (keyData == Keys.Tab && m_owner.IsInputKey(keyData) && !m_owner.IntelliPrompt.MemberList.Visible) { BeginInvoke(new Action(() => m_owner.HandleKey(keyData))); return true; }
                 if (m_owner.HandleKey(keyData)) return true;
                 return base.ProcessCmdKey(ref msg, keyData);
             }
@@ -925,7 +926,7 @@ namespace ActiproSoftware.SyntaxEditor
             {
                 m_owner.m_keyData = e.KeyData;
                 m_owner.OnKeyDown(e);
-                if (e.KeyData == Keys.Tab) e.Handled = true; // typed as its character comes, not by Mono's box here
+                if (e.KeyData == Keys.Tab) e.Handled = true; // not typed by Mono's box here
                 base.OnKeyDown(e);
             }
 
@@ -935,7 +936,6 @@ namespace ActiproSoftware.SyntaxEditor
             {
                 m_owner.OnKeyPress(e);
                 if (e.Handled) return;
-                if (e.KeyChar == '\t' && m_owner.HandleKey(Keys.Tab)) { e.Handled = true; return; }
                 if (m_owner.SelectedView.FindReplace.IncrementalSearch.ProcessChar(e.KeyChar)) { e.Handled = true; return; }
                 if (e.KeyChar == '\r' && m_owner.HandleKey(m_owner.m_keyData & Keys.Shift | Keys.Enter)) { e.Handled = true; return; }
                 if (e.KeyChar < ' ' || m_owner.m_document.ReadOnly) { base.OnKeyPress(e); return; }
