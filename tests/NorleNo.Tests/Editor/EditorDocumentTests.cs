@@ -537,7 +537,10 @@ namespace NorleNo.Tests.Editor
         /// its idle pass does for Edit > Paste: Mono reads the queued key events while it waits for the answer.</summary>
         private void TypeWhileTheClipboardIsAsked(CyFileEditor ed, string keys)
         {
-            CodeIntelligenceTests.Keys(m_shell, ed, "key", "ctrl+End");
+            // The caret put at the end, and End (no Ctrl+End: Mono takes a key's release into its modifier state as it
+            // reads it, so under load the Ctrl could be gone by the End's key-down, which went to the first line's end).
+            m_shell.Run(() => ed.SyntaxEditor.Caret.Offset = ed.SyntaxEditor.Document.Length);
+            CodeIntelligenceTests.Keys(m_shell, ed, "key", "End");
             m_shell.Run(() => Clipboard.SetText("int"));
             // The UI thread waits while the keys are sent, then asks the clipboard as the idle pass does.
             var sent = new System.Threading.ManualResetEvent(false);
