@@ -801,6 +801,7 @@ namespace ActiproSoftware.SyntaxEditor
                 case Keys.Control | Keys.V:
                 case Keys.Shift | Keys.Insert: view.PasteFromClipboard(); return true;
                 case Keys.Control | Keys.A: view.Selection.SelectAll(); return true;
+                case Keys.Insert: OverwriteMode = !OverwriteMode; return true;
                 case Keys.Control | Keys.Space:
                     // Types no text; the language hears the key typed (Ctrl+Space asks for completion).
                     var space = new KeyTypingEventArgs('\0', keyData);
@@ -837,6 +838,8 @@ namespace ActiproSoftware.SyntaxEditor
             var typing = new KeyTypingEventArgs(c, keyData);
             OnKeyTyping(typing);
             if (typing.Cancel) return true;
+            // Overwriting, a printable character takes the place of the one after the caret, not of a line break.
+            if (OverwriteMode && c >= ' ' && SelectedView.Selection.Length == 0 && CaretOffset < m_document.Length && m_document[CaretOffset] != '\n') SetSelection(CaretOffset, CaretOffset + 1);
             SelectedView.ReplaceSelectedText(DocumentModificationType.Typing, text);
             OnKeyTyped(new KeyTypedEventArgs(c, keyData));
             return true;
@@ -939,6 +942,7 @@ namespace ActiproSoftware.SyntaxEditor
                 if (m_owner.SelectedView.FindReplace.IncrementalSearch.ProcessChar(e.KeyChar)) { e.Handled = true; return; }
                 if (e.KeyChar == '\r' && m_owner.HandleKey(m_owner.m_keyData & Keys.Shift | Keys.Enter)) { e.Handled = true; return; }
                 if (e.KeyChar < ' ' || m_owner.m_document.ReadOnly) { base.OnKeyPress(e); return; }
+                if (m_owner.OverwriteMode) { e.Handled = m_owner.TypeText(e.KeyChar, m_owner.m_keyData, e.KeyChar.ToString()); return; }
                 var typing = new KeyTypingEventArgs(e.KeyChar, m_owner.m_keyData);
                 m_owner.OnKeyTyping(typing);
                 if (typing.Cancel) { e.Handled = true; return; }

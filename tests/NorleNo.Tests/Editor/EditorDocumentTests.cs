@@ -707,6 +707,35 @@ namespace NorleNo.Tests.Editor
             }
         }
 
+        // Insert toggles overwriting (the status bar says OVR): typed characters take the places of those after
+        // the caret, and Ctrl+Z puts them back (the editor had no overwrite mode: Insert did nothing).
+        [Fact]
+        public void InsertTogglesOverwritingTypedCharactersAndCtrlZPutsThemBack()
+        {
+            string dir = MakeDir();
+            string c = Path.Combine(dir, "ovr.c");
+            File.WriteAllText(c, "int main(void);\n");
+            try
+            {
+                CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
+                Document doc = ed.SyntaxEditor.Document;
+                m_shell.Run(() => ed.SyntaxEditor.Caret.Offset = 4);
+                CodeIntelligenceTests.Keys(m_shell, ed, "key", "Insert");
+                Assert.True(WaitFor(m_shell, () => NorleNo.Common.Editors.CyFileEditorFactory.OverwriteMode));
+                CodeIntelligenceTests.Keys(m_shell, ed, "type", "xy");
+                Assert.True(WaitFor(m_shell, () => doc.Text == "int xyin(void);\n"));
+                CodeIntelligenceTests.Keys(m_shell, ed, "key", "ctrl+z ctrl+z");
+                Assert.True(WaitFor(m_shell, () => doc.Text == "int main(void);\n"));
+                CodeIntelligenceTests.Keys(m_shell, ed, "key", "Insert");
+                Assert.True(WaitFor(m_shell, () => !NorleNo.Common.Editors.CyFileEditorFactory.OverwriteMode));
+            }
+            finally
+            {
+                CloseAll(m_shell);
+                Directory.Delete(dir, true);
+            }
+        }
+
         // A click in the editor's margin (where a breakpoint is set) leaves the keyboard in the text:
         // the keys typed next reach the file (the margin kept them, and they went nowhere).
         [Fact]
