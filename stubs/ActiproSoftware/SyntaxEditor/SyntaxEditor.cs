@@ -1005,6 +1005,9 @@ namespace ActiproSoftware.SyntaxEditor
                 var args = m_owner.ViewArgs(this, e);
                 m_owner.OnViewMouseDown(args);
                 if (!args.Cancel) base.OnMouseDown(InText(e));
+                // Mono raises no SelectionChanged for the selection a press sets, nor for the word or line a double or triple click
+                // selects: the press's selection is taken here, and so a drag's anchor is where it started.
+                OnSelectionChanged(EventArgs.Empty);
                 m_owner.OnMouseDown(e);
             }
 

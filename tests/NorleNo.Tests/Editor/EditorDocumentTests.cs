@@ -761,6 +761,35 @@ namespace NorleNo.Tests.Editor
             }
         }
 
+        // Delete after a double-click on a word deletes what the box shows selected, the word and the space after
+        // it (the editor kept the caret at the click point, and Delete took the one character after it).
+        [Fact]
+        public void DeleteAfterADoubleClickOnAWordDeletesTheWord()
+        {
+            string dir = MakeDir();
+            string c = Path.Combine(dir, "w.c");
+            File.WriteAllText(c, "int abc = 1;\n");
+            try
+            {
+                CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
+                Document doc = ed.SyntaxEditor.Document;
+                var ui = new Design.DesignUi(m_shell);
+                ShellFixture.Xdo("windowfocus", "--sync", m_shell.Run(() => (long)ed.FindForm().Handle).ToString());
+                ui.Click(m_shell.Run(() =>
+                {
+                    RichTextBox box = ShellFixture.Descendants(ed).OfType<RichTextBox>().Single();
+                    return box.PointToScreen(box.GetPositionFromCharIndex(5) + new System.Drawing.Size(2, box.Font.Height / 2));
+                }), 2);
+                ui.Key("Delete");
+                Assert.True(WaitFor(m_shell, () => doc.Text == "int = 1;\n"), m_shell.Run(() => doc.Text));
+            }
+            finally
+            {
+                CloseAll(m_shell);
+                Directory.Delete(dir, true);
+            }
+        }
+
         // A line typed at the foot of the view of a file with a line wider than the view shows whole above
         // the horizontal scroll bar (Mono's box, measuring only the changed line, took the bar away for a
         // moment and scrolled as if it were not there).
