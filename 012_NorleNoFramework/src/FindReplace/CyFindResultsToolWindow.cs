@@ -68,11 +68,12 @@ namespace NorleNo.Framework.FindReplace
             postText = substrings[substrings.Length - 1];
 
             // Colours one character so the header picks up colour-table entries; the header is
-            // then everything before "Needed".
+            // then everything before "Needed". Mono writes no back colour there and reads no
+            // \highlight, so cf1, the match's text colour, is one that shows on the box.
             log.SelectionStart = 7;
             log.SelectionLength = 1;
             log.SelectionBackColor = SystemColors.ActiveCaption;
-            log.SelectionColor = SystemColors.ActiveCaptionText;
+            log.SelectionColor = SystemColors.ActiveCaption;
 
             substrings = log.Rtf.Split(new string[] { TEST_LINE_START }, StringSplitOptions.None);
             preText = substrings[0];

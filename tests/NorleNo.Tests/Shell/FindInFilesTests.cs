@@ -220,6 +220,19 @@ namespace NorleNo.Tests.Shell
             }
         }
 
+        // Find All needle: in Find Results the match is drawn in a colour that shows on the box (it was
+        // white on white: written white for a highlight that Mono's rich text box never draws).
+        [Fact]
+        public void FindResultsShowTheMatchReadable()
+        {
+            string a = ShellFixture.TempFile("hl.txt", "a needle\n");
+            RunRequest(CyFindReplaceState.FIND_IN_FILES, CyFindReplaceOperation.FIND_ALL, Path.GetDirectoryName(a), null);
+            RichTextBox box = m_shell.Run(() => ShellFixture.Descendants(m_shell.Framework.FindReplaceManager.GetResultsWindow(CyFindReplaceMgr.RESULT_WINDOW_1_ID)).OfType<RichTextBox>().Single());
+            m_shell.Run(() => box.Select(box.Text.IndexOf(a + " - (Line 1): a needle") + (a + " - (Line 1): a ").Length, 6));
+            Assert.Equal("needle", m_shell.Run(() => box.SelectedText));
+            Assert.NotEqual(m_shell.Run(() => box.BackColor.ToArgb()), m_shell.Run(() => box.SelectionColor.ToArgb()));
+        }
+
         // util.c in front, Ctrl+F print_message in All Open Documents: each match found in another file
         // brings that file to the front (the window stayed on util.c).
         [Fact]
