@@ -362,13 +362,11 @@ namespace NorleNo.Gde.Udb
                     return (!row.IsPlaceholder) && (row.Index + 2 < m_udbVarPropGrid.Rows.Count);
                 }
             }
-            else if (commandId == CyCommandIDs.EditUndo)
+            else if (commandId == CyCommandIDs.EditUndo || commandId == CyCommandIDs.EditRedo)
             {
-                return m_editor != null && m_editor.IsValid(commandId);
-            }
-            else if (commandId == CyCommandIDs.EditRedo)
-            {
-                return m_editor != null && m_editor.IsValid(commandId);
+                // No document step while a table's cell holds typed text not yet committed: Ctrl+Z / Ctrl+Y go to its text box.
+                return m_editor != null && m_editor.IsValid(commandId) &&
+                    !(m_udbInputPropGrid.IsCurrentCellDirty || m_udbOutputPropGrid.IsCurrentCellDirty || m_udbVarPropGrid.IsCurrentCellDirty);
             }
 
             return base.IsValid(commandId);

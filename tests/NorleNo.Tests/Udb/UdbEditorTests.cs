@@ -360,6 +360,27 @@ namespace NorleNo.Tests.Udb
             }
         }
 
+        // Ctrl+Z while a committed variable's name cell is typed in takes no document step: the
+        // variable stays and its cell is still being edited (the Undo took the variable away).
+        [Fact]
+        public void CtrlZWhileANameIsTypedTakesNoDocumentStep()
+        {
+            CyUdbDocument doc = NewUdb("TypedUndo");
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CyTableViewBase vars = VariablesWithCnt(ui);
+                ui.Click(CellOnScreen(vars, 2, 0));
+                ui.Key("x", "ctrl+z");
+                Assert.Equal(new[] { "cnt" }, m_shell.Run(() => doc.Model.Variables.Select(v => v.Name.CanonicalName).ToArray()));
+                Assert.True(m_shell.Run(() => vars.IsCurrentCellInEditMode));
+            }
+            finally
+            {
+                Close();
+            }
+        }
+
         // A key typed over an expression longer than its narrow cell (its editor scrolled sideways to the end of the
         // selected text) ended the program: Mono's text box, its text replaced, drew the old selection on the new text
         // (IndexOutOfRangeException in Document.Draw).
