@@ -768,6 +768,9 @@ namespace NorleNo.Common
           case "TabSize":
               pvt_SyntaxEditor.Document.TabSize = FileEditorSettings.TabSize;
               break;
+          case "ShowLineNumbers":
+              pvt_SyntaxEditor.LineNumberMarginVisible = FileEditorSettings.ShowLineNumbers;
+              break;
           case "ColumnGuideEnabled":
           case "ColumnGuideLoocation":
         pvt_SyntaxEditor.ColumnGuides.Clear();

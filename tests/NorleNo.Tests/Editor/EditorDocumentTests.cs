@@ -948,6 +948,37 @@ namespace NorleNo.Tests.Editor
             }
         }
 
+        // Tools > Options > Text Editor > General: "Show line numbers" unticked and OK hides the
+        // open editor's line numbers (Mono's binding does not follow the settings' changes).
+        [Fact]
+        public void UntickedShowLineNumbersHidesTheOpenEditorsLineNumbers()
+        {
+            string dir = MakeDir();
+            string c = Path.Combine(dir, "lines.c");
+            File.WriteAllText(c, "int a;\n");
+            try
+            {
+                CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
+                Assert.True(m_shell.Run(() => ed.SyntaxEditor.LineNumberMarginVisible));
+                m_shell.WithDialog<CyOptionsDialog>(() => m_shell.Framework.RaiseCommand(CyCommandIDs.ToolsOptions), dialog =>
+                {
+                    TreeView tree = dialog.Controls.OfType<TreeView>().Single();
+                    tree.SelectedNode = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == "Text Editor").Nodes[0];
+                    ShellFixture.Descendants(dialog).OfType<CheckBox>().Single(b => b.Text == "Show line numbers").Checked = false;
+                    ShellFixture.Descendants(dialog).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+                });
+                Assert.False(m_shell.Run(() => ed.SyntaxEditor.LineNumberMarginVisible));
+            }
+            finally
+            {
+                CloseAll(m_shell);
+                var settings = CyApp.AquireSettings<NorleNo.Common.Editors.Properties.CyFileEditorSettings>();
+                settings.ShowLineNumbers = true;
+                settings.Save();
+                Directory.Delete(dir, true);
+            }
+        }
+
         // Lines selected with Shift+Down are what the box highlights (it counts each line break of its
         // selection twice): commented and cut without the next line's first characters.
         [Fact]
