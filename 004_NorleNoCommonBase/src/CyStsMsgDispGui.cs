@@ -67,6 +67,10 @@ namespace NorleNo.Common.Base
                 // msgDesc argument and any per-button override texts.
                 var msgBox = new CyMessageBox(msg.MsgIdDisplayString, msg.MsgSummary, msgDesc, msg.MsgType, msg.MsgResult, msg.MsgOkBtnOverrideText, msg.MsgCancelBtnOverrideText, msg.MsgYesBtnOverrideText, msg.MsgNoBtnOverrideText, msg.MsgRetryBtnOverrideText, CyMessageBox.ShowDetail.OFF);
                 result = msgBox.ShowDialog(appform);
+                // Mono gives the mouse to the control whose click showed the box (from its focus change: a Validated) once the box
+                // is closed, the button long up: the next click went to that control, not where it was made (Look in of the
+                // floating Find window: the keys went on to the document). A call posted behind the click lets the mouse go.
+                CyApp.GetCurrentApp().BeginInvoke(new MethodInvoker(() => { if (Control.MouseButtons == MouseButtons.None) foreach (Form f in Application.OpenForms) ReleaseMouse(f); }));
             }
             else
             {
@@ -74,6 +78,12 @@ namespace NorleNo.Common.Base
             }
 
             return MapToCyDialogResult(result);
+        }
+
+        private static void ReleaseMouse(Control c)
+        {
+            c.Capture = false;
+            foreach (Control child in c.Controls) ReleaseMouse(child);
         }
 
         public override void UpdateNotices(IEnumerable<CyStsMsg> add, IEnumerable<CyStsMsg> remove)

@@ -189,6 +189,49 @@ namespace NorleNo.Tests.Shell
             }
         }
 
+        // Keys in dir.c: Ctrl+Shift+F, needle, a click on Look in, /nonexistent/dir, a click on Find All (the folder does not exist:
+        // the message), Return, a click on Look in, XYZ: the letters go into Look in (Mono gave the mouse to Find All once the
+        // message was closed: it took the click, and the keys went to the document).
+        [Fact]
+        public void KeysTypedIntoLookInAfterTheMessageOfAFolderMissingReachIt()
+        {
+            var ed = m_shell.Run(() => Editor.EditorDocumentTests.Open(m_shell.Framework, ShellFixture.TempFile("dir.c", "a;\n")));
+            Func<Func<bool>, bool> waitFor = check => Editor.EditorDocumentTests.WaitFor(m_shell, check);
+            Func<CyFindReplaceToolwindow> window = () => m_shell.Framework.ToolWindows.OfType<CyFindReplaceToolwindow>().SingleOrDefault();
+            Func<Control> lookIn = () => ShellFixture.Descendants(window()).Single(c => c.Name == "m_scopeComboBox");
+            Action<Func<Control>> click = control =>
+            {
+                var at = m_shell.Run(() => control().PointToScreen(new System.Drawing.Point(control().Width / 2, control().Height / 2)));
+                ShellFixture.Xdo("mousemove", at.X.ToString(), at.Y.ToString(), "click", "1");
+            };
+            try
+            {
+                ShellFixture.Xdo("windowfocus", "--sync", m_shell.Run(() => (long)ed.FindForm().Handle).ToString());
+                m_shell.Run(() => ed.SyntaxEditor.Focus());
+                Assert.True(waitFor(() => ed.SyntaxEditor.ContainsFocus));
+                ShellFixture.Xdo("key", "ctrl+shift+f");
+                Assert.True(waitFor(() => window() != null && window().Active && window().ContainsFocus));
+                ShellFixture.Xdo("type", "--delay", "60", "needle");
+                click(lookIn);
+                ShellFixture.Xdo("key", "ctrl+a");
+                ShellFixture.Xdo("type", "--delay", "60", "/nonexistent/dir");
+                Assert.True(waitFor(() => lookIn().Text == "/nonexistent/dir"));
+                click(() => ShellFixture.Descendants(window()).OfType<Button>().Single(b => b.Visible && Equals(b.Tag, CyFindReplaceOperation.FIND_ALL)));
+                Assert.True(waitFor(() => Application.OpenForms.Cast<Form>().Any(f => f.Visible && f.Modal)));
+                ShellFixture.Xdo("key", "Return");
+                Assert.True(waitFor(() => !Application.OpenForms.Cast<Form>().Any(f => f.Modal)));
+                click(lookIn);
+                ShellFixture.Xdo("type", "--delay", "60", "XYZ");
+                Assert.True(waitFor(() => lookIn().Text.Contains("XYZ")), m_shell.Run(() => lookIn().Text));
+                Assert.Equal("a;\n", m_shell.Run(() => ed.SyntaxEditor.Document.Text));
+            }
+            finally
+            {
+                m_shell.Run(() => window()?.Close());
+                Editor.EditorDocumentTests.CloseAll(m_shell);
+            }
+        }
+
         // Keys in esc.c: Ctrl+F, int, Return (the match selected), Escape (the floating window closes), QQ: the letters
         // replace the match and the status bar shows the line (the keyboard stayed in the closed window: they went nowhere).
         [Fact]
