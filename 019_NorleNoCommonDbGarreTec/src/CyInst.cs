@@ -291,6 +291,8 @@ namespace NorleNo.Common.Db.GarreTec
             // The name parameter names the instance when it holds a plain name; its default is an
             // expression that asks for the instance's name (this function).
             CyParam nameParam = paramSet == null ? null : paramSet[InstanceNameParam];
+            // An emptied name gives no name (GetShortInstanceName makes that an error).
+            if (nameParam != null && nameParam.Expression == string.Empty) return null;
             return nameParam != null && !string.IsNullOrEmpty(nameParam.Expression) && !nameParam.Expression.Contains("`")
                 ? nameParam.Expression : GetUserGivenName();
         }

@@ -473,6 +473,48 @@ namespace NorleNo.Tests.Design
             }
         }
 
+        // J31: in Configure of an Inverter, a name emptied (Ctrl+A, BackSpace) is refused as
+        // 9bad is when the name box is left, and the instance keeps its name.
+        [Fact]
+        public void ConfigureRefusesAnEmptyName()
+        {
+            try
+            {
+                CySchematicDocument doc = DesignUi.NewDesign(m_shell, DesignUi.NewFolder());
+                var ui = new DesignUi(m_shell);
+                CyCanvas canvas = ui.CanvasOf(doc);
+                ui.DropFromCatalog("Inverter", ui.ScreenOfClient(canvas, new Point(300, 200)));
+                CyInst inst = m_shell.Run(() => doc.Model.Insts.Single());
+                string ownName = m_shell.Run(() => inst.GetUserGivenName());
+                CyParamEditor dialog = OpenConfigure(ui, canvas, inst);
+                try
+                {
+                    Shell.ShellFixture.Xdo("key", "ctrl+a", "BackSpace");
+                    Shell.ShellFixture.Xdo("key", "Tab");
+                    Assert.Contains("Invalid Parameter", AnswerRefusal(dialog));
+                    Assert.True(m_shell.Run(() => dialog.Visible));
+                    Assert.Equal(ownName, m_shell.Run(() => inst.GetUserGivenName()));
+                }
+                finally
+                {
+                    Point cancel = m_shell.Run(() => { Button b = Shell.ShellFixture.Descendants(dialog).OfType<Button>().Single(c => c.Text == "Cancel"); return b.PointToScreen(new Point(b.Width / 2, b.Height / 2)); });
+                    Shell.ShellFixture.Xdo("mousemove", cancel.X.ToString(), cancel.Y.ToString(), "sleep", "0.3", "click", "1");
+                    for (int i = 0; i < 30 && m_shell.Run(() => dialog.Visible); i++) ui.Settle();
+                }
+            }
+            finally
+            {
+                DesignUi.Park();
+                DesignUi.RunApproving(m_shell, () => NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace(), f =>
+                {
+                    Button no = f.Controls.Find("m_noButton", true).OfType<Button>().FirstOrDefault();
+                    if (no == null) return false;
+                    no.PerformClick();
+                    return true;
+                });
+            }
+        }
+
         // J31: Configure of an And2 beside a Xor2, the Xor2's name refused, then Cancel: the And2
         // shows, keeps and saves the name it had (the refused name stayed in its INSTANCE_NAME),
         // and its next Configure has the first one's title.
