@@ -155,7 +155,7 @@ namespace NorleNo.Common.Debugger.ARM
             return new[] {
                 CyJtagStateMachine.ResetPacket, // wake up and read IDCODE
                 new CyJtagPacket(
-                    CyJtagState.SHIFT_DR, 3, JTAG_DATA_SIZE, new bool[JTAG_DATA_SIZE]
+                    CyJtagState.SHIFT_DR, 0, JTAG_DATA_SIZE, new bool[JTAG_DATA_SIZE]
                 )
             };
         }
