@@ -21,8 +21,8 @@ namespace NorleNo.Common.Debugger.ARM
 		const byte INITIAL_VALUE_3  = 0xA0; // DHCSR [31:24] : DBGKEY_1: Load = 0xA0. Not Reset by System Reset or Cortex-M3 power-up reset
 		const byte RESET_ST_ENABLE  = 0x02; // DHCSR [17] : S_RESET_ST: Read Only
 		const byte RETIRE_ST_ENABLE = 0x01; // DHCSR [16] : S_RETIRE_ST: Read Only
-		const byte LOCKUP_ST_ENABLE = 0x04; // DHCSR [11] : S_LOCKUP: Read Only
-		const byte SLEEP_ST_ENABLE  = 0x03; // DHCSR [10:9] : S_SLEEP and S_SLEEP: Read Only
+		const byte LOCKUP_ST_ENABLE = 0x08; // DHCSR [11] : S_LOCKUP: Read Only
+		const byte SLEEP_ST_ENABLE  = 0x04; // DHCSR [10] : S_SLEEP: Read Only
 		const byte HALT_ST_ENABLE   = 0x02; // DHCSR [9] : S_HALT: Read Only
 		const byte REGRDYG_ST_ENABLE = 0x01; // DHCSR [8] : S_REGRDY: Read Only
 		const byte SNAP_STAL_ENABLE  = 0x20; // DHCSR [5] : C_SNAPSTALL: Read Write ** - not used in ARM initiallly, but is implemented in known applications
@@ -209,7 +209,7 @@ namespace NorleNo.Common.Debugger.ARM
 		
 		public AddrIncrement AddressIncrement
 		{
-			get { return (AddrIncrement)(Value[0] >> 4); }
+			get { return (AddrIncrement)((Value[0] >> 4) & 0x03); }
 			// The increment goes into bits 5:4 of byte 0. INCREMENT_SINGLE writes 0x10 there.
 			set { m_value[0] = (byte)((m_value[0] & ADDR_INC_MASK) | ((byte)value << 4)); }
 		}
@@ -554,8 +554,8 @@ namespace NorleNo.Common.Debugger.ARM
 
 		public byte WireMode
 		{
-			get { return (byte)((m_value[0] & WIRE_MODE_ENABLE) >> 5); }
-			set { m_value[0] = (byte)((m_value[0] & WIRE_MODE_MASK) | ((byte)(value << 5))); }
+			get { return (byte)((m_value[0] & WIRE_MODE_ENABLE) >> 6); }
+			set { m_value[0] = (byte)((m_value[0] & WIRE_MODE_MASK) | ((byte)(value << 6))); }
 		}
 
 		public bool APnDP { get { return false; } }
@@ -578,7 +578,7 @@ namespace NorleNo.Common.Debugger.ARM
 		{
 			if (value.Length != 4)
 				return false;
-			if (value[2] != 0 || value[1] != 0 || (value[0] & 0x0E) != 0)
+			if (value[2] != 0 || (value[1] & TURN_CYCLE_MASK) != 0 || (value[0] & 0x0E) != 0)
 				return false;
 			m_value = value;
 			return true;
@@ -597,8 +597,8 @@ namespace NorleNo.Common.Debugger.ARM
 		const byte CLROVRERR_ENABLE = 0x10;
 		const byte CLROVRERR_MASK = 0xEF;
 
-		const byte CLRWDERR_ENABLE = 0x80;
-		const byte CLRWDERR_MASK = 0x7F;
+		const byte CLRWDERR_ENABLE = 0x08;
+		const byte CLRWDERR_MASK = 0xF7;
 
 		const byte CLRSTKERR_ENABLE = 0x04;
 		const byte CLRSTKERR_MASK = 0xFB;
@@ -668,7 +668,7 @@ namespace NorleNo.Common.Debugger.ARM
 		{
 			if (value.Length != 4)
 				return false;
-			if (value[2] != 0 || value[1] != 0 || (value[0] & 0x0E) != 0)
+			if (value[2] != 0 || value[1] != 0 || (value[0] & 0xE0) != 0)
 				return false;
 			m_value = value;
 			return true;
@@ -711,10 +711,6 @@ namespace NorleNo.Common.Debugger.ARM
 		{
 			if (value.Length != 4)
 				return false;
-			// Like the other debug port parses, this rejects nonzero bytes 1 and 2 and bits 3:1 of
-			// byte 0, and leaves byte 3 unchecked.
-			if (value[2] != 0 || value[1] != 0 || (value[0] & 0x0E) != 0)
-				return false;
 			m_value = value;
 			return true;
 		}
@@ -755,8 +751,6 @@ namespace NorleNo.Common.Debugger.ARM
 		public bool ParseValue(byte[] value)
 		{
 			if (value.Length != 4)
-				return false;
-			if (value[2] != 0 || value[1] != 0 || (value[0] & 0x0E) != 0)
 				return false;
 			m_value = value;
 			return true;
