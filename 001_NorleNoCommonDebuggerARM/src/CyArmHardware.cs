@@ -44,10 +44,8 @@ namespace NorleNo.Common.Debugger.ARM
 
         public void LoadRdlLimits(uint siliconID, Db.DeviceDb.Catalog.CyDcSiliconRev version, bool cord)
         {
-            // Limits for a different silicon revision are removed first. When the version is
-            // unchanged, new limits are added to the existing list, so repeated loads can add
-            // duplicates.
-            if (m_rdlVersion != version)
+            // Limits loaded earlier are removed first, so each load starts from an empty list.
+            if (m_rdlVersion != version || m_rdlLimits.Count > 0)
             {
                 UnLoadRdlLimits();
             }
