@@ -163,12 +163,12 @@ namespace NorleNo.Common.Debugger.ARM
         {
         }
         /// <summary>
-        /// The code range is always tied to ADDRESS_SPACES[0], even when a different addrSpace is
-        /// passed in; addrSpace must not be empty.
+        /// The code range is tied to addrSpace[0]; addrSpace must not be empty.
         /// </summary>
         protected CyArmV6mHardware(CyAddressSpace[] addrSpace, uint siRevAddr, uint codeStart, uint codeSize) :
-            base(REGISTERS, addrSpace, addrSpace[0], "arm", REG_PC_INDEX, CyDataEncoding.ARRAY_BYTE, siRevAddr, new CyPair<CyAddressSpace, CyAddrRange>(ADDRESS_SPACES[0], new CyAddrRange(codeStart, codeSize)))
+            base(REGISTERS, addrSpace, addrSpace[0], "arm", REG_PC_INDEX, CyDataEncoding.ARRAY_BYTE, siRevAddr, new CyPair<CyAddressSpace, CyAddrRange>(addrSpace[0], new CyAddrRange(codeStart, codeSize)))
         {
+            m_limitSpace = addrSpace[0];
             ApaccSelectRegister = new CyArmDpaccApaccSelectRegister();
             CtrlStatRegister = new CyArmDpaccCtrlStatRegister();
             CtrlStatWordRegister = new CyArmApaccCtrlStatWrdRegister();
@@ -178,13 +178,14 @@ namespace NorleNo.Common.Debugger.ARM
         #endregion
 
         /// <summary>
-        /// Changes the static address space, so this affects every CyArmV6mHardware instance.
+        /// Changes this instance's first address space; when that is the shared static space, this
+        /// affects every instance using it.
         /// </summary>
         protected override void ApplyRdlLimits(IEnumerable<CyAddressSpaceLimit> limits)
         {
             foreach (CyAddressSpaceLimit limit in limits)
             {
-                ADDRESS_SPACES[0].AddLimit(limit);
+                m_limitSpace.AddLimit(limit);
             }
         }
 
@@ -196,7 +197,7 @@ namespace NorleNo.Common.Debugger.ARM
         {
             foreach (CyAddressSpaceLimit limit in limits)
             {
-                ADDRESS_SPACES[0].RemoveLimit(limit);
+                m_limitSpace.RemoveLimit(limit);
             }
         }
 
@@ -208,6 +209,7 @@ namespace NorleNo.Common.Debugger.ARM
         public CyArmApaccCtrlStatWrdRegister CtrlStatWordRegister { get; private set; }
 
         private IZalroVioControlRegister m_debugControlRegister;
+        private readonly CyAddressSpace m_limitSpace;
         public override IZalroVioControlRegister DebugControlRegister
         {
             get
