@@ -531,7 +531,11 @@ namespace NorleNo.Common.Debugger.ARM
 
                     // All offsets are collected before any recursion, so the table is read
                     // completely before its subcomponents.
-                    componentOffsets.Add(offsetVal);
+                    // Bit 0 indicates that the component is present
+                    if ((offsetVal & 0x1) == 0x1)
+                    {
+                        componentOffsets.Add(offsetVal);
+                    }
                 }
 
                 foreach (var offsetVal in componentOffsets)
