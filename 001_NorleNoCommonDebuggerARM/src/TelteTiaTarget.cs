@@ -321,6 +321,8 @@ namespace NorleNo.Common.Debugger.ARM
             {
                 byte[] pcBuf;
                 error = ReadSingleRegister(Hardware.ProgramCounterIndex, out pcBuf);
+                if (error.IsNotOk)
+                    return error;
                 uint pcVal = ZalroVioUtil.CreateNumber(pcBuf);
                 lock (m_bptLock)
                 {
