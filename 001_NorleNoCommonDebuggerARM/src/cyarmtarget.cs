@@ -440,7 +440,7 @@ namespace NorleNo.Common.Debugger.ARM
 
             // Do not write into SFLASH
             if (writeAddr >= Hardware.CodeSpace.First.HardwareAddress + Hardware.CodeSpace.Second.Start &&
-                writeAddr < Hardware.CodeSpace.First.HardwareAddress + Hardware.CodeSpace.Second.Size)
+                writeAddr < Hardware.CodeSpace.First.HardwareAddress + Hardware.CodeSpace.Second.Start + Hardware.CodeSpace.Second.Size)
             {
                 return new CyErr(String.Format(Common.Debugger.resource.TargetErrorAddress, writeAddr));
             }
@@ -542,7 +542,7 @@ namespace NorleNo.Common.Debugger.ARM
                 forceWriteBuffer = new byte[forceWriteSize];
                 // Copies at most the length of the read-back buffer, counted from the offset, so
                 // bytes beyond the forced size are not written.
-                Array.Copy(buf, 0, tmpBuf, forcedStartReadingOffset, Math.Min(buf.Length, tmpBuf.Length));
+                Array.Copy(buf, 0, tmpBuf, forcedStartReadingOffset, Math.Min(buf.Length, tmpBuf.Length - (int)forcedStartReadingOffset));
                 Array.Copy(tmpBuf, forceWriteBuffer, Math.Min(tmpBuf.Length, forceWriteBuffer.Length));
             }
 
