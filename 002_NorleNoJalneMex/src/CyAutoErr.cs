@@ -271,8 +271,7 @@ namespace NorleNo.JalneMex
         {
             // No checking or working around, simply assign
             m_errId = errId;
-            // Values are stored as given, so msg may be null here, which makes GetHashCode throw
-            // for such an object.
+            // Values are stored as given, so msg may be null here.
             m_trace = stackTrace;
             m_exception = e;
             m_msg = msg;
@@ -391,9 +390,8 @@ namespace NorleNo.JalneMex
         {
             string exceptionString = m_exception == null ? "" : m_exception.ToString();
             string traceString = m_trace == null ? "" : m_trace.ToString();
-            // m_msg is hashed without a null check; objects made through CreateFromCyErr with a
-            // null msg throw here.
-            return m_errId.GetHashCode() ^ exceptionString.GetHashCode() ^ m_msg.GetHashCode() ^ traceString.GetHashCode();
+            // m_msg may be null for objects made through CreateFromCyErr, so null hashes as 0.
+            return m_errId.GetHashCode() ^ exceptionString.GetHashCode() ^ (m_msg == null ? 0 : m_msg.GetHashCode()) ^ traceString.GetHashCode();
         }
 
         /// <summary>
