@@ -58,6 +58,10 @@ namespace NorleNo.JalneMex
             /// </summary>
             public string[] m_cmdLineArgs;
             /// <summary>
+            /// The path to the creator executable chosen when the launch was requested.
+            /// </summary>
+            public string m_creatorExePath;
+            /// <summary>
             /// Constructor.
             /// </summary>
             /// <param name="autoAssemblyPath">Path to the auto DLL being passed from LaunchCreator.</param>
@@ -99,6 +103,7 @@ namespace NorleNo.JalneMex
 
             // The launcher looks for the exe next to the automation assembly first, then falls
             // back to the norleno\bin subfolder.
+            string overrideExePath = Environment.GetEnvironmentVariable(AUTOMATION_OVERRIDE_EXE_PATH);
             string autoDir = Path.GetDirectoryName(autoAssemblyPath);
             string privonoCreatorDir = Path.Combine(autoDir, PRIVONO_CREATOR_EXE);
 
@@ -107,10 +112,10 @@ namespace NorleNo.JalneMex
                 privonoCreatorDir = Path.Combine(autoDir, "norleno", "bin", PRIVONO_CREATOR_EXE);
             }
 
-            // The chosen exe path is passed to the launch thread through this process-wide
-            // variable and read back in CreateAppDomain, so it is set even when the checks below
-            // fail.
-            Environment.SetEnvironmentVariable(AUTOMATION_OVERRIDE_EXE_PATH, privonoCreatorDir);
+            // A developer override in this process-wide variable takes the place of the searched
+            // path, and the chosen exe path is handed directly to the launch thread.
+            if (!string.IsNullOrEmpty(overrideExePath))
+                privonoCreatorDir = overrideExePath;
 
 
             // The assembly check comes after the path search, so a missing assembly is reported
@@ -183,7 +188,7 @@ namespace NorleNo.JalneMex
 
             // The launch runs on its own thread, so Ok means only that the checks passed, not that
             // the environment started.
-            CreateThread(autoAssemblyPath, autoPluginType.FullName, sharedData, cmdLineArgs);
+            CreateThread(autoAssemblyPath, autoPluginType.FullName, sharedData, cmdLineArgs, privonoCreatorDir);
 
             return CyAutoErr.Ok;
         }
@@ -195,7 +200,8 @@ namespace NorleNo.JalneMex
         /// <param name="autoPluginTypeName">The plug-in type name.</param>
         /// <param name="sharedData">Shared Data.</param>
         /// <param name="cmdLineArgs">Commandline Arguments</param>
-        static void CreateThread(string autoAssemblyPath, string autoPluginTypeName, object sharedData, string[] cmdLineArgs)
+        /// <param name="creatorExePath">The creator executable to launch.</param>
+        static void CreateThread(string autoAssemblyPath, string autoPluginTypeName, object sharedData, string[] cmdLineArgs, string creatorExePath)
         {
             Thread t = new Thread(CreateAppDomain);
             t.Name = "PrivoNo Creator GUI";
@@ -203,7 +209,7 @@ namespace NorleNo.JalneMex
             t.IsBackground = false;
             // The GUI needs a single-threaded apartment, and this must be set before Start.
             t.SetApartmentState(ApartmentState.STA);
-            t.Start(new _Helper(autoAssemblyPath, autoPluginTypeName, sharedData, cmdLineArgs)); // start to call method and pass in class type instance
+            t.Start(new _Helper(autoAssemblyPath, autoPluginTypeName, sharedData, cmdLineArgs) { m_creatorExePath = creatorExePath }); // start to call method and pass in class type instance
         }
 
         /// <summary>
@@ -215,7 +221,7 @@ namespace NorleNo.JalneMex
             // A non-_Helper argument leaves h null and fails at the first use below.
             _Helper h = o as _Helper;
 
-            string privonoCreatorDir = Environment.GetEnvironmentVariable(AUTOMATION_OVERRIDE_EXE_PATH);
+            string privonoCreatorDir = h.m_creatorExePath;
 
             AppDomainSetup domainSetup = new AppDomainSetup();
             // The new domain resolves assemblies from the exe's folder rather than the caller's.
