@@ -149,14 +149,14 @@ namespace NorleNo.JalneMex
         }
 
         /// <summary>
-        /// External-signal form: UsbSource keeps its Imo2x default because this constructor never
-        /// sets it, so SourceSignalName is what distinguishes this form.
+        /// External-signal form: UsbSource is set to Signal and SourceSignalName names the signal.
         /// </summary>
         public CyAutoDwrClockP35UsbInfo(string sourceSignalName, double sourceSignalFrequency,
                         CyAutoDwrClockFrequencyUnit sourceSignalFrequencyUnit,
                         double sourceSignalPlusAccuracy, double sourceSignalMinusAccuracy,
                         CyAutoDwrClockAccuracyUnit sourceSignalAccuracyUnit, CyAutoDwrClockP35UsbInfo.DivideBy2 div2)
         {
+            this.UsbSource = CyAutoDwrClockP35UsbInfo.Source.Signal;
             this.SourceSignalName = sourceSignalName;
             this.SourceSignalFrequency = sourceSignalFrequency;
             this.SourceSignalFrequencyUnit = sourceSignalFrequencyUnit;
