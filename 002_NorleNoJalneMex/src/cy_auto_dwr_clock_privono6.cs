@@ -455,12 +455,14 @@ namespace NorleNo.JalneMex
         }
 
         /// <summary>
-        /// Despite its name, this calls the private constructor and returns an instance with
-        /// Enabled false.
+        /// This calls the private constructor and returns an instance with
+        /// Enabled true.
         /// </summary>
         public static CyAutoDwrClockM0S8TimerInfo CreateEnabledCfg()
         {
-            return new CyAutoDwrClockM0S8TimerInfo();
+            CyAutoDwrClockM0S8TimerInfo cfg = new CyAutoDwrClockM0S8TimerInfo();
+            cfg.Enabled = true;
+            return cfg;
         }
         private CyAutoDwrClockM0S8TimerInfo()
         {
