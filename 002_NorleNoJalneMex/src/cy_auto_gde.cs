@@ -267,11 +267,13 @@ namespace NorleNo.JalneMex
         public ICyAutoGdeEnumType EnumType
         {
             get { return m_enumType; }
-            // Assigning null still forces Type to Enum, which breaks the null-means-not-Enum rule
-            // stated above.
+            // Null clears the enum definition: an Enum Type becomes String, any other Type stays.
             set
             {
-                this.m_type = CyAutoGdeParamType.Enum;
+                if (value != null)
+                    this.m_type = CyAutoGdeParamType.Enum;
+                else if (this.m_type == CyAutoGdeParamType.Enum)
+                    this.m_type = CyAutoGdeParamType.String;
                 this.m_enumType = value;
             }
         }
