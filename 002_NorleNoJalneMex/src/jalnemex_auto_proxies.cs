@@ -112,12 +112,13 @@ namespace NorleNo.JalneMex {
 
         /// <summary>
         /// Describes a clock that already exists as a pin or a signal. The frequency argument is
-        /// not stored, so DesiredFrequency stays 0. UseFractionalDivider stays false because no
+        /// stored in DesiredFrequency. UseFractionalDivider stays false because no
         /// FractionalDivider value is passed.
         /// </summary>
         public CyAutoDwrClockM0S8DesignWideInfo(CyAutoDwrClockM0S8DesignWideInfo.ExistingType existingSource, string pinOrSignalName, double frequency, double plusAccuracy, double minusAccuracy, CyAutoDwrClockAccuracyUnit accuracyUnit) {
             ExistingSource = existingSource;
             ExistingName = pinOrSignalName;
+            DesiredFrequency = frequency;
             ExistingPlusAccuracy = plusAccuracy;
             ExistingMinusAccuracy = minusAccuracy;
             ExistingAccuracyUnit = accuracyUnit;
