@@ -653,6 +653,10 @@ namespace NorleNo.Branding
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                CyAddinManager.GetAppPlugin().AddinsRefreshed -= AddinsRefeshed;
+            }
             if (disposing && (this.components != null))
             {
                 this.components.Dispose();
