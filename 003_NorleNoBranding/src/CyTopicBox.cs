@@ -128,7 +128,7 @@ namespace NorleNo.Branding
             {
                 // Resizing this control can make the scrolling parent move its view, so its offset
                 // is saved here and put back once the new height is set.
-                Point offset = this.Parent.AutoScrollOffset;
+                Point offset = this.Parent != null ? this.Parent.AutoScrollOffset : Point.Empty;
                 Rectangle bounds = GetBoundsNodesDisplayed(m_treeView);
                 // With no nodes visible the height would be zero, so one item height is kept to
                 // leave an empty row showing.
@@ -136,9 +136,9 @@ namespace NorleNo.Branding
                 {
                     bounds.Height = m_treeView.ItemHeight;
                 }
-                // For example, 48 from the nodes, a tree Location.Y of 20, a top padding of 20 and
-                // a bottom padding of 0 give 88.
-                int height = bounds.Height + m_treeView.Location.Y + this.Padding.Bottom + this.Padding.Top;
+                // For example, 48 from the nodes, a top padding of 20 and a bottom padding of 0
+                // give 68.
+                int height = bounds.Height + this.Padding.Bottom + this.Padding.Top;
                 // The minimum is set as well as the size, so the parent's layout cannot make the
                 // control shorter than its shown nodes.
                 this.MinimumSize = new System.Drawing.Size(0, height);
@@ -146,7 +146,10 @@ namespace NorleNo.Branding
                 this.Size = new System.Drawing.Size(this.Size.Width, height);
 
                 m_autoSizeUpdateNeeded = false;
-                this.Parent.AutoScrollOffset = offset;
+                if (this.Parent != null)
+                {
+                    this.Parent.AutoScrollOffset = offset;
+                }
             }
 			else
             {
