@@ -145,6 +145,7 @@ namespace NorleNo.Branding
         private bool m_suspended;
         private ToolTip m_tooltip;
         private ImageList m_images;
+        private Control m_parent;
 
         protected override void  Dispose(bool disposing)
         {
@@ -205,6 +206,8 @@ namespace NorleNo.Branding
             {
                 this.Parent.LocationChanged -= ParentLocationChanged;
             }
+            m_tooltip.Dispose();
+            m_images.Dispose();
         }
         public void Suspend()
         {
@@ -316,6 +319,11 @@ namespace NorleNo.Branding
         }
         protected override void OnParentChanged(System.EventArgs e)   
         {
+            if (m_parent != null)
+            {
+                m_parent.LocationChanged -= ParentLocationChanged;
+            }
+            m_parent = this.Parent;
             if (this.Parent != null)
             {
                 //In case parent moves, hot tracked node might become different since tooltip will now be in different location.
@@ -325,9 +333,9 @@ namespace NorleNo.Branding
         }
         private void ParentLocationChanged(object sender, System.EventArgs e)
         {
-            // Control.MousePosition is in screen coordinates, while AlteredHitTest expects client
-            // coordinates.
-            UpdateMouseRelevantData(MousePosition);
+            // Control.MousePosition is in screen coordinates, so it is converted to the client
+            // coordinates that AlteredHitTest expects.
+            UpdateMouseRelevantData(PointToClient(MousePosition));
         }
         protected override void OnMouseMove(MouseEventArgs e)
         {
@@ -482,13 +490,16 @@ namespace NorleNo.Branding
                     textStyle |= FontStyle.Underline;
                 }
 
-                // This Font is created on every paint and never disposed.
-                Font textFont = new Font(this.Font, textStyle);
+                // This Font is created on every paint and disposed once the text is drawn and measured.
+                Size textSize;
+                using (Font textFont = new Font(this.Font, textStyle))
+                {
 
                 TextRenderer.DrawText(e.Graphics, e.Node.Text, textFont, textRect, textColor, this.BackColor, TextFormatFlags.EndEllipsis);
 
 
-                Size textSize = TextRenderer.MeasureText(e.Node.Text, textFont);
+                textSize = TextRenderer.MeasureText(e.Node.Text, textFont);
+                }
                 
                                
                 if (nodeData.ButtonImage != null && nodeData.ShowButton)
@@ -683,10 +694,10 @@ namespace NorleNo.Branding
         }
         public void ClearSubNodes(TreeNode node)
         {
-            // Only the images of direct children are removed. Images of deeper descendants stay in
-            // the list.
+            // The images of all descendants are removed, deeper ones first.
             foreach (TreeNode subNode in node.Nodes)
             {
+                ClearSubNodes(subNode);
                 m_images.Images.RemoveByKey(subNode.ImageKey);
             }
             node.Nodes.Clear();
