@@ -12,7 +12,7 @@ namespace NorleNo.Common.Base.Containers.Immutable {
     [Guid("653EBD6C-09E5-4e6b-91F6-C67FD3CAB65B")]
     [CyTypeMapper]
     [CySerializable(Version = 1)]
-    public abstract class CyImmutable {
+    public abstract class CyImmutable : IComparable {
         #region Constants
 
         public const string NullElementString = "NULL";
