@@ -339,12 +339,11 @@ namespace NorleNo.Framework
         }
 
         /// <summary>
-        /// An event already handled elsewhere is left to that handler, but Handled is then set from
-        /// this method's own result.
+        /// An event already handled elsewhere is left to that handler and stays handled.
         /// </summary>
         private void HelpRequested_handler(object sender, HelpEventArgs hevent)
         {
-            bool wasHandled = false;
+            bool wasHandled = hevent.Handled;
             if (!hevent.Handled)
             {
                 if (m_helpProvider != null)

@@ -305,7 +305,7 @@ namespace NorleNo.Framework
 
 		private void HelpRequested_handler(object sender, HelpEventArgs hevent)
 		{
-			Boolean retValue = false;
+			Boolean retValue = hevent.Handled;
 
 			if (!hevent.Handled && m_helpProvider != null)
 			{

@@ -118,8 +118,8 @@ namespace NorleNo.Common.Base.Controls
                 bHandled = HandleHelpRequest();
             }
 
-            // Handled ends as true only when this handler showed help.
-            hevent.Handled = bHandled;
+            // Handled is set to true when this handler showed help; earlier handling is kept.
+            hevent.Handled = hevent.Handled || bHandled;
         }
 
         protected bool HandleHelpRequest()
