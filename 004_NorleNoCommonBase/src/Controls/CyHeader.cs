@@ -292,6 +292,9 @@ namespace NorleNo.Common.Base.Controls {
 			// Right edges accumulate from 0; for widths 50 and 30, x = 49 gives 0, x = 50 gives 1,
 			// and x = 80 or more gives -1.
 			int acc = 0;
+			if (x < 0) {
+				return -1;
+			}
 			for (int i=0;i<m_columns.Length;++i) {
 				acc += m_columns[i].Width;
 				if (x < acc) {
@@ -526,6 +529,7 @@ namespace NorleNo.Common.Base.Controls {
 						// (sum 100) in a 150 px control become 60 and 90; truncation loss goes to
 						// the last column in FillClientArea.
 						m_columns[i].Width = (int)((double)m_columns[i].Width * Width / width);
+						m_proportions[i] = (double)m_columns[i].Width / Width;
 					}
 				} else {
 					if (m_columns.Length >= 1) {
