@@ -41,9 +41,10 @@ namespace NorleNo.Common.Base.Controls
         {
             set
             {
+                this.SelectedIndex = -1;
                 m_selectedItems = value;
-                // Raising the event runs the toggle handler, so if an entry is currently selected
-                // it flips in the newly assigned list too.
+                // Raising the event runs the toggle handler; the current pick is cleared first so
+                // the newly assigned list is kept as given.
                 this.OnSelectedIndexChanged(EventArgs.Empty);
                 this.Invalidate();
             }
@@ -130,6 +131,7 @@ namespace NorleNo.Common.Base.Controls
                 {
                     m_selectedItems.Add(currentItem);
                 }
+                this.SelectedIndex = -1;
             }
             this.Invalidate();
         }
