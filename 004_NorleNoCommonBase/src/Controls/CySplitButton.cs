@@ -131,11 +131,14 @@ namespace NorleNo.Common.Base.Controls
 
             GraphicsState g = e.Graphics.Save();
 
-            Matrix m = e.Graphics.Transform;
+            using (Matrix m = e.Graphics.Transform)
             // Rotating 90 degrees about the arrow's own center turns the right-pointing menu glyph
             // downward without moving it.
-            m.Multiply(CyMath.GetMatrixRotateAt(90, pArrowCenter), MatrixOrder.Prepend);
-            e.Graphics.Transform = m;
+            using (Matrix rotate = CyMath.GetMatrixRotateAt(90, pArrowCenter))
+            {
+                m.Multiply(rotate, MatrixOrder.Prepend);
+                e.Graphics.Transform = m;
+            }
 
             ControlPaint.DrawMenuGlyph(e.Graphics, rArrow, MenuGlyph.Arrow,
                 ForeColor, Color.Transparent);
