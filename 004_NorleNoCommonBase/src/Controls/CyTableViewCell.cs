@@ -347,9 +347,8 @@ namespace NorleNo.Common.Base.Controls {
                 if (OwningRow != null && OwningRow.Frozen)
                     return true;
 
-                // Indexes Columns with ColumnIndex without checking for -1, so a cell that spans
-                // all columns and sits in an unfrozen row throws here.
-                return OwningTable != null && OwningTable.Columns[ColumnIndex].Frozen;
+                // A cell that spans all columns has ColumnIndex -1 and takes no column frozeness.
+                return OwningTable != null && ColumnIndex >= 0 && OwningTable.Columns[ColumnIndex].Frozen;
             }
         }
 
@@ -368,9 +367,8 @@ namespace NorleNo.Common.Base.Controls {
                     return base.Readonly;
                 if (OwningRow != null && OwningRow.ReadonlySet)
                     return OwningRow.Readonly;
-                // Like Frozen, this indexes Columns with ColumnIndex directly, so it depends on
-                // the cell holding a real column index.
-                if (OwningTable != null && OwningTable.Columns[ColumnIndex].ReadonlySet)
+                // Like Frozen, a spanning cell with ColumnIndex -1 skips the column setting.
+                if (OwningTable != null && ColumnIndex >= 0 && OwningTable.Columns[ColumnIndex].ReadonlySet)
                     return OwningTable.Columns[ColumnIndex].Readonly;
                 return base.Readonly;
             }
@@ -733,13 +731,12 @@ namespace NorleNo.Common.Base.Controls {
                 // column only gives HFrozen; otherwise World. Content bounds are read in that
                 // system.
                 if (OwningRow != null && OwningRow.Frozen) {
-                    if (OwningTable != null && OwningTable.Columns[ColumnIndex].Frozen)
+                    if (OwningTable != null && ColumnIndex >= 0 && OwningTable.Columns[ColumnIndex].Frozen)
                         return CyTableViewBase.CyCoordinateSystem.Client;
                     return CyTableViewBase.CyCoordinateSystem.VFrozen;
                 }
-                // As with Frozen, this relies on ColumnIndex being a valid column index when the
-                // row is not frozen.
-                if (OwningTable != null && OwningTable.Columns[ColumnIndex].Frozen) 
+                // As with Frozen, a spanning cell with ColumnIndex -1 takes no column frozeness.
+                if (OwningTable != null && ColumnIndex >= 0 && OwningTable.Columns[ColumnIndex].Frozen) 
                     return CyTableViewBase.CyCoordinateSystem.HFrozen;
                 return CyTableViewBase.CyCoordinateSystem.World;
             }
