@@ -137,12 +137,14 @@ namespace NorleNo.Common.Base.Controls {
         }
 
         /// <summary>
-        /// Flips the edit value and commits at once; returns whether the key or click was used.
+        /// Flips the edit value and commits at once when AutoCommitOnUserClick is set; returns whether the key or click was used.
         /// </summary>
         private Boolean HandleUserToggledValue() {
             if(CanUserToggleValue(EditValue)) {
                 EditValue = !EditValue;
-                OwningTable.CommitEdit();
+                if(AutoCommitOnUserClick) {
+                    OwningTable.CommitEdit();
+                }
                 return true;
             }
             return false;
