@@ -387,6 +387,7 @@ namespace NorleNo.Common.Base.Controls
 
             //Add our No Color options and Color selected buttons if we should will use them and 
             //then a separator between these options and the colors.
+            Bitmap colorImage = null;
             if (ShowNoColorOption)
             {                
                 // The no-color entry and the current-color entry together act as a toggle for
@@ -396,7 +397,7 @@ namespace NorleNo.Common.Base.Controls
                 noColorButton.CheckOnClick = true;
                 menu.Items.Add(noColorButton);
 
-                Bitmap colorImage = JalvaLortripColorPicker.CreateColorImage(Color);
+                colorImage = JalvaLortripColorPicker.CreateColorImage(Color);
                 ToolStripButton colorButton = new ToolStripButton(JalvaLortripColorPicker.ColorToString(Color), colorImage, this.ColorClicked);
                 colorButton.DisplayStyle = ToolStripItemDisplayStyle.ImageAndText;
                 colorButton.Checked = IsColorUsed;
@@ -427,6 +428,22 @@ namespace NorleNo.Common.Base.Controls
             // Focus is set only after the menu has opened; the handler removes itself so it runs
             // once per menu.
             menu.Opened += new EventHandler(menu_Opened);
+            menu.Closed += delegate(object closedSender, ToolStripDropDownClosedEventArgs closedArgs)
+            {
+                // A click outside the menu is also seen by the cell, which toggles the flag itself.
+                if (closedArgs.CloseReason != ToolStripDropDownCloseReason.AppClicked)
+                {
+                    m_menuDisplayed = false;
+                }
+                OwningTable.BeginInvoke(new MethodInvoker(delegate
+                {
+                    menu.Dispose();
+                    if (colorImage != null)
+                    {
+                        colorImage.Dispose();
+                    }
+                }));
+            };
             // Opens below and to the left of the cell's bottom-right corner so the menu lines up
             // under the button.
             menu.Show(OwningTable, new Point(contentBounds.Right, contentBounds.Bottom), ToolStripDropDownDirection.BelowLeft);

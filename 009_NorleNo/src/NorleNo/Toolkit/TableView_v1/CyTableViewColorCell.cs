@@ -347,6 +347,7 @@ namespace NorleNo.Toolkit.TableView_v1
 			ContextMenuStrip menu = new ContextMenuStrip();
 			menu.ShowImageMargin = false;
 
+			Bitmap colorImage = null;
 			if ( ShowNoColorOption )
 			{
 				ToolStripButton useNoColorButton = new ToolStripButton( m_useNoColorSelectionText, null, UseNoColorClicked );
@@ -354,7 +355,7 @@ namespace NorleNo.Toolkit.TableView_v1
 				useNoColorButton.CheckOnClick = true;
 				menu.Items.Add( useNoColorButton );
 
-				Bitmap colorImage = JalvaLortripColorPicker.CreateColorImage( Color );
+				colorImage = JalvaLortripColorPicker.CreateColorImage( Color );
 				ToolStripButton useCurrentColorButton = new ToolStripButton( JalvaLortripColorPicker.ColorToString( Color ), colorImage, ColorClicked );
 				useCurrentColorButton.DisplayStyle = ToolStripItemDisplayStyle.ImageAndText;
 				useCurrentColorButton.Checked = IsColorUsed;
@@ -381,6 +382,18 @@ namespace NorleNo.Toolkit.TableView_v1
 			//this causes the parent not to receive the deactivate event
 			//and hence not to close.  We check for this the instant the menu is opened.
 			menu.Opened += new EventHandler( menu_Opened );
+			menu.Closed += delegate( object closedSender, ToolStripDropDownClosedEventArgs closedArgs )
+			{
+				// A click outside the menu is also seen by the cell, which flips the flag itself.
+				if ( closedArgs.CloseReason != ToolStripDropDownCloseReason.AppClicked )
+					m_menuDisplayed = false;
+				OwningTable.BeginInvoke( new MethodInvoker( delegate
+				{
+					menu.Dispose();
+					if ( colorImage != null )
+						colorImage.Dispose();
+				} ) );
+			};
 
 			// Anchored at the cell's bottom-right corner and opened toward the lower left, so it
 			// lines up with the cell's right edge.
