@@ -34,9 +34,9 @@ namespace NorleNo.Common.Base.Controls
             [DebuggerStepThrough]
             get
             {
-                // Throws NullReferenceException when Value is null, and drawing and sizing both go
-                // through here, so the cell must always hold a value.
-                return Value.ToString();
+                // Returns an empty string when Value is null, since drawing and sizing both go
+                // through here.
+                return Value == null ? string.Empty : Value.ToString();
             }
         }
         #endregion
