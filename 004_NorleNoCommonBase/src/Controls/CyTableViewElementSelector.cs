@@ -385,7 +385,7 @@ namespace NorleNo.Common.Base.Controls
 
         protected internal override IEnumerable<CyTableViewRow> GetSelectedRows()
         {
-            if (this.SelectedItem != null)
+            if (this.SelectedItem != null && !this.SelectedItem.IsPlaceholder)
             {
                 return new CyTableViewRow[] { this.SelectedItem.OwningRow };
             }
@@ -702,6 +702,12 @@ namespace NorleNo.Common.Base.Controls
         /// </summary>
         public void SwitchToMultiLineMode()
         {
+            CyTableViewRow oldRow = this.SelectedItem;
+            if (oldRow != null)
+            {
+                oldRow.Selected = false;
+                this.TableView.Invalidate(oldRow);
+            }
             this.m_realSelector = new CyTableViewMultiRowSelector();
             this.m_realSelector.TableView = this.m_tableView;
         }
