@@ -468,9 +468,9 @@ namespace NorleNo.Common.Base.Controls
             m_currentCellNeedsUpdatingAfterDelete = false;
             if (CurrentCell != null)
             {
-                // Only a row with the same Index as the current row triggers a new choice;
+                // Only the current row or one of its ancestors triggers a new choice;
                 // removing any other row leaves the current cell alone.
-                bool rowInCurrentCellHierarchy = (e.Row.Index == CurrentCell.OwningRow.Index);
+                bool rowInCurrentCellHierarchy = object.ReferenceEquals(e.Row, CurrentCell.OwningRow) || CurrentCell.OwningRow.IsAncestorOf(e.Row);
 
                 if (rowInCurrentCellHierarchy)
                 {

@@ -116,6 +116,25 @@ namespace NorleNo.Tests.TableView
             });
         }
 
+        // Removing the parent of the current row moves the current cell past the removed rows (it
+        // stayed on the removed child, whose index differs from the parent's).
+        [Fact]
+        public void RemovingTheParentOfTheCurrentRowMovesTheCurrentCellOn()
+        {
+            var table = Table(1);
+            var rows = new[] { "x", "a", "b" }.Select(s => { var r = new CyTableViewRow(); r.Cells.Add(new CyTableViewTextCell(false, s)); return r; }).ToArray();
+            foreach (var r in rows) table.Rows.Add(r);
+            var child = new CyTableViewRow();
+            child.Cells.Add(new CyTableViewTextCell(false, "a0"));
+            rows[1].Rows.Add(child);
+            InForm(table, () =>
+            {
+                table.CurrentCell = child.Cells[0];
+                table.Rows.Remove(rows[1]);
+                Assert.Same(rows[2].Cells[0], table.CurrentCell);
+            });
+        }
+
         /// <summary>The screen point of a cell of the table, found as the mouse finds it.</summary>
         internal static Point At(ShellFixture shell, CyTableViewBase table, CyTableViewCell cell)
         {

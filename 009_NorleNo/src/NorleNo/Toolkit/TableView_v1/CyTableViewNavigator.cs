@@ -470,9 +470,9 @@ namespace NorleNo.Toolkit.TableView_v1
             m_currentCellNeedsUpdatingAfterDelete = false;
             if (CurrentCell != null)
             {
-                // Only a row with the same Index as the current row triggers a new choice;
+                // Only the current row or one of its ancestors triggers a new choice;
                 // removing any other row leaves the current cell alone.
-                bool rowInCurrentCellHierarchy = (e.Row.Index == CurrentCell.OwningRow.Index);
+                bool rowInCurrentCellHierarchy = object.ReferenceEquals(e.Row, CurrentCell.OwningRow) || CurrentCell.OwningRow.IsAncestorOf(e.Row);
 
                 if (rowInCurrentCellHierarchy)
                 {
