@@ -19,6 +19,8 @@ namespace NorleNo.Common.Base.Controls
         /// <param name="value"></param>
         public CyTableViewNumericUpDownCell(bool spansAllColumns, decimal value) : base(spansAllColumns)
         {
+            MinValue = decimal.MinValue;
+            MaxValue = decimal.MaxValue;
             // The value is stored boxed as decimal; ValueAsDecimal casts it back, so Value must
             // never be set to another numeric type.
             ValueAsDecimal = value;

@@ -12,6 +12,8 @@ namespace NorleNo.Toolkit.TableView_v1
 		public CyTableViewNumericUpDownCell(bool spansAllColumns, decimal value)
 			: base(spansAllColumns)
 		{
+			MinValue = decimal.MinValue;
+			MaxValue = decimal.MaxValue;
 			ValueAsDecimal = value;
 		}
 
