@@ -106,7 +106,7 @@ namespace NorleNo.Common.Base.Controls
 
             // The fill is capped at the full bar width, so values above Max draw a full bar; for
             // example a 100 px bar, max 10 and value 3 fills 30 px.
-            Rectangle progressRectangle = new Rectangle(xBounds.X, xBounds.Y, System.Math.Min((int)System.Math.Round(widthScale * CurrentValue), xBounds.Width), xBounds.Height);
+            Rectangle progressRectangle = new Rectangle(xBounds.X, xBounds.Y, Max == 0 ? xBounds.Width : System.Math.Min((int)System.Math.Round(widthScale * CurrentValue), xBounds.Width), xBounds.Height);
             using (SolidBrush progressIndicator = new SolidBrush(ProgressBarColor))
             {
                 g.FillRectangle(progressIndicator, progressRectangle);

@@ -103,7 +103,7 @@ namespace NorleNo.Toolkit.TableView_v1
 			double widthMultiple = (double)paddedRect.Width / (double)Max;
 
 			// Capped at the bar width, so a value above Max never draws past the bar.
-			Rectangle progressBounds = new Rectangle( paddedRect.X, paddedRect.Y, Math.Min( ( int )Math.Round( widthMultiple * CurrentValue ), paddedRect.Width ), paddedRect.Height );
+			Rectangle progressBounds = new Rectangle( paddedRect.X, paddedRect.Y, Max == 0 ? paddedRect.Width : Math.Min( ( int )Math.Round( widthMultiple * CurrentValue ), paddedRect.Width ), paddedRect.Height );
 
 			using ( SolidBrush b = new SolidBrush( ProgressBarColor ) )
 				g.FillRectangle( b, progressBounds );
