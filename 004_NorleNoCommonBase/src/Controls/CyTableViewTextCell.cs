@@ -108,7 +108,7 @@ namespace NorleNo.Common.Base.Controls
 				myStyle.DisabledForeColor = CueTextForeColor;
 				myStyle.UnfocusedSelectionForeColor = CueTextForeColor;
 				myStyle.SelectionForeColor = CueTextForeColor;
-				// This font is never disposed here.
+				// This font is disposed once the cue text is drawn.
 				myStyle.Font = new Font(myStyle.Font, FontStyle.Italic);
 				CyTextInfo formattedTextInfo = new CyTextInfo(g, CueText, myStyle, contentBounds);
 				Color color = GetForeColor(myStyle);
@@ -117,6 +117,8 @@ namespace NorleNo.Common.Base.Controls
 				{
 					g.DrawString(formattedTextInfo.FormattedText, myStyle.Font, myBrush, formattedTextInfo.FormattedBounds, formattedTextInfo.Format);
 				}
+				formattedTextInfo.Format.Dispose();
+				myStyle.Font.Dispose();
 				// The cue draw returns early, so the overflow check below never runs for cue text.
 				m_ellipsisDisplayed = false;
 				return;
@@ -131,6 +133,7 @@ namespace NorleNo.Common.Base.Controls
 				_drawContents(g, textInfo.FormattedText, style.Font, brush,
 					textInfo.FormattedBounds, textInfo.Format);
 			}
+			textInfo.Format.Dispose();
 
 			// Overflow is judged from the unconstrained measured size, so a single long line that
 			// does not wrap counts as cut off.

@@ -117,6 +117,8 @@ namespace NorleNo.Toolkit.TableView_v1
 				{
 					g.DrawString(cueTextInfo.FormattedText, cueTextStyle.Font, brush, cueTextInfo.FormattedBounds, cueTextInfo.Format);
 				}
+				cueTextInfo.Format.Dispose();
+				cueTextStyle.Font.Dispose();
 
 				// Cue text never counts as clipped, so it never produces the clipped-text tooltip.
 				this.m_ellipsisDisplayed = false;
@@ -130,6 +132,7 @@ namespace NorleNo.Toolkit.TableView_v1
 				{
 					this._drawContents(g, info.FormattedText, style.Font, brush, info.FormattedBounds, info.Format);
 				}
+				info.Format.Dispose();
 
 				// Updated only during painting, so EllipsisDisplayed reflects the last paint and
 				// is false before the first one.
