@@ -197,8 +197,8 @@ namespace NorleNo.Common.Base.Controls
         }
 
         /// <summary>
-        /// The row is taken out of its group, but its entry in m_templates stays, so TemplateCount
-        /// and Templates still include it.
+        /// The row is taken out of its group and its entry is removed from m_templates, so
+        /// TemplateCount and Templates no longer include it.
         /// </summary>
         public virtual void RemoveTemplate(T template)
         {
@@ -206,6 +206,7 @@ namespace NorleNo.Common.Base.Controls
             if (row != null)
             {
                 row.ParentRow.Rows.Remove(row);
+                m_templates.Remove(row);
             }
         }
 
