@@ -4,10 +4,9 @@ namespace NorleNo.Common.Base.Controls {
     [Flags]
 	public enum CyTreeNodeState {
 		/// <summary>
-		/// Checked is zero, so HasFlag(Checked) is always true and it cannot be told apart from a
-		/// state with no flags set.
+		/// Is checked.
 		/// </summary>
-		Checked		 = 0,
+		Checked		 = 0x00000001,
 
 		/// <summary>Can receive input focus (e.g, can be a controller).</summary>
 		Default	     = 0x00000002,
