@@ -23,7 +23,7 @@ namespace NorleNo.Common.Base.Controls
 
         private void HelpRequested_handler(object sender, HelpEventArgs hevent)
         {
-            bool showhelp = false;
+            bool showhelp = hevent.Handled;
             if (!hevent.Handled && HelpProvider != null)
             {
                 showhelp = HelpProvider.ShowHelp();
