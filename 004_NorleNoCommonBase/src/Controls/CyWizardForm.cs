@@ -176,6 +176,8 @@ namespace NorleNo.Common.Base.Controls
 
             if (m_pages.Count > 0)
             {
+                // No page has been shown yet, so there is no page to leave.
+                m_pageIndex = -1;
                 ActivateWizardPage(0);
             }
         }
