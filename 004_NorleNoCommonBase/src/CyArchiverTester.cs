@@ -22,10 +22,10 @@ namespace NorleNo.Common.Base
 					s2.Seek(0, SeekOrigin.Begin);
 					byte[] b1 = s1.ToArray();
 					byte[] b2 = s2.ToArray();
-					// Lengths are compared first, but the byte loop still runs over b1 even when
-					// the lengths differ.
+					// Lengths are compared first, but the byte loop still runs over the common
+					// prefix even when the lengths differ.
 					h.Check (b1.Length == b2.Length);
-					for (int i = 0; i < b1.Length; i++)
+					for (int i = 0; i < b1.Length && i < b2.Length; i++)
 						h.Check (b1[i] == b2[i]);
 				}
 			}
