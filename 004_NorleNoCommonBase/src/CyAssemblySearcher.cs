@@ -27,9 +27,8 @@ namespace NorleNo.Common.Base
         }
         public int SearchForClassByInterface(Type iface, out IList<Type> typelist)
         {
-            // Matches by simple name only, so an unrelated interface with the same name in another
-            // namespace also counts, and generic names keep their arity suffix.
-            string name = iface.Name;
+            // Matches by interface type identity; a generic type definition matches any of its
+            // constructed interfaces.
             // Stays null when nothing matches; callers must check the out list for null rather
             // than expect an empty list, and use the returned count.
             typelist = null;
@@ -41,7 +40,8 @@ namespace NorleNo.Common.Base
                 foreach (Type type in a.GetTypes())
                 {
                     if (type.IsClass && !type.IsAbstract &&
-                        type.GetInterface(name) != null)
+                        Array.Exists(type.GetInterfaces(), i => i == iface ||
+                            (i.IsGenericType && i.GetGenericTypeDefinition() == iface)))
                     {
                         if (typelist == null)
                         {
