@@ -438,7 +438,14 @@ namespace NorleNo.Common.Base
         {
             int count = CyBinaryTools.GetIntFromStream(stream);
             byte[] data = new byte[count];
-            stream.Read(data, 0, count);
+            int offset = 0;
+            while (offset < count)
+            {
+                int n = stream.Read(data, offset, count - offset);
+                if (n <= 0)
+                    break;
+                offset += n;
+            }
             UnicodeEncoding encoding = new UnicodeEncoding();
             string s = encoding.GetString(data);
             return s;
