@@ -455,9 +455,9 @@ namespace NorleNo.Common.Base
                 case "address":
                     {
                         string alias;
-                        if (!ctx.Aliases.TryGetValue(r.Value, out alias)) alias = r.Value;
+                        if (ctx.Aliases == null || !ctx.Aliases.TryGetValue(r.Value, out alias)) alias = r.Value;
 
-                        CyBlockElement element = ctx.AddressResolver(alias);
+                        CyBlockElement element = ctx.Aliases != null ? ctx.AddressResolver(alias) : null;
                         if (element != null)
                         {
                             m_baseAddr = element.Address;
@@ -618,7 +618,7 @@ namespace NorleNo.Common.Base
             foreach (CyRegField field in m_fields.Values)
             {
                 uint bitVal = 1u << (int)field.To;
-                for (int i = field.ResetValue.Length; i > 0; i--)
+                for (int i = field.ResetValue == null ? 0 : field.ResetValue.Length; i > 0; i--)
                 {
                     char c = field.ResetValue[i - 1];
                     if (c == '1') val |= bitVal;
