@@ -9,6 +9,7 @@ using System.Xml.XPath;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Runtime.InteropServices;
+using System.Runtime.CompilerServices;
 using System.Diagnostics;
 using System.Text;
 
@@ -997,7 +998,7 @@ namespace NorleNo.Common.Base
                 m_id = classId;
                 // Set outside the cache path, since instance descriptors belong to each
                 // descriptor.
-                m_instDescs = new Dictionary<object,CyInstanceDesc>();
+                m_instDescs = new Dictionary<object,CyInstanceDesc>( new RefComparer() );
                 // Set before InitV2, which reads the base's value count.
                 m_baseDesc = baseDesc;
 
@@ -1053,9 +1054,22 @@ namespace NorleNo.Common.Base
         [NonSerialized]
         Dictionary<object,CyInstanceDesc> m_instDescs;
 
+        private sealed class RefComparer : IEqualityComparer<object>
+        {
+            bool IEqualityComparer<object>.Equals( object x, object y )
+            {
+                return ReferenceEquals( x, y );
+            }
+
+            int IEqualityComparer<object>.GetHashCode( object obj )
+            {
+                return RuntimeHelpers.GetHashCode( obj );
+            }
+        }
+
         public CyClassDesc()
         {
-            m_instDescs = new Dictionary<object,CyInstanceDesc>();
+            m_instDescs = new Dictionary<object,CyInstanceDesc>( new RefComparer() );
         }
         [NonSerialized]
         private static Dictionary<System.Type, CySerializationHandlers> m_typeHandlerMap =
