@@ -38,6 +38,7 @@ namespace NorleNo.Common.Base
     // Reasons to Create CyXmlUnexpectedElement:
     // - If you need to stop XML deserialization because of finding unexpected element. If the parser runs into an unfamiliar element, it has to throw this exception because if ignored,
     // there's no way of telling whether the XML file is missing a portion or not.
+    [Serializable]
     public class CyXmlUnexpectedElement : CyXmlDeserializationException
     {
         /// <summary>
@@ -83,6 +84,7 @@ namespace NorleNo.Common.Base
 
     // Reasons to Create CyXmlUnexpectedType:
     // - If you need to stop XML deserialization because the XML specifies a type that does not match the expected one.
+    [Serializable]
     public class CyXmlUnexpectedType : CyXmlDeserializationException
     {
         public int m_depth;
@@ -120,6 +122,7 @@ namespace NorleNo.Common.Base
 
     // Reasons to Create CyXmlIllFormedVersionException:
     // - If you need to indicate that version strings in the file (potentially a file you just parsed) are wrongly-formed.
+    [Serializable]
     public class CyXmlIllFormedVersionException : CyXmlDeserializationException
     {
         /// <summary>
@@ -159,6 +162,7 @@ namespace NorleNo.Common.Base
 
     // Reasons to Create CyXmlUnexpectedNodeType:
     // - If you need to indicate that you're expecting an element node but actually there's some non-element node.
+    [Serializable]
     public class CyXmlUnexpectedNodeType : CyXmlDeserializationException
     {
         public int m_depth;
@@ -192,6 +196,7 @@ namespace NorleNo.Common.Base
 
     // Reasons to Create CyXmlUnknownVersion:
     // - If you need to indicate that you encountered an unknown version number.
+    [Serializable]
     public class CyXmlUnknownVersion : CyXmlDeserializationException
     {
         public int m_depth;
@@ -229,6 +234,7 @@ namespace NorleNo.Common.Base
 
     // Reasons to Create CyXmlInvalidGuidAttr:
     // - Specific indicator for the reading of a GUID value attribute.
+    [Serializable]
     public class CyXmlInvalidGuidAttr : CyXmlDeserializationException
     {
         /// <summary>
