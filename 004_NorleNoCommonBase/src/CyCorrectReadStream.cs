@@ -100,6 +100,13 @@ namespace NorleNo.Common.Base
             // and  we wouldn't be here at all in this situation.
             if (0 == bytesRead)
             {
+                // A gzip member that follows the one just ended gets a decompressor of its own.
+                GZipStream gzipStream = m_baseStream as GZipStream;
+                if (gzipStream != null && ((CyBufferedReadStream)gzipStream.BaseStream).PrimeStream())
+                {
+                    m_baseStream = new GZipStream(gzipStream.BaseStream, CompressionMode.Decompress, true);
+                    return Read(buffer, offset, count);
+                }
                 int byteRead = m_baseStream.ReadByte();
                 if (-1 == byteRead)
                 {
@@ -129,6 +136,7 @@ namespace NorleNo.Common.Base
             private bool m_isPrimed;                   // Whether base stream has been primed.
             private bool m_isGzip;                    // Is base stream compressed with gzip.
             private BinaryReader m_reader;   // Our buffered reader.
+            private int m_peekedByte = -1;   // First byte taken from a non-seekable stream.
 
             public CyBufferedReadStream(Stream input)
             {
@@ -142,12 +150,20 @@ namespace NorleNo.Common.Base
             public bool PrimeStream()
             {
                 // Look at the first character of the stream without moving the stream pointer.
-                if (m_reader.PeekChar() == 0x1F)
+                int firstByte;
+                if (m_reader.BaseStream.CanSeek)
                 {
-                    // 0x1F is the first byte of a gzip header. PeekChar does not move the
-                    // position, so the decompressor still sees the whole header.
-                    m_isGzip = true;
+                    firstByte = m_reader.PeekChar();
                 }
+                else
+                {
+                    m_peekedByte = m_reader.BaseStream.ReadByte();
+                    firstByte = m_peekedByte;
+                }
+                // 0x1F is the first byte of a gzip header (of the next member, at a member's end).
+                // PeekChar does not move the position, and a byte taken from a non-seekable stream
+                // is returned by the next Read, so the decompressor still sees the whole header.
+                m_isGzip = firstByte == 0x1F;
                 m_isPrimed = true;
 
                 return m_isGzip;
@@ -170,7 +186,15 @@ namespace NorleNo.Common.Base
                     // PrimeStream must run before any Read so the gzip check is never skipped.
                     throw new Exception("Buffer is not primed");
                 }
-                int bytesRead = m_reader.Read(buffer, offset, count);
+                if (m_peekedByte != -1 && count > 0)
+                {
+                    buffer[offset] = (byte)m_peekedByte;
+                    m_peekedByte = -1;
+                    return 1;
+                }
+                // The decompressor is fed one byte at a time, so it reads no further than the end
+                // of its gzip member.
+                int bytesRead = m_reader.Read(buffer, offset, m_isGzip ? Math.Min(count, 1) : count);
                 return bytesRead;
             }
         }
