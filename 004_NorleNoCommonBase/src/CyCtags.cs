@@ -181,25 +181,25 @@ namespace NorleNo.Common.Base
                 foreach (var field in tok)
                 {
                     // within each tabbed section, splits by ':'
-                    var fieldSubtok = field.Split(':');
+                    var fieldSubtok = field.Split(new[] { ':' }, 2);
                     
-                    // Fields without ':' are positional, in the order tag, then file, then ex_cmd.
-                    // Any further bare fields overwrite ExCmd.
-                    if (fieldSubtok.Length == 1)
+                    // The first two fields, and later fields without ':', are positional, in the
+                    // order tag, then file, then ex_cmd. Any further bare fields overwrite ExCmd.
+                    if (fieldSubtok.Length == 1 || curInfo.Tag == null || curInfo.File == null)
                     {
                         if (curInfo.Tag == null)
                         {
-                            curInfo.Tag = fieldSubtok[0];
+                            curInfo.Tag = field;
                         }
                         else if (curInfo.File == null)
                         {
                             // Path.Combine returns the second part alone when it is already
                             // rooted, so absolute file names in the tag file are kept as they are.
-                            curInfo.File = Path.Combine(baseDir, fieldSubtok[0]);
+                            curInfo.File = Path.Combine(baseDir, field);
                         }
                         else
                         {
-                            curInfo.ExCmd = fieldSubtok[0];
+                            curInfo.ExCmd = field;
                         }
                         // now, clear this so it's not run by our switch statement
                         fieldSubtok[0] = null;
