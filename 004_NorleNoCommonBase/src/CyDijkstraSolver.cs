@@ -73,12 +73,15 @@ namespace NorleNo.Common.Base
 
         void Reset()
         {
-            // Initialize does not clear a bool array, so locks left from the last route stay set;
-            // only BackTrackWReset unlocks route nodes. Costs are reset to "unreached".
-            m_lockArray.Initialize();
+            // Locks are cleared, costs are reset to "unreached" and edge entry points to unset.
+            Array.Clear(m_lockArray, 0, m_lockArray.Length);
             for (var i = 0; i < m_costArray.Length; i++)
             {
                 m_costArray[i] = double.MaxValue;
+            }
+            for (var i = 0; i < m_edgeArray.Length; i++)
+            {
+                m_edgeArray[i] = NULL_ID;
             }
         }
 
@@ -86,7 +89,11 @@ namespace NorleNo.Common.Base
         {
             int curNodeID;
             CyVector<CyHGraphNode<N,E>> trackback;
+            // An earlier search, failed or not, leaves its locks and costs behind.
+            Reset();
             RouteInternal(source, sinks, out curNodeID, out trackback);
+            // The source is unlocked so that each backtrack stops on reaching it.
+            m_lockArray[source.Id] = false;
             // A null result means at least one sink could not be reached.
             return curNodeID == NULL_ID ? null : BackTrackWReset(trackback);
         }
@@ -126,9 +133,9 @@ namespace NorleNo.Common.Base
                         // Record everything necessary to reconstruct route later, if user allows:
                         if (m_processThisNode(curNode, edge))
                         {
-                            // 0 means unset here, so an edge keeps the first node it was entered
-                            // from. Node id 0 therefore cannot be stored as an entry point.
-                            if (m_edgeArray[minEdgeID] == 0)
+                            // NULL_ID means unset here, so an edge keeps the first node it was
+                            // entered from during this search.
+                            if (m_edgeArray[minEdgeID] == NULL_ID)
                             {
                                 m_edgeArray[minEdgeID] = minNode;
                             }
@@ -167,6 +174,7 @@ namespace NorleNo.Common.Base
                     curNodeID = kvp.Key.Node2;
                 }
             }
+            m_minQueue.Clear();
         }
 
         /// <summary>
@@ -177,6 +185,8 @@ namespace NorleNo.Common.Base
         {
             var table = new CyDictionary<CyHGraphNode<N, E>, IEnumerable<CyGraphComponent>>();
             trackbackCosts = new List<double>();
+            // An earlier search, failed or not, leaves its locks and costs behind.
+            Reset();
 
             // Input edges can only be located on the input node, if there is more than one node, add edges.
             CyVector<CyHGraphNode<N, E>> trackback;
@@ -237,10 +247,11 @@ namespace NorleNo.Common.Base
                     {
                         foreach (var neighbor in curEdge.Nodes)
                         {
-                            // All unlocked neighbours of the route are queued at the bare edge
-                            // weight. Their cost entries are not set.
-                            if ((m_lockArray[neighbor.Id] == false))
+                            // Unlocked neighbours of the route across non-barrier edges are queued
+                            // at the bare edge weight, which is also kept as their cost.
+                            if ((m_lockArray[neighbor.Id] == false) && curEdge.Weight < EDGE_BARRIER_WEIGHT)
                             {
+                                m_costArray[neighbor.Id] = Math.Min(m_costArray[neighbor.Id], curEdge.Weight);
                                 m_minQueue.Add(curEdge.Weight
                                     , new NodeEdgeNodeById(curNode.Id, curEdge.Id, neighbor.Id));
                             }
@@ -320,8 +331,8 @@ namespace NorleNo.Common.Base
         }
 
         /// <summary>
-        /// Unlocking as it walks stops the loop at the source, so the source must be locked and
-        /// every other node on the path must be locked too.
+        /// Unlocking as it walks stops the loop at the first unlocked node, so the source must be
+        /// unlocked beforehand and every other node on the path must be locked.
         /// </summary>
         IEnumerable<CyGraphComponent> BackTrackWReset(IEnumerable<CyHGraphNode<N, E>> sinks)
         {
@@ -348,7 +359,7 @@ namespace NorleNo.Common.Base
                 } while (m_lockArray[curNode.Id]);
             }
 
-            // Costs are cleared so the solver can be reused. Nodes not on the route stay locked.
+            // Costs, locks and edge entry points are cleared so the solver can be reused.
             Reset();
             return route;
         }
