@@ -84,7 +84,7 @@ namespace NorleNo.Common.Base
             m_activeDownloads = new List<WebClient>();
             m_cancelToken = new CancellationTokenSource();
             m_monitor =
-                new Task(DownloadMonitor, m_cancelToken.Token);
+                new Task(DownloadMonitor);
             m_incompleteDownloads = m_pendingDownloads.Count;
 
             m_downloadPathsLock = new object();
@@ -119,10 +119,10 @@ namespace NorleNo.Common.Base
         /// </summary>
         public void StartDownload()
         {
-            m_monitor.Start();
-
-            // The handler is removed in OnAllFilesDone, just before AllFilesDone is raised.
+            // The handler is removed in OnAllFilesDone, just before AllFilesDone is raised, or when the monitor exits.
             NetworkChange.NetworkAvailabilityChanged += NetworkChange_NetworkAvailabilityChanged;
+
+            m_monitor.Start();
         }
 
 
@@ -146,10 +146,10 @@ namespace NorleNo.Common.Base
                         Interlocked.Decrement(ref m_incompleteDownloads);
                     }
                     m_pendingDownloads.Clear();
-
-                    // For the active downloads, ask them to cancel with an error.
-                    CleanupActiveClients(new CyErr("Network disconnected."));
                 }
+
+                // For the active downloads, ask them to cancel with an error.
+                CleanupActiveClients(new CyErr("Network disconnected."));
             }
         }
 
@@ -161,8 +161,11 @@ namespace NorleNo.Common.Base
         public void Cancel()
         {
             m_cancelToken.Cancel();
-            // Blocks until the monitor's finally block has stored MONITOR_FINISHED_READY.
-            WaitForMonitorToFinish();
+            // Blocks until the monitor's finally block has stored MONITOR_FINISHED_READY, if it was started.
+            if (m_monitor.Status != TaskStatus.Created)
+            {
+                WaitForMonitorToFinish();
+            }
         }
 
         protected virtual void OnFileProgressChanged(CyDownloaderEventArgs e)
@@ -204,7 +207,15 @@ namespace NorleNo.Common.Base
                     {
                         m_cancelToken.Token.ThrowIfCancellationRequested();
 
-                        Uri uri = m_pendingDownloads.Dequeue();
+                        Uri uri;
+                        lock (m_pendingActiveDownloadsLock)
+                        {
+                            if (m_pendingDownloads.Count == 0)
+                            {
+                                break;
+                            }
+                            uri = m_pendingDownloads.Dequeue();
+                        }
 
                         WebClient client = new WebClient();
                         client.DownloadProgressChanged += webClient_DownloadProgressChangedHandler;
@@ -244,6 +255,7 @@ namespace NorleNo.Common.Base
             finally
             {
                 // Stored on every exit path, whether the run completed, was cancelled or failed.
+                NetworkChange.NetworkAvailabilityChanged -= NetworkChange_NetworkAvailabilityChanged;
                 m_incompleteDownloads = MONITOR_FINISHED_READY;
             }
         }
@@ -290,10 +302,18 @@ namespace NorleNo.Common.Base
             // Clients are copied out under the lock and disposed outside it, so events raised by
             // Dispose do not run while the lock is held.
             List<WebClient> toDispose = new List<WebClient>();
+            bool pendingFinishedAll = false;
             lock (m_pendingActiveDownloadsLock)
             {
                 toDispose.AddRange(m_activeDownloads);
                 m_activeDownloads.Clear();
+
+                // Pending URLs will never start, so they stop counting as incomplete.
+                while (m_pendingDownloads.Count > 0)
+                {
+                    m_pendingDownloads.Dequeue();
+                    pendingFinishedAll = Interlocked.Decrement(ref m_incompleteDownloads) == 0;
+                }
             }
 
             try
@@ -306,6 +326,11 @@ namespace NorleNo.Common.Base
             catch (Exception e)
             {
                 ZalroVio.SuppressUnused(e);
+            }
+
+            if (pendingFinishedAll)
+            {
+                OnAllFilesDone(new CyDownloaderAllFilesDoneEventArgs(err));
             }
         }
 
@@ -326,6 +351,7 @@ namespace NorleNo.Common.Base
 
             try
             {
+                client.CancelAsync();
                 client.Dispose();
             }
             catch (Exception e)
@@ -351,9 +377,10 @@ namespace NorleNo.Common.Base
         void webClient_DownloadCompletedHandler(object sender, AsyncCompletedEventArgs args)
         {
             WebClient client = sender as WebClient;
+            bool wasActive;
             lock (m_pendingActiveDownloadsLock)
             {
-                m_activeDownloads.Remove(client);
+                wasActive = m_activeDownloads.Remove(client);
             }
 
             // Careful, let's send all the events that depend on the source file being created !
@@ -372,7 +399,11 @@ namespace NorleNo.Common.Base
             
             // A completed client reports CyErr.Ok as the overall status even if this file failed.
             // The per-file error was sent in FileDone.
-            DisposeClient(client, CyErr.Ok);
+            // A client already taken by CleanupActiveClients is disposed there.
+            if (wasActive)
+            {
+                DisposeClient(client, CyErr.Ok);
+            }
         }
     }
 }
