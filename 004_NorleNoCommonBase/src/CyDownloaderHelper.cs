@@ -12,11 +12,13 @@ namespace NorleNo.Common.Base
             CyDownloader downloader = new CyDownloader(tempDirectory, downloads);
             // Starts at zero and is released once, by AllFilesDone, so WaitOne blocks the caller
             // until the download finishes.
-            System.Threading.Semaphore done = new System.Threading.Semaphore(0, 1);
-            downloader.AllFilesDone += (sender, e) => done.Release();
+            using (System.Threading.Semaphore done = new System.Threading.Semaphore(0, 1))
+            {
+                downloader.AllFilesDone += (sender, e) => done.Release();
 
-            downloader.StartDownload();
-            done.WaitOne();
+                downloader.StartDownload();
+                done.WaitOne();
+            }
         }
 
     }

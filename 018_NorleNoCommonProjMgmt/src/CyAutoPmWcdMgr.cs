@@ -353,7 +353,7 @@ namespace NorleNo.Common.ProjMgmt
         private static CyErr DownloadAndBlockCurrentThread(CyDownloader downloader)
         {
             var err = CyErr.Ok;
-            var s = new System.Threading.Semaphore(0, 1);
+            using var s = new System.Threading.Semaphore(0, 1);
             // The handler is attached before StartDownload so a completion raised right away is
             // not lost. The error it records is what gets returned once the wait ends.
             downloader.AllFilesDone += (sender, e) =>
