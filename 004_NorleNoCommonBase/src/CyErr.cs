@@ -480,10 +480,11 @@ namespace NorleNo.Common.Base
       string selfStackTrace = this.m_trace == null ? "" : this.m_trace.ToString();
 
 
-      // m_msg is not null-checked. An instance with a null message, possible only through the raw
-      // protected constructor or pvt_MakeErr, throws here. The hash uses the same string forms as
-      // Equals, so equal instances hash alike.
-      return m_errId.GetHashCode() ^ selfException.GetHashCode() ^ m_msg.GetHashCode() ^ selfStackTrace.GetHashCode();
+      // A null message, possible only through the raw protected constructor or pvt_MakeErr, hashes
+      // as an empty string. The hash uses the same string forms as Equals, so equal instances hash
+      // alike.
+      string selfMsg = this.m_msg == null ? "" : this.m_msg;
+      return m_errId.GetHashCode() ^ selfException.GetHashCode() ^ selfMsg.GetHashCode() ^ selfStackTrace.GetHashCode();
     }
 
     /// <summary>
