@@ -81,6 +81,7 @@ namespace NorleNo.Common.Base {
         /// </summary>
         public  CyExprEvalInternal(CyExprTypeMgr typeMgr, CyExprLexer lexer, antlr.LexerSharedInputState inputState, int depth)
           : base((antlr.TokenStream)lexer, 1) {
+            initialize();
             m_typeMgr      = typeMgr;
             m_lexer        = lexer;
             // Predefined names are looked up before the caller's context, so a context entry with
@@ -153,7 +154,7 @@ namespace NorleNo.Common.Base {
                 string foundChar = "";
                 if (ex.recog is antlr.NoViableAltForCharException) {
                     antlr.NoViableAltForCharException tep = ex.recog as antlr.NoViableAltForCharException;
-                    foundChar = string.Format("'{0}'", tep.foundChar);
+                    foundChar = tep.foundChar.ToString();
                 }
                 errFromAntlr = new CyErr("Unexpected character '{0}' at offset '{1}'", foundChar, ex.recog.column);
             }
@@ -1104,7 +1105,7 @@ namespace NorleNo.Common.Base {
 			@"""a '<'""",
 			@"""a '>""",
 			@"""a '<='""",
-			@"""a '<='""",
+			@"""a '>='""",
 			@"""a '<<'""",
 			@"""a '>>""",
 			@"""a '+'""",
