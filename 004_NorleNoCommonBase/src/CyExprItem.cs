@@ -377,7 +377,8 @@ namespace NorleNo.Common.Base
                     {
                         type = TypeMgr.Int32Type;
                         // Truncates toward zero: 7 / 2 gives 3 and -7 / 2 gives -3.
-                        result = (int)(val1 / val2);
+                        // A divisor of -1 is negated instead, so int.MinValue / -1 wraps like ADD.
+                        result = (val2 == -1) ? unchecked(-val1) : (int)(val1 / val2);
                     }
                     break;
                 case CyIntFloatOps.MOD:
@@ -390,7 +391,7 @@ namespace NorleNo.Common.Base
                     {
                         type = TypeMgr.Int32Type;
                         // The remainder takes the sign of the dividend: -7 % 3 gives -1.
-                        result = (int)(val1 % val2);
+                        result = (val2 == -1) ? 0 : (int)(val1 % val2);
                     }
                     break;
 
@@ -1222,12 +1223,12 @@ namespace NorleNo.Common.Base
         }
 
         /// <summary>
-        /// Compares only the integer value, so members of different enum types with equal numbers
-        /// are equal. A null other throws. GetHashCode is not overridden to match.
+        /// Compares the enum type and the integer value. A null other is not equal. GetHashCode is
+        /// not overridden to match.
         /// </summary>
         public bool Equals(CyExprEnumValue other)
         {
-            return m_value == other.m_value;
+            return other != null && Equals(m_type, other.m_type) && m_value == other.m_value;
         }
     }
 }
