@@ -626,6 +626,7 @@ namespace NorleNo.Common.Base
             zzReader = reader;
             zzAtBOL = true;
             zzAtEOF = false;
+            zzEOFDone = false;
             zzEndRead = zzStartRead = 0;
             zzCurrentPos = zzMarkedPos = zzPushbackPos = 0;
             yyline = yychar = yycolumn = 0;
@@ -817,6 +818,7 @@ namespace NorleNo.Common.Base
                         bool eof = zzRefill();
                         zzMarkedPosL = zzMarkedPos;
                         zzBufferL = zzBuffer;
+                        zzEndReadL = zzEndRead;
                         if (eof)
                             zzPeek = false;
                         else
