@@ -222,6 +222,7 @@ namespace NorleNo.Common.Base
                 // types are enum types
                 CyExprTypeEnum et1 = lhs as CyExprTypeEnum;
                 CyExprTypeEnum et2 = rhs as CyExprTypeEnum;
+                if (et1 == null || et2 == null) return false;
 
                 foreach (string key in et1.Keys)
                 {
@@ -262,7 +263,7 @@ namespace NorleNo.Common.Base
 
         public override int GetHashCode()
         {
-            return m_name.GetHashCode();
+            return (m_kind == CyExprKind.ENUM && m_name != null) ? m_name.GetHashCode() : m_kind.GetHashCode();
         }
     }
 }
