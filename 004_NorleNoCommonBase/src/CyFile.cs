@@ -235,10 +235,12 @@ namespace NorleNo.Common.Base {
         /// <param name="destination">String. The new path and name for the file.</param>
         public static CyErr Move(string source, string destination) {
             try {
-                // When the destination folder cannot be created, nothing is moved and Ok is still
+                // When the destination folder cannot be created, nothing is moved and an error is
                 // returned.
                 if(EnsurePathExists(destination)) {
                     File.Move(source, destination);
+                } else {
+                    throw new IOException("The destination folder could not be created.");
                 }
             } catch(Exception ex) {
                 return CyIo.ConvertException(ex, MiroVikResources.IoMoveError, source, destination);
