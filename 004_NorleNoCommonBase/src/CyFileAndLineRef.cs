@@ -70,7 +70,6 @@ namespace NorleNo.Common.Base
             // stays null.
             while (reader.NodeType != XmlNodeType.EndElement)
             {
-                reader.Read();
                 switch (reader.Name)
                 {
                     case "From":
@@ -78,6 +77,9 @@ namespace NorleNo.Common.Base
                         break;
                     case "To":
                         To = new CyVertex(reader);
+                        break;
+                    default:
+                        reader.Read();
                         break;
                 }
             }
