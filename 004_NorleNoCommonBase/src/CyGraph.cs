@@ -99,10 +99,17 @@ namespace NorleNo.Common.Base
       CyGraphEdge<N, E> edge = new CyGraphEdge<N, E>( edgeData, m_edgeAllocId++, this.m_isDirected );
       m_edges.Add( edge );
 
-      // Source and Sink assert that the edge is directed, so in an undirected graph these
-      // assignments fail Trace.Assert.
-      edge.Source = u;
-      edge.Sink = v;
+      // Source and Sink assert that the edge is directed, so an undirected graph uses U and V.
+      if ( this.m_isDirected )
+      {
+        edge.Source = u;
+        edge.Sink = v;
+      }
+      else
+      {
+        edge.U = u;
+        edge.V = v;
+      }
 
       // In an undirected graph InEdges is the same list as OutEdges. A self-loop, where u is v, is
       // then added twice to that one list.
@@ -150,8 +157,16 @@ namespace NorleNo.Common.Base
       CyGraphEdge<N,E> theEdge = m_edges[edgeId];
       if ( theEdge != null )
       {
-        theEdge.Source.OutEdges.Remove( theEdge );
-        theEdge.Sink.InEdges.Remove( theEdge );
+        if ( m_isDirected )
+        {
+          theEdge.Source.OutEdges.Remove( theEdge );
+          theEdge.Sink.InEdges.Remove( theEdge );
+        }
+        else
+        {
+          theEdge.U.OutEdges.Remove( theEdge );
+          theEdge.V.InEdges.Remove( theEdge );
+        }
         // The slot is set to null, not removed, so that the ids of all later edges still match
         // their list indexes.
         m_edges[edgeId] = null;
@@ -326,8 +341,8 @@ namespace NorleNo.Common.Base
 
     public override string ToString( )
     {
-      // m_data is not null-checked, so ToString throws on a component whose data is null.
-      return "[" + this.GetType().Name + " id=" + this.Id + " data=" + m_data.ToString() + "]";
+      // Null data is shown as "null".
+      return "[" + this.GetType().Name + " id=" + this.Id + " data=" + ( m_data == null ? "null" : m_data.ToString() ) + "]";
     }
 
 
