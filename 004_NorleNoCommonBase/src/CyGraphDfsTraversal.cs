@@ -88,6 +88,8 @@ namespace NorleNo.Common.Base
 
         private void DfsVisit(LinkedList<CyGraphNode<N, E>> nodeStack, Color[] color)
         {
+            // The edge that last pushed each WHITE node; it becomes the tree edge when the node is visited.
+            Dictionary<int, CyGraphEdge<N, E>> treeEdge = new Dictionary<int, CyGraphEdge<N, E>>();
             // The abort flag is read only between pops, so a handler that aborts still lets the
             // current node's edges be reported, and GREY nodes are never finished.
             while (!m_halted && nodeStack.Count > 0)
@@ -97,6 +99,13 @@ namespace NorleNo.Common.Base
 
                 if (color[n.Id] == Color.WHITE)
                 {
+                    CyGraphEdge<N, E> parentEdge;
+                    if (treeEdge.TryGetValue(n.Id, out parentEdge))
+                    {
+                        OnVisitEdge(new CyGraphEdgeEventArg(parentEdge, EdgeType.TREE));
+                        treeEdge.Remove(n.Id);
+                    }
+
                     //visit the node
                     OnVisitNode(new CyGraphNodeEventArg<N, E>(n));
 
@@ -112,8 +121,14 @@ namespace NorleNo.Common.Base
 
                         if (color[adjNode.Id] == Color.WHITE)
                         {
-                            //visit the edge
-                            OnVisitEdge(new CyGraphEdgeEventArg(e, EdgeType.TREE));
+                            // An edge that pushed this node earlier is superseded; the node will be
+                            // visited below the newer pusher, so the earlier edge is a forward edge.
+                            CyGraphEdge<N, E> earlierEdge;
+                            if (treeEdge.TryGetValue(adjNode.Id, out earlierEdge))
+                            {
+                                OnVisitEdge(new CyGraphEdgeEventArg(earlierEdge, EdgeType.FORWARD_CROSS));
+                            }
+                            treeEdge[adjNode.Id] = e;
                             // A node can be pushed once for each edge found while it is still
                             // WHITE. Only the first pop visits it. Later copies find it BLACK and
                             // are skipped. Neighbours are visited in reverse OutEdges order.
