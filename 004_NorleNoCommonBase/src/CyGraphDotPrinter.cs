@@ -56,10 +56,10 @@ namespace NorleNo.Common.Base {
             /*@Nullable*/ IDictionary<string, string> edgeAttr) {
             // Indent width is four; nested node and edge attribute lines get one extra level.
             var printStyle = new CyPrintStyle(4);
-            // Undirected graphs must use "--" because DOT rejects "->" there, yet the header is
-            // always "digraph".
+            // Undirected graphs must use "--" because DOT rejects "->" there, and their header is
+            // "graph" rather than "digraph".
             string edgeOp = g.IsDirected ? "->" : "--";
-            dst.Write("digraph G\r\n{\r\n");
+            dst.Write(g.IsDirected ? "digraph G\r\n{\r\n" : "graph G\r\n{\r\n");
 
             //print global graph parameters
             if (graphAttr != null && graphAttr.Count != 0) {
@@ -154,10 +154,10 @@ namespace NorleNo.Common.Base {
         /// replaces " with \"
         /// </summary>
         private static String Escape(String token) {
-            // A null or empty token becomes a pair of quote characters, which gets wrapped in the
+            // A null or empty token becomes an empty string, which gets wrapped in the
             // outer quotes.
             if (String.IsNullOrEmpty(token)) {
-                return "\"\"";
+                return "";
             }
             var builder = new StringBuilder(token);
             // Backslashes are doubled before quotes are escaped, otherwise the backslash added for
