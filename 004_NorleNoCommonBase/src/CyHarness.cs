@@ -201,6 +201,7 @@ namespace NorleNo.Common.Base
 
 			// The work list is rebuilt for each repetition. With zero or negative repetitions
 			// nothing runs and the result is true.
+			Boolean allPassed = true;
 			for (Int32 a = 0; a < bedHost.Repetitions; a++)
 			{
 				CyHarnessWorkList<Type, Int32> todo = bedHost.GetSuiteWorkList(suite);
@@ -209,9 +210,10 @@ namespace NorleNo.Common.Base
 					// Written only when at least one fixture matched.
 					listener.Write("Found the following arguments: \"" + String.Join(" ", args) + "\"" + Environment.NewLine);
 					bedHost.RunSuiteInternal(todo, suiteName);
+					allPassed &= (bedHost.m_suiteFail == 0);
 				}
 			}
-			return (bedHost.m_suiteFail == 0);
+			return (allPassed);
 		}
 
     /// <summary>
@@ -442,8 +444,14 @@ namespace NorleNo.Common.Base
               listener.Write("{0} requires an argument{1}", args[a], Environment.NewLine);
               return (false);
             }
-            // A value that is not a number throws FormatException. The last -Reps given wins.
-            Repetitions = Int32.Parse(args[a + 1]);
+            // A value that is not a number is reported and parsing fails. The last -Reps given wins.
+            Int32 reps;
+            if (!Int32.TryParse(args[a + 1], out reps))
+            {
+              listener.Write("Invalid {0} value: {1}{2}", args[a], args[a + 1], Environment.NewLine);
+              return (false);
+            }
+            Repetitions = reps;
 
             a++;		// skip parameter
           }
@@ -530,6 +538,8 @@ namespace NorleNo.Common.Base
 						methodsToRun.Add( str.Substring( fixture.Name.Length + 1 ) );
 					else if( str.StartsWith( fixture.FullName + "." ) )
 						methodsToRun.Add( str.Substring( fixture.FullName.Length + 1 ) );
+					else if( str.StartsWith( "*." ) )
+						methodsToRun.Add( str.Substring( 2 ) );
 				}
 				// No entry names this fixture, so it gets no listener events and no environment
 				// change.
@@ -925,6 +935,7 @@ namespace NorleNo.Common.Base
       DoCheck(condition, null, 2);
     }
 
+		[MethodImplAttribute( MethodImplOptions.NoInlining )]
 		[DebuggerHidden()]
 		public void Check(Boolean condition, String msg)
     {
@@ -938,6 +949,7 @@ namespace NorleNo.Common.Base
       DoCheck(condition, String.Format(fmt, args), 2);
     }
 
+		[MethodImplAttribute( MethodImplOptions.NoInlining )]
 		[DebuggerHidden()]
 		public void Check(CyErr err)
 		{
