@@ -167,6 +167,7 @@ namespace NorleNo.Common.Base
 				// Edge ids are collected and removed after the loop, because RemoveEdgeById
 				// changes node.Edges, which is being enumerated here.
 				List<int> delEdgeList = new List<int>();
+				List<CyHGraphEdge<N, E>> detachEdgeList = new List<CyHGraphEdge<N, E>>();
 				foreach (CyHGraphEdge<N, E> edge in node.Edges)
 				{
 					// we can only delete an edge if this node is one of the node's,
@@ -177,10 +178,15 @@ namespace NorleNo.Common.Base
 					}
 					else
 					{
-						// This also removes from node.Edges while enumerating it.
+						// Removal from node.Edges is done after the loop.
 						edge.Nodes.Remove(node);
-						node.Edges.Remove(edge);
+						detachEdgeList.Add(edge);
 					}
+				}
+
+				foreach (CyHGraphEdge<N, E> edge in detachEdgeList)
+				{
+					node.Edges.Remove(edge);
 				}
 
 				foreach(int edgeId in delEdgeList)
@@ -240,7 +246,7 @@ namespace NorleNo.Common.Base
 
 			dst.WriteLine("Nodes:");
 			dst.WriteLine();
-			foreach (CyHGraphNode<N, E> node in Nodes)
+			foreach (CyHGraphNode<N, E> node in Nodes.NonNull)
 			{
 				// D3 pads ids to three digits, for example id 7 prints as 007, so a search for
 				// (007) or [007] matches one element.
@@ -262,7 +268,7 @@ namespace NorleNo.Common.Base
 
 			dst.WriteLine("Edges:");
 			dst.WriteLine();
-			foreach (CyHGraphEdge<N, E> edge in Edges)
+			foreach (CyHGraphEdge<N, E> edge in Edges.NonNull)
 			{
 				dst.Write("EdgeId=[{0:D3}] has {1} nodes: ", edge.Id, edge.Nodes.Count);
 				foreach (CyHGraphNode<N, E> node in edge.Nodes)
