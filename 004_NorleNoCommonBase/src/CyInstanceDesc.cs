@@ -540,9 +540,10 @@ namespace NorleNo.Common.Base
                 else if (null != (xmlTagName = GetXmlName(oType)))
                 {
                     writer.WriteStartElement(xmlTagName);
-                    // Primitives use ToString and Parse with the current culture. Decimal text
-                    // written under one culture may not parse under another.
-                    writer.WriteAttributeString("v", o.ToString());
+                    // Primitives are written with the invariant culture, and decimal text is
+                    // parsed with it, so the value reads back the same under any culture.
+                    writer.WriteAttributeString("v",
+                        Convert.ToString(o, System.Globalization.CultureInfo.InvariantCulture));
                 }
                 else
                 {
@@ -844,7 +845,8 @@ namespace NorleNo.Common.Base
                 case ULONG_XMLNAME:
                     return UInt64.Parse(v);
                 case DECIMAL_XMLNAME:
-                    return Decimal.Parse(v);
+                    return Decimal.Parse(v, System.Globalization.NumberStyles.Number,
+                                         System.Globalization.CultureInfo.InvariantCulture);
                 case BOOL_XMLNAME:
                     return Boolean.Parse(v);
                 default:
