@@ -140,10 +140,10 @@ namespace NorleNo.Common.Base
                 foreach (ICyRfrReceivingClient theClient in m_scoreBoard.GetEventClients(i))
                 {
                     if (theClient == client)
-                        return false;
+                        return true;
                 }
             }
-            return true;
+            return false;
         }
 
         public void GrabTickets(List<ICyRfrTkt> tickets)
@@ -203,7 +203,7 @@ namespace NorleNo.Common.Base
                     // deliver current event to all clients
                     if (m_scoreBoard.GetTickets(te).Count > 0)
                     {
-                        foreach (ICyRfrReceivingClient client in m_scoreBoard.GetEventClients(te))
+                        foreach (ICyRfrReceivingClient client in new List<ICyRfrReceivingClient>(m_scoreBoard.GetEventClients(te)))
                         {
                             // A failing client is logged and skipped, so the other clients still
                             // receive the tickets. ThreadAbortException is not logged, and the
