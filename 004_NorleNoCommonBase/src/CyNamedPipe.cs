@@ -223,6 +223,10 @@ namespace NorleNo.Common.Base
             m_attributes = new SECURITY_ATTRIBUTES();
 
             OpenMode openmode = GetOpenMode();
+            if (maxinst > 1)
+            {
+                openmode &= ~OpenMode.FILE_FLAG_FIRST_PIPE_INSTANCE;
+            }
             PipeMode pipemode = GetPipeMode();
 
             m_handle = CreateNamedPipe(  m_name,
@@ -307,7 +311,7 @@ namespace NorleNo.Common.Base
             SafeFileHandle safe_handle = new SafeFileHandle(m_handle, false);
             try
             {
-                m_pipe_stream = new FileStream(safe_handle, FileAccess.ReadWrite);
+                m_pipe_stream = new FileStream(safe_handle, dir == Direction.In ? FileAccess.Read : (dir == Direction.Out ? FileAccess.Write : FileAccess.ReadWrite));
                 m_dir = dir;
                 m_name = name;
 
@@ -341,6 +345,17 @@ namespace NorleNo.Common.Base
             if ( IsBadHandle(m_handle) )
             { 
                 return new CyErr(String.Format(CyCmBaseResources.CyNamedPipeInvalidName, m_name));
+            }
+            if (m_pipe_stream != null)
+            {
+                try
+                {
+                    m_pipe_stream.Dispose();
+                }
+                catch (IOException ex)
+                {
+                    err = new CyErr(ex.Message);
+                }
             }
             if( !CloseHandle( m_handle ) )
             {
@@ -395,6 +410,7 @@ namespace NorleNo.Common.Base
                 if (IsBadHandle(ovlap.hEvent))
                 {
                     string strFormat = String.Format(CyCmBaseResources.CyNamedPipeCannotCreateEvent, m_name);
+                    poverlap.Free();
 
                     return CyWin32Object.ErrorFromWin32Code(strFormat,
                         Marshal.GetLastWin32Error());
@@ -429,6 +445,7 @@ namespace NorleNo.Common.Base
                                 {
                                     errCode = Marshal.GetLastWin32Error();
                                     string msg = string.Format(CyCmBaseResources.CyNamedPipeGetOverlapFailed, m_name);
+                                    poverlap.Free();
                                     return CyWin32Object.ErrorFromWin32Code(msg, errCode);
                                 }
                                 ConnectNamedPipe(m_handle, ref ovlap);
@@ -437,6 +454,7 @@ namespace NorleNo.Common.Base
                             break;
                         default:
                             err = CyWin32Object.ErrorFromWin32Code(errCode);
+                            poverlap.Free();
                             return err;
                     }
                 }
