@@ -265,7 +265,8 @@ namespace NorleNo.Common.Base
                 {
                     // A stored null, a missing name and a wrong type all return false with
                     // default(T). A caller cannot tell a real null from an absent property.
-                    if (null != (value = (T)pd.GetValue(null)))
+                    object obj = pd.GetValue(null);
+                    if (obj != null && null != (value = (T)obj))
                         return true;
                 }
                 value = default(T);
@@ -386,19 +387,19 @@ namespace NorleNo.Common.Base
         /// <returns></returns>
         PropertyDescriptorCollection ICustomTypeDescriptor.GetProperties(Attribute[] attributes)
         {
-            // props is sized for every property, but a property is added once per attribute it
-            // carries. With two matching attributes, one property is counted twice, and cnt can
-            // overrun the array. Unused slots stay null when the filter excludes some properties.
+            // props is sized for every property. A property matching any attribute is added once,
+            // and the array is trimmed to the matches.
             int cnt = 0;
             CyPropDescriptor[] props = new CyPropDescriptor[m_props.Count];
             foreach (Attribute attr in attributes)
             {
                 foreach(KeyValuePair<string, CyPropDescriptor> kvp in m_props)
                 {
-                    if (kvp.Value.Attributes.Contains(attr))
+                    if (kvp.Value.Attributes.Contains(attr) && Array.IndexOf(props, kvp.Value, 0, cnt) < 0)
                         props[cnt++] = kvp.Value;
                 }
             }
+            Array.Resize(ref props, cnt);
             return new PropertyDescriptorCollection((PropertyDescriptor[])props, true);
         }
 
@@ -1135,17 +1136,18 @@ namespace NorleNo.Common.Base
         public PropertyDescriptorCollection GetProperties(Attribute[] attributes)
         {
             // Same per-attribute filling as CyPropBag.GetProperties. The array is sized for all
-            // meta properties, and unmatched slots remain null.
+            // meta properties, and trimmed to the matches.
             int cnt = 0;
             CyMetaPropDescriptor[] props = new CyMetaPropDescriptor[m_props.Count];
             foreach (Attribute attr in attributes)
             {
                 foreach (KeyValuePair<string, CyMetaPropDescriptor> kvp in m_props)
                 {
-                    if (kvp.Value.Attributes.Contains(attr))
+                    if (kvp.Value.Attributes.Contains(attr) && Array.IndexOf(props, kvp.Value, 0, cnt) < 0)
                         props[cnt++] = kvp.Value;
                 }
             }
+            Array.Resize(ref props, cnt);
             return new PropertyDescriptorCollection((PropertyDescriptor[])props, true);
         }
 
@@ -1481,9 +1483,11 @@ namespace NorleNo.Common.Base
         /// <returns></returns>
         public override bool IsValid(ITypeDescriptorContext context, object value)
         {
-            // Unlike ConvertFrom, this requires a non-null context holding a CyPropDescriptor. A
-            // CyMetaPropDescriptor context would fail this cast.
-            CyPropDescriptor prop = (CyPropDescriptor)context.PropertyDescriptor;
+            // Any context descriptor implementing ICyPropDescriptorValidate is used. Without one,
+            // the wrapped converter decides.
+            ICyPropDescriptorValidate prop = (context != null) ? context.PropertyDescriptor as ICyPropDescriptorValidate : null;
+            if (prop == null)
+                return m_defer.IsValid(context, value);
             string msg;
             if (!prop.ValidateValue(context.PropertyDescriptor, value, out msg))
             {
