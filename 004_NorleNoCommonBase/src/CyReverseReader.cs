@@ -22,6 +22,7 @@ namespace NorleNo.Common.Base {
                 m_stream.Close();
             }
             catch (Exception) {
+                m_currentLine = m_lines.Count - 1;
                 m_stream.Close();
             }
         }
