@@ -153,7 +153,7 @@ namespace NorleNo.Common.Base
 
         /// <summary>
         /// Like IsAtLeastTwoCornersOverLapping, but a single corner inside the other rectangle can
-        /// also count. It counts when that corner lies at least 2 * m_soft_sep from one of its own
+        /// also count. It counts when that corner lies at least 2 * m_soft_sep from one of the other
         /// rectangle's sides.
         /// </summary>
         private bool IsAtLeastTwoCornersOverLappingRelaxed(CyRectangularObstacle o1, CyRectangularObstacle o2)
@@ -213,30 +213,30 @@ namespace NorleNo.Common.Base
             if (cornersOfOtherInsideOne >= 2)
                 return true;
 
-            // The corner is measured against its own rectangle's sides, not the other's. For
-            // example, with m_soft_sep = 5 and o1 spanning X 0..20, a top-right corner inside o2
-            // is 20 from the left side, which is at least 10, so this returns true.
+            // The corner is measured against the sides of the rectangle that contains it. For
+            // example, with m_soft_sep = 5 and o2 spanning X 0..20, a corner of o1 at X 12 inside
+            // o2 is 12 from the left side, which is at least 10, so this returns true.
             if (cornersOfOneInsideOther == 1)
             {
-                if (insideCornerOfOne.X - o1.GetVertex(CyVertexLocation.TOPLEFT).X >= 2 * m_soft_sep)
+                if (insideCornerOfOne.X - o2.GetVertex(CyVertexLocation.TOPLEFT).X >= 2 * m_soft_sep)
                     return true;
-                if (o1.GetVertex(CyVertexLocation.TOPRIGHT).X - insideCornerOfOne.X >= 2 * m_soft_sep)
+                if (o2.GetVertex(CyVertexLocation.TOPRIGHT).X - insideCornerOfOne.X >= 2 * m_soft_sep)
                     return true;
-                if (insideCornerOfOne.Y - o1.GetVertex(CyVertexLocation.TOPLEFT).Y >= 2 * m_soft_sep)
+                if (insideCornerOfOne.Y - o2.GetVertex(CyVertexLocation.TOPLEFT).Y >= 2 * m_soft_sep)
                     return true;
-                if (o1.GetVertex(CyVertexLocation.BOTTOMLEFT).Y - insideCornerOfOne.Y >= 2 * m_soft_sep)
+                if (o2.GetVertex(CyVertexLocation.BOTTOMLEFT).Y - insideCornerOfOne.Y >= 2 * m_soft_sep)
                     return true;
             }
 
             if (cornersOfOtherInsideOne == 1)
             {
-                if (insideCornerOfOther.X - o2.GetVertex(CyVertexLocation.TOPLEFT).X >= 2 * m_soft_sep)
+                if (insideCornerOfOther.X - o1.GetVertex(CyVertexLocation.TOPLEFT).X >= 2 * m_soft_sep)
                     return true;
-                if (o2.GetVertex(CyVertexLocation.TOPRIGHT).X - insideCornerOfOther.X >= 2 * m_soft_sep)
+                if (o1.GetVertex(CyVertexLocation.TOPRIGHT).X - insideCornerOfOther.X >= 2 * m_soft_sep)
                     return true;
-                if (insideCornerOfOther.Y - o2.GetVertex(CyVertexLocation.TOPLEFT).Y >= 2 * m_soft_sep)
+                if (insideCornerOfOther.Y - o1.GetVertex(CyVertexLocation.TOPLEFT).Y >= 2 * m_soft_sep)
                     return true;
-                if (o2.GetVertex(CyVertexLocation.BOTTOMLEFT).Y - insideCornerOfOther.Y >= 2 * m_soft_sep)
+                if (o1.GetVertex(CyVertexLocation.BOTTOMLEFT).Y - insideCornerOfOther.Y >= 2 * m_soft_sep)
                     return true;
             }
 
