@@ -517,7 +517,7 @@ namespace NorleNo.Common.Base
             // outside this range never replaces them.
             int min_x = 100000;
             int max_x = -1000000;
-            int min_y = 10000;
+            int min_y = 100000;
             int max_y = -1000000;
 
             List<CyRectangularObstacle> tmp_obstacleList = new List<CyRectangularObstacle>();
