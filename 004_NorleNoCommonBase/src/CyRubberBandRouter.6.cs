@@ -772,7 +772,7 @@ namespace NorleNo.Common.Base
                                                             o.GetVertex(CyVertexLocation.BOTTOMRIGHT).Y);
                     chopped.SetId(o.getId());
                     chopped.GetVertex(CyVertexLocation.TOPRIGHT).CornerContained = true;
-                    chopped.GetVertex(CyVertexLocation.BOTTOMRIGHT).CornerContained = true;
+                    chopped.GetVertex(CyVertexLocation.BOTTOMLEFT).CornerContained = true;
                     chopped.GetVertex(CyVertexLocation.TOPLEFT).CornerContained = true;
                     return chopped;
                 }
@@ -840,8 +840,8 @@ namespace NorleNo.Common.Base
                                                         o.GetVertex(CyVertexLocation.BOTTOMRIGHT).X,
                                                         o.GetVertex(CyVertexLocation.BOTTOMRIGHT).Y);
                         chopped.SetId(o.getId());
-                        chopped.GetVertex(CyVertexLocation.TOPRIGHT).CornerContained = true;
-                        chopped.GetVertex(CyVertexLocation.BOTTOMRIGHT).CornerContained = true;
+                        chopped.GetVertex(CyVertexLocation.TOPLEFT).CornerContained = true;
+                        chopped.GetVertex(CyVertexLocation.BOTTOMLEFT).CornerContained = true;
                         return chopped;
                     }
                 }
