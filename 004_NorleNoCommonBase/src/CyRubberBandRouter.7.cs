@@ -407,13 +407,17 @@ namespace NorleNo.Common.Base
                                 CyEdge edge2 = currKeyValuePair.Value[j];
 
                                 // The four tests check which ends the two pieces have in common.
-                                // The new edge runs between the two ends that are not shared.
+                                // The new edge runs between the two ends that are not shared, except
+                                // when both pieces leave a shared start the same way; it then runs
+                                // from that start to the farther end.
                                 // Example: (5,0)-(5,10) and (5,10)-(5,20) match on edge1.To().Y ==
                                 // edge2.From().Y, giving (5,0)-(5,20). The first test that matches
                                 // decides the result.
                                 if (edge1.From().Y == edge2.From().Y)
                                 {
-                                    CyEdge toAdd = new CyEdge(edge1.To(), edge2.To());
+                                    CyEdge toAdd = ((edge1.To().Y > edge1.From().Y) == (edge2.To().Y > edge2.From().Y))
+                                        ? new CyEdge(edge1.From(), Math.Abs(edge1.To().Y - edge1.From().Y) >= Math.Abs(edge2.To().Y - edge2.From().Y) ? edge1.To() : edge2.To())
+                                        : new CyEdge(edge1.To(), edge2.To());
                                     bResult = true;
                                     finalList.Add(toAdd);
                                     edgesToAvoid.Add(edge1);
