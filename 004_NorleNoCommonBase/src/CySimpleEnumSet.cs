@@ -440,7 +440,10 @@ namespace NorleNo.Common.Base
         public string BackMap(string intVal)
         {
             int val;
-            CyBasic.ParseIntegerStrict(intVal, out val);
+            if (!CyBasic.ParseIntegerStrict(intVal, out val))
+            {
+                return intVal;
+            }
             return BackMap(val);
         }
 
