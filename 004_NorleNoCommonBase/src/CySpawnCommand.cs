@@ -238,7 +238,7 @@ namespace NorleNo.Common.Base
 				encodings.Add(string.Format(template, RedirectStdouterrSwitch, m_stderrFile));
 			else if (!string.IsNullOrEmpty(m_stderrFile))
 				encodings.Add(string.Format(template, RedirectStderrSwitch, m_stderrFile));
-			else if (!string.IsNullOrEmpty(m_stdoutFile))
+			if (!string.IsNullOrEmpty(m_stdoutFile) && string.Compare(m_stderrFile, m_stdoutFile, true) != 0)
 				encodings.Add(string.Format(template, RedirectStdoutSwitch, m_stdoutFile));
 			return encodings;
 		}
