@@ -62,9 +62,12 @@ namespace NorleNo.Common.Base
             m_custUI = other.m_custUI;  // immutable CyStsMsgCustUI
             // Copies the list but shares the CyDocLoc objects. Assigning through Locs rather than
             // m_locs re-sorts the copy and rebuilds LocKeyText and the location lookup, so the
-            // copy's KeyText matches the source's. If other.m_locs is null, the List constructor
-            // throws.
-            Locs = new List<CyDocLoc>(other.m_locs);  // immutable CyDocLoc, just copy the list (the copy is 1-level deep, based on reference rather than value)
+            // copy's KeyText matches the source's. If other.m_locs is null, the copy keeps a null
+            // list.
+            if (other.m_locs != null)
+            {
+                Locs = new List<CyDocLoc>(other.m_locs);  // immutable CyDocLoc, just copy the list (the copy is 1-level deep, based on reference rather than value)
+            }
             m_agent = other.m_agent;  // immutable GUID
             m_tags = new Dictionary<string, object>(other.m_tags); // immutable strings.. should be copying data values (which has a flat value link) which is the strings.. but the values should be immutable and won't change, thus relatively safe from modification due to references copied
             m_isPublished = false; // new msg so not published
@@ -525,7 +528,10 @@ namespace NorleNo.Common.Base
             MsgVisibility = m.MsgVisibility;
             MsgType = m.MsgType;
             MsgLevel = m.MsgLevel;
-            Locs = new List<CyDocLoc>(m.Locs);
+            if (m.Locs != null)
+            {
+                Locs = new List<CyDocLoc>(m.Locs);
+            }
             Notice = true;
             NoLog = m.NoLog;
             ProjectId = m.ProjectId;
@@ -1167,9 +1173,9 @@ namespace NorleNo.Common.Base
             CyHashSet<string> ids = new CyHashSet<string>();
             foreach (CyStsMsgNoticeMaster m in m_masters.Values)
             {
-                // Only the first child's reasons are checked. The ids of all the children are then
+                // Every child's reasons are checked. The ids of all the children are then
                 // added together.
-                if (m.Children.Count > 0 && m.Children[0].ReasonsQuery(reason))
+                if (m.Children.Any(c => c.ReasonsQuery(reason)))
                 {
                     foreach (CyStsMsg n in m.Children)
                     {
