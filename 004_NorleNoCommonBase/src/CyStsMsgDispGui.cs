@@ -65,8 +65,10 @@ namespace NorleNo.Common.Base
                 var appform = CyApp.GetCurrentApp().AppForm;
                 // The box shows msg.MsgSummary, not the msgSummary argument, together with the
                 // msgDesc argument and any per-button override texts.
-                var msgBox = new CyMessageBox(msg.MsgIdDisplayString, msg.MsgSummary, msgDesc, msg.MsgType, msg.MsgResult, msg.MsgOkBtnOverrideText, msg.MsgCancelBtnOverrideText, msg.MsgYesBtnOverrideText, msg.MsgNoBtnOverrideText, msg.MsgRetryBtnOverrideText, CyMessageBox.ShowDetail.OFF);
-                result = msgBox.ShowDialog(appform);
+                using (var msgBox = new CyMessageBox(msg.MsgIdDisplayString, msg.MsgSummary, msgDesc, msg.MsgType, msg.MsgResult, msg.MsgOkBtnOverrideText, msg.MsgCancelBtnOverrideText, msg.MsgYesBtnOverrideText, msg.MsgNoBtnOverrideText, msg.MsgRetryBtnOverrideText, CyMessageBox.ShowDetail.OFF))
+                {
+                    result = msgBox.ShowDialog(appform);
+                }
                 // Mono gives the mouse to the control whose click showed the box (from its focus change: a Validated) once the box
                 // is closed, the button long up: the next click went to that control, not where it was made (Look in of the
                 // floating Find window: the keys went on to the document). A call posted behind the click lets the mouse go.
