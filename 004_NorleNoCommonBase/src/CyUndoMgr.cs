@@ -163,6 +163,7 @@ namespace NorleNo.Common.Base
 
             CyUndoItem<Tdata, Ttag> item = new CyUndoItem<Tdata, Ttag>(CyUndoOperation.Insert, action, newItem, tag, m_isModified);
             m_undo.Push(item);
+            m_redo.Clear();
 
             m_isModified = true;
         }
@@ -200,6 +201,7 @@ namespace NorleNo.Common.Base
 
             CyUndoItem<Tdata, Ttag> item = new CyUndoItem<Tdata, Ttag>(CyUndoOperation.Remove, action, removedItem, tag, m_isModified);
             m_undo.Push(item);
+            m_redo.Clear();
 
             m_isModified = true;
         }
@@ -238,6 +240,7 @@ namespace NorleNo.Common.Base
 
             CyUndoItem<Tdata, Ttag> item = new CyUndoItem<Tdata, Ttag>(CyUndoOperation.Modify, action, cp, tag, m_isModified);
             m_undo.Push(item);
+            m_redo.Clear();
 
             m_isModified = true;
         }
@@ -457,7 +460,7 @@ namespace NorleNo.Common.Base
             // value.
             m_undoIds.Clear();
             m_redo.Clear();
-            // The redo stack is not cleared by new edits; only Clear empties it.
+            // New edits also empty the redo stack.
             m_isModified = false;
         }
 

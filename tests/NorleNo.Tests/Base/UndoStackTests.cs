@@ -134,5 +134,32 @@ namespace NorleNo.Tests.Base
             Add(doc, stack, "b");
             Assert.False(stack.CanRedo);
         }
+
+        private class Text : ICyUndoData, ICyUndoAction<Text, object>
+        {
+            public string S;
+            public Text Current;
+            public ICyUndoData CopyForUndo() { return new Text { S = S }; }
+            public void RemoveItem(Text data, object tag) { }
+            public void InsertItem(Text data, object tag) { }
+            public void UpdateItem(Text activeData, Text data, object tag) { Current = data; }
+        }
+
+        // A text shape's edit undone, then typed over: the undone edit is not redone over the new text.
+        [Fact]
+        public void UndoMgrEditAfterUndoClearsRedo()
+        {
+            var box = new Text { Current = new Text { S = "a" } };
+            var mgr = new CyUndoMgr<Text>();
+            mgr.AboutToModify(box, box.Current);
+            box.Current.S = "ab";
+            mgr.Undo();
+            Assert.Equal("a", box.Current.S);
+            mgr.AboutToModify(box, box.Current);
+            box.Current.S = "ac";
+            Assert.False(mgr.CanRedo());
+            mgr.Redo();
+            Assert.Equal("ac", box.Current.S);
+        }
     }
 }
