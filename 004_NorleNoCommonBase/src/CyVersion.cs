@@ -31,7 +31,7 @@ namespace NorleNo.Common.Base
         /// not match.
         /// </summary>
         static readonly Regex REGEX_BRACKETED = new Regex(
-            @"^\[(\d+).(\d+)(\.(\d+))?(\.(\d+)|[a-zA-Z])?\]", RegexOptions.Compiled);
+            @"^\[(\d+)\.(\d+)(\.(\d+))?(\.(\d+)|[a-zA-Z])?\]", RegexOptions.Compiled);
 
         static readonly Regex REGEX_NUMERIC = new Regex(@"^(\d+)\.(\d+)(\.(\d+))?(\.(\d+)|[a-zA-Z])?",
             RegexOptions.Compiled);
@@ -90,9 +90,9 @@ namespace NorleNo.Common.Base
             get
             {
                 string label = m_minor.ToString(CultureInfo.InvariantCulture);
-                // The suffix is added to the minor only when there is no build. For example 1.0
+                // The suffix is added to the minor only when there is no patch and no build. For example 1.0
                 // with 'a' gives "0a".
-                if (Suffix != CyVersion.DEFAULT_SUFFIX && Build == CyVersion.DEFAULT_BUILD)
+                if (Suffix != CyVersion.DEFAULT_SUFFIX && Build == CyVersion.DEFAULT_BUILD && Patch == CyVersion.DEFAULT_PATCH)
                     label += Suffix;
                 return label;
             }
@@ -197,7 +197,7 @@ namespace NorleNo.Common.Base
         /// Creates a new CyVersion with the same value as an existing System.Version.
         /// </summary>
         /// <param name="version">An existing System.Version object to model this object after.</param>
-        public CyVersion(System.Version version) : this(version.Major, version.Minor, version.Revision, version.Build, CyVersion.DEFAULT_SUFFIX) { }
+        public CyVersion(System.Version version) : this(version.Major, version.Minor, version.Revision < 0 ? DEFAULT_PATCH : version.Build, version.Revision < 0 ? (version.Build < 0 ? DEFAULT_BUILD : version.Build) : version.Revision, CyVersion.DEFAULT_SUFFIX) { }
 
         private CyVersion(int major, int minor, int patch, int build, char suffix)
         {
@@ -469,7 +469,7 @@ namespace NorleNo.Common.Base
         public override int GetHashCode()
         {
             int majorVersion = Major;
-            return majorVersion.GetHashCode() ^ Minor.GetHashCode() ^ Patch.GetHashCode() ^ Build.GetHashCode() ^ Suffix.GetHashCode();
+            return majorVersion.GetHashCode() ^ Minor.GetHashCode() ^ (Patch == CyVersion.DEFAULT_PATCH ? 0 : Patch).GetHashCode() ^ (Build == CyVersion.DEFAULT_BUILD ? 0 : Build).GetHashCode() ^ Suffix.GetHashCode();
         }
 
         /// <summary>
