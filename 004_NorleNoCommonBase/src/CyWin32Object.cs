@@ -97,7 +97,7 @@ namespace NorleNo.Common.Base
             // The flags ask for the system message table and for inserts to be ignored. The
             // returned size is in characters and excludes the terminator.
             var size = (int)FormatMessage(0x00001000 | 0x00000200, IntPtr.Zero, 
-                (uint)code, 0, errMsg, (uint)errMsg.GetLength(0), IntPtr.Zero);
+                (uint)code, 0, errMsg, (uint)(errMsg.GetLength(0) / 2), IntPtr.Zero);
             // Characters are multiplied by 2 to give bytes. For example, 20 characters means 40
             // bytes. A size of 0 on failure gives an empty message after the prefix.
             var errorString = System.Text.Encoding.Unicode.GetString(errMsg, 0, size * 2); 
