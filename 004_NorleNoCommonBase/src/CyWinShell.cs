@@ -242,7 +242,7 @@ namespace NorleNo.Common.Base
                     }
                     using (Process proc = Process.Start(psi))
                     {
-                        if (waitForExitMilliseconds != 0)
+                        if (proc != null && waitForExitMilliseconds != 0)
                         {
                             bool hasExited = proc.WaitForExit(waitForExitMilliseconds);
                             if (!hasExited)
@@ -288,7 +288,7 @@ namespace NorleNo.Common.Base
                 // method does not wait at all.
                 using (Process proc = Process.Start(url))
                 {
-                    if (waitForExitMilliseconds != 0)
+                    if (proc != null && waitForExitMilliseconds != 0)
                     {
                         bool hasExited = proc.WaitForExit(waitForExitMilliseconds);
                         if (!hasExited)
