@@ -524,6 +524,10 @@ namespace NorleNo.Common.Base {
                 if (tgt is CyXmlReplicateElem) {
                     m_repElemStack.AddFirst(tgt as CyXmlReplicateElem);
                 }
+                else if (!parentDescr.HasChildAddedHandler && !(parent is ICyXmlChildAddedHandler)) {
+                    AbortParser(r, String.Format("Element '{0}' has no handler for child element '{1}'.",
+                        parentDescr.ElementName, r.Name));
+                }
                 else {
                     parentDescr.InvokeChildAddedHandler(parent, this, tgt, r.Name, descr, r);
                 }
