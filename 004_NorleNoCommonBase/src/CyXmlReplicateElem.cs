@@ -29,6 +29,9 @@ namespace NorleNo.Common.Base {
                     newChild.Parameterize(m_paramOffsetMap, i);
                     m_parent.AdoptChild(m_parser, newChild, childEntity);
                 }
+                if (m_count < 1) {
+                    continue;
+                }
                 child.Parameterize(m_paramOffsetMap, m_count - 1);
                 m_parent.AdoptChild(m_parser, child, childEntity);
             }
