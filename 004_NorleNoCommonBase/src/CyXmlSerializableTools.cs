@@ -191,7 +191,7 @@ namespace NorleNo.Common.Base
             }
 
             //strip off prefix
-            string guidIndicator = reader.LocalName.Substring(0, GuidPrefix.Length);
+            string guidIndicator = reader.LocalName.Length < GuidPrefix.Length ? reader.LocalName : reader.LocalName.Substring(0, GuidPrefix.Length);
             if (GuidPrefix != guidIndicator)
             {
                 throw new CyXmlUnexpectedNodeType(guidIndicator, GuidPrefix, reader.Depth);
@@ -239,7 +239,7 @@ namespace NorleNo.Common.Base
                 {
                     ReadToContent(reader);
 
-                    if (reader.NodeType != XmlNodeType.Element && reader.LocalName == itemTag)
+                    if (reader.NodeType != XmlNodeType.Element || (itemTag != null && reader.LocalName != itemTag))
                     {
                         throw new CyXmlUnexpectedElement(reader.LocalName, itemTag, reader.Depth);
                     }
