@@ -31,16 +31,16 @@ namespace NorleNo.Common.Base
                 // DTD file is fetched.
                 settings.ProhibitDtd = false;
                 settings.XmlResolver = null;
-                XmlReader inFile = XmlReader.Create(xmlFile, settings);
-
-                XmlWriter outXml = XmlWriter.Create(outFile);
-
+                using (XmlReader inFile = XmlReader.Create(xmlFile, settings))
+                using (XmlWriter outXml = XmlWriter.Create(outFile))
+                {
                 // The true argument turns on XSLT debugging.
                 XslCompiledTransform transformer = new XslCompiledTransform(true);
                 transformer.Load(xsltFile);
 
                 transformer.Transform(inFile, outXml);
                 outXml.Close();
+                }
             
 
             return true;
