@@ -112,7 +112,25 @@ namespace NorleNo.Common.Base.Dialogs
             // The struct is passed by ref so the shell's write of fAnyOperationsAborted can be
             // read back below. The shell is notified before the result is checked, so listings
             // refresh even after a failed or cancelled operation.
-            int returnvalue = NativeMethods.SHFileOperation(ref shFileOps);
+            int returnvalue;
+            if (IntPtr.Size == 4)
+            {
+                NativeMethods.SHFILEOPSTRUCT32 shFileOps32 = new NativeMethods.SHFILEOPSTRUCT32();
+                shFileOps32.hwnd = shFileOps.hwnd;
+                shFileOps32.wFunc = shFileOps.wFunc;
+                shFileOps32.pFrom = shFileOps.pFrom;
+                shFileOps32.pTo = shFileOps.pTo;
+                shFileOps32.fFlags = shFileOps.fFlags;
+                shFileOps32.fAnyOperationsAborted = 0;
+                shFileOps32.hNameMappings = IntPtr.Zero;
+                shFileOps32.lpszProgressTitle = shFileOps.lpszProgressTitle;
+                returnvalue = NativeMethods.SHFileOperation(ref shFileOps32);
+                shFileOps.fAnyOperationsAborted = shFileOps32.fAnyOperationsAborted;
+            }
+            else
+            {
+                returnvalue = NativeMethods.SHFileOperation(ref shFileOps);
+            }
 
             // refresh the shell
             NativeMethods.SHChangeNotify(unchecked((int)NativeMethods.SHCNE_ALLEVENTS), NativeMethods.SHCNF_DWORD, IntPtr.Zero, IntPtr.Zero);
@@ -233,6 +251,25 @@ namespace NorleNo.Common.Base.Dialogs
             /// <returns>zero if successeful, non zero otherwise</returns>
             [DllImport("shell32.dll", CharSet = CharSet.Unicode)]
             internal static extern int SHFileOperation(ref SHFILEOPSTRUCT lpFileOp);
+
+            /// <summary>
+            /// Byte-packed layout used by the shell in 32-bit processes.
+            /// </summary>
+            [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode, Pack = 1)]
+            internal struct SHFILEOPSTRUCT32
+            {
+                public IntPtr hwnd;
+                public uint wFunc;
+                public IntPtr pFrom;
+                public IntPtr pTo;
+                public ushort fFlags;
+                public int fAnyOperationsAborted;
+                public IntPtr hNameMappings;
+                [MarshalAs(UnmanagedType.LPWStr)] public string lpszProgressTitle;
+            }
+
+            [DllImport("shell32.dll", CharSet = CharSet.Unicode)]
+            internal static extern int SHFileOperation(ref SHFILEOPSTRUCT32 lpFileOp);
 
             /// <summary>
             /// SHChangeNotify API which refreshes the shell after a shell operation
