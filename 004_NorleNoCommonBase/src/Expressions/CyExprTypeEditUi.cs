@@ -443,7 +443,7 @@ namespace NorleNo.Common.Base.Expressions
                 // Renaming a set builds a new set under the new name and copies the old set's
                 // items into it. The old set is then taken out of m_types, so the list holds only
                 // one set per row.
-                CySimpleEnumSet newSet = new CySimpleEnumSet(e.Cell.Value.ToString(), m_symbolName.ComponentName);
+                CySimpleEnumSet newSet = new CySimpleEnumSet(e.Cell.Value == null ? String.Empty : e.Cell.Value.ToString(), m_symbolName.ComponentName);
 
                 CySimpleEnumSet oldSet = (CySimpleEnumSet)e.Cell.OwningRow.Tag;
                 if (oldSet != null)
