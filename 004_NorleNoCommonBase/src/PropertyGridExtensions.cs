@@ -18,7 +18,7 @@ namespace NorleNo.Common.Base
             if (grid != null)
             {
                 GridItem root = grid.SelectedGridItem;
-                while (root.Parent != null)
+                while (root != null && root.Parent != null)
                 {
                     root = root.Parent;
                 }
