@@ -302,9 +302,17 @@ namespace NorleNo.Common.Base.RubberBandRouter
         {
             int maxSpread = MAX_SPREAD + m_numRoutes/2;
 
-            int leastX, leastY, maxX, maxY;
+            int leftObsId, rightObsId, topObsId, bottomObsId;
 
-            FindBoundaryObstacles(out leastX, out maxX, out leastY, out maxY);
+            FindBoundaryObstacles(out leftObsId, out rightObsId, out topObsId, out bottomObsId);
+
+            int leastX = leftObsId != -1 ? m_obsIdToObstacleMap[leftObsId].GetEdge(CyProjectionDirection.LEFT) : 0;
+
+            int maxX = rightObsId != -1 ? m_obsIdToObstacleMap[rightObsId].GetEdge(CyProjectionDirection.RIGHT) : 0;
+
+            int leastY = topObsId != -1 ? m_obsIdToObstacleMap[topObsId].GetEdge(CyProjectionDirection.UP) : 0;
+
+            int maxY = bottomObsId != -1 ? m_obsIdToObstacleMap[bottomObsId].GetEdge(CyProjectionDirection.DOWN) : 0;
 
             int xInc = (maxX - leastX) / MAX_GRID_POINTS;
 
@@ -460,6 +468,12 @@ namespace NorleNo.Common.Base.RubberBandRouter
             int numFound = FindBoundaryObstacles(out leftMostX, out rightMostX, out topMostY, out bottomMostY);
             if (numFound >= 1)
             {
+                // FindBoundaryObstacles gives obstacle ids; the points are placed by their edges.
+                leftMostX = m_obsIdToObstacleMap[leftMostX].GetEdge(CyProjectionDirection.LEFT);
+                rightMostX = m_obsIdToObstacleMap[rightMostX].GetEdge(CyProjectionDirection.RIGHT);
+                topMostY = m_obsIdToObstacleMap[topMostY].GetEdge(CyProjectionDirection.UP);
+                bottomMostY = m_obsIdToObstacleMap[bottomMostY].GetEdge(CyProjectionDirection.DOWN);
+
                 CyVertex test1 = new CyVertex(leftMostX - 1, topMostY - 1);
                 test1.Corner = true;
                 test1.ObsId = -1;
@@ -695,7 +709,7 @@ namespace NorleNo.Common.Base.RubberBandRouter
                 routes.Add(scaledEdges);
             }
 
-            if (m_routeOrder.Count == m_finalRoutes.Count || m_routeOrder.Count == 0)
+            if (m_routeOrder.Count == m_finalRoutes.Count && m_routeOrder.Count > 0)
             {
                 m_finalRoutes.Clear();
 
@@ -1644,9 +1658,9 @@ namespace NorleNo.Common.Base.RubberBandRouter
             {
                 trivialRouteCompleted = true;
 
-                m_projectedStartEndPairs.Add(startEnd);
+                m_projectedStartEndPairs[currIndex] = startEnd;
 
-                m_shiftedStartEndPairs.Add(startEnd);
+                m_shiftedStartEndPairs[currIndex] = startEnd;
 
                 return true;
             }
@@ -2864,7 +2878,7 @@ namespace NorleNo.Common.Base.RubberBandRouter
 
                 // When neither L orientation is clear, the midpoint is null and is skipped, which
                 // leaves a possibly diagonal edge. SingleRouteIteration rejects such edges later.
-                if (!start.Equals(midpoint) && !end.Equals(midpoint))
+                if (midpoint != null && !start.Equals(midpoint) && !end.Equals(midpoint))
                 {
                     newPath.Add(midpoint);
                 }
@@ -2983,13 +2997,13 @@ namespace NorleNo.Common.Base.RubberBandRouter
         /// </summary>
         private void ReduceBoundingBox(List<KeyValuePair<CyVertex, CyVertex>> startEndPairs)
         {
-            int minX = int.MinValue;
+            int minX = int.MaxValue;
             
-            int maxX = int.MaxValue;
+            int maxX = int.MinValue;
 
-            int minY = int.MinValue;
+            int minY = int.MaxValue;
 
-            int maxY = int.MaxValue;
+            int maxY = int.MinValue;
 
             foreach (KeyValuePair<CyVertex, CyVertex> startEndPair in startEndPairs)
             {
@@ -3642,6 +3656,8 @@ namespace NorleNo.Common.Base.RubberBandRouter
                         {
                             return true;
                         }
+
+                        m_finalRoutes.Add(newEdges);
                     }
                     else
                     {
