@@ -241,9 +241,12 @@ namespace NorleNo.Common.Base
         /// <param name="start">The assembly to start mapping from</param>
         public static void pvt_MapTypesFromAssembly(Assembly start)
         {
-            // Walks from the given assembly without the m_lock and without setting m_haveMapped.
+            // Walks from the given assembly under the m_lock without setting m_haveMapped.
             CyTypeMapper instance = GetInstance();
-            instance.FindInterestingAssemblies(start.GetName());
+            lock (instance.m_lock)
+            {
+                instance.FindInterestingAssemblies(start.GetName());
+            }
         }
 
         /// <summary>
@@ -431,13 +434,16 @@ namespace NorleNo.Common.Base
         internal void pvt_RemapType(Type t)
         {
             // Marking the mapper as done stops a later lazy init from doing a full walk, and this
-            // runs without m_lock.
-            m_haveMapped = true;
+            // runs under m_lock.
+            lock (m_lock)
+            {
+                m_haveMapped = true;
 
-            Guid guid = t.GUID;
-            // Indexer assignment, so an existing GUID entry is overwritten with no duplicate
-            // check, unlike MapTypes.
-            m_mapper[guid] = t;
+                Guid guid = t.GUID;
+                // Indexer assignment, so an existing GUID entry is overwritten with no duplicate
+                // check, unlike MapTypes.
+                m_mapper[guid] = t;
+            }
         }
 
         /// <summary>
