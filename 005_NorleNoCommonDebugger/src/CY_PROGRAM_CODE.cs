@@ -440,7 +440,7 @@ namespace NorleNo.Common.Debugger
                     if (x.LineNumber != y.LineNumber)
                         return x.LineNumber - y.LineNumber;
 
-                    return (int)x.Address - (int)y.Address;
+                    return x.Address.CompareTo(y.Address);
                 });
 
             foreach (List<CyBackendFileLine> backendFileLines in addressMap.Values)
