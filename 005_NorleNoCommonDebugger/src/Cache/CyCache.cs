@@ -241,6 +241,9 @@ namespace NorleNo.Common.Debugger.Cache
 
                 // start the async read
                 ret = m_reader.Read<CyReadTag>(loc, ReadComplete, read);
+                if (ret.IsNotOk)
+                    lock (m_cacheLock)
+                        m_shared.Pending.Remove(read);
             }
 
             return ret;
@@ -354,15 +357,19 @@ namespace NorleNo.Common.Debugger.Cache
                     lock (m_cacheLock)
                     {
                         Tdata data = st.Data;
-                        read = new CyReadTag(data.Location, m_shared.LastCacheClear, st.Tag.Callback);
+                        read = new CyReadTag(st.Tag.Loc, m_shared.LastCacheClear, st.Tag.Callback);
                         m_shared.Pending.Add(read);
                     }
                     // start the async read
-                    CyErr err = m_reader.Read<CyReadTag>(st.Data.Location, ReadComplete, read);
+                    CyErr err = m_reader.Read<CyReadTag>(st.Tag.Loc, ReadComplete, read);
                     // If the new read cannot start, the caller gets the old data together with
                     // that error.
                     if (err.IsNotOk)
+                    {
+                        lock (m_cacheLock)
+                            m_shared.Pending.Remove(read);
                         st.Tag.Callback(st.Data, err);
+                    }
                 }
             }
             // if the read is not valid, it was removed (clear most likely executed during the read)
