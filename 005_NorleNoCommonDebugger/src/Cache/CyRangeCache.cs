@@ -9,10 +9,10 @@ namespace NorleNo.Common.Debugger.Cache
 
         public bool TryGetData(long start, uint length, out TData[] cachedData)
         {
-            // Ranges are searched in insertion order, so the earliest covering range wins even if
-            // newer data was stored later.
-            foreach (DataRange range in m_data)
+            // Ranges are searched newest first, so the most recently stored covering range wins.
+            for (int i = m_data.Count - 1; i >= 0; i--)
             {
+                DataRange range = m_data[i];
                 long relativeStart = start - range.Start;
                 // Only a single stored range that fully covers the request is used; a read
                 // spanning two adjacent ranges misses.
