@@ -69,8 +69,8 @@ namespace NorleNo.Common.Debugger
             return SafeCall(() =>
             {
                 CyCallStackView c = GetCallStackWindow();
-                // If the callback is never invoked, for example when the switch fails before
-                // queuing, WaitOne below waits forever.
+                // If the switch fails before queuing, the callback is never invoked, so the
+                // error is returned without waiting.
                 CyErr err = c.SwitchToStackFrame((CyCompletedCommandStatus<int> st) =>
                 {
                     
@@ -81,6 +81,10 @@ namespace NorleNo.Common.Debugger
                 
                 // Waits outside any timeout; the result returned is the immediate CyErr, not the
                 // status delivered to the callback.
+                if (err.IsNotOK)
+                {
+                    return CyAutoHost.CreateAutoErr(err);
+                }
                 mutex.WaitOne();
                 return CyAutoHost.CreateAutoErr(err);
             });
