@@ -148,8 +148,8 @@ namespace NorleNo.Common.Debugger
         }
 
         /// <summary>
-        /// Waits until the program-done callback has run. If SafeCall fails before the callback is
-        /// registered, WaitOne below never returns.
+        /// Waits until the program-done callback has run. If SafeCall fails, the error is returned
+        /// without waiting.
         /// </summary>
         public CyAutoErr StartDebug()
         {
@@ -176,7 +176,11 @@ namespace NorleNo.Common.Debugger
                 }
                 
                 );
-            mutex.WaitOne();
+            if (err.IsOK)
+            {
+                mutex.WaitOne();
+                mutex.Close();
+            }
             return err;
         }
 
@@ -322,6 +326,7 @@ namespace NorleNo.Common.Debugger
                 );
 
             mutex.WaitOne();
+            mutex.Close();
             return err;
             
         }
