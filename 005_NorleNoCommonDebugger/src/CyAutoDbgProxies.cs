@@ -67,9 +67,8 @@ namespace NorleNo.Common.Debugger
 
                 foreach (CyRegister r in ci.Registers)
                 {
-                    // A proxy is built for every register visited, so when no name matches,
-                    // autoReg still holds the last register tried and the caller's out value is
-                    // non-null alongside the error. With no registers at all it stays null.
+                    // A proxy is built for every register visited; when no name matches,
+                    // autoReg is reset to null before the error is returned.
                     autoReg = new CyAutoDbgReg(GetFramework(), r);
 
                     // The name is read through the proxy, so it goes through the same
@@ -80,6 +79,8 @@ namespace NorleNo.Common.Debugger
                         return CyAutoErr.Ok;
                     }                    
                 }
+
+                autoReg = null;
 
                 return new CyAutoErr("Failed to find the provided register");                
             });
