@@ -51,11 +51,11 @@ namespace NorleNo.Common.Debugger
             {
                 foreach (CyRegister register in BackEndWrapper.Registers)
                 {
-                    // _reg is assigned before the name test, so on failure reg holds the last
-                    // register examined, not null. Check the error before using reg.
-                    _reg = new CyAutoDbgReg(GetFramework(), register);
-                    if (_reg.Name == name)
+                    // _reg is assigned only on a match, so on failure reg is null.
+                    CyAutoDbgReg candidate = new CyAutoDbgReg(GetFramework(), register);
+                    if (candidate.Name == name)
                     {
+                        _reg = candidate;
                         return CyAutoErr.Ok;
                     }
                 }
