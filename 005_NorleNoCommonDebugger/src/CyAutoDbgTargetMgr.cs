@@ -153,11 +153,14 @@ namespace NorleNo.Common.Debugger
                 //Copy files to all files in the set.
                 foreach (String fileDest in activeSettingsFiles)
                 {
-                    // retVal is overwritten on each pass, so only the result of the last copy
-                    // decides whether the configuration step runs.
+                    // The first failed copy stops the loop, so the configuration step does not
+                    // run.
                     retVal = CyFile.Copy(pathToXmlCfg, fileDest, true);
                     if (retVal.IsNotOk)
+                    {
                         retVal = new CyErr("Unable to copy settings file to {0}: {1}", fileDest, retVal.Message);
+                        break;
+                    }
                 }
                 if (retVal.IsOk)
                 {
