@@ -154,8 +154,8 @@ namespace NorleNo.Common.Debugger
                 CyReturnedVariable var = GetReturnedVar();
                 _val = var.Value;
                 // The bit width comes from the byte size, e.g. a 4-byte variable is converted as
-                // 32 bits. The value is always treated as an integer, whatever its real type.
-                _val = CyRadixConverter.SetRadix(_val, radix, (var.Size * 8), CyVariableType.BaseType.INTEGER);
+                // 32 bits. The value is converted according to its real base type.
+                _val = CyRadixConverter.SetRadix(_val, radix, (var.Size * 8), var.Type.TypeBase);
                 return CyAutoErr.Ok;
             });
             val = _val;
