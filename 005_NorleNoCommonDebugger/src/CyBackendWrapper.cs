@@ -63,7 +63,7 @@ namespace NorleNo.Common.Debugger
 
                 // Waits with no timeout. A backend that never calls back blocks this thread for
                 // good.
-                mutex.WaitOne();
+                if (error.IsOk) mutex.WaitOne();
 
                 return error;
             }
@@ -82,13 +82,11 @@ namespace NorleNo.Common.Debugger
                 // delivered to the user callback.
                 SyncData<CyPair<string, uint>, uint> sync = new SyncData<CyPair<string, uint>, uint>((arg) => arg.Second);
 
-                // DoGetRegisterData may answer from the cache and call sync.Callback inline
-                // without issuing a backend request. In that case the synchronous callback that
-                // sets the event never runs, and the wait below depends on a request already in
-                // flight or on a new one.
-                CyErr error = m_backend.DoGetRegisterData<SyncData<CyPair<string, uint>, uint>>((arg) => { m_backend.GetRegistersCallback2(arg); mutex.Set(); }, name, new CyCommandComplete<CyPair<string, uint>, SyncData<CyPair<string, uint>, uint>>(sync.Callback), sync);
+                // DoGetRegisterData may answer from the cache and call the user callback inline
+                // without issuing a backend request, so the user callback also sets the event.
+                CyErr error = m_backend.DoGetRegisterData<SyncData<CyPair<string, uint>, uint>>((arg) => { m_backend.GetRegistersCallback2(arg); mutex.Set(); }, name, new CyCommandComplete<CyPair<string, uint>, SyncData<CyPair<string, uint>, uint>>((st) => { sync.Callback(st); mutex.Set(); }), sync);
 
-                mutex.WaitOne();
+                if (error.IsOk) mutex.WaitOne();
 
                 // A command that was accepted but failed on completion reports the completion
                 // error. An error from the initial send takes precedence.
@@ -115,10 +113,10 @@ namespace NorleNo.Common.Debugger
                 // Release means the command was accepted by the target, not that the target has
                 // halted again.
                 AutoResetEvent mutex = new AutoResetEvent(false);
-                // StepInto marks RunSent only when the send succeeds. If the backend never invokes
-                // the callback after a failed send, this wait does not return.
+                // StepInto marks RunSent only when the send succeeds. After a failed send no
+                // callback is awaited.
                 CyErr error = m_backend.StepInto((status) => { m_backend.RunCommandComplete(status); mutex.Set(); });
-                mutex.WaitOne();
+                if (error.IsOk) mutex.WaitOne();
                 return error;
             }
 
@@ -131,7 +129,7 @@ namespace NorleNo.Common.Debugger
             {
                 AutoResetEvent mutex = new AutoResetEvent(false);
                 CyErr error = m_backend.StepOut((status) => { m_backend.RunCommandComplete(status); mutex.Set(); });
-                mutex.WaitOne();
+                if (error.IsOk) mutex.WaitOne();
                 return error;
             }
 
@@ -147,7 +145,7 @@ namespace NorleNo.Common.Debugger
                 // remaining levels are driven later from TargetStopped.
                 AutoResetEvent mutex = new AutoResetEvent(false);
                 CyErr error = m_backend.StepOut((status) => { m_backend.RunCommandComplete(status); mutex.Set(); }, levels);
-                mutex.WaitOne();
+                if (error.IsOk) mutex.WaitOne();
                 return error;
             }
 
@@ -160,7 +158,7 @@ namespace NorleNo.Common.Debugger
             {
                 AutoResetEvent mutex = new AutoResetEvent(false);
                 CyErr error = m_backend.StepOver((status) => { m_backend.RunCommandComplete(status); mutex.Set(); });
-                mutex.WaitOne();
+                if (error.IsOk) mutex.WaitOne();
                 return error;
             }
 
@@ -173,7 +171,7 @@ namespace NorleNo.Common.Debugger
             {
                 AutoResetEvent mutex = new AutoResetEvent(false);
                 CyErr error = m_backend.StepIntoInstr((status) => { m_backend.RunCommandComplete(status); mutex.Set(); });
-                mutex.WaitOne();
+                if (error.IsOk) mutex.WaitOne();
                 return error;
             }
 
@@ -186,7 +184,7 @@ namespace NorleNo.Common.Debugger
             {
                 AutoResetEvent mutex = new AutoResetEvent(false);
                 CyErr error = m_backend.StepOverInstr((status) => { m_backend.RunCommandComplete(status); mutex.Set(); });
-                mutex.WaitOne();
+                if (error.IsOk) mutex.WaitOne();
                 return error;
             }
 
@@ -199,7 +197,7 @@ namespace NorleNo.Common.Debugger
             {
                 AutoResetEvent mutex = new AutoResetEvent(false);
                 CyErr error = m_backend.Continue((status) => { m_backend.RunCommandComplete(status); mutex.Set(); });
-                mutex.WaitOne();
+                if (error.IsOk) mutex.WaitOne();
                 return error;
             }
 
@@ -214,7 +212,7 @@ namespace NorleNo.Common.Debugger
             {
                 AutoResetEvent mutex = new AutoResetEvent(false);
                 CyErr error = m_backend.Jump((status) => { m_backend.RunCommandComplete(status); mutex.Set(); }, file, line);
-                mutex.WaitOne();
+                if (error.IsOk) mutex.WaitOne();
                 return error;
             }
 
@@ -228,7 +226,7 @@ namespace NorleNo.Common.Debugger
             {
                 AutoResetEvent mutex = new AutoResetEvent(false);
                 CyErr error = m_backend.ExecUntil((status) => { m_backend.RunCommandComplete(status); mutex.Set(); }, addr);
-                mutex.WaitOne();
+                if (error.IsOk) mutex.WaitOne();
                 return error;
             }
 
@@ -243,7 +241,7 @@ namespace NorleNo.Common.Debugger
             {
                 AutoResetEvent mutex = new AutoResetEvent(false);
                 CyErr error = m_backend.ExecUntil((status) => { m_backend.RunCommandComplete(status); mutex.Set(); }, file, line);
-                mutex.WaitOne();
+                if (error.IsOk) mutex.WaitOne();
                 return error;
             }
 
@@ -258,7 +256,7 @@ namespace NorleNo.Common.Debugger
                 // Stop completes through StopCommandComplete, which tears down the session state,
                 // rather than through RunCommandComplete.
                 CyErr error = m_backend.Stop((status) => { m_backend.StopCommandComplete(status); mutex.Set(); });
-                mutex.WaitOne();
+                if (error.IsOk) mutex.WaitOne();
                 return error;
             }
 
@@ -1086,10 +1084,9 @@ namespace NorleNo.Common.Debugger
                 // RunSent is set before the call because the completion can arrive before Run
                 // returns. It is rolled back if the send fails.
                 m_backendVars.RunSent = true;
-                // Run is the only command sent with true as its last argument, which
-                // RunCommandComplete later sees as status.Tag. All other run-type commands send
-                // false.
-                err = m_backendVars.Backend.Run(DebuggerSettings.RunTo, RunCommandComplete, true);
+                // Run is sent with false as its last argument, which RunCommandComplete later
+                // sees as status.Tag. Step commands send true.
+                err = m_backendVars.Backend.Run(DebuggerSettings.RunTo, RunCommandComplete, false);
                 if (err.IsNotOk)
                 {
                     m_backendVars.RunSent = false;
@@ -1232,7 +1229,7 @@ namespace NorleNo.Common.Debugger
 
             lock (m_backendLock)
             {
-                err = m_backendVars.Backend.StepInto(cb, false);
+                err = m_backendVars.Backend.StepInto(cb, true);
 
                 if (err.IsOk)
                 {
@@ -1263,7 +1260,7 @@ namespace NorleNo.Common.Debugger
 
             lock (m_backendLock)
             {
-                err = m_backendVars.Backend.StepOver(cb, false);
+                err = m_backendVars.Backend.StepOver(cb, true);
 
                 if (err.IsOk)
                 {
@@ -1305,7 +1302,7 @@ namespace NorleNo.Common.Debugger
                     }
                 }
 
-                err = m_backendVars.Backend.StepOut(cb, false);
+                err = m_backendVars.Backend.StepOut(cb, true);
 
                 if (err.IsOk)
                 {
@@ -1336,7 +1333,7 @@ namespace NorleNo.Common.Debugger
 
             lock (m_backendLock)
             {
-                err = m_backendVars.Backend.StepIntoInstr(cb, false);
+                err = m_backendVars.Backend.StepIntoInstr(cb, true);
 
                 if (err.IsOk)
                 {
@@ -1367,7 +1364,7 @@ namespace NorleNo.Common.Debugger
 
             lock (m_backendLock)
             {
-                err = m_backendVars.Backend.StepOverInstr(cb, false);
+                err = m_backendVars.Backend.StepOverInstr(cb, true);
 
                 if (err.IsOk)
                 {
@@ -1536,9 +1533,12 @@ namespace NorleNo.Common.Debugger
                 return m_backendVars.Backend.AreGlobalInterruptsEnabled(
                 (status) =>
                 {
-                    // The cache is filled from whatever thread delivers the completion, even when
-                    // status carries an error.
-                    m_cacheVars.GlobalInterruptEnabledState = status.Data;
+                    // The cache is filled from whatever thread delivers the completion, and only
+                    // when status carries no error.
+                    if (status.IsOK)
+                    {
+                        m_cacheVars.GlobalInterruptEnabledState = status.Data;
+                    }
                     cb(status);
                 }, tag);
             }
@@ -1790,6 +1790,10 @@ namespace NorleNo.Common.Debugger
                         // from the same reply. For example, requesting "r0" then "r1" sends one
                         // request.
                         err = m_cacheVars.GettingRegister.Count == 1 ? m_backendVars.Backend.GetRegisters<string>(cbSync, null) : CyErr.Ok;
+                        if (err.IsNotOk)
+                        {
+                            m_cacheVars.GettingRegister.Remove(name);
+                        }
                     }
                 }
             }
@@ -2808,22 +2812,32 @@ namespace NorleNo.Common.Debugger
         {
             lock (m_backendLock)
             {
-                if (m_backendVars.RunStatus == CyAutoDbgRunState.HALTED && st.IsOK)
+                if (m_backendVars.RunStatus == CyAutoDbgRunState.HALTED)
                 {
                     lock (m_cacheLock)
                     {
-                        foreach (CyPair<CyRegister, uint> rv in st.Data.Registers)
+                        if (st.IsOK)
                         {
-                            m_cacheVars.RegisterData[rv.First.Name] = rv.Second;
+                            foreach (CyPair<CyRegister, uint> rv in st.Data.Registers)
+                            {
+                                m_cacheVars.RegisterData[rv.First.Name] = rv.Second;
+                            }
                         }
 
                         foreach (string name in m_cacheVars.GettingRegister.Keys)
                         {
                             foreach (RegisterDelegate d in m_cacheVars.GettingRegister[name])
                             {
-                                // Each queued name is expected to be present in the reply. A name
-                                // the backend does not report is not in RegisterData.
-                                d(m_cacheVars.RegisterData[name], st.Error);
+                                // A failed fetch, or a name the backend does not report, is
+                                // answered with 0 and an error.
+                                if (st.IsOK && m_cacheVars.RegisterData.ContainsKey(name))
+                                {
+                                    d(m_cacheVars.RegisterData[name], st.Error);
+                                }
+                                else
+                                {
+                                    d(0, st.IsOK ? new CyErr("Register not found") : st.Error);
+                                }
                             }
                         }
 
@@ -3114,9 +3128,10 @@ namespace NorleNo.Common.Debugger
                     {
                         varAddr = (uint)((rv.Address != null) ? rv.Address.HardwareAddress : 0);
                         // Variables are invalidated when the written range's start or end falls
-                        // within them.
+                        // within them, or when the written range covers them.
                         if ((varAddr <= memStart) && ((varAddr + rv.Size) >= memStart) ||
-                            (varAddr <= memEnd) && ((varAddr + rv.Size) >= memEnd))
+                            (varAddr <= memEnd) && ((varAddr + rv.Size) >= memEnd) ||
+                            (memStart <= varAddr) && (memEnd >= (varAddr + rv.Size)))
                         {
                             rv.Value = string.Empty;
                         }
@@ -3286,8 +3301,9 @@ namespace NorleNo.Common.Debugger
                         }
                     }
 
-                    if (delWatcher)
+                    if (delWatcher && m_cacheVars.BptFileWatchers.ContainsKey(fileName))
                     {
+                        m_cacheVars.BptFileWatchers[fileName].Dispose();
                         m_cacheVars.BptFileWatchers.Remove(fileName);
                     }
                 }
@@ -3592,6 +3608,7 @@ namespace NorleNo.Common.Debugger
         private void HandleFileDeleted(object sender, FileSystemEventArgs e)
         {
             string fileName;
+            lock (m_backendLock)
             lock (m_cacheLock)
             {
                 // Names are compared case-insensitively without directory, so a same-named file in

@@ -345,6 +345,26 @@ namespace NorleNo.Tests.Debugger
             }
         }
 
+        // The blocking register read of the testers' API: the second read of pc, answered from the
+        // cache, set nothing that its wait was for and hung its caller.
+        [Fact]
+        public void ABlockingRegisterReadAnsweredFromTheCacheReturns()
+        {
+            using (var session = new Session(m_shell))
+            {
+                uint first = 0, second = 1;
+                var reads = new Thread(() =>
+                {
+                    Session.Backend.Sync.GetRegisterData("pc", out first);
+                    Session.Backend.Sync.GetRegisterData("pc", out second);
+                }) { IsBackground = true };
+                reads.Start();
+                Assert.True(reads.Join(30000), "the second read did not return");
+                Assert.Equal(m_shell.Run(() => Session.Backend.StoppedLocation.Address), (ulong)first);
+                Assert.Equal(first, second);
+            }
+        }
+
         // A project on a device that the probe's target does not match: Attach to Target lists no
         // target and offers no OK (OK on the empty list ended the program).
         [Fact]
