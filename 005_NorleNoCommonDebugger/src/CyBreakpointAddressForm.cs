@@ -67,7 +67,7 @@ namespace NorleNo.Common.Debugger
             if (retVal != string.Empty)
             {
                 args.Handled = true;
-                m_badchar.Text = string.Empty;
+                m_badchar.Text = retVal;
             }
             else if (args.KeyChar == '\r' || args.KeyChar == '\n')
             {
