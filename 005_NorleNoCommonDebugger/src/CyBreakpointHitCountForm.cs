@@ -62,7 +62,7 @@ namespace NorleNo.Common.Debugger
 
         private void m_btnReset_Click(object sender, EventArgs e)
         {
-            if (m_lblCurrent.Text != "0")
+            if (m_lblCount.Text != "0")
             {
                 // The breakpoint is removed and a clone is added in its place. m_breakPoint then
                 // refers to the clone, so later calls use the breakpoint now registered with the
