@@ -114,7 +114,7 @@ namespace NorleNo.Common.Debugger
         {
             // Waits until the shared image list exists and holds enough images for this index.
             int index = GetImageIndex(m_bpt);
-            while ( m_images == null || m_images.Images.Count < index) 
+            while ( m_images == null || m_images.Images.Count <= index) 
             {
                 System.Threading.Thread.Sleep(10);
             }
