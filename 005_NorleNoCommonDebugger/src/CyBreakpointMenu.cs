@@ -238,6 +238,7 @@ namespace NorleNo.Common.Debugger
             if (form != null)
             {
                 form.ShowDialog();
+                form.Dispose();
             }
         }
 
@@ -260,6 +261,7 @@ namespace NorleNo.Common.Debugger
             {
                 SetSelectedBrkptCondition(form.Condition);
             }
+            form.Dispose();
         }
 
         void HitCount_Checked(object sender, CyCommandClickedEventArgs args)
@@ -271,6 +273,7 @@ namespace NorleNo.Common.Debugger
             {
                 SetSelectedBrkptHitCount(form.HitCountCondition);
             }
+            form.Dispose();
         }
 
 
@@ -336,6 +339,11 @@ namespace NorleNo.Common.Debugger
                 m_fmk = null;
                 m_selected = null;
                 m_backendWrapper = null;
+                if (m_imgList != null)
+                {
+                    m_imgList.Dispose();
+                    m_imgList = null;
+                }
             }
 
             base.Dispose(disposing);
