@@ -342,30 +342,35 @@ namespace NorleNo.Common.Debugger
         {
             CyBreakpointAddressForm form = new CyBreakpointAddressForm(m_backendWrapper);
             form.ShowDialog();
+            form.Dispose();
         }
 
         private void m_menuFileLine_Click(object sender, EventArgs e)
         {
             CyBreakpointFileLineForm form = new CyBreakpointFileLineForm(m_backendWrapper);
             form.ShowDialog();
+            form.Dispose();
         }
 
         private void m_menuFunction_Click(object sender, EventArgs e)
         {
             CyBreakpointFunctionForm form = new CyBreakpointFunctionForm(m_backendWrapper);
             form.ShowDialog();
+            form.Dispose();
         }
 
         private void m_menuVariable_Click(object sender, EventArgs e)
         {
             CyBreakpointWatchForm form = new CyBreakpointWatchForm(m_backendWrapper);
             form.ShowDialog();
+            form.Dispose();
         }
 
         private void m_menuMemory_Click(object sender, EventArgs e)
         {
             CyBreakpointWatchMemForm form = new CyBreakpointWatchMemForm(m_backendWrapper);
             form.ShowDialog();
+            form.Dispose();
         }
 
         private void m_btnDelete_Click(object sender, EventArgs e)
