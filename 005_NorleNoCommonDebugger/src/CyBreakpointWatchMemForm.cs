@@ -122,7 +122,7 @@ namespace NorleNo.Common.Debugger
             CyErr err = CyErr.Ok;
 
             ulong address;
-            CyBasic.ParseUnsignedLongStrict(m_txtAddress.Text, out address);
+            bool parsed = CyBasic.ParseUnsignedLongStrict(m_txtAddress.Text, out address);
 
             // The selected index is the log2 of the width, and it is stored on the watchpoint as
             // is; index 3 means 8 bytes.
@@ -134,7 +134,11 @@ namespace NorleNo.Common.Debugger
 
             // Checks the range before alignment, so an address that is both out of range and
             // misaligned reports only the range error.
-            if (address >= addrSpace.Size)
+            if (!parsed)
+            {
+                err = new CyErr(zalroviomsg.breakpoint_address_invalid_value);
+            }
+            else if (address >= addrSpace.Size)
             {
                 err = new CyErr(zalroviomsg.breakpoint_watchmem_invalid,
                     ("0x" + address.ToString("X")), addrSpace.Name, ("0x" + addrSpace.Size.ToString("X")));
