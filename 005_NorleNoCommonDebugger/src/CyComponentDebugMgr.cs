@@ -229,9 +229,12 @@ namespace NorleNo.Common.Debugger
                             {
                                 try
                                 {
-                                    var streamReader = new StreamReader(cycdxFile);
                                     CyErr err;
-                                    var blockRegMap = CyBlockRegMap.Parse(streamReader, out err);
+                                    CyBlockRegMap blockRegMap;
+                                    using (var streamReader = new StreamReader(cycdxFile))
+                                    {
+                                        blockRegMap = CyBlockRegMap.Parse(streamReader, out err);
+                                    }
                                     if (err.IsOk)
                                     {
                                         foreach (var blockInst in blockRegMap.Blocks)
