@@ -126,7 +126,7 @@ namespace NorleNo.Common.Debugger
             String data = System.Text.RegularExpressions.Regex.Replace(
                 st.Data.Data, "\\\\n", Environment.NewLine);
             data = System.Text.RegularExpressions.Regex.Replace(
-                data, "\\n", Environment.NewLine);
+                data, "\\r?\\n", Environment.NewLine);
             data = System.Text.RegularExpressions.Regex.Replace(
                 data, "\"", "");
 
