@@ -41,8 +41,7 @@ namespace NorleNo.Common.Debugger
 
             m_images.Images.AddStrip(GarneZaImage.CurrentLine.ImageList);
 
-            // This subscription is never removed, so each replaced indicator stays reachable from
-            // the settings object.
+            // This subscription is removed when the indicator is replaced or cleared.
             CyApp.AquireSettings<CyIndicatorSettings>().SettingsSaving += new System.Configuration.SettingsSavingEventHandler(Default_SettingsSaving);
             Default_SettingsSaving(this, new System.ComponentModel.CancelEventArgs());
         }
@@ -52,6 +51,14 @@ namespace NorleNo.Common.Debugger
             CyIndicatorSettings settings = CyApp.AquireSettings<CyIndicatorSettings>();
             m_back_color = settings.CurrentLine.Background;
             m_front_color = settings.CurrentLine.Foreground;
+        }
+
+        private static void DetachSettings(CyCurrentLineIndicator indicator)
+        {
+            if (indicator != null)
+            {
+                CyApp.AquireSettings<CyIndicatorSettings>().SettingsSaving -= new System.Configuration.SettingsSavingEventHandler(indicator.Default_SettingsSaving);
+            }
         }
 
         #region ICySpanIndicator Members
@@ -90,6 +97,7 @@ namespace NorleNo.Common.Debugger
             {
                 if( CurrentLineIndicator != null )
                 {
+                    DetachSettings(CurrentLineIndicator);
                     mgr.RemoveIndicator(CurrentLineIndicator);
                 }
 
@@ -108,6 +116,7 @@ namespace NorleNo.Common.Debugger
             {
                 // Runs with a null indicator on the first call, so RemoveIndicator is reached with
                 // null.
+                DetachSettings(CurrentLineIndicator);
                 mgr.RemoveIndicator(CurrentLineIndicator);
                 CurrentLineIndicator = new CyCurrentLineIndicator(canonical_name, lineno);
                 mgr.AddIndicator(null, CurrentLineIndicator);
