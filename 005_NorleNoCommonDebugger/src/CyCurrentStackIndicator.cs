@@ -86,6 +86,7 @@ namespace NorleNo.Common.Debugger
             {
                 if (CurrentStackIndicator != null)
                     mgr.RemoveIndicator(CurrentStackIndicator);
+                Unsubscribe(CurrentStackIndicator);
                 CurrentStackIndicator = null;
             }
             else
@@ -100,10 +101,17 @@ namespace NorleNo.Common.Debugger
                 else
                 {
                     mgr.RemoveIndicator(CurrentStackIndicator);
+                    Unsubscribe(CurrentStackIndicator);
                     CurrentStackIndicator = new CyCurrentStackIndicator(canonical_name, lineno);
                     mgr.AddIndicator(null, CurrentStackIndicator);
                 }
             }
+        }
+
+        private static void Unsubscribe(CyCurrentStackIndicator indicator)
+        {
+            if (indicator != null)
+                CyApp.AquireSettings<CyIndicatorSettings>().SettingsSaving -= indicator.Default_SettingsSaving;
         }
 
         public static void GoToIndicator(CyDocumentManager mgr)
