@@ -589,11 +589,15 @@ namespace NorleNo.Common.Debugger
 					{
 						ulong v;
 
-						// Here the only limit is the 64-bit wrap inside ParseOctal, so no further
-						// size check follows.
+						// ParseOctal wraps past 64 bits, so the digit count is checked instead:
+						// without leading zeros, at most 22 digits with a first digit of 0 or 1.
 						if (!ParseOctal(value, out v))
 						{
 							result = new CyErr(zalroviomsg.dataformatter_error_invalid1);
+						}
+						else if ((value.TrimStart('0').Length > 22) || ((value.TrimStart('0').Length == 22) && (value.TrimStart('0')[0] > '1')))
+						{
+							result = new CyErr(zalroviomsg.dataformatter_error_big1);
 						}
 						else
 						{
