@@ -693,6 +693,10 @@ namespace NorleNo.Common.Debugger
                     err = m_backendWrapper.GetProgramData(out m_programData);
                 }
 
+                // Without program data there is nothing to show yet.
+                if (m_programData == null)
+                    return;
+
                 // disassembled lines should be refreshed if disassembly is not empty
                 // only empty disassembly instructions can be changed with user settings:
                 // Address or Binary
