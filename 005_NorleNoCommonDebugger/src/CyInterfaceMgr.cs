@@ -494,7 +494,7 @@ namespace NorleNo.Common.Debugger
             m_toolbar.DefaultCommandLinks.Clear();
 
             bool running = (m_backendWrapper.RunStatus == CyAutoDbgRunState.READY || m_backendWrapper.RunStatus == CyAutoDbgRunState.LOADED);
-            CyButtonCommand original = running ? m_btnContinue : m_btnStart;
+            CyButtonCommand original = running ? m_btnStart : m_btnContinue;
 
             DockableToolBar projToolbar = m_framework.ToolBars[CyProjectDebugData.ProjectToolBar];
             if (projToolbar != null)
@@ -958,6 +958,7 @@ namespace NorleNo.Common.Debugger
                 m_backendWrapper.ThreadManager.AsyncInvoke(
                     new CyProgrammer.ActionDoneCallback<bool>(ProgramDoneCb),
                     new object[] { run, err });
+                return;
             }
             else
             {
@@ -1371,32 +1372,42 @@ namespace NorleNo.Common.Debugger
 
         void BreakpointFilelineCommand(object sender, CyCommandClickedEventArgs args)
         {
-            CyBreakpointFileLineForm f = new CyBreakpointFileLineForm(m_backendWrapper);
-            f.ShowDialog();
+            using (CyBreakpointFileLineForm f = new CyBreakpointFileLineForm(m_backendWrapper))
+            {
+                f.ShowDialog();
+            }
         }
 
         void BreakpointVarWatchpointCommand(object sender, CyCommandClickedEventArgs args)
         {
-            CyBreakpointWatchForm f = new CyBreakpointWatchForm(m_backendWrapper);
-            f.ShowDialog();
+            using (CyBreakpointWatchForm f = new CyBreakpointWatchForm(m_backendWrapper))
+            {
+                f.ShowDialog();
+            }
         }
 
         void BreakpointMemWatchpointCommand(object sender, CyCommandClickedEventArgs args)
         {
-            CyBreakpointWatchMemForm f = new CyBreakpointWatchMemForm(m_backendWrapper);
-            f.ShowDialog();
+            using (CyBreakpointWatchMemForm f = new CyBreakpointWatchMemForm(m_backendWrapper))
+            {
+                f.ShowDialog();
+            }
         }
 
         void BreakpointFunctionCommand(object sender, CyCommandClickedEventArgs args)
         {
-            CyBreakpointFunctionForm f = new CyBreakpointFunctionForm(m_backendWrapper);
-            f.ShowDialog();
+            using (CyBreakpointFunctionForm f = new CyBreakpointFunctionForm(m_backendWrapper))
+            {
+                f.ShowDialog();
+            }
         }
 
         void BreakpointAddressCommand(object sender, CyCommandClickedEventArgs args)
         {
-            CyBreakpointAddressForm f = new CyBreakpointAddressForm(m_backendWrapper);
-            f.ShowDialog();
+            using (CyBreakpointAddressForm f = new CyBreakpointAddressForm(m_backendWrapper))
+            {
+                f.ShowDialog();
+            }
         }
 
         void OpenLocalsWindowCommand(object sender, CyCommandClickedEventArgs args)
@@ -2206,8 +2217,8 @@ namespace NorleNo.Common.Debugger
             m_logMgr.Starting(CyLogAction.Program);
 
             // The device is reset instead of programmed, then ProgramDoneCb runs with run true as
-            // if programming had succeeded. If no device was selected, err stays OK and
-            // ProgramDoneCb finds no target.
+            // if programming had succeeded. If no device was selected, err is set not OK, so
+            // ProgramDoneCb removes the starting message.
             bool haveSelectedDevice = SelectDevice();
 
             CyErr err = CyErr.Ok;
@@ -2215,6 +2226,10 @@ namespace NorleNo.Common.Debugger
             {
                 ICySupportedTarget selected = m_hardwareMgr.SelectedTarget;
                 err = m_hardwareMgr.ResetAcquiredDevice(selected.Hardware.PortAcquireData);
+            }
+            else
+            {
+                err = new CyErr(zalroviomsg.interfacemgr_error_startsession);
             }
 
             if (m_statusbarDebug != null)
