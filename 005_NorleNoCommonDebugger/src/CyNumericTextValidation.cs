@@ -180,10 +180,10 @@ namespace NorleNo.Common.Debugger
             {
                 byte b;
                 // The byte cast wraps characters below '0' to large values, so the b < 0 test can
-                // never be true and b > 7 rejects them. Overflow is not detected: bits shifted
-                // past 64 are lost.
+                // never be true and b > 7 rejects them. A value that would need more than 64
+                // bits is rejected.
                 b = (byte)((byte)str[i++] - 48); // ascii to numeric... lets not use char.tostring, parse, etc unecessarily
-                if (b < 0 || b > 7)
+                if (b < 0 || b > 7 || (result >> 61) != 0)
                 {
                     succeeded = false;
                     break;
