@@ -31,6 +31,7 @@ namespace NorleNo.Common.Debugger
         private CyStatusBarMessageSection m_progressBar;
         private ActionDoneCallback m_programDoneCb;
         private T m_programDoneTag;
+        private ICyProgrammer m_statusProgrammer;
 
         #endregion
 
@@ -61,10 +62,9 @@ namespace NorleNo.Common.Debugger
         {
             get
             {
-                // With no target selected this reports false even if a progress bar is still
-                // showing.
+                // With no target selected only a showing progress bar counts.
                 if (m_hardwareMgr.SelectedTarget == null)
-                    return false;
+                    return (null != m_progressBar);
                 // A non-null progress bar also counts, covering the build and post-build stages
                 // before the programmer itself starts.
                 return m_hardwareMgr.SelectedTarget.Channel.Programmer.IsProgramming || (null != m_progressBar);
@@ -200,7 +200,7 @@ namespace NorleNo.Common.Debugger
 
                 //check the build
                 bool building;
-                // If the build fails to start, the progress bar is not removed on this path.
+                // If the build fails to start, the progress bar is removed below.
                 err = CheckBuild(out building);
 
                 if (err.IsOk)
@@ -211,6 +211,7 @@ namespace NorleNo.Common.Debugger
                 }
                 else
                 {
+                    RemoveBuildMessage();
                     m_msgMgr.WriteLine(err.Message);
                 }
             }
@@ -270,6 +271,7 @@ namespace NorleNo.Common.Debugger
                 // Subscribed before the reset so status updates from the start are shown;
                 // ProgrammingFinished unsubscribes.
                 programmer.StatusChanged += programmer_StatusChanged;
+                m_statusProgrammer = programmer;
 
                 //reset the device
                 err = m_hardwareMgr.ResetAcquiredDevice(target.Hardware.PortAcquireData);
@@ -324,8 +326,13 @@ namespace NorleNo.Common.Debugger
                 return;
             }
 
-            // Unsubscribes from the current selected target; if the target changed during
-            // programming, the handler on the old one remains attached.
+            // Unsubscribes from the programmer that was subscribed to, and from the current
+            // selected target.
+            if (m_statusProgrammer != null)
+            {
+                m_statusProgrammer.StatusChanged -= new EventHandler<CyProgramStatusEventArgs>(programmer_StatusChanged);
+                m_statusProgrammer = null;
+            }
             ICySupportedTarget target = m_hardwareMgr.SelectedTarget;
             if (target != null)
             {
