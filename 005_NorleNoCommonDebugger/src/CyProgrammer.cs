@@ -160,8 +160,9 @@ namespace NorleNo.Common.Debugger
                 }
                 else if (err.IsNotOk)
                 {
-                    // A build error returned here leaves the progress bar in place and does not
-                    // call the done callback.
+                    // A build error returned here clears the progress bar and does not call the
+                    // done callback.
+                    RemoveBuildMessage();
                     m_msgMgr.WriteLine(err.Message);
                 }
             }
@@ -233,6 +234,14 @@ namespace NorleNo.Common.Debugger
                 if (err.IsOk)
                 {
                     target = m_hardwareMgr.SelectedTarget;
+                    if (target == null)
+                    {
+                        err = new CyErr(zalroviomsg.programming_connectionLost);
+                    }
+                }
+
+                if (err.IsOk)
+                {
                     m_msgMgr.WriteLine(zalroviomsg.programming_started, target.DisplayName, hexFile);
                     ICyDcDevice device = debugData.SelectedDevice;
                     CyIdMatchType type = ZalroVioHardwareMgr.IdMatch(device, target);
