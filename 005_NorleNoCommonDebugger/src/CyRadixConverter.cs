@@ -165,7 +165,9 @@ namespace NorleNo.Common.Debugger
                 NumberFormatInfo enUSCulture = NumberFormatInfo.InvariantInfo;
                 if (Double.TryParse(num, NumberStyles.Float | NumberStyles.AllowThousands , enUSCulture, out doubleVal))
                 {
-                    val = SetRadix(doubleVal, radix, type);
+                    // A 64-bit double shows its own bit pattern; a float goes through the
+                    // single-precision overload below.
+                    val = (bits == 64 && radix != CyAutoDbgRadix.DECIMAL) ? SetRadix(BitConverter.DoubleToInt64Bits(doubleVal), radix, bits, type) : SetRadix(doubleVal, radix, type);
                 }
             }
             else if (type == CyVariableType.BaseType.INT)
@@ -339,9 +341,9 @@ namespace NorleNo.Common.Debugger
             else
             {
                 // Packing double into long
-                byte[] arr = BitConverter.GetBytes(num);
+                byte[] arr = BitConverter.GetBytes((float)num);
                 
-                // Only the first four bytes of the double's eight are used, and they are formatted
+                // The value is taken as a single-precision float, and its four bytes are formatted
                 // as a 32-bit integer.
                 var longVal = BitConverter.ToInt32(arr, 0); 
                 
