@@ -25,6 +25,7 @@ namespace NorleNo.Common.Debugger
             StringFormat rfmt = new StringFormat(fmt);
             rfmt.Alignment = StringAlignment.Far;
             g.DrawString("=", font, brush, bounds, rfmt);
+            rfmt.Dispose();
         }
     }
 }
