@@ -627,7 +627,7 @@ namespace NorleNo.Common.Debugger
                 // Read-only registers won't have any fields set.
                 uint modifiableFieldMask = ~readOnlyFieldMask;
                 // Fields are special.  Here, the backend doesn't check read/write status -- so do it here.
-                if (((uint)cellValue & modifiableFieldMask) != (m_registers[regIndex].Second & modifiableFieldMask))
+                if (((uint)cellValue & readOnlyFieldMask) != (m_registers[regIndex].Second & readOnlyFieldMask))
                 {
                     CyStsMsgMgr mgr = CyApp.GetCurrentApp().MessageManager;
                     dbg.WriteFailed(mgr, "0x" + reg.Address.ToString("x"), reg.Size.ToString(), "Cannot modify read-only field");
@@ -771,8 +771,7 @@ namespace NorleNo.Common.Debugger
             {
                 //Various cases which may arise whereby it is not necessary to execute
                 //the rest of the logic
-                if (m_backendWrapper.RunStatus != CyAutoDbgRunState.STOPPED || m_backendWrapper.WillRun ||
-                    st.Data == null)
+                if (m_backendWrapper.RunStatus != CyAutoDbgRunState.STOPPED || m_backendWrapper.WillRun)
                 {
                     return;
                 }
@@ -781,7 +780,10 @@ namespace NorleNo.Common.Debugger
                 // It is indeed the register index, now stored in the tag property.
                 int regIndex = st.Tag;
                 // Convert the value to an unsigned integer.
-                m_registers[regIndex].Second = ZalroVioUtil.CreateNumber(st.Data);
+                if (st.Data != null)
+                {
+                    m_registers[regIndex].Second = ZalroVioUtil.CreateNumber(st.Data);
+                }
 
                 // Check for the number of outstanding asynchronous calls completed.
                 // This flag must be managed carefully -- it will be decremented by

@@ -450,6 +450,28 @@ namespace NorleNo.Tests.Debugger
                 Assert.Equal("0x00000052", m_shell.Run(() => ValueOf(registers.Controls.OfType<CyTableViewBase>().First(), "pc=")));
             }
         }
+
+        // A value typed into r0's cell of the Registers window is written to r0 (every change
+        // was refused as one to a read-only field).
+        [Fact]
+        public void AValueTypedIntoTheRegistersWindowIsWrittenToTheRegister()
+        {
+            using (var session = new Session(m_shell))
+            {
+                Assert.True(m_shell.Run(() => m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("Debug", "Registers"))));
+                CyTableViewBase table = session.Find<CyRegistersView>().Controls.OfType<CyTableViewBase>().First();
+                m_shell.Run(() =>
+                {
+                    table.CurrentCell = table.Rows.Cast<CyTableViewRow>().SelectMany(r => r.Cells.Cast<CyTableViewCell>())
+                        .SkipWhile(c => !"r0=".Equals(c.Value)).ElementAt(1);
+                    table.BeginEdit(true);
+                    table.EditingControl.EditingControlFormattedValue = "0x00001234";
+                    table.NotifyCurrentCellDirty(true);
+                    table.EndEdit();
+                });
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => ValueOf(table, "r0=") == "0x00001234"), m_shell.Run(() => ValueOf(table, "r0=")));
+            }
+        }
     }
 
     // J48: in Debug > Windows > Watch 1, a click on the blank row starts an expression there (that
