@@ -401,9 +401,9 @@ namespace NorleNo.Common.Debugger
                         }
                         else
                         {
-                            if (m_hwMgr.SelectedTarget != null) 
+                            if (target != null) 
                             {
-                                dbg.UnableToReadSiliconRev(m_msgMgr, m_hwMgr.SelectedTarget.DisplayName);
+                                dbg.UnableToReadSiliconRev(m_msgMgr, target.DisplayName);
                             }
                             else
                             {
@@ -625,9 +625,11 @@ namespace NorleNo.Common.Debugger
 
             private void Configure_Checked(object sender, EventArgs args)
             {
-                CyConfigureDeviceDialog configDlg = new CyConfigureDeviceDialog(m_msgMgr);
-                configDlg.Configure(m_target.SiliconID);
-                configDlg.ShowDialog();
+                using (CyConfigureDeviceDialog configDlg = new CyConfigureDeviceDialog(m_msgMgr))
+                {
+                    configDlg.Configure(m_target.SiliconID);
+                    configDlg.ShowDialog();
+                }
 
                 // After the unknown device is configured, the channel re-resolves its unknown
                 // targets so the new settings can turn them into known ones.
@@ -699,6 +701,7 @@ namespace NorleNo.Common.Debugger
                  set
                 {
                     m_channel = value;
+                    m_ident.Checked = m_channel.VisualIdentify;
                 }
             }
 
