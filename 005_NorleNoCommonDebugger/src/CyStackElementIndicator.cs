@@ -35,6 +35,7 @@ namespace NorleNo.Common.Debugger
         public void RemoveIndicator()
         {
             m_docMgr.RemoveIndicator(this);
+            CyApp.AquireSettings<Properties.CyIndicatorSettings>().SettingsSaving -= new System.Configuration.SettingsSavingEventHandler(Default_SettingsSaving);
         }
 
         Color m_back_color;
