@@ -44,9 +44,12 @@ namespace NorleNo.Common.Debugger
             m_btnUart.Checked = !m_btnManchester.Checked;
             m_txtClock.Text = SwvDataWindowSettings.Clock.ToString();
             // Pushes the saved clock and encoding to the target at once. This needs m_hwMgr
-            // assigned, m_txtClock filled, and a selected target whose channel implements
-            // ICySwvChannel, otherwise the cast throws.
-            m_btnCommit_Click(null, null);
+            // assigned and m_txtClock filled, and is skipped unless a target is selected whose
+            // channel implements ICySwvChannel.
+            if (m_hwMgr.SelectedTarget != null && m_hwMgr.SelectedTarget.Channel is ICySwvChannel)
+            {
+                m_btnCommit_Click(null, null);
+            }
             m_btnPacketSync.Checked = SwvDataWindowSettings.DisplaySyncPackets;
             m_btnPacketTimeStamp.Checked = SwvDataWindowSettings.DisplayTimeStampPackets;
             m_btnPacketOverflow.Checked = SwvDataWindowSettings.DisplayOverflowPackets;
@@ -199,7 +202,10 @@ namespace NorleNo.Common.Debugger
 
         private void m_btnSync_Click(object sender, EventArgs e)
         {
-            ((ICySwvChannel)m_hwMgr.SelectedTarget.Channel).ForceSync();
+            if (m_hwMgr.SelectedTarget != null && m_hwMgr.SelectedTarget.Channel is ICySwvChannel)
+            {
+                ((ICySwvChannel)m_hwMgr.SelectedTarget.Channel).ForceSync();
+            }
         }
 
         private void m_btnClear_Click(object sender, EventArgs e)
