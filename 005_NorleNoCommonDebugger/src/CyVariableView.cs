@@ -303,12 +303,11 @@ namespace NorleNo.Common.Debugger
 
         protected virtual void CreateMenuItems()
         {
-            // The ImageList is disposed when the using block ends. The menu items are given their
+            // The ImageLists are disposed when the using block ends. The menu items are given their
             // images inside the block.
-            using (ImageList menuImages = new ImageList())
+            using (ImageList menuImages = new ImageList(), watchImages = new ImageList())
             {
                 menuImages.Images.AddStrip(GarneZaImage.Copy.ImageList);
-                ImageList watchImages = new ImageList();
                 watchImages.Images.AddStrip(GarneZaImage.BreakpointWatch.ImageList);
 
                 m_copy = new ToolStripMenuItem(zalrovioviewmsg.generic_menu_copy, menuImages.Images[GarneZaImage.Copy.Index], Copy_Checked);
