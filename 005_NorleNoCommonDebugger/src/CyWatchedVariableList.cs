@@ -219,6 +219,7 @@ namespace NorleNo.Common.Debugger
         public ICyCustomData Clone()
         {
             var clone = new CyWatchedVariableList();
+            clone.m_miscSerializer = m_miscSerializer;
 
             foreach (var kvp in m_watched)
             {
