@@ -36,7 +36,10 @@ namespace NorleNo.Common.Debugger
                 }
                 catch (System.Exception)
                 {
-                    // Can fail if file is in use
+                    // Can fail if file is in use; if a new file cannot be created either,
+                    // no later number will succeed, so logging stays off.
+                    if (!File.Exists(path))
+                        break;
                 }
                 ++i;
             } while (m_writer == null);
