@@ -259,12 +259,12 @@ namespace NorleNo.Common.Debugger
             result = null;
             lock (m_backendLock)
             {
+                m_err = null;
                 err = m_backendWrapper.EvaluateExpression<object>(expression, GetValueReply, null);
 
                 if (err.IsOk)
                 {
-                    m_err = null;
-                    while (null != m_err)
+                    while (null == m_err)
                     {
                         System.Threading.Thread.Sleep(100);
                     }
@@ -445,7 +445,7 @@ namespace NorleNo.Common.Debugger
                     {
                         System.Threading.Thread.Sleep(100);
                     }
-                    err = m_err;
+                    err = m_err ?? err;
                 }
             }
 
@@ -471,7 +471,7 @@ namespace NorleNo.Common.Debugger
                     {
                         System.Threading.Thread.Sleep(100);
                     }
-                    err = m_err;
+                    err = m_err ?? err;
                 }
             }
 
