@@ -54,7 +54,7 @@ namespace NorleNo.Common.Debugger.Properties
         private void PerformDispose()
         {
             this.m_chkDeleteAll.CheckedChanged -= this.StateChanged;
-            this.m_chkSoureMatch.TextChanged -= this.StateChanged;
+            this.m_chkSoureMatch.CheckedChanged -= this.StateChanged;
 
             this.m_txtChildren.TextChanged -= this.StateChanged;
             this.m_txtChildren.KeyPress -= this.m_txtChildren_KeyPress;
