@@ -290,6 +290,7 @@ namespace NorleNo.Common.Debugger
                         SelectedTarget = target;
                         return selectedTarget;
                     }
+                    target.Channel.Unacquire(target);
                 }
                 backEnd = selectedTarget;
                 selectedTarget = new CyErr(String.Format(zalroviomsg.hardwaremgr_unable_acquire, target.DisplayName, backEnd.Message));
