@@ -399,7 +399,7 @@ namespace NorleNo.Common.Debugger
                                 break;
                             case 'u':   // unicode
                             case 'U':   // unicode
-                                i = UnescapeHex(line, i, (second == 'u') ? 2 : 4, builder);
+                                i = UnescapeHex(line, i, (second == 'u') ? 4 : 8, builder);
                                 break;
                             case 'x':   // hex
                                 // \x consumes every following hex digit with no limit; a long run
@@ -416,7 +416,7 @@ namespace NorleNo.Common.Debugger
                             case '5':
                             case '6':
                             case '7':
-                                i = UnescapeOctal(line, i, builder);
+                                i = UnescapeOctal(line, i - 1, builder);
                                 break;
 
                             // An unrecognized escape letter is dropped along with its backslash.
