@@ -532,9 +532,9 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
         {
             foreach (CyConfigBitsSection sec in Sections)
             {
-                // section ranges are inclusive (go from start.addr to start.addr+words)
+                // section ranges are half-open (go from start.addr up to, not including, start.addr+words)
                 if (addr >= sec.StartElement.Address
-                    && addr <= (sec.StartElement.Address + (BytesPerWord * sec.NumWords)))
+                    && addr < (sec.StartElement.Address + (BytesPerWord * sec.NumWords)))
                 {
                     // The byte offset from the section start is divided by BytesPerWord to get a
                     // word index. With 2-byte words, address start+6 gives word 3. BytesPerWord
@@ -551,7 +551,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
             foreach (CyConfigBitsSection sec in Sections)
             {
                 if (addr >= sec.StartElement.Address
-                    && addr <= sec.StartElement.Address + (BytesPerWord * sec.NumWords))
+                    && addr < sec.StartElement.Address + (BytesPerWord * sec.NumWords))
                 {
                     sec.SetBit((int)((addr - sec.StartElement.Address) / BytesPerWord), bit, val);
                     return;
@@ -563,9 +563,9 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
         {
             foreach (CyConfigBitsSection sec in Sections)
             {
-                // section ranges are inclusive (go from start.addr to start.addr+words)
+                // section ranges are half-open (go from start.addr up to, not including, start.addr+words)
                 if (addr >= sec.StartElement.Address
-                    && addr <= (sec.StartElement.Address + (BytesPerWord * sec.NumWords)))
+                    && addr < (sec.StartElement.Address + (BytesPerWord * sec.NumWords)))
                 {
                     sec.SetWord((int)((addr - sec.StartElement.Address) / BytesPerWord), val);
                     return;
