@@ -652,7 +652,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
                 if (line == null)
                 {
                     line = ParseAttributeStmt(matchType, lexer);
-                    if (!(line is CyControlFileAttributeLine))
+                    if (!(line is CyControlFileAttributeLine) && !(line is CyControlFileUnknownLine))
                     {
                         return new CyErr(11, "Syntax error");
                     }
@@ -760,7 +760,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
                         matchType, saveMatchType, name, pattern, lastToken, true);
 
                 return ParseAttributeValue(lexer, token, tokenText,
-                    matchType, saveMatchType, name, pattern, lastToken, false);
+                    matchType, saveMatchType, name, pattern, lastToken, true);
             }
             catch (Exception)
             {
