@@ -138,7 +138,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
                 case CyPrintStyleLevel.Id:
 
                     style.PrintIndent(dst);
-                    dst.Write("{0} Id:{1}", GetType().Name);
+                    dst.Write("{0} Id:{1}", GetType().Name, GetHashCode());
                     dst.Write(" Location ");
                     Location.Print(dst);
 
