@@ -246,7 +246,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
 
         public virtual void SetOwnedJackSignal(int jackIdx, CySignal cySignal)
         {
-            m_signals.Add(jackIdx, cySignal);
+            m_signals[jackIdx] = cySignal;
         }
 
 		public IEnumerable<CyJack> FindJacksBySignal(CySignal signal, int minIdx, int maxIdx)
