@@ -231,7 +231,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
             }
             else
             {
-                return intersections[0];
+                return intersections.Count > 0 ? intersections[0] : null;
             }
         }
 
