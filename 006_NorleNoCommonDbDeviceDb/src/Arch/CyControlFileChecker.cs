@@ -256,13 +256,13 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
 
             protected CyErr ProcessInteger(string name)
             {
-                m_checker.AddAttrType(name, "integer");
-                return CyErr.Ok;
+                return m_checker.AddAttrType(name, "integer");
             }
 
             protected CyErr ProcessString(string name, StringBuilder line, int p)
             {
-                m_checker.AddAttrType(name, "string");
+                CyErr err = m_checker.AddAttrType(name, "string");
+                if (err.IsNotOk) return err;
 
                 for (; p < line.Length && char.IsWhiteSpace(line[p]); ++p);
                 if (p >= line.Length || '"' != line[p]) return CyErr.Ok;
@@ -273,7 +273,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
 
                 if (p >= line.Length || '"' != line[p]) return CyErr.Ok;
 
-                m_checker.AddAttrType(name, regexpsb.ToString());
+                m_checker.AddAttrValue(name, regexpsb.ToString());
 
                 return CyErr.Ok;
             }
@@ -290,7 +290,8 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
             /// </summary>
             protected CyErr ProcessEnum(string name, StringBuilder line, int p)
             {
-                m_checker.AddAttrType(name, "enum");
+                CyErr err = m_checker.AddAttrType(name, "enum");
+                if (err.IsNotOk) return err;
 
                 for (; p < line.Length && char.IsWhiteSpace(line[p]); ++p);
 
@@ -411,7 +412,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
                     break;
                 case CyControlFileChkEntry.CEType.Enum:
                     if (attr.Attr != CyControlFileAttributeLine.AttrType.Enum) err = HandleBadAttrType(m_controlFile, attr, "enum");
-                    else if (!ce.CheckValue(attr.StringValue)) err = HandleBadAttrValue(m_controlFile, attr);
+                    else if (!ce.CheckValue(attr.EnumValue)) err = HandleBadAttrValue(m_controlFile, attr);
                     break;
             }
 
