@@ -61,11 +61,12 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
         }
         else if (Char.IsDigit((Char)ch))
         {
-          // The pushbacks go in reverse order because the stack is LIFO, so '-' is read back first
-          // and then the digit. ParseIntegerToken still stops at the '-', so the token text is
-          // empty.
-          PushBackChar(ch); PushBackChar('-');
-          return ParseIntegerToken();
+          // Only the digit is pushed back. The '-' is already consumed and is put in front of the
+          // token text after the digits are read.
+          PushBackChar(ch);
+          TokenType t = ParseIntegerToken();
+          m_token.Insert(0, '-');
+          return t;
         }
         else return TokenType.Error;
       }
