@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using NorleNo.Common.Base;
 
@@ -205,7 +206,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return unchecked(RuntimeHelpers.GetHashCode(Owner) * 31 + JackIdx);
         }
 
         /// <summary>
