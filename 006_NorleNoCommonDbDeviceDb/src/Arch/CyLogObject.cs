@@ -155,9 +155,13 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
         {
             get { return m_owner; }
             // Moving to a new owner removes this object from the old one first; setting the same
-            // owner again adds it once more, as the add is not checked for duplicates.
+            // owner again leaves the object as it is.
             set
             {
+                if (m_owner == value)
+                {
+                    return;
+                }
                 if (m_owner != null && m_owner != value)
                 {
                     m_owner.pvt_DetachOwned(this);
@@ -178,6 +182,10 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
             get { return m_carrier; }
             set
             {
+                if (m_carrier == value)
+                {
+                    return;
+                }
                 if (m_carrier != null && m_carrier != value)
                 {
                     m_carrier.pvt_DetachCarried(this);
