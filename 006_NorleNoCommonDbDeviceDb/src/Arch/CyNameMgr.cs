@@ -314,7 +314,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
             }
 
             int extLen = sb.Length - from;
-            if (sb.Length > 0 && sb[sb.Length - 1] == '\\')
+            if (sb.Length > from && sb[sb.Length - 1] == '\\')
             {
                 // remove trailing extender
                 extLen--;
@@ -342,6 +342,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
             bool lenOk = (estimatedLength <= 4195);
             if (!lenOk)
             {
+                t.Length = 0;
                 t.Capacity = 0;
                 t.Append("Internal_Error:_CYMAXNAMELEN_exceeded");
                 return;
