@@ -215,7 +215,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
                         case 'a':
                             // -a and -r swallow every following argument up to the next one
                             // starting with '-', so those words are never taken as source files.
-                            while (idx < args.Length && args[idx][0] != '-')
+                            while (idx < args.Length && (args[idx].Length == 0 || args[idx][0] != '-'))
                                 ++idx;
                             break;
 
@@ -246,7 +246,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
                         case 'd':
                             {
                                 // Accepts both "-dNAME" and "-d NAME".
-                                m_device = (arg.Length > 2) ? arg.Substring(2) : args[idx++];
+                                m_device = (arg.Length > 2) ? arg.Substring(2) : (idx < args.Length ? args[idx++] : m_device);
                             }
                             return true;
 
@@ -260,7 +260,10 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
                         case 'I':
                         case 'i':
                             {
-                                HandleOptionsFile(args[idx++]);
+                                if (idx < args.Length)
+                                {
+                                    HandleOptionsFile(args[idx++]);
+                                }
                             }
                             break;
 
@@ -269,7 +272,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
                             {
                                 // Only the third character counts: "-o0" and "-o1" select levels 0
                                 // and 1, and any other character, such as "-o3", selects level 2.
-                                switch (arg[2])
+                                switch (arg.Length > 2 ? arg[2] : '\0')
                                 {
                                     case '0': m_eDefOptLevel = CyOptimizeLevel.LEVEL_0; break;
                                     case '1': m_eDefOptLevel = CyOptimizeLevel.LEVEL_1; break;
@@ -285,7 +288,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
 
                         case 'R':
                         case 'r':
-                            while (idx < args.Length && args[idx][0] != '-')
+                            while (idx < args.Length && (args[idx].Length == 0 || args[idx][0] != '-'))
                                 ++idx;
                             break;
 
