@@ -80,7 +80,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
         }
 
         public CyProp()
-            : this(null, null)
+            : this(null, null, typeof(object))
         {
         }
 
@@ -198,7 +198,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
                 quote = "\"";
             }
 
-            dst.WriteLine("{0} = {1}{2}{1}", Name.Value, quote, m_value.ToString());
+            dst.WriteLine("{0} = {1}{2}{1}", Name.Value, quote, m_value);
         }
         #endregion
 
