@@ -431,7 +431,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
         {
             IsExternalPin = false;
             IsIntraPackage = false;
-            IsExternalPin = false;
+            m_bIsExtraPackage = false;
             m_direction = CyDirection.IN;
         }
         public bool IsExternalPin
