@@ -153,12 +153,17 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
         }
 
         /// <summary>
-        /// Uses the object hash code, so two equal but separate wires can hash differently; equal
-        /// wires are only looked up reliably by reference in hashed collections.
+        /// Combines owner, track index and track offset, the same fields compared by Equals.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = (Owner == null) ? 0 : Owner.GetHashCode();
+                hash = hash * 31 + TrackIdx;
+                hash = hash * 31 + TrackOffset;
+                return hash;
+            }
         }
 
         public int JackCount
