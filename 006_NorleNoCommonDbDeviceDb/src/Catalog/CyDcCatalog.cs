@@ -136,7 +136,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
                         int newEnd = matchingDevices[partIndex].Length;
                         // The shorter name's last position becomes '*', then the rest is cut, e.g.
                         // ABCDE against ABC gives AB*.
-                        name[newEnd] = '*';
+                        name[Math.Max(newEnd - 1, 0)] = '*';
                         name.Remove(newEnd, name.Length - newEnd);
                     }
 
