@@ -114,7 +114,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
             XmlDocument xmlDoc = ReadXml(devDataPath, xmlRelativePath, xmlSchemaRelativePath);
             XmlNodeList nodelist = xmlDoc.GetElementsByTagName(XML_NODE_CATALOG);
             // Assumes the document has a DeviceCatalog element. If the read failed, ReadXml
-            // returns an empty document, nodelist[0] is null and the next line throws.
+            // throws an IOException carrying the error message.
             var elementRoot = (XmlElement)nodelist[0];
             var hardwareRepresentation = LoadHardwareRepresentation(elementRoot.SelectSingleNode(XML_NODE_HARDWARE));
             var marketingRepresentation = LoadMarketingRepresentation(elementRoot.SelectSingleNode(XML_NODE_MARKETING));
@@ -303,8 +303,11 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
                     }
                 }
             }
-            // On any path or read error this returns an empty XmlDocument, and the error itself is
-            // dropped.
+            // On any path or read error this throws an IOException carrying the error message.
+            if (err.IsNotOk)
+            {
+                throw new IOException(err.Message);
+            }
             return xmlDoc;
         }
         #endregion 
@@ -570,8 +573,8 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
             var die = dies[dieName];
 
             IList<CyDcProcessor> processors;
-            // The test is > 0, so a CORES_REMOVED column in position 0 is treated as absent.
-            if (posOfCoresRemoved > 0)
+            // The test is >= 0, so a CORES_REMOVED column in any position, including 0, is used.
+            if (posOfCoresRemoved >= 0)
             {
                 // The removed cores are ';'-separated and matched exactly against each processor's
                 // ToString, with no trimming or case folding. For example "CM0;CM4" keeps only
