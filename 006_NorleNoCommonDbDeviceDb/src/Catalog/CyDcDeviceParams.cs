@@ -206,10 +206,10 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         private List<List<CyPair<int, int>>> m_udbCarryChains = new List<List<CyPair<int, int>>>();
         private Dictionary<CyDSILocation, List<KeyValuePair<string, string>>> m_dsiLocationMap = new Dictionary<CyDSILocation, List<KeyValuePair<string, string>>>();
 
-        public enum RowsUsed { TOP, BOTTOM, BOTH, NONE };
+        public enum RowsUsed { TOP = 1, BOTTOM = 2, BOTH = 3, NONE = 0 };
         CyDcDataSheetInfo m_datasheetContents;
 
-        private RowsUsed m_dsiRowsUsed;
+        private RowsUsed m_dsiRowsUsed = RowsUsed.TOP;
         private Dictionary<string, Dictionary<string, CyDSILocation>> m_dsiLocations;
         private Dictionary<string, int> m_dsiBlockCount;
 
