@@ -301,6 +301,8 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
                             result = -1;
                         else if (result == 0)
                         {
+                            first_val = 0;
+                            second_val = 0;
                             if (first.HasResource(CyDevCatRsc.DSM12_COUNT))
                                 first_val = first.GetResource(CyDevCatRsc.DSM12_COUNT).IntValue;
                             if (second.HasResource(CyDevCatRsc.DSM12_COUNT))
