@@ -202,8 +202,11 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog {
                         path = Path.Combine(CyApp.GetCurrentApp().InstallLocation, path);
                         // The parse happens while the lock is held, so other callers wait until it
                         // finishes.
-                        using (TextReader sr = new StreamReader(CyDataFile.ReadFile(path, out ret))) {
-                            map = CyBlockRegMap.Parse(sr, out ret);
+                        Stream stream = CyDataFile.ReadFile(path, out ret);
+                        if (ret.IsOk) {
+                            using (TextReader sr = new StreamReader(stream)) {
+                                map = CyBlockRegMap.Parse(sr, out ret);
+                            }
                         }
 
                         m_regMaps[rev] = map;

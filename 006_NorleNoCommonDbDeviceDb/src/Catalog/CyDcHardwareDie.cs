@@ -524,11 +524,16 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
                     if (MiscArch.RegisterMaps.TryGetValue(rev, out regMapFile))
                     {
                         CyErr err;
-                        // The err returned by ReadFile is not checked before the stream is used.
+                        // A read error leaves regMap null.
                         using (var stream = CyDataFile.ReadFile(regMapFile, out err))
-                        using (var reader = new System.IO.StreamReader(stream))
                         {
-                            regMap = CyBlockRegMap.Parse(reader, out err);
+                            if (!err.IsNotOk)
+                            {
+                                using (var reader = new System.IO.StreamReader(stream))
+                                {
+                                    regMap = CyBlockRegMap.Parse(reader, out err);
+                                }
+                            }
                         }
 
                         // The parse result is cached even when it is null, so a failed parse is
