@@ -81,11 +81,10 @@ namespace NorleNo.Common.Debugger
                 
                 // Waits outside any timeout; the result returned is the immediate CyErr, not the
                 // status delivered to the callback.
-                if (err.IsNotOK)
+                if (err.IsOK)
                 {
-                    return CyAutoHost.CreateAutoErr(err);
+                    mutex.WaitOne();
                 }
-                mutex.WaitOne();
                 return CyAutoHost.CreateAutoErr(err);
             });
         }

@@ -591,11 +591,12 @@ namespace NorleNo.Common.Debugger
 
 						// ParseOctal wraps past 64 bits, so the digit count is checked instead:
 						// without leading zeros, at most 22 digits with a first digit of 0 or 1.
+						string digits = value.TrimStart('0');
 						if (!ParseOctal(value, out v))
 						{
 							result = new CyErr(zalroviomsg.dataformatter_error_invalid1);
 						}
-						else if ((value.TrimStart('0').Length > 22) || ((value.TrimStart('0').Length == 22) && (value.TrimStart('0')[0] > '1')))
+						else if ((digits.Length > 22) || ((digits.Length == 22) && (digits[0] > '1')))
 						{
 							result = new CyErr(zalroviomsg.dataformatter_error_big1);
 						}

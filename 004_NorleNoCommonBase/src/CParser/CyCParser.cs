@@ -35,6 +35,9 @@ namespace NorleNo.Common.Base.CParser
             {
                 m_lexer.Reset(src);
             }
+            // The scope the lexer reads typedef names from is cleared for every parse, so names
+            // from the last run, by any of the parsers, do not leak into this one.
+            m_scope_mgr.Clear();
         }
 
         public CyCParserResult Parse(TextReader src)
@@ -46,17 +49,14 @@ namespace NorleNo.Common.Base.CParser
             {
                 // Built once and reused; the scanner is bound only here, which relies on
                 // SetupLexer resetting the same lexer rather than replacing it.
-                m_scope_mgr.Clear();
                 m_full_parser = new WelsaVel();
                 m_full_parser.ScopeMgr = m_scope_mgr;
                 m_full_parser.setScanner(m_lexer);
             }
             else
             {
-                // Errors need clearing only on reuse because a new parser starts empty; the shared
-                // scope is cleared on both paths. Without it, typedef names and errors from the last
-                // run would leak into this one.
-                m_scope_mgr.Clear();
+                // Errors need clearing only on reuse because a new parser starts empty; without it,
+                // errors from the last run would leak into this one.
                 m_full_parser.Errors.Clear();
             }
 
@@ -108,14 +108,12 @@ namespace NorleNo.Common.Base.CParser
             // instantiate our CUP-generated parser class to parse expressions 
             if (m_expr_parser == null)
             {
-                m_scope_mgr.Clear();
                 m_expr_parser = new CyCParserExpr();
                 m_expr_parser.ScopeMgr = m_scope_mgr;
                 m_expr_parser.setScanner(m_lexer);
             }
             else
             {
-                m_scope_mgr.Clear();
                 m_expr_parser.Errors.Clear();
             }
 
@@ -148,14 +146,12 @@ namespace NorleNo.Common.Base.CParser
             // instantiate our CUP-generated parser class to parse statements 
             if (m_stmt_parser == null)
             {
-                m_scope_mgr.Clear();
                 m_stmt_parser = new CyCParserStmt();
                 m_stmt_parser.ScopeMgr = m_scope_mgr;
                 m_stmt_parser.setScanner(m_lexer);
             }
             else
             {
-                m_scope_mgr.Clear();
                 m_stmt_parser.Errors.Clear();
             }
 
@@ -189,14 +185,12 @@ namespace NorleNo.Common.Base.CParser
             // instantiate our CUP-generated parser class to parse type names 
             if (m_type_parser == null)
             {
-                m_scope_mgr.Clear();
                 m_type_parser = new CyCParserTypeName();
                 m_type_parser.ScopeMgr = m_scope_mgr;
                 m_type_parser.setScanner(m_lexer);
             }
             else
             {
-                m_scope_mgr.Clear();
                 m_type_parser.Errors.Clear();
             }
 

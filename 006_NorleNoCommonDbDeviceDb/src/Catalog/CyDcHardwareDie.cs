@@ -527,7 +527,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
                         // A read error leaves regMap null.
                         using (var stream = CyDataFile.ReadFile(regMapFile, out err))
                         {
-                            if (!err.IsNotOk)
+                            if (err.IsOk)
                             {
                                 using (var reader = new System.IO.StreamReader(stream))
                                 {
