@@ -119,12 +119,18 @@ namespace NorleNo.Gde.Common
         /// <summary>Gets the time, in milliseconds, the editor waits after a move before routing.</summary>
         public int IdleTimeBeforeRoute { get { return m_idleTimeBeforeRoute; } }
 
-        /// <summary>When set, the result of the pass under way is thrown away.</summary>
+        /// <summary>
+        /// When set, the result of the pass under way is thrown away. Once the drop has asked for
+        /// the last pass (<see cref="Dropped"/> set after this was cleared), a late request, as the
+        /// idle timer's callback can still make after the timer is disposed, is ignored: that pass
+        /// is routed and handed on.
+        /// </summary>
         public bool NeverMind
         {
             get { return m_neverMind; }
             set
             {
+                if (value && m_dropped) return;
                 m_neverMind = value;
                 CyRubberBandRouter router = m_router;
                 if (value && router != null) router.StopRouting = true;
@@ -156,6 +162,9 @@ namespace NorleNo.Gde.Common
                 {
                     m_calculateRoute.WaitOne();
                     if (m_dropped && m_neverMind) break;
+                    // NeverMind throws away the pass under way when it is set; a pass asked for
+                    // after that (a move, then the idle handler's request) is handed on.
+                    m_neverMind = false;
 
                     List<KeyValuePair<CyVertex, CyVertex>> connections;
                     List<CyLineObstacle> lines;

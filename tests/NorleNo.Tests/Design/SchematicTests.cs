@@ -227,6 +227,33 @@ namespace NorleNo.Tests.Design
             }
         }
 
+        // J30: while a wired instance is dragged, each move sets NeverMind to throw away the route
+        // under way, and the idle handler then asks for the route of the new place; at the drop the
+        // editor asks for a last pass (Dropped), and the idle timer's callback, which can still run
+        // after the drop disposed the timer, sets NeverMind again. Both passes were thrown away:
+        // the drop found no routes and undid the whole move.
+        [Fact]
+        public void RoutesAskedForAfterANeverMindAreHandedOn()
+        {
+            var routes = new System.Collections.Generic.List<CyRbrRoute>();
+            var manager = new RoutingManager(routes.Add);
+            new System.Threading.Thread(manager.ThreadLoop).Start();
+            manager.Data.SetMoveData(new[] { new System.Collections.Generic.KeyValuePair<CyVertex, CyVertex>(new CyVertex(0, 0), new CyVertex(60, 36)) },
+                new CyLineObstacle[0], new CyRectangularObstacle[0]);
+            manager.NeverMind = true;
+            manager.RouterBusy.Reset();
+            manager.CalculateRoute.Set();
+            Assert.True(manager.RouterBusy.WaitOne(5000));
+            manager.NeverMind = false;
+            manager.Dropped = true;
+            manager.NeverMind = true;
+            manager.RouterBusy.Reset();
+            manager.CalculateRoute.Set();
+            Assert.True(manager.WaitForThreadExit.WaitOne(5000));
+            Assert.Equal(new[] { false, true }, routes.Select(r => r.Final));
+            Assert.All(routes, r => Assert.Single(r.Route));
+        }
+
         // J30: Xor2's y wired to And2's a with the double click a little off a's end (a short
         // wire is left selected at a), then And2 dragged down: the wire into a was dropped twice
         // (once from a, once from the short wire) and the program ended.
