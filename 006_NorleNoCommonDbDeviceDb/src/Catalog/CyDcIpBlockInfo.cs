@@ -307,17 +307,17 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
                     case "m0s8cpussv3":
                         {
                             const int K = 1024;
-                            // Catalog values are in KB; -1 (absent) stays negative after
-                            // multiplying, so the checks below compare against -1 still. Example:
-                            // 1024 * -1 = -1024, which is not -1, so an absent resource would
-                            // still override; only an exact -1 result is skipped.
+                            // Catalog values are in KB; -1 (absent) becomes -K after
+                            // multiplying, so the checks below compare against -K. Example:
+                            // 1024 * -1 = -1024, so an absent resource is skipped and the die
+                            // value is kept.
                             var sram = K * GetResourceCountFromDeviceCatalog(device, CyDevCatRsc.SRAM_KB);
                             var flash = K * GetResourceCountFromDeviceCatalog(device, CyDevCatRsc.FLASH_KB);
-                            if (sram != -1)
+                            if (sram != -K)
                             {
                                 OverrideIfExists(inst, "SRAM_SIZE", sram / K);
                             }
-                            if (flash != -1)
+                            if (flash != -K)
                             {
                                 OverrideIfExists(inst, "FLASH_SIZE", flash / K);
                                 // Expressed in 256-byte units: a 32 KB flash gives 32768 / 256 =
@@ -344,12 +344,12 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
                             const int K = 1024;
                             var sram = K * GetResourceCountFromDeviceCatalog(device, CyDevCatRsc.SRAM_KB);
                             var flash = K * GetResourceCountFromDeviceCatalog(device, CyDevCatRsc.FLASH_KB);
-                            if (sram != -1)
+                            if (sram != -K)
                             {
                                 // not clear from docs or param defaults (sram0:148KB, sram1:16KB, sram2:0KB; flash 256KB + 32KB)
                                 OverrideIfExists(inst, "SRAM0_SIZE", sram / K);
                             }
-                            if (flash != -1)
+                            if (flash != -K)
                             {
                                 OverrideIfExists(inst, "FLASH_SIZE", flash / K);
                             }
@@ -623,9 +623,8 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
                             foundResc = true;
                             if (resource.IsBool)
                             {
-                                // A true boolean subtracts one instead of adding it, unlike the
-                                // int and string branches.
-                                count += (resource.BoolValue) ? -1 : 0;
+                                // A true boolean adds one, like the int and string branches.
+                                count += (resource.BoolValue) ? 1 : 0;
                             }
                             else if (resource.IsInt)
                             {
