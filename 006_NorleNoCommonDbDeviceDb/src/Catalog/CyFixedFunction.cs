@@ -61,7 +61,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         public CyFixedFunction CopyForSignal(string signalName, int wireIdx, string resource)
         {
             // A single-wire function stays single-wire, whatever wireIdx is passed.
-            return new CyFixedFunction(FFB, Inst, signalName, IsSingleWire ? SINGLE_ITEM : wireIdx, AltID, resource, ShouldDisplay);
+            return new CyFixedFunction(FFB, IsSingleInst ? SINGLE_ITEM : Inst, signalName, IsSingleWire ? SINGLE_ITEM : wireIdx, AltID, resource, ShouldDisplay);
         }
 
         public override string ToString()
