@@ -181,7 +181,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
                         newRc.DisableIOCapability(CyIOCapabilitys.DIGITAL);
                         newRc.DisableIOCapability(CyIOCapabilitys.ROUTABLE);
                         newRc.EnableIOCapability(rcReq);
-                        pad.Freeze();
+                        newRc.Freeze();
                         modulePkgPin.Pads.Add(newRc);
                     }
                 }
