@@ -723,7 +723,9 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
             if (other == null)
                 return 1;
 
-            // When only one of the two pads is a port pin, the order falls back to Number.
+            // When only one of the two pads is a port pin, the port pin sorts first.
+            if (IsPortPin != other.IsPortPin)
+                return IsPortPin ? -1 : 1;
             if (IsPortPin && other.IsPortPin)
             {
                 int c = Port.CompareTo(other.Port);
