@@ -14,6 +14,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
     {
         private readonly ISet<string> m_compBaseNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         private readonly List<CyErr> m_parseErrors = new List<CyErr>();
+        private readonly bool m_allowAllComponents;
 
         public CyPlmComponentMap(ICyDcDevice device)
         {
@@ -29,17 +30,18 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
 
             // If there isn't a file defined for this family then assume all components
             // are allowed.
+            m_allowAllComponents = compsPerResource == null;
             if (compsPerResource != null)
             {
-                // When there is no file, the set stays empty, so IsLegalComponentForPart returns
-                // false for every name.
+                // When there is no file, the set stays empty and IsLegalComponentForPart returns
+                // true for every name.
                 PopulateAllowedComponents(device, compsPerResource);
             }                
         }
 
         public bool IsLegalComponentForPart(string compBaseName)
         {
-            return m_compBaseNames.Contains(compBaseName);
+            return m_allowAllComponents || m_compBaseNames.Contains(compBaseName);
         }
 
         public int ParseErrorCount
