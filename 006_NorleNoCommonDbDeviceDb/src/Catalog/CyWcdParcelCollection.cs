@@ -121,14 +121,14 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
 
         public CyErr Validate()
         {
+            m_componentToParcel.Clear();
             foreach (var parcel in Parcels)
             {
                 foreach (var comp in parcel.Components)
                 {
                     CyWcdParcel otherParcel;
-                    // A name already in the map counts as a duplicate. Calling Validate twice
-                    // therefore reports every component as a clash; the map is filled only by this
-                    // loop.
+                    // A name already in the map counts as a duplicate. The map is cleared at the
+                    // start of each call and filled only by this loop.
                     if (m_componentToParcel.TryGetValue(comp.Name, out otherParcel))
                     {
                         return new CyErr("Component '{0}' available from more that one parcel ({1}, and {2}).", comp.Name, otherParcel.Name, comp.Parcel.Name);
