@@ -159,7 +159,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
                 using (var xml = XmlReader.Create(src, settings, XMLNS))
                 {
                     // Skip leading whitespace and comments. They should be ignored and handled by the framework anyway (per docs).
-                    while (xml.NodeType == XmlNodeType.None || xml.NodeType == XmlNodeType.Whitespace || xml.NodeType == XmlNodeType.Comment)
+                    while (xml.NodeType == XmlNodeType.None || xml.NodeType == XmlNodeType.XmlDeclaration || xml.NodeType == XmlNodeType.Whitespace || xml.NodeType == XmlNodeType.Comment)
                     {
                         xml.Read();
                     }
