@@ -57,7 +57,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
 				{
 					devices.Add(dev);
 				}
-				// The same silicon ID, 0x01432190, appears again on the "-60FNIES2" row below. No
+				// The 443 "-60FNIES2" row below repeats the silicon ID of the 443 row that follows. No
 				// lookup or check here rejects repeated IDs, so both variants are added.
 				dev = CreatePrivoNo4Gen4Device(parent, deviceDisplay, deviceFamilies, new string[] {"CY8CTMA463-60FNI", "CY8CTMA4", "Active", "ES2", "48", "65536", "8192", "4", "6", "6", "40", "2.6", "5.5", "1.8", "5.5", "Yes", "Yes", "No", "Yes", "400", "5.8", "No", "Yes", "No", "Yes", "10", "No", "Yes", "Yes", "Yes", "I2C, SPI", "1.8", "ASSP (TTSP)", "No", "Yes", "4", "No (Industrial Grade Only)", "60-WLCSP", "0x01432190", "GEN4-TTSDK-BASEFW", "None", ""});
 				if (dev != null)
@@ -121,7 +121,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
 				{
 					devices.Add(dev);
 				}
-				dev = CreatePrivoNo4Gen4Device(parent, deviceDisplay, deviceFamilies, new string[] {"CY8CTMA443-60FNIES2", "CY8CTMA4", "Active", "ES2", "48", "65536", "8192", "4", "6", "6", "40", "2.6", "5.5", "1.8", "5.5", "Yes", "Yes", "No", "No", "400", "5.8", "No", "Yes", "No", "Yes", "10", "No", "Yes", "Yes", "Yes", "I2C, SPI", "1.8", "ASSP (TTSP)", "No", "Yes", "4", "No (Industrial Grade Only)", "60-WLCSP", "0x01432190", "GEN4-TTSDK-BASEFW", "None", ""});
+				dev = CreatePrivoNo4Gen4Device(parent, deviceDisplay, deviceFamilies, new string[] {"CY8CTMA443-60FNIES2", "CY8CTMA4", "Active", "ES2", "48", "65536", "8192", "4", "6", "6", "40", "2.6", "5.5", "1.8", "5.5", "Yes", "Yes", "No", "No", "400", "5.8", "No", "Yes", "No", "Yes", "10", "No", "Yes", "Yes", "Yes", "I2C, SPI", "1.8", "ASSP (TTSP)", "No", "Yes", "4", "No (Industrial Grade Only)", "60-WLCSP", "0x013A2190", "GEN4-TTSDK-BASEFW", "None", ""});
 				if (dev != null)
 				{
 					devices.Add(dev);
@@ -140,7 +140,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
 				}
 				// The 44-QFN rows use 31 and 240 with "4.5" in the column that holds 5.1 for
 				// 48-QFN parts.
-				dev = CreatePrivoNo4Gen4Device(parent, deviceDisplay, deviceFamilies, new string[] {"CY8CTMA463-44LQIES2", "CY8CTMA4", "Active", "ES2", "48", "65536", "8192", "4", "0", "6", "31", "2.6", "5.5", "1.8", "5.5", "Yes", "Yes", "No", "No", "240", "4.5", "No", "Yes", "No", "Yes", "10", "No", "Yes", "Yes", "Yes", "I2C, SPI", "1.8", "ASSP (TTSP)", "No", "Yes", "4", "No (Industrial Grade Only)", "44-QFN", "0x013C2190", "GEN4-TTSDK-BASEFW", "None", ""});
+				dev = CreatePrivoNo4Gen4Device(parent, deviceDisplay, deviceFamilies, new string[] {"CY8CTMA463-44LQIES2", "CY8CTMA4", "Active", "ES2", "48", "65536", "8192", "4", "0", "6", "31", "2.6", "3.6", "1.8", "5.5", "Yes", "Yes", "No", "No", "240", "4.5", "No", "Yes", "No", "Yes", "10", "No", "Yes", "Yes", "Yes", "I2C, SPI", "1.8", "ASSP (TTSP)", "No", "Yes", "4", "No (Industrial Grade Only)", "44-QFN", "0x013C2190", "GEN4-TTSDK-BASEFW", "None", ""});
 				if (dev != null)
 				{
 					devices.Add(dev);
@@ -160,8 +160,8 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
 				{
 					devices.Add(dev);
 				}
-				// Unlike the 44-pin "ES2" row above, whose thirteenth column is "5.5", this row
-				// has "3.6" there. The non-"ES2" 44-QFN rows below follow this row with "3.6".
+				// Like the 44-pin "ES2" row above, this row has "3.6" in its thirteenth
+				// column. The non-"ES2" 44-QFN rows below follow this row with "3.6".
 				dev = CreatePrivoNo4Gen4Device(parent, deviceDisplay, deviceFamilies, new string[] {"CY8CTMA443-44LQIES2", "CY8CTMA4", "Active", "ES2", "48", "65536", "8192", "4", "0", "6", "31", "2.6", "3.6", "1.8", "5.5", "Yes", "Yes", "No", "No", "240", "4.5", "No", "Yes", "No", "Yes", "10", "No", "Yes", "Yes", "Yes", "I2C, SPI", "1.8", "ASSP (TTSP)", "No", "Yes", "4", "No (Industrial Grade Only)", "44-QFN", "0x01372190", "GEN4-TTSDK-BASEFW", "None", ""});
 				if (dev != null)
 				{
