@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Globalization;
 using NorleNo.Common.Db.DeviceDb.Arch;
 
 namespace NorleNo.Common.Db.DeviceDb.CyRCGraph
@@ -89,9 +90,9 @@ namespace NorleNo.Common.Db.DeviceDb.CyRCGraph
 
         public CySelectiveSpiceData GetResisterData(string n1, string n2, double rValue)
         {
-            // Values are rounded to two decimals with the current culture's formatting, e.g.
-            // 12.345 becomes "12.35" (or "12,35" under a comma-decimal culture).
-            string r = rValue == 0 ? SMALL_RESISTANCE : Math.Round(rValue, 2).ToString();
+            // Values are rounded to two decimals with invariant formatting, e.g.
+            // 12.345 becomes "12.35".
+            string r = Math.Round(rValue, 2) == 0 ? SMALL_RESISTANCE : Math.Round(rValue, 2).ToString(CultureInfo.InvariantCulture);
             return GetResisterData(n1, n2, r);
         }
 
@@ -100,7 +101,7 @@ namespace NorleNo.Common.Db.DeviceDb.CyRCGraph
             // Capacitance is rounded to two decimals and suffixed with "f", e.g. 3.456 becomes
             // "3.46f"; the second node is always ground.
             cValue = Math.Round(cValue, 2);
-            return new CySelectiveSpiceData(CreateCapacitorName(), GetNodePrintName(n1), "0", cValue.ToString() + "f");
+            return new CySelectiveSpiceData(CreateCapacitorName(), GetNodePrintName(n1), "0", cValue.ToString(CultureInfo.InvariantCulture) + "f");
         }
 
         public CySelectiveSpiceData GetVoltageData(string n1, string voltage)

@@ -64,7 +64,7 @@ namespace NorleNo.Common.Db.DeviceDb.Parasitics
         {
             // A zero resistance is written as a small value instead of 0. Otherwise the value is
             // rounded to two decimals, e.g. 3.14159 becomes "3.14".
-            string rStr = (rValue == 0d) ? SMALL_RESISTANCE : System.Math.Round(rValue, 2).ToString();
+            string rStr = (rValue == 0d) ? SMALL_RESISTANCE : System.Math.Round(rValue, 2).ToString(System.Globalization.CultureInfo.InvariantCulture);
             return GetResisterData(n1, n2, rStr);
         }
 
@@ -74,7 +74,7 @@ namespace NorleNo.Common.Db.DeviceDb.Parasitics
             // The capacitor always goes to ground.
             cValue = System.Math.Round(cValue, 2);
 
-            return new CySelectiveSpiceData(CreateCapacitorName(), GetNodePrintName(n1), GND, cValue.ToString() + "f");
+            return new CySelectiveSpiceData(CreateCapacitorName(), GetNodePrintName(n1), GND, cValue.ToString(System.Globalization.CultureInfo.InvariantCulture) + "f");
         }
 
         public CySelectiveSpiceData GetVoltageData(string n1, string voltage)

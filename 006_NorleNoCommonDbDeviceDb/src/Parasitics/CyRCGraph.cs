@@ -1213,12 +1213,12 @@ namespace NorleNo.Common.Db.DeviceDb.Parasitics
                 // Only the symbolic Vdda and Half Vdda references depend on the supply, for
                 // example 3.3 V gives "3.3" and "1.65". Any other reference text is already a
                 // number and is passed through unchanged.
-                return vddaVolt.ToString();
+                return vddaVolt.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
             else if (origVrefVolt == HALF_VDDA)
             {
                 // Half Vdda is rounded to two decimals, so 5.0 V gives 2.5 and 3.35 V gives 1.68.
-                return Math.Round(vddaVolt/2,2).ToString();
+                return Math.Round(vddaVolt/2,2).ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
             else
             {
