@@ -69,7 +69,7 @@ public class CyVh2Token
                 m_obj = Int32.Parse(text);
                 break;
             case CyVh2TokenId.REAL:
-                m_obj = Single.Parse(text);
+                m_obj = Single.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
                 break;
             case CyVh2TokenId.BITLIT:
                 // Drops the first and last characters (the literal's delimiters) before
@@ -78,15 +78,15 @@ public class CyVh2Token
                 m_obj = CyBuildDB.BitLitToInt(text);
                 break;
             case CyVh2TokenId.QSTRING:
-                if (text[text.Length - 1] != '"')
+                bool unterminated = text.Length < 2 || text[text.Length - 1] != '"';
+                if (unterminated)
                 {
                     db.ErrorParsing("Unterminated quoted string", text);
                     db.BumpLineCountAndIncrOffset(text.Length - 1);
                 }
-                text = text.Substring(1, text.Length - 2);
-                // The quotes are stripped even when unterminated, so an unterminated string loses
-                // its last character as well as the opening quote; a one-character token ("\"")
-                // makes this Substring throw.
+                text = text.Substring(1, text.Length - (unterminated ? 1 : 2));
+                // Only the opening quote is stripped when unterminated, so an unterminated string
+                // keeps its last character; a one-character token ("\"") yields an empty name.
                 m_obj = db.FindName(text).NameNode;
                 break;
             // The value is left null, which every Is property reports as false.
