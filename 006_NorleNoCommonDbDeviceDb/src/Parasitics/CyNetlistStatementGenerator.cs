@@ -62,9 +62,9 @@ namespace NorleNo.Common.Db.DeviceDb.Parasitics
 
         public CySelectiveSpiceData GetResisterData(string n1, string n2, double rValue)
         {
-            // A zero resistance is written as a small value instead of 0. Otherwise the value is
+            // A resistance that rounds to zero is written as a small value instead of 0. Otherwise the value is
             // rounded to two decimals, e.g. 3.14159 becomes "3.14".
-            string rStr = (rValue == 0d) ? SMALL_RESISTANCE : System.Math.Round(rValue, 2).ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string rStr = (System.Math.Round(rValue, 2) == 0d) ? SMALL_RESISTANCE : System.Math.Round(rValue, 2).ToString(System.Globalization.CultureInfo.InvariantCulture);
             return GetResisterData(n1, n2, rStr);
         }
 
