@@ -798,8 +798,7 @@ namespace NorleNo.Common.Db.DeviceDb.Parse
 				BumpErrorCount();
 				return false;
 			}
-			CreatePort(m_cacheComp, GetPortTarget(target), m_cachePortDef, m_cacheIndex);
-			return true;
+			return SendPortItem(target);
 		}
 
 		internal bool DonePortList()
