@@ -769,7 +769,7 @@ namespace NorleNo.Common.Db.DeviceDb.Parse
                 switch (ahead.TokenId)
                 {
                     case CyVh2TokenId.COLON: // Comp inst with equals sign
-                        ok = ParseCompInstStatement(tok);
+                        ParseCompInstStatement(tok); // reads up to its own ';'
                         break;
                     case CyVh2TokenId.GETS: // LHS assignment
                         ok = ParseSigAssignStatement(tok);
@@ -854,7 +854,7 @@ namespace NorleNo.Common.Db.DeviceDb.Parse
             }
             else
             {
-                if (!ParseKeywordName(out name))
+                if (!ParseKeywordName(out name, false))
                 {
                     ReportErrorExpected(tok, NOT, NAME);
                     return false;
@@ -977,6 +977,7 @@ namespace NorleNo.Common.Db.DeviceDb.Parse
             if (tok.TokenId != CyVh2TokenId.SEMI)
             {
                 ReportErrorExpected(tok, SEMI);
+                SyncToSEMI();
                 return false;
             }
 
