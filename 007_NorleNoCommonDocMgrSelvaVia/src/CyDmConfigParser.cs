@@ -62,8 +62,8 @@ namespace NorleNo.Common.DocMgr.SelvaVia
         {
             String filePath = m_xmlFilePath;
 
-            // m_errorMessage is not cleared at the start, so after a failed parse HasError() stays
-            // true even if a later call succeeds.
+            // m_errorMessage is cleared at the start, so HasError() reflects only this call.
+            m_errorMessage = null;
             CyDmConfigParserData parsedData = new CyDmConfigParserData();
 
             // Verify file exists
@@ -169,7 +169,8 @@ namespace NorleNo.Common.DocMgr.SelvaVia
                 return null;
             }
 
-            bool endproductsection = false;
+            reader.MoveToElement();
+            bool endproductsection = reader.IsEmptyElement;
             List<CyDmConfigParserDocNode> welcomPages = new List<CyDmConfigParserDocNode>();
             // The reader is advanced past the PRODUCT start tag here, so when control returns to
             // Parse() the reader stands on the PRODUCT end tag and the outer loop resumes after
@@ -248,7 +249,7 @@ namespace NorleNo.Common.DocMgr.SelvaVia
 
         private List<CyDmConfigParserDocNode> ParseDocumentList(System.Xml.XmlTextReader reader)
         {
-            bool endlistSection = false;
+            bool endlistSection = reader.IsEmptyElement;
             List<CyDmConfigParserDocNode> docList = new List<CyDmConfigParserDocNode>();
             // Reading stops at the DOCLIST end tag, so the caller's loop continues with the next
             // sibling inside CONTENTCATEGORY.
@@ -281,7 +282,7 @@ namespace NorleNo.Common.DocMgr.SelvaVia
 
         private List<CyDmConfigParserCategoryNode> ParseCategoryList(System.Xml.XmlTextReader reader)
         {
-            bool endlistSection = false;
+            bool endlistSection = reader.IsEmptyElement;
             List<CyDmConfigParserCategoryNode> categoryList = new List<CyDmConfigParserCategoryNode>();
             // Reading stops at the CATEGORYLIST end tag; only CATEGORY elements are collected, and
             // other elements inside the list are skipped.
@@ -348,6 +349,8 @@ namespace NorleNo.Common.DocMgr.SelvaVia
             }
 
             CyDmConfigParserComponentLibraryNode complibNode = new CyDmConfigParserComponentLibraryNode(name, path, showHidden);
+            reader.MoveToElement();
+            endSection = reader.IsEmptyElement;
             // COMPONENT elements are gathered until the COMPONENTLIBRARY end tag; a failing
             // component discards the whole library.
             while (!endSection && reader.Read())
@@ -535,6 +538,8 @@ namespace NorleNo.Common.DocMgr.SelvaVia
 
             // Create content
             CyDmConfigParserContentNode contentNode = new CyDmConfigParserContentNode(name, type, webrsc);
+            reader.MoveToElement();
+            endContentSection = reader.IsEmptyElement;
 
             // Child sections are dispatched until the CONTENTCATEGORY end tag. A later DOCLIST,
             // LANDINGPAGE or CATEGORYLIST replaces an earlier one, while each COMPONENTLIBRARY is
