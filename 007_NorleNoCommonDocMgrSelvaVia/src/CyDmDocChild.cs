@@ -213,8 +213,8 @@ namespace NorleNo.Common.DocMgr.SelvaVia
             m_url = e.Url.ToString();
 
             // After a back or forward move the tab text was already taken from a stack while
-            // navigating, so only a plain link click takes the page title.
-            if (m_navSource == NavSource.NONE)
+            // navigating, so only a plain link click or an external open takes the page title.
+            if (m_navSource == NavSource.NONE || m_navSource == NavSource.EXTERNAL)
             {
                 this.Text = m_wb.DocumentTitle;
             }
