@@ -220,10 +220,9 @@ namespace NorleNo.Extensions.Common
         public override bool Equals(object obj) {
             if (object.ReferenceEquals(this, obj)) return true;
             if (object.ReferenceEquals(obj, null)) return false;
-            // Accepts obj when it is this object's type or derived from it, so a base instance
-            // compared with a derived one can give different answers depending on which side
-            // Equals is called on.
-            if (!this.GetType().IsInstanceOfType(obj)) return false;
+            // Accepts obj only when it is exactly this object's type, so the answer is the same
+            // whichever side Equals is called on.
+            if (this.GetType() != obj.GetType()) return false;
             CyCustErr that = (CyCustErr)obj;
             string myExceptionAsStr = (m_exception == null) ? "" : m_exception.ToString();
             string thatExceptionAsStr = (that.m_exception == null) ? "" : that.m_exception.ToString();
