@@ -57,11 +57,10 @@ namespace NorleNo.Extensions.Common
         public int CompareTo(CyCustInstalledTool other) {
             // Any instance sorts after null.
             if (other == null) return 1;
-            // The version breaks a tie only when guids match; when guids differ the order comes
-            // from the name, not the guid.
+            // The version breaks a tie when guids match; the name breaks any tie that remains.
             int relationship = Guid.CompareTo(other.Guid);
             if (relationship == 0) relationship = Version.CompareTo(other.Version);
-            else relationship = Name.CompareTo(other.Name);
+            if (relationship == 0) relationship = Name.CompareTo(other.Name);
             return relationship;
         }
     }
