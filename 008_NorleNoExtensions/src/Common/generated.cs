@@ -1036,6 +1036,10 @@ namespace NorleNo.Extensions.Gde {
                 }
 
                 m_unit = (CyClockUnit)rawUnit;
+
+                if (ver < 2 && m_freq != UNKNOWN_FREQ) {
+                    m_infoSet |= CyClockDataInfo.FREQ;
+                }
             }
 
             return CyCustErr.Ok;
