@@ -23,12 +23,17 @@ namespace AlviRex.NorleNo.cy_logic_gate_customizer
             {
                 operatorType = '^';
             }
+            else if (gateType == CyGateType.AND || gateType == CyGateType.NAND)
+            {
+                operatorType = '&';
+            }
             Boolean useNOT = false;
             if (gateType == CyGateType.OR || gateType == CyGateType.XOR)
             {
                 useNOT = false;
             }
-            else if (gateType == CyGateType.NOR || gateType == CyGateType.XNOR)
+            else if (gateType == CyGateType.NOR || gateType == CyGateType.XNOR ||
+                     gateType == CyGateType.NAND || gateType == CyGateType.NOT)
             {
                 useNOT = true;
             }
