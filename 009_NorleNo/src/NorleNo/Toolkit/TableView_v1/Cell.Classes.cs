@@ -297,10 +297,9 @@ namespace NorleNo.Toolkit.TableView_v1
 					return true;
 				}
 
-				// Unlike Selected and GetInheritedContextMenuStrip, this indexes Columns without
-				// checking ColumnIndex, so a spanning cell with index -1 needs its row frozen or
-				// no table.
-				if ((OwningTable != null) && OwningTable.Columns[this.ColumnIndex].Frozen)
+				// As in Selected, the column is only consulted when ColumnIndex is not negative, so
+				// a spanning cell with index -1 takes its frozen state from the row.
+				if ((OwningTable != null) && (this.ColumnIndex >= 0) && OwningTable.Columns[this.ColumnIndex].Frozen)
 				{
 					return true;
 				}
@@ -321,7 +320,7 @@ namespace NorleNo.Toolkit.TableView_v1
 					{
 						return OwningRow.Readonly;
 					}
-					else if ((OwningTable != null) && OwningTable.Columns[this.ColumnIndex].ReadonlySet)
+					else if ((OwningTable != null) && (this.ColumnIndex >= 0) && OwningTable.Columns[this.ColumnIndex].ReadonlySet)
 					{
 						return OwningTable.Columns[this.ColumnIndex].Readonly;
 					}
@@ -350,7 +349,7 @@ namespace NorleNo.Toolkit.TableView_v1
 					return true;
 				}
 
-				if ((OwningTable != null) && OwningTable.Columns[this.ColumnIndex].Reorderable)
+				if ((OwningTable != null) && (this.ColumnIndex >= 0) && OwningTable.Columns[this.ColumnIndex].Reorderable)
 				{
 					return true;
 				}
@@ -368,7 +367,7 @@ namespace NorleNo.Toolkit.TableView_v1
 					return true;
 				}
 
-				if ((OwningTable != null) && OwningTable.Columns[this.ColumnIndex].Resizable)
+				if ((OwningTable != null) && (this.ColumnIndex >= 0) && OwningTable.Columns[this.ColumnIndex].Resizable)
 				{
 					return true;
 				}
@@ -648,7 +647,7 @@ namespace NorleNo.Toolkit.TableView_v1
 				// column only gives HFrozen; neither gives World.
 				if ((this.OwningRow != null) && this.OwningRow.Frozen)
 				{
-					if ((OwningTable != null) && OwningTable.Columns[this.ColumnIndex].Frozen)
+					if ((OwningTable != null) && (this.ColumnIndex >= 0) && OwningTable.Columns[this.ColumnIndex].Frozen)
 					{
 						return CyTableViewBase.CyCoordinateSystem.Client;
 					}
@@ -657,7 +656,7 @@ namespace NorleNo.Toolkit.TableView_v1
 						return CyTableViewBase.CyCoordinateSystem.VFrozen;
 					}
 				}
-				else if ((OwningTable != null) && OwningTable.Columns[this.ColumnIndex].Frozen)
+				else if ((OwningTable != null) && (this.ColumnIndex >= 0) && OwningTable.Columns[this.ColumnIndex].Frozen)
 				{
 					return CyTableViewBase.CyCoordinateSystem.HFrozen;
 				}
