@@ -159,6 +159,7 @@ namespace NorleNo.Toolkit.TableView_v1
 			CyTextInfo info = new CyTextInfo(g, this.Text, style, prefferedBounds);
 
 			Drawing.Size size = info.PrefferedSize;
+			info.Format.Dispose();
 
 			return size;
 		}
