@@ -130,8 +130,8 @@ namespace NorleNo.Common
       }
       set
       {
-        // The setter ignores the value and always marks the document modified.
-        m_editor.Document.Modified = true;
+        // The setter marks the document modified or clean as requested.
+        m_editor.Document.Modified = value;
       }
     }
 
@@ -352,20 +352,19 @@ namespace NorleNo.Common
               {
                   DocumentPosition docPos = ((ICyStartDefaultPositionLanguage)lang).DefaultOpeningPosition;
                   // Guards against a default opening position beyond the end of a shorter file.
-                  // Note that the test allows a line equal to the line count.
-                  if (docPos.Line <= m_editor.Document.Lines.Count)
+                  // Note that the test rejects a line equal to the line count.
+                  if (docPos.Line < m_editor.Document.Lines.Count)
                   {
                       int offset = m_editor.Document.PositionToOffset(new DocumentPosition(docPos.Line, docPos.Character));
 
                       /// Expand up to the root from the offset of the default position.
                       OutliningNode node = m_editor.Document.Outlining.RootNode.FindNodeRecursive(offset);
-                      // With no outlining node at the default position, the method returns here
-                      // and the default-expansion step below does not run.
-                      if (node == null) return;
-                      node.Expanded = true;
+                      // With no outlining node at the default position, nothing is expanded here
+                      // and the default-expansion step below still runs.
+                      if (node != null) node.Expanded = true;
 
                       /// Expand all parent nodes.
-                      while (node.ParentNode != null)
+                      while (node != null && node.ParentNode != null)
                       {
                           node = node.ParentNode;
                           node.Expanded = true;
@@ -1607,7 +1606,7 @@ namespace NorleNo.Common
               (args.Location,LocationToPositionAlgorithm.WordBoundaries); 
 
             /// If one of the members doesn't exist don't show it.
-            if(pos.Line >= 0 || pos.Character >= 0)
+            if(pos.Line >= 0 && pos.Character >= 0)
             {
 
               /// Find the intersection between the control and the scrolling area
