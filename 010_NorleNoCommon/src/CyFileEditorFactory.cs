@@ -110,9 +110,10 @@ namespace NorleNo.Common
 
     public virtual bool OpenFile(string canonicalName, int x, int y, out ICyDocument document, out CyErr err)
     {
+      CyFileEditor editor = null;
       try
       {
-        CyFileEditor editor = new CyFileEditor(Path.GetFileName(canonicalName), canonicalName, m_framework, m_mode, m_langDefPath, m_defaultExtension, m_fileFilter, m_collapseOutliningByDefault);
+        editor = new CyFileEditor(Path.GetFileName(canonicalName), canonicalName, m_framework, m_mode, m_langDefPath, m_defaultExtension, m_fileFilter, m_collapseOutliningByDefault);
         ApplyBindings(editor);
         editor.LoadFile(canonicalName);
 
@@ -128,6 +129,11 @@ namespace NorleNo.Common
       }
       catch (Exception e)
       {
+        if (editor != null)
+        {
+          editor.pvt_SyntaxEditor.DataBindings.Clear();
+          editor.Dispose();
+        }
         document = null;
         err = new CyErr(e.Message);
         return false;
