@@ -911,33 +911,35 @@ namespace NorleNo.Common
             else if (!CyFile.Exists(file, out err))
             {
                 newFile = new CyPrjMgmtFile(file, m_framework.DocumentManager.GetBuildType(file));
-                CyFileNotAvailableDialog dlg = new CyFileNotAvailableDialog(file);
-                CyDocumentationPlugin docPlugin = CyDocumentationPlugin.GetAppPlugin();
-                if (app != null && docPlugin != null)
-                    dlg.HelpProvider = app.CreateHelpProvider(dlg, docPlugin.Topics.AddDocumentationFile);
-                // When strictCreateNew is true, the dialog is never shown and the template is
-                // always copied. Otherwise, answering Yes copies the user's file and any other
-                // answer falls back to the template.
-                if (!strictCreateNew && dlg.ShowDialog() == DialogResult.Yes)
+                using (CyFileNotAvailableDialog dlg = new CyFileNotAvailableDialog(file))
                 {
-                    if (CopyFile(dlg.OpenFileName, file))
+                    CyDocumentationPlugin docPlugin = CyDocumentationPlugin.GetAppPlugin();
+                    if (app != null && docPlugin != null)
+                        dlg.HelpProvider = app.CreateHelpProvider(dlg, docPlugin.Topics.AddDocumentationFile);
+                    // When strictCreateNew is true, the dialog is never shown and the template is
+                    // always copied. Otherwise, answering Yes copies the user's file and any other
+                    // answer falls back to the template.
+                    if (!strictCreateNew && dlg.ShowDialog() == DialogResult.Yes)
                     {
-                        if (!m_framework.DocumentManager.OpenFile(file, out err))
+                        if (CopyFile(dlg.OpenFileName, file))
                         {
-                            edt.CannotCopyFile(CyApp.CurrentMsgMgr, dlg.OpenFileName, file, err.Message);
+                            if (!m_framework.DocumentManager.OpenFile(file, out err))
+                            {
+                                edt.CannotCopyFile(CyApp.CurrentMsgMgr, dlg.OpenFileName, file, err.Message);
+                                return null;
+                            }
+                        }
+                        else
+                        {
                             return null;
                         }
                     }
                     else
                     {
-                        return null;
+                        // If the template copy or open fails, the file is not added to the folder.
+                        if (!CopyTemplateOpenFile(file, fileTemplate, manager))
+                            return null;
                     }
-                }
-                else
-                {
-                    // The result of the template copy is not checked here, so the file is added to
-                    // the folder even if the copy fails.
-                    CopyTemplateOpenFile(file, fileTemplate, manager);
                 }
             }
             else
