@@ -89,9 +89,8 @@ namespace NorleNo.Common
             m_enableColumnGuide.CheckedChanged -= new EventHandler(StateChanged);
             m_softTabsCheckBox.CheckedChanged -= new EventHandler(StateChanged);
             m_highlightLineCheckbox.CheckedChanged -= new EventHandler(StateChanged);
-            // Unsubscribes from SelectionChangeCommitted, but the constructor subscribed to
-            // TextChanged, so the TextChanged handler stays attached.
-            m_fontComboBox.SelectionChangeCommitted -= new EventHandler(StateChanged);
+            // Unsubscribes from TextChanged, the event the constructor subscribed to.
+            m_fontComboBox.TextChanged -= new EventHandler(StateChanged);
             m_savedButton.Click -= new EventHandler(m_savedButton_Click);
             m_unsavedButton.Click -= new EventHandler(m_unsavedButton_Click);
             m_fontComboBox.Validating -= new System.ComponentModel.CancelEventHandler(m_fontComboBox_Validating); 
@@ -237,12 +236,12 @@ namespace NorleNo.Common
 
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
-            // escHandled is set after Close, so the Validating handlers that run during the close
-            // still see false.
+            // escHandled is set before Close, so the Validating handlers that run during the close
+            // skip their checks.
             if (keyData == Keys.Escape)
             {
-                this.ParentForm.Close();
                 escHandled = true;
+                this.ParentForm.Close();
             }
 
             return base.ProcessCmdKey(ref msg, keyData);
