@@ -86,12 +86,19 @@ namespace NorleNo.Common {
 				} catch (Exception e) {
 
 					edt.FindReplaceCleanUp(CyApp.CurrentMsgMgr, e.Message, m_path, System.Windows.Forms.Application.ProductName);
+					CleanUp(true);
+					return;
 				}
 
 				if (m_searchType == CyAutoFwkFindSearchType.ReplaceProject) {
 					try {
 						if (m_writeStream != null)
 							m_writeStream.Close();
+						if (m_cfg.Direction == CyAutoFwkFindReplaceDirection.Reverse) {
+							string[] written = File.ReadAllText(m_writeLocation).Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+							Array.Reverse(written);
+							File.WriteAllText(m_writeLocation, string.Join(Environment.NewLine, written));
+						}
 
 						// The temporary copy replaces the original only in a project-wide replace.
 						// The temporary file is deleted even if the copy fails.
@@ -129,6 +136,8 @@ namespace NorleNo.Common {
 			// file is reported as "20 MB".
 			if ((m_file.Length > MAX_FILE_SIZE) && (m_cfg.Direction == CyAutoFwkFindReplaceDirection.Reverse)) {
 				fmk.FileToLargeForReverseSearch(CyApp.CurrentMsgMgr, CanonicalName, (m_file.Length / (1024 * 1024)) + " MB", (MAX_FILE_SIZE / (1024 * 1024)) + " MB", Application.ProductName);
+				if (m_fs != null)
+					m_fs.Close();
 				return new CyErr("file too large");
 			}
 
