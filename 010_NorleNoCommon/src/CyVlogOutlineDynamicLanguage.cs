@@ -49,9 +49,9 @@ namespace NorleNo.Common
                     break;
 
                 case "ReservedWordToken2":
-                    // `elsif only opens a region, and all of these share one key with `endif, so
-                    // regions pair by nesting and a chain with `elsif may leave starts unclosed.
-                    if(token.AutoCaseCorrectText.Equals("`ifdef") || token.AutoCaseCorrectText.Equals("`ifndef") || token.AutoCaseCorrectText.Equals("`celldefine") || token.AutoCaseCorrectText.Equals("`elsif"))
+                    // All of these share one key with `endif, so regions pair by nesting; `elsif
+                    // opens no region and stays inside the one its `ifdef or `ifndef started.
+                    if(token.AutoCaseCorrectText.Equals("`ifdef") || token.AutoCaseCorrectText.Equals("`ifndef") || token.AutoCaseCorrectText.Equals("`celldefine"))
                     {
                         outliningKey = "ReservedWord2Region";
                         tokenAction = OutliningNodeAction.Start;
