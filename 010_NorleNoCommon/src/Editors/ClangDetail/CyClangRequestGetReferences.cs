@@ -91,8 +91,8 @@ namespace NorleNo.Common.Editors.ClangDetail
                     }
                 }
                 CyFileLocationResult cyFileLocationResult = null;
-                // Without a unit nothing was found, so an error is reported, yet the search below
-                // still runs.
+                // Without a unit nothing was found, so an error is reported and the search below
+                // does not run.
                 if (loc != null && cursorAtLocation != null)
                 {
                     cyFileLocationResult = new CyFileLocationResult(loc, cursorAtLocation.Spelling);
@@ -101,16 +101,16 @@ namespace NorleNo.Common.Editors.ClangDetail
                 }
                 else
                 {
+                    CyErr err = new CyErr("There is nothing to search for at " + Location);
                     CallbackInvoker(StartingCallback,
-                        new CyRsltOrErr<CyFileLocationResult>(
-                            new CyErr("There is nothing to search for at " + Location)));
+                        new CyRsltOrErr<CyFileLocationResult>(err));
+                    return new CyRsltOrErr<CyReferecncesResult>(err);
                 }
 
                 // Keys act as a set of locations: several units that include the same header
                 // report the same reference, and it is kept once.
                 Dictionary<CyFileLocation1, string> dictionary = new Dictionary<CyFileLocation1, string>();
-                // If no translation unit was obtained, cursorAtLocation stays null and reading its
-                // Spelling here throws.
+                // cursorAtLocation is set here, since a missing one returned above.
                 foreach (CyCxTranslationUnit linkedUnit in wrapper.CreateLinkedTranslationUnits(Location.File, cursorAtLocation.Spelling))
                 {
                     using (linkedUnit)
