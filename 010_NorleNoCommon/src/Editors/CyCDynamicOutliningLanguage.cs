@@ -1395,6 +1395,7 @@ namespace NorleNo.Common.Editors
                                     if (temp.Text.Length >= firstPart.Length &&
                                         temp.Text.StartsWith(firstPart, StringComparison.OrdinalIgnoreCase))
                                     {
+                                        replacement = replacement.Substring(0, Math.Min(replacement.Length, temp.Text.Length));
                                         for (int j = 0; j < replacement.Length && j < temp.Text.Length; ++j)
                                         {
                                             if (replacement[j] != temp.Text[j])
