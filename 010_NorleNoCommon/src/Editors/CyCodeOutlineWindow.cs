@@ -177,7 +177,7 @@ namespace NorleNo.Common.Editors
                 }
                 Framework.SelectedDocumentChanged -= Framework_SelectedDocumentChanged;
                 Framework.DocumentManager.DocumentsSaved -= DocumentManager_DocumentsSaved;
-                m_tree.MouseDoubleClick -= m_table_NodeMouseDoubleClick;
+                m_tree.NodeMouseDoubleClick -= new EventHandler<CyTreeNodeMouseClickEventArgs>(m_table_NodeMouseDoubleClick);
                 m_tree.KeyDown -= m_tree_KeyDown;
                 m_tree.ContextMenuRequested -= m_tree_ContextMenuRequested;
                 m_btnCollapseAll.Click -= m_btnCollapseAll_Click;
@@ -562,7 +562,7 @@ namespace NorleNo.Common.Editors
         private bool CallbackNoLongerValid(CyFileEditor editor)
         {
             // Checks the editor that made the request as well as the window's current state.
-            return editor == null || editor.IsDisposed || CallbackNoLongerValid();
+            return editor == null || editor.IsDisposed || CallbackNoLongerValid() || editor != m_activeDocument;
         }
 
         private bool CallbackNoLongerValid()
