@@ -175,9 +175,10 @@ namespace NorleNo.Common.Editors
 
 		protected bool OpenFile(string canonicalName, string langDefPath, bool useEnhancedEditor, out ICyDocument document, out CyErr err)
 		{
+			CyFileEditor editor = null;
 			try
 			{
-				var editor = new CyFileEditor(Path.GetFileName(canonicalName), canonicalName, m_framework, m_mode,
+				editor = new CyFileEditor(Path.GetFileName(canonicalName), canonicalName, m_framework, m_mode,
 					langDefPath, m_defaultExtension, m_fileFilter, m_collapseOutliningByDefault, useEnhancedEditor);
 				ApplyBindings(editor);
 				editor.LoadFile(canonicalName);
@@ -191,6 +192,11 @@ namespace NorleNo.Common.Editors
 			}
 			catch (Exception e)
 			{
+				if (editor != null)
+				{
+					editor.SyntaxEditor.DataBindings.Clear();
+					editor.Dispose();
+				}
 				document = null;
 				err = new CyErr(e, e.Message);
 				return false;
