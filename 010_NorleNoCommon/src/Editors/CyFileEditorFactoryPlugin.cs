@@ -1765,7 +1765,6 @@ namespace NorleNo.Common.Editors
             foreach (DotNetProjectResolver projectResolver in PrjResolvers)
             {
                 ClearReferences(projectResolver);
-                projectResolver.Dispose();
             }
 
             CyErr err;
@@ -1786,6 +1785,10 @@ namespace NorleNo.Common.Editors
                 // The cache folder is deleted recursively. Its path comes from a new GUID under
                 // the temp folder, so each plugin instance owns its own folder.
                 err = CyDirectory.Delete(m_cachePath, true);
+            }
+            foreach (DotNetProjectResolver projectResolver in PrjResolvers)
+            {
+                projectResolver.Dispose();
             }
             // Setting the map to null makes PrjResolvers yield nothing from here on, because that
             // property checks for null before walking the keys.
@@ -2181,10 +2184,10 @@ namespace NorleNo.Common.Editors
             {
                 file = CreateNewInFolderOnDisk(CyPrjMgr.CustomizerFolderName,
                     canonicalName, tempFile, container as ICyFolderContainer);
-
-                // delete tempFile
-                err = CyFile.Delete(tempFile);
             }
+
+            // delete tempFile
+            err = CyFile.Delete(tempFile);
 
             return (file != null);
         }
