@@ -170,8 +170,8 @@ namespace NorleNo.Common.Editors {
             // The flag is set before base processing so the Validating handlers that run during
             // the close see it.
             if (keyData == Keys.Escape) {
-                ParentForm.Close();
                 m_escHandled = true;
+                ParentForm.Close();
             }
             return base.ProcessCmdKey(ref msg, keyData);
         }
