@@ -1009,8 +1009,11 @@ namespace NorleNo.Common.Editors {
                         if (defaultDefines.Contains(pair.Key)) {
                             continue;
                         }
-                        // Add requires that the key is not yet in the table. A toolchain define
-                        // whose name the project also defines raises ArgumentException.
+                        // A toolchain define whose name is already in the table is skipped, so
+                        // the project's own value is kept.
+                        if (customDefines.ContainsKey(pair.Key)) {
+                            continue;
+                        }
                         customDefines.Add(pair.Key, pair.Value);
                     }
 
