@@ -82,9 +82,9 @@ namespace NorleNo.Common
                     string moddedLine = atrRegex.Replace(strLine, "");
                     if (moddedLine.Contains("expanded"))
                     {
-                        // Line 0 doubles as "not yet set", so a section opening on the first line
-                        // never pins the position; otherwise the topmost expanded section wins.
-                        if (m_docPos.Line == 0 || m_docPos.Line > pos.Line)
+                        // The position counts as unset until the first expanded section is
+                        // recorded; after that the topmost expanded section wins.
+                        if (m_expNodes == null || m_expNodes.Count == 0 || m_docPos.Line > pos.Line)
                             m_docPos = pos;
 
                         // The parameterless constructor leaves both fields null, so the list is

@@ -21,7 +21,7 @@ namespace NorleNo.Common.Editors
 
         public CyRptDynamicOutliningLanguage() : base() 
         {
-            // Line 0 serves as the "not yet set" value for the opening position; see
+            // The opening position stays at line 0 until an expanded node is recorded; see
             // SetOutliningNodeCollapsedText.
             m_docPos = new DocumentPosition(0, 0);
             m_expNodes = new List<OutliningNode>();
@@ -90,9 +90,9 @@ namespace NorleNo.Common.Editors
                     // default expansion nodes
                     if (trimSource.Contains("expanded"))
                     {
-                        // Keeps the earliest expanded line. Because 0 means unset, a later node
-                        // replaces a position that was recorded on line 0.
-                        if (m_docPos.Line == 0 || m_docPos.Line > pos.Line)
+                        // Keeps the earliest expanded line. The position counts as unset until
+                        // the first expanded node is recorded.
+                        if (m_expNodes == null || m_expNodes.Count == 0 || m_docPos.Line > pos.Line)
                         {
                             m_docPos = pos;
                         }
