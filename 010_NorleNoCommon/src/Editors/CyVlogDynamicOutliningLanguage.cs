@@ -38,13 +38,12 @@ namespace NorleNo.Common.Editors
                     break;
 
                 case "ReservedWordToken2":
-                    // `elsif starts a new region but no token here ends the previous branch.
+                    // `elsif opens no region of its own, so the single `endif closes the whole block.
                     // Nesting of these directives therefore rests on how the outlining base pairs
                     // Start and End for the same key.
                     if (token.AutoCaseCorrectText.Equals("`ifdef")
                         || token.AutoCaseCorrectText.Equals("`ifndef")
-                        || token.AutoCaseCorrectText.Equals("`celldefine")
-                        || token.AutoCaseCorrectText.Equals("`elsif"))
+                        || token.AutoCaseCorrectText.Equals("`celldefine"))
                     {
                         outliningKey = "ReservedWord2Region";
                         tokenAction = OutliningNodeAction.Start;
