@@ -108,7 +108,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
             double period = ((double)100 * m_min + m_min * plusPercent) / (double)100;
             // Keeps the cached longest period fixed and recomputes the minus percent that still
             // reaches it from the new nominal period.
-            double minusPercent = ((double)100 * period) / m_max - (double)100;
+            double minusPercent = (double)100 - ((double)100 * period) / m_max;
 
             m_period = period;
             m_minusPercent = minusPercent;
@@ -191,7 +191,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
             {
                 // The longest period prints first, so the range reads from the lowest frequency to
                 // the highest.
-                string rangeStr = String.Format("{0} - {1}", freqPlus.ToString(freqFormat), freqMinus);
+                string rangeStr = String.Format("{0} - {1}", freqPlus.ToString(freqFormat), freqMinus.ToString(freqFormat));
                 
                 if (showRangeOnly)
                 {
