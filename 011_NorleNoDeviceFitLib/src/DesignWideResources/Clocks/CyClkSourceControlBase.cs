@@ -277,10 +277,11 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
             if (m_disabledTextControl != null)
             {
                 Controls.Remove(m_disabledTextControl);
+                m_disabledTextControl.Dispose();
                 m_disabledTextControl = null;
 
-                // The last child is skipped, matching the loop in ShowDisabledText.
-                for (int i = 0; i < Controls.Count - 1; i++)
+                // Every child is restored, matching the loop in ShowDisabledText.
+                for (int i = 0; i < Controls.Count; i++)
                 {
                     Controls[i].TabStop = m_controlTabStop[i];
                 }
@@ -306,7 +307,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
                 // Starts under the title bar and leaves the shadow strips uncovered.
                 m_disabledTextControl.Bounds = new Rectangle(0, m_titlePanel.Bottom, Width - m_shadowOffset, Height - m_shadowOffset - m_titlePanel.Bottom);
                 m_controlTabStop = new bool[Controls.Count];
-                for (int i = 0; i < Controls.Count - 1; i++)
+                for (int i = 0; i < Controls.Count; i++)
                 {
                     m_controlTabStop[i] = Controls[i].TabStop;
                     Controls[i].TabStop = false;
