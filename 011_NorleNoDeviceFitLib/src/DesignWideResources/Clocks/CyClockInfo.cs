@@ -88,6 +88,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
             // copy made for the editor therefore keeps the last solution instead of starting
             // unsolved.
             m_actualPeriod = src.m_actualPeriod;
+            m_defaultStartOnReset = src.m_defaultStartOnReset;
 
             //Waveform isn't an editor value, but a result that it could change. This would cause
             //getting modified by simple things such as copy (could happen due to a silent symbol replacement).
@@ -417,7 +418,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
                     "(" + Divider.ToString() + " " + FractDividerNumerator + "/" + FractDividerDenominator + ")" :
                     Divider.ToString());
 
-                if (dwr.Version.Minor >= 20)
+                if (dwr.Version.Major > 2 || dwr.Version.Minor >= 20)
                 {
                     dict.Add("ph_align_clock_id", string.Empty);
                     dict.Add("ph_align_clock_name", string.Empty);
