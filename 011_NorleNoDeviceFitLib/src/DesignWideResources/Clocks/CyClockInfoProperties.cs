@@ -183,6 +183,11 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
                 return new CyResourceEntry(((double)o).ToString("r", CultureInfo.InvariantCulture));
             }
 
+            if (o is decimal)
+            {
+                return new CyResourceEntry(((decimal)o).ToString(CultureInfo.InvariantCulture));
+            }
+
             // If this returns null, a runtime exception will occur later when we attempt to 
 			// call GetDWREntry(null). See LLR: GE.SFR.00533
 			if (o == null)
