@@ -450,7 +450,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
         void ICyBGElabClient.Run(CyElabInfo eInfo)
         {
             // Ensure the info is for same project
-            if (eInfo.Project.VirtualName == m_prjPath)
+            if (eInfo.Project.VirtualName == m_prjPath && eInfo.Design != null)
             {
                 m_control.UpdateDisplay(eInfo.Design.ElabRoot);
             }
