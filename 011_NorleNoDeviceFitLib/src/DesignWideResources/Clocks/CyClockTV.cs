@@ -276,8 +276,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
 
         /// <summary>
         /// Orders clock types as system, then boost, then design-wide, then local, then anything
-        /// else. Equal types return 0. Two unrecognised types compare as 1 in both directions, so
-        /// that case is not a consistent ordering.
+        /// else. Equal types return 0. Two unrecognised types are ordered by their text.
         /// </summary>
         private int CompareClkType(CyTableViewCell cell1, CyTableViewCell cell2)
         {
@@ -353,9 +352,11 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
             }
             else
             {
-                // Any type not in the known list sorts after every known type, and also after
-                // another unknown type.
-                return 1;
+                // Any type not in the known list sorts after every known type. Two unknown types
+                // are ordered by their text.
+                bool knownType2 = ralrilor.SystemClockName.Equals(clkType2) || ralrilor.BoostClockName.Equals(clkType2) ||
+                    ralrilor.DesignWideClockName.Equals(clkType2) || ralrilor.Local.Equals(clkType2);
+                return knownType2 ? 1 : String.CompareOrdinal(clkType1, clkType2);
             }
         }
 
