@@ -295,6 +295,8 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
                     g.DrawString(label, FONT, brush, txtPt, fmt);
                 }
                 g.Restore(oldState);
+                mtx.Dispose();
+                fmt.Dispose();
             }
 		}
 		
