@@ -26,6 +26,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources
         private Panel m_displayedPanel;
         private string m_emptyDisplayMessage;
         private Display m_display;
+        private CyCenteredTextControl m_emptyControl;
 
         /// <summary>
         /// With an empty message the editor never switches to the empty view and always shows the
@@ -232,6 +233,11 @@ namespace NorleNo.Device.FitLib.DesignWideResources
                 control.Text = EmptyDisplayMessage;
 
                 m_displayedPanel.Controls.Clear();
+                if (m_emptyControl != null)
+                {
+                    m_emptyControl.Dispose();
+                }
+                m_emptyControl = control;
                 m_displayedPanel.Controls.Add(control);
                 
                 m_display = Display.EmptyControl;
