@@ -52,8 +52,11 @@ namespace NorleNo.Device.FitLib.DesignWideResources.EEPROM
 
         CyAutoErr ICyAutoDwrCategoryEEPROM.GetData(UInt32 startAddress, out byte[] data)
         {
-            // The count is the full size, so any start above the base fails the range check.
-            return ((ICyAutoDwrCategoryEEPROM)this).GetData(startAddress, GetModel().NumAddresses, out data);
+            // The count runs from the start to the end of the memory.
+            CyEepromModel model = GetModel();
+            UInt32 relStart = startAddress - model.EepromBaseAddress;
+            UInt32 count = relStart < model.NumAddresses ? model.NumAddresses - relStart : 0;
+            return ((ICyAutoDwrCategoryEEPROM)this).GetData(startAddress, count, out data);
         }
 
         /// <summary>
