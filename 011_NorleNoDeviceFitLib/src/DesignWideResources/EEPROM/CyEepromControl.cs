@@ -593,7 +593,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.EEPROM
         {
             uint baseAddress = m_model.EepromBaseAddress;
             int rowNum = (int)((address - baseAddress) / m_bytesPerRow);
-            int colNum = (int)((address - baseAddress) % m_bytesPerRow);
+            int colNum = (int)(((address - baseAddress) % m_bytesPerRow) / m_bytesPerElement);
 
             if (m_tv.Rows.Count > rowNum && m_tv.Rows[rowNum].Cells.Count > colNum)
             {
@@ -612,7 +612,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.EEPROM
         {
             // This is true when a cell holds changed text that has not been applied yet.
             // CommitChanges applies it.
-            get { return m_tv.IsCurrentCellDirty && !m_tv.IsCurrentCellInEditMode; }
+            get { return m_tv.IsCurrentCellDirty; }
         }
 
         /// <summary>True while the open cell holds typed text not yet applied.</summary>
@@ -722,7 +722,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.EEPROM
                 openFileDialog.RestoreDirectory = true;
 
                 string suggestedName = m_lastFileName;
-                if (String.IsNullOrEmpty(suggestedName) && !File.Exists(Path.Combine(openFileDialog.InitialDirectory, suggestedName)))
+                if (String.IsNullOrEmpty(suggestedName) || !File.Exists(Path.Combine(openFileDialog.InitialDirectory, suggestedName)))
                 {
                     suggestedName = project.DisplayName + ".csv";
                     if (!File.Exists(Path.Combine(openFileDialog.InitialDirectory, suggestedName)))
