@@ -144,6 +144,10 @@ namespace NorleNo.Device.FitLib.DesignWideResources.FlashSecurity
             // Null when no level is selected, e.g. after FlashProtectionLevel was set to a level
             // not in the list.
             CyProtectionLevelComboItem item = m_levelComboBox.SelectedItem as CyProtectionLevelComboItem;
+            if (item == null)
+            {
+                return;
+            }
             
             OnProtectionLevelChanged(new CyFlashSecurityEventArgs(item.FlashProtectionLevel, min, max));
         }
