@@ -220,7 +220,11 @@ namespace NorleNo.Device.FitLib.DesignWideResources.GlobalSignals
             {
                 CyFlatTerminal t = amuxes[j];
                 CyFlatInst pInst = t.Inst;
-                processedMuxes.Add(pInst);
+                // A differential mux has two independent sides, so its instance is not marked.
+                if (pInst.ElabInst.ActiveParams[CyPkVRefModel.AMUX_PARAM_TYPE].ValueAsInt != CyPkVRefModel.AMUX_PARAM_TYPE_DIFFERENTIAL)
+                {
+                    processedMuxes.Add(pInst);
+                }
 
                 //Ignore Mux "outputs", only process Mux "inputs"
                 if (string.Compare(t.Name, CyPkVRefModel.AMUX_A_OUT_TERM_NAME, true) != 0
@@ -258,8 +262,8 @@ namespace NorleNo.Device.FitLib.DesignWideResources.GlobalSignals
         }
 
         /// <summary>
-        /// Queues the mux terminals reached from this output, except those on muxes already
-        /// handled, which prevents endless loops. Index 0 is used for the output terminal as well.
+        /// Queues the mux terminals reached from this output, except those already queued or on
+        /// muxes already handled, which prevents endless loops. Index 0 is used for the output terminal as well.
         /// </summary>
         protected void _processAMuxTerminal(CyFlatTerminal amuxOutTerm, List<CyFlatTerminal> amuxes, List<CyFlatInst> processedMuxes)
         {
@@ -267,9 +271,9 @@ namespace NorleNo.Device.FitLib.DesignWideResources.GlobalSignals
             _findDestinations(amuxOutTerm, CyPkVRefModel.VREF_TERM_IDX, ods);
             foreach (CyFlatTerminal terminal in ods)
             {
-                // processedMuxes only holds instances that have already been dequeued, so a mux
-                // that is queued but not yet processed can be added again.
-                if (!processedMuxes.Contains(terminal.Inst))
+                // processedMuxes only holds instances that have already been dequeued, so the
+                // queue itself is checked as well.
+                if (!processedMuxes.Contains(terminal.Inst) && !amuxes.Contains(terminal))
                 {
                     amuxes.Add(terminal);
                 }
