@@ -80,7 +80,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins {
 				int row = Array.IndexOf(CyPinPackage.GridChipRowTags, pos[0]);
 				// The rest of the position string is parsed as the column number; a non-numeric
 				// remainder makes Int32.Parse throw.
-				int posInRow = Int32.Parse(pos.Substring(1));
+				int posInRow = Int32.Parse(pos.Substring(1)) - 1;
 				PointF worldLoc = GetPinWorldLoc(posInRow, row);
 				// Names longer than 6 characters get a smaller font so they fit inside the pin
 				// circle.
@@ -171,10 +171,10 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins {
 			// These equations TEST whether pos -1 and row -1 work to get a world point on the border of the
 			// package...which is handy for labels
 			RectangleF chipBounds = m_chipShape.ChipBody.EditBounds;
-			// Columns are counted from the right edge: position 0 sits SideSpace + PinDiameter in
-			// from Right, and each later position steps 35 pixels (28 + 7) left. Position -1 lands
-			// 7 pixels outside the body, which is used for the column labels.
-			x = chipBounds.Right - SideSpace - PinDiameter - pinPosition * (PinDiameter + SpaceBetweenPins);
+			// Columns are counted from the left edge: position 0 sits SideSpace in from Left, and
+			// each later position steps 35 pixels (28 + 7) right. Position -1 lands 25 pixels left
+			// of Left, which is used for the row labels.
+			x = chipBounds.Left + SideSpace + pinPosition * (PinDiameter + SpaceBetweenPins);
 			// Rows are counted down from Top. Row -1 lands 25 pixels above Top (10 - 35), which
 			// places the row labels.
 			y = m_chipShape.ChipBody.EditBounds.Top + SideSpace +  row * (PinDiameter + SpaceBetweenPins);
