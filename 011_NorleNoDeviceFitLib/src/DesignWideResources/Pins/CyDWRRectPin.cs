@@ -33,6 +33,12 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins {
 
         public static readonly CyStyle TrueTouchPinStyle = new CyStyle(null, Brushes.DarkSlateBlue);
 
+        private static readonly Pen AssignedPinBorder = new Pen(Color.Black, 2);
+
+        private static readonly Pen UnassignedPinBorder = new Pen(Color.LightGray, 1);
+
+        private static readonly Pen ErrorPinBorder = new Pen(Color.Black, 0f);
+
         private const int PinSpacer = 5;
 
         internal const Single PIN_INFO_SCALE = 0.75f;
@@ -288,13 +294,13 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins {
 
         private static CyStyle GetErrorStyle()
         {
-            return new CyStyle(new Pen( Color.Black, 0f), Brushes.Red);
+            return new CyStyle(ErrorPinBorder, Brushes.Red);
         } 
 
         private CyStyle GetStyle()
         {
             // A two-pixel black border marks an assigned pin in every drop-target colour.
-            Pen border = (LogicalPin != null) ? new Pen(Color.Black, 2) : null;
+            Pen border = (LogicalPin != null) ? AssignedPinBorder : null;
 
             // A drop-target state overrides the error, lock and pin-type colours; only Unset and
             // unknown values fall through to them.
@@ -341,7 +347,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins {
             {
                 return DebugPinStyle;
             }
-            Pen border = (LogicalPin != null) ? new Pen(Color.Black, 2) : new Pen(Color.LightGray, 1);
+            Pen border = (LogicalPin != null) ? AssignedPinBorder : UnassignedPinBorder;
             return GetStdPortPinStyle(border);
         }
 
@@ -399,9 +405,12 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins {
                         // Vertical text plus a half-turn about pos makes top and bottom names read
                         // along the rotated pin; the near/far alignment is swapped to match.
                         fmt.FormatFlags |= StringFormatFlags.DirectionVertical;
-                        Matrix m = g.Transform;
-                        m.Multiply(GetMatrixRotateAt(180, pos), MatrixOrder.Prepend);
-                        g.Transform = m;
+                        using (Matrix m = g.Transform)
+                        using (Matrix rot = GetMatrixRotateAt(180, pos))
+                        {
+                            m.Multiply(rot, MatrixOrder.Prepend);
+                            g.Transform = m;
+                        }
                         break;
 
                     case CyPinLocation.SOUTH:
@@ -411,9 +420,12 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins {
 
                         fmt.Alignment = StringAlignment.Near;
                         fmt.FormatFlags |= StringFormatFlags.DirectionVertical;
-                        m = g.Transform;
-                        m.Multiply(GetMatrixRotateAt(180, pos), MatrixOrder.Prepend);
-                        g.Transform = m;
+                        using (Matrix m = g.Transform)
+                        using (Matrix rot = GetMatrixRotateAt(180, pos))
+                        {
+                            m.Multiply(rot, MatrixOrder.Prepend);
+                            g.Transform = m;
+                        }
                         break;
 
                     case CyPinLocation.EAST:

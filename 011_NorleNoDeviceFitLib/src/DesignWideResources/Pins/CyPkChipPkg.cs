@@ -58,6 +58,10 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
         private bool m_isBeingUnassigned;
         private bool m_isDraggingSource;
 
+        private static readonly Pen AssignedPinBorder = new Pen(Color.Black, 2);
+
+        private static readonly Pen UnassignedPinBorder = new Pen(Color.LightGray, 1);
+
         private CyDropTargetState m_dropState;
 
         /// <summary>
@@ -256,7 +260,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
 
         private static CyStyle GetErrorStyle()
         {
-            return new CyStyle(new Pen(Color.Black, 2), Brushes.Red);
+            return new CyStyle(AssignedPinBorder, Brushes.Red);
         }
 
         public CyDropTargetState DropTargetState
@@ -305,7 +309,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
         {
             // During a drag, unassigned pins are drawn without a border, and assigned pins get a
             // thick black one.
-            Pen border = LogicalPin == null ? null : new Pen(Color.Black, 2);
+            Pen border = LogicalPin == null ? null : AssignedPinBorder;
 
             switch (DropTargetState)
             {
@@ -351,7 +355,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
             {
                 // Unassigned port pins get a thin light-gray outline. Assigned ones get a thick
                 // black outline.
-                Pen border = (LogicalPin == null) ? new Pen(Color.LightGray, 1) : new Pen(Color.Black, 2);
+                Pen border = (LogicalPin == null) ? UnassignedPinBorder : AssignedPinBorder;
                 return GetStdPortPinStyle(border);
             }
         }
