@@ -39,7 +39,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
         public override int GetHashCode()
         {
             // Uses the same four fields as Equals, so equal instances hash alike.
-            return State.GetHashCode() ^ Details.GetHashCode() ^ IsPreferred.GetHashCode() ^ Phase.GetHashCode();
+            return State.GetHashCode() ^ (Details == null ? 0 : Details.GetHashCode()) ^ IsPreferred.GetHashCode() ^ Phase.GetHashCode();
         }
 
         public override string ToString()
