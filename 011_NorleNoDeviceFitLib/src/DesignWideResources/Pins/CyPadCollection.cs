@@ -512,18 +512,20 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
                         // spaces.
                         var m1 = GetCollection(pinModel, tokens[0], tokens[1], NumberStyles.None);
                         err = m1.Error;
-                        if (err.IsOk)
+                        if (err.IsNotOk)
                         {
-                            buffer = m1.Value;
+                            return null;
                         }
+                        buffer = buffer == null ? m1.Value : buffer.Concat(m1.Value).ToList();
                         break;
                     case 3:
                         var m2 = GetCollection(pinModel, tokens[0], tokens[1], tokens[2], NumberStyles.None);
                         err = m2.Error;
-                        if (err.IsOk)
+                        if (err.IsNotOk)
                         {
-                            buffer = m2.Value;
+                            return null;
                         }
+                        buffer = buffer == null ? m2.Value : buffer.Concat(m2.Value).ToList();
                         break;
                     default:
                         err = new CyErr(String.Format(ralrilor.InvalidPinAssignment_InvalidFormat, str));
