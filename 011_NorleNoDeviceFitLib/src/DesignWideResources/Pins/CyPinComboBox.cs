@@ -189,7 +189,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
 
                     if (NativeMethods.GetListBoxHandle(this.Handle, out hwnd))
                     {
-                        Point controlOrigin = PointToScreen(Location);
+                        Point controlOrigin = PointToScreen(Point.Empty);
 
                         // Calculate the right edge of the working area
                         Rectangle workingArea = Screen.GetWorkingArea(this);
@@ -311,11 +311,13 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
                 {
                     // The text stays on one line and ends with an ellipsis when it is too long,
                     // matching the width worked out in ApplyCellStyleToEditingControl.
-                    StringFormat format = new StringFormat();
-                    format.FormatFlags = StringFormatFlags.NoWrap;
-                    format.Trimming = StringTrimming.EllipsisCharacter;
+                    using (StringFormat format = new StringFormat())
+                    {
+                        format.FormatFlags = StringFormatFlags.NoWrap;
+                        format.Trimming = StringTrimming.EllipsisCharacter;
 
-                    e.Graphics.DrawString(text, font, brush, textRect, format);
+                        e.Graphics.DrawString(text, font, brush, textRect, format);
+                    }
                 }
 
                 // ... and focus rectangle
