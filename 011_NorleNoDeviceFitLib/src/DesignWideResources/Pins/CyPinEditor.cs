@@ -515,7 +515,8 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
                 pin.IsBeingUnassigned = false;
             }
 
-            if (m_sourceControl == m_dgv || m_sourceControl == m_pinEdCanvas)
+            if ((m_sourceControl == m_dgv || m_sourceControl == m_pinEdCanvas) &&
+                e.Data.GetDataPresent(typeof(CyContiguousLogicalSegment).ToString(), true))
             {
                 CyContiguousLogicalSegment info = (CyContiguousLogicalSegment)e.Data.GetData(typeof(CyContiguousLogicalSegment));
 
@@ -1167,9 +1168,9 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
                 return;
             }
 
-            // Accepts only CyLogicalPin data, and only from a drag that started on the canvas. The
-            // drop handler then unassigns that pin's segment.
-            if (e.Data.GetDataPresent(typeof(CyLogicalPin).ToString(), true))
+            // Accepts only segment data, and only from a drag that started on the canvas. The
+            // drop handler then unassigns that segment.
+            if (e.Data.GetDataPresent(typeof(CyContiguousLogicalSegment).ToString(), true))
             {
                 e.Effect = (m_sourceControl == m_pinEdCanvas) ? e.AllowedEffect : DragDropEffects.None;
                 return;
@@ -1185,7 +1186,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
                 return;
             }
 
-            CyLogicalPin info = (CyLogicalPin)e.Data.GetData(typeof(CyLogicalPin));
+            CyContiguousLogicalSegment info = (CyContiguousLogicalSegment)e.Data.GetData(typeof(CyContiguousLogicalSegment));
             UnAssign(info);
         }
 
