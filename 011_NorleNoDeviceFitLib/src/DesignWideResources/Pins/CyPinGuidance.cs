@@ -95,9 +95,14 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
                 CyPad pin0 = guidance0.Pins.Count > 0 ? guidance0.Pins[0] : null;
                 CyPad pin1 = guidance1.Pins.Count > 0 ? guidance1.Pins[0] : null;
 
-                result = pin0.Port.CompareTo(pin1.Port);
-                if (result == 0)
-                    result = pin0.PortPin.CompareTo(pin1.PortPin);
+                if (pin0 == null || pin1 == null)
+                    result = (pin0 == null ? 0 : 1) - (pin1 == null ? 0 : 1);
+                else
+                {
+                    result = pin0.Port.CompareTo(pin1.Port);
+                    if (result == 0)
+                        result = pin0.PortPin.CompareTo(pin1.PortPin);
+                }
             }
             return result;
         }
