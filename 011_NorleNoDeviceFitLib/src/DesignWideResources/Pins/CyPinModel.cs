@@ -506,11 +506,11 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
                             {
                                 continue;
                             }                            
-                            ret._setStoredData(guid, index, data.Type, pad.Port, pad.PortPin);
+                            ret._setStoredData(guid, index, data.Type, pad.Port, pad.PortPin, data.FileWriteTimeUTC);
                             break;
 
                         case CyDWRPinAssignmentType.Unassigned:
-                            ret._setStoredData(guid, index, data.Type, -1, -1);
+                            ret._setStoredData(guid, index, data.Type, -1, -1, data.FileWriteTimeUTC);
                             break;
                     }
                 }
@@ -583,6 +583,11 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
 
             private void _setStoredData(string logicalPinGUID, string logicalPinNumber, CyDWRPinAssignmentType type, int portNumber, int portOffset)
             {
+                _setStoredData(logicalPinGUID, logicalPinNumber, type, portNumber, portOffset, DateTime.UtcNow);
+            }
+
+            private void _setStoredData(string logicalPinGUID, string logicalPinNumber, CyDWRPinAssignmentType type, int portNumber, int portOffset, DateTime fileTimeUtc)
+            {
                 switch (type)
                 {
                     case CyDWRPinAssignmentType.Locked:
@@ -598,10 +603,10 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
                             CyDictionary<string, CyResourceEntry> fileTimeToAssignment = new CyDictionary<string, CyResourceEntry>();
                             
                             CyResourceEntry assignmentEntry = CreateAssignmentEntry(portNumber, portOffset);
-                            // Each unlocked entry is keyed by the current UTC file time, so on
-                            // read it counts as newer than any fitter output written before this
+                            // Each unlocked entry is keyed by the given UTC file time, so on
+                            // read it counts as newer than any fitter output written before that
                             // moment.
-                            fileTimeToAssignment.Add(DateTime.UtcNow.ToFileTimeUtc().ToString(), assignmentEntry);
+                            fileTimeToAssignment.Add(fileTimeUtc.ToFileTimeUtc().ToString(), assignmentEntry);
                             
                             CyResourceEntry unlockedEntry = new CyResourceEntry(fileTimeToAssignment);
                             _set(unlocked, logicalPinGUID, logicalPinNumber, unlockedEntry);
@@ -613,7 +618,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
                             CyDictionary<string, CyResourceEntry> unassigned = GetOrCreateUnassignedData();
                             // Unassigned entries record only the time, so a later fitter run can
                             // override the user's unassignment.
-                            CyResourceEntry unassignedEntry = new CyResourceEntry(DateTime.UtcNow.ToFileTimeUtc().ToString());
+                            CyResourceEntry unassignedEntry = new CyResourceEntry(fileTimeUtc.ToFileTimeUtc().ToString());
                             _set(unassigned, logicalPinGUID, logicalPinNumber, unassignedEntry);
                         } 
                         break;
