@@ -427,10 +427,8 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
             : base(bodyBounds)
         {
             float partX = bodyBounds.X + bodyBounds.Width / 2f;
-            // This assigns Height to bodyBounds.Y and then uses it as the text's Y. It does not
-            // add the two. bodyBounds is a struct copy, so the body shape built in the base
-            // constructor is unaffected.
-            float partY = (bodyBounds.Y = bodyBounds.Height);
+            // The text's Y is the body's bottom edge, so the text sits below the body.
+            float partY = (bodyBounds.Y + bodyBounds.Height);
 
             StringFormat fmt = new StringFormat()
             {
