@@ -27,6 +27,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Resources
 
         protected CyTableView<CyTableViewRowSelector> m_table;
         private CyCenteredTextControl m_noPrjMsg;
+        private System.Drawing.Font m_headerFont;
         private CyCommandID ID;
         private string DisplayName;
 
@@ -144,6 +145,11 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Resources
                 prjMgr.CurrentProjectChanged -= new EventHandler<CyPrjMgmtWrkspcCurPrjChangeEventArgs>(prjMgr_CurrentProjectChanged);
                 // Drops both RfrMgr registrations made in the constructor.
                 RfrMgr.UnRegisterAllActions(this);
+                if (m_headerFont != null)
+                {
+                    m_headerFont.Dispose();
+                    m_headerFont = null;
+                }
             }
 
             base.Dispose(disposing);
@@ -262,7 +268,11 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Resources
             row.DefaultCellStyle.BackColor = CyBasic.GaldeniaColorBrandBlue;
             row.DefaultCellStyle.BorderSides = CyTableViewBorderSides.Bottom;
             // Bold copy of the table's default font at the same size.
-            row.DefaultCellStyle.Font = new System.Drawing.Font(m_table.DefaultCellStyle.Font.FontFamily, m_table.DefaultCellStyle.Font.Size, System.Drawing.FontStyle.Bold);
+            if (m_headerFont == null)
+            {
+                m_headerFont = new System.Drawing.Font(m_table.DefaultCellStyle.Font.FontFamily, m_table.DefaultCellStyle.Font.Size, System.Drawing.FontStyle.Bold);
+            }
+            row.DefaultCellStyle.Font = m_headerFont;
         }
         private void SetupSubHeaderStyle(CyTableViewRow row)
         {
