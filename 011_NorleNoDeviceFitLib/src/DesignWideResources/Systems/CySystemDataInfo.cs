@@ -277,10 +277,10 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Systems
         /// <returns>True iff the value change was accepted and changed</returns>
         public bool pvt_SetValue(string value)
         {
-            // With no validator, no value is ever accepted. The validator gets this item and the
+            // With no validator, every value is accepted. The validator gets this item and the
             // candidate value, and only its IsOk decides. IsValid and IsReadOnly are not checked
             // here.
-            bool success = (Validator != null) && Validator(this, value).IsOk;
+            bool success = (Validator == null) || Validator(this, value).IsOk;
             if (success)
                 m_curValue = value;
             return success;
