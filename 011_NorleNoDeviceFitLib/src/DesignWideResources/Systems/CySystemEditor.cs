@@ -220,7 +220,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Systems
             {
                 // Reset changes data, so it is blocked while locked. Expand and collapse only
                 // change the view and stay available.
-                return !Locked && IsActiveEditor;
+                return IsActiveEditor && !Locked;
             }
             else if (commandId == ExpandButtonID)
             {
