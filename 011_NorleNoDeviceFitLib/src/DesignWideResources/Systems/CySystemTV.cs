@@ -615,7 +615,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Systems
 
 
                     //if different update value
-                    if (visCell.Value != null && visCell.Value.ToString() != data.Value)
+                    if (visCell.Value == null || visCell.Value.ToString() != data.Value)
                          childRow.SetValueCellData(data.Value);
                 }
             }
@@ -672,22 +672,21 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Systems
 
             String[] dataDisplayInfo = data.DisplayInfo;
 
-            if (dataDisplayInfo.Length == rowDisplayInfo.Count)
+            if (dataDisplayInfo.Length >= rowDisplayInfo.Count)
             {
                 for (int i = rowDisplayInfo.Count - 1; i >= 0; i--)
                 {
-                    // Only reached when both path lengths are equal, so the first test is never
-                    // true and every entry of equal length is accepted as a match. A row with a
-                    // path of another length also matches, since the method returns true whenever
-                    // no mismatch was found.
-                    if (dataDisplayInfo.Length <= i && dataDisplayInfo[i] != rowDisplayInfo[i])
+                    // Index i of the row path is level Count - 1 - i of the entry path, so a row
+                    // matches when its path is a prefix of the entry's path.
+                    if (dataDisplayInfo[rowDisplayInfo.Count - 1 - i] != rowDisplayInfo[i])
                     {
                         return false;
                     }
                 }
+                return true;
             }
             
-            return true;
+            return false;
         }
 
         private void RemoveUnavailableRows(CyTableViewRowCollection rows, 
