@@ -370,7 +370,7 @@ namespace NorleNo.Device.FitLib.Models
             var lastSurveyTime = DateTime.ParseExact(tmpString3,
                 DATE_FORMAT,
                 CyCustomizer.DefaultCulture, // Use default culture for transferability.
-                DateTimeStyles.AssumeUniversal);
+                DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
 
             var data = new List<CyFeedbackCompData>();
 
