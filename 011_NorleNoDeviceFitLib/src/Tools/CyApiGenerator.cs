@@ -285,8 +285,9 @@ namespace NorleNo.Device.FitLib.Tools
                     // whose instance cannot be created is skipped without a message.
                     foreach (var validComp in model.GetSelectedValidComponents(componentNames))
                     {
-                        CyInst compInst = CyInst.CreateInst(validComp.ComponentName, context, new Dictionary<string, string>(), out err);
-                        if (err.IsOk)
+                        CyErr instErr;
+                        CyInst compInst = CyInst.CreateInst(validComp.ComponentName, context, new Dictionary<string, string>(), out instErr);
+                        if (instErr.IsOk)
                         {
                             CyBlockInst instBlock = GetInstDebugInfo(validComp, compInst.Params, model.GetDwCompInstName(validComp), regMap.FullName, shortNameVisitor, ctx);
                             regMap.AddSubBlock(instBlock);
@@ -603,7 +604,7 @@ namespace NorleNo.Device.FitLib.Tools
                 return new CyErr(exc);
             }
 
-            if (listOfMods.Count > 1)
+            if (listOfMods.Count > 0)
             {
                 fit.DisabledSheetNameConversionsPerformed(m_messageManager, string.Join(", ", listOfMods));
             }
@@ -1008,8 +1009,10 @@ namespace NorleNo.Device.FitLib.Tools
                     }
 
                     CyPair<string, Encoding> content = ReadFileContents(file);
+                    if (content == null)
+                        return new CyRsltOrErr<IEnumerable<CyAPICustomizer>>(new CyErr("Unable to read API file: " + file));
                     CyCustBuildTypeEnum custBuildType = CyBuildType.GetCustBuildTypeFromType(buildType);
-                    // content must be non-null. An unreadable API file has no error path here.
+                    // An unreadable API file has already been reported and returns an error above.
                     CyAPICustomizer output = new CyAPICustomizer(file, fileName, content.First, content.Second, customBuildTypeDict, custBuildType, null);
                     apis.Add(output);
                 }
