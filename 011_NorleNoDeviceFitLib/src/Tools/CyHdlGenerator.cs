@@ -721,6 +721,11 @@ namespace NorleNo.Device.FitLib.Tools
                 // its descendants' instances. If it is popped early, parents come out before
                 // children and the control and timing files get the wrong section order.
                 CySchematic sch = stack.Peek();
+                if (visited.ContainsKey(sch))
+                {
+                    stack.Pop();
+                    continue;
+                }
 
                 int childrenToVisit = 0;
                 bool visitedDummy;
