@@ -351,7 +351,7 @@ namespace NorleNo.Device.FitLib.Tools
             {
                 try
                 {
-                    CyDictionary<string, string> instanceDic = new CyDictionary<string, string>(new CyTemplateAPIDict(instParams));
+                    CyDictionary<string, string> instanceDic = new CyDictionary<string, string>(new CyTemplateAPIDict(instParams), CyStringComparer.OrdinalIgnoreCase);
                     using (StreamReader reader = new StreamReader(file))
                     {
                         string expandedFileContents = CyTemplate.ExpandString(reader.ReadToEnd(), instanceDic, ctx);
@@ -969,7 +969,7 @@ namespace NorleNo.Device.FitLib.Tools
                     {
                         // This is a copy, so adding enum keys never changes the caller's
                         // dictionary.
-                        customBuildTypeDict = new Dictionary<string, string>(buildTypeDict);//make a copy to modify
+                        customBuildTypeDict = new Dictionary<string, string>(buildTypeDict, buildTypeDict.Comparer);//make a copy to modify
 
                         StringBuilder builder = new StringBuilder();
                         if (master != null)

@@ -29,7 +29,7 @@ namespace NorleNo.Device.FitLib.Tools
         /// </summary>
         /// <param name="paramValues">value dictionary</param>
         public CyTemplateAPIDict(Dictionary<string, string> paramValues)
-            : base(paramValues)
+            : base(paramValues, paramValues.Comparer)
         {
         }
 
