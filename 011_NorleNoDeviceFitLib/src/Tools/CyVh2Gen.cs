@@ -145,8 +145,9 @@ namespace NorleNo.Device.FitLib.Tools
             {
                 comment = string.Format(comment, args);
             }
-            // The first line gets no indent here. Each embedded newline is rewritten so that every
+            // The first line is indented here too. Each embedded newline is rewritten so that every
             // continued line is indented again and prefixed with "-- ".
+            WriteIndent();
             m_writer.WriteLine("-- " + comment.Replace("\n", m_writer.NewLine + Indent() + "-- "));
         }
 
@@ -492,7 +493,7 @@ namespace NorleNo.Device.FitLib.Tools
                     {
                         int remain;
                         value = Math.DivRem(value, baseValue, out remain);
-                        buff.Add(HEXDIGITS[remain]);
+                        buff.Add(HEXDIGITS[Math.Abs(remain)]);
                     }
                 }
                 buff.Reverse();
@@ -516,7 +517,7 @@ namespace NorleNo.Device.FitLib.Tools
             // decimal point. The exponent is added because a VHDL real literal needs one here, so
             // 1.5 gives "1.5e0" and 1E-05 is left as it is.
             String stringify = value.ToString("r", System.Globalization.CultureInfo.InvariantCulture);
-            if (-1 == stringify.IndexOf('e'))
+            if (-1 == stringify.IndexOfAny(new char[] { 'e', 'E' }))
             {
                 stringify += "e0";
             }
@@ -539,15 +540,15 @@ namespace NorleNo.Device.FitLib.Tools
             Type type = value.GetType();
 
             // Booleans are handled before the IsPrimitive check because they are primitive too and
-            // would otherwise print "True". Other primitives use ToString, which follows the
-            // current culture. Null throws.
+            // would otherwise print "True". Other primitives are converted with the invariant
+            // culture. Null throws.
             if (type == typeof(Boolean))
             {
                 return FormatBit((Boolean)value);
             }
             else if (type.IsPrimitive)
             {
-                return value.ToString();
+                return Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
             }
             else
             {
@@ -591,7 +592,7 @@ namespace NorleNo.Device.FitLib.Tools
                 string en = match.Groups.Count > 2 ? match.Groups[2].Value : string.Empty;
                 string tail = match.Groups.Count > 3 ? match.Groups[3].Value : string.Empty;
 
-                return '\\' + ident.Replace(@"\", @"\\") + '\\' + en + tail;
+                return '\\' + ident.Replace(@"\", @"\\") + '\\' + en;
             }
             return identifier;
         }
