@@ -79,11 +79,18 @@ namespace NorleNo.Device.FitLib.Tools
                 // Yell at report file so we can call external program that needs to peek into report file
                 options.ReportFile.StopReporting();
 
-                int exitCode = RunWarp(options);
-                options.ReportFile.StartReporting(true);
-                // A new writer is needed because StartReporting may give back a different stream.
-                writer = new CyBookmarkWriter(options.ReportFile.ReportFileStream);
-                writer.WriteEnd();
+                int exitCode;
+                try
+                {
+                    exitCode = RunWarp(options);
+                }
+                finally
+                {
+                    options.ReportFile.StartReporting(true);
+                    // A new writer is needed because StartReporting may give back a different stream.
+                    writer = new CyBookmarkWriter(options.ReportFile.ReportFileStream);
+                    writer.WriteEnd();
+                }
 
                 // These files are listed as leftovers of the run whether or not the run succeeded.
                 tempFiles.Add("wrp.rpt");
