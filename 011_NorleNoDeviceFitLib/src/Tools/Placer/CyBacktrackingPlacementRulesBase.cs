@@ -76,7 +76,7 @@ namespace NorleNo.Device.FitLib.Tools.Placer
 
             if (cell.BlockType != block.BlockType)
             {
-                return new CyErr(ralrilor.Placer_LocationTypeMismatch, cell, block.Location);
+                return new CyErr(ralrilor.Placer_LocationTypeMismatch, cell.Name, block.Location);
             }
 
             var existingCellLocation = placement.GetLocation(cell);
