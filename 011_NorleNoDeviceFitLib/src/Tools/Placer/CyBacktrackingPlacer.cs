@@ -281,9 +281,9 @@ namespace NorleNo.Device.FitLib.Tools.Placer
             if (mostConstrainedCell != null)
             {
                 var curOptions = data.UnplacedCells[mostConstrainedCell];
-                // The dead-end check uses the preferred count when a preferred list exists, yet
-                // the assignment still indexes the full option list.
-                int options = data.PreferredPlacements.ContainsKey(mostConstrainedCell) ? data.PreferredPlacements[mostConstrainedCell].Count : curOptions.Count;
+                // The dead-end check uses the preferred count when a non-empty preferred list
+                // exists, yet the assignment still indexes the full option list.
+                int options = data.PreferredPlacements.ContainsKey(mostConstrainedCell) && data.PreferredPlacements[mostConstrainedCell].Count > 0 ? data.PreferredPlacements[mostConstrainedCell].Count : curOptions.Count;
                 if (options == 0)
                 {
                     // Dead End. Need to back track.
