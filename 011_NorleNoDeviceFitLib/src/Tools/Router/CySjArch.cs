@@ -9,6 +9,7 @@ using NorleNo.Device.FitLib.Tools;
 using System.Xml.Schema;
 using System.IO;
 using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
 
 
 namespace NorleNo.Device.FitLib.Tools.Router
@@ -340,13 +341,13 @@ namespace NorleNo.Device.FitLib.Tools.Router
             writer.WriteAttributeString (CySjArch.ATTR_Y2, Y2.ToString ());
             // Zero values are omitted, so a zero and an unset value give the same XML.
             if (RperLen != 0.0) {
-                writer.WriteAttributeString (CySjArch.ATTR_R_PER_LEN, RperLen.ToString ());
+                writer.WriteAttributeString (CySjArch.ATTR_R_PER_LEN, RperLen.ToString (CultureInfo.InvariantCulture));
             }
             if (CperLen != 0.0) {
-                writer.WriteAttributeString (CySjArch.ATTR_C_PER_LEN, CperLen.ToString ());
+                writer.WriteAttributeString (CySjArch.ATTR_C_PER_LEN, CperLen.ToString (CultureInfo.InvariantCulture));
             }
             if (Delay != 0.0) {
-                writer.WriteAttributeString (CySjArch.ATTR_DELAY, Delay.ToString ());
+                writer.WriteAttributeString (CySjArch.ATTR_DELAY, Delay.ToString (CultureInfo.InvariantCulture));
             }
 
             foreach (KeyValuePair<int,CySjNet> conn in m_nets) {
@@ -489,13 +490,13 @@ namespace NorleNo.Device.FitLib.Tools.Router
                 writer.WriteAttributeString (CySjArch.ATTR_BUFFERED, CySjArch.ToXmlValue (Buffered.Value));
             }
             if (Capacitance != null && Capacitance.Value != owner.Capacitance) {
-                writer.WriteAttributeString (CySjArch.ATTR_CAPACITANCE, Capacitance.Value.ToString ());
+                writer.WriteAttributeString (CySjArch.ATTR_CAPACITANCE, Capacitance.Value.ToString (CultureInfo.InvariantCulture));
             }
             if (Resistance != null && Resistance.Value != owner.Resistance) {
-                writer.WriteAttributeString (CySjArch.ATTR_RESISTANCE, Resistance.Value.ToString ());
+                writer.WriteAttributeString (CySjArch.ATTR_RESISTANCE, Resistance.Value.ToString (CultureInfo.InvariantCulture));
             }
             if (Delay != null && Delay.Value != owner.Delay) {
-                writer.WriteAttributeString (CySjArch.ATTR_DELAY, Delay.Value.ToString ());
+                writer.WriteAttributeString (CySjArch.ATTR_DELAY, Delay.Value.ToString (CultureInfo.InvariantCulture));
             }
 
             writer.WriteEndElement ();
@@ -562,13 +563,13 @@ namespace NorleNo.Device.FitLib.Tools.Router
             writer.WriteStartElement (CySjArch.ELEM_SWITCHES);
             writer.WriteAttributeString (CySjArch.ATTR_BUFFERED, CySjArch.ToXmlValue (Buffered));
             if (Capacitance != 0.0) {
-                writer.WriteAttributeString (CySjArch.ATTR_CAPACITANCE, Capacitance.ToString ());
+                writer.WriteAttributeString (CySjArch.ATTR_CAPACITANCE, Capacitance.ToString (CultureInfo.InvariantCulture));
             }
             if (Resistance != 0.0) {
-                writer.WriteAttributeString (CySjArch.ATTR_RESISTANCE, Resistance.ToString ());
+                writer.WriteAttributeString (CySjArch.ATTR_RESISTANCE, Resistance.ToString (CultureInfo.InvariantCulture));
             }
             if (Delay != 0.0) {
-                writer.WriteAttributeString (CySjArch.ATTR_DELAY, Delay.ToString ());
+                writer.WriteAttributeString (CySjArch.ATTR_DELAY, Delay.ToString (CultureInfo.InvariantCulture));
             }
 
             foreach (CySjSwitch sw in Switches.Values) {
@@ -632,7 +633,7 @@ namespace NorleNo.Device.FitLib.Tools.Router
                 writer.WriteAttributeString (CySjArch.ATTR_NET, Net.Name);
             }
             if (Capacitance != 0.0) {
-                writer.WriteAttributeString (CySjArch.ATTR_CAPACITANCE, Capacitance.ToString ());
+                writer.WriteAttributeString (CySjArch.ATTR_CAPACITANCE, Capacitance.ToString (CultureInfo.InvariantCulture));
             }
                 
             writer.WriteEndElement ();
