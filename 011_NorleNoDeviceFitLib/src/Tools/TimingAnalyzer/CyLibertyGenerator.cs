@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -232,7 +233,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
         /// <param name="value">value of the attribute</param>
         public void AttrNum(string name, decimal value)
         {
-            AttrRaw(name, value.ToString());
+            AttrRaw(name, value.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -244,7 +245,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
         {
             // The round-trip format keeps every significant digit, so reading the file back gives
             // the same double.
-            AttrRaw(name, string.Format("{0:r}", value));
+            AttrRaw(name, string.Format(CultureInfo.InvariantCulture, "{0:r}", value));
         }
 
         /// <summary>
@@ -254,9 +255,9 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
         /// <param name="value">value of the attribute</param>
         public void AttrDelay(string name, double value)
         {
-            // Delays are rounded to three decimals, e.g. 1.23456 becomes 1.235. The current
-            // culture is used, so a culture with a comma decimal separator writes 1,235.
-            AttrRaw(name, string.Format("{0:0.000}", value));
+            // Delays are rounded to three decimals, e.g. 1.23456 becomes 1.235. The invariant
+            // culture is used, so the decimal separator is always a period.
+            AttrRaw(name, string.Format(CultureInfo.InvariantCulture, "{0:0.000}", value));
         }
 
         /// <summary>
