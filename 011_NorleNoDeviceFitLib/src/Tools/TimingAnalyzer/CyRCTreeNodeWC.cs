@@ -39,10 +39,10 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
                     output  =   new CyRCTreeOutput(output);
                 }
                 output.Rii      +=   a.R22;
+                // Uses the output's own delay within b, so this line must stay above the update
+                // to output.Tdi below it.
+                output.TriRii   +=   (a.Tr2R22 + 2 * a.R22 * output.Tdi + a.R22 * a.R22 * b.Ct);
                 output.Tdi      +=   (a.R22*b.Ct + a.Td2);
-                // Uses b.Td2 rather than output.Tdi, so this line does not depend on the update
-                // above it.
-                output.TriRii   +=   (a.Tr2R22 + 2 * a.R22 * b.Td2 + a.R22 * a.R22 * b.Ct);
                 // R2i grows here instead of being zeroed, because the result is still a two-port
                 // node.
                 output.R2i      +=   a.R22;
