@@ -127,8 +127,12 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
         public void RenameCompDef(string oldName, string newName)
         {
             // An unknown oldName gives null here and then throws at the Name assignment. A newName
-            // already in use throws on Add after the old entry is removed.
+            // already in use throws before the old entry is removed.
             CyStaCompDef compDef = GetCompDef(oldName);
+            if (oldName != newName && m_compDefs.ContainsKey(newName))
+            {
+                throw new ArgumentException("A component definition with this name already exists.", "newName");
+            }
             m_compDefs.Remove(oldName);
             compDef.Name = newName;
             m_compDefs.Add(newName, compDef);
