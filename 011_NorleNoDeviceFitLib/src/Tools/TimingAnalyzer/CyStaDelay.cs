@@ -122,9 +122,9 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
             // The tolerant comparison decides the one- or two-value form, so nearly equal early
             // and late print as a single value, e.g. 1.0 and 1.0000001 give "1.000".
             if (Common.Base.CyBasic.CompareDoubles(Early, Late) != 0) {
-                return Early.ToString("0.000") + ":" + Late.ToString("0.000");
+                return Early.ToString("0.000", CultureInfo.InvariantCulture) + ":" + Late.ToString("0.000", CultureInfo.InvariantCulture);
             }
-            return Early.ToString("0.000");
+            return Early.ToString("0.000", CultureInfo.InvariantCulture);
         }
 
         /// <summary>
