@@ -6,7 +6,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
     /// Graph edge weight with a min and max delay; the single-value constructor sets both to the
     /// same delay.
     /// </summary>
-    [DebuggerDisplay("delay={MinDelay},{MaxDelay} signal={m_signalName}")]
+    [DebuggerDisplay("delay={MinDelay},{MaxDelay} signal={SignalName}")]
     public class CyStaEdge
     {
         public double MinDelay { get; set; }
