@@ -799,7 +799,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer {
             }
 
             StringBuilder nextSB = new StringBuilder();
-            ReportCycleWalkDownActive(node, active, prevSB, nextSB);
+            ReportCycleWalkDownActive(node, active, prev == node ? new StringBuilder() : prevSB, nextSB);
             // This happens when no node on the loop has a port, so the port list stays empty.
             if (nextSB.Length == 0) {
                 nextSB = prevSB;
