@@ -197,8 +197,8 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
                 sb.Append("\"");
                 AddAttr(new CyStaLibAttribute("related_pin", sb.ToString()));
                 // Delays are written with two decimals, so 1.236 is written as 1.24.
-                AddAttr(new CyStaLibAttribute("intrinsic_rise", String.Format("{0:0.00}", intrinsic_rise)));
-                AddAttr(new CyStaLibAttribute("intrinsic_fall", String.Format("{0:0.00}", intrinsic_fall)));
+                AddAttr(new CyStaLibAttribute("intrinsic_rise", String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.00}", intrinsic_rise)));
+                AddAttr(new CyStaLibAttribute("intrinsic_fall", String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.00}", intrinsic_fall)));
             }
         }
 
