@@ -25,9 +25,10 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
         protected abstract Type GetDelayKeyType(string block);
 
         internal IDictionary<string, IDictionary> LoadParamDictionary(XmlNode condition, out CyErr err) {
-            // The condition's own element name is passed as the name that scale chains must not
+            // The condition's name attribute is passed as the name that scale chains must not
             // return to.
-            return LoadParamDictionaryRecursive(condition, condition.Name, 1.0, out err);
+            XmlElement condElem = condition as XmlElement;
+            return LoadParamDictionaryRecursive(condition, condElem != null ? condElem.GetAttribute(NAME) : condition.Name, 1.0, out err);
         }
 
         /// <summary>
@@ -70,12 +71,12 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
                     // A base equal to the starting name is not followed, which stops a one-step
                     // loop back to the start. Longer cycles through other conditions are not
                     // caught.
-                    if(baseName != origName) {
+                    if(!string.Equals(baseName, origName, StringComparison.OrdinalIgnoreCase)) {
                         string scaleStr = scaleElem.GetAttribute("scalefactor");
                         double scaleFactorVal;
-                        // The scalefactor is parsed with the current culture, unlike the delay
-                        // values, which use the invariant culture.
-                        if(!string.IsNullOrEmpty(baseName) && double.TryParse(scaleStr, out scaleFactorVal)) {
+                        // The scalefactor is parsed with the invariant culture, like the delay
+                        // values.
+                        if(!string.IsNullOrEmpty(baseName) && double.TryParse(scaleStr, NumberStyles.Float, CultureInfo.InvariantCulture, out scaleFactorVal)) {
                             CyStaCondition cond = new CyStaCondition(baseName);
                             XmlElement baseElem = null;
                             // The base is searched only among sibling elements under the same
@@ -241,6 +242,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
                         enums.Add(key, new CyStaDelay(min,max));
                     }
                 }
+                err = CyErr.Ok;
             }
             catch (Exception se)
             {
