@@ -287,7 +287,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
 
         public override object Clone()
         {
-            return new CyStaPathTsu(this);
+            return new CyStaPathTsu(this) { Violation = Violation };
         }
         #endregion
     }
@@ -350,14 +350,15 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
         }
 
         /// <summary>
-        /// Only Skew and ClockToD are copied beyond the base path; EffectiveClock and Violation are
-        /// not carried over to a clone.
+        /// Skew, ClockToD, EffectiveClock and Violation are copied beyond the base path.
         /// </summary>
         protected CyStaPathTscs(CyStaPathTscs pathTscs)
             : this((CyStaPath)pathTscs)
         {
             Skew = pathTscs.Skew;
             ClockToD = pathTscs.ClockToD;
+            EffectiveClock = pathTscs.EffectiveClock;
+            Violation = pathTscs.Violation;
         }
 
         public double Skew { get { return m_skew; } set { m_skew = value; } }
