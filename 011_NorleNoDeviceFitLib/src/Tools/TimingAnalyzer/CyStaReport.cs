@@ -670,19 +670,19 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
                                         }
                                         if (shortest)
                                         {
-                                            // In shortest mode the sink register's recovery value
+                                            // In shortest mode the sink register's removal value
                                             // is subtracted from the data arrival, and the node is
-                                            // labelled ".recovery". In longest mode its removal
-                                            // value is added, and the node is labelled ".removal".
+                                            // labelled ".removal". In longest mode its recovery
+                                            // value is added, and the node is labelled ".recovery".
                                             pathTsu.NodeList.Add(new CyStaPathNode(
                                                 baseName,
-                                                ".recovery", path.NodeList[path.NodeList.Count - 1].ArrivalTime - sink.Data.Recovery, CyStaNodeKind.SEPARATOR));
+                                                ".removal", path.NodeList[path.NodeList.Count - 1].ArrivalTime - sink.Data.Removal, CyStaNodeKind.SEPARATOR));
 
                                         }
                                         else
                                         {
                                             pathTsu.NodeList.Add(new CyStaPathNode(
-                                                baseName, ".removal", path.NodeList[path.NodeList.Count - 1].ArrivalTime + sink.Data.Removal, CyStaNodeKind.SEPARATOR));
+                                                baseName, ".recovery", path.NodeList[path.NodeList.Count - 1].ArrivalTime + sink.Data.Recovery, CyStaNodeKind.SEPARATOR));
                                         }
                                         // As in setup/hold, the clock bound is the opposite of the
                                         // data bound.
@@ -858,10 +858,10 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
                                     for (int i = len - path.NodeList.Count /* the point where we start */;
                                         i < len; ++i)
                                     {
-                                        // The clock-to-Q edge delay is added as MaxDelay, even in
-                                        // shortest mode. For example, 1.5 at a node plus a 0.6
-                                        // edge gives 2.1.
-                                        double arrivalTime = pathTco.NodeList[i].ArrivalTime + edge2.Data.MaxDelay;
+                                        // The clock-to-Q edge delay is added as MinDelay in
+                                        // shortest mode and MaxDelay otherwise. For example, 1.5
+                                        // at a node plus a 0.6 edge gives 2.1.
+                                        double arrivalTime = pathTco.NodeList[i].ArrivalTime + (shortest ? edge2.Data.MinDelay : edge2.Data.MaxDelay);
 
                                         pathTco.NodeList[i] = new CyStaPathNode(
                                             pathTco.NodeList[i],
