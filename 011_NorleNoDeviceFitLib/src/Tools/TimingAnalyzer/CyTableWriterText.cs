@@ -50,10 +50,10 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
         {
             // Only Unicode encodings can carry the line-art characters, so every other encoding
             // falls back to ASCII '+', '-' and '|'.
-            if (output.Encoding == Encoding.UTF7 ||
-                output.Encoding == Encoding.UTF8 ||
-                output.Encoding == Encoding.Unicode ||
-                output.Encoding == Encoding.UTF32)
+            if (output.Encoding.CodePage == Encoding.UTF7.CodePage ||
+                output.Encoding.CodePage == Encoding.UTF8.CodePage ||
+                output.Encoding.CodePage == Encoding.Unicode.CodePage ||
+                output.Encoding.CodePage == Encoding.UTF32.CodePage)
             {
                 SetUtf();
             }
@@ -324,7 +324,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
                 {
                     // When the sub-table starts at column 0 its left edge is the outer frame, so a
                     // T-joint is used instead of a corner.
-                    Output.Write((m_subTableStartCol == 0)? TLeft : TopLeftCorner);
+                    Output.Write((m_subTableStartCol == 0)? TLeft : (isStart ? TopLeftCorner : BottomLeftCorner));
                 }
                 else
                 {
@@ -340,7 +340,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
             // on a right T-joint.
             for (int i=m_subTableEndCol; i<Columns.Count; i++)
             {
-                Output.Write((i == m_subTableEndCol)? TopRightCorner : ' ');
+                Output.Write((i == m_subTableEndCol)? (isStart ? TopRightCorner : BottomRightCorner) : ' ');
                 for (int j=0; j<Columns[i].Width; j++)
                 {
                     Output.Write(' ');
@@ -359,7 +359,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
             StringBuilder str = new StringBuilder (IndentString);
             for (int j=0; j<m_subTableStartCol; j++)
             {
-                str.Append(VerticalLine);
+                str.Append((j == 0)? VerticalLine : ' ');
                 for (int i=0; i<Columns[j].Width; i++)
                 {
                     str.Append(' ');
@@ -373,7 +373,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
                 {
                     str.Append (' ');
                 }
-                str.Append (VerticalLine);
+                str.Append ((j == Columns.Count - 1)? VerticalLine : ' ');
             }
             Output.WriteLine (str.ToString());
         }
