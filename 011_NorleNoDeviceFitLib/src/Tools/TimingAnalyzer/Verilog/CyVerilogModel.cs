@@ -422,8 +422,8 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
                     bool anyDefined = false;
 
                     // The width is taken from the absolute difference, so [7:0] and [0:7] both
-                    // give 8 bits. The loop below names bits 0..size-1, whatever the declared
-                    // bounds are.
+                    // give 8 bits. The loop below names bits upward from the lower declared
+                    // bound.
                     var size = Math.Abs((int)(range.Item2 - range.Item1)) + 1;
                     var exprs = new ICyVerilogExpr[size];
 
@@ -432,7 +432,8 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
                     // set on a 3-bit port gives { name[0:0], const, name[2:2] }.
                     for (uint i = 0; i < exprs.Length; i++)
                     {
-                        var varName = string.Format("{0}[{1}]", port.Name, i);
+                        var bit = Math.Min(range.Item1, range.Item2) + i;
+                        var varName = string.Format("{0}[{1}]", port.Name, bit);
                         if (portValues.TryGetValue(varName, out val))
                         {
                             //The "bit" has a constraint, so we can represent it as a constant
@@ -442,7 +443,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
                         else
                         {
                             //The "bit" has no constraint, so we have to create a no-op slice
-                            exprs[i] = new CyVerilogExprSlice(port.Name, Tuple.Create(i, i));
+                            exprs[i] = new CyVerilogExprSlice(port.Name, Tuple.Create(bit, bit));
                         }
                     }
 
@@ -583,7 +584,8 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
 
                     foreach (var topPortNode in topPortNodes)
                     {
-                        ret.Graph.CreateEdge(srcNode, topPortNode, 0.0);
+                        if (srcNode != null)
+                            ret.Graph.CreateEdge(srcNode, topPortNode, 0.0);
                     }
                 }
             }
@@ -596,7 +598,8 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
                     var targNode = inTarg.Node;
                     foreach (var topPortNode in topPortNodes)
                     {
-                        ret.Graph.CreateEdge(topPortNode, targNode, 0.0);
+                        if (targNode != null)
+                            ret.Graph.CreateEdge(topPortNode, targNode, 0.0);
                     }
                 }
             }
