@@ -176,7 +176,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
                     writer.WriteLine("{0} (", primInst.Gate);
                     for (var i = 0; i < inst.Connections.Count; i++)
                     {
-                        if (i == 0)
+                        if (i != 0)
                         {
                             writer.WriteLine(spacing);
                         }
@@ -192,7 +192,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
                 writer.WriteLine("{0} {1}(", inst.Module, namedInst != null ? namedInst.Name : "");
                 for (var i = 0; i < inst.Connections.Count; i++)
                 {
-                    if (i == 0)
+                    if (i != 0)
                     {
                         writer.WriteLine(spacing);
                     }
@@ -949,7 +949,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
                     var valCnc = value as CyVerilogExprConcat;
 
                     // Parts beyond the shorter of the two concats are ignored.
-                    var count = Math.Min(valCnc.Expression.Length, cnc.Expression.Length);
+                    var count = valCnc == null ? 0 : Math.Min(valCnc.Expression.Length, cnc.Expression.Length);
                     for (var i = 0; i < count; i++)
                     {
                         // individually evaluate the ports to see if they're slices or something else, then add
@@ -1057,7 +1057,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
         private void MergeFlattenedSubmodule(string instName, IList<CyVerilogPortConnection> portConn, CyVerilogModule module)
         {
             // make everything in this submodule unique by including the name of the instance it is flattened into
-            var mappings = portConn.ToDictionary(p => p.Port, p => p.Expression);
+            var mappings = portConn.ToDictionary(p => char.IsDigit(p.Port[0]) && module.GetPort(p.Port) != null ? module.GetPort(p.Port).Name : p.Port, p => p.Expression);
 
             // map the wires
             foreach (var wire in module.Wires)
