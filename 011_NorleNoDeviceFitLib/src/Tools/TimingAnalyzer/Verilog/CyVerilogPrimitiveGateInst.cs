@@ -175,10 +175,10 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
                 {
                     nonConstantInputs.Add(Connections[i].Port);
                 }
-                else if (expr == CyVerilogExprConst.One)
+                else if (((CyVerilogExprConst)CyVerilogExprConcat.TryUnpackSingleConcat(expr)).IntValue != 0)
                 {
-                    // This compares by reference; it relies on Create returning the shared One for
-                    // every 1-bit value of 1.
+                    // The constant is read after unpacking; any nonzero value counts as a 1, as in
+                    // ConstrainXor.
                     ++invCount;
                 }
             }
