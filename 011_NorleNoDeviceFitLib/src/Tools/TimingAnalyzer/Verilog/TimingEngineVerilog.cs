@@ -381,16 +381,15 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
                 {
                     if (input.Edge.Item1 == CyVerilogTableInputValues.ZERO && input.Edge.Item2 == CyVerilogTableInputValues.ONE)
                     {
-                        // Once the result is NONUNATE, a later rising row sets it back to
-                        // RISING_EDGE, so the result depends on the order of the rows.
-                        ret = ret == CyVerilogIORelation.FALLING_EDGE
+                        // Once the result is NONUNATE, it stays NONUNATE whatever rows follow.
+                        ret = (ret == CyVerilogIORelation.FALLING_EDGE || ret == CyVerilogIORelation.NONUNATE)
                             ? CyVerilogIORelation.NONUNATE
                             : CyVerilogIORelation.RISING_EDGE;
                         
                     }
                     else if (input.Edge.Item1 == CyVerilogTableInputValues.ONE && input.Edge.Item2 == CyVerilogTableInputValues.ZERO)
                     {
-                        ret = ret == CyVerilogIORelation.RISING_EDGE
+                        ret = (ret == CyVerilogIORelation.RISING_EDGE || ret == CyVerilogIORelation.NONUNATE)
                             ? CyVerilogIORelation.NONUNATE
                             : CyVerilogIORelation.FALLING_EDGE;
                     }
