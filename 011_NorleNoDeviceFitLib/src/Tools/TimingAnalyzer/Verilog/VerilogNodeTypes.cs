@@ -232,7 +232,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
                 }
             }
 
-            return new CyVerilogExprConst(new CyVerilogInt(width, value));
+            return Create(new CyVerilogInt(width, value));
         }
 
         public override bool Equals(object obj)
@@ -398,9 +398,9 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
         }
 
         /// <summary>
-        /// Simplifies with constants: AND with 0 gives 0, and AND with non-zero gives the other
-        /// side. OR with 1 gives 1, and OR with anything other than 1 gives the other side. Other
-        /// operators are rebuilt without folding.
+        /// Simplifies with constants: AND with 0 gives 0, and AND with all ones gives the other
+        /// side. OR with all ones gives the constant, and OR with 0 gives the other side. Other
+        /// constants and operators are rebuilt without folding.
         /// </summary>
         public ICyVerilogExpr Substitute(IDictionary<string, ICyVerilogExpr> exprValues)
         {
@@ -414,22 +414,22 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
                 case CyVerilogBinaryOperator.BITWISE_AND:
                     if (constExpr1 != null)
                     {
-                        if (constExpr1.IntValue != 0)
+                        if (IsAllOnes(constExpr1))
                         {
                             return substExpr2;
                         }
-                        else
+                        else if (constExpr1.IntValue == 0)
                         {
                             return constExpr1;
                         }
                     }
                     else if (constExpr2 != null)
                     {
-                        if (constExpr2.IntValue != 0)
+                        if (IsAllOnes(constExpr2))
                         {
                             return substExpr1;
                         }
-                        else
+                        else if (constExpr2.IntValue == 0)
                         {
                             return constExpr2;
                         }
@@ -439,24 +439,24 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
                 case CyVerilogBinaryOperator.BITWISE_OR:
                     if (constExpr1 != null)
                     {
-                        // The test is for a value of exactly 1, so a multi-bit constant such as
-                        // 2'b10 counts as non-dominant and is dropped.
-                        if (constExpr1.IntValue != 1)
+                        // Only 0 and all ones fold; a multi-bit constant such as 2'b10 is kept
+                        // in a rebuilt expression.
+                        if (constExpr1.IntValue == 0)
                         {
                             return substExpr2;
                         }
-                        else
+                        else if (IsAllOnes(constExpr1))
                         {
                             return constExpr1;
                         }
                     }
                     else if (constExpr2 != null)
                     {
-                        if (constExpr2.IntValue != 1)
+                        if (constExpr2.IntValue == 0)
                         {
                             return substExpr1;
                         }
-                        else
+                        else if (IsAllOnes(constExpr2))
                         {
                             return constExpr2;
                         }
@@ -465,6 +465,12 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
             }
 
             return new CyVerilogBinaryExpr(substExpr1, Operator, substExpr2);
+        }
+
+        private static bool IsAllOnes(CyVerilogExprConst constExpr)
+        {
+            uint mask = constExpr.Width >= 32 ? uint.MaxValue : (((uint)1 << (int)constExpr.Width) - 1);
+            return (constExpr.IntValue & mask) == mask;
         }
 
         public ICyVerilogExpr TakeSlice(uint first, uint second)
