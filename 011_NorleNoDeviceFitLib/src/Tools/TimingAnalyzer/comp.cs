@@ -744,7 +744,11 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
             var compDefs = new List<CyStaCompDef>(Design.CompDefMgr.CompDefs);
             foreach (CyStaCompDef def in compDefs)
             {
-                TransformCompDef(def);
+                err = TransformCompDef(def);
+                if (err.IsNotOk)
+                {
+                    return err;
+                }
             }
 
             // Retrieve list of comps.  Removing an input comp also removes
@@ -756,7 +760,11 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
             {
                 if (!Model.IsIgnoredComp(comp.CompDefName))
                 {
-                    TransformComponent(comp);
+                    err = TransformComponent(comp);
+                    if (err.IsNotOk)
+                    {
+                        return err;
+                    }
                 }
                 else
                 {
