@@ -635,7 +635,7 @@ public static class sta
         {
             /* summary format provides the format of the resulting summary in the United States English Culture */
             /* It will be displayed exactly as specified */
-            string summaryFormat = "Unexpected buffer input \\\"{0}\\\" in route \\\"{1}\\\"";
+            string summaryFormat = "Unexpected buffer input \"{0}\" in route \"{1}\"";
 
             /* description format provides the format of the resulting description in the United States English Culture */
             /* It will be displayed exactly as specified */
