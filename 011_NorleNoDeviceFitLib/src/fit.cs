@@ -1342,9 +1342,9 @@ namespace NorleNo.Device.FitLib
             const string details = @"There was an error when attempting to delete a file. Try to manually delete the file to work around the issue.";
             string summaryLoc = msgMgr.GetLocalizedSummary("fit", "M0034", summary);
             string detailsLoc = msgMgr.GetLocalizedDesc("fit", "M0034", details);
-            // The arguments are passed in the order file, error. That order decides which value
+            // The arguments are passed in the order error, file. That order decides which value
             // lands in {0} and which in {1}.
-            string summaryID = string.Format(summaryLoc, file, error);
+            string summaryID = string.Format(summaryLoc, error, file);
             CyDocLoc docLoc;
             // SUMMARY format. The path appears only inside the summary text.
             string logMsg = msgMgr.CyFormatMsg(out docLoc, "fit", "M0034",
