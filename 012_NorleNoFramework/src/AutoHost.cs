@@ -83,6 +83,7 @@ namespace NorleNo.Framework
 		/// </summary>
 		private void AutomationThreadStart(object o)
 		{
+			AppDomain auto_domain = null;
 			try
 			{
 				string[] args = o as string[];
@@ -95,7 +96,7 @@ namespace NorleNo.Framework
 				Evidence evidence = AppDomain.CurrentDomain.Evidence;
 				PermissionSet perms = new PermissionSet(PermissionState.Unrestricted);
 
-				AppDomain auto_domain = AppDomain.CreateDomain(
+				auto_domain = AppDomain.CreateDomain(
 					"Automator Domain", evidence, ads, perms);
 
 				// Loading by full name rather than by path makes the new domain probe its own
@@ -119,12 +120,14 @@ namespace NorleNo.Framework
 					m_autoPlugin.Execute(m_autoApp);
 					m_autoPlugin.Cleanup();
 					AppDomain.Unload(auto_domain);
+					auto_domain = null;
 				}
 			}
 			catch (AppDomainUnloadedException)
 			{
 				// If the plug-in domain is unloaded while it is still in use, the application
 				// exits.
+				auto_domain = null;
 				m_autoApp.Exit();
 			}
 			catch (ThreadAbortException e)
@@ -134,6 +137,20 @@ namespace NorleNo.Framework
 			catch (Exception e)
 			{
 				CyApp.CurrentMsgMgr.Write(String.Format("Automation ERROR: Exception while loading AppDomain: {0}", e));
+			}
+			finally
+			{
+				if (auto_domain != null)
+				{
+					try
+					{
+						AppDomain.Unload(auto_domain);
+					}
+					catch (Exception e)
+					{
+						CyApp.CurrentMsgMgr.Write(String.Format("Automation ERROR: Exception while unloading AppDomain: {0}", e));
+					}
+				}
 			}
 		}
 
@@ -196,6 +213,11 @@ namespace NorleNo.Framework
 
 			// Empty entries are dropped, so consecutive commas never produce empty fields.
 			string[] splitArg = automatorArg.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+			if (splitArg.Length < 2)
+			{
+				CyApp.CurrentMsgMgr.Write(string.Format("Automation ERROR: The {0} argument is missing the type name.", m_autoArg));
+				return;
+			}
 
 			automatorArgs[FILE_IDX] = splitArg[0];
 			automatorArgs[TYPE_IDX] = splitArg[1];
@@ -215,6 +237,7 @@ namespace NorleNo.Framework
 			{
 				// The assembly is loaded here only to read the full name that the automation
 				// domain loads by.
+				automatorArgs[FILE_IDX] = Path.GetFullPath(automatorArgs[FILE_IDX]);
 				Assembly asm = Assembly.LoadFile(automatorArgs[FILE_IDX]);
 				automatorArgs[ASSEMBLY_IDX] = asm.FullName;
 			}
