@@ -140,7 +140,9 @@ namespace NorleNo.Framework
             return SafeCall(() =>
                 {
                     ICyDocument doc = GetDocument();
-                    return doc.SaveAs(info);
+                    CyAutoErr err = doc.SaveAs(info);
+                    m_docName = doc.CanonicalName;
+                    return err;
                 });
         }
 
