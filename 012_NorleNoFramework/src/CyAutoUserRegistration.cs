@@ -208,8 +208,9 @@ namespace NorleNo.Framework
                     {
                         // note: first deleting the whole tree may fail e.g. when the parent key has been 
                         // created as read-only, in which case we continue by deleting the registration key only
-                        if (!TryDeleteSubKey(registrySubKey, hklm))
-                            TryDeleteSubKey(existingHklmEntry.Name, hklm);
+                        if (!TryDeleteSubKey(registrySubKey, hklm) &&
+                            !TryDeleteSubKey(existingHklmEntry.Name.Substring(hklm.Name.Length + 1), hklm))
+                            return new CyAutoErr("Failed to delete the machine registry entry");
                         existingHklmEntryDeleted = true;
                     }
                 }
