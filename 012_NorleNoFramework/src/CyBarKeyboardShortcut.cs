@@ -43,9 +43,9 @@ namespace NorleNo.Framework
                 string shortcutString = string.Format( "{0}, {1}", BarKeyboardShortcut.GetKeyString( ChordKey ), BarKeyboardShortcut.GetKeyString( Key ) );
                 return shortcutString;
             }
-            // Without a chord key this calls the local GetKeyString, which hides the base version.
+            // Without a chord key this calls the base GetKeyString explicitly, as the local one hides it.
             // The chord branch calls the base version explicitly.
-            return GetKeyString( Key );
+            return BarKeyboardShortcut.GetKeyString( Key );
         }
     }
 }
