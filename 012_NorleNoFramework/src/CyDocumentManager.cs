@@ -300,43 +300,45 @@ namespace NorleNo.Framework
                 {
                     if (!string.IsNullOrEmpty(file.CanonicalName))
                     {
-                        filesByName.Add(file.CanonicalName, file);
+                        filesByName[file.CanonicalName] = file;
                     }
                     else
                     {
-                        filesByName.Add(file.ShortName, file);
+                        filesByName[file.ShortName] = file;
                     }
                 }
 
-                CyFileListDialog dialog = new CyFileListDialog(string.Format(Resource1.FilesNeedSavingBeforeCloseMsg, Resource1.closing), filesByName.Keys, "understanding_norleno/framework/modified_files.htm");
-                dialog.Text = Resource1.ModifiedFilesTitleText;
-                dialog.CheckAll();
-
-                CyApp app = CyApp.GetCurrentApp();
-                CyStsMsgDisp.CyDialogResult result = fmk.SaveOnClosing(app.MessageManager, dialog);
-                if (result == CyStsMsgDisp.CyDialogResult.YES)
+                using (CyFileListDialog dialog = new CyFileListDialog(string.Format(Resource1.FilesNeedSavingBeforeCloseMsg, Resource1.closing), filesByName.Keys, "understanding_norleno/framework/modified_files.htm"))
                 {
-                    foreach (string path in dialog.CheckedFilePaths)
+                    dialog.Text = Resource1.ModifiedFilesTitleText;
+                    dialog.CheckAll();
+
+                    CyApp app = CyApp.GetCurrentApp();
+                    CyStsMsgDisp.CyDialogResult result = fmk.SaveOnClosing(app.MessageManager, dialog);
+                    if (result == CyStsMsgDisp.CyDialogResult.YES)
                     {
-                        SaveDocNoNotify(filesByName[path]);
+                        foreach (string path in dialog.CheckedFilePaths)
+                        {
+                            SaveDocNoNotify(filesByName[path]);
+                        }
+                        // DocumentsSaved is raised once, after every checked file has been saved, and
+                        // lists the checked names.
+                        OnDocumentsSaved(new CyValueEventArgs<IEnumerable<string>>(dialog.CheckedFilePaths));
+                        return;
                     }
-                    // DocumentsSaved is raised once, after every checked file has been saved, and
-                    // lists the checked names.
-                    OnDocumentsSaved(new CyValueEventArgs<IEnumerable<string>>(dialog.CheckedFilePaths));
-                    return;
+                    if (result == CyStsMsgDisp.CyDialogResult.NO)
+                    {
+                        return;
+                    }
+                    if (result == CyStsMsgDisp.CyDialogResult.CANCEL)
+                    {
+                        e.Cancel = true;
+                        return;
+                    }
+                    // Any other dialog result only asserts, and the form goes on closing without
+                    // saving.
+                    Trace.Assert(false, "Case occurred that shouldn't be possible");
                 }
-                if (result == CyStsMsgDisp.CyDialogResult.NO)
-                {
-                    return;
-                }
-                if (result == CyStsMsgDisp.CyDialogResult.CANCEL)
-                {
-                    e.Cancel = true;
-                    return;
-                }
-                // Any other dialog result only asserts, and the form goes on closing without
-                // saving.
-                Trace.Assert(false, "Case occurred that shouldn't be possible");
             }
         }
 
@@ -765,6 +767,7 @@ namespace NorleNo.Framework
                         modifiedFiles[path].ReloadFile();
                     }
                 }
+                dialog.Dispose();
             }
 
             if (unmodifiedFiles.Count > 0)
@@ -799,6 +802,7 @@ namespace NorleNo.Framework
                         DocumentManagerSettings.AutoReloadFiles = dialog.ReloadWithoutPrompting;
                     }
                 }
+                dialog.Dispose();
             }
         }
 
@@ -810,7 +814,7 @@ namespace NorleNo.Framework
         public static bool IsFirstReloadQuery(string canonicalName, ref DateTime previousQueryTime)
         {
             bool isFirst = false;
-            DateTime lastWrite = File.GetLastWriteTimeUtc(canonicalName);
+            DateTime lastWrite = File.GetLastWriteTime(canonicalName);
             if (lastWrite > previousQueryTime)
             {
                 previousQueryTime = lastWrite > DateTime.Now ? lastWrite : DateTime.Now;
@@ -995,8 +999,8 @@ namespace NorleNo.Framework
                     {
                         fmk.ErrorOpeningFile(app.MessageManager, canonical, err.Message);
                     }
-                    HookupMarginIndicators(doc as ICyMarginIndicatorDocument);
                     _addDoc(doc);
+                    HookupMarginIndicators(doc as ICyMarginIndicatorDocument);
                     doc.TabText = Path.GetFileName(canonical);
                     DocumentOpened(new CyDocumentEventArgs(doc), doc);
                     if (doc.ValidAsRecentFile())
@@ -2060,7 +2064,7 @@ namespace NorleNo.Framework
             if (indicator.LineNumber != newLineLocation)
             {
                 int oldLineLocation = indicator.LineNumber;
-                CyMarginIndicatorMovingEventArgs movingArgs = new CyMarginIndicatorMovingEventArgs(indicator, oldLineLocation, indicator.LineNumber);
+                CyMarginIndicatorMovingEventArgs movingArgs = new CyMarginIndicatorMovingEventArgs(indicator, oldLineLocation, newLineLocation);
                 OnIndicatorMoving(movingArgs);
                 if (!movingArgs.Cancel)
                 {
@@ -2682,6 +2686,10 @@ namespace NorleNo.Framework
                 m_framework = framework;
                 m_framework.SelectedDocumentChanged += m_framework_SelectedDocumentChanged;
                 m_currDoc = m_framework.SelectedDocument as ICyFindReplaceDoc;
+                if (m_currDoc != null)
+                {
+                    m_currDoc.SelectionInfoChanged += m_currDoc_SelectionInfoChanged;
+                }
             }
 
             protected override void Dispose(bool wasUser)
@@ -2875,6 +2883,7 @@ namespace NorleNo.Framework
                 catch (Exception ex)
                 {
                     proxy.Resume();
+                    proxy.m_suspendObj = null;
                     err = new CyErr(ex);
                 }
                 return proxy;
