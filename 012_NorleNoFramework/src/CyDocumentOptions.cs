@@ -106,7 +106,6 @@ namespace NorleNo.Framework
 
             m_extnTextBox.Text = m_settings.ExternalFileExtns_v2;
             m_rightClickCB.Checked = m_settings.RightClickSelectPage;
-            m_settings.Save();
             m_loading = false;
         }
 
