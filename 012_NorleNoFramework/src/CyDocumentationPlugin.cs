@@ -804,6 +804,10 @@ namespace NorleNo.Framework
             {
                 result = new CyErr("{0}: {1}", info.FileName, fnf.Message);
             }
+            finally
+            {
+                process.Dispose();
+            }
 
             // A launch the user cancelled, such as declining an elevation prompt, is not reported
             // as an error. The check matches the English message text, so it depends on the OS
