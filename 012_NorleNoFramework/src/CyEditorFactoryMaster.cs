@@ -186,7 +186,7 @@ namespace NorleNo.Framework
             else
             {
                 // Try the default editor...
-                if (m_defaultFactory.SupportsFindReplace)
+                if (m_defaultFactory != null && m_defaultFactory.SupportsFindReplace)
                 {
                     frDoc = m_defaultFactory.CreateFindReplaceProxyDoc(fileName);
                 }
