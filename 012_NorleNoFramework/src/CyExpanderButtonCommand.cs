@@ -112,6 +112,9 @@ namespace NorleNo.Framework
                     // Same offset rule as the constructor, but there is no assert that imageID was
                     // registered.
                     command.ImageIndex = framework.pvt_GetOffset(imageID) + imageIndex;
+                    CyExpanderButtonCommand existing = command as CyExpanderButtonCommand;
+                    if (existing != null)
+                        existing.m_imageID = imageID;
                 }
 
                 return command as CyExpanderButtonCommand;
