@@ -256,10 +256,10 @@ namespace NorleNo.Framework
         /// call.</returns>
         private Boolean EngCreationFailure()
         {
-            // An invalid engine leaves m_rType at its previous value. Only a missing engine
-            // reports eFR_FAIL.
+            // An invalid engine and a missing engine both report eFR_FAIL.
             if (m_eng != null && !m_eng.IsValidEngine)
             {
+                m_rType = CyAutoFwkFindResult.eFR_FAIL;
                 return true;
             }
 
