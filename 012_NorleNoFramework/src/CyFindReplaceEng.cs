@@ -768,6 +768,8 @@ namespace NorleNo.Framework
                 // count when its extension is filtered out.
                 m_totalFiles--;
                 GoToNextDocument();
+                needContinue = FinishedWithCurrentLine;
+                hasMoreLinesToSearch = HaveMoreLinesToSearch;
             }
 
             while (!m_cancelRequested && (!needContinue || hasMoreLinesToSearch)
@@ -786,7 +788,7 @@ namespace NorleNo.Framework
                         CyErr next2;
                         IList<CyDocLoc> nextV = m_currentDoc.GetDocLoc(m_currentID, matchStart, matchLen, m_cfg, out next2);
                         if (next2.IsNotOK)
-                        { GoToNextDocument(); continue; }
+                        { GoToNextDocument(); needContinue = FinishedWithCurrentLine; hasMoreLinesToSearch = HaveMoreLinesToSearch; continue; }
 
                         CyDocLoc next = nextV[0];
 
@@ -934,7 +936,7 @@ namespace NorleNo.Framework
             //Blank char
             regex = new Regex(":b");
             // Inside a character class the | is taken literally, so :b also matches a pipe.
-            original = regex.Replace(original, "[ |\t]");
+            original = regex.Replace(original, "[ \t]");
 
             //Integer
             regex = new Regex(":z");
@@ -944,11 +946,11 @@ namespace NorleNo.Framework
             regex = new Regex("<");
             // The < and > rules run last, so any < or > already produced by earlier substitutions
             // would be rewritten too.
-            original = regex.Replace(original, @"\b\w{1}");
+            original = regex.Replace(original, @"\b(?=\w)");
 
             //Match word end
             regex = new Regex(">");
-            original = regex.Replace(original, @"\w{1}\b");
+            original = regex.Replace(original, @"(?<=\w)\b");
 
             return original;
         }
@@ -1192,7 +1194,7 @@ namespace NorleNo.Framework
                     if (isMatch)
                     {
 
-                        match = m_cfg.ReplaceText;
+                        match = m_cfg.UseType == CyAutoFwkFindReplaceUseType.REGEXP ? m_match.Replace(match, m_cfg.ReplaceText, 1) : m_cfg.ReplaceText;
                         string res = item.Substring(0, start) + match + item.Substring(start + len);
 
                         // SetFindReplaceCfg is run again before writing. A failure is thrown into
@@ -1221,16 +1223,13 @@ namespace NorleNo.Framework
                             {
                                 // Searching down resumes just after the inserted text. Example:
                                 // start 4, ReplaceText "xyz" gives offset 7.
-                                m_currentOffset = start + m_cfg.ReplaceText.Length;
+                                m_currentOffset = start + match.Length;
                             }
                             else //UP
                             {
-                                int end = start + len;
-                                // Searching up resumes at the old match end minus the new length,
-                                // clamped at 0. Example: start 4, len 2, ReplaceText "abcde" gives
-                                // 6 - 5 = 1.
-                                int temp = end - m_cfg.ReplaceText.Length;
-                                m_currentOffset = temp < 0 ? 0 : temp;
+                                // Searching up resumes just before the inserted text. An offset of
+                                // -1 ends the line.
+                                m_currentOffset = m_cfg.UseType == CyAutoFwkFindReplaceUseType.NORMAL ? start - 1 : start;
                             }
                         }
                         else
@@ -1427,6 +1426,8 @@ namespace NorleNo.Framework
                                 m_inAccessibleFile = true;
                                 m_errorDetails = res.Message;
                                 GoToNextDocument();
+                                needContinue = FinishedWithCurrentLine;
+                                hasMoreLinesToSearch = HaveMoreLinesToSearch;
                                 continue;
                             }
                         }

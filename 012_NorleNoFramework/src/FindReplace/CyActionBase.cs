@@ -119,7 +119,7 @@ namespace NorleNo.Framework.FindReplace {
       original = regularExpressionRegexText.Replace(original, "($1)");
       original = regularExpressionRegexIdent.Replace(original, "\\b([a-zA-Z_$][a-zA-Z0-9_$]*)\\b");
       original = regularExpressionRegexQuote.Replace(original, @"((""[^""]*"")|('[^']*'))");
-      original = regularExpressionRegexSpaceOrTab.Replace(original, "[ |\t]");
+      original = regularExpressionRegexSpaceOrTab.Replace(original, "[ \t]");
       original = regularExpressionRegexDigit.Replace(original, "\\b[0-9]+\\b");
       original = regularExpressionRegexTagBegin.Replace(original, "(\\s|^)");
       original = regularExpressionRegexTagEnd.Replace(original, "(\\s|$)");
