@@ -60,6 +60,9 @@ namespace NorleNo.Framework
         // we can use a lock here since this class assumes it's a singleton.
         private static readonly object m_lock = new object(); 
 
+        // Serializes timer callbacks so batches reach the window in order.
+        private readonly object m_writeLock = new object();
+
         /// <summary>
         /// Creates a find result tool window. Use GetInstance to obtain the shared
         /// instance for a result window id.
@@ -130,7 +133,7 @@ namespace NorleNo.Framework
             if (userInvoked)
             {
                 // Stops further timer callbacks before the log they write to is disposed.
-                m_timer.Change(-1, -1);
+                m_timer.Dispose();
                 m_log.Dispose();
             }
             base.Dispose(userInvoked);
@@ -281,9 +284,12 @@ namespace NorleNo.Framework
             // Clears the on-screen log and both pending lists together so line indexes and
             // locations stay aligned for the new search.
             m_log.Clear();
-            m_buffer.Clear();
-            m_locationTable.Clear();
-            m_done = false;
+            lock (m_lock)
+            {
+                m_buffer.Clear();
+                m_locationTable.Clear();
+                m_done = false;
+            }
         }
 
         public int WindowId
@@ -326,33 +332,36 @@ namespace NorleNo.Framework
         /// </summary>
         public void UpdateResults(Object state)
         {
-            CyVector<string> resultsBuffer = DrainResults();
-            if (resultsBuffer.Count > 0)
+            lock (m_writeLock)
             {
-                //It would be nice to do the batching of results in this loop, but it cause the Find
-                //results window to be inconsitent wrt enablement of the Replace button.
-                //So we use the hack to do the write on a timer.
-                int count = resultsBuffer.Count;
-                int batchCount = 0;
-                // Lines go out in batches of 1000: 2500 results make three writes of 1000, 1000
-                // and 500 lines.
-                StringBuilder buffer = new StringBuilder(100000);
-                for (int i = 0; i < count; i++ )
+                CyVector<string> resultsBuffer = DrainResults();
+                if (resultsBuffer.Count > 0)
                 {
-                    if (batchCount == 1000) 
+                    //It would be nice to do the batching of results in this loop, but it cause the Find
+                    //results window to be inconsitent wrt enablement of the Replace button.
+                    //So we use the hack to do the write on a timer.
+                    int count = resultsBuffer.Count;
+                    int batchCount = 0;
+                    // Lines go out in batches of 1000: 2500 results make three writes of 1000, 1000
+                    // and 500 lines.
+                    StringBuilder buffer = new StringBuilder(100000);
+                    for (int i = 0; i < count; i++ )
+                    {
+                        if (batchCount == 1000) 
+                        {
+                            WriteStringToWindow(buffer.ToString());
+                            batchCount = 0;
+                            buffer = new StringBuilder(100000);
+                        }
+                        batchCount++;
+                        buffer.AppendLine(resultsBuffer[i]);
+                    }
+
+                    // write anything remaining in the buffer...
+                    if (batchCount != 0)
                     {
                         WriteStringToWindow(buffer.ToString());
-                        batchCount = 0;
-                        buffer = new StringBuilder(100000);
                     }
-                    batchCount++;
-                    buffer.AppendLine(resultsBuffer[i]);
-                }
-
-                // write anything remaining in the buffer...
-                if (batchCount != 0)
-                {
-                    WriteStringToWindow(buffer.ToString());
                 }
             }
         }
@@ -390,8 +399,12 @@ namespace NorleNo.Framework
             SyntaxEditor editor = (SyntaxEditor) sender;
             int line = editor.SelectedView.CurrentDisplayLine.DocumentLineIndex;
             // Guards against lines past the recorded entries, for example trailing empty lines.
-            if (line > m_locationTable.Count - 1) return;
-            CyDocLoc loc = m_locationTable[line];
+            CyDocLoc loc;
+            lock (m_lock)
+            {
+                if (line > m_locationTable.Count - 1) return;
+                loc = m_locationTable[line];
+            }
             if (loc == null) return;
             CyVector<CyDocLoc> locs = new CyVector<CyDocLoc>();
             locs.Add(loc);
