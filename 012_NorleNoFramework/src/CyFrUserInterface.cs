@@ -446,6 +446,8 @@ namespace NorleNo.Framework
 
             m_searchHiddenCheckBox.Checked = cfg.SearchHiddenEnabled;
 
+            m_useCheckBox.Checked = cfg.UseType != CyAutoFwkFindReplaceUseType.Normal;
+
             if (cfg.UseType == CyAutoFwkFindReplaceUseType.Normal)
                 m_expressionsComboBox.Enabled = false;
             else
@@ -508,11 +510,11 @@ namespace NorleNo.Framework
         }
 
         /// <summary>
-        /// The first history entry is copied in only while the look-in text is empty.
+        /// The first history entry is copied in only while the find text is empty.
         /// </summary>
         private void SetFindTextDefault()
         {
-            if (m_findComboBox.Items.Count > 0 && m_lookInComboBox.Text.Length == 0)
+            if (m_findComboBox.Items.Count > 0 && m_findComboBox.Text.Length == 0)
             {
                 m_findComboBox.Text = m_findComboBox.Items[0].ToString();
             }
