@@ -88,9 +88,9 @@ namespace NorleNo.Framework
 
             DocumentLine line;
             CyLogLanguageToken token;
-            // The end line is excluded, so a range that starts and ends on one line emits no
-            // tokens.
-            for (int i = startLine; i < endLine; ++i)
+            // The end line is included, so a range that starts and ends on one line still emits
+            // its tokens.
+            for (int i = startLine; i <= endLine; ++i)
             {
                 line = document.Lines[i];
                 for (int j = 0; j < m_regex.Count; ++j)
