@@ -96,6 +96,11 @@ namespace NorleNo.Framework
             else
             {
                 err = CyFile.Copy(templateFile, filename);
+                if (!CyErr.Ok.Equals(err))
+                {
+                    document = null;
+                    return false;
+                }
             }
 
             document = new CyNonReadablelDocument(filename);
