@@ -312,8 +312,8 @@ namespace NorleNo.Framework
                 return;
             }
 
-            // Pops before any push since construction or Clear are ignored. A pop does not reset
-            // the flag.
+            // Pops before any push since construction or Clear are ignored. A pop that returns
+            // to the root context clears the flag.
             if (m_popsPending)
             {
                 Int32 tmp = this.m_box.Document.Lines.Count;
@@ -322,6 +322,7 @@ namespace NorleNo.Framework
                 // parent.
                 m_curProvider.SetEndOfRange(curLine);
                 m_curProvider = m_curProvider.Parent;
+                m_popsPending = (m_curProvider.Parent != null);
             }
         }
 
