@@ -36,7 +36,7 @@ namespace NorleNo.Framework
         {
             // Returns the index after the nearest whitespace before startOffset, or 0 when none is
             // found.
-            for (int i = startOffset - 1; i > 0; --i)
+            for (int i = startOffset - 1; i >= 0; --i)
             {
                 if (Char.IsWhiteSpace(document[i]))
                     return i + 1;
@@ -223,10 +223,11 @@ namespace NorleNo.Framework
             {
                 int numToRemove = m_box.Lines.Length - m_maxLineCount;
 
-                int sz = m_box.Lines.Length - numToRemove;
-                string[] newLines = new string[sz];
-                Array.Copy(m_box.Lines, numToRemove, newLines, 0, sz);
-                m_box.Lines = newLines;
+                int removeEnd = m_box.GetFirstCharIndexFromLine(numToRemove);
+                m_box.ReadOnly = false;
+                m_box.Select(0, removeEnd);
+                m_box.SelectedText = String.Empty;
+                m_box.ReadOnly = true;
                 m_map.Chop(numToRemove);
             }
         }
