@@ -23,6 +23,9 @@ namespace NorleNo.Framework
         /// </summary>
         static Thread m_splashThread = null;
         static CySplashScreenForm m_form;
+        static readonly object m_lock = new object();
+        static bool m_closeRequested;
+        static bool m_shown;
         #endregion
           
         #region Methods
@@ -43,6 +46,10 @@ namespace NorleNo.Framework
                 //it tends to cause problems.
 
                 //So instead we're going to create a thread to handle it.
+                lock ( m_lock )
+                {
+                    m_closeRequested = false;
+                }
                 m_splashThread = CyBasic.CreateThreadWithInvariantCulture( _showSplashScreen );
                 
                 // The splash thread runs as a background thread so it never keeps the process
@@ -82,15 +89,25 @@ namespace NorleNo.Framework
             //for the message closing.  
             //
             //Should be okay, we always know if we've closed/started a splash screen.
-            if ( m_form != null )
+            CySplashScreenForm form;
+            lock ( m_lock )
             {
-                // Before the form is created on the splash thread, m_form is null and the call
-                // does nothing. A close issued that early leaves the splash up.
-                if ( m_form.InvokeRequired )
+                if ( !m_shown )
+                {
+                    m_closeRequested = true;
+                    return;
+                }
+                form = m_form;
+            }
+            if ( form != null )
+            {
+                // Before the form is shown on the splash thread, the close is recorded and
+                // carried out by the splash thread once the form is shown.
+                if ( form.InvokeRequired )
                 {
                     // Posts the close to the splash thread and blocks until it has run, so the
                     // form is gone when this method returns.
-                    IAsyncResult tempResult = m_form.BeginInvoke( new MethodInvoker( _closeSplashScreen ) );
+                    IAsyncResult tempResult = form.BeginInvoke( new MethodInvoker( _closeSplashScreen ) );
 
                     using ( System.Threading.WaitHandle waiter = tempResult.AsyncWaitHandle )
                     {
@@ -113,8 +130,24 @@ namespace NorleNo.Framework
         private static void _showSplashScreen()
         {
             m_form = new CySplashScreenForm();
+            ((Form)m_form).Shown += _onFormShown;
             // Runs the form's message loop on this thread until the form is disposed.
             m_form.ShowDialog();
+        }
+
+        private static void _onFormShown( object sender, EventArgs e )
+        {
+            lock ( m_lock )
+            {
+                if ( !m_closeRequested )
+                {
+                    m_shown = true;
+                    return;
+                }
+            }
+            // Posted like a close from another thread, so the form is disposed from its message
+            // loop, not while ShowDialog is still starting it.
+            m_form.BeginInvoke( new MethodInvoker( _closeSplashScreen ) );
         }
 
         #region CloseSplashScreen
@@ -125,6 +158,10 @@ namespace NorleNo.Framework
         {
             if ( m_form != null )
             {
+                lock ( m_lock )
+                {
+                    m_shown = false;
+                }
                 m_form.Dispose();
                 m_form = null;
                 m_splashThread = null;
