@@ -272,6 +272,8 @@ namespace NorleNo.Framework
             // The check settings are applied whether the command was just created or already
             // existed, so an existing command's check state is overwritten.
             CyStateSplitButtonCommand cmd = Obtain(framework, id, text, imageIndex, imageID);
+            if (cmd == null)
+                return null;
             cmd.Checkable = checkable;
             cmd.Checked = isChecked;
             cmd.CheckGroupName = checkGroupName;
