@@ -270,8 +270,12 @@ namespace NorleNo.Framework
                     if (!String.IsNullOrEmpty(panel.Text))
                     {
                         // Draw highlighted text
-                        e.Graphics.SetClip(progressBounds);
-                        e.Graphics.DrawString(panel.Text, this.StatusBarPanelDefaultFont, SystemBrushes.HighlightText, bounds, centerFormat);
+                        using (Region oldClip = e.Graphics.Clip)
+                        {
+                            e.Graphics.SetClip(progressBounds);
+                            e.Graphics.DrawString(panel.Text, this.StatusBarPanelDefaultFont, SystemBrushes.HighlightText, bounds, centerFormat);
+                            e.Graphics.Clip = oldClip;
+                        }
                     }
                 }
             }
