@@ -54,16 +54,19 @@ namespace NorleNo.Framework
             m_selEndLine = (int)selectionInfo.SelectionEnd;
             m_selEndOffset = (int)selectionInfo.SelectionEndIndex;
 
-            // Lines and offsets are ordered separately, so a backwards drag gives start <= end in
-            // each field.
+            // Each line is ordered together with its offset, so a backwards drag gives a start
+            // position that comes before the end position.
             if (m_selEndLine < m_selStartLine)
             {
                 int temp = m_selStartLine;
                 m_selStartLine = m_selEndLine;
                 m_selEndLine = temp;
+                temp = m_selStartOffset;
+                m_selStartOffset = m_selEndOffset;
+                m_selEndOffset = temp;
             }
 
-            if (m_selEndOffset < m_selStartOffset)
+            if (m_selEndLine == m_selStartLine && m_selEndOffset < m_selStartOffset)
             {
                 int temp = m_selStartOffset;
                 m_selStartOffset = m_selEndOffset;
@@ -153,6 +156,11 @@ namespace NorleNo.Framework
                     // Going backward, the document's startOffset is the end of the searched range,
                     // so everything from the selection start up to that point is kept.
                     m_delta = startOffset - m_selStartOffset;
+                    if (m_replaceAll)
+                    {
+                        m_prependString = text.Substring(0, m_selStartOffset);
+                        m_appendString = text.Substring(startOffset);
+                    }
                     text = text.Substring(m_selStartOffset, m_delta);
                     startOffset = startOffset - m_selStartOffset;
                 }
@@ -163,6 +171,11 @@ namespace NorleNo.Framework
                 {
                     if (m_direction == CyAutoFwkFindReplaceDirection.Forward)
                     {
+                        if (m_replaceAll)
+                        {
+                            m_prependString = String.Empty;
+                            m_appendString = text.Substring(m_selEndOffset);
+                        }
                         text = text.Substring(0, m_selEndOffset);
                     }
                     else
