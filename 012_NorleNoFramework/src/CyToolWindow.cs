@@ -356,10 +356,7 @@ namespace NorleNo.Framework
 				}
 			}
 
-			if (disposing)
-			{
-				base.Dispose(disposing);
-			}
+			base.Dispose(disposing);
 		}
 
 		#region ICyCommandTarget implementation
