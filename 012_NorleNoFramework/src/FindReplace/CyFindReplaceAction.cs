@@ -71,7 +71,7 @@ namespace NorleNo.Framework.FindReplace {
         SkipRestOfCurrentDocument (mgr, request);
       }
 
-      if (CurrentDoc != null) {
+      else {
         SkipRestOfCurrentDocument (mgr, request);
       }
 
@@ -281,8 +281,13 @@ namespace NorleNo.Framework.FindReplace {
           NumMatchesReplaced += m_matches.Count;
 
           ICyFindResultsToolWindow window = mgr.GetResultsWindow (request.ResultOptions);
+          int numListed = NumMatchesReplaced - m_matches.Count;
           foreach (CyFindReplaceLocation match in m_matches) {
-            bool addResult = UpdateFindResultWindow (window, request, match, NumMatchesReplaced);
+            if (m_resultsWIndowFilledByReplaceAll == true) {
+              break;
+            }
+            numListed++;
+            bool addResult = UpdateFindResultWindow (window, request, match, numListed);
             if (addResult == false) {
               // Ends the ReplaceAll loop once the results window has reached MaxResults.
               m_resultsWIndowFilledByReplaceAll = true;
