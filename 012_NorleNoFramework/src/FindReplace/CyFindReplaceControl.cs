@@ -148,6 +148,7 @@ namespace NorleNo.Framework.FindReplace
 			AddMenuItem(contextMenu, m_replaceComboBox, false, "\\8", Resource1.ReplaceExprTagged8);
 			AddMenuItem(contextMenu, m_replaceComboBox, false, "\\9", Resource1.ReplaceExprTagged9);
 
+			contextMenu.Closed += (s, a) => BeginInvoke(new MethodInvoker(contextMenu.Dispose));
 			contextMenu.Show(m_replaceExpressionBuilderButton, m_replaceExpressionBuilderButton.Width, 0);
 		}
 
@@ -205,7 +206,12 @@ namespace NorleNo.Framework.FindReplace
 			// only shown when populated.
 			if (contextMenu.Items.Count > 0)
 			{
+				contextMenu.Closed += (s, a) => BeginInvoke(new MethodInvoker(contextMenu.Dispose));
 				contextMenu.Show(m_findExpressionBuilderButton, m_findExpressionBuilderButton.Width, 0);
+			}
+			else
+			{
+				contextMenu.Dispose();
 			}
 		}
 
