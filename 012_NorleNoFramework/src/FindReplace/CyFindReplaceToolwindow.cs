@@ -282,9 +282,9 @@ namespace NorleNo.Framework.FindReplace
                     {
                         newFloatingLocation = new Point(areaToAvoid.Left, areaToAvoid.Bottom);
                     }
-                    else if (BoundsOnValidScreen(areaToAvoid.Left, areaToAvoid.Top))
+                    else if (BoundsOnValidScreen(areaToAvoid.Left, areaToAvoid.Top - FloatingSize.Height))
                     {
-                        newFloatingLocation = new Point(areaToAvoid.Left, areaToAvoid.Top);
+                        newFloatingLocation = new Point(areaToAvoid.Left, areaToAvoid.Top - FloatingSize.Height);
                     }
                     else if (BoundsOnValidScreen(areaToAvoid.Right, areaToAvoid.Top))
                     {
