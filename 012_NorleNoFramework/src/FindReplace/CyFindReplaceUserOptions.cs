@@ -101,10 +101,16 @@ namespace NorleNo.Framework.FindReplace
 
         public void ResetToDefaults()
         {
-            // Only these two settings are reset, and the boxes are refreshed to match. Nothing is
-            // saved until OnApplyOk.
+            // Only these two settings' defaults are shown in the boxes; the settings keep their
+            // current values, saved back because ResetSetting drops them from the file. Nothing
+            // is changed until OnApplyOk.
+            bool showInfoMessages = m_settings.ShowInfoMessages;
+            bool populateFindWhat = m_settings.PopulateFindWhat;
             m_settings.ResetSetting( "ShowInfoMessages", "PopulateFindWhat" );
             UpdateControlValuesFromSettings();
+            m_settings.ShowInfoMessages = showInfoMessages;
+            m_settings.PopulateFindWhat = populateFindWhat;
+            m_settings.Save();
         }
 
         #endregion
