@@ -428,14 +428,14 @@ namespace NorleNo.Framework.FindReplace
                     if (loc.IsReverse)
                     {
                         loc.Block.SearchRange = new CyRange(
-                            loc.Block.SearchRange.LastOffset + oldToNewLineOffsetMod,
+                            loc.Block.SearchRange.LastOffset + procRepl.Length - matchRange.Length,
                             loc.Block.SearchRange.FirstOffset);
                     }
                     else
                     {
                         loc.Block.SearchRange = new CyRange(
                             loc.Block.SearchRange.FirstOffset,
-                            loc.Block.SearchRange.LastOffset + oldToNewLineOffsetMod);
+                            loc.Block.SearchRange.LastOffset + procRepl.Length - matchRange.Length);
                     }
 
                     // Example: a match at 4..7 replaced with "abcde" becomes 4..9, and the next
