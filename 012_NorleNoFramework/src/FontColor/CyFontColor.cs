@@ -109,7 +109,7 @@ namespace NorleNo.Framework.FontColor
         /// </summary>
         public static CyFontColor ConvertFrom(string value)
         {
-            String[] vals = value.Split('\n');
+            String[] vals = value.Replace("\r", "").Split('\n');
             var fontFamily = new FontFamily(vals[0]);
             // Parsed with the current culture, the same culture ConvertTo writes with, so text
             // moved between cultures may not parse.
@@ -137,8 +137,8 @@ namespace NorleNo.Framework.FontColor
         }
 
         /// <summary>
-        /// AppendLine ends each line with Environment.NewLine. On Windows this leaves '\r' on every
-        /// field after the split in ConvertFrom.
+        /// AppendLine ends each line with Environment.NewLine. On Windows this adds a '\r' to every
+        /// line, which ConvertFrom removes before splitting.
         /// </summary>
         public static string ConvertTo(CyFontColor value)
         {
