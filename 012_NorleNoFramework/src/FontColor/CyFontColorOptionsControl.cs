@@ -174,7 +174,8 @@ namespace NorleNo.Framework.FontColor
 
                 Brush sb = new SolidBrush(color);
                 e.Graphics.FillRectangle(sb, colorRect);
-                e.Graphics.DrawRectangle(new Pen(Brushes.Black), colorRect);
+                sb.Dispose();
+                e.Graphics.DrawRectangle(Pens.Black, colorRect);
 
                 sb = ((e.State & DrawItemState.Selected) == 0 ? SystemBrushes.WindowText : SystemBrushes.HighlightText);
                 // The label text follows the position in the list, not the colour held there. For
@@ -243,6 +244,9 @@ namespace NorleNo.Framework.FontColor
                 
                 Font font = new Font(e.Font.FontFamily, e.Font.Size, fs);
                 e.Graphics.DrawString(ff.Name, font, brush, e.Bounds, StringFormat.GenericDefault);
+                font.Dispose();
+                testFont.Dispose();
+                ff.Dispose();
                 e.DrawFocusRectangle();
             }
         }
