@@ -381,7 +381,7 @@ namespace NorleNo.Common.CyNoticeWindow
 
         /// <summary>
         /// Clicking a count activates the window and turns on that category if it was filtered out.
-        /// The toolbar button's Checked state is not changed here.
+        /// The toolbar button's Checked state is set to match.
         /// </summary>
         private void m_noteStatusBarPanel_Click(object sender, MouseEventArgs e)
         {
@@ -389,6 +389,7 @@ namespace NorleNo.Common.CyNoticeWindow
             if (!DisplayNotes)
             {
                 DisplayNotes = true;
+                m_noteCmd.Checked = true;
             }
         }
 
@@ -398,6 +399,7 @@ namespace NorleNo.Common.CyNoticeWindow
             if (!DisplayWarnings)
             {
                 DisplayWarnings = true;
+                m_warningsCmd.Checked = true;
             }
         }
 
@@ -407,6 +409,7 @@ namespace NorleNo.Common.CyNoticeWindow
             if (!DisplayErrors)
             {
                 DisplayErrors = true;
+                m_errorsCmd.Checked = true;
             }
         }
 
