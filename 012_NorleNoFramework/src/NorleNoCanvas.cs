@@ -267,7 +267,7 @@ namespace NorleNo.Framework
 
       if (m_zoomRect != null)
       {
-        PointF p = this.WorldToClient(Control.MousePosition);
+        PointF p = this.PointToClient(Control.MousePosition);
         m_zoomRect.StopAtClientPt(p);
         m_zoomRect = null;
       }
@@ -353,7 +353,7 @@ namespace NorleNo.Framework
 
       if (m_selectRect != null)
       {
-        PointF p = this.WorldToClient(Control.MousePosition);
+        PointF p = this.PointToClient(Control.MousePosition);
         m_selectRect.StopAtClientPt(p);
         m_selectRect = null;
       }
@@ -647,6 +647,7 @@ namespace NorleNo.Framework
       if (this.ScrollWhenMouseInCanvasMargin)
       {
         Rectangle r = this.RectangleToScreen(this.ClientRectangle);
+        Rectangle outer = r;
         // The trigger band is the 10 pixels just inside each client edge. On a 400x300 canvas at
         // the screen origin, the inner rectangle is (10,10)-(390,290). A pointer at y=5 scrolls up
         // by two vertical small changes on each check.
@@ -656,7 +657,7 @@ namespace NorleNo.Framework
 
         // Nothing scrolls while the pointer is inside the inner rectangle. Once outside, vertical
         // and horizontal steps are worked out separately, so a corner scrolls both ways at once.
-        if (!r.Contains(p))
+        if (!r.Contains(p) && (outer.Contains(p) || Control.MouseButtons != MouseButtons.None))
         {
           Point delta = Point.Empty;
 
