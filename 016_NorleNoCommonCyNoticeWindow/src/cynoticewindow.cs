@@ -352,6 +352,7 @@ namespace NorleNo.Common.CyNoticeWindow
             UserActivate();
             if (DisplayNotes == false) {
                 DisplayNotes = true;
+                m_noteCmd.Checked = true;
             }
         }
 
@@ -361,6 +362,7 @@ namespace NorleNo.Common.CyNoticeWindow
             if (DisplayWarnings == false)
             {
                 DisplayWarnings = true;
+                m_warningsCmd.Checked = true;
             }
         }
 
@@ -370,6 +372,7 @@ namespace NorleNo.Common.CyNoticeWindow
             if (DisplayErrors == false)
             {
                 DisplayErrors = true;
+                m_errorsCmd.Checked = true;
             }
         }
 

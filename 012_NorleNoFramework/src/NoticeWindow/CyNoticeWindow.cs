@@ -369,13 +369,14 @@ namespace NorleNo.Framework.NoticeWindow
 
     /// <summary>
     /// A status-bar click brings the window forward and turns on that kind's filter if it was off.
-    /// It sets the view property directly and does not update the toolbar button's checked state.
+    /// It sets the view property and checks the matching toolbar button so both stay in step.
     /// </summary>
     void m_noteStatusBarPanel_Click(object sender, MouseEventArgs e)
     {
       this.UserActivate();
       if (!DisplayNotes)
         DisplayNotes = true;
+      m_noteCmd.Checked = true;
     }
 
     void m_warningStatusBarPanel_Click(object sender, MouseEventArgs e)
@@ -383,6 +384,7 @@ namespace NorleNo.Framework.NoticeWindow
       this.UserActivate();
       if (!DisplayWarnings)
         DisplayWarnings = true;
+      m_warningsCmd.Checked = true;
     }
 
     void m_errorStatusBarPanel_Click(object sender, MouseEventArgs e)
@@ -390,6 +392,7 @@ namespace NorleNo.Framework.NoticeWindow
       this.UserActivate();
       if (!DisplayErrors)
         DisplayErrors = true;
+      m_errorsCmd.Checked = true;
     }
 
     private void ViewErrListClicked(object sender, CyCommandClickedEventArgs e)
