@@ -74,7 +74,7 @@ namespace NorleNo.Framework.Properties
                     }
                 }
 
-                if (isChanged)
+                if (isChanged || !oldExtns.Contains(".pdf"))
                 {
                     this.ExternalFileExtns_v2 = String.Join(",", extnsLst.ToArray());
                 }
