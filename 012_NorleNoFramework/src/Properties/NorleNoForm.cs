@@ -138,7 +138,7 @@ namespace NorleNo.Framework
         System.Drawing.Rectangle workArea = Screen.PrimaryScreen.WorkingArea;
         // Places a window two thirds the size of the work area with one sixth left on each side; a
         // 1920 x 1080 work area gives 320, 180, 1280 x 720.
-        Bounds = System.Drawing.Rectangle.Round(new System.Drawing.RectangleF(workArea.Width * 0.166666667f, workArea.Height * 0.166666667f,
+        Bounds = System.Drawing.Rectangle.Round(new System.Drawing.RectangleF(workArea.X + workArea.Width * 0.166666667f, workArea.Y + workArea.Height * 0.166666667f,
                                                                               workArea.Width * m_ratio, workArea.Height * m_ratio));
         DesignerFormSettings.Bounds = Bounds;
       }
