@@ -615,13 +615,34 @@ namespace NorleNo.Framework.SCCMgr
                     fmk.AssemblyLoadFailed(CyApp.CurrentMsgMgr, path, msg);
                     continue;
                 }
-                foreach (Type type in asm.GetTypes())
+                Type[] types;
+                try
+                {
+                    types = asm.GetTypes();
+                }
+                catch (Exception e)
+                {
+                    string msg = e.InnerException != null ? e.InnerException.Message : e.Message;
+                    fmk.AssemblyLoadFailed(CyApp.CurrentMsgMgr, path, msg);
+                    continue;
+                }
+                foreach (Type type in types)
                 {
                     // Only non-abstract classes are created, and each needs a public parameterless
                     // constructor for Activator.CreateInstance.
                     if (typeof(ICySCC_v1).IsAssignableFrom(type) && type.IsClass && !type.IsAbstract)
                     {
-                        ICySCC_v1 plg = (ICySCC_v1)Activator.CreateInstance(type);
+                        ICySCC_v1 plg;
+                        try
+                        {
+                            plg = (ICySCC_v1)Activator.CreateInstance(type);
+                        }
+                        catch (Exception e)
+                        {
+                            string msg = e.InnerException != null ? e.InnerException.Message : e.Message;
+                            fmk.AssemblyLoadFailed(CyApp.CurrentMsgMgr, path, msg);
+                            continue;
+                        }
                         plugins.Add(plg);
                         if (Settings.LogSCCActions) scc.LoadingPlugin(m_msgMgr, plg.Name);
                     
