@@ -1175,7 +1175,7 @@ namespace NorleNo.Framework
             ActiproSoftware.UIStudio.Bar.BarPopupButtonLink jpLink = new ActiproSoftware.UIStudio.Bar.BarPopupButtonLink(jpTrans);
             jpLink.BeginAGroup = true;
             CyPopupButtonCommand chTrans = CyPopupButtonCommand.Obtain(this, ChineseLanguageId, Resource1.ChineseLanguageTranslationCmdText);
-            jpTrans.CanCustomizeCreate = false;
+            chTrans.CanCustomizeCreate = false;
             ActiproSoftware.UIStudio.Bar.BarPopupButtonLink chLink = new ActiproSoftware.UIStudio.Bar.BarPopupButtonLink(chTrans);
 
             CyPopupButtonCommand gccDocs = CyPopupButtonCommand.Obtain(this, GccDocumentationId, Resource1.GccMainHelpCmdTxt);
@@ -2263,6 +2263,10 @@ namespace NorleNo.Framework
         {
             // GetCommand returns null for an id that has no bar command.
             ActiproSoftware.UIStudio.Bar.BarCommand cmd = this.GetCommand(id);
+            if (cmd == null)
+            {
+                return false;
+            }
             return RaiseCommand(cmd);
         }
 
