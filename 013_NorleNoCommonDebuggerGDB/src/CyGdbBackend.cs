@@ -166,7 +166,7 @@ namespace NorleNo.Common.Debugger.GDB
 
             // Post-program setup is skipped for simulation channels and when the device was not
             // just programmed.
-            if ( reprogrammed && !device.Channel.ChannelMgr.IsSimulation )
+            if ( reprogrammed && device != null && !device.Channel.ChannelMgr.IsSimulation )
             {
                 err = PostProgramInitialize( device );
             }
@@ -310,7 +310,8 @@ namespace NorleNo.Common.Debugger.GDB
                     // SetTarget is issued while holding m_lock, so even if the callback fires at
                     // once it blocks on the lock until this thread is inside Monitor.Wait and
                     // cannot pulse before anyone waits.
-                    if ( m_interface.SetTarget( gdbTarget, SetTargetCallback, new CyCallbackAssoc<Object, SetTargetState>( null, setTargetState ) ).IsOk )
+                    err = m_interface.SetTarget( gdbTarget, SetTargetCallback, new CyCallbackAssoc<Object, SetTargetState>( null, setTargetState ) );
+                    if ( err.IsOk )
                     {
                         // apparently preferred on multi cores than Thread.Sleep
                         var stopWatch = Stopwatch.StartNew();
@@ -329,6 +330,10 @@ namespace NorleNo.Common.Debugger.GDB
                         if (setTargetState.Error == null)
                         {
                             err = new CyErr("SetTarget timeout");
+                        }
+                        else
+                        {
+                            err = setTargetState.Error;
                         }
                     }
                 }
@@ -459,7 +464,7 @@ namespace NorleNo.Common.Debugger.GDB
             if ( err.IsOk )
             {
                 // restart gdb session
-                StartGdb( m_device, m_debugFile, m_srcPaths );
+                err = StartGdb( m_device, m_debugFile, m_srcPaths );
             }
 
             return err;
@@ -661,7 +666,7 @@ namespace NorleNo.Common.Debugger.GDB
             {
                 // If the wanted count has already been reached or passed, nothing is sent to gdb
                 // and completion is reported at once.
-                if ( hitcount > m_breakpointHitCounts[ bktpnumber ] + 1 )
+                if ( hitcount > m_breakpointHitCounts[ bktpnumber ] )
                 {
                     var temphitcount = hitcount - m_breakpointHitCounts[ bktpnumber ] - 1;
                     err = m_interface.SetBreakpointAfterCount<CyCallbackAssoc<Ttag>>( bktpnumber, temphitcount, NoReplyResultCallback, assoc );
@@ -674,8 +679,8 @@ namespace NorleNo.Common.Debugger.GDB
             else
             {
                 // With no recorded hits, ignoring hitcount - 1 hits stops on hit number hitcount.
-                // A hitcount of 0 wraps the UInt32 subtraction to its maximum.
-                err = m_interface.SetBreakpointAfterCount<CyCallbackAssoc<Ttag>>( bktpnumber, hitcount - 1, NoReplyResultCallback, assoc );
+                // A hitcount of 0 stays 0, meaning stop every time.
+                err = m_interface.SetBreakpointAfterCount<CyCallbackAssoc<Ttag>>( bktpnumber, hitcount == 0 ? 0 : hitcount - 1, NoReplyResultCallback, assoc );
             }
 
             return err;
@@ -1244,9 +1249,9 @@ namespace NorleNo.Common.Debugger.GDB
             CyErr err = CyErr.Ok;
             var flashLargest = m_hardware.CodeSpace;
             UInt32 flashLargestMin = (UInt32)flashLargest.First.HardwareAddress;
-            // Max is inclusive, so the last block is one byte short: with min 0 and size 512, max
-            // is 511 and the reads are 256 then 255 bytes, leaving the final byte unread.
-            UInt32 flashLargestMax = (UInt32)(flashLargestMin + flashLargest.Second.Size - 1);
+            // Max is exclusive: with min 0 and size 512, max is 512 and the reads are 256 then
+            // 256 bytes.
+            UInt32 flashLargestMax = (UInt32)(flashLargestMin + flashLargest.Second.Size);
             const UInt32 blockSize = 256;
 
             Byte[] data;
@@ -1865,8 +1870,8 @@ namespace NorleNo.Common.Debugger.GDB
             switch ( runTo )
             {
             // Running stops at main through a temporary breakpoint, and the run starts only once
-            // gdb has confirmed it. If the breakpoint fails to set, the caller's callback is never
-            // called.
+            // gdb has confirmed it. If the breakpoint fails to set, the caller's callback gets the
+            // error.
             case CyRunDebugTill.MainStart:
                 // set a temporary breakpoint on main and run once it is set
                 CyCommandComplete<CyReturnedBreakPoint, Object> mainCb = delegate ( CyCompletedCommandStatus<CyReturnedBreakPoint, Object> status )
@@ -1874,6 +1879,10 @@ namespace NorleNo.Common.Debugger.GDB
                     if ( status.Error.IsOk )
                     {
                         cmd( NoReplyResultRunCallback, assoc );
+                    }
+                    else
+                    {
+                        NoReplyResultCallback( status.Error, assoc );
                     }
                 };
                 err = SetBreakpoint<Object>( mainCb, null, new CyFunctionBreakpoint( MainFunctionName, /*temporary*/ true, 0, "" ) );
