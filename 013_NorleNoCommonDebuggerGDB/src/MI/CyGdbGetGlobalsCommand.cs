@@ -132,7 +132,7 @@ namespace NorleNo.Common.Debugger.GDB.MI
                         }
                         else
                         {
-                            if (line.Length > 0)
+                            if (line.Length > 0 && !line.Equals("InvalidWhileTargetIsRunning"))
                             {
                                 // The name is the last space-separated token, with any trailing
                                 // ";" dropped. For example, "static int counter;" gives "counter".

@@ -78,7 +78,7 @@ namespace NorleNo.Common.Debugger.GDB.MI.Private
                             // Everything after the non-debugging symbols heading is ignored.
                             i = lines.Length; // terminate parsing
                         }
-                        else if (line.Length > 0)
+                        else if (line.Length > 0 && !line.Equals("InvalidWhileTargetIsRunning"))
                         {
                             // determine what class each of these is, only return global Variables
                             line = line.Substring(line.LastIndexOf(' ') + 1, line.EndsWith(";") ? line.Length - 1 - (line.LastIndexOf(' ') + 1) : line.Length - (line.LastIndexOf(' ') + 1));
