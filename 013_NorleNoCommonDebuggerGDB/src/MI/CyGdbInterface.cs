@@ -388,12 +388,12 @@ namespace NorleNo.Common.Debugger.GDB.MI
                 // we need to unregister the callbacks to the debugger
                 // this is so that we don't keep the debugger alive with
                 // something request.
-                m_breakpointCB = null;
-                m_completeCB = null;
-                m_signalCB = null;
-                m_errorCB = null;
                 lock (m_sharedLock)
                 {
+                    m_breakpointCB = null;
+                    m_completeCB = null;
+                    m_signalCB = null;
+                    m_errorCB = null;
                     // Disconnect runs only when a session was started. State becomes Disposed
                     // either way. Most public methods then return an invalid-state error, but
                     // Abort and SetStackFrame do not check the state.
@@ -492,6 +492,10 @@ namespace NorleNo.Common.Debugger.GDB.MI
                         m_writerThread.Start();
                         // this will wake up the writer thread
                         Monitor.PulseAll(m_sharedLock);
+                    }
+                    else
+                    {
+                        m_shared.State = CyGdbMode.UnConnected;
                     }
                 }
                 else
@@ -2273,7 +2277,9 @@ namespace NorleNo.Common.Debugger.GDB.MI
                                 // on a thread that needs it.
                                 lock (m_sharedLock)
                                 {
-                                    m_completeCB();
+                                    // Checked again under the lock, since Dispose clears it under the same lock.
+                                    if (m_completeCB != null)
+                                        m_completeCB();
                                 }
                             }
                         }
@@ -2358,7 +2364,8 @@ namespace NorleNo.Common.Debugger.GDB.MI
             {
                 lock (m_sharedLock)
                 {
-                    m_errorCB(message, logDetails);
+                    if (m_errorCB != null)
+                        m_errorCB(message, logDetails);
                 }
             }
         }
@@ -2387,7 +2394,8 @@ namespace NorleNo.Common.Debugger.GDB.MI
             {
                 lock (m_sharedLock)
                 {
-                    m_signalCB(signal, bp);
+                    if (m_signalCB != null)
+                        m_signalCB(signal, bp);
                 }
             }
 
@@ -2499,7 +2507,8 @@ namespace NorleNo.Common.Debugger.GDB.MI
             {
                 lock (m_sharedLock)
                 {
-                    m_breakpointCB(bp);
+                    if (m_breakpointCB != null)
+                        m_breakpointCB(bp);
                 }
             }
         }
@@ -2558,7 +2567,8 @@ namespace NorleNo.Common.Debugger.GDB.MI
             {
                 lock (m_sharedLock)
                 {
-                    m_breakpointCB(frame);
+                    if (m_breakpointCB != null)
+                        m_breakpointCB(frame);
                 }
             }
         }
