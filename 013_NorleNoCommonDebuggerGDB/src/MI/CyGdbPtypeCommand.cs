@@ -48,13 +48,14 @@ namespace NorleNo.Common.Debugger.GDB.MI
                 // Look for quotes around the whole thing; we don't parse these 
                 if (line.Length >= 2 && line[0] == '"' && line[line.Length - 1] == '"')
                 {
-                    // The backslash pair is replaced last so an escaped backslash followed by n is
+                    // The backslash pair is set aside first so an escaped backslash followed by n is
                     // not turned into a newline.
                     typeInfo.Append(line.Substring(1, line.Length - 2)
+                        .Replace("\\\\", "\0")
                         .Replace("\\r", "\r")
                         .Replace("\\n", "\n")
                         .Replace("\\t", "\t")
-                        .Replace("\\\\", "\\"));
+                        .Replace("\0", "\\"));
                 }
             }
 
