@@ -95,6 +95,11 @@ namespace NorleNo.Common.Debugger.GDB.MI
             // Members from any earlier parse are discarded, so an instance can be reused but never
             // merges two replies.
             m_members.Clear();
+            if (n < str.Length && str[n] == '}')
+            {
+                n++;
+                return CyErr.Ok;
+            }
             while (n < str.Length)
             {
                 CyErr err = ParseOneResult(str, ref n);

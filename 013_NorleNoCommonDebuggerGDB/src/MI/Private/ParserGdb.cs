@@ -73,6 +73,11 @@ namespace NorleNo.Common.Debugger.GDB.MI.Private
         {
             // Reparsing replaces all earlier members rather than merging with them.
             m_members.Clear();
+            if (n < str.Length && str[n] == '}')
+            {
+                ++n;
+                return CyErr.OK;
+            }
 
             while (n < str.Length)
             {
