@@ -220,14 +220,13 @@ namespace NorleNo.Common.Debugger.GDB.MI
                 // hold value and type.
                 int argCount = args["args"].ValueList.Count;
                 argarray = new CyReturnedValueType[argCount];
-                // These are declared outside the loop, so an argument missing a field inherits
-                // that field from the previous argument rather than getting an empty string.
-                String name = String.Empty;
-                String value = String.Empty;
-                String type = String.Empty;
-
+                // These are reset for each argument, so an argument missing a field gets an
+                // empty string for it.
                 for (int i = 0; i < argCount; i++)
                 {
+                    String name = String.Empty;
+                    String value = String.Empty;
+                    String type = String.Empty;
                     CyGdbValue arginfo = args["args"].ValueList[i];
                     if (arginfo.Result.Contains("name"))
                     {

@@ -206,13 +206,12 @@ namespace NorleNo.Common.Debugger.GDB.MI.Private
 				int count = args["args"].ValueList.Count;
 
 				arguments = new CyReturnedValueType[count];
-				// These are declared outside the loop, so an argument lacking a field reuses the
-				// previous argument's value for it.
-				string name = string.Empty;
-				string value = string.Empty;
-				string type = string.Empty;
+				// These are reset for each argument, so an argument lacking a field reports it empty.
 				int argIndex = 0;
 				foreach (CyGdbValue entry in args["args"].ValueList) {
+					string name = string.Empty;
+					string value = string.Empty;
+					string type = string.Empty;
 					if (entry.Result.Contains("name")) {
 						name  = entry.Result["name"].String;
 					}
