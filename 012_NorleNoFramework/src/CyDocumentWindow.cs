@@ -324,6 +324,9 @@ namespace NorleNo.Framework
                 if (m_helpProvider != null)
                     m_helpProvider.Dispose();
 
+                if (m_focusTimer != null)
+                    m_focusTimer.Dispose();
+
                 if(m_framework != null)
                     m_framework.UnregisterAllCommandHandlers(this);
             }
