@@ -647,4 +647,21 @@ namespace NorleNo.Tests.Debugger
             }
         }
     }
+
+    // The call stack's arguments as GDB lists them with simple values: an aggregate argument
+    // comes with a name and type but no value.
+    public class StackArgumentsTests
+    {
+        [Fact]
+        public void AnArgumentWithoutAValueGetsNoneRatherThanThePreviousArguments()
+        {
+            var frames = new NorleNo.Common.Debugger.GDB.MI.CyGdbGetCallStackCommand<object>(1, null, null);
+            frames.ParseResult("stack=[frame={level=\"0\",addr=\"0x00000040\",func=\"add\"}]", new string[0]);
+            CyReturnedCallStack stack = null;
+            var args = new NorleNo.Common.Debugger.GDB.MI.CyGdbGetStackArgsCommand<object>(1, 0, (err, client, data) => stack = data, null) { StackCommand = frames };
+            args.ParseResult("stack-args=[frame={level=\"0\",args=[{name=\"a\",type=\"int\",value=\"3\"},{name=\"s\",type=\"struct pair\"}]}]", new string[0]);
+            Assert.Equal("s", stack.CallStack[0].Arguments[1].Expression);
+            Assert.Equal("", stack.CallStack[0].Arguments[1].Value);
+        }
+    }
 }

@@ -12,6 +12,7 @@ using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.ProjMgmt.DeviceSelector;
 using NorleNo.Device.FitLib.DesignWideResources;
 using NorleNo.Device.FitLib.DesignWideResources.Clocks;
+using NorleNo.Device.FitLib.DesignWideResources.Pins;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Framework;
 using NorleNo.Gde.Schematic;
@@ -296,6 +297,31 @@ namespace NorleNo.Tests.Devices
                     CyTableViewRow row = pins.Rows.Single();
                     Assert.Equal(new[] { "P1[6]", "True" }, new[] { "Port", "Locked" }.Select(c => row.Cells[c].Value.ToString()));
                     Assert.True(m_shell.Framework.DocumentManager.Documents.OfType<CyDWREditor>().Single().IsModified);
+                });
+            }
+            finally
+            {
+                DevicesProject.Close(m_shell);
+            }
+        }
+
+        // A Port text of several entries, as the Pins table's Port cell takes it: each entry's
+        // pads are kept, and an entry not on the device is refused though a later one is good.
+        [Fact]
+        public void PortTextOfSeveralEntriesGivesTheirPadsOrItsError()
+        {
+            CyPrjMgmtProjectPrivoNoExe project = DevicesProject.New(m_shell, "NRL4025SXI-28", "PortText");
+            try
+            {
+                m_shell.Run(() =>
+                {
+                    var model = (CyPinModel)project.DWRMgr.GetResourceModel(CyResourceType.Pin);
+                    CyErr err;
+                    CyPadCollection pads = CyPadCollection.CreateFromPortPinString(model, "P1[5], P1[6]", out err);
+                    Assert.True(err.IsOk, err.Message);
+                    Assert.Equal("P1[5:6]", pads.ToStringPort);
+                    Assert.Null(CyPadCollection.CreateFromPortPinString(model, "P9[0], P1[6]", out err));
+                    Assert.True(err.IsNotOk);
                 });
             }
             finally
@@ -616,6 +642,33 @@ namespace NorleNo.Tests.Devices
                 ui.Click(first);
                 ui.Key("3", "4", "ctrl+z");
                 m_shell.Run(() => Assert.Equal(0x12, ((NorleNo.Device.FitLib.DesignWideResources.EEPROM.CyEepromModel)project.DWRMgr.GetResourceModel(CyResourceType.EEPROM)).GetStoredData().Data[0]));
+            }
+            finally
+            {
+                DevicesProject.Close(m_shell);
+            }
+        }
+
+        // An EEPROM byte typed into its cell, without Return, is a change: Ctrl+S writes it.
+        [Fact]
+        public void EepromByteTypedWithoutReturnIsSavedByCtrlS()
+        {
+            CyPrjMgmtProjectPrivoNoExe project = DevicesProject.New(m_shell, "NRL4025SXI-28", "EepromSave");
+            try
+            {
+                CyTableViewBase bytes = m_shell.Run(() =>
+                {
+                    List<Control> tab = ShowTab("EEPROM");
+                    tab.OfType<CheckBox>().Single(c => c.Text.StartsWith("Include EEPROM")).Checked = true;
+                    Assert.True(m_shell.Framework.RaiseCommand(CyCommandIDs.FileSaveAll));
+                    return tab.OfType<CyTableViewBase>().Single();
+                });
+                var ui = new Design.DesignUi(m_shell);
+                ui.Click(ui.ScreenOfClient(bytes, new Point(130, 38)));
+                ui.Key("1", "2");
+                ui.Shortcut(CyCommandIDs.FileSave, "ctrl+s");
+                Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => !project.DWRMgr.IsModified &&
+                    ((NorleNo.Device.FitLib.DesignWideResources.EEPROM.CyEepromModel)project.DWRMgr.GetResourceModel(CyResourceType.EEPROM)).GetStoredData().Data[0] == 0x12));
             }
             finally
             {

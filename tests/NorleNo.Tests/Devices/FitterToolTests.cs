@@ -63,6 +63,33 @@ namespace NorleNo.Tests.Devices
             }
         }
 
+        // A submodule of cells, connected by position, is inlined onto the parent's nets.
+        [Fact]
+        public void SubmoduleConnectedByPositionIsFlattenedOntoTheParentNets()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "norleno-devices-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                File.WriteAllText(Path.Combine(dir, "cells.v"), "module BUFC (A, Y);\n input A;\n output Y;\n buf b (Y, A);\nendmodule\n");
+                File.WriteAllText(Path.Combine(dir, "cellports.v"), "primitive BUFC (Y, A);\n output Y;\n input A;\n table\n 0 : 0;\n 1 : 1;\n endtable\nendprimitive\n");
+                File.WriteAllText(Path.Combine(dir, "top.v"),
+                    "module sub (i, o);\n input i;\n output o;\n BUFC b1 (.A(i), .Y(o));\nendmodule\n" +
+                    "module top (a, y);\n input a;\n output y;\n sub s1 (a, y);\nendmodule\n");
+                File.WriteAllText(Path.Combine(dir, "top.sdf"), "(DELAYFILE (SDFVERSION \"3.0\") (DESIGN \"top\") (TIMESCALE 1ns))\n");
+
+                var model = new CyVerilogModel(Path.Combine(dir, "top.v"), Path.Combine(dir, "top.sdf"), "top", "top",
+                    Path.Combine(dir, "cells.v"), Path.Combine(dir, "cellports.v"));
+                Assert.True(model.Load(new CyStaFileCache()).IsOk);
+                Assert.NotNull(model.Design.SigMgr.GetSignal("y[0]").Source);
+                Assert.Single(model.Design.SigMgr.GetSignal("a[0]").Targets);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
         // A netlist of cells (each a behavioral module of the cell library, its ports declared by
         // the library's primitive of the same name) annotated from an SDF: the graph edges take
         // the IOPATH and INTERCONNECT delays, and the report's input-to-output paths add them up.
@@ -112,6 +139,90 @@ namespace NorleNo.Tests.Devices
             }
         }
 
+        // A cell the SDF has no entry for gets no nodes: the top output it drives gets no edge,
+        // and the graph is still built.
+        [Fact]
+        public void CellWithoutSdfDataStaysOutOfTheTimingGraph()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "norleno-devices-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                File.WriteAllText(Path.Combine(dir, "cells.v"), "module BUFC (A, Y);\n input A;\n output Y;\n buf b (Y, A);\nendmodule\n");
+                File.WriteAllText(Path.Combine(dir, "cellports.v"), "primitive BUFC (Y, A);\n output Y;\n input A;\n table\n 0 : 0;\n 1 : 1;\n endtable\nendprimitive\n");
+                File.WriteAllText(Path.Combine(dir, "top.v"),
+                    "module top (a, y);\n input a;\n output y;\n wire n1;\n BUFC u1 (.A(a), .Y(n1));\n BUFC u2 (.A(n1), .Y(y));\nendmodule\n");
+                File.WriteAllText(Path.Combine(dir, "top.sdf"),
+                    "(DELAYFILE (SDFVERSION \"3.0\") (DESIGN \"top\") (TIMESCALE 1ns)\n" +
+                    " (CELL (CELLTYPE \"top\") (INSTANCE) (DELAY (ABSOLUTE (INTERCONNECT top/u1/Y top/u2/A (0.5:0.5:0.5)))))\n" +
+                    " (CELL (CELLTYPE \"BUFC\") (INSTANCE top/u1) (DELAY (ABSOLUTE (IOPATH A Y (1.0:2.0:3.0) (1.0:2.0:3.0)))))\n)\n");
+
+                var model = new CyVerilogModel(Path.Combine(dir, "top.v"), Path.Combine(dir, "top.sdf"), "top", "top",
+                    Path.Combine(dir, "cells.v"), Path.Combine(dir, "cellports.v"));
+                Assert.True(model.Load(new CyStaFileCache()).IsOk);
+                CyRsltOrErr<CyVerilogStaGraph> graph = model.GenerateGraph(new Dictionary<string, bool>());
+                Assert.True(graph.IsOk);
+                Assert.Empty(graph.Value.TopPorts["y[0]"].Single().InEdges);
+                Assert.Equal(new[] { "u1:BUFC.A" }, graph.Value.TopPorts["a[0]"].Single().OutEdges.Select(e => e.Sink.Data.ToString()));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        // A reset into a register: recovery (like setup) is added to the latest arrival, removal
+        // (like hold) taken from the earliest.
+        [Fact]
+        public void RecoveryIsCheckedOnTheLongestResetPathAndRemovalOnTheShortest()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "norleno-devices-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                File.WriteAllText(Path.Combine(dir, "cells.v"),
+                    "module BUFC (A, Y);\n input A;\n output Y;\n buf b (Y, A);\nendmodule\n" +
+                    "module DFFR (D, CLK, R, Q);\n input D, CLK, R;\n output Q;\n buf b (Q, D);\nendmodule\n");
+                File.WriteAllText(Path.Combine(dir, "cellports.v"),
+                    "primitive BUFC (Y, A);\n output Y;\n input A;\n table\n 0 : 0;\n 1 : 1;\n endtable\nendprimitive\n" +
+                    "primitive DFFR (Q, D, CLK, R);\n output Q;\n input D, CLK, R;\n table\n 0 ? ? : 0;\n 1 ? ? : 1;\n endtable\nendprimitive\n");
+                File.WriteAllText(Path.Combine(dir, "top.v"),
+                    "module top (clk, rst, d, q);\n input clk, rst, d;\n output q;\n wire r1;\n BUFC u0 (.A(rst), .Y(r1));\n DFFR u1 (.D(d), .CLK(clk), .R(r1), .Q(q));\nendmodule\n");
+                File.WriteAllText(Path.Combine(dir, "top.sdf"),
+                    "(DELAYFILE (SDFVERSION \"3.0\") (DESIGN \"top\") (TIMESCALE 1ns)\n" +
+                    " (CELL (CELLTYPE \"top\") (INSTANCE) (DELAY (ABSOLUTE (INTERCONNECT top/u0/Y top/u1/R (0.0:0.0:0.0)))))\n" +
+                    " (CELL (CELLTYPE \"BUFC\") (INSTANCE top/u0) (DELAY (ABSOLUTE (IOPATH A Y (1.0:2.0:3.0) (1.0:2.0:3.0)))))\n" +
+                    " (CELL (CELLTYPE \"DFFR\") (INSTANCE top/u1) (TIMINGCHECK (RECREM R (posedge CLK) (0.8) (0.3))))\n)\n");
+
+                var model = new CyVerilogModel(Path.Combine(dir, "top.v"), Path.Combine(dir, "top.sdf"), "top", "top",
+                    Path.Combine(dir, "cells.v"), Path.Combine(dir, "cellports.v"));
+                Assert.True(model.Load(new CyStaFileCache()).IsOk);
+                CyRsltOrErr<CyVerilogStaGraph> graph = model.GenerateGraph(new Dictionary<string, bool>());
+                Assert.True(graph.IsOk);
+                CyStaGraph g = graph.Value.Graph;
+                graph.Value.TopPorts["clk[0]"].Single().Data.Kind = CyStaNodeKind.PI;
+                graph.Value.TopPorts["rst[0]"].Single().Data.Kind = CyStaNodeKind.PI;
+                var report = new CyStaReport(g, null);
+                report.CreateClockArrivalMap(false);
+                var ns = new CyStaNodeSet(g, report.SourcePi, report.SinkRst, false);
+                ns.NodeSet.And(report.SetAllExceptOe);
+                var longest = new List<CyStaPath>();
+                var shortest = new List<CyStaPath>();
+                report.FetchRecoveryOrRemoval(ns.NodeSet, ns.Source, ns.Sink, false, longest);
+                report.FetchRecoveryOrRemoval(ns.NodeSet, ns.Source, ns.Sink, true, shortest);
+                CyStaPathNode check = longest.Single().NodeList[longest.Single().NodeList.Count - 2];
+                Assert.Equal("u1:DFFR.recovery", check.Name);
+                Assert.Equal(3.8, check.ArrivalTime, 6);
+                check = shortest.Single().NodeList[shortest.Single().NodeList.Count - 2];
+                Assert.Equal("u1:DFFR.removal", check.Name);
+                Assert.Equal(0.7, check.ArrivalTime, 6);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
         // The routing architecture of a device: a top block with an instance of a tile block, its
         // nets, a wire and a buffered switch, written as XML with the tile before the block that
         // instances it.
@@ -152,6 +263,15 @@ namespace NorleNo.Tests.Devices
             {
                 File.Delete(file);
             }
+        }
+
+        // VHDL literals and names as the timing model writes them: a small real keeps its one
+        // exponent, and a quoted name keeps its index suffix once.
+        [Fact]
+        public void VhdlRealsKeepOneExponentAndQuotedNamesTheirSuffixOnce()
+        {
+            Assert.Equal("1E-05", CyVh2Gen.FormatReal(0.00001));
+            Assert.Equal("\\a-b\\(3)x", CyVh2Gen.EscapeIdentifier("a-b(3)x"));
         }
 
         private class Cell : ICyBacktrackingPlacerCell

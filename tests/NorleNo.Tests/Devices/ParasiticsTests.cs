@@ -53,5 +53,33 @@ namespace NorleNo.Tests.Devices
                 Directory.Delete(dir, true);
             }
         }
+
+        [Fact]
+        public void ResistanceThatRoundsToZeroIsWrittenAsASmallValue()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "norleno-devices-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                string xml = Path.Combine(dir, "rc.xml");
+                File.WriteAllText(xml,
+                    "<Graph>\n <Wire Name=\"w1\">\n  <Node Name=\"a\" />\n  <Node Name=\"b\" />\n" +
+                    "  <Resistor n1=\"a\" n2=\"b\" r=\"0.004\" />\n </Wire>\n" +
+                    " <Terminal Name=\"t1\" Node=\"a\" Wire=\"w1\" />\n</Graph>\n");
+                CyErr err;
+                var graph = new CyRCGraph(xml, out err);
+                Assert.True(err.IsOk, err.Message);
+
+                string spice = Path.Combine(dir, "rc.sp");
+                err = graph.OutputSpice(true, 3.3, "t1", spice, new Dictionary<string, string>());
+                string[][] statements = File.ReadAllLines(spice).Select(l => l.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)).ToArray();
+                Assert.True(err.IsOk, err.Message);
+                Assert.Contains(new[] { "Rcy_1", "cy_a", "cy_b", "1e-6" }, statements);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
     }
 }

@@ -44,5 +44,14 @@ namespace NorleNo.Tests.Editor
             Assert.Equal("/* ... */", comment.CollapsedText);
             Assert.Equal(text.IndexOf("*/") + 2, comment.EndOffset);
         }
+
+        [Fact]
+        public void DirectiveRegionWithElsifFoldsUpToItsEndif()
+        {
+            string text = "`ifdef SIM\nwire a;\n`elsif FPGA\nwire b;\n`endif\nwire c;\n";
+            Document doc = Load(text);
+
+            Assert.Equal(text.IndexOf("`endif") + "`endif".Length, doc.Outlining.RootNode[0].EndOffset);
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -53,6 +54,41 @@ namespace NorleNo.Tests.Shell
             result.OutputText = err.IsOk ? text : err.Message;
             app.NoticeWindow.DisplayErrors = false;
             result.NoticeCount = app.NoticeWindow.DisplayedNotices.Count;
+        }
+
+        public void Cleanup() { }
+    }
+
+    /// <summary>
+    /// Opens a file, saves it under another name and then saves it again: the second save goes to
+    /// the new name.
+    /// </summary>
+    public class SaveAsClient : AutomationClient
+    {
+        protected override void Drive(ICyAutoApp app, AutomationResult result)
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            string file = Path.Combine(dir, "first.c");
+            File.WriteAllText(file, "int x;\n");
+            ICyAutoFwkDoc doc;
+            CyAutoErr err = app.DocumentManager.Open(file, out doc);
+            if (err.IsOk)
+                err = doc.SaveAs(Path.Combine(dir, "second.c"));
+            if (err.IsOk)
+                err = doc.Save();
+            result.OutputText = err.IsOk ? doc.FileName : err.Message;
+        }
+    }
+
+    /// <summary>Writes "ran" to the file named by the environment's NORLENO_TEST_OUTPUT and exits.</summary>
+    public class OutputFileClient : MarshalByRefObject, ICyAutoPlugin
+    {
+        public void Initialize(ICyAutoAppInit init) { }
+
+        public void Execute(ICyAutoApp app)
+        {
+            File.WriteAllText(Environment.GetEnvironmentVariable("NORLENO_TEST_OUTPUT"), "ran");
+            app.Exit();
         }
 
         public void Cleanup() { }
@@ -140,6 +176,39 @@ namespace NorleNo.Tests.Shell
             Launch(typeof(AutomationClient), result);
             Assert.Contains("Automation client was here", result.OutputText);
             Assert.Equal(0, result.NoticeCount);
+        }
+
+        [Fact]
+        public void ADocumentSavedUnderAnotherNameIsSavedAgainThere()
+        {
+            AutomationResult result = new AutomationResult();
+            Launch(typeof(SaveAsClient), result);
+            Assert.EndsWith("second.c", result.OutputText);
+        }
+
+        // The -.automator argument may name the client's assembly relative to the folder the
+        // program starts in.
+        [Fact]
+        public void AClientNamedByARelativePathRuns()
+        {
+            string bin = Path.GetDirectoryName(typeof(ShellFixture).Assembly.Location).TrimEnd(Path.DirectorySeparatorChar);
+            string root = ShellFixture.FindRoot();
+            ShellFixture.PrepareInstall(Path.GetDirectoryName(bin), Path.Combine(bin, "NorleNo.exe"), root);
+            string output = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            ProcessStartInfo start = new ProcessStartInfo("mono", string.Format("NorleNo.exe -.automator \"NorleNo.Tests.dll,{0}\" -f \"{1}\"",
+                typeof(OutputFileClient).FullName, Path.Combine(root, "install", "conf", "NorleNo.exe.plugins")));
+            start.WorkingDirectory = bin;
+            start.UseShellExecute = false;
+            start.EnvironmentVariables["NORLENO_TEST_OUTPUT"] = output;
+            using (Process program = Process.Start(start))
+            {
+                bool ended = program.WaitForExit(120000);
+                if (!ended)
+                    program.Kill();
+                Assert.True(ended, "the program did not end");
+            }
+            Assert.True(File.Exists(output), "the automation client did not run");
+            File.Delete(output);
         }
 
         [Fact]

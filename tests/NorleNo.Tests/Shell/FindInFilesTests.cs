@@ -17,7 +17,8 @@ namespace NorleNo.Tests.Shell
         private readonly ShellFixture m_shell;
         public FindInFilesTests(ShellFixture shell) { m_shell = shell; }
 
-        private string[] RunRequest(CyFindReplaceState state, CyFindReplaceOperation operation, string dir, string replacement)
+        private string[] RunRequest(CyFindReplaceState state, CyFindReplaceOperation operation, string dir, string replacement,
+            string search = "needle", CyFindReplaceUseType use = CyFindReplaceUseType.LITERAL)
         {
             WellaTo fwk = m_shell.Framework;
             m_shell.Run(() =>
@@ -25,7 +26,7 @@ namespace NorleNo.Tests.Shell
                 CyFindResultsToolWindow results = fwk.FindReplaceManager.GetResultsWindow(CyFindReplaceMgr.RESULT_WINDOW_1_ID);
                 results.Clear();
                 CyFindReplaceRequest request = CyFindReplaceRequest.CreateRequest(state, CyFindReplaceSearchOptions.MATCH_CASE,
-                    CyFindReplaceUseType.LITERAL, operation, "needle", replacement, "*.txt",
+                    use, operation, search, replacement, "*.txt",
                     new CyDirectoryFindReplaceScope(fwk.DocumentManager, dir), CyFindReplaceResultOptions.RESULT_WINDOW_1);
                 Assert.NotNull(request);
                 fwk.FindReplaceManager.ProcessRequest(request);
@@ -69,6 +70,16 @@ namespace NorleNo.Tests.Shell
             Assert.Equal("a pin\nno\nNeedle\n", File.ReadAllText(a));
             Assert.Equal("pin and pin\n", File.ReadAllText(Path.Combine(dir, "b.txt")));
             Assert.Equal("needle\n", File.ReadAllText(Path.Combine(dir, "c.log")));
+        }
+
+        // Find All a:bb with regular expressions: :b is a space or a tab, so "a|b" is no match (it was).
+        [Fact]
+        public void FindAllSpaceOrTabDoesNotMatchAPipe()
+        {
+            string a = ShellFixture.TempFile("pipe.txt", "a|b\na b\na\tb\n");
+            string[] found = RunRequest(CyFindReplaceState.FIND_IN_FILES, CyFindReplaceOperation.FIND_ALL, Path.GetDirectoryName(a), null, "a:bb", CyFindReplaceUseType.REGEX);
+            Assert.Contains("Matches found: 2", found);
+            Assert.DoesNotContain(found, l => l.Contains("a|b"));
         }
 
         // Find in Files > "..." > a folder picked in Browse For Folder > OK: Look in shows it

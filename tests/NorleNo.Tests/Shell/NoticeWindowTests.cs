@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using NorleNo.Common;
 using NorleNo.Common.Base;
@@ -57,6 +58,39 @@ namespace NorleNo.Tests.Shell
                 }
                 Assert.Empty(window.DisplayedNotices);
                 Assert.True(fwk.RaiseCommand(CyCommandIDs.WindowCloseAllDocuments));
+            });
+        }
+
+        // A click on the status bar's error count shows the errors again and checks the Errors
+        // button, so the button's next press hides them.
+        [Fact]
+        public void TheErrorCountTurnsTheErrorsButtonBackOn()
+        {
+            m_shell.Run(() =>
+            {
+                WellaTo fwk = m_shell.Framework;
+                CyNoticeWindow window = fwk.ToolWindows.OfType<CyNoticeWindow>().Single();
+                CyStsMsgMgr msgMgr = CyApp.CurrentMsgMgr;
+                using (CyStsMsgNoticeSet set = new CyStsMsgNoticeSet(msgMgr))
+                {
+                    msgMgr.ShowNotice(set, null, "Test", "E1", "An error", "", null, this, CyStsMsgLevel.LEVEL_1, CyStsMsgType.ERROR);
+                    set.Publish(CyStsMsgNoticeReasons.Build);
+                    set.NoticeMgr.Display(CyStsMsgNoticeReasons.Build, false);
+                    CyCommandID errors = CyCommandID.ObtainID("Error List", "Errors");
+                    Assert.True(fwk.RaiseCommand(errors));
+                    Assert.Empty(window.DisplayedNotices);
+                    CyStatusBar statusBar = fwk.Form.Controls.OfType<CyStatusBar>().Single();
+                    Control panel = statusBar.Panels.Cast<ActiproSoftware.UIStudio.Bar.StatusBarPanel>().Single(p => p.Text == "1 Errors");
+                    typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
+                    Assert.Single(window.DisplayedNotices);
+                    Assert.True(fwk.RaiseCommand(errors));
+                    bool hidden = !window.DisplayedNotices.Any();
+                    if (hidden)
+                        fwk.RaiseCommand(errors);
+                    set.Clear();
+                    set.NoticeMgr.Display(CyStsMsgNoticeReasons.Build, false);
+                    Assert.True(hidden);
+                }
             });
         }
     }

@@ -11,6 +11,7 @@ using NorleNo.Common.Editors.Properties;
 using NorleNo.Common.ProjMgmt.GUI;
 using NorleNo.Common.ProjMgmt.Toolchains;
 using NorleNo.Framework;
+using CyFindReplaceSettings = NorleNo.Framework.FindReplace.CyFindReplaceSettings;
 using NorleNo.Framework.Properties;
 using Xunit;
 
@@ -52,6 +53,29 @@ namespace NorleNo.Tests.Shell
             ChangeRightClickOption(true);
             Assert.Equal(!before, settings.RightClickSelectPage);
             settings.RightClickSelectPage = before;
+        }
+
+        // Reset on the Find and Replace page, then Cancel: the settings stay as they were, now and
+        // at the next start.
+        [Fact]
+        public void ResetThenCancelOnTheFindReplacePageKeepsTheSettings()
+        {
+            CyFindReplaceSettings settings = CyApp.AquireSettings<CyFindReplaceSettings>();
+            bool before = settings.ShowInfoMessages;
+            settings.ShowInfoMessages = false;
+            settings.Save();
+            m_shell.WithDialog<CyOptionsDialog>(() => m_shell.Framework.RaiseCommand(CyCommandIDs.ToolsOptions), dialog =>
+            {
+                TreeView tree = dialog.Controls.OfType<TreeView>().Single();
+                tree.SelectedNode = tree.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>()).Single(n => n.Text == "Find and Replace");
+                ShellFixture.Descendants(dialog).OfType<Button>().Single(b => b.Text == "Reset").PerformClick();
+                ShellFixture.Descendants(dialog).OfType<Button>().Single(b => b.Text == "Cancel").PerformClick();
+            });
+            bool after = settings.ShowInfoMessages, stored = new CyFindReplaceSettings().ShowInfoMessages;
+            settings.ShowInfoMessages = before;
+            settings.Save();
+            Assert.False(after);
+            Assert.False(stored);
         }
 
         // J29: each Project Manager toolchain page lists its own family's toolchains, each with its

@@ -66,5 +66,25 @@ namespace NorleNo.Tests.Shell
                 Assert.Contains("Output after Clear All", box.Text);
             });
         }
+
+        // An output pane past its line limit drops its oldest lines; an error line kept stays red
+        // (the kept lines were written back as plain text, all black).
+        [Fact]
+        public void OutputCutToItsLimitKeepsTheColours()
+        {
+            m_shell.Run(() =>
+            {
+                using (var pane = new CyOutputWindowPane("General"))
+                {
+                    pane.MaxLineCount = 10;
+                    for (int i = 0; i < 12; i++)
+                        pane.WriteMethod(i == 8 ? "main.c:3: error: x" : "line " + i, null);
+                    RichTextBox box = pane.Pane;
+                    Assert.DoesNotContain("line 0", box.Text);
+                    box.Select(box.Text.IndexOf("error"), 5);
+                    Assert.Equal(Color.Red.ToArgb(), box.SelectionColor.ToArgb());
+                }
+            });
+        }
     }
 }

@@ -93,5 +93,19 @@ namespace NorleNo.Tests.Toolkit
             Assert.True(err.IsNotOk);
             Assert.Equal(string.Empty, snippet);
         }
+
+        [Fact]
+        public void NandGateAssignsTheNegatedAndOfItsInputs()
+        {
+            var terms = new Terminals()
+                .Add("a", CyCompDevTermDir.INPUT, "Net_1")
+                .Add("b", CyCompDevTermDir.INPUT, "Net_2")
+                .Add("y", CyCompDevTermDir.OUTPUT, "Net_3");
+
+            string snippet;
+            CyGateVerilogBuilder.BuildVerilog(CyGateType.NAND, terms, out snippet);
+
+            Assert.Equal(NL + "    assign Net_3 = ~(Net_1 & Net_2);" + NL, snippet);
+        }
     }
 }
