@@ -33,9 +33,9 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins {
 
         public static readonly CyStyle TrueTouchPinStyle = new CyStyle(null, Brushes.DarkSlateBlue);
 
-        private static readonly Pen AssignedPinBorder = new Pen(Color.Black, 2);
+        internal static readonly Pen AssignedPinBorder = new Pen(Color.Black, 2);
 
-        private static readonly Pen UnassignedPinBorder = new Pen(Color.LightGray, 1);
+        internal static readonly Pen UnassignedPinBorder = new Pen(Color.LightGray, 1);
 
         private static readonly Pen ErrorPinBorder = new Pen(Color.Black, 0f);
 

@@ -58,10 +58,6 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
         private bool m_isBeingUnassigned;
         private bool m_isDraggingSource;
 
-        private static readonly Pen AssignedPinBorder = new Pen(Color.Black, 2);
-
-        private static readonly Pen UnassignedPinBorder = new Pen(Color.LightGray, 1);
-
         private CyDropTargetState m_dropState;
 
         /// <summary>
@@ -260,7 +256,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
 
         private static CyStyle GetErrorStyle()
         {
-            return new CyStyle(AssignedPinBorder, Brushes.Red);
+            return new CyStyle(CyDWRRectPin.AssignedPinBorder, Brushes.Red);
         }
 
         public CyDropTargetState DropTargetState
@@ -309,7 +305,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
         {
             // During a drag, unassigned pins are drawn without a border, and assigned pins get a
             // thick black one.
-            Pen border = LogicalPin == null ? null : AssignedPinBorder;
+            Pen border = LogicalPin == null ? null : CyDWRRectPin.AssignedPinBorder;
 
             switch (DropTargetState)
             {
@@ -355,7 +351,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
             {
                 // Unassigned port pins get a thin light-gray outline. Assigned ones get a thick
                 // black outline.
-                Pen border = (LogicalPin == null) ? UnassignedPinBorder : AssignedPinBorder;
+                Pen border = (LogicalPin == null) ? CyDWRRectPin.UnassignedPinBorder : CyDWRRectPin.AssignedPinBorder;
                 return GetStdPortPinStyle(border);
             }
         }
