@@ -602,26 +602,17 @@ namespace NorleNo.Framework.SCCMgr
                 if (Path.GetExtension(path) != ".dll") continue;
                 if (Settings.LogSCCActions) scc.LoadingPluginFromFile(m_msgMgr, path);
                 Assembly asm;
+                Type[] types;
                 try
                 {
                     asm = Assembly.LoadFile(path);
+                    types = asm.GetTypes();
                 }
                 catch(Exception e)
                 {
                     // Load failures often wrap the real cause, so the inner message is reported
                     // when there is one. A file that fails to load is skipped, and loading
                     // continues with the next file.
-                    string msg = e.InnerException != null ? e.InnerException.Message : e.Message;
-                    fmk.AssemblyLoadFailed(CyApp.CurrentMsgMgr, path, msg);
-                    continue;
-                }
-                Type[] types;
-                try
-                {
-                    types = asm.GetTypes();
-                }
-                catch (Exception e)
-                {
                     string msg = e.InnerException != null ? e.InnerException.Message : e.Message;
                     fmk.AssemblyLoadFailed(CyApp.CurrentMsgMgr, path, msg);
                     continue;
