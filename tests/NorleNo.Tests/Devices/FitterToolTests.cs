@@ -71,16 +71,14 @@ namespace NorleNo.Tests.Devices
             Directory.CreateDirectory(dir);
             try
             {
-                File.WriteAllText(Path.Combine(dir, "cells.v"), "module BUFC (A, Y);\n input A;\n output Y;\n buf b (Y, A);\nendmodule\n");
-                File.WriteAllText(Path.Combine(dir, "cellports.v"), "primitive BUFC (Y, A);\n output Y;\n input A;\n table\n 0 : 0;\n 1 : 1;\n endtable\nendprimitive\n");
+                File.WriteAllText(Path.Combine(dir, "cells.v"), BufCell);
+                File.WriteAllText(Path.Combine(dir, "cellports.v"), BufCellPorts);
                 File.WriteAllText(Path.Combine(dir, "top.v"),
                     "module sub (i, o);\n input i;\n output o;\n BUFC b1 (.A(i), .Y(o));\nendmodule\n" +
                     "module top (a, y);\n input a;\n output y;\n sub s1 (a, y);\nendmodule\n");
                 File.WriteAllText(Path.Combine(dir, "top.sdf"), "(DELAYFILE (SDFVERSION \"3.0\") (DESIGN \"top\") (TIMESCALE 1ns))\n");
 
-                var model = new CyVerilogModel(Path.Combine(dir, "top.v"), Path.Combine(dir, "top.sdf"), "top", "top",
-                    Path.Combine(dir, "cells.v"), Path.Combine(dir, "cellports.v"));
-                Assert.True(model.Load(new CyStaFileCache()).IsOk);
+                var model = LoadTopModel(dir);
                 Assert.NotNull(model.Design.SigMgr.GetSignal("y[0]").Source);
                 Assert.Single(model.Design.SigMgr.GetSignal("a[0]").Targets);
             }
@@ -100,8 +98,8 @@ namespace NorleNo.Tests.Devices
             Directory.CreateDirectory(dir);
             try
             {
-                File.WriteAllText(Path.Combine(dir, "cells.v"), "module BUFC (A, Y);\n input A;\n output Y;\n buf b (Y, A);\nendmodule\n");
-                File.WriteAllText(Path.Combine(dir, "cellports.v"), "primitive BUFC (Y, A);\n output Y;\n input A;\n table\n 0 : 0;\n 1 : 1;\n endtable\nendprimitive\n");
+                File.WriteAllText(Path.Combine(dir, "cells.v"), BufCell);
+                File.WriteAllText(Path.Combine(dir, "cellports.v"), BufCellPorts);
                 File.WriteAllText(Path.Combine(dir, "top.v"),
                     "module top (a, y);\n input a;\n output y;\n wire n1;\n BUFC u1 (.A(a), .Y(n1));\n BUFC u2 (.A(n1), .Y(y));\nendmodule\n");
                 File.WriteAllText(Path.Combine(dir, "top.sdf"),
@@ -110,9 +108,7 @@ namespace NorleNo.Tests.Devices
                     " (CELL (CELLTYPE \"BUFC\") (INSTANCE top/u1) (DELAY (ABSOLUTE (IOPATH A Y (1.0:2.0:3.0) (1.0:2.0:3.0)))))\n" +
                     " (CELL (CELLTYPE \"BUFC\") (INSTANCE top/u2) (DELAY (ABSOLUTE (IOPATH A Y (1.2:2.0:2.5) (1.2:2.0:2.5)))))\n)\n");
 
-                var model = new CyVerilogModel(Path.Combine(dir, "top.v"), Path.Combine(dir, "top.sdf"), "top", "top",
-                    Path.Combine(dir, "cells.v"), Path.Combine(dir, "cellports.v"));
-                Assert.True(model.Load(new CyStaFileCache()).IsOk);
+                var model = LoadTopModel(dir);
                 CyRsltOrErr<CyVerilogStaGraph> graph = model.GenerateGraph(new Dictionary<string, bool>());
                 Assert.True(graph.IsOk);
                 CyStaGraph g = graph.Value.Graph;
@@ -148,8 +144,8 @@ namespace NorleNo.Tests.Devices
             Directory.CreateDirectory(dir);
             try
             {
-                File.WriteAllText(Path.Combine(dir, "cells.v"), "module BUFC (A, Y);\n input A;\n output Y;\n buf b (Y, A);\nendmodule\n");
-                File.WriteAllText(Path.Combine(dir, "cellports.v"), "primitive BUFC (Y, A);\n output Y;\n input A;\n table\n 0 : 0;\n 1 : 1;\n endtable\nendprimitive\n");
+                File.WriteAllText(Path.Combine(dir, "cells.v"), BufCell);
+                File.WriteAllText(Path.Combine(dir, "cellports.v"), BufCellPorts);
                 File.WriteAllText(Path.Combine(dir, "top.v"),
                     "module top (a, y);\n input a;\n output y;\n wire n1;\n BUFC u1 (.A(a), .Y(n1));\n BUFC u2 (.A(n1), .Y(y));\nendmodule\n");
                 File.WriteAllText(Path.Combine(dir, "top.sdf"),
@@ -157,9 +153,7 @@ namespace NorleNo.Tests.Devices
                     " (CELL (CELLTYPE \"top\") (INSTANCE) (DELAY (ABSOLUTE (INTERCONNECT top/u1/Y top/u2/A (0.5:0.5:0.5)))))\n" +
                     " (CELL (CELLTYPE \"BUFC\") (INSTANCE top/u1) (DELAY (ABSOLUTE (IOPATH A Y (1.0:2.0:3.0) (1.0:2.0:3.0)))))\n)\n");
 
-                var model = new CyVerilogModel(Path.Combine(dir, "top.v"), Path.Combine(dir, "top.sdf"), "top", "top",
-                    Path.Combine(dir, "cells.v"), Path.Combine(dir, "cellports.v"));
-                Assert.True(model.Load(new CyStaFileCache()).IsOk);
+                var model = LoadTopModel(dir);
                 CyRsltOrErr<CyVerilogStaGraph> graph = model.GenerateGraph(new Dictionary<string, bool>());
                 Assert.True(graph.IsOk);
                 Assert.Empty(graph.Value.TopPorts["y[0]"].Single().InEdges);
@@ -181,10 +175,10 @@ namespace NorleNo.Tests.Devices
             try
             {
                 File.WriteAllText(Path.Combine(dir, "cells.v"),
-                    "module BUFC (A, Y);\n input A;\n output Y;\n buf b (Y, A);\nendmodule\n" +
+                    BufCell +
                     "module DFFR (D, CLK, R, Q);\n input D, CLK, R;\n output Q;\n buf b (Q, D);\nendmodule\n");
                 File.WriteAllText(Path.Combine(dir, "cellports.v"),
-                    "primitive BUFC (Y, A);\n output Y;\n input A;\n table\n 0 : 0;\n 1 : 1;\n endtable\nendprimitive\n" +
+                    BufCellPorts +
                     "primitive DFFR (Q, D, CLK, R);\n output Q;\n input D, CLK, R;\n table\n 0 ? ? : 0;\n 1 ? ? : 1;\n endtable\nendprimitive\n");
                 File.WriteAllText(Path.Combine(dir, "top.v"),
                     "module top (clk, rst, d, q);\n input clk, rst, d;\n output q;\n wire r1;\n BUFC u0 (.A(rst), .Y(r1));\n DFFR u1 (.D(d), .CLK(clk), .R(r1), .Q(q));\nendmodule\n");
@@ -194,9 +188,7 @@ namespace NorleNo.Tests.Devices
                     " (CELL (CELLTYPE \"BUFC\") (INSTANCE top/u0) (DELAY (ABSOLUTE (IOPATH A Y (1.0:2.0:3.0) (1.0:2.0:3.0)))))\n" +
                     " (CELL (CELLTYPE \"DFFR\") (INSTANCE top/u1) (TIMINGCHECK (RECREM R (posedge CLK) (0.8) (0.3))))\n)\n");
 
-                var model = new CyVerilogModel(Path.Combine(dir, "top.v"), Path.Combine(dir, "top.sdf"), "top", "top",
-                    Path.Combine(dir, "cells.v"), Path.Combine(dir, "cellports.v"));
-                Assert.True(model.Load(new CyStaFileCache()).IsOk);
+                var model = LoadTopModel(dir);
                 CyRsltOrErr<CyVerilogStaGraph> graph = model.GenerateGraph(new Dictionary<string, bool>());
                 Assert.True(graph.IsOk);
                 CyStaGraph g = graph.Value.Graph;
@@ -272,6 +264,20 @@ namespace NorleNo.Tests.Devices
         {
             Assert.Equal("1E-05", CyVh2Gen.FormatReal(0.00001));
             Assert.Equal("\\a-b\\(3)x", CyVh2Gen.EscapeIdentifier("a-b(3)x"));
+        }
+
+        // A buffer cell of the cell library, and its ports as the library's primitive declares them.
+        private const string BufCell = "module BUFC (A, Y);\n input A;\n output Y;\n buf b (Y, A);\nendmodule\n";
+        private const string BufCellPorts = "primitive BUFC (Y, A);\n output Y;\n input A;\n table\n 0 : 0;\n 1 : 1;\n endtable\nendprimitive\n";
+
+        // Loads the netlist top.v of module "top", annotated from top.sdf, over the cell library
+        // cells.v and cellports.v, all in dir.
+        private static CyVerilogModel LoadTopModel(string dir)
+        {
+            var model = new CyVerilogModel(Path.Combine(dir, "top.v"), Path.Combine(dir, "top.sdf"), "top", "top",
+                Path.Combine(dir, "cells.v"), Path.Combine(dir, "cellports.v"));
+            Assert.True(model.Load(new CyStaFileCache()).IsOk);
+            return model;
         }
 
         private class Cell : ICyBacktrackingPlacerCell
