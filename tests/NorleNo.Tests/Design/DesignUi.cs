@@ -160,7 +160,7 @@ namespace NorleNo.Tests.Design
         /// <summary>Keys as xdotool names them ("w", "Return", "ctrl+z").</summary>
         public void Key(params string[] keys)
         {
-            Xdo(new[] { "key", "--delay", "100" }.Concat(keys).ToArray());
+            Shell.ShellFixture.Key(keys);
             Settle();
         }
 

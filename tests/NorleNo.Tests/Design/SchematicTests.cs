@@ -458,7 +458,8 @@ namespace NorleNo.Tests.Design
                 {
                     // The name box has the focus; Tab leaves it. The refusal is a message box
                     // over the dialog, answered with its OK button.
-                    Shell.ShellFixture.Xdo("key", "ctrl+a", "type", "9bad");
+                    Shell.ShellFixture.Key("ctrl+a");
+                    Shell.ShellFixture.Xdo("type", "9bad");
                     Shell.ShellFixture.Xdo("key", "Tab");
                     Assert.Contains("Invalid Parameter: '9bad'", AnswerRefusal(dialog));
                     Rename(dialog, "9bad", otherName);
@@ -516,7 +517,7 @@ namespace NorleNo.Tests.Design
                 CyParamEditor dialog = OpenConfigure(ui, canvas, inst);
                 try
                 {
-                    Shell.ShellFixture.Xdo("key", "ctrl+a", "BackSpace");
+                    Shell.ShellFixture.Key("ctrl+a", "BackSpace");
                     Shell.ShellFixture.Xdo("key", "Tab");
                     Assert.Contains("Invalid Parameter", AnswerRefusal(dialog));
                     Assert.True(m_shell.Run(() => dialog.Visible));
@@ -561,7 +562,8 @@ namespace NorleNo.Tests.Design
                 string otherName = m_shell.Run(() => doc.Model.Insts.Single(i => i != inst).GetUserGivenName());
                 CyParamEditor dialog = OpenConfigure(ui, canvas, inst);
                 string title = m_shell.Run(() => dialog.Text);
-                Shell.ShellFixture.Xdo("key", "ctrl+a", "type", otherName);
+                Shell.ShellFixture.Key("ctrl+a");
+                Shell.ShellFixture.Type(otherName);
                 Shell.ShellFixture.Xdo("key", "Tab");
                 Assert.Contains("'" + otherName + "'", AnswerRefusal(dialog));
                 Point cancel = m_shell.Run(() => { Button b = Shell.ShellFixture.Descendants(dialog).OfType<Button>().Single(c => c.Text == "Cancel"); return b.PointToScreen(new Point(b.Width / 2, b.Height / 2)); });
@@ -705,7 +707,8 @@ namespace NorleNo.Tests.Design
         {
             Point name = m_shell.Run(() => { TextBox t = Shell.ShellFixture.Descendants(dialog).OfType<TextBox>().First(b => b.Text == shown); return t.PointToScreen(new Point(t.Width / 2, t.Height / 2)); });
             Shell.ShellFixture.Xdo("mousemove", name.X.ToString(), name.Y.ToString(), "sleep", "0.3", "click", "1");
-            Shell.ShellFixture.Xdo("key", "ctrl+a", "type", typed);
+            Shell.ShellFixture.Key("ctrl+a");
+            Shell.ShellFixture.Type(typed);
             Shell.ShellFixture.Xdo("key", "Tab");
         }
 

@@ -293,7 +293,7 @@ namespace NorleNo.Tests.Design
                 ui.Click(button);
                 var placement = WaitForForm(f => f is CySchMacroCatalogPlacementEditor);
                 ui.Click(ui.ScreenOfClient(m_shell.Run(() => Shell.ShellFixture.Descendants(placement).OfType<System.Windows.Forms.TextBox>().Single()), new Point(20, 10)));
-                Shell.ShellFixture.Xdo("type", "--delay", "50", "Galdenia/Digital/Counters/");
+                Shell.ShellFixture.Type("Galdenia/Digital/Counters/");
                 ui.Settle();
                 m_shell.Run(() => Shell.ShellFixture.Descendants(placement).OfType<System.Windows.Forms.Button>().Single(b => b.Text == "OK").PerformClick());
                 m_shell.Run(() => Shell.ShellFixture.Descendants(properties).OfType<System.Windows.Forms.Button>().First(b => b.Visible && b.Text.Replace("&", "") == "OK").PerformClick());

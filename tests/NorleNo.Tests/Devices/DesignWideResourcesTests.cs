@@ -453,7 +453,7 @@ namespace NorleNo.Tests.Devices
                 });
                 var ui = new Design.DesignUi(m_shell);
                 ui.Click(TableView.TableViewEditTests.At(m_shell, directives, m_shell.Run(() => directives.Rows[0].Cells[2])));
-                ShellFixture.Xdo("type", "UDB3");
+                ShellFixture.Type("UDB3");
                 ui.Shortcut(CyCommandIDs.FileSave, "ctrl+s");
                 Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => File.ReadAllText(project.DWRMgr.CanonicalName).Contains("UDB3")));
             }

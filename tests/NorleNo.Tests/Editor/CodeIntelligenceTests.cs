@@ -58,7 +58,10 @@ namespace NorleNo.Tests.Editor
             shell.Run(() => ed.SyntaxEditor.KeyUp += up);
             // The keys once the editor has the keyboard: a Ctrl or Shift pressed while the focus still moves is lost.
             EditorDocumentTests.WaitFor(shell, () => ed.SyntaxEditor.ContainsFocus);
-            Xdotool(how, "--delay", "60", keys);
+            if (how == "key")
+                ShellFixture.Key(keys.Split(' '));
+            else
+                Xdotool(how, "--delay", "60", keys);
             EditorDocumentTests.WaitFor(shell, () => released >= (how == "type" ? keys.Length : keys.Split(' ', '+').Length));
             shell.Run(() => ed.SyntaxEditor.KeyUp -= up);
         }

@@ -476,7 +476,7 @@ namespace NorleNo.Tests.Editor
             {
                 CyFileEditor ed = m_shell.Run(() => Open(m_shell.Framework, c));
                 Document doc = ed.SyntaxEditor.Document;
-                CodeIntelligenceTests.Keys(m_shell, ed, "key", "ctrl+End braceleft Return x semicolon");
+                CodeIntelligenceTests.Keys(m_shell, ed, "key", "ctrl+End shift+bracketleft Return x semicolon");
                 Assert.True(WaitFor(m_shell, () => doc.Text.EndsWith("x;")), m_shell.Run(() => doc.Text));
                 Assert.Equal("    x;", m_shell.Run(() => doc.Lines[2].Text));
             }
@@ -616,7 +616,7 @@ namespace NorleNo.Tests.Editor
                     });
                 };
                 typeKeepsTheView("ef");
-                ShellFixture.Xdo("key", "--delay", "60", "ctrl+End", "Up", "Up", "Up");
+                ShellFixture.Key("ctrl+End", "Up", "Up", "Up");
                 Assert.True(WaitFor(m_shell, () => doc.Lines.IndexOf(ed.SyntaxEditor.Caret.Offset) == 69));
                 typeKeepsTheView("gh");
             }
@@ -650,7 +650,7 @@ namespace NorleNo.Tests.Editor
                 int x = m_shell.Run(() => box.GetPositionFromCharIndex(start).X);
                 EventHandler scrolled = (sender, e) => { int now = box.GetPositionFromCharIndex(start).X; if (now > x) back++; x = now; };
                 m_shell.Run(() => box.HScroll += scrolled);
-                ShellFixture.Xdo("type", "--delay", "60", "_w60=1;");
+                ShellFixture.Type("_w60=1;");
                 Assert.True(WaitFor(m_shell, () => doc.Length == length + 7));
                 m_shell.Pump();
                 m_shell.Run(() => box.HScroll -= scrolled);
@@ -751,7 +751,7 @@ namespace NorleNo.Tests.Editor
                 var ui = new Design.DesignUi(m_shell);
                 ShellFixture.Xdo("windowfocus", "--sync", m_shell.Run(() => (long)ed.FindForm().Handle).ToString());
                 ui.Click(m_shell.Run(() => ed.SyntaxEditor.PointToScreen(new System.Drawing.Point(3, ed.SyntaxEditor.Font.Height / 2))));
-                ShellFixture.Xdo("type", "--delay", "60", "QQ");
+                ShellFixture.Type("QQ");
                 Assert.True(WaitFor(m_shell, () => doc.Text.Contains("QQ")));
             }
             finally
@@ -808,7 +808,7 @@ namespace NorleNo.Tests.Editor
                 var bar = (Control)typeof(TextBoxBase).GetField("hscroll", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box);
                 new Design.DesignUi(m_shell);
                 CodeIntelligenceTests.Keys(m_shell, ed, "key", "ctrl+End Return");
-                ShellFixture.Xdo("type", "--delay", "60", "\"int w = 7;\"");
+                ShellFixture.Type("int w = 7;");
                 Assert.True(WaitFor(m_shell, () => doc.Text.EndsWith("\nint w = 7;")));
                 m_shell.Pump();
                 m_shell.Run(() =>
@@ -891,7 +891,7 @@ namespace NorleNo.Tests.Editor
                 // Where the box is made to select (and to scroll to): the start of each selection.
                 EventHandler selected = (sender, e) => { first = Math.Min(first, box.SelectionStart); last = Math.Max(last, box.SelectionStart); };
                 m_shell.Run(() => box.SelectionChanged += selected);
-                ShellFixture.Xdo("type", "--delay", "60", "/*");
+                ShellFixture.Type("/*");
                 Assert.True(WaitFor(m_shell, () => doc.Length == length + 2));
                 m_shell.Pump();
                 m_shell.Run(() =>

@@ -163,10 +163,10 @@ namespace NorleNo.Tests.Shell
                 });
                 // The keys once the text has the keyboard: a Shift pressed while the focus still moves is lost (qQ).
                 Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => edA.SyntaxEditor.ContainsFocus));
-                ShellFixture.Xdo("type", "--delay", "60", "QQ");
+                ShellFixture.Type("QQ");
                 // Ctrl+S once the program's idle pass has enabled File > Save for the changed file.
                 Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => edA.IsModified && m_shell.Framework.GetCommand(CyCommandIDs.FileSave).Enabled));
-                ShellFixture.Xdo("key", "ctrl+s");
+                ShellFixture.Key("ctrl+s");
                 Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => File.ReadAllText(a) == "QQint a;\n"), m_shell.Run(() => edA.SyntaxEditor.Document.Text));
             }
             finally
@@ -188,7 +188,7 @@ namespace NorleNo.Tests.Shell
                 foreach (string file in new[] { a, b, c }) ChooseFile(() => m_shell.Framework.RaiseCommand(CyCommandIDs.FileOpen), file);
                 var edB = m_shell.Run(() => m_shell.Framework.DocumentManager.GetOpenDocuments().OfType<CyFileEditor>().Single(d => d.CanonicalName == b));
                 Click(() => { var edC = (CyFileEditor)m_shell.Framework.DocumentManager.GetSelectedDocument(); return edC.PointToScreen(new System.Drawing.Point(edC.Width / 2, edC.Height / 2)); });
-                ShellFixture.Xdo("key", "ctrl+F4");
+                ShellFixture.Key("ctrl+F4");
                 Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => m_shell.Framework.DocumentManager.GetSelectedDocument() == edB));
                 ShellFixture.Xdo("type", "--delay", "60", "abc");
                 Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => edB.SyntaxEditor.Document.Text.Contains("abc")), m_shell.Run(() => edB.SyntaxEditor.Document.Text));
@@ -219,7 +219,7 @@ namespace NorleNo.Tests.Shell
                 ShellFixture.Xdo("mousemove", p.X.ToString(), p.Y.ToString(), "click", "1");
                 // The keys once the text has the keyboard: a Shift pressed while the focus still moves is lost (qQ).
                 Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => clicked.SyntaxEditor.ContainsFocus));
-                ShellFixture.Xdo("type", "--delay", "60", "QQ");
+                ShellFixture.Type("QQ");
                 Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => clicked.SyntaxEditor.Document.Text.Contains("QQ")));
                 // Scrolled to the end with the right arrow, the selected tab is scrolled out too (Mono leaves it at the
                 // left edge): a middle click on the tab shown closes that tab's file, not the selected one.
@@ -294,7 +294,7 @@ namespace NorleNo.Tests.Shell
                 Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => box("m_findComboBox").Text == "abc"));
                 Click(() => box("m_replaceComboBox").PointToScreen(new System.Drawing.Point(10, box("m_replaceComboBox").Height / 2)));
                 WindowManagerActivates(m_shell, m_shell.Run(() => replace.FindForm()));
-                ShellFixture.Xdo("type", "--delay", "60", "XYZ");
+                ShellFixture.Type("XYZ");
                 Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => box("m_replaceComboBox").Text == "XYZ"));
                 Assert.Equal("abc", m_shell.Run(() => box("m_findComboBox").Text));
             }

@@ -220,11 +220,11 @@ namespace NorleNo.Tests.Shell
                 ShellFixture.Xdo("windowfocus", "--sync", m_shell.Run(() => (long)ed.FindForm().Handle).ToString());
                 m_shell.Run(() => ed.SyntaxEditor.Focus());
                 Assert.True(waitFor(() => ed.SyntaxEditor.ContainsFocus));
-                ShellFixture.Xdo("key", "ctrl+shift+f");
+                ShellFixture.Key("ctrl+shift+f");
                 Assert.True(waitFor(() => window() != null && window().Active && window().ContainsFocus));
                 ShellFixture.Xdo("type", "--delay", "60", "needle");
                 click(lookIn);
-                ShellFixture.Xdo("key", "ctrl+a");
+                ShellFixture.Key("ctrl+a");
                 ShellFixture.Xdo("type", "--delay", "60", "/nonexistent/dir");
                 Assert.True(waitFor(() => lookIn().Text == "/nonexistent/dir"));
                 click(() => ShellFixture.Descendants(window()).OfType<Button>().Single(b => b.Visible && Equals(b.Tag, CyFindReplaceOperation.FIND_ALL)));
@@ -232,7 +232,7 @@ namespace NorleNo.Tests.Shell
                 ShellFixture.Xdo("key", "Return");
                 Assert.True(waitFor(() => !Application.OpenForms.Cast<Form>().Any(f => f.Modal)));
                 click(lookIn);
-                ShellFixture.Xdo("type", "--delay", "60", "XYZ");
+                ShellFixture.Type("XYZ");
                 Assert.True(waitFor(() => lookIn().Text.Contains("XYZ")), m_shell.Run(() => lookIn().Text));
                 Assert.Equal("a;\n", m_shell.Run(() => ed.SyntaxEditor.Document.Text));
             }
@@ -256,14 +256,14 @@ namespace NorleNo.Tests.Shell
                 ShellFixture.Xdo("windowfocus", "--sync", m_shell.Run(() => (long)ed.FindForm().Handle).ToString());
                 m_shell.Run(() => ed.SyntaxEditor.Focus());
                 Assert.True(waitFor(() => ed.SyntaxEditor.ContainsFocus));
-                ShellFixture.Xdo("key", "ctrl+f");
+                ShellFixture.Key("ctrl+f");
                 Assert.True(waitFor(() => window() != null && window().Active && window().ContainsFocus));
                 ShellFixture.Xdo("type", "--delay", "60", "int");
                 ShellFixture.Xdo("key", "Return");
                 Assert.True(waitFor(() => Shown() == "esc.c:2 int"));
                 ShellFixture.Xdo("key", "Escape");
                 Assert.True(waitFor(() => !window().Active));
-                ShellFixture.Xdo("type", "--delay", "60", "QQ");
+                ShellFixture.Type("QQ");
                 Assert.True(waitFor(() => ed.SyntaxEditor.Document.Text == "a;\nQQ b;\n"), m_shell.Run(() => ed.SyntaxEditor.Document.Text));
                 Assert.Contains(m_shell.Run(() => m_shell.Framework.Form.Controls.OfType<CyStatusBar>().Single().Panels.Cast<ActiproSoftware.UIStudio.Bar.StatusBarPanel>().Select(p => p.Text).ToArray()), t => t.StartsWith("Ln 2"));
             }

@@ -56,7 +56,7 @@ namespace NorleNo.Tests.Shell
             // As a window manager activates the form once a dialog has closed (the tests' display runs none).
             FileCommandTests.WindowManagerActivates(m_shell, m_shell.Run(() => fwk.Form));
             ShellFixture.Xdo("mousemove", at[0].X.ToString(), at[0].Y.ToString(), "click", "1");
-            ShellFixture.Xdo("key", "ctrl+a");
+            ShellFixture.Key("ctrl+a");
             Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => box.SelectionStart == 0 && box.SelectionLength >= box.TextLength));
             ShellFixture.Xdo("mousemove", at[1].X.ToString(), at[1].Y.ToString(), "click", "1");
             Assert.True(Editor.EditorDocumentTests.WaitFor(m_shell, () => box.TextLength == 0));

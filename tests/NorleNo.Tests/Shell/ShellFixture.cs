@@ -148,6 +148,83 @@ namespace NorleNo.Tests.Shell
             }
         }
 
+        /// <summary>
+        /// Presses keys as xdotool names them ("x", "Return", "ctrl+End"), a key with modifiers while they are held
+        /// until the program has handled the key. Mono takes a key's press and release into its state of the
+        /// modifiers as it reads them off the display, and it reads ahead while it waits (for the clipboard's
+        /// answer, for a window to show): the Ctrl of xdotool's quick Ctrl+End was read as let go before the End
+        /// was handled, and the End came alone (in CI: Ctrl+End as End, Ctrl+Z as Z).
+        /// </summary>
+        public static void Key(params string[] keys)
+        {
+            foreach (string key in keys)
+            {
+                int plus = key.LastIndexOf('+');
+                if (plus <= 0)
+                {
+                    Xdo("key", key);
+                    continue;
+                }
+                string modifiers = key.Substring(0, plus), name = key.Substring(plus + 1);
+                int vkey = (int)KeyOf(name) & 0xFF, pressed = Volatile.Read(ref s_pressed.Count[vkey]);
+                Xdo("keydown", modifiers, "key", name);
+                for (int i = 0; i < 600 && Volatile.Read(ref s_pressed.Count[vkey]) == pressed; i++)
+                    Thread.Sleep(50);
+                // Its press is taken from the queue; once the UI thread is done with it, the modifiers may go.
+                Current.Run(() => { });
+                Xdo("keyup", modifiers);
+            }
+        }
+
+        /// <summary>Types text as xdotool does, a character made with Shift (US keyboard) as a key with Shift held (see Key).</summary>
+        public static void Type(string text)
+        {
+            int start = 0;
+            for (int i = 0; i <= text.Length; i++)
+            {
+                if (i < text.Length && !char.IsUpper(text[i]) && Shifted.IndexOf(text[i]) < 0)
+                    continue;
+                if (i > start)
+                    Xdo("type", "--delay", "60", "\"" + text.Substring(start, i - start) + "\"");
+                if (i < text.Length)
+                    Key("shift+" + (char.IsUpper(text[i]) ? char.ToLowerInvariant(text[i]).ToString() : Unshifted[Shifted.IndexOf(text[i])]));
+                start = i + 1;
+            }
+        }
+
+        private const string Shifted = "~!@#$%^&*()_+{}|:\"<>?";
+        private static readonly string[] Unshifted = { "grave", "1", "2", "3", "4", "5", "6", "7", "8", "9", "0", "minus", "equal",
+            "bracketleft", "bracketright", "backslash", "semicolon", "apostrophe", "comma", "period", "slash" };
+        private static readonly Keys[] UnshiftedKeys = { Keys.Oemtilde, Keys.D1, Keys.D2, Keys.D3, Keys.D4, Keys.D5, Keys.D6, Keys.D7, Keys.D8, Keys.D9, Keys.D0,
+            Keys.OemMinus, Keys.Oemplus, Keys.OemOpenBrackets, Keys.OemCloseBrackets, Keys.OemPipe, Keys.OemSemicolon, Keys.OemQuotes, Keys.Oemcomma, Keys.OemPeriod, Keys.OemQuestion };
+
+        /// <summary>The virtual key of a key as xdotool names it.</summary>
+        private static Keys KeyOf(string name)
+        {
+            int i = Array.IndexOf(Unshifted, name);
+            return i >= 0 ? UnshiftedKeys[i] : (Keys)Enum.Parse(typeof(Keys), name, true);
+        }
+
+        /// <summary>The key presses the program has taken from its queue, by virtual key.</summary>
+        private sealed class KeyPresses : IMessageFilter
+        {
+            public readonly int[] Count = new int[256];
+
+            public bool PreFilterMessage(ref Message m)
+            {
+                if (m.Msg == 0x100 || m.Msg == 0x104) // WM_KEYDOWN, WM_SYSKEYDOWN
+                    Interlocked.Increment(ref Count[(int)m.WParam & 0xFF]);
+                return false;
+            }
+        }
+
+        private static readonly KeyPresses s_pressed = new KeyPresses();
+
+        static ShellFixture()
+        {
+            Application.AddMessageFilter(s_pressed);
+        }
+
         /// <summary>Every control below c, depth first.</summary>
         public static System.Collections.Generic.IEnumerable<Control> Descendants(Control c)
         {
