@@ -168,10 +168,8 @@ namespace NorleNo.Tests.Shell
                 string modifiers = key.Substring(0, plus), name = key.Substring(plus + 1);
                 int vkey = (int)KeyOf(name) & 0xFF, pressed = Volatile.Read(ref s_pressed.Count[vkey]);
                 Xdo("keydown", modifiers, "key", name);
-                for (int i = 0; i < 600 && Volatile.Read(ref s_pressed.Count[vkey]) == pressed; i++)
-                    Thread.Sleep(50);
-                // Its press is taken from the queue; once the UI thread is done with it, the modifiers may go.
-                Current.Run(() => { });
+                // The check runs on the UI thread: once it sees the press taken from the queue, the UI thread is done with it.
+                Editor.EditorDocumentTests.WaitFor(Current, () => s_pressed.Count[vkey] != pressed);
                 Xdo("keyup", modifiers);
             }
         }
