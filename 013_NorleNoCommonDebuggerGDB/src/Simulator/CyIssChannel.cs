@@ -92,9 +92,9 @@ namespace NorleNo.Common.Debugger.GDB.Simulator
         }
         CyErr IBrinoVexChannel.SetActiveTransferType(CyAutoDbgProtocol protocol)
         {
-            // The format placeholder is left unfilled, so the message text keeps the literal
-            // braces.
-            return new CyErr("Channel '{0}' does not support setting the active protocol.");
+            // The format placeholder is filled with this channel's name.
+            return new CyErr(string.Format("Channel '{0}' does not support setting the active protocol.",
+                ((IBrinoVexChannel)this).Name));
         }
         bool IBrinoVexChannel.VisualIdentify
         {
