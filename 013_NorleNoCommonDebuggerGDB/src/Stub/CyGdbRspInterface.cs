@@ -135,10 +135,13 @@ namespace NorleNo.Common.Debugger.GDB.Stub
                                 // A '-' outside a packet means gdb wants the last reply again;
                                 // only the last completed command's result can be resent, so
                                 // nothing is sent before the first command finishes.
-                                if (m_finishedCmd != null)
+                                lock (m_sharedLock)
                                 {
-                                    // resend the last response
-                                    Write(m_finishedCmd.Result.FullContents);
+                                    if (m_finishedCmd != null)
+                                    {
+                                        // resend the last response
+                                        Write(m_finishedCmd.Result.FullContents);
+                                    }
                                 }
                             }
                             else if (b == CTRL_C && (buffer.Count == 0))
@@ -244,7 +247,7 @@ namespace NorleNo.Common.Debugger.GDB.Stub
                 Monitor.Enter(m_sharedLock, ref lockWasTaken);
                 // Only the completion that matches the current request is written and remembered
                 // for resend.
-                if (cmd.Request.Equals(m_runningCmd.Request))
+                if ((m_runningCmd != null) && cmd.Request.Equals(m_runningCmd.Request))
                 {
                     m_finishedCmd = cmd;
                     m_runningCmd = null;
