@@ -60,14 +60,19 @@ namespace NorleNo.Common.Debugger.GDB.Stub
         {
             lock (m_lock)
             {
-                // After Dispose, the callback runs at once on the caller's thread with empty data
-                // and an error.
+                // After Dispose or once the worker has stopped, the callback runs at once on the
+                // caller's thread with empty data and an error.
                 if (m_queuedRequests == null)
                 {
                     if (request.CB != null)
                     {
                         request.CB(new byte[0], new CyErr("Unable to process request. Interface was disposed."));
                     }
+                    return;
+                }
+                if (m_abortThread)
+                {
+                    FailRequests(new ICyTargetRequest[] { request }, "Unable to process request. Target execution stopped.");
                     return;
                 }
 
@@ -144,6 +149,32 @@ namespace NorleNo.Common.Debugger.GDB.Stub
             {
                 m_error = new CyErr(e, e.ToString());
             }
+            finally
+            {
+                // Requests still queued when the worker stops get an error through their callbacks.
+                List<ICyTargetRequest> pending = new List<ICyTargetRequest>();
+                lock (m_lock)
+                {
+                    m_abortThread = true;
+                    if (m_queuedRequests != null)
+                    {
+                        pending.AddRange(m_queuedRequests);
+                        m_queuedRequests.Clear();
+                    }
+                }
+                FailRequests(pending, "Unable to process request. Target execution stopped.");
+            }
+        }
+
+        private static void FailRequests(IList<ICyTargetRequest> requests, string message)
+        {
+            foreach (ICyTargetRequest request in requests)
+            {
+                if (request.CB != null)
+                {
+                    request.CB(new byte[0], new CyErr(message));
+                }
+            }
         }
 
         #region IDispoable Members
@@ -167,10 +198,12 @@ namespace NorleNo.Common.Debugger.GDB.Stub
             // The finalizer path does nothing, so only an explicit Dispose stops the worker.
             if (wasUser)
             {
+                List<ICyTargetRequest> pending;
                 lock (m_lock)
                 {
                     m_target = null;
 
+                    pending = new List<ICyTargetRequest>(m_queuedRequests);
                     m_queuedRequests.Clear();
                     m_queuedRequests = null;
                     m_abortThread = true;
@@ -180,6 +213,7 @@ namespace NorleNo.Common.Debugger.GDB.Stub
                 // Join is outside the lock because the worker needs the lock to leave Wait.
                 m_thread.Join();
                 m_thread = null;
+                FailRequests(pending, "Unable to process request. Interface was disposed.");
             }
         }
         #endregion
