@@ -45,7 +45,7 @@ namespace NorleNo.Common.Debugger.GDB.Stub.Private
             else
                 newCmd=null;
 
-            // An unrecognized command sets the error packet but never calls m_cb. Only a
+            // An unrecognized command sets the error packet and calls m_cb at once. A
             // recognized command replies later, through TranslateReply.
             if (newCmd != null)
             {
@@ -55,6 +55,7 @@ namespace NorleNo.Common.Debugger.GDB.Stub.Private
             {
                 // Command not recognized.
                 m_result = CyGdbRspPacket.DEFAULT_ERROR_PACKET;
+                m_cb(this, CyErr.Ok);
             }
             return CyErr.Ok;
         }
