@@ -30,8 +30,9 @@ namespace NorleNo.Common.Debugger.GDB.Stub.Private
             byte[] val = new byte[this.m_packet.Payload.Length - offset];
             Array.Copy(this.m_packet.Payload, offset, val, 0, val.Length);
             byte[] bVal;
-            // The digits are decoded as hex but not reversed, unlike the other parsers here.
+            // The digits are decoded as hex and reversed, as in the other parsers here.
             ZalroVioUtil.FromHex(val, out bVal);
+            Array.Reverse(bVal);
             pid = ZalroVioUtil.CreateNumber(bVal);
 
             // -1 - all threads
