@@ -42,10 +42,9 @@ namespace NorleNo.Common.Debugger.GDB.Stub.Private
             }
             else
             {
-                // A failed step request is fed back into this same handler as success, so it goes
-                // on to the polling anyway.
-                byte[] fake = new byte[1];
-                this.TargetRequestFinished(fake, CyErr.Ok);
+                // A failed step request reports "X01" in the same way as a failed poll.
+                this.m_result = CyGdbRspPacket.CreateNewPacket(Encoding.ASCII.GetBytes("X01"));
+                this.m_cb(this, CyErr.Ok);
             }
         }
 
