@@ -26,9 +26,9 @@ namespace NorleNo.Common.Debugger.GDB.Stub.Private
 
             uint addr;
 
-            // The length is two less than the payload, so the letter and the last character are
-            // both excluded from the hex parse.
-            byte[] val = new byte[this.m_packet.Payload.Length - 2];
+            // The length is one less than the payload, so only the letter is excluded from the
+            // hex parse.
+            byte[] val = new byte[this.m_packet.Payload.Length - 1];
 
             Array.Copy(this.m_packet.Payload, 1, val, 0, val.Length);
             byte[] bVal;
