@@ -56,12 +56,17 @@ namespace NorleNo.Common.Debugger.GDB.Tools
 
         /// <summary>
         /// SetHeader must be called before SetProgramData and SetSectionData, because SetData
-        /// encodes with m_endian; the two default sections in the constructor are encoded with its
-        /// default value.
+        /// encodes with m_endian; the two default sections from the constructor are encoded again
+        /// here.
         /// </summary>
         public void SetHeader(CyDataEncoding endian, ushort machine, uint flags, uint entry)
         {
             m_endian = endian;
+
+            // the .strtab header from the constructor holds non-zero fields, so encode them again
+            SetData(1u, m_sectionHeaders[STRING_TABLE_INDEX], 0);
+            SetData(3u, m_sectionHeaders[STRING_TABLE_INDEX], 4);
+            SetData((uint)STRING_TABLE_INDEX, m_sectionHeaders[STRING_TABLE_INDEX], 32);
 
             byte encoding = (byte) (m_endian == CyDataEncoding.LE ? 1 : 2);
 
