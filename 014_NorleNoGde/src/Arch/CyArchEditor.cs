@@ -202,7 +202,7 @@ namespace NorleNo.Gde.Arch
                     string key = keys[i].Trim();
 
                     // A keyword of the form "prefix:oldName" keeps its prefix and gets the new
-                    // name, so "net:A" becomes "net:B"; only these edits are counted.
+                    // name, so "net:A" becomes "net:B"; every edit is counted.
                     if (key.EndsWith(":" + oldName))
                     {
                         string[] temp = key.Split(':');
@@ -211,10 +211,10 @@ namespace NorleNo.Gde.Arch
                     }
                     else if (key.Equals(oldName))
                     {
-                        // A bare keyword equal to the old name is replaced in the list but not
-                        // counted, so it is written back only if a prefixed match on the same
-                        // shape also set count.
+                        // A bare keyword equal to the old name is replaced in the list and
+                        // counted, so it is written back.
                         keys[i] = newName;
+                        count++;
                     }
                 }
 
@@ -341,10 +341,10 @@ namespace NorleNo.Gde.Arch
             {
                 sb.AppendLine(wireName);
 
-                // The wire name is inserted into the pattern unescaped, so regex metacharacters in
-                // a name change the match; \W on both sides means a name at the very start or end
+                // The wire name is escaped before it is inserted into the pattern, so it matches
+                // literally; \W on both sides means a name at the very start or end
                 // of a line never matches.
-                var pattern = string.Format(@"^.*\W{0}\W.*$", wireName);
+                var pattern = string.Format(@"^.*\W{0}\W.*$", Regex.Escape(wireName));
                 var regex = new Regex(pattern, RegexOptions.Multiline);
                 if (!regex.IsMatch(text))
                 {
