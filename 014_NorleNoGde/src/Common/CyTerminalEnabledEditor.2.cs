@@ -103,7 +103,10 @@ namespace NorleNo.Gde.Common
                 case CyInteractionMode.AddingTerminal:
                     // Turned back off here and on mouse down; it is only enabled while the shape
                     // follows the mouse.
-                    ActiveSheet.Canvas.ScrollWhenMouseInCanvasMargin = false;
+                    if (ActiveSheet != null)
+                    {
+                        ActiveSheet.Canvas.ScrollWhenMouseInCanvasMargin = false;
+                    }
                     // The shape is cancelled and removed only if it is actually on the canvas, but
                     // the field is cleared in every case so no stale shape survives.
                     if (m_addingTermShape != null && m_addingTermShape.IsOnCanvas)
