@@ -109,7 +109,10 @@ namespace NorleNo.Gde.Common
 						// Stop margin scrolling before placing so the canvas does not scroll
 						// during the commit.
 						Canvas.ScrollWhenMouseInCanvasMargin = false;
-						AddTerminal(m_addingTermInfo);
+						if (m_addingTermShape != null)
+						{
+							AddTerminal(m_addingTermInfo);
+						}
 						break;
 					default:
 						base.OnCanvasMouseDownHandler(canvas, e);
