@@ -1549,13 +1549,15 @@ namespace NorleNo.Gde.Common
                 }
             }
 
-            var renameDlg = new CyRenamePageDialog(sheetNames);
-            renameDlg.PageName = sheet.Name;
-            renameDlg.SelectPageName();
-
-            if(DialogResult.OK == renameDlg.ShowDialog())
+            using (var renameDlg = new CyRenamePageDialog(sheetNames))
             {
-                RenamePage(renameDlg.PageName);
+                renameDlg.PageName = sheet.Name;
+                renameDlg.SelectPageName();
+
+                if(DialogResult.OK == renameDlg.ShowDialog())
+                {
+                    RenamePage(renameDlg.PageName);
+                }
             }
         }
 
