@@ -343,7 +343,7 @@ namespace NorleNo.Gde.Common
                         commandId == ValleRixPlugin.AlignShapesRightId ||
                         commandId == ValleRixPlugin.AlignShapesTopId ||
                         commandId == ValleRixPlugin.AlignShapesMiddleId ||
-                        commandId == ValleRixPlugin.AlignShapesRightId)
+                        commandId == ValleRixPlugin.AlignShapesBottomId)
                     {
                         dispatcher = new CyIsValidDispatch(CyIsValidDispatch.CyDispatchOption.CheckDelegate, () =>
                         {
