@@ -205,10 +205,10 @@ namespace NorleNo.Gde.Common
 
         private void m_pvt_model_DocPropSetSwapped(object sender, EventArgs e)
         {
-            // Only the editor that is currently the framework's selected document reacts. The code
+            // Every editor reacts, whether or not it is the framework's selected document. The code
             // also skips the swap when the new set is null, since it dereferences Model.DocProps
             // below.
-            if (Model.DocProps != null && ReferenceEquals(base.Framework.SelectedDocument, this))
+            if (Model.DocProps != null)
             {
                 //  Before this DocPropSet is detached and disposed, need to make sure the RO properties
                 //  hold the same values as the dynamic DocPropSet
@@ -385,10 +385,10 @@ namespace NorleNo.Gde.Common
                     }
 
                     ModelLoaded();
-                    // Purging is enabled only after ModelLoaded and just before publishing.
+                    // Purging is enabled only after ModelLoaded and just after publishing.
                     // Notices raised during ModelLoaded are published along with the rest.
-                    Model.NoticeSet.GlobalPurge = true;     //  OK to purge all notifications now that we are "re-published".  VERY IMPORTANT.  MUST BE DISABLED AT SOME POINT.
                     PublishNotices();
+                    Model.NoticeSet.GlobalPurge = true;     //  OK to purge all notifications now that we are "re-published".  VERY IMPORTANT.  MUST BE DISABLED AT SOME POINT.
                 }
             }
         }
