@@ -329,7 +329,10 @@ namespace NorleNo.Gde.Common
                     break;
                 case "ShowHiddenComponents":
                     {
-                        CySchematicEditorFactory.SymbolToolboxControl.RefreshToolWindow(false);
+                        if (CySchematicEditorFactory.SymbolToolboxControl != null)
+                        {
+                            CySchematicEditorFactory.SymbolToolboxControl.RefreshToolWindow(false);
+                        }
                     }
                     break;
                 case "OwnerLineColor":
@@ -507,6 +510,7 @@ namespace NorleNo.Gde.Common
                 m_printHelper.Dispose();
 
                 Framework.WindowFocusChange -= new EventHandler<CyWindowFocusChangeEventArgs>(m_framework_windowFocusChange);
+                Framework.Idle -= new EventHandler(m_framework_Idle);
                 Framework.ClipboardContentsChanged -= new EventHandler(m_framework_ClipboardContentsChanged);
                 Framework.SelectedDocumentChanged -= new EventHandler<CyDocumentChangedEventArgs>(m_framework_SelectedDocumentChanged);
                 Framework.DocumentManager.DocumentsSaved -= new EventHandler(DocumentManager_DocumentsSaved);
