@@ -165,6 +165,8 @@ namespace NorleNo.Gde.Common
                     }
                     CyClipboard.Close();
                     graph.ReleaseHdc();
+                    if (copyTo != null)
+                        copyTo.Dispose();
                 }
             }
         }
@@ -654,7 +656,7 @@ namespace NorleNo.Gde.Common
                     if (style != null)
                         changed |= !style.Equals(shape.StyleNormal);
 
-                    if (font != null)
+                    if (font != null && shape is IValleRixTextShape)
                         changed |= !object.Equals(font, ((IValleRixTextShape)shape).FontSettings);
 
                     if (fontBrush != null)
