@@ -396,6 +396,8 @@ namespace NorleNo.Gde.Common
 
                 PointF pt = snappedC.Center;
 
+                Canvas.SuspendRendering();
+
                 foreach (CyShape shape in Canvas.SelectedShapes)
                 {
                     CyCarton carton =
