@@ -39,7 +39,9 @@ namespace NorleNo.Gde.Common
                     propDiag.HelpProvider = app.CreateHelpProvider(propDiag, plugin.Topics.Properties);
                 }
 
-                if (DialogResult.OK == propDiag.ShowDialog())
+                DialogResult result = propDiag.ShowDialog();
+                propDiag.Dispose();
+                if (DialogResult.OK == result)
                 {
                     bool changed = false;
                     foreach (CyPropDescriptor p in props)
@@ -77,7 +79,9 @@ namespace NorleNo.Gde.Common
                     propDiag.HelpProvider = app.CreateHelpProvider(propDiag, plugin.Topics.Properties);
                 }
                 {
-                    if (DialogResult.OK == propDiag.ShowDialog())
+                    DialogResult result = propDiag.ShowDialog();
+                    propDiag.Dispose();
+                    if (DialogResult.OK == result)
                     {
                         bool changed = false;
                         foreach (CyPropDescriptor p in props)
@@ -126,7 +130,9 @@ namespace NorleNo.Gde.Common
                     propDiag.HelpProvider = app.CreateHelpProvider(propDiag, plugin.Topics.Properties);
                 }
                 {
-                    if (DialogResult.OK == propDiag.ShowDialog())
+                    DialogResult result = propDiag.ShowDialog();
+                    propDiag.Dispose();
+                    if (DialogResult.OK == result)
                     {
                         bool changed = false;
                         foreach (CyPropBag bag in propGroups.Values)
@@ -443,6 +449,12 @@ namespace NorleNo.Gde.Common
             // Only the first format in SupportedClipboardFormats that the clipboard holds is read,
             // so that list's order sets which format wins. If none is present, mem is still null
             // at this point.
+            if (null == mem)
+            {
+                logMgr.Finished(CyLogAction.eLA_Paste);
+                ResetInteractionModeToReady(true);
+                return;
+            }
             mem.Seek(0, SeekOrigin.Begin);
             CyArchiver archiver = new CyArchiver(mem);
 
