@@ -331,7 +331,7 @@ namespace NorleNo.Gde.Common
                             || ValleRixPlugin.AlignShapesRightId == commandId
                             || ValleRixPlugin.AlignShapesTopId == commandId
                             || ValleRixPlugin.AlignShapesMiddleId == commandId
-                            || ValleRixPlugin.AlignShapesRightId == commandId)
+                            || ValleRixPlugin.AlignShapesBottomId == commandId)
                     {
                         dispatch = new CyIsValidDispatch(CyIsValidDispatch.CyDispatchOption.DelegateAlways,
                             () =>
