@@ -212,7 +212,7 @@ namespace NorleNo.Gde.Common
         /// <summary>
         /// Return whether user asked for gridding (no shift key down) or not
         /// </summary>
-        private bool InGriddedMode => Control.ModifierKeys != Keys.Shift;
+        private bool InGriddedMode => (Control.ModifierKeys & Keys.Shift) != Keys.Shift;
 
         /// <summary>
         /// Size counterpart of the point overload. It is held off by Shift in the same way, and
