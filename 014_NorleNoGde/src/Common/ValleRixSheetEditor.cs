@@ -134,9 +134,14 @@ namespace NorleNo.Gde.Common
                                  CyComponentRepTypeInfo.GetFileExtension(CyComponentRepTypeEnums.SYMBOL);
             DralaZaelector dummy;
             string schName;
-            // The returned error is only reused as the out parameter of OpenFile below; a failed
-            // lookup is not checked here.
+            // The returned error is also reused as the out parameter of OpenFile below; a failed
+            // lookup is reported and ends the generation.
             CyErr err = proj.Library.GetComponentSelector(canonicalName, out dummy, out schName);
+            if (err.IsNotOk)
+            {
+                CyApp.CurrentMsgMgr.Write("Error creating symbol -- {0}\n", err.Message);
+                return;
+            }
             string dirNameRep =
                 CyLibrary.GetFileDir(schName, CyComponentRepTypeEnums.SYMBOL, dummy, proj);
             string symbolName = Path.Combine(dirNameRep, symFileName);
@@ -171,9 +176,12 @@ namespace NorleNo.Gde.Common
                     {
                         NorleNo.Framework.fmk.ErrorOpeningFile(CyApp.CurrentMsgMgr, symbolName, err.Message);
                     }
-                    // The document is looked up again after opening; if opening failed, temp stays
-                    // null and the cast below yields a null document.
-                    docMgr.TryGetDocument(symbolName, out temp);
+                    // The document is looked up again after opening; if opening failed, the
+                    // generation stops here.
+                    if (!docMgr.TryGetDocument(symbolName, out temp) || temp == null)
+                    {
+                        return;
+                    }
                     symbolDoc = (ValleRixDocument<CySymbol>) temp;
                     symbolEditor = symbolDoc.ActiveEditor as CySymbolEditor;
                 }
