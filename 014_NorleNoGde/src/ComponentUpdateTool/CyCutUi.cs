@@ -1066,9 +1066,13 @@ namespace NorleNo.Gde.ComponentUpdateTool
                 private bool IsOnLink(Point clientPt)
                 {
                     var ptForCalc = PointFromClient(clientPt);
-                    var prefSize = GetPrefferedContentSize(OwningTable.CreateGraphics(),
+                    Size prefSize;
+                    using (var g = OwningTable.CreateGraphics())
+                    {
+                        prefSize = GetPrefferedContentSize(g,
                                                            ContentBounds.Width,
                                                            ContentBounds.Height);
+                    }
                     var possibleLinkBounds = new Rectangle(ContentBounds.X, ContentBounds.Y, prefSize.Width, ContentBounds.Height);
                     return !string.IsNullOrEmpty(m_datasheetPath) &&
                            possibleLinkBounds.Contains(ptForCalc);
