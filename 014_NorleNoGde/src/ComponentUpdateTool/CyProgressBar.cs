@@ -27,10 +27,12 @@ namespace NorleNo.Gde.ComponentUpdateTool
                 ControlPaint.DrawBorder(e.Graphics, rect, SystemColors.ActiveBorder, ButtonBorderStyle.Solid);
             }
             // Text is drawn after the bar so it stays on top.
-            StringFormat StrFormat = new StringFormat();
-            StrFormat.LineAlignment = StringAlignment.Center;
-            StrFormat.Alignment = StringAlignment.Center;
-            e.Graphics.DrawString(string.Format("{0} %", PercentComplete), SystemFonts.DefaultFont, SystemBrushes.WindowText, rect, StrFormat);
+            using (StringFormat StrFormat = new StringFormat())
+            {
+                StrFormat.LineAlignment = StringAlignment.Center;
+                StrFormat.Alignment = StringAlignment.Center;
+                e.Graphics.DrawString(string.Format("{0} %", PercentComplete), SystemFonts.DefaultFont, SystemBrushes.WindowText, rect, StrFormat);
+            }
             base.OnPaint(e);
         }
         private int PercentComplete
