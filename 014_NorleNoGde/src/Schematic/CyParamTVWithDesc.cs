@@ -33,6 +33,11 @@ namespace NorleNo.Gde.Schematic
                 components.Dispose();
             }
             base.Dispose(disposing);
+            if (disposing)
+            {
+                if (m_regular != null) m_regular.Dispose();
+                if (m_bold != null) m_bold.Dispose();
+            }
         }
 
         private void InitializeComponent()
