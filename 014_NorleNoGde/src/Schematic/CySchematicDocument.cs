@@ -287,7 +287,8 @@ namespace NorleNo.Gde.Schematic
 
         protected override void OnSheetRenamed(CySheet sheet)
         {
-            UpdateDocProp_ActiveSheetName(sheet);
+            if (sheet == ActiveSheet)
+                UpdateDocProp_ActiveSheetName(sheet);
             base.OnSheetRenamed(sheet);
         }
 
