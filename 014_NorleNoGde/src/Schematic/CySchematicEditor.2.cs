@@ -122,11 +122,11 @@ namespace NorleNo.Gde.Schematic
 
             using (supporter.CreateUndoSessionScope())
             {
-                CyComponentMaster master = model.Project.Library.GetComponentMaster(symbol.CompName, model.Project.GetSelector(model.FileName));
+                CyComponentMaster master = (symbol == null) ? null : model.Project.Library.GetComponentMaster(symbol.CompName, model.Project.GetSelector(model.FileName));
 
                 //Will the component being added allow the user to "drill down" at edit time? If so, we need to check if the user has set the top design
                 //  and notify the user if they haven't.
-                if (!symbol.IsAnnotation && !master.HasImplementationRep())
+                if (symbol != null && !symbol.IsAnnotation && !master.HasImplementationRep())
                 {
                     CyStsMsgDisp.CyDialogResult result = gde.ConfirmComponentDrop(CyApp.CurrentMsgMgr, symbol.CompName);
 
@@ -147,6 +147,12 @@ namespace NorleNo.Gde.Schematic
 
                 //This makes sure the insert is completely ready to go before changes events are fired
                 status = model.InsertInst(inst);
+                if (status.IsNotOk)
+                {
+                    canvas.SuspendScrollUpdate = false;
+                    canvas.ResumeRendering();
+                    return status;
+                }
 
                 PointF pt = CyGfxMethods.GetNearestGridPoint(6f, worldPt);
 
@@ -182,7 +188,7 @@ namespace NorleNo.Gde.Schematic
 
                         status = inst.GetCustomizerProvider(bindContext, out custProvider);
 
-                        ICyParamEditHook_v1 customizer = custProvider.GetParamEditHook_v1();
+                        ICyParamEditHook_v1 customizer = (status.IsOk && custProvider != null) ? custProvider.GetParamEditHook_v1() : null;
                         if (status.IsOk && customizer != null && customizer.EditParamsOnDrop)
                         {
                             LaunchInstParamEditor(inst, false, customizer, supporter, bindContext, framework);
