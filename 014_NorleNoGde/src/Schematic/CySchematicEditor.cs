@@ -392,25 +392,27 @@ namespace NorleNo.Gde.Schematic
         }
         private void ChangeTemplateClicked(object sender, CyCommandClickedEventArgs e)
         {
-            CySheetTemplatePicker sheetTemplatePicker = new CySheetTemplatePicker(string.Empty);
-            sheetTemplatePicker.DefaultTemplate = Model.SheetMgr.Template;
-            sheetTemplatePicker.Text = string.Format(ValleRixResource.ChangeTemplateDialogText, Path.GetFileName(Model.FileName));
-            if (sheetTemplatePicker.ShowDialog() == DialogResult.OK)
+            using (CySheetTemplatePicker sheetTemplatePicker = new CySheetTemplatePicker(string.Empty))
             {
-                using (ValleRixSessionScope scope = ValleRixSessionScope.Create(Parent.UndoStack, UndoHelper))
+                sheetTemplatePicker.DefaultTemplate = Model.SheetMgr.Template;
+                sheetTemplatePicker.Text = string.Format(ValleRixResource.ChangeTemplateDialogText, Path.GetFileName(Model.FileName));
+                if (sheetTemplatePicker.ShowDialog() == DialogResult.OK)
                 {
-                    // The old template is pushed as Overwrite before it is removed, and the new
-                    // one is pushed as Add before it is inserted. Both happen in one session, so a
-                    // single undo restores the previous template.
-                    Parent.UndoStack.Push(CyUndoAction.Overwrite, Model.SheetMgr.TemplateUndoProxy, null);
-                    Model.RemoveSheetTemplate(Model.SheetMgr.TemplateUndoProxy);
-                    CySheetTemplateUndoProxy undoObj = new CySheetTemplateUndoProxy(sheetTemplatePicker.SheetTemplate);
-                    Parent.UndoStack.Push(CyUndoAction.Add, undoObj, null);
-                    Model.InsertSheetTemplate(undoObj);
+                    using (ValleRixSessionScope scope = ValleRixSessionScope.Create(Parent.UndoStack, UndoHelper))
+                    {
+                        // The old template is pushed as Overwrite before it is removed, and the new
+                        // one is pushed as Add before it is inserted. Both happen in one session, so a
+                        // single undo restores the previous template.
+                        Parent.UndoStack.Push(CyUndoAction.Overwrite, Model.SheetMgr.TemplateUndoProxy, null);
+                        Model.RemoveSheetTemplate(Model.SheetMgr.TemplateUndoProxy);
+                        CySheetTemplateUndoProxy undoObj = new CySheetTemplateUndoProxy(sheetTemplatePicker.SheetTemplate);
+                        Parent.UndoStack.Push(CyUndoAction.Add, undoObj, null);
+                        Model.InsertSheetTemplate(undoObj);
+                    }
+                    // The new template can change the page size, so the zoom is recalculated after the
+                    // session ends.
+                    UpdateZoom();
                 }
-                // The new template can change the page size, so the zoom is recalculated after the
-                // session ends.
-                UpdateZoom();
             }
         }
         /****************************GenerateMacroClicked**************************/
