@@ -346,6 +346,10 @@ namespace NorleNo.Gde.Schematic
             {
                 return schematicRslt.Error;
             }
+            if (schematicRslt.Value == null)
+            {
+                return new CyErr("Unable to create {0}.", canonicalName);
+            }
 
             // The model is disposed whether or not the save succeeds; the save result is returned
             // afterwards.
