@@ -474,13 +474,11 @@ namespace NorleNo.Gde.Schematic
             // The search index is rebuilt only after the trees exist, because it holds references
             // to their leaf nodes. Old highlights refer to disposed nodes, and clearing the
             // previous text makes the next search count as new.
-            if (err.IsOk)
             {
                 m_treeNodeDict.Clear();
                 err = PopulateTreeNodeDict();
-                // BuildSymbolTabPages reports the result of the last hierarchy build only. A
-                // failure there skips rebuilding the index and leaves m_treeNodeDict and
-                // m_foundNodesList holding nodes from the disposed trees.
+                // The index is rebuilt even when a hierarchy build failed, so that it never
+                // holds nodes from the disposed trees.
                 this.ClearHighlightedResults();
 
                 this.m_prevSearchText = string.Empty;
@@ -589,9 +587,9 @@ namespace NorleNo.Gde.Schematic
 
             foreach (string dispHier in dispHiersArr)
             {
-                // Turns an escaped "\;" back into ";" inside a single hierarchy. The regex "\;"
-                // matches only the ';' itself, so any backslash before it stays.
-                string tmpDispHier = Regex.Replace(dispHier, @"\" + HIERARCHY_SEPERATOR, HIERARCHY_SEPERATOR.ToString());
+                // Turns an escaped "\;" back into ";" inside a single hierarchy. The regex "\\;"
+                // matches the backslash together with the ';'.
+                string tmpDispHier = Regex.Replace(dispHier, @"\\" + HIERARCHY_SEPERATOR, HIERARCHY_SEPERATOR.ToString());
                 err = BuildDisplayBranch(node, tmpDispHier);
                 // A bad hierarchy does not stop the others. The component is still placed under
                 // its valid ones, and the last error is returned.
@@ -657,7 +655,10 @@ namespace NorleNo.Gde.Schematic
             m_tabControl.SelectionChanged -= new TabStripPageEventHandler(TabControlSelectionChanged);
             foreach (TabStripPage tsp in m_tabControl.Pages)
             {
-                tsp.Dispose();
+                if (tsp != m_noSymbolsTabPage)
+                {
+                    tsp.Dispose();
+                }
             }
             m_tabControl.Pages.Clear();
             m_tabControl.SelectionChanged += TabControlSelectionChanged;
@@ -1667,9 +1668,15 @@ namespace NorleNo.Gde.Schematic
                         string regValue;
                         // The extension's ProgID leads to its shell\open\command value. Any
                         // missing key throws, and the handler falls back to the shell.
-                        regValue = pdfReader = Registry.ClassesRoot.OpenSubKey(".pdf").GetValue("").ToString();
+                        using (RegistryKey extKey = Registry.ClassesRoot.OpenSubKey(".pdf"))
+                        {
+                            regValue = pdfReader = extKey.GetValue("").ToString();
+                        }
 
-                        regValue = Registry.ClassesRoot.OpenSubKey(regValue).OpenSubKey("shell").OpenSubKey("open").OpenSubKey("command").GetValue("").ToString();
+                        using (RegistryKey cmdKey = Registry.ClassesRoot.OpenSubKey(regValue + @"\shell\open\command"))
+                        {
+                            regValue = cmdKey.GetValue("").ToString();
+                        }
 
                         appPath = GetApplicationPath(regValue);
                     }
@@ -1797,6 +1804,10 @@ namespace NorleNo.Gde.Schematic
             BlockManager.Project.RegisterCustomData(typeof(CyCompCatalogData).GUID, new CyCompCatalogData(e.TabStripPage.Name));
 
             m_previewCanvas.Invalidate();
+            // The datasheet text is cleared before the selection is reapplied, so the new tab
+            // shows only the datasheet text of its own selected node.
+            m_dataSheetLink.Text = string.Empty;
+            m_dataSheetLink.Links.Clear();
             System.Windows.Forms.TreeView t;
             if (m_treeViews.TryGetValue(e.TabStripPage.Name.ToLower(), out t))
             {
@@ -1806,10 +1817,6 @@ namespace NorleNo.Gde.Schematic
                     HandleNodeSelection(selNode);
                 }
             }
-            // The datasheet text is cleared after the selection was reapplied, so the new tab
-            // shows no datasheet text even when a node is selected.
-            m_dataSheetLink.Text = string.Empty;
-            m_dataSheetLink.Links.Clear();
         }
 
         private void DataSheetLinkMouseHover(object sender, EventArgs e)
@@ -2090,9 +2097,9 @@ namespace NorleNo.Gde.Schematic
                     TreeView curSelctedTree = this.m_userSelectedNode.TreeView;
                     this.m_treeNodeDict.TryGetValue(curSelctedTree.Name.ToLower(), out nodeList);
                     int curIndex = nodeList.IndexOf(this.m_userSelectedNode);
-                    // A starting point of 0 means a result at leaf index 0 can never be chosen by
-                    // this positional search.
-                    int minPostIndex = 0;
+                    // A starting point of -1 lets a result at leaf index 0 be chosen by this
+                    // positional search.
+                    int minPostIndex = -1;
 
                     // search post node, who has more index but is found before curIndex
                     foreach (TreeNode node in this.m_foundNodesList)
