@@ -30,6 +30,7 @@ namespace NorleNo.Gde.Schematic
         private CyParamFilterDelegate m_paramFilter;
         private CyParamExprFilterDelegate m_paramExprFilter;
         private Dictionary<TabStripPage, CyDualViewCustParamEditingControl> m_pageToCustEditingControl;
+        private CyParamTabContextMenuStrip m_tabMenu;
         private readonly List<CyTabParamEditorDefaultPageExtender> m_extenders = new List<CyTabParamEditorDefaultPageExtender>();
 
         public CyTabbedParamEditor(ICyInstEdit_v1 editObj)
@@ -63,6 +64,11 @@ namespace NorleNo.Gde.Schematic
         {
             m_editor.FormClosed -= m_editor_FormClosed;
             m_tapStrip.TabStripPageTabContextMenu -= m_tapStrip_TabStripPageTabContextMenu;
+            if (m_tabMenu != null)
+            {
+                m_tabMenu.Dispose();
+                m_tabMenu = null;
+            }
         }
 
         #region ICyTabbedParamEditor Members
@@ -275,7 +281,8 @@ namespace NorleNo.Gde.Schematic
             {
                 if ((page.Text == tabDisplayName) && !m_tapStrip.Pages.Contains(page))
                     m_tapStrip.Pages.Insert(ii, page);
-                ii++;
+                if (m_tapStrip.Pages.Contains(page))
+                    ii++;
             }
         }
 
@@ -286,7 +293,10 @@ namespace NorleNo.Gde.Schematic
             if (CyApp.AquireSettings<GarreTecSettings>().EnableParamEditViews && m_pageToCustEditingControl.ContainsKey(e.TabStripPage))
             {
                 CyDualViewCustParamEditingControl dualCustControl = m_pageToCustEditingControl[e.TabStripPage];
+                if (m_tabMenu != null)
+                    m_tabMenu.Dispose();
                 CyParamTabContextMenuStrip menu = new CyParamTabContextMenuStrip();
+                m_tabMenu = menu;
 
                 // disable expression view button and leave present tooltip text if no params
                 if (dualCustControl.ExpressionViewRowCount == 0)
@@ -319,7 +329,7 @@ namespace NorleNo.Gde.Schematic
         CyParamExprDelegate m_userDelegate;
         public CyParamExprDelegate ParamExprCommittedDelegate
         {
-            get { return m_editor.ParamExprCommittedDelegate; }
+            get { return m_userDelegate; }
             // The setter stores the caller's delegate instead of replacing the editor's, because
             // the editor must keep calling ParamCommitted to feed the dual-view pages.
             set { m_userDelegate = value; }
@@ -390,7 +400,14 @@ namespace NorleNo.Gde.Schematic
         protected virtual void Dispose(bool wasUser)
         {
             if (wasUser)
+            {
+                if (m_tabMenu != null)
+                {
+                    m_tabMenu.Dispose();
+                    m_tabMenu = null;
+                }
                 m_editor.Dispose();
+            }
         }
 
         public void Dispose()
