@@ -255,7 +255,7 @@ namespace NorleNo.Gde.Schematic
             else if (count >= 2)
             {
                 // Set the undo end-point to the previous route point.
-                undoEndPt = m_previewShape.WirePoints[count - 1];
+                undoEndPt = m_previewShape.WirePoints[count - 2];
 
                 // ...and remove that point from the preview.
                 m_previewShape.RemoveFromTail(1);
@@ -487,7 +487,7 @@ namespace NorleNo.Gde.Schematic
             CyWireShape wireShape = CreateWireShape(start, end, wireName, type);
             CyWire w = new CyWire(wireShape, null);
             // The undo action is pushed before the insert, so the modified flag captured is the
-            // state from before the change; CommitForcedShape does the two in the opposite order.
+            // state from before the change; CommitForcedShape does the two in the same order.
             m_undoStack.Push(CyUndoAction.Do, w, m_model.IsModified, m_undoHelper);
             m_model.InsertWire(w);
         }
@@ -511,8 +511,8 @@ namespace NorleNo.Gde.Schematic
 
                 // Add the wire to the model
                 CyWire w = new CyWire(m_forcedShape, null);
-                m_model.InsertWire(w);
                 m_undoStack.Push(CyUndoAction.Do, w, m_model.IsModified, m_undoHelper);
+                m_model.InsertWire(w);
             }
             
             m_forcedShape = null;
