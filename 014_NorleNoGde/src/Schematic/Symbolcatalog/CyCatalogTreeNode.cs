@@ -335,7 +335,7 @@ namespace NorleNo.Gde.Schematic.Symbolcatalog
             CyRsltOrErr<CySymbol> symbolRslt = symCache.AcquireSharedModel(CanonicalName);
             if (symbolRslt.IsNotOk)
             {
-                return CyGfxMethods.GetErrorSymbolShape(string.Format("Unable to locate symbol file: {0}. " + symbolRslt.Error.Message, CanonicalName));
+                return CyGfxMethods.GetErrorSymbolShape(string.Format("Unable to locate symbol file: {0}. {1}", CanonicalName, symbolRslt.Error.Message));
             }
 
             CySymbol symbol = symbolRslt.Value;
