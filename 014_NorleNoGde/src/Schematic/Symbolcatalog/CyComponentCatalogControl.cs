@@ -130,6 +130,12 @@ namespace NorleNo.Gde.Schematic.Symbolcatalog
             // Null masters produce no nodes. This clears every page and unhooks the tree events of
             // the old pages before they are dropped.
             UpdateDisplay(false, null, null, null, string.Empty, null);
+
+            // UpdateDisplay and UpdatePreviewArea hook these again, so they are removed afterwards.
+            m_previewCanvas.ClientSizeChanged -= m_previewCanvas_ClientSizeChanged;
+            m_componentTabStrip.SelectionChanged -= m_componentTabStrip_SelectionChanged;
+
+            StopScrollTimer();
         }
 
         private IEnumerable<CyTreeView> Trees
