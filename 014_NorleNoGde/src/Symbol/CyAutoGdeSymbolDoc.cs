@@ -357,9 +357,11 @@ namespace NorleNo.Gde.Symbol
                 CySymbolDocument symbolDoc = GetSymbolDoc();
                 CySymbol symbol = symbolDoc.Model;
                 CyParamDefSet paramDefSet = symbol.ParamDefSet.CopyForEdit();
-                // The result of Remove is not checked, so a name that does not exist still records
-                // an undo entry and returns OK.
-                paramDefSet.Remove(paramDef.ParamDefName);
+                // A name that does not exist ends the call before anything reaches the undo stack.
+                if (!paramDefSet.Remove(paramDef.ParamDefName))
+                {
+                    return new CyAutoErr("Cannot find parameter definition: " + paramDef.ParamDefName);
+                }
                 symbolDoc.UpdateParamDefsAndUndoStack(paramDefSet, CreateTypesVectorCopy(symbol));
                 return CyAutoErr.OK;
             });
