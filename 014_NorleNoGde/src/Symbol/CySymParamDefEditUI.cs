@@ -1137,7 +1137,7 @@ namespace NorleNo.Gde.Symbol
         {
             CyVector<CyParamDef> defsToCopy = new CyVector<CyParamDef>(GetSelectedParamDefs());
 
-            using (MemoryStream ms = new MemoryStream())
+            MemoryStream ms = new MemoryStream();
             {
                 // Serialized into a stream and rewound before it is handed to the clipboard under
                 // the private format name.
