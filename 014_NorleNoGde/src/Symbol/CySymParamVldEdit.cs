@@ -49,7 +49,7 @@ namespace NorleNo.Gde.Symbol
                 }
             }
 
-            CyParamValidatorCollection input = (CyParamValidatorCollection)value;
+            CyParamValidatorCollection input = (value == null) ? null : CyParamValidatorCollection.CreateClone(((CyParamValidatorCollection)value).Validators);
             using (CySymParamVldEditUI valEditUI = new CySymParamVldEditUI(propertyName, input, m_typeMgr, m_context, m_isReadonly))
             {
                 if (valEditUI.ShowDialog() == DialogResult.OK)
@@ -411,13 +411,13 @@ namespace NorleNo.Gde.Symbol
             // valid-looking row with an error still shows the error in red.
             if (rowErrorText != string.Empty)
             {
-                // The row's error, predicate and message are inserted into the RTF without
-                // escaping, so braces or backslashes in them are read as RTF markup.
+                // The row's error, predicate and message are escaped before being inserted into
+                // the RTF, so braces or backslashes in them are shown as text.
                 m_descTxtBox.Rtf = 
                     "{\\rtf1\\fbidis\\ansi\\ansicpg1252\\deff0\\deflang1033{\\fonttbl{\\f0\\fswiss\\fprq2\\fcharset0 Microsoft Sans Serif;}{\\f1\\fnil\\fcharset0 Microsoft Sans Serif;}}\r\n" +
                     "{\\colortbl ;\\red255\\green0\\blue0;}\r\n" +
                     "\\viewkind4\\uc1\\pard\\ltrpar\\cf1\\b\\f0\\fs16Error: " + 
-                    rowErrorText + 
+                    EscapeRtf(rowErrorText) + 
                     "\\par\r\n" +
                     "\\cf0\\b0 ";
             }
@@ -436,13 +436,25 @@ namespace NorleNo.Gde.Symbol
                 m_descTxtBox.Rtf =
                     "{\\rtf1\\fbidis\\ansi\\ansicpg1252\\deff0\\deflang1033{\\fonttbl{\\f0\\fswiss\\fprq2\\fcharset0 Microsoft Sans Serif;}{\\f1\\fnil\\fcharset0 Microsoft Sans Serif;}}\r\n" +
                     "\\viewkind4\\uc1\\pard\\ltrpar\\f0\\fs16" +
-                    "If (" + predicate + ") fails, " +
+                    "If (" + EscapeRtf(predicate) + ") fails, " +
                     "the " + validatorType + " message \"" +
-                    message + "\" " +
+                    EscapeRtf(message) + "\" " +
                     "will be used" +
                     "\\f1\\fs16\\par\r\n" +
                     "}\r\n";
             }
+        }
+
+        /// <summary>
+        /// Returns the text with RTF control characters escaped so it is shown literally.
+        /// </summary>
+        private static string EscapeRtf(string text)
+        {
+            if (text == null)
+            {
+                return string.Empty;
+            }
+            return text.Replace("\\", "\\\\").Replace("{", "\\{").Replace("}", "\\}");
         }
 
         /// <summary>
