@@ -89,6 +89,7 @@ namespace NorleNo.Gde.Symbol
         {
             // Everything inside this scope, removing the old shapes and inserting the new ones, is
             // pushed onto the editor's undo stack.
+            CyErr result = CyErr.Ok;
             using (ValleRixSessionScope sessionScope = ValleRixSessionScope.Create(editor.ExposedUndoStack, editor.ExposedUndoHelper))
             {
                 CyCanvas canvas = editor.ExposedCanvas;
@@ -139,20 +140,24 @@ namespace NorleNo.Gde.Symbol
                 {
                     CyTermInfo info = kvp.Key;
                     CyTermShape termShape = kvp.Value;
-                    // The result of AddTerminalToSymbol is ignored: a terminal with an invalid or
-                    // taken name is skipped and the method still returns Ok.
-                    AddTerminalToSymbol(editor, editor.ExposedSymbol, info, termShape, editor.ExposedUndoHelper);
+                    // A terminal with an invalid or taken name is skipped and the first such
+                    // error is returned once the rebuild is done.
+                    CyErr addErr = AddTerminalToSymbol(editor, editor.ExposedSymbol, info, termShape, editor.ExposedUndoHelper);
+                    if (addErr.IsNotOk && !result.IsNotOk)
+                        result = addErr;
                 }
                 foreach (KeyValuePair<CyTermInfo, CyTermShape> kvp in rightTerms)
                 {
                     CyTermInfo info = kvp.Key;
                     CyTermShape termShape = kvp.Value;
-                    AddTerminalToSymbol(editor, editor.ExposedSymbol, info, termShape, editor.ExposedUndoHelper);
+                    CyErr addErr = AddTerminalToSymbol(editor, editor.ExposedSymbol, info, termShape, editor.ExposedUndoHelper);
+                    if (addErr.IsNotOk && !result.IsNotOk)
+                        result = addErr;
                 }
 
                 canvas.ResumeRendering();
             }
-            return CyErr.Ok;
+            return result;
         }
 
         /// <summary>
