@@ -180,10 +180,20 @@ namespace NorleNo.Gde.Symbol.Symbolwizard
             return retVal;
         }
 
+        private void UpdateColorButtonImage()
+        {
+            Image oldImage = m_colorSplitButton.Image;
+            m_colorSplitButton.Image = CreateColorImage(m_titleColor);
+            if (oldImage != null)
+            {
+                oldImage.Dispose();
+            }
+        }
+
         private void SetColorForAnalog(object sender, EventArgs e)
         {
             m_titleColor = CySymbolBuilder.ANALOG_HEADER_COLOR;
-            m_colorSplitButton.Image = CreateColorImage(m_titleColor);
+            UpdateColorButtonImage();
 
             UpdatePreview();
         }
@@ -191,7 +201,7 @@ namespace NorleNo.Gde.Symbol.Symbolwizard
         private void SetColorForDigital(object sender, EventArgs e)
         {
             m_titleColor = CySymbolBuilder.DIGITAL_HEADER_COLOR;
-            m_colorSplitButton.Image = CreateColorImage(m_titleColor);
+            UpdateColorButtonImage();
 
             UpdatePreview();
         }
@@ -199,7 +209,7 @@ namespace NorleNo.Gde.Symbol.Symbolwizard
         private void SetColorForCommunication(object sender, EventArgs e)
         {
             m_titleColor = CySymbolBuilder.COMMUNICATION_HEADER_COLOR;
-            m_colorSplitButton.Image = CreateColorImage(m_titleColor);
+            UpdateColorButtonImage();
 
             UpdatePreview();
         }
@@ -207,7 +217,7 @@ namespace NorleNo.Gde.Symbol.Symbolwizard
         private void SetColorForDisplay(object sender, EventArgs e)
         {
             m_titleColor = CySymbolBuilder.DISPLAY_HEADER_COLOR;
-            m_colorSplitButton.Image = CreateColorImage(m_titleColor);
+            UpdateColorButtonImage();
 
             UpdatePreview();
         }
@@ -215,7 +225,7 @@ namespace NorleNo.Gde.Symbol.Symbolwizard
         private void SetColorForSystem(object sender, EventArgs e)
         {
             m_titleColor = CySymbolBuilder.SYSTEM_HEADER_COLOR;
-            m_colorSplitButton.Image = CreateColorImage(m_titleColor);
+            UpdateColorButtonImage();
 
             UpdatePreview();
         }
@@ -228,7 +238,7 @@ namespace NorleNo.Gde.Symbol.Symbolwizard
             if (resultOfColorPrompt.IsOk)
             {
                 m_titleColor = resultOfColorPrompt.Value;
-                m_colorSplitButton.Image = CreateColorImage(m_titleColor);
+                UpdateColorButtonImage();
 
                 UpdatePreview();
             }
@@ -532,6 +542,8 @@ namespace NorleNo.Gde.Symbol.Symbolwizard
 
 
             UpdateButtonStates();
+            UpdateErrors();
+            UpdatePreview();
 
             m_table.CellValueChanged += m_tableView_CellValueChanged;
 		}
