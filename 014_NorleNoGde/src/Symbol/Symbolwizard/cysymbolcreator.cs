@@ -419,6 +419,10 @@ namespace NorleNo.Gde.Symbol.Symbolwizard
                 || row.Cells[IDX_TYPE].Value as String == ValleRixResource.TermAnnotation)
             {
                 row.Cells[IDX_DIR].Value = ValleRixResource.DirInout;
+                if (m_builder.IsPresentSymTermInfo(GetTermNameFromMap(tag)))
+                {
+                    m_builder.ModifySymTermInfo(tag, CyTermDir.InOut);
+                }
                 row.Cells[IDX_DIR].Readonly = true;
             }
             else
@@ -550,11 +554,11 @@ namespace NorleNo.Gde.Symbol.Symbolwizard
             }
             if (!row.Cells[IDX_TYPE].IsInEditMode)
             {
-                row.Cells[IDX_TYPE].Value = type;
+                row.Cells[IDX_TYPE].Value = GetTermTypeFromEnum(type);
             }
             if (!row.Cells[IDX_DIR].IsInEditMode)
             {
-                row.Cells[IDX_DIR].Value = dir;
+                row.Cells[IDX_DIR].Value = GetTermDirFromEnum(dir);
             }
             m_valueChangedInternally = false; 
 
@@ -586,8 +590,8 @@ namespace NorleNo.Gde.Symbol.Symbolwizard
                 switch (e.Cell.ColumnIndex)
                 {
                     case IDX_NAME:
-                        // Throws if the name cell was cleared to null.
-                        String newTermName = e.Cell.Value.ToString();
+                        // A name cell cleared to null is taken as empty.
+                        String newTermName = e.Cell.Value != null ? e.Cell.Value.ToString() : String.Empty;
                         if (m_builder.IsPresentSymTermInfo(termName))
                         {
                             this.m_builder.ModifySymTermInfo(index, newTermName);
