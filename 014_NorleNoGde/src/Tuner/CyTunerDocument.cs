@@ -37,9 +37,9 @@ namespace NorleNo.Gde.Tuner {
 
 		public void RenameDoc(string newName, bool canonical) {
 			CyErr err;
-			// A canonical name keeps only the file name part; otherwise the new name is joined to
+			// A canonical name is used as the full path; otherwise the new name is joined to
 			// the current directory. Any path error in err is ignored.
-			m_path = (canonical ? CyPathUtil.GetFileName(newName, out err) : System.IO.Path.Combine(CyPathUtil.GetDirectoryName(m_path, out err), newName));
+			m_path = (canonical ? newName : System.IO.Path.Combine(CyPathUtil.GetDirectoryName(m_path, out err), newName));
 		}
 
 		public void Save() {
