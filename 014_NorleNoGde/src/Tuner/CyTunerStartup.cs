@@ -117,7 +117,7 @@ namespace NorleNo.Gde.Tuner
                         newParameters = provider.GetParameters();
                         ok = true;
                     }
-                    else if (null != m_tuner && m_tuner.LaunchTuner(parameters, comm, CyTunerGUIMode_v1.GUIMODE_NORMAL))
+                    else if (null == provider && null != m_tuner && m_tuner.LaunchTuner(parameters, comm, CyTunerGUIMode_v1.GUIMODE_NORMAL))
                     {
                         newParameters = m_tuner.GetParameters();
                         ok = true;
@@ -187,6 +187,10 @@ namespace NorleNo.Gde.Tuner
             });
             // The wrapper keeps the comm object and the thread so the automation client can drive
             // the tuner and track when it ends.
+            if (null == tunerRslt)
+            {
+                return new CyRsltOrErr<CyAutoGdeTunerWrapper>(new CyErr("Unable to start tuner"));
+            }
             return new CyRsltOrErr<CyAutoGdeTunerWrapper>(new CyAutoGdeTunerWrapper(tunerRslt, comm as CyTunerComm, newThread));
         }
 
