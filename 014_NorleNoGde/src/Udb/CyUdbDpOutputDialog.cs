@@ -64,7 +64,7 @@ namespace NorleNo.Gde.Udb
                         // Slot order follows the order of dp.DpOutputs; the first six outputs map
                         // to combo and editor 0 to 5, and a seventh would overrun the six-entry
                         // lists.
-                        m_txts[sel].Text = o.OutputName.CanonicalName;
+                        m_txts[sel].Text = o.OutputName != null ? o.OutputName.CanonicalName : string.Empty;
 
                         if (o.OutputName != null && !string.IsNullOrEmpty(o.OutputName.CanonicalName))
                         {
