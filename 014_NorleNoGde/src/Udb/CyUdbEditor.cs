@@ -221,9 +221,9 @@ namespace NorleNo.Gde.Udb
         {
             BeginGroupAtTop();
 
-            // Each image id uses a fresh Guid, so the ContainsKey check never finds an existing
-            // entry and every editor adds its own images.
-            var id = new CyUniqueID(typeof(CyUdbEditor).Name, Guid.NewGuid(), "State");
+            // Each image id uses the type's Guid, so the ContainsKey check finds an existing
+            // entry and the images are added only once.
+            var id = new CyUniqueID(typeof(CyUdbEditor).Name, typeof(CyUdbEditor).GUID, "State");
 
             if (!framework.ImageStrips.ContainsKey(id))
             {
@@ -234,7 +234,7 @@ namespace NorleNo.Gde.Udb
             framework.RegisterCommandHandler(m_addFsmStateCmdId, this, null);
             AddDesignPaletteLink(framework, m_addFsmStateCmdId, "Add FSM state", 0, id, true, true, false);
 
-            id = new CyUniqueID(typeof(CyUdbEditor).Name, Guid.NewGuid(), "Count7");
+            id = new CyUniqueID(typeof(CyUdbEditor).Name, typeof(CyUdbEditor).GUID, "Count7");
 
             if (!framework.ImageStrips.ContainsKey(id))
             {
@@ -244,7 +244,7 @@ namespace NorleNo.Gde.Udb
             framework.RegisterCommandHandler(m_addCount7CmdId, this, null);
             AddDesignPaletteLink(framework, m_addCount7CmdId, "Add count7", 0, id, true, true, false);
 
-            id = new CyUniqueID(typeof(CyUdbEditor).Name, Guid.NewGuid(), "StatusIntRegister");
+            id = new CyUniqueID(typeof(CyUdbEditor).Name, typeof(CyUdbEditor).GUID, "StatusIntRegister");
 
             if (!framework.ImageStrips.ContainsKey(id))
             {
@@ -254,7 +254,7 @@ namespace NorleNo.Gde.Udb
             framework.RegisterCommandHandler(m_addStatusIntRegCmdId, this, null);
             AddDesignPaletteLink(framework, m_addStatusIntRegCmdId, "Add statusint register", 0, id, true, true, false);
 
-            id = new CyUniqueID(typeof(CyUdbEditor).Name, Guid.NewGuid(), "StatusRegister");
+            id = new CyUniqueID(typeof(CyUdbEditor).Name, typeof(CyUdbEditor).GUID, "StatusRegister");
 
             if (!framework.ImageStrips.ContainsKey(id))
             {
@@ -264,7 +264,7 @@ namespace NorleNo.Gde.Udb
             framework.RegisterCommandHandler(m_addStatusRegCmdId, this, null);
             AddDesignPaletteLink(framework, m_addStatusRegCmdId, "Add status register", 0, id, true, true, false);
 
-            id = new CyUniqueID(typeof(CyUdbEditor).Name, Guid.NewGuid(), "ControlRegister");
+            id = new CyUniqueID(typeof(CyUdbEditor).Name, typeof(CyUdbEditor).GUID, "ControlRegister");
 
             if (!framework.ImageStrips.ContainsKey(id))
             {
@@ -274,7 +274,7 @@ namespace NorleNo.Gde.Udb
             framework.RegisterCommandHandler(m_addControlRegCmdId, this, null);
             AddDesignPaletteLink(framework, m_addControlRegCmdId, "Add control register", 0, id, true, true, false);
 
-            id = new CyUniqueID(typeof(CyUdbEditor).Name, Guid.NewGuid(), "Datapath");
+            id = new CyUniqueID(typeof(CyUdbEditor).Name, typeof(CyUdbEditor).GUID, "Datapath");
 
             if (!framework.ImageStrips.ContainsKey(id))
             {
