@@ -729,6 +729,10 @@ namespace NorleNo.Gde.Udb
                 WarningProvider.SetError(m_txtEncoding,
                     String.Format("Encoding of start state is not {0}.\nNote: When a device returns from sleep\\hibernate it resets its macrocells to {0}", 0u));
             }
+            else
+            {
+                WarningProvider.SetError(m_txtEncoding, String.Empty);
+            }
         }
 
         public bool ShowAssignments
