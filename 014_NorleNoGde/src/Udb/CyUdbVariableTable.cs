@@ -356,6 +356,7 @@ namespace NorleNo.Gde.Udb
                 // User is deleting a variable
                 CyUdbVariable variable = (CyUdbVariable)e.Row.Tag;
 
+                if (variable != null)
                 using (ValleRixSessionScope s = ValleRixSessionScope.Create(m_editor.UndoStack))
                 {
                     m_editor.UndoStack.Push(CyUndoAction.Remove, variable);
