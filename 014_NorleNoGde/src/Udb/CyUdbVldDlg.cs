@@ -55,8 +55,16 @@ namespace NorleNo.Gde.Udb
             var image = CyCmBaseResources.WarningImage;
             // Gives the warning provider a distinct icon so warnings and errors can be told apart
             // next to a field.
-            var icon = Icon.FromHandle(image.GetHicon());
-            toReturn.Icon = icon;
+            var hIcon = image.GetHicon();
+            try
+            {
+                var icon = (Icon)Icon.FromHandle(hIcon).Clone();
+                toReturn.Icon = icon;
+            }
+            finally
+            {
+                CyPInvoke.DestroyIcon(hIcon);
+            }
             return toReturn;
         }
 
