@@ -253,11 +253,11 @@ namespace NorleNo.Common.GdeGfxlib {
             m_changedStartAngle = startAngle;
 
             if (360 < sweepAngle && sweepAngle < 365) {
-                m_changedSweepAngle = 360f;
+                sweepAngle = 360f;
             }
 
             if (-365 < sweepAngle && sweepAngle < -360) {
-                m_changedSweepAngle = -360f;
+                sweepAngle = -360f;
             }
 
             m_changedSweepAngle = sweepAngle;
