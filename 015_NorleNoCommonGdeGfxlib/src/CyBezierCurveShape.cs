@@ -377,6 +377,10 @@ namespace NorleNo.Common.GdeGfxlib
         {
             // Builds a new path on every call instead of resetting the old one. Bounds and change
             // notification must follow, because the path drives both of them.
+            if (m_gpath != null)
+            {
+                m_gpath.Dispose();
+            }
             m_gpath = new GraphicsPath();
             PointF ctrl1, ctrl2;
             Interpolate(start, mid, end, out ctrl1, out ctrl2, out m_quadControlPt);
@@ -484,6 +488,7 @@ namespace NorleNo.Common.GdeGfxlib
             m_startPt = src.m_startPt;
             m_point1 = src.m_point1;
             m_endPt = src.m_endPt;
+            m_gridded = src.m_gridded;
             // The transform is copied, not shared, so transforming the clone leaves the source
             // unchanged.
             m_transform = new CyMatrix(src.m_transform);
