@@ -350,12 +350,12 @@ namespace NorleNo.Common.GdeGfxlib
                 else
                 {
                     // With every child hidden, the union of visible bounds is not usable, so all
-                    // children's edit bounds are combined. The far corner of that union is
-                    // returned, not its top-left. For example, a union of X=10, Y=20, W=30, H=40
-                    // gives (40, 60).
+                    // children's edit bounds are combined. The top-left of that union is
+                    // returned. For example, a union of X=10, Y=20, W=30, H=40
+                    // gives (10, 20).
                     RectangleF allInvisibleEditBounds = this.CalAllInvisibleShapesBounds();
-                    PointF value = new PointF( allInvisibleEditBounds.X + allInvisibleEditBounds.Width,
-                                                allInvisibleEditBounds.Y + allInvisibleEditBounds.Height );
+                    PointF value = new PointF( allInvisibleEditBounds.X,
+                                                allInvisibleEditBounds.Y );
                     return value;
                 }
             }
