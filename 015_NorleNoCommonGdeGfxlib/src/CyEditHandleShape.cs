@@ -253,9 +253,8 @@ namespace NorleNo.Common.GdeGfxlib
             // Add custom edit-handles if there is a single selected shape
             if (selectedShapes.Count == 1 && selectedShapes[0].CanEditLocally && selectedShapes[0].Editable)
             {
-                // This reads the first element of the full array, not selectedShapes[0]. The two
-                // are the same shape only when the selected shape comes first in the input.
-                foreach (ICyEditHandle editHandleShape in shapesThatNeedEditHandles[0].GetEditHandles())
+                // This reads the single selected shape, wherever it sits in the input.
+                foreach (ICyEditHandle editHandleShape in selectedShapes[0].GetEditHandles())
                 {
                     m_editHandles.Add(editHandleShape.GetHandleShape(), editHandleShape);
                     this.Add(editHandleShape.GetHandleShape());
@@ -517,7 +516,7 @@ namespace NorleNo.Common.GdeGfxlib
             else
             {
                 // Happens if we have passed the threshold where dragging is to be accepted 
-                if (!m_dragRect.RectangleF.Contains(e.Location))
+                if (m_lastShapeClicked != null && !m_dragRect.RectangleF.Contains(e.Location))
                 {
                     m_dragStarted = true;
                     m_editHandles[m_lastShapeClicked].DragStarted(e);
