@@ -86,6 +86,8 @@ namespace NorleNo.Common.GdeGfxlib
             InitNonSerializableMembers();
             m_box = src.m_box;
             m_transform = new CyMatrix(src.m_transform);
+            BuildEllipsePath();
+            pvt_SetBoundsAndRefresh();
         }
 
 
@@ -147,42 +149,52 @@ namespace NorleNo.Common.GdeGfxlib
 
         public override void pvt_SingleFlipHorizontalAt(PointF pt)
         {
-            Matrix flipHorizontalMatrix = GetMatrixFlipHorizontalAt(pt);
-            // Append applies the flip after everything already in the matrix, in world
-            // coordinates; the base call is expected to rebuild the path and bounds from the
-            // updated matrix.
-            Transform.Multiply(flipHorizontalMatrix, MatrixOrder.Append);
+            using (Matrix flipHorizontalMatrix = GetMatrixFlipHorizontalAt(pt))
+            {
+                // Append applies the flip after everything already in the matrix, in world
+                // coordinates; the base call is expected to rebuild the path and bounds from the
+                // updated matrix.
+                Transform.Multiply(flipHorizontalMatrix, MatrixOrder.Append);
+            }
             base.pvt_SingleFlipHorizontalAt(pt);
         }
 
 
         public override void pvt_SingleFlipVerticalAt(PointF pt)
         {
-            Matrix flipVerticalMatrix = GetMatrixFlipVerticalAt(pt);
-            Transform.Multiply(flipVerticalMatrix, MatrixOrder.Append);
+            using (Matrix flipVerticalMatrix = GetMatrixFlipVerticalAt(pt))
+            {
+                Transform.Multiply(flipVerticalMatrix, MatrixOrder.Append);
+            }
             base.pvt_SingleFlipVerticalAt(pt);
         }
 
         public override void pvt_SingleMoveBy(float deltaX, float deltaY)
         {
-            Matrix moveByMatrix = GetMatrixMoveBy(deltaX, deltaY);
-            Transform.Multiply(moveByMatrix, MatrixOrder.Append);
+            using (Matrix moveByMatrix = GetMatrixMoveBy(deltaX, deltaY))
+            {
+                Transform.Multiply(moveByMatrix, MatrixOrder.Append);
+            }
             base.pvt_SingleMoveBy(deltaX, deltaY);
         }
 
 
         public override void pvt_SingleRotateAt(float degrees, PointF fixedPt)
         {
-            Matrix rotateAt = GetMatrixRotateAt(degrees, fixedPt);
-            Transform.Multiply(rotateAt, MatrixOrder.Append);
+            using (Matrix rotateAt = GetMatrixRotateAt(degrees, fixedPt))
+            {
+                Transform.Multiply(rotateAt, MatrixOrder.Append);
+            }
             base.pvt_SingleRotateAt(degrees, fixedPt);
         }
 
 
         public override void pvt_SingleScaleAt(float scaleX, float scaleY, PointF fixedPt)
         {
-            Matrix scaleAt = GetMatrixScaleAt(scaleX, scaleY, fixedPt);
-            Transform.Multiply(scaleAt, MatrixOrder.Append);
+            using (Matrix scaleAt = GetMatrixScaleAt(scaleX, scaleY, fixedPt))
+            {
+                Transform.Multiply(scaleAt, MatrixOrder.Append);
+            }
             base.pvt_SingleScaleAt(scaleX, scaleY, fixedPt);
         }
 
