@@ -21,6 +21,7 @@ namespace NorleNo.Common.GdeGfxlib
             PointF[] pts = new PointF[] { pt };
             undo_trans.Invert();
             undo_trans.TransformPoints(pts);
+            undo_trans.Dispose();
             return pts[0];
         }
 
@@ -34,6 +35,7 @@ namespace NorleNo.Common.GdeGfxlib
             // Elements is [m11, m12, m21, m22, dx, dy]. Each corner maps as x' = x*m11 + y*m21 +
             // dx and y' = x*m12 + y*m22 + dy.
             float[] m = undo_trans.Elements;
+            undo_trans.Dispose();
             float left = rect.X * m[0] + rect.Y * m[2] + m[4];
             float top = rect.X * m[1] + rect.Y * m[3] + m[5];
             float right = rect.Right * m[0] + rect.Bottom * m[2] + m[4];
@@ -186,8 +188,8 @@ namespace NorleNo.Common.GdeGfxlib
             float delta = 0.1F;
             float left = rect.X + delta;
             float top = rect.Y + delta;
-            float right = rect.Width - delta;
-            float bottom = rect.Height - delta;
+            float right = rect.Right - delta;
+            float bottom = rect.Bottom - delta;
 
             float newTopLeftX = left % gridUnit; 
             float newTopLeftY = top % gridUnit;
@@ -199,7 +201,7 @@ namespace NorleNo.Common.GdeGfxlib
             right += gridUnit - newWidth;
             bottom += gridUnit - newHeight;
 
-            return new RectangleF(left, top, right, bottom);
+            return RectangleF.FromLTRB(left, top, right, bottom);
         }
         /// <summary>
         /// Gets the four sides of a rectangle in world space, given the line width of some pen.  These sides are being
