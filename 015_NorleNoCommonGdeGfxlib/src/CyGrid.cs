@@ -169,6 +169,7 @@ namespace NorleNo.Common.GdeGfxlib
                 RectangleF tstgrid = CyGfxMethods.ApplyTransform(orgmatrix, new RectangleF(0, 0, m_horizontalSpacing, m_verticalSpacing));
 
                 float w = tstgrid.Width;
+                float h = tstgrid.Height;
                 float particalw = m_horizontalSpacing * scale;
                 // Minor cells are drawn only if both spacings reach MIN on screen. For example,
                 // spacing 20 at scale 0.1 gives 2 px, so minor cells are hidden. Major cells, at 5
@@ -185,10 +186,10 @@ namespace NorleNo.Common.GdeGfxlib
 
                     //index of grid n that intersect region
                     int lm = (int)((rr - tstgrid.X) / w);
-                    int tm = (int)((rb - tstgrid.Y) / w);
+                    int tm = (int)((rb - tstgrid.Y) / h);
 
                     int rm = (int)((drawclip.Right - tstgrid.X) / w);
-                    int bm = (int)((drawclip.Bottom - tstgrid.Y) / w);
+                    int bm = (int)((drawclip.Bottom - tstgrid.Y) / h);
                     float xx, yy;
                     if (m_lines)
                     {
@@ -217,7 +218,7 @@ namespace NorleNo.Common.GdeGfxlib
 
                                 for (int j = tm; j <= bm; j++)
                                 {
-                                    yy = j * w + tstgrid.Y;
+                                    yy = j * h + tstgrid.Y;
                                     if (j % m_majorSpacing == 0)
                                     {
                                         majorlines.AddLine(drawclip.Left, yy, drawclip.Right, yy);
@@ -263,7 +264,7 @@ namespace NorleNo.Common.GdeGfxlib
                             bMajor = 0 == (i % m_majorSpacing);
                             for (int j = tm; j <= bm; j++)
                             {
-                                yy = j * w + tstgrid.Y;
+                                yy = j * h + tstgrid.Y;
                                 if (bMajor && 0 == (j % m_majorSpacing))
                                 {
                                     aryMajorDots.Add(new RectangleF(xx - halfDotSz, yy - halfDotSz, dotSz, dotSz));
@@ -284,6 +285,7 @@ namespace NorleNo.Common.GdeGfxlib
                             g.FillRectangles(m_majorBrush, aryMajorDots.ToArray());
                     }
                 }
+                orgmatrix.Dispose();
                 // Restores the transform, smoothing and pixel offset changed above.
                 g.Restore(gs);
             }
