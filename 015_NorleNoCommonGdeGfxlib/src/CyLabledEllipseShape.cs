@@ -192,6 +192,7 @@ namespace NorleNo.Common.GdeGfxlib
             // existing view transform.
             transform.Multiply(TextTransform, MatrixOrder.Prepend);
             graphics.Transform = transform;
+            transform.Dispose();
             using (SolidBrush brush = new SolidBrush(LabelColor))
             {
                 graphics.DrawString(m_labelText, m_font, brush, m_creationBounds.RectangleF, m_format);
