@@ -204,9 +204,11 @@ namespace NorleNo.Common.GdeGfxlib
             if (Visible)
             {
                 GraphicsState state = e.Graphics.Save();
-                Matrix transform = e.Graphics.Transform;
-                transform.Multiply(Transform, MatrixOrder.Prepend);
-                e.Graphics.Transform = transform;
+                using (Matrix transform = e.Graphics.Transform)
+                {
+                    transform.Multiply(Transform, MatrixOrder.Prepend);
+                    e.Graphics.Transform = transform;
+                }
 
                 using (SolidBrush brush = new SolidBrush(LabelColor))
                 {
