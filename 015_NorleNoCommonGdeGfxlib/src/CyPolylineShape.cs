@@ -119,7 +119,7 @@ namespace NorleNo.Common.GdeGfxlib
         #endregion
 
         /// <summary>
-        /// Rebuilds the path from copies of the current points, which recomputes bounds and raises
+        /// Rebuilds the path from rounded copies of the current points, which recomputes bounds and raises
         /// a change.
         /// </summary>
         public void RoundPoints()
@@ -129,7 +129,8 @@ namespace NorleNo.Common.GdeGfxlib
             PointF[] newPoints = new PointF[pts.Length];
             for (int i = 0; i < pts.Length; i++)
             {
-                newPoints[i] = new PointF(pts[i].X, pts[i].Y);
+                newPoints[i] = new PointF((int)Math.Round((double)pts[i].X),
+                                          (int)Math.Round((double)pts[i].Y));
             }
             Points = newPoints;
         }
