@@ -207,6 +207,8 @@ namespace NorleNo.Common.GdeGfxlib {
 					m_root.IncrementDepths();
 				} else {
 					newRootNode.Children[(int)quadOppos].Children = m_root.Children;
+					newRootNode.Children[(int)quadOppos].ItemCount = m_root.ItemCount;
+					newRootNode.Children[(int)quadOppos].IncrementDepths();
 				}
 				// The new root reports the same item count, since expansion adds no items.
 				newRootNode.ItemCount = m_root.ItemCount;
