@@ -541,7 +541,7 @@ namespace NorleNo.Common.GdeGfxlib
             TextShapeEditBox.SelectionAlignment = GetAlignment(alignment);
             // The anchor is recomputed from the box's client position and size so that a later
             // alignment change keeps the text on screen where it is.
-            m_editTextLoc = GetNewTextLocation((PointF)TextShapeEditBox.Location, TextShapeEditBox.Size);
+            m_editTextLoc = GetNewTextLocation((PointF)TextShapeEditBox.Location, TextShapeEditBox.ClientSize);
             TextShapeEditBox.DeselectAll();
             TextShapeEditBox.SelectionStart = selectionStart;
             TextShapeEditBox.SelectionLength = selectionLength;
@@ -1076,6 +1076,7 @@ namespace NorleNo.Common.GdeGfxlib
             TryCreateFontFamily(m_serData.m_familyName); // possibly recreate m_family
             m_style = m_serData.m_style;
             m_format = m_serData.m_format.GetFormat();
+            m_currentAlignment = m_format.Alignment;
             _updatePointBasedTextBounds();
             FinishFixup(id, cd);
             m_serData = null;
