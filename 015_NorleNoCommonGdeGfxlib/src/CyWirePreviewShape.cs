@@ -20,7 +20,7 @@ namespace NorleNo.Common.GdeGfxlib
     {
         /// <summary>
         /// Not saved with the design; after loading through the archiver constructor this list is
-        /// not set up by the code here.
+        /// filled from the loaded points in the fixup.
         /// </summary>
         [CyNonSerializable]
         private List<PointF> m_wirePoints;
@@ -34,7 +34,18 @@ namespace NorleNo.Common.GdeGfxlib
         /// </summary>
         protected CyWirePreviewShape(CyArchiver ar)
             : base(ar)
-        { }
+        {
+            m_wirePoints = new List<PointF>();
+        }
+
+        [CyOnDeserializationFixupV2, System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
+        void FixUpV2(CyInstanceDesc id, CyClassDesc cd)
+        {
+            // Runs after the base fixup has restored m_points.
+            ZalroVio.SuppressUnused(id);
+            ZalroVio.SuppressUnused(cd);
+            m_wirePoints.AddRange(m_points);
+        }
 
         public CyWirePreviewShape(List<PointF> points)
             : base(points.ToArray())
