@@ -373,6 +373,7 @@ namespace NorleNo.Common.GdeGfxlib
                 // the canvas's own world transform.
                 tempmtx.Multiply(Transform);
                 e.Graphics.Transform = tempmtx;
+                tempmtx.Dispose();
                 // The image is drawn into the untransformed rectangle, and the transform set above
                 // places it.
                 e.Graphics.DrawImage(m_bitmap.Bitmap, Rectangle);
@@ -686,6 +687,11 @@ namespace NorleNo.Common.GdeGfxlib
         public CyTableShape(CyTableShape src, ICyCloneHelper helper)
             : base(src, helper)
         {
+            m_activateEntireRow = src.m_activateEntireRow;
+            m_activateEntireColumn = src.m_activateEntireColumn;
+            m_activateEntireTable = src.m_activateEntireTable;
+            m_rowCount = src.m_rowCount;
+            m_columnCount = src.m_columnCount;
         }
 
         #endregion // Constructors and cloning
