@@ -61,7 +61,7 @@ namespace NorleNo.Common.Debugger.PPDeviceIO
         /// <summary>
         /// Polled by the SWV reader loop. Setting it to true makes the loop exit at its next check.
         /// </summary>
-        private bool m_swvThreadAbort;
+        private volatile bool m_swvThreadAbort;
         private bool m_identify;
         #endregion
         #region SWV events
@@ -413,7 +413,7 @@ namespace NorleNo.Common.Debugger.PPDeviceIO
             {
                 lock (m_ppioLock)
                 {
-                    success = m_port.ApplySettings(protocol).IsOk;
+                    success = (m_port != null) && m_port.ApplySettings(protocol).IsOk;
                     if (success)
                     {
                         m_activeProtocol = protocol;
@@ -505,7 +505,7 @@ namespace NorleNo.Common.Debugger.PPDeviceIO
 
                             // Preserve target if we have seen it before
                             if ((oldTargets.Length > i) &&                               // old target list is long enough
-                                ((oldTargets[i].SiliconID == deviceId) ||                // old target identifier matches new
+                                (((oldTargets[i] != null) && (oldTargets[i].SiliconID == deviceId)) ||                // old target identifier matches new
                                  ((oldTarget != null) &&                             // or old target is of type that can provide a better identifier
                                   (oldTarget is ICySupportedTarget) &&                   // matches the Galdenia technology device
                                   (((ICySupportedTarget)oldTarget).GaldeniaSiliconID == deviceId))))
@@ -550,11 +550,11 @@ namespace NorleNo.Common.Debugger.PPDeviceIO
                                 if (m_targets[i] is CyUnsupportedTarget)
                                 {
                                     // Not sure, but this could be refined
-                                    var refinedTarget = transportManager.TryRefineTarget(newTargets[i]) as ICyUsableTarget;
+                                    var refinedTarget = transportManager.TryRefineTarget(m_targets[i]) as ICyUsableTarget;
 
                                     // Only a new refined object, different from the input,
                                     // replaces the entry.
-                                    if ((refinedTarget != null) && (! ReferenceEquals(refinedTarget, newTargets[i])))
+                                    if ((refinedTarget != null) && (! ReferenceEquals(refinedTarget, m_targets[i])))
                                     {
                                         // This target can be used
                                         refinedTarget.CanUse = true;
@@ -694,7 +694,10 @@ namespace NorleNo.Common.Debugger.PPDeviceIO
                     // SWV packet
                     // Follow this up by placing the SWV packet into a ring
                     // buffer to be used by anyone
-                    result = m_port.RequestSwvPackets(out results);
+                    lock (m_ppioLock)
+                    {
+                        result = (m_port != null) ? m_port.RequestSwvPackets(out results) : new CyErr("Port has not been opened");
+                    }
                     if (result.IsOk)
                     {
                         if (results != null)
@@ -728,6 +731,11 @@ namespace NorleNo.Common.Debugger.PPDeviceIO
             // buffer and a new thread are created on every Acquire.
             if ((m_activeProtocol & CyTransferProtocol.SWV) > CyTransferProtocol.NONE)
             {
+                if (m_swvThread != null)
+                {
+                    m_swvThreadAbort = true;
+                    m_swvThread.Join();
+                }
                 if (m_swvThreadAbort == true)
                 {
                     m_swvThreadAbort = false;
@@ -982,7 +990,7 @@ namespace NorleNo.Common.Debugger.PPDeviceIO
             // Results as a byte array returned by the SWV port data thread
             result = new byte[0]; // set the default value
             // Tested as a bit flag against SWV. The buffer exists only if Acquire ran in SWV mode.
-            if ((m_activeProtocol & CyTransferProtocol.SWV) > CyTransferProtocol.NONE)
+            if (((m_activeProtocol & CyTransferProtocol.SWV) > CyTransferProtocol.NONE) && (m_buffer != null))
             {
                 // Here, we simply want to wait timeoutMilliseconds to let the data
                 // thread do its work.   After we allow that time, then simply return
@@ -1214,10 +1222,11 @@ namespace NorleNo.Common.Debugger.PPDeviceIO
         #endregion
         #region Misc Functions
         /// <summary>
-        /// Only closes the port. The SWV reader thread is not signalled here.
+        /// Closes the port and signals the SWV reader thread to stop.
         /// </summary>
         public void Dispose()
         {
+            m_swvThreadAbort = true;
             if (m_port != null)
             {
                 UnacquireChannel();
