@@ -281,7 +281,10 @@ namespace NorleNo.Common.Debugger.PPDeviceIO
             CyOptionsTreeNode cyNode = null;
             string helpTopic = string.Empty;
 
-            m_deviceOptions.TryGetValue(portType, out cyNode);
+            if (m_deviceOptions != null)
+            {
+                m_deviceOptions.TryGetValue(portType, out cyNode);
+            }
             if (null != cyNode)
             {
                 CyConfigureChannelDialog dlg = new CyConfigureChannelDialog(cyNode.OptionsControl, helpTopic);
