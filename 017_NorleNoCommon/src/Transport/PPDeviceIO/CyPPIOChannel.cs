@@ -34,7 +34,7 @@ namespace NorleNo.Common.Transport.PPDeviceIO
         private Thread m_swvThread;
         private Queue<byte> m_buffer;
         const int DEFAULT_SIZE = 10000;
-		bool m_swvThreadAbort;
+		volatile bool m_swvThreadAbort;
         private bool m_identify = false;
         private const int MAX_JTAG_TARGETS = 1000;
         #endregion
@@ -201,9 +201,9 @@ namespace NorleNo.Common.Transport.PPDeviceIO
             CyPPIOOptions.ApplySetting(m_port.GetPortType(), targetProtocol);
 
             CyErr properties = ApplyAllProperties();
-            // On failure the channel name is not passed, so properties.Message fills the {0}
-            // placeholder.
-            if (properties.IsNotOk) { return new CyErr("Unable to apply settings to channel {0}.", properties.Message); }
+            // On failure the channel name fills the {0} placeholder and properties.Message
+            // follows it.
+            if (properties.IsNotOk) { return new CyErr("Unable to apply settings to channel {0}. {1}", Name, properties.Message); }
 
             return CyErr.Ok;
         }
@@ -453,12 +453,17 @@ namespace NorleNo.Common.Transport.PPDeviceIO
 
         CyErr ApplyAllProperties(PP_Accessor.CyTransferProtocol protocol)
         {
-            // m_port is tested before the lock is taken, so a concurrent UnacquireChannel can null
-            // it between the check and the use.
+            // m_port is tested again under the lock, since a concurrent UnacquireChannel can null
+            // it after the first check.
             if (null != m_port)
             {
                 lock (m_ppioLock)
                 {
+                    if (null == m_port)
+                    {
+                        return new CyErr("Port has not been opened");
+                    }
+
                     CyErr err = m_port.ApplySettings(protocol);
 
                     if (err.IsOk)
@@ -606,9 +611,9 @@ namespace NorleNo.Common.Transport.PPDeviceIO
                 // while loop advances them further when it carries over non-enumerated old
                 // targets. i is the enumeration index passed to CreateTarget and counts only the
                 // IDs reported by the port.
-                for (int j = 0, k = 0, i = 0; k < siliconIDs.Length; j++, k++, i++)
+                for (int j = 0, k = 0, i = 0; i < siliconIDs.Length; j++, k++, i++)
                 {
-                    if (uint.TryParse(siliconIDs[k], NumberStyles.HexNumber, culture, out uint id))
+                    if (uint.TryParse(siliconIDs[i], NumberStyles.HexNumber, culture, out uint id))
                     {
                         // An old target is reused only when it sits at the same position and has
                         // the same silicon ID. Any shift in the chain creates fresh targets from
@@ -822,16 +827,24 @@ namespace NorleNo.Common.Transport.PPDeviceIO
         public CyErr Acquire(ICyUsableTarget target)
         {
             // A reader thread starts only when the active protocol includes the SWV flag. Calling
-            // Acquire again starts another reader.
+            // Acquire again stops the previous reader before starting a new one.
             if (((m_activeProtocol) & (PP_Accessor.CyTransferProtocol.SWV)) > PP_Accessor.CyTransferProtocol.NO_TRANSFER)
             {
+                if (null != m_swvThread)
+                {
+                    m_swvThreadAbort = true;
+                    m_swvThread.Join();
+                }
                 if (m_swvThreadAbort)
                 {
                     m_swvThreadAbort = false;
                 }
                 // A new buffer replaces the old one on each acquire, so SWV bytes not yet read are
                 // discarded.
-                m_buffer = new Queue<byte>(DEFAULT_SIZE);
+                lock (m_lock)
+                {
+                    m_buffer = new Queue<byte>(DEFAULT_SIZE);
+                }
                 m_swvThread = new Thread(ReadSwvData);
                 m_swvThread.Start();
             }
@@ -885,9 +898,8 @@ namespace NorleNo.Common.Transport.PPDeviceIO
                     res = typeof(T) == (typeof(ICyIsspChannel));
                     break;
                 case PP_Accessor.CyTransferProtocol.SPI:
-                    // An active SPI protocol reports true only for ICyIsspChannel, not for
-                    // ICySpiChannel.
-                    res = typeof(T) == (typeof(ICyIsspChannel));
+                    // An active SPI protocol reports true only for ICySpiChannel.
+                    res = typeof(T) == (typeof(ICySpiChannel));
                     break;
                 default:
                     res = false;
@@ -1227,9 +1239,10 @@ namespace NorleNo.Common.Transport.PPDeviceIO
                     }
 
                     result = new byte[m_buffer.Count];
-                    // The bytes are copied, not dequeued, so each call returns everything buffered
-                    // since the last acquire.
+                    // The bytes are copied and then removed, so each call returns only what was
+                    // buffered since the previous call.
                     m_buffer.CopyTo(result, 0);
+                    m_buffer.Clear();
                 }
             }
             else
@@ -1359,10 +1372,15 @@ namespace NorleNo.Common.Transport.PPDeviceIO
         #endregion
 
         /// <summary>
-        /// Closes the port if it is open. The SWV reader thread is not stopped here.
+        /// Stops the SWV reader thread, then closes the port if it is open.
         /// </summary>
         public void Dispose()
         {
+            m_swvThreadAbort = true;
+            if (null != m_swvThread)
+            {
+                m_swvThread.Join();
+            }
             if (null != m_port)
             {
                 UnacquireChannel();
@@ -1458,9 +1476,10 @@ namespace NorleNo.Common.Transport.PPDeviceIO
             {
                 foreach (var setting in intSettings)
                 {
-                    // Each SetParameter result is ignored. m_explicitProtocol is set even if some
-                    // settings were rejected.
-                    m_port.SetParameter(proto, setting.Key, setting.Value);
+                    // A rejected setting is reported in the returned error. m_explicitProtocol is
+                    // set even if some settings were rejected.
+                    CyErr setErr = (null != m_port) ? m_port.SetParameter(proto, setting.Key, setting.Value) : new CyErr("Port is not opened");
+                    if (setErr.IsNotOk) { err = setErr; }
                 }
 
                 m_explicitProtocol = proto;
