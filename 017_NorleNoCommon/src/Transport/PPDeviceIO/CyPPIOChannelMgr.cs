@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using NorleNo.Common.Base;
 using NorleNo.Common.Transport;
@@ -176,6 +177,11 @@ namespace NorleNo.Common.Transport.PPDeviceIO
         {
             if (wasUser)
             {
+                if (PortMgrWrapper != null)
+                {
+                    PortMgrWrapper.OnPortListChanged -= HandlePortListChanged;
+                }
+
                 // Blocks until any background load is done, so channels are not disposed while
                 // UpdateChannels is still filling the lists.
                 m_barrier.WaitOne();
@@ -188,10 +194,14 @@ namespace NorleNo.Common.Transport.PPDeviceIO
                 m_channels = null;
                 m_invalidChannels = null;
 
-                PortMgrWrapper.Dispose();
+                if (PortMgrWrapper != null)
+                {
+                    PortMgrWrapper.Dispose();
+                }
                 PortMgrWrapper = null;
 
                 m_synchronizer = null;
+                m_barrier.Close();
                 m_barrier = null;
             }
         }
@@ -208,6 +218,7 @@ namespace NorleNo.Common.Transport.PPDeviceIO
             UpdateChannels();
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private void UpdateChannels()
         {
             bool changed = false;
