@@ -350,7 +350,7 @@ namespace NorleNo.Common.Transport.PPDeviceIO
                 // failed.
                 if (cyerr.IsNotOk)
                 {
-                    m_writer.WriteLine("Error: " + (cyerr.HasWrappedException ? cyerr.HasWrappedException.ToString() : cyerr.Message));
+                    m_writer.WriteLine("Error: " + (cyerr.HasWrappedException ? cyerr.WrappedException.ToString() : cyerr.Message));
                 }
                 m_writer.WriteLine();
             }
