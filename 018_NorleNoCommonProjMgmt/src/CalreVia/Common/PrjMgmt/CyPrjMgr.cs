@@ -360,9 +360,13 @@ namespace CalreVia.Common.PrjMgmt
                 String parentpath = parentdir.FullName;
 
                 String prjloc = Path.Combine(parentpath, cyprjmgmtresource.ProjectFilesDir);
-                // err is overwritten by each copy that follows, so after this block it holds only
-                // the result of the last copy attempted.
+                // A failed pin file copy ends the upgrade. After that, err is overwritten by each
+                // help copy, so it holds only the result of the last copy attempted.
                 CyFile.Copy(csvfile, Path.Combine(prjloc, cyprjmgmtresource.CSVFile), true, out err);
+                if (err.IsNotOk)
+                {
+                    return;
+                }
 
                 String helploc = Path.Combine(parentpath, cyprjmgmtresource.HelpDir);
                 String resourcedir = String.Empty;
@@ -523,13 +527,13 @@ namespace CalreVia.Common.PrjMgmt
             string result;
             try
             {
-                // From here on destFolder is the new project folder. As a result, the failure
-                // messages below combine the project name onto it a second time.
+                // From here on destFolder is the new project folder, so the failure messages below
+                // name it directly.
                 destFolder = Path.GetFullPath(Path.Combine(destFolder, destName + cyprjmgmtresource.ParentDirExtension));
                 err = CyDirectory.CreateDirectory(destFolder);
                 if (err.IsNotOk)
                 {
-                    prj.ProjectCreationFailure(CyApp.CurrentMsgMgr, Path.Combine(destFolder, destName + cyprjmgmtresource.ParentDirExtension), err.Message);
+                    prj.ProjectCreationFailure(CyApp.CurrentMsgMgr, destFolder, err.Message);
                     return string.Empty;
                 }
                 else
@@ -556,7 +560,7 @@ namespace CalreVia.Common.PrjMgmt
                             err = CyDirectory.CreateDirectory(newprjfolder);
                             if (err.IsNotOk)
                             {
-                                prj.ProjectCreationFailure(CyApp.CurrentMsgMgr, Path.Combine(destFolder, destName + cyprjmgmtresource.ParentDirExtension), err.Message);
+                                prj.ProjectCreationFailure(CyApp.CurrentMsgMgr, destFolder, err.Message);
                                 return string.Empty;
                             }
                             foreach (FileInfo origprjfilesfolders in (new DirectoryInfo(origprjfolder)).GetFiles())
@@ -576,7 +580,7 @@ namespace CalreVia.Common.PrjMgmt
             catch (Exception ex)
             {
                 err = new CyErr(cyprjmgmtresource.ErrorCreatingDocs + " " + ex.Message);
-                prj.ProjectCreationFailure(CyApp.CurrentMsgMgr, Path.Combine(destFolder, destName + cyprjmgmtresource.ParentDirExtension), err.Message);
+                prj.ProjectCreationFailure(CyApp.CurrentMsgMgr, destFolder, err.Message);
                 result = string.Empty;
             }
             return result;
@@ -721,11 +725,11 @@ namespace CalreVia.Common.PrjMgmt
             }
 
             // cleanstaging2 is also the same object as cleanstaging. Removing items inside the
-            // loop below shifts the later items down, so the loop index then skips the item that
-            // moved into the removed slot.
+            // loop below shifts the later items down, so the loop runs from the end to visit
+            // every item.
             CyRecentlyUsedList cleanstaging2 = cleanstaging;
 
-            for (int i = 0; i < cleanstaging.Count; i++)
+            for (int i = cleanstaging.Count - 1; i >= 0; i--)
             {
                 // An entry is dropped only when it is not in the on-disk list and its file no
                 // longer exists. Entries read from disk are never dropped here.
@@ -781,11 +785,11 @@ namespace CalreVia.Common.PrjMgmt
                 }
             }
 
+            FileStream writer = null;
+            StreamWriter swriter = null;
             try
             {
                 CyXmlSerializer osink = serializer;
-                FileStream writer = null;
-                StreamWriter swriter = null;
                 System.Xml.Serialization.XmlSerializer s = new System.Xml.Serialization.XmlSerializer(osink.GetType());
                 writer = new FileStream(m_currentprj.ProjectFile, FileMode.Create, FileAccess.Write);
                 swriter = new StreamWriter(writer, Encoding.ASCII);
@@ -796,6 +800,10 @@ namespace CalreVia.Common.PrjMgmt
             }
             catch (Exception ex)
             {
+                if (writer != null)
+                {
+                    writer.Close();
+                }
                 prj.ProjectSaveFailed(CyApp.CurrentMsgMgr, ex.Message);
                 error = new CyErr(ex);
                 return;
@@ -950,7 +958,10 @@ namespace CalreVia.Common.PrjMgmt
                 CreateProjectDocs(Directory.GetParent(CurrentProjectFullName).FullName, Path.GetFullPath(destLoc), Path.GetFileNameWithoutExtension(CurrentProjectFullName), destName, cyprjmgmtresource.PrjExtension, out err);
             }
             // Reset the project settings of the new project from the default project template.
-            ResetSettingOfProjectFile(Path.GetFullPath(destLoc), destName, out err);
+            if (err.IsOk)
+            {
+                ResetSettingOfProjectFile(Path.GetFullPath(destLoc), destName, out err);
+            }
            
         }
 
@@ -998,7 +1009,12 @@ namespace CalreVia.Common.PrjMgmt
                 m_currentprj.Clean(this, out err);
                 // Don't want to do this, relying on the signal
                 // from the underlying core service
-                SerializeProject(out err);
+                CyErr saveErr;
+                SerializeProject(out saveErr);
+                if (saveErr.IsNotOK)
+                {
+                    err = saveErr;
+                }
             }
             else
             {
@@ -1010,12 +1026,21 @@ namespace CalreVia.Common.PrjMgmt
         {
             if (m_currentprj != null)
             {
-                // Each call overwrites err, so only the result of the save is returned.
+                // Build runs only after a successful clean. A save error takes the place of an
+                // earlier error.
                 m_currentprj.Clean(this, out err);
-                m_currentprj.Build(this, out err);
+                if (err.IsOk)
+                {
+                    m_currentprj.Build(this, out err);
+                }
                 // Don't want to do this, relying on the signal
                 // from the underlying core service
-                SerializeProject(out err);
+                CyErr saveErr;
+                SerializeProject(out saveErr);
+                if (saveErr.IsNotOK)
+                {
+                    err = saveErr;
+                }
             }
             else
             {
@@ -1171,8 +1196,8 @@ namespace CalreVia.Common.PrjMgmt
             {
                 String prjdir = e.GetArgument(cyprjmgmtresource.ProjectDirIdentifier);
                 String prjFileToLoad;
-                // If no single project file is found, nothing is loaded and Ok is returned.
-                if (FindProjectFile(prjdir, out prjFileToLoad).IsOk)
+                // If no single project file is found, nothing is loaded and the lookup error is returned.
+                if ((err = FindProjectFile(prjdir, out prjFileToLoad)).IsOk)
                 {
                     LoadProjectFromFile(prjFileToLoad, out err);
                 }
