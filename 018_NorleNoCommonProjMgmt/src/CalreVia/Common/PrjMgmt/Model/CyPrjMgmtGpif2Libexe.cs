@@ -196,7 +196,7 @@ namespace CalreVia.Common.PrjMgmt.Model
 					default:
 						// Version 1 is the only layout this method reads. Any other version stops
 						// the load.
-						throw new CyXmlUnknownVersion(typeof(CyPrjMgmtGpif2exe).ToString(), version, reader.Depth);
+						throw new CyXmlUnknownVersion(typeof(CyPrjMgmtGpif2Libexe).ToString(), version, reader.Depth);
 				}
 			}
 
