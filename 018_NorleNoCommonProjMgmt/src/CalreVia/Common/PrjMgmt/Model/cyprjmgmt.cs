@@ -358,10 +358,11 @@ namespace CalreVia.Common.PrjMgmt.Model
                 // cleared so the next save writes no OutputDocs items.
                 foreach (KeyValuePair<string, CyPrjMgmtItem> item in m_prjoutitems)
                 {
-                    if (File.Exists(item.Key))
+                    string outPath = System.IO.Path.GetFullPath(Path.Combine(System.IO.Directory.GetParent(ProjectFile).FullName, item.Key));
+                    if (File.Exists(outPath))
                     {
                         prj.DeletingFile(CyApp.CurrentMsgMgr, item.Key);
-                        File.Delete(item.Key);
+                        File.Delete(outPath);
                     }
                     else
                     {
@@ -379,9 +380,10 @@ namespace CalreVia.Common.PrjMgmt.Model
                     }
                 }
             }
-            catch
+            catch (Exception e)
             {
                 success = false;
+                err = new CyErr(e.Message);
             }
             if (success)
             {
@@ -466,6 +468,11 @@ namespace CalreVia.Common.PrjMgmt.Model
                     CyPrjMgmtItemGuid = new Guid((customAttribs[i] as GuidAttribute).Value);
                     break;
                 }
+            }
+            // An empty <ProjectDocs/> has no children and no separate end tag.
+            if (reader.IsEmptyElement)
+            {
+                return;
             }
             // This read moves the reader from the ProjectDocs start tag onto its first child, so
             // at least one item element is expected here.
