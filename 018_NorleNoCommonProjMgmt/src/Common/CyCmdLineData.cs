@@ -90,8 +90,9 @@ namespace NorleNo.Common.ProjMgmt.Common
         public ICyCustomData Clone()
         {
             // Each inner dictionary is copied, so changing the clone does not touch this instance.
-            // The misc serializer is not copied into the clone.
+            // The misc serializer is shared with the clone, so unknown elements are kept.
             var clone = new CyCmdLineData();
+            clone.m_miscSerializer = m_miscSerializer;
             foreach (var pair in m_internalDict)
             {
                 var copy = new CyDictionary<string,string>();
@@ -154,9 +155,9 @@ namespace NorleNo.Common.ProjMgmt.Common
                 else
                 {
                     // The older form is a dash-separated GUID of five groups followed by the
-                    // configuration name. parts[5] therefore has to be the config, so a config
-                    // name that itself contains '-' is cut off at its first dash.
-                    string[] parts = context.Split('-');
+                    // configuration name. The split stops after six parts, so parts[5] holds the
+                    // whole config name, including any '-' it contains.
+                    string[] parts = context.Split(new[] { '-' }, 6);
                     Guid id = new Guid(string.Format("{0}-{1}-{2}-{3}-{4}", parts[0], parts[1], parts[2], parts[3], parts[4]));
                     string configName = parts[5];
                     buildContext = new CyBuildContext(id, CyDcProcessor.GetGenericProcessorForType(CyDcProcessorType.NoTarget), configName);
