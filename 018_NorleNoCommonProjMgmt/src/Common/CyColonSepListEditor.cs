@@ -54,6 +54,7 @@ namespace NorleNo.Common.ProjMgmt.Common
 					if (!String.IsNullOrEmpty(i)) values.Add(i);
 				}
 			}
+			f.Dispose();
 			return CyBasic.ConvertStrListToString(values);
 		}
 
