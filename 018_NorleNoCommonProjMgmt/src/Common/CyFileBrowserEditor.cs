@@ -27,21 +27,22 @@ namespace NorleNo.Common.ProjMgmt.Common
 										   IServiceProvider provider,
 										   object value)
 		{
-			OpenFileDialog ofd = new OpenFileDialog
+			using (OpenFileDialog ofd = new OpenFileDialog
 			{
 				Multiselect = false,
 				Filter = m_filter,
 				FileName = value.ToString(),
 				RestoreDirectory = true
-			};
-			
-			// do stuff and clean up
-			if (ofd.ShowDialog() == DialogResult.OK)
+			})
 			{
-				// best practice is to save a persistent version of the path
-				return CyApp.GetCurrentApp().PathUtil.CreatePersistent(ofd.FileName, m_anchorDir);
+				// do stuff and clean up
+				if (ofd.ShowDialog() == DialogResult.OK)
+				{
+					// best practice is to save a persistent version of the path
+					return CyApp.GetCurrentApp().PathUtil.CreatePersistent(ofd.FileName, m_anchorDir);
+				}
+				return value;
 			}
-			return value;
 		}
 
 		public override UITypeEditorEditStyle GetEditStyle(System.ComponentModel.ITypeDescriptorContext context)
