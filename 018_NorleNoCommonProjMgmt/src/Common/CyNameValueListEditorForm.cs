@@ -78,6 +78,7 @@ namespace NorleNo.Common.ProjMgmt.Common
 
             m_nameValList = new CyNameValueList();
             m_nameValPairsDataGridView.DataSource = m_nameValList;
+            m_nameValList.ListChanged += m_nameValList_ListChanged;
             if (m_nameValList.Count == 0)
             {
                 m_removeEntryButton.Enabled = false;
