@@ -26,8 +26,10 @@ namespace NorleNo.Common.ProjMgmt.Common
 										   object value) 
 		{
 			CyPrjMgmtWrkspc proj = m_project.ParentWrkspc;
-			CyDependenciesDialog dia = new CyDependenciesDialog(proj, m_project);
-			dia.ShowDialog();
+			using (CyDependenciesDialog dia = new CyDependenciesDialog(proj, m_project))
+			{
+				dia.ShowDialog();
+			}
 
 			return String.Empty;
 		}
