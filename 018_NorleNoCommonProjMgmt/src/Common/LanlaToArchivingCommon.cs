@@ -251,6 +251,10 @@ namespace NorleNo.Common.ProjMgmt.Common
             if (source is CyPrjMgmtProject)
             {
                 var wksp = GetOwningWksp(source); // we always bundle projects either by themselves or the whole wksp that contains it
+                if (wksp == null)
+                {
+                    return new CyRsltOrErr<CyPrjMgmtWrkspc>(new CyErr("Unhandled"));
+                }
                 var cloneOfProject = CyPrjMgmtProject.LoadWithoutGlobalHookup(source.VirtualName);
                 if (cloneOfProject.IsNotOk)
                 {
@@ -263,8 +267,8 @@ namespace NorleNo.Common.ProjMgmt.Common
                 // archiving only looks at the deps of workspaces, so we have to create a parent wksp that contains the prj
                 var cloneWksp = new CyPrjMgmtWrkspc(wksp.CanonicalName);
                 cloneWksp.AddProject(cloneOfProject.Value);
-                // This takes the owning workspace from GetOwningWksp, which is null when the root
-                // of the parent chain is not a workspace.
+                // This takes the owning workspace from GetOwningWksp, checked above to be
+                // non-null.
                 cloneWksp.SetDependenciesFromWorkspace(wksp);
                 return new CyRsltOrErr<CyPrjMgmtWrkspc>(cloneWksp);
             }
@@ -348,7 +352,7 @@ namespace NorleNo.Common.ProjMgmt.Common
                 }
 
                 if (!Directory.Exists(test) && !File.Exists(test)) break;
-            } while (count < 2000);
+            } while (count <= 2000);
             if (count > 2000)
             {
                 return null;
@@ -386,6 +390,7 @@ namespace NorleNo.Common.ProjMgmt.Common
             Dictionary<string, CyPrjMgmtBaseContainer> inMemoryFiles, bool overwriteExistingFile, out List<string> missingFiles)
         {
             missingFiles = RemoveMissingFiles(ref sourceToTargetNames);
+            ZipOutputStream zipOutFile = null;
             try
             {
                 // ensure the zip file's dir exists on disk
@@ -402,7 +407,7 @@ namespace NorleNo.Common.ProjMgmt.Common
 
                 // OpenOrCreate does not truncate, so this relies on the file having been deleted
                 // above or not existing.
-                ZipOutputStream zipOutFile = new ZipOutputStream(File.Open(archiveFileCanonicalName, FileMode.OpenOrCreate));
+                zipOutFile = new ZipOutputStream(File.Open(archiveFileCanonicalName, FileMode.OpenOrCreate));
                 zipOutFile.SetLevel(5); // 0 - store only to 9 - means best compression
                 // With Zip64 off, the archive is held to the classic zip size and count limits.
                 zipOutFile.UseZip64 = UseZip64.Off; // needed to interop with some other archivers
@@ -511,6 +516,13 @@ namespace NorleNo.Common.ProjMgmt.Common
             {
                 return new CyErr(ex);
             }
+            finally
+            {
+                if (zipOutFile != null)
+                {
+                    zipOutFile.Close();
+                }
+            }
             return CyErr.Ok;
         }
         #endregion
@@ -541,8 +553,14 @@ namespace NorleNo.Common.ProjMgmt.Common
                 byte[] data = new byte[4096];
                 // The disk file is copied to memory and closed so that no lock remains on it while
                 // the file is rewritten.
-                StreamUtils.Copy(diskZipFile, memoryCopy, data);
-                diskZipFile.Close();
+                try
+                {
+                    StreamUtils.Copy(diskZipFile, memoryCopy, data);
+                }
+                finally
+                {
+                    diskZipFile.Close();
+                }
 
                 using (ZipFile zipFile = new ZipFile(memoryCopy))
                 {
@@ -597,11 +615,14 @@ namespace NorleNo.Common.ProjMgmt.Common
 
                     memoryCopy.Close();
 
-                    // The results of the copy and of the temp cleanup are not checked, so this
-                    // method returns Ok regardless.
-                    err = CyFile.Copy(destination, archiveFileCanonicalName, true);
+                    // The result of the temp cleanup is not checked; a failed copy is returned.
+                    var copyErr = CyFile.Copy(destination, archiveFileCanonicalName, true);
 
                     err = CyDirectory.Delete(tmpDir, true);
+                    if (copyErr.IsNotOk)
+                    {
+                        return copyErr;
+                    }
                 }
             }
             catch (Exception ex)
