@@ -176,6 +176,7 @@ namespace NorleNo.Common.ProjMgmt.Customizer
         public static CyRsltOrErr<object> GetSrcBasedCustomizer(ICyComponentManager componentMgr, string componentName)
         {
             string assembly;
+            CyErr loadErr = null;
             try
             {
                 assembly = GetAppPlugin().GetComponentCustomizerAssemblyFile(componentMgr);
@@ -184,13 +185,14 @@ namespace NorleNo.Common.ProjMgmt.Customizer
                 {
                     return FindCustomizerInAssembly(rsltOfAsm.Value, componentName);
                 }
+                loadErr = rsltOfAsm.Error;
             }
             catch (Exception ex)
             {
                 return new CyRsltOrErr<object>(new CyErr(ex, String.Format(CyPrjMgmtResource.UnableToLoadCustomizer, componentMgr.DisplayName)));
             }
             // Reached only when loading the assembly failed without throwing.
-            return new CyRsltOrErr<object>(new CyErr(String.Format("Failed to load assembly, '{0}'", assembly)));
+            return new CyRsltOrErr<object>(loadErr ?? new CyErr(String.Format("Failed to load assembly, '{0}'", assembly)));
         }
 
         public static CyRsltOrErr<Assembly> LoadCustomizerAssembly(string assemblyPath)
@@ -280,7 +282,7 @@ namespace NorleNo.Common.ProjMgmt.Customizer
                         }
                     }
                 }
-                return plugin.m_loadedAssemblies;
+                return new Dictionary<string, Assembly>(plugin.m_loadedAssemblies, StringComparer.OrdinalIgnoreCase);
             }
         }
 
