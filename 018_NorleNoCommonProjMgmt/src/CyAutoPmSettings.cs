@@ -320,11 +320,12 @@ namespace NorleNo.Common.ProjMgmt
                 });
                 prjMgrSettings.DefaultComponentDependencies = compDependencies.ToArray();
                 // A built-in default that is no longer among the chosen components is recorded as
-                // unused, so the choice to drop it is kept. Nothing here removes duplicates, so a
-                // repeated entry can be added again.
+                // unused, so the choice to drop it is kept. A path already in the unused list is
+                // not added again.
                 oldBuiltInsCompDeps.ForEach(depPath =>
                 {
-                    if (!CyBasic.ListContainsStringCaseInsensitive(compDependencies,depPath))
+                    if (!CyBasic.ListContainsStringCaseInsensitive(compDependencies,depPath) &&
+                        !CyBasic.ListContainsStringCaseInsensitive(oldUnusedCompDeps,depPath))
                         oldUnusedCompDeps.Add(depPath);
                 });
                 prjMgrSettings.DefaultUnusedDependencies = oldUnusedCompDeps.ToArray();
