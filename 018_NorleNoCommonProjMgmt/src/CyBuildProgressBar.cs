@@ -43,7 +43,7 @@ namespace NorleNo.Common.ProjMgmt
         private double m_progress = 0.0;
         private int m_maxProgress = 0;
         /// <summary>
-        /// Sum of the estimates of every started stage up to and including the current one. This is
+        /// Sum of the estimates of every stage up to and including the current one. This is
         /// the target the ticks approach.
         /// </summary>
         private int m_curMaxProgres = 0;
@@ -225,14 +225,17 @@ namespace NorleNo.Common.ProjMgmt
             // we need to check here, because we may be starting our last stage still.
             if (m_statesComplete < m_stages.Length)
             {
-                m_curMaxProgres += m_stages[m_statesComplete].EstimatedTime;
+                m_curMaxProgres = 0;
+                for (int i = 0; i <= m_statesComplete; i++)
+                {
+                    m_curMaxProgres += m_stages[i].EstimatedTime;
+                }
                 m_progressBar.Description = GetStatusMessage(m_statesComplete);
                 string phaseText = GetStatusPhase(m_statesComplete);
                 m_progressBar.ProgressBarText = phaseText;
                 m_progressBar.Tag = CreateTagTextFromPhaseText(phaseText);
-                // The bar jumps to this stage's start. Only stages actually started add their
-                // estimates, so skipped stages are never counted. Stages A(10), B(20), C(30)
-                // started as A then C give 0, then 10, out of a maximum of 60.
+                // The bar jumps to this stage's start. Skipped stages count as done. Stages A(10),
+                // B(20), C(30) started as A then C give 0, then 30, out of a maximum of 60.
                 m_progress = m_progressBar.Value = ((m_curMaxProgres - m_stages[m_statesComplete].EstimatedTime));
             }
         }
