@@ -168,6 +168,8 @@ namespace NorleNo.Common.ProjMgmt
                 if (existingFile != null)
                 {
                     retVal = destFolder.RemoveFile(existingFile);
+                    if (retVal.IsNotOk)
+                        return retVal;
                     wasOpen = DesignerFramework.DocumentManager.IsOpen(newFileVirtualName);
                     ICyDocument cyDocument;
                     if (DesignerFramework.DocumentManager.TryGetDocument(newFileVirtualName, out cyDocument))
@@ -794,7 +796,7 @@ namespace NorleNo.Common.ProjMgmt
                                         // expected to hold "foo.cyprj"; folders without it add
                                         // nothing.
                                         var installedPrjDll = tmpRslt.Value.Append(tmpRslt.Value.FileNameWithoutExtension + ".cyprj").Value;
-                                        if (installedPrjDll.FileExists)
+                                        if (installedPrjDll.FileExists && !vers.ContainsKey(releaseVersion))
                                             vers.Add(releaseVersion, installedPrjDll.ToString());
                                     }
                                 }
