@@ -539,9 +539,9 @@ namespace NorleNo.Common.ProjMgmt
                     return err;
                 }
 
-                // A checkout is attempted only for this one status. Any other status counts as
-                // permission granted without contacting source control.
-                if (status == CySCCItemStatus.OUT_OF_SCC_CONTROL)
+                // A checkout is attempted for any item under source control. An item outside
+                // source control counts as permission granted without contacting source control.
+                if (status != CySCCItemStatus.OUT_OF_SCC_CONTROL)
                 {
                     List<string> lst = new List<string>() { canonicalName };
                     IEnumerable<KeyValuePair<string, CyErr>> f =
