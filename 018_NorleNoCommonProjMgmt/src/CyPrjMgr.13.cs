@@ -294,6 +294,11 @@ namespace NorleNo.Common.ProjMgmt
 
                         // handle the case where the creation of a project creates a new dependency
                         var chkErr = UpdateProjectDependencyOf(data.DependentProjectCanonicalName, wksp, result.Value);
+                        // The project is already in the saved workspace, so a failure is
+                        // reported and the creation goes on.
+                        if (chkErr.IsNotOk) {
+                            CyApp.CurrentMsgMgr.WriteLine(chkErr.Message);
+                        }
                         createdProj = result.Value;
                     }
                     else if (data.CreateProjectFromArchive)
