@@ -366,6 +366,7 @@ namespace NorleNo.Common.ProjMgmt
             var relToOrigPathMapping = new Dictionary<string, string>();
             CyErr err;
             string manifestXmlFile = string.Empty;
+            var manifestXmlFiles = new List<string>();
             try
             {
                 err = ComponentArchivePathValidator(canonicalExportFileName);
@@ -416,6 +417,7 @@ namespace NorleNo.Common.ProjMgmt
 
                     // Manifest file information:
                     manifestXmlFile = Path.Combine(Path.GetTempPath(), comp.DisplayName + ".manifest");
+                    manifestXmlFiles.Add(manifestXmlFile);
                     var model = new CyComponentManifestSerialize(comp);
                     err = CyXmlSerializer.Serialize(manifestXmlFile, model);
                     if (err.IsNotOk)
@@ -505,12 +507,12 @@ namespace NorleNo.Common.ProjMgmt
             }
             finally
             {
-                // The temp manifest is removed even after an early return or an exception.
+                // The temp manifests are removed even after an early return or an exception.
                 // DeleteIfExists covers the case where it was already deleted above or never
                 // created.
-                if (!string.IsNullOrEmpty(manifestXmlFile))
+                foreach (string tempManifest in manifestXmlFiles)
                 {
-                    CyFile.DeleteIfExists(manifestXmlFile);
+                    CyFile.DeleteIfExists(tempManifest);
                 }
             }
             return err;
