@@ -226,10 +226,13 @@ namespace NorleNo.Common.ProjMgmt
             if (isAddExisting)
             {
                 // Adding an existing file needs a source path. This return happens after the
-                // folders were made and does not call CleanUpComponent, so new folders remain.
+                // folders were made, so CleanUpComponent removes the new folders first.
                 if (String.IsNullOrEmpty(info.SourceLocation))
                 {
                     prj.ExistingFilePathRequired(CyApp.CurrentMsgMgr);
+                    CleanUpComponent(deviceFolderCreated, familyFolderCreated, architectureFolderCreated,
+                                 componentFolderCreated, devicePath, familyPath, architecturePath,
+                                 componentPath, dp, fam, arch, comp, compManager);
                     return new CyErr("No existing file path is specified.");
                 }
                 bool addedComponent = selectedTpl.AddExistingComponentItem(componentItemCanonicalName, info.SourceLocation, compManager, container, info.Config);
