@@ -100,7 +100,7 @@ namespace NorleNo.Common.ProjMgmt
                     else
                     {
                         // Items already added stay in the out list when this error is returned.
-                        // Callers in this file ignore the status and build whatever was gathered.
+                        // Each caller decides whether to build what was gathered.
                         errCs = new CyErr("Unable to open: " + componentCanonPath);
                     }
                 }
@@ -770,9 +770,13 @@ namespace NorleNo.Common.ProjMgmt
                     {
                         ClearNotices();
                         List<CyPair<ICyBuildable, IEnumerable<CyBuildContext>>> setBuildItems;
-                        // The gathering status is ignored. On a dependency error, only the items
-                        // collected before the failure are built.
-                        GetComponentCustomizerBuildItems(compMgr, out setBuildItems);
+                        // On a dependency error, the error is reported and the items collected
+                        // before the failure are built.
+                        CyErr errGather = GetComponentCustomizerBuildItems(compMgr, out setBuildItems);
+                        if (errGather.IsNotOk)
+                        {
+                            CyApp.CurrentMsgMgr.WriteLine(errGather.Message);
+                        }
                         BuildMgr.Build<object>(setBuildItems, this.BuildActionComplete<object>, null);
                     }
                 }
