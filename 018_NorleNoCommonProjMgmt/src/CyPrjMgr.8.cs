@@ -636,12 +636,11 @@ namespace NorleNo.Common.ProjMgmt
                 // exception is turned into a CyErr instead of being thrown, so callers must check
                 // IsNotOk.
                 string contents = File.ReadAllText(fileName);
-                // oldName is inserted into the pattern unescaped, so any regex metacharacters in
-                // it are read as pattern syntax rather than literal text. The lookarounds need a
-                // non-identifier character on both sides, so an occurrence at the very start or
-                // very end of the file is never replaced. For example, with oldName "Foo", " Foo;"
+                // oldName is escaped, so it is matched as literal text. The lookarounds reject an
+                // identifier character on either side, so occurrences at the very start or very
+                // end of the file are replaced too. For example, with oldName "Foo", " Foo;"
                 // becomes " Bar;" but "FooX" and "_Foo" stay unchanged.
-                contents = System.Text.RegularExpressions.Regex.Replace(contents, @"(?<=[^a-zA-Z0-9_])" + oldName + @"(?=[^a-zA-Z0-9_])", newName);
+                contents = System.Text.RegularExpressions.Regex.Replace(contents, @"(?<![a-zA-Z0-9_])" + System.Text.RegularExpressions.Regex.Escape(oldName) + @"(?![a-zA-Z0-9_])", newName.Replace("$", "$$"));
                 File.WriteAllText(fileName, contents);
             }
             catch (Exception ex)
