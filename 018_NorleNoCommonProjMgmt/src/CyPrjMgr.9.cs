@@ -141,7 +141,7 @@ namespace NorleNo.Common.ProjMgmt
                 var result = factory.GetProjectInstance(tempProject, true);
                 if (PasteProjectErrorChecker(result.Error, new string[] { tempWorkspace }))
                 {
-                    return new CyRsltOrErr<CyPrjMgmtProject>(err);
+                    return new CyRsltOrErr<CyPrjMgmtProject>(result.Error);
                 }
 
                 proj = result.Value;
@@ -160,7 +160,8 @@ namespace NorleNo.Common.ProjMgmt
                 factory.ReleaseProjectInstance(proj.VirtualName);
 
                 // move the renamed project to its destination now that the file lock is released
-                bool isCopySucceeded = CyDirectory.Copy(proj.VirtualDirectoryName, destWorkspace).IsOk;
+                err = CyDirectory.Copy(proj.VirtualDirectoryName, destWorkspace);
+                bool isCopySucceeded = err.IsOk;
                 if (isCopySucceeded)
                 {
                     err = CyDirectory.Delete(proj.VirtualDirectoryName, true);
@@ -186,7 +187,7 @@ namespace NorleNo.Common.ProjMgmt
             var result2 = factory.GetProjectInstance(destProject, true);
             if (PasteProjectErrorChecker(result2.Error, new string[] { destWorkspace }))
             {
-                return new CyRsltOrErr<CyPrjMgmtProject>(err);
+                return new CyRsltOrErr<CyPrjMgmtProject>(result2.Error);
             }
             proj = result2.Value;
             proj.Save();
@@ -566,7 +567,7 @@ namespace NorleNo.Common.ProjMgmt
                                 }
                             }
                         }
-                        if (foundADocument)
+                        if (!retFiles.Contains(loadedFile))
                         {
                             retFiles.Add(loadedFile);
                         }
