@@ -313,7 +313,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
         {
             // Converts the old map of name to (free, max) into rows. Used is set to free and Free
             // to max minus free, following the constructor's parameter order. The percentage is
-            // the plain fraction, so 25 of 100 gives "0.25%". A max of 0 gives "NaN%" or
+            // the fraction times 100, so 25 of 100 gives "25.00%". A max of 0 gives "NaN%" or
             // "Infinity%" rather than throwing.
             if (oldCD.Version == 1)
             {
@@ -326,7 +326,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                         int freeResources = v1Pair.Value.First;
                         int maxResources = v1Pair.Value.Second;
                         // The depth is always 0 for converted rows.
-                        m_resourceUsageV2.Add( new CyDatasheetResourceUsage(v1Pair.Key, freeResources.ToString(), (maxResources - freeResources).ToString(), maxResources.ToString(), string.Format("{0:F2}%", ((double)freeResources / (double)maxResources)), 0) );
+                        m_resourceUsageV2.Add( new CyDatasheetResourceUsage(v1Pair.Key, freeResources.ToString(), (maxResources - freeResources).ToString(), maxResources.ToString(), string.Format("{0:F2}%", ((double)freeResources / (double)maxResources) * 100.0), 0) );
                     }
                 }
             }
@@ -369,12 +369,12 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
         }
 
         /// <summary>
-        /// PercentUsed may already end in "%", as the version 1 conversion produces, so the output
-        /// can show "%%".
+        /// PercentUsed already ends in "%", as the fitter's rows and the version 1 conversion give
+        /// it, so no sign is added here.
         /// </summary>
         public override string ToString()
         {
-            return string.Format("{0} {1}/{2} {3}%", DisplayName, Used, Max, PercentUsed);
+            return string.Format("{0} {1}/{2} {3}", DisplayName, Used, Max, PercentUsed);
         }
     }
 
