@@ -207,6 +207,19 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                             m_sw.Write(paraText.Content.ToString());
                         }
 
+                        FormattedText paraFormatted = paraObj as FormattedText;
+                        if (paraFormatted != null)
+                        {
+                            foreach (DocumentObject fmtObj in paraFormatted.Elements)
+                            {
+                                Text fmtText = fmtObj as Text;
+                                if (fmtText != null)
+                                {
+                                    m_sw.Write(fmtText.Content.ToString());
+                                }
+                            }
+                        }
+
                         Hyperlink hyperLink = paraObj as Hyperlink;
                         if (hyperLink != null)
                         {
