@@ -109,7 +109,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                     maxColumnWidths[i] = computedLengthTotals[i];
                 }
 
-                int maxTitleWordLength = CalcMaxStringToken(colData[i].ColumnTitle);
+                int maxTitleWordLength = CalcMaxStringToken(colData[i].ColumnTitle ?? "");
                 if (maxTitleWordLength > maxColumnWidths[i]) maxColumnWidths[i] = maxTitleWordLength;
                 // The longest word wins over the max or average so no single word is wider than
                 // its column.
@@ -146,8 +146,8 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                     maxColumnWidths[i] = colData[i].ColumnWidth;
             }
 
-            // totalColWidth is always 0 coming out of ReduceColumnWidths, so this scaling step is
-            // not reached.
+            // totalColWidth holds the summed widths from ReduceColumnWidths, so this step scales
+            // an overflowing table to the page.
             if (totalColWidth > pageWidthInPoints && totalColWidth > 0)
             {
                 // The extra .01 below the exact ratio leaves a small gap, likely against rounding
@@ -176,7 +176,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                 colWidthsOut[i] = (int)(colWidthsIn[i] * maxColWidth);
             }
 
-            // totalColWidth is never written from totalWidth, so callers always get 0.
+            // totalColWidth receives the sum of the reduced column widths.
             for (int j = 0; j < numCols; j++)
             {
                 // don't allow any column's width to exceed half the page
@@ -188,6 +188,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                 }
                 totalWidth += colWidthsOut[j];
             }
+            totalColWidth = totalWidth;
         }
 
         /// <summary>
@@ -282,9 +283,10 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                 // emptied.
                 GenerateTableRow(table, dataAlignment, data.GetRange(0, NumCols), columnWidths);
                 data.RemoveRange(0, NumCols);
+                numRows++;
             }
 
-            // Only the header row gets the box edge, since numRows stays 1.
+            // The box edge encloses the header row and all data rows.
             table.SetEdge(0, 0, NumCols, numRows, Edge.Box, BorderStyle.Single, 0.5, Colors.Black);
             
             table.Format.Alignment = ParagraphAlignment.Center;
@@ -374,6 +376,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                 if (i - lastInserted == interval)
                 {
                     sb.Append(newLineChar);
+                    lastInserted = i;
                 }
 
                 sb.Append(c);
