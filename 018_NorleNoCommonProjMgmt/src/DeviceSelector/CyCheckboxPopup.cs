@@ -215,13 +215,13 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
             using (m_suspendCheckUpdate.Suspend())
             {
                 m_listBox.Items.Add(item, isChecked);
-                // A disabled item, or an enabled one already recorded, goes to the else branch;
-                // re-adding an existing enabled item therefore removes it from the enabled list.
+                // A disabled item is removed from the enabled list; an enabled one already
+                // recorded is left as it is.
                 if (isEnabled && !m_enabledItems.Contains(item))
                 {
                     m_enabledItems.Add(item);
                 }
-                else
+                else if (!isEnabled)
                 {
                     m_enabledItems.Remove(item);
                 }
