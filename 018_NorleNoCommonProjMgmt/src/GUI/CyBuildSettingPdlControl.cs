@@ -609,19 +609,14 @@ namespace NorleNo.Common.ProjMgmt.GUI
             }
 
             // The list is sorted descending by version only when the first two versions differ;
-            // with equal versions the keys would collide in SortedList, so the original order is
-            // kept.
+            // otherwise the original order is kept.
             if (list.Count > 1 && list[0].CVersion.Value != list[1].CVersion.Value)
             {
                 // version not unique
-                var sorted = new SortedList<string, CyPdscComponent>(new DescedingComparer<string>());
-                foreach (var c in list)
-                {
-                    // Sorting is by string, not by numeric version, so "10.0" sorts before "9.0"
-                    // in descending order.
-                    sorted.Add(c.CVersion.Value, c);
-                }
-                return sorted.Values;
+                // Sorting is by string, not by numeric version, so "10.0" sorts before "9.0"
+                // in descending order.
+                var sorted = list.OrderBy(c => c.CVersion.Value, new DescedingComparer<string>()).ToList();
+                return sorted;
             }
             return list;
         }
@@ -884,6 +879,8 @@ namespace NorleNo.Common.ProjMgmt.GUI
             SaveSelectedComponents(selectedComps);
 
             CheckComponentDependencies(m_swPackageTable.Rows, selectedComps, m_validConditions);
+
+            OnPropertyValueChanged();
         }
 
         private void CheckUncheckAll(CyTableViewRowCollection rows, bool check)
@@ -1134,11 +1131,13 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 {
 
                     string variant = null;
+                    var hasVariantCombo = false;
                     {
                         var cell = row.Cells[VariantColName] as CyTableViewComboBoxCell<string>;
                         if (cell != null)
                         {
                             variant = cell.SelectedItem;
+                            hasVariantCombo = true;
                         }
                     }
                     string version = null;
@@ -1161,7 +1160,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                     // combination that does not exist returns null and the row counts as
                     // unselected.
                     var comp = tag.Components.FirstOrDefault(c => 
-                        ((c.CVariant == null && variant == null) || (c.CVariant != null && c.CVariant.Value == variant)) && 
+                        (!hasVariantCombo || (c.CVariant == null && variant == null) || (c.CVariant != null && c.CVariant.Value == variant)) && 
                         c.CVersion.Value == version);
                     return comp;
                 }
