@@ -515,6 +515,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 m_splitter2.BorderStyle = BorderStyle.FixedSingle;
 
                 m_splitter2.Panel1.AutoScroll = true;
+                settings.CustomControl.PropertyValueChanged -= CustomControl_PropertyValueChanged;
                 settings.CustomControl.PropertyValueChanged += CustomControl_PropertyValueChanged;
                 m_splitter2.Panel1.Controls.Add(settings.CustomControl);
             }
