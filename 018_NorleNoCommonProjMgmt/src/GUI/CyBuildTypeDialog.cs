@@ -36,7 +36,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 m_dataGridView[FileNameColumn, rowNumber].Value = file;
                 m_dataGridView[CanonicalNameColumn, rowNumber].Value = file.CanonicalName;
                 ((DataGridViewComboBoxCell) m_dataGridView[BuildTypeColumn, rowNumber]).Items.AddRange(bts);
-                ((DataGridViewComboBoxCell)m_dataGridView[BuildTypeColumn, rowNumber]).Value = file.BuildType;
+                ((DataGridViewComboBoxCell)m_dataGridView[BuildTypeColumn, rowNumber]).Value = file.BuildType.Name;
             }
 
             // Rows are grouped by build type; row order then differs from the order of the files
@@ -45,11 +45,11 @@ namespace NorleNo.Common.ProjMgmt.GUI
         }
 
         /// <summary>
-        /// Runs on every close, including Escape, so edits are written back even on Cancel.
+        /// Runs on every close; edits are written back unless the dialog was cancelled.
         /// </summary>
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
-            for (int i = 0; i < m_dataGridView.RowCount; i++)
+            for (int i = 0; DialogResult != DialogResult.Cancel && i < m_dataGridView.RowCount; i++)
             {
                 ((CyPrjMgmtFile) m_dataGridView[FileNameColumn, i].Value).BuildType =
                     CyBuildTypeMgr.GetBuildType((String) m_dataGridView[BuildTypeColumn, i].Value.ToString ());
