@@ -84,6 +84,12 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// </summary>
         public override CyPropBag ExportPropBag(CyPrjMgmtItem item, CyWrkspcViewMode mode)
         {
+            if (m_wrkspc != null)
+            {
+                m_activeProj.ValueChanged -= new EventHandler<CyPropChangedEventArgs>(m_activeProj_ValueChanged);
+                m_activeConfig.ValueChanged -= new EventHandler<CyPropChangedEventArgs>(m_activeConfig_ValueChanged);
+            }
+
             CyPropBag bag = base.ExportPropBag(item, mode);
             // ExportPropBag also replaces the descriptors but attaches no handlers. A later
             // GetPropBag will then unsubscribe from descriptors that were never subscribed.
