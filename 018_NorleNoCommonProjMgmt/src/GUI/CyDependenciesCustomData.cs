@@ -37,10 +37,18 @@ namespace NorleNo.Common.ProjMgmt.GUI
         public CyDependenciesCustomData(CyDependenciesCustomData original)
             : this()
         {
-            // Only the dictionaries are copied; the path lists inside them are shared with the
-            // original, so changing a list through one object also changes the other.
+            // The dictionaries and the path lists inside them are copied, so changing a list
+            // through one object does not change the other.
             m_dict      = new Dictionary<string, List<string>>(original.m_dict, StringComparer.OrdinalIgnoreCase);
             m_tempDict  = new Dictionary<string, List<string>>(original.m_tempDict, StringComparer.OrdinalIgnoreCase);
+            foreach (var key in new List<string>(m_dict.Keys))
+            {
+                m_dict[key] = new List<string>(m_dict[key]);
+            }
+            foreach (var key in new List<string>(m_tempDict.Keys))
+            {
+                m_tempDict[key] = new List<string>(m_tempDict[key]);
+            }
 
             // The anchor is copied as a plain string and not through the property setter, so
             // nothing pending in the temp dictionary is turned into canonical paths here.
