@@ -84,7 +84,8 @@ namespace NorleNo.Common.ProjMgmt.GUI
                     // The placeholder text is put into the list when the selected project has no
                     // components, so picking it must be caught here instead of being treated as a
                     // component name.
-                    if (m_srcCompComboBox.SelectedItem as string == CyPrjMgmtResource.NoComponentsAvailable)
+                    if (m_srcPrjComboBox.SelectedItem == null ||
+                        m_srcCompComboBox.SelectedItem as string == CyPrjMgmtResource.NoComponentsAvailable)
                     {
                         CyPrjMgmtMsgMgr.NoComponentAvailable(CyApp.CurrentMsgMgr);
                         e.Cancel = true;
@@ -463,7 +464,10 @@ namespace NorleNo.Common.ProjMgmt.GUI
 				return;
 			}
 
-			m_sourceProjList.Add(rc.Value as ICyComponentManager);
+			if ((rc.Value as ICyComponentManager) == null)
+				return;
+			if (!m_sourceProjList.Contains(rc.Value as ICyComponentManager))
+				m_sourceProjList.Add(rc.Value as ICyComponentManager);
             // DataSource is reset to null first because assigning the same list instance again
             // would not refresh the combo box with the added project.
             m_srcPrjComboBox.DataSource = null;
