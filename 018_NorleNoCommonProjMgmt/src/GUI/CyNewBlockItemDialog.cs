@@ -1068,10 +1068,12 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 m_deviceComboBox.SelectedItem = selectedDevice.PartNumber;
             }
 
+            m_destinationComboBox.SelectionChangeCommitted -= m_destinationComboBox_SelectionChangeCommitted;
             m_destinationComboBox.SelectionChangeCommitted += m_destinationComboBox_SelectionChangeCommitted;
             m_destinationComboBox_SelectionChangeCommitted(null, EventArgs.Empty);
 
             
+            m_genericDeviceCheckBox.CheckedChanged -= this.SomethingChanged;
             m_genericDeviceCheckBox.CheckedChanged += this.SomethingChanged;
 
             UpdateAll();
@@ -1157,11 +1159,11 @@ namespace NorleNo.Common.ProjMgmt.GUI
             // Handle special case of None
             if (!ReferenceEquals(m_architectureComboBox.SelectedItem, m_NoneSelected))
             {
+                object lastDevFamily = m_familyComboBox.SelectedItem;
                 m_familyComboBox.Items.Clear();
                 m_deviceComboBox.Items.Clear();
                 if (!m_architectureComboBox.SelectedItem.ToString().Equals(string.Empty))
                 {
-                    object lastDevFamily = m_familyComboBox.SelectedItem;
                     // Populate families based on architecture
                     ICyDcHardwareArchitecture architecture = m_catalog.GetHardwareArchitecture(m_architectureComboBox.SelectedItem.ToString());
                     // An empty first entry stands for no family.
@@ -1193,11 +1195,11 @@ namespace NorleNo.Common.ProjMgmt.GUI
             // Handle special case of None
             if (!ReferenceEquals(m_familyComboBox.SelectedItem, m_NoneSelected))
             {
+                object lastDeviceName = m_deviceComboBox.SelectedItem;
                 m_deviceComboBox.Items.Clear();
 
                 if (!string.Empty.Equals(m_familyComboBox.SelectedItem.ToString()))
                 {
-                    object lastDeviceName = m_deviceComboBox.SelectedItem;
                     m_deviceComboBox.Items.Clear();
 
                     ICyDcHardwareArchitecture architecture = m_catalog.GetHardwareArchitecture(m_architectureComboBox.SelectedItem.ToString());
