@@ -293,8 +293,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             this.m_configurationDropDown.Items.AddRange(new object[] {
             "Debug",
             "Release",
-            bothConfig,
-            "Invalid"});
+            bothConfig});
             this.m_configurationDropDown.Location = new System.Drawing.Point(369, 312);
             this.m_configurationDropDown.Name = "m_configurationDropDown";
             this.m_configurationDropDown.Size = new System.Drawing.Size(226, 24);
