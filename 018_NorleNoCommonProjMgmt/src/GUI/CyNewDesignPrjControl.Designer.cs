@@ -12,7 +12,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            if (!disposing)
+            if (disposing)
             {
                 m_wkspActionComboBox.SelectedActionChanged -= new System.EventHandler<CyWkspActionComboBox.CyWkspActionChangedEventArgs>(m_wkspActionComboBox_SelectedActionChanged);
                 m_locationEntry.TextChangedAndIsValid -= new System.EventHandler(m_locationEntry_TextChangedAndIsValid);
