@@ -283,7 +283,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
 
 		public CyAutoPmNewPrjWksInfo CreateAutoInfo(WellaTo fwk, ICyPrjListViewItem template)
 		{
-			CyPrjMgmtProject depPrj = m_prjDependencyControl.SelectedProject;
+			CyPrjMgmtProject depPrj = DependencyOfProject;
 
 			ICyAutoPmPrj depAutoPrj = null;
 			if (depPrj != null)
