@@ -517,7 +517,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
 
         /// <summary>
         /// Workspace and library targets have no device and give null. For a kit or module the part
-        /// comes from that object, so it must be set when that target type is chosen.
+        /// comes from that object, and is null when that object is not set.
         /// </summary>
         internal static ICyDcDevice GetDevice(TargetType targetType, ICyDcDevice targetDevice, CyTargetKit targetKit, CyTargetModule targetModule)
         {
@@ -528,10 +528,10 @@ namespace NorleNo.Common.ProjMgmt.GUI
                     result = targetDevice;
                     break;
                 case CyNewPrjWizardOutputData.TargetType.TARGET_KIT:
-                    result = targetKit.Part;
+                    result = targetKit != null ? targetKit.Part : null;
                     break;
                 case CyNewPrjWizardOutputData.TargetType.TARGET_MODULE:
-                    result = targetModule.Part;
+                    result = targetModule != null ? targetModule.Part : null;
                     break;
                 case CyNewPrjWizardOutputData.TargetType.WORKSPACE:
                     break;
