@@ -409,12 +409,17 @@ namespace NorleNo.Common.ProjMgmt.GUI
             }
 
             CyDictionary<string, string> templateDict = CreateTemplateDict(fullProjName);
-            CyTemplate.Expand(reader, writer, templateDict);
-
-            // The writer is closed first so the expanded project file is flushed to disk before
-            // the document manager opens it.
-            writer.Close();
-            reader.Close();
+            try
+            {
+                CyTemplate.Expand(reader, writer, templateDict);
+            }
+            finally
+            {
+                // The writer is closed first so the expanded project file is flushed to disk before
+                // the document manager opens it.
+                writer.Close();
+                reader.Close();
+            }
 
             CyPrjMgmtPrjFactory.GetAppPlugin();
 
@@ -605,12 +610,16 @@ namespace NorleNo.Common.ProjMgmt.GUI
             }
             // close any remaining documents located in the project directory
             List<ICyDocument> damagedDocs = new List<ICyDocument>(docMgr.Documents);
+            string dirPrefix = prjDirectory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
             foreach (ICyDocument damagedDoc in damagedDocs)
             {
                 // Paths are matched by prefix, ignoring case, so any file under the deleted folder
                 // is closed.
                 if (!String.IsNullOrEmpty(damagedDoc.CanonicalName)
-                 && damagedDoc.CanonicalName.StartsWith(prjDirectory, StringComparison.CurrentCultureIgnoreCase))
+                 && damagedDoc.CanonicalName.StartsWith(dirPrefix, StringComparison.CurrentCultureIgnoreCase)
+                 && damagedDoc.CanonicalName.Length > dirPrefix.Length
+                 && (damagedDoc.CanonicalName[dirPrefix.Length] == Path.DirectorySeparatorChar
+                     || damagedDoc.CanonicalName[dirPrefix.Length] == Path.AltDirectorySeparatorChar))
                 {
                     docMgr.Close(damagedDoc);
                 }
