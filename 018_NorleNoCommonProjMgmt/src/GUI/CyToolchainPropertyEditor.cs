@@ -196,7 +196,9 @@ namespace NorleNo.Common.ProjMgmt.GUI
                         String.Format(CyPrjMgmtResource.EmptyPathForDefaultToolchain, DefaultToolchain.Name) : "");
                 }
                 // A tooltip shows the full path only when the text is wider than the box.
-                SizeF resultSize = textBox.CreateGraphics().MeasureString(textBox.Text, textBox.Font);
+                SizeF resultSize;
+                using (Graphics graphics = textBox.CreateGraphics())
+                    resultSize = graphics.MeasureString(textBox.Text, textBox.Font);
                 if (resultSize.Width > textBox.Width)
                     m_toolTip.SetToolTip(textBox, textBox.Text);
                 else
