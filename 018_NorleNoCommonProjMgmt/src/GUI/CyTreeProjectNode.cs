@@ -214,14 +214,16 @@ namespace NorleNo.Common.ProjMgmt.GUI
         protected override void proj_Modified(object sender, EventArgs e)
         {
             // The base call rebuilds the text first, which also updates the recorded device.
+            string previousDevice = m_currentlyDisplayDevice;
             base.proj_Modified(sender, e);
 
             if (ParentTree != null)
             {
                 CyPrjMgmtProjectPrivoNoExe privonoProject = (CyPrjMgmtProjectPrivoNoExe)Tag;
-                // The stored part number string is compared to the device object itself, not to
-                // its part number.
-                if ((privonoProject != null) && (!m_currentlyDisplayDevice.Equals(privonoProject.SelectedDevice)))
+                // The part number shown before this update is compared to the selected device's
+                // part number.
+                if ((privonoProject != null) && (!String.Equals(previousDevice,
+                    (privonoProject.SelectedDevice != null) ? privonoProject.SelectedDevice.PartNumber : string.Empty)))
                 {
                     // The parent view is refreshed as well, because this node is a container.
                     ParentTree.UpdateParentView();
