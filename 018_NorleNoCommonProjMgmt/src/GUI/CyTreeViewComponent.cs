@@ -24,7 +24,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             {
                 // A device whose series does not allow user customization hides the project from
                 // this pane unless the HDL-packages feature is on.
-                if (!privonoExe.SelectedDevice.MarketingSeries.AllowUserCustomization && !CyApp.Current.IsFeatureCfgSet(CyAppFeatureCfg.AddHdlPackages))
+                if (privonoExe.SelectedDevice != null && !privonoExe.SelectedDevice.MarketingSeries.AllowUserCustomization && !CyApp.Current.IsFeatureCfgSet(CyAppFeatureCfg.AddHdlPackages))
                 {
                     return true;
                 }
@@ -44,7 +44,12 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 CyPrjMgmtProjectPrivoNoExe exe = (CyPrjMgmtProjectPrivoNoExe) currentItem.Project;
                 // A fresh font is set on every update so a change of top component moves the bold
                 // to the new one.
+                Font oldFont = currentItemsNode.NodeFont;
                 currentItemsNode.NodeFont = new Font(Font, exe.TopComponent == currentItem ? FontStyle.Bold : FontStyle.Regular);
+                if (oldFont != null && oldFont != Font)
+                {
+                    oldFont.Dispose();
+                }
             }
             base.UpdateTreeView(currentItem, currentItemsNode, false);
         }
