@@ -79,8 +79,14 @@ namespace NorleNo.Common.ProjMgmt.GUI
 
         private void downloader_OneFileDownloadCompletedHandler(Object sender, CyDownloaderEventArgs args)
         {
-            // This handler touches no controls, so it is not marshalled to the UI thread; later
+            // Re-posted to the UI thread so the count and error list are only touched there; later
             // progress events read this count to pick the file number and tick offset.
+            if (CyApp.Current.InvokeRequired)
+            {
+                CyApp.Current.BeginInvoke(new Action<Object, CyDownloaderEventArgs>(downloader_OneFileDownloadCompletedHandler), sender, args);
+                return;
+            }
+
             m_filesDownloaded++;
 
             if (args.Error != null)
