@@ -99,11 +99,11 @@ namespace NorleNo.Common.ProjMgmt.GUI
 
         protected override void OnSelectedIndexChanged(EventArgs e)
         {
-            // Only a real change of item updates SelectedAction, and that setter raises the event
-            // too, so one change raises SelectedActionChanged twice.
+            // Only a real change of item updates the stored action and raises
+            // SelectedActionChanged once.
             if (SelectedAction != SelectedItem)
             {
-                SelectedAction = (CyWkspAction)SelectedItem;
+                m_selectedAction = (CyWkspAction)SelectedItem;
                 OnSelectedActionChanged(new CyWkspActionChangedEventArgs(SelectedAction));
             }
 
