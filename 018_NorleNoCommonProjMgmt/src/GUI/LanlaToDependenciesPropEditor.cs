@@ -60,7 +60,10 @@ namespace NorleNo.Common.ProjMgmt.GUI
 
         private void PerformDispose()
         {
-            m_table.DependenciesChanged -= StateChanged;
+            if (m_table != null)
+            {
+                m_table.DependenciesChanged -= StateChanged;
+            }
         }
 
         protected override void Dispose(bool disposing)
@@ -324,12 +327,12 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 
                 // A library with both kinds of file goes into both the code list and the component
                 // list.
-                if (foundSource)
+                if (foundSource && !CyBasic.ListContainsStringCaseInsensitive(codeList, installedPath))
                 {
                     codeList.Add(installedPath);
                 }
 
-                if (foundSymbol)
+                if (foundSymbol && !CyBasic.ListContainsStringCaseInsensitive(prodList, installedPath))
                 {
                     prodList.Add(installedPath);
                 } 
@@ -427,7 +430,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                         }
                     }
 
-                    // Unlike the scan-based version, this one avoids adding a path that a list
+                    // Like the scan-based version, this one avoids adding a path that a list
                     // already holds.
                     if (addToCodeList && !CyBasic.ListContainsStringCaseInsensitive(codeList, installedPath))
                     {
