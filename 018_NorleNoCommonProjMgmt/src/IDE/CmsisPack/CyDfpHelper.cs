@@ -146,11 +146,14 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
                         err = CyPackUtils.CopyAllDesignFilesDfp(packRoot, name, privono, kits); 
                     }
 
-                    // break leaves only this kit's example loop; the outer loop goes on to the
-                    // next kit.
-                    if (prj.IsNotOk || err.IsNotOk)
+                    // The first failure ends the copy for all kits and is reported.
+                    if (prj.IsNotOk)
                     {
-                        break;
+                        err = prj.Error;
+                    }
+                    if (err.IsNotOk)
+                    {
+                        return CyAutoHost.CreateAutoErr(err);
                     }
                 }
             }
