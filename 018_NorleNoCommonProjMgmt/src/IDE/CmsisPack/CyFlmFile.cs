@@ -119,7 +119,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
             }
 
             // Split never returns an empty array, so the check below only guards; blank pieces
-            // from a trailing ';' still go through the loop.
+            // from a trailing ';' are skipped in the loop.
             var files = flmEntry.Split(';');
             if (files.Length == 0)
             {
@@ -131,6 +131,10 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
             foreach (string f in files)
             {
                 string file = f.Trim();
+                if (file.Length == 0)
+                {
+                    continue;
+                }
 
                 string flm = null;
                 // An entry with no bracket is treated as a FLASH algorithm of unspecified size.
@@ -210,7 +214,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
                     {
                         var block = device.RegisterMap.GetBlockByName(memoryType);
                         startAddress = (block != null) ? block.Address : 0;
-                        sizeInBytes = block.Size;
+                        sizeInBytes = (block != null) ? block.Size : 0;
                     }
                     break;
                 case "SMIF":
@@ -220,6 +224,8 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
                         return false;
                     {
                         var XIPBlock = device.RegisterMap.GetBlockByName("XIP");
+                        if (XIPBlock == null)
+                            return false;
                         startAddress = (XIPBlock != null) ? XIPBlock.Address : 0;
                         sizeInBytes = XIPBlock.Size;
                     }
@@ -336,6 +342,10 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
                 catch
                 {
                     return null;
+                }
+                finally
+                {
+                    liveUpdateKey.Close();
                 }
             }
 
