@@ -119,6 +119,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
             // Runs once by hand because the TextChanged handler was attached after m_txtPack.Text
             // was set and so never fired for that value.
             ValidateUserPackName();
+            m_tbVendor_TextChanged(m_txtVendor, EventArgs.Empty);
         }
 
         /// <summary>
