@@ -646,13 +646,17 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
             var srcFile = src != null ? src.ToString() : null;
             if (srcFile != null)
             {
-                // Each toolchain gets its own copy under its own folder. rc holds only the last
-                // copy's result, so an earlier failure can be overwritten by a later success.
+                // Each toolchain gets its own copy under its own folder. The first failed copy
+                // stops the loop, and its error is returned.
                 foreach (string toolchainName in GetToolchainNamesForSourceFile(file))
                 {
                     string dst = GetGeneratedSourcePackPath(userPackName, dsn, toolchainName, file);
                     dst = Path.Combine(packRoot, dst);
                     rc = CopyFile(srcFile, dst);
+                    if (rc.IsNotOk)
+                    {
+                        break;
+                    }
                 }
             }
             return rc;
@@ -668,7 +672,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
                 // is empty because the file is absent, backingHeader is whatever the dictionary
                 // returns for a miss.
                 cmsisCoreHeaders.TryGetValue(processor.Type, out backingHeader);      
-                if (string.Equals(fileName, backingHeader.FileName.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                if (backingHeader != null && string.Equals(fileName, backingHeader.FileName.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 {
                     proc = processor.Type;
                     return true;
@@ -913,12 +917,11 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
             var src = GetFlmSrcPath(file);
             if (src != null)
             {
-                var dst = GetFlmPackPath(dsn, file);
+                var dst = Path.Combine(packRoot, GetFlmPackPath(dsn, file));
 
                 // If it exists, no need to copy it again. Various designs share this file.
                 if (!CyFile.Exists(dst, out rc) && rc.IsOk)
                 {
-                    dst = Path.Combine(packRoot, dst);
                     rc = CopyFile(src, dst);
                 }
             }
@@ -1179,8 +1182,8 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
                         rc = CopyKitDocFile(packRoot, kit);
                         if (rc.IsNotOk)
                         {
-                            // A kit-doc failure stops only the kit loop. The library loop still
-                            // runs, and its result replaces rc.
+                            // A kit-doc failure stops the kit loop, and the library loop is
+                            // skipped.
                             break;
                         }
 
@@ -1205,24 +1208,29 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
                     }
                 }
 
-                foreach (var libPath in staticLibList)
+                if (rc.IsOk)
                 {
-                    rc = CyPackUtils.CopyStaticLibrary(packRoot, userPackName, dsn, libPath);
-                    if (rc.IsNotOk)
+                    foreach (var libPath in staticLibList)
                     {
-                        break;
+                        rc = CyPackUtils.CopyStaticLibrary(packRoot, userPackName, dsn, libPath);
+                        if (rc.IsNotOk)
+                        {
+                            break;
+                        }
                     }
                 }
             }
 
-            // The FLM loop runs even after an earlier failure. A successful FLM copy can then
-            // overwrite that failure in rc.
-            foreach (var file in CyPackUtils.GetFlmFiles(dsn))
+            // The FLM loop runs only when everything before it succeeded.
+            if (rc.IsOk)
             {
-                rc = CyPackUtils.CopyFlmFile(packRoot, dsn, file);
-                if (rc.IsNotOk)
+                foreach (var file in CyPackUtils.GetFlmFiles(dsn))
                 {
-                    break;
+                    rc = CyPackUtils.CopyFlmFile(packRoot, dsn, file);
+                    if (rc.IsNotOk)
+                    {
+                        break;
+                    }
                 }
             }
 
@@ -1247,10 +1255,15 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
                             rc = CopyExportFile(packRoot, userPackName, dsn, ObnoVik.FileCategoryType.utility, null, filePath);
                             if (rc.IsNotOk)
                             {
-                                // This break leaves only the inner loop, so the remaining
-                                // processors are still processed and their result replaces rc.
+                                // This break leaves the inner loop, and the check after it
+                                // stops the processor loop.
                                 break;
                             }
+                        }
+
+                        if (rc.IsNotOk)
+                        {
+                            break;
                         }
                     }
                 }
@@ -1282,6 +1295,8 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
                                 break;
                             }
                         }
+
+                        if (!rc.IsOk) break;
                     }
 
                     // copy the generated API Callbacks file and delete it.
