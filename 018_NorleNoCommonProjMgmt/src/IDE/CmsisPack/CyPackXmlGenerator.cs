@@ -1480,15 +1480,15 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
         {
             xml.WriteStartElement("conditions");
 
+            // Compiler, processor and combined condition ids are written once for all designs
+            // in the list.
+            var compilerConditions = GenerateCompilerConditions(xml);
+            var processorConditions = GenerateProcessorConditions(xml, info.SelectMany(x => x.First.SelectedDevice.UsableProcessors).GroupBy(p => p.ToString()).Select(g => g.First()).ToList());
+            GenerateCombinedConditions(xml, compilerConditions, processorConditions);
+
             foreach (var i in info)
             {
                 string packDeviceName = CyPackUtils.GetPackDeviceName(i.Second.UserPackName, i.First.SelectedDevice.PartNumber);
-
-                // Compiler, processor and combined condition ids are written once for each design
-                // in the list.
-                var compilerConditions = GenerateCompilerConditions(xml);
-                var processorConditions = GenerateProcessorConditions(xml, i.First.SelectedDevice.UsableProcessors);
-                GenerateCombinedConditions(xml, compilerConditions, processorConditions);
 
                 xml.WriteStartElement("condition");
                 xml.WriteAttributeString("id", packDeviceName);
@@ -1731,9 +1731,9 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
             xml.WriteStartElement("project");
             xml.WriteStartElement("environment");
             xml.WriteAttributeString("name", example.EnvironmentName);
-            // The load path uses the datasheet's folder name combined with the environment file's
+            // The load path uses the environment file's folder name combined with its file
             // name.
-            string environmentLoadRelPath = Path.Combine(Path.GetFileName(Path.GetDirectoryName(example.Datasheet)), Path.GetFileName(example.EnvironmentLoad));
+            string environmentLoadRelPath = Path.Combine(Path.GetFileName(Path.GetDirectoryName(example.EnvironmentLoad)), Path.GetFileName(example.EnvironmentLoad));
             xml.WriteAttributeString("load", environmentLoadRelPath);
             xml.WriteEndElement();
             xml.WriteEndElement();
