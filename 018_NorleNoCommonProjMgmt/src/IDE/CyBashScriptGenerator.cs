@@ -112,8 +112,8 @@ namespace NorleNo.Common.ProjMgmt.IDE
 
         public void WriteCopyToolCommand(StreamWriter dst, string argNum, string osType, string toolPath, string toolName)
         {
-            // Example: argNum 1, osType OS, toolPath bin, toolName t gives "$1\\$OS\bin"/t.
-            string toSource = string.Format("\"${0}\\\\${1}\\{2}\"/{3}", argNum, osType, toolPath, toolName);
+            // Example: argNum 1, osType OS, toolPath bin, toolName t gives "$1/$OS/bin"/t.
+            string toSource = string.Format("\"${0}/${1}/{2}\"/{3}", argNum, osType, toolPath, toolName);
             string toDest = ".";
             WriteCopyCommand(dst, toSource, toDest);
         }
@@ -154,7 +154,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
             // Eclipse merges with script argument $3. Other IDEs strip "_link" from the file found
             // by WriteLinkOutFiles.
             string otherFiles = eclipse ? string.Format("\"$SIGNED_LINK_FILE\" \"$3\"")
-                                        : string.Format("\"$SIGNED_LINK_FILE\" \"${{EXTRA_LINK_FILE%{0}}}\"", "_link");
+                                        : string.Format("\"$SIGNED_LINK_FILE\" \"${{EXTRA_LINK_FILE%{0}*}}${{EXTRA_LINK_FILE##*{0}}}\"", "_link");
 
 			// Signing must come before merging, since the merge reads the signed file.
 			WriteMcuElfCommand(dst, elfTool, "\"$CURRENT_LINK_FILE\"", "\"$SIGNED_LINK_FILE\"");
@@ -165,7 +165,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
         #region common impl.
         public void WriteHashBang(StreamWriter dst)
         {
-            dst.Write("#!/bin/sh\n");
+            dst.Write("#!/bin/bash\n");
         }
 
         public void WriteVariable(StreamWriter dst, string name, string value)
