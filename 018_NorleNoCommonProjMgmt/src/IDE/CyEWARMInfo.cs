@@ -53,6 +53,10 @@ namespace NorleNo.Common.ProjMgmt.IDE
 				{
 					ReportError(e);
 				}
+				finally
+				{
+					productKey.Close();
+				}
 			}
 			return installPath;
 		}
@@ -64,8 +68,12 @@ namespace NorleNo.Common.ProjMgmt.IDE
 		{
 			CyVersion ewarmVersion = null;
 
-			// Only the version is needed here, so the returned key is ignored.
-			FindLatestVersionKey(out ewarmVersion);
+			// Only the version is needed here, so the returned key is closed right away.
+			RegistryKey productKey = FindLatestVersionKey(out ewarmVersion);
+			if (productKey != null)
+			{
+				productKey.Close();
+			}
 
 			return ewarmVersion;
 		}
@@ -145,10 +153,24 @@ namespace NorleNo.Common.ProjMgmt.IDE
 													// Wow6432Node path is searched only when the first
 													// path yields no EWARM entry, so versions are never
 													// compared across the two paths.
+													if (correctSubkey != null)
+													{
+														correctSubkey.Close();
+													}
 													correctSubkey = subkey;
 												}
 											}
 										}
+									}
+
+									// Keys that were not selected are no longer needed
+									if (productKey != null)
+									{
+										productKey.Close();
+									}
+									if (subkey != correctSubkey)
+									{
+										subkey.Close();
 									}
 								}
 							}
