@@ -58,7 +58,11 @@ namespace NorleNo.Common.ProjMgmt.IDE
 						foreach (CyDcProcessor proc in Project.SelectedProcessors)
 						{
 							CyIARConnectionXMLWriter writer = new CyIARConnectionXMLWriter (Project, Data, iarVer, proc);
-							err = writer.WriteExportXMLFile ();
+							CyErr writeErr = writer.WriteExportXMLFile ();
+							if (err.IsOk)
+							{
+								err = writeErr;
+							}
 						}
 					}
 					else
