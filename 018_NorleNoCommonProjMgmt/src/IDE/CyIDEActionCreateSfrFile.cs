@@ -53,12 +53,14 @@ namespace NorleNo.Common.ProjMgmt.IDE
             string convLogName = Path.Combine(CreatorPrjDir, "codegentemp");
             convLogName = Path.Combine(convLogName, "sfr_gen.log");
             StreamWriter convLog = null;
+            object convLogLock = new object();
+            string tempDir = null;
             try
             {
                 string SVDFileName = CreatorPrjBaseName + ".svd";
                 // For a base name "Design" this gives "Design.svd" and "Design.sfr".
                 string sfrFileName = Path.ChangeExtension(SVDFileName, ".sfr");
-                string tempDir = CreateTempDir();
+                tempDir = CreateTempDir();
                 // The converter writes into a fresh temp folder, so the project's .sfr is not
                 // touched until the comparison below.
                 string tempSfrFile = Path.Combine(tempDir, sfrFileName);
@@ -84,16 +86,22 @@ namespace NorleNo.Common.ProjMgmt.IDE
                 result = svdConvSpawner.Start(svdConvLogName);                                
                 svdConvSpawner.ErrorDataReceived += delegate(object obj, DataReceivedEventArgs args)
                 {
-                    if(convLog != null)
+                    lock (convLogLock)
                     {
-                        convLog.WriteLine(args.Data);
+                        if(convLog != null)
+                        {
+                            convLog.WriteLine(args.Data);
+                        }
                     }
                 };
                 svdConvSpawner.OutputDataReceived += delegate(object obj, DataReceivedEventArgs args)
                 {
-                    if (convLog != null)
+                    lock (convLogLock)
                     {
-                        convLog.WriteLine(args.Data);
+                        if (convLog != null)
+                        {
+                            convLog.WriteLine(args.Data);
+                        }
                     }
                 };
                 
@@ -162,8 +170,24 @@ namespace NorleNo.Common.ProjMgmt.IDE
                 {
                     svdConvSpawner.Kill();
                 }
-                if(convLog != null)
-                    convLog.Close();
+                lock (convLogLock)
+                {
+                    if(convLog != null)
+                    {
+                        convLog.Close();
+                        convLog = null;
+                    }
+                }
+                if (tempDir != null && Directory.Exists(tempDir))
+                {
+                    try
+                    {
+                        Directory.Delete(tempDir, true);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
             }
 
             return result;  
@@ -191,6 +215,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
             }
             catch (Exception)
             {
+                throw;
             }
 
             return folderName;
