@@ -302,7 +302,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
                         switch (version)
                         {
                             case 1:
-                                ReadXml_v1(rootNode);
+                                sts &= ReadXml_v1(rootNode);
                                 break;
                             default:
                                 sts = false;
@@ -361,11 +361,12 @@ namespace NorleNo.Common.ProjMgmt.IDE
                 {
                     case CyIdeExportDataUtils.Toolchain:
                         var tc = new CyIdeExportDataToolchain();
-                        sts &= tc.ReadXml_v1(tcNode);
-                        if (sts)
+                        bool tcSts = tc.ReadXml_v1(tcNode);
+                        if (tcSts)
                         {
                             toolchains.Add(tc);
                         }
+                        sts &= tcSts;
                         break;
                     default:
                         sts = false;
@@ -584,8 +585,9 @@ namespace NorleNo.Common.ProjMgmt.IDE
                 {
                     case CyIdeExportDataUtils.Tool:
                         var td = new CyIdeExportDataTool();
-                        sts &= td.ReadXml_v1(toolNode);
-                        if (sts) { this.AddTool(td); }
+                        bool toolSts = td.ReadXml_v1(toolNode);
+                        if (toolSts) { this.AddTool(td); }
+                        sts &= toolSts;
                         break;
                     default:
                         sts = false;
