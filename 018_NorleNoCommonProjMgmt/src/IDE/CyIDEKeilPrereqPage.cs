@@ -54,8 +54,8 @@ namespace NorleNo.Common.ProjMgmt.IDE {
         #region Event Handlers
         private void m_regButton_Click(object sender, EventArgs e) {
             this.m_registeringLabel.Visible = true;
-            // Next is enabled while the installer runs and disabled again on exit, so the user is
-            // not held on this page while the installer is open.
+            // Next is enabled while the installer runs and returned to its default state on exit, so
+            // the user is not held on this page while the installer is open.
             this.NextButtonEnabled = ActiproSoftware.Wizard.WizardButtonEnabledDefault.True;
 
             CyUVisionPathInfo pathInfo = CyUVisionInfo.GetUVisionInstallPath(this.m_processorType);
@@ -79,7 +79,7 @@ namespace NorleNo.Common.ProjMgmt.IDE {
             }
 
             this.m_registeringLabel.Visible = false;
-            this.NextButtonEnabled = ActiproSoftware.Wizard.WizardButtonEnabledDefault.False;
+            this.NextButtonEnabled = ActiproSoftware.Wizard.WizardButtonEnabledDefault.Default;
 
             UpdateStatusMessage();
         }
