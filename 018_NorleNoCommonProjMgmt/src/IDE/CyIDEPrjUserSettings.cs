@@ -58,13 +58,15 @@ namespace NorleNo.Common.ProjMgmt.IDE
         }
         
         /// <summary>
-        /// Only the path list is read here. The LastExported attribute is written out but not
-        /// restored, so LastExportedPath stays empty after loading.
+        /// Reads the LastExported attribute and the path list. A missing attribute leaves
+        /// LastExportedPath empty after loading.
         /// </summary>
         private void Deserialize_v1(XmlReader reader)
         {
+            string lastPath = reader.GetAttribute(LAST_PATH_KEY);
             CyXmlSerializableTools.ReadToContent(reader);
             m_exportedPaths = new List<string>(CyXmlSerializableTools.ReadStringListNoCount(reader, PATHS_KEY));
+            m_lastExportedPath = lastPath ?? string.Empty;
             CyXmlSerializableTools.ReadToContent(reader);
         }
 
