@@ -111,7 +111,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
                 {
                     if (!(m_tableLayoutPanel.Controls.Contains(m_openInUVisionCheckBox)))
                     {
-                        m_tableLayoutPanel.Controls.Add(m_openInUVisionCheckBox, 1, 3);
+                        m_tableLayoutPanel.Controls.Add(m_openInUVisionCheckBox, 0, 2);
                     }
                     break;
                 }
@@ -120,6 +120,10 @@ namespace NorleNo.Common.ProjMgmt.IDE
                     // For the software pack, the checkbox starts out matching the user's earlier
                     // install choice.
                     m_openInUVisionCheckBox.Checked = Data.InstallPackChecked;
+                    if (!(m_tableLayoutPanel.Controls.Contains(m_openInUVisionCheckBox)))
+                    {
+                        m_tableLayoutPanel.Controls.Add(m_openInUVisionCheckBox, 0, 2);
+                    }
                     break;
                 }
                 case CyIDE.Eclipse:
@@ -146,6 +150,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
             m_busy = true;
 
             m_resultsControl.SuspendBoundsUpdates();
+            m_resultsControl.Rows.Clear();
 
             // Suspends bounds updates so adding one row per step does not relayout each time. Each
             // row is added in step order, and that order is what ActionFinished indexes into.
