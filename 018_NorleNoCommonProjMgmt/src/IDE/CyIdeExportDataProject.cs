@@ -64,18 +64,19 @@ namespace NorleNo.Common.ProjMgmt.IDE
 
             if (ret)
             {
-                // The folder sets are copied to lists and compared by position, so equality
-                // depends on both sets enumerating in the same order. Equal folders enumerated in
-                // a different order compare unequal.
+                // The folder sets are copied to lists and each folder here is matched against an
+                // unmatched folder there, so enumeration order does not affect equality.
                 List<CyIdeExportDataFolder> lthis = new List<CyIdeExportDataFolder>(this.GetFolders());
                 List<CyIdeExportDataFolder> lthat = new List<CyIdeExportDataFolder>(that.GetFolders());
                 // A count mismatch stops the comparison before indexing past the shorter list.
                 if (lthis.Count != lthat.Count) ret = false;
                 else
                 {
-                    for (int i = 0; i < lthis.Count; ++i)
+                    for (int i = 0; i < lthis.Count && ret; ++i)
                     {
-                        ret &= lthis[i].pvt_Equals(lthat[i]);
+                        int j = lthat.FindIndex(f => lthis[i].pvt_Equals(f));
+                        if (j < 0) ret = false;
+                        else lthat.RemoveAt(j);
                     }
                 }
             }
@@ -114,6 +115,20 @@ namespace NorleNo.Common.ProjMgmt.IDE
             }
 
             return mode;
+        }
+
+        /// <summary>
+        /// Maps the XML "Type" attribute text back to Type. Unlisted text becomes NORMAL.
+        /// </summary>
+        private CyIDEExportProjectTypeEnum StringToProjectType(string mode)
+        {
+            switch (mode)
+            {
+                case "Bootloader": return CyIDEExportProjectTypeEnum.BOOTLOADER;
+                case "Bootloadable": return CyIDEExportProjectTypeEnum.BOOTLOADABLE;
+                case "Unknown": return CyIDEExportProjectTypeEnum.UNSUPPORTED;
+                default: return CyIDEExportProjectTypeEnum.NORMAL;
+            }
         }
         #endregion
         #region Public Methods
@@ -237,9 +252,9 @@ namespace NorleNo.Common.ProjMgmt.IDE
             else b = false;
 
             success = CyIdeExportDataUtils.ReadAttribute(node, "Type", out att, false);
-            // Only the presence of "Type" is checked. Any value read back, including "Bootloader",
-            // sets NORMAL, so Type does not round-trip through WriteXml.
-            if (success) this.Type = CyIDEExportProjectTypeEnum.NORMAL;
+            // The text written by ProjectTypeToString maps back to its type; any other value
+            // sets NORMAL.
+            if (success) this.Type = StringToProjectType(att);
             else b = false;
 
             // Every child node is matched by name, including whitespace and comment nodes when the
