@@ -102,6 +102,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
                 }
                 catch (Exception)
                 {
+                    isUpToDate = false;
                 }
             }
             return isUpToDate;
@@ -233,14 +234,14 @@ namespace NorleNo.Common.ProjMgmt.IDE
         private static CyBuildStatus CreatePostLinkBatFile(CyPrjMgmtProjectPrivoNoExe project, CyBuildContext context)
         {
             CyBuildStatus buildStatus = CyBuildStatus.Skipped;
+            string tmpFilePath = null;
 
             try
             {
                 string batFilePath = GetPostLinkBatFilePath(project); // New file name.
-                // GetTempFileName creates an empty file. It is moved into place on change, deleted
-                // when unchanged, and left behind if the hex tool commands fail or an exception is
-                // thrown.
-                string tmpFilePath = Path.GetTempFileName();
+                // GetTempFileName creates an empty file. It is moved into place on change, and
+                // otherwise deleted once the script has been handled.
+                tmpFilePath = Path.GetTempFileName();
 
                 var rsltOrErr = CyHexToolHelper.GetHexToolBuildCommands(project, context);
                 // With no hex tool commands, nothing is written and the status stays Skipped.
@@ -386,6 +387,13 @@ namespace NorleNo.Common.ProjMgmt.IDE
             {
                 CyPrjMgr.BuildStsMsgWriter.WriteLine("ERROR: Failed to generate IDE export post link bat file. " + ex.ToString());
                 buildStatus = CyBuildStatus.Failed;
+            }
+            finally
+            {
+                if (tmpFilePath != null)
+                {
+                    CyFile.DeleteIfExists(tmpFilePath);
+                }
             }
 
             return buildStatus;
