@@ -123,9 +123,8 @@ namespace NorleNo.Common.ProjMgmt.IDE
 
             CyDictionary<string, IList<string>> libPaths = Info.Project.GetLibraryFilePaths();
             List<string> paths = new List<string>();
-            // An empty dictionary means no libraries; a non-empty one without an entry for this
-            // toolchain makes the indexer throw.
-            if (libPaths.Count != 0)
+            // An empty dictionary, or one without an entry for this toolchain, means no libraries.
+            if (libPaths.Count != 0 && libPaths.ContainsKey(Data.Toolchain))
             {
                 paths = new List<string>(libPaths[Data.Toolchain]);
             }
