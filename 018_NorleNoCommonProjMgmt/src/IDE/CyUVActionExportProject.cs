@@ -162,8 +162,8 @@ namespace NorleNo.Common.ProjMgmt.IDE
                             {
                                 err = new CyErr(CyPrjMgmtResource.UVisionUnknownVersionFound, compatMajor + "." + compatMinor);
                             }
-                            else if(vers.MajorString.CompareTo(compatMajor) < 0 ||
-                                    (vers.MajorString.CompareTo(compatMajor) == 0 && vers.MinorString.CompareTo(compatMinor) < 0))
+                            else if(CompareVersionPart(vers.MajorString, compatMajor) < 0 ||
+                                    (CompareVersionPart(vers.MajorString, compatMajor) == 0 && CompareVersionPart(vers.MinorString, compatMinor) < 0))
                             {
                                 err = new CyErr(CyPrjMgmtResource.UVisionMDKTooLow, vers.AsNumber, compatMajor + "." + compatMinor);
                             }
@@ -199,6 +199,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
                             Thread.Sleep(10);
                         }
                         int ret = p.ExitCode;
+                        p.Dispose();
 
                         // Only 0 and 1 count as success. The known failure codes map to specific
                         // messages.
@@ -237,6 +238,22 @@ namespace NorleNo.Common.ProjMgmt.IDE
             }
 
             return err;
+        }
+
+        /// <summary>
+        /// Compares version parts by their leading number first, then by any trailing text.
+        /// </summary>
+        private static int CompareVersionPart(string a, string b)
+        {
+            int i = 0;
+            while (i < a.Length && char.IsDigit(a[i])) i++;
+            int j = 0;
+            while (j < b.Length && char.IsDigit(b[j])) j++;
+            string na = a.Substring(0, i).TrimStart('0');
+            string nb = b.Substring(0, j).TrimStart('0');
+            if (na.Length != nb.Length) return na.Length.CompareTo(nb.Length);
+            int c = string.CompareOrdinal(na, nb);
+            return c != 0 ? c : string.CompareOrdinal(a.Substring(i), b.Substring(j));
         }
 
 
