@@ -115,6 +115,10 @@ namespace NorleNo.Common.ProjMgmt.IDE
 
             XmlDocument document;
             err = CyIdeUtils.LoadDocument(WksPath, out document);
+            if (err.IsNotOk)
+            {
+                return err;
+            }
 
             // The template must contain a WorkspaceName element and at least two
             // project/PathAndName entries. The first gets the library project and the second gets
