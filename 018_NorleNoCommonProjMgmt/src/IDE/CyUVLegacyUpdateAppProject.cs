@@ -406,8 +406,8 @@ namespace NorleNo.Common.ProjMgmt.IDE
             // and not "any" matching item elsewhere in the project.
             CyIdeUtils.AddNodeSettingToDict(document, nodeSettingDict, @"OnChipMemories/IRO/StartAddress", @"//OnChipMemories/IRO/StartAddress");
             CyIdeUtils.AddNodeSettingToDict(document, nodeSettingDict, @"OnChipMemories/IRO/Size", @"//OnChipMemories/IRO/Size");
-            CyIdeUtils.AddNodeSettingToDict(document, nodeSettingDict, @"OnChipMemories/Ocm1/StartAddress", @"//OnChipMemories/Ocr1/StartAddress");
-            CyIdeUtils.AddNodeSettingToDict(document, nodeSettingDict, @"OnChipMemories/Ocm1/Size", @"//OnChipMemories/Ocr1/Size");
+            CyIdeUtils.AddNodeSettingToDict(document, nodeSettingDict, @"OnChipMemories/Ocm1/StartAddress", @"//OnChipMemories/Ocm1/StartAddress");
+            CyIdeUtils.AddNodeSettingToDict(document, nodeSettingDict, @"OnChipMemories/Ocm1/Size", @"//OnChipMemories/Ocm1/Size");
 
             return nodeSettingDict;
         }
