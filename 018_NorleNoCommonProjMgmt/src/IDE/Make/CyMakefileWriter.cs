@@ -484,6 +484,10 @@ namespace NorleNo.Common.ProjMgmt.IDE.Make
             err = GetBuildSettingsInfo(project, out compilerOptions, out linkerOptions,
                 out assemblerOptions, out compilerTool, out linkerTool,
                 out assemblerTool, out libGenTool, out toolchainDir, out currentToolchain);
+            if (err.IsNotOk)
+            {
+                return err;
+            }
 
             try
             {
@@ -813,7 +817,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.Make
                 if (CyFile.Exists(origGenMakeFile, out err))
                 {
                     var result = CyFile.Compare(origGenMakeFile, genSourceFile);
-                    if (!result.IsOk || result.Value) //Value is ( origGenMakeFile == genSourceFile )
+                    if (result.IsOk && result.Value) //Value is ( origGenMakeFile == genSourceFile )
                     {
                         return err;
                     }
@@ -1021,8 +1025,8 @@ namespace NorleNo.Common.ProjMgmt.IDE.Make
                         {
                             sw.Write(string.Format("\t$({0})/{1}", GEN_SOURCE_DIR, validPath.Value));
 
-                            // Continue the list unless this is the last entry or the next one is an assembly file
-                            if (j < filesToAddToLib[suffix].Count - 1 && filesToAddToLib[suffix][j + 1].PropertyPage != CyPropertyPagesEnums.Asm)
+                            // Continue the list unless no non-assembly entry follows
+                            if (filesToAddToLib[suffix].Skip(j + 1).Any(f => f.PropertyPage != CyPropertyPagesEnums.Asm))
                             {
                                 sw.WriteLine("\\");
                             }
