@@ -37,7 +37,9 @@ namespace NorleNo.Gde.Common
 
                 CyPropertyGridDialog dialog = new CyPropertyGridDialog(pb,
                     "understanding_norleno/framework/Properties_window.htm");
-                if (dialog.ShowDialog() == DialogResult.OK)
+                DialogResult result = dialog.ShowDialog();
+                dialog.Dispose();
+                if (result == DialogResult.OK)
                 {
                     Tdoc parent = Parent;
                     parent.UpdateDocPropsAndUndoStack(pb);
@@ -48,7 +50,9 @@ namespace NorleNo.Gde.Common
                 CyPropBag pb = (Canvas.SelectedShapes[0] as ICyPropEdit).Export();
                 CyPropertyGridDialog dialog = new CyPropertyGridDialog(pb,
                     "understanding_norleno/framework/Properties_window.htm");
-                if (dialog.ShowDialog() == DialogResult.OK)
+                DialogResult result = dialog.ShowDialog();
+                dialog.Dispose();
+                if (result == DialogResult.OK)
                 {
                     // see if any of the properties that are not marked as ReadOnly
                     // have been set.
@@ -102,7 +106,9 @@ namespace NorleNo.Gde.Common
 
                 CyPropertyGridDialog dialog = new CyPropertyGridDialog(metapb,
                     "understanding_norleno/framework/Properties_window.htm");
-                if (dialog.ShowDialog() == DialogResult.OK)
+                DialogResult result = dialog.ShowDialog();
+                dialog.Dispose();
+                if (result == DialogResult.OK)
                 {
                     // any changed?
                     foreach (CyPropBag pb in properties.Values)
