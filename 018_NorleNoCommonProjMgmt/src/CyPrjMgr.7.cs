@@ -802,7 +802,11 @@ namespace NorleNo.Common.ProjMgmt
                     if (compMgr != null && compMgr.AskUserForPermissionToLoadCustomizer())
                     {
                         List<CyPair<ICyBuildable, IEnumerable<CyBuildContext>>> setBuildItems;
-                        GetComponentCustomizerBuildItems(compMgr, out setBuildItems);
+                        CyErr errGather = GetComponentCustomizerBuildItems(compMgr, out setBuildItems);
+                        if (errGather.IsNotOk)
+                        {
+                            CyApp.CurrentMsgMgr.WriteLine(errGather.Message);
+                        }
                         foreach (CyPair<ICyBuildable, IEnumerable<CyBuildContext>> pair in setBuildItems)
                         {
                             allProjectBuildPairs.Add(pair);
@@ -832,7 +836,11 @@ namespace NorleNo.Common.ProjMgmt
                     {
                         ClearNotices();
                         List<CyPair<ICyBuildable, IEnumerable<CyBuildContext>>> setBuildItems;
-                        GetComponentCustomizerBuildItems(compMgr, out setBuildItems);
+                        CyErr errGather = GetComponentCustomizerBuildItems(compMgr, out setBuildItems);
+                        if (errGather.IsNotOk)
+                        {
+                            CyApp.CurrentMsgMgr.WriteLine(errGather.Message);
+                        }
                         // The normal completion handler is wrapped and passed as state.
                         // PreBuildCustomizerDone runs first and gets the wrapper to continue with.
                         // The selected project is captured from before the build starts.
