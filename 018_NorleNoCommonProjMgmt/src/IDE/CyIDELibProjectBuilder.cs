@@ -702,8 +702,8 @@ namespace NorleNo.Common.ProjMgmt.IDE
             CyIdeUtils.AddNodeSettingToDict( document, settings, "CreateExe", "//CreateExecutable" );
             CyIdeUtils.AddNodeSettingToDict( document, settings, "OnChipMemories/IRO/StartAddress", "//OnChipMemories/IRO/StartAddress" );
             CyIdeUtils.AddNodeSettingToDict( document, settings, "OnChipMemories/IRO/Size", "//OnChipMemories/IRO/Size" );
-            CyIdeUtils.AddNodeSettingToDict( document, settings, "OnChipMemories/Ocm1/StartAddress", "//OnChipMemories/Ocr1/StartAddress" );
-            CyIdeUtils.AddNodeSettingToDict( document, settings, "OnChipMemories/Ocm1/Size", "//OnChipMemories/Ocr1/Size" );
+            CyIdeUtils.AddNodeSettingToDict( document, settings, "OnChipMemories/Ocm1/StartAddress", "//OnChipMemories/Ocm1/StartAddress" );
+            CyIdeUtils.AddNodeSettingToDict( document, settings, "OnChipMemories/Ocm1/Size", "//OnChipMemories/Ocm1/Size" );
 
             return CyErr.Ok;
         }
