@@ -646,6 +646,33 @@ namespace NorleNo.Tests.Debugger
                 Assert.Contains("[Inferior 1 (Remote target) detached]", gdb.StandardOutput.ReadToEnd() + gdb.StandardError.ReadToEnd());
             }
         }
+
+        private static string Reply(NorleNo.Common.Debugger.GDB.Stub.CyStubCmd cmd)
+        {
+            string reply = null;
+            cmd.Execute(null, null, (c, err) => reply = System.Text.Encoding.ASCII.GetString(c.Result.Payload));
+            return reply;
+        }
+
+        private static NorleNo.Common.Debugger.GDB.Stub.CyGdbRspPacket Packet(string payload)
+        {
+            return NorleNo.Common.Debugger.GDB.Stub.CyGdbRspPacket.CreateNewPacket(System.Text.Encoding.ASCII.GetBytes(payload));
+        }
+
+        // The thread id that "qC" gives (the stub's process id, in hex) is accepted back in "Hg".
+        [Fact]
+        public void ThreadSelectOfTheStubsOwnProcessIdIsAccepted()
+        {
+            string pid = Process.GetCurrentProcess().Id.ToString("x");
+            Assert.Equal("OK", Reply(new NorleNo.Common.Debugger.GDB.Stub.Private.CySetThreadStubCmd(Packet("Hg" + pid))));
+        }
+
+        // "monitor foo", which the stub doesn't know, is answered with an error, not left waiting.
+        [Fact]
+        public void AnUnknownMonitorCommandGetsAnErrorReply()
+        {
+            Assert.Equal("E01", Reply(new NorleNo.Common.Debugger.GDB.Stub.Private.CyQueryRcmdStubCmd(Packet("qRcmd,666f6f"))));
+        }
     }
 
     // The call stack's arguments as GDB lists them with simple values: an aggregate argument
