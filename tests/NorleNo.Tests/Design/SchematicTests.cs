@@ -1040,5 +1040,16 @@ namespace NorleNo.Tests.Design
                 m_shell.RunAcceptingQuestions(() => NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace());
             }
         }
+
+        // Issue 98: a wire preview read back from an archive keeps its points and takes another
+        // (its point list was never made, and was then read from the path before it was loaded).
+        [Fact]
+        public void WirePreviewReadBackTakesAnotherPoint()
+        {
+            var preview = new CyWirePreviewShape(new System.Collections.Generic.List<PointF> { new PointF(0, 0), new PointF(20, 0) });
+            var copy = (CyWirePreviewShape)CyArchiver.DeepClone(preview);
+            copy.AddPoint(new PointF(20, 20));
+            Assert.Equal(new[] { new PointF(0, 0), new PointF(20, 0), new PointF(20, 20) }, copy.Points);
+        }
     }
 }

@@ -428,5 +428,20 @@ namespace NorleNo.Tests.Design
                 }
             });
         }
+
+        // Issue 98: a right-aligned text saved and read back still reports its alignment (the
+        // edit alignment, which font and colour changes hand on, stayed Near after loading).
+        [Fact]
+        public void TextReadBackKeepsItsAlignment()
+        {
+            var format = new StringFormat { Alignment = StringAlignment.Far };
+            var text = new CyTextShape("Label", new PointF(10, 10), 10f, FontFamily.GenericSansSerif, FontStyle.Regular, format);
+            using (var stream = new MemoryStream())
+            {
+                CyArchiver.CreateAndSerialize(stream, text);
+                stream.Position = 0;
+                Assert.Equal(StringAlignment.Far, ((CyTextShape)CyArchiver.CreateAndDeserialize(stream)).Alignment);
+            }
+        }
     }
 }
