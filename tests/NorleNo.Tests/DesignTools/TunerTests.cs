@@ -31,6 +31,52 @@ namespace NorleNo.Tests.DesignTools
         [Fact]
         public void LaunchTunerFromAPlacedInstanceGivesItsParametersBack()
         {
+            try
+            {
+                CyInst inst;
+                Point? tuner = LaunchTuner(out inst);
+
+                // The tuner's window (no frame without a window manager): the first row of its
+                // grid is INSTANCE_NAME; its value cell, a new name, then OK.
+                Thread.Sleep(500);
+                Shell.ShellFixture.Xdo("mousemove", (tuner.Value.X + 310).ToString(), (tuner.Value.Y + 139).ToString(), "click", "--repeat", "2", "--delay", "100", "1");
+                Shell.ShellFixture.Xdo("key", "ctrl+a", "type", "Tuned");
+                Shell.ShellFixture.Xdo("key", "Return", "mousemove", (tuner.Value.X + 287).ToString(), (tuner.Value.Y + 337).ToString(), "click", "1");
+                Assert.True(WaitFor(() => Name(inst) == "Tuned"), "INSTANCE_NAME: " + Name(inst));
+            }
+            finally
+            {
+                CloseTuner();
+            }
+        }
+
+        // Issue 98: Cancel in the tuner closes it; the program launched a v2 tuner whose launch
+        // gave false a second time, so the tuner came back after Cancel.
+        [Fact]
+        public void CancelInTheTunerClosesIt()
+        {
+            try
+            {
+                CyInst inst;
+                Point? tuner = LaunchTuner(out inst);
+                Thread.Sleep(500);
+                Shell.ShellFixture.Xdo("mousemove", (tuner.Value.X + 372).ToString(), (tuner.Value.Y + 337).ToString(), "click", "1");
+                Assert.True(WaitFor(() => TunerWindow() == null));
+                Thread.Sleep(3000);
+                Assert.Null(TunerWindow());
+            }
+            finally
+            {
+                CloseTuner();
+            }
+        }
+
+        /// <summary>
+        /// A library component Gizmo_v1_0 with the stand-in tuner, its instance placed on a
+        /// schematic and selected, and Launch Tuner raised: where the tuner's window is.
+        /// </summary>
+        private Point? LaunchTuner(out CyInst inst)
+        {
             string dir = Design.DesignUi.NewFolder();
             string tunerDll = Path.Combine(m_shell.Root, "out", "bin", "Tuner.dll");
             WellaTo fwk = m_shell.Framework;
@@ -54,62 +100,58 @@ namespace NorleNo.Tests.DesignTools
                 err = prj.CreateNewCompItem(new CyAutoPmNewSymbolInfo("Gizmo_v1_0"), out item);
                 Assert.True(err.IsOk, err.Message);
             });
-            try
+            // The symbol: one pin at its origin (I and a click, its name kept with Enter).
+            var ui = new Design.DesignUi(m_shell);
+            CyCanvas canvas = m_shell.Run(() => Doc<CySymbolDocument>(Path.Combine(comp, "Gizmo_v1_0.cysym")).ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
+            Point middle = ui.ScreenOf(canvas, PointF.Empty);
+            ui.Click(middle);
+            ui.Key("i");
+            ui.Click(middle);
+            ui.Key("Return");
+
+            CyInst placedInst = null;
+            Design.DesignUi.RunApproving(m_shell, () =>
             {
-                // The symbol: one pin at its origin (I and a click, its name kept with Enter).
-                var ui = new Design.DesignUi(m_shell);
-                CyCanvas canvas = m_shell.Run(() => Doc<CySymbolDocument>(Path.Combine(comp, "Gizmo_v1_0.cysym")).ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
-                Point middle = ui.ScreenOf(canvas, PointF.Empty);
-                ui.Click(middle);
-                ui.Key("i");
-                ui.Click(middle);
-                ui.Key("Return");
+                ICyAutoPmItem item;
+                CyAutoErr err = prj.CreateNewCompItem(new CyAutoPmNewTunerDllInfo("Gizmo_v1_0", tunerDll), out item);
+                Assert.True(err.IsOk, err.Message);
+                err = prj.CreateNewCompItem(new CyAutoPmNewSchInfo("Top"), out item);
+                Assert.True(err.IsOk, err.Message);
+                fwk.DocumentManager.SaveAll();
+                // Placed by the editor's method that a drop from the component catalog calls.
+                var top = Doc<CySchematicDocument>(Path.Combine(dir, "Wks", "Lib.cylib", "Top", "Top.cysch"));
+                var editor = (CySchematicEditor)top.ActiveEditor;
+                canvas = top.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First();
+                CyErr placed = editor.AddInst(Path.Combine(comp, "Gizmo_v1_0.cysym"), null, canvas.ClientToWorld(new PointF(300, 200)), out placedInst);
+                Assert.True(placed.IsOk, placed.Message);
+            }, defaults);
 
-                CyInst inst = null;
-                Design.DesignUi.RunApproving(m_shell, () =>
-                {
-                    ICyAutoPmItem item;
-                    CyAutoErr err = prj.CreateNewCompItem(new CyAutoPmNewTunerDllInfo("Gizmo_v1_0", tunerDll), out item);
-                    Assert.True(err.IsOk, err.Message);
-                    err = prj.CreateNewCompItem(new CyAutoPmNewSchInfo("Top"), out item);
-                    Assert.True(err.IsOk, err.Message);
-                    fwk.DocumentManager.SaveAll();
-                    // Placed by the editor's method that a drop from the component catalog calls.
-                    var top = Doc<CySchematicDocument>(Path.Combine(dir, "Wks", "Lib.cylib", "Top", "Top.cysch"));
-                    var editor = (CySchematicEditor)top.ActiveEditor;
-                    canvas = top.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First();
-                    CyErr placed = editor.AddInst(Path.Combine(comp, "Gizmo_v1_0.cysym"), null, canvas.ClientToWorld(new PointF(300, 200)), out inst);
-                    Assert.True(placed.IsOk, placed.Message);
-                }, defaults);
+            // A click on the instance selects it; a right click opens its menu, which holds
+            // the command.
+            inst = placedInst;
+            RectangleF bounds = m_shell.Run(() => placedInst.Shape.EditBounds);
+            ui.Click(ui.ScreenOf(canvas, new PointF(bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2)));
+            Shell.ShellFixture.Xdo("click", "3", "sleep", "1", "key", "Escape");
+            ui.Settle();
+            Assert.True(m_shell.Run(() => fwk.GetCommand(CySchematicEditorFactory.LaunchTunerId).Enabled));
+            m_shell.Run(() => fwk.RaiseCommand(CySchematicEditorFactory.LaunchTunerId));
 
-                // A click on the instance selects it; a right click opens its menu, which holds
-                // the command.
-                RectangleF bounds = m_shell.Run(() => inst.Shape.EditBounds);
-                ui.Click(ui.ScreenOf(canvas, new PointF(bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2)));
-                Shell.ShellFixture.Xdo("click", "3", "sleep", "1", "key", "Escape");
-                ui.Settle();
-                Assert.True(m_shell.Run(() => fwk.GetCommand(CySchematicEditorFactory.LaunchTunerId).Enabled));
-                m_shell.Run(() => fwk.RaiseCommand(CySchematicEditorFactory.LaunchTunerId));
+            Point? tuner = null;
+            Assert.True(WaitFor(() => (tuner = TunerWindow()) != null));
+            return tuner;
+        }
 
-                // The tuner's window (no frame without a window manager): the first row of its
-                // grid is INSTANCE_NAME; its value cell, a new name, then OK.
-                Point? tuner = null;
-                Assert.True(WaitFor(() => (tuner = TunerWindow()) != null));
-                Thread.Sleep(500);
-                Shell.ShellFixture.Xdo("mousemove", (tuner.Value.X + 310).ToString(), (tuner.Value.Y + 139).ToString(), "click", "--repeat", "2", "--delay", "100", "1");
-                Shell.ShellFixture.Xdo("key", "ctrl+a", "type", "Tuned");
-                Shell.ShellFixture.Xdo("key", "Return", "mousemove", (tuner.Value.X + 287).ToString(), (tuner.Value.Y + 337).ToString(), "click", "1");
-                Assert.True(WaitFor(() => Name(inst) == "Tuned"), "INSTANCE_NAME: " + Name(inst));
-            }
-            finally
+        private void CloseTuner()
+        {
+            // A tuner left open (the test failed) is cancelled.
+            Point? left;
+            for (int i = 0; i < 3 && (left = TunerWindow()) != null; i++)
             {
-                // A tuner left open (the test failed) is cancelled.
-                Point? left = TunerWindow();
-                if (left != null)
-                    Shell.ShellFixture.Xdo("mousemove", (left.Value.X + 372).ToString(), (left.Value.Y + 337).ToString(), "click", "1");
-                Design.DesignUi.Park();
-                m_shell.RunAcceptingQuestions(() => CyPrjMgr.GetAppPlugin().CloseWorkspace());
+                Shell.ShellFixture.Xdo("mousemove", (left.Value.X + 372).ToString(), (left.Value.Y + 337).ToString(), "click", "1");
+                Thread.Sleep(2000);
             }
+            Design.DesignUi.Park();
+            m_shell.RunAcceptingQuestions(() => CyPrjMgr.GetAppPlugin().CloseWorkspace());
         }
 
         private T Doc<T>(string file)
