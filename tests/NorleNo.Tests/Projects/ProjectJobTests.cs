@@ -589,5 +589,35 @@ namespace NorleNo.Tests.Projects
                 CloseWorkspace();
             }
         }
+
+        // Default dependencies set twice without the built-in libraries list each of them once
+        // as unused.
+        [Fact]
+        public void DroppedBuiltInDependencyIsListedOnceAsUnused()
+        {
+            Shell.Run(() =>
+            {
+                var settings = CyApp.AquireSettings<CyPrjMgmtSettings>();
+                string[] comp = settings.DefaultComponentDependencies, code = settings.DefaultCodeDependencies, unused = settings.DefaultUnusedDependencies,
+                    builtIns = settings.InstalledDefaultDependencies;
+                try
+                {
+                    settings.InstalledDefaultDependencies = new[] { Path.Combine(NewFolder("deps"), "Lib.cylib", "Lib.cyprj") };
+                    var auto = new CyAutoPmSettings(Fwk);
+                    auto.SetDefaultDependencies(new System.Collections.Generic.List<NorleNo.JalneMex.CyAutoPmPrjDep>());
+                    auto.SetDefaultDependencies(new System.Collections.Generic.List<NorleNo.JalneMex.CyAutoPmPrjDep>());
+                    string[] now = settings.DefaultUnusedDependencies;
+                    Assert.Equal(now.Distinct(StringComparer.OrdinalIgnoreCase).Count(), now.Length);
+                    Assert.Contains(settings.InstalledDefaultDependencies[0], now, StringComparer.OrdinalIgnoreCase);
+                }
+                finally
+                {
+                    settings.DefaultComponentDependencies = comp;
+                    settings.DefaultCodeDependencies = code;
+                    settings.DefaultUnusedDependencies = unused;
+                    settings.InstalledDefaultDependencies = builtIns;
+                }
+            });
+        }
     }
 }
