@@ -74,6 +74,29 @@ namespace NorleNo.Tests.Projects
             }
         }
 
+        // Issue 98: the TXT renderer writes a paragraph's formatted run; a table of long words
+        // is scaled to the page width.
+        [Fact]
+        public void TxtKeepsFormattedTextAndTablesFitThePage()
+        {
+            var doc = new MigraDocCore.DocumentObjectModel.Document();
+            var para = doc.AddSection().AddParagraph("plain ");
+            para.AddFormattedText("bold", MigraDocCore.DocumentObjectModel.TextFormat.Bold);
+            var renderer = new NordaVexDocTxtRenderer();
+            renderer.SetDocument(doc);
+            Assert.True(renderer.RenderDocument(null, 0, 100));
+            string txt = Path.Combine(NewFolder("txtrender"), "out.txt");
+            Assert.True(renderer.SaveFile(txt));
+            renderer.Close();
+            Assert.Contains("plain bold", File.ReadAllText(txt));
+
+            string word = new string('w', 30);
+            var table = NordaVexTableGenerator.GenerateTable(doc, new[] { "A", "B", "C" }.Select(t => new ColumnHeaderData(t)).ToList(),
+                Enumerable.Repeat(word, 6).ToList());
+            double page = doc.DefaultPageSetup.PageWidth.Point - doc.DefaultPageSetup.LeftMargin.Point - doc.DefaultPageSetup.RightMargin.Point;
+            Assert.True(table.Columns.Cast<MigraDocCore.DocumentObjectModel.Tables.Column>().Sum(c => c.Width.Point) <= page);
+        }
+
         /// <summary>The generator's run in the format, to its completion, and the file it wrote.</summary>
         private string Generate(CyPrjMgmtProjectPrivoNoExe project, string cyfit, NordaVexDocRendererFactory.RenderType type, string expected)
         {
