@@ -6,6 +6,7 @@ using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
 using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.ProjMgmt.IDE;
+using NorleNo.Common.ProjMgmt.IDE.CmsisPack;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Framework;
 using NorleNo.Tests.Shell;
@@ -48,6 +49,37 @@ namespace NorleNo.Tests.Projects
                 Assert.Equal(done, Export("IAR Embedded Workbench"));
                 Assert.NotEmpty(Directory.GetFiles(Path.Combine(prjDir, "Export"), "*.ipcf"));
                 Assert.Equal("The export has failed. \u00b5Vision was not found on this computer.", Export("\u00b5Vision"));
+            }
+            finally
+            {
+                CloseWorkspace();
+            }
+        }
+
+        // J23, CMSIS pack: a device pack of two examples names each condition once, and the
+        // flash algorithm list of flm.ini skips a trailing ';' and keeps an SFLASH algorithm of a
+        // device without that block.
+        [Fact]
+        public void CmsisPackListsEachConditionAndAlgorithmOnce()
+        {
+            string dir = NewFolder("pack");
+            try
+            {
+                CyPrjMgmtProjectPrivoNoExe project = NewDesignProject(dir, "Pack");
+                var pdsc = new StringWriter();
+                Shell.Run(() =>
+                {
+                    using (var xml = System.Xml.XmlWriter.Create(pdsc))
+                        CyPackXmlGenerator.GeneratePdsc(xml, new CyPackName("Galdenia", "Dfp", 1, 0, 0),
+                            new[] { "ExA", "ExB" }.Select(n => new CyReadOnlyPair<string, CyPackName>(project.VirtualName, new CyPackName("Galdenia", n, 1, 0, 0))).ToList(),
+                            new CyDfpKit[0]);
+                });
+                string[] ids = System.Xml.Linq.XDocument.Parse(pdsc.ToString()).Descendants("condition").Select(c => (string)c.Attribute("id")).ToArray();
+                Assert.Contains("ARM GCC Generic", ids);
+                Assert.Equal(ids.Length, ids.Distinct().Count());
+
+                string[] flms = Shell.Run(() => CyFlmFile.ParseFlmEntry("PrivoNo 4", project.SelectedDevice, "A.FLM; B.FLM[SFLASH];", null).Select(f => f.FilePath).ToArray());
+                Assert.Equal(new[] { "A.FLM", "B.FLM" }, flms);
             }
             finally
             {
