@@ -443,5 +443,54 @@ namespace NorleNo.Tests.Design
                 Assert.Equal(StringAlignment.Far, ((CyTextShape)CyArchiver.CreateAndDeserialize(stream)).Alignment);
             }
         }
+
+        // Issue 98: a parameter copied in the Symbol Parameters dialog is pasted as a new one, twice
+        // (the stream handed to the clipboard was closed when Copy returned, so Paste threw).
+        [Fact]
+        public void SymbolParameterCopiedIsPastedAsNewParameters()
+        {
+            InANewSymbol((ui, doc, file) =>
+            {
+                System.Windows.Forms.Form dialog = null;
+                try
+                {
+                    m_shell.Run(() => CyParamDef.Create(doc.Model.ParamDefSet, "MyParam", doc.Model.Project.AggTypeMgr.IntType, "5", true));
+                    CyCanvas canvas = m_shell.Run(() => doc.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
+                    ui.Click(ui.ScreenOfClient(canvas, new Point(300, 200)), 1, 3);
+                    ui.ClickMenuItem("Symbol Parameters...");
+                    dialog = WaitForForm(f => f is CySymParamDefEditUI);
+                    var tabs = m_shell.Run(() => Shell.ShellFixture.Descendants(dialog).OfType<ActiproSoftware.UIStudio.TabStrip.TabStrip>().Single());
+                    ui.Click(m_shell.Run(() =>
+                    {
+                        Rectangle r = tabs.GetTabRect(tabs.Pages.Cast<ActiproSoftware.UIStudio.TabStrip.TabStripPage>().ToList().FindIndex(p => p.Text == "Basic"));
+                        return tabs.PointToScreen(new Point(r.Left + r.Width / 2, r.Top + r.Height / 2));
+                    }));
+                    System.Func<string[]> names = () => m_shell.Run(() => Shell.ShellFixture.Descendants(dialog).OfType<CyTableView<CyTableViewMultiRowSelector>>().First(t => t.Visible)
+                        .GetAllRows().Where(r => r.Tag is CyParamDef).Select(r => ((CyParamDef)r.Tag).CanonicalName).ToArray());
+                    ui.Click(m_shell.Run(() =>
+                    {
+                        var table = Shell.ShellFixture.Descendants(dialog).OfType<CyTableView<CyTableViewMultiRowSelector>>().First(t => t.Visible);
+                        Rectangle b = table.GetAllRows().Single(r => r.Tag is CyParamDef && ((CyParamDef)r.Tag).CanonicalName == "MyParam").Cells[0].ClientBounds();
+                        return table.PointToScreen(new Point(b.Left + b.Width / 2, b.Top + b.Height / 2));
+                    }));
+                    System.Action<string> press = text => m_shell.Run(() => Shell.ShellFixture.Descendants(dialog).OfType<System.Windows.Forms.ToolStrip>()
+                        .SelectMany(t => t.Items.Cast<System.Windows.Forms.ToolStripItem>()).Single(i => i.Text == text).PerformClick());
+                    press("Copy param defs");
+                    press("Paste param defs");
+                    press("Paste param defs");
+                    Assert.Contains("MyParam_1", names());
+                    Assert.Contains("MyParam_2", names());
+                }
+                finally
+                {
+                    if (dialog != null && m_shell.Run(() => dialog.Visible))
+                    {
+                        var cancel = m_shell.Run(() => dialog.Controls.Find("m_cyCancelButton", true).Single());
+                        ui.Click(ui.ScreenOfClient(cancel, new Point(20, 10)));
+                        for (int i = 0; i < 20 && m_shell.Run(() => dialog.Visible); i++) ui.Settle();
+                    }
+                }
+            });
+        }
     }
 }
