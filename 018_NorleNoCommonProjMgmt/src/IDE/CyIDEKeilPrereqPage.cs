@@ -59,7 +59,7 @@ namespace NorleNo.Common.ProjMgmt.IDE {
             this.NextButtonEnabled = ActiproSoftware.Wizard.WizardButtonEnabledDefault.True;
 
             CyUVisionPathInfo pathInfo = CyUVisionInfo.GetUVisionInstallPath(this.m_processorType);
-            CyErr err = CyIDEExportManager.LaunchUVisionMiniProgInstaller(pathInfo.Path, InstallerExited);
+            CyErr err = CyIDEExportManager.LaunchUVisionMiniProgInstaller(pathInfo == null ? null : pathInfo.Path, InstallerExited);
             if (err.IsNotOk) {
                 prj.FailedToLaunchMiniProgDriverInstall(CyApp.CurrentMsgMgr, CyIDEExportManager.UVisionProductName, err.Message);
                 this.m_driverInstallFailed = true;
