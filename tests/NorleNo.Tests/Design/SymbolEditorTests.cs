@@ -379,53 +379,22 @@ namespace NorleNo.Tests.Design
         [Fact]
         public void SymbolParametersKeepAValueThatAValidatorAndAnotherParameterName()
         {
-            InANewSymbol((ui, doc, file) =>
+            InSymbolParameters((defs, intType) =>
             {
-                System.Windows.Forms.Form dialog = null;
-                try
+                CyParamDef.Create(defs, "MyParam", intType, "5", true);
+                defs["MyParam"].pvt_SetValidators(new CyVector<CyParamValidator>(new[] { new CyParamValidator("$MyParam < 10", "MyParam must be below 10", CyParamValidatorType.ERROR) }));
+                CyParamDef.Create(defs, "Other", intType, "$MyParam + 1", false);
+            }, (ui, dialog) =>
+            {
+                // A click on the parameter's row shows "$name = value" under the table.
+                System.Func<string, string> shown = name =>
                 {
-                    m_shell.Run(() =>
-                    {
-                        CyParamDefSet defs = doc.Model.ParamDefSet;
-                        CyExprType intType = doc.Model.Project.AggTypeMgr.IntType;
-                        CyParamDef.Create(defs, "MyParam", intType, "5", true);
-                        defs["MyParam"].pvt_SetValidators(new CyVector<CyParamValidator>(new[] { new CyParamValidator("$MyParam < 10", "MyParam must be below 10", CyParamValidatorType.ERROR) }));
-                        CyParamDef.Create(defs, "Other", intType, "$MyParam + 1", false);
-                    });
-                    CyCanvas canvas = m_shell.Run(() => doc.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
-                    ui.Click(ui.ScreenOfClient(canvas, new Point(300, 200)), 1, 3);
-                    ui.ClickMenuItem("Symbol Parameters...");
-                    dialog = WaitForForm(f => f is CySymParamDefEditUI);
-                    var tabs = m_shell.Run(() => Shell.ShellFixture.Descendants(dialog).OfType<ActiproSoftware.UIStudio.TabStrip.TabStrip>().Single());
-                    ui.Click(m_shell.Run(() =>
-                    {
-                        Rectangle r = tabs.GetTabRect(tabs.Pages.Cast<ActiproSoftware.UIStudio.TabStrip.TabStripPage>().ToList().FindIndex(p => p.Text == "Basic"));
-                        return tabs.PointToScreen(new Point(r.Left + r.Width / 2, r.Top + r.Height / 2));
-                    }));
-                    // A click on the parameter's row shows "$name = value" under the table.
-                    System.Func<string, string> shown = name =>
-                    {
-                        ui.Click(m_shell.Run(() =>
-                        {
-                            var table = Shell.ShellFixture.Descendants(dialog).OfType<CyTableView<CyTableViewMultiRowSelector>>().First(t => t.Visible);
-                            Rectangle b = table.GetAllRows().Single(r => r.Tag is CyParamDef && ((CyParamDef)r.Tag).CanonicalName == name).Cells[0].ClientBounds();
-                            return table.PointToScreen(new Point(b.Left + b.Width / 2, b.Top + b.Height / 2));
-                        }));
-                        return m_shell.Run(() => dialog.Controls.Find("m_valueTextBox", true).Single().Text);
-                    };
-                    Assert.Equal("$MyParam = 5", shown("MyParam"));
-                    Assert.Equal("$Other = 6", shown("Other"));
-                    Assert.Equal("$MyParam = 5", shown("MyParam"));
-                }
-                finally
-                {
-                    if (dialog != null && m_shell.Run(() => dialog.Visible))
-                    {
-                        var cancel = m_shell.Run(() => dialog.Controls.Find("m_cyCancelButton", true).Single());
-                        ui.Click(ui.ScreenOfClient(cancel, new Point(20, 10)));
-                        for (int i = 0; i < 20 && m_shell.Run(() => dialog.Visible); i++) ui.Settle();
-                    }
-                }
+                    ClickParameterRow(ui, dialog, name);
+                    return m_shell.Run(() => dialog.Controls.Find("m_valueTextBox", true).Single().Text);
+                };
+                Assert.Equal("$MyParam = 5", shown("MyParam"));
+                Assert.Equal("$Other = 6", shown("Other"));
+                Assert.Equal("$MyParam = 5", shown("MyParam"));
             });
         }
 
@@ -449,12 +418,33 @@ namespace NorleNo.Tests.Design
         [Fact]
         public void SymbolParameterCopiedIsPastedAsNewParameters()
         {
+            InSymbolParameters((defs, intType) => CyParamDef.Create(defs, "MyParam", intType, "5", true), (ui, dialog) =>
+            {
+                System.Func<string[]> names = () => m_shell.Run(() => Shell.ShellFixture.Descendants(dialog).OfType<CyTableView<CyTableViewMultiRowSelector>>().First(t => t.Visible)
+                    .GetAllRows().Where(r => r.Tag is CyParamDef).Select(r => ((CyParamDef)r.Tag).CanonicalName).ToArray());
+                ClickParameterRow(ui, dialog, "MyParam");
+                System.Action<string> press = text => m_shell.Run(() => Shell.ShellFixture.Descendants(dialog).OfType<System.Windows.Forms.ToolStrip>()
+                    .SelectMany(t => t.Items.Cast<System.Windows.Forms.ToolStripItem>()).Single(i => i.Text == text).PerformClick());
+                press("Copy param defs");
+                press("Paste param defs");
+                press("Paste param defs");
+                Assert.Contains("MyParam_1", names());
+                Assert.Contains("MyParam_2", names());
+            });
+        }
+
+        /// <summary>
+        /// In a new symbol, the parameters that define makes (given the int type), then its Symbol Parameters dialog
+        /// (from the canvas's menu) on its Basic tab for use; the dialog is cancelled afterwards.
+        /// </summary>
+        private void InSymbolParameters(System.Action<CyParamDefSet, CyExprType> define, System.Action<DesignUi, System.Windows.Forms.Form> use)
+        {
             InANewSymbol((ui, doc, file) =>
             {
                 System.Windows.Forms.Form dialog = null;
                 try
                 {
-                    m_shell.Run(() => CyParamDef.Create(doc.Model.ParamDefSet, "MyParam", doc.Model.Project.AggTypeMgr.IntType, "5", true));
+                    m_shell.Run(() => define(doc.Model.ParamDefSet, doc.Model.Project.AggTypeMgr.IntType));
                     CyCanvas canvas = m_shell.Run(() => doc.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
                     ui.Click(ui.ScreenOfClient(canvas, new Point(300, 200)), 1, 3);
                     ui.ClickMenuItem("Symbol Parameters...");
@@ -465,21 +455,7 @@ namespace NorleNo.Tests.Design
                         Rectangle r = tabs.GetTabRect(tabs.Pages.Cast<ActiproSoftware.UIStudio.TabStrip.TabStripPage>().ToList().FindIndex(p => p.Text == "Basic"));
                         return tabs.PointToScreen(new Point(r.Left + r.Width / 2, r.Top + r.Height / 2));
                     }));
-                    System.Func<string[]> names = () => m_shell.Run(() => Shell.ShellFixture.Descendants(dialog).OfType<CyTableView<CyTableViewMultiRowSelector>>().First(t => t.Visible)
-                        .GetAllRows().Where(r => r.Tag is CyParamDef).Select(r => ((CyParamDef)r.Tag).CanonicalName).ToArray());
-                    ui.Click(m_shell.Run(() =>
-                    {
-                        var table = Shell.ShellFixture.Descendants(dialog).OfType<CyTableView<CyTableViewMultiRowSelector>>().First(t => t.Visible);
-                        Rectangle b = table.GetAllRows().Single(r => r.Tag is CyParamDef && ((CyParamDef)r.Tag).CanonicalName == "MyParam").Cells[0].ClientBounds();
-                        return table.PointToScreen(new Point(b.Left + b.Width / 2, b.Top + b.Height / 2));
-                    }));
-                    System.Action<string> press = text => m_shell.Run(() => Shell.ShellFixture.Descendants(dialog).OfType<System.Windows.Forms.ToolStrip>()
-                        .SelectMany(t => t.Items.Cast<System.Windows.Forms.ToolStripItem>()).Single(i => i.Text == text).PerformClick());
-                    press("Copy param defs");
-                    press("Paste param defs");
-                    press("Paste param defs");
-                    Assert.Contains("MyParam_1", names());
-                    Assert.Contains("MyParam_2", names());
+                    use(ui, dialog);
                 }
                 finally
                 {
@@ -491,6 +467,17 @@ namespace NorleNo.Tests.Design
                     }
                 }
             });
+        }
+
+        /// <summary>A click on the row of the parameter named name in the dialog's visible table.</summary>
+        private void ClickParameterRow(DesignUi ui, System.Windows.Forms.Form dialog, string name)
+        {
+            ui.Click(m_shell.Run(() =>
+            {
+                var table = Shell.ShellFixture.Descendants(dialog).OfType<CyTableView<CyTableViewMultiRowSelector>>().First(t => t.Visible);
+                Rectangle b = table.GetAllRows().Single(r => r.Tag is CyParamDef && ((CyParamDef)r.Tag).CanonicalName == name).Cells[0].ClientBounds();
+                return table.PointToScreen(new Point(b.Left + b.Width / 2, b.Top + b.Height / 2));
+            }));
         }
     }
 }
