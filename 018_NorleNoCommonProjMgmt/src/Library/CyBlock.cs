@@ -105,18 +105,17 @@ namespace NorleNo.Common.ProjMgmt.Library
             {
                 if (repPair.Key != CyBlockRepTypeEnum.EXCLUDE)
                 {
-                    // The collection setters below also call SetRepresentation with an empty path,
-                    // so when this block already has that type the empty path lands in the
-                    // alternates list.
+                    // The collection setters below also call SetRepresentation with an empty path;
+                    // they run only when this block's own collection of that type is empty.
                     SetRepresentation(repPair.Key, repPair.Value);
                     // Certain items such as API and custom are non-file types that must be cloned rather than just the property
-                    if (repPair.Key == CyBlockRepTypeEnum.API)
+                    if (repPair.Key == CyBlockRepTypeEnum.API && m_apiFiles.Count == 0)
                         ApiFiles = parent.ApiFiles;
-                    if (repPair.Key == CyBlockRepTypeEnum.SCHEMATIC_MACRO)
+                    if (repPair.Key == CyBlockRepTypeEnum.SCHEMATIC_MACRO && m_schMacroFiles.Count == 0)
                         SchematicMacroFiles = parent.SchematicMacroFiles;
-                    if (repPair.Key == CyBlockRepTypeEnum.CUSTOMIZER_SRC)
+                    if (repPair.Key == CyBlockRepTypeEnum.CUSTOMIZER_SRC && m_custSrcFiles.Count == 0)
                         CustomizerSourceFiles = parent.CustomizerSourceFiles;
-                    if (repPair.Key == CyBlockRepTypeEnum.CUSTOMIZER_RESX)
+                    if (repPair.Key == CyBlockRepTypeEnum.CUSTOMIZER_RESX && m_custResxFiles.Count == 0)
                         CustomizerResxFiles = parent.CustomizerResxFiles;
                 }
             }
@@ -304,11 +303,13 @@ namespace NorleNo.Common.ProjMgmt.Library
                     {
                         // if we are putting in a new rep thats the same as the block name
                         // and we already have another one, then go ahead and throw that old rep
-                        // into the alt list before overriding with the new rep
-                        if (m_representations.ContainsKey(repType))
-                            InsertAltRepresentation(repType, relPath);
+                        // into the alt list after overriding with the new rep
+                        string oldRep;
+                        bool hadRep = m_representations.TryGetValue(repType, out oldRep);
                         // set the new main rep
                         m_representations[repType] = relPath;
+                        if (hadRep && String.Compare(Path.GetFileName(oldRep), Path.GetFileName(relPath), StringComparison.OrdinalIgnoreCase) != 0)
+                            InsertAltRepresentation(repType, oldRep);
                     }
                     else
                         InsertAltRepresentation(repType, relPath);
