@@ -256,9 +256,17 @@ namespace NorleNo.Common.ProjMgmt.Library
                     // The priority stays with the first one. We don't want to allow invalid
                     // library files that can't be imported into pseduo-master ones.
                     if (m_representations.ContainsKey(repType))
-                        InsertAltRepresentation(repType, relPath);
+                    {
+                        string prevMain = m_representations[repType];
+                        if (!CyBasic.StringEqual(Path.GetFileName(prevMain), Path.GetFileName(relPath)))
+                        {
+                            if (!m_altRepresentations.ContainsKey(repType))
+                                m_altRepresentations[repType] = new List<string>();
+                            m_altRepresentations[repType].Add(prevMain);
+                        }
+                    }
                     // When the name matches, the new file becomes the main one and the previous
-                    // main has already been passed to InsertAltRepresentation.
+                    // main moves to the alternates.
                     m_representations[repType] = relPath;
                     return;
                 }
