@@ -261,7 +261,7 @@ namespace NorleNo.Common.ProjMgmt.Library
             
             //if the value of result ends with an underscore,
             //we don't have to add one
-            if (tmp[0] != '.' && tmp[0] != '_')
+            if (tmp.Length > 0 && tmp[0] != '.' && tmp[0] != '_')
                 result += "_";
             result += tmp;
             return result;
