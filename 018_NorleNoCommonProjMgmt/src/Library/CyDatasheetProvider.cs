@@ -205,7 +205,7 @@ namespace NorleNo.Common.ProjMgmt.Library
 				}
 				else
 				{
-					foreach (Datasheet ds in FindExactVersionAndLanguageMatch(master))
+					foreach (Datasheet ds in language == "en" ? FindExactVersionAndLanguageMatch(master) : FindExactVersionAndLanguageMatch(null, master, language))
 					{
 						availableVersions[ds.Path] = ds;
 					}
@@ -316,7 +316,7 @@ namespace NorleNo.Common.ProjMgmt.Library
 			CyCompName compName = new CyCompName(master.StorageName);
 
 			// first exact matches from the library... but make sure to honor the user datasheet language preference
-			foreach (Datasheet ds in FindExactVersionAndLanguageMatch(master))
+			foreach (Datasheet ds in language == "en" ? FindExactVersionAndLanguageMatch(master) : FindExactVersionAndLanguageMatch(null, master, language))
 			{
 				// CyBag is used as the collection here; whether it collapses repeated paths
 				// depends on its own code.
