@@ -107,10 +107,14 @@ namespace NorleNo.Common.ProjMgmt.Library
         /// </summary>
         public void ResetToDefaults()
         {
-            // Resets the stored value to its declared default, "default", then refreshes the
-            // controls to match.
+            // The controls show the declared default, "default"; the setting keeps its current
+            // value, saved back because ResetSetting drops it from the file. Nothing is changed
+            // until OnApplyOk.
+            string datasheetLanguage = m_settings.DatasheetLanguage;
             m_settings.ResetSetting(Properties.CyLanguageSettings.DatasheetLanguageName);
             UpdateControlValuesFromSettings();            
+            m_settings.DatasheetLanguage = datasheetLanguage;
+            m_settings.Save();
         }
 
         /// <summary>
@@ -172,9 +176,6 @@ namespace NorleNo.Common.ProjMgmt.Library
                 m_localeComboBox.SelectedValue = m_settings.DatasheetLanguage;
             }
 
-            // Saving here persists the setting, including the reset one from ResetToDefaults, even
-            // without an apply.
-            m_settings.Save();
             m_loading = false;
 
         }
