@@ -60,10 +60,12 @@ namespace NorleNo.Common.ProjMgmt.Model
                                 }
                             }
 
-                            // The result of WriteDeps is ignored, and the .d file is deleted even
-                            // if writing the .P file failed.
-                            WriteDeps(buildFile, depFileDeps);
-                            CyFile.Delete(dependencyFile);
+                            // The .d file is deleted only if writing the .P file succeeded.
+                            err = WriteDeps(buildFile, depFileDeps);
+                            if (err.IsOk)
+                            {
+                                CyFile.Delete(dependencyFile);
+                            }
                         }
                         // Only the last read error is returned, so an earlier failure is hidden if
                         // a later file reads without error.
@@ -99,9 +101,9 @@ namespace NorleNo.Common.ProjMgmt.Model
             var toolchain = CyToolchainMgr.GetAppPlugin().GetToolchain(context.ToolchainID);
             string bldDir = toolchain.GetExpandedOutputDir(proj, context, string.Empty);
             string depsDir = Path.Combine(bldDir, DEP_DIR_NAME);
-            // Here the buildType extension is replaced. GetDepIntFile appends to buildType
-            // instead, so "a.c" gives "a.P" here but "a.c.d" there.
-            string fileName = Path.ChangeExtension(buildType, DEP_FILE_EXT);
+            // The extension is appended to buildType, as in GetDepIntFile, so "a.c" gives
+            // "a.c.P" here and "a.c.d" there.
+            string fileName = buildType + DEP_FILE_EXT;
             string depFile = Path.Combine(depsDir, fileName);
             return depFile;
         }
