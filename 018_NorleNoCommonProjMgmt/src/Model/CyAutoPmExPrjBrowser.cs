@@ -109,9 +109,9 @@ namespace NorleNo.Common.ProjMgmt.Model
                 _filteredExPrjs = prjs;
                 return CyAutoErr.Ok;
             });
-            // If SafeCall fails before the list is assigned it stays null, and ToArray then throws
-            // outside the safe call.
-            filteredExPrjs = _filteredExPrjs.ToArray();
+            // If SafeCall fails before the list is assigned it stays null, and the output is then
+            // null with the error returned.
+            filteredExPrjs = _filteredExPrjs == null ? null : _filteredExPrjs.ToArray();
             return err;
         }
 
@@ -154,7 +154,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 _filteredExPrjs = projMatches;
                 return CyAutoErr.Ok;
             });
-            filteredExPrjs = _filteredExPrjs.ToArray();
+            filteredExPrjs = _filteredExPrjs == null ? null : _filteredExPrjs.ToArray();
             return err;
         }
 
