@@ -205,8 +205,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                                          ICyPrjMgmtItemProperties itemas_project = item.Project;
 
                                          // The project is cast with "as", so for a project that is
-                                         // not a CyPrjMgmtProjectPrivoNoExe prj is null and the later
-                                         // call throws inside SafeCall.
+                                         // not a CyPrjMgmtProjectPrivoNoExe prj is null.
                                          CyPrjMgmtProjectPrivoNoExe prj = item.Project as CyPrjMgmtProjectPrivoNoExe;
 
                                          CyRsltOrErr<NorleNo.Common.Db.DeviceDb.Catalog.CyDcProcessor> rslt;
@@ -222,7 +221,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                                          // SafeCall turns into an error result.
                                          CyBuildContext ctxt = new CyBuildContext(new Guid(toolchainID), proc, config);
 
-                                         CyToolChainSettings tcs = prj.GetToolChainSettings(ctxt);
+                                         CyToolChainSettings tcs = item.Project.GetToolChainSettings(ctxt);
 
                                          // The toolchain is looked up by the same GUID used for
                                          // the build context, so the name and settings refer to
