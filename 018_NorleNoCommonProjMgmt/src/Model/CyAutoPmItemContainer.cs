@@ -323,10 +323,12 @@ namespace NorleNo.Common.ProjMgmt.Model
 
                                              CyErr rslt = CyNewItemDialog.CreateNewItem(info, container, validTemplateList, out file);
 
-                                             // file is dereferenced before rslt is checked, so a
-                                             // failed creation that leaves file null throws inside
-                                             // SafeCall.
-                                             _item = file.CreateAutomationPrjMgmtItemProxy();
+                                             // A failed or cancelled creation leaves file null, and
+                                             // then only rslt is returned.
+                                             if (file != null)
+                                             {
+                                                 _item = file.CreateAutomationPrjMgmtItemProxy();
+                                             }
                                              return CyAutoHost.CreateAutoErr(rslt);
                                          });
             item = _item;
