@@ -30,9 +30,9 @@ namespace NorleNo.Common.ProjMgmt.Model
                 ++count;
                 Thread.Sleep(sleepTime);
             }
-            // Count reaches maxTries only when the wait gave up, since a loaded state ends the
-            // loop earlier.
-            if (count == maxTries)
+            // Check the loaded state itself, since add-ins may finish loading during the
+            // last sleep.
+            if (!addinMgr.AreAddinsLoaded)
             {
                 throw new Exception(string.Format("Kits not loaded after {0} seconds", maxTries * sleepTime / 1000));
             }
