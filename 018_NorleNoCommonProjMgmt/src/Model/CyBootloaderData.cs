@@ -165,6 +165,8 @@ namespace NorleNo.Common.ProjMgmt.Model
                 m_size = btldrData.m_size,     // copies cached value from btldrData
                 Version = btldrData.Version,
                 HasEeprom = btldrData.HasEeprom,
+                CopierEnabled = btldrData.CopierEnabled,
+                LauncherEnabled = btldrData.LauncherEnabled,
             };
         }
 
@@ -376,9 +378,8 @@ namespace NorleNo.Common.ProjMgmt.Model
             Data[0] = (byte)(((byte)dm[3] << 6) | ((byte)dm[2] << 4) | ((byte)dm[1] << 2) | (byte)dm[0]);
             Data[1] = (byte)(((byte)dm[7] << 6) | ((byte)dm[6] << 4) | ((byte)dm[5] << 2) | (byte)dm[4]);
             Data[2] = (byte)(((OptionalXres ? 128 : 0) | (ProtectionEnabled ? 64 : 0) | (byte)dm[8]));
-            // A debug port value above 3 sets bit 3 as well as bits 1-2, so a later read sees ECC
-            // enabled and a different port.
-            Data[3] = (byte)(((byte)phaseDelay << 4) | (EccEnabled ? 8 : 0) | ((byte)DPS << 1) | (FastIMO ? 1 : 0));
+            // Only the low two bits of the debug port value are stored in bits 1-2.
+            Data[3] = (byte)(((byte)phaseDelay << 4) | (EccEnabled ? 8 : 0) | (((byte)DPS & 3) << 1) | (FastIMO ? 1 : 0));
         }
     }
 
