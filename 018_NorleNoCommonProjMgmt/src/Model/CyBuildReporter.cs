@@ -186,9 +186,10 @@ namespace NorleNo.Common.ProjMgmt.Model
             // Create an XML writer
             XmlWriterSettings settings = new XmlWriterSettings();
             settings.Indent = true;
-            var sw = new StringWriter();
-            // Written to a StringWriter, so the XML declaration names UTF-16 while the bytes
-            // queued below are UTF-8.
+            settings.Encoding = new System.Text.UTF8Encoding(false);
+            var sw = new MemoryStream();
+            // Written to a byte stream as UTF-8, so the XML declaration matches the bytes
+            // queued below.
             var writer = XmlWriter.Create(sw, settings);
                 
             writer.WriteStartDocument();
@@ -325,10 +326,9 @@ namespace NorleNo.Common.ProjMgmt.Model
             writer.Close();
 
             // Collect the data packet and insert into the HTTP request queue
-            System.Text.UTF8Encoding encoding = new System.Text.UTF8Encoding();
             // Queued as UTF-8 bytes; the send happens asynchronously elsewhere, so this call does
             // not wait for the network.
-            CyDataTool.Queue(encoding.GetBytes(sw.ToString()), QUEUE_TAG);           
+            CyDataTool.Queue(sw.ToArray(), QUEUE_TAG);           
         }
 
         private void CollectBuildSettings()
@@ -355,7 +355,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             {
                 foreach (CyToolChainSetting setting in tool.Settings)
                 {
-                    if (setting.ID == "Additional Include Directories")
+                    if (setting.ID != "Additional Include Directories")
                     {
                         // The key has the form "toolId@category@settingId". Dictionary.Add throws
                         // on a duplicate, so two tools with the same ID and category would fail
