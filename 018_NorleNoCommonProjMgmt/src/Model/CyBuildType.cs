@@ -229,10 +229,12 @@ namespace NorleNo.Common.ProjMgmt.Model
         public override int GetHashCode()
         {
             int r = FileType.GetHashCode();
-            if (null != Processors) r ^= Processors.GetHashCode();
-            if (null != Cores) r ^= Cores.GetHashCode();
-            if (null != Toolchains) r ^= Toolchains.GetHashCode();
-            if (null != Configurations) r ^= Configurations.GetHashCode();
+            // Only list sizes are mixed in: ListsEqual ignores order and repeats, so the
+            // element values cannot be hashed consistently with it.
+            if (null != Processors) r ^= (Processors.Count + 1) << 4;
+            if (null != Cores) r ^= (Cores.Count + 1) << 10;
+            if (null != Toolchains) r ^= (Toolchains.Count + 1) << 16;
+            if (null != Configurations) r ^= (Configurations.Count + 1) << 22;
             return r;
         }
 
