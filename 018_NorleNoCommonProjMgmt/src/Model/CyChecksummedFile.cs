@@ -100,7 +100,7 @@ namespace NorleNo.Common.ProjMgmt.Model
           return new CyRsltOrErr<CyChecksummedFile>(new CyErr("Unexpected root node " + rootNode.Name));
         }
         var name = rootNode.SelectSingleNode(XML_FILE_ELEMENT).InnerText;
-        var local = rootNode.SelectSingleNode(XML_LOCAL_FILENAME_ATTRIBUTE).InnerText;
+        var local = rootNode.SelectSingleNode(XML_LOCAL_FILENAME_ATTRIBUTE)?.InnerText ?? name;
         var checksum = rootNode.SelectSingleNode(XML_CHECKSUM_ELEMENT).InnerText;
         return new CyRsltOrErr<CyChecksummedFile>(new CyChecksummedFile(name, checksum, local));
       }
@@ -117,12 +117,14 @@ namespace NorleNo.Common.ProjMgmt.Model
     /// <returns>the hex string of the checksum</returns>
     private string ComputeChecksum(Stream input)
     {
-      var hash = new MD5CryptoServiceProvider();
-      var bytes = hash.ComputeHash(input);
+      using (var hash = new MD5CryptoServiceProvider())
+      {
+        var bytes = hash.ComputeHash(input);
 
-      // This gives 32 uppercase hex characters for the 16-byte MD5 hash, with the separating
-      // dashes removed.
-      return BitConverter.ToString(bytes).Replace("-", String.Empty);
+        // This gives 32 uppercase hex characters for the 16-byte MD5 hash, with the separating
+        // dashes removed.
+        return BitConverter.ToString(bytes).Replace("-", String.Empty);
+      }
     }
 
     /// <summary>
