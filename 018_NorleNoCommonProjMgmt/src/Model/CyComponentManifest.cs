@@ -78,6 +78,12 @@ namespace NorleNo.Common.ProjMgmt.Model
             CyComponentManifest cyMfstFile = null;
             err = CyXmlSerializer.Deserialize(manifestFileCanonicalPath, out cyMfstFile);
 
+            if (cyMfstFile != null && cyMfstFile.Component == null)
+            {
+                err = new CyErr("Manifest file contains no component");
+                cyMfstFile = null;
+            }
+
             if (cyMfstFile != null)
             {
                 // CanonicalDir is set before SetParent because the component's setup may resolve
