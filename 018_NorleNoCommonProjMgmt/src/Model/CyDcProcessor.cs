@@ -17,11 +17,11 @@ namespace NorleNo.Common.ProjMgmt.Model
         }
 
         /// <summary>
-        /// The name is the type's text, an underscore, then the index, so index 3 gives a name
-        /// ending in "_3".
+        /// With useIdx set, the name is the type's text, an underscore, then the index, so index 3
+        /// gives a name ending in "_3"; otherwise the name is the type's text alone.
         /// </summary>
         public CyDcProcessor(CyDcProcessorType proc, int idx, bool useIdx = true) :
-            this(proc.ToString() + '_' + idx)
+            this(useIdx ? proc.ToString() + '_' + idx : proc.ToString())
         {
         }
 
