@@ -134,8 +134,8 @@ namespace NorleNo.Common.ProjMgmt.Model
         // If this function returns FALSE, the caller *MUST* rebuild the specified hex file to ensure proper ELF conversion / resolution.
         internal static bool CheckHexUpToDate(string hexFile, IEnumerable<string> elfFiles)
         {
-            // This is still true when the hex file's write time cannot be read, because the loop
-            // is skipped entirely.
+            // This is set to false when the hex file's write time cannot be read, so the hex
+            // file is rebuilt.
             bool cmdsRequired = true;
 
             DateTime hexWriteTime;
@@ -167,6 +167,11 @@ namespace NorleNo.Common.ProjMgmt.Model
                         break;
                     }
                 }
+            }
+            else
+            {
+                // If we can't get the write time of the hex file, assume it needs to be rebuilt.
+                cmdsRequired = false;
             }
 
             return cmdsRequired;
@@ -246,10 +251,9 @@ namespace NorleNo.Common.ProjMgmt.Model
         internal static List<List<string>> CreateLoadableAndBootloaderPostBuildCmds(CyPrjMgmtProjectPrivoNoExe proj, string toolchainName, string outputDir, string hexFile, params string[] elfFiles)
         {
             CyBootloadableBuildData data;
-            proj.GetBootloadableData(out data);
-
-            CyBootloaderData bootloaderData = data.GetBootloaderData(proj.VirtualDirectoryName);
-            bool copierEnabled = bootloaderData.CopierEnabled;
+            // A failed read of the bootloadable data counts as no copier.
+            bool copierEnabled = proj.GetBootloadableData(out data).IsOk &&
+                data.GetBootloaderData(proj.VirtualDirectoryName).CopierEnabled;
 
             var elfFile1 = elfFiles[0];
 
