@@ -122,6 +122,9 @@ namespace NorleNo.Common.ProjMgmt.Model {
                                 genericPrjFactory.ReleaseProjectInstance(targetPrjFolder);
                                 // now copy it back to targetCanonicalCyPrjDir
                                 _err = CyDirectory.Copy(tempDirParentFolder, targetCanonicalCyPrjDir, true);
+                            } else {
+                                // Release the temp instance so it does not outlive the temp directory
+                                genericPrjFactory.ReleaseProjectInstance(targetPrjFolder);
                             }
                         }
                     }
