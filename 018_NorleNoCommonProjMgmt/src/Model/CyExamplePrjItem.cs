@@ -125,7 +125,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                         // The search is recursive and the first hit is taken. When a file of the
                         // same name is in more than one subdirectory, the one chosen depends on
                         // the order the file system lists them.
-                        string[] arFileNames = Directory.GetFiles(PrjCanDir, PrjStartDoc, SearchOption.AllDirectories);
+                        string[] arFileNames = Directory.GetFiles(PrjCanDir, Path.GetFileName(PrjStartDoc), SearchOption.AllDirectories);
                         if (null != arFileNames && 
                              arFileNames.Length > 0)
                         {
