@@ -304,9 +304,9 @@ namespace NorleNo.Common.ProjMgmt.Model
             var catalog = CyDcPlugin.GetAppPlugin().DeviceCatalog;
             var exPrjXmlDscrs = GetPrjXmlFiles(exampleInstalledDir.ToString());
 
-            // GetPrjXmlFiles returns null when the directory cannot be listed; this loop then
-            // throws.
-            foreach (var xmlPath in exPrjXmlDscrs)
+            // GetPrjXmlFiles returns null when the directory cannot be listed; nothing is added
+            // then.
+            foreach (var xmlPath in exPrjXmlDscrs ?? new string[0])
             {
                 CyExampleProject exampleInfo = CyExamplePrjItem.CreateFromXmlFile<CyExampleProject>(xmlPath, catalog);
 
@@ -327,7 +327,15 @@ namespace NorleNo.Common.ProjMgmt.Model
         {
             if (!string.IsNullOrEmpty(prjCanonicalPath) && Directory.Exists(prjCanonicalPath))
             {
-                var prjs = Directory.GetDirectories(prjCanonicalPath);
+                string[] prjs;
+                try
+                {
+                    prjs = Directory.GetDirectories(prjCanonicalPath);
+                }
+                catch (UnauthorizedAccessException)
+                {
+                    prjs = new string[0];
+                }
                 
                 foreach (var prj in prjs)
                 {
