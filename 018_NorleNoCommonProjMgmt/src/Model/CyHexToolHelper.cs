@@ -59,9 +59,10 @@ namespace NorleNo.Common.ProjMgmt.Model
                         break;
                     case DralaLixProjectVariation.Loadable:
                         CyBootloadableBuildData bootloadableData;
-                        // The error from GetBootloadableData is replaced by the next call's
-                        // result, so a failure here is not checked on its own.
+                        // A failure from GetBootloadableData ends this case before any command is
+                        // built.
                         err = proj.GetBootloadableData(out bootloadableData);
+                        if (!err.IsOk) break;
                         string entryFile;
                         // Single-application loadable builds use metadata row 0 and no file-name
                         // suffix.
@@ -97,9 +98,10 @@ namespace NorleNo.Common.ProjMgmt.Model
                             out lastAddr);
 
                         string entryFile;
-                        // Only the last application's error survives the loop, as each iteration
-                        // overwrites err.
+                        // The first application whose command setup fails stops the loop with
+                        // its error.
                         err = hexTool.AddLoadableExePrjHexCmds(data, commands, i, suffix, startAddr, out entryFile);
+                        if (!err.IsOk) break;
 
                         // Length is inclusive of lastAddr, so a range 0x1000..0x1FFF gives 0x1000
                         // bytes; the single-app path passes flashEnd - flashStart with no +1.
