@@ -26,7 +26,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                         fileName = Path.GetFileNameWithoutExtension(projectFolder);
                         // A folder named "X.cydsn" counts only if it holds "X.cyprj"; others are
                         // skipped.
-                        if (File.Exists(Path.ChangeExtension(Path.Combine(projectFolder, fileName), ".cyprj")))
+                        if (File.Exists(Path.Combine(projectFolder, fileName + ".cyprj")))
                         {
                             Projects.Add(new CyMyTemplateProject(fileName, projectFolder));
                         }
