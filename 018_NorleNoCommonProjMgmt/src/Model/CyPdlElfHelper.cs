@@ -75,6 +75,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                     // check, which needs the real file paths.
                     outputSignedElf = MakePathRelToBatchScript(project, outputSignedElf);
                     outputSignedHex = MakePathRelToBatchScript(project, outputSignedHex);
+                    outputElfToSign = MakePathRelToBatchScript(project, outputElfToSign);
                 }
 
                 //1st step: cymcuelftool.exe --sign cm0plus/CM0P_Blinky_link.elf --output cm0plus/CM0P_Blinky_signed.elf --hex cm0plus/CM0P_Blinky_signed.hex
@@ -97,7 +98,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 // when there is one core; a partial multi-core build gets no allocate step.
                 if (isMultipleCoresBuild || numberOfCores == 1)
                 {
-                    cmds.Add(Tuple.Create(pathToTool, CreateAllocateElfCmdArgs(outputElf))); //cymcuelftool.exe -A cm0plus/CM0P_Blinky.elf OR cymcuelftool.exe -A Blinky.elf 
+                    cmds.Add(Tuple.Create(pathToTool, CreateAllocateElfCmdArgs(isMultipleCoresBuild ? outputElf : outputSignedElf))); //cymcuelftool.exe -A cm0plus/CM0P_Blinky.elf OR cymcuelftool.exe -A Blinky.elf 
                 }
             }
 
