@@ -135,8 +135,9 @@ namespace NorleNo.Common.ProjMgmt.Model
 
                     // Versions before 4 store a raw project name that cannot yet be resolved to a
                     // path, so those entries are parked in m_preVer4DepListMap for
-                    // DeserializationCleanup.
-                    if (m_deserializedVersion < 4)
+                    // DeserializationCleanup. A version of -1 means a derived type that stores
+                    // persistent paths.
+                    if (m_deserializedVersion >= 0 && m_deserializedVersion < 4)
                     {
                         string project = reader["project"];
                         if (!m_preVer4DepListMap.TryGetValue(project, out depList))
@@ -190,9 +191,14 @@ namespace NorleNo.Common.ProjMgmt.Model
                 List<string> deps = projectDepPair.Value;
                 List<string> persistentDeps = new List<string>();
 
-                // The stored project name must match a project in the workspace; the code goes
-                // straight on to use the result.
+                // The stored project name must match a project in the workspace; otherwise loading
+                // fails with an error.
                 CyPrjMgmtProject project = parent.FindItemByName<CyPrjMgmtProject>(projectName);
+                if (project == null)
+                {
+                    errors = new CyErr(DepInfoNotFound, projectName);
+                    return false;
+                }
 
                 CyAbsPath canonicalProjName = CyAbsPath.Convert(project.CanonicalName).Value;
                 CyPerPath persistentProjName = CyPerPath.Convert(canonicalProjName, parentDir).Value;
@@ -371,8 +377,8 @@ namespace NorleNo.Common.ProjMgmt.Model
                 {
                     case 1:
                         {
-                            // Version 1 entries always take the pre-version-4 path in
-                            // DeserializeWrkspcDeps, because m_deserializedVersion is still -1.
+                            // Version 1 entries store persistent paths and go straight into the
+                            // map in DeserializeWrkspcDeps, because m_deserializedVersion is still -1.
                             Deserialize(reader, endTag);
                             break;
                         }
