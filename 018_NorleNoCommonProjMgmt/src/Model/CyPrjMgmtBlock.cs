@@ -138,8 +138,9 @@ namespace NorleNo.Common.ProjMgmt.Model
                         string newName = string.Format("{0}{1}", Name, ext);
                         string newCanonical = pu.CreateCanonical(newName, file.CanonicalDir, out errs);
                         errs = CyFile.Move(oldName, newCanonical);
-                        // The item is renamed to the new canonical path even if the move reported
-                        // errors, since errs is overwritten and not checked.
+                        // The item is renamed to the new canonical path only if the move succeeded.
+                        if (!errs.IsOK)
+                            continue;
                         file.UpdateName(oldName, newCanonical);
 
                         CyPrjMgr.FileNameChanged(oldName, newCanonical);
