@@ -92,20 +92,25 @@ namespace NorleNo.Common.ProjMgmt.Model
             }
             // The system set is stored before the user set, because the user entries are made
             // canonical against the same default list.
-            CyErr err = m_dependencyList.SetDependencies(
+            CyErr sysErr = m_dependencyList.SetDependencies(
                 CyPrjMgmtDependencySet.System, canonDefaultSysDep);
 
             // This will return with null on error.
             IList<string> userDeps = CyPrjMgmtComponentMgrSerialize.CreateCanonicalDeps(
                 serializedData.UserDependencies, parent.VirtualName, canonDefaultSysDep);
+            if (userDeps == null)
+            {
+                return new CyErr("Unable to resolve the user dependencies of the project.");
+            }
 
             // NOTE: components and designs have three sets of dependencies,
             // but for the components the design dependencies are always kept empty.
             // So use only two sets in this method
-            err = 
+            CyErr err = 
                 SetComponentDependencies(CyPrjMgmtDependencySet.User, userDeps, true);
 
-            return err;
+            // The user set is restored even when the system set failed; that failure is returned first.
+            return sysErr.IsOk ? err : sysErr;
         }
 
         internal virtual IXmlSerializable CreateSerializationObject()
@@ -741,7 +746,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             // A component item must lie under the project's own folder; the name test ignores
             // case.
             if ((item is CyPrjMgmtComponent) &&
-                item.VirtualName.StartsWith(m_parentProject.VirtualDirectoryName, StringComparison.OrdinalIgnoreCase) == false)
+                item.VirtualName.StartsWith(m_parentProject.VirtualDirectoryName.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase) == false)
             {
                 return new CyErr(string.Format(CyPrjMgmtResource.IllegalComp,
                                                m_parentProject.VirtualDirectoryName, item.VirtualName));
