@@ -88,9 +88,8 @@ namespace NorleNo.Common.ProjMgmt.Model
                             CyXmlSerializableTools.ReadToContent(reader);
 
                             CyXmlSubtreeMarker marker = new CyXmlSubtreeMarker(reader);
-                            // Child elements other than Hidden and AddedByCodeGen are not consumed
-                            // by this loop, so unknown tags depend on the marker to move past
-                            // them.
+                            // Child elements other than Hidden and AddedByCodeGen are skipped
+                            // whole, along with their content.
                             while(marker.IsDone() == false)
                             {
                                 if(TAG_HIDDEN == reader.LocalName ||
@@ -122,6 +121,11 @@ namespace NorleNo.Common.ProjMgmt.Model
                                     // Moves past the element just read so the marker sees the next
                                     // sibling.
                                     CyXmlSerializableTools.ReadToContent(reader);
+                                }
+                                else
+                                {
+                                    reader.Skip();
+                                    reader.MoveToContent();
                                 }
                             }
                         }
