@@ -621,8 +621,8 @@ namespace NorleNo.Common.ProjMgmt.Model
                             Type itemListType = typeof(CyPrjMgmtItemListSerialize);
                             while (!marker.IsDone())
                             {
-                                // Only the item list child is handled; the loop relies on
-                                // ItemList.ReadXml to advance the reader.
+                                // The item list child is read by ItemList.ReadXml, which advances
+                                // the reader; any other child is skipped.
                                 if (reader.LocalName == CyXmlSerializableTools.CreateGuidString(itemListType.GUID))
                                 {
                                     Type type = CyXmlSerializableTools.ReadType(reader);
@@ -634,6 +634,10 @@ namespace NorleNo.Common.ProjMgmt.Model
                                     // the nonPublic flag of CreateInstance.
                                     ItemList = Activator.CreateInstance(type, true) as CyPrjMgmtItemListSerialize;
                                     ItemList.ReadXml(reader);
+                                }
+                                else
+                                {
+                                    CyXmlSerializableTools.ReadToContent(reader);
                                 }
                             }
                         }
