@@ -149,13 +149,32 @@ namespace NorleNo.Common.ProjMgmt.Model
             {
                 // The prefix check ignores case, so a path that differs only in letter case still
                 // counts as inside this folder.
-                if (!item.VirtualName.StartsWith(VirtualName, StringComparison.OrdinalIgnoreCase))
+                if (!IsUnderDirectory(item.VirtualName, VirtualName))
                 {
                     return new CyErr(string.Format(CyPrjMgmtResource.IllegalDir, VirtualName,
                         item.VirtualName));
                 }
             }
             return CyErr.Ok;
+        }
+
+        private static bool IsUnderDirectory(string path, string dir)
+        {
+            if (!path.StartsWith(dir, StringComparison.OrdinalIgnoreCase))
+            {
+                return false;
+            }
+            if (path.Length == dir.Length || dir.Length == 0)
+            {
+                return true;
+            }
+            char last = dir[dir.Length - 1];
+            if (last == Path.DirectorySeparatorChar || last == Path.AltDirectorySeparatorChar)
+            {
+                return true;
+            }
+            char next = path[dir.Length];
+            return next == Path.DirectorySeparatorChar || next == Path.AltDirectorySeparatorChar;
         }
 
         public override ICyAutoPmItem CreateAutomationPrjMgmtItemProxy()
@@ -230,7 +249,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         protected void CreateAndAddFolder(string newPhyFolder, CyPrjMgmtPhyFolder newFolderObj, out CyErr errors)
         {
             // An existing directory is reused as it is; only a missing one is created.
-            if (!Directory.Exists(newPhyFolder))
+            if (!Directory.Exists(newFolderObj.VirtualName))
             {
                 errors = newFolderObj.CreateFolderOnDisk();
                 if (errors.IsNotOk)
