@@ -182,7 +182,6 @@ namespace NorleNo.Common.ProjMgmt.Model
                         }
                     }
                 }
-                errors = CyErr.Ok;
             }
 
             return projFilePath;
@@ -661,8 +660,9 @@ namespace NorleNo.Common.ProjMgmt.Model
             CyRsltOrErr<CyPrjMgmtProject> checkOut; 
             lock (m_lock)
             {
-                checkOut = m_projectCache.TryGetValue(canonicalFile, out wkProj)
-                           ? new CyRsltOrErr<CyPrjMgmtProject>((CyPrjMgmtProject)wkProj.Target)
+                object target = m_projectCache.TryGetValue(canonicalFile, out wkProj) ? wkProj.Target : null;
+                checkOut = target != null
+                           ? new CyRsltOrErr<CyPrjMgmtProject>((CyPrjMgmtProject)target)
                            : new CyRsltOrErr<CyPrjMgmtProject>(new CyErr("Not in cache"));
             }
             return checkOut;    
@@ -737,7 +737,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 checkOut = GetFromCache(prjPath);
                 if (checkOut.IsNotOk)
                 {
-                    checkOut = m_errProjects.Contains(prjPath)
+                    checkOut = IsKnownErrorProject(prjPath)
                                ? new CyRsltOrErr<CyPrjMgmtProject>(new CyErr("Project '{0}' could not be opened",
                                                                              prjPath))
                                : CyPrjMgmtProject.Load(prjPath, true, openInUi);
@@ -747,7 +747,10 @@ namespace NorleNo.Common.ProjMgmt.Model
             // Failures from either path are recorded in m_errProjects.
             if (checkOut.IsNotOk)
             {
-                m_errProjects.Add(prjPath);
+                lock (m_lock)
+                {
+                    m_errProjects.Add(prjPath);
+                }
             }
             return checkOut;
         }
@@ -1087,7 +1090,11 @@ namespace NorleNo.Common.ProjMgmt.Model
                 {
                     foreach (WeakReference wr in m_projectCache.Values)
                     {
-                        projects.Add((CyPrjMgmtProject)wr.Target);
+                        CyPrjMgmtProject prj = wr.Target as CyPrjMgmtProject;
+                        if (prj != null)
+                        {
+                            projects.Add(prj);
+                        }
                     }
                 }
                 return projects;
@@ -1246,7 +1253,10 @@ namespace NorleNo.Common.ProjMgmt.Model
             var prjInst = new CyPrjMgmtProjectPrivoNoExe(absName, device);
             FinishLoad(prjInst);
 
-            m_framework.DocumentManager.AddOpenedFile(prjInst, CyErr.Ok);
+            if (m_framework != null)
+            {
+                m_framework.DocumentManager.AddOpenedFile(prjInst, CyErr.Ok);
+            }
 
             // One processor gets plain source and header folders. Several get per-processor
             // folders plus a shared one. With zero processors neither branch runs, and only the
@@ -1325,7 +1335,10 @@ namespace NorleNo.Common.ProjMgmt.Model
             // The folder name is read before the project is closed, and then the whole folder is
             // deleted recursively.
             var virtDir = project.VirtualDirectoryName;
-            m_framework.DocumentManager.Close(project);
+            if (m_framework != null)
+            {
+                m_framework.DocumentManager.Close(project);
+            }
             CyDirectory.Delete(virtDir, true);
             return new CyRsltOrErr<CyPrjMgmtProject>(err);
         }
