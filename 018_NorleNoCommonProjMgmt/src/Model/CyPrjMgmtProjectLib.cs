@@ -248,12 +248,13 @@ namespace NorleNo.Common.ProjMgmt.Model
             }
 
             List<string> newRFDList = new List<string>();
-            // Only entries with the toolchain's object extension are compared. Other recorded
-            // dependencies for the target are ignored here, because they are checked by
-            // DepsUpToDate.
+            // Only entries with the toolchain's object extension, or with the extension of an
+            // expected input, are compared. Other recorded dependencies for the target are
+            // ignored here, because they are checked by DepsUpToDate.
             foreach (string rfd in rfds)
             {
-                if (CyBasic.StringEqual(objExt, Path.GetExtension(rfd)))
+                if (CyBasic.StringEqual(objExt, Path.GetExtension(rfd)) ||
+                    objFilesList.Any(f => CyBasic.StringEqual(Path.GetExtension(f), Path.GetExtension(rfd))))
                 {
                     newRFDList.Add(rfd);
                 }
