@@ -77,7 +77,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                     // more copy-local configs share a name. The lookup always finds a list when
                     // the file is copy-local; a config that is not copy-local is never added to
                     // the dictionary.
-                    newFilePath = configNamesToFile[fileNameLower].Count > 1
+                    newFilePath = curFile.CopyLocal && configNamesToFile[fileNameLower].Count > 1
                                                            ? GetUniqePathForRefFile(DirectoryName, curFile, configNamesToFile[fileNameLower])
                                                            : DirectoryName.Append(otherName);
                     if (newFilePath.IsNotOk)
@@ -266,13 +266,16 @@ namespace NorleNo.Common.ProjMgmt.Model
                             error = new CyErr("Error copying new build files into the project. In many cases a rebuild will correct this.  Please try again.");
                         }
                     }
+                    if (error.IsNotOk)
+                    {
+                        return error;
+                    }
                 }
 
                 userParentFolder.SetHidden = false;
                 parentFolder = userParentFolder;
             }
-            // Returns Ok even when the case-change rename failed; that error is not passed to the
-            // caller.
+            // A failed case-change rename returns its error above and is passed to the caller.
             return CyErr.Ok;
         }
 
@@ -702,16 +705,17 @@ namespace NorleNo.Common.ProjMgmt.Model
 
             // The customizer build runs first, since it may change inputs that the up-to-date
             // check reads.
+            bool genForFutureTime = false;
             if (IsCodeGenUpToDate() == CyPrjMgmtBuildStatus.TimeStampFromFuture)
             {
-                prj.TimeUpdateMayNeeded(CyApp.CurrentMsgMgr);
+                genForFutureTime = prj.TimeUpdateMayNeeded(CyApp.CurrentMsgMgr) == CyStsMsgDisp.CyDialogResult.YES;
             }
 
             string codeGenMsg;
 
-            // TimeStampFromFuture is treated as up to date: only a warning is given and generation
-            // is skipped.
-            if (IsCodeGenUpToDate() != CyPrjMgmtBuildStatus.OutOfDate)
+            // TimeStampFromFuture is treated as up to date unless the user answered Yes to
+            // generate code.
+            if (!genForFutureTime && IsCodeGenUpToDate() != CyPrjMgmtBuildStatus.OutOfDate)
             {
                 codeGenMsg = CyPrjMgmtResource.CodeGenerationUpToDate;
                 CyPrjMgr.BuildStsMsgWriter.WriteLine(codeGenMsg);
