@@ -443,9 +443,8 @@ namespace NorleNo.Common.ProjMgmt.Model
             {
                 CyComponentMaster componentMaster = this.Library.GetComponentMaster(compWithLib, new DralaZaelector(SelectedDevice));
                 CyRsltOrErr<CyPrjMgmtProject> project = factory.GetProjectInstanceFromPath(componentMaster.ComponentDir);
-                // This tests the dependency analysis result, not whether the project lookup
-                // succeeded. project.Value is read in either case.
-                if (analysisErr.IsOk)
+                // Components whose directory does not resolve to a project are left out.
+                if (project.IsOk)
                 {
                     if (sortedLibToComp.ContainsKey(project.Value))
                     {
