@@ -415,15 +415,14 @@ namespace NorleNo.Common.ProjMgmt.Model
             foreach (CyPrjMgmtFile file in GetGeneratedFiles())
             {
                 // Only non-buildable generated files other than ".h" headers are checked here. The
-                // File.Exists test is negated, so the timestamp is read only for names that do not
-                // exist on disk.
+                // timestamp is read only for names that exist on disk.
                 if (!file.BuildType.IsBuildableFileType && 
                     (Path.GetExtension(file.DisplayName) != ".h") &&
-                    !File.Exists(file.VirtualName))
+                    File.Exists(file.VirtualName))
                 {
-                    // A file time that is earlier than or equal to the output time makes the link
-                    // count as out of date.
-                    if (File.GetLastWriteTimeUtc(file.VirtualName).CompareTo(outputFileTime) <= 0)
+                    // A file time that is later than the output time makes the link count as out
+                    // of date.
+                    if (File.GetLastWriteTimeUtc(file.VirtualName).CompareTo(outputFileTime) > 0)
                         return false;
                 }
             }
