@@ -375,7 +375,8 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// <summary>
         /// Rearranges the per-core folders and main files when the number of usable processors
         /// changes between one and many. Any other change does nothing. Every exception is
-        /// swallowed, so a partial rearrangement is possible and is not reported to the caller.
+        /// written to the build status output and not rethrown, so a partial rearrangement is
+        /// possible and is not returned to the caller.
         /// </summary>
         private void UpdateCoreSpecificFolders(ICyDcDevice newDevice)
         {
@@ -567,8 +568,9 @@ namespace NorleNo.Common.ProjMgmt.Model
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                CyPrjMgr.BuildStsMsgWriter.WriteLine(ex.Message);
             }
         }
 
@@ -633,10 +635,13 @@ namespace NorleNo.Common.ProjMgmt.Model
             if (info.CopyLocal)
             {
                 err = generatedFilePath.Copy(newFilePath, copyFlags);
-                // The file is made writable and stamped with the current UTC time even if the copy
-                // failed.
-                newFilePath.MakeWriteable();
-                newFilePath.SetLastWriteTimeUtc(DateTime.UtcNow);
+                // The file is made writable and stamped with the current UTC time only when the
+                // copy succeeded.
+                if (err.IsOk)
+                {
+                    newFilePath.MakeWriteable();
+                    newFilePath.SetLastWriteTimeUtc(DateTime.UtcNow);
+                }
 
                 if (err.IsNotOk)
                 {
