@@ -272,9 +272,8 @@ namespace NorleNo.Common.ProjMgmt.Model
          {
             if (XmlNodeType.Element != nodeType)
             {
-                // This reports EndElement as the expected node type even though the check is for
-                // Element.
-                throw new CyXmlUnexpectedNodeType(nodeType.ToString(), XmlNodeType.EndElement.ToString(), reader.Depth);
+                // This reports Element as the expected node type, matching the check above.
+                throw new CyXmlUnexpectedNodeType(nodeType.ToString(), XmlNodeType.Element.ToString(), reader.Depth);
             }
 
             if (reader.LocalName != "projects")
