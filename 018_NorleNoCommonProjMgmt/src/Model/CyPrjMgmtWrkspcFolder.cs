@@ -32,17 +32,18 @@ namespace NorleNo.Common.ProjMgmt.Model
             // Projects are kept as unloaded placeholders here, so each needs this folder set as
             // its parent before the folder is returned.
             CyErr result = newObject.DeserializationCleanup(parent, serializedData);
-            if (result.IsOk)
+            if (result.IsNotOk)
             {
-                foreach (var unloadedPrj in newObject.m_unloadedProjects)
+                return new CyRsltOrErr<CyPrjMgmtWrkspcFolder>(result);
+            }
+            foreach (var unloadedPrj in newObject.m_unloadedProjects)
+            {
+                result = unloadedPrj.SetParent(newObject);
+                // Stops at the first project whose parent cannot be set and returns that error
+                // instead of the folder.
+                if (result.IsNotOk)
                 {
-                    result = unloadedPrj.SetParent(newObject);
-                    // Stops at the first project whose parent cannot be set and returns that error
-                    // instead of the folder.
-                    if (result.IsNotOk)
-                    {
-                        return new CyRsltOrErr<CyPrjMgmtWrkspcFolder>(result);
-                    }
+                    return new CyRsltOrErr<CyPrjMgmtWrkspcFolder>(result);
                 }
             }
             return new CyRsltOrErr<CyPrjMgmtWrkspcFolder>(newObject);
@@ -75,6 +76,10 @@ namespace NorleNo.Common.ProjMgmt.Model
             foreach (var item in serializedData.Folders)
             {
                 var deserialized = CyPrjMgmtXmlSerializationTools.RestoreObject<CyPrjMgmtWrkspcFolder>(this, item);
+                if (deserialized.IsNotOk)
+                {
+                    continue;
+                }
                 CyPrjMgmtWrkspcFolder folder = deserialized.Value;
                 // Nested folders and files are added with the same flag pair, which differs from
                 // the one used when items are added interactively.
@@ -85,6 +90,10 @@ namespace NorleNo.Common.ProjMgmt.Model
             foreach (var item in serializedData.Files)
             {
                 var deserialized = CyPrjMgmtXmlSerializationTools.RestoreObject<CyPrjMgmtFile>(this, item);
+                if (deserialized.IsNotOk)
+                {
+                    continue;
+                }
                 CyPrjMgmtFile newFile = deserialized.Value;
                 AddItem(newFile, true, false);
             }
