@@ -142,6 +142,11 @@ namespace NorleNo.Common.ProjMgmt.Model
             // enumerated.
             foreach (string dependency in dependencies)
             {
+                if (CyBasic.StringEqual(project, dependency))
+                {
+                    return new CyErr(String.Format("Dependency for {0} is illegal:  Cannot add dependency on self", project));
+                }
+
                 // The whole new sequence is passed along so the walk skips projects that are
                 // themselves in it. Those get their own pass of this loop.
                 err = CheckDependency(project, dependency, dependencies);
