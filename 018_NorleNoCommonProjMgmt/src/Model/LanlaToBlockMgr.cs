@@ -351,7 +351,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             {
                 if (!newBlockDirExisted)
                 {
-                    CyDirectory.Delete(block.CanonicalDir);
+                    CyDirectory.Delete(block.CanonicalName);
                 }
                 return null;
             }
