@@ -198,11 +198,17 @@ namespace NorleNo.Common.ProjMgmt.Model
             GetLoadableFlashStartEndBytes(loadable, out flashStart, out flashEnd);
             uint flashSize = flashEnd - flashStart + 1u;
             CyBootloaderData bootloaderData = loadable.GetBootloaderData(VirtualDirectoryName);
+            if (bootloaderData == null || !bootloaderData.IsValid)
+            {
+                start = flashStart;
+                end = flashEnd;
+                return;
+            }
             uint appSize = (uint)((long)flashSize / bootloaderData.ApplicationImages);
             uint rowSize = SelectedDevice.DeviceParams.FlashRowSizeBytes;
-            // Each slot is rounded up to a whole number of flash rows so that every image starts
-            // on a row boundary. For example, 1000 bytes with 256-byte rows becomes 1024.
-            appSize = (appSize + rowSize - 1u) / rowSize * rowSize;
+            // Each slot is rounded down to a whole number of flash rows so that every image starts
+            // on a row boundary. For example, 1000 bytes with 256-byte rows becomes 768.
+            appSize = appSize / rowSize * rowSize;
             // Slots are laid out back to back from the loadable flash start. appNum 0 is the first
             // slot.
             start = (uint)((long)flashStart + (long)appSize * appNum);
