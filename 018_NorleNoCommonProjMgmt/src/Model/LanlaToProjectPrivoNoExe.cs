@@ -476,15 +476,17 @@ namespace NorleNo.Common.ProjMgmt.Model
         {
             int ai = DEFAULT_APPLICATION_IMAGES;
             // Only loadable variations read the image count from the bootloader data; all others
-            // report one image. The error from GetBootloadableData is ignored, so a failed read
-            // still dereferences boot.
+            // report one image. A failed read of the bootloadable data also reports one image.
             if (this.BuildVariation == DralaLixProjectVariation.LoadableAndBootloader ||
                 this.BuildVariation == DralaLixProjectVariation.Loadable)
             {
                 CyBootloadableBuildData boot;
-                this.GetBootloadableData(out boot);
-                var data = boot.GetBootloaderData(this.VirtualDirectoryName);
-                ai = data.ApplicationImages;
+                var err = this.GetBootloadableData(out boot);
+                if (err.IsOk)
+                {
+                    var data = boot.GetBootloaderData(this.VirtualDirectoryName);
+                    ai = data.ApplicationImages;
+                }
             }
             return ai;
         }
