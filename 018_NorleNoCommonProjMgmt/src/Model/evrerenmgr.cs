@@ -191,13 +191,13 @@ namespace NorleNo.Common.ProjMgmt.Model
                             // Despite its name, this flag is true only while every copy succeeds;
                             // a missing report or fitter database also counts as a failure.
                             bool hasErrors = true;
-                            string reportFile = Path.Combine(codeGenDir, proj.GetReportFileName());
+                            string reportFile = Path.Combine(genDir, proj.GetReportFileName());
                             hasErrors &= CopyFileToProjDir(proj, reportFile);
 
-                            string fitterDbFile = Path.Combine(codeGenDir, proj.GetFitterDBFileName());
+                            string fitterDbFile = Path.Combine(genDir, proj.GetFitterDBFileName());
                             hasErrors &= CopyFileToProjDir(proj, fitterDbFile);
 
-                            string cddFile = Path.Combine(codeGenDir, proj.GetComponentDebugFileName());
+                            string cddFile = Path.Combine(genDir, proj.GetComponentDebugFileName());
                             if (File.Exists(cddFile))
                             {
                                 hasErrors &= CopyFileToProjDir(proj, cddFile);
@@ -209,7 +209,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                                 CyFile.DeleteIfExists(Path.Combine(proj.VirtualDirectoryName, Path.GetFileName(cddFile)));
                             }
 
-                            cddFile = Path.Combine(codeGenDir, proj.GetSvdFileName()); 
+                            cddFile = Path.Combine(genDir, proj.GetSvdFileName()); 
                             if (File.Exists(cddFile))
                             {
                                 hasErrors &= CopyFileToProjDir(proj, cddFile);
@@ -219,7 +219,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                                 CyFile.DeleteIfExists(Path.Combine(proj.VirtualDirectoryName, Path.GetFileName(cddFile)));
                             }
 
-                            string timingFile = Path.Combine(codeGenDir, proj.GetTimingReportName());
+                            string timingFile = Path.Combine(genDir, proj.GetTimingReportName());
                             if (File.Exists(timingFile))
                             {
                                 hasErrors &= CopyFileToProjDir(proj, timingFile);
@@ -330,9 +330,10 @@ namespace NorleNo.Common.ProjMgmt.Model
             {
                 try
                 {
-                    TextReader Fin = new StreamReader(depsFile);
-                    warpDeps.ReadMakefile(Fin);
-                    Fin.Close();
+                    using (TextReader Fin = new StreamReader(depsFile))
+                    {
+                        warpDeps.ReadMakefile(Fin);
+                    }
                 }
                 catch (Exception e)
                 {
