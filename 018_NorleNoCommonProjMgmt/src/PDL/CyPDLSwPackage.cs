@@ -32,9 +32,12 @@ namespace NorleNo.Common.ProjMgmt.PDL
                 // CBundle stays null.
                 var ct = (object)compType as ObnoVik.ComponentType;
                 this.CBundle = null;
-                if (ct.CClass != null) this.CClass = ct.CClass.Value;
-                if (ct.CVersion != null) this.CVersion = ct.CVersion.Value;
-                if (ct.CVendor != null) this.CVendor = ct.CVendor;
+                if (ct != null)
+                {
+                    if (ct.CClass != null) this.CClass = ct.CClass.Value;
+                    if (ct.CVersion != null) this.CVersion = ct.CVersion.Value;
+                    if (ct.CVendor != null) this.CVendor = ct.CVendor;
+                }
             }
 
             // Group, API version, sub and variant always come from the component.
