@@ -431,7 +431,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
                         incompatible = true;
                         break;
                     case ObnoVik.ConditionType.Criteria.require:
-                        if (pdscVersion < valVersion) 
+                        if (pdscVersion > valVersion) 
                             return false;
 
                         accepted = true;
