@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Xml;
 using NorleNo.Common.Base;
 
@@ -81,9 +82,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
             {
                 writer.WriteStartElement(elementName);
 
-                // Only __dp, __ap, svd and Pname are written back; address, Punit and
-                // defaultResetSequence are read by Parse but never emitted, so they are lost on a
-                // parse/write round trip.
+                // Every attribute read by Parse is written back when it is set.
                 if (_DP != null)
                 {
                     writer.WriteAttributeString(ATTRIBUTE_dp, _DP.ToString());
@@ -94,6 +93,11 @@ namespace NorleNo.Common.ProjMgmt.PDL
                     writer.WriteAttributeString(ATTRIBUTE_ap, _AP.ToString());
                 }
 
+                if (Address != null)
+                {
+                    writer.WriteAttributeString(ATTRIBUTE_address, Address.ToString());
+                }
+
                 if (SVD != null)
                 {
                     writer.WriteAttributeString(ATTRIBUTE_svd, SVD);
@@ -102,6 +106,16 @@ namespace NorleNo.Common.ProjMgmt.PDL
                 if (PName != null)
                 {
                     writer.WriteAttributeString(ATTRIBUTE_Pname, PName.Value);
+                }
+
+                if (PUnit != null)
+                {
+                    writer.WriteAttributeString(ATTRIBUTE_Punit, PUnit.ToString());
+                }
+
+                if (DefaultResetSequence != null)
+                {
+                    writer.WriteAttributeString(ATTRIBUTE_defaultResetSequence, DefaultResetSequence);
                 }
 
                 // Every child element is written back under the name "datapatch", whatever name it
@@ -808,12 +822,12 @@ namespace NorleNo.Common.ProjMgmt.PDL
 
                 string type = element.HasAttribute(ATTRIBUTE_type) ? element.Attributes[ATTRIBUTE_type].Value : null;
 
-                // decimal.Parse and int.Parse use the current culture, so a value like "1.5" can
-                // fail or change meaning where the comma is the decimal separator.
-                decimal? m = element.HasAttribute(ATTRIBUTE_m) ? new decimal?(decimal.Parse(element.Attributes[ATTRIBUTE_m].Value)) : null;
-                decimal? n = element.HasAttribute(ATTRIBUTE_n) ? new decimal?(decimal.Parse(element.Attributes[ATTRIBUTE_n].Value)) : null;
+                // decimal.Parse and int.Parse use the invariant culture, so a value like "1.5" reads
+                // the same on every machine.
+                decimal? m = element.HasAttribute(ATTRIBUTE_m) ? new decimal?(decimal.Parse(element.Attributes[ATTRIBUTE_m].Value, CultureInfo.InvariantCulture)) : null;
+                decimal? n = element.HasAttribute(ATTRIBUTE_n) ? new decimal?(decimal.Parse(element.Attributes[ATTRIBUTE_n].Value, CultureInfo.InvariantCulture)) : null;
                 string name = element.HasAttribute(ATTRIBUTE_name) ? element.Attributes[ATTRIBUTE_name].Value : null;
-                int? count = element.HasAttribute(ATTRIBUTE_count) ? new int?(int.Parse(element.Attributes[ATTRIBUTE_count].Value)) : null;
+                int? count = element.HasAttribute(ATTRIBUTE_count) ? new int?(int.Parse(element.Attributes[ATTRIBUTE_count].Value, CultureInfo.InvariantCulture)) : null;
 
                 return new DeviceFeatureType(pName, type, m, n, name, count);
             }
