@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Xml;
 
 namespace NorleNo.Common.ProjMgmt.PDL
@@ -28,13 +29,12 @@ namespace NorleNo.Common.ProjMgmt.PDL
                 writer.WriteAttributeString(ATTRIBUTE_type, Type);
                 if (M != null)
                 {
-                    // ToString uses the current culture, so it must match the culture used when
-                    // the value was parsed.
-                    writer.WriteAttributeString("m", M.ToString());
+                    // ToString uses the invariant culture, as Parse does.
+                    writer.WriteAttributeString("m", M.Value.ToString(CultureInfo.InvariantCulture));
                 }
                 if (N != null)
                 {
-                    writer.WriteAttributeString("n", N.ToString());
+                    writer.WriteAttributeString("n", N.Value.ToString(CultureInfo.InvariantCulture));
                 }
                 if (Name != null)
                 {
@@ -84,12 +84,11 @@ namespace NorleNo.Common.ProjMgmt.PDL
                 // reading Value throws NullReferenceException. Every other attribute is optional
                 // and becomes null when absent.
                 string featureType = (string)element.Attributes[ATTRIBUTE_type].Value;
-                // decimal.Parse and the later M.ToString() both use the current culture. A file
-                // therefore reads back as written only under a culture with the same decimal
-                // separator. A malformed number throws FormatException rather than being treated
-                // as absent.
-                decimal? m = element.HasAttribute(ATTRIBUTE_m) ? decimal.Parse(element.Attributes[ATTRIBUTE_m].Value) : (decimal?)null;
-                decimal? n = element.HasAttribute(ATTRIBUTE_n) ? decimal.Parse(element.Attributes[ATTRIBUTE_n].Value) : (decimal?)null;
+                // decimal.Parse and the later ToString both use the invariant culture. A file
+                // therefore reads back as written whatever the current culture. A malformed number
+                // throws FormatException rather than being treated as absent.
+                decimal? m = element.HasAttribute(ATTRIBUTE_m) ? decimal.Parse(element.Attributes[ATTRIBUTE_m].Value, CultureInfo.InvariantCulture) : (decimal?)null;
+                decimal? n = element.HasAttribute(ATTRIBUTE_n) ? decimal.Parse(element.Attributes[ATTRIBUTE_n].Value, CultureInfo.InvariantCulture) : (decimal?)null;
                 string name = element.HasAttribute(ATTRIBUTE_name) ? (string)element.Attributes[ATTRIBUTE_name].Value : null;
                 return new BoardFeatureType(featureType, m, n, name);
             }
@@ -104,11 +103,11 @@ namespace NorleNo.Common.ProjMgmt.PDL
                 writer.WriteAttributeString(ATTRIBUTE_type, Type);
                 if (M != null)
                 {
-                    writer.WriteAttributeString(ATTRIBUTE_m, M.ToString());
+                    writer.WriteAttributeString(ATTRIBUTE_m, M.Value.ToString(CultureInfo.InvariantCulture));
                 }
                 if (N != null)
                 {
-                    writer.WriteAttributeString(ATTRIBUTE_n, N.ToString());
+                    writer.WriteAttributeString(ATTRIBUTE_n, N.Value.ToString(CultureInfo.InvariantCulture));
                 }
                 if (Name != null)
                 {
