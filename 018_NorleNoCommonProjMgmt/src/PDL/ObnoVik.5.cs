@@ -384,6 +384,10 @@ namespace NorleNo.Common.ProjMgmt.PDL
                 {
                     writer.WriteAttributeString(ATTRIBUTE_Capiversion, CApiVersion.Value);
                 }
+                if (Instances != null)
+                {
+                    writer.WriteAttributeString(ATTRIBUTE_instances, Instances.Value.ToString());
+                }
                 writer.WriteEndElement();
             }
             #endregion
@@ -685,7 +689,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
                 var category = Category;
                 // The value 0 is not written, so a book read without a category attribute is
                 // written back without one.
-                if (category != (BoardBookCategoryEnum?)0 || category == null)
+                if (category != null && category != (BoardBookCategoryEnum?)0)
                 {
                     writer.WriteAttributeString(ATTRIBUTE_category, ConvertBoardBookCategoryEnumToString(Category.Value));
                 }
