@@ -689,8 +689,8 @@ namespace NorleNo.Common.ProjMgmt.PDL
             }
 
             /// <summary>
-            /// Target, Options and Files must all be non-null here. Each is dereferenced without a
-            /// check and throws NullReferenceException if its child element was missing on parse.
+            /// Target, Options and Files are each written only when non-null, so a child element
+            /// that was missing on parse is left out of the output.
             /// </summary>
             public void GenerateXml(string elementName, XmlWriter writer)
             {
@@ -708,10 +708,19 @@ namespace NorleNo.Common.ProjMgmt.PDL
                     writer.WriteAttributeString(ATTRIBUTE_documentation, Documentation);
                 }
 
-                Target.GenerateXml(ELEMENT_NAME_target, writer);
-                Options.GenerateXml(ELEMENT_NAME_options, writer);
+                if (Target != null)
+                {
+                    Target.GenerateXml(ELEMENT_NAME_target, writer);
+                }
+                if (Options != null)
+                {
+                    Options.GenerateXml(ELEMENT_NAME_options, writer);
+                }
 
-                Files.GenerateXml(ELEMENT_NAME_files, writer);
+                if (Files != null)
+                {
+                    Files.GenerateXml(ELEMENT_NAME_files, writer);
+                }
                 writer.WriteEndElement();
             }
         }
