@@ -703,10 +703,15 @@ namespace NorleNo.Common.ProjMgmt.PDL
                             case ELEMENT_NAME_gpdsc:
                                 gpdsc = GpdscFileType.Parse(e);
                                 break;
-                            // Each project_files element adds one entry to projectFiles, so the
-                            // list grows with every occurrence of the wrapper.
+                            // Each element child of a project_files wrapper adds one entry to
+                            // projectFiles; other nodes are skipped.
                             case ELEMENT_NAME_project_files:
-                                projectFiles.Add(FileType.Parse(e));
+                                foreach (System.Xml.XmlNode projectFileNode in e.ChildNodes)
+                                {
+                                    System.Xml.XmlElement projectFileElement = projectFileNode as System.Xml.XmlElement;
+                                    if (null != projectFileElement)
+                                        projectFiles.Add(FileType.Parse(projectFileElement));
+                                }
                                 break;
                             // Only element children of files become GeneratorFileType entries;
                             // text, comments and whitespace nodes are skipped. Child names are not
