@@ -57,7 +57,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
             config,
             copy,
             template,
-            [DebuggerDisplay( "interface" )]
+            [Description( "interface" )]
             Interface,
         }
 
@@ -963,8 +963,8 @@ namespace NorleNo.Common.ProjMgmt.PDL
         /// </remarks>
         public class FileOrGroup
         {
-            private const string ELEMENT_NAME_file  = "build";
-            private const string ELEMENT_NAME_group = "memory";
+            private const string ELEMENT_NAME_file  = "file";
+            private const string ELEMENT_NAME_group = "group";
 
             public readonly ProjectFileType File;
             public readonly GroupType Group;
