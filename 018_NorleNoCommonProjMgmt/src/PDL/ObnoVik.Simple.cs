@@ -568,9 +568,18 @@ namespace NorleNo.Common.ProjMgmt.PDL
             public void GenerateXml(string elementName, System.Xml.XmlWriter writer)
             {
                 writer.WriteStartElement(elementName);
-                this.Packages.GenerateXml(ELEMENT_NAME_packages, writer);
-                this.Languages.GenerateXml(ELEMENT_NAME_languages, writer);
-                this.Compilers.GenerateXml(ELEMENT_NAME_compilers, writer);
+                if (this.Packages != null)
+                {
+                    this.Packages.GenerateXml(ELEMENT_NAME_packages, writer);
+                }
+                if (this.Languages != null)
+                {
+                    this.Languages.GenerateXml(ELEMENT_NAME_languages, writer);
+                }
+                if (this.Compilers != null)
+                {
+                    this.Compilers.GenerateXml(ELEMENT_NAME_compilers, writer);
+                }
                 writer.WriteEndElement();
             }
         }
