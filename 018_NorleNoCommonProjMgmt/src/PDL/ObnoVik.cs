@@ -522,12 +522,12 @@ namespace NorleNo.Common.ProjMgmt.PDL
                 // follow content on an open element.
                 writer.WriteAttributeString(ATTRIBUTE_schemaVersion, SchemaVersion.Value);
 
-                // Name, Vendor, Description, Url and Releases are written without a null check,
-                // while the optional parts below are written only when present.
+                // Name, Vendor, Description and Releases are written without a null check, Url is
+                // written empty when absent, while the optional parts below are written only when present.
                 writer.WriteElementString(ELEMENT_NAME_name, Name.Value);
                 writer.WriteElementString(ELEMENT_NAME_vendor, Vendor.Value);
                 writer.WriteElementString(ELEMENT_NAME_description, Description);
-                writer.WriteElementString(ELEMENT_NAME_url, Url.ToString());
+                writer.WriteElementString(ELEMENT_NAME_url, Url == null ? string.Empty : Url.ToString());
                 if (SupportContact != null)
                 {
                     writer.WriteElementString(ELEMENT_NAME_supportContact, SupportContact);
