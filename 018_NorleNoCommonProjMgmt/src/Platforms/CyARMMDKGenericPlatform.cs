@@ -232,7 +232,7 @@ namespace NorleNo.Common.ProjMgmt.Platforms {
 
             // Trailing separators are trimmed so the parent is found correctly. For example,
             // "C:\Keil\ARM\BIN40\" gives the parent "C:\Keil\ARM".
-            string genericPlatformLoc = GetBinDir.TrimEnd(seps);
+            string genericPlatformLoc = (GetBinDir ?? String.Empty).TrimEnd(seps);
             int final_sep = genericPlatformLoc.LastIndexOfAny(seps);
             // A path with no separator yields no variables at all, not even the bin directory.
             if (final_sep >= 0) {
