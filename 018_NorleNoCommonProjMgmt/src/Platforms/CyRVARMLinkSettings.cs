@@ -160,7 +160,7 @@ namespace NorleNo.Common.ProjMgmt.Platforms
                 string scatterFile = this.GetScatterFile(privonoProj);
                 // Resolves the scatter path against the project directory so the linker does not
                 // depend on its working directory.
-                scatterFile = CyApp.GetCurrentApp().PathUtil.CreatePersistent(scatterFile, proj.CanonicalDir);
+                scatterFile = System.IO.Path.GetFullPath(System.IO.Path.Combine(proj.CanonicalDir, scatterFile));
                 CyPlatform platform = proj.GetCurrentPlatform();
 
                 argsList.AddRange(CyRVARMLinkSettings.DEFAULT_EXTRA_ARGS);
