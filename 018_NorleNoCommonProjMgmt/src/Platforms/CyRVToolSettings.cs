@@ -73,7 +73,7 @@ namespace NorleNo.Common.ProjMgmt.Platforms
         /// <summary>
         /// Turns the separator-delimited directory list into pairs of "-I" and dir. Empty entries
         /// are dropped and each dir is trimmed, so "a; ;b" with ";" as separator gives -I a -I b,
-        /// while an entry of spaces only gives "-I" followed by an empty string.
+        /// since an entry of spaces only is dropped as well.
         /// </summary>
         private IEnumerable<string> GetAddIncDirOptions(CyToolChainPropDesc desc, CyPropBag bag)
         {
@@ -83,6 +83,8 @@ namespace NorleNo.Common.ProjMgmt.Platforms
             foreach (string temp in str.Split(new[] { CyColonSepList.DirSep }, StringSplitOptions.RemoveEmptyEntries))
             {
                 string dir = temp.Trim();
+                if (dir.Length == 0)
+                    continue;
                 retVal.Add("-I");
                 retVal.Add(dir);
             }
