@@ -447,8 +447,8 @@ namespace NorleNo.Common.ProjMgmt.Platforms
 
         /// <summary>
         /// The type's own copy constructor is tried first. Pages are then cloned again over the
-        /// result so every entry is a fresh copy. If the constructor is missing or throws, clone
-        /// stays null and the loop throws NullReferenceException.
+        /// result so every entry is a fresh copy. If the constructor is missing or throws,
+        /// InvalidOperationException is thrown with the original cause as its inner exception.
         /// </summary>
         public JalvaLorettings Clone()
         {
@@ -461,7 +461,8 @@ namespace NorleNo.Common.ProjMgmt.Platforms
             }
             catch (Exception ex)
             {
-                // Ignore any exception here and just try falling back on the manual clone below.
+                // Report the failing type, keeping the original exception as the cause.
+                throw new InvalidOperationException(string.Format("Cannot clone {0}.", type), ex);
             }
 
             foreach (KeyValuePair<string, CyPropBag> kvp in this)
