@@ -23,7 +23,7 @@ public static partial class prj {
         CyStsMsgMgr msgMgr) {
 
         // The {0} placeholder in this text and any localized replacement have to stay in step with
-        // the String.Format call below, which passes no arguments.
+        // the String.Format call below, which passes an empty string for it.
         const
         string            msg = "The given folder already contains the application project {0}. If you want to overwrite, click \"OK.\" If you want to re-export the project, click \"Cancel\" and use the \"Merge into existing application\" option.";
 
@@ -39,7 +39,7 @@ public static partial class prj {
         string  msgDesc = msgMgr.GetLocalizedDesc("prj", "M0205", help);
 
         string
-        msgId = String.Format(msgSum);
+        msgId = String.Format(msgSum, String.Empty);
 
         CyDocLoc    docLoc;
         string      docMsg = msgMgr.CyFormatMsg(out docLoc, "prj", "M0205", CyStsMsgFormat.PATH, msgId);
