@@ -428,8 +428,8 @@ namespace NorleNo.Common.ProjMgmt.Templates
             // Typing is only tracked under AddToCurrentWksp; for the other actions the location
             // stays false so switching actions keeps restoring the cached text.
             protected set
-            { // only set user entered text if it's update to current workspace
-                if (m_currentAction == CyWkspAction.AddToCurrentWksp)
+            { // only mark user entered text if it's update to current workspace; clearing always applies
+                if (m_currentAction == CyWkspAction.AddToCurrentWksp || !value)
                 {
                     base.UserEnteredText = value;
                 }
