@@ -408,7 +408,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
                 try {
                     // Each symbol gets address zero and type T under a "#<SYMDEFS>#" header. Only
                     // symbols whose build type matches this context are written. Write failures
-                    // are silently ignored.
+                    // are reported as build errors.
                     using (var writer = new StreamWriter(symdefsFilePath.ToString(), false)) {
                         writer.WriteLine("#<SYMDEFS>#");
                         foreach (var codeSharingArchive in exportingProject.GetExportedCodeShareArchives()) {
@@ -424,7 +424,9 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
                             }
                         }
                     }
-                } catch (Exception) { }
+                } catch (Exception e) {
+                    bse.UnableToOpenFileForWrite(CyApp.Current.MessageManager, symdefsFilePath.ToString(), e.Message);
+                }
 
                 var linkerArgFolder = CyAbsPath.Convert(GetExpandedOutputDir(proj, context, string.Empty)).Value;
                 var intSymdefsFileSource = exportingProject.GenArchitectureDir.Append(SYMDEFS_FILE_NAME).Value;
@@ -432,11 +434,14 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
                 // The copy reads from the project's architecture directory, not the file just
                 // written in dir, and it runs even when the write above failed.
                 CyFile.Copy(intSymdefsFileSource.ToString(), intSymdefsFileTarget.ToString(), true);
+                string linkerArgsPath = dir.Append(LINKER_ARGS_FILE_NAME).Value.ToString();
                 try {
-                    using (var writer = new StreamWriter(dir.Append(LINKER_ARGS_FILE_NAME).Value.ToString(), false)) {
+                    using (var writer = new StreamWriter(linkerArgsPath, false)) {
                         writer.WriteLine(string.Join(" ", CyArmMdkSettings.GenerateCodeSharingExportArgs(exportingProject)));
                     }
-                } catch (Exception) { }
+                } catch (Exception e) {
+                    bse.UnableToOpenFileForWrite(CyApp.Current.MessageManager, linkerArgsPath, e.Message);
+                }
             }
             // The base implementation runs for every project, exporting or not.
             base.GenerateCodeSharingExportLinkerFiles(proj, context, dir);
