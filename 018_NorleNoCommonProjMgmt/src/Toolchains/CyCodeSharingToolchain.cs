@@ -112,11 +112,12 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
                 if(codeShareArchives != null)
                 {
                     // Write out a symbol lists
+                    string currentPath = symListPath.ToString();
                     try
                     {
                         // The rename list is opened only after the symbol list closes cleanly, so
                         // an error in the first file means the second is not rewritten.
-                        using (StreamWriter writer = new StreamWriter(symListPath.ToString(), false))
+                        using (StreamWriter writer = new StreamWriter(currentPath, false))
                         {
                             foreach (CyCodeSharingArchive codeShareData in codeShareArchives)
                             {
@@ -139,7 +140,8 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
                         }
 
                         // Write out rename syms symbols
-                        using (StreamWriter writer = new StreamWriter(renameSymPath.ToString(), false))
+                        currentPath = renameSymPath.ToString();
+                        using (StreamWriter writer = new StreamWriter(currentPath, false))
                         {
                             foreach (CyCodeSharingArchive codeShareData in codeShareArchives)
                             {
@@ -158,7 +160,11 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
                             }
                         }
                     }
-                    catch (Exception) { }
+                    catch (Exception e)
+                    {
+                        CyStsMsgMgr manager = CyApp.Current.MessageManager;
+                        bse.UnableToOpenFileForWrite(manager, currentPath, e.Message);
+                    }
                 }
             }
         }
