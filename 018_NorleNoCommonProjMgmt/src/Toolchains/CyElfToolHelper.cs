@@ -169,13 +169,13 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
         #region Postprocessing
         /// <summary>
         /// Returns true only when the hex file exists and no ELF is newer than it. Equal timestamps
-        /// count as up to date. If the hex file can't be read, the result stays true. If any ELF
+        /// count as up to date. If the hex file can't be read, the result is false. If any ELF
         /// can't be read, the result is false.
         /// </summary>
         private static bool CheckHexUpToDate(string hexFile, IEnumerable<string> elfFiles)
         {
             var hexFileModifiedTime = new DateTime();
-            bool buildStatus = true;
+            bool buildStatus = false;
 
             var retErr = CyFile.GetLastWriteTimeUtc(hexFile, out hexFileModifiedTime);
             if (retErr.IsOK)
