@@ -56,17 +56,17 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
         {
             if (ToolChain.IsGeneric)
             {
-                // One plug-in throwing stops the loop, so later plug-ins in the list are skipped.
-                try
+                // Each plug-in is called on its own, so one throwing does not skip the later ones.
+                foreach (ICyPlugin plugin in m_versionSpecificToolchainPluginList)
                 {
-                    foreach (ICyPlugin plugin in m_versionSpecificToolchainPluginList)
+                    try
                     {
                         plugin.PostPluginsLoadedInit();
                     }
-                }
-                catch (System.Exception)
-                {
-
+                    catch (System.Exception ex)
+                    {
+                        System.Diagnostics.Trace.TraceError(ex.ToString());
+                    }
                 }
             }
         }
@@ -90,12 +90,15 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
                 {
                     foreach (ICyPlugin plugin in m_versionSpecificToolchainPluginList)
                     {
-                        plugin.Closed();
+                        try
+                        {
+                            plugin.Closed();
+                        }
+                        catch (System.Exception ex)
+                        {
+                            System.Diagnostics.Trace.TraceError(ex.ToString());
+                        }
                     }
-                }
-                catch (System.Exception)
-                {
-
                 }
                 finally
                 {
@@ -103,8 +106,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
                     m_versionSpecificToolchainPluginList.Clear();
                 }
             }
-            // Handler is added once per loaded DLL, and removing it once only drops one of those
-            // additions.
+            // Handler is attached at most once, so removing it once detaches it.
             AppDomain.CurrentDomain.AssemblyResolve -= CurrentDomain_AssemblyResolve;
         }
 
@@ -178,6 +180,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
             }
             // Dependencies of loaded plug-ins resolve to assemblies already in the domain, matched
             // by full name; null lets normal failure occur.
+            AppDomain.CurrentDomain.AssemblyResolve -= CurrentDomain_AssemblyResolve;
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler (CurrentDomain_AssemblyResolve);
             return list;
         }
