@@ -146,9 +146,9 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
 
         public static IEnumerable<string> FormatCmdArguments(CyPrjMgmtProject proj, string value)
         {
-            // Line breaks are removed, not turned into spaces, so text split across lines joins;
-            // "-O2\r\n-g" becomes "-O2-g".
-            string noCRLF = value.Replace("\r", string.Empty).Replace("\n", string.Empty).Trim();
+            // Line breaks are turned into spaces, so text on separate lines stays separate;
+            // "-O2\r\n-g" becomes "-O2  -g".
+            string noCRLF = value.Replace("\r", " ").Replace("\n", " ").Trim();
             if (noCRLF.Length == 0)
             {
                 return new string[0];
