@@ -414,8 +414,8 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
 		{
 			// clear memory
 			m_toolchains.Clear();
-			m_toolNameGuidDict.Clear();
 			m_failedToolRequests.Clear();
+			m_failedToolRequests.Add(Guid.Empty);
 		}
 		#endregion
 
