@@ -959,9 +959,8 @@ namespace NorleNo.Common.ProjMgmt
             CyDocLoc docLoc;
             // Desc/Source: no args required
             msgMgr.CyFormatMsg(out docLoc, "prj", "M0251", CyStsMsgFormat.MSGID_DESC, sum);
-            // This is recorded as a notice in the set, so no user answer is returned despite the
-            // message type.
-            return msgMgr.ShowNotice(set, projectID, "prj", "M0251", sum, d, locs, agent, CyStsMsgLevel.Standard, CyStsMsgType.Question);
+            // This is recorded as a warning notice in the set, so no user answer is returned.
+            return msgMgr.ShowNotice(set, projectID, "prj", "M0251", sum, d, locs, agent, CyStsMsgLevel.Standard, CyStsMsgType.Warning);
         }
         /// <summary>
         /// This forwards to M0251, keeping component before toolchain.
