@@ -417,14 +417,14 @@ namespace NorleNo.Common.ProjMgmt
                 "prj", "M0262",
                 CyStsMsgFormat.CMSG_FMT_SETTING, text);
 
-            // The description talks about Yes and No, but this call passes CyStsMsgResult.OK.
+            // The description talks about Yes and No, and this call passes CyStsMsgResult.YES_NO.
             // Callers can only rely on what the returned result actually contains.
             CyDialogResult diaResu = msgMgr.ShowMsg(
                 "prj", "M0262",
                 msg, text, desc, null,
                 CyStsMsgLevel.CMSG_LEVEL_ERROR,
                 CyStsMsgType.CMSG_TYPE_CONFIRM_QUERY,
-                CyStsMsgResult.OK, msgLoc,
+                CyStsMsgResult.YES_NO, msgLoc,
                 null, null, null, null, null);
 
             return diaResu;
