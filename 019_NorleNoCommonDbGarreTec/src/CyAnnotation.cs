@@ -457,10 +457,13 @@ namespace NorleNo.Common.Db.GarreTec
 					// always make text readable
 					// draw on an upside down graphics
 					GraphicsState state = e.Graphics.Save ();
-					Matrix current = e.Graphics.Transform;
-					//invert
-					current.Multiply (GetMatrixRotateAt (180, CyGfxMethods.Center (this.EditBounds)), MatrixOrder.Prepend);
-					e.Graphics.Transform = current;
+					using (Matrix current = e.Graphics.Transform)
+					using (Matrix rotate = GetMatrixRotateAt (180, CyGfxMethods.Center (this.EditBounds)))
+					{
+						//invert
+						current.Multiply (rotate, MatrixOrder.Prepend);
+						e.Graphics.Transform = current;
+					}
 					base.pvt_Draw (e, style);
 					e.Graphics.Restore (state);
 				}
