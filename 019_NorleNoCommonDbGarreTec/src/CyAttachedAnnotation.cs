@@ -525,7 +525,10 @@ namespace NorleNo.Common.Db.GarreTec
                 myBounds.Offset(m_editTranslation);
                 // Includes the owner's preview bounds because the owner line reaches into them
                 // while moving.
-                myBounds = RectangleF.Union(myBounds, m_boss.EditPreviewEditBounds());
+                if (m_boss != null)
+                {
+                    myBounds = RectangleF.Union(myBounds, m_boss.EditPreviewEditBounds());
+                }
                 myBounds = myCanvas.WorldToClient(myBounds);
                 myBounds.Inflate(1.0F, 1.0F);
                 pvt_Refresh(CyGfxMethods.ExpandForRefresh(myBounds));
