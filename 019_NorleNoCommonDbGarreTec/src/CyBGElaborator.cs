@@ -1333,11 +1333,14 @@ namespace NorleNo.Common.Db.GarreTec
 
             IDralaZaModel componentsModel = eInfo.Project.DWRMgr.GetResourceModel<IDralaZaModel>(CyResourceType.Component);
             ISet<CyCompName> compNames = GetInstCompNamesInDesign(eInfo.Design);
-            foreach (CyCompName compName in componentsModel.GetSelectedValidComponents(compNames))
+            if (componentsModel != null)
             {
-                string displayName = string.Format("Design Wide Component - {0}", compName.BaseName);
-                List<CyDRCInfo_v1> drcs = GetDwCompDRCs(compName, bindContext, eInfo, m_msgMgr);
-                GenerateDRCs(eInfo, displayName, null, drcs);
+                foreach (CyCompName compName in componentsModel.GetSelectedValidComponents(compNames))
+                {
+                    string displayName = string.Format("Design Wide Component - {0}", compName.BaseName);
+                    List<CyDRCInfo_v1> drcs = GetDwCompDRCs(compName, bindContext, eInfo, m_msgMgr);
+                    GenerateDRCs(eInfo, displayName, null, drcs);
+                }
             }
             m_noticeSet.Publish(m_noticeReason);
             m_msgMgr.NoticeMgr.Display(m_noticeReason, false);
