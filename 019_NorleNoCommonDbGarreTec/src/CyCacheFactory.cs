@@ -227,15 +227,15 @@ namespace NorleNo.Common.Db.GarreTec
         }
 
         /// <summary>
-        /// Models are disposed before Clear drops the references. Throws if an entry holds only a
-        /// header, whose model is null.
+        /// Models are disposed before Clear drops the references. An entry that holds only a
+        /// header, whose model is null, is skipped.
         /// </summary>
         public void ClearAndDisposeCache()
         {
             foreach (CyModelHeaderPair<TModel, THeader> pair in m_cache.Values)
             {
                 TModel curVal = pair.Model;
-                curVal.Dispose();
+                if (curVal != null) curVal.Dispose();
             }
             Clear();
         }
@@ -248,7 +248,7 @@ namespace NorleNo.Common.Db.GarreTec
             foreach (KeyValuePair<string, CyModelHeaderPair<TModel, THeader>> pair in m_cache)
             {
                 THeader h = pair.Value.Header;
-                if (h.IsUsingProject(project))
+                if (h != null && h.IsUsingProject(project))
                 {
                     lesgo.Add(pair.Key);
                 }
@@ -395,6 +395,7 @@ namespace NorleNo.Common.Db.GarreTec
                 else
                     if (!pairSetBefore || curLastWriteTime.CompareTo(lastWriteTime) != 0 || (fullModel && pair.First == null))
                     {
+                        pair = new CyModelHeaderPair<TModel, THeader>(pair.Model, pair.Header);
                         if (isUnitTest)
                         {
                             pair.Model = fakeLoadedModel;
@@ -438,9 +439,11 @@ namespace NorleNo.Common.Db.GarreTec
 
                         // The cache is updated only after a successful load, so a failed reload
                         // keeps the previous entry.
+                        if (pairSetBefore) NotUsingProject(m_cache[key].Header);
                         m_lastWriteTime[key] = lastWriteTime;
                         m_cache[key] = pair;
                         m_cacheBytes[key] = bytes;
+                        UsingProject(pair.Header);
                     }
                 return pair;
             }
