@@ -180,6 +180,7 @@ namespace NorleNo.Common.Db.GarreTec
                 var rslt = UpdateEntry(fixer, lastModifiedUtc, canonicalFileName);
                 if (rslt.IsNotOk) return new CyRsltOrErr<T>(rslt.Error);
                 cacheEntry = rslt.Value;
+                if (cacheEntry == null) return new CyRsltOrErr<T>(new CyErr("unable to read file"));
             }
 
             CyRsltOrErr<T> rsltOrErr;
@@ -187,8 +188,9 @@ namespace NorleNo.Common.Db.GarreTec
             if (returnClone)
             {
                 T clone;
-                // The clone's error is ignored, so a failed clone yields a result holding null.
-                Clone(fixer, cacheEntry.SharedItem, canonicalFileName, false, out clone);
+                // A failed clone returns its error.
+                CyErr cloneErr = Clone(fixer, cacheEntry.SharedItem, canonicalFileName, false, out clone);
+                if (!cloneErr.IsOk) return new CyRsltOrErr<T>(cloneErr);
                 rsltOrErr = new CyRsltOrErr<T>(clone);
             }
             else
