@@ -532,7 +532,7 @@ namespace NorleNo.Common.Db.GarreTec
                 {
                     // Both ends can match when the line has zero length, and the flags are then
                     // merged.
-                    n2 = CombineTouchInfo(n2, CyTouchInfo.PT2_ELL);
+                    n2 = CombineTouchInfo(n2, CyTouchInfo.PT1_ELL);
                 }
             }
 
@@ -715,8 +715,7 @@ namespace NorleNo.Common.Db.GarreTec
 
         /// <summary>
         /// Breadth-first walk over the whole connected group, starting with this node. Nodes are
-        /// marked seen when dequeued, not when enqueued, so a node reachable through several queued
-        /// neighbours can be queued, and yielded, more than once.
+        /// marked seen when enqueued, so each node is queued, and yielded, only once.
         /// </summary>
         public System.Collections.Generic.IEnumerator<ICyConnectable> GetScrumEnumerator()
         {
@@ -726,6 +725,7 @@ namespace NorleNo.Common.Db.GarreTec
             CyDictionary<CyConnNode, bool> seenTable = new CyDictionary<CyConnNode, bool>();
             System.Collections.Generic.Queue<CyConnNode> nodeQueue = new System.Collections.Generic.Queue<CyConnNode>();
 
+            seenTable[firstNode] = true;
             nodeQueue.Enqueue(firstNode);
             while(nodeQueue.Count > 0)
             {
@@ -740,6 +740,7 @@ namespace NorleNo.Common.Db.GarreTec
                     // connected some node that has an unprocessed wire node connected to it.
                     if (!seenTable.ContainsKey(curEdge.m_node))
                     {
+                        seenTable[curEdge.m_node] = true;
                         nodeQueue.Enqueue(curEdge.m_node);
                     }
                 }
