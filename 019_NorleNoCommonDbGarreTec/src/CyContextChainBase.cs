@@ -218,12 +218,19 @@ namespace NorleNo.Common.Db.GarreTec
             var found = m_enumChainCache.TryGetValue(enumType, out caller);
             if (found)
             {
-                // A null cached link means the type was not found before; supportedType then stays
-                // false, so a repeat call reports "not supported" instead of "unknown type".
+                // A null cached link means the type was not found before; supportedType then reflects
+                // whether any link supports enum lookup, so a repeat call reports the same error.
                 if (null != caller)
                 {
                     supportedType = true;
                     enumSet = caller.FindEnumType(enumType);
+                }
+                else
+                {
+                    for (int i = 0; i < Chain.Count && !supportedType; ++i)
+                    {
+                        supportedType = Chain[i].SupportsFindEnumType;
+                    }
                 }
             }
             else
