@@ -85,10 +85,14 @@ namespace NorleNo.Common.Db.GarreTec
         }
 
         /// <summary>
-        /// Unlike the lookups above, this one does not check for a null design before scanning.
+        /// Like the lookups above, this one returns null when the design is null.
         /// </summary>
         public string GetOrigin(string instName)
         {
+            if (m_fullDesign == null)
+            {
+                return null;
+            }
             foreach (CyInst inst in m_fullDesign.FindAllElabInsts())
             {
                 if (inst.HierName == instName)
