@@ -499,9 +499,9 @@ namespace NorleNo.Common.Db.GarreTec
                 }
                 else if (null != m_devSeries)
                 {
-                    // Unlike the family branch, a null DefaultDevice is not filtered here. It
-                    // would reach the selectors as a null element.
-                    m_ipBlockDevices = new ICyDcDevice[] {m_devSeries.DefaultDevice};
+                    // As in the family branch, a null DefaultDevice is filtered out and gives an
+                    // empty set.
+                    m_ipBlockDevices = (null == m_devSeries.DefaultDevice) ? new ICyDcDevice[0] : new ICyDcDevice[] {m_devSeries.DefaultDevice};
                 }
                 else if (null != m_devFamily)
                 {
