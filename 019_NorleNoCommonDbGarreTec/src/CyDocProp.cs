@@ -288,7 +288,7 @@ namespace NorleNo.Common.Db.GarreTec
 		}
 		public virtual ICyDocProp Clone()
 		{
-            if (!typeof (T).IsByRef)
+            if (typeof (T).IsValueType || typeof (T) == typeof (string))
                 return new CyDocProp<T>(this);
 
 			return (ICyDocProp)CyArchiver.DeepClone(this);
