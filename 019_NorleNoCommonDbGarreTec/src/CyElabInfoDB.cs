@@ -174,8 +174,8 @@ namespace NorleNo.Common.Db.GarreTec
             for (int i = 0; i < rtlNames.Count; ++i)
             {
                 string rtlName = rtlNames[i];
-                // Once a part fails to match, currentInfo keeps its last value, and later parts
-                // are still looked up under that node.
+                // Once a part fails to match, currentInfo becomes null, and later parts are not
+                // looked up in the tree.
                 CyElabInfoNode info = (currentInfo != null) && currentInfo.SubInstances.ContainsKey(rtlName) ? currentInfo.SubInstances[rtlName] : null;
                 if (info != null)
                 {
@@ -212,6 +212,7 @@ namespace NorleNo.Common.Db.GarreTec
                     }
                     // An empty block name marks an entry that was not found in the instance tree.
                     elabPaths.Add(new CyElabPathInfo(displayNames[i], currentPath, string.Empty, guidPath, partialRTLName));
+                    currentInfo = null;
                 }
             }
 
