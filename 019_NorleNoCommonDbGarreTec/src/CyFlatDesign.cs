@@ -535,7 +535,7 @@ namespace NorleNo.Common.Db.GarreTec
 
             if ((aboveTerm != null) && (aboveTerm.SigSeg != null))
             {
-                int tix = ConvertIndex(ix, term.FullName, aboveTerm.SigSeg.Signal.FullNetName);
+                int tix = ConvertIndex(ix, term.FullName, aboveTerm.SigSeg.FullName);
 
                 // More than one connected item on the parent's bit means something besides this
                 // terminal uses the net.
@@ -744,8 +744,8 @@ namespace NorleNo.Common.Db.GarreTec
                 // check the index - even if connected from above, the above could be
                 // vectorized while this level is scalar
                 //
-                if ((thisSig.FullNetName.MaxIndex <= thisIx) &&
-                    (thisSig.FullNetName.MinIndex >= thisIx))
+                if ((thisSig.FullNetName.MaxIndex >= thisIx) &&
+                    (thisSig.FullNetName.MinIndex <= thisIx))
                 {
                     string thisName = GetFlatName(sch.ParentInst.Host as CySchematic, thisSig, thisIx);
                     string aboveDom = m_info.GetDominator(thisName);
@@ -951,8 +951,8 @@ namespace NorleNo.Common.Db.GarreTec
             foreach (string name in m_info.SignalNames)
             {
                 // A name with a dominator adds its elaborated bit to the dominator's flat signal.
-                // A name with no dominator gets an empty flat signal of its own, unless one
-                // already exists.
+                // A name with no dominator gets a flat signal of its own, unless one already
+                // exists, and adds its own elaborated bit to it.
                 string flatName = m_info.GetDominator(name);
                 if (flatName != null)
                 {
@@ -973,10 +973,14 @@ namespace NorleNo.Common.Db.GarreTec
 
                     m_signals[flatName].AddElabSignal(elabSig, ix);
                 }
-                else if (!m_signals.ContainsKey(name))
+                else
                 {
-                    CyFlatSignal flatSig = new CyFlatSignal(this, name);
-                    m_signals.Add(flatSig.Name, flatSig);
+                    if (!m_signals.ContainsKey(name))
+                    {
+                        CyFlatSignal flatSig = new CyFlatSignal(this, name);
+                        m_signals.Add(flatSig.Name, flatSig);
+                    }
+                    m_signals[name].AddElabSignal(m_info.GetSignal(name), m_info.GetSignalIx(name));
                 }
             }
 
