@@ -79,8 +79,8 @@ namespace NorleNo.Common.Db.GarreTec
 		    // every time we elaborate.
             if (m_bundleIDToInsts == null)
             {
-                // The cache is built on the first call only and then reused by every later call on
-                // this object. Insts rendered disabled never enter it, so they never provide a
+                // The cache is built on the first call only and then reused by every later call
+                // until the next elaboration. Insts rendered disabled never enter it, so they never provide a
                 // bundle.
                 m_bundleIDToInsts = new Dictionary<string, List<CyInst>>();
                 var bindContext = CreateInstBindContext(ElabRoot);
@@ -325,6 +325,7 @@ namespace NorleNo.Common.Db.GarreTec
 		    // The flat design from an earlier run is dropped because it no longer matches the new
 		    // root. Call Flatten again after elaborating.
 		    m_flatDesign = null;
+		    m_bundleIDToInsts = null;
             // This is the default when no bootloader or bootloadable inst is found. The final
             // value is chosen after the traversal.
             ElabVariation = DralaLixProjectVariation.Standard;
@@ -342,6 +343,8 @@ namespace NorleNo.Common.Db.GarreTec
             var foundMultiApp = false;
 		    var foundLauncher = false;
             ElabBootloadableInst = null;
+            ElabBootloaderBuildData = null;
+            ElabBootloadableBuildData = null;
 		    CyErr err = CyErr.Ok;
 
 			try
@@ -375,14 +378,16 @@ namespace NorleNo.Common.Db.GarreTec
                     List<string> instHierarchy = instHierarchies.Dequeue();
 
                     //If the current schematic is not elaborated, copy it for elaboration.
+                    CyErr copyErr = CyErr.Ok;
                     if (!schematic.IsElaborated)
                     {
                         // On a copy failure err carries that error. The schematic is skipped and
                         // none of its children are visited.
-                        schematic = schematic.CopyForElaboration(out err);
+                        schematic = schematic.CopyForElaboration(out copyErr);
                     }                    
-                    if ( err.IsNotOk)
+                    if ( copyErr.IsNotOk)
                     {
+						err = copyErr;
 						continue;
                     }
 
@@ -766,8 +771,13 @@ namespace NorleNo.Common.Db.GarreTec
         /// handler to pick-back up the work once UI is done.</returns>
         private bool CheckAndHandleBGEAbort(ICollection<CyStsMsgNoticeSet> sets)
         {
-            // This assumes a current application exists.
-            var rfrMgr = CyApp.GetCurrentApp().RfrMgr;
+            // Without a current application there is no suspend request to honour.
+            var app = CyApp.GetCurrentApp();
+            if (app == null)
+            {
+                return false;
+            }
+            var rfrMgr = app.RfrMgr;
 
             if (!rfrMgr.HandShake.IsSuspendRequired())
             {
