@@ -701,8 +701,8 @@ namespace NorleNo.Common.Db.GarreTec
             string paramName = args[0].GetValueAsString();
             string mapsToValue;
 
-            // On a miss the out value is the default for string, which is null, and that null is
-            // then used as the error item's label.
+            // On a miss the out value is the default for string, which is null, so the error item
+            // is labelled with the option text.
             if (m_macroDict.TryGetValue(paramName, out mapsToValue))
             {
                 result = new CyExprItem(typeMgr.StringType, mapsToValue);
@@ -710,9 +710,9 @@ namespace NorleNo.Common.Db.GarreTec
             }
             else
             {
-                result = new CyExprItem(typeMgr.ErrorType, mapsToValue);
-                // The error value is a plain string here, not a CyErr as the other functions use.
-                result.SetValue("Could not find fitter define: " + paramName);
+                result = new CyExprItem(typeMgr.ErrorType, Option.Text);
+                // The error value is a CyErr, as the other functions use.
+                result.SetValue(new CyErr("Could not find fitter define: " + paramName));
             }
             return result;
         }
