@@ -837,7 +837,7 @@ namespace NorleNo.Common.Db.GarreTec
 
 		protected override CyExprItem CallFunctionImpl(CyExprTypeMgr typeMgr, params CyExprItem[] args)
 		{
-			CyExprItem item = new CyExprItem(typeMgr.StringType, Option.Text);
+			CyExprItem item = new CyExprItem(typeMgr.BoolType, Option.Text);
 			// Always evaluates to false. It stays registered only so expressions that still call
 			// it keep evaluating.
 			item.SetValue(false);
