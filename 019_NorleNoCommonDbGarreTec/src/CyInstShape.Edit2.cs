@@ -672,15 +672,15 @@ namespace NorleNo.Common.Db.GarreTec
                             // Graphics state is saved so the rotation used for the text does not
                             // carry over to the highlight and child overlays drawn below.
                             GraphicsState gs = e.Graphics.Save();
-                            Matrix mtx = e.Graphics.Transform;
-
                             // Rotation is in the opposite direction as we want it
-                            mtx.Multiply(
-                                CyShape.GetMatrixRotateAt(
-                                    -(float) (CyMath.RadiansToDegrees(skewAngle)), boundsCenter),
-                                MatrixOrder.Prepend);
+                            using (Matrix mtx = e.Graphics.Transform)
+                            using (Matrix rotation = CyShape.GetMatrixRotateAt(
+                                       -(float) (CyMath.RadiansToDegrees(skewAngle)), boundsCenter))
+                            {
+                                mtx.Multiply(rotation, MatrixOrder.Prepend);
 
-                            e.Graphics.Transform = mtx;
+                                e.Graphics.Transform = mtx;
+                            }
 
                             using (Brush brush = new SolidBrush(S3DbSettings.StateTextColor))
                             {
