@@ -438,6 +438,7 @@ namespace NorleNo.Common.Db.GarreTec
                         string msg = CyInst.GenerateCustomizerExceptionMsg(
                             Instance, x, "ICyContextMenuProvider_v1.GetContextMenuItems", true);
                         err = new CyErr(x, msg);
+                        sdb.CustomizerBug(CyApp.CurrentMsgMgr, Instance.ComponentName, "ICyContextMenuProvider_v1.GetContextMenuItems", x.Message);
                     }
                 }
             }
