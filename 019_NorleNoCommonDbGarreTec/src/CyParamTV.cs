@@ -471,8 +471,8 @@ namespace NorleNo.Common.Db.GarreTec
         }
 
         /// <summary>
-        /// Returns empty unless backmap is set and the selected parameter is an enum whose lookup
-        /// succeeds, in which case " (id)" is appended.
+        /// Returns the selected parameter's value; when backmap is set and the parameter is an enum
+        /// whose lookup succeeds, " (id)" is appended.
         /// </summary>
         public string SelectedParamsEvaluatedValue(bool backmap)
         {
@@ -480,6 +480,7 @@ namespace NorleNo.Common.Db.GarreTec
             CyCompDevParam param = GetParam(Selection.SelectedItem);
             if (param != null)
             {
+                result = param.Value;
                 if (backmap == true)
                 {
                     if (m_accessObj.IsEnumType(param.Name) == true)
