@@ -246,7 +246,7 @@ namespace NorleNo.Common.Db.GarreTec
 		        return;
 		    }
 
-			PopulateFormalsFromSymbol(false, bindContext);
+			PopulateFormalsFromSymbol(true, bindContext);
 		}
 
 		/// <summary>
@@ -965,11 +965,13 @@ namespace NorleNo.Common.Db.GarreTec
 
 			if (ComponentSelector == null)
 			{
+				ResumeAnnotationEvaluation();
 				return new CyErr("Unable to find component selector for file: '{0}'\n", path);
 			}
 
 			if (String.IsNullOrEmpty(CompName))
             {
+                ResumeAnnotationEvaluation();
                 return new CyErr("Schematic is not in a component.");
             }
 
@@ -1054,13 +1056,19 @@ namespace NorleNo.Common.Db.GarreTec
 
 		    CyErr err = base.PostDeserializeFixup_DoWork(path, bindContext, schDocParams);
             if (err.IsNotOk)
+            {
+                ResumeAnnotationEvaluation();
                 return err;
+            }
 
 			foreach (CyInst inst in m_insts.Values)
 			{
 				err = inst.PostDeserializeFixup(bindContext);
                 if (err.IsNotOk)
+                {
+                    ResumeAnnotationEvaluation();
                     return err;
+                }
             }
 
             foreach (CySchematicTerminal term in Terminals)
@@ -2883,8 +2891,8 @@ namespace NorleNo.Common.Db.GarreTec
                 {
                     if (closest.WireShape.UserName.UserGivenName == null)
                     {
-                        closest.WireShape.SetUserName(userGivenName[i]);
-                        closest.WireShape.Annotation.JamDisplayText(userGivenName[i]);
+                        closest.WireShape.SetUserName(thisKeepShape.UserName.CanonicalName);
+                        closest.WireShape.Annotation.JamDisplayText(thisKeepShape.UserName.CanonicalName);
                         closest.WireShape.Annotation.MoveTo(thisKeep.Location);
                         closest.WireShape.Annotation.Visible = true;
                     }
@@ -3073,7 +3081,7 @@ namespace NorleNo.Common.Db.GarreTec
                     string[] splitPinName = subInst.GetUserGivenName().Split('_');
                     int nBusIndex = splitPinName.Length - 2;
                     int pinIndex = splitPinName.Length - 1;
-                    string pinName = splitPinName[nBusIndex] + "[" + splitPinName[pinIndex][splitPinName[1].Length - 1] + "]";
+                    string pinName = splitPinName[nBusIndex] + "[" + splitPinName[pinIndex][splitPinName[pinIndex].Length - 1] + "]";
                     subInst.SetParamExpr("PIN_NAME", pinName);
                 }
 
@@ -3210,6 +3218,8 @@ namespace NorleNo.Common.Db.GarreTec
                             newSubCon.SheetConnShape.MoveBy(ptxlate.X, ptxlate.Y);
                         }
                         flatInstanceNames.Clear();
+                        subPSchem.Disentangle();
+                        subPSchem.Dispose();
                     }
                 }
             }
@@ -3276,6 +3286,8 @@ namespace NorleNo.Common.Db.GarreTec
 
             CyErr err;
             schematic.Save(destFile, true, out err);
+            schematic.Disentangle();
+            schematic.Dispose();
             return err;
         }
 
