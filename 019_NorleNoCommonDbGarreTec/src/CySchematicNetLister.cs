@@ -138,8 +138,8 @@ namespace NorleNo.Common.Db.GarreTec
                             CyErr errLoad;
 
                             // The cast assumes the loaded model is a Udb model; any other model
-                            // type throws here instead of yielding null. A failed load skips the
-                            // module silently, with no error returned.
+                            // type throws here instead of yielding null. A failed load returns an
+                            // error.
                             GarreTec.Udb.CyUdbModel u = (GarreTec.Udb.CyUdbModel)CySsModel.Load(componentLifeFile, out fileBytes, out isLegacyFile, out errLoad);
                             if (u != null && errLoad.IsOk)
                             {
@@ -156,6 +156,10 @@ namespace NorleNo.Common.Db.GarreTec
                                 // instance of the same component retries the load.
                                 MarkModuleGenerated(src.ComponentName, src);
                                 dst.WriteLine(u.GenerateModuleDefinitionText(src.ComponentName, this, src, m_bindContext));
+                            }
+                            else
+                            {
+                                return (errLoad != null && errLoad.IsNotOk) ? errLoad : new CyErr("Could not load Life file for '{0}'", src.ComponentName);
                             }
                         }
                     }
@@ -195,7 +199,9 @@ namespace NorleNo.Common.Db.GarreTec
                     // the instance site instead.
                     if (vlogCustom == null)
                     {   // Unmangled analog architecture names still suffer from clashes.  But then, as of Oct 2012, analog schematic generation doesn't take place!
-                        GenerateSchematicModule(dst, src.ChildSchematic, mangledOrUnmangledName, null);
+                        err = GenerateSchematicModule(dst, src.ChildSchematic, mangledOrUnmangledName, null);
+                        if (err.IsNotOk)
+                            return err;
                     }
                     // ICyVerilogCustomize_v1 will be data validated as part of GenerateInst()
                 }
@@ -210,13 +216,15 @@ namespace NorleNo.Common.Db.GarreTec
             {
                 // GDE Flow code emitter modules
 
-                // Do nothing here!
+                // Nothing to generate here; only the name type is recorded.
+                SetBlockNameType(src.ComponentName, CyModuleNameType.UNMANGLED);
             }
             else if (false /* m has no FlowThread representation: CyComponentRepTypeEnums lacks it */)
             {
                 // GDE Flow layout extension modules
 
-                // Do nothing here!
+                // Nothing to generate here; only the name type is recorded.
+                SetBlockNameType(src.ComponentName, CyModuleNameType.UNMANGLED);
             }
             else
             {
