@@ -163,7 +163,7 @@ namespace NorleNo.Common.Db.GarreTec
             var cartonCollection = new List<CyCarton>(m_cartonToTerminal.Keys);
             foreach (CyInstTerminal terminal in m_cartonToTerminal.Values)
             {
-                m_usedShapeNames.Add(terminal.Carton.ShapeName);
+                m_usedShapeNames.Remove(terminal.Carton.ShapeName);
             }
 
             m_cartonToTerminal.Clear();
@@ -171,7 +171,7 @@ namespace NorleNo.Common.Db.GarreTec
 
         public bool RemoveTerminal(CyInstTerminal term)
         {
-            m_usedShapeNames.Add(term.Carton.ShapeName);
+            m_usedShapeNames.Remove(term.Carton.ShapeName);
 
             return m_cartonToTerminal.Remove(term.Carton);
         }
