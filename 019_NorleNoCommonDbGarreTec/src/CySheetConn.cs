@@ -134,7 +134,7 @@ namespace NorleNo.Common.Db.GarreTec
             {
                 // A name ending in "]" counts as wide, for example "data[7:0]". This reads
                 // EffectiveName, which stays null until the connectivity code sets it.
-                return this.SheetConnShape.EffectiveName.EndsWith("]");
+                return this.SheetConnShape.EffectiveName != null && this.SheetConnShape.EffectiveName.EndsWith("]");
             }
         }
 
