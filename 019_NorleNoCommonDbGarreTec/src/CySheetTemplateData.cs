@@ -77,7 +77,7 @@ namespace NorleNo.Common.Db.GarreTec
         /// </summary>
         public CySheetTemplateData(CySheetTemplateData copy) : base(copy)
         {
-            m_sheetSize = new CySheetSize(copy.DisplayName, copy.SheetSize.Size, copy.SheetSize.SizeUnits);
+            m_sheetSize = new CySheetSize(copy.SheetSize);
             m_drawingBounds = new CyRectangleF(copy.DrawingBounds.RectangleF);
             m_description = copy.Description;
             m_displayName = copy.DisplayName;
