@@ -354,7 +354,7 @@ namespace NorleNo.Common.Db.GarreTec {
         }
 
         public CyAutoGdeCustomContextMenuInfo Convert() {
-            return new CyAutoGdeCustomContextMenuInfo(MenuText, Open, ImagePath, VisibleExpr, EnabledExpr, null);
+            return new CyAutoGdeCustomContextMenuInfo(MenuText, Open, ImagePath, VisibleExpr, EnabledExpr, Arguments);
         }
 
         public bool EvaluateIsVisible(CyInst inst, CyInstBindContext context) {
@@ -404,7 +404,7 @@ namespace NorleNo.Common.Db.GarreTec {
                     
                     // Arguments is written last so archives without it still read every earlier
                     // field. A missing element leaves Arguments null.
-                    String arguments = reader.ReadToFollowing(ELEM_ARGS) ? 
+                    String arguments = (reader.MoveToContent() == XmlNodeType.Element && reader.Name == ELEM_ARGS) ? 
                         reader.ReadElementContentAsString() : null; // keeps compatibility with older .cysym files
                     
                     return new CySymContextMenuItem(menuText, open, arguments, imagePath, visibleExpr, enabledExpr);
