@@ -44,7 +44,8 @@ namespace NorleNo.Common.Db.GarreTec
                 foreach ( string f in files )
                 {
                     string stdPathFile = CyApp.Current.PathUtil.CreatePersistent ( f, imageFolder );
-                    m_imageFileCollection.Add ( stdPathFile );
+                    if ( !m_imageFileCollection.Contains ( stdPathFile ) )
+                        m_imageFileCollection.Add ( stdPathFile );
                 }
             }
 
@@ -56,7 +57,8 @@ namespace NorleNo.Common.Db.GarreTec
                 foreach ( string f in files )
                 {
                     string stdPathFile = CyApp.Current.PathUtil.CreatePersistent ( f, imageFolder );
-                    m_documentationFileCollection.Add ( stdPathFile );
+                    if ( !m_documentationFileCollection.Contains ( stdPathFile ) )
+                        m_documentationFileCollection.Add ( stdPathFile );
                 }
             }
 
