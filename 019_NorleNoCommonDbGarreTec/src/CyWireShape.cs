@@ -97,11 +97,10 @@ namespace NorleNo.Common.Db.GarreTec
         [SuppressMessage("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
         private CyWireShape(CyWireShape src, ICyCloneHelper helper) : base(src, helper)
         {
-            // The points share the same CyPointF objects as the source. The name and the
-            // directives are copied as new objects. The cached box, signal and node are left
-            // unset.
-            this.m_point1 = src.m_point1;
-            this.m_point2 = src.m_point2;
+            // The points, the name and the directives are copied as new objects. The cached box,
+            // signal and node are left unset.
+            this.m_point1 = new CyPointF(src.m_point1.PointF);
+            this.m_point2 = new CyPointF(src.m_point2.PointF);
             this.m_userName = new GarreTecName(src.m_userName);
             this.m_annotation = (CyAttachedAnnotation) helper.GetClonedItem(src.m_annotation);
             this.m_directives = new CyVector<CyDirective>(src.m_directives.Count);
@@ -785,9 +784,9 @@ namespace NorleNo.Common.Db.GarreTec
             displayBounds.Inflate(inflationSize, inflationSize);
             if (this.Selected || this.Active)
             {
-                // Only a selected or active wire includes the label centre. This requires the
-                // label to be present.
-                if (this.m_annotation.Visible)
+                // Only a selected or active wire includes the label centre, when it has a
+                // label.
+                if (null != this.m_annotation && this.m_annotation.Visible)
                 {
                     displayBounds = CyRectangleF.Union(displayBounds, this.m_annotation.Center);
                 }
@@ -1588,9 +1587,12 @@ namespace NorleNo.Common.Db.GarreTec
                     editRect.Height = Math.Abs(this.m_editPoint1.Y - this.m_editPoint2.Y);
                 }
                 // The rectangle is grown by the dot size so that the solder dots are repainted
-                // too. It is joined with the label centre, which requires a label to be present.
+                // too. It is joined with the label centre when a label is present.
                 editRect.Inflate(new SizeF(solderSize, solderSize));
-                editRect = CyRectangleF.Union(editRect, m_annotation.Center);
+                if (null != m_annotation)
+                {
+                    editRect = CyRectangleF.Union(editRect, m_annotation.Center);
+                }
                 this.pvt_Refresh(CyGfxMethods.ExpandForRefresh(canvas.WorldToClient(editRect)));
             }
         }
