@@ -114,16 +114,18 @@ namespace NorleNo.Common.Db.GarreTec.ExpressContent
                 // a variable. Variables that are not user-editable never open the dialog.
                 if (var == null || var.UserEditable)
                 {
-                    CyStateVarEditor editor = new CyStateVarEditor();
-                    editor.SetStateVariable(var, m_componentName);
-                    if (editor.ShowDialog() == DialogResult.OK)
+                    using (CyStateVarEditor editor = new CyStateVarEditor())
                     {
-                        // The placeholder row cannot hold a value, so a real row is added first.
-                        // The value is then written at the same index, and the placeholder moves
-                        // down.
-                        if (Rows[e.RowIndex].IsNewRow)
-                            Rows.Add();
-                        SetRowValue(e.RowIndex, editor.GetStateVariable());
+                        editor.SetStateVariable(var, m_componentName);
+                        if (editor.ShowDialog() == DialogResult.OK)
+                        {
+                            // The placeholder row cannot hold a value, so a real row is added first.
+                            // The value is then written at the same index, and the placeholder moves
+                            // down.
+                            if (Rows[e.RowIndex].IsNewRow)
+                                Rows.Add();
+                            SetRowValue(e.RowIndex, editor.GetStateVariable());
+                        }
                     }
                 }
             }
