@@ -87,9 +87,10 @@ namespace NorleNo.Common.Db.GarreTec
 
         public static GarreTecName CreateWithNewBaseName(GarreTecName oldName, string newBaseName)
         {
-            // The new name is parsed again as a base-only name, so if the old name had a suffix
-            // the result carries a NAME_NOT_SCALAR error.
-            return new GarreTecName(newBaseName + oldName.Suffix);
+            // The new name is parsed again with the same name type as the old name, so a kept
+            // suffix stays valid.
+            return new GarreTecName(newBaseName + oldName.Suffix,
+                oldName.IsBaseOnly ? GarreTecNameType.BASENAME : GarreTecNameType.NETNAME);
         }
         // Custom deserialization constructor
         protected GarreTecName(CyArchiver ar) {
@@ -335,9 +336,13 @@ namespace NorleNo.Common.Db.GarreTec
                 here++;
             }
             // Only digit characters reach this point, so the parse never sees a sign. A run of
-            // digits too long for an int can still overflow, and there is no upper bound here,
+            // digits too long for an int is recorded as an error, and there is no upper bound here,
             // such as MaxBusSize.
-            result = int.Parse(UserGivenName.Substring(intStart, here - intStart));
+            if (!int.TryParse(UserGivenName.Substring(intStart, here - intStart), out result)) {
+                MySetErr(CyErrorId.INVALID_INTEGER_INDEX,
+                            string.Format("'{0}' contains an index that is too large.", UserGivenName));
+                result = -1;
+            }
         
             return here;
         }
