@@ -605,10 +605,12 @@ namespace NorleNo.Common.Db.GarreTec {
                 term.AcceptOwner();
             }
             if (ComponentSelector == null) {
+                ResumeAnnotationEvaluation();
                 return new NorleNo.Common.Base.CyErr("Unable to find component selector for file: '{0}'\n", new object[]{path});
             }
             NorleNo.Common.Base.CyErr err = base.PostDeserializeFixup_DoWork(path, bindContext, schDocParams);
             if (err.IsNotOk) {
+                ResumeAnnotationEvaluation();
                 return err;
             }
             m_paramDefs.PostDeserializeFixup(Project.AggTypeMgr);
@@ -700,6 +702,7 @@ namespace NorleNo.Common.Db.GarreTec {
             }
             m_catalogVisibilityExpression = (string)DocProps.Lookup(CatalogVisibilityExpressionKey).Value;
             if (string.IsNullOrEmpty(CompName)) {
+                ResumeAnnotationEvaluation();
                 return new NorleNo.Common.Base.CyErr("Symbol is not in a component.");
             }
             foreach (CySymbolTerminal term in Terminals) {
