@@ -245,10 +245,13 @@ namespace NorleNo.Common.Db.GarreTec.Udb
                 extraNames.Add(InstName.CanonicalName);
             }
 
-            // Every bit alias is reassigned here, even one that was already legal.
+            // A bit alias is reassigned only when it is missing, not available in the model or
+            // already taken by a name chosen above.
             foreach (CyUdbControlBit controlBit in m_bits)
             {
-                controlBit.Alias = new GarreTecName(model.GetAvailableHdlName(extraNames, DEFAULT_BIT_PREFIX, 0));
+                if (null == controlBit.Alias || string.IsNullOrEmpty(controlBit.Alias.CanonicalName) ||
+                    model.IsAvailableHdlName(extraNames, controlBit.Alias.CanonicalName).IsNotOk)
+                    controlBit.Alias = new GarreTecName(model.GetAvailableHdlName(extraNames, DEFAULT_BIT_PREFIX, 0));
                 extraNames.Add(controlBit.Alias.CanonicalName);
             }
         }
