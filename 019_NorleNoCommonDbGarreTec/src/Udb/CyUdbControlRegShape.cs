@@ -297,14 +297,13 @@ namespace NorleNo.Common.Db.GarreTec.Udb
         }
 
         /// <summary>
-        /// This is the table's row count, which includes the header row, so it is one more than the
-        /// number of bits.
+        /// This is the table's row count less the header row, so it is the number of bits.
         /// </summary>
         public int BitCount
         {
             get
             {
-                return m_bits.RowCount;
+                return m_bits.RowCount - 1;
             }
         }
 
