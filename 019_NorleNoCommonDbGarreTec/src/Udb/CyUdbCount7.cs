@@ -214,6 +214,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
             m_resetExpression = src.m_resetExpression;
             m_enableExpression = src.m_enableExpression;
             m_loadExpression = src.m_loadExpression;
+            m_periodValue = new CyVerilogInt(src.m_periodValue);
             m_periodValueExpr = src.m_periodValueExpr;
             m_initialValue = new CyVerilogInt(src.m_initialValue);
             m_tcAlias = new GarreTecName(src.m_tcAlias);
