@@ -300,11 +300,15 @@ namespace NorleNo.Common.Db.GarreTec.Udb
                     m_links[0] = dbCfgCmd.CreateCommandLink(true, cmdText);
                 }
 
-                // The link is only ever switched off here; a rebuilt link starts out enabled, but
-                // a link kept from an earlier menu stays disabled even when it should be enabled.
+                // The link's enabled state is set on every menu build, so a link kept from an
+                // earlier menu follows the current shape.
                 if (!enable)
                 {
                     m_links[0].Enabled = DefaultableBoolean.False;
+                }
+                else
+                {
+                    m_links[0].Enabled = DefaultableBoolean.True;
                 }
             
                 return m_links;
@@ -380,6 +384,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
             if (ShapeCount == 0)
             {
                 CreateInitialShape(m_numInstructions, m_numOutputs);
+                pvt_InformTag(Tag);
                 RefreshData();
             }
 
