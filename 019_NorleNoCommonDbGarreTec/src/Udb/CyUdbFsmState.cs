@@ -290,6 +290,8 @@ namespace NorleNo.Common.Db.GarreTec.Udb
             // The derived name is not copied. It is reset to unknown until it is computed again.
             m_derivedMachineName = UnknownEffectiveName;
             m_isStartState = src.m_isStartState;
+            m_resetCondition = src.m_resetCondition == null ? null : new CyUdbExpr(this, src.m_resetCondition.Expression, CyUdbNameSrc.FsmStateReset);
+            m_showAssignments = src.m_showAssignments;
             // Each assignment is rebuilt with this state as its owner, so the copy shares no
             // expression objects with the source.
             m_exprs = new CyVector<CyUdbNamedExpr>(src.m_exprs.Count);
