@@ -663,7 +663,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
                 m_assignments.EditScaleTo(deltaX, deltaY, location);
             }
 
-            base.EditScaleAt(deltaX, deltaY, location);
+            base.EditScaleTo(deltaX, deltaY, location);
         }
 
         /// <summary>
