@@ -87,7 +87,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
             m_uniqueId = src.m_uniqueId;
             m_transition = new CyUdbExpr(src.m_transition, this);
             m_exprs = new CyVector<CyUdbNamedExpr>(src.m_exprs.Count);
-            m_transitionProbability = 0.5;
+            m_transitionProbability = src.m_transitionProbability;
             foreach (CyUdbNamedExpr ne in src.m_exprs)
             {
                 m_exprs.Add(new CyUdbNamedExpr(ne, this));
