@@ -269,11 +269,11 @@ namespace NorleNo.Common.Db.GarreTec.Udb
                     }
                 }
             }
-            // A design with no states is valid here even when earlier transitions were reported as
-            // errors, because this returns true without looking at isOk.
+            // A design with no states skips the remaining checks and returns the result of the
+            // transition checks above.
             if (m_codeGen.FsmStates.Count == 0)
             {
-                return true;
+                return isOk;
             }
 
             // Check for unconnected states
@@ -689,7 +689,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
                     if (namedExpr != null)
                     {
                         // For named expressions, the message text is shown as "name = expression".
-                        exprStr = namedExpr.Name + " = " + interpolated;
+                        exprStr = namedExpr.Name + " = " + interpolated.Value;
                     }
                     sdb.UDBExprInvalidIdentifier(m_udbModel.NoticeSet, CySsModel.GetProjectId(m_udbModel),
                         m_udbModel, expr.CreateDocLocs(), exprStr, identifier);
