@@ -72,6 +72,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
                     dst.WriteLine("{0} <= {1};", currentStateVar, state.StateName);
                     dst.Indent--;
                     dst.WriteLine("end");
+                    dst.WriteLine("else");
                 }
 
                 dst.WriteLine("case({0})", currentStateVar);
@@ -95,6 +96,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
                     List<CyUdbCgFsmTransition> outboundTransitions = stateList[state_i].OutboundTransitions;
                     if (outboundTransitions.Count > 0)
                     {
+                        bool wroteIf = false;
                         for (int tr_i = 0; tr_i < outboundTransitions.Count; tr_i++)
                         {
                             CyUdbCgFsmTransition fsmTransition = outboundTransitions[tr_i];
@@ -109,11 +111,12 @@ namespace NorleNo.Common.Db.GarreTec.Udb
                             // If condition != "", print the condition.
                             if (CyUdbExpr.Interpolate(fsmCondition, m_udbModel).Value != "")
                             {
-                                if (tr_i != 0)
+                                if (wroteIf)
                                 {
                                     dst.Write("else ");
                                 }
                                 dst.WriteLine("if (( {0} ) == {1})", CyUdbExpr.Interpolate(fsmCondition, m_udbModel), ONE);
+                                wroteIf = true;
                                 dst.WriteLine("begin");
                                 dst.Indent++;
                                 dst.WriteLine("{0} <= {1} ;", currentStateVar, nextStateVar);
@@ -214,7 +217,10 @@ namespace NorleNo.Common.Db.GarreTec.Udb
                 return false;
             }
 
-            WriteVerilogComponentItemInsts(dst, header, netLister);
+            if (!WriteVerilogComponentItemInsts(dst, header, netLister))
+            {
+                return false;
+            }
 
             WriteVerilogTrailer(dst);
             return true;
