@@ -382,9 +382,8 @@ namespace NorleNo.Common.Db.GarreTec.Udb
 		{
 			RectangleF rect = pvt_CalcEditBounds();
 			rect.Inflate(6, 6);
-			// This reads m_expr directly, so it requires the label to still be attached; after
-			// DetachPeon it is null.
-			if ((Selected || Active) && m_expr.Visible)
+			// The label is only included while it is still attached; after DetachPeon it is null.
+			if ((Selected || Active) && m_expr != null && m_expr.Visible)
 				rect = CyRectangleF.Union(rect, m_expr.Center);
 			return rect;
 		}
@@ -491,8 +490,8 @@ namespace NorleNo.Common.Db.GarreTec.Udb
 		public override void EditScaleTo(float deltaX, float deltaY, PointF location)
 		{
 			m_expr.EditScaleTo(deltaX, deltaY, location);
-			// This scales by delta through EditScaleAt rather than going to an absolute size.
-			base.EditScaleAt(deltaX, deltaY, location);
+			// The base shape is scaled to the absolute size, the same as the label.
+			base.EditScaleTo(deltaX, deltaY, location);
 		}
 
 		public override void EditMoveBy(float deltaX, float deltaY)
