@@ -69,7 +69,10 @@ namespace NorleNo.Common.Db.GarreTec.Udb
                 if (!m_beingDragged && !m_mouseInside)
                 {
                     CyCanvas canvas = GetAncestralCanvas();
-                    canvas.Cursor = m_prevCursor;
+                    if (canvas != null)
+                    {
+                        canvas.Cursor = m_prevCursor;
+                    }
                 }
             }
         }
