@@ -51,10 +51,10 @@ namespace NorleNo.Common.Db.GarreTec.Udb
 
         protected CyUdbStatusOrStatusIntReg(CyUdbStatusOrStatusIntReg<TBit, TClass> src) : base(src)
         {
-            // Copies the name and component name but not the reset expression, so copies built
-            // with this constructor start with it null.
+            // Copies the name, component name and reset expression.
             m_name = new GarreTecName(src.m_name);
             m_componentName = src.m_componentName;
+            m_resetExpression = src.m_resetExpression;
             // Only an empty list is created here. The subclass copy constructor adds bits cloned
             // with itself as host, because the bit type is known only there.
             m_bits = new CyVector<TBit>();
