@@ -243,7 +243,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb {
                     string[] octDigit = {"0","1","2","3","4","5","6","7"};
                     headerKey = "'o";
                     var tmpValue = Value;
-                    var digitsCount = Width;
+                    var digitsCount = (Width + 2) / 3;
                     value = "";
                     for (int i = 0; i < digitsCount; i++) {
                         value = octDigit[tmpValue & 0b111] + value;
