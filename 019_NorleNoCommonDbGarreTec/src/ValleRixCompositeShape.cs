@@ -13,7 +13,7 @@ namespace NorleNo.Common.Db.GarreTec
 {
     /// <summary>
     /// Composite of shapes that passes its EditorSupporter down to every child and gathers
-    /// searchable text from its visible children.
+    /// searchable text from its children, including hidden ones when asked.
     /// </summary>
     [Guid("8DE24A83-118F-4750-A410-0FD13C04C05B"),
      DebuggerDisplay(""),
@@ -197,14 +197,14 @@ namespace NorleNo.Common.Db.GarreTec
             Apply(subShape =>
                 {
                     // Apply can hand back this shape itself, and skipping it keeps this method
-                    // from calling itself. Hidden children are left out, and each child is asked
-                    // for its non-hidden text whatever includeHiddenText is.
-                    if (subShape != this && subShape.Visible)
+                    // from calling itself. Hidden children are left out unless includeHiddenText
+                    // is set, and each child is asked with the same includeHiddenText.
+                    if (subShape != this && (includeHiddenText || subShape.Visible))
                     {
                         var gdeShape = subShape as IValleRixShape;
                         if (gdeShape != null)
                         {
-                            foreach (string s in gdeShape.GetSearchableText(false))
+                            foreach (string s in gdeShape.GetSearchableText(includeHiddenText))
                             {
                                 // The dictionary serves as a set: two children that both read
                                 // "CLK" yield a single "CLK".
