@@ -158,6 +158,7 @@ namespace NorleNo.Common.Db.GarreTec
             // shapes do not reach this polygon, and the reversals done while joining only touch
             // the clones.
             m_shapes.Clear();
+            m_transform = new CyMatrix();
             foreach (CyShape shape in shapes)
             {
                 CyShape clonedShape = (CyShape)shape.Clone();
@@ -190,7 +191,7 @@ namespace NorleNo.Common.Db.GarreTec
             // Then loop through the list again to connect from the other end
             orderedShapes.Reverse();
 
-            ConnectLastPoint(orderedShapes[0], unconnectedShapes, ref orderedShapes);
+            ConnectLastPoint(orderedShapes[orderedShapes.Count - 1], unconnectedShapes, ref orderedShapes);
 
             // Segments that could not be joined are left out of the path, but the outline is still
             // built and closed from the ones that were.
@@ -309,7 +310,7 @@ namespace NorleNo.Common.Db.GarreTec
             ConnectFirstPoint(orderedShapes[0], unconnectedShapes, ref orderedShapes);
 
             orderedShapes.Reverse();
-            ConnectLastPoint(orderedShapes[0], unconnectedShapes, ref orderedShapes);
+            ConnectLastPoint(orderedShapes[orderedShapes.Count - 1], unconnectedShapes, ref orderedShapes);
 
             return unconnectedShapes.Count == 0;
         }
