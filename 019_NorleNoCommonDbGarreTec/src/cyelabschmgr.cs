@@ -121,7 +121,12 @@ namespace NorleNo.Common.Db.GarreTec
                 return new CyRsltOrErr<CySchematic>(new CyErr("Cached copy is out of sync with the live schematic."));
             }
 
-            return CreateElabSchematicFromMemoryStream(loader, cachedBytes, liveSchematic.FileName);
+            Tuple<MemoryStream, ulong> privateCopy;
+            lock (m_cacheLock)
+            {
+                privateCopy = new Tuple<MemoryStream, ulong>(new MemoryStream(cachedBytes.Item1.ToArray()), cachedBytes.Item2);
+            }
+            return CreateElabSchematicFromMemoryStream(loader, privateCopy, liveSchematic.FileName);
         }
 
         CyRsltOrErr<CySchematic> TryCreateMasterFromLiveSchematic(CySchematic liveSchematic, CyElabSchematicLoader loader)
