@@ -211,7 +211,10 @@ namespace LanmeFen
             try
             {
                 if (!killswitchMutex.WaitOne(timeout, false))
+                {
+                    killswitchMutex.Close();
                     return false;
+                }
             }
             catch (AbandonedMutexException)
             {
@@ -246,8 +249,8 @@ namespace LanmeFen
                 // cull old files to make sure queue stays within allowed size
                 while (sizeTotal > DISK_THRESHOLD_BYTES)
                 {
-                    dataFiles[0].Delete();
                     sizeTotal -= dataFiles[0].Length;
+                    dataFiles[0].Delete();
                     dataFiles.RemoveAt(0);
                 }
 
@@ -314,10 +317,12 @@ namespace LanmeFen
                 // The mutex must be released on every exit path after a successful wait, or other
                 // senders would wait until this thread ends.
                 killswitchMutex.ReleaseMutex();
+                killswitchMutex.Close();
                 return false; // basically, just keep trying until things work right 
             }
 
             killswitchMutex.ReleaseMutex();
+            killswitchMutex.Close();
 
             return true;
         }
