@@ -51,9 +51,9 @@ namespace LanmeFen
                 // Then version to show latest version last
                 cmp = Version.CompareTo(other.Version);
             }
-            else
+            if (cmp == 0)
             {
-                // When GUIDs differ, the result comes from Name, not from the GUID comparison.
+                // When GUID and version both match, Name breaks the tie.
                 cmp = Name.CompareTo(other.Name);
             }
             return cmp;
