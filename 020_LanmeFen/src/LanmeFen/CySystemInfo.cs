@@ -20,13 +20,14 @@ namespace LanmeFen
                 {
                     try
                     {
-                        ManagementObjectSearcher search = new ManagementObjectSearcher();
-
+                        using (ManagementObjectSearcher search = new ManagementObjectSearcher())
+                        {
                         // In megabytes hence '1048576' (1024 (MB) * 1024 (KB))
                         ulong totalRam = 0;
                         ulong oneMB = 1048576;
                         search.Query = new ObjectQuery("select * from Win32_PhysicalMemory");
-                        foreach (ManagementObject obj in search.Get())
+                        using (ManagementObjectCollection results = search.Get())
+                        foreach (ManagementObject obj in results)
                         {
                             // Capacity is in bytes; e.g. two 4294967296-byte modules give
                             // 8589934592 / 1048576 = 8192 MB.
@@ -36,6 +37,7 @@ namespace LanmeFen
 
                         // Integer division truncates any remainder below one MB.
                         s_ramInMB = totalRam / oneMB;
+                        }
                     }
                     catch (Exception) { }
                 }
@@ -72,11 +74,13 @@ namespace LanmeFen
                 {
                     try
                     {
-                        ManagementObjectSearcher search = new ManagementObjectSearcher();
+                        using (ManagementObjectSearcher search = new ManagementObjectSearcher())
+                        {
                         UInt32 speed = 0;
 
                         search.Query = new ObjectQuery("select * from Win32_Processor");
-                        foreach (ManagementObject obj in search.Get())
+                        using (ManagementObjectCollection results = search.Get())
+                        foreach (ManagementObject obj in results)
                         {
                             speed = (UInt32)obj.GetPropertyValue("MaxClockSpeed");
                             // Only the first processor reported is used.
@@ -84,6 +88,7 @@ namespace LanmeFen
                         }
 
                         s_cpuSpeedInMHz = speed;
+                        }
                     }
                     catch (Exception) { }
                 }
@@ -117,9 +122,11 @@ namespace LanmeFen
                 try
                 {
                     string [] separator = null;
-                    ManagementObjectSearcher searcher = new ManagementObjectSearcher();
+                    using (ManagementObjectSearcher searcher = new ManagementObjectSearcher())
+                    {
                     searcher.Query = new ObjectQuery("SELECT * FROM Win32_OperatingSystem");
-                    foreach (ManagementObject mo in searcher.Get())
+                    using (ManagementObjectCollection results = searcher.Get())
+                    foreach (ManagementObject mo in results)
                     {
                         string name;                      
                         name = (string)mo.GetPropertyValue("Name");
@@ -127,6 +134,7 @@ namespace LanmeFen
                         // install details; element 0 is the caption. With no results separator
                         // stays null and the indexing throws, which is caught.
                         separator = name.Split('|');
+                    }
                     }
                     s_OSName = separator[0];
                 }
