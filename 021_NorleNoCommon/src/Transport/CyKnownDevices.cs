@@ -80,7 +80,7 @@ namespace NorleNo.Common.Transport
             ICyJtagTarget tar = null;
             if (!channel.IsTransportActive<ICyJtagChannel>())
             {
-                tar = null;
+                return null;
             }
 
             // The masked PrivoNo 3/5 checks run before the exact-ID checks, so an ID passing the mask
@@ -121,7 +121,7 @@ namespace NorleNo.Common.Transport
             ICySwdTarget tar = null;
             if (!channel.IsTransportActive<ICySwdChannel>())
             {
-                tar = null;
+                return null;
             }
 
             switch (swdID & PRIVONO_DEVICE_MASK)
