@@ -119,6 +119,10 @@ namespace NorleNo.Common.Transport.DataTransfer
             CyErr err = CyErr.Ok;
             // Target lookup comes before applying settings and acquiring the port.
             m_target = GetTarget(m_channel);
+            if (m_target == null)
+            {
+                err = new CyErr("No serial target");
+            }
             if (err.IsOk)
             {
                 err = ApplyProperties();
@@ -167,10 +171,12 @@ namespace NorleNo.Common.Transport.DataTransfer
 
         private static ICySerialTarget GetTarget(ICySerialChannel channel)
         {
-            // Only the first target is taken. An empty list leaves Current unset, so the cast
-            // yields null or throws, depending on the enumerator.
+            // Only the first target is taken. An empty list yields null.
             var bussIt = channel.Targets.GetEnumerator();
-            bussIt.MoveNext();
+            if (!bussIt.MoveNext())
+            {
+                return null;
+            }
             ICySerialTarget firstSerialTarget = (ICySerialTarget)bussIt.Current;
             return firstSerialTarget;
         }
