@@ -223,8 +223,13 @@ namespace NorleNo.Common.Transport.GUI
                 // the selected port works in the background even thought it's highlighted in the port table, so force the update here
                 if (m_tableView.Selection.SelectedItem != null && m_tableView.Selection.SelectedItem.Tag is CyPort)
                 {
-                    (m_tableView.Selection.SelectedItem.Tag as CyPort).UnacquireChannel();
-                    (m_tableView.Selection.SelectedItem.Tag as CyPort).AcquireChannel();
+                    CyPort selectedPort = m_tableView.Selection.SelectedItem.Tag as CyPort;
+                    selectedPort.UnacquireChannel();
+                    CyErr err = selectedPort.AcquireChannel();
+                    if (!object.Equals(err, CyErr.Ok))
+                    {
+                        CyBasic.RaiseEvent(SelectionChangedDelegate, this, new CyPortSelectionChangedArgs(selectedPort, err));
+                    }
                 }
             }
         }
@@ -282,10 +287,13 @@ namespace NorleNo.Common.Transport.GUI
 
         protected override void Dispose(bool disposing)
         {
-            // Runs for both disposing and finalizer paths, and assumes the transport manager is
-            // still set, so Dispose must not run twice.
-            m_transportMgr.HardwareChanged -= TransportChangedHandler;
-            m_transportMgr = null;
+            // Runs for both disposing and finalizer paths; the handler is removed only while the
+            // transport manager is still set.
+            if (m_transportMgr != null)
+            {
+                m_transportMgr.HardwareChanged -= TransportChangedHandler;
+                m_transportMgr = null;
+            }
 
             if (disposing && (components != null))
             {
