@@ -45,7 +45,11 @@ namespace NorleNo.Common.Transport.GUI {
             set {
                 m_ioCapabilities = value;
                 if(m_cboIoCapabilities != null) {
-                    m_cboIoCapabilities.SelectedItem = value;
+                    foreach(CyComboItem<CyDeviceIoCapability> item in m_cboIoCapabilities.Items) {
+                        if(item.Item == value) {
+                            m_cboIoCapabilities.SelectedItem = item;
+                        }
+                    }
                 }
             }
         }
@@ -59,7 +63,11 @@ namespace NorleNo.Common.Transport.GUI {
             set {
                 m_deviceSecurity = value;
                 if(m_cboSecurityLevel != null) {
-                    m_cboSecurityLevel.SelectedItem = value;
+                    foreach(CyComboItem<CyLocalDeviceSecurityLevel> item in m_cboSecurityLevel.Items) {
+                        if(item.Item == value) {
+                            m_cboSecurityLevel.SelectedItem = item;
+                        }
+                    }
                 }
             }
         }
@@ -252,9 +260,9 @@ namespace NorleNo.Common.Transport.GUI {
         /// Overrides since the only valid settings are when a device has been discovered, selected, the combox box itmes have been selected, and scanning is not running.
         /// </summary>
         public override bool ValidSettings {
-            // The passkey text is parsed here as an unsigned long but read as a uint in
-            // ReverseSaveSettings, which stores 0 when that parse fails.
-            get { return m_tblDevices.Selection.SelectedItem != null && m_cboIoCapabilities.SelectedIndex >= 0 && m_cboSecurityLevel.SelectedIndex >= 0 && !m_isScaning && CyBasic.ParseUnsignedLongStrict(m_txtEncryptionKey.Text, out _); }
+            // The passkey text is parsed here as a uint, the same way ReverseSaveSettings reads
+            // it; that method stores 0 when the parse fails.
+            get { return m_tblDevices.Selection.SelectedItem != null && m_cboIoCapabilities.SelectedIndex >= 0 && m_cboSecurityLevel.SelectedIndex >= 0 && !m_isScaning && CyBasic.ParseUnsignedIntegerStrict(m_txtEncryptionKey.Text, out uint _); }
 
         }
 
