@@ -56,8 +56,8 @@ namespace NorleNo.Common.Transport.GUI {
             }
             set {
                 m_baud = value;
-                if (m_dataBits_cb != null) {
-                    m_baud_cb.SelectedValue = value;
+                if (m_baud_cb != null) {
+                    m_baud_cb.SelectedItem = value;
                 }
             }
         }
@@ -79,7 +79,7 @@ namespace NorleNo.Common.Transport.GUI {
             set {
                 m_stopBits = value;
                 if (m_stopBits_cb != null) {
-                    m_stopBits_cb.SelectedValue = STOP_BITS[value];
+                    SelectIfContains(m_stopBits_cb, value);
                 }
             }
         }
@@ -90,7 +90,7 @@ namespace NorleNo.Common.Transport.GUI {
             set {
                 m_parity = value;
                 if (m_parity_cb != null) {
-                    m_parity_cb.SelectedItem = PARITIES[value];
+                    SelectIfContains(m_parity_cb, value);
                 }
             }
         }
