@@ -54,7 +54,8 @@ namespace NorleNo.Common.Transport.GUI
             //
             // Set up the tooltips
             //
-            var toolTip = new ToolTip();
+            components = new Container();
+            var toolTip = new ToolTip(components);
             toolTip.SetToolTip(this, resource.BitsSizeFixed);
 
             //
