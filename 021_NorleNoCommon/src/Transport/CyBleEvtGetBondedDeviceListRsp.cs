@@ -18,7 +18,7 @@ namespace NorleNo.Common.Transport
         }
         public static CyBleEvtGetBondedDeviceListRsp Parse(Base.Containers.CyByteStream bytes)
         {
-            return CyBleEventPacket.Parse<CyBleEvtGetBondedDeviceListRsp>(bytes, 10, OPCODE,
+            return CyBleEventPacket.Parse<CyBleEvtGetBondedDeviceListRsp>(bytes, 8, OPCODE,
                 (stream, paramBytes) =>
                     {
                         ushort commandOpCode = bytes.ExtractUInt16();

@@ -34,8 +34,8 @@ namespace NorleNo.Common.Transport
 
         public static CyBleEvtGetWhiteListRsp Parse(CyByteStream bytes) 
         {
-           // 10 is the smallest length accepted. The list itself may be empty.
-           return Parse(bytes, 10, OPCODE, (stream, paramBytes) => 
+           // 8 is the smallest length accepted. The list itself may be empty.
+           return Parse(bytes, 8, OPCODE, (stream, paramBytes) => 
            {
                 var commandOpCode = bytes.ExtractUInt16();
 				var whiteList = new List<CyBlePacketParamAddr>();

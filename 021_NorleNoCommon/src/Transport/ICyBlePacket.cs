@@ -221,7 +221,7 @@ namespace NorleNo.Common.Transport
                         var packetParamBytes = bytes.ExtractUInt16();   // payload length (2 bytes)
                         // The declared length must cover the parameters minSize expects, and the
                         // next word must be the wanted opcode. Otherwise nothing is parsed.
-                        if ((packetParamBytes >= (minSize - CyBlePacket.MIN_PACKET_SIZE)) && (bytes.PeekUInt16() == expectedOpCode)) // opcode*, result bytes, payload
+                        if ((packetParamBytes >= (minSize - 4)) && (bytes.PeekUInt16() == expectedOpCode)) // opcode*, result bytes, payload
                         {
                             bytes.ExtractUInt16();
 
