@@ -92,7 +92,10 @@ namespace NorleNo.Common.Transport.DataTransfer
         public CyErr ChannelConnect()
         {
             IEnumerator<IBrinoVexTarget> targets = m_channel.Targets.GetEnumerator();
-            targets.MoveNext();
+            if (!targets.MoveNext())
+            {
+                return new CyErr("No USB target");
+            }
             m_target = (ICyUsbTarget)targets.Current;
             return m_channel.Acquire((ICyUsableTarget)m_target);
         }
@@ -351,7 +354,7 @@ namespace NorleNo.Common.Transport
         public override string ToString()
         {
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
-            builder.AppendFormat("Header=0x{0:X2} ({1}) Data={{", Header.Data, Header);
+            builder.AppendFormat("Header=0x{0:X2} ({1}) Data={{", Header != null ? (object)Header.Data : null, Header);
             if (Data != null)
             {
                 for (int index = 0; index < Data.Length; index++)
@@ -497,7 +500,7 @@ namespace NorleNo.Common.Transport
                 // Before sync, leading bytes are dropped one at a time until the six-byte sync
                 // pattern sits at the front. That sync packet is then removed and returned like
                 // any other packet.
-                while (!m_hasSynced && m_data.Count > 0)
+                while (!m_hasSynced && m_data.Count >= CySwvSynchronizationPacket.Instance.Data.Length)
                 {
                     CySwvSynchronizationPacket.TryParse(m_data, out packet);
                     if (packet != null)
@@ -508,6 +511,10 @@ namespace NorleNo.Common.Transport
                     {
                         m_data.RemoveAt(0);
                     }
+                }
+                if (!m_hasSynced)
+                {
+                    break;
                 }
 
                 // The order matters. A sync pattern starts with 0x00 and the overflow byte is
@@ -752,7 +759,7 @@ namespace NorleNo.Common.Transport
     
     public class CySwvReservedPacket : CySwvPacket
     {
-        private const byte HEADER_MASK = 4;
+        private const byte HEADER_MASK = 7;
         private const byte HEADER = 4;
 
         public readonly byte[] Value;
