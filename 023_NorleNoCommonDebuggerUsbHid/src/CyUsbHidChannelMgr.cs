@@ -49,7 +49,7 @@ namespace NorleNo.Common.Debugger.UsbHid
             {
                 lock (BrinoVexUtils.TransportLock)
                 {
-                    return m_channels.Values;
+                    return new List<IBrinoVexChannel>(m_channels.Values);
                 }
             }
         }
@@ -170,8 +170,16 @@ namespace NorleNo.Common.Debugger.UsbHid
                         idx++;
                     }
                 }
-                catch (Exception)
-                { }
+                catch (Exception e)
+                {
+                    Debug.WriteLine(e);
+                    // Enumeration stopped early; channels not yet visited are kept.
+                    foreach (KeyValuePair<string, IBrinoVexChannel> entry in m_channels)
+                    {
+                        newChannels.Add(entry.Key, entry.Value);
+                    }
+                    m_channels = new CyDictionary<string, IBrinoVexChannel>();
+                }
                 finally
                 {
                     // Destroyed in finally so the info set is freed even when enumeration throws.
@@ -232,7 +240,7 @@ namespace NorleNo.Common.Debugger.UsbHid
             {
                 // Marchal the buffer into our struct
                 CyWin32Usb.DeviceInterfaceDetailData detailData = new CyWin32Usb.DeviceInterfaceDetailData();
-                detailData.Size = 5;
+                detailData.Size = (IntPtr.Size == 8) ? 8 : 4 + Marshal.SystemDefaultCharSize;
 
                 // Rerieve the device information
                 if (CyWin32Usb.SetupDiGetDeviceInterfaceDetail(infoSet, ref data, ref detailData, requiredSize, ref requiredSize, IntPtr.Zero))
