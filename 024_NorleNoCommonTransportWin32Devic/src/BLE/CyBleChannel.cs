@@ -492,8 +492,8 @@ namespace NorleNo.Common.Transport.Win32DeviceIO.BLE
         {
             if (protocol != CyAutoDbgProtocol.BLE)
             {
-                // The format placeholder in this message is not filled in here.
-                return new CyErr("Channel '{0}' only supports BLE protocol");
+                // The channel name fills the format placeholder in this message.
+                return new CyErr(string.Format("Channel '{0}' only supports BLE protocol", Name));
             }
             else
             {
@@ -643,24 +643,23 @@ namespace NorleNo.Common.Transport.Win32DeviceIO.BLE
         }
 
         /// <summary>
-        /// Stops the reader first, then tries to stop an active scan, then closes the target and
+        /// Tries to stop an active scan first, then stops the reader, then closes the target and
         /// the channel if the port is open. The channel is released only if the target was released
         /// without error.
         /// </summary>
         public CyErr UnacquireChannel()
         {
             CyErr error = CyErr.Ok;
+            if(m_isScanning)
+            {
+                // The stop-scan command goes through SendPacket, which waits for replies, so it is
+                // sent while the reader thread is still running to collect them.
+                StopScan();
+            }
+
             if (m_readerThread.IsAlive)
             {
                 CloseStreamReaderThread();
-            }
-
-            if(m_isScanning)
-            {
-                // The stop-scan command goes through SendPacket, which waits for replies, but the
-                // reader thread has already been stopped. Nothing can arrive, so this call waits
-                // out the command timeout and its result is dropped.
-                StopScan();
             }
 
             if (m_serialChannel.Target != null && m_serialChannel.Target.Port.IsOpen)
