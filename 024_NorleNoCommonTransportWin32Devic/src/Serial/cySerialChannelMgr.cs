@@ -238,6 +238,7 @@ namespace NorleNo.Common.Transport.Win32DeviceIO.Serial
                     // Blocks until MonitorThread returns. Calling Dispose from a channel event
                     // handler raised on the monitor thread would wait on itself.
                     m_monitorThread.Join();
+                    m_eventTerminate.Dispose();
 
                     m_monitorThread = null;
                 }
@@ -313,7 +314,8 @@ namespace NorleNo.Common.Transport.Win32DeviceIO.Serial
                     {
                         string name = null;
 
-                        foreach ( var item in searcher.Get () )
+                        using ( var results = searcher.Get () )
+                        foreach ( var item in results )
                         {
                             if ( item == null )
                             {
@@ -372,8 +374,8 @@ namespace NorleNo.Common.Transport.Win32DeviceIO.Serial
                         return;
                     }
 
-                    var waitThread = new AutoResetEvent ( false );
-
+                    using ( var waitThread = new AutoResetEvent ( false ) )
+                    {
                     var list = new WaitHandle[] { waitThread, m_eventTerminate };
 
                     while ( !m_eventTerminate.WaitOne ( 0 ) )
@@ -394,8 +396,15 @@ namespace NorleNo.Common.Transport.Win32DeviceIO.Serial
                         // condition then sees.
                         if ( WaitHandle.WaitAny ( list ) == 0 )
                         {
-                            UpdateChannels ();
+                            try
+                            {
+                                UpdateChannels ();
+                            }
+                            catch ( Exception )
+                            {
+                            }
                         }
+                    }
                     }
                 }
             }
