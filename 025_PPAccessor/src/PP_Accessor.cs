@@ -121,6 +121,7 @@ namespace PP_Accessor
         private static int GetPPInstalled(out PP_Info[] pps)
         {
             pps = null;
+            RegistryKey typeLibKey = null;
             try
             {
                 // Each subkey under this type library key is a version such as "1.a"; each one is
@@ -130,7 +131,7 @@ namespace PP_Accessor
                 RegistryKey RegKeyHive = Registry.LocalMachine;
                 // If the key is absent, OpenSubKey returns null and the next call throws; the
                 // catch below turns that into an empty list and the "none installed" error.
-                RegistryKey typeLibKey = RegKeyHive.OpenSubKey(sTypeLibKeyPath);
+                typeLibKey = RegKeyHive.OpenSubKey(sTypeLibKeyPath);
                 String[] subKeys = typeLibKey.GetSubKeyNames();
                 List<PP_Info> pp_infolist = new List<PP_Info>();
                 for (int i = 0; i < subKeys.Length; i++)
@@ -140,7 +141,7 @@ namespace PP_Accessor
                     int hr = GetVersionBySubkey(subKeys[i], out Major, out Minor);
                     if (SUCCEEDED(hr))
                     {
-                        RegistryKey K = typeLibKey.OpenSubKey(subKeys[i] + @"\0\Win32");
+                        using (RegistryKey K = typeLibKey.OpenSubKey(subKeys[i] + @"\0\Win32"))
                         if (K != null)
                         {
                             // The default value of "\0\Win32" holds the file path of the
@@ -189,6 +190,13 @@ namespace PP_Accessor
                 // Any registry or file error throws away the whole list, including entries already
                 // found.
                 pps = new PP_Info[0];
+            }
+            finally
+            {
+                if (typeLibKey != null)
+                {
+                    typeLibKey.Close();
+                }
             }
             if (pps.Length == 0)
             {
