@@ -233,7 +233,7 @@ namespace NorleNo.Common.Debugger.Properties
 
         public void ResetToDefaults()
         {
-            this.m_settings.ResetSetting(new string[] {
+            string[] names = new string[] {
                 "SourceMatch",
                 "DeleteAll",
                 "ExpandChildren",
@@ -243,9 +243,16 @@ namespace NorleNo.Common.Debugger.Properties
                 "DisableClearOnRead",
                 "DisableIsrOnStep",
                 "AutoOpenDisassembly",
-                "AllowDebugIfBuildFailed" });
+                "AllowDebugIfBuildFailed" };
+            // The page shows the defaults; the settings keep their values (saved back, since
+            // ResetSetting drops them from the file) until OnApplyOk.
+            object[] values = Array.ConvertAll(names, name => this.m_settings[name]);
+            this.m_settings.ResetSetting(names);
 
             this.UpdateControlValuesFromSettings();
+            for (int i = 0; i < names.Length; i++)
+                this.m_settings[names[i]] = values[i];
+            this.m_settings.Save();
         } 
         #endregion
         
