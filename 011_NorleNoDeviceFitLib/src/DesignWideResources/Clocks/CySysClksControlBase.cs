@@ -288,7 +288,10 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
                 Point txtPt = new Point(stop.X, stop.Y);
                 // Rotating 180 degrees around the arrow start flips the vertical text so it reads
                 // upward, alongside the line above the arrow.
-                mtx.Multiply(CyMath.GetMatrixRotateAt(180.0F, txtPt), MatrixOrder.Prepend);
+                using (Matrix rot = CyMath.GetMatrixRotateAt(180.0F, txtPt))
+                {
+                    mtx.Multiply(rot, MatrixOrder.Prepend);
+                }
                 g.Transform = mtx;
                 using (Brush brush = new SolidBrush(penColor))
                 {

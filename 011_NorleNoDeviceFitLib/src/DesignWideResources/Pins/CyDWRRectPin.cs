@@ -459,11 +459,14 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins {
                         pos.Y -= (outer.Height - 5);
                         fmt.Alignment = StringAlignment.Near;
                         fmt.FormatFlags |= StringFormatFlags.DirectionVertical;
-                        var m = g.Transform;
                         // The half-turn is about the centre of the outer text box, so the text
                         // stays inside the area reserved by GetOuterTextBounds.
-                        m.Multiply(GetMatrixRotateAt(180, CyGfxMethods.Center(outer)), MatrixOrder.Prepend);
-                        g.Transform = m;
+                        using (Matrix m = g.Transform)
+                        using (Matrix rot = GetMatrixRotateAt(180, CyGfxMethods.Center(outer)))
+                        {
+                            m.Multiply(rot, MatrixOrder.Prepend);
+                            g.Transform = m;
+                        }
                         break;
 
                     case CyPinLocation.WEST:
@@ -477,9 +480,12 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins {
                         pos.Y += (outer.Height - 5);
                         fmt.Alignment = StringAlignment.Far;
                         fmt.FormatFlags |= StringFormatFlags.DirectionVertical;
-                        m = g.Transform;
-                        m.Multiply(GetMatrixRotateAt(180, CyGfxMethods.Center(outer)), MatrixOrder.Prepend);
-                        g.Transform = m;
+                        using (Matrix m = g.Transform)
+                        using (Matrix rot = GetMatrixRotateAt(180, CyGfxMethods.Center(outer)))
+                        {
+                            m.Multiply(rot, MatrixOrder.Prepend);
+                            g.Transform = m;
+                        }
                         break;
 
                     case CyPinLocation.EAST:
