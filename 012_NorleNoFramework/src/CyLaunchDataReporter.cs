@@ -46,8 +46,8 @@ namespace NorleNo.Framework
             if (CyApp.ReportingLevel < 1)
                 return;
 
-            var sw = new StringWriter();
-            using (XmlWriter writer = XmlWriter.Create(sw, new XmlWriterSettings { Indent = true }))
+            var sw = new MemoryStream();
+            using (XmlWriter writer = XmlWriter.Create(sw, new XmlWriterSettings { Indent = true, Encoding = new System.Text.UTF8Encoding(false) }))
             {
                 writer.WriteStartDocument();
                 writer.WriteStartElement("launch");
@@ -72,7 +72,7 @@ namespace NorleNo.Framework
                 }
                 writer.WriteEndElement();
             }
-            CyDataTool.Queue(new System.Text.UTF8Encoding().GetBytes(sw.ToString()), QUEUE_TAG);
+            CyDataTool.Queue(sw.ToArray(), QUEUE_TAG);
         }
     }
 }

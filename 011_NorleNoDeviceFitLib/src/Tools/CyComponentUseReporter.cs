@@ -86,15 +86,16 @@ namespace NorleNo.Device.FitLib.Tools
                 // Write the file out
                 XmlWriterSettings settings = new XmlWriterSettings();
                 settings.Indent = true;
+                settings.Encoding = new UTF8Encoding(false);
                 XmlSerializerNamespaces ns = new XmlSerializerNamespaces();
                 // An empty prefix and namespace stop XmlSerializer from adding xsi and xsd
                 // namespace declarations to each component element.
                 ns.Add("", "");
 
-                String xmlData;
-                using (StringWriter stringWriter = new StringWriter())
+                byte[] xmlData;
+                using (MemoryStream stream = new MemoryStream())
                 {
-                    using (XmlWriter writer = XmlWriter.Create(stringWriter, settings))
+                    using (XmlWriter writer = XmlWriter.Create(stream, settings))
                     {
                         // Write the start of the document
                         writer.WriteStartDocument();
@@ -144,10 +145,10 @@ namespace NorleNo.Device.FitLib.Tools
                         
                         // Write the end of the document
                         writer.WriteEndDocument();
-                        // Flush before reading the StringWriter so all buffered output is included
+                        // Flush before reading the stream so all buffered output is included
                         // in the captured text.
                         writer.Flush();
-                        xmlData = stringWriter.ToString();
+                        xmlData = stream.ToArray();
                     }
                 }
 
@@ -156,8 +157,7 @@ namespace NorleNo.Device.FitLib.Tools
                 {
                     // Encoded without a byte order mark, so the queued bytes begin directly with
                     // the XML declaration.
-                    UTF8Encoding utf8Encoding = new UTF8Encoding();
-                    CyDataTool.Queue(utf8Encoding.GetBytes(xmlData), QUEUE_TAG);
+                    CyDataTool.Queue(xmlData, QUEUE_TAG);
                 }
             }
         }

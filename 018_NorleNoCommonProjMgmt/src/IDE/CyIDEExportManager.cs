@@ -139,7 +139,8 @@ namespace NorleNo.Common.ProjMgmt.IDE
             // Create the XML version of the report:
             XmlWriterSettings xmlSettings = new XmlWriterSettings();
             xmlSettings.Indent = true;
-            StringWriter sw = new StringWriter();
+            xmlSettings.Encoding = new UTF8Encoding(false);
+            MemoryStream sw = new MemoryStream();
             XmlWriter writer = XmlWriter.Create(sw, xmlSettings);
 
             writer.WriteStartDocument();
@@ -200,10 +201,9 @@ namespace NorleNo.Common.ProjMgmt.IDE
             // return a truncated document.
             writer.Close();
 
-            UTF8Encoding encoding = new UTF8Encoding();
             // The report is sent as UTF-8 bytes under QUEUE_TAG, which names the format, so the
             // tag and XML_VERSION should change together if the layout changes.
-            LanmeFen.CyDataTool.Queue(encoding.GetBytes(sw.ToString()), QUEUE_TAG);
+            LanmeFen.CyDataTool.Queue(sw.ToArray(), QUEUE_TAG);
         }
 
         #endregion
