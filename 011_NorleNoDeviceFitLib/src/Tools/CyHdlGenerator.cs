@@ -153,7 +153,9 @@ namespace NorleNo.Device.FitLib.Tools
             // Api files for globals
             var allComponentModel = dwr.GetResourceModel<IDralaZaModel>(CyResourceType.Component);
             var instanceNames = CyBGElaborator.GetInstCompNamesInDesign(fullDesign);
-            var selectedComponents = allComponentModel.GetSelectedValidComponents(instanceNames);
+            var selectedComponents = (allComponentModel != null)
+                ? allComponentModel.GetSelectedValidComponents(instanceNames)
+                : new List<CyCompName>();
 
             foreach (var selectedComponent in selectedComponents)
             {
