@@ -62,6 +62,8 @@ namespace NorleNo.Common.ProjMgmt.Platforms
             foreach (string dir in inclDirs.Split(new char[] { CyColonSepList.DirSep }, StringSplitOptions.RemoveEmptyEntries))
             {
                 string tmpDir = dir.Trim();
+                if (tmpDir.Length == 0)
+                    continue;
                 tmpOptions.Add("-i");
                 tmpOptions.Add(tmpDir);
             }
