@@ -46,5 +46,34 @@ namespace NorleNo.Tests.Addins
                 settings.Save();
             }
         }
+
+        [Fact]
+        public void ResetThenCancelKeepsTheChosenLanguage()
+        {
+            CyLanguageSettings settings = CyApp.AquireSettings<CyLanguageSettings>();
+            string before = settings.DatasheetLanguage;
+            try
+            {
+                settings.DatasheetLanguage = "de";
+                settings.Save();
+                m_shell.WithDialog<CyOptionsDialog>(() => m_shell.Framework.RaiseCommand(CyCommandIDs.ToolsOptions), dialog =>
+                {
+                    TreeView tree = dialog.Controls.OfType<TreeView>().Single();
+                    tree.SelectedNode = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == "Language Support").Nodes.Cast<TreeNode>().Single();
+                    Control[] controls = ShellFixture.Descendants(dialog).ToArray();
+                    controls.OfType<Button>().Single(b => b.Text == "Reset").PerformClick();
+                    Assert.True(controls.OfType<RadioButton>().Single(r => r.Text == "Use Locale (default)").Checked);
+                    controls.OfType<Button>().Single(b => b.Text == "Cancel").PerformClick();
+                });
+                Assert.Equal("de", CyLanguagePlugin.DatasheetLanguage);
+                settings.Reload();
+                Assert.Equal("de", settings.DatasheetLanguage);
+            }
+            finally
+            {
+                settings.DatasheetLanguage = before;
+                settings.Save();
+            }
+        }
     }
 }

@@ -1041,6 +1041,37 @@ namespace NorleNo.Tests.Design
             }
         }
 
+        // Issue 100: Xor2's y wired to And2's a, then a Buffer's y (above) wired to And2's a
+        // too: the two wires meet the pin at a, and a solder dot marks the joint (a wire's second
+        // end counted no pin there, so neither wire had a dot at a).
+        [Fact]
+        public void TwoWiresEndingOnAPinMeetWithASolderDot()
+        {
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CyInst xor, and;
+                CySchematicDocument doc = WiredXorAnd(ui, out xor, out and);
+                CyCanvas canvas = ui.CanvasOf(doc);
+                ui.DropFromCatalog("Buffer", ui.ScreenOfClient(canvas, new Point(200, 80)));
+                PointF a = ContactOf(and, "a");
+                ui.Click(ui.ScreenOfClient(canvas, new Point(300, 450)));
+                ui.Key("w");
+                ui.Click(ui.ScreenOf(canvas, ContactOf(InstOf(doc, "Buffer_v1_0"), "y")));
+                ui.Click(ui.ScreenOf(canvas, a), 2);
+                ui.Key("Escape");
+                bool[] dotsAtA = m_shell.Run(() => doc.Model.Wires.Select(w => w.WireShape)
+                    .SelectMany(w => new[] { Tuple.Create(w.Point1, w.IsDot1), Tuple.Create(w.Point2, w.IsDot2) })
+                    .Where(end => end.Item1 == a).Select(end => end.Item2).ToArray());
+                Assert.Equal(new[] { true, true }, dotsAtA);
+            }
+            finally
+            {
+                DesignUi.Park();
+                m_shell.RunAcceptingQuestions(() => NorleNo.Common.ProjMgmt.CyPrjMgr.GetAppPlugin().CloseWorkspace());
+            }
+        }
+
         // Issue 98: a wire preview read back from an archive keeps its points and takes another
         // (its point list was never made, and was then read from the path before it was loaded).
         [Fact]

@@ -433,6 +433,30 @@ namespace NorleNo.Tests.Design
             });
         }
 
+        // Issue 100: a symbol's custom context menu saved before items had Arguments reads back
+        // every item (the scan for the missing Arguments ran on to the end, so one item was read).
+        [Fact]
+        public void ContextMenuItemsSavedWithoutArgumentsAreAllRead()
+        {
+            // Indented, as ConvertToXml writes it.
+            string item = "\n  <Item>\n    <MenuText>{0}</MenuText>\n    <Open>a.pdf</Open>\n    <ImagePath />\n    <VisibleExpr>true</VisibleExpr>\n    <EnabledExpr>true</EnabledExpr>\n  </Item>";
+            string data = "<MenuItems>" + string.Format(item, "One") + string.Format(item, "Two") + "\n</MenuItems>";
+            Assert.Equal(new[] { "One", "Two" }, CySymContextMenuItems.Create(data).Items.Select(i => i.MenuText));
+        }
+
+        // Issue 100: three lines joined end to end, the middle one first, make a closed shape of all
+        // three (the walk forward started from the far end, so the last line was left out).
+        [Fact]
+        public void ThreeJoinedLinesWithTheMiddleOneFirstMakeAClosedShape()
+        {
+            PointF a = new PointF(0, 0), b = new PointF(60, 0), c = new PointF(60, 60), d = new PointF(0, 60);
+            CyShape[] lines = { new ValleRixPolylineShape(b, c), new ValleRixPolylineShape(a, b), new ValleRixPolylineShape(c, d) };
+            Assert.True(ValleRixPolygonShape.AllConnected(lines));
+            var shape = new ValleRixPolygonShape();
+            m_shell.Run(() => shape.CreatePolygonFrom(lines));
+            Assert.Contains(d, shape.Points);
+        }
+
         /// <summary>
         /// In a new symbol, the parameters that define makes (given the int type), then its Symbol Parameters dialog
         /// (from the canvas's menu) on its Basic tab for use; the dialog is cancelled afterwards.

@@ -619,5 +619,28 @@ namespace NorleNo.Tests.Projects
                 }
             });
         }
+
+        // Issue 100: a project set to depend on itself is refused (the walks of the dependency
+        // map would recurse through the entry without end).
+        [Fact]
+        public void ProjectCannotDependOnItself()
+        {
+            string dir = NewFolder("selfdep");
+            try
+            {
+                CyPrjMgmtProject project = NewDesignProject(dir, "Self");
+                Shell.Run(() =>
+                {
+                    var auto = (NorleNo.JalneMex.ICyAutoPmPrj)project.CreateAutomationPrjMgmtItemProxy();
+                    NorleNo.JalneMex.CyAutoErr err = auto.SetUserDependencies(new System.Collections.Generic.List<NorleNo.JalneMex.CyAutoPmPrjDep>
+                        { new NorleNo.JalneMex.CyAutoPmPrjDep(project.VirtualName, true, false) });
+                    Assert.False(err.IsOk);
+                });
+            }
+            finally
+            {
+                CloseWorkspace();
+            }
+        }
     }
 }

@@ -417,6 +417,45 @@ namespace NorleNo.Tests.Projects
             });
         }
 
+        // Issue 100 (CyMyTemplatesLocationSettings): File > New > Project lists a template of the
+        // My Templates location whose name holds a dot, "Blinky.v2.cydsn" with "Blinky.v2.cyprj".
+        [Fact]
+        public void TemplateWithADotInItsNameIsListed()
+        {
+            string dir = NewFolder("templates");
+            string template = Path.Combine(dir, "Blinky.v2.cydsn");
+            Directory.CreateDirectory(template);
+            File.WriteAllText(Path.Combine(template, "Blinky.v2.cyprj"), string.Empty);
+            string location = Shell.Run(() => CyApp.AquireSettings<CyMyTemplatesLocationSettings>().MyTemplatesLocation);
+            try
+            {
+                Shell.Run(() => CyApp.AquireSettings<CyMyTemplatesLocationSettings>().MyTemplatesLocation = dir);
+                WaitUntil(() => PrjMgr.IsValid(CyPrjMgr.NewProjectId));
+                Post(() => Fwk.RaiseCommand(CyPrjMgr.NewProjectId));
+                Form wizard = WaitForForm(f => f is NorleNo.Common.Base.Dialogs.CyWizard<NorleNo.Common.ProjMgmt.GUI.CyNewPrjWizardData>);
+                Post(() => ButtonOf(wizard, "Select Device...").PerformClick());
+                ChooseDevice("NRL4014SXI-28");
+                Shell.Run(() => ButtonOf(wizard, "Next >").PerformClick());
+                string listed = Shell.Run(() =>
+                {
+                    RadioButton mine = AllControls(wizard).OfType<RadioButton>().Single(r => r.Visible && r.Text.Replace("&", "") == "My template");
+                    if (!mine.Enabled)
+                        return null;
+                    mine.Checked = true;
+                    ButtonOf(wizard, "Next >").PerformClick();
+                    var list = AllControls(wizard).OfType<NorleNo.Common.ProjMgmt.GUI.CyMyTemplatesPrjBrowserControl>().Single(c => c.Visible);
+                    return list.SelectedProj?.PrjName;
+                });
+                Shell.Run(() => ButtonOf(wizard, "Cancel").PerformClick());
+                WaitClosed(wizard);
+                Assert.Equal("Blinky.v2", listed);
+            }
+            finally
+            {
+                Shell.Run(() => CyApp.AquireSettings<CyMyTemplatesLocationSettings>().MyTemplatesLocation = location);
+            }
+        }
+
         // J5: Output's "Show output from" shows the build pane when Build is chosen.
         [Fact]
         public void OutputShowsTheBuildPane()

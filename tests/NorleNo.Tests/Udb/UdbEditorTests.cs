@@ -283,15 +283,7 @@ namespace NorleNo.Tests.Udb
                 CyCanvas canvas = m_shell.Run(() => doc.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
                 CyUdbFsmState state = TwoStates(ui, canvas, doc.Model)[0];
                 RectangleF bounds = m_shell.Run(() => state.Shape.EditBounds);
-                ui.Click(ui.ScreenOfClient(canvas, new Point(600, 100)));
-                ui.Click(ui.ScreenOf(canvas, new PointF(bounds.Left + bounds.Width / 2, bounds.Top + bounds.Height * 3 / 4)), 2);
-                CyUdbFsmStateDialog dialog = null;
-                for (int i = 0; i < 50 && dialog == null; i++)
-                {
-                    System.Threading.Thread.Sleep(100);
-                    dialog = m_shell.Run(() => Application.OpenForms.OfType<CyUdbFsmStateDialog>().FirstOrDefault(f => f.Visible));
-                }
-                Assert.NotNull(dialog);
+                CyUdbFsmStateDialog dialog = DialogOf<CyUdbFsmStateDialog>(ui, canvas, new PointF(bounds.Left + bounds.Width / 2, bounds.Top + bounds.Height * 3 / 4));
                 ui.Click(CellOnScreen(dialog.Table, 1, 0));
                 ui.Key("s", "t", "1", "Return");
                 Assert.True(m_shell.Run(() => dialog.Table.Rows.Count == 2), "the blank row took no name");
@@ -462,6 +454,164 @@ namespace NorleNo.Tests.Udb
             {
                 Close();
             }
+        }
+
+        // Issue 100: a start state's edit undone puts back the state with its reset condition; the
+        // Verilog sheet still shows its machine (the copy kept for the undo had none, and the Verilog
+        // generator failed on it).
+        [Fact]
+        public void AnUndoneEditOfTheStartStateKeepsItsVerilog()
+        {
+            CyUdbDocument doc = NewUdb("UndoStart");
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CyCanvas canvas = m_shell.Run(() => doc.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
+                CyUdbFsmState state = OneState(ui, canvas, doc.Model);
+                EditState(ui, canvas, state, d => d.IsStartState = true);
+                Assert.True(Eventually(() => state.IsStartState));
+                EditState(ui, canvas, state, d => { });
+                ui.Click(ui.ScreenOfClient(canvas, new Point(600, 100)));
+                ui.Undo();
+
+                string verilog = VerilogOf(ui, doc);
+                Assert.True(verilog.Contains(state.StateName.CanonicalName + " :"), verilog);
+            }
+            finally
+            {
+                Close();
+            }
+        }
+
+        // Issue 100: a start state's reset condition takes its machine to it whatever the state's
+        // assignments say: the case statement stands in the reset's else (after it, it overrode the
+        // reset).
+        [Fact]
+        public void TheMachineIsInTheElseOfItsReset()
+        {
+            CyUdbDocument doc = NewUdb("Reset");
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CyCanvas canvas = m_shell.Run(() => doc.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
+                CyUdbFsmState state = OneState(ui, canvas, doc.Model);
+                EditState(ui, canvas, state, d =>
+                {
+                    d.IsStartState = true;
+                    Shell.ShellFixture.Descendants(d).Single(c => c.Name == "m_txtResetCondition").Text = "1'b1";
+                });
+                Assert.True(Eventually(() => state.IsStartState && state.ResetCondition.Expression == "1'b1"));
+
+                string verilog = VerilogOf(ui, doc);
+                Assert.Matches(@"// Reset Condition\s+begin\s+\S+ <= \S+;\s+end\s+else\s+case\(", verilog);
+            }
+            finally
+            {
+                Close();
+            }
+        }
+
+        // Issue 100: a count7 whose edit was undone is saved (the count7 put back had no period, and
+        // saving it failed).
+        [Fact]
+        public void ACount7WhoseEditWasUndoneIsSaved()
+        {
+            CyUdbDocument doc = NewUdb("Count");
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CyCanvas canvas = m_shell.Run(() => doc.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
+                ui.Click(PaletteItem("Add count7"));
+                ui.Click(ui.ScreenOfClient(canvas, new Point(200, 150)));
+                Assert.True(Eventually(() => doc.Model.Count7s.Count() == 1));
+                RectangleF bounds = m_shell.Run(() => doc.Model.Count7s.Single().Shape.EditBounds);
+                ui.Click(ui.ScreenOfClient(canvas, new Point(600, 100)));
+                Point middle = ui.ScreenOf(canvas, new PointF(bounds.Left + bounds.Width / 2, bounds.Top + bounds.Height / 2));
+                Xdo("mousemove", middle.X, middle.Y, "sleep", "0.3", "click", "--repeat", "2", "--delay", "80", "1", "sleep", "0.3");
+                m_shell.WithDialog<CyUdbCount7Dialog>(() => Application.DoEvents(), d => Ok(d).PerformClick());
+                ui.Click(ui.ScreenOfClient(canvas, new Point(600, 100)));
+                ui.Undo();
+
+                ui.Click(ui.ScreenOfClient(canvas, new Point(600, 100)));
+                ui.Save(doc);
+                Assert.False(m_shell.Run(() => doc.IsModified));
+            }
+            finally
+            {
+                Close();
+            }
+        }
+
+        // Issue 100: a control register bit's name given in its dialog comes back with Redo after an
+        // Undo (the register put back took default names for all its bits).
+        [Fact]
+        public void ABitNameComesBackWithRedo()
+        {
+            CyUdbDocument doc = NewUdb("Bits");
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CyCanvas canvas = m_shell.Run(() => doc.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
+                ui.Click(PaletteItem("Add control register"));
+                ui.Click(ui.ScreenOfClient(canvas, new Point(200, 150)));
+                Assert.True(Eventually(() => doc.Model.ControlRegisters.Count() == 1));
+                CyUdbControlReg reg = m_shell.Run(() => doc.Model.ControlRegisters.Single());
+                RectangleF bounds = m_shell.Run(() => reg.Shape.EditBounds);
+                CyUdbControlRegDialog dialog = DialogOf<CyUdbControlRegDialog>(ui, canvas, new PointF(bounds.Left + bounds.Width / 2, bounds.Top + bounds.Height / 2));
+                // The first bit's name is selected as the dialog opens.
+                ui.Key("g", "o", "Return");
+                ui.Click(ui.ScreenOfClient(m_shell.Run(() => Ok(dialog)), new Point(20, 10)));
+                Assert.True(Eventually(() => reg.GetBit(0).Alias.CanonicalName == "go"));
+
+                ui.Click(ui.ScreenOfClient(canvas, new Point(600, 100)));
+                ui.Undo();
+                ui.Click(ui.ScreenOfClient(canvas, new Point(600, 100)));
+                ui.Redo();
+                Assert.Equal("go", m_shell.Run(() => doc.Model.ControlRegisters.Single().GetBit(0).Alias.CanonicalName));
+            }
+            finally
+            {
+                m_shell.Run(() => Application.OpenForms.OfType<CyUdbControlRegDialog>().ToList().ForEach(f => f.Close()));
+                Close();
+            }
+        }
+
+        /// <summary>The dialog that a double-click at a point of the canvas opens.</summary>
+        T DialogOf<T>(DesignUi ui, CyCanvas canvas, PointF at) where T : Form
+        {
+            ui.Click(ui.ScreenOfClient(canvas, new Point(600, 100)));
+            ui.Click(ui.ScreenOf(canvas, at), 2);
+            T dialog = null;
+            for (int i = 0; i < 50 && dialog == null; i++)
+            {
+                System.Threading.Thread.Sleep(100);
+                dialog = m_shell.Run(() => Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible));
+            }
+            Assert.NotNull(dialog);
+            return dialog;
+        }
+
+        /// <summary>An FSM state placed from the palette.</summary>
+        CyUdbFsmState OneState(DesignUi ui, CyCanvas canvas, CyUdbModel model)
+        {
+            ui.Click(PaletteItem("Add FSM state"));
+            ui.Click(ui.ScreenOfClient(canvas, new Point(200, 150)));
+            Assert.True(Eventually(() => model.GetFsmStates().Count() == 1));
+            return m_shell.Run(() => model.GetFsmStates().Single());
+        }
+
+        /// <summary>The state's dialog, opened with a double click on it, filled in and accepted.</summary>
+        void EditState(DesignUi ui, CyCanvas canvas, CyUdbFsmState state, Action<CyUdbFsmStateDialog> fill)
+        {
+            RectangleF bounds = m_shell.Run(() => state.Shape.EditBounds);
+            ui.Click(ui.ScreenOfClient(canvas, new Point(600, 100)));
+            Point at = ui.ScreenOf(canvas, new PointF(bounds.Left + bounds.Width / 2, bounds.Top + bounds.Height * 3 / 4));
+            Xdo("mousemove", at.X, at.Y, "sleep", "0.3", "click", "--repeat", "2", "--delay", "80", "1", "sleep", "0.3");
+            m_shell.WithDialog<CyUdbFsmStateDialog>(() => Application.DoEvents(), d =>
+            {
+                fill(d);
+                Ok(d).PerformClick();
+            });
         }
 
         /// <summary>The screen point in the middle of the cell of the row counted from the table's end.</summary>
