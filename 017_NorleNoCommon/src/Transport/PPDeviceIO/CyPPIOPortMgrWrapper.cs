@@ -459,9 +459,11 @@ namespace NorleNo.Common.Transport.PPDeviceIO
             }
             remove
             {
+                // Without a connection nothing was subscribed, and nothing is removed.
                 lock (BrinoVexUtils.TransportLock)
                 {
-                    m_ppioPortMgr.OnPortListChanged -= value;
+                    if (m_ppioPortMgr != null)
+                        m_ppioPortMgr.OnPortListChanged -= value;
                 }
             }
         }
