@@ -134,5 +134,20 @@ namespace NorleNo.Common.Base
             }
             Reload();
         }
+
+        /// <summary>
+        /// For an options page's Reset: showDefaults shows the named settings reset to their
+        /// defaults, then their current values are put back and saved again (resetting drops them
+        /// from the file), so nothing changes until the page's OK stores what it shows.
+        /// </summary>
+        public void ShowDefaults(Action showDefaults, params string[] settings)
+        {
+            object[] values = Array.ConvertAll(settings, name => this[name]);
+            ResetSetting(settings);
+            showDefaults();
+            for (int i = 0; i < settings.Length; i++)
+                this[settings[i]] = values[i];
+            Save();
+        }
 	}
 }

@@ -233,7 +233,7 @@ namespace NorleNo.Common.Debugger.Properties
 
         public void ResetToDefaults()
         {
-            string[] names = new string[] {
+            this.m_settings.ShowDefaults(this.UpdateControlValuesFromSettings, new string[] {
                 "SourceMatch",
                 "DeleteAll",
                 "ExpandChildren",
@@ -243,16 +243,7 @@ namespace NorleNo.Common.Debugger.Properties
                 "DisableClearOnRead",
                 "DisableIsrOnStep",
                 "AutoOpenDisassembly",
-                "AllowDebugIfBuildFailed" };
-            // The page shows the defaults; the settings keep their values (saved back, since
-            // ResetSetting drops them from the file) until OnApplyOk.
-            object[] values = Array.ConvertAll(names, name => this.m_settings[name]);
-            this.m_settings.ResetSetting(names);
-
-            this.UpdateControlValuesFromSettings();
-            for (int i = 0; i < names.Length; i++)
-                this.m_settings[names[i]] = values[i];
-            this.m_settings.Save();
+                "AllowDebugIfBuildFailed" });
         } 
         #endregion
         

@@ -108,13 +108,8 @@ namespace NorleNo.Common.ProjMgmt.Library
         public void ResetToDefaults()
         {
             // The controls show the declared default, "default"; the setting keeps its current
-            // value, saved back because ResetSetting drops it from the file. Nothing is changed
-            // until OnApplyOk.
-            string datasheetLanguage = m_settings.DatasheetLanguage;
-            m_settings.ResetSetting(Properties.CyLanguageSettings.DatasheetLanguageName);
-            UpdateControlValuesFromSettings();            
-            m_settings.DatasheetLanguage = datasheetLanguage;
-            m_settings.Save();
+            // value until OnApplyOk.
+            m_settings.ShowDefaults(UpdateControlValuesFromSettings, Properties.CyLanguageSettings.DatasheetLanguageName);
         }
 
         /// <summary>

@@ -69,13 +69,8 @@ namespace NorleNo.Common.Transport.GUI
 
         public void ResetToDefaults()
         {
-            // The page shows the default; the setting keeps its value (saved back, since
-            // ResetSetting drops it from the file) until OnApplyOk.
-            var savedDevices = m_settings.SavedDevices;
-            m_settings.ResetSetting("SavedDevices");
-            UpdateControlValuesFromSettings();
-            m_settings.SavedDevices = savedDevices;
-            m_settings.Save();
+            // The page shows the default; the setting keeps its value until OnApplyOk.
+            m_settings.ShowDefaults(UpdateControlValuesFromSettings, "SavedDevices");
             m_btnEdit.Enabled = false;
             m_btnRemove.Enabled = false;
         }
