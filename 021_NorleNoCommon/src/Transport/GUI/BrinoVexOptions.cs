@@ -43,5 +43,21 @@ namespace NorleNo.Common.Transport.GUI {
         protected void DoOptionsChanged() {
             CyBasic.RaiseEvent(m_onOptionsChanged, this, EventArgs.Empty);
         }
+
+        /// <summary>
+        /// Every item must be a CyComboItem&lt;T&gt; or the foreach cast throws. On no match the
+        /// current selection is left unchanged.
+        /// </summary>
+        protected static bool SelectIfContains<T>(ComboBox combo, T value) {
+            foreach (CyComboItem<T> item in combo.Items) {
+                T Item = item.Item;
+                if (Item.Equals(value)) {
+                    combo.SelectedItem = item;
+                    return true;
+                }
+            }
+ 
+            return false;
+        }
     }
 }

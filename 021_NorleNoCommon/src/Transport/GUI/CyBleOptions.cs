@@ -45,11 +45,7 @@ namespace NorleNo.Common.Transport.GUI {
             set {
                 m_ioCapabilities = value;
                 if(m_cboIoCapabilities != null) {
-                    foreach(CyComboItem<CyDeviceIoCapability> item in m_cboIoCapabilities.Items) {
-                        if(item.Item == value) {
-                            m_cboIoCapabilities.SelectedItem = item;
-                        }
-                    }
+                    SelectIfContains(m_cboIoCapabilities, value);
                 }
             }
         }
@@ -63,11 +59,7 @@ namespace NorleNo.Common.Transport.GUI {
             set {
                 m_deviceSecurity = value;
                 if(m_cboSecurityLevel != null) {
-                    foreach(CyComboItem<CyLocalDeviceSecurityLevel> item in m_cboSecurityLevel.Items) {
-                        if(item.Item == value) {
-                            m_cboSecurityLevel.SelectedItem = item;
-                        }
-                    }
+                    SelectIfContains(m_cboSecurityLevel, value);
                 }
             }
         }

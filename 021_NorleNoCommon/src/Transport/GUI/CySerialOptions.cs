@@ -96,21 +96,6 @@ namespace NorleNo.Common.Transport.GUI {
         }
  
         /// <summary>
-        /// Every item must be a CyComboItem&lt;T&gt; or the foreach cast throws. On no match the
-        /// current selection is left unchanged.
-        /// </summary>
-        private static bool SelectIfContains<T>(ComboBox combo, T value) {
-            foreach (CyComboItem<T> item in combo.Items) {
-                T Item = item.Item;
-                if (Item.Equals(value)) {
-                    combo.SelectedItem = item;
-                    return true;
-                }
-            }
- 
-            return false;
-        }
-        /// <summary>
         /// Every value in reference needs an entry in names, or the lookup throws
         /// KeyNotFoundException.
         /// </summary>
