@@ -226,7 +226,7 @@ namespace NorleNo.Common.Transport.GUI
                     CyPort selectedPort = m_tableView.Selection.SelectedItem.Tag as CyPort;
                     selectedPort.UnacquireChannel();
                     CyErr err = selectedPort.AcquireChannel();
-                    if (!object.Equals(err, CyErr.Ok))
+                    if (err.IsNotOk)
                     {
                         CyBasic.RaiseEvent(SelectionChangedDelegate, this, new CyPortSelectionChangedArgs(selectedPort, err));
                     }
