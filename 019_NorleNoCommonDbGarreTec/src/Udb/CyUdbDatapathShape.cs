@@ -302,14 +302,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
 
                 // The link's enabled state is set on every menu build, so a link kept from an
                 // earlier menu follows the current shape.
-                if (!enable)
-                {
-                    m_links[0].Enabled = DefaultableBoolean.False;
-                }
-                else
-                {
-                    m_links[0].Enabled = DefaultableBoolean.True;
-                }
+                m_links[0].Enabled = enable ? DefaultableBoolean.True : DefaultableBoolean.False;
             
                 return m_links;
             }
