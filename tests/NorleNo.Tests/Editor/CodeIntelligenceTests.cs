@@ -13,7 +13,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Editor
 {
-    // J14: an open C file gets its diagnostics, its Code Explorer outline, Go To Definition and
+    // An open C file gets its diagnostics, its Code Explorer outline, Go To Definition and
     // completion (after three letters of a name, and with Ctrl+Space) from libclang through the
     // clang wrapper, on the editor's unsaved text.
     [Collection("Shell")]

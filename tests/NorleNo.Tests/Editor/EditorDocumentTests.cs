@@ -12,7 +12,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Editor
 {
-    // J13: source files opened as File > Open does (through the document manager) get the editor
+    // Source files opened as File > Open does (through the document manager) get the editor
     // of their language, and the Edit menu's commands work on the open C file.
     [Collection("Shell")]
     public class EditorDocumentTests
@@ -411,7 +411,7 @@ namespace NorleNo.Tests.Editor
             }
         }
 
-        // Issue 90: a click exactly on the right edge of the last character of a line other than the last put Mono's
+        // A click exactly on the right edge of the last character of a line other than the last put Mono's
         // caret on the next line: Backspace joined the lines or threw (UndoManager.Duplicate) and the program closed.
         [Fact]
         public void BackspaceAfterAClickAtTheEndOfALineDeletesItsLastCharacter()

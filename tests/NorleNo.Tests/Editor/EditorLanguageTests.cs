@@ -7,7 +7,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Editor
 {
-    // J13: a Verilog file is outlined by the language its definition file
+    // A Verilog file is outlined by the language its definition file
     // (install/conf/cylanguagedef.Verilog.xml) names, CyVlogDynamicOutliningLanguage: directive
     // regions and comments fold with their own collapsed text.
     public class EditorLanguageTests

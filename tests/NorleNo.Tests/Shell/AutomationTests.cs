@@ -94,7 +94,7 @@ namespace NorleNo.Tests.Shell
         public void Cleanup() { }
     }
 
-    // J12: CyAutoLauncher starts the program with an automation client, which drives it through
+    // CyAutoLauncher starts the program with an automation client, which drives it through
     // the ICyAuto* API (output window, notice window) and makes it exit.
     [Collection("Automation")]
     public class AutomationTests

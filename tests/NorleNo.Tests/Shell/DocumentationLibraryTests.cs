@@ -8,7 +8,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Shell
 {
-    // J12: the documentation library lists the pages of a compiled help file from its contents.
+    // The documentation library lists the pages of a compiled help file from its contents.
     public class DocumentationLibraryTests
     {
         // doc.chm (gzip, base64), its contents: Introduction (intro.htm) > Setup (setup.htm);

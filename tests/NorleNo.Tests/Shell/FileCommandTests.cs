@@ -13,7 +13,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Shell
 {
-    // J2: the File menu on C files in the source editor: new from the template dialog, save as,
+    // The File menu on C files in the source editor: new from the template dialog, save as,
     // close, open, save, close all but this (which asks about the changed file), recent files,
     // reload of a file changed on disk when the program is activated again, drop to open.
     [Collection("Shell")]
@@ -175,7 +175,7 @@ namespace NorleNo.Tests.Shell
             }
         }
 
-        // Issue 73 item 1: three C files opened with File > Open, a click in c.c's text, Ctrl+F4: b.c comes to the
+        // Three C files opened with File > Open, a click in c.c's text, Ctrl+F4: b.c comes to the
         // front with the keyboard, abc goes into it (it went nowhere: the focus was left on the tab strip).
         [Fact]
         public void AfterCtrlF4TheNextFileTakesTheKeys()

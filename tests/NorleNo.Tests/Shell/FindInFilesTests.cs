@@ -9,7 +9,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Shell
 {
-    // J4: Edit > Find and Replace > Find in Files over a folder lists the matches in Find Results 1;
+    // Edit > Find and Replace > Find in Files over a folder lists the matches in Find Results 1;
     // Replace in Files changes the files on disk.
     [Collection("Shell")]
     public class FindInFilesTests

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Shell
 {
-    // J8: Help > About lists the loaded plugins; Help > Register asks the registration service
+    // Help > About lists the loaded plugins; Help > Register asks the registration service
     // (its stand-in on this machine answers "not registered"); Help > Check for Updates starts the
     // update manager; a local document that is not installed is reported.
     [Collection("Shell")]

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Shell
 {
-    // J6: published notices fill the error list and the status bar counts; the Errors button
+    // Published notices fill the error list and the status bar counts; the Errors button
     // filters them out; Go To opens the notice's file at its location.
     [Collection("Shell")]
     public class NoticeWindowTests

@@ -17,7 +17,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Shell
 {
-    // J7: Tools > Options shows the pages the framework and the plugins registered; OK applies a
+    // Tools > Options shows the pages the framework and the plugins registered; OK applies a
     // changed page, Cancel leaves the settings as they were.
     [Collection("Shell")]
     public class OptionsTests
@@ -78,7 +78,7 @@ namespace NorleNo.Tests.Shell
             Assert.False(stored);
         }
 
-        // J29: each Project Manager toolchain page lists its own family's toolchains, each with its
+        // Each Project Manager toolchain page lists its own family's toolchains, each with its
         // path box and browse button inside the page; Reset on the ARM page (whose IAR toolchain's
         // setting once went by another key) clears the paths and the program goes on.
         [Fact]
@@ -106,7 +106,7 @@ namespace NorleNo.Tests.Shell
             });
         }
 
-        // Issue 33: at this version's first start the editor's soft tabs are on; soft tabs an
+        // At this version's first start the editor's soft tabs are on; soft tabs an
         // earlier version saved off (in its own version's settings folder) are carried over.
         [Fact]
         public void SoftTabsAreOnAtAFirstStartAndAnEarlierVersionsValueIsCarriedOver()
@@ -135,7 +135,7 @@ namespace NorleNo.Tests.Shell
             }
         }
 
-        // Issue 44 item 2: with Project Manager > General "Reload workspace" ticked, the next start
+        // With Project Manager > General "Reload workspace" ticked, the next start
         // opens the workspace that was open last (here opened from the Start Page's Recent Projects
         // after another was created); nothing read the setting, and opening wrote no last workspace.
         [Fact]

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Shell
 {
-    // J5: messages of the program show in the output window; Clear All empties it.
+    // Messages of the program show in the output window; Clear All empties it.
     [Collection("Shell")]
     public class OutputWindowTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Shell
 {
-    // J1: the start builds the main window with its menus, toolbars, status bar and the tool
+    // The start builds the main window with its menus, toolbars, status bar and the tool
     // windows of the plugins in the plugin list.
     [Collection("Shell")]
     public class ShellStartTests

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Shell
 {
-    // J10: with no source control add-in installed, the default handler owns every file: a
+    // With no source control add-in installed, the default handler owns every file: a
     // checkout the program starts on a read-only file is put to the user first, one the user
     // starts makes the file writable.
     [Collection("Shell")]
@@ -40,7 +40,7 @@ namespace NorleNo.Tests.Shell
             Assert.True((File.GetAttributes(file) & FileAttributes.ReadOnly) == 0);
         }
 
-        // Issue 74.2: with Tools > Options > Source Control "Log source control actions in the
+        // With Tools > Options > Source Control "Log source control actions in the
         // Output window" ticked, a checkout's log line names the plugin and the context each in
         // its place (the two were swapped).
         [Fact]

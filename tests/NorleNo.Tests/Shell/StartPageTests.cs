@@ -11,7 +11,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Shell
 {
-    // J9: the start page, shown at start, lists the recent projects as the settings change, and a
+    // The start page, shown at start, lists the recent projects as the settings change, and a
     // kit project that is no longer on disk is reported instead of opened.
     [Collection("Shell")]
     public class StartPageTests
@@ -56,7 +56,7 @@ namespace NorleNo.Tests.Shell
             }
         }
 
-        // Issue 77 item 3: a Start Page closed (File > Close) opens again at the next start while Tools > Options
+        // A Start Page closed (File > Close) opens again at the next start while Tools > Options
         // asks for it (it did not: the layout saved at exit, applied after the plugins' last step had shown the
         // page, listed it among the closed tool windows). The start's steps are run again after that save.
         [Fact]
@@ -81,7 +81,7 @@ namespace NorleNo.Tests.Shell
             Assert.True(m_shell.Run(() => ((ActiproSoftware.UIStudio.Dock.ToolWindow)plugin.StartPage.Parent).IsInDocumentArea));
         }
 
-        // Issue 28 item 3: a Recent Projects entry shows its path in a tooltip while the pointer
+        // A Recent Projects entry shows its path in a tooltip while the pointer
         // rests on it; clicking it opens the workspace and leaves no tooltip over the documents.
         [Fact]
         public void OpeningARecentProjectLeavesNoTooltip()

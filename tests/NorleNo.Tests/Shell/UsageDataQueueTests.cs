@@ -4,7 +4,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Shell
 {
-    // J11: the usage-data queue keeps each packet in a file named after its tag.
+    // The usage-data queue keeps each packet in a file named after its tag.
     public class UsageDataQueueTests
     {
         [Fact]

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Shell
 {
-    // J11: the launch data of a run is queued only for a registered user who lets usage data be
+    // The launch data of a run is queued only for a registered user who lets usage data be
     // gathered, and the queue is uploaded to the usage-data service (its stand-in on this machine).
     [Collection("Shell")]
     public class UsageDataUploadTests

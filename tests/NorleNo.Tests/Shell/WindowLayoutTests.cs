@@ -15,7 +15,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Shell
 {
-    // J3: Window > Auto Hide All and Reset Layout, a perspective of its own, the layout kept in the
+    // Window > Auto Hide All and Reset Layout, a perspective of its own, the layout kept in the
     // settings for the next start; a tool window floated, docked, auto-hidden and reset.
     [Collection("Shell")]
     public class WindowLayoutTests : Projects.ProjectSteps
@@ -208,7 +208,7 @@ namespace NorleNo.Tests.Shell
             }
         }
 
-        // Issue 73 item 2: a click in the Workspace Explorer, Auto Hide of its tab's menu, a click in b.c's text: zz goes
+        // A click in the Workspace Explorer, Auto Hide of its tab's menu, a click in b.c's text: zz goes
         // into b.c (it went nowhere, Alt+F too: the explorer left the form with the focus).
         [Fact]
         public void AfterAutoHideOfTheFocusedToolWindowAClickInADocumentTakesKeys()
@@ -301,7 +301,7 @@ namespace NorleNo.Tests.Shell
             }
         }
 
-        // Issue 49 item 2: Window > Reset Layout with a 2,000-line file open sizes the file's editor a
+        // Window > Reset Layout with a 2,000-line file open sizes the file's editor a
         // few times: each tool window closed and docked again showed or hid a side of the dock
         // layout, which laid the form out and measured every line of the file again, for ~19 s.
         [Fact]
@@ -323,7 +323,7 @@ namespace NorleNo.Tests.Shell
             }
         }
 
-        // Issue 49 item 2: Window > Reset Layout draws the finished layout once: the screen keeps what it showed
+        // Window > Reset Layout draws the finished layout once: the screen keeps what it showed
         // until the reset is done. Under Mono the tool windows closed and docked again one by one showed for about
         // a second (each window moved took its pixels along, each tab group repainted itself at once) stacked
         // copies of the Workspace Explorer at the left, the debug windows at the bottom, the menu bar twice. The
@@ -368,7 +368,7 @@ namespace NorleNo.Tests.Shell
             return pixels.ToArray();
         }
 
-        // Issue 53 item 3 (J17): a workspace folder copied elsewhere opens with its documents and the Start Page in
+        // A workspace folder copied elsewhere opens with its documents and the Start Page in
         // one group, its TopDesign selected; the saved layout names the documents by their old paths, and only the
         // Start Page, which it names too, went to a new group of its own.
         [Fact]
@@ -432,7 +432,7 @@ namespace NorleNo.Tests.Shell
             });
         }
 
-        // Issue 57 item 2: Move to Next Tab Group of a tab's menu (a right click on b.c's tab, a.c selected)
+        // Move to Next Tab Group of a tab's menu (a right click on b.c's tab, a.c selected)
         // moves b.c; it moved the selected a.c.
         [Fact]
         public void MoveToNextTabGroupOfATabsMenuMovesThatTabsFile()

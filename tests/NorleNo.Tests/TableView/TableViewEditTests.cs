@@ -148,7 +148,7 @@ namespace NorleNo.Tests.TableView
             });
         }
 
-        // Issue 78.3: zz typed in the blank row of Tools > Options > Gde > Sheet templates, then
+        // zz typed in the blank row of Tools > Options > Gde > Sheet templates, then
         // Escape, leave the rows as they were (an empty path row stayed above a new blank row:
         // the blank row's cell holds no value, its text box an empty string).
         [Fact]
@@ -182,7 +182,7 @@ namespace NorleNo.Tests.TableView
             }
         }
 
-        // J48: in Watch 1 of a debug session, End from a watch's value cell, and Delete on the
+        // In Watch 1 of a debug session, End from a watch's value cell, and Delete on the
         // watch just above the blank "(enter an expression)" row, move onto the blank row, whose
         // one cell spans the columns (both ended the program: that row has no value cell).
         [Fact]
@@ -215,7 +215,7 @@ namespace NorleNo.Tests.TableView
         }
     }
 
-    // J18/J32: in Add Component Item, Down from a template's description onto the next group's
+    // In Add Component Item, Down from a template's description onto the next group's
     // header row (one cell spanning the columns) moves onto it, and on to the group's first
     // template (it ended the program).
     [Collection("Shell")]
