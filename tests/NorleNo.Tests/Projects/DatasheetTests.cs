@@ -12,7 +12,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Projects
 {
-    // J22: the datasheet of a created project, from the fitter data the build writes behind its
+    // The datasheet of a created project, from the fitter data the build writes behind its
     // expiry check: the elaborated design and the datasheet info in the project's .cyfit, then
     // the datasheet command's generation as PDF, and the generator's RTF and TXT.
     [Collection("Shell")]
@@ -74,7 +74,7 @@ namespace NorleNo.Tests.Projects
             }
         }
 
-        // Issue 98: the TXT renderer writes a paragraph's formatted run; a table of long words
+        // The TXT renderer writes a paragraph's formatted run; a table of long words
         // is scaled to the page width.
         [Fact]
         public void TxtKeepsFormattedTextAndTablesFitThePage()

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Projects
 {
-    // J16-J21: workspaces and projects from the program's start: File > New > Project with the
+    // Workspaces and projects from the program's start: File > New > Project with the
     // device selector, recent projects, the Workspace Explorer's commands, the build behind the
     // expiry check, the device of a project, build settings and dependencies.
     [Collection("Shell")]
@@ -46,7 +46,7 @@ namespace NorleNo.Tests.Projects
             }
         }
 
-        // J17: Project > Close Workspace, then File > Recent Projects opens it again, with the
+        // Project > Close Workspace, then File > Recent Projects opens it again, with the
         // empty folder the project was saved with.
         [Fact]
         public void ClosedWorkspaceOpensAgainFromRecentProjectsWithItsEmptyFolder()
@@ -79,7 +79,7 @@ namespace NorleNo.Tests.Projects
             }
         }
 
-        // J18: Project > Add > New Item puts a new C file into the selected project; Rename in the
+        // Project > Add > New Item puts a new C file into the selected project; Rename in the
         // explorer renames it on disk; Exclude takes it out of the project but leaves the file.
         [Fact]
         public void NewItemIsRenamedAndExcluded()
@@ -150,7 +150,7 @@ namespace NorleNo.Tests.Projects
             WaitClosed(dialog);
         }
 
-        // Issue 64 item 1: Add > New Item with the XML File template makes the file from its
+        // Add > New Item with the XML File template makes the file from its
         // template (the Reentrancy File template, registered first, shared its template type).
         [Fact]
         public void NewXmlItemComesFromItsTemplate()
@@ -170,7 +170,7 @@ namespace NorleNo.Tests.Projects
             }
         }
 
-        // Issue 64 item 2: with Tools > Options > Source Control "Log source control actions in
+        // With Tools > Options > Source Control "Log source control actions in
         // the Output window" ticked, Project > Close Workspace writes the actions to the Output
         // window and shows no dialog for them.
         [Fact]
@@ -206,7 +206,7 @@ namespace NorleNo.Tests.Projects
             }
         }
 
-        // J18: Project > Add > Existing Item puts a file chosen in the file dialog into the
+        // Project > Add > Existing Item puts a file chosen in the file dialog into the
         // selected project; Add > Existing Project puts a project from disk into the workspace,
         // one opened from disk (Recent Projects): Save All saves it, and opened again it lists the
         // project.
@@ -259,7 +259,7 @@ namespace NorleNo.Tests.Projects
             WaitClosed(dialog);
         }
 
-        // J21: a C file's Properties > File type lists each file type once; DOC chosen there is
+        // A C file's Properties > File type lists each file type once; DOC chosen there is
         // the file's type after Save All and the workspace opened again.
         [Fact]
         public void FileTypeIsChosenOnceAndKept()
@@ -309,7 +309,7 @@ namespace NorleNo.Tests.Projects
             }
         }
 
-        // J47/J13/J16: breakpoints (Debug > Toggle Breakpoint), a bookmark (Edit > Toggle Bookmark)
+        // Breakpoints (Debug > Toggle Breakpoint), a bookmark (Edit > Toggle Bookmark)
         // in main.c and a folder collapsed in the explorer are back after Save All, Close
         // Workspace and Recent Projects (the user files kept none of them).
         [Fact]
@@ -353,7 +353,7 @@ namespace NorleNo.Tests.Projects
             }
         }
 
-        // Issue 50 item 2 (J17): a workspace folder copied elsewhere after it was closed, opened
+        // A workspace folder copied elsewhere after it was closed, opened
         // from there (Project > Open Workspace), shows its project expanded as it was saved; the
         // saved node names held the old folder's paths, so every node stayed collapsed.
         [Fact]
@@ -380,8 +380,8 @@ namespace NorleNo.Tests.Projects
             }
         }
 
-        // Issue 50 item 3 (J16): after a second project is pasted into the workspace, File > Save
-        // All takes the '*' off the workspace node as off the projects' nodes. Issue 54 item 1: a
+        // After a second project is pasted into the workspace, File > Save
+        // All takes the '*' off the workspace node as off the projects' nodes. A
         // change of the workspace's own (a Code dependency) shows its '*' at once, and Save All
         // takes it off.
         [Fact]
@@ -425,7 +425,7 @@ namespace NorleNo.Tests.Projects
             }
         }
 
-        // J18: Edit > Copy and Paste of a file in the explorer, Delete of the copy.
+        // Edit > Copy and Paste of a file in the explorer, Delete of the copy.
         [Fact]
         public void ExplorerCopiesPastesAndDeletesAFile()
         {
@@ -463,7 +463,7 @@ namespace NorleNo.Tests.Projects
             }
         }
 
-        // J18: Copy and Paste of a project make a second project in the workspace with its own
+        // Copy and Paste of a project make a second project in the workspace with its own
         // files; Set As Active Project makes it the active one; File > Save As saves it under a
         // new name.
         [Fact]
@@ -506,7 +506,7 @@ namespace NorleNo.Tests.Projects
             }
         }
 
-        // J19: Build > Build Workspace stops at the expiry check: the build ends with the expired
+        // Build > Build Workspace stops at the expiry check: the build ends with the expired
         // notice and nothing is built.
         [Fact]
         public void BuildEndsInTheExpiryNotice()
@@ -531,7 +531,7 @@ namespace NorleNo.Tests.Projects
             }
         }
 
-        // J20: Project > Device Selector changes the device of an existing project.
+        // Project > Device Selector changes the device of an existing project.
         [Fact]
         public void DeviceSelectorChangesTheDeviceOfAProject()
         {
@@ -549,7 +549,7 @@ namespace NorleNo.Tests.Projects
             }
         }
 
-        // J21: Project > Build Settings shows the tree of settings with its labels, and OK, Apply
+        // Project > Build Settings shows the tree of settings with its labels, and OK, Apply
         // and Cancel inside the dialog; Project Dependencies lists the projects by name.
         [Fact]
         public void BuildSettingsAndDependenciesShowTheirItems()
@@ -620,7 +620,7 @@ namespace NorleNo.Tests.Projects
             });
         }
 
-        // Issue 100: a project set to depend on itself is refused (the walks of the dependency
+        // A project set to depend on itself is refused (the walks of the dependency
         // map would recurse through the entry without end).
         [Fact]
         public void ProjectCannotDependOnItself()

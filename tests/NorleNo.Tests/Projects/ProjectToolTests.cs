@@ -14,14 +14,14 @@ using Xunit;
 
 namespace NorleNo.Tests.Projects
 {
-    // J23-J29 and the output window's build pane: export to an IDE, the example browser, the
+    // The project's tools and the output window's build pane: export to an IDE, the example browser, the
     // project manager's options pages.
     [Collection("Shell")]
     public class ProjectToolTests : ProjectSteps
     {
         public ProjectToolTests(ShellFixture shell) : base(shell) { }
 
-        // J23: Project > Export to IDE to each target, from the IDE data the build writes
+        // Project > Export to IDE to each target, from the IDE data the build writes
         // behind its expiry check: a Makefile, an Eclipse project, the IAR connection file;
         // uVision, which this computer lacks, is said to be missing.
         [Fact]
@@ -56,7 +56,7 @@ namespace NorleNo.Tests.Projects
             }
         }
 
-        // J23, CMSIS pack: a device pack of two examples names each condition once, and the
+        // Export to IDE, CMSIS pack: a device pack of two examples names each condition once, and the
         // flash algorithm list of flm.ini skips a trailing ';' and keeps an SFLASH algorithm of a
         // device without that block.
         [Fact]
@@ -87,7 +87,7 @@ namespace NorleNo.Tests.Projects
             }
         }
 
-        // J25: Add Component Item makes a component whose schematic places And2 from the
+        // Add Component Item makes a component whose schematic places And2 from the
         // catalog; its context menu's Export Component > To New Archive writes a .cycomp;
         // Import Component from that archive puts the component, schematic and all, into the
         // project of another workspace.
@@ -144,7 +144,7 @@ namespace NorleNo.Tests.Projects
             }
         }
 
-        // J25: Project > Add Component Item, Symbol Wizard, Create new, then Cancel in the wizard:
+        // Project > Add Component Item, Symbol Wizard, Create new, then Cancel in the wizard:
         // no error shows, and no component is left in the project or on disk.
         [Fact]
         public void CancelledSymbolWizardLeavesNoComponent()
@@ -184,7 +184,7 @@ namespace NorleNo.Tests.Projects
             }
         }
 
-        // J28: a component's C# Customizer File (Project > Add Component Item) is compiled with
+        // A component's C# Customizer File (Project > Add Component Item) is compiled with
         // Mono's compiler when the workspace opens again and its source is trusted.
         [Fact]
         public void CustomizerSourceIsBuiltWhenTheWorkspaceOpens()
@@ -278,7 +278,7 @@ namespace NorleNo.Tests.Projects
             }
         }
 
-        // J26: File > Example Project lists the example shipped in examples/sampleprojects; a
+        // File > Example Project lists the example shipped in examples/sampleprojects; a
         // Create Project on it goes through the new project wizard and makes a project of it.
         [Fact]
         public void ExampleProjectOpensFromTheBrowser()
@@ -328,7 +328,7 @@ namespace NorleNo.Tests.Projects
             }
         }
 
-        // J24: Project > Archive at Bundle level of a project that uses a library of its
+        // Project > Archive at Bundle level of a project that uses a library of its
         // workspace, compressed and as a folder: the source workspace's file stays as it was; the
         // archive's workspace file is named after the archive, lists the project and reads its
         // dependency inside the archive.
@@ -401,7 +401,7 @@ namespace NorleNo.Tests.Projects
             }
         }
 
-        // J29: Tools > Options > Project Manager > ARM has one row for each generic ARM toolchain.
+        // Tools > Options > Project Manager > ARM has one row for each generic ARM toolchain.
         [Fact]
         public void ArmOptionsPageNamesEachToolchainOnce()
         {
@@ -417,7 +417,7 @@ namespace NorleNo.Tests.Projects
             });
         }
 
-        // Issue 100 (CyMyTemplatesLocationSettings): File > New > Project lists a template of the
+        // CyMyTemplatesLocationSettings: File > New > Project lists a template of the
         // My Templates location whose name holds a dot, "Blinky.v2.cydsn" with "Blinky.v2.cyprj".
         [Fact]
         public void TemplateWithADotInItsNameIsListed()
@@ -456,7 +456,7 @@ namespace NorleNo.Tests.Projects
             }
         }
 
-        // J5: Output's "Show output from" shows the build pane when Build is chosen.
+        // Output's "Show output from" shows the build pane when Build is chosen.
         [Fact]
         public void OutputShowsTheBuildPane()
         {
