@@ -15,7 +15,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Design
 {
-    // J34: the component catalog beside a new design's TopDesign lists the components of the
+    // The component catalog beside a new design's TopDesign lists the components of the
     // system library install/lib/NorleNoStd.cylib (named in install/dev/lanlatosearchpath.xml);
     // Buffer dragged from it onto the schematic is placed there with its symbol's pins.
     [Collection("Shell")]
@@ -45,7 +45,7 @@ namespace NorleNo.Tests.Design
             }
         }
 
-        // J34: a component of the design project itself (a symbol with a schematic) is in the
+        // A component of the design project itself (a symbol with a schematic) is in the
         // catalog beside TopDesign, and still there once the workspace is closed and opened again
         // from File > Recent Projects.
         [Fact]
@@ -84,7 +84,7 @@ namespace NorleNo.Tests.Design
             }
         }
 
-        // J34: while TopDesign stays the selected document, the catalog follows a component of
+        // While TopDesign stays the selected document, the catalog follows a component of
         // the design renamed, and takes in a library project's components once Project > Project
         // Dependencies makes the design depend on it. Reopened, the design is not modified.
         [Fact]
@@ -161,7 +161,7 @@ namespace NorleNo.Tests.Design
             }
         }
 
-        // J34: a component of the design (a symbol with a schematic) renamed from Mine to Yours
+        // A component of the design (a symbol with a schematic) renamed from Mine to Yours
         // is listed as Yours and dragged from the catalog onto TopDesign is placed as Yours.
         [Fact]
         public void RenamedComponentIsPlacedUnderItsNewName()
@@ -202,7 +202,7 @@ namespace NorleNo.Tests.Design
             }
         }
 
-        // Issue 67 item 1: the catalog's tool bar acts on its tree (Expand all opens Components,
+        // The catalog's tool bar acts on its tree (Expand all opens Components,
         // Collapse all folds it) and its pop-up menu's View ds is enabled: the catalog took none of
         // its own commands for valid, so they were greyed and did nothing.
         [Fact]
@@ -239,7 +239,7 @@ namespace NorleNo.Tests.Design
             }
         }
 
-        // Issue 67 item 3: View > Component Catalog, with TopDesign focused and the catalog's tab
+        // View > Component Catalog, with TopDesign focused and the catalog's tab
         // behind the Notice List's, brings the catalog to the front (it stayed greyed: nothing
         // handled the command).
         [Fact]

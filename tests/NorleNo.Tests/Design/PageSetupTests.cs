@@ -6,7 +6,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Design
 {
-    // J35: File > Page Setup on a new design's TopDesign opens the page setup dialog; the
+    // File > Page Setup on a new design's TopDesign opens the page setup dialog; the
     // orientation chosen there (the other one than offered) is the one File > Print Preview then
     // shows, its pages drawn turned so.
     [Collection("Shell")]

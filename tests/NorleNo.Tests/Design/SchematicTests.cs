@@ -14,7 +14,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Design
 {
-    // J30: a component schematic of a new library project; two pins (an input and an output
+    // A component schematic of a new library project; two pins (an input and an output
     // terminal) placed with the keys I and O, a wire drawn between them with W, undone and redone,
     // the wire selected with the selection tool, saved, closed and found again on reopening.
     [Collection("Shell")]
@@ -156,7 +156,7 @@ namespace NorleNo.Tests.Design
             return m_shell.Run(() => model.Wires.SelectMany(w => w.WireShape.OfType<CyTermShape>()).Select(t => t.Terminal.CanonicalName).OrderBy(n => n).ToArray());
         }
 
-        // J30: an instance wired to another, dragged away, keeps its wire (routed anew to its
+        // An instance wired to another, dragged away, keeps its wire (routed anew to its
         // new place) and is saved there.
         [Fact]
         public void WiredInstanceMovedKeepsItsWireAndIsSaved()
@@ -202,7 +202,7 @@ namespace NorleNo.Tests.Design
             }
         }
 
-        // J30: the wires routed anew when a wired instance is dragged are digital wires (drawn
+        // The wires routed anew when a wired instance is dragged are digital wires (drawn
         // green), as the wire drawn before the move.
         [Fact]
         public void WiresOfAMovedInstanceKeepTheirType()
@@ -227,7 +227,7 @@ namespace NorleNo.Tests.Design
             }
         }
 
-        // J30: while a wired instance is dragged, each move sets NeverMind to throw away the route
+        // While a wired instance is dragged, each move sets NeverMind to throw away the route
         // under way, and the idle handler then asks for the route of the new place; at the drop the
         // editor asks for a last pass (Dropped), and the idle timer's callback, which can still run
         // after the drop disposed the timer, sets NeverMind again. Both passes were thrown away:
@@ -254,7 +254,7 @@ namespace NorleNo.Tests.Design
             Assert.All(routes, r => Assert.Single(r.Route));
         }
 
-        // J30: Xor2's y wired to And2's a with the double click a little off a's end (a short
+        // Xor2's y wired to And2's a with the double click a little off a's end (a short
         // wire is left selected at a), then And2 dragged down: the wire into a was dropped twice
         // (once from a, once from the short wire) and the program ended.
         [Fact]
@@ -288,7 +288,7 @@ namespace NorleNo.Tests.Design
             }
         }
 
-        // J30: a click on Xor2 and, within the double-click time, a press that drags it while
+        // A click on Xor2 and, within the double-click time, a press that drags it while
         // its wire is rubber-banded: the program stays idle while the button is held (it spun,
         // posting the routing state to the status bar on every idle pass) and the dropped
         // instance keeps its wire.
@@ -331,7 +331,7 @@ namespace NorleNo.Tests.Design
             }
         }
 
-        // J30: Xor2 with a wire from its y to open space, dragged by its body, moves with the
+        // Xor2 with a wire from its y to open space, dragged by its body, moves with the
         // wire's end on y (the wire took Xor2's place in the selection and moved alone); one
         // Ctrl+Z puts both back.
         [Fact]
@@ -377,7 +377,7 @@ namespace NorleNo.Tests.Design
             return new PointF(r.Left + r.Width / 2, r.Top + r.Height / 2);
         }
 
-        // J35: the canvas's Change template on the TopDesign the new project brought: the picked
+        // The canvas's Change template on the TopDesign the new project brought: the picked
         // template is the sheet's, and one undo puts the earlier one back.
         [Fact]
         public void ChangeTemplateOnTopDesign()
@@ -406,7 +406,7 @@ namespace NorleNo.Tests.Design
             }
         }
 
-        // J30: View > Zoom to Page fits the page (the sheet keeps the page fit); a Ctrl+click on
+        // View > Zoom to Page fits the page (the sheet keeps the page fit); a Ctrl+click on
         // the empty canvas zooms in there.
         [Fact]
         public void ZoomToPageAndCtrlClickZoomIn()
@@ -436,7 +436,7 @@ namespace NorleNo.Tests.Design
             }
         }
 
-        // J31: in Configure of an And2 placed from the catalog beside another, a name that is
+        // In Configure of an And2 placed from the catalog beside another, a name that is
         // no name (9bad) and the other's name are refused with the fault named when the name box
         // is left, and a valid one (AndA) is taken and names the instance on OK; the other keeps
         // its name.
@@ -501,7 +501,7 @@ namespace NorleNo.Tests.Design
             }
         }
 
-        // J31: in Configure of an Inverter, a name emptied (Ctrl+A, BackSpace) is refused as
+        // In Configure of an Inverter, a name emptied (Ctrl+A, BackSpace) is refused as
         // 9bad is when the name box is left, and the instance keeps its name.
         [Fact]
         public void ConfigureRefusesAnEmptyName()
@@ -543,7 +543,7 @@ namespace NorleNo.Tests.Design
             }
         }
 
-        // J31: Configure of an And2 beside a Xor2, the Xor2's name refused, then Cancel: the And2
+        // Configure of an And2 beside a Xor2, the Xor2's name refused, then Cancel: the And2
         // shows, keeps and saves the name it had (the refused name stayed in its INSTANCE_NAME),
         // and its next Configure has the first one's title.
         [Fact]
@@ -603,7 +603,7 @@ namespace NorleNo.Tests.Design
             }
         }
 
-        // Issue 67 item 2: in Configure of a Count7, Period changed to 100 enables Apply, which
+        // In Configure of a Count7, Period changed to 100 enables Apply, which
         // gives the value to the part and leaves the dialog open with Apply greyed again (Cancel
         // then keeps it); Datasheet says the datasheet is not available, as the part's Open ds
         // does. Apply stayed greyed and Datasheet did nothing: nothing set their delegates.
@@ -712,7 +712,7 @@ namespace NorleNo.Tests.Design
             Shell.ShellFixture.Xdo("key", "Tab");
         }
 
-        // J30 (issue 34): a wire drawn with W from And2's y, bent in open space on y's line
+        // A wire drawn with W from And2's y, bent in open space on y's line
         // (its first piece and the next join into one) to Xor2's a, then a wire from a point on
         // it, bent, to Xor2's b: each Ctrl+Z gives back the sheet as it was before, each Ctrl+Y
         // the wire again (an NRE ended the program).
@@ -772,7 +772,7 @@ namespace NorleNo.Tests.Design
             return m_shell.Run(() => doc.Model.Insts.Single(i => i.ComponentName == component));
         }
 
-        // Issue 63 item 1: And2 copied with Ctrl+C and pasted with Ctrl+V on empty canvas is drawn
+        // And2 copied with Ctrl+C and pasted with Ctrl+V on empty canvas is drawn
         // at the pointer while it follows it (the pasted copy's shape had no parts to draw, and a
         // preview was drawn only where it met the shape's own place).
         [Fact]
@@ -803,7 +803,7 @@ namespace NorleNo.Tests.Design
             }
         }
 
-        // Issue 72 item 2: in a zoomed-out view a pasted And2 moved a few pixels at a time is drawn
+        // In a zoomed-out view a pasted And2 moved a few pixels at a time is drawn
         // whole at the pointer (Mono's MultiplyTransform moved the preview's clip), and the copied
         // And2 looks as before while the paste is pending (the copy was drawn at its place too).
         [Fact]
@@ -839,7 +839,7 @@ namespace NorleNo.Tests.Design
             }
         }
 
-        // Issue 63 item 2: Page 2, added with the page tab's Add Schematic Page and taken away
+        // Page 2, added with the page tab's Add Schematic Page and taken away
         // with its Delete Page while its canvas has the keyboard: Page 1 is shown and selected, the
         // editor goes on, and the saved design has one page (Mono's tab control broke, and no
         // sheet was made active). Undo and redo of the deletion bring the page back and take it away.
@@ -859,7 +859,7 @@ namespace NorleNo.Tests.Design
                 tabMenu(1, "Delete Page");
                 Assert.Equal(new[] { 1, 0 }, m_shell.Run(() => new[] { tabs.TabCount, tabs.SelectedIndex }));
                 Assert.Equal(0, m_shell.Run(() => doc.Model.SheetMgr.ActiveSheet.SheetIndex));
-                // Issue 72 item 1: Ctrl+Z shows Page 2 again, drawn with its part, and Ctrl+Y takes
+                // Ctrl+Z shows Page 2 again, drawn with its part, and Ctrl+Y takes
                 // it away again (the page's editor disposed the sheet's canvas, which undo gave back dead).
                 ui.Undo();
                 CyCanvas canvas = ui.CanvasOf(doc);
@@ -905,7 +905,7 @@ namespace NorleNo.Tests.Design
             ui.ClickMenuItem(item);
         }
 
-        // Issue 77 item 1: with Page 1 in front, Delete Page from the Page 2 tab's menu deletes
+        // With Page 1 in front, Delete Page from the Page 2 tab's menu deletes
         // Page 2 (the tab strip selected a tab on a left press only, and the menu acts on the page
         // in front: Page 1 was deleted).
         [Fact]
@@ -928,7 +928,7 @@ namespace NorleNo.Tests.Design
             }
         }
 
-        // Issue 77 item 2: Page 1, deleted from its tab and put back with Ctrl+Z before Page 2, is
+        // Page 1, deleted from its tab and put back with Ctrl+Z before Page 2, is
         // the page in front and shown, and an Inverter dropped then is drawn on it (the page put
         // back counted as selected without being shown, and the Inverter went onto it unseen).
         [Fact]
@@ -958,7 +958,7 @@ namespace NorleNo.Tests.Design
             }
         }
 
-        // Issue 63 item 3: Buffer turned with its menu's Shape > Rotate right has its pin names and
+        // Buffer turned with its menu's Shape > Rotate right has its pin names and
         // text where undo and redo (which build it again from its symbol) put them (the texts'
         // bounds stayed where they were before the turn, and they were drawn outside the body).
         [Fact]
@@ -992,7 +992,7 @@ namespace NorleNo.Tests.Design
             }
         }
 
-        // Issue 63 item 4: a rectangle drawn (R) over And2 and sent behind it with its menu's
+        // A rectangle drawn (R) over And2 and sent behind it with its menu's
         // Shape > Send to back: Ctrl+Z puts it in front again, Ctrl+Y behind again; Bring to front,
         // then Ctrl+Z puts it behind (undo put the shape on top, redo left it there).
         [Fact]
@@ -1041,7 +1041,7 @@ namespace NorleNo.Tests.Design
             }
         }
 
-        // Issue 100: Xor2's y wired to And2's a, then a Buffer's y (above) wired to And2's a
+        // Xor2's y wired to And2's a, then a Buffer's y (above) wired to And2's a
         // too: the two wires meet the pin at a, and a solder dot marks the joint (a wire's second
         // end counted no pin there, so neither wire had a dot at a).
         [Fact]
@@ -1072,7 +1072,7 @@ namespace NorleNo.Tests.Design
             }
         }
 
-        // Issue 98: a wire preview read back from an archive keeps its points and takes another
+        // A wire preview read back from an archive keeps its points and takes another
         // (its point list was never made, and was then read from the path before it was loaded).
         [Fact]
         public void WirePreviewReadBackTakesAnotherPoint()

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Design
 {
-    // J32: a new empty symbol of a library component opens in the symbol editor; the key I (digital
+    // A new empty symbol of a library component opens in the symbol editor; the key I (digital
     // input terminal) and a click place a pin, kept with its offered name, and the symbol saved
     // holds the pins; reopened, each pin's label is drawn above it.
     [Collection("Shell")]
@@ -103,7 +103,7 @@ namespace NorleNo.Tests.Design
             }
         }
 
-        // Issue 38.4: on the canvas of a symbol made with Project > Add Block Item, the letters E and
+        // On the canvas of a symbol made with Project > Add Block Item, the letters E and
         // T open no menu (Mono's menu bar took them as the Edit and Tools menus' letters); Alt+E does.
         [Fact]
         public void LetterOnTheCanvasOpensNoMenu()
@@ -155,7 +155,7 @@ namespace NorleNo.Tests.Design
             }
         }
 
-        // Issue 65.1: Format shape on a rectangle of an empty symbol opens its dialog (the
+        // Format shape on a rectangle of an empty symbol opens its dialog (the
         // rectangle's own line and fill properties were added again under other keys, and the
         // merged grid threw on the second "Show fill"). A value typed into a row and entered
         // leaves the grid on the shape's rows (the merged bag gave a row's descriptor as the row's
@@ -247,7 +247,7 @@ namespace NorleNo.Tests.Design
             return form;
         }
 
-        // Issue 25: the symbol's Properties (its canvas's menu) set its catalog placement in
+        // The symbol's Properties (its canvas's menu) set its catalog placement in
         // the Doc.CatalogPlacement row's placement dialog; saved, the component catalog lists
         // the component (a symbol and its Verilog in a design project) under that category.
         [Fact]
@@ -373,7 +373,7 @@ namespace NorleNo.Tests.Design
             });
         }
 
-        // Issue 79: a parameter that its validator or another parameter names keeps its own value. MyParam = 5 with the
+        // A parameter that its validator or another parameter names keeps its own value. MyParam = 5 with the
         // validator `$MyParam < 10` and a local Other = `$MyParam + 1`: the line under the Symbol Parameters table read
         // "$MyParam = 2" (the lookup handed out MyParam's own value, which `<` and then `+` changed in place).
         [Fact]
@@ -398,7 +398,7 @@ namespace NorleNo.Tests.Design
             });
         }
 
-        // Issue 98: a right-aligned text saved and read back still reports its alignment (the
+        // A right-aligned text saved and read back still reports its alignment (the
         // edit alignment, which font and colour changes hand on, stayed Near after loading).
         [Fact]
         public void TextReadBackKeepsItsAlignment()
@@ -413,7 +413,7 @@ namespace NorleNo.Tests.Design
             }
         }
 
-        // Issue 98: a parameter copied in the Symbol Parameters dialog is pasted as a new one, twice
+        // A parameter copied in the Symbol Parameters dialog is pasted as a new one, twice
         // (the stream handed to the clipboard was closed when Copy returned, so Paste threw).
         [Fact]
         public void SymbolParameterCopiedIsPastedAsNewParameters()
@@ -433,7 +433,7 @@ namespace NorleNo.Tests.Design
             });
         }
 
-        // Issue 100: a symbol's custom context menu saved before items had Arguments reads back
+        // A symbol's custom context menu saved before items had Arguments reads back
         // every item (the scan for the missing Arguments ran on to the end, so one item was read).
         [Fact]
         public void ContextMenuItemsSavedWithoutArgumentsAreAllRead()
@@ -444,7 +444,7 @@ namespace NorleNo.Tests.Design
             Assert.Equal(new[] { "One", "Two" }, CySymContextMenuItems.Create(data).Items.Select(i => i.MenuText));
         }
 
-        // Issue 100: three lines joined end to end, the middle one first, make a closed shape of all
+        // Three lines joined end to end, the middle one first, make a closed shape of all
         // three (the walk forward started from the far end, so the last line was left out).
         [Fact]
         public void ThreeJoinedLinesWithTheMiddleOneFirstMakeAClosedShape()

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Udb
 {
-    // J38: a Buffer dragged from the catalog onto a new design's TopDesign, its input left
+    // A Buffer dragged from the catalog onto a new design's TopDesign, its input left
     // unconnected, and saved with Ctrl+S; the elaborator's full elaboration of the saved schematic
     // holds it, and the design's Verilog (netlist to Verilog, as the build makes it behind the
     // expiry check) has the instance with its input open.

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Udb
 {
-    // J35: a component schematic made on the sheet template chosen in its picker, with one input
+    // A component schematic made on the sheet template chosen in its picker, with one input
     // pin (key I, a click, Enter); Generate Symbol makes and opens the component's symbol with that
     // terminal; a macro item of the library opens in the macro editor.
     [Collection("Shell")]

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Udb
 {
-    // J33: a UDB document of a new library project; two FSM states placed from the palette's
+    // A UDB document of a new library project; two FSM states placed from the palette's
     // "Add FSM state" with a click each, a transition drawn from the first state's side handle
     // to the second (its dialog accepted), the first made the start state in its dialog, and the
     // Verilog sheet then shows the state machine's module.
@@ -77,7 +77,7 @@ namespace NorleNo.Tests.Udb
             }
         }
 
-        // J33: a control register placed from the palette; the Verilog sheet instantiates the
+        // A control register placed from the palette; the Verilog sheet instantiates the
         // system library's control register under the register's name, its outputs on the bits'
         // wires (the generator failed while the library had no such component).
         [Fact]
@@ -104,7 +104,7 @@ namespace NorleNo.Tests.Udb
             }
         }
 
-        // J33: a saved UDB document opened again shows its items on its page (the page was
+        // A saved UDB document opened again shows its items on its page (the page was
         // placed where a new document's is only for new documents).
         // A control register saved while the library lacked its component (no component name):
         // the workspace opens again, and the component update tool's check of its projects (on
@@ -168,7 +168,7 @@ namespace NorleNo.Tests.Udb
             }
         }
 
-        // Issue 65.2: after a transition from the first state's side handle to the second, a drag
+        // After a transition from the first state's side handle to the second, a drag
         // from the second state's bottom handle to the first draws a transition too (the editor
         // moved a selection there was none of, and then scrolled on every move).
         [Fact]
@@ -198,7 +198,7 @@ namespace NorleNo.Tests.Udb
             }
         }
 
-        // Issue 65.3: a transition with an action opens again and is kept on OK (its own action's
+        // A transition with an action opens again and is kept on OK (its own action's
         // name was taken for one in use).
         [Fact]
         public void TransitionWithAnActionIsKeptWhenOpenedAgain()
@@ -241,7 +241,7 @@ namespace NorleNo.Tests.Udb
             }
         }
 
-        // Issue 74.1: the properties panel's Inputs, Outputs and Variables tables each end with a
+        // The properties panel's Inputs, Outputs and Variables tables each end with a
         // blank row (loading a document's rows cleared it away); a name typed there adds the entry.
         [Fact]
         public void EachTableEndsWithABlankRowThatAddsAnEntry()
@@ -271,7 +271,7 @@ namespace NorleNo.Tests.Udb
             }
         }
 
-        // Issue 78.1: the state dialog's Variable assignments table takes a name and an expression
+        // The state dialog's Variable assignments table takes a name and an expression
         // typed into its blank row, and OK gives them to the state (the table began no edit).
         [Fact]
         public void AnAssignmentTypedIntoTheStateDialogIsKept()
@@ -310,7 +310,7 @@ namespace NorleNo.Tests.Udb
             return vars;
         }
 
-        // Issue 78.2: a key typed into a selected Expression cell that is not being edited begins
+        // A key typed into a selected Expression cell that is not being edited begins
         // the edit and is its first character (the SyntaxEditor lost it).
         [Fact]
         public void TheFirstKeyTypedIntoAnExpressionCellIsKept()
@@ -331,7 +331,7 @@ namespace NorleNo.Tests.Udb
             }
         }
 
-        // Issue 87.2: Tab in an Expression cell leaves it for the next cell, as in the other cells (the
+        // Tab in an Expression cell leaves it for the next cell, as in the other cells (the
         // SyntaxEditor typed it into the expression).
         [Fact]
         public void TabLeavesAnExpressionCell()
@@ -429,7 +429,7 @@ namespace NorleNo.Tests.Udb
             }
         }
 
-        // Issue 83: in the Inputs table the read-only clock is neither deleted by the Delete key
+        // In the Inputs table the read-only clock is neither deleted by the Delete key
         // nor renamed by typing (the table took both; the toolbar's Delete refused it).
         [Fact]
         public void TheClockInputIsNeitherDeletedNorRenamed()
@@ -456,7 +456,7 @@ namespace NorleNo.Tests.Udb
             }
         }
 
-        // Issue 100: a start state's edit undone puts back the state with its reset condition; the
+        // A start state's edit undone puts back the state with its reset condition; the
         // Verilog sheet still shows its machine (the copy kept for the undo had none, and the Verilog
         // generator failed on it).
         [Fact]
@@ -483,7 +483,7 @@ namespace NorleNo.Tests.Udb
             }
         }
 
-        // Issue 100: a start state's reset condition takes its machine to it whatever the state's
+        // A start state's reset condition takes its machine to it whatever the state's
         // assignments say: the case statement stands in the reset's else (after it, it overrode the
         // reset).
         [Fact]
@@ -511,7 +511,7 @@ namespace NorleNo.Tests.Udb
             }
         }
 
-        // Issue 100: a count7 whose edit was undone is saved (the count7 put back had no period, and
+        // A count7 whose edit was undone is saved (the count7 put back had no period, and
         // saving it failed).
         [Fact]
         public void ACount7WhoseEditWasUndoneIsSaved()
@@ -542,7 +542,7 @@ namespace NorleNo.Tests.Udb
             }
         }
 
-        // Issue 100: a control register bit's name given in its dialog comes back with Redo after an
+        // A control register bit's name given in its dialog comes back with Redo after an
         // Undo (the register put back took default names for all its bits).
         [Fact]
         public void ABitNameComesBackWithRedo()
