@@ -15,7 +15,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Addins
 {
-    // J45: Tools > Find new components offers the component the download service serves, downloads
+    // Tools > Find new components offers the component the download service serves, downloads
     // its parcel and installs the component into the library of downloaded components; asked again,
     // it has nothing new to offer; the installed component is listed in the component catalog.
     [Collection("Shell")]

@@ -30,7 +30,7 @@ namespace NorleNo.Tests.Addins
         public void Cleanup() { }
     }
 
-    // J27: Tools > Find new devices finds the device parcel the download service offers, downloads
+    // Tools > Find new devices finds the device parcel the download service offers, downloads
     // it, the parcel tool installs it, and the device catalog of the next start lists the new part.
     [Collection("Shell")]
     public class DeviceSupportTests

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Addins
 {
-    // J29: the installed language pack (registry entry, Datasheets/<language> folder) is offered on
+    // The installed language pack (registry entry, Datasheets/<language> folder) is offered on
     // Tools > Options > Language Support; choosing it makes it the datasheet language.
     [Collection("Shell")]
     public class LanguagePackTests

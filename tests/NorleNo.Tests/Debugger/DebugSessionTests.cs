@@ -223,7 +223,7 @@ namespace NorleNo.Tests.Debugger
         }
     }
 
-    // J46/J49: Debug > Attach to Target on the probe's target with the firmware's ELF stops at
+    // Debug > Attach to Target on the probe's target with the firmware's ELF stops at
     // main, with main.c opened at that line; the Debug menu steps over, into and out, continues,
     // breaks and stops the session.
     [Collection("Shell")]
@@ -258,7 +258,7 @@ namespace NorleNo.Tests.Debugger
             }
         }
 
-        // Issue 49 item 1: the Disassembly window floated in a session; at the next start, with the
+        // The Disassembly window floated in a session; at the next start, with the
         // workspace reloaded, the first Alt+F5 shows it floating where it was and Escape there closes
         // it. Its saved state was applied while its base constructor ran: it took the focus before
         // its control was set and the program ended, asking about the running debugger.
@@ -315,7 +315,7 @@ namespace NorleNo.Tests.Debugger
             }
         }
 
-        // Issue 68: with the floating Disassembly window opened from the Debug menu, each Step Over steps
+        // With the floating Disassembly window opened from the Debug menu, each Step Over steps
         // one instruction. At a stop the program shows the source line and gives the focus back to the
         // window it had as focused, which was the source file from the second stop on: the dock stand-in
         // reported no focus coming back into a form from another (no Enter), and whole lines were stepped.
@@ -395,7 +395,7 @@ namespace NorleNo.Tests.Debugger
         }
     }
 
-    // J47/J48: with the target's project open, Debug > New Breakpoint > File Line puts a
+    // With the target's project open, Debug > New Breakpoint > File Line puts a
     // breakpoint on add()'s return; the Breakpoints window gives it a condition; Continue stops
     // there only when the condition holds, and the Locals and Registers windows show that frame.
     [Collection("Shell")]
@@ -474,7 +474,7 @@ namespace NorleNo.Tests.Debugger
         }
     }
 
-    // J48: in Debug > Windows > Watch 1, a click on the blank row starts an expression there (that
+    // In Debug > Windows > Watch 1, a click on the blank row starts an expression there (that
     // click killed the program: the blank row has no value cell); "counter" typed there shows the
     // global's value.
     [Collection("Shell")]
@@ -508,7 +508,7 @@ namespace NorleNo.Tests.Debugger
         }
     }
 
-    // J48: an expression watch shows its expression's value at each stop (it kept its first value).
+    // An expression watch shows its expression's value at each stop (it kept its first value).
     [Collection("Shell")]
     public class ExpressionWatchTests
     {
@@ -538,7 +538,7 @@ namespace NorleNo.Tests.Debugger
         }
     }
 
-    // J48: with the target stopped in main, the mouse resting on a local in main.c shows the local
+    // With the target stopped in main, the mouse resting on a local in main.c shows the local
     // in a pop-up whose columns hold its value whole (they took their headers' width alone).
     [Collection("Shell")]
     public class HoverTests
@@ -572,7 +572,7 @@ namespace NorleNo.Tests.Debugger
         }
     }
 
-    // J15: in the source editor of the stopped session, Insert Breakpoint on the caret's line
+    // In the source editor of the stopped session, Insert Breakpoint on the caret's line
     // makes Continue stop there, and Run to Cursor runs to the caret's line.
     [Collection("Shell")]
     public class EditorDebugActionTests
@@ -628,7 +628,7 @@ namespace NorleNo.Tests.Debugger
         }
     }
 
-    // J51: GDB's detach through the stub, started as README says: the stub answers the "D" packet
+    // GDB's detach through the stub, started as README says: the stub answers the "D" packet
     // (sent for "detach" and MI's -target-detach alike) with OK and GDB leaves the target ("Remote
     // doesn't know how to detach" when the stub answered with the empty "not supported" packet).
     [Collection("Shell")]

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Debugger
 {
-    // J53: Tools > Options holds the debugger's pages (General, Font) and the port configuration
+    // Tools > Options holds the debugger's pages (General, Font) and the port configuration
     // page (with the probe's I2C bridge) under one node; OK on the General page stores a changed debugger setting,
     // and OK on the Bridge page writes the chosen I2C clock to ppdeviceio.xml, which the next start reads.
     [Collection("Shell")]

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Debugger
 {
-    // J50: Debug > Program builds the project first, which ends at the build's expiry check; behind
+    // Debug > Program builds the project first, which ends at the build's expiry check; behind
     // that check, the probe's target (stubs/PP_PC_Wrapper, found through the registry by
     // PP_Accessor) is programmed with a hex file.
     [Collection("Shell")]

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Debugger
 {
-    // J52: the transports list their channels: the programmer's probe (JTAG/SWD debug port) and its
+    // The transports list their channels: the programmer's probe (JTAG/SWD debug port) and its
     // I2C bridge, every serial port of the machine (UART), and the USB HID and BLE dongle
     // managers, which list the devices of those kinds the host has.
     [Collection("Shell")]

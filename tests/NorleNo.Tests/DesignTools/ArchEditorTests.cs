@@ -40,7 +40,7 @@ namespace NorleNo.Tests.DesignTools
         }
     }
 
-    // J39: the architecture editor is the program's only with -.archedit on its command line; a
+    // The architecture editor is the program's only with -.archedit on its command line; a
     // .cyarch file made in a component then opens as an architecture diagram (one sheet,
     // "Architecture") and is saved as a design file.
     [Collection("Automation")]

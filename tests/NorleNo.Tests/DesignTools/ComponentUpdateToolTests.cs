@@ -15,7 +15,7 @@ using Xunit;
 
 namespace NorleNo.Tests.DesignTools
 {
-    // J36: a design project whose TopDesign holds an instance of Gizmo_v1_0, from a library of the
+    // A design project whose TopDesign holds an instance of Gizmo_v1_0, from a library of the
     // workspace that also has Gizmo_v2_0; Project > Component Update Tool lists the instance at 1.0
     // with 2.0 offered, and Next, Finish change it to Gizmo_v2_0 in the saved schematic.
     [Collection("Shell")]
@@ -104,7 +104,7 @@ namespace NorleNo.Tests.DesignTools
             }
         }
 
-        // J36: a component of the design project itself (SumComp, a name without a version) placed
+        // A component of the design project itself (SumComp, a name without a version) placed
         // on TopDesign; Project > Component Update Tool lists it, its version empty, and Next goes
         // on to the review page.
         [Fact]
@@ -158,7 +158,7 @@ namespace NorleNo.Tests.DesignTools
             }
         }
 
-        // J36 without the service: the manifest's address takes the request but never answers (as
+        // Without the service: the manifest's address takes the request but never answers (as
         // a stopped service's port does); Project > Component Update Tool still lists the project.
         [Fact]
         public void UpdateToolListsTheProjectWhenTheServiceDoesNotAnswer()

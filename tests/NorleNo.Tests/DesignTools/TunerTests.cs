@@ -18,7 +18,7 @@ using Xunit;
 
 namespace NorleNo.Tests.DesignTools
 {
-    // J37: a library component Gizmo_v1_0 whose tuner is the stand-in tuner (out/bin/Tuner.dll);
+    // A library component Gizmo_v1_0 whose tuner is the stand-in tuner (out/bin/Tuner.dll);
     // on a schematic, its placed instance selected, Launch Tuner starts the tuner with the
     // instance's parameters; the instance name typed in the tuner's grid (OK) becomes the
     // instance's.
@@ -50,7 +50,7 @@ namespace NorleNo.Tests.DesignTools
             }
         }
 
-        // Issue 98: Cancel in the tuner closes it; the program launched a v2 tuner whose launch
+        // Cancel in the tuner closes it; the program launched a v2 tuner whose launch
         // gave false a second time, so the tuner came back after Cancel.
         [Fact]
         public void CancelInTheTunerClosesIt()

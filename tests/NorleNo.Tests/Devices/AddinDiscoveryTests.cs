@@ -32,7 +32,7 @@ namespace NorleNo.Tests.Devices
         public void Cleanup() { }
     }
 
-    // J45: the addin manager puts Find new components and Find new devices on the Tools menu,
+    // The addin manager puts Find new components and Find new devices on the Tools menu,
     // before Options, both enabled, and finds the installed kit (from its registry entry and
     // description file) at the program's start.
     [Collection("Shell")]

@@ -21,7 +21,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Devices
 {
-    // J41: the project's design-wide resources open in their editor from the project's Open DWR
+    // The project's design-wide resources open in their editor from the project's Open DWR
     // command, on a device with EEPROM, for a design holding the system library's pins, interrupt
     // and DMA components placed from the component catalog; each tab takes an edit through its
     // controls, File > Save All writes them, and they are shown again after the workspace is
@@ -226,7 +226,7 @@ namespace NorleNo.Tests.Devices
             }
         }
 
-        // J41 (issue 54): a pins instance on P0[3] renamed in Configure (selected on the
+        // A pins instance on P0[3] renamed in Configure (selected on the
         // schematic) and saved is listed on the Pins tab by its new name, once, still on P0[3]
         // and locked (the tab kept the name of an earlier elaboration's copy).
         [Fact]
@@ -276,7 +276,7 @@ namespace NorleNo.Tests.Devices
             }
         }
 
-        // Issue 66: a pin's Port typed into its cell and taken with Return is assigned as the
+        // A pin's Port typed into its cell and taken with Return is assigned as the
         // mouse pick is (it ended the program: the Pins table ends the edit while it assigns the
         // pin, and the table then closed the ended edit again).
         [Fact]
@@ -330,10 +330,10 @@ namespace NorleNo.Tests.Devices
             }
         }
 
-        // Issue 78: Delete on a selected row of the Directives table removes its directive as
+        // Delete on a selected row of the Directives table removes its directive as
         // Remove Directive does (it removed the row only: the directive was still saved, and a
-        // later edit, matched to directives by row position, went to the deleted one). Issue 82.3:
-        // after Delete on the last row, the row left current is not in edit, so a second Delete
+        // later edit, matched to directives by row position, went to the deleted one).
+        // After Delete on the last row, the row left current is not in edit, so a second Delete
         // removes it too.
         [Fact]
         public void DeleteOnADirectiveRowRemovesThatDirective()
@@ -360,7 +360,7 @@ namespace NorleNo.Tests.Devices
             }
         }
 
-        // J41/J20: with the editor open on its Pins tab, a device chosen in Project > Device
+        // With the editor open on its Pins tab, a device chosen in Project > Device
         // Selector is shown at once: the Pins tab stays shown, the tabs follow the device (EEPROM
         // only on NRL4025SXI-28), the Workspace Explorer's Design Wide Resources node lists the
         // same tabs, and an edit made after the change is saved.
@@ -413,7 +413,7 @@ namespace NorleNo.Tests.Devices
             return table;
         }
 
-        // Issue 82 item 1: a directive added, File > Close answered No: opened again, the file is
+        // A directive added, File > Close answered No: opened again, the file is
         // as on disk, unchanged (the settings live in the project's manager, which kept the
         // directive and the changed state after the window closed).
         [Fact]
@@ -437,7 +437,7 @@ namespace NorleNo.Tests.Devices
             }
         }
 
-        // Issue 82 item 2: a directive value typed into its cell, without Return, is a change:
+        // A directive value typed into its cell, without Return, is a change:
         // File > Save is offered and Ctrl+S writes it (the editor's pending edit was not asked).
         [Fact]
         public void ValueTypedIntoACellIsSavedByCtrlS()
@@ -517,7 +517,7 @@ namespace NorleNo.Tests.Devices
             }
         }
 
-        // Issue 86: a directive renamed on the Directives tab after a save, Ctrl+Z: the tab shows the
+        // A directive renamed on the Directives tab after a save, Ctrl+Z: the tab shows the
         // name put back and the document is unmodified; Ctrl+Y brings the rename back; saved, Ctrl+Z
         // again leaves the document modified, and Ctrl+S writes the name put back.
         [Fact]
@@ -552,7 +552,7 @@ namespace NorleNo.Tests.Devices
             }
         }
 
-        // Issue 86: Edit > Undo with TopDesign.cysch in front leaves the .cydwr behind alone; after
+        // Edit > Undo with TopDesign.cysch in front leaves the .cydwr behind alone; after
         // a device change, Ctrl+Z takes back the edit made since and leaves no older step.
         [Fact]
         public void UndoLeavesTheDocumentBehindAloneAndNoStepFromBeforeADeviceChange()
@@ -597,7 +597,7 @@ namespace NorleNo.Tests.Devices
             }
         }
 
-        // Issue 91: a directive named, a new name typed in its cell and not committed, Ctrl+Z: the
+        // A directive named, a new name typed in its cell and not committed, Ctrl+Z: the
         // manager keeps the name and the cell its typed text, less what the cell's own undo took
         // back (the cell opened by the click is closed by Return; the x typed then opens it).
         [Fact]
@@ -621,7 +621,7 @@ namespace NorleNo.Tests.Devices
             }
         }
 
-        // Issue 91 on the EEPROM tab, whose own report of uncommitted text is false while its cell is
+        // The same on the EEPROM tab, whose own report of uncommitted text is false while its cell is
         // open: 12 committed in the first byte, 34 typed and not committed, Ctrl+Z: the model keeps 0x12.
         [Fact]
         public void CtrlZWhileAnEepromByteIsTypedTakesNoDocumentStep()

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Devices
 {
-    // J40: the device catalog is read from the install's dev/ folder once the plugins are loaded;
+    // The device catalog is read from the install's dev/ folder once the plugins are loaded;
     // Project > Device Selector lists its devices, and the one chosen becomes the project's.
     [Collection("Shell")]
     public class DeviceCatalogTests
@@ -73,7 +73,7 @@ namespace NorleNo.Tests.Devices
             Assert.True(done());
         }
 
-        // J20/J40: a click on a column's cell in the filter row opens its pop-up with every value in
+        // A click on a column's cell in the filter row opens its pop-up with every value in
         // sight; a value unchecked there (keys, Return) hides that value's devices.
         [Fact]
         public void UncheckingAFilterValueFiltersTheDeviceList()

@@ -22,7 +22,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Devices
 {
-    // J43: the fitter's tools, called as the build would call them behind the expiry check: the
+    // The fitter's tools, called as the build would call them behind the expiry check: the
     // timing model of a netlist with its SDF, the static timing paths, placement, the routing
     // architecture XML, and the HDL and header of a new project's design.
     [Collection("Shell")]

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Devices
 {
-    // J44: an analog routing graph with its parasitics is read from its XML and the part reached
+    // An analog routing graph with its parasitics is read from its XML and the part reached
     // from a terminal is written as a SPICE netlist.
     [Collection("Shell")]
     public class ParasiticsTests

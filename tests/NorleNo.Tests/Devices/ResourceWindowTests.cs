@@ -21,7 +21,7 @@ using Xunit;
 namespace NorleNo.Tests.Devices
 {
     /// <summary>
-    /// Issue 44, in the program as started (where the background elaborator follows the workspace):
+    /// In the program as started (where the background elaborator follows the workspace):
     /// opens the workspace named by WorkspaceSetting, waits for the meter to count its pin, changes
     /// the project's device and writes what the meter then shows and whether the elaborator did a
     /// pass again (each pass writes its "GetMaster (TopDesign)" time to the Output window).
@@ -80,7 +80,7 @@ namespace NorleNo.Tests.Devices
         public void Cleanup() { }
     }
 
-    // J42: the resource windows show what a build leaves (the build itself stops at the expiry
+    // The resource windows show what a build leaves (the build itself stops at the expiry
     // check): View > Memory Usage the linker map of the project's output folder, View > Resource
     // Meter the placement of the project's fit result.
     [Collection("Shell")]
@@ -164,7 +164,7 @@ namespace NorleNo.Tests.Devices
             }
         }
 
-        // Issue 44: the meter counts the design's pins and interrupts as soon as the elaborator has
+        // The meter counts the design's pins and interrupts as soon as the elaborator has
         // put them into the resource models (its ModelRefreshed is the meter's ResourceInfoReceived).
         private string Meter(string name)
         {
@@ -231,7 +231,7 @@ namespace NorleNo.Tests.Devices
             }
         }
 
-        // Issue 44: at the next start the reopened workspace's meter counts the pin and interrupt,
+        // At the next start the reopened workspace's meter counts the pin and interrupt,
         // and a device change from the Device Selector has the elaborator run for the project again.
         [Fact]
         public void AReopenedProjectIsElaboratedAgainAfterADeviceChange()
