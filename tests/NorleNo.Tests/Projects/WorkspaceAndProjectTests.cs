@@ -20,9 +20,9 @@ namespace NorleNo.Tests.Projects
     // device selector, recent projects, the Workspace Explorer's commands, the build behind the
     // expiry check, the device of a project, build settings and dependencies.
     [Collection("Shell")]
-    public class ProjectJobTests : ProjectSteps
+    public class WorkspaceAndProjectTests : ProjectSteps
     {
-        public ProjectJobTests(ShellFixture shell) : base(shell) { }
+        public WorkspaceAndProjectTests(ShellFixture shell) : base(shell) { }
 
         [Fact]
         public void NewProjectFromTheWizardHasTheChosenDevice()
