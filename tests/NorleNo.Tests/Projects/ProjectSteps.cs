@@ -32,9 +32,9 @@ namespace NorleNo.Tests.Projects
         protected WellaTo Fwk { get { return Shell.Framework; } }
         protected CyPrjMgr PrjMgr { get { return CyPrjMgr.GetAppPlugin(); } }
 
-        protected static string NewFolder(string job)
+        protected static string NewFolder(string tag)
         {
-            string dir = Path.Combine(Path.GetTempPath(), "norleno-projects-" + job + "-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            string dir = Path.Combine(Path.GetTempPath(), "norleno-projects-" + tag + "-" + Guid.NewGuid().ToString("N").Substring(0, 8));
             Directory.CreateDirectory(dir);
             return dir;
         }
