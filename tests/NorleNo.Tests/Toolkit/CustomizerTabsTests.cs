@@ -17,7 +17,7 @@ using Xunit;
 
 namespace NorleNo.Tests.Toolkit
 {
-    // Configure and the customizers (008/009): Xor2 of the system library NorleNoStd has its customizer
+    // Configure and the customizers (NorleNo.Extensions and the toolkit): Xor2 of the system library NorleNoStd has its customizer
     // as source in its component, which the program builds. Xor2 dragged from the component
     // catalog onto a new design's TopDesign; a double click on the placed instance opens the
     // customizer's tabs (its own Function page, then the default pages); a comment typed on the
