@@ -321,23 +321,23 @@ namespace NorleNo.Common.Base
                             string[] strArray = str.Split(separator, 2);
                             if (strArray.Length == 2)
                             {
-                                uint num2;
+                                uint number;
                                 string name = strArray[0];
-                                string str3 = strArray[1];
+                                string valueText = strArray[1];
                                 // The value is tried as decimal first, then as "0x" hex
                                 // (case-insensitive), and otherwise kept as text. For example,
                                 // "A=12" gives 12, "B=0x1F" gives 31, and "C=FOO" keeps "FOO".
-                                if (uint.TryParse(str3, out num2))
+                                if (uint.TryParse(valueText, out number))
                                 {
-                                    extraContents.Add(new CyHeaderDefine(name, num2));
+                                    extraContents.Add(new CyHeaderDefine(name, number));
                                     continue;
                                 }
-                                if (str3.StartsWith("0x", StringComparison.InvariantCultureIgnoreCase) && uint.TryParse(str3.Substring(2), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out num2))
+                                if (valueText.StartsWith("0x", StringComparison.InvariantCultureIgnoreCase) && uint.TryParse(valueText.Substring(2), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out number))
                                 {
-                                    extraContents.Add(new CyHeaderDefine(name, num2));
+                                    extraContents.Add(new CyHeaderDefine(name, number));
                                     continue;
                                 }
-                                extraContents.Add(new CyHeaderDefine(name, str3));
+                                extraContents.Add(new CyHeaderDefine(name, valueText));
                             }
                         }
                     }

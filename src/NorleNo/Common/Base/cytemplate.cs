@@ -53,16 +53,16 @@ namespace NorleNo.Common.Base
                         // The key is lowercased, so dictionary keys for enum declarations must be
                         // stored in lowercase to be found.
                         var key = contents.Substring(enumStart, enumClose - enumStart).ToLowerInvariant();
-                        var str1 = "cy_declare_enum";
-                        var str2 = "declare_enum";
+                        var cyDeclareEnum = "cy_declare_enum";
+                        var declareEnum = "declare_enum";
                         string declaration = null;
-                        if (key.StartsWith(str1, StringComparison.Ordinal))
+                        if (key.StartsWith(cyDeclareEnum, StringComparison.Ordinal))
                         {
-                            declaration = str1;
+                            declaration = cyDeclareEnum;
                         }
-                        else if (key.StartsWith(str2, StringComparison.Ordinal))
+                        else if (key.StartsWith(declareEnum, StringComparison.Ordinal))
                         {
-                            declaration = str2;
+                            declaration = declareEnum;
                         }
 
                         if (declaration != null)

@@ -2534,11 +2534,11 @@ namespace NorleNo.Common.Base.RubberBandRouter
 
             int yTemp = currentVertex.Y;
 
-            bool flag = false;
+            bool keepProjecting = false;
 
-            bool flag2 = false;
+            bool insideForeignHardObstacle = false;
 
-            bool flag3 = false;
+            bool insideOwnObstacle = false;
 
             foreach (CyRectangularObstacle rectObs in m_rectangularObstacleSet)
             {
@@ -2546,20 +2546,20 @@ namespace NorleNo.Common.Base.RubberBandRouter
                 {
                     if (rectObs.Id == currentVertex.ObsId)
                     {
-                        flag = true;
+                        keepProjecting = true;
 
-                        flag3 = true;
+                        insideOwnObstacle = true;
 
                         break;
                     }
 
                     if (rectObs.IsHard)
                     {
-                        flag2 = true;
+                        insideForeignHardObstacle = true;
                     }
                     else
                     {
-                        flag = true;
+                        keepProjecting = true;
                         
                         break;
                     }
@@ -2568,9 +2568,9 @@ namespace NorleNo.Common.Base.RubberBandRouter
 
             // A point that starts inside a foreign hard obstacle, and not inside its own obstacle,
             // is not projected unless continueOutsideSelf is set.
-            if (!continueOutsideSelf && !flag3)
+            if (!continueOutsideSelf && !insideOwnObstacle)
             {
-                if (flag2)
+                if (insideForeignHardObstacle)
                 {
                     return null;
                 }
@@ -2578,14 +2578,14 @@ namespace NorleNo.Common.Base.RubberBandRouter
 
             // A point that is not inside its own obstacle or any soft obstacle is already outside,
             // so a copy of it is returned.
-            if (!flag)
+            if (!keepProjecting)
             {
                 return new CyVertex(xTemp, yTemp);
             }
 
             CyRectangularObstacle ct = m_obsIdToObstacleMap[currentVertex.ObsId];
 
-            bool flag4 = false;
+            bool mayPassOneHardObstacle = false;
 
             // Counts other hard obstacles that overlap the terminal's own hard obstacle, stopping
             // after three. Exactly two overlaps allow one step through a hard obstacle that
@@ -2609,13 +2609,13 @@ namespace NorleNo.Common.Base.RubberBandRouter
 
                 if (i == 2)
                 {
-                    flag4 = true;
+                    mayPassOneHardObstacle = true;
                 }
             }
 
             int num = 0;
 
-            bool flag5 = true;
+            bool firstStep = true;
 
             do
             {
@@ -2625,7 +2625,7 @@ namespace NorleNo.Common.Base.RubberBandRouter
 
                         xTemp--;
 
-                        if (flag5)
+                        if (firstStep)
                         {
                             xTemp -= projectionOffset;
                         }
@@ -2636,7 +2636,7 @@ namespace NorleNo.Common.Base.RubberBandRouter
                         
                         xTemp++;
                         
-                        if (flag5)
+                        if (firstStep)
                         {
                             xTemp += projectionOffset;
                         }
@@ -2647,7 +2647,7 @@ namespace NorleNo.Common.Base.RubberBandRouter
 
                         yTemp--;
 
-                        if (flag5)
+                        if (firstStep)
                         {
                             yTemp -= projectionOffset;
                         }
@@ -2658,7 +2658,7 @@ namespace NorleNo.Common.Base.RubberBandRouter
 
                         yTemp++;
 
-                        if (flag5)
+                        if (firstStep)
                         {
                             yTemp += projectionOffset;
                         }
@@ -2670,9 +2670,9 @@ namespace NorleNo.Common.Base.RubberBandRouter
                         return null;
                 }
 
-                flag5 = false;
+                firstStep = false;
 
-                flag = false;
+                keepProjecting = false;
 
                 foreach (CyRectangularObstacle rectObs in m_rectangularObstacleSet)
                 {
@@ -2680,11 +2680,11 @@ namespace NorleNo.Common.Base.RubberBandRouter
                     {
                         if (rectObs.IsHard)
                         {
-                            flag = true;
+                            keepProjecting = true;
 
                             if (checkOverlaps && rectObs.OverlapsAtLeastTwoCorners(ct) && ct.IsHard)
                             {
-                                if (flag4)
+                                if (mayPassOneHardObstacle)
                                 {
                                     num++;
 
@@ -2700,7 +2700,7 @@ namespace NorleNo.Common.Base.RubberBandRouter
                             return null;
                         }
 
-                        flag = true;
+                        keepProjecting = true;
 
                         // A soft obstacle on the same signal is passed through freely. Meeting a
                         // different signal colinearly is allowed once and then fails.
@@ -2724,11 +2724,11 @@ namespace NorleNo.Common.Base.RubberBandRouter
                         // inside a hard obstacle.
                         if (!continueOutsideSelf)
                         {
-                            flag = false;
+                            keepProjecting = false;
                         }
                     }
                 }
-            } while (flag);
+            } while (keepProjecting);
 
             return new CyVertex(xTemp, yTemp);
         }

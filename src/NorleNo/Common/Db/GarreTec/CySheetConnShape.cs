@@ -208,16 +208,16 @@ namespace NorleNo.Common.Db.GarreTec
             }
             if (this.IsDot1)
             {
-                float num2 = -(this.DotSize / 2f);
-                e.Graphics.FillEllipse(this.DotStyle.Fill, num2, num2, this.DotSize, this.DotSize);
+                float dotCorner = -(this.DotSize / 2f);
+                e.Graphics.FillEllipse(this.DotStyle.Fill, dotCorner, dotCorner, this.DotSize, this.DotSize);
             }
             // The X contact marker is drawn only while the shape is active and visible and not in
             // the original-and-edited preview.
             if ((base.Active && base.Visible) && !base.DrawOriginalAndEdited)
             {
-                float num3 = this.XSize / 2f;
-                e.Graphics.DrawLine(this.XStyle.Outline, -num3, -num3, num3, num3);
-                e.Graphics.DrawLine(this.XStyle.Outline, -num3, num3, num3, -num3);
+                float halfX = this.XSize / 2f;
+                e.Graphics.DrawLine(this.XStyle.Outline, -halfX, -halfX, halfX, halfX);
+                e.Graphics.DrawLine(this.XStyle.Outline, -halfX, halfX, halfX, -halfX);
             }
             e.Graphics.Restore(state);
         }
@@ -255,9 +255,9 @@ namespace NorleNo.Common.Db.GarreTec
             // The side is the larger of the X size plus 1 and the full diamond width of 12. For
             // example, an X size of 8 gives max(9, 12) = 12, so the box is -6 to 6 before the
             // transform.
-            float num = Math.Max((float) (this.XSize + 1f), (float) (outerRadius * 6f * 2f));
-            float num2 = num / 2f;
-            RectangleF actualEditBounds = new RectangleF(-num2, -num2, num, num);
+            float side = Math.Max((float) (this.XSize + 1f), (float) (outerRadius * 6f * 2f));
+            float halfSide = side / 2f;
+            RectangleF actualEditBounds = new RectangleF(-halfSide, -halfSide, side, side);
             actualEditBounds = CyGfxMethods.ApplyTransform(this.MyTransform, actualEditBounds);
             // After a flip the transformed rectangle can have a negative width or height, so it is
             // normalised here before the Contains and IntersectsWith tests.

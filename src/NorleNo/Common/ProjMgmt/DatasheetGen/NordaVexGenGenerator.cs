@@ -2550,8 +2550,8 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             if (systemClks.Count > 0)
             {
                 DefineContentSection(document, NordaVexGenRes.SystemClocksLabel);
-                string str1 = string.Format(NordaVexGenRes.ProjectHasSystemClocks, m_TableNum);
-                MigraDocCore.DocumentObjectModel.Paragraph p = document.LastSection.AddParagraph(str1);
+                string intro = string.Format(NordaVexGenRes.ProjectHasSystemClocks, m_TableNum);
+                MigraDocCore.DocumentObjectModel.Paragraph p = document.LastSection.AddParagraph(intro);
                 p.Format.SpaceAfter = "0.5cm";
                 GenerateTableTitle(document.LastSection, m_TableNum++, NordaVexGenRes.SystemClocksLabel);
                 MigraDocCore.DocumentObjectModel.Tables.Table table = GenerateClocksTable(document, systemClks);

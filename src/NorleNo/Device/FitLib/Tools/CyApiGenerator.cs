@@ -1415,20 +1415,20 @@ namespace NorleNo.Device.FitLib.Tools
                 var sshort = "";
                 var ssmaster = "";
                 
-                foreach (string str in nonMasterBlocks)
+                foreach (string nonMasterPrefix in nonMasterBlocks)
                 {
-                    if (kvp.Key.StartsWith(str)) {
-                        if (str.Length > sshort.Length) {
-                            sshort = str;
+                    if (kvp.Key.StartsWith(nonMasterPrefix)) {
+                        if (nonMasterPrefix.Length > sshort.Length) {
+                            sshort = nonMasterPrefix;
                         }
                     }
                 }
                 
-                foreach (string str2 in masterOnlyBlocks)
+                foreach (string masterPrefix in masterOnlyBlocks)
                 {
-                    if (kvp.Key.StartsWith(str2)) {
-                        if (str2.Length > ssmaster.Length) {
-                            ssmaster = str2;
+                    if (kvp.Key.StartsWith(masterPrefix)) {
+                        if (masterPrefix.Length > ssmaster.Length) {
+                            ssmaster = masterPrefix;
                         }
                     }
                 }

@@ -285,7 +285,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
             IDictionary<string, ICyVerilogExpr> constrainedExpr)
         {
             // Remove all constant inputs
-            int num1 = 0;
+            int oneCount = 0;
             var newInputs = new List<CyVerilogPortConnection>() {
                 Connections[0]
             };
@@ -300,7 +300,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
                     {
                         if (constExpr.IntValue != 0)
                         {
-                            ++num1;
+                            ++oneCount;
                         }
                         constantsExist = true;
                         continue;
@@ -314,7 +314,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog
 
             if (constantsExist)
             {
-                bool invert = (num1 % 2) == 1;
+                bool invert = (oneCount % 2) == 1;
                 // No inputs left, take the existing inversions
 
 
