@@ -235,8 +235,7 @@ namespace NorleNo.Common.Base
         protected string Evaluate(string contents, ICyExprContext ctx)
         {
             var eval = CyExprEval.Create(new CyExprTypeMgr("CyTemplate"));
-            var rslt = eval.Interpolate(contents, ctx);
-            return rslt;
+            return eval.Interpolate(contents, ctx);
         }
 
 

@@ -47,8 +47,7 @@ namespace NorleNo.Common.Base.Containers
         public override ICyUndoObj UndoInsert(ICyUndoHost host)
         {
             var host1 = host as ICyUndoHost<CyUndoVector<CySimpleEnumSet> >;
-            var myResult = host1.UndoInsert(this as CyUndoVector<CySimpleEnumSet> );
-            return myResult;
+            return host1.UndoInsert(this as CyUndoVector<CySimpleEnumSet> );
         }
 
         /// <summary>
@@ -57,8 +56,7 @@ namespace NorleNo.Common.Base.Containers
         public override ICyUndoObj UndoRemove(ICyUndoHost host)
         {
             var host1 = host as ICyUndoHost<CyUndoVector<CySimpleEnumSet> >;
-            var myResult = host1.UndoRemove(this as CyUndoVector<CySimpleEnumSet> );
-            return myResult ;
+            return host1.UndoRemove(this as CyUndoVector<CySimpleEnumSet> );
         }
 
         public override ICyUndoObj UndoModify(ICyUndoHost host)

@@ -1631,8 +1631,7 @@ namespace NorleNo.Common.Base.Controls
 		{
 			get
 			{
-				CyTreeNode ret = SelectedNodeGetter();
-				return ret;
+				return SelectedNodeGetter();
 			}
 			set
 			{

@@ -111,8 +111,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
             {
                 return mgr.Create(eqn);
             }
-            CyEqn ret = Run(eqn, "-Dso -eonset -eskip_gasp");
-            return ret;
+            return Run(eqn, "-Dso -eonset -eskip_gasp");
         }
 
         /// <summary>

@@ -58,8 +58,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
         public int CompareTo(string other)
         {
             // Ordinal: "B" sorts before "a", and a null string sorts before any text.
-            int ret = String.Compare(m_value, other, StringComparison.Ordinal);
-            return ret;
+            return String.Compare(m_value, other, StringComparison.Ordinal);
         }
 
         #endregion
