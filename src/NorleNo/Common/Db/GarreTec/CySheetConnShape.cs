@@ -255,7 +255,7 @@ namespace NorleNo.Common.Db.GarreTec
             // The side is the larger of the X size plus 1 and the full diamond width of 12. For
             // example, an X size of 8 gives max(9, 12) = 12, so the box is -6 to 6 before the
             // transform.
-            float side = Math.Max((float) (this.XSize + 1f), (float) (outerRadius * 6f * 2f));
+            float side = Math.Max(this.XSize + 1f, outerRadius * 6f * 2f);
             float halfSide = side / 2f;
             RectangleF actualEditBounds = new RectangleF(-halfSide, -halfSide, side, side);
             actualEditBounds = CyGfxMethods.ApplyTransform(this.MyTransform, actualEditBounds);

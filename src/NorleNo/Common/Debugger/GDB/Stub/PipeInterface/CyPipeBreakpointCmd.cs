@@ -76,14 +76,14 @@ namespace NorleNo.Common.Debugger.GDB.Stub.PipeInterface
             byte[] addrStr;
             // The address starts after the one-character command code, so its length is the comma
             // index minus 1. For example, "B1f00,20,3" gives "1f00".
-            int addrIdx = (int)cmdStr.IndexOf(',');
+            int addrIdx = cmdStr.IndexOf(',');
             addrStr=new byte[addrIdx-1];
             Array.Copy(cmd,1,addrStr,0,addrStr.Length);
             ZalroVioUtil.FromHex(addrStr,out hwAddrArray);
             Array.Reverse(hwAddrArray);
             hwAddr = ZalroVioUtil.CreateNumber(hwAddrArray);
 
-            int addrIdx2 = (int)cmdStr.IndexOf(',',addrIdx+1);
+            int addrIdx2 = cmdStr.IndexOf(',',addrIdx+1);
             addrStr=new byte[addrIdx2-addrIdx-1];
             Array.Copy(cmd,addrIdx+1,addrStr,0,addrStr.Length);
             ZalroVioUtil.FromHex(addrStr,out hwAddrArray);

@@ -91,7 +91,7 @@ namespace NorleNo.Common.Debugger.GDB.Stub.PipeInterface
         internal static CyPipeReadMemoryCmd<object> CreateFromString(string cmdStr, CyPipeCmd.CommandFinished cb)
         {
             ulong addr, len;
-            int commaIdx = (int)cmdStr.IndexOf(',');
+            int commaIdx = cmdStr.IndexOf(',');
             byte[] cmd = Encoding.ASCII.GetBytes(cmdStr);
             byte[] addrStr = new byte[commaIdx - 1];
             byte[] addrBytes;
@@ -225,7 +225,7 @@ namespace NorleNo.Common.Debugger.GDB.Stub.PipeInterface
             ulong addr;
             byte[] addrBytes, wrData;
             byte[] cmd = Encoding.ASCII.GetBytes(cmdStr);
-            int commaIdx = (int)cmdStr.IndexOf(',');
+            int commaIdx = cmdStr.IndexOf(',');
             byte[] addrStr = new byte[commaIdx - 1];
             Array.Copy(cmd, 1, addrStr, 0, addrStr.Length);
             ZalroVioUtil.FromHex(addrStr, out addrBytes);
