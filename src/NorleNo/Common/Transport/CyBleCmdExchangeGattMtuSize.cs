@@ -10,7 +10,7 @@ namespace NorleNo.Common.Transport
         public readonly ushort ConnectionHandle;
         public readonly ushort MtuSize;
         public CyBleCmdExchangeGattMtuSize(ushort connectionHandle, ushort mtuSize)
-            : base(CyBleCommandCategory.GATT, 2000u, OPCODE, new CyBlePacketParamWord(connectionHandle), new CyBlePacketParamWord(mtuSize))
+            : base(CyBleCommandCategory.GATT, TIMEOUT_LONG, OPCODE, new CyBlePacketParamWord(connectionHandle), new CyBlePacketParamWord(mtuSize))
         {
             this.ConnectionHandle = connectionHandle;
             this.MtuSize = mtuSize;

@@ -9,7 +9,7 @@ namespace NorleNo.Common.Transport
         public const ushort OPCODE = 65043;
         public readonly ushort ConnectionHandle;
         public CyBleCmdGattStop(ushort connectionHandle)
-            : base(CyBleCommandCategory.GATT, 2000u, OPCODE, new CyBlePacketParamWord(connectionHandle))
+            : base(CyBleCommandCategory.GATT, TIMEOUT_LONG, OPCODE, new CyBlePacketParamWord(connectionHandle))
         {
             this.ConnectionHandle = connectionHandle;
         }

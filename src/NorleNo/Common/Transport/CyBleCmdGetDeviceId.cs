@@ -9,7 +9,7 @@ namespace NorleNo.Common.Transport
         /// use.
         /// </summary>
         public CyBleCmdGetDeviceId() 
-            : base(CyBleCommandCategory.GENERAL, 500, OPCODE)
+            : base(CyBleCommandCategory.GENERAL, TIMEOUT_SHORT, OPCODE)
         {
         }
     }

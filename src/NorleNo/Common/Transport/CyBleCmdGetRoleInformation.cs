@@ -12,7 +12,7 @@ namespace NorleNo.Common.Transport
         /// No parameters; it passes the same 1000 value as the other general queries.
         /// </summary>
         public CyBleCmdGetSupportedGapRoles()
-            : base(CyBleCommandCategory.GENERAL, 1000, OPCODE)
+            : base(CyBleCommandCategory.GENERAL, TIMEOUT_STANDARD, OPCODE)
         {
         }
     }
@@ -22,7 +22,7 @@ namespace NorleNo.Common.Transport
         public const ushort OPCODE = 0xFC04;
 
         public CyBleCmdGetCurrentGapRole()
-            : base(CyBleCommandCategory.GENERAL, 1000, OPCODE)
+            : base(CyBleCommandCategory.GENERAL, TIMEOUT_STANDARD, OPCODE)
         {
         }
     }
@@ -32,7 +32,7 @@ namespace NorleNo.Common.Transport
         public const ushort OPCODE = 0xFC05;
 
         public CyBleCmdGetSupportedGattRoles()
-            : base(CyBleCommandCategory.GENERAL, 1000, OPCODE)
+            : base(CyBleCommandCategory.GENERAL, TIMEOUT_STANDARD, OPCODE)
         {
         }
     }
@@ -42,7 +42,7 @@ namespace NorleNo.Common.Transport
         public const ushort OPCODE = 0xFC06;
 
         public CyBleCmdGetCurrentGattRole()
-            : base(CyBleCommandCategory.GENERAL, 1000, OPCODE)
+            : base(CyBleCommandCategory.GENERAL, TIMEOUT_STANDARD, OPCODE)
         {
         }
     }

@@ -9,7 +9,7 @@ namespace NorleNo.Common.Transport
         public const ushort OPCODE = 0xFC01;
 
         public CyBleCmdGetSupportedToolVersion () 
-            : base(CyBleCommandCategory.GENERAL, 1000, OPCODE)
+            : base(CyBleCommandCategory.GENERAL, TIMEOUT_STANDARD, OPCODE)
         {
         }
     }
@@ -19,7 +19,7 @@ namespace NorleNo.Common.Transport
         public const ushort OPCODE = 0xFC02;
 
         public CyBleCmdGetFirmwareVersion()
-            : base(CyBleCommandCategory.GENERAL, 1000, OPCODE)
+            : base(CyBleCommandCategory.GENERAL, TIMEOUT_STANDARD, OPCODE)
         {
         }
     }
