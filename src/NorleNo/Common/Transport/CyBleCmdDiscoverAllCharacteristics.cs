@@ -11,7 +11,7 @@ namespace NorleNo.Common.Transport
         public readonly ushort StartHandle;
         public readonly ushort EndHandle;
         public CyBleCmdDiscoverAllCharacteristics(ushort connectionHandle, ushort startHandle, ushort endHandle)
-            : base(CyBleCommandCategory.GATT, 5000u, OPCODE, new CyBlePacketParamWord(connectionHandle), new CyBlePacketParamWord(startHandle), new CyBlePacketParamWord(endHandle))
+            : base(CyBleCommandCategory.GATT, TIMEOUT_VERY_VERY_LONG, OPCODE, new CyBlePacketParamWord(connectionHandle), new CyBlePacketParamWord(startHandle), new CyBlePacketParamWord(endHandle))
         {
             this.ConnectionHandle = connectionHandle;
             this.StartHandle = startHandle;

@@ -9,7 +9,7 @@ namespace NorleNo.Common.Transport
         public const ushort OPCODE = 65024;
         public readonly ushort ConnectionHandle;
         public CyBleCmdDiscoverAllPrimaryServices(ushort connectionHandle)
-            : base(CyBleCommandCategory.GATT, 5000u, OPCODE, new CyBlePacketParamWord(connectionHandle))
+            : base(CyBleCommandCategory.GATT, TIMEOUT_VERY_VERY_LONG, OPCODE, new CyBlePacketParamWord(connectionHandle))
         {
             this.ConnectionHandle = connectionHandle;
         }

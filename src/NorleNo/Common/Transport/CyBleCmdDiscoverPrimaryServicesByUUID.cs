@@ -10,7 +10,7 @@ namespace NorleNo.Common.Transport
         public readonly ushort ConnectionHandle;
         public readonly CyBlePacketParamUuid PrimaryServiceUUID;
         public CyBleCmdDiscoverPrimaryServicesByUUID(ushort connectionHandle, CyBlePacketParamUuid primaryServiceUuid)
-            : base(CyBleCommandCategory.GATT, 5000u, OPCODE, new CyBlePacketParamWord(connectionHandle), primaryServiceUuid)
+            : base(CyBleCommandCategory.GATT, TIMEOUT_VERY_VERY_LONG, OPCODE, new CyBlePacketParamWord(connectionHandle), primaryServiceUuid)
         {
             this.ConnectionHandle = connectionHandle;
             this.PrimaryServiceUUID = primaryServiceUuid;

@@ -10,7 +10,7 @@ namespace NorleNo.Common.Transport
         public readonly ushort ConnectionHandle;
         public readonly ushort AttributeHandle;
         public CyBleCmdReadCharacteristicValue(ushort connectionHandle, ushort attributeHandle)
-            : base(CyBleCommandCategory.GATT, 5000u, OPCODE, new CyBlePacketParamWord(connectionHandle), new CyBlePacketParamWord(attributeHandle))
+            : base(CyBleCommandCategory.GATT, TIMEOUT_VERY_VERY_LONG, OPCODE, new CyBlePacketParamWord(connectionHandle), new CyBlePacketParamWord(attributeHandle))
         {
             this.ConnectionHandle = connectionHandle;
             this.AttributeHandle = attributeHandle;

@@ -11,7 +11,7 @@ namespace NorleNo.Common.Transport
         public readonly ushort AttributeHandle;
         public readonly ushort Offset;
         public CyBleCmdReadLongCharacteristicValue(ushort connectionHandle, ushort attributeHandle, ushort offset)
-            : base(CyBleCommandCategory.GATT, 5000u, OPCODE, new CyBlePacketParamWord(connectionHandle), new CyBlePacketParamWord(attributeHandle), new CyBlePacketParamWord(offset))
+            : base(CyBleCommandCategory.GATT, TIMEOUT_VERY_VERY_LONG, OPCODE, new CyBlePacketParamWord(connectionHandle), new CyBlePacketParamWord(attributeHandle), new CyBlePacketParamWord(offset))
         {
             this.ConnectionHandle = connectionHandle;
             this.AttributeHandle = attributeHandle;

@@ -10,7 +10,7 @@ namespace NorleNo.Common.Transport
         public readonly ushort ConnectionHandle;
         public readonly ushort[] AttributeHandles;
         public CyBleCmdReadMultipleCharacteristicValues(ushort connectionHandle, ushort[] attributeHandles)
-            : base(CyBleCommandCategory.GATT, 5000u, OPCODE, GetParams(new CyBlePacketParamWord(connectionHandle), ConvertArray(attributeHandles)))
+            : base(CyBleCommandCategory.GATT, TIMEOUT_VERY_VERY_LONG, OPCODE, GetParams(new CyBlePacketParamWord(connectionHandle), ConvertArray(attributeHandles)))
         {
             this.ConnectionHandle = connectionHandle;
             this.AttributeHandles = attributeHandles;

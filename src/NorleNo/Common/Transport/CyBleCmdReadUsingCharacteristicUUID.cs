@@ -12,7 +12,7 @@ namespace NorleNo.Common.Transport
         public readonly ushort StartHandle;
         public readonly ushort EndHandle;
         public CyBleCmdReadUsingCharacteristicUUID(ushort connectionHandle, CyBlePacketParamUuid characteristicUUID, ushort startHandle, ushort endHandle)
-            : base(CyBleCommandCategory.GATT, 5000u, OPCODE, new CyBlePacketParamWord(connectionHandle), characteristicUUID, new CyBlePacketParamWord(startHandle), new CyBlePacketParamWord(endHandle))
+            : base(CyBleCommandCategory.GATT, TIMEOUT_VERY_VERY_LONG, OPCODE, new CyBlePacketParamWord(connectionHandle), characteristicUUID, new CyBlePacketParamWord(startHandle), new CyBlePacketParamWord(endHandle))
         {
             this.ConnectionHandle = connectionHandle;
             this.CharacteristicUUID = characteristicUUID;

@@ -10,7 +10,7 @@ namespace NorleNo.Common.Transport
         public readonly ushort ConnectionHandle;
         public readonly CyBlePacketParamCharacteristicValueWithOffset[] Values;
         public CyBleCmdReliableCharacteristicValueWrites(ushort connectionHandle, CyBlePacketParamCharacteristicValueWithOffset[] values)
-            : base(CyBleCommandCategory.GATT, 5000u, OPCODE, GetParams(new CyBlePacketParamWord(connectionHandle), values))
+            : base(CyBleCommandCategory.GATT, TIMEOUT_VERY_VERY_LONG, OPCODE, GetParams(new CyBlePacketParamWord(connectionHandle), values))
         {
             this.ConnectionHandle = connectionHandle;
             this.Values = values;

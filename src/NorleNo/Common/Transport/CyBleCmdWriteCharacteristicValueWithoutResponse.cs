@@ -11,7 +11,7 @@ namespace NorleNo.Common.Transport
         public readonly ushort AttributeHandle;
         public readonly byte[] Values;
         public CyBleCmdWriteCharacteristicValueWithoutResponse(ushort connectionHandle, ushort attributeHandle, byte[] values)
-            : base(CyBleCommandCategory.GATT, 5000u, OPCODE, GetParams(new CyBlePacketParamWord(connectionHandle), new CyBlePacketParamWord(attributeHandle), new CyBlePacketParamWord((ushort)values.Length), ConvertArray(values)))
+            : base(CyBleCommandCategory.GATT, TIMEOUT_VERY_VERY_LONG, OPCODE, GetParams(new CyBlePacketParamWord(connectionHandle), new CyBlePacketParamWord(attributeHandle), new CyBlePacketParamWord((ushort)values.Length), ConvertArray(values)))
         {
             this.ConnectionHandle = connectionHandle;
             this.AttributeHandle = attributeHandle;

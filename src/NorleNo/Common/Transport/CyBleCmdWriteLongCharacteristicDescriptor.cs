@@ -12,7 +12,7 @@ namespace NorleNo.Common.Transport
         public readonly ushort Offset;
         public readonly byte[] Values;
         public CyBleCmdWriteLongCharacteristicDescriptor(ushort connectionHandle, ushort attributeHandle, ushort offset, byte[] values)
-            : base(CyBleCommandCategory.GATT, 5000u, OPCODE, GetParams(new CyBlePacketParamWord(connectionHandle), new CyBlePacketParamWord(attributeHandle), new CyBlePacketParamWord(offset), new CyBlePacketParamWord((ushort)values.Length), ConvertArray(values)))
+            : base(CyBleCommandCategory.GATT, TIMEOUT_VERY_VERY_LONG, OPCODE, GetParams(new CyBlePacketParamWord(connectionHandle), new CyBlePacketParamWord(attributeHandle), new CyBlePacketParamWord(offset), new CyBlePacketParamWord((ushort)values.Length), ConvertArray(values)))
         {
             this.ConnectionHandle = connectionHandle;
             this.AttributeHandle = attributeHandle;

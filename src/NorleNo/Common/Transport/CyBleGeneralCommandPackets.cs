@@ -14,7 +14,7 @@ namespace NorleNo.Common.Transport
         /// Every general command here passes an empty parameter array rather than null, so the base
         /// always gets a real, zero-length list to encode.
         /// </summary>
-        public CyBleCmdInitBleStack() : base(CyBleCommandCategory.GENERAL, 1000, OPCODE, new ICyBlePacketParam[0]) {}
+        public CyBleCmdInitBleStack() : base(CyBleCommandCategory.GENERAL, TIMEOUT_STANDARD, OPCODE, new ICyBlePacketParam[0]) {}
     }
 
     /// <summary>
@@ -25,7 +25,7 @@ namespace NorleNo.Common.Transport
     {
         public const UInt16 OPCODE = 0xFC08;
 
-        public CyBleCmdHostDisconnectNotification() : base(CyBleCommandCategory.GENERAL, 1000, OPCODE, new ICyBlePacketParam[0]) { }
+        public CyBleCmdHostDisconnectNotification() : base(CyBleCommandCategory.GENERAL, TIMEOUT_STANDARD, OPCODE, new ICyBlePacketParam[0]) { }
     }
 
     /// <summary>
@@ -35,7 +35,7 @@ namespace NorleNo.Common.Transport
     {
         public const UInt16 OPCODE = 0xFC09;
 
-        public CyBleCmdHostTimedoutNotification() : base(CyBleCommandCategory.GENERAL, 1000, OPCODE, new ICyBlePacketParam[0]) { }
+        public CyBleCmdHostTimedoutNotification() : base(CyBleCommandCategory.GENERAL, TIMEOUT_STANDARD, OPCODE, new ICyBlePacketParam[0]) { }
     }
 
     /// <summary>
@@ -46,7 +46,7 @@ namespace NorleNo.Common.Transport
     {
         public const UInt16 OPCODE = 0xFC0A;
 
-        public CyBleCmdGetDeviceDescription() : base(CyBleCommandCategory.GENERAL, 1000, OPCODE, new ICyBlePacketParam[0]) { }
+        public CyBleCmdGetDeviceDescription() : base(CyBleCommandCategory.GENERAL, TIMEOUT_STANDARD, OPCODE, new ICyBlePacketParam[0]) { }
     }
 
     /// <summary>
@@ -56,7 +56,7 @@ namespace NorleNo.Common.Transport
     {
         public const UInt16 OPCODE = 0xFC0B;
 
-        public CyBleCmdGetHardwareVersion() : base(CyBleCommandCategory.GENERAL, 1000, OPCODE, new ICyBlePacketParam[0]) { }
+        public CyBleCmdGetHardwareVersion() : base(CyBleCommandCategory.GENERAL, TIMEOUT_STANDARD, OPCODE, new ICyBlePacketParam[0]) { }
     }
 
     /// <summary>
@@ -66,7 +66,7 @@ namespace NorleNo.Common.Transport
     {
         public const UInt16 OPCODE = 0xFC0C;
 
-        public CyBleCmdGetBleStackVersion() : base(CyBleCommandCategory.GENERAL, 1000, OPCODE, new ICyBlePacketParam[0]) { }
+        public CyBleCmdGetBleStackVersion() : base(CyBleCommandCategory.GENERAL, TIMEOUT_STANDARD, OPCODE, new ICyBlePacketParam[0]) { }
     }
 
     /// <summary>
@@ -76,7 +76,7 @@ namespace NorleNo.Common.Transport
     {
         public const UInt16 OPCODE = 0xFC0D;
         
-        public CyBleCmdResetBleStack() : base(CyBleCommandCategory.GENERAL, 1000, OPCODE, new ICyBlePacketParam[0]) { }
+        public CyBleCmdResetBleStack() : base(CyBleCommandCategory.GENERAL, TIMEOUT_STANDARD, OPCODE, new ICyBlePacketParam[0]) { }
     }
 
     /// <summary>

@@ -13,7 +13,7 @@ namespace NorleNo.Common.Transport
         public readonly UInt16 PSM;
         public readonly UInt16 CreditLowWatermark;
 
-        public CyBleCmdRegisterPsm(UInt16 pSM, UInt16 creditLowWatermark) : base(CyBleCommandCategory.L2CAP, 2000, OPCODE, new ICyBlePacketParam[2] { new CyBlePacketParamWord(pSM), new CyBlePacketParamWord(creditLowWatermark) } )
+        public CyBleCmdRegisterPsm(UInt16 pSM, UInt16 creditLowWatermark) : base(CyBleCommandCategory.L2CAP, TIMEOUT_LONG, OPCODE, new ICyBlePacketParam[2] { new CyBlePacketParamWord(pSM), new CyBlePacketParamWord(creditLowWatermark) } )
         {
             PSM = pSM;
             CreditLowWatermark = creditLowWatermark;
@@ -26,7 +26,7 @@ namespace NorleNo.Common.Transport
 
         public readonly UInt16 PSM;
 
-        public CyBleCmdUnregisterPsm(UInt16 pSM) : base(CyBleCommandCategory.L2CAP, 2000, OPCODE, new ICyBlePacketParam[1] { new CyBlePacketParamWord(pSM) } )
+        public CyBleCmdUnregisterPsm(UInt16 pSM) : base(CyBleCommandCategory.L2CAP, TIMEOUT_LONG, OPCODE, new ICyBlePacketParam[1] { new CyBlePacketParamWord(pSM) } )
         {
             PSM = pSM;
         }
