@@ -1,5 +1,0 @@
-#pragma warning disable 1591
-
-namespace NorleNo.Common.Db.GarreTec
-{
-}
