@@ -424,7 +424,7 @@ namespace NorleNo.Common.ProjMgmt
             CyErr err;
             if (CyApp.Current.InvokeRequired)
             {
-                var result = CyApp.Current.BeginInvoke((Func<CyDownloader, CyErr>) InstallParcelOnGuiThread, downloader);
+                var result = CyApp.Current.BeginInvoke(InstallParcelOnGuiThread, downloader);
                 err = (CyErr) CyApp.Current.EndInvoke(result);
             }
             else

@@ -92,7 +92,7 @@ namespace NorleNo.Common.ProjMgmt {
 		/// through.
 		/// </summary>
 		public CyComponentItemListViewItem(System.Drawing.Icon displayIcon, String iconCaption, ICyEnumerable<String> nameTemplates, String description, CyComponentItemGroup group, CreateNewDelegate createNewDelegate, AddExistingDelegate addExistingDelegate, Boolean mustTargetGeneric, Boolean userCanName, Boolean mustUseTemplateName, String alreadyExistsErrMsg, CyAutomation.CyAutoPmTplType tplType)
-			: this(displayIcon, iconCaption, nameTemplates, description, group, createNewDelegate, addExistingDelegate, null as CanBeAddedToDelegate, mustTargetGeneric, userCanName, mustUseTemplateName, (String)null, alreadyExistsErrMsg, tplType) {
+			: this(displayIcon, iconCaption, nameTemplates, description, group, createNewDelegate, addExistingDelegate, null, mustTargetGeneric, userCanName, mustUseTemplateName, null, alreadyExistsErrMsg, tplType) {
 		}
 		/// <summary>
 		/// This overload always sets mustUseTemplateName to false. After chaining, it replaces the
@@ -100,7 +100,7 @@ namespace NorleNo.Common.ProjMgmt {
 		/// extension.
 		/// </summary>
 		public CyComponentItemListViewItem(System.Drawing.Icon displayIcon, String iconCaption, ICyEnumerable<String> nameTemplates, String description, CyComponentItemGroup group, CreateNewDelegate createNewDelegate, AddExistingDelegate addExistingDelegate, Boolean mustTargetGeneric, Boolean userCanName, String fileTemplate, String alreadyExistsErrMsg, CyAutomation.CyAutoPmTplType tplType)
-			: this(displayIcon, iconCaption, nameTemplates, description, group, createNewDelegate, addExistingDelegate, null as CanBeAddedToDelegate, mustTargetGeneric, userCanName, false, fileTemplate, alreadyExistsErrMsg, tplType) {
+			: this(displayIcon, iconCaption, nameTemplates, description, group, createNewDelegate, addExistingDelegate, null, mustTargetGeneric, userCanName, false, fileTemplate, alreadyExistsErrMsg, tplType) {
 			// This must run after the chained constructor, which has just stored null in
 			// m_canBeAddedTo.
 			m_canBeAddedTo = ThereCanBeOnlyOne;

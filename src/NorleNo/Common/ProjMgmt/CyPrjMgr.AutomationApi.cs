@@ -457,7 +457,7 @@ namespace NorleNo.Common.ProjMgmt
             }
 
             // The project is only registered as an opened file after it is in the container.
-            dm.AddOpenedFile((fmk.ICyDocument)project, err);
+            dm.AddOpenedFile(project, err);
 
             this.ExplorerWindow.UpdateView();
         }
@@ -513,7 +513,7 @@ namespace NorleNo.Common.ProjMgmt
 
                 if (putInRenameMode)
                 {
-                    this.ExplorerWindow.PutInRenameMode((pjm.ICyPrjMgmtItem)folder);
+                    this.ExplorerWindow.PutInRenameMode(folder);
                 }
             }
 

@@ -325,7 +325,7 @@ namespace NorleNo.Common.ProjMgmt
 
                 // Non-graphical runs report build progress to the app message log, and graphical
                 // runs use a progress bar.
-                BuildProgressMonitor = !app.IsGraphical ? (ICyBuildProgressMonitor)new CyLogBuildMonitor(app.MessageManager)
+                BuildProgressMonitor = !app.IsGraphical ? new CyLogBuildMonitor(app.MessageManager)
                     : new CyBuildProgressBar(DesignerFramework);
 
                 // Merge all the menus and toolbars into the application

@@ -71,7 +71,7 @@ namespace NorleNo.Common.ProjMgmt
             // container is project if device paths are null, else container is device path project
             // Container can be the device path project, since the paths can be null
             CyPrjMgmtComponent comp;
-            CyPrjMgmtProject project = (CyPrjMgmtProject)container.Project;
+            CyPrjMgmtProject project = container.Project;
             CyPrjMgmtPhyFolder arch = null;
             CyPrjMgmtPhyFolder fam = null;
             CyPrjMgmtPhyFolder dp = null;

@@ -814,7 +814,7 @@ int main(void)
         /// </summary>
         protected override void OnSelectedIndexChanged(EventArgs e)
         {
-            if ((object)SelectedAction != this.SelectedItem)
+            if (SelectedAction != this.SelectedItem)
             {
                 SelectedAction = (CyWkspAction)this.SelectedItem;
                 OnSelectedActionChanged(new CyWkspActionChangedEventArgs(SelectedAction));

@@ -15,7 +15,7 @@ namespace NorleNo.Common.ProjMgmt {
             string summaryText = string.Format(localizedSummary);
             NorleNo.Common.Base.CyDocLoc docLoc;
             string formatted = msgMgr.CyFormatMsg(out docLoc, "prj", "M0296", ((NorleNo.Common.Base.CyStsMsgFormat)(4)), summaryText);
-            return msgMgr.ShowMsg("prj", "M0296", formatted, summaryText, localizedDesc, null, ((NorleNo.Common.Base.CyStsMsgLevel)(0)), ((NorleNo.Common.Base.CyStsMsgType)(4)), NorleNo.Common.Base.CyStsMsgResult.OK_CANCEL, docLoc, "Open Build Settings", "", "", "", "");
+            return msgMgr.ShowMsg("prj", "M0296", formatted, summaryText, localizedDesc, null, 0, ((NorleNo.Common.Base.CyStsMsgType)(4)), NorleNo.Common.Base.CyStsMsgResult.OK_CANCEL, docLoc, "Open Build Settings", "", "", "", "");
         }
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace NorleNo.Common.ProjMgmt {
             string summaryText = string.Format(localizedSummary, missingFiles);
             NorleNo.Common.Base.CyDocLoc docLoc;
             string formatted = msgMgr.CyFormatMsg(out docLoc, "prj", "M0297", ((NorleNo.Common.Base.CyStsMsgFormat)(4)), summaryText);
-            return msgMgr.ShowMsg("prj", "M0297", formatted, summaryText, localizedDesc, null, ((NorleNo.Common.Base.CyStsMsgLevel)(0)), ((NorleNo.Common.Base.CyStsMsgType)(4)), NorleNo.Common.Base.CyStsMsgResult.OK, docLoc, null, null, null, null, null);
+            return msgMgr.ShowMsg("prj", "M0297", formatted, summaryText, localizedDesc, null, 0, ((NorleNo.Common.Base.CyStsMsgType)(4)), NorleNo.Common.Base.CyStsMsgResult.OK, docLoc, null, null, null, null, null);
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace NorleNo.Common.ProjMgmt {
             string summaryText = string.Format(localizedSummary, message);
             NorleNo.Common.Base.CyDocLoc docLoc;
             string formatted = msgMgr.CyFormatMsg(out docLoc, "prj", "M0298", ((NorleNo.Common.Base.CyStsMsgFormat)(4)), summaryText);
-            return msgMgr.ShowMsg("prj", "M0298", formatted, summaryText, localizedDesc, null, ((NorleNo.Common.Base.CyStsMsgLevel)(0)), ((NorleNo.Common.Base.CyStsMsgType)(1)), NorleNo.Common.Base.CyStsMsgResult.OK, docLoc, null, null, null, null, null);
+            return msgMgr.ShowMsg("prj", "M0298", formatted, summaryText, localizedDesc, null, 0, ((NorleNo.Common.Base.CyStsMsgType)(1)), NorleNo.Common.Base.CyStsMsgResult.OK, docLoc, null, null, null, null, null);
         }
 
         /// <summary>

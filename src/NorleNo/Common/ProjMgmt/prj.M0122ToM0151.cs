@@ -116,7 +116,7 @@ namespace NorleNo.Common.ProjMgmt
       // For dialogs the formatted text and the document location from CyFormatMsg are both passed
       // on to ShowMsg.
       string formatted = msgMgr.CyFormatMsg(out docLoc, "prj", "M0126", CyStsMsgFormat.MESSAGE_DETAIL, summary);
-      return msgMgr.ShowMsg("prj", "M0126", formatted, summary, descText, (Form)null,
+      return msgMgr.ShowMsg("prj", "M0126", formatted, summary, descText, null,
         CyStsMsgLevel.INTERNALERROR, CyStsMsgType.ERROR, CyStsMsgResult.OK, docLoc, null, null, null, null, null);
     }
 
@@ -142,7 +142,7 @@ namespace NorleNo.Common.ProjMgmt
       string summary = String.Format(summaryText, projName, errorMsg, productName);
       CyDocLoc docLoc;
       string formatted = msgMgr.CyFormatMsg(out docLoc, "prj", "M0127", CyStsMsgFormat.MESSAGE_DETAIL, summary);
-      return msgMgr.ShowMsg("prj", "M0127", formatted, summary, descText, (Form)null,
+      return msgMgr.ShowMsg("prj", "M0127", formatted, summary, descText, null,
         CyStsMsgLevel.INTERNALERROR, CyStsMsgType.ERROR, CyStsMsgResult.OK, docLoc, null, null, null, null, null);
     }
 
@@ -164,7 +164,7 @@ namespace NorleNo.Common.ProjMgmt
       string summary = String.Format(summaryText, invalidGuid);
       CyDocLoc docLoc;
       string formatted = msgMgr.CyFormatMsg(out docLoc, "prj", "M0128", CyStsMsgFormat.MESSAGE_DETAIL, summary);
-      return msgMgr.ShowMsg("prj", "M0128", formatted, summary, descText, (Form)null,
+      return msgMgr.ShowMsg("prj", "M0128", formatted, summary, descText, null,
         CyStsMsgLevel.INTERNALERROR, CyStsMsgType.ERROR, CyStsMsgResult.OK, docLoc, null, null, null, null, null);
     }
 
@@ -212,7 +212,7 @@ namespace NorleNo.Common.ProjMgmt
       CyDocLoc docLoc;
       string formatted = msgMgr.CyFormatMsg(out docLoc, "prj", "M0134", CyStsMsgFormat.MESSAGE_DETAIL, summary);
       // NO_DISPLAY is passed as the result kind together with an INFO type.
-      return msgMgr.ShowMsg("prj", "M0134", formatted, summary, descText, (Form) null,
+      return msgMgr.ShowMsg("prj", "M0134", formatted, summary, descText, null,
         CyStsMsgLevel.INTERNALERROR, CyStsMsgType.INFO, CyStsMsgResult.NO_DISPLAY, docLoc, null, null, null, null, null);
     }
 
@@ -234,7 +234,7 @@ namespace NorleNo.Common.ProjMgmt
       string summary = String.Format(summaryText, assemblyPath);
       CyDocLoc docLoc;
       string formatted = msgMgr.CyFormatMsg(out docLoc, "prj", "M0135", CyStsMsgFormat.MESSAGE_DETAIL, summary);
-      return msgMgr.ShowMsg("prj", "M0135", formatted, summary, descText, (Form) null,
+      return msgMgr.ShowMsg("prj", "M0135", formatted, summary, descText, null,
         CyStsMsgLevel.INTERNALERROR, CyStsMsgType.WARNING_DIALOG, CyStsMsgResult.OK, docLoc, null, null, null, null, null);
     }
 
@@ -280,7 +280,7 @@ namespace NorleNo.Common.ProjMgmt
       string summary = String.Format(summaryText, projectName);
       CyDocLoc docLoc;
       string formatted = msgMgr.CyFormatMsg(out docLoc, "prj", "M0139", CyStsMsgFormat.MESSAGE_DETAIL, summary);
-      return msgMgr.ShowMsg("prj", "M0139", formatted, summary, descText, (Form) null,
+      return msgMgr.ShowMsg("prj", "M0139", formatted, summary, descText, null,
         CyStsMsgLevel.INTERNALERROR, CyStsMsgType.WARNING_DIALOG, CyStsMsgResult.OK, docLoc, null, null, null, null, null);
     }
 
@@ -304,7 +304,7 @@ namespace NorleNo.Common.ProjMgmt
       string summary = String.Format(summaryText, errReason);
       CyDocLoc docLoc;
       string formatted = msgMgr.CyFormatMsg(out docLoc, "prj", "M0140", CyStsMsgFormat.MESSAGE_DETAIL, summary);
-      return msgMgr.ShowMsg("prj", "M0140", formatted, summary, descText, (Form) null,
+      return msgMgr.ShowMsg("prj", "M0140", formatted, summary, descText, null,
         CyStsMsgLevel.INTERNALERROR, CyStsMsgType.ERROR, CyStsMsgResult.OK, docLoc, null, null, null, null, null);
     }
 
@@ -329,7 +329,7 @@ namespace NorleNo.Common.ProjMgmt
       string summary = String.Format(summaryText, dwrName, dwrProductName);
       CyDocLoc docLoc;
       string formatted = msgMgr.CyFormatMsg(out docLoc, "prj", "M0141", CyStsMsgFormat.MESSAGE_DETAIL, summary);
-      return msgMgr.ShowMsg("prj", "M0141", formatted, summary, descText, (Form) null,
+      return msgMgr.ShowMsg("prj", "M0141", formatted, summary, descText, null,
         CyStsMsgLevel.INTERNALERROR, CyStsMsgType.INFO, CyStsMsgResult.YES_NO, docLoc, null, null, null, null, null);
     }
 
@@ -353,7 +353,7 @@ namespace NorleNo.Common.ProjMgmt
       string summary = String.Format(summaryText, ErrorMsg);
       CyDocLoc docLoc;
       string formatted = msgMgr.CyFormatMsg(out docLoc, "prj", "M0142", CyStsMsgFormat.MESSAGE_DETAIL, summary);
-      return msgMgr.ShowMsg("prj", "M0142", formatted, summary, descText, (Form) null,
+      return msgMgr.ShowMsg("prj", "M0142", formatted, summary, descText, null,
         CyStsMsgLevel.INTERNALERROR, CyStsMsgType.WARNING, CyStsMsgResult.OK, docLoc, null, null, null, null, null);
     }
 
@@ -379,7 +379,7 @@ namespace NorleNo.Common.ProjMgmt
       string summary = String.Format(summaryText, errReason);
       CyDocLoc docLoc;
       string formatted = msgMgr.CyFormatMsg(out docLoc, "prj", "M0143", CyStsMsgFormat.MESSAGE_DETAIL, summary);
-      return msgMgr.ShowMsg("prj", "M0143", formatted, summary, descText, (Form) null,
+      return msgMgr.ShowMsg("prj", "M0143", formatted, summary, descText, null,
         CyStsMsgLevel.INTERNALERROR, CyStsMsgType.ERROR, CyStsMsgResult.OK, docLoc, null, null, null, null, null);
     }
 
@@ -400,7 +400,7 @@ namespace NorleNo.Common.ProjMgmt
       string summary = String.Format(summaryText, errReason);
       CyDocLoc docLoc;
       string formatted = msgMgr.CyFormatMsg(out docLoc, "prj", "M0144", CyStsMsgFormat.MESSAGE_DETAIL, summary);
-      return msgMgr.ShowMsg("prj", "M0144", formatted, summary, descText, (Form) null,
+      return msgMgr.ShowMsg("prj", "M0144", formatted, summary, descText, null,
         CyStsMsgLevel.INTERNALERROR, CyStsMsgType.ERROR, CyStsMsgResult.OK, docLoc, null, null, null, null, null);
     }
 
@@ -423,7 +423,7 @@ namespace NorleNo.Common.ProjMgmt
       string summary = String.Format(summaryText);
       CyDocLoc docLoc;
       string formatted = msgMgr.CyFormatMsg(out docLoc, "prj", "M0145", CyStsMsgFormat.MESSAGE_DETAIL, summary);
-      return msgMgr.ShowMsg("prj", "M0145", formatted, summary, descText, (Form) null,
+      return msgMgr.ShowMsg("prj", "M0145", formatted, summary, descText, null,
         CyStsMsgLevel.INTERNALERROR, CyStsMsgType.WARNING, CyStsMsgResult.YES_NO, docLoc, null, null, null, null, null);
     }
 
@@ -445,7 +445,7 @@ namespace NorleNo.Common.ProjMgmt
       string summary = String.Format(summaryText);
       CyDocLoc docLoc;
       string formatted = msgMgr.CyFormatMsg(out docLoc, "prj", "M0147", CyStsMsgFormat.MESSAGE_DETAIL, summary);
-      return msgMgr.ShowMsg("prj", "M0147", formatted, summary, descText, (Form) null,
+      return msgMgr.ShowMsg("prj", "M0147", formatted, summary, descText, null,
         CyStsMsgLevel.INTERNALERROR, CyStsMsgType.ERROR, CyStsMsgResult.OK, docLoc, null, null, null, null, null);
     }
 
@@ -473,7 +473,7 @@ namespace NorleNo.Common.ProjMgmt
       string summary = String.Format(summaryText, path);
       CyDocLoc docLoc;
       string formatted = msgMgr.CyFormatMsg(out docLoc, "prj", "M0148", CyStsMsgFormat.MESSAGE_DETAIL, summary);
-      return msgMgr.ShowMsg("prj", "M0148", formatted, summary, descText, (Form) null,
+      return msgMgr.ShowMsg("prj", "M0148", formatted, summary, descText, null,
         CyStsMsgLevel.INTERNALERROR, CyStsMsgType.ERROR, CyStsMsgResult.OK, docLoc, null, null, null, null, null);
     }
     
@@ -500,7 +500,7 @@ namespace NorleNo.Common.ProjMgmt
       string summary = String.Format(summaryText);
       CyDocLoc docLoc;
       string formatted = msgMgr.CyFormatMsg(out docLoc, "prj", "M0150", CyStsMsgFormat.MESSAGE_DETAIL, summary);
-      return msgMgr.ShowMsg("prj", "M0150", formatted, summary, descText, (Form) null,
+      return msgMgr.ShowMsg("prj", "M0150", formatted, summary, descText, null,
         CyStsMsgLevel.INTERNALERROR, CyStsMsgType.INFO, CyStsMsgResult.OK_CANCEL, docLoc, null, null, null, null, null);
     }
 

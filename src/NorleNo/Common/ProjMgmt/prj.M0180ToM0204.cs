@@ -40,7 +40,7 @@ namespace NorleNo.Common.ProjMgmt
             // The default summary uses {1} twice, so templateName appears in two places from one
             // argument. If a localized summary uses an index above {2}, string.Format throws
             // FormatException because only three arguments are supplied.
-            string inSummary = string.Format(summary, providedExtension, templateName, expectedFileTypes) as string;
+            string inSummary = string.Format(summary, providedExtension, templateName, expectedFileTypes);
             CyDocLoc loc;
             // Formats the already-substituted summary into the XMLLOC form and returns the
             // document location through loc. The formatted text goes to the dialog, and inSummary
@@ -80,7 +80,7 @@ namespace NorleNo.Common.ProjMgmt
 			// string. A literal '{' or '}' in a localized summary therefore throws FormatException
 			// unless it is doubled. The same holds for every other argument-free string.Format
 			// call in this file.
-			string text = string.Format(summary) as string;
+			string text = string.Format(summary);
 			CyDocLoc loc;
 			// Only the out location from this call is used. The notice itself is built from text,
 			// more and the caller's locs.
@@ -110,7 +110,7 @@ namespace NorleNo.Common.ProjMgmt
             // The default summary has only {0}, so errorMsg is dropped by string.Format unless a
             // localized summary references {1}. Extra arguments are ignored and do not raise an
             // error.
-            string inSummary = string.Format(summary, extention, errorMsg) as string;
+            string inSummary = string.Format(summary, extention, errorMsg);
             CyDocLoc loc;
             string text = msgMgr.CyFormatMsg(out loc, "prj", "M0182", CyStsMsgFormat.XMLLOC, inSummary);
             return msgMgr.ShowMsg("prj", "M0182", text, inSummary, more, null,
@@ -139,7 +139,7 @@ namespace NorleNo.Common.ProjMgmt
             string more = msgMgr.GetLocalizedDesc("prj", "M0184", resMoreText);
             // prjName is the only substituted value. A localized summary with a {1} placeholder
             // would throw FormatException.
-            string inSummary = string.Format(summary, prjName) as string;
+            string inSummary = string.Format(summary, prjName);
             CyDocLoc loc;
             string text = msgMgr.CyFormatMsg(out loc, "prj", "M0184", CyStsMsgFormat.XMLLOC, inSummary);
             return msgMgr.ShowMsg("prj", "M0184", text, inSummary, more, null, 
@@ -171,7 +171,7 @@ namespace NorleNo.Common.ProjMgmt
             string more = msgMgr.GetLocalizedDesc("prj", "M0185", resMoreText);
             // errMsg is a format argument, not the format string, so braces inside it are copied
             // verbatim and cannot break formatting.
-            string text = string.Format(summary, errMsg) as string;
+            string text = string.Format(summary, errMsg);
             CyDocLoc loc;
             string verbose = msgMgr.CyFormatMsg(out loc, "prj", "M0185", CyStsMsgFormat.XMLLOC, text);
             return msgMgr.ShowNotice(set, projectID, "prj", "M0185", text, more, locs, agent, CyStsMsgLevel.L0,
@@ -202,7 +202,7 @@ namespace NorleNo.Common.ProjMgmt
             string more = msgMgr.GetLocalizedDesc("prj", "M0186", resMoreText);
             // As in M0185, msg is substituted whole, so its content is shown without
             // reinterpretation.
-            string text = string.Format(summary, msg) as string;
+            string text = string.Format(summary, msg);
             CyDocLoc loc;
             string verbose = msgMgr.CyFormatMsg(out loc, "prj", "M0186", CyStsMsgFormat.XMLLOC, text);
             return msgMgr.ShowNotice(set, projectID, "prj", "M0186", text, more, locs, agent, CyStsMsgLevel.L0, CyStsMsgType.CRITICAL_WARNING);
@@ -227,7 +227,7 @@ namespace NorleNo.Common.ProjMgmt
             string resMoreText = "A project is always is in its own list of dependency implicitly, there is no need to add it explicitly.";
             string summary = msgMgr.GetLocalizedSummary("prj", "M0187", resSummaryText);
             string more = msgMgr.GetLocalizedDesc("prj", "M0187", resMoreText);
-            string inSummary = string.Format(summary, project) as string;
+            string inSummary = string.Format(summary, project);
             CyDocLoc loc;
             string text = msgMgr.CyFormatMsg(out loc, "prj", "M0187", CyStsMsgFormat.XMLLOC, inSummary);
             return msgMgr.ShowMsg("prj", "M0187", text, inSummary, more, null,
@@ -256,7 +256,7 @@ namespace NorleNo.Common.ProjMgmt
     ";
             string summary = msgMgr.GetLocalizedSummary("prj", "M0188", resSummaryText);
             string more = msgMgr.GetLocalizedDesc("prj", "M0188", resMoreText);
-            string inSummary = string.Format(summary) as string;
+            string inSummary = string.Format(summary);
             CyDocLoc loc;
             string text = msgMgr.CyFormatMsg(out loc, "prj", "M0188", CyStsMsgFormat.XMLLOC, inSummary);
             // custUI occupies the custom-UI slot that all other ShowMsg calls here leave null.
@@ -288,7 +288,7 @@ namespace NorleNo.Common.ProjMgmt
     ";
             string summary = msgMgr.GetLocalizedSummary("prj", "M0189", resSummaryText);
             string more = msgMgr.GetLocalizedDesc("prj", "M0189", resMoreText);
-            string inSummary = string.Format(summary) as string;
+            string inSummary = string.Format(summary);
             CyDocLoc loc;
             string text = msgMgr.CyFormatMsg(out loc, "prj", "M0189", CyStsMsgFormat.XMLLOC, inSummary);
             return msgMgr.ShowMsg("prj", "M0189", text, inSummary, more, null,
@@ -315,7 +315,7 @@ namespace NorleNo.Common.ProjMgmt
     ";
             string summary = msgMgr.GetLocalizedSummary("prj", "M0190", resSummaryText);
             string more = msgMgr.GetLocalizedDesc("prj", "M0190", resMoreText);
-            string inSummary = string.Format(summary) as string;
+            string inSummary = string.Format(summary);
             CyDocLoc loc;
             string text = msgMgr.CyFormatMsg(out loc, "prj", "M0190", CyStsMsgFormat.XMLLOC, inSummary);
             return msgMgr.ShowMsg("prj", "M0190", text, inSummary, more, null,
@@ -343,7 +343,7 @@ namespace NorleNo.Common.ProjMgmt
     ";
             string summary = msgMgr.GetLocalizedSummary("prj", "M0191", resSummaryText);
             string more = msgMgr.GetLocalizedDesc("prj", "M0191", resMoreText);
-            string inSummary = string.Format(summary, projectName) as string;
+            string inSummary = string.Format(summary, projectName);
             CyDocLoc loc;
             string text = msgMgr.CyFormatMsg(out loc, "prj", "M0191", CyStsMsgFormat.XMLLOC, inSummary);
             return msgMgr.ShowMsg("prj", "M0191", text, inSummary, more, null,
@@ -370,7 +370,7 @@ namespace NorleNo.Common.ProjMgmt
     ";
             string summary = msgMgr.GetLocalizedSummary("prj", "M0192", resSummaryText);
             string more = msgMgr.GetLocalizedDesc("prj", "M0192", resMoreText);
-            string inSummary = string.Format(summary) as string;
+            string inSummary = string.Format(summary);
             CyDocLoc loc;
             string text = msgMgr.CyFormatMsg(out loc, "prj", "M0192", CyStsMsgFormat.XMLLOC, inSummary);
             return msgMgr.ShowMsg("prj", "M0192", text, inSummary, more, null,
@@ -401,7 +401,7 @@ namespace NorleNo.Common.ProjMgmt
             // Example: projectName "Design01" and errMsg "file locked" give "Failed while
             // attempting to update project 'Design01': file locked.". The trailing period comes
             // from the template, so an errMsg that ends in a period shows two.
-            string text = string.Format(summary, projectName, errMsg) as string;
+            string text = string.Format(summary, projectName, errMsg);
             CyDocLoc loc;
             string verbose = msgMgr.CyFormatMsg(out loc, "prj", "M0193", CyStsMsgFormat.XMLLOC, text);
             return msgMgr.ShowNotice(set, projectID, "prj", "M0193", text, more, locs, agent, CyStsMsgLevel.L0,
@@ -429,7 +429,7 @@ namespace NorleNo.Common.ProjMgmt
             string summary = msgMgr.GetLocalizedSummary("prj", "M0194", resSummaryText);
             string more = msgMgr.GetLocalizedDesc("prj", "M0194", resMoreText);
             // The \" escapes in the template put literal quotes around the path in {1}.
-            string inSummary = string.Format(summary, compName, fullPath) as string;
+            string inSummary = string.Format(summary, compName, fullPath);
             CyDocLoc loc;
             string text = msgMgr.CyFormatMsg(out loc, "prj", "M0194", CyStsMsgFormat.XMLLOC, inSummary);
             return msgMgr.ShowMsg("prj", "M0194", text, inSummary, more, null,
@@ -454,7 +454,7 @@ namespace NorleNo.Common.ProjMgmt
             string resMoreText = "Please provide a valid workspace name to proceed.";
             string summary = msgMgr.GetLocalizedSummary("prj", "M0196", resSummaryText);
             string more = msgMgr.GetLocalizedDesc("prj", "M0196", resMoreText);
-            string inSummary = string.Format(summary) as string;
+            string inSummary = string.Format(summary);
             CyDocLoc loc;
             string text = msgMgr.CyFormatMsg(out loc, "prj", "M0196", CyStsMsgFormat.XMLLOC, inSummary);
             return msgMgr.ShowMsg("prj", "M0196", text, inSummary, more, null,
@@ -479,7 +479,7 @@ namespace NorleNo.Common.ProjMgmt
             string resMoreText = "Please provide a valid project name to proceed.";
             string summary = msgMgr.GetLocalizedSummary("prj", "M0197", resSummaryText);
             string more = msgMgr.GetLocalizedDesc("prj", "M0197", resMoreText);
-            string inSummary = string.Format(summary) as string;
+            string inSummary = string.Format(summary);
             CyDocLoc loc;
             string text = msgMgr.CyFormatMsg(out loc, "prj", "M0197", CyStsMsgFormat.XMLLOC, inSummary);
             return msgMgr.ShowMsg("prj", "M0197", text, inSummary, more, null,
@@ -505,7 +505,7 @@ namespace NorleNo.Common.ProjMgmt
             string resMoreText = "Valid location should be provided where the project will be created.";
             string summary = msgMgr.GetLocalizedSummary("prj", "M0198", resSummaryText);
             string more = msgMgr.GetLocalizedDesc("prj", "M0198", resMoreText);
-            string inSummary = string.Format(summary, location) as string;
+            string inSummary = string.Format(summary, location);
             CyDocLoc loc;
             string text = msgMgr.CyFormatMsg(out loc, "prj", "M0198", CyStsMsgFormat.XMLLOC, inSummary);
             return msgMgr.ShowMsg("prj", "M0198", text, inSummary, more, null,
@@ -530,7 +530,7 @@ namespace NorleNo.Common.ProjMgmt
             string resMoreText = "The project you are regenerating is open. Please close it before regenerating";
             string summary = msgMgr.GetLocalizedSummary("prj", "M0200", resSummaryText);
             string more = msgMgr.GetLocalizedDesc("prj", "M0200", resMoreText);
-            string inSummary = string.Format(summary, projectName) as string;
+            string inSummary = string.Format(summary, projectName);
             CyDocLoc loc;
             string text = msgMgr.CyFormatMsg(out loc, "prj", "M0200", CyStsMsgFormat.XMLLOC, inSummary);
             return msgMgr.ShowMsg("prj", "M0200", text, inSummary, more, null,
@@ -555,7 +555,7 @@ namespace NorleNo.Common.ProjMgmt
             string resMoreText = "Please rename the project to reflect all changes";
             string summary = msgMgr.GetLocalizedSummary("prj", "M0201", resSummaryText);
             string more = msgMgr.GetLocalizedDesc("prj", "M0201", resMoreText);
-            string inSummary = string.Format(summary) as string;
+            string inSummary = string.Format(summary);
             CyDocLoc loc;
             string text = msgMgr.CyFormatMsg(out loc, "prj", "M0201", CyStsMsgFormat.XMLLOC, inSummary);
             return msgMgr.ShowMsg("prj", "M0201", text, inSummary, more, null,
@@ -581,7 +581,7 @@ namespace NorleNo.Common.ProjMgmt
             string resMoreText = "Please rename the project to reflect all changes";
             string summary = msgMgr.GetLocalizedSummary("prj", "M0202", resSummaryText);
             string more = msgMgr.GetLocalizedDesc("prj", "M0202", resMoreText);
-            string inSummary = string.Format(summary, projectName) as string;
+            string inSummary = string.Format(summary, projectName);
             CyDocLoc loc;
             string text = msgMgr.CyFormatMsg(out loc, "prj", "M0202", CyStsMsgFormat.XMLLOC, inSummary);
             return msgMgr.ShowMsg("prj", "M0202", text, inSummary, more, null,
@@ -607,7 +607,7 @@ namespace NorleNo.Common.ProjMgmt
             string resMoreText = "There is likely a problem with the installation of the toolchain. Please reinstall the toolchain and try again.";
             string summary = msgMgr.GetLocalizedSummary("prj", "M0203", resSummaryText);
             string more = msgMgr.GetLocalizedDesc("prj", "M0203", resMoreText);
-            string inSummary = string.Format(summary, toolchain, msg) as string;
+            string inSummary = string.Format(summary, toolchain, msg);
             CyDocLoc loc;
             string text = msgMgr.CyFormatMsg(out loc, "prj", "M0203", CyStsMsgFormat.XMLLOC, inSummary);
             return msgMgr.ShowMsg("prj", "M0203", text, inSummary, more, null,
@@ -634,7 +634,7 @@ namespace NorleNo.Common.ProjMgmt
             string resMoreText = "If you click \"No,\" the drivers will not be installed, but the \"IDE Export Wizard\" dialog will still open. If you click \"Cancel,\" the drivers will not be installed, and the entire export operation will be canceled. Not installing the drivers will prevent you from programming/debugging using MiniProg3 with the uVision IDE.";
             string summary = msgMgr.GetLocalizedSummary("prj", "M0204", resSummaryText);
             string more = msgMgr.GetLocalizedDesc("prj", "M0204", resMoreText);
-            string inSummary = string.Format(summary) as string;
+            string inSummary = string.Format(summary);
             CyDocLoc loc;
             string text = msgMgr.CyFormatMsg(out loc, "prj", "M0204", CyStsMsgFormat.XMLLOC, inSummary);
             return msgMgr.ShowMsg("prj", "M0204", text, inSummary, more, null,

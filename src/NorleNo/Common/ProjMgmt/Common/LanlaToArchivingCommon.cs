@@ -482,7 +482,7 @@ namespace NorleNo.Common.ProjMgmt.Common
 
                     // In-memory containers are serialized fresh rather than read from disk, so
                     // fixed-up references reach the zip.
-                    using (Stream inputStream = !isMemoryFile ? (Stream)File.OpenRead(key) : CyXmlSerializer.SerializeToMemoryStream(inMemoryFiles[key].CreateSerializationObject()))
+                    using (Stream inputStream = !isMemoryFile ? File.OpenRead(key) : CyXmlSerializer.SerializeToMemoryStream(inMemoryFiles[key].CreateSerializationObject()))
                     {
                         if (inputStream != null)
                         {

@@ -1000,7 +1000,7 @@ namespace NorleNo.Common.ProjMgmt.DWR
             CyDcPlugin dcPlugin = CyDcPlugin.GetAppPlugin();
             // Only the part number is serialized. The device object is looked up again from the
             // catalog after loading.
-            m_selectedDevice = ((ICyDcContainer)dcPlugin.DeviceCatalog).GetDevice(m_selectedDeviceName);
+            m_selectedDevice = dcPlugin.DeviceCatalog.GetDevice(m_selectedDeviceName);
         }
         #endregion
 

@@ -326,7 +326,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                         int freeResources = v1Pair.Value.First;
                         int maxResources = v1Pair.Value.Second;
                         // The depth is always 0 for converted rows.
-                        m_resourceUsageV2.Add( new CyDatasheetResourceUsage(v1Pair.Key, freeResources.ToString(), (maxResources - freeResources).ToString(), maxResources.ToString(), string.Format("{0:F2}%", ((double)freeResources / (double)maxResources) * 100.0), 0) );
+                        m_resourceUsageV2.Add( new CyDatasheetResourceUsage(v1Pair.Key, freeResources.ToString(), (maxResources - freeResources).ToString(), maxResources.ToString(), string.Format("{0:F2}%", (freeResources / (double)maxResources) * 100.0), 0) );
                     }
                 }
             }

@@ -102,7 +102,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
         /// </summary>
         public IEnumerable<NordaVexApiVariableInfo> Parameters
         {
-            get { return m_parameters as IEnumerable<NordaVexApiVariableInfo>; }
+            get { return m_parameters; }
         }
 
         public string ReturnType
@@ -171,15 +171,15 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
         
         public IEnumerable<NordaVexApiVariableInfo> Globals
         {
-            get { return m_globals as IEnumerable<NordaVexApiVariableInfo>; }
+            get { return m_globals; }
         }
         public IEnumerable<NordaVexApiFunctionInfo> Macros
         {
-            get { return m_macros as IEnumerable<NordaVexApiFunctionInfo>; }
+            get { return m_macros; }
         }
         public IEnumerable<NordaVexApiFunctionInfo> Functions
         {
-            get { return m_functions as IEnumerable<NordaVexApiFunctionInfo>; }
+            get { return m_functions; }
         }
 
         /// <summary>
@@ -251,7 +251,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
 
         public IEnumerable<NordaVexApiInfo> APIs
         {
-            get { return m_apis as IEnumerable<NordaVexApiInfo>; }
+            get { return m_apis; }
         }
 
         public bool IsValid()

@@ -109,7 +109,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 {
                     // Casting both sides to object forces a reference comparison, so an overloaded
                     // equality on the project type cannot change the match.
-                    if ((object)tkt.Project == (object)m_proj)
+                    if (tkt.Project == m_proj)
                     {
                         SetupNodes = true;
                     }

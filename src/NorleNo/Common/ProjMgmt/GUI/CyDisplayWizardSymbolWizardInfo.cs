@@ -13,7 +13,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
     internal class CyDisplayWizardSymbolWizardInfo : CyAutoPmNewSymbolWizardInfo
     {
         public CyDisplayWizardSymbolWizardInfo(string compName)
-            : base(compName, Color.Empty, (string)null, Enumerable.Empty<Tuple<string, CyAutoPmNewSymbolWizardInfo.CyAutoPmNewSymbolWizardTermType>>())
+            : base(compName, Color.Empty, null, Enumerable.Empty<Tuple<string, CyAutoPmNewSymbolWizardInfo.CyAutoPmNewSymbolWizardTermType>>())
         {
         }
 

@@ -317,13 +317,13 @@ namespace NorleNo.Common.ProjMgmt.GUI
 
             // first try to find the component item by searching on its display name.  in case
             // there already exists a component named 'canonicalPathToCompItem'.
-            CyPrjMgmtComponent comp = ((ICyBaseContainer)srcPrj).FindItemByDisplayName<CyPrjMgmtComponent>(Path.GetFileName(canonicalPathToCompItem), SearchOption.AllDirectories, false);
+            CyPrjMgmtComponent comp = srcPrj.FindItemByDisplayName<CyPrjMgmtComponent>(Path.GetFileName(canonicalPathToCompItem), SearchOption.AllDirectories, false);
 
             // if componet 'canonicalPathToCompItem' does not exist then try to find it
             // by its canonical name
             if (comp == null)
             {
-                comp = ((ICyBaseContainer)srcPrj).FindItemByCanonicalName<CyPrjMgmtComponent>(CyAbsPath.Convert(canonicalPathToCompItem).Value, false);
+                comp = srcPrj.FindItemByCanonicalName<CyPrjMgmtComponent>(CyAbsPath.Convert(canonicalPathToCompItem).Value, false);
             }
             if (comp == null)
             {
@@ -441,7 +441,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
 
             if (!string.IsNullOrEmpty(compName))
             {
-                CyPrjMgmtComponent comp = ((ICyBaseContainer)source).FindItemByDisplayName<CyPrjMgmtComponent>(compName, SearchOption.AllDirectories, false);
+                CyPrjMgmtComponent comp = source.FindItemByDisplayName<CyPrjMgmtComponent>(compName, SearchOption.AllDirectories, false);
                 if (comp != null)
                 {
                     // Setting SelectedIndex on the source combo above has already run
@@ -484,7 +484,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             }
 
             List <String> componentList = new List<string>();
-            List<CyPrjMgmtComponent> components = new List<CyPrjMgmtComponent>(((ICyBaseContainer)compMgr).AllItems<CyPrjMgmtComponent>(SearchOption.AllDirectories, true));
+            List<CyPrjMgmtComponent> components = new List<CyPrjMgmtComponent>(compMgr.AllItems<CyPrjMgmtComponent>(SearchOption.AllDirectories, true));
 
             // If no components are available, insert a placeholder.
             if (0 == components.Count)

@@ -25,15 +25,15 @@ namespace NorleNo.Common.ProjMgmt.GUI
             m_table.Parent = this;
             m_table.Dock = DockStyle.Fill;
 
-            ((CyTableView<CyTableViewRowSelector>)m_table).RowHeadersVisible = false;
-            ((CyTableView<CyTableViewRowSelector>)m_table).ColumnHeadersVisible = false;
-            ((CyTableView<CyTableViewRowSelector>)m_table).DefaultCellStyle.BorderStyle = ButtonBorderStyle.None;
-            ((CyTableView<CyTableViewRowSelector>)m_table).CurrentCellRequired = false;
+            m_table.RowHeadersVisible = false;
+            m_table.ColumnHeadersVisible = false;
+            m_table.DefaultCellStyle.BorderStyle = ButtonBorderStyle.None;
+            m_table.CurrentCellRequired = false;
 
             CyTableViewColumn column = new CyTableViewColumn();
             column.SizeMode = CyTableViewSizeMode.Fill;
             column.Readonly = true;
-            ((CyTableView<CyTableViewRowSelector>)m_table).Columns.Add(column);
+            m_table.Columns.Add(column);
 
             this.PopulateTable();
             Controls.Add(m_table);
@@ -65,14 +65,14 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 CyTableViewRow row = new CyTableViewRow();
                 row.Cells.Add(new CyTableViewTextCell(false, item.PrjName));
                 row.Tag = item;
-                ((CyTableView<CyTableViewRowSelector>)m_table).Rows.Add(row);
+                m_table.Rows.Add(row);
             }
 
             // With no saved templates nothing is selected and SelectedProj returns null. Otherwise
             // the first row by name starts out selected.
-            if (((CyTableView<CyTableViewRowSelector>)m_table).Rows.Count > 0)
+            if (m_table.Rows.Count > 0)
             {
-                m_table.Selection.SelectedItem = ((CyTableView<CyTableViewRowSelector>)m_table).Rows[0];
+                m_table.Selection.SelectedItem = m_table.Rows[0];
             }
         }
 
@@ -95,9 +95,9 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 // row matches, the current selection stays as it is.
                 foreach (CyTableViewRow row in m_table.GetAllRows())
                 {
-                    if (value == ((CyTableViewElement)row).Tag)
+                    if (value == row.Tag)
                     {
-                        ((CyTableViewBase)m_table).CurrentCell = (CyTableViewCell)row.Cells[0];
+                        m_table.CurrentCell = row.Cells[0];
                         break;
                     }
                 }

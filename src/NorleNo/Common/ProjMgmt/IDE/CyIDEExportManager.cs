@@ -581,7 +581,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
 
             // The cast to object forces a reference null check so any overloaded equality operator
             // on the framework type is not used.
-            IWin32Window owner = (object) framework != null ? framework.Form : null;
+            IWin32Window owner = framework != null ? framework.Form : null;
             _launchIDEWizard(owner, project, info, autoExportCompleteCallback);
         }
 

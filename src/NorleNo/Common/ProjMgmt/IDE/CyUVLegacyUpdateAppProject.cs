@@ -426,7 +426,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
             }
             else
             {
-                err = new CyErr(string.Format(CyPrjMgmtResource.UnsupportedArch, CyIDEExportManager.UVisionProductName, ((ICyDcContainer)Project.SelectedDevice.MarketingSeries.MarketingFamily).Name));
+                err = new CyErr(string.Format(CyPrjMgmtResource.UnsupportedArch, CyIDEExportManager.UVisionProductName, Project.SelectedDevice.MarketingSeries.MarketingFamily.Name));
             }
 
             return err;

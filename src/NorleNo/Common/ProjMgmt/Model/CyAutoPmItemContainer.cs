@@ -186,7 +186,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                                              // The search covers every level below this container,
                                              // so the first match anywhere is returned when
                                              // display names repeat.
-                                             prjMgmtItem = (CyPrjMgmtItem)container.FindItemByDisplayName<CyPrjMgmtItem>(name, SearchOption.AllDirectories, true);
+                                             prjMgmtItem = container.FindItemByDisplayName<CyPrjMgmtItem>(name, SearchOption.AllDirectories, true);
                                              // Display names need not be unique, so this finds one
                                              // item, not all with that name.
                                              if (prjMgmtItem == null)
@@ -215,7 +215,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                                             // The name is converted with CyAbsPath before the
                                             // search; a name that fails conversion or is not found
                                             // makes the call return an error through SafeCall.
-                                            prjMgmtItem = (CyPrjMgmtItem)container.FindItemByCanonicalName<CyPrjMgmtItem>(CyAbsPath.Convert (canonicalName).Value, true);
+                                            prjMgmtItem = container.FindItemByCanonicalName<CyPrjMgmtItem>(CyAbsPath.Convert(canonicalName).Value, true);
 
                                             _autoPrjMgmtItem = prjMgmtItem.CreateAutomationPrjMgmtItemProxy();
                                             return CyA.CyAutoErr.Ok;

@@ -72,7 +72,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             get
             {
                 List<String> _configs = null;
-                return (IEnumerable<String>)SafeCallCustom(
+                return SafeCallCustom(
                     () =>
                     {
                         CyPrjMgmtProject prj = GetProject();
@@ -94,7 +94,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             {
                 List<ICyAutoPmComponentFolder> _components = new List<ICyAutoPmComponentFolder>();
 
-                return (IEnumerable<ICyAutoPmComponentFolder>)SafeCallCustom(
+                return SafeCallCustom(
                     () =>
                     {
                         CyPrjMgmtProject prj = GetProject();
@@ -118,7 +118,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         {
             get
             {
-                return (String)SafeCallCustom(
+                return SafeCallCustom(
                     () =>
                     {
                         CyPrjMgmtProject prj = GetProject();
@@ -631,7 +631,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                         return CyAutoHost.CreateAutoErr(cyErr);
 
                     // find the component item now!
-                    CyPrjMgmtComponent compItemToExport = ((ICyBaseContainer)iSrcCompMan).FindItemByDisplayName<CyPrjMgmtComponent>(
+                    CyPrjMgmtComponent compItemToExport = iSrcCompMan.FindItemByDisplayName<CyPrjMgmtComponent>(
                         componentToExport,
                         System.IO.SearchOption.AllDirectories,
                         false);
@@ -656,7 +656,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         {
             get
             {
-                return (String)SafeCallCustom(
+                return SafeCallCustom(
                     () =>
                     {
                         CyPrjMgmtProject prj = GetProject();
@@ -676,7 +676,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         {
             get
             {
-                return (IEnumerable<String>)SafeCallCustom(
+                return SafeCallCustom(
                     () =>
                     {
                         CyPrjMgmtProject prj = GetProject();
@@ -701,7 +701,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             String processorName,
             String config)
         {
-            return (String)SafeCallCustom(
+            return SafeCallCustom(
                 () =>
                 {
                     // toolchainID only enters the context. The directory is still expanded by the
@@ -723,7 +723,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         {
             get
             {
-                return (Boolean)SafeCallCustom(() =>
+                return SafeCallCustom(() =>
                 {
                     return GetProject().GenerateDescriptionFiles;
                 });

@@ -418,7 +418,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             addresses.AppendFormat(",{0}={1:X8}:{2:X}", "PROGRAM", 0x00000000u, flashSize);
 
             // Note: Config size is return in FlashSize, we need to adjust for ECC
-            var configSize = (int)(flashSize / eccRatio);
+            var configSize = flashSize / eccRatio;
             addresses.AppendFormat(",{0}={1:X8}:{2:X}", "CONFIG", 0x80000000u, configSize);
 
             // Protection Rows are based on flash size and rows are direct represenation of existing flash rows

@@ -118,7 +118,7 @@ namespace NorleNo.Common.ProjMgmt.Model {
 			// skipped so one file is never renamed twice.
 			foreach (CyPrjMgmtFile file in this.AllItems<CyPrjMgmtFile>(SearchOption.AllDirectories)) {
 				if (!alreadyProcessedItems.Contains(file)) {
-					string fileExt = ((CyPath)file.CanonicalName).Extension;
+					string fileExt = file.CanonicalName.Extension;
 					CyComponentRepTypeEnums repType = CyComponentRepTypeInfo.GetRepType(fileExt);
 					// Only single-file representations take the component's name plus their
 					// extension, e.g. renaming to "Foo" turns a file with extension ".ext" into

@@ -116,7 +116,7 @@ namespace NorleNo.Common.ProjMgmt.Model
         internal virtual IXmlSerializable CreateSerializationObject()
         {
             return new CyPrjMgmtComponentMgrSerialize(this, m_parentProject.VirtualName,
-                (ICyPrjMgmtPersister)(m_parentProject.Project));
+                m_parentProject.Project);
         }
 
         internal void SetGeneration(int generation)
@@ -602,7 +602,7 @@ namespace NorleNo.Common.ProjMgmt.Model
 
         public bool HasCustomizer()
         {
-            foreach (CyPrjMgmtComponent cycomponent in (m_parentProject as ICyBaseContainer).AllItems<CyPrjMgmtComponent>(
+            foreach (CyPrjMgmtComponent cycomponent in m_parentProject.AllItems<CyPrjMgmtComponent>(
                        SearchOption.TopDirectoryOnly, true))
             {
                 // Check for for customizer

@@ -24,7 +24,7 @@ namespace NorleNo.Common.ProjMgmt.Model
 
 		// constructors
         protected CyPrjMgmtFileGenerated(ICyBaseContainer parent, CyPrjMgmtFileGeneratedSerialize serializedData)
-            : base(parent, (CyPrjMgmtFileSerialize)serializedData)
+            : base(parent, serializedData)
 		{
 		}
 

@@ -614,7 +614,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             errors = AddItem(file, false, true);
             if (errors.IsNotOk) return null;
 
-            var owner = file.Project == null ? (CyPrjMgmtItem)file.Workspace : (CyPrjMgmtItem)file.Project;
+            var owner = file.Project == null ? file.Workspace : (CyPrjMgmtItem)file.Project;
             CyPrjMgr.AddItemToSCC(owner.VirtualName, file.VirtualName, true);
 
             return file;

@@ -126,7 +126,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             CyErr err = CyErr.Ok;
             CyBootloadableBuildData loadable;
             CyBlockInst flashBlock = SelectedDevice.RegisterMap.GetBlockByName("FLASH");
-            startByte = flashBlock != null ? (uint)((CyBlockElement)flashBlock).Address : 0u;
+            startByte = flashBlock != null ? flashBlock.Address : 0u;
             uint flashSize = CyDcUtils.GetMemSizeInBytes(SelectedDevice, CyDevCatRsc.FLASH_KB);
             endByte = startByte + flashSize;
             switch (BuildVariation)
@@ -169,7 +169,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             else
             {
                 ICyDcCatalog catalog = CyDcPlugin.GetAppPlugin().DeviceCatalog;
-                ICyDcDevice bootloaderDevice = ((ICyDcContainer)catalog).GetDevice(bootloaderData.SelectedDeviceID);
+                ICyDcDevice bootloaderDevice = catalog.GetDevice(bootloaderData.SelectedDeviceID);
                 // The minimum start is taken from the bootloader's own device, not the selected
                 // one. A failure here still lets the end address be computed below.
                 if (!GetBootloadableStart(bootloaderDevice, loadable, VirtualDirectoryName, out startByte))
@@ -186,7 +186,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 else
                 {
                     uint rowSize = SelectedDevice.DeviceParams.FlashRowSizeBytes;
-                    endByte = (uint)((long)endByte - (long)rowSize * bootloaderData.ApplicationImages - 1L);
+                    endByte = (uint)(endByte - rowSize * bootloaderData.ApplicationImages - 1L);
                 }
             }
             return err;
@@ -204,14 +204,14 @@ namespace NorleNo.Common.ProjMgmt.Model
                 end = flashEnd;
                 return;
             }
-            uint appSize = (uint)((long)flashSize / bootloaderData.ApplicationImages);
+            uint appSize = (uint)(flashSize / bootloaderData.ApplicationImages);
             uint rowSize = SelectedDevice.DeviceParams.FlashRowSizeBytes;
             // Each slot is rounded down to a whole number of flash rows so that every image starts
             // on a row boundary. For example, 1000 bytes with 256-byte rows becomes 768.
             appSize = appSize / rowSize * rowSize;
             // Slots are laid out back to back from the loadable flash start. appNum 0 is the first
             // slot.
-            start = (uint)((long)flashStart + (long)appSize * appNum);
+            start = (uint)(flashStart + appSize * appNum);
             end = start + appSize - 1u;
         }
 
@@ -663,7 +663,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                     {
                         removedFiles.Add(file);
                     }
-                    ((ICyFileContainer)file.Parent).RemoveFile(file);
+                    file.Parent.RemoveFile(file);
                 }
                 else
                 {

@@ -125,7 +125,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                 {
                     // Without the target-IDE tool the pack name is derived from the project file
                     // name without extension; the setter silently does nothing in that case.
-                    return CyPackUtils.GetDefaultPackName((CanonicalName as CyPath).FileNameWithoutExtension);
+                    return CyPackUtils.GetDefaultPackName(CanonicalName.FileNameWithoutExtension);
                 }
             }
             set

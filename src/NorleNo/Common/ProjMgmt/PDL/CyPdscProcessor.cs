@@ -363,7 +363,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
         {
             // Enum values are compared by their description text, so the approved lists must hold
             // the same spellings the pack file uses.
-            return !pdscValue.HasValue || CheckFilterItem((object)CyBasic.GetEnumDescription(pdscValue.Value), key, canBeRegex);
+            return !pdscValue.HasValue || CheckFilterItem(CyBasic.GetEnumDescription(pdscValue.Value), key, canBeRegex);
         }
 
         private bool CheckFilterItem(object pdscValue, string key, bool canBeRegex = true)
@@ -516,7 +516,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
                     {
                         var res2 = CySysPath.Convert(addedFiles[i].Item1);
                         if (res2.IsOk)
-                            found = ((CyPath)res2.Value).Equals((CyPath)path1);
+                            found = res2.Value.Equals(path1);
                     }
                 }
                 if (!found)

@@ -184,7 +184,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
             string generator = element.HasAttribute(ATTRIBUTE_generator) ? element.Attributes[ATTRIBUTE_generator].Value : null;
             bool? isDefaultVariant = element.HasAttribute(ATTRIBUTE_isDefaultVariant)
                                        ? bool.Parse(element.Attributes[ATTRIBUTE_isDefaultVariant].Value)
-                                       : (bool?) null;
+                                       : null;
             return new BundleType(description, doc, components, cbundle, cvendor, cclass, cverstion, generator,
               isDefaultVariant);
           }
@@ -339,7 +339,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
               string condition = element.HasAttribute(ATTRIBUTE_condition) ? element.Attributes[ATTRIBUTE_condition].Value : null;
               uint? maxInstances = element.HasAttribute(ATTRIBUTE_maxInstances) ? ParseUInt(element.Attributes[ATTRIBUTE_maxInstances].Value) : default(uint?);
               string generator = element.HasAttribute(ATTRIBUTE_generator) ? element.Attributes[ATTRIBUTE_generator].Value : null;
-              bool? isDefaultVariant = element.HasAttribute(ATTRIBUTE_isDefaultVariant) ? bool.Parse(element.Attributes[ATTRIBUTE_isDefaultVariant].Value) : (bool?)null;
+              bool? isDefaultVariant = element.HasAttribute(ATTRIBUTE_isDefaultVariant) ? bool.Parse(element.Attributes[ATTRIBUTE_isDefaultVariant].Value) : null;
               return new ComponentType(depricated, description, rteComponentsH,
                 files, cgroup, csub, cvariant, cversion, capiversion, condition, maxInstances, generator, isDefaultVariant);
             }

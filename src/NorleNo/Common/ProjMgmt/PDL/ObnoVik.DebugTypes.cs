@@ -237,11 +237,11 @@ namespace NorleNo.Common.ProjMgmt.PDL
             internal static DebugConfigType Parse(XmlElement element)
             {
                 DebugProtocolEnum? def = element.HasAttribute(ATTRIBUTE_default) ?
-                    (DebugProtocolEnum?)ConvertStringToDebugProtocolEnum(element.Attributes[ATTRIBUTE_default].Value ): null;
+                    ConvertStringToDebugProtocolEnum(element.Attributes[ATTRIBUTE_default].Value) : null;
                 uint? clock = element.HasAttribute(ATTRIBUTE_clock) ?
-                    (uint?)ParseUInt(element.Attributes[ATTRIBUTE_clock].Value) : null;
+                    ParseUInt(element.Attributes[ATTRIBUTE_clock].Value) : null;
                 bool? swj = element.HasAttribute(ATTRIBUTE_swj) ?
-                    (bool?)CyBasic.ParseBool(element.Attributes[ATTRIBUTE_swj].Value) : null;
+                    CyBasic.ParseBool(element.Attributes[ATTRIBUTE_swj].Value) : null;
                 string sdf = element.HasAttribute(ATTRIBUTE_sdf) ? 
                     element.Attributes[ATTRIBUTE_sdf].Value : null;
                 return new DebugConfigType(def, clock, swj, sdf);
@@ -306,13 +306,13 @@ namespace NorleNo.Common.ProjMgmt.PDL
             internal static JtagType Parse(XmlElement element)
             {
                 uint? tapIndex = element.HasAttribute(ATTRIBUTE_tapindex) ?
-                    (uint?) ParseUInt(element.Attributes[ATTRIBUTE_tapindex].Value) : null;
+                    ParseUInt(element.Attributes[ATTRIBUTE_tapindex].Value) : null;
                 uint? idCode = element.HasAttribute(ATTRIBUTE_idcode) ? 
-                    (uint?)ParseUInt(element.Attributes[ATTRIBUTE_idcode].Value) : null;
+                    ParseUInt(element.Attributes[ATTRIBUTE_idcode].Value) : null;
                 uint? targetSel = element.HasAttribute(ATTRIBUTE_targetsel) ?
-                    (uint?) ParseUInt(element.Attributes[ATTRIBUTE_targetsel].Value) : null;
+                    ParseUInt(element.Attributes[ATTRIBUTE_targetsel].Value) : null;
                 uint? irLen = element.HasAttribute(ATTRIBUTE_irlen) ?
-                    (uint?) ParseUInt(element.Attributes[ATTRIBUTE_irlen].Value) : null;
+                    ParseUInt(element.Attributes[ATTRIBUTE_irlen].Value) : null;
                 return new JtagType(tapIndex, idCode, targetSel, irLen);
             }
 
@@ -368,9 +368,9 @@ namespace NorleNo.Common.ProjMgmt.PDL
             internal static SwdType Parse(XmlElement element)
             {
                 uint? idCode = element.HasAttribute(ATTRIBUTE_idcode) ?
-                    (uint?) ParseUInt(element.Attributes[ATTRIBUTE_idcode].Value) : null;
+                    ParseUInt(element.Attributes[ATTRIBUTE_idcode].Value) : null;
                 uint? targetSel = element.HasAttribute(ATTRIBUTE_targetsel) ?
-                    (uint?) ParseUInt(element.Attributes[ATTRIBUTE_targetsel].Value) : null;
+                    ParseUInt(element.Attributes[ATTRIBUTE_targetsel].Value) : null;
                 return new SwdType(idCode, targetSel);
             }
 
@@ -444,7 +444,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
                 // The "__dp" attribute is optional. When it is absent, _DP stays null and nothing
                 // is written for it on save.
                 uint? _dp = element.HasAttribute(ATTRIBUTE_dp) ?
-                    (uint?) ParseUInt(element.Attributes[ATTRIBUTE_dp].Value) : null;
+                    ParseUInt(element.Attributes[ATTRIBUTE_dp].Value) : null;
 
                 return new DebugPortType(jtag, swd, _dp);
             }
@@ -519,15 +519,15 @@ namespace NorleNo.Common.ProjMgmt.PDL
             internal static DataPatchType Parse(XmlElement element)
             {
                 DataPatchAccessTypeEnum? type = element.HasAttribute(ATTRIBUTE_type) ?
-                    (DataPatchAccessTypeEnum?) ConvertStringToDataPatchAccessTypeEnum(element.Attributes[ATTRIBUTE_type].Value) : null;
+                    ConvertStringToDataPatchAccessTypeEnum(element.Attributes[ATTRIBUTE_type].Value) : null;
                 uint address = ParseUInt(element.Attributes[ATTRIBUTE_address].Value);
                 uint? _dp = element.HasAttribute(ATTRIBUTE_dp) ?
-                    (uint?) ParseUInt(element.Attributes[ATTRIBUTE_dp].Value) : null;
+                    ParseUInt(element.Attributes[ATTRIBUTE_dp].Value) : null;
                 uint? _ap = element.HasAttribute(ATTRIBUTE_ap) ?
-                    (uint?) ParseUInt(element.Attributes[ATTRIBUTE_ap].Value) : null;
+                    ParseUInt(element.Attributes[ATTRIBUTE_ap].Value) : null;
                 uint value = ParseUInt(element.Attributes[ATTRIBUTE_value].Value);
                 uint? mask = element.HasAttribute(ATTRIBUTE_mask) ?
-                    (uint?) ParseUInt(element.Attributes[ATTRIBUTE_mask].Value) : null;
+                    ParseUInt(element.Attributes[ATTRIBUTE_mask].Value) : null;
                 string info = element.HasAttribute(ATTRIBUTE_info) ? element.Attributes[ATTRIBUTE_info].Value : null;
 
                 return new DataPatchType(type, address, _dp, _ap, value, mask, info);
@@ -595,7 +595,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
             internal static SequenceBlockType Parse(XmlElement element)
             {
                 bool? atomic = element.HasAttribute(ATTRIBUTE_atomic) ?
-                    (bool?) CyBasic.ParseBool(element.Attributes[ATTRIBUTE_atomic].Value) : null;
+                    CyBasic.ParseBool(element.Attributes[ATTRIBUTE_atomic].Value) : null;
                 string info = element.HasAttribute(ATTRIBUTE_info) ? element.Attributes[ATTRIBUTE_info].Value : null;
 
                 return new SequenceBlockType(atomic, info);
@@ -668,7 +668,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
                 // A timeout is parsed only when present. A null timeout is omitted on save, not
                 // written as zero.
                 uint? timeout = element.HasAttribute(ATTRIBUTE_timeout) ?
-                    (uint?) ParseUInt(element.Attributes[ATTRIBUTE_timeout].Value) : null;
+                    ParseUInt(element.Attributes[ATTRIBUTE_timeout].Value) : null;
                 string info = element.HasAttribute(ATTRIBUTE_info) ? element.Attributes[ATTRIBUTE_info].Value : null;
 
                 return new SequenceControlType(list, _if, _while, timeout, info);
@@ -753,7 +753,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
                 RestrictedString pName = element.HasAttribute(ATTRIBUTE_Pname) ?
                     new RestrictedString(element.Attributes[ATTRIBUTE_Pname].Value) : null;
                 bool? disable = element.HasAttribute(ATTRIBUTE_disable) ?
-                    (bool?) CyBasic.ParseBool(element.Attributes[ATTRIBUTE_disable].Value) : null;
+                    CyBasic.ParseBool(element.Attributes[ATTRIBUTE_disable].Value) : null;
                 string info = element.HasAttribute(ATTRIBUTE_info) ? element.Attributes[ATTRIBUTE_info].Value : null;
 
                 return new SequenceType(list, name, pName, disable, info);

@@ -83,13 +83,13 @@ namespace NorleNo.Common.ProjMgmt.PDL
                 // The type attribute is required. When it is missing, the indexer yields null and
                 // reading Value throws NullReferenceException. Every other attribute is optional
                 // and becomes null when absent.
-                string featureType = (string)element.Attributes[ATTRIBUTE_type].Value;
+                string featureType = element.Attributes[ATTRIBUTE_type].Value;
                 // decimal.Parse and the later ToString both use the invariant culture. A file
                 // therefore reads back as written whatever the current culture. A malformed number
                 // throws FormatException rather than being treated as absent.
-                decimal? m = element.HasAttribute(ATTRIBUTE_m) ? decimal.Parse(element.Attributes[ATTRIBUTE_m].Value, CultureInfo.InvariantCulture) : (decimal?)null;
-                decimal? n = element.HasAttribute(ATTRIBUTE_n) ? decimal.Parse(element.Attributes[ATTRIBUTE_n].Value, CultureInfo.InvariantCulture) : (decimal?)null;
-                string name = element.HasAttribute(ATTRIBUTE_name) ? (string)element.Attributes[ATTRIBUTE_name].Value : null;
+                decimal? m = element.HasAttribute(ATTRIBUTE_m) ? decimal.Parse(element.Attributes[ATTRIBUTE_m].Value, CultureInfo.InvariantCulture) : null;
+                decimal? n = element.HasAttribute(ATTRIBUTE_n) ? decimal.Parse(element.Attributes[ATTRIBUTE_n].Value, CultureInfo.InvariantCulture) : null;
+                string name = element.HasAttribute(ATTRIBUTE_name) ? element.Attributes[ATTRIBUTE_name].Value : null;
                 return new BoardFeatureType(featureType, m, n, name);
             }
 
@@ -150,8 +150,8 @@ namespace NorleNo.Common.ProjMgmt.PDL
             internal static EnvironmentType Parse(XmlElement element)
             {
                 List<dynamic> elements = new List<dynamic>();
-                string name = (string)element.Attributes[ATTRIBUTE_name].Value;
-                RestrictedString pName = element.HasAttribute(ATTRIBUTE_Pname) ? new RestrictedString((string)element.Attributes[ATTRIBUTE_Pname].Value) : null;
+                string name = element.Attributes[ATTRIBUTE_name].Value;
+                RestrictedString pName = element.HasAttribute(ATTRIBUTE_Pname) ? new RestrictedString(element.Attributes[ATTRIBUTE_Pname].Value) : null;
                 return new EnvironmentType(elements, name, pName);
             }
 
@@ -435,27 +435,27 @@ namespace NorleNo.Common.ProjMgmt.PDL
             /// </summary>
             internal static FilterType Parse(XmlElement element)
             {
-                string dFamily = element.HasAttribute(ATTRIBUTE_Dfamily) ? (string)element.Attributes[ATTRIBUTE_Dfamily].Value : null;
-                string dSubFamily = element.HasAttribute(ATTRIBUTE_DsubFamily) ? (string)element.Attributes[ATTRIBUTE_DsubFamily].Value : null;
-                string dVariant = element.HasAttribute(ATTRIBUTE_Dvariant) ? (string)element.Attributes[ATTRIBUTE_Dvariant].Value : null;
-                DeviceVendorEnum? dVendor = element.HasAttribute(ATTRIBUTE_Dvendor) ? ConvertStringToDeviceVendorEnum(element.Attributes[ATTRIBUTE_Dvendor].Value) : (DeviceVendorEnum?)null;
-                RestrictedString dName = element.HasAttribute(ATTRIBUTE_Dname) ? new RestrictedString((string)element.Attributes[ATTRIBUTE_Dname].Value) : null;
-                DcoreEnum? dClass = element.HasAttribute(ATTRIBUTE_Dcore) ? ConvertStringToDcoreEnum(element.Attributes[ATTRIBUTE_Dcore].Value) : (DcoreEnum?)null;
-                DfpuEnum? dFpu = element.HasAttribute(ATTRIBUTE_Dfpu) ? ConvertStringToDfpuEnum(element.Attributes[ATTRIBUTE_Dfpu].Value) : (DfpuEnum?)null;
-                DmpuEnum? dMpu = element.HasAttribute(ATTRIBUTE_Dmpu) ? ConvertStringToDmpuEnum(element.Attributes[ATTRIBUTE_Dmpu].Value) : (DmpuEnum?)null;
-                DendianEnum? dEndian = element.HasAttribute(ATTRIBUTE_Dendian) ? ConvertStringToDendianEnum(element.Attributes[ATTRIBUTE_Dendian].Value) : (DendianEnum?)null;
-                RestrictedString pName = element.HasAttribute(ATTRIBUTE_Pname) ? new RestrictedString((string)element.Attributes[ATTRIBUTE_Pname].Value) : null;
-                string cVendor = element.HasAttribute(ATTRIBUTE_Cvendor) ? (string)element.Attributes[ATTRIBUTE_Cvendor].Value : null;
-                string cBundle = element.HasAttribute(ATTRIBUTE_Cbundle) ? (string)element.Attributes[ATTRIBUTE_Cbundle].Value : null;
-                CclassType cClass = element.HasAttribute(ATTRIBUTE_Cclass) ? new CclassType((string)element.Attributes[ATTRIBUTE_Cclass].Value) : null;
-                CgroupType cGroup = element.HasAttribute(ATTRIBUTE_Cgroup) ? new CgroupType((string)element.Attributes[ATTRIBUTE_Cgroup].Value) : null;
-                CsubType cSub = element.HasAttribute(ATTRIBUTE_Csub) ? new CsubType((string)element.Attributes[ATTRIBUTE_Csub].Value) : null;
-                CvariantType cVariant = element.HasAttribute(ATTRIBUTE_Cvariant) ? new CvariantType((string)element.Attributes[ATTRIBUTE_Cvariant].Value) : null;
-                ConditionVersionType cVersion = element.HasAttribute(ATTRIBUTE_Cversion) ? new ConditionVersionType((string)element.Attributes[ATTRIBUTE_Cversion].Value) : null;
-                ConditionVersionType cApiVersion = element.HasAttribute(ATTRIBUTE_Capiversion) ? new ConditionVersionType((string)element.Attributes[ATTRIBUTE_Capiversion].Value) : null;
-                CompilerEnumType? tCompiler = element.HasAttribute(ATTRIBUTE_Tcompiler) ? ConvertStringToCompilerEnumType(element.Attributes[ATTRIBUTE_Tcompiler].Value) : (CompilerEnumType?)null;
-                CompilerOutputType? tOutput = element.HasAttribute(ATTRIBUTE_Toutput) ? ConvertStringToCompilerOutputType(element.Attributes[ATTRIBUTE_Toutput].Value) : (CompilerOutputType?)null;
-                string condition = element.HasAttribute(ATTRIBUTE_condition) ? (string)element.Attributes[ATTRIBUTE_condition].Value : null;
+                string dFamily = element.HasAttribute(ATTRIBUTE_Dfamily) ? element.Attributes[ATTRIBUTE_Dfamily].Value : null;
+                string dSubFamily = element.HasAttribute(ATTRIBUTE_DsubFamily) ? element.Attributes[ATTRIBUTE_DsubFamily].Value : null;
+                string dVariant = element.HasAttribute(ATTRIBUTE_Dvariant) ? element.Attributes[ATTRIBUTE_Dvariant].Value : null;
+                DeviceVendorEnum? dVendor = element.HasAttribute(ATTRIBUTE_Dvendor) ? ConvertStringToDeviceVendorEnum(element.Attributes[ATTRIBUTE_Dvendor].Value) : null;
+                RestrictedString dName = element.HasAttribute(ATTRIBUTE_Dname) ? new RestrictedString(element.Attributes[ATTRIBUTE_Dname].Value) : null;
+                DcoreEnum? dClass = element.HasAttribute(ATTRIBUTE_Dcore) ? ConvertStringToDcoreEnum(element.Attributes[ATTRIBUTE_Dcore].Value) : null;
+                DfpuEnum? dFpu = element.HasAttribute(ATTRIBUTE_Dfpu) ? ConvertStringToDfpuEnum(element.Attributes[ATTRIBUTE_Dfpu].Value) : null;
+                DmpuEnum? dMpu = element.HasAttribute(ATTRIBUTE_Dmpu) ? ConvertStringToDmpuEnum(element.Attributes[ATTRIBUTE_Dmpu].Value) : null;
+                DendianEnum? dEndian = element.HasAttribute(ATTRIBUTE_Dendian) ? ConvertStringToDendianEnum(element.Attributes[ATTRIBUTE_Dendian].Value) : null;
+                RestrictedString pName = element.HasAttribute(ATTRIBUTE_Pname) ? new RestrictedString(element.Attributes[ATTRIBUTE_Pname].Value) : null;
+                string cVendor = element.HasAttribute(ATTRIBUTE_Cvendor) ? element.Attributes[ATTRIBUTE_Cvendor].Value : null;
+                string cBundle = element.HasAttribute(ATTRIBUTE_Cbundle) ? element.Attributes[ATTRIBUTE_Cbundle].Value : null;
+                CclassType cClass = element.HasAttribute(ATTRIBUTE_Cclass) ? new CclassType(element.Attributes[ATTRIBUTE_Cclass].Value) : null;
+                CgroupType cGroup = element.HasAttribute(ATTRIBUTE_Cgroup) ? new CgroupType(element.Attributes[ATTRIBUTE_Cgroup].Value) : null;
+                CsubType cSub = element.HasAttribute(ATTRIBUTE_Csub) ? new CsubType(element.Attributes[ATTRIBUTE_Csub].Value) : null;
+                CvariantType cVariant = element.HasAttribute(ATTRIBUTE_Cvariant) ? new CvariantType(element.Attributes[ATTRIBUTE_Cvariant].Value) : null;
+                ConditionVersionType cVersion = element.HasAttribute(ATTRIBUTE_Cversion) ? new ConditionVersionType(element.Attributes[ATTRIBUTE_Cversion].Value) : null;
+                ConditionVersionType cApiVersion = element.HasAttribute(ATTRIBUTE_Capiversion) ? new ConditionVersionType(element.Attributes[ATTRIBUTE_Capiversion].Value) : null;
+                CompilerEnumType? tCompiler = element.HasAttribute(ATTRIBUTE_Tcompiler) ? ConvertStringToCompilerEnumType(element.Attributes[ATTRIBUTE_Tcompiler].Value) : null;
+                CompilerOutputType? tOutput = element.HasAttribute(ATTRIBUTE_Toutput) ? ConvertStringToCompilerOutputType(element.Attributes[ATTRIBUTE_Toutput].Value) : null;
+                string condition = element.HasAttribute(ATTRIBUTE_condition) ? element.Attributes[ATTRIBUTE_condition].Value : null;
                 return new FilterType(dFamily, dSubFamily, dVariant, dVendor, dName, dClass, dFpu, dMpu, dEndian, pName, cVendor, cBundle, cClass, cGroup, cSub, cVariant, cVersion, cApiVersion, tCompiler,
                     tOutput, condition);
             }
@@ -595,10 +595,10 @@ namespace NorleNo.Common.ProjMgmt.PDL
                 string value = element.InnerText;
                 // Cclass is mandatory. A missing attribute throws NullReferenceException here,
                 // while Cgroup, doc and generator fall back to null.
-                CclassType cClass = new CclassType((string)element.Attributes[ATTRIBUTE_Cclass].Value);
-                CgroupType cGroup = element.HasAttribute(ATTRIBUTE_Cgroup) ? new CgroupType((string)element.Attributes[ATTRIBUTE_Cgroup].Value) : null;
-                string doc = element.HasAttribute(ATTRIBUTE_doc) ? (string)element.Attributes[ATTRIBUTE_doc].Value : null;
-                string generator = element.HasAttribute(ATTRIBUTE_generator) ? (string)element.Attributes[ATTRIBUTE_generator].Value : null;
+                CclassType cClass = new CclassType(element.Attributes[ATTRIBUTE_Cclass].Value);
+                CgroupType cGroup = element.HasAttribute(ATTRIBUTE_Cgroup) ? new CgroupType(element.Attributes[ATTRIBUTE_Cgroup].Value) : null;
+                string doc = element.HasAttribute(ATTRIBUTE_doc) ? element.Attributes[ATTRIBUTE_doc].Value : null;
+                string generator = element.HasAttribute(ATTRIBUTE_generator) ? element.Attributes[ATTRIBUTE_generator].Value : null;
                 return new TaxonomyDescriptionType(value, cClass, cGroup, doc, generator);
             }
 

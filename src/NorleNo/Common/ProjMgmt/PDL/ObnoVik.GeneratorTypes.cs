@@ -250,7 +250,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
                 string value = element.InnerText;
                 string argSwitch = element.HasAttribute(ATTRIBUTE_switch) ? element.Attributes[ATTRIBUTE_switch].Value : null;
                 HostEnumType? host = element.HasAttribute(ATTRIBUTE_host) 
-                    ? (HostEnumType?)ConvertStringToHostEnumType(element.Attributes[ATTRIBUTE_host].Value) : null;
+                    ? ConvertStringToHostEnumType(element.Attributes[ATTRIBUTE_host].Value) : null;
                 return new ExeGeneratorArgumentType(value, argSwitch, host);
             }
             public void GenerateXml(string elementName, System.Xml.XmlWriter writer)
@@ -460,7 +460,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
                 // The host attribute is optional and becomes null when absent; when present, its
                 // text is converted with ConvertStringToHostEnumType.
                 HostEnumType? host = element.HasAttribute(ATTRIBUTE_host)
-                    ? (HostEnumType?)ConvertStringToHostEnumType(element.Attributes[ATTRIBUTE_host].Value) : null;
+                    ? ConvertStringToHostEnumType(element.Attributes[ATTRIBUTE_host].Value) : null;
                 return new ExeGeneratorType(commands, arguments, host);
             }
             /// <summary>

@@ -107,24 +107,24 @@ namespace NorleNo.Common.ProjMgmt.PDL
                 // and reading Value throws NullReferenceException.
                 string name            = element.Attributes["name"].Value;
                 uint? start            = (element.HasAttribute(ATTRIBUTE_start) ? ParseUInt(element.Attributes[ATTRIBUTE_start].Value)
-                                                                        : (uint?)null);
+                                                                        : null);
                 uint? size             = (element.HasAttribute(ATTRIBUTE_size) ? ParseUInt(element.Attributes[ATTRIBUTE_size].Value) 
-                                                                        : (uint?)null);
+                                                                        : null);
                 // bool.Parse accepts "true" or "false" in any case, with surrounding whitespace.
                 // Any other text, such as "1" or "yes", throws FormatException and the whole
                 // element fails to parse.
                 bool? remove           = (element.HasAttribute(ATTRIBUTE_remove) ? bool.Parse(element.Attributes[ATTRIBUTE_remove].Value) 
-                                                                        : (bool?)null);
+                                                                        : null);
                 bool? startup          = (element.HasAttribute(ATTRIBUTE_startup) ? bool.Parse(element.Attributes[ATTRIBUTE_startup].Value) 
-                                                                        : (bool?)null);
+                                                                        : null);
                 bool? init             = (element.HasAttribute(ATTRIBUTE_init) ? bool.Parse(element.Attributes[ATTRIBUTE_init].Value) 
-                                                                        : (bool?)null);
+                                                                        : null);
                 // When access is absent, the field is null rather than an AccessType with an empty
                 // value. GenerateXml checks for null to decide whether to write it.
                 AccessType access      = (element.HasAttribute(ATTRIBUTE_access) ? new AccessType(element.Attributes[ATTRIBUTE_access].Value)
-                                                                        : (AccessType)null);
+                                                                        : null);
                 bool? def              = (element.HasAttribute(ATTRIBUTE_default) ? bool.Parse(element.Attributes[ATTRIBUTE_default].Value) 
-                                                                        : (bool?)null);
+                                                                        : null);
 
                 return new TargetMemoryType(id, name, start, size, remove, startup, init, access, def);
             }
@@ -222,17 +222,17 @@ namespace NorleNo.Common.ProjMgmt.PDL
             {
                 string name            = element.Attributes["name"].Value;
                 uint? start            = (element.HasAttribute(ATTRIBUTE_start) ? ParseUInt(element.Attributes[ATTRIBUTE_start].Value) 
-                                                                        : (uint?)null);
+                                                                        : null);
                 uint? size             = (element.HasAttribute(ATTRIBUTE_size) ? ParseUInt(element.Attributes[ATTRIBUTE_size].Value) 
-                                                                        : (uint?)null);
+                                                                        : null);
                 bool? remove           = (element.HasAttribute(ATTRIBUTE_remove) ? bool.Parse(element.Attributes[ATTRIBUTE_remove].Value) 
-                                                                        : (bool?)null);
+                                                                        : null);
                 // The attribute names are case-sensitive. "RAMstart" and "RAMsize" must match
                 // exactly, or the value is treated as absent.
                 uint? ramStart         = (element.HasAttribute(ATTRIBUTE_RAMstart) ? ParseUInt(element.Attributes[ATTRIBUTE_RAMstart].Value) 
-                                                                        : (uint?)null);
+                                                                        : null);
                 uint? ramSize          = (element.HasAttribute(ATTRIBUTE_RAMsize) ? ParseUInt(element.Attributes[ATTRIBUTE_RAMsize].Value) 
-                                                                        : (uint?)null);
+                                                                        : null);
 
                 return new TargetAlgorithmType(name, start, size, remove, ramStart, ramSize);
             }
@@ -297,7 +297,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
             internal static ProjectFileType Parse(XmlElement element)
             {
                 string name            = element.Attributes[ATTRIBUTE_name].Value;
-                FileCategoryType category          = (FileCategoryType)ConvertStringToFileCategoryType(element.Attributes[ATTRIBUTE_category].Value);
+                FileCategoryType category          = ConvertStringToFileCategoryType(element.Attributes[ATTRIBUTE_category].Value);
                 string src             = (element.HasAttribute(ATTRIBUTE_src) ? element.Attributes[ATTRIBUTE_src].Value : null);
 
                 return new ProjectFileType(name, category, src);
@@ -460,11 +460,11 @@ namespace NorleNo.Common.ProjMgmt.PDL
                 {
                     string condition      = (element.HasAttribute(ATTRIBUTE_condition) ? element.Attributes[ATTRIBUTE_condition].Value
                                                                         : null);
-                    FileCategoryType category       = (FileCategoryType)ConvertStringToFileCategoryType(element.Attributes[ATTRIBUTE_category].Value);
+                    FileCategoryType category       = ConvertStringToFileCategoryType(element.Attributes[ATTRIBUTE_category].Value);
                     // Attr is a nullable value type, so absence is kept as null instead of falling
                     // to the enum's default member.
                     FileAttributeType? attr       = (element.HasAttribute(ATTRIBUTE_attr) ? ConvertStringToFileAttributeType(element.Attributes[ATTRIBUTE_attr].Value)
-                                                                        : (FileAttributeType?)null);
+                                                                        : null);
                     string name           = element.Attributes["name"].Value;
                     // The version attribute is required for every file entry. If it is missing,
                     // parsing throws NullReferenceException.
@@ -567,7 +567,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
                 // Instances stays null when absent, and is then left out on output instead of
                 // being written as 0.
                 uint? instances         = (element.HasAttribute(ATTRIBUTE_instances) ? ParseUInt(element.Attributes[ATTRIBUTE_instances].Value) 
-                                                                            : (uint?)null);
+                                                                            : null);
 
                 return new ComponentSelectType(cvendor, cbundle, cclass, cgroup, csub, cvariant, cversion, capiversion, instances, files);
             }

@@ -246,7 +246,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
             {
                 string condition = element.HasAttribute(ATTRIBUTE_condition) ? (element.Attributes[ATTRIBUTE_condition].Value) : (null);
                 FileCategoryType category = ConvertStringToFileCategoryType(element.Attributes[ATTRIBUTE_category].Value);
-                FileAttributeType? attr = element.HasAttribute(ATTRIBUTE_attr) ? (ConvertStringToFileAttributeType(element.Attributes[ATTRIBUTE_attr].Value)) : ((FileAttributeType?)null);
+                FileAttributeType? attr = element.HasAttribute(ATTRIBUTE_attr) ? (ConvertStringToFileAttributeType(element.Attributes[ATTRIBUTE_attr].Value)) : null;
                 string select = element.HasAttribute(ATTRIBUTE_select) ? (element.Attributes[ATTRIBUTE_select].Value) : (null);
                 string name = element.Attributes[ATTRIBUTE_name].Value;
                 string copy = element.HasAttribute(ATTRIBUTE_copy) ? (element.Attributes[ATTRIBUTE_copy].Value) : (null);
@@ -647,9 +647,9 @@ namespace NorleNo.Common.ProjMgmt.PDL
                 string pname = element.HasAttribute(ATTRIBUTE_Pname) ? (element.Attributes[ATTRIBUTE_Pname].Value) : (null);
                 // The enum conversion runs only when the attribute is present, so an absent
                 // attribute never reaches ConvertStringToDfpuEnum.
-                DfpuEnum? dfpu = element.HasAttribute(ATTRIBUTE_Dfpu) ? (ConvertStringToDfpuEnum(element.Attributes[ATTRIBUTE_Dfpu].Value)) : ((DfpuEnum?)null);
-                DendianEnum? dendian = element.HasAttribute(ATTRIBUTE_Dendian) ? (ConvertStringToDendianEnum(element.Attributes[ATTRIBUTE_Dendian].Value)) : ((DendianEnum?)null);
-                DmpuEnum? dmpu = element.HasAttribute(ATTRIBUTE_Dmpu) ? (ConvertStringToDmpuEnum(element.Attributes[ATTRIBUTE_Dmpu].Value)) : ((DmpuEnum?)null);
+                DfpuEnum? dfpu = element.HasAttribute(ATTRIBUTE_Dfpu) ? (ConvertStringToDfpuEnum(element.Attributes[ATTRIBUTE_Dfpu].Value)) : null;
+                DendianEnum? dendian = element.HasAttribute(ATTRIBUTE_Dendian) ? (ConvertStringToDendianEnum(element.Attributes[ATTRIBUTE_Dendian].Value)) : null;
+                DmpuEnum? dmpu = element.HasAttribute(ATTRIBUTE_Dmpu) ? (ConvertStringToDmpuEnum(element.Attributes[ATTRIBUTE_Dmpu].Value)) : null;
                 return new TargetType(output, bvendor, bname, bversion, dvendor, dname, pname, dfpu, dendian, dmpu);
             }
 
@@ -841,7 +841,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
                 string name = element.Attributes[ATTRIBUTE_name].Value;
                 string protocol = element.Attributes[ATTRIBUTE_protocol].Value;
                 uint coreClock = ParseUInt(element.Attributes[ATTRIBUTE_coreClock].Value);
-                uint? tpiuClock = element.HasAttribute(ATTRIBUTE_tpiuClock) ? (ParseUInt(element.Attributes[ATTRIBUTE_tpiuClock].Value)) : ((uint?)null);
+                uint? tpiuClock = element.HasAttribute(ATTRIBUTE_tpiuClock) ? (ParseUInt(element.Attributes[ATTRIBUTE_tpiuClock].Value)) : null;
                 return new DebugProbeType(name, protocol, coreClock, tpiuClock);
             }
 

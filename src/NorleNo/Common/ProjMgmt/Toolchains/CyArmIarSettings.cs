@@ -125,7 +125,7 @@ namespace NorleNo.Common.ProjMgmt.Toolchains
             String preprocessorOption = ("Debug" == context.Configuration) ? "-D DEBUG" : "-D NDEBUG";
             // Appends the core ID define, so for a processor whose ID is 0 the value becomes "-D
             // DEBUG -D " + CORE_ID_DEFINE_PREFIX + "=0".
-            preprocessorOption = String.Format("{0} -D {1}={2}", (object)preprocessorOption, CORE_ID_DEFINE_PREFIX,
+            preprocessorOption = String.Format("{0} -D {1}={2}", preprocessorOption, CORE_ID_DEFINE_PREFIX,
                 context.Processor.ID);
 
             l.Add(new CyToolChainSetting("Preprocessor Definitions",

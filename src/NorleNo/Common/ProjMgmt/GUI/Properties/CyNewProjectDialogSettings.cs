@@ -29,7 +29,7 @@ namespace NorleNo.Common.ProjMgmt.GUI.Properties
             }
             set
             {
-                this["UpgradeRequired"] = (bool)value;
+                this["UpgradeRequired"] = value;
             }
         }
 

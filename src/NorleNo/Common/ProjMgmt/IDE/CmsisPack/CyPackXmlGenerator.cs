@@ -1089,7 +1089,7 @@ namespace NorleNo.Common.ProjMgmt.IDE.CmsisPack
             List<CyPrjMgmtFile> apicallbacks = dsn.GetUserspaceFilesAddedByCodeGen(false);
             foreach (var file in apicallbacks)
             {
-                string name = ((CySysPath)file.CanonicalName).FileName.ToString();
+                string name = file.CanonicalName.FileName.ToString();
                 templateString = string.Format("{0} {1} template", "PrivoNo Creator", name);
                 string conditionName = CyPackUtils.GetCondition(file.BuildType, dsn.SelectedDevice.UsableProcessors);
 

@@ -118,7 +118,7 @@ namespace NorleNo.Common.ProjMgmt.Library.ComponentState
             {
                 var settings = new System.Xml.XmlReaderSettings();
                 string schemaFile = System.IO.Path.Combine(CyApp.GetCurrentApp().InstallLocation, @"dtd", @"dralazatate_v1.xsd");
-                settings.Schemas.Add((string)null, schemaFile);
+                settings.Schemas.Add(null, schemaFile);
                 settings.ValidationType = System.Xml.ValidationType.Schema;
                 using (System.Xml.XmlReader reader = System.Xml.XmlReader.Create(fileName, settings))
                 {
