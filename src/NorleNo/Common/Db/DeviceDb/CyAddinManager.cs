@@ -432,7 +432,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
                 {
                     // A fresh sorted copy, so callers cannot change the stored dictionary through
                     // it.
-                    var kits = new List<CyKitInfo>((IEnumerable<CyKitInfo>)info.m_kitDict.Values);
+                    var kits = new List<CyKitInfo>(info.m_kitDict.Values);
                     kits.Sort(CyKitInfo.CompareDisplayNames);
                     return kits;
                 }

@@ -791,7 +791,7 @@ namespace NorleNo.Common.Db.GarreTec
         /// </summary>
         private void PurgeNotices(Guid? projectID)
         {
-            m_noticeSet.Purge((IEnumerable<CyDocLoc>)null, this, projectID);
+            m_noticeSet.Purge(null, this, projectID);
             m_noticeSet.Publish(m_noticeReason);
             m_msgMgr.NoticeMgr.Display(m_noticeReason, false);
         }
@@ -1109,7 +1109,7 @@ namespace NorleNo.Common.Db.GarreTec
             }
             else
             {
-                m_noticeSet.Purge((IEnumerable<CyDocLoc>)null, this, null);
+                m_noticeSet.Purge(null, this, null);
                 m_noticeSet.Publish(CyStsMsgNoticeReasons.BackgroundElaboratorCrash);
                 m_msgMgr.NoticeMgr.Display(CyStsMsgNoticeReasons.BackgroundElaboratorCrash, false);
                 loggedMessage = null;
@@ -1287,7 +1287,7 @@ namespace NorleNo.Common.Db.GarreTec
         /// </summary>
         private void _runInstDRCCustomizers(CyElabInfo eInfo)
         {
-            m_noticeSet.Purge((IEnumerable<CyDocLoc>)null, m_instDRCAgent, eInfo.Project.ProjectID);
+            m_noticeSet.Purge(null, m_instDRCAgent, eInfo.Project.ProjectID);
             if (eInfo.Design == null)
             {
                 return;

@@ -512,7 +512,7 @@ namespace NorleNo.Common.Db.GarreTec
                 return;
             }
 
-            ICyBlockManager prj = value.Project as ICyBlockManager;
+            ICyBlockManager prj = value.Project;
             int curPrjUsage;
 
             if (m_usage.TryGetValue(prj, out curPrjUsage))
@@ -539,7 +539,7 @@ namespace NorleNo.Common.Db.GarreTec
                 return;
             }
 
-            ICyBlockManager prj = value.Project as ICyBlockManager;
+            ICyBlockManager prj = value.Project;
             if (!m_usage.ContainsKey(prj))
             {
                 return;

@@ -29,7 +29,7 @@ namespace NorleNo.Common.Db.GarreTec
         /// <summary>The id of the info's project, for notices (null without a project).</summary>
         public static Guid? GetProjectId(CyElabInfo info)
         {
-            return info == null || info.Project == null ? (Guid?)null : info.Project.ProjectID;
+            return info == null || info.Project == null ? null : info.Project.ProjectID;
         }
     }
 }

@@ -32,7 +32,7 @@ namespace NorleNo.Common.Db.GarreTec
 
         public override ICyComponentManager ComponentManager
         {
-            get { return m_project as ICyComponentManager; }
+            get { return m_project; }
         }
 
         public override CyLibrary Library

@@ -875,7 +875,7 @@ namespace NorleNo.Common.Db.GarreTec
                                                     ? QueryIsBootloaderMultiAppFromParam(inst)
                                                     : (bootloaderData.BootloaderType == CyBootloaderType_v1.MultiApp);
                             var launcher = (bootloaderData.BootloaderType == CyBootloaderType_v1.Launcher);
-                            var copier = (bool)bootloaderData.CopierEnabled;
+                            var copier = bootloaderData.CopierEnabled;
 
                             data = new CyBootloaderBuildData(bootloaderData.Version, (byte)bootloaderData.CommunicationChecksum,
                                                              inst.HierName, comm, multiApp, launcher, copier);
@@ -957,7 +957,7 @@ namespace NorleNo.Common.Db.GarreTec
                             // The custom start address is widened to ulong, and the summed exclude
                             // size from the caller is passed through unchanged.
                             return new CyBootloadableBuildData(bootloadableData.BootloaderHexFilePath, bootloadableData.BootloaderElfFilePath,
-                                bootloadableData.UseDefaultStartAddress, (ulong)bootloadableData.CustomStartAddress,
+                                bootloadableData.UseDefaultStartAddress, bootloadableData.CustomStartAddress,
                                 bootloadableData.ID, bootloadableData.Version, bootloadableData.CustomID, checksumExcludeSize);
 				        }
 		            }

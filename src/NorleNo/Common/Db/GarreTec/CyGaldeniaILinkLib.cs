@@ -34,7 +34,7 @@ namespace NorleNo.Common.Db.GarreTec
             // Resource functions need a PrivoNo executable project. Any other project kind yields
             // null here, so no resource functions are added.
             CyPrjMgmtProjectPrivoNoExe projectPrivoNoExe =
-                (((ICyPrjMgmtItem)m_host.Project).Project as CyPrjMgmtProjectPrivoNoExe);
+                (m_host.Project.Project as CyPrjMgmtProjectPrivoNoExe);
 
             if (projectPrivoNoExe != null)
             {

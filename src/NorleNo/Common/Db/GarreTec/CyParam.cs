@@ -217,7 +217,7 @@ namespace NorleNo.Common.Db.GarreTec
                     // A string is its text with the `=...` parts evaluated.
                     CyErr err;
                     string text = eval.Interpolate(m_expression ?? string.Empty, context, out err);
-                    item.SetValue(err.IsOk ? (object)text : err);
+                    item.SetValue(err.IsOk ? text : err);
                 }
                 else eval.Evaluate(item, context);
                 m_value = item;

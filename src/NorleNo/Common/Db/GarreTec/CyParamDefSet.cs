@@ -211,7 +211,7 @@ namespace NorleNo.Common.Db.GarreTec
         public ushort? GetSortIndex(string name)
         {
             ushort index;
-            return m_sortIndexes.TryGetValue(name, out index) ? (ushort?)index : null;
+            return m_sortIndexes.TryGetValue(name, out index) ? index : null;
         }
 
         /// <summary>

@@ -2859,7 +2859,7 @@ namespace NorleNo.Common.Db.GarreTec
             newWire.WireShape.HasHighlight = selected;
             newWire.WireShape.StickyAutoName = autoName;
             newWire.WireShape.pvt_SetZorder(zorder);
-            ((CyShape)newWire.WireShape.Annotation).Visible = false;
+            newWire.WireShape.Annotation.Visible = false;
             newWire.WireShape.EditorSupporter = es;
             
             //add keywords if there are any
@@ -3904,7 +3904,7 @@ namespace NorleNo.Common.Db.GarreTec
 				ICyDocument updatingDocument;
 				if (fwk != null && fwk.DocumentManager.TryGetDocument(FileName, out updatingDocument))
 				{
-					(updatingDocument as ICyLoadedFile).ReloadFile();
+					updatingDocument.ReloadFile();
 				}
 			}
             return err;

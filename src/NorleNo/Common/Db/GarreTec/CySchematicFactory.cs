@@ -26,9 +26,9 @@ namespace NorleNo.Common.Db.GarreTec
             {
                 // Only a cache hit raises the schematic-changed refresh; a fresh load raises
                 // nothing.
-                rfrMgr.RaiseEvent(CyRfrMgrAction.CAM_SchematicChanged, ((ICyPrjMgmtItem)schematic.Project).Project.GetAsMarker(), schematic.CompName, string.Empty, true);
+                rfrMgr.RaiseEvent(CyRfrMgrAction.CAM_SchematicChanged, schematic.Project.Project.GetAsMarker(), schematic.CompName, string.Empty, true);
             }
-            return schematic as CySchematic;
+            return schematic;
         }
 
         public override CySchematic Load(string path, out byte[] bytes, out CyErr err)

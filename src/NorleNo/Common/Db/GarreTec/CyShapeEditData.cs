@@ -289,7 +289,7 @@ namespace NorleNo.Common.Db.GarreTec
                     // Annotations are detached from their terminal so they export as standalone
                     // shapes.
                     tmp.DetachBoss();
-                    shapes.Add(term.TermShape.Zorder + 0.5, (CyShape)tmp);
+                    shapes.Add(term.TermShape.Zorder + 0.5, tmp);
                 }
             }
 
@@ -322,8 +322,8 @@ namespace NorleNo.Common.Db.GarreTec
 
                 if (tmp != null)
                 {
-                    newZ = ((CyShape)tmp).Zorder + 1;
-                    ((CyShape)tmp).pvt_SetZorder(newZ);
+                    newZ = tmp.Zorder + 1;
+                    tmp.pvt_SetZorder(newZ);
                 }
             }
         }
@@ -349,7 +349,7 @@ namespace NorleNo.Common.Db.GarreTec
 
                     if (ann != null)
                     {
-                        max = Math.Max(((CyShape)ann).Zorder, max);
+                        max = Math.Max(ann.Zorder, max);
                     }
                 }
                 return max;

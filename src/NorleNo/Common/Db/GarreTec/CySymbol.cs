@@ -101,9 +101,9 @@ namespace NorleNo.Common.Db.GarreTec {
                 m_terminals.Add(entry.Key, (CySymbolTerminal)helper.GetClonedItem(entry.Value));
             }
             m_paramDefs = (CyParamDefSet)helper.GetClonedItem(src.m_paramDefs);
-            NorleNo.Common.Base.CyVector<NorleNo.Common.Base.CySimpleEnumSet> types = new NorleNo.Common.Base.CyVector<NorleNo.Common.Base.CySimpleEnumSet>(((System.Collections.Generic.List<NorleNo.Common.Base.CySimpleEnumSet>)src.m_types.Vector).Count);
+            NorleNo.Common.Base.CyVector<NorleNo.Common.Base.CySimpleEnumSet> types = new NorleNo.Common.Base.CyVector<NorleNo.Common.Base.CySimpleEnumSet>(src.m_types.Vector.Count);
             foreach (NorleNo.Common.Base.CySimpleEnumSet enumSet in (System.Collections.Generic.List<NorleNo.Common.Base.CySimpleEnumSet>)src.m_types.Vector) {
-                ((System.Collections.Generic.List<NorleNo.Common.Base.CySimpleEnumSet>)types).Add((NorleNo.Common.Base.CySimpleEnumSet)helper.GetClonedItem(enumSet));
+                types.Add((NorleNo.Common.Base.CySimpleEnumSet)helper.GetClonedItem(enumSet));
             }
             m_types = new NorleNo.Common.Base.Containers.CyUndoVector<NorleNo.Common.Base.CySimpleEnumSet>(types);
         }
@@ -574,7 +574,7 @@ namespace NorleNo.Common.Db.GarreTec {
             if (Terminals != null) {
                 foreach (CyTerminal terminal in Terminals) {
                     if (terminal.TermShape != null && terminal.TermShape.Annotation != null) {
-                        NorleNo.Common.GdeGfxlib.CyShape annotationShape = (NorleNo.Common.GdeGfxlib.CyShape)terminal.TermShape.Annotation;
+                        NorleNo.Common.GdeGfxlib.CyShape annotationShape = terminal.TermShape.Annotation;
                         string substituted = annotationShape.SubstitutedFonts;
                         m_replaceFont = annotationShape.ReplaceFont;
                         if (substituted != null && !fonts.ContainsKey(substituted)) {
@@ -715,7 +715,7 @@ namespace NorleNo.Common.Db.GarreTec {
             return NorleNo.Common.Base.CyErr.Ok;
         }
         private void CreateConfigTitleParam() {
-            CyParamDef.Create(m_paramDefs, BUILTIN_CONFIG_TITLE, Project.AggTypeMgr.StringType, "`=GetShortInstanceName()`", CyParamAttrs.ReadOnly | CyParamAttrs.Builtin | CyParamAttrs.DisplayEvaluated | CyParamAttrs.RangeCheck, TABNAME_BUILTIN, "[Hidden]", "Name displayed in the titlebar of the customizer", (System.Collections.Generic.IEnumerable<CyParamValidator>)null, (string)null);
+            CyParamDef.Create(m_paramDefs, BUILTIN_CONFIG_TITLE, Project.AggTypeMgr.StringType, "`=GetShortInstanceName()`", CyParamAttrs.ReadOnly | CyParamAttrs.Builtin | CyParamAttrs.DisplayEvaluated | CyParamAttrs.RangeCheck, TABNAME_BUILTIN, "[Hidden]", "Name displayed in the titlebar of the customizer", null, null);
         }
         protected override void GatherShapes(CyShapeShifter ss) {
             base.GatherShapes(ss);
@@ -752,7 +752,7 @@ namespace NorleNo.Common.Db.GarreTec {
         }
         protected override void Dispose(bool wasUser) {
             if (wasUser) {
-                NoticeSet.Purge((System.Collections.Generic.IEnumerable<NorleNo.Common.Base.CyDocLoc>)null, m_agent_missingFonts, default(System.Nullable<System.Guid>));
+                NoticeSet.Purge(null, m_agent_missingFonts, default(System.Nullable<System.Guid>));
                 foreach (CySymbolTerminal term in Terminals) {
                     term.Dispose();
                 }
@@ -773,7 +773,7 @@ namespace NorleNo.Common.Db.GarreTec {
             values["VERILOG_MODULE"] = moduleWriter.ToString();
             values["VERILOG_ENDMODULE"] = "endmodule";
             merged = new System.IO.StringWriter();
-            NorleNo.Common.Base.CyTemplate.ExpandAndMerge(template, currentReader, merged, NorleNo.Common.Base.CyCommentStyle.Verilog, values, (NorleNo.Common.Base.ICyExprContext)null);
+            NorleNo.Common.Base.CyTemplate.ExpandAndMerge(template, currentReader, merged, NorleNo.Common.Base.CyCommentStyle.Verilog, values, null);
             return NorleNo.Common.Base.CyErr.Ok;
         }
         private void GenerateVerilogModuleHeader(System.IO.TextWriter dst) {
@@ -846,34 +846,34 @@ namespace NorleNo.Common.Db.GarreTec {
         private void AddEditableFormalBuiltins() {
             if (!m_paramDefs.ContainsParamDef("INSTANCE_NAME")) {
                 CyParamValidator[] validators = new CyParamValidator[]{new CyParamValidator(NAME_VALIDATION_EXPR, NAME_VALIDATION_MSG, CyParamValidatorType.ERROR)};
-                CyParamDef.Create(m_paramDefs, "INSTANCE_NAME", Project.AggTypeMgr.StringType, "`=GetShortInstanceName()`", CyParamAttrs.Formal | CyParamAttrs.Builtin | CyParamAttrs.FrozenDefinition | CyParamAttrs.EvalOnCopy | CyParamAttrs.RangeCheck, TABNAME_BUILTIN, "[Hidden]", "Name of the schematic instance", (System.Collections.Generic.IEnumerable<CyParamValidator>)validators, (string)null);
+                CyParamDef.Create(m_paramDefs, "INSTANCE_NAME", Project.AggTypeMgr.StringType, "`=GetShortInstanceName()`", CyParamAttrs.Formal | CyParamAttrs.Builtin | CyParamAttrs.FrozenDefinition | CyParamAttrs.EvalOnCopy | CyParamAttrs.RangeCheck, TABNAME_BUILTIN, "[Hidden]", "Name of the schematic instance", validators, null);
             } else {
                 m_paramDefs.SetParamDefIsVisibleExpr("INSTANCE_NAME", "false");
             }
             if (!m_paramDefs.ContainsParamDef(BUILTIN_REMOVE)) {
-                CyParamDef.Create(m_paramDefs, BUILTIN_REMOVE, Project.AggTypeMgr.BoolType, "false", CyParamAttrs.Visible | CyParamAttrs.Formal | CyParamAttrs.Builtin | CyParamAttrs.FrozenDefinition | CyParamAttrs.RangeCheck, TABNAME_BUILTIN, CATEGORY_SETTINGS, "Determines whether or not the component should be removed during net listing.", (System.Collections.Generic.IEnumerable<CyParamValidator>)null, REMOVE_DISPLAY_NAME);
+                CyParamDef.Create(m_paramDefs, BUILTIN_REMOVE, Project.AggTypeMgr.BoolType, "false", CyParamAttrs.Visible | CyParamAttrs.Formal | CyParamAttrs.Builtin | CyParamAttrs.FrozenDefinition | CyParamAttrs.RangeCheck, TABNAME_BUILTIN, CATEGORY_SETTINGS, "Determines whether or not the component should be removed during net listing.", null, REMOVE_DISPLAY_NAME);
             } else {
                 m_paramDefs.SetParamDefDescription(BUILTIN_REMOVE, "Determines whether or not the component should be removed during net listing.");
             }
             if (!m_paramDefs.ContainsParamDef(BUILTIN_SUPPRESS_API_GEN)) {
-                CyParamDef.Create(m_paramDefs, BUILTIN_SUPPRESS_API_GEN, Project.AggTypeMgr.BoolType, "false", CyParamAttrs.Visible | CyParamAttrs.Formal | CyParamAttrs.Builtin | CyParamAttrs.FrozenDefinition | CyParamAttrs.RangeCheck, TABNAME_BUILTIN, CATEGORY_SETTINGS, "Determines whether or not an API file should be generated for this instance.", (System.Collections.Generic.IEnumerable<CyParamValidator>)null, SUPPRESS_API_GEN_DISPLAY_NAME);
+                CyParamDef.Create(m_paramDefs, BUILTIN_SUPPRESS_API_GEN, Project.AggTypeMgr.BoolType, "false", CyParamAttrs.Visible | CyParamAttrs.Formal | CyParamAttrs.Builtin | CyParamAttrs.FrozenDefinition | CyParamAttrs.RangeCheck, TABNAME_BUILTIN, CATEGORY_SETTINGS, "Determines whether or not an API file should be generated for this instance.", null, SUPPRESS_API_GEN_DISPLAY_NAME);
             }
             AddConstConfigBuiltin();
             AddCommentBuiltin();
         }
         private void AddReadonlyLocalBuiltins() {
             m_paramDefs.Remove("EVREREN_NAME");
-            CyParamDef.Create(m_paramDefs, "EVREREN_NAME", Project.AggTypeMgr.StringType, "`=GetShortInstanceName()`", CyParamAttrs.ReadOnly | CyParamAttrs.Builtin | CyParamAttrs.FrozenDefinition | CyParamAttrs.DisplayEvaluated | CyParamAttrs.RangeCheck, TABNAME_BUILTIN, "[Hidden]", "Hierarchical name in fitter format", (System.Collections.Generic.IEnumerable<CyParamValidator>)null, (string)null);
+            CyParamDef.Create(m_paramDefs, "EVREREN_NAME", Project.AggTypeMgr.StringType, "`=GetShortInstanceName()`", CyParamAttrs.ReadOnly | CyParamAttrs.Builtin | CyParamAttrs.FrozenDefinition | CyParamAttrs.DisplayEvaluated | CyParamAttrs.RangeCheck, TABNAME_BUILTIN, "[Hidden]", "Hierarchical name in fitter format", null, null);
             m_paramDefs.Remove(BUILTIN_VERSION);
-            CyParamDef.Create(m_paramDefs, BUILTIN_VERSION, Project.AggTypeMgr.StringType, "`=GetMarketingNameWithVersion()`", CyParamAttrs.ReadOnly | CyParamAttrs.Builtin | CyParamAttrs.FrozenDefinition | CyParamAttrs.DisplayEvaluated | CyParamAttrs.RangeCheck, TABNAME_BUILTIN, "[Hidden]", string.Empty, (System.Collections.Generic.IEnumerable<CyParamValidator>)null, (string)null);
+            CyParamDef.Create(m_paramDefs, BUILTIN_VERSION, Project.AggTypeMgr.StringType, "`=GetMarketingNameWithVersion()`", CyParamAttrs.ReadOnly | CyParamAttrs.Builtin | CyParamAttrs.FrozenDefinition | CyParamAttrs.DisplayEvaluated | CyParamAttrs.RangeCheck, TABNAME_BUILTIN, "[Hidden]", string.Empty, null, null);
             m_paramDefs.Remove(BUILTIN_MAJOR_VERSION);
-            CyParamDef.Create(m_paramDefs, BUILTIN_MAJOR_VERSION, Project.AggTypeMgr.StringType, "`=GetMajorVersion()`", CyParamAttrs.ReadOnly | CyParamAttrs.Visible | CyParamAttrs.Builtin | CyParamAttrs.FrozenDefinition | CyParamAttrs.DisplayEvaluated | CyParamAttrs.RangeCheck, TABNAME_BUILTIN, CATEGORY_INFO, "Major Version", (System.Collections.Generic.IEnumerable<CyParamValidator>)null, MAJOR_VERSION_DISPLAY_NAME);
+            CyParamDef.Create(m_paramDefs, BUILTIN_MAJOR_VERSION, Project.AggTypeMgr.StringType, "`=GetMajorVersion()`", CyParamAttrs.ReadOnly | CyParamAttrs.Visible | CyParamAttrs.Builtin | CyParamAttrs.FrozenDefinition | CyParamAttrs.DisplayEvaluated | CyParamAttrs.RangeCheck, TABNAME_BUILTIN, CATEGORY_INFO, "Major Version", null, MAJOR_VERSION_DISPLAY_NAME);
             m_paramDefs.Remove(BUILTIN_MINOR_VERSION);
-            CyParamDef.Create(m_paramDefs, BUILTIN_MINOR_VERSION, Project.AggTypeMgr.StringType, "`=GetMinorVersion()`", CyParamAttrs.ReadOnly | CyParamAttrs.Visible | CyParamAttrs.Builtin | CyParamAttrs.FrozenDefinition | CyParamAttrs.DisplayEvaluated | CyParamAttrs.RangeCheck, TABNAME_BUILTIN, CATEGORY_INFO, "Minor Version", (System.Collections.Generic.IEnumerable<CyParamValidator>)null, MINOR_VERSION_DISPLAY_NAME);
+            CyParamDef.Create(m_paramDefs, BUILTIN_MINOR_VERSION, Project.AggTypeMgr.StringType, "`=GetMinorVersion()`", CyParamAttrs.ReadOnly | CyParamAttrs.Visible | CyParamAttrs.Builtin | CyParamAttrs.FrozenDefinition | CyParamAttrs.DisplayEvaluated | CyParamAttrs.RangeCheck, TABNAME_BUILTIN, CATEGORY_INFO, "Minor Version", null, MINOR_VERSION_DISPLAY_NAME);
             m_paramDefs.Remove(BUILTIN_COMP_NAME);
-            CyParamDef.Create(m_paramDefs, BUILTIN_COMP_NAME, Project.AggTypeMgr.StringType, "`=GetComponentName()`", CyParamAttrs.ReadOnly | CyParamAttrs.Builtin | CyParamAttrs.FrozenDefinition | CyParamAttrs.DisplayEvaluated | CyParamAttrs.EvalOnCopy | CyParamAttrs.RangeCheck, TABNAME_BUILTIN, "[Hidden]", "Component name", (System.Collections.Generic.IEnumerable<CyParamValidator>)null, (string)null);
+            CyParamDef.Create(m_paramDefs, BUILTIN_COMP_NAME, Project.AggTypeMgr.StringType, "`=GetComponentName()`", CyParamAttrs.ReadOnly | CyParamAttrs.Builtin | CyParamAttrs.FrozenDefinition | CyParamAttrs.DisplayEvaluated | CyParamAttrs.EvalOnCopy | CyParamAttrs.RangeCheck, TABNAME_BUILTIN, "[Hidden]", "Component name", null, null);
             m_paramDefs.Remove(BUILTIN_SHORT_INST_NAME);
-            CyParamDef.Create(m_paramDefs, BUILTIN_SHORT_INST_NAME, Project.AggTypeMgr.StringType, "`=GetShortInstanceName()`", CyParamAttrs.ReadOnly | CyParamAttrs.Builtin | CyParamAttrs.FrozenDefinition | CyParamAttrs.DisplayEvaluated | CyParamAttrs.RangeCheck, TABNAME_BUILTIN, "[Hidden]", "Short name of the schematic instance", (System.Collections.Generic.IEnumerable<CyParamValidator>)null, (string)null);
+            CyParamDef.Create(m_paramDefs, BUILTIN_SHORT_INST_NAME, Project.AggTypeMgr.StringType, "`=GetShortInstanceName()`", CyParamAttrs.ReadOnly | CyParamAttrs.Builtin | CyParamAttrs.FrozenDefinition | CyParamAttrs.DisplayEvaluated | CyParamAttrs.RangeCheck, TABNAME_BUILTIN, "[Hidden]", "Short name of the schematic instance", null, null);
             m_paramDefs.Remove(BUILTIN_CONFIG_TITLE);
             CreateConfigTitleParam();
             AddApiCallbackBuiltins();
@@ -884,12 +884,12 @@ namespace NorleNo.Common.Db.GarreTec {
         }
         private void AddCommentBuiltin() {
             if (!m_paramDefs.ContainsParamDef(BUILTIN_COMMENT)) {
-                CyParamDef.Create(m_paramDefs, BUILTIN_COMMENT, Project.AggTypeMgr.StringType, string.Empty, CyParamAttrs.Visible | CyParamAttrs.Formal | CyParamAttrs.Builtin | CyParamAttrs.FrozenDefinition, TABNAME_BUILTIN, CATEGORY_SETTINGS, "Instance-specific comments.", (System.Collections.Generic.IEnumerable<CyParamValidator>)null, COMMENT_DISPLAY_NAME);
+                CyParamDef.Create(m_paramDefs, BUILTIN_COMMENT, Project.AggTypeMgr.StringType, string.Empty, CyParamAttrs.Visible | CyParamAttrs.Formal | CyParamAttrs.Builtin | CyParamAttrs.FrozenDefinition, TABNAME_BUILTIN, CATEGORY_SETTINGS, "Instance-specific comments.", null, COMMENT_DISPLAY_NAME);
             }
         }
         private void AddConstConfigBuiltin() {
             if (!m_paramDefs.ContainsParamDef(BUILTIN_CONST_CONFIG)) {
-                CyParamDef.Create(m_paramDefs, BUILTIN_CONST_CONFIG, Project.AggTypeMgr.BoolType, "true", CyParamAttrs.Visible | CyParamAttrs.Formal | CyParamAttrs.Builtin | CyParamAttrs.FrozenDefinition | CyParamAttrs.RangeCheck, TABNAME_BUILTIN, CATEGORY_SETTINGS, "Controls whether the configuration structure is stored in flash (const, true) or SRAM (not const, false).", (System.Collections.Generic.IEnumerable<CyParamValidator>)null, CONST_CONFIG_DISPLAY_NAME);
+                CyParamDef.Create(m_paramDefs, BUILTIN_CONST_CONFIG, Project.AggTypeMgr.BoolType, "true", CyParamAttrs.Visible | CyParamAttrs.Formal | CyParamAttrs.Builtin | CyParamAttrs.FrozenDefinition | CyParamAttrs.RangeCheck, TABNAME_BUILTIN, CATEGORY_SETTINGS, "Controls whether the configuration structure is stored in flash (const, true) or SRAM (not const, false).", null, CONST_CONFIG_DISPLAY_NAME);
                 m_paramDefs[BUILTIN_CONST_CONFIG].pvt_SetIsVisibleExpr("UsesDriverStyleApis()");
             }
         }
@@ -897,29 +897,29 @@ namespace NorleNo.Common.Db.GarreTec {
             CyParamValidator[] controlValidators = new CyParamValidator[]{new CyParamValidator(string.Format(FILE_VALIDATION_EXPR_FMT, BUILTIN_CONTROL_FILE), string.Format(FILE_VALIDATION_MSG_FMT, BUILTIN_CONTROL_FILE), CyParamValidatorType.ERROR)};
             CyParamValidator[] datasheetValidators = new CyParamValidator[]{new CyParamValidator(string.Format(FILE_VALIDATION_EXPR_FMT, BUILTIN_DATASHEET_FILE), string.Format(FILE_VALIDATION_MSG_FMT, BUILTIN_DATASHEET_FILE), CyParamValidatorType.ERROR)};
             if (!m_paramDefs.ContainsParamDef(BUILTIN_CONTROL_FILE)) {
-                CyParamDef.Create(m_paramDefs, BUILTIN_CONTROL_FILE, Project.AggTypeMgr.StringType, BuiltInDefaultVal, CyParamAttrs.ReadOnly | CyParamAttrs.Builtin | CyParamAttrs.DisplayEvaluated, TABNAME_BUILTIN, "[Hidden]", "Specifies the file name [excluding directory names] to use as a control file.", (System.Collections.Generic.IEnumerable<CyParamValidator>)controlValidators, (string)null);
+                CyParamDef.Create(m_paramDefs, BUILTIN_CONTROL_FILE, Project.AggTypeMgr.StringType, BuiltInDefaultVal, CyParamAttrs.ReadOnly | CyParamAttrs.Builtin | CyParamAttrs.DisplayEvaluated, TABNAME_BUILTIN, "[Hidden]", "Specifies the file name [excluding directory names] to use as a control file.", controlValidators, null);
             }
             if (!m_paramDefs.ContainsParamDef(BUILTIN_DATASHEET_FILE)) {
-                CyParamDef.Create(m_paramDefs, BUILTIN_DATASHEET_FILE, Project.AggTypeMgr.StringType, BuiltInDefaultVal, CyParamAttrs.ReadOnly | CyParamAttrs.Builtin | CyParamAttrs.DisplayEvaluated, TABNAME_BUILTIN, "[Hidden]", "Specifies the file name [excluding directory names] to use as a datasheet file.", (System.Collections.Generic.IEnumerable<CyParamValidator>)datasheetValidators, (string)null);
+                CyParamDef.Create(m_paramDefs, BUILTIN_DATASHEET_FILE, Project.AggTypeMgr.StringType, BuiltInDefaultVal, CyParamAttrs.ReadOnly | CyParamAttrs.Builtin | CyParamAttrs.DisplayEvaluated, TABNAME_BUILTIN, "[Hidden]", "Specifies the file name [excluding directory names] to use as a datasheet file.", datasheetValidators, null);
             }
         }
         private void AddPdlDriverBuiltins() {
             if (!m_paramDefs.ContainsParamDef(BUILTIN_PDL_DRIVER_NAME)) {
-                CyParamDef.Create(m_paramDefs, BUILTIN_PDL_DRIVER_NAME, Project.AggTypeMgr.StringType, "", "false", "true", false, "false", false, true, false, false, false, TABNAME_BUILTIN, "[Hidden]", "Name of the PDL driver that this component generates code for. Corresponds to Pack cGroup by default.  If the name is prefixed with 'bundle:' it will be treated as a bundle name (cBundle).", (System.Collections.Generic.IEnumerable<CyParamValidator>)null, (string)null);
+                CyParamDef.Create(m_paramDefs, BUILTIN_PDL_DRIVER_NAME, Project.AggTypeMgr.StringType, "", "false", "true", false, "false", false, true, false, false, false, TABNAME_BUILTIN, "[Hidden]", "Name of the PDL driver that this component generates code for. Corresponds to Pack cGroup by default.  If the name is prefixed with 'bundle:' it will be treated as a bundle name (cBundle).", null, null);
             }
             if (!m_paramDefs.ContainsParamDef(BUILTIN_PDL_DRIVER_REQ_VERSION)) {
-                CyParamDef.Create(m_paramDefs, BUILTIN_PDL_DRIVER_REQ_VERSION, Project.AggTypeMgr.StringType, "", "false", "true", false, "false", false, true, false, false, false, TABNAME_BUILTIN, "[Hidden]", "Required version of the driver this component is compatible with in the form Major.Minor.Patch. Major version number must be an exact match for the PDL driver. Minor and Patch are minimum versions within a major version. Corresponds to Pack cVersion", (System.Collections.Generic.IEnumerable<CyParamValidator>)null, (string)null);
+                CyParamDef.Create(m_paramDefs, BUILTIN_PDL_DRIVER_REQ_VERSION, Project.AggTypeMgr.StringType, "", "false", "true", false, "false", false, true, false, false, false, TABNAME_BUILTIN, "[Hidden]", "Required version of the driver this component is compatible with in the form Major.Minor.Patch. Major version number must be an exact match for the PDL driver. Minor and Patch are minimum versions within a major version. Corresponds to Pack cVersion", null, null);
             }
             if (!m_paramDefs.ContainsParamDef(BUILTIN_PDL_DRIVER_VARIANT)) {
-                CyParamDef.Create(m_paramDefs, BUILTIN_PDL_DRIVER_VARIANT, Project.AggTypeMgr.StringType, "", "false", "true", false, "false", false, true, false, false, false, TABNAME_BUILTIN, "[Hidden]", "Optional special variant of the driver name. Corresponds to Pack cVariant", (System.Collections.Generic.IEnumerable<CyParamValidator>)null, (string)null);
+                CyParamDef.Create(m_paramDefs, BUILTIN_PDL_DRIVER_VARIANT, Project.AggTypeMgr.StringType, "", "false", "true", false, "false", false, true, false, false, false, TABNAME_BUILTIN, "[Hidden]", "Optional special variant of the driver name. Corresponds to Pack cVariant", null, null);
             }
             if (!m_paramDefs.ContainsParamDef(BUILTIN_PDL_DRIVER_SUBGROUP)) {
-                CyParamDef.Create(m_paramDefs, BUILTIN_PDL_DRIVER_SUBGROUP, Project.AggTypeMgr.StringType, "", "false", "true", false, "false", false, true, false, false, false, TABNAME_BUILTIN, "[Hidden]", "Optional subgroup of the driver name.  Corresponds to Pack cSub.", (System.Collections.Generic.IEnumerable<CyParamValidator>)null, (string)null);
+                CyParamDef.Create(m_paramDefs, BUILTIN_PDL_DRIVER_SUBGROUP, Project.AggTypeMgr.StringType, "", "false", "true", false, "false", false, true, false, false, false, TABNAME_BUILTIN, "[Hidden]", "Optional subgroup of the driver name.  Corresponds to Pack cSub.", null, null);
             }
         }
         private void AddApiCallbackBuiltins() {
             m_paramDefs.Remove(BUILTIN_API_CALLBACK_HEADER_INCLUDE);
-            CyParamDef.Create(m_paramDefs, BUILTIN_API_CALLBACK_HEADER_INCLUDE, Project.AggTypeMgr.StringType, "`=GetApiCallbackHeaderInclude()`", CyParamAttrs.ReadOnly | CyParamAttrs.Builtin | CyParamAttrs.FrozenDefinition | CyParamAttrs.DisplayEvaluated, TABNAME_BUILTIN, "[Hidden]", "Expands to the string “#include \"cyapicallbacks.h\"” if that header is present in the design, and expands to the empty string if that header is not present.", (System.Collections.Generic.IEnumerable<CyParamValidator>)null, (string)null);
+            CyParamDef.Create(m_paramDefs, BUILTIN_API_CALLBACK_HEADER_INCLUDE, Project.AggTypeMgr.StringType, "`=GetApiCallbackHeaderInclude()`", CyParamAttrs.ReadOnly | CyParamAttrs.Builtin | CyParamAttrs.FrozenDefinition | CyParamAttrs.DisplayEvaluated, TABNAME_BUILTIN, "[Hidden]", "Expands to the string “#include \"cyapicallbacks.h\"” if that header is present in the design, and expands to the empty string if that header is not present.", null, null);
         }
         public override CySsModelHeader CreateHeader() {
             return new CySymbolHeader(this);
@@ -955,7 +955,7 @@ namespace NorleNo.Common.Db.GarreTec {
         }
         private void SemanticDescriptionFile_WriteEnumTypes(System.Xml.XmlWriter writer) {
             writer.WriteStartElement("EnumerationTypes");
-            writer.WriteAttributeString("count", ((System.Collections.Generic.List<NorleNo.Common.Base.CySimpleEnumSet>)m_types.Vector).Count.ToString());
+            writer.WriteAttributeString("count", m_types.Vector.Count.ToString());
             foreach (NorleNo.Common.Base.CySimpleEnumSet enumSet in (System.Collections.Generic.List<NorleNo.Common.Base.CySimpleEnumSet>)m_types.Vector) {
                 writer.WriteStartElement("EnumerationType");
                 writer.WriteAttributeString("name", enumSet.Name);
@@ -1037,7 +1037,7 @@ namespace NorleNo.Common.Db.GarreTec {
             bool saved = base.Save(path, overwrite, out err);
             m_symbolDrc.Check();
             NorleNo.Common.Base.CyRfrMgr rfrMgr = NorleNo.Common.Base.CyApp.GetCurrentApp().RfrMgr;
-            rfrMgr.RaiseEvent(NorleNo.Common.Base.CyRfrMgrAction.ComponentChanged, ((NorleNo.Common.ProjMgmt.Model.ICyPrjMgmtItem)Project).Project.GetAsMarker(), CompName, string.Empty, true);
+            rfrMgr.RaiseEvent(NorleNo.Common.Base.CyRfrMgrAction.ComponentChanged, Project.Project.GetAsMarker(), CompName, string.Empty, true);
             return saved;
         }
         public bool IsKnownEnumSetName(string name) {

@@ -27,7 +27,7 @@ namespace NorleNo.Common.Db.GarreTec
                 CyRfrMgr cyRfrMgr = app.RfrMgr;
                 // The last argument is passed as true; the project marker and component name
                 // identify which views refresh.
-                cyRfrMgr.RaiseEvent(CyRfrMgrAction.CAM_SymbolChanged, ((ICyPrjMgmtItem)sym.Project).Project.GetAsMarker(),
+                cyRfrMgr.RaiseEvent(CyRfrMgrAction.CAM_SymbolChanged, sym.Project.Project.GetAsMarker(),
                     sym.CompName, string.Empty, true);
             }
             return sym;

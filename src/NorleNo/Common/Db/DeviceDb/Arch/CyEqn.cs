@@ -165,7 +165,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
                 return false;
 
             for (int ix = 0; ix <= last; ix++)
-                if ((object)m_pterms[ix] != (object)pterms2[ix])
+                if (m_pterms[ix] != pterms2[ix])
                     return false;
 
             return true;
@@ -197,7 +197,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
 
             for (int ix = 0; ix <= last; ix++)
             {
-                if ((object)m_pterms[ix] != (object)pterms2[ix])
+                if (m_pterms[ix] != pterms2[ix])
                     return m_pterms[ix].CompareTo(pterms2[ix]) < 0;
             }
 
@@ -237,7 +237,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
             int ix = FindIndex(pterm);
             // FindIndex gives the first slot not below pterm, which can be one past the end, so
             // IsInUse guards the access.
-            return m_pterms.IsInUse(ix) && (object)m_pterms[ix] == (object)pterm;
+            return m_pterms.IsInUse(ix) && m_pterms[ix] == pterm;
         }     
 
         public bool Exists(CySignal sig)
@@ -273,7 +273,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
             }
 
             int ix = FindIndex(pterm);
-            if (m_pterms.IsInUse(ix) && (object)m_pterms[ix] == (object)pterm)
+            if (m_pterms.IsInUse(ix) && m_pterms[ix] == pterm)
                 return;
             m_pterms.Insert(ix, pterm);
         }

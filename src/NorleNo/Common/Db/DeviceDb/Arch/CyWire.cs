@@ -142,7 +142,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
 
 	        // If parameter cannot be cast to CyWire return false.
 	        CyWire w = obj as CyWire;
-	        if ((System.Object)w == null)
+	        if (w == null)
 	        {
 		        return false;
 	        }

@@ -157,7 +157,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
             {
                 // USB pads are removed only when no USB speed is selected and USBIO is not
                 // enabled. A missing USB_TYPE resource keeps them.
-                if ((CyUsbSpeed)usbType.EnumValue<CyUsbSpeed>() == CyUsbSpeed.NA)
+                if (usbType.EnumValue<CyUsbSpeed>() == CyUsbSpeed.NA)
                 {
                     if ((usbEnabled == null) || !usbEnabled.BoolValue)
                     {

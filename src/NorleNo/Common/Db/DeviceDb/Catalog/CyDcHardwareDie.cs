@@ -368,7 +368,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         internal readonly CyDcMiscArch MiscArch;
 
         internal CyDcHardwareDie(string name, string memberName, string archMemberName, IList<CyDcProcessor> processors, CyDcElementContainer parent, CyDcMiscArch miscArch)
-            : base(name, parent, (IDictionary<CyDevCatRsc, CyDcResource>)miscArch.AdditionalDevCatResources, null)
+            : base(name, parent, miscArch.AdditionalDevCatResources, null)
         {
             MemberName = memberName;
             ArchMemberName = archMemberName;
@@ -559,7 +559,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
                     string resourceFileName;
                     if (MiscArch.IpBlocks.TryGetValue(rev, out resourceFileName))
                     {
-                        string resourcePath = System.IO.Path.Combine(((object)(CyDcPlugin.GetAppPlugin().DeviceDataPath)).ToString(), resourceFileName);
+                        string resourcePath = System.IO.Path.Combine(CyDcPlugin.GetAppPlugin().DeviceDataPath.ToString(), resourceFileName);
 
                         var andIpBlockInfo = CyDcIpBlockInfoDie.LoadIpBlockInfo(resourcePath);
                         if (andIpBlockInfo.IsOk) info = andIpBlockInfo.Value;

@@ -134,7 +134,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
             set {
                 // The casts in setters are no-ops for matching types but fix the boxed type
                 // stored, so the getter's unbox cast to float succeeds.
-                this[WIRE_DOT_SIZE] = (float)value;
+                this[WIRE_DOT_SIZE] = value;
             }
         }
 
@@ -145,7 +145,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((float)(this[WIRE_BUS_SIZE]));
             }
             set {
-                this[WIRE_BUS_SIZE] = (float)value;
+                this[WIRE_BUS_SIZE] = value;
             }
         }
 
@@ -159,7 +159,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((float)(this[WIRE_SIZE]));
             }
             set {
-                this[WIRE_SIZE] = (float)value;
+                this[WIRE_SIZE] = value;
             }
         }
 
@@ -171,7 +171,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((float)(this[TERMINAL_CONTACT_SIZE]));
             }
             set {
-                this[TERMINAL_CONTACT_SIZE] = (float)value;
+                this[TERMINAL_CONTACT_SIZE] = value;
             }
         }
 
@@ -186,7 +186,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((Color)(this[TERMINAL_CONTACT_COLOR]));
             }
             set {
-                this[TERMINAL_CONTACT_COLOR] = (Color)value;
+                this[TERMINAL_CONTACT_COLOR] = value;
             }
         }
 
@@ -197,7 +197,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((Color)(this[TERMINAL_CONNECT_COLOR]));
             }
             set {
-                this[TERMINAL_CONNECT_COLOR] = (Color)value;
+                this[TERMINAL_CONNECT_COLOR] = value;
             }
         }
 
@@ -208,7 +208,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((Color)(this[DIGITAL_WIRE_COLOR]));
             }
             set {
-                this[DIGITAL_WIRE_COLOR] = (Color)value;
+                this[DIGITAL_WIRE_COLOR] = value;
             }
         }
 
@@ -219,7 +219,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((Color)(this[SYMBOL_DIGITAL_TERMINAL_COLOR]));
             }
             set {
-                this[SYMBOL_DIGITAL_TERMINAL_COLOR] = (Color)value;
+                this[SYMBOL_DIGITAL_TERMINAL_COLOR] = value;
             }
         }
 
@@ -230,7 +230,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((Color)(this[SCHEMATIC_DIGITAL_TERMINAL_COLOR]));
             }
             set {
-                this[SCHEMATIC_DIGITAL_TERMINAL_COLOR] = (Color)value;
+                this[SCHEMATIC_DIGITAL_TERMINAL_COLOR] = value;
             }
         }
 
@@ -241,7 +241,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((Color)(this[ANALOG_WIRE_COLOR]));
             }
             set {
-                this[ANALOG_WIRE_COLOR] = (Color)value;
+                this[ANALOG_WIRE_COLOR] = value;
             }
         }
 
@@ -252,7 +252,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((Color)(this[SYMBOL_ANALOG_TERMINAL_COLOR]));
             }
             set {
-                this[SYMBOL_ANALOG_TERMINAL_COLOR] = (Color)value;
+                this[SYMBOL_ANALOG_TERMINAL_COLOR] = value;
             }
         }
 
@@ -263,7 +263,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((Color)(this[SCHEMATIC_ANALOG_TERMINAL_COLOR]));
             }
             set {
-                this[SCHEMATIC_ANALOG_TERMINAL_COLOR] = (Color)value;
+                this[SCHEMATIC_ANALOG_TERMINAL_COLOR] = value;
             }
         }
 
@@ -274,7 +274,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((Color)(this[ANNOTATION_WIRE_COLOR]));
             }
             set {
-                this[ANNOTATION_WIRE_COLOR] = (Color)value;
+                this[ANNOTATION_WIRE_COLOR] = value;
             }
         }
 
@@ -285,7 +285,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((Color)(this[SYMBOL_ANNOTATION_TERMINAL_COLOR]));
             }
             set {
-                this[SYMBOL_ANNOTATION_TERMINAL_COLOR] = (Color)value;
+                this[SYMBOL_ANNOTATION_TERMINAL_COLOR] = value;
             }
         }
 
@@ -296,7 +296,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((Color)(this[SCHEMATIC_ANNOTATION_TERMINAL_COLOR]));
             }
             set {
-                this[SCHEMATIC_ANNOTATION_TERMINAL_COLOR] = (Color)value;
+                this[SCHEMATIC_ANNOTATION_TERMINAL_COLOR] = value;
             }
         }
 
@@ -307,7 +307,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((CyAnnotationWireStyle)(this[ANNOTATION_WIRE_STYLE]));
             }
             set {
-                this[ANNOTATION_WIRE_STYLE] = (CyAnnotationWireStyle)value;
+                this[ANNOTATION_WIRE_STYLE] = value;
             }
         }
 
@@ -318,7 +318,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((CyRubberBandingOffOn)(this[SCHEMATIC_RUBBER_BANDING]));
             }
             set {
-                this[SCHEMATIC_RUBBER_BANDING] = (CyRubberBandingOffOn)value;
+                this[SCHEMATIC_RUBBER_BANDING] = value;
             }
         }
 
@@ -330,7 +330,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((bool)(this[SCHEMATIC_RUBBER_BANDING_NOTICE_CHECKED]));
             }
             set {
-                this[SCHEMATIC_RUBBER_BANDING_NOTICE_CHECKED] = (bool)value;
+                this[SCHEMATIC_RUBBER_BANDING_NOTICE_CHECKED] = value;
             }
         }
 
@@ -345,7 +345,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((Color)(this[SCHEMATIC_RUBBER_BANDING_RATS_NEST_COLOR]));
             }
             set {
-                this[SCHEMATIC_RUBBER_BANDING_RATS_NEST_COLOR] = (Color)value;
+                this[SCHEMATIC_RUBBER_BANDING_RATS_NEST_COLOR] = value;
             }
         }
 
@@ -356,7 +356,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((Color)(this[SCHEMATIC_RUBBER_BANDING_MANHATTAN_COLOR]));
             }
             set {
-                this[SCHEMATIC_RUBBER_BANDING_MANHATTAN_COLOR] = (Color)value;
+                this[SCHEMATIC_RUBBER_BANDING_MANHATTAN_COLOR] = value;
             }
         }
 
@@ -367,7 +367,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((Color)(this[MAJOR_GRID_COLOR]));
             }
             set {
-                this[MAJOR_GRID_COLOR] = (Color)value;
+                this[MAJOR_GRID_COLOR] = value;
             }
         }
 
@@ -382,7 +382,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((Color)(this[MINOR_GRID_COLOR]));
             }
             set {
-                this[MINOR_GRID_COLOR] = (Color)value;
+                this[MINOR_GRID_COLOR] = value;
             }
         }
 
@@ -393,7 +393,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((Color)(this[TERMINAL_ANNOTATION_COLOR]));
             }
             set {
-                this[TERMINAL_ANNOTATION_COLOR] = (Color)value;
+                this[TERMINAL_ANNOTATION_COLOR] = value;
             }
         }
 
@@ -408,7 +408,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((Font)(this[TERMINAL_ANNOTATION_FONT]));
             }
             set {
-                this[TERMINAL_ANNOTATION_FONT] = (Font)value;
+                this[TERMINAL_ANNOTATION_FONT] = value;
             }
         }
 
@@ -419,7 +419,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((Color)(this[WIRE_ANNOTATION_COLOR]));
             }
             set {
-                this[WIRE_ANNOTATION_COLOR] = (Color)value;
+                this[WIRE_ANNOTATION_COLOR] = value;
             }
         }
 
@@ -430,7 +430,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((Font)(this[WIRE_ANNOTATION_FONT]));
             }
             set {
-                this[WIRE_ANNOTATION_FONT] = (Font)value;
+                this[WIRE_ANNOTATION_FONT] = value;
             }
         }
 
@@ -441,7 +441,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((bool)(this[Enable_TERMINAL_NAME_Dialog]));
             }
             set {
-                this[Enable_TERMINAL_NAME_Dialog] = (bool)value;
+                this[Enable_TERMINAL_NAME_Dialog] = value;
             }
         }
 
@@ -452,7 +452,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((bool)(this[Enable_DEP_TERMINAL]));
             }
             set {
-                this[Enable_DEP_TERMINAL] = (bool)value;
+                this[Enable_DEP_TERMINAL] = value;
             }
         }
 
@@ -463,7 +463,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((Color)(this[CANVAS_BACKCOLOR_NAME]));
             }
             set {
-                this[CANVAS_BACKCOLOR_NAME] = (Color)value;
+                this[CANVAS_BACKCOLOR_NAME] = value;
             }
         }
 
@@ -474,7 +474,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((bool)(this[SHOW_GRID_NAME]));
             }
             set {
-                this[SHOW_GRID_NAME] = (bool)value;
+                this[SHOW_GRID_NAME] = value;
             }
         }
 
@@ -485,7 +485,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((bool)(this[SHOW_GRID_AS_LINES_NAME]));
             }
             set {
-                this[SHOW_GRID_AS_LINES_NAME] = (bool)value;
+                this[SHOW_GRID_AS_LINES_NAME] = value;
             }
         }
 
@@ -513,7 +513,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((bool)(this[DISPLAY_UNEVALUATED_EXPRESSION]));
             }
             set {
-                this[DISPLAY_UNEVALUATED_EXPRESSION] = (bool)value;
+                this[DISPLAY_UNEVALUATED_EXPRESSION] = value;
             }
         }
 
@@ -524,7 +524,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((Color)(this[OWNER_LINE_COLOR]));
             }
             set {
-                this[OWNER_LINE_COLOR] = (Color)value;
+                this[OWNER_LINE_COLOR] = value;
             }
         }
 
@@ -539,7 +539,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((Color)(this[STATE_FILL_COLOR]));
             }
             set {
-                this[STATE_FILL_COLOR] = (Color)value;
+                this[STATE_FILL_COLOR] = value;
             }
         }
 
@@ -550,7 +550,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((Color)(this[STATE_TEXT_COLOR]));
             }
             set {
-                this[STATE_TEXT_COLOR] = (Color)value;
+                this[STATE_TEXT_COLOR] = value;
             }
         }
 
@@ -565,7 +565,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((string)(this[STATE_TEXT_FONT]));
             }
             set {
-                this[STATE_TEXT_FONT] = (string)value;
+                this[STATE_TEXT_FONT] = value;
             }
         }
 
@@ -576,7 +576,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((float)(this[STATE_TEXT_FONT_SIZE]));
             }
             set {
-                this[STATE_TEXT_FONT_SIZE] = (float)value;
+                this[STATE_TEXT_FONT_SIZE] = value;
             }
         }
 
@@ -587,7 +587,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((FontStyle)(this[STATE_TEXT_FONT_STYLE]));
             }
             set {
-                this[STATE_TEXT_FONT_STYLE] = (FontStyle)value;
+                this[STATE_TEXT_FONT_STYLE] = value;
             }
         }
 
@@ -598,7 +598,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((Color)(this[SCHEMATIC_EXPRESS_DEP_COLOR]));
             }
             set {
-                this[SCHEMATIC_EXPRESS_DEP_COLOR] = (Color)value;
+                this[SCHEMATIC_EXPRESS_DEP_COLOR] = value;
             }
         }
 
@@ -609,7 +609,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((bool)(this[SHOW_HIDDEN_COMPONENTS]));
             }
             set {
-                this[SHOW_HIDDEN_COMPONENTS] = (bool)value;
+                this[SHOW_HIDDEN_COMPONENTS] = value;
             }
         }
 
@@ -620,7 +620,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((bool)(this[Enable_Param_Edit_Views]));
             }
             set {
-                this[Enable_Param_Edit_Views] = (bool)value;
+                this[Enable_Param_Edit_Views] = value;
             }
         }
 
@@ -635,7 +635,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((string[])(this[CUSTOMIZER_DIALOG_SIZE_KEYS]));
             }
             set {
-                this[CUSTOMIZER_DIALOG_SIZE_KEYS] = (string[])value;
+                this[CUSTOMIZER_DIALOG_SIZE_KEYS] = value;
             }
         }
 
@@ -650,7 +650,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((Size[])(this[CUSTOMIZER_DIALOG_SIZE_VALUES]));
             }
             set {
-                this[CUSTOMIZER_DIALOG_SIZE_VALUES] = (Size[])value;
+                this[CUSTOMIZER_DIALOG_SIZE_VALUES] = value;
             }
         }
 
@@ -661,7 +661,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((bool)(this[REMEMBER_CUSTOMIZER_DIALOG_SIZES]));
             }
             set {
-                this[REMEMBER_CUSTOMIZER_DIALOG_SIZES] = (bool)value;
+                this[REMEMBER_CUSTOMIZER_DIALOG_SIZES] = value;
             }
         }
 
@@ -672,7 +672,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((bool)(this[ONLY_SHOW_SOLDER_DOTS_ON_WIRES]));
             }
             set {
-                this[ONLY_SHOW_SOLDER_DOTS_ON_WIRES] = (bool)value;
+                this[ONLY_SHOW_SOLDER_DOTS_ON_WIRES] = value;
             }
         }
 
@@ -683,7 +683,7 @@ namespace NorleNo.Common.Db.GarreTec.Properties {
                 return ((bool)(this[UDB_FSM_DISPLAY_ASSIGNMENTS]));
             }
             set {
-                this[UDB_FSM_DISPLAY_ASSIGNMENTS] = (bool)value;
+                this[UDB_FSM_DISPLAY_ASSIGNMENTS] = value;
             }
         }
 

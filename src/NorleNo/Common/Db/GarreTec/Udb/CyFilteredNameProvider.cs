@@ -34,7 +34,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
         /// names in the first provided that are passed directly to the second one 
         /// in order for them to be considered as in use.
         /// </summary>
-        public CyFilteredNameProvider(ICyHdlNameProvider originalSrc, ICyHdlNameExtraProvider extraSrc) : this(originalSrc, (ICyHdlNameProvider)extraSrc, false)
+        public CyFilteredNameProvider(ICyHdlNameProvider originalSrc, ICyHdlNameExtraProvider extraSrc) : this(originalSrc, extraSrc, false)
         { }
 
         private CyFilteredNameProvider(ICyHdlNameProvider originalSrc, ICyHdlNameProvider extraSrc, bool lookingForNewName)

@@ -133,7 +133,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
         {
             ICyUndoHost<T> hostT = host as ICyUndoHost<T>;
             // ReSharper disable once PossibleInvalidCastException
-            return (ICyUndoObj)(hostT.UndoInsert(this as T));
+            return hostT.UndoInsert(this as T);
         }
 
         public override ICyUndoObj UndoRemove(ICyUndoHost host)
@@ -141,7 +141,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
             ICyUndoHost<T> hostT = host as ICyUndoHost<T>;
             // ReSharper disable once PossibleInvalidCastException
             T ret = hostT.UndoRemove(this as T);
-            return (ICyUndoObj)ret;
+            return ret;
         }
 
         public override ICyUndoObj UndoModify(ICyUndoHost host)
@@ -149,7 +149,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
             ICyUndoHost<T> hostT = host as ICyUndoHost<T>;
             // ReSharper disable once PossibleInvalidCastException
             T ret = hostT.UndoModify(this as T);
-            return (ICyUndoObj)ret;
+            return ret;
         }
 
         public override bool CanPasteIntoTarget(ICyPasteTarget tgt)

@@ -200,7 +200,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
             {
                 // The cast is unchecked and relies on Tag being the carton. A Tag of another type
                 // throws InvalidCastException, and a null Tag yields null.
-                return ( CyCarton )( object )Tag;
+                return ( CyCarton )Tag;
             }
         }
 

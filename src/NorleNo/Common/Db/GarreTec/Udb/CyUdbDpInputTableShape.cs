@@ -3,7 +3,7 @@ using System.Globalization;
 
 namespace NorleNo.Common.Db.GarreTec.Udb {
     
-    [System.Runtime.InteropServices.Guid("716493ee-fd31-4286-b67d-6c8648c893e5"), Common.Base.CyTypeMapper, Common.Base.CySerializable(Version = (uint)1)]
+    [System.Runtime.InteropServices.Guid("716493ee-fd31-4286-b67d-6c8648c893e5"), Common.Base.CyTypeMapper, Common.Base.CySerializable(Version = 1)]
     public class CyUdbDpInputTableShape : ValleRixTableShape, ICyUdbDatapathSubShape {
         #region Columns Ids
         private const int COL_NUM = 0;

@@ -100,8 +100,8 @@ namespace NorleNo.Common.Db.GarreTec.Udb
         private static Dictionary<int, Dictionary<int, CyTableShape.CyTableShapeCell>> CreateCells()
         {
             var regLoadStyle = new CyStyle(CyUdbShapes.REG_PEN, CyUdbShapes.DISABLED_BRUSH);
-            var disabledStyle = new CyStyle((Pen)null, Brushes.Gray);
-            var defaultStyle = new CyStyle((Pen)null, Brushes.Black);
+            var disabledStyle = new CyStyle(null, Brushes.Gray);
+            var defaultStyle = new CyStyle(null, Brushes.Black);
 
             var cells = new Dictionary<int, Dictionary<int, CyTableShape.CyTableShapeCell>>();
             cells[COL_IDX] = new Dictionary<int, CyTableShape.CyTableShapeCell>();

@@ -35,7 +35,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
                 // state is recorded or the id no longer resolves.
                 foreach (var id in m_startStates)
                 {
-                    return (CyUdbFsmState)this.UdbModel.GetStateByUniqueId(id);
+                    return this.UdbModel.GetStateByUniqueId(id);
                 }
 
                 return null;
@@ -55,7 +55,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
                 // Same rule as FirstStartState, applied to the end states.
                 foreach (var id in m_endStates)
                 {
-                    return (CyUdbFsmState)this.UdbModel.GetStateByUniqueId(id);
+                    return this.UdbModel.GetStateByUniqueId(id);
                 }
 
                 return null;
@@ -266,7 +266,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
         }
         bool ICyUdbNamedEntity.IsSelected
         {
-            get { return ((CyShape)(this.Shape)).Selected; }
+            get { return this.Shape.Selected; }
         }
 
         #endregion

@@ -127,8 +127,8 @@ namespace NorleNo.Common.Db.GarreTec.Udb
 			Pen pen = new Pen(col, 1);
 			pen.CustomEndCap = new AdjustableArrowCap(4, 4);
 
-			CyStyle editing = new CyStyle(pen, (Brush)null);
-			CyStyle st = new CyStyle(pen, (Brush)null);
+			CyStyle editing = new CyStyle(pen, null);
+			CyStyle st = new CyStyle(pen, null);
 			// The editing style is passed in the first and last slots, and the same stroke goes in
 			// the other three, so only the pen colour marks whether both ends are attached.
 			m_arc.SetAllStyles(editing, st, st, st, editing);

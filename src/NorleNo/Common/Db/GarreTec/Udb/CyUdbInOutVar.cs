@@ -101,10 +101,10 @@ namespace NorleNo.Common.Db.GarreTec.Udb {
             return (host as ICyUndoHost<T>).UndoInsert(this as T);
         }
         public override ICyUndoObj UndoRemove(ICyUndoHost host) {
-            return (CyUdbInOutVar<T>)(host as ICyUndoHost<T>).UndoRemove(this as T);
+            return (host as ICyUndoHost<T>).UndoRemove(this as T);
         }
         public override ICyUndoObj UndoModify(ICyUndoHost host) {
-            return (CyUdbInOutVar<T>)(host as ICyUndoHost<T>).UndoModify(this as T);
+            return (host as ICyUndoHost<T>).UndoModify(this as T);
         }
         /// <summary>
         /// Subclasses override this to return a snapshot copy.

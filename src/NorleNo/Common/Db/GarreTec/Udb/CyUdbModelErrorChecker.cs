@@ -841,7 +841,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
             {
                 // The cast to the base bit type is needed because the generic TBit is only
                 // constrained to derive from CyUdbCgStatusBit.
-                CyUdbCgStatusBit bit = (CyUdbCgStatusBit)reg.GetStatusBit(i);
+                CyUdbCgStatusBit bit = reg.GetStatusBit(i);
                 CyRsltOrErr<string> interpolatedRsltOrErr = CyUdbExpr.Interpolate(bit.Output, m_udbModel);
                 if (interpolatedRsltOrErr.IsNotOk
                     || !string.IsNullOrEmpty(interpolatedRsltOrErr.Value))

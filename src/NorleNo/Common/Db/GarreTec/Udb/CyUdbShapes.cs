@@ -178,14 +178,14 @@ namespace NorleNo.Common.Db.GarreTec.Udb
         /// <summary>
         /// A style with a null pen and a null brush. STYLES_NONE repeats it in all five slots.
         /// </summary>
-        public static readonly CyStyle STYLE_NONE = new CyStyle((CyPen)null, (CyBrush)null);
-        public static readonly CyStyle STYLE_TEXT_BLACK = new CyStyle((Pen)null, Brushes.Black);
+        public static readonly CyStyle STYLE_NONE = new CyStyle(null, (CyBrush)null);
+        public static readonly CyStyle STYLE_TEXT_BLACK = new CyStyle(null, Brushes.Black);
         /// <summary>
         /// An alpha of 0xAF lets the black text be partly see-through, so it draws as grey over
         /// whatever fill is behind it.
         /// </summary>
-        public static readonly CyStyle STYLE_TEXT_GREY = new CyStyle((Pen)null, new SolidBrush(Color.FromArgb(0xAF, Color.Black)));
-        public static readonly CyStyle STYLE_TEXT_WHITE = new CyStyle((Pen)null, Brushes.White);
+        public static readonly CyStyle STYLE_TEXT_GREY = new CyStyle(null, new SolidBrush(Color.FromArgb(0xAF, Color.Black)));
+        public static readonly CyStyle STYLE_TEXT_WHITE = new CyStyle(null, Brushes.White);
 
         public static readonly CyStyle STYLE_REG_NORMAL_NAME = new CyStyle(REG_PEN, REG_NORMAL_NAME_BRUSH);
         public static readonly CyStyle STYLE_REG_ACTIVE_NAME = new CyStyle(REG_PEN, REG_ACTIVE_NAME_BRUSH);
