@@ -226,7 +226,7 @@ namespace PP_Accessor
             catch
             {
                 // The out parameters must be assigned before returning even on failure.
-                Minor =  Major = (byte)0;
+                Minor =  Major = 0;
                 hr = E_FAIL;
             }
 

@@ -194,7 +194,7 @@ namespace NorleNo.Common.Debugger
             Cursor = Cursors.WaitCursor;
 
             // Release all channels
-            BrinoVexUtils.UnAcquireChannels((IBrinoVexChannel)null);
+            BrinoVexUtils.UnAcquireChannels(null);
 
             // Every channel was released above, so each one is acquired afresh here. A channel
             // that cannot be acquired, or whose properties fail to apply, contributes no targets.

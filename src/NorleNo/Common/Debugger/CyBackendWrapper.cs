@@ -3066,7 +3066,7 @@ namespace NorleNo.Common.Debugger
                             {
                                 r = Registers[reg];
                                 m_backendVars.Backend.DeviceHardware.CreateAddressFromHardware(r.Address, out addr);
-                                loc = new CyMemoryLocation(addr, (ulong)r.Size);
+                                loc = new CyMemoryLocation(addr, r.Size);
                                 m_cacheVars.MemoryCache.Remove(loc);
                                 m_cacheVars.RegisterData.Remove(r.Name);
                                 locs.Add(loc);
@@ -3126,7 +3126,7 @@ namespace NorleNo.Common.Debugger
                 {
                     foreach (CyReturnedVariable rv in m_cacheVars.Variables.Values)
                     {
-                        varAddr = (uint)((rv.Address != null) ? rv.Address.HardwareAddress : 0);
+                        varAddr = (rv.Address != null) ? rv.Address.HardwareAddress : 0;
                         // Variables are invalidated when the written range's start or end falls
                         // within them, or when the written range covers them.
                         if ((varAddr <= memStart) && ((varAddr + rv.Size) >= memStart) ||

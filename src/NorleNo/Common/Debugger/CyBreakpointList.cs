@@ -246,7 +246,7 @@ namespace NorleNo.Common.Debugger
             foreach (CyBreakpoint b in m_breakpoints)
             {
                 // Matches only the identical instance, never an equal-looking breakpoint.
-                if ((object)bpt == (object)b) return true;
+                if (bpt == b) return true;
             }
             return false;
         }

@@ -47,7 +47,7 @@ namespace NorleNo.Common.Debugger
             }
             // IgnoreBits is the width index (width = 1 << index), clamped to the last available
             // entry.
-            m_cboWidth.SelectedIndex = Math.Min((int)bpt.IgnoreBits, m_cboWidth.Items.Count - 1);
+            m_cboWidth.SelectedIndex = Math.Min(bpt.IgnoreBits, m_cboWidth.Items.Count - 1);
             uint offset = (uint)bpt.HardwareAddress;
             CyErr result;
             ZalroVioAddress debugAddress = ZalroVioAddress.FromHardwareAddress(

@@ -292,7 +292,7 @@ namespace NorleNo.Common.Debugger
                 width += ch.Width;
             }
 
-            double ratio = (double)Width / (double)width;
+            double ratio = Width / (double)width;
 
             if (1 < ratio) 
             {

@@ -46,7 +46,7 @@ namespace NorleNo.Common.Debugger
                 data = new byte[st.Tag.First.Size];
                 for (int i = 0; i < data.Length; i++)
                 {
-                    data[i] = i < 4 ? (byte)((uint)st.Data.Second >> (8*i)) : (byte)0;
+                    data[i] = i < 4 ? (byte)(st.Data.Second >> (8*i)) : (byte)0;
                 }
             }
 

@@ -136,7 +136,7 @@ namespace NorleNo.Common.Debugger
 									// Three octal digits cover 0 to 255 (377 octal). The widths
 									// for the other sizes are 6, 11 and 22 digits for 16, 32 and
 									// 64 bits.
-									result = FormatOctal((ulong)b, 3);
+									result = FormatOctal(b, 3);
 									break;
 								case CyAutoDbgMemoryDataStyle.DecimalUnsigned:
 									result = b.ToString();
@@ -169,7 +169,7 @@ namespace NorleNo.Common.Debugger
 									result = us.ToString("x4");
 									break;
 								case CyAutoDbgMemoryDataStyle.Octal:
-									result = FormatOctal((ulong)us, 6);
+									result = FormatOctal(us, 6);
 									break;
 								case CyAutoDbgMemoryDataStyle.DecimalUnsigned:
 									result = us.ToString();
@@ -202,7 +202,7 @@ namespace NorleNo.Common.Debugger
 									result = value.ToString("x8");
 									break;
 								case CyAutoDbgMemoryDataStyle.Octal:
-									result = FormatOctal((ulong)value, 11);
+									result = FormatOctal(value, 11);
 									break;
 								case CyAutoDbgMemoryDataStyle.DecimalUnsigned:
 									result = value.ToString();

@@ -330,7 +330,7 @@ namespace NorleNo.Common.Debugger
         /// </summary>
         private void DocumentMarginClicked(object sender, CyMarginClickedEventArgs args)
         {
-            string filename = ((ICyLoadedFile)args.Document).CanonicalName;
+            string filename = args.Document.CanonicalName;
             if (filename != String.Empty && filename != null && m_backendWrapper.RunStatus != CyAutomation.CyAutoDbgRunState.NOTLOADED)
             {
                 if (args.Button == MouseButtons.Left && m_backendWrapper.ValidExtension(filename))

@@ -257,7 +257,7 @@ namespace NorleNo.Common.Debugger
             // The output window belongs to the output plugin. It must be fetched before the locals
             // window, which docks to its left and takes its height. Dispose drops the reference
             // without disposing it.
-            m_output_window = (CyOutputToolWindow)CyOutputPlugin.GetAppPlugin().OutputWindow;
+            m_output_window = CyOutputPlugin.GetAppPlugin().OutputWindow;
             m_localsWindow = this.CreateToolWindow<CyLocalsView>(
                 new CyLocalsView(m_backendWrapper, m_msgMgr), zalroviomsg.interfacemgr_window_locals, GarneZaImage.LocalWindow.Index, 
                 new CyDefaultDockInfo(m_output_window, DockOperationType.SplitLeft), 

@@ -879,7 +879,7 @@ namespace NorleNo.Common.Debugger
                         continue;
                     }
 
-                    builder.Append((char)((block.Data[0] < MIN_PRINTABLE || block.Data[0] > MAX_PRINTABLE) ? '.' : (char)block.Data[0]));
+                    builder.Append((block.Data[0] < MIN_PRINTABLE || block.Data[0] > MAX_PRINTABLE) ? '.' : (char)block.Data[0]);
                 }
             }
 
@@ -909,7 +909,7 @@ namespace NorleNo.Common.Debugger
 
             // The read size is the rest of the row, clipped at the end of the space. One uncached
             // cell then fetches its whole row in a single request.
-            ulong readsize = addr + (ulong)BytesPerRow > m_addrSpace.Size ? (ulong) m_addrSpace.Size - addr : (ulong)BytesPerRow;
+            ulong readsize = addr + (ulong)BytesPerRow > m_addrSpace.Size ? m_addrSpace.Size - addr : (ulong)BytesPerRow;
 
             if (range == CyCacheRegionStatus.Pending)
             {

@@ -37,7 +37,7 @@ namespace NorleNo.Common.Debugger
         /// narrower.
         /// </summary>
         public CyMemoryWatchpoint(CyAutoDbgMemWatchPtInfo info)
-            : this((ulong)info.HardwareAddress, info.MaskBits, info.WatchType, info.Temporary, info.HitCount, info.Condition)
+            : this(info.HardwareAddress, info.MaskBits, info.WatchType, info.Temporary, info.HitCount, info.Condition)
         {
             Enabled = info.Enabled;
         }

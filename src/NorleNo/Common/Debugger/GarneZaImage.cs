@@ -39,19 +39,19 @@ namespace NorleNo.Common.Debugger
         public static void AddImageStrips(CyImageStripDirectory direct)
         {
             if (!direct.ContainsKey(DEBUGGER_WINDOWS_ID))
-                direct.Add(DEBUGGER_WINDOWS_ID, windowsImage as System.Drawing.Image);
+                direct.Add(DEBUGGER_WINDOWS_ID, windowsImage);
 
             if (!direct.ContainsKey(DEBUGGER_BREAKPOINTS_ID))
-                direct.Add(DEBUGGER_BREAKPOINTS_ID, breakpointImage as System.Drawing.Image);
+                direct.Add(DEBUGGER_BREAKPOINTS_ID, breakpointImage);
 
             if (!direct.ContainsKey(DEBUGGER_STEPPING_ID))
-                direct.Add(DEBUGGER_STEPPING_ID, steppingImage as System.Drawing.Image);
+                direct.Add(DEBUGGER_STEPPING_ID, steppingImage);
 
             if (!direct.ContainsKey(DEBUGGER_MENUS_ID))
-                direct.Add(DEBUGGER_MENUS_ID, genericImage as System.Drawing.Image);
+                direct.Add(DEBUGGER_MENUS_ID, genericImage);
 
             if (!direct.ContainsKey(DEBUGGER_VARIABLES_ID))
-                direct.Add(DEBUGGER_VARIABLES_ID, variableImage as System.Drawing.Image);
+                direct.Add(DEBUGGER_VARIABLES_ID, variableImage);
         }
 
         /// <summary>

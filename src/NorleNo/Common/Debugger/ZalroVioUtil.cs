@@ -130,8 +130,8 @@ namespace NorleNo.Common.Debugger
             for (int i = 0; i < data.Length; i++)
             {
                 byte datum = data[i];
-                text[index++] = ToHex((byte)((datum >> 4) & (byte)0xf));
-                text[index++] = ToHex((byte)(datum & (byte)0xf));
+                text[index++] = ToHex((byte)((datum >> 4) & 0xf));
+                text[index++] = ToHex((byte)(datum & 0xf));
             }
         }
 
@@ -543,7 +543,7 @@ namespace NorleNo.Common.Debugger
                         }
                         else if (c <= 0xff)
                         {
-                            sb.Append('\\').Append(Convert.ToString((int)c, 8).PadLeft(3, '0'));
+                            sb.Append('\\').Append(Convert.ToString(c, 8).PadLeft(3, '0'));
                         }
                         else
                         {

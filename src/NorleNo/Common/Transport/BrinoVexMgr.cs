@@ -130,7 +130,7 @@ namespace NorleNo.Common.Transport
                 if (device != null)
                 {
                     targets[i] = device.JTAG == null || device.JTAG == CySavedDevice.CyJtagOptions.NOT_AVAILABLE
-                        ? (IBrinoVexTarget)new CyUnsupportedSwdTarget(unknown.Channel, device.Name, unknown.SiliconID)
+                        ? new CyUnsupportedSwdTarget(unknown.Channel, device.Name, unknown.SiliconID)
                         : new CyUnsupportedJtagTarget(unknown.Channel, unknown.Index, device.Name, unknown.SiliconID, (int)device.JTAG.IrSize);
                 }
             }

@@ -354,7 +354,7 @@ namespace NorleNo.Common.Transport
         public override string ToString()
         {
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
-            builder.AppendFormat("Header=0x{0:X2} ({1}) Data={{", Header != null ? (object)Header.Data : null, Header);
+            builder.AppendFormat("Header=0x{0:X2} ({1}) Data={{", Header != null ? Header.Data : null, Header);
             if (Data != null)
             {
                 for (int index = 0; index < Data.Length; index++)

@@ -20,7 +20,7 @@ namespace NorleNo.Common.Transport
             UInt16 mTU,
             UInt16 mPS,
             UInt16 credit)
-            : base(CyBleCommandCategory.L2CAP, OPCODE, new CyBlePacketParamWord(commandOpCode), new CyBlePacketParamWord(connectionHandle), new CyBlePacketParamWord((UInt16)localCID), new CyBlePacketParamWord((UInt16)responseCode), new CyBlePacketParamWord(mTU), new CyBlePacketParamWord(mPS), new CyBlePacketParamWord(credit))
+            : base(CyBleCommandCategory.L2CAP, OPCODE, new CyBlePacketParamWord(commandOpCode), new CyBlePacketParamWord(connectionHandle), new CyBlePacketParamWord(localCID), new CyBlePacketParamWord((UInt16)responseCode), new CyBlePacketParamWord(mTU), new CyBlePacketParamWord(mPS), new CyBlePacketParamWord(credit))
         {
             CommandOpCode = commandOpCode;
             ConnectionHandle = connectionHandle;
@@ -41,13 +41,13 @@ namespace NorleNo.Common.Transport
                     // build stay symmetric.
                     UInt16 commandOpCode = bytes.ExtractUInt16();
                     UInt16 connectionHandle = bytes.ExtractUInt16();
-                    UInt16 localCID = (UInt16)bytes.ExtractUInt16();
+                    UInt16 localCID = bytes.ExtractUInt16();
                     // The raw word is cast to the enum without a range check, so unknown codes
                     // pass through as plain numbers.
                     CyBleL2capResponseCode responseCode = (CyBleL2capResponseCode)bytes.ExtractUInt16();
-                    UInt16 mTU = (UInt16)bytes.ExtractUInt16();
-                    UInt16 mPS = (UInt16)bytes.ExtractUInt16();
-                    UInt16 credit = (UInt16)bytes.ExtractUInt16();
+                    UInt16 mTU = bytes.ExtractUInt16();
+                    UInt16 mPS = bytes.ExtractUInt16();
+                    UInt16 credit = bytes.ExtractUInt16();
                     return new CyBleEvtCbfcConnectionConfirmation(commandOpCode, connectionHandle, localCID, responseCode, mTU, mPS, credit);
                 });
         }

@@ -89,13 +89,13 @@ namespace NorleNo.Common.Transport
         static CyBlePacketParamUuid()
         {
             byte[] bytearray = new byte[UUID128_LENGTH];
-            bytearray[0] = (byte)(0xFB);
-            bytearray[1] = (byte)(0x34);
-            bytearray[2] = (byte)(0x9B);
-            bytearray[3] = (byte)(0x5F);
-            bytearray[4] = (byte)(0x80);
-            bytearray[7] = (byte)(0x80);
-            bytearray[9] = (byte)(0x10);
+            bytearray[0] = 0xFB;
+            bytearray[1] = 0x34;
+            bytearray[2] = 0x9B;
+            bytearray[3] = 0x5F;
+            bytearray[4] = 0x80;
+            bytearray[7] = 0x80;
+            bytearray[9] = 0x10;
             // Stored with the 128-bit type, so it serialises as 17 bytes.
             BLUETOOTH_SIG_BASE_UUID = new CyBlePacketParamUuid(bytearray);
         }

@@ -568,10 +568,10 @@ namespace NorleNo.Common.Debugger.ARM
                     // The bytes kept are capped by the end of the word, by the bytes left and by
                     // the forced size. For forced 4 at a word address with 8 left, this gives two
                     // 4-byte reads.
-                    xferSize = (uint)Math.Min(4 - offsetInPkt, lengthLeft);
+                    xferSize = Math.Min(4 - offsetInPkt, lengthLeft);
                     if (xferSize > xferBytes)
                     {
-                        xferSize = (uint)xferBytes;
+                        xferSize = xferBytes;
                     }
                 }
 

@@ -87,15 +87,15 @@ namespace NorleNo.Common.Debugger.ARM
 
         public Base.CyErr EnableBreakpointUnit()
         {
-            byte[] bytes = Debugger.ZalroVioUtil.GetBytes((uint)(FlashPatchControl_Enable | 
-                                                                       Enable_Debug));
+            byte[] bytes = Debugger.ZalroVioUtil.GetBytes(FlashPatchControl_Enable |
+                                                                       Enable_Debug);
 
             return m_target.WriteMem(DebugControl_FPB, bytes, 0);
         }
 
         public Base.CyErr DisableBreakpointUnit()
         {
-            byte[] bytes = Debugger.ZalroVioUtil.GetBytes((uint)(Enable_Debug));
+            byte[] bytes = Debugger.ZalroVioUtil.GetBytes(Enable_Debug);
 
             return m_target.WriteMem(DebugControl_FPB, bytes, 0);
         }
@@ -208,7 +208,7 @@ namespace NorleNo.Common.Debugger.ARM
             // Example: address 0x00001236 with enable set gives 0x80000000 | 0x00001234 | 1 =
             // 0x80001235.
             uint value = replace | (address & ~3U) | (enable ? 1U : 0U);
-            return m_target.WriteMem((uint)Breakpoints[index], Debugger.ZalroVioUtil.GetBytes(value), 0);
+            return m_target.WriteMem(Breakpoints[index], Debugger.ZalroVioUtil.GetBytes(value), 0);
         }
 
         private const uint FirstWatchpointOffset = 0x20;
@@ -222,7 +222,7 @@ namespace NorleNo.Common.Debugger.ARM
         /// </summary>
         public Base.CyErr EnableWatchpointUnit()
         {
-            byte[] bytes = Debugger.ZalroVioUtil.GetBytes((uint)DebugData_WatchpointControl);
+            byte[] bytes = Debugger.ZalroVioUtil.GetBytes(DebugData_WatchpointControl);
             return m_target.WriteMem(DebugExceptionMonitorControl, bytes, 0);
         }
 
@@ -297,7 +297,7 @@ namespace NorleNo.Common.Debugger.ARM
                 b2[0], b2[1], b2[2], b2[3]
             };
 
-            return m_target.WriteMem((uint)Watchpoints[index], convert, 0);
+            return m_target.WriteMem(Watchpoints[index], convert, 0);
         }
     }
 }

@@ -89,7 +89,7 @@ namespace NorleNo.Common.Debugger.ARM
             // would belong to another register.
             var bytes = new byte[sizeof(uint)];
             bytes[0] = PRIMASK;
-            var err = WriteMemory((CyCommandComplete<CyReturnedMemory, T>)null, tag, m_hardware.AddressSpaces[0], 0xE000EDF4, bytes);
+            var err = WriteMemory(null, tag, m_hardware.AddressSpaces[0], 0xE000EDF4, bytes);
             if (err.IsOk)
             {
                 var cbassoc = new CyCallbackAssoc<bool, T>(cb, tag);
@@ -114,7 +114,7 @@ namespace NorleNo.Common.Debugger.ARM
             var data = new Base.CyPair<bool, CyCallbackAssoc<T>>(enable, new CyCallbackAssoc<T>(cb, tag));
             var bytes = new byte[sizeof(uint)];
             bytes[0] = PRIMASK;
-            var err = WriteMemory((CyCommandComplete<CyReturnedMemory, T>)null, tag, m_hardware.AddressSpaces[0], 0xE000EDF4, bytes);
+            var err = WriteMemory(null, tag, m_hardware.AddressSpaces[0], 0xE000EDF4, bytes);
             if(err.IsOk)
             {
                 err = ReadMemory<Base.CyPair<bool, CyCallbackAssoc<T>>>(InterruptMemoryReadCallback,
@@ -147,7 +147,7 @@ namespace NorleNo.Common.Debugger.ARM
                     // written just before. The caller's callback runs when the data write
                     // completes.
                     data = new byte[] { PRIMASK, 0x0, 0x1, 0x0 };
-                    err = WriteMemory((CyCommandComplete<CyReturnedMemory, CyCallbackAssoc<T>>)null, status.Tag.Second, m_hardware.AddressSpaces[0], 0xE000EDF4, data);
+                    err = WriteMemory(null, status.Tag.Second, m_hardware.AddressSpaces[0], 0xE000EDF4, data);
                 }
             }
 

@@ -172,7 +172,7 @@ namespace NorleNo.Common.Debugger.ARM
             var addr = CyArmV6mHardware.DBG_CORE_SEL_ADDR;
             // The little-endian bytes {reg,0,0,0} give a DCRSR value equal to reg, so the write
             // bit is 0.
-            IList<CyJtagPacket> tmpPacks = CyArmInstrBuilder.JTAG_WriteMem((uint)addr, new[] { reg, (byte)0, (byte)0, (byte)0 }, xferReg, false, CyArmV6mTarget.CyForcedAccess.NONE).Value;
+            IList<CyJtagPacket> tmpPacks = CyArmInstrBuilder.JTAG_WriteMem(addr, new[] { reg, (byte)0, (byte)0, (byte)0 }, xferReg, false, CyArmV6mTarget.CyForcedAccess.NONE).Value;
             packs.AddRange(tmpPacks);
 
             // REGISTERS[reg] throws if reg is 19 or higher. .Value assumes the builder succeeded.
@@ -187,7 +187,7 @@ namespace NorleNo.Common.Debugger.ARM
             var packs = new List<CySwdPacket>();
 
             var addr = CyArmV6mHardware.DBG_CORE_SEL_ADDR;
-            IList<CySwdPacket> tmpPacks = CyArmInstrBuilder.SWD_WriteMem((uint)addr, new[] { reg, (byte)0, (byte)0, (byte)0 }, xferReg, false, CyArmV6mTarget.CyForcedAccess.NONE).Value;
+            IList<CySwdPacket> tmpPacks = CyArmInstrBuilder.SWD_WriteMem(addr, new[] { reg, (byte)0, (byte)0, (byte)0 }, xferReg, false, CyArmV6mTarget.CyForcedAccess.NONE).Value;
             packs.AddRange(tmpPacks);
 
             tmpPacks = CyArmInstrBuilder.SWD_ReadMem(CyArmV6mHardware.DBG_CORE_DATA_ADDR, CyArmV6mHardware.REGISTERS[reg].Size, xferReg, false, cmsisDap, CyArmV6mTarget.CyForcedAccess.NONE).Value;
@@ -211,7 +211,7 @@ namespace NorleNo.Common.Debugger.ARM
             addr = CyArmV6mHardware.DBG_CORE_SEL_ADDR;
             // Byte 2 set to 1 sets bit 16 of DCRSR (0x10000 | reg), which marks this as a register
             // write.
-            tmpPacks = CyArmInstrBuilder.JTAG_WriteMem((uint)addr, new[] { reg, (byte)0, (byte)1, (byte)0 }, xferReg, false, CyArmV6mTarget.CyForcedAccess.NONE).Value;
+            tmpPacks = CyArmInstrBuilder.JTAG_WriteMem(addr, new[] { reg, (byte)0, (byte)1, (byte)0 }, xferReg, false, CyArmV6mTarget.CyForcedAccess.NONE).Value;
             packs.AddRange(tmpPacks);
 
             return packs;
@@ -226,7 +226,7 @@ namespace NorleNo.Common.Debugger.ARM
             packs.AddRange(tmpPacks);
 
             addr = CyArmV6mHardware.DBG_CORE_SEL_ADDR;
-            tmpPacks = CyArmInstrBuilder.SWD_WriteMem((uint)addr, new[] { reg, (byte)0, (byte)1, (byte)0 }, xferReg, false, CyArmV6mTarget.CyForcedAccess.NONE).Value;
+            tmpPacks = CyArmInstrBuilder.SWD_WriteMem(addr, new[] { reg, (byte)0, (byte)1, (byte)0 }, xferReg, false, CyArmV6mTarget.CyForcedAccess.NONE).Value;
             packs.AddRange(tmpPacks);
 
             return packs;

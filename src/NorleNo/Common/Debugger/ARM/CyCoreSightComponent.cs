@@ -317,7 +317,7 @@ namespace NorleNo.Common.Debugger.ARM
             // value of retVal before any data arrives.
             var emptyData = new byte[0];
 
-            var transport = ((IBrinoVexTarget)target).Channel;
+            var transport = target.Channel;
 
             CyErr err;
             uint apBase = 0;
@@ -542,7 +542,7 @@ namespace NorleNo.Common.Debugger.ARM
                 {
                     // The upper bits of the entry hold the component's offset from the ROM table's base; the lower
                     // 12 bits are flags.
-                    var romTableComponentAddress = (uint)(baseAddress + (offsetVal & 0xFFFFF000u));
+                    var romTableComponentAddress = baseAddress + (offsetVal & 0xFFFFF000u);
 
                     // The first failing subcomponent ends the walk, and its error is passed
                     // straight up.
@@ -578,7 +578,7 @@ namespace NorleNo.Common.Debugger.ARM
             {
                 foreach (var component in SubComponents)
                 {
-                    builder.AppendFormat("ROM table entry: 0x{0:X8}", (uint)component.Base).AppendLine();
+                    builder.AppendFormat("ROM table entry: 0x{0:X8}", component.Base).AppendLine();
                 }
             }
 

@@ -123,8 +123,8 @@ namespace NorleNo.Common.Debugger.ARM
                 // This looks up by ID alone when the revision is unknown, and by ID and revision
                 // otherwise.
                 var device = rev == CyDcSiliconRev.UNASSIGNED
-                                 ? ((ICyDcContainer) CyDcPlugin.GetAppPlugin().DeviceCatalog).GetDevice(this.GaldeniaSiliconID)
-                                 : ((ICyDcContainer) CyDcPlugin.GetAppPlugin().DeviceCatalog).GetDevice(this.GaldeniaSiliconID, rev);
+                                 ? CyDcPlugin.GetAppPlugin().DeviceCatalog.GetDevice(this.GaldeniaSiliconID)
+                                 : CyDcPlugin.GetAppPlugin().DeviceCatalog.GetDevice(this.GaldeniaSiliconID, rev);
 
                 var jtagString = device == null
                                      ? "Unknown Device"
@@ -287,7 +287,7 @@ namespace NorleNo.Common.Debugger.ARM
             {
                 // This takes bits 8..15 of the ID as the model number, e.g. 0x1234A5 gives 0x34.
                 var modelNumber = ((int)this.GaldeniaSiliconID & 0xFF00) >> 8;
-                var device = ((ICyDcContainer)CyDcPlugin.GetAppPlugin().DeviceCatalog).GetDevice(GaldeniaSiliconID);
+                var device = CyDcPlugin.GetAppPlugin().DeviceCatalog.GetDevice(GaldeniaSiliconID);
 
                 if (device != null)
                 {
@@ -477,12 +477,12 @@ namespace NorleNo.Common.Debugger.ARM
             if (this.SiliconRevision == CyDcSiliconRev.UNASSIGNED)
             {
                 displayName = database.LookupDeviceDisplayName(this.GaldeniaSiliconID, false);
-                device = ((ICyDcContainer)database).GetDevice(this.GaldeniaSiliconID);
+                device = database.GetDevice(this.GaldeniaSiliconID);
             }
             else
             {
                 displayName = database.LookupDeviceDisplayName(this.GaldeniaSiliconID, this.SiliconRevision, false);
-                device = ((ICyDcContainer)database).GetDevice(this.GaldeniaSiliconID, this.SiliconRevision);
+                device = database.GetDevice(this.GaldeniaSiliconID, this.SiliconRevision);
             }
             m_device = device;
             // Falls back to a generic processor when the catalog has no device. Otherwise the

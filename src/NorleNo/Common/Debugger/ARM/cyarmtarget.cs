@@ -131,7 +131,7 @@ namespace NorleNo.Common.Debugger.ARM
         protected virtual bool IsCpuAp(byte ap)
         {
             // Only AP 0 counts as the CPU unless a subclass overrides this.
-            return ap == (byte)0;
+            return ap == 0;
         }
 
         /// <summary>

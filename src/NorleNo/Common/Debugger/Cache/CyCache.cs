@@ -281,7 +281,7 @@ namespace NorleNo.Common.Debugger.Cache
                 {
                     // Iterate over clone as we may modify the original
                     Tdata[] iter = new Tdata[m_shared.Cache.Count];
-                    (m_shared.Cache as List<Tdata>).CopyTo(iter);
+                    m_shared.Cache.CopyTo(iter);
                     foreach (Tdata data in iter)
                     {
                         // Each block is replaced by whatever pieces remain outside loc. A block

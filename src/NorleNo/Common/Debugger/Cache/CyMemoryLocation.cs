@@ -16,7 +16,7 @@ namespace NorleNo.Common.Debugger.Cache
         private CyAddressSpace m_space;
 
         public CyMemoryLocation(ZalroVioAddress address, UInt64 size)
-            : this(address.AddressSpace, (UInt64)address.Offset, size)
+            : this(address.AddressSpace, address.Offset, size)
         {
         }
         public CyMemoryLocation(CyAddressSpace space, UInt64 start, UInt64 size) :

@@ -1265,7 +1265,7 @@ namespace NorleNo.Common.Debugger.GDB
                 if ( err.IsOk )
                 {
                     // save the data for later
-                    Array.Copy( data, 0, buffer, (Int64)(i - flashLargestMin), readLength );
+                    Array.Copy( data, 0, buffer, i - flashLargestMin, readLength );
                 }
             }
 
@@ -1673,7 +1673,7 @@ namespace NorleNo.Common.Debugger.GDB
             }
             else
             {
-                ReturnedDataResultCallback( err, client, (CyReturnedVariable)null );
+                ReturnedDataResultCallback( err, client, null);
             }
         }
 
@@ -1697,7 +1697,7 @@ namespace NorleNo.Common.Debugger.GDB
                     if ( err.IsNotOk )
                     {
                         // pass error through
-                        ReturnedDataResultCallback( err, client.First, (CyReturnedVariable)null );
+                        ReturnedDataResultCallback( err, client.First, null);
                     }
                 }
                 else
@@ -1707,7 +1707,7 @@ namespace NorleNo.Common.Debugger.GDB
             }
             else
             {
-                ReturnedDataResultCallback( err, client.First, (CyReturnedVariable)null );
+                ReturnedDataResultCallback( err, client.First, null);
             }
         }
 

@@ -166,7 +166,7 @@ namespace NorleNo.Common.Transport.PPDeviceIO
             catch (Exception ex)
             {
                 // Zero means no protocol flags are set.
-                protocols = (CyTransferProtocol)0;
+                protocols = 0;
                 err = new CyErr(ex);
             }
 

@@ -90,7 +90,7 @@ namespace NorleNo.Common.Transport.PPDeviceIO
         /// </summary>
         public void Closed()
         {
-            BrinoVexPlugin.GetAppPlugin().TransportManager.RemoveChannelMgr((ICyChannelMgr)m_channelMgr);
+            BrinoVexPlugin.GetAppPlugin().TransportManager.RemoveChannelMgr(m_channelMgr);
             m_channelMgr.Dispose();
             m_channelMgr = null;
 

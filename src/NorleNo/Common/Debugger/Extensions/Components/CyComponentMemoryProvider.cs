@@ -42,7 +42,7 @@ namespace NorleNo.Common.Debugger.Extensions.Components
 			{
 				// Spaces are matched by reference, not by Equals, so a space must be the very
 				// instance held by the memory.
-				if ((object)mem.Space == (object)addressSpace)
+				if (mem.Space == addressSpace)
 					return m_api.ReadMemory<T>(mem, address, size, cb, tag);
 			}
 
@@ -53,7 +53,7 @@ namespace NorleNo.Common.Debugger.Extensions.Components
 		{            
 			foreach (CyComponentMemory m in m_inst.Memories)
 			{
-				if ((object)m.Space == (object)addressSpace)
+				if (m.Space == addressSpace)
 					return m_api.ReadCachedMemory(m, address, size, out mem);
 			}
 
@@ -67,7 +67,7 @@ namespace NorleNo.Common.Debugger.Extensions.Components
 		{
 			foreach (CyComponentMemory mem in m_inst.Memories)
 			{
-				if ((object)mem.Space == (object)addressSpace)
+				if (mem.Space == addressSpace)
 					return m_api.CachedMemoryStatus(mem, address, size, out status);
 			}
 
@@ -79,7 +79,7 @@ namespace NorleNo.Common.Debugger.Extensions.Components
 		{
 			foreach (CyComponentMemory mem in m_inst.Memories)
 			{
-				if ((object)mem.Space == (object)addressSpace)
+				if (mem.Space == addressSpace)
 					return m_api.WriteMemory<T>(mem, address, data, cb, tag);
 			}
 

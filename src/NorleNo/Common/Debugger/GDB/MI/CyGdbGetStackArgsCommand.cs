@@ -23,7 +23,7 @@ namespace NorleNo.Common.Debugger.GDB.MI
                 ReturnedDataReply<CyReturnedCallStack, Tclient> cb,
                 Tclient client) :
             base(String.Format("-stack-list-arguments --thread {0} --frame {1} 2",
-                (Object) thread, (Object) frame),
+                thread, frame),
             cb, client)
         {
         }

@@ -1475,7 +1475,7 @@ namespace NorleNo.Common.Debugger.GDB.MI
                         // word is 0x44332211 with length 4, and the second is 0x6655 with length
                         // 2.
                         len = (uint)Math.Min(data.Length - dindex, sizeof(uint));
-                        value = (uint)data[dindex++];
+                        value = data[dindex++];
                         if (len >= 2)
                             value |= ((uint)data[dindex++] << 8);
                         if (len >= 3)

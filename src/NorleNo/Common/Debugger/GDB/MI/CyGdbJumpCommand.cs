@@ -22,7 +22,7 @@ namespace NorleNo.Common.Debugger.GDB.MI
             CyGdbInterface.BreakpointHit bptHit) :
             base(String.Format(
 "-interpreter-exec console \"jump \\\"{0}\\\":{1}\"", 
-                CyGdbCommand.EscapeSlashes(file), (Object)line), 
+                CyGdbCommand.EscapeSlashes(file), line), 
                 cb, client)
         {
             m_bptHit = bptHit;

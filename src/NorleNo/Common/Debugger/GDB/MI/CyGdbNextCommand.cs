@@ -11,7 +11,7 @@ namespace NorleNo.Common.Debugger.GDB.MI
     class CyGdbNextCommand<TClient> : CyGdbCommand<NoReturnReply<TClient>, TClient> 
     {
         public CyGdbNextCommand(int thread, NoReturnReply<TClient> cb, TClient client) :
-            base(String.Format("-exec-next --thread {0}", (Object)thread), cb, client)
+            base(String.Format("-exec-next --thread {0}", thread), cb, client)
         {
         }
         

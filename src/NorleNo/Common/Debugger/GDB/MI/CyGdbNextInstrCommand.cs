@@ -12,7 +12,7 @@ namespace NorleNo.Common.Debugger.GDB.MI
     class CyGdbNextInstrCommand<TClient> : CyGdbCommand<NoReturnReply<TClient>, TClient> 
     {
         public CyGdbNextInstrCommand(int thread, NoReturnReply<TClient> cb, TClient client) :
-            base(String.Format("-exec-next-instruction --thread {0}", (Object)thread), cb, client)
+            base(String.Format("-exec-next-instruction --thread {0}", thread), cb, client)
         {
         }
         

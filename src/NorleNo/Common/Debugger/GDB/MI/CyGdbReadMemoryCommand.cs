@@ -110,7 +110,7 @@ namespace NorleNo.Common.Debugger.GDB.MI
                             err = new CyErr(resource.MiResponseBadValue);
                             break;
                         }
-                        m_data[i++] = (Byte) page.HexByte;
+                        m_data[i++] = page.HexByte;
                     }
                 }
             }

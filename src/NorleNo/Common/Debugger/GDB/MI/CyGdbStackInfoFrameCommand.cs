@@ -17,7 +17,7 @@ namespace NorleNo.Common.Debugger.GDB.MI
                     ReturnedDataReply<CyReturnedBreakPoint, Tclient> cb, 
                     Tclient client) :
             base(String.Format("-stack-info-frame --thread {0} --frame {1}",
-                (Object)thread, (Object)frame), cb, client)
+                thread, frame), cb, client)
         {
         }
         

@@ -12,7 +12,7 @@ namespace NorleNo.Common.Debugger.GDB.MI
     class CyGdbStepInstrCommand<TClient> : CyGdbCommand<NoReturnReply<TClient>, TClient> 
     {
         public CyGdbStepInstrCommand(int thread, NoReturnReply<TClient> cb, TClient client) :
-            base(String.Format("-exec-step-instruction --thread {0}", (Object)thread), cb, client)
+            base(String.Format("-exec-step-instruction --thread {0}", thread), cb, client)
         {
         }
         

@@ -11,7 +11,7 @@ namespace NorleNo.Common.Debugger.GDB.MI
     class CyGdbStepOutCommand<TClient> : CyGdbCommand<NoReturnReply<TClient>, TClient> 
     {
         public CyGdbStepOutCommand(int thread, NoReturnReply<TClient> cb, TClient client) :
-            base(String.Format("-exec-finish --thread {0}", (Object)thread), cb, client)
+            base(String.Format("-exec-finish --thread {0}", thread), cb, client)
         {
         }
         

@@ -29,8 +29,8 @@ namespace NorleNo.Common.Debugger.GDB.MI
                 Tclient client) :
             base(String.Format(
                     "-var-create --thread {0} --frame {1} - * {2}", 
-                    (Object) thread, 
-                    (Object) frame, 
+                    thread,
+                    frame, 
                     expression),
                 cb, client)
         {

@@ -180,7 +180,7 @@ namespace NorleNo.Common.Debugger.GDB.Stub
                     var newPacket = CyGdbRspPacket.ParseExistingPacket(buffer.ToArray());
                     // Every complete packet is acknowledged before its command runs; an invalid
                     // checksum gets '-' so gdb retransmits.
-                    Write((byte) (newPacket.IsValid ? ACK_SUCC_CHAR : ACK_FAIL_CHAR));
+                    Write(newPacket.IsValid ? ACK_SUCC_CHAR : ACK_FAIL_CHAR);
                     buffer.Clear();
 
                     if (newPacket.IsValid)

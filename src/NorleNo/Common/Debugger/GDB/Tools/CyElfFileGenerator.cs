@@ -87,7 +87,7 @@ namespace NorleNo.Common.Debugger.GDB.Tools
             Array.Copy(tmp, m_header, tmp.Length);
 
             // file type
-            SetData((ushort)2, m_header, 16);
+            SetData(2, m_header, 16);
 
             // machine
             SetData(machine, m_header, 18);
@@ -108,22 +108,22 @@ namespace NorleNo.Common.Debugger.GDB.Tools
             SetData(flags, m_header, 36);
 
             // elf header size
-            SetData((ushort)HEADER_SIZE, m_header, 40);
+            SetData(HEADER_SIZE, m_header, 40);
 
             // program header size
-            SetData((ushort)PROGRAM_HEADER_SIZE, m_header, 42);
+            SetData(PROGRAM_HEADER_SIZE, m_header, 42);
 
             // program header count
-            SetData((ushort)1, m_header, 44);
+            SetData(1, m_header, 44);
 
             // section header size
-            SetData((ushort)SECTION_HEADER_SIZE, m_header, 46);
+            SetData(SECTION_HEADER_SIZE, m_header, 46);
 
             // section header count (update later)
-            SetData((ushort)0, m_header, 48);
+            SetData(0, m_header, 48);
 
             // index of string table
-            SetData((ushort)1, m_header, 50);
+            SetData(1, m_header, 50);
         }
 
         /// <summary>

@@ -627,7 +627,7 @@ namespace NorleNo.Common.Debugger.GDB.Tools
                 if (!string.IsNullOrEmpty(filename = m_files[fileIdx]))
                 {
                     m_table[filename].Add(new CyPair<ulong, int>(
-                        (ulong)m_lnpAddress, (int)m_lnpLine));
+                        m_lnpAddress, (int)m_lnpLine));
                 }
             }
 

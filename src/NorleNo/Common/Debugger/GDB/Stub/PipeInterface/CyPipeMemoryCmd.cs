@@ -180,10 +180,10 @@ namespace NorleNo.Common.Debugger.GDB.Stub.PipeInterface
                         byte c = ZalroVioUtil.ToHex((byte)(data[i + j] >> 4));
                         byte c1 = ZalroVioUtil.ToHex((byte)(data[i+j] & 0xf));
 
-                        rply[j * 4 + 1] = ZalroVioUtil.ToHex((byte)((int)c >> 4));
-                        rply[j * 4 + 2] = ZalroVioUtil.ToHex((byte)((int)c & 0xf));
-                        rply[j * 4 + 3] = ZalroVioUtil.ToHex((byte)((int)c1>> 4));
-                        rply[j * 4 + 4] = ZalroVioUtil.ToHex((byte)((int)c1 & 0xf));
+                        rply[j * 4 + 1] = ZalroVioUtil.ToHex((byte)(c >> 4));
+                        rply[j * 4 + 2] = ZalroVioUtil.ToHex((byte)(c & 0xf));
+                        rply[j * 4 + 3] = ZalroVioUtil.ToHex((byte)(c1 >> 4));
+                        rply[j * 4 + 4] = ZalroVioUtil.ToHex((byte)(c1 & 0xf));
                     }
                     i += l;
                     gdbIf.Write(CyGdbRspPacket.CreateNewPacket(rply));
