@@ -226,7 +226,7 @@ namespace NorleNo.Common.Base
         public static void WriteSByte(Stream stream, sbyte p)
         {
             stream.WriteByte(SBYTE_BINVALUE); // Write the type
-            byte[] data = BitConverter.GetBytes((short)p);
+            byte[] data = BitConverter.GetBytes(p);
             stream.Write(data, 0, 1);
         }
 

@@ -151,7 +151,7 @@ namespace NorleNo.Common.Base
                 CyBlockInst block = element as CyBlockInst;
                 if (block == null)
                 {
-                    yield return (CyBlockElement)element;
+                    yield return element;
                     continue;
                 }
                 if (block.GenerateName)

@@ -92,7 +92,7 @@ namespace NorleNo.Common.Base
         /// <param name="data">Object containing the key value pair object, that contains data to be serialized, and the type of data.</param>
         public void RegisterCustomData(Guid dataGuid, ICyCustomData data)
         {
-            m_data.AddOrReplace(dataGuid, (ICyCustomData)data.Clone());
+            m_data.AddOrReplace(dataGuid, data.Clone());
         }
 
         /// <summary>

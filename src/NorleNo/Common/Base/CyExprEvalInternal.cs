@@ -80,7 +80,7 @@ namespace NorleNo.Common.Base {
         /// below.
         /// </summary>
         public  CyExprEvalInternal(CyExprTypeMgr typeMgr, CyExprLexer lexer, antlr.LexerSharedInputState inputState, int depth)
-          : base((antlr.TokenStream)lexer, 1) {
+          : base(lexer, 1) {
             initialize();
             m_typeMgr      = typeMgr;
             m_lexer        = lexer;

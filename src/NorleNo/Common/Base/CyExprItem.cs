@@ -355,15 +355,15 @@ namespace NorleNo.Common.Base
                     type = TypeMgr.Int32Type;
                     // Runs in the default unchecked context, so overflow wraps instead of
                     // throwing: int.MaxValue + 1 gives int.MinValue.
-                    result = (int)(val1 + val2);
+                    result = val1 + val2;
                     break;
                 case CyIntFloatOps.SUB:
                     type = TypeMgr.Int32Type;
-                    result = (int)(val1 - val2);
+                    result = val1 - val2;
                     break;
                 case CyIntFloatOps.MULT:
                     type = TypeMgr.Int32Type;
-                    result = (int)(val1 * val2);
+                    result = val1 * val2;
                     break;
                 case CyIntFloatOps.DIV:
                     // Integer division by zero would throw DivideByZeroException, so it is turned
@@ -378,7 +378,7 @@ namespace NorleNo.Common.Base
                         type = TypeMgr.Int32Type;
                         // Truncates toward zero: 7 / 2 gives 3 and -7 / 2 gives -3.
                         // A divisor of -1 is negated instead, so int.MinValue / -1 wraps like ADD.
-                        result = (val2 == -1) ? unchecked(-val1) : (int)(val1 / val2);
+                        result = (val2 == -1) ? unchecked(-val1) : val1 / val2;
                     }
                     break;
                 case CyIntFloatOps.MOD:
@@ -391,38 +391,38 @@ namespace NorleNo.Common.Base
                     {
                         type = TypeMgr.Int32Type;
                         // The remainder takes the sign of the dividend: -7 % 3 gives -1.
-                        result = (val2 == -1) ? 0 : (int)(val1 % val2);
+                        result = (val2 == -1) ? 0 : val1 % val2;
                     }
                     break;
 
                 case CyIntFloatOps.NEG:
                     type = TypeMgr.Int32Type;
-                    result = (int)(-val1);
+                    result = -val1;
                     break;
 
                 case CyIntFloatOps.EQ:
                     type = TypeMgr.BoolType;
-                    result = (bool)(val1 == val2);
+                    result = val1 == val2;
                     break;
                 case CyIntFloatOps.NE:
                     type = TypeMgr.BoolType;
-                    result = (bool)(val1 != val2);
+                    result = val1 != val2;
                     break;
                 case CyIntFloatOps.GT:
                     type = TypeMgr.BoolType;
-                    result = (bool)(val1 > val2);
+                    result = val1 > val2;
                     break;
                 case CyIntFloatOps.LT:
                     type = TypeMgr.BoolType;
-                    result = (bool)(val1 < val2);
+                    result = val1 < val2;
                     break;
                 case CyIntFloatOps.GE:
                     type = TypeMgr.BoolType;
-                    result = (bool)(val1 >= val2);
+                    result = val1 >= val2;
                     break;
                 case CyIntFloatOps.LE:
                     type = TypeMgr.BoolType;
-                    result = (bool)(val1 <= val2);
+                    result = val1 <= val2;
                     break;
 
                 case CyIntFloatOps.LSH:
@@ -438,7 +438,7 @@ namespace NorleNo.Common.Base
                         type = TypeMgr.Int32Type;
                         // Bits shifted past bit 31 are lost, and the sign bit can flip: 1 << 31
                         // gives int.MinValue.
-                        result = (int)(val1 << val2);
+                        result = val1 << val2;
                     }
                     break;
                 case CyIntFloatOps.RSH:
@@ -451,24 +451,24 @@ namespace NorleNo.Common.Base
                     {
                         type = TypeMgr.Int32Type;
                         // Arithmetic shift, so the sign is kept: -8 >> 1 gives -4.
-                        result = (int)(val1 >> val2);
+                        result = val1 >> val2;
                     }
                     break;
                 case CyIntFloatOps.XOR:
                     type = TypeMgr.Int32Type;
-                    result = (int)(val1 ^ val2);
+                    result = val1 ^ val2;
                     break;
                 case CyIntFloatOps.OR:
                     type = TypeMgr.Int32Type;
-                    result = (int)(val1 | val2);
+                    result = val1 | val2;
                     break;
                 case CyIntFloatOps.AND:
                     type = TypeMgr.Int32Type;
-                    result = (int)(val1 & val2);
+                    result = val1 & val2;
                     break;
                 case CyIntFloatOps.COMP:
                     type = TypeMgr.Int32Type;
-                    result = (int)(~val1);
+                    result = ~val1;
                     break;
                 default:
                     result = new CyErr("Unsupported op: " + op);
@@ -513,16 +513,16 @@ namespace NorleNo.Common.Base
                 case CyIntFloatOps.ADD:
                     type = TypeMgr.UInt32Type;
                     // Wraps modulo 2^32 when it overflows.
-                    result = (UInt32)(val1 + val2);
+                    result = val1 + val2;
                     break;
                 case CyIntFloatOps.SUB:
                     type = TypeMgr.UInt32Type;
                     // Subtraction wraps rather than going negative: 2 - 3 gives 4294967295.
-                    result = (UInt32)(val1 - val2);
+                    result = val1 - val2;
                     break;
                 case CyIntFloatOps.MULT:
                     type = TypeMgr.UInt32Type;
-                    result = (UInt32)(val1 * val2);
+                    result = val1 * val2;
                     break;
                 case CyIntFloatOps.DIV:
                     // Unlike IntOp, the error is stored through the shared Morph at the end rather
@@ -535,7 +535,7 @@ namespace NorleNo.Common.Base
                     else
                     {
                         type = TypeMgr.UInt32Type;
-                        result = (UInt32)(val1 / val2);
+                        result = val1 / val2;
                     }
                     break;
                 case CyIntFloatOps.MOD:
@@ -547,7 +547,7 @@ namespace NorleNo.Common.Base
                     else
                     {
                         type = TypeMgr.UInt32Type;
-                        result = (UInt32)(val1 % val2);
+                        result = val1 % val2;
                     }
                     break;
 
@@ -559,27 +559,27 @@ namespace NorleNo.Common.Base
 
                 case CyIntFloatOps.EQ:
                     type = TypeMgr.BoolType;
-                    result = (bool)(val1 == val2);
+                    result = val1 == val2;
                     break;
                 case CyIntFloatOps.NE:
                     type = TypeMgr.BoolType;
-                    result = (bool)(val1 != val2);
+                    result = val1 != val2;
                     break;
                 case CyIntFloatOps.GT:
                     type = TypeMgr.BoolType;
-                    result = (bool)(val1 > val2);
+                    result = val1 > val2;
                     break;
                 case CyIntFloatOps.LT:
                     type = TypeMgr.BoolType;
-                    result = (bool)(val1 < val2);
+                    result = val1 < val2;
                     break;
                 case CyIntFloatOps.GE:
                     type = TypeMgr.BoolType;
-                    result = (bool)(val1 >= val2);
+                    result = val1 >= val2;
                     break;
                 case CyIntFloatOps.LE:
                     type = TypeMgr.BoolType;
-                    result = (bool)(val1 <= val2);
+                    result = val1 <= val2;
                     break;
 
                 case CyIntFloatOps.LSH:
@@ -594,7 +594,7 @@ namespace NorleNo.Common.Base
                     {
                         type = TypeMgr.UInt32Type;
                         // As in IntOp, C# uses only the low 5 bits of the count: 1 << 32 gives 1.
-                        result = (UInt32)(val1 << (int)val2);
+                        result = val1 << (int)val2;
                     }
                     break;
                 case CyIntFloatOps.RSH:
@@ -607,25 +607,25 @@ namespace NorleNo.Common.Base
                     {
                         type = TypeMgr.UInt32Type;
                         // Logical shift: zeros are filled in from the left.
-                        result = (UInt32)(val1 >> (int)val2);
+                        result = val1 >> (int)val2;
                     }
                     break;
                 case CyIntFloatOps.XOR:
                     type = TypeMgr.UInt32Type;
-                    result = (UInt32)(val1 ^ val2);
+                    result = val1 ^ val2;
                     break;
                 case CyIntFloatOps.OR:
                     type = TypeMgr.UInt32Type;
-                    result = (UInt32)(val1 | val2);
+                    result = val1 | val2;
                     break;
                 case CyIntFloatOps.AND:
                     type = TypeMgr.UInt32Type;
-                    result = (UInt32)(val1 & val2);
+                    result = val1 & val2;
                     break;
                 case CyIntFloatOps.COMP:
                     type = TypeMgr.UInt32Type;
                     // Flips all 32 bits: ~0 gives 4294967295.
-                    result = (UInt32)(~val1);
+                    result = ~val1;
                     break;
                 default:
                     result = new CyErr("Unsupported op: " + op);

@@ -98,7 +98,7 @@ namespace NorleNo.Common.Base
                     {
                         // Reference comparison skips the current node without relying on any
                         // overloaded equality on node types.
-                        if ((object)node != (object)curr && !visitedNodes[node.Id])
+                        if (node != curr && !visitedNodes[node.Id])
                         {
                             // Pushing at the front makes the list act as a stack, so the most
                             // recently found neighbour is explored next, giving depth-first order.

@@ -168,7 +168,7 @@ namespace NorleNo.Common.Base
                 if (stored.TryGetValue(property.Name, out text))
                 {
                     value.SerializedValue = property.SerializeAs == SettingsSerializeAs.Binary
-                        ? (object)Convert.FromBase64String(text) : text;
+                        ? Convert.FromBase64String(text) : text;
                     value.IsDirty = false;
                 }
                 values.Add(value);

@@ -75,7 +75,7 @@ namespace NorleNo.Common.Base
             if (m < 0)
                 m += 360;
 
-            return (float)m + frac;
+            return m + frac;
         }
 
         /// <summary>

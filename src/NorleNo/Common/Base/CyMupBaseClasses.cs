@@ -587,7 +587,7 @@ namespace NorleNo.Common.Base
         /// ShortTests has no bits, so it stands for the absence of every other flag and can't be
         /// tested with a bitwise AND.
         /// </summary>
-        ShortTests = (ulong)0,						// No bits
+        ShortTests = 0,						// No bits
         LongTests = (ulong)1 << 0,
         HarnessNegativeTests = (ulong)1 << 1,
         DebuggerLongTests = (ulong)1 << 2,

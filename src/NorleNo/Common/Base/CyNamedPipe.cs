@@ -563,7 +563,7 @@ namespace NorleNo.Common.Base
                     fa = FileAccess.ReadWrite;
                     break;
                 default:
-                    fa = (FileAccess)0;
+                    fa = 0;
                     break;
             }
             return fa;
@@ -587,7 +587,7 @@ namespace NorleNo.Common.Base
                     ret = OpenMode.PIPE_ACCESS_INBOUND | OpenMode.PIPE_ACCESS_OUTBOUND;
                     break;
                 default:
-                    ret = (OpenMode)0;
+                    ret = 0;
                     break;
             }
             // Necessary flag to enable overlapped-IO.

@@ -188,7 +188,7 @@ namespace NorleNo.Common.Base
         public static CyRsltOrErr<CySysPath> TryMakeRelative(CyAbsPath path, CyAbsPath anchor)
         {
             CyRelPath rel = path.MakeRelativeTo(anchor);
-            return new CyRsltOrErr<CySysPath>(rel != null ? (CySysPath)rel : path);
+            return new CyRsltOrErr<CySysPath>(rel != null ? rel : path);
         }
 
         /// <summary>

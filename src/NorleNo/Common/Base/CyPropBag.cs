@@ -400,7 +400,7 @@ namespace NorleNo.Common.Base
                 }
             }
             Array.Resize(ref props, cnt);
-            return new PropertyDescriptorCollection((PropertyDescriptor[])props, true);
+            return new PropertyDescriptorCollection(props, true);
         }
 
         /// <summary>
@@ -411,7 +411,7 @@ namespace NorleNo.Common.Base
         {
             CyPropDescriptor[] props = new CyPropDescriptor[m_props.Count];
             m_props.Values.CopyTo(props, 0);
-            return new PropertyDescriptorCollection((PropertyDescriptor[])props, true);
+            return new PropertyDescriptorCollection(props, true);
         }
 
         //-------------------------------------------------------------------------
@@ -1148,7 +1148,7 @@ namespace NorleNo.Common.Base
                 }
             }
             Array.Resize(ref props, cnt);
-            return new PropertyDescriptorCollection((PropertyDescriptor[])props, true);
+            return new PropertyDescriptorCollection(props, true);
         }
 
         /// <summary>
@@ -1159,7 +1159,7 @@ namespace NorleNo.Common.Base
         {
             CyMetaPropDescriptor[] props = new CyMetaPropDescriptor[m_props.Count];
             m_props.Values.CopyTo(props, 0);
-            return new PropertyDescriptorCollection((PropertyDescriptor[])props, true);
+            return new PropertyDescriptorCollection(props, true);
         }
 
         /// <summary>
@@ -1228,7 +1228,7 @@ namespace NorleNo.Common.Base
                     // If there is no corresponding match in newly added
                     // item, then remove the entry.
                     ICyMetaPropDescriptorFriend realPdContainer = 
-                        (ICyMetaPropDescriptorFriend)kvp.Value;
+                        kvp.Value;
                     CyPropDescriptor matchPd = 
                         item.GetMatching(realPdContainer.GetRepresentitive());
                     if (matchPd != null)

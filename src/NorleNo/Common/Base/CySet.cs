@@ -65,7 +65,7 @@ namespace NorleNo.Common.Base
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
         {
-            return (System.Collections.IEnumerator)m_vec.GetEnumerator();
+            return m_vec.GetEnumerator();
         }
 
         #endregion IEnumerable Implementation

@@ -124,7 +124,7 @@ namespace NorleNo.Common.Base
             var value = reader.GetAttribute(attributeName);
             // "Null" is the marker WriteXml writes for an unset direction. Any other value must
             // parse as a bool, so a missing attribute throws.
-            return value == "Null" ? (bool?) null : bool.Parse(value);
+            return value == "Null" ? null : bool.Parse(value);
         }
 
 

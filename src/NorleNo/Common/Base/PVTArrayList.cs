@@ -117,7 +117,7 @@ namespace NorleNo.Common.Base
 
 			// Leading marker byte; ReadBin skips one byte without checking its value, so both
 			// sides must keep it.
-			stream.WriteByte ((byte)26);
+			stream.WriteByte (26);
 			
 			CyBinaryTools.WriteTypeStart (stream, typeof(PVTArrayList), 1);
 

@@ -677,7 +677,7 @@ namespace NorleNo.Common.Base.CParser
                 if (pointer == null) throw Error();
                 return pointer;
             }
-            return (pointer == null) ? (CyCAbstractDeclarator)head : new CyCPointerToDirectAbstractDeclarator(pointer, head);
+            return (pointer == null) ? head : new CyCPointerToDirectAbstractDeclarator(pointer, head);
         }
 
         /// <summary>
@@ -833,7 +833,7 @@ namespace NorleNo.Common.Base.CParser
                     open = Expect(S.OPEN_PAREN);
                     // a declaration here is scoped to the loop
                     ScopeMgr.EnterScope();
-                    CyCBlockItem init = StartsDecl(0) ? (CyCBlockItem)Declaration(DeclSpecifiers(), null) : ExprStmt();
+                    CyCBlockItem init = StartsDecl(0) ? Declaration(DeclSpecifiers(), null) : ExprStmt();
                     CyCExprStmt cond = ExprStmt();
                     e = Is(S.CLOSE_PAREN) ? null : Expression();
                     close = Expect(S.CLOSE_PAREN);

@@ -163,7 +163,7 @@ namespace NorleNo.Common.Base.Controls
             // Windows uses cbSize to check the structure layout, so it must be the marshalled
             // size.
             hi.cbSize = (uint)Marshal.SizeOf(typeof(HELPINFO));
-            hi.iContextType = (int)HELPINFO_WINDOW;
+            hi.iContextType = HELPINFO_WINDOW;
             hi.iCtrlId = Handle.ToInt32();
             hi.hItemHandle = Handle;
             hi.dwContextId = 0;

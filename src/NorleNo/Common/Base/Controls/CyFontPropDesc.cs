@@ -193,7 +193,7 @@ namespace NorleNo.Common.Base.Controls
                                    new FontConverter.FontNameConverter(), null, false, null, CySerializationMode.STANDARD, m_nameInseName),
 
                     //Font Size
-                    new CyPropDescriptor(typeof(float), CyCmBaseResources.Size, font != null ? (object)font.Size : null,
+                    new CyPropDescriptor(typeof(float), CyCmBaseResources.Size, font != null ? font.Size : null,
                                 String.Empty,
                                 String.Empty,
                                 null,
@@ -201,28 +201,28 @@ namespace NorleNo.Common.Base.Controls
                                 new CyPropValidator(SizeValidator), false, null, CySerializationMode.STANDARD, m_sizeInseName),
 
                     //Font Bold
-                    new CyPropDescriptor(typeof(bool), CyCmBaseResources.Bold, font != null ? (object)font.Bold : null, 
+                    new CyPropDescriptor(typeof(bool), CyCmBaseResources.Bold, font != null ? font.Bold : null, 
                                 String.Empty,
                                 String.Empty,
                                 null,
                                 null, null, false, null, CySerializationMode.STANDARD, m_boldInseName),
 
                     //Font Italic
-                    new CyPropDescriptor(typeof(bool), CyCmBaseResources.Italic, font != null ? (object)font.Italic : null,
+                    new CyPropDescriptor(typeof(bool), CyCmBaseResources.Italic, font != null ? font.Italic : null,
                                 String.Empty,
                                 String.Empty,
                                 null,
                                 null, null, false, null, CySerializationMode.STANDARD, m_italicInseName),
 
                     // Font Strike Out
-                    new CyPropDescriptor(typeof(bool), CyCmBaseResources.Strikeout, font != null ? (object)font.Strikeout : null,
+                    new CyPropDescriptor(typeof(bool), CyCmBaseResources.Strikeout, font != null ? font.Strikeout : null,
                                 String.Empty,
                                 String.Empty,
                                 null,
                                 null, null, false, null, CySerializationMode.STANDARD, m_strikeoutInseName),
 
                     // Font Underline
-                    new CyPropDescriptor(typeof(bool), CyCmBaseResources.Underline, font != null ? (object)font.Underline : null,
+                    new CyPropDescriptor(typeof(bool), CyCmBaseResources.Underline, font != null ? font.Underline : null,
                                 String.Empty,
                                 String.Empty,
                                 null,

@@ -125,19 +125,19 @@ namespace NorleNo.Common.Base.Controls
                 return new PropertyDescriptorCollection(new CyVector<CyPropDescriptor>(){
                     new CyPropDescriptor(typeof(HatchStyle),
                                    CyCmBaseResources.Style, 
-                                    hb != null ? (object)hb.HatchStyle : null,
+                                    hb != null ? hb.HatchStyle : null,
                                    string.Empty,
                                    string.Empty,
                                    new CyHatchStyleUITypeEditor(),//includes preview
                                    null, null, true, null, CySerializationMode.STANDARD, m_styleInseName),
 
-                    new CyPropDescriptor(typeof(Color), CyCmBaseResources.BackgroundColor, hb != null ? (object)hb.BackgroundColor : null,
+                    new CyPropDescriptor(typeof(Color), CyCmBaseResources.BackgroundColor, hb != null ? hb.BackgroundColor : null,
                                    string.Empty,
                                    string.Empty,
                                    null,
                                    null,null,true, null, CySerializationMode.STANDARD,m_backColorInseName),
 
-                    new CyPropDescriptor(typeof(Color), CyCmBaseResources.ForegroundColor, hb != null ? (object)hb.ForegroundColor : null,
+                    new CyPropDescriptor(typeof(Color), CyCmBaseResources.ForegroundColor, hb != null ? hb.ForegroundColor : null,
                                    string.Empty,
                                    string.Empty,
                                    null,

@@ -135,7 +135,7 @@ namespace NorleNo.Common.Base.Controls
                 AcceptButton = AddButton(okText ?? "OK", DialogResult.OK);
                 if (CancelButton == null)
                 {
-                    CancelButton = (IButtonControl)AcceptButton;
+                    CancelButton = AcceptButton;
                 }
             }
         }

@@ -102,7 +102,7 @@ namespace NorleNo.Common.Base.Controls
             Rectangle xBounds = new Rectangle(textBounds.X + ProgressBarPadding.Left, textBounds.Y + ProgressBarPadding.Top, textBounds.Width - (ProgressBarPadding.Left + ProgressBarPadding.Right), textBounds.Height - (ProgressBarPadding.Top + ProgressBarPadding.Bottom));
 
             //calculate width of progress bar based on a scale of Max (maximum value allowed by user)
-            double widthScale = (double)xBounds.Width / (double)Max;
+            double widthScale = xBounds.Width / (double)Max;
 
             // The fill is capped at the full bar width, so values above Max draw a full bar; for
             // example a 100 px bar, max 10 and value 3 fills 30 px.

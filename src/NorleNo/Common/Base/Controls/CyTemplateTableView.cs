@@ -261,7 +261,7 @@ namespace NorleNo.Common.Base.Controls
             }
                 finally
                 {
-                    if (icon != null) ((IDisposable)icon).Dispose();
+                    if (icon != null) icon.Dispose();
                 }
             }
 

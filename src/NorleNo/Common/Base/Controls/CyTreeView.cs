@@ -1297,7 +1297,7 @@ namespace NorleNo.Common.Base.Controls
 
 						// Puts the cell's current text back into the editor and selects all of it,
 						// so the user can retype after a rejected name.
-						ICyTableViewEditingCell ed = cell as ICyTableViewEditingCell;
+						ICyTableViewEditingCell ed = cell;
 						ed.CellEditValue = cell.Text;
 						m_tv.EditingControl.SelectAll();
 

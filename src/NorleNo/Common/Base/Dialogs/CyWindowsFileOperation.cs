@@ -133,7 +133,7 @@ namespace NorleNo.Common.Base.Dialogs
             }
 
             // refresh the shell
-            NativeMethods.SHChangeNotify(unchecked((int)NativeMethods.SHCNE_ALLEVENTS), NativeMethods.SHCNF_DWORD, IntPtr.Zero, IntPtr.Zero);
+            NativeMethods.SHChangeNotify(unchecked(NativeMethods.SHCNE_ALLEVENTS), NativeMethods.SHCNF_DWORD, IntPtr.Zero, IntPtr.Zero);
 
             Marshal.FreeHGlobal(shFileOps.pFrom);
             Marshal.FreeHGlobal(shFileOps.pTo);
@@ -212,7 +212,7 @@ namespace NorleNo.Common.Base.Dialogs
             internal const ushort FOF_WANTNUKEWARNING = 0x4000;
             internal const ushort FOF_NORECURSEREPARSE = 0x8000;
 
-            internal const int SHCNE_ALLEVENTS = unchecked((int)0x7FFFFFFF);
+            internal const int SHCNE_ALLEVENTS = unchecked(0x7FFFFFFF);
 
             internal const uint SHCNF_DWORD = 0x0003;
 

@@ -185,7 +185,7 @@ namespace NorleNo.Common.Base.Expressions
             m_enumItemsTv.Rows.Clear();
             // With no set selected there is no placeholder row, so an item cannot be added without
             // a set to hold it.
-            m_enumItemsTv.UserAddRowPlaceHolderCreator = foundSelection ? CreateItemsPlaceholderRow : (CyTableViewBase.CyPlaceholderRowCreatorDelegate)null;
+            m_enumItemsTv.UserAddRowPlaceHolderCreator = foundSelection ? CreateItemsPlaceholderRow : null;
 
             if (foundSelection)
             {
