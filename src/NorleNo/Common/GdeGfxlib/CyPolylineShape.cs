@@ -224,8 +224,8 @@ namespace NorleNo.Common.GdeGfxlib
                 m_points = new PointF[xs.Length];
                 for (int i = 0; i < xs.Length; i++)
                 {
-                    m_points[i] = new PointF((int)Math.Round((double)xs[i]),
-                                        (int)Math.Round((double)ys[i]));
+                    m_points[i] = new PointF((int)Math.Round(xs[i]),
+                                        (int)Math.Round(ys[i]));
                 }
             }
             else

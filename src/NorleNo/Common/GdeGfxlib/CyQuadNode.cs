@@ -279,10 +279,10 @@ namespace NorleNo.Common.GdeGfxlib
         [CyOnDeserializationFixup]
         private void FixUp(CyInstanceDesc id, CyClassDesc cd)
         {
-            float x = (float)(object)id.GetCustomField(cd, "rectangle_data_x");
-            float y = (float)(object)id.GetCustomField(cd, "rectangle_data_y");
-            float width = (float)(object)id.GetCustomField(cd, "rectangle_data_width");
-            float height = (float)(object)id.GetCustomField(cd, "rectangle_data_height");
+            float x = (float)id.GetCustomField(cd, "rectangle_data_x");
+            float y = (float)id.GetCustomField(cd, "rectangle_data_y");
+            float width = (float)id.GetCustomField(cd, "rectangle_data_width");
+            float height = (float)id.GetCustomField(cd, "rectangle_data_height");
             m_bounds = new RectangleF(x, y, width, height);
         }
         #endregion

@@ -481,7 +481,7 @@ namespace NorleNo.Common.GdeGfxlib {
 				return false;
 			} else {
 				for (int quad = 0; quad < QUADRANTS; ++quad) {
-					var child = (CyQuadNode<T>)node.Children[quad];
+					var child = node.Children[quad];
 					// Searches only the first child whose bounds meet the item, so a copy stored
 					// in another quadrant is not found here.
 					if (BoundsIntersetWith(child.Bounds, item.MaxHitTestBounds)) {

@@ -76,7 +76,7 @@ namespace NorleNo.Gde.Arch
         protected override bool IsValid(CyCommandID commandId)
         {
             // Reference comparison: the command IDs are compared as object identities.
-            if ((object)commandId == (object)ValleRixPlugin.FormatShapeId)
+            if (commandId == ValleRixPlugin.FormatShapeId)
             {
                 // Format stays enabled for any non-empty selection, even when the menu did not
                 // offer it.

@@ -56,7 +56,7 @@ namespace NorleNo.Gde.Common
         {
             CyMetaPropDescriptor meta;
             if (!bag.TryGetMetaDesciptor(id, out meta)) return null;
-            object value = meta.GetValue((object)null);
+            object value = meta.GetValue(null);
             if (value is T) return (T)value;
             return null;
         }

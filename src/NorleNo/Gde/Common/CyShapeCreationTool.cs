@@ -105,7 +105,7 @@ namespace NorleNo.Gde.Common
         public virtual void CancelCreation(CyCanvas canvas)
         {
             CyShape shape = TakeShape(canvas);
-            IDisposable disposable = shape as IDisposable;
+            IDisposable disposable = shape;
             if (disposable != null) disposable.Dispose();
         }
 

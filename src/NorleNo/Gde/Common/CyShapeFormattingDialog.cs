@@ -134,12 +134,12 @@ namespace NorleNo.Gde.Common
 
                 // The show-line value is read from the meta descriptor for the whole selection, so
                 // a null argument is passed instead of a component.
-                object showLine = m_useLine ? linePenMeta.GetValue((object)null) : null;
-                object showFill = m_useFill ? fillShowMeta.GetValue((object)null) : null;
+                object showLine = m_useLine ? linePenMeta.GetValue(null) : null;
+                object showFill = m_useFill ? fillShowMeta.GetValue(null) : null;
 
                 return new CyShapeFormatInfo(m_useLine, m_useLine ? CyPenPropDescriptor.GetPenInfo(m_bag) : null,
-                                            m_useFill, m_useFill ? (Brush)fillMeta.GetValue((object)null) : null,
-                                            m_useFont, fontMeta == null ? null : (Font)fontMeta.GetValue((object)null), fontBrushMeta == null ? null : (SolidBrush)fontBrushMeta.GetValue((object)null),
+                                            m_useFill, m_useFill ? (Brush)fillMeta.GetValue(null) : null,
+                                            m_useFont, fontMeta == null ? null : (Font)fontMeta.GetValue(null), fontBrushMeta == null ? null : (SolidBrush)fontBrushMeta.GetValue(null),
                                             showFill,showLine);
             }
         }

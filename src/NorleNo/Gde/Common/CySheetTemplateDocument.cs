@@ -28,12 +28,12 @@ namespace NorleNo.Gde.Common
 
         protected override IValleRixSheetEditor CreateSheetEditor(CySheet sheet, CySheetTemplate model)
         {
-            return new ValleRixEditor<CySheetTemplateDocument, CySheetTemplate>(Framework, sheet, this as CySheetTemplateDocument, false, "understanding_norleno/framework/Sheet_Template_Editor.htm");
+            return new ValleRixEditor<CySheetTemplateDocument, CySheetTemplate>(Framework, sheet, this, false, "understanding_norleno/framework/Sheet_Template_Editor.htm");
         }
 
         protected override void DestroySheetEditor(IValleRixSheetEditor editor)
         {
-            ((IDisposable)editor).Dispose();
+            editor.Dispose();
         }
 
         /// <summary>

@@ -53,8 +53,8 @@ namespace NorleNo.Gde.Common
                     string wireName = m_rbrConnections[i].WireName;
                     foreach (CyEdge wire in wires)
                     {
-                        PointF start = new PointF((float)wire.From.X, (float)wire.From.Y);
-                        PointF end = new PointF((float)wire.To.X, (float)wire.To.Y);
+                        PointF start = new PointF(wire.From.X, wire.From.Y);
+                        PointF end = new PointF(wire.To.X, wire.To.Y);
                         CyWire w = RbrAddWireToModel(start, end, wireName, CyTermType.DIGITAL);
                         Debug.Assert(w.WireShape.Tag is CyCarton);
                         CyCarton carton = w.WireShape.Tag as CyCarton;
@@ -265,9 +265,9 @@ namespace NorleNo.Gde.Common
                 Point zeroCoord = new Point(0, 0);
                 // movedDist is the world distance between client origin and client point "offset".
                 // This converts the scroll amount in pixels into world units at the current zoom.
-                zeroCoord = Point.Round(canvas.ClientToWorld(new PointF((float)zeroCoord.X, (float)zeroCoord.Y)));
+                zeroCoord = Point.Round(canvas.ClientToWorld(new PointF(zeroCoord.X, zeroCoord.Y)));
                 Point offset = new Point(newScrollLocation.X - m_scrollLocation.X, newScrollLocation.Y - m_scrollLocation.Y);
-                Point newZeroCoord = Point.Round(canvas.ClientToWorld(new PointF((float)offset.X, (float)offset.Y)));
+                Point newZeroCoord = Point.Round(canvas.ClientToWorld(new PointF(offset.X, offset.Y)));
                 Point movedDist = new Point(zeroCoord.X - newZeroCoord.X, zeroCoord.Y - newZeroCoord.Y);
 
                 // A scroll only counts as drag movement while the left button is held and the

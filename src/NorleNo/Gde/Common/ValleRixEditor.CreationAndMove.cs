@@ -367,7 +367,7 @@ namespace NorleNo.Gde.Common
 				// The undo copy is taken before the new text is written, so undo restores the old
 				// text. A session is opened only if none is active, so this edit can join a
 				// session that is already running.
-				ICyUndoObj undoObj = ((CyCarton)(((CyShape)top).Tag)).UndoObj;
+				ICyUndoObj undoObj = ((CyCarton)(top.Tag)).UndoObj;
 				ICyUndoObj undoCopy = undoObj.CopyForUndo();
 				
 				if (!Parent.UndoStack.IsInSession)
@@ -407,7 +407,7 @@ namespace NorleNo.Gde.Common
 				{
 					CyAnnotation top = CyAnnotationEditingTool.Instance.Annotation;
 
-					ICyUndoObj undoObj = ((CyCarton)(((CyShape)top).Tag)).UndoObj;
+					ICyUndoObj undoObj = ((CyCarton)(top.Tag)).UndoObj;
 					ICyUndoObj undoCopy = undoObj.CopyForUndo();
 					Color color;
 					if (CyAnnotationEditingTool.Instance.EndEdit(out color))

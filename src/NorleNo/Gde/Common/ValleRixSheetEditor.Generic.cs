@@ -156,7 +156,7 @@ namespace NorleNo.Gde.Common
         {
             // The undo helper is created on first access and then reused for the life of the
             // editor, so every caller shares one helper for this sheet.
-            get { return m_undoHelper ?? (m_undoHelper = new ValleRixUndoHelper((IValleRixDocument) Parent, Sheet)); }
+            get { return m_undoHelper ?? (m_undoHelper = new ValleRixUndoHelper(Parent, Sheet)); }
         }
 
         protected Tmodel Model

@@ -19,7 +19,7 @@ namespace NorleNo.Gde.ComponentUpdateTool
                 ProgressBarRenderer.DrawHorizontalBar(e.Graphics, rect);
                 // Chunk width follows the same percentage, e.g. a 200-pixel bar at 25 is 50 pixels
                 // wide.
-                Rectangle chunkRect = new Rectangle(rect.X, rect.Y, (int)((double)rect.Width * ((double)PercentComplete / 100.0)), rect.Height);
+                Rectangle chunkRect = new Rectangle(rect.X, rect.Y, (int)(rect.Width * (PercentComplete / 100.0)), rect.Height);
                 ProgressBarRenderer.DrawHorizontalChunks(e.Graphics, chunkRect);
             }
             else
@@ -41,7 +41,7 @@ namespace NorleNo.Gde.ComponentUpdateTool
             {
                 // Scales Value into 0-100 relative to the range and truncates, e.g. Minimum 0,
                 // Maximum 120, Value 30 gives 25.
-                return (int)(100.0 * ((double)(Value - Minimum) / (double)(Maximum - Minimum)));
+                return (int)(100.0 * ((Value - Minimum) / (double)(Maximum - Minimum)));
             }
         }
     }

@@ -209,7 +209,7 @@ namespace NorleNo.Gde.Schematic
                     {
                         // The cast assumes the instance's shape is a CyShape. Any other shape type
                         // throws inside SafeCallCustom.
-                        return ((NorleNo.Common.GdeGfxlib.CyShape)GetInst().Shape).Location;
+                        return GetInst().Shape.Location;
                     });
             }
         }
@@ -220,7 +220,7 @@ namespace NorleNo.Gde.Schematic
             {
                 return base.SafeCallCustom(() =>
                     {
-                        return ((NorleNo.Common.GdeGfxlib.CyShape)GetInst().Shape).EditBounds;
+                        return GetInst().Shape.EditBounds;
                     });
             }
         }

@@ -108,7 +108,7 @@ namespace NorleNo.Gde.Schematic
 
         protected override void DestroySheetEditor(IValleRixSheetEditor editor)
         {
-            ((IDisposable)editor).Dispose();
+            editor.Dispose();
         }
 
         protected override string SaveAsInitialDirectory

@@ -553,7 +553,7 @@ namespace NorleNo.Gde.Schematic
 
         private void ToggleInstEnabledStateClicked(object sender, EventArgs e)
         {
-            IDrateZaupporter supporter = (IDrateZaupporter)Parent;
+            IDrateZaupporter supporter = Parent;
             CyEditorInstBindContext context = new CyEditorInstBindContext(Model);
             var inst = GetSelectedInst();
             CyInst.ToggleRemoveParam(supporter, inst, context);
@@ -1489,7 +1489,7 @@ namespace NorleNo.Gde.Schematic
 
             // Placement sets the instance location to the given world point. The drop-self rule is
             // checked again by the shared helper.
-            var result = CySchematicEditor.AddInst(inst, Model, symbol, worldPt, CySchematicEditor.CyInstPlacementType.SetLocationTo, CanDropSelf, (IDrateZaupporter)Parent, Canvas, context, Framework);
+            var result = CySchematicEditor.AddInst(inst, Model, symbol, worldPt, CySchematicEditor.CyInstPlacementType.SetLocationTo, CanDropSelf, Parent, Canvas, context, Framework);
             return result;
         }
         #endregion
@@ -1550,7 +1550,7 @@ namespace NorleNo.Gde.Schematic
         private void LaunchInstParamEditor(CyInst inst, bool handleUndoSession, ICyParamEditHook_v1 customizer)
         {
             CyEditorInstBindContext context = new CyEditorInstBindContext(Model);
-            CySchematicEditor.LaunchInstParamEditor(inst, handleUndoSession, customizer, (IDrateZaupporter)this.Parent, context, Framework);
+            CySchematicEditor.LaunchInstParamEditor(inst, handleUndoSession, customizer, Parent, context, Framework);
         }
 
         private void Framework_Idle(object sender, EventArgs e)
@@ -1600,7 +1600,7 @@ namespace NorleNo.Gde.Schematic
             }
             // A new wire tool is created for each wire. WireDrawingCompleted applies to that one
             // wire only.
-            m_wireTool = new CyWireTool(Canvas, (CySchematic)Model, OverCursor, Parent.UndoStack, UndoHelper, WireRouter);
+            m_wireTool = new CyWireTool(Canvas, Model, OverCursor, Parent.UndoStack, UndoHelper, WireRouter);
 
         }
 
@@ -1679,7 +1679,7 @@ namespace NorleNo.Gde.Schematic
             {
                 // The default wire from the palette uses a new tool without cancelling the
                 // previous one.
-                m_wireTool = new CyWireTool(Canvas, (CySchematic)Model, OverCursor, Parent.UndoStack, UndoHelper, WireRouter);
+                m_wireTool = new CyWireTool(Canvas, Model, OverCursor, Parent.UndoStack, UndoHelper, WireRouter);
                 m_wireTool.AddDefaultWire();
             }
             else

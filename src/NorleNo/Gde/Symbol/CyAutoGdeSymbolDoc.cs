@@ -671,7 +671,7 @@ namespace NorleNo.Gde.Symbol
                 var symbol = symbolEditor.Model;
                 // The terminal is edited in place with no undo entry. Lookups that are not a
                 // CySymbolTerminal are treated as not found.
-                var terminal = symbol.GetTerminal(terminalName) as CySymbolTerminal;
+                var terminal = symbol.GetTerminal(terminalName);
                 if (terminal == null)
                 {
                     return new CyAutoErr("Cannot find terminal: " + terminalName);
@@ -702,7 +702,7 @@ namespace NorleNo.Gde.Symbol
             {
                 var symbolEditor = GetSymbolDoc();
                 var symbol = symbolEditor.Model;
-                var terminal = symbol.GetTerminal(terminalName) as CySymbolTerminal;
+                var terminal = symbol.GetTerminal(terminalName);
                 if (terminal == null)
                 {
                     return new CyAutoErr("Cannot find terminal: " + terminalName);

@@ -44,7 +44,7 @@ namespace NorleNo.Gde.Symbol
                 // keeps its own.
                 if (this.Font != null)
                 {
-                    ((CySyntaxDialog)cud).DocumentFont = this.Font;
+                    cud.DocumentFont = this.Font;
                 }
                 if (cud.ShowDialog() == DialogResult.OK)
                 {

@@ -152,7 +152,7 @@ namespace NorleNo.Gde.Symbol
             COLUMN_INDEX_MSG = m_tv.Columns.Add(msgColumn);
 
             // configure the table view actions
-            m_tv.UserAddRowPlaceHolderCreator = isReadonly ? null : (CyTableViewBase.CyPlaceholderRowCreatorDelegate)this.NewRowCreator;
+            m_tv.UserAddRowPlaceHolderCreator = isReadonly ? null : NewRowCreator;
             m_tv.UserAddedRow += this.m_tv_UserAddedRow;
             m_tv.MouseDoubleClickedTable += this.m_tv_MouseDoubleClickedTable;
             m_tv.UserDeletingRows += this.m_tv_UserDeletingRows;

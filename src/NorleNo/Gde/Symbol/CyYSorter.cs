@@ -14,9 +14,9 @@ namespace NorleNo.Gde.Symbol {
 
 		int IComparer<CySchematicTerminal>.Compare(CySchematicTerminal x, CySchematicTerminal y) {
 			// TermShape must be a CyShape, or the cast throws InvalidCastException.
-			if (((CyShape)x.TermShape).Location.Y > ((CyShape)y.TermShape).Location.Y) {
+			if (x.TermShape.Location.Y > y.TermShape.Location.Y) {
 				return 1;
-			} else if (((CyShape)x.TermShape).Location.Y < ((CyShape)y.TermShape).Location.Y) {
+			} else if (x.TermShape.Location.Y < y.TermShape.Location.Y) {
 				return -1;
 			} else {
 				return String.Compare(x.BaseName, y.BaseName);

@@ -70,7 +70,7 @@ namespace NorleNo.Gde.Tuner
                 m_port = candidate;
                 CyTunerCommChannel.CommSettings = this;
                 m_channel = candidate.Protocol == CyAutoDbgProtocol.SPI
-                    ? (CyTunerCommChannel)new CySpiTunerCommChannel((ICySpiChannel)candidate.Channel, OnStatusChanged)
+                    ? new CySpiTunerCommChannel((ICySpiChannel)candidate.Channel, OnStatusChanged)
                     : new CyI2cTunerCommChannel((ICyI2cChannel)candidate.Channel, OnStatusChanged);
                 return 0;
             }

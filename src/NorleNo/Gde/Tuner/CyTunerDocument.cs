@@ -145,7 +145,7 @@ namespace NorleNo.Gde.Tuner {
 		/// </summary>
 		/// <returns></returns>
 		public ICyAutoFwkDoc CreateAutomationProxy() {
-			return new CyAutoFwkDoc(WellaTo.MainFramework, this as ICyDocument);
+			return new CyAutoFwkDoc(WellaTo.MainFramework, this);
 		}
 
 		#endregion

@@ -63,7 +63,7 @@ namespace NorleNo.Gde.Udb
         /// </summary>
         private static void m_table_CellValidating(CyTableViewCellValidatingEventArgs e, GarreTec.Udb.CyUdbDatapath dp)
         {
-            var info = ((CyTableViewElement)e.Info.Cell.OwningRow).Tag as CyItemData;
+            var info = e.Info.Cell.OwningRow.Tag as CyItemData;
             if (info != null && dp != null)
             {
                 CyErr err = CyErr.Ok;
@@ -308,7 +308,7 @@ namespace NorleNo.Gde.Udb
                 "Shift configuration A",
                 m_selectedPath.ShiftCfgA.SISel,
                 shiftAInSrc.GetValueForProperty(),
-                (List<object>)shiftAInSrc.GetOptionsForProperty(), false, shiftAInSrc);
+                shiftAInSrc.GetOptionsForProperty(), false, shiftAInSrc);
 
 
             // Shift Cfg B
@@ -332,7 +332,7 @@ namespace NorleNo.Gde.Udb
                 "Shift configuration B",
                 m_selectedPath.ShiftCfgB.SISel,
                 shiftBInSrc.GetValueForProperty(),
-                (List<object>)shiftBInSrc.GetOptionsForProperty(), false, shiftBInSrc);
+                shiftBInSrc.GetOptionsForProperty(), false, shiftBInSrc);
         }
 
         private void AddMiscRows()
@@ -358,7 +358,7 @@ namespace NorleNo.Gde.Udb
             // The MSB choices come from the datapath itself, so they are built from its current
             // state each time the rows are recreated. The result must be a List<object>, or this
             // cast throws.
-            var msbList = (List<object>)m_selectedPath.GetMsbList();
+            var msbList = m_selectedPath.GetMsbList();
             AddList(KEY_MSB_SEL,
                 "MSB offset",
                 "Select which bit is treated as the most significant. Use this when constructing a function whose width is not an even multiple of 8.",

@@ -45,7 +45,7 @@ namespace NorleNo.Gde.Udb
             column.Name = name;
             column.SizeMode = sizeMode;
             column.HeaderCell = new CyTableViewColumnHeaderCell();
-            ((CyTableViewTextCell)column.HeaderCell).Text = name;
+            column.HeaderCell.Text = name;
             column.SortAutomatically = false;
             m_table.Columns.Add(column);
         }
@@ -112,7 +112,7 @@ namespace NorleNo.Gde.Udb
             valueCell.Readonly = readOnly;
             ICyPropertyToolTipSource tips = data.Source as ICyPropertyToolTipSource;
             valueCell.ToolTipText = tips != null ? tips.GetToolTipForProperty() : description;
-            CyTableViewCell checkCell = hasCheckBox ? (CyTableViewCell)new CyTableViewCheckBoxCell(false, isChecked)
+            CyTableViewCell checkCell = hasCheckBox ? new CyTableViewCheckBoxCell(false, isChecked)
                                                     : new CyTableViewTextCell(false, string.Empty) { Readonly = true };
             var row = new CyTableViewRow(nameCell, valueCell, checkCell);
             row.Tag = data;

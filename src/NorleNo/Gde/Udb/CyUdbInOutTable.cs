@@ -44,7 +44,7 @@ namespace NorleNo.Gde.Udb
             nameColumn.SizeMode = CyTableViewSizeMode.Fill;
             nameColumn.MinWidth = 70;
             nameColumn.HeaderCell = new CyTableViewColumnHeaderCell();
-            ((CyTableViewTextCell)nameColumn.HeaderCell).Text = title;
+            nameColumn.HeaderCell.Text = title;
             nameColumn.SortAutomatically = false;
             Columns.Add(nameColumn);
             if (hasExpression)

@@ -201,7 +201,7 @@ namespace NorleNo.Gde.Udb
                 foreach (var bit in bits)
                 {
                     var row = CreateRow(bit);
-                    ((CyTableViewTextCell)row.HeaderCell).Text = col.ToString(CultureInfo.InvariantCulture);
+                    row.HeaderCell.Text = col.ToString(CultureInfo.InvariantCulture);
                     m_table.Rows.Add(row);
                     col++;
                 }

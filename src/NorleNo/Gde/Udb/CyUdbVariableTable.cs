@@ -67,8 +67,8 @@ namespace NorleNo.Gde.Udb
             nameColumn.SizeMode = CyTableViewSizeMode.Fill;
             nameColumn.MinWidth = 70;
             nameColumn.HeaderCell = new CyTableViewColumnHeaderCell();
-            ((CyTableViewTextCell)nameColumn.HeaderCell).Text = "Variables";
-            ((CyTableViewHeaderCell) nameColumn.HeaderCell).AlwaysDisplayInactive = true;
+            nameColumn.HeaderCell.Text = "Variables";
+            nameColumn.HeaderCell.AlwaysDisplayInactive = true;
             nameColumn.SortAutomatically = false;
             
             Columns.Add(nameColumn);
@@ -77,7 +77,7 @@ namespace NorleNo.Gde.Udb
             valueColumn.Name = COLNAME_VALUE;
             valueColumn.SizeMode = CyTableViewSizeMode.AutoSize;
             valueColumn.HeaderCell = new CyTableViewColumnHeaderCell();
-            ((CyTableViewHeaderCell)valueColumn.HeaderCell).AlwaysDisplayInactive = true;
+            valueColumn.HeaderCell.AlwaysDisplayInactive = true;
             valueColumn.SortAutomatically = false;
 
             Columns.Add(valueColumn);
@@ -88,7 +88,7 @@ namespace NorleNo.Gde.Udb
             typeColumn.Width = 100;
             typeColumn.SizeMode = CyTableViewSizeMode.AutoSizeAllCells;
             typeColumn.HeaderCell = new CyTableViewColumnHeaderCell();
-            ((CyTableViewHeaderCell)typeColumn.HeaderCell).AlwaysDisplayInactive = true;
+            typeColumn.HeaderCell.AlwaysDisplayInactive = true;
             typeColumn.SortAutomatically = false;
 
             Columns.Add(typeColumn);
@@ -138,10 +138,10 @@ namespace NorleNo.Gde.Udb
             switch (selectedType)
             {
                 case CyUdbVariableType.Reg:
-                    typeCell.Value = typeCell.Items[0] as CyComboItem<CyUdbVariableType>;
+                    typeCell.Value = typeCell.Items[0];
                     break;
                 case CyUdbVariableType.Wire:
-                    typeCell.Value = typeCell.Items[1] as CyComboItem<CyUdbVariableType>;
+                    typeCell.Value = typeCell.Items[1];
                     break;
                 default:
                     System.Diagnostics.Debug.Fail("Unexpected variable type");
@@ -248,7 +248,7 @@ namespace NorleNo.Gde.Udb
                     string nameString = e.Cell.OwningRow.Cells[COLNAME_NAME].Value.ToString();
                     string value = e.Cell.OwningRow.Cells[COLNAME_VALUE].Value.ToString();
                     CyComboItem<CyUdbVariableType> cyci = (CyComboItem<CyUdbVariableType>)e.Cell.OwningRow.Cells[COLNAME_TYPE].Value;
-                    CyUdbVariableType varType = (CyUdbVariableType)cyci.Item;
+                    CyUdbVariableType varType = cyci.Item;
 
                     if (!string.IsNullOrEmpty(nameString) ||
                         (!string.IsNullOrEmpty(value)) ||
@@ -310,7 +310,7 @@ namespace NorleNo.Gde.Udb
                             CyComboItem<CyUdbVariableType> cyci = (CyComboItem<CyUdbVariableType>)e.Cell.OwningRow.Cells[COLNAME_TYPE].Value;
                             // All three cells are copied on every change, not just the edited one,
                             // which keeps the variable in step with the whole row.
-                            variable.Type = (CyUdbVariableType)cyci.Item;
+                            variable.Type = cyci.Item;
                         }
                     }
                 }

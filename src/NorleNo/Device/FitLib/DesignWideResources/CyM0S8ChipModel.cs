@@ -59,7 +59,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources
 
         private ICyDcDevice Device
         {
-            get { return ((ICySelectedDeviceQuery)DWRMgr).SelectedDevice; }
+            get { return DWRMgr.SelectedDevice; }
         }
 
         private int GetDeviceCount(CyDevCatRsc rsc)

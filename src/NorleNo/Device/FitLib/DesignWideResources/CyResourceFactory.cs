@@ -52,7 +52,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources
 
             // The manager passed in must also implement ICySelectedDeviceQuery, or the cast
             // throws.
-            var editorInfo = GetEditorInfos(((ICySelectedDeviceQuery)dwrMgr).SelectedDevice);
+            var editorInfo = GetEditorInfos(dwrMgr.SelectedDevice);
 
             foreach (var tuple in editorInfo)
             {

@@ -121,7 +121,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources
 
         private void DwrMgr_SelectedDeviceChanged(object sender, CyDeviceEventArgs e)
         {
-            var device = ((ICySelectedDeviceQuery)m_dwrMgr).SelectedDevice;
+            var device = m_dwrMgr.SelectedDevice;
             if (device != null)
             {
                 InitializeDeviceInfo(device);

@@ -154,7 +154,7 @@ namespace NorleNo.Device.FitLib.Tools
             deviceInfo.SramSizeKB = device.GetResource(CyDevCatRsc.SRAM_KB).UintValue;
             deviceInfo.EepromSizeB = CyDcUtils.GetMemSizeInBytes(device, CyDevCatRsc.EEPROM_KB);
             // A part without a trace buffer reports zero.
-            deviceInfo.TraceBufferSizeKB = device.HasResource(CyDevCatRsc.TRACEBUFF_KB) ? (uint)device.GetResource(CyDevCatRsc.TRACEBUFF_KB).UintValue : 0;
+            deviceInfo.TraceBufferSizeKB = device.HasResource(CyDevCatRsc.TRACEBUFF_KB) ? device.GetResource(CyDevCatRsc.TRACEBUFF_KB).UintValue : 0;
             // A missing temperature limit is stored as an inverted range (minimum Int32.MaxValue,
             // maximum Int32.MinValue), so that a reader of the data can tell an absent limit apart
             // from a real one.

@@ -283,7 +283,7 @@ namespace NorleNo.Device.FitLib.Tools
             if (!CyPathUtil.IsCanonical(file))
             {
                 // File name may be a partial path (or possibly some other form that is non-canonical), so make it canonical relative to codegentemp.
-                string tempFile = Path.Combine(((CyPrjMgmtItem)proj).VirtualDirectoryName, "codegentemp");
+                string tempFile = Path.Combine(proj.VirtualDirectoryName, "codegentemp");
                 tempFile = CyApp.GetCurrentApp().PathUtil.CreateCanonical(file, tempFile, out CyErr err);
                 if (err.IsOk)
                 {

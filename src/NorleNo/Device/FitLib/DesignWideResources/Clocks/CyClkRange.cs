@@ -48,11 +48,11 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
         {
             var freqInHz = CyFrequency.PeriodToFreq(period);
             var hz = freqInHz.GetFrequencyIn(CyFrequency.FRQ_HZ);
-            var newFreq = new CyFrequency((hz + (hz * (adjustmentPercent / (double)100))), CyFrequency.FRQ_HZ);
+            var newFreq = new CyFrequency((hz + (hz * (adjustmentPercent / 100))), CyFrequency.FRQ_HZ);
             double adjustedPeriod = CyFrequency.FreqToPeriod(newFreq.GetFrequencyIn(CyFrequency.FRQ_HZ), CyFrequency.FRQ_HZ);
             // A percent of -100 or less makes the frequency zero or negative; the period is then
             // treated as unbounded rather than non-positive.
-            if (CyBasic.CompareDoubles(adjustedPeriod, (double) 0) <= 0)
+            if (CyBasic.CompareDoubles(adjustedPeriod, 0) <= 0)
             {
                 return double.MaxValue;
             }
@@ -105,10 +105,10 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
         public void AdjustFromPlus(double plusPercent)
         {
             // From http://www.wolframalpha.com/input/?i=n*+%28%28n+%2B+n+*+x%2F100%29+%2F+n%29+*+100+-+100
-            double period = ((double)100 * m_min + m_min * plusPercent) / (double)100;
+            double period = (100 * m_min + m_min * plusPercent) / 100;
             // Keeps the cached longest period fixed and recomputes the minus percent that still
             // reaches it from the new nominal period.
-            double minusPercent = (double)100 - ((double)100 * period) / m_max;
+            double minusPercent = 100 - (100 * period) / m_max;
 
             m_period = period;
             m_minusPercent = minusPercent;
@@ -120,10 +120,10 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
         public void AdjustFromMinus(double minusPercent)
         {
             // From http://www.wolframalpha.com/input/?i=n*+%28%28n+-+n+*+x%2F100%29+%2F+n%29+*+100+-+100
-            double period = ((double)100 * m_max - m_max * minusPercent) / (double)100;
+            double period = (100 * m_max - m_max * minusPercent) / 100;
             // Keeps the cached shortest period fixed and recomputes the plus percent that still
             // reaches it from the new nominal period.
-            double plusPercent = ((double)100 * period) / m_min - (double)100;
+            double plusPercent = (100 * period) / m_min - 100;
 
             m_period = period;
             m_plusPercent = plusPercent;

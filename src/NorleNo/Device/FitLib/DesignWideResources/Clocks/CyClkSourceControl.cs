@@ -27,7 +27,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
         {
             m_model = modelClone;
 
-            Initialize(modelClone as ICyClockModel);
+            Initialize(modelClone);
         }
 
         #region Utility Functions

@@ -820,7 +820,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Clocks
             var name = new GarreTecName(displayName, GarreTecNameType.AccessRoot);
 
             //This searches everything, not just design object, but its okay since this is just error checking
-            foreach (CySignal signal in ((CySsModel)info.Design.ElabRoot).Signals)
+            foreach (CySignal signal in info.Design.ElabRoot.Signals)
             {
                 // Base names are compared with ordinal, case-sensitive string equality, so names
                 // that differ only in case never match.

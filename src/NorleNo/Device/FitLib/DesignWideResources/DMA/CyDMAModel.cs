@@ -35,7 +35,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.DMA
         {
             // The priority range and default come from the selected device and are parsed once
             // here, so the range does not follow a later device change.
-            m_info = CyPriorityInfo.ParsePriorityInfo(((ICySelectedDeviceQuery)dwrMgr).SelectedDevice.DeviceParams.DmaPriorities);
+            m_info = CyPriorityInfo.ParsePriorityInfo(dwrMgr.SelectedDevice.DeviceParams.DmaPriorities);
             m_errorMap = new CyDictionary<string, string>();
         }
 

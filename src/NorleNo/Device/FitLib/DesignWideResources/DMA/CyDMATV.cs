@@ -123,7 +123,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.DMA
                 {
                     priorityComboBox.Items.Add(priority);
                 }
-                priorityCell = priorityComboBox as CyTableViewCell;
+                priorityCell = priorityComboBox;
             }
             else
             {

@@ -201,7 +201,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Directives
             m_errors.Clear();
             // Clears every notice in the set before new ones are raised, so old errors do not
             // remain after a directive is fixed or removed.
-            NoticeSet.Purge((IEnumerable<CyDocLoc>)null, null, null);
+            NoticeSet.Purge(null, null, null);
 
             var errIndex = 0; // assume the ordering of the list is the same as the ordering of the vector
             foreach (var directive in m_directives)

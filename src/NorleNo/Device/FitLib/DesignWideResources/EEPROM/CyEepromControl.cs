@@ -372,14 +372,14 @@ namespace NorleNo.Device.FitLib.DesignWideResources.EEPROM
 
             // The element sizes 1, 2 and 4 are powers of two, so masking with the negated size
             // rounds down to an aligned address. For example, 0x13 & -4 gives 0x10.
-            m_numAddressFrom.Value = (long)m_numAddressFrom.GetRoundedValue() & -(long)m_bytesPerElement;
-            m_numAddressTo.Value = (long)m_numAddressTo.GetRoundedValue() & -(long)m_bytesPerElement;
+            m_numAddressFrom.Value = (long)m_numAddressFrom.GetRoundedValue() & -m_bytesPerElement;
+            m_numAddressTo.Value = (long)m_numAddressTo.GetRoundedValue() & -m_bytesPerElement;
 
             uint end = m_model.EepromBaseAddress + (m_numBytes - 1);
 
             // The upper limit is the start of the last whole element, not the last byte.
-            m_numAddressFrom.UserMaximum = (end) & -(long)m_bytesPerElement;
-            m_numAddressTo.UserMaximum = (end) & -(long)m_bytesPerElement;
+            m_numAddressFrom.UserMaximum = (end) & -m_bytesPerElement;
+            m_numAddressTo.UserMaximum = (end) & -m_bytesPerElement;
 
             m_numValue.UserMinimum = m_minCellValue;
             m_numValue.UserMaximum = m_maxCellValue;
@@ -429,10 +429,10 @@ namespace NorleNo.Device.FitLib.DesignWideResources.EEPROM
             uint maxAddress = minAddress + (m_numBytes - 1);
             m_numAddressFrom.UserMinimum = minAddress;
             m_numAddressFrom.UserMaximum = maxAddress;
-            m_numAddressFrom.SetValue(CyMath.Clamp(m_numAddressFrom.Value, (decimal)minAddress, (decimal)maxAddress));
+            m_numAddressFrom.SetValue(CyMath.Clamp(m_numAddressFrom.Value, minAddress, maxAddress));
             m_numAddressTo.UserMinimum = minAddress;
             m_numAddressTo.UserMaximum = maxAddress;
-            m_numAddressTo.SetValue(CyMath.Clamp(m_numAddressTo.Value, (decimal)minAddress, (decimal)maxAddress));
+            m_numAddressTo.SetValue(CyMath.Clamp(m_numAddressTo.Value, minAddress, maxAddress));
 
             // The saved choice is restored here. If the saved value is not in the list,
             // SelectedValue stays null and the first entry is used.

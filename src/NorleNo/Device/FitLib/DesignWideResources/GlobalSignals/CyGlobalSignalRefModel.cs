@@ -72,12 +72,12 @@ namespace NorleNo.Device.FitLib.DesignWideResources.GlobalSignals
 
             // Creates one empty set per index 0 to MAX-1, so that a reference whose version is
             // UNKNOWN (0) can still be looked up and never matches.
-            for (int i = 0; i < (int)ModelVersion.MAX; i++)
+            for (int i = 0; i < ModelVersion.MAX; i++)
             {
                 gsrefManifest.Add(new CyVector<string>());
             }
 
-            ICyDcDevice device = ((ICySelectedDeviceQuery)dwrMgr).SelectedDevice;
+            ICyDcDevice device = dwrMgr.SelectedDevice;
             CyGlobalSignals globalSignals = device.DeviceParams.GlobalSignals;
             foreach (CyGlobalSignals knownSignal in Enum.GetValues(typeof(CyGlobalSignals)))
             {

@@ -76,7 +76,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Interrupts
             {
                 var tmpModel = GetModel();
                 var fwk = GetFramework();
-                foreach (CyDcProcessor processor in ((ICySelectedDeviceQuery)tmpModel.DWRMgr).SelectedDevice.UsableProcessors)
+                foreach (CyDcProcessor processor in tmpModel.DWRMgr.SelectedDevice.UsableProcessors)
                 {
                     if (processor.ToString() == proc)
                     {

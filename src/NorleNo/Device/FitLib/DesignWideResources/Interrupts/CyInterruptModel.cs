@@ -166,11 +166,11 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Interrupts
             m_priorityInfo = new Dictionary<CyDcProcessor, CyPriorityInfo>();
             // Priority limits are loaded once here for every processor on the die, not just the
             // usable ones, which is why InitializeDeviceInfo does nothing.
-            foreach (CyDcProcessor processor in ((ICySelectedDeviceQuery)dwrMgr).SelectedDevice.HardwareDie.AllProcessors)
+            foreach (CyDcProcessor processor in dwrMgr.SelectedDevice.HardwareDie.AllProcessors)
             {
                 if (!m_priorityInfo.ContainsKey(processor))
                 {
-                    string priorityData = ((ICySelectedDeviceQuery)dwrMgr).SelectedDevice.DeviceParams.InterruptPriorities[processor];
+                    string priorityData = dwrMgr.SelectedDevice.DeviceParams.InterruptPriorities[processor];
                     m_priorityInfo[processor] = CyPriorityInfo.ParsePriorityInfo(priorityData);
                 }
             }
@@ -372,7 +372,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Interrupts
             CyDictionary<string, CyResourceEntry> storedData = GetStoredData(CyResourceDWRKey.Interrupt);
             CyDictionary<string, CyResourceEntry> fixedup = new CyDictionary<string, CyResourceEntry>();
             // The first processor in AllProcessors receives all upgraded entries.
-            CyDcProcessor mainProc = ((ICySelectedDeviceQuery)DWRMgr).SelectedDevice.HardwareDie.AllProcessors[0];
+            CyDcProcessor mainProc = DWRMgr.SelectedDevice.HardwareDie.AllProcessors[0];
             foreach (KeyValuePair<string, CyResourceEntry> p in storedData)
             {
                 // Keys are rewritten to the copy-paste form; any key that changes marks the data
@@ -526,7 +526,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Interrupts
                 Dictionary<CyDcProcessor, CyInterruptData> processors = new Dictionary<CyDcProcessor,CyInterruptData>();
                 // Only usable processors get an entry, so lookups for other processors fall
                 // through to CreateNewInterruptData in the dictionary-based GetInterruptData.
-                foreach (CyDcProcessor processor in ((ICySelectedDeviceQuery)DWRMgr).SelectedDevice.UsableProcessors)
+                foreach (CyDcProcessor processor in DWRMgr.SelectedDevice.UsableProcessors)
                 {
                     CyInterruptData data = null;
                     if (irqEntry != null)
@@ -551,7 +551,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Interrupts
                     // On a device with at most one usable processor every interrupt is treated as
                     // assigned, even when the stored flag says false. The fixup lives only in the
                     // returned data and is not written back to storage.
-                    bool fixupAssignment = (((ICySelectedDeviceQuery)DWRMgr).SelectedDevice.UsableProcessors.Count <= 1) && data.Assigned == false;
+                    bool fixupAssignment = (DWRMgr.SelectedDevice.UsableProcessors.Count <= 1) && data.Assigned == false;
                     // Only a stored vector of -1 is replaced by the fitter's number; a vector the
                     // user or a previous fixup stored always wins over the fit result.
                     bool fixupVector = data.Vector == CyInterruptModel.DWR_DATA_VALUE_VECTOR_UNKNOWN && vector != CyInterruptModel.DWR_DATA_VALUE_VECTOR_UNKNOWN;
@@ -704,7 +704,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Interrupts
             // Check for errors and publish to global list.
             // NOTE: This is an exhaustive, full-scale O(N^2) analysis, as we are only
             // doing this for relatively small numbers of injections (<= 30).
-            foreach (CyDcProcessor processor in ((ICySelectedDeviceQuery)DWRMgr).SelectedDevice.UsableProcessors)
+            foreach (CyDcProcessor processor in DWRMgr.SelectedDevice.UsableProcessors)
             {
                 Tuple<int, int> deepSleepRange = GetDeepSleepRange(processor);
                 CyPriorityInfo priorityInfo = GetPriorityInfo(processor);
@@ -982,12 +982,12 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Interrupts
                     numVectorsUsed++;
                 }
             }
-            return new Tuple<int, int>(numVectorsUsed, ((ICySelectedDeviceQuery)DWRMgr).SelectedDevice.DeviceParams.NumInterruptVectors);
+            return new Tuple<int, int>(numVectorsUsed, DWRMgr.SelectedDevice.DeviceParams.NumInterruptVectors);
         }
 
         public IList<CyDcProcessor> UsableProcessors
         {
-            get { return ((ICySelectedDeviceQuery)DWRMgr).SelectedDevice.UsableProcessors; }
+            get { return DWRMgr.SelectedDevice.UsableProcessors; }
         }
 
         /// <summary>
@@ -1000,7 +1000,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Interrupts
             // Start index = 0;
             // End index = device's total number of vector(=NumInterruptVectors) - 1
             // For example, NumInterruptVectors = 32 for '49jj
-            return Tuple.Create(0, ((ICySelectedDeviceQuery)DWRMgr).SelectedDevice.DeviceParams.NumInterruptVectors - 1);
+            return Tuple.Create(0, DWRMgr.SelectedDevice.DeviceParams.NumInterruptVectors - 1);
         }
 
         /// <summary>
@@ -1035,7 +1035,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Interrupts
         /// <returns></returns>
         public bool IsInterruptNumberDeepSleepCapable(int slot)
         {
-            CyDcProcessor mainProc = GetMainProcessor(((ICySelectedDeviceQuery)DWRMgr).SelectedDevice);
+            CyDcProcessor mainProc = GetMainProcessor(DWRMgr.SelectedDevice);
             // With no processor on the die that lets the fitter place vectors there is no main
             // processor, so nothing is deep-sleep capable.
             return mainProc != null && IsDeepSleepCapable(mainProc, slot);
@@ -1043,7 +1043,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Interrupts
 
         public Tuple<int, int> GetInterruptNumberDeepSleepRange()
         {
-            CyDcProcessor mainProc = GetMainProcessor(((ICySelectedDeviceQuery)DWRMgr).SelectedDevice);
+            CyDcProcessor mainProc = GetMainProcessor(DWRMgr.SelectedDevice);
             return (mainProc == null) ? null : GetDeepSleepRange(mainProc);
         }
 

@@ -70,7 +70,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins {
 			FontFamily fontFamily = FontFamily.GenericSansSerif;
 			// The array holds one slot per grid position; a pin is stored at index Number - 1, so
 			// a pin number above XPins*YPins would throw.
-			uint numPins = (uint) Model.PinPackage.XPins * Model.PinPackage.YPins;
+			uint numPins = Model.PinPackage.XPins * Model.PinPackage.YPins;
 			m_pins = new CyDWRCircPin[numPins];
 			//Loop over pins in the model.
 			foreach (CyPin pin in Model.PhysicalPins) {

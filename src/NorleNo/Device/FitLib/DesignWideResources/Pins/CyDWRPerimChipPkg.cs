@@ -204,7 +204,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
             
             m_chipBorder = new CyRectangleShape(chipBounds);
             CyStyle[] borderStyles = new CyStyle[5];
-            borderStyles[0] = borderStyles[1] = borderStyles[2] = borderStyles[3] = borderStyles[4] = new CyStyle(new Pen(Color.Black, 0), (Brush)null);
+            borderStyles[0] = borderStyles[1] = borderStyles[2] = borderStyles[3] = borderStyles[4] = new CyStyle(new Pen(Color.Black, 0), null);
             m_chipBorder.SetAllStyles(borderStyles);
 
             m_chipShape = new CyPerimChipPkgShape(chipBounds, Model.DevicePartNumber, Model.PinPackage, CyPinLocation.WEST, iconSize);
@@ -225,7 +225,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
                                           ? GetPinNumberForNonSquarePackage(pin.Number, loc)
                                           : (pin.Number - 1) % halfNumPins;
                     PointF pinWorldLoc = GetPinWorldLoc(pinPosition, loc);
-                    this.m_pins[(int)pin.Number - 1] = new CyDWRRectPin(this, multiLine, pinWorldLoc.X, pinWorldLoc.Y, pin, 8f, fontFamily, FontStyle.Regular);
+                    this.m_pins[pin.Number - 1] = new CyDWRRectPin(this, multiLine, pinWorldLoc.X, pinWorldLoc.Y, pin, 8f, fontFamily, FontStyle.Regular);
                 }
             }
           

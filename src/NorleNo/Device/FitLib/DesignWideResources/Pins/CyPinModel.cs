@@ -1579,7 +1579,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Pins
         // the package that GUI guidance "requires" the user use.
         public CyPinPackage PinPackage
         {
-            get { return ((ICySelectedDeviceQuery)DWRMgr).SelectedDevice.PinPackage; }
+            get { return DWRMgr.SelectedDevice.PinPackage; }
         }
 
         public IEnumerable<CyPin> PhysicalPins

@@ -161,7 +161,7 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Resources
         {
             get
             {
-                return ((CyApp)CyApp.GetCurrentApp()).RfrMgr;
+                return CyApp.GetCurrentApp().RfrMgr;
             }
         }
 

@@ -329,14 +329,14 @@ namespace NorleNo.Device.FitLib.DesignWideResources.Systems
             DefaultColumnHeadersStyle.Alignment = StringAlignment.Near;
 
             CyTableViewColumn col = new CyTableViewColumn();
-            ((CyTableViewTextCell)col.HeaderCell).Text = ralrilor.SystemTreeOptionHeader;
+            col.HeaderCell.Text = ralrilor.SystemTreeOptionHeader;
             col.Readonly = true;
             col.Name = OPTION_COL_NAME;
             col.SizeMode = CyTableViewSizeMode.AutoSizeAllCells;
             Columns.Add(col);
 
             CyTableViewColumn col1 = new CyTableViewColumn();
-            ((CyTableViewTextCell)col1.HeaderCell).Text = ralrilor.SystemTreeValueHeader;
+            col1.HeaderCell.Text = ralrilor.SystemTreeValueHeader;
             col1.Readonly = false;
             col1.Name = VALUE_COL_NAME;
             col1.SizeMode = CyTableViewSizeMode.Fill;

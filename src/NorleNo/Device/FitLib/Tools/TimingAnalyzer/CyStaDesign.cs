@@ -50,7 +50,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
             // This constructor builds an empty design with no components or signals.
             this.CompDefMgr = new CyStaCompDefMgr(portDefWidthFixup);
             this.CompMgr = new CyStaCompMgr();
-            this.SigMgr = new CyStaSigMgr((CySigMgr)null);
+            this.SigMgr = new CyStaSigMgr(null);
             this.Attributes = new Dictionary<string, string>();
         }
 

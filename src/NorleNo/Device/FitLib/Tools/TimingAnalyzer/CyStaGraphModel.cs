@@ -361,7 +361,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
                 bool inverted = getInverted(path);
                 // A path whose first node is also its sink has no arc to record, so it is skipped
                 // rather than emitted as a pin timed against itself.
-                if ((object)n1 == (object)n2) // Special case clock and data don't share the same node
+                if (n1 == n2) // Special case clock and data don't share the same node
                     continue;
                 CyConsolidationKey ce = new CyConsolidationKey(n1, n2, inverted);
                 if (!ret.ContainsKey(ce))
@@ -369,7 +369,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
                     // MIN starts at Int32.MaxValue so the first path value always wins the
                     // Math.Min; MAX starts at 0, which matches the floor applied to each value
                     // below.
-                    ret[ce] = consolidationType == CyConsolidationType.MIN ? (double)Int32.MaxValue : 0;
+                    ret[ce] = consolidationType == CyConsolidationType.MIN ? Int32.MaxValue : 0;
                 }
                 // Negative path values are clamped to zero before consolidating. For hold and
                 // removal the caller passes -ArrivalTime, so an arrival of 1.5 gives -1.5, which

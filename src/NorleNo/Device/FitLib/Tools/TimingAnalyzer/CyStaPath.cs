@@ -43,7 +43,7 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer
         /// read from the node.
         /// </summary>
         public CyStaPathNode(CyGraphNode<CyStaNode, CyStaEdge> node, double overrideArrival = Double.NaN)
-            : this(node, (CyGraphEdge<CyStaNode,CyStaEdge>)null)
+            : this(node, null)
         {
             // This a hack for PA to allow overriding the arrival time,
             // otherwise CyStaPathNode() is read-only.

@@ -352,15 +352,15 @@ namespace NorleNo.Device.FitLib.Tools.TimingAnalyzer.Sdf
         /// <summary>Reads "v", "min:typ:max" (parts may be empty).</summary>
         private CySdfTriple ParseTripleValue()
         {
-            double? first = At(":") ? (double?)null : ParseNumber();
+            double? first = At(":") ? null : ParseNumber();
             if (!At(":"))
             {
                 return new CySdfTriple(first, first, first);
             }
             Expect(":");
-            double? typ = At(":") ? (double?)null : ParseNumber();
+            double? typ = At(":") ? null : ParseNumber();
             Expect(":");
-            double? max = At(")") ? (double?)null : ParseNumber();
+            double? max = At(")") ? null : ParseNumber();
             return new CySdfTriple(first, typ, max);
         }
 
