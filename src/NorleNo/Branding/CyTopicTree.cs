@@ -361,7 +361,7 @@ namespace NorleNo.Branding
                 // The hand cursor appears when the pointer is back on the node that was pressed,
                 // or when no press is active and no mouse button is down. Nodes in the error state
                 // never get the hand cursor.
-                if (m_mouseOnNodeMouseDownOn || (m_nodeMouseDownOn == null && (int)Control.MouseButtons == 0))
+                if (m_mouseOnNodeMouseDownOn || (m_nodeMouseDownOn == null && MouseButtons == 0))
                 {
                     CyNodeData nodeData = (CyNodeData)ht.Node.Tag;
                     if (!nodeData.InErrorState)
@@ -548,7 +548,7 @@ namespace NorleNo.Branding
                     return System.Drawing.FontStyle.Regular;
                 }
             }
-            else if (m_nodeMouseOn == treeNode && (int)Control.MouseButtons == 0)
+            else if (m_nodeMouseOn == treeNode && MouseButtons == 0)
             {
                 return System.Drawing.FontStyle.Underline;
             }

@@ -650,7 +650,7 @@ namespace NorleNo.Common
         m_editor.ViewVerticalScroll -= new EditorViewEventHandler(m_editor_ViewVerticalScroll);
         m_editor.DocumentTextChanged -= new DocumentModificationEventHandler(m_editor_DocumentTextChanged);
         m_framework.Idle -= new EventHandler(m_framework_Idle);
-        ((System.Configuration.ApplicationSettingsBase)FileEditorSettings).PropertyChanged -= Default_PropertyChanged;
+        FileEditorSettings.PropertyChanged -= Default_PropertyChanged;
         m_editor.ViewMouseDown -= new EditorViewMouseEventHandler(m_editor_ViewMouseDown);
         m_editor.IncrementalSearch -= new IncrementalSearchEventHandler(m_editor_IncrementalSearch);
         m_framework.UnregisterAllCommandHandlers(this);
@@ -2516,8 +2516,8 @@ namespace NorleNo.Common
       int endCol = m_editor.SelectedView.Selection.EndDocumentPosition.Character;
       int startRow = m_editor.SelectedView.Selection.StartDocumentPosition.Line;
       int endRow = m_editor.SelectedView.Selection.EndDocumentPosition.Line;
-      return new CySelectionInfo<IComparable>((IComparable)startRow, 
-        (IComparable)startCol, (IComparable)endRow, (IComparable)endCol);
+      return new CySelectionInfo<IComparable>(startRow,
+        startCol, endRow, endCol);
     }
 
     /// <summary> Gives information about the current selection if it is indeed a valid selection </summary>

@@ -124,7 +124,7 @@ namespace NorleNo.Framework
             return SafeCall(() =>
                 {
                     ICyDocument doc = GetDocument();
-                    ((ICyLoadedFile)doc).Save();
+                    doc.Save();
                     return CyAutoErr.Ok;
                 });
         }

@@ -382,7 +382,7 @@ namespace NorleNo.Framework
 				framework.RegisterCommandHandler(m_knownProblemSolutionID, this, KnownProblemSolutionClicked);
 				// Popup parents get a null handler. They only open submenus, but registering them
 				// makes this plug-in their command target.
-				framework.RegisterCommandHandler(WellaTo.SystemRefId, this, (EventHandler<CyCommandClickedEventArgs>)null);
+				framework.RegisterCommandHandler(WellaTo.SystemRefId, this, null);
 				framework.RegisterCommandHandler(m_srgID, this, SystemReferenceGuidesClicked);
 				framework.RegisterCommandHandler(m_updateMgrID, this, UpdateMgrClicked);
 				framework.RegisterCommandHandler(m_quickStartGuideID, this, QuickStartGuideClicked);
@@ -390,9 +390,9 @@ namespace NorleNo.Framework
 				framework.RegisterCommandHandler(m_trmDataID, this, TrmDataClicked);
 				framework.RegisterCommandHandler(m_jcdsID, this, JapaneseComponentDatasheetClicked);
 				framework.RegisterCommandHandler(m_ccdsID, this, ChineseComponentDataSheetClicked);
-				framework.RegisterCommandHandler(WellaTo.JapaneseLanguageId, this, (EventHandler<CyCommandClickedEventArgs>)null);
-                framework.RegisterCommandHandler(WellaTo.ChineseLanguageId, this, (EventHandler<CyCommandClickedEventArgs>)null);
-				framework.RegisterCommandHandler(WellaTo.GccDocumentationId, this, (EventHandler<CyCommandClickedEventArgs>)null);
+				framework.RegisterCommandHandler(WellaTo.JapaneseLanguageId, this, null);
+                framework.RegisterCommandHandler(WellaTo.ChineseLanguageId, this, null);
+				framework.RegisterCommandHandler(WellaTo.GccDocumentationId, this, null);
 				// Handlers for optional guides use the same existence checks as the menu, so no
 				// handler exists for a guide that was not shown.
 				if (File.Exists(CAGPath))

@@ -291,7 +291,7 @@ namespace NorleNo.Framework
             var localBounds = bounds;
             localBounds.Inflate(-2, -2);
 
-            float fillPercent = (float)(panel.Value - panel.Minimum) / (float)(panel.Maximum - panel.Minimum);
+            float fillPercent = (panel.Value - panel.Minimum) / (float)(panel.Maximum - panel.Minimum);
 
             var progressBounds = localBounds;
 

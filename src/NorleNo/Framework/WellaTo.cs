@@ -539,7 +539,7 @@ namespace NorleNo.Framework
         {
             if (NorleNo.Common.Base.CyApp.GetCurrentApp().InvokeRequired)
             {
-                var newInvoke = NorleNo.Common.Base.CyApp.Current.BeginInvoke(new PerspectiveMethodInvoker(StartNewPerspective), perspectiveName) as IAsyncResult;
+                var newInvoke = NorleNo.Common.Base.CyApp.Current.BeginInvoke(new PerspectiveMethodInvoker(StartNewPerspective), perspectiveName);
                 return NorleNo.Common.Base.CyApp.Current.EndInvoke(newInvoke) as CyPerspectiveStartedData;
             }
             
@@ -1951,7 +1951,7 @@ namespace NorleNo.Framework
             if (!m_preFormDisposeCalled)
             {
                 m_preFormDisposeCalled = true;
-                ((ActiproSoftware.UIStudio.Bar.StatusBarRenderer)m_statusBar.Renderer).Dispose();
+                m_statusBar.Renderer.Dispose();
                 ((CyBarRenderer)m_barManager.Renderer).Dispose();
 
                 m_barManager.CommandClick -= new ActiproSoftware.UIStudio.Bar.BarCommandLinkEventHandler(CommandClicked);
@@ -1959,9 +1959,9 @@ namespace NorleNo.Framework
                 m_barManager.CustomizeModeChanged -= new EventHandler(m_barManager_CustomizeModeChanged);
                 m_barManager.Dispose();
 
-                ((DockRenderer)m_dockManager.DockRenderer).Dispose();
-                ((TabStripRenderer)m_dockManager.TabbedMdiContainerTabStripRenderer).Dispose();
-                ((TabStripRenderer)m_dockManager.ToolWindowContainerTabStripRenderer).Dispose();
+                m_dockManager.DockRenderer.Dispose();
+                m_dockManager.TabbedMdiContainerTabStripRenderer.Dispose();
+                m_dockManager.ToolWindowContainerTabStripRenderer.Dispose();
 
                 m_dockManager.WindowContextMenu -= new TabbedMdiWindowContextMenuEventHandler(DockManager_WindowContextMenu);
                 m_dockManager.SelectedDocumentChanged -= new TabbedMdiWindowEventHandler(DockManager_SelectedDocumentChanged);

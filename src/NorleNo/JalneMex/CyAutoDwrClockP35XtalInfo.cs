@@ -186,7 +186,7 @@ namespace NorleNo.JalneMex
             static public TimeoutOptions Default(HaltOnXTAL haltOnError)
             {
                 // Both custom fields stay null, meaning the default timeout is used.
-                return new TimeoutOptions(haltOnError, (bool?)null, (UInt32?)null);
+                return new TimeoutOptions(haltOnError, null, null);
             }
             /// <summary>
             /// Construct with custom timout settings.
@@ -198,7 +198,7 @@ namespace NorleNo.JalneMex
             {
                 // UseCustomTimeout is set to true together with the value, so CustomTimeout is
                 // meaningful only with this factory.
-                return new TimeoutOptions(haltOnError, (bool?)true, (UInt32?)timeout);
+                return new TimeoutOptions(haltOnError, true, timeout);
             }
             private TimeoutOptions(HaltOnXTAL haltOnError, bool? useTimeout, UInt32? timeout)
             {
@@ -250,7 +250,7 @@ namespace NorleNo.JalneMex
             {
                 // The watchdog-only overload always turns automatic gain control off and leaves
                 // the feedback level null.
-                return new ReferenceLevelOptions(AutoGain.Disabled, (bool?)true, watchdog, null);
+                return new ReferenceLevelOptions(AutoGain.Disabled, true, watchdog, null);
             }
             /// <summary>
             /// Create with specified watchdog settings.
@@ -261,7 +261,7 @@ namespace NorleNo.JalneMex
             static public ReferenceLevelOptions Custom(byte watchdog, byte feedback)
             {
                 // Giving a feedback level always turns automatic gain control on.
-                return new ReferenceLevelOptions(AutoGain.Enabled, (bool?)true, watchdog, feedback);
+                return new ReferenceLevelOptions(AutoGain.Enabled, true, watchdog, feedback);
             }
             private ReferenceLevelOptions(AutoGain gainControl, Boolean? customRefLevels, Byte? wd, Byte? fb)
             {
@@ -322,7 +322,7 @@ namespace NorleNo.JalneMex
             static public AmplifierAdjustmentOptions CustomGain(Byte customAmplifierGain)
             {
                 // The capacitances stay NaN, meaning not given.
-                return new AmplifierAdjustmentOptions(Double.NaN, Double.NaN, (bool?)true, (byte?)customAmplifierGain);
+                return new AmplifierAdjustmentOptions(Double.NaN, Double.NaN, true, customAmplifierGain);
             }
             /// <summary>
             /// Set a combination of Shunt and Load Capacitance and a custom gain parameter.
@@ -334,7 +334,7 @@ namespace NorleNo.JalneMex
             static public AmplifierAdjustmentOptions Custom(Double shuntCapacitance, Double loadCapacitance, Byte customAmplifierGain)
             {
                 // Sets both capacitances and the gain and marks the gain as custom.
-                return new AmplifierAdjustmentOptions(shuntCapacitance, loadCapacitance, (bool?)true, (byte?)customAmplifierGain);
+                return new AmplifierAdjustmentOptions(shuntCapacitance, loadCapacitance, true, customAmplifierGain);
             }
             private AmplifierAdjustmentOptions(Double shunt, Double load, Boolean? useCustomGain, Byte? customGain)
             {

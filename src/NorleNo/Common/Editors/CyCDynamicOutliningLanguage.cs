@@ -104,7 +104,7 @@ namespace NorleNo.Common.Editors
             m_framework = framework;
             // The diagnostics marks go on a fifth layer, after the editor's four (ERROR_INDICATOR_LAYER).
             m_editor.Document.SpanIndicatorLayers.Add(new SpanIndicatorLayer("Diagnostics", 4));
-            m_imageHelper = new CyCodeImageHelper((ImageList)m_editor.IntelliPrompt.MemberList.ImageList);
+            m_imageHelper = new CyCodeImageHelper(m_editor.IntelliPrompt.MemberList.ImageList);
             m_editor.IntelliPrompt.MemberList.AllowedCharacters = CharClass.NonLineTerminator;
         }
 
@@ -1043,7 +1043,7 @@ namespace NorleNo.Common.Editors
                 // With inline diagnostics off the indicator layer is emptied so stale marks
                 // vanish.
                 int ERROR_INDICATOR_LAYER = 4;
-                SpanIndicatorLayer layer = (SpanIndicatorLayer)document.SpanIndicatorLayers[ERROR_INDICATOR_LAYER];
+                SpanIndicatorLayer layer = document.SpanIndicatorLayers[ERROR_INDICATOR_LAYER];
                 layer.Clear();
             }
 
@@ -1183,7 +1183,7 @@ namespace NorleNo.Common.Editors
             int ERROR_INDICATOR_LAYER = 4;
             if (result.Error.IsOk)
             {
-                SpanIndicatorLayer layer = (SpanIndicatorLayer)document.SpanIndicatorLayers[ERROR_INDICATOR_LAYER];
+                SpanIndicatorLayer layer = document.SpanIndicatorLayers[ERROR_INDICATOR_LAYER];
                 // The layer is cleared only on success, so a failed request leaves the previous
                 // marks in place.
                 layer.Clear();

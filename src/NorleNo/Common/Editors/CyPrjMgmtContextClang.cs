@@ -38,7 +38,7 @@ namespace NorleNo.Common.Editors {
         /// </summary>
         public CyPrjMgmtContextClang(string filename, CyPrjMgmtProject project) {
             m_filename = filename;
-            m_prjCanonicalName = ((CyPrjMgmtItem)project).VirtualName;
+            m_prjCanonicalName = project.VirtualName;
 
             // A single toolchain lookup feeds include paths, defines, undefines, linked files and
             // the language standard, so all of them describe the same toolchain.

@@ -625,10 +625,10 @@ namespace NorleNo.Framework.FontColor
 
             // XOR toggles the clicked flag on or off for the selected element only. A null
             // selection yields Regular.
-            var newStyle = (FontStyle) (m_cboStyle.SelectedItem == null
+            var newStyle = m_cboStyle.SelectedItem == null
                                             ? 0
                                             : fcg.Settings.FontType.Style ^
-                                              (((CyComboItem<FontStyle>) m_cboStyle.SelectedItem).Item));
+                                              (((CyComboItem<FontStyle>)m_cboStyle.SelectedItem).Item);
             UpdateFont(fcg, fcg.Settings.FontType.FontFamily, fcg.Settings.FontType.Size, newStyle);
             OnDirty(EventArgs.Empty);
             m_cboStyle.Invalidate();

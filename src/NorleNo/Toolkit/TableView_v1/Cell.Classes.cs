@@ -594,9 +594,9 @@ namespace NorleNo.Toolkit.TableView_v1
 		protected virtual void DrawBorder(Graphics g, Rectangle clipBounds, CyTableViewStyle style)
 		{
 			ButtonBorderStyle rightStyle = (style.BorderSides & CyTableViewBorderSides.Right) == CyTableViewBorderSides.Right ?
-			(ButtonBorderStyle)style.BorderStyle : ButtonBorderStyle.None;
+			style.BorderStyle : ButtonBorderStyle.None;
 			ButtonBorderStyle bottomStyle = (style.BorderSides & CyTableViewBorderSides.Bottom) == CyTableViewBorderSides.Bottom ?
-			(ButtonBorderStyle)style.BorderStyle : ButtonBorderStyle.None;
+			style.BorderStyle : ButtonBorderStyle.None;
 
 			// Only the right and bottom edges are drawn, each 1 pixel wide, so neighbouring cells
 			// share a single line instead of doubling it.

@@ -70,7 +70,7 @@ namespace NorleNo.Toolkit.TableView_v1
 				// Setting Checked always clears the mixed state first, so a check or uncheck in
 				// code replaces it.
 				this.CheckStateIndeterminate = false;
-				Value = (object)value;
+				Value = value;
 				if (OwningTable != null)
 				{
 					/// If we are just starting to display the check box in an unchecked state, then

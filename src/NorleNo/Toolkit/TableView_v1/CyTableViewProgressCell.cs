@@ -100,7 +100,7 @@ namespace NorleNo.Toolkit.TableView_v1
 
 			// Pixels per unit: a 100 pixel bar with Max 4 gives 25 per unit, so value 3 fills 75
 			// pixels.
-			double widthMultiple = (double)paddedRect.Width / (double)Max;
+			double widthMultiple = paddedRect.Width / (double)Max;
 
 			// Capped at the bar width, so a value above Max never draws past the bar.
 			Rectangle progressBounds = new Rectangle( paddedRect.X, paddedRect.Y, Max == 0 ? paddedRect.Width : Math.Min( ( int )Math.Round( widthMultiple * CurrentValue ), paddedRect.Width ), paddedRect.Height );

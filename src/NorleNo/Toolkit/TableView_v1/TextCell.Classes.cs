@@ -221,7 +221,7 @@ namespace NorleNo.Toolkit.TableView_v1
 			
 			// A nonzero border style shrinks the panel by one system border size so the cell's
 			// border lines stay visible.
-			if ((int)InheritedStyle.BorderStyle != 0)
+			if (InheritedStyle.BorderStyle != 0)
 				this.OwningTable.EditingPanel.Bounds = new Drawing.Rectangle(viewportBounds.X, viewportBounds.Y,
 															 viewportBounds.Width - Windows.SystemInformation.BorderSize.Width,
 															 viewportBounds.Height - Windows.SystemInformation.BorderSize.Height);

@@ -47,7 +47,7 @@ namespace NorleNo.Common.Editors.ClangDetail
             {
                 IDictionary<string, IList<CyFileLocation1>> dict =
                     new Dictionary<string, IList<CyFileLocation1>>
-                        ((IEqualityComparer<string>)CyPathMgr.GetAppPlugin());
+                        (CyPathMgr.GetAppPlugin());
                 translationUnitForType.VisitInclusions(delegate(CyCxFile incFile, CyCxSourceLocation[] stack)
                 {
                     // After an exit request the visit goes on but adds nothing, so the map comes
