@@ -133,7 +133,7 @@ namespace NorleNo.Common.Debugger
                 // The instruction size is taken from the gap between the first two instructions,
                 // and 1 when there is only one. Example: 0x100, 0x102, 0x104 gives size 2 and the
                 // range 0x100..0x105.
-                UInt64 instrSize = (m_asm.Length > 1) ? (m_asm[1].Address - m_asm[0].Address) : 1;
+                UInt64 instrSize = (m_asm.Length>1) ? (m_asm[1].Address-m_asm[0].Address): 1;
                 UInt64 size = m_asm[m_asm.Length - 1].Address + instrSize;
                 ret = new CyAddressLocation(addr, size - addr);
             }

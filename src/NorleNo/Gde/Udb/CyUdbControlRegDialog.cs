@@ -502,7 +502,7 @@ namespace NorleNo.Gde.Udb
             this.m_txtRegName.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             regNameDocument.Multiline = false;
             this.m_txtRegName.Document = regNameDocument;
-            this.m_txtRegName.Font = new Font("Microsoft Sans Serif", 7.8F, FontStyle.Regular, GraphicsUnit.Point, 0);
+            this.m_txtRegName.Font = new Font("Microsoft Sans Serif", 7.8F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
             this.m_txtRegName.HideSelection = true;
             this.m_txtRegName.IndicatorMarginVisible = false;
             this.m_txtRegName.Location = new Point(84, 12);

@@ -1673,7 +1673,7 @@ namespace NorleNo.Common.Debugger.GDB
             }
             else
             {
-                ReturnedDataResultCallback( err, client, null);
+                ReturnedDataResultCallback( err, client, null );
             }
         }
 
@@ -1697,7 +1697,7 @@ namespace NorleNo.Common.Debugger.GDB
                     if ( err.IsNotOk )
                     {
                         // pass error through
-                        ReturnedDataResultCallback( err, client.First, null);
+                        ReturnedDataResultCallback( err, client.First, null );
                     }
                 }
                 else
@@ -1707,7 +1707,7 @@ namespace NorleNo.Common.Debugger.GDB
             }
             else
             {
-                ReturnedDataResultCallback( err, client.First, null);
+                ReturnedDataResultCallback( err, client.First, null );
             }
         }
 

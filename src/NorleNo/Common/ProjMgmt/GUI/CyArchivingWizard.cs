@@ -1184,7 +1184,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             this.label5.AutoEllipsis = true;
             this.label5.AutoSize = true;
             this.m_settingsTableLayoutPanel.SetColumnSpan(this.label5, 2);
-            this.label5.Font = new System.Drawing.Font("Microsoft Sans Serif", 7.8F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
+            this.label5.Font = new System.Drawing.Font("Microsoft Sans Serif", 7.8F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.label5.Location = new System.Drawing.Point(21, 88);
             this.label5.Margin = new System.Windows.Forms.Padding(0, 0, 3, 0);
             this.label5.Name = "label5";
@@ -1198,7 +1198,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             this.label4.AutoEllipsis = true;
             this.label4.AutoSize = true;
             this.m_settingsTableLayoutPanel.SetColumnSpan(this.label4, 2);
-            this.label4.Font = new System.Drawing.Font("Microsoft Sans Serif", 7.8F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
+            this.label4.Font = new System.Drawing.Font("Microsoft Sans Serif", 7.8F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.label4.Location = new System.Drawing.Point(21, 27);
             this.label4.Margin = new System.Windows.Forms.Padding(0, 0, 3, 0);
             this.label4.Name = "label4";
@@ -1231,7 +1231,7 @@ namespace NorleNo.Common.ProjMgmt.GUI
             this.label6.AutoEllipsis = true;
             this.label6.AutoSize = true;
             this.m_settingsTableLayoutPanel.SetColumnSpan(this.label6, 2);
-            this.label6.Font = new System.Drawing.Font("Microsoft Sans Serif", 7.8F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
+            this.label6.Font = new System.Drawing.Font("Microsoft Sans Serif", 7.8F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.label6.Location = new System.Drawing.Point(21, 166);
             this.label6.Margin = new System.Windows.Forms.Padding(0, 0, 3, 0);
             this.label6.Name = "label6";

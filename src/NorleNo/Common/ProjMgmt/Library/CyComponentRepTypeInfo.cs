@@ -141,7 +141,7 @@ namespace NorleNo.Common.ProjMgmt.Library
             {
                 // Combined flags or zero match no single bit and fall to row 0, which maps them to
                 // NONE's row.
-                if (1 << i == mapMe)
+                if ((1 << i) == mapMe)
                     return i + 1;
             }
             return 0;

@@ -215,7 +215,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                                             // The name is converted with CyAbsPath before the
                                             // search; a name that fails conversion or is not found
                                             // makes the call return an error through SafeCall.
-                                            prjMgmtItem = container.FindItemByCanonicalName<CyPrjMgmtItem>(CyAbsPath.Convert(canonicalName).Value, true);
+                                            prjMgmtItem = container.FindItemByCanonicalName<CyPrjMgmtItem>(CyAbsPath.Convert (canonicalName).Value, true);
 
                                             _autoPrjMgmtItem = prjMgmtItem.CreateAutomationPrjMgmtItemProxy();
                                             return CyA.CyAutoErr.Ok;

@@ -237,7 +237,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
             internal static DebugConfigType Parse(XmlElement element)
             {
                 DebugProtocolEnum? def = element.HasAttribute(ATTRIBUTE_default) ?
-                    ConvertStringToDebugProtocolEnum(element.Attributes[ATTRIBUTE_default].Value) : null;
+                    ConvertStringToDebugProtocolEnum(element.Attributes[ATTRIBUTE_default].Value ): null;
                 uint? clock = element.HasAttribute(ATTRIBUTE_clock) ?
                     ParseUInt(element.Attributes[ATTRIBUTE_clock].Value) : null;
                 bool? swj = element.HasAttribute(ATTRIBUTE_swj) ?

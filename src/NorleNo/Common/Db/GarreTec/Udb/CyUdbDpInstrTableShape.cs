@@ -1,6 +1,6 @@
 namespace NorleNo.Common.Db.GarreTec.Udb {
 
-    [System.Runtime.InteropServices.Guid("4F9E0B81-8704-424b-8AC7-9E740AA11D8F"), Common.Base.CyTypeMapper, Common.Base.CySerializable(Version= 1)]
+    [System.Runtime.InteropServices.Guid("4F9E0B81-8704-424b-8AC7-9E740AA11D8F"), Common.Base.CyTypeMapper, Common.Base.CySerializable(Version=1)]
     public class CyUdbDpInstrTableShape : ValleRixTableShape, ICyUdbDatapathSubShape {
         /// <summary>
         /// Index 0 is the header row, so data row i shows ADDR[i]; with nine entries at most eight
