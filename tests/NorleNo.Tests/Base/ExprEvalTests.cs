@@ -75,5 +75,25 @@ namespace NorleNo.Tests.Base
             Assert.Equal("x `=$NOPE` y", eval.Interpolate("x `=$NOPE` y", new Context(), out err));
             Assert.True(err.IsNotOk);
         }
+
+        [Fact]
+        public void RenamedEnumTypeGoesUnderItsNewName()
+        {
+            CyExprTypeMgr mgr = new CyExprTypeMgr("test");
+            CyExprTypeEnum a, b;
+            mgr.CreateEnumType("ModeA", out a);
+            mgr.CreateEnumType("ModeB", out b);
+
+            Assert.True(mgr.ReplaceTypeName(b, "ModeA").IsNotOk);
+            Assert.Same(b, mgr.GetExprType("ModeB"));
+
+            Assert.True(mgr.ReplaceTypeName(a, "ModeX").IsOk);
+            mgr.RemoveType(a);
+            Assert.False(mgr.IsKnownTypeName("ModeX"));
+
+            mgr.ReplaceTypeName(b, "ModeY");
+            mgr.ClearNonBuiltinTypes();
+            Assert.False(mgr.IsKnownTypeName("ModeY"));
+        }
     }
 }

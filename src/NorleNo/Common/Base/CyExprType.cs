@@ -58,7 +58,11 @@ namespace NorleNo.Common.Base
             m_kind = correctKind;
         }
 
-        public string Name => m_name;
+        public string Name
+        {
+            get => m_name;
+            internal set => m_name = value;
+        }
 
         public CyExprTypeMgr TypeMgr => m_typeMgr;
 

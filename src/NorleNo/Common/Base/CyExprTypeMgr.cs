@@ -444,18 +444,24 @@ namespace NorleNo.Common.Base
         }
 
         /// <summary>
-        /// Only the dictionary key changes; the type's own Name keeps its old value. If newName
-        /// already exists, Add throws after the old entry has already been removed, and the type is
-        /// lost from the table.
+        /// The dictionary key and the type's own Name both change to newName. If newName is
+        /// already taken by another type, an error is returned and the table is left unchanged.
         /// </summary>
         public CyErr ReplaceTypeName(CyExprType type, string newName)
         {
+            CyExprType existing = GetExprType(newName);
+            if (existing != null && !ReferenceEquals(existing, type))
+            {
+                return new CyErr("Type '{0}' already exists.", newName);
+            }
+
             // Remove type with old name
 
             m_types.Remove(type.Name);
 
             // Add type back with new name
 
+            type.Name = newName;
             m_types.Add(newName, type);
             return CyErr.Ok;
         }
