@@ -257,6 +257,27 @@ namespace NorleNo.Tests.Devices
             }
         }
 
+        // The router's output stops at its first bad line: a name with an unclosed quote is
+        // reported even when valid lines follow it.
+        [Fact]
+        public void RouterOutputStopsAtAnUnclosedQuote()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "norleno-devices-" + Guid.NewGuid().ToString("N") + ".txt");
+            try
+            {
+                File.WriteAllText(file, "net \"a\n" + "net b\n" + "term t0\n" + "end b\n");
+                CySjRouterOutput output;
+                CyErr err = CySjRouterOutput.ParseOutputFile(file, out output);
+                Assert.True(err.IsNotOk);
+                Assert.Contains("properly quoted", err.Message);
+                Assert.Empty(output.RoutedNets);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
         // VHDL literals and names as the timing model writes them: a small real keeps its one
         // exponent, and a quoted name keeps its index suffix once.
         [Fact]

@@ -97,9 +97,9 @@ namespace NorleNo.Device.FitLib.Tools.Router
                                 err = new CyErr("Unknown keyword '{0}'", keyWord);
                                 break;
                         }
-                        if (err.IsNotOk)
-                            break;
                     }
+                    if (err.IsNotOk)
+                        break;
                 }
                 // Reaching the end of the file inside a net is an error, but the nets closed
                 // before it are still returned.
