@@ -19,6 +19,7 @@ using NorleNo.Device.FitLib.Tools.TimingAnalyzer.Verilog;
 using NorleNo.Framework;
 using NorleNo.Tests.Shell;
 using Xunit;
+using CySignal = NorleNo.Common.Db.DeviceDb.Arch.CySignal;
 
 namespace NorleNo.Tests.Devices
 {
@@ -213,6 +214,29 @@ namespace NorleNo.Tests.Devices
             {
                 Directory.Delete(dir, true);
             }
+        }
+
+        // A signal connected to a global control, as an archived design's signal is marked.
+        private class CyGlobalControlSignal : CySignal
+        {
+            public CyGlobalControlSignal(DralaLix design)
+                : base(design.SigMgr, 2, design.NameMgr.FindName("gctl"), CySignalType.DIGITAL)
+            {
+                IsGlobalControl = true;
+            }
+        }
+
+        // An equation whose term reads a global control and no global clock has a global control.
+        [Fact]
+        public void EquationOverAGlobalControlHasAGlobalControl()
+        {
+            var design = new DralaLix(new CyDB(), 2);
+            CySignal control = new CyGlobalControlSignal(design);
+            CyEqn eqn = design.EqnMgr.CreateEqn(control);
+            CySignal found = null;
+            Assert.True(eqn.HasGlobalControl(ref found));
+            Assert.Same(control, found);
+            Assert.False(eqn.HasGlobalClock());
         }
 
         // The routing architecture of a device: a top block with an instance of a tile block, its

@@ -337,13 +337,12 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
         }
 
         /// <summary>
-        /// Checks global clocks through pt.HasGlobalClock, so it returns the same result as
-        /// HasGlobalClock.
+        /// Checks global controls through pt.HasGlobalControl.
         /// </summary>
         public bool HasGlobalControl(ref CySignal sig)
         {
             foreach (CyPterm pt in Pterms.NonNull)
-                if (pt.HasGlobalClock(ref sig)) return true;
+                if (pt.HasGlobalControl(ref sig)) return true;
 
             return false;
         }
