@@ -62,6 +62,16 @@ namespace NorleNo.Tests.Devices
             }
         }
 
+        // A device whose catalog entry has no silicon revision is of the unassigned revision.
+        [Fact]
+        public void DeviceWithoutASiliconRevisionIsUnassigned()
+        {
+            var series = new CyDcMarketingSeries("Series", null, null, null, false, null);
+            var device = new CyDcDevice("NRL0000", CyDcDeviceStatus.ACTIVE, null,
+                new Dictionary<CyDevCatRsc, CyDcResource>(), null, series);
+            Assert.Equal(CyDcSiliconRev.UNASSIGNED, device.Revision);
+        }
+
         // Lets the selector's loop run until done (the steps below run inside it).
         private static void PumpUntil(System.Func<bool> done)
         {

@@ -77,7 +77,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         {
             get
             {
-                string revStr = GetResource(CyDevCatRsc.SILICON_REVISION).StringValue;
+                string revStr = GetResource(CyDevCatRsc.SILICON_REVISION)?.StringValue;
                 try
                 {
                     // Parsing ignores case. Any unparsable or missing string falls back to
