@@ -12,6 +12,7 @@ using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.ProjMgmt.DeviceSelector;
 using NorleNo.Device.FitLib.DesignWideResources;
 using NorleNo.Device.FitLib.DesignWideResources.Clocks;
+using NorleNo.Device.FitLib.DesignWideResources.DMA;
 using NorleNo.Device.FitLib.DesignWideResources.Pins;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Framework;
@@ -224,6 +225,23 @@ namespace NorleNo.Tests.Devices
             {
                 DevicesProject.Close(m_shell);
             }
+        }
+
+        // New priorities given to a DMA table whose priorities are not editable (text cells)
+        // leave its rows as they were.
+        [Fact]
+        public void PrioritiesReplacedOnAReadOnlyDmaTableLeaveItsRows()
+        {
+            m_shell.Run(() =>
+            {
+                using (var dma = new CyDMATV(false))
+                {
+                    dma.SetupColumns();
+                    dma.UpdateOrAddRowInfo("dma", new Dictionary<string, object> { { CyDMATV.PriorityColName, "1" } });
+                    dma.ReplacePriorities(new List<CyPriority>());
+                    Assert.Equal("1", dma.Rows.Single().Cells[dma.Columns[CyDMATV.PriorityColName].Index].Value);
+                }
+            });
         }
 
         // A pins instance on P0[3] renamed in Configure (selected on the

@@ -284,8 +284,8 @@ namespace NorleNo.Device.FitLib.DesignWideResources.DMA
         }
 
         /// <summary>
-        /// Every row's priority cell is assumed to be a combo box; a read-only grid holds text
-        /// cells there, and the cast yields null.
+        /// A read-only grid holds text cells in the priority column; they have no list to
+        /// replace and are skipped.
         /// </summary>
         public void ReplacePriorities(IEnumerable<CyPriority> priorities)
         {
@@ -295,6 +295,8 @@ namespace NorleNo.Device.FitLib.DesignWideResources.DMA
             {
                 CyTableViewCell cell = row.Cells[priColumnInfo.Index];
                 CyTableViewComboBoxCell comBoxCell = cell as CyTableViewComboBoxCell;
+                if (comBoxCell == null)
+                    continue;
                 comBoxCell.Items.Clear();
                 foreach (var priority in priorities)
                 {
