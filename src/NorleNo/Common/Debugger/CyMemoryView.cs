@@ -744,7 +744,8 @@ namespace NorleNo.Common.Debugger
             CyFontColor addrFc = MemoryWindowSettings.AddressText;
 
 
-            // The address column is added and then removed at ADDRESS_COLUMN.
+            // The address column is added and the placeholder column ResetRowCount made is removed
+            // at ADDRESS_COLUMN, so the address column takes its place.
             m_grid.Columns.Add(CreateColumn(zalrovioviewmsg.memory_column_address, true, addrFc));
             m_grid.Columns.RemoveAt(ADDRESS_COLUMN);
 
