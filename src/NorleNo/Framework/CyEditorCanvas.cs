@@ -157,10 +157,8 @@ namespace NorleNo.Framework
                 m_canvas.PreviewKeyDown -= new PreviewKeyDownEventHandler(m_canvas_PreviewKeyDown);
                 m_canvas.KeyUp -= new KeyEventHandler(m_canvas_KeyUp);
 
-                // The canvas and every listed action are disposed with this object. The ready
-                // action is not in the list, so it is not disposed here.
-                m_canvas.Dispose();
-
+                // Every listed action is disposed with this object. The canvas belongs to its owner
+                // and the ready action is not in the list, so neither is disposed here.
                 foreach (var a in m_actionsByPriority)
                 {
                     a.Dispose();

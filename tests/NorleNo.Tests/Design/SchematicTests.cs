@@ -1082,5 +1082,19 @@ namespace NorleNo.Tests.Design
             copy.AddPoint(new PointF(20, 20));
             Assert.Equal(new[] { new PointF(0, 0), new PointF(20, 0), new PointF(20, 20) }, copy.Points);
         }
+
+        // An editor canvas disposed by its owner leaves the owner's canvas alive (it disposed it too).
+        [Fact]
+        public void DisposedEditorCanvasLeavesItsCanvas()
+        {
+            m_shell.Run(() =>
+            {
+                using (CyCanvas canvas = new CyCanvas())
+                {
+                    new CyEditorCanvas(m_shell.Framework, canvas, new CyEditorCanvasAction[0]).Dispose();
+                    Assert.False(canvas.IsDisposed);
+                }
+            });
+        }
     }
 }
