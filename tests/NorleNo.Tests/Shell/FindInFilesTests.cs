@@ -18,7 +18,8 @@ namespace NorleNo.Tests.Shell
         public FindInFilesTests(ShellFixture shell) { m_shell = shell; }
 
         private string[] RunRequest(CyFindReplaceState state, CyFindReplaceOperation operation, string dir, string replacement,
-            string search = "needle", CyFindReplaceUseType use = CyFindReplaceUseType.LITERAL)
+            string search = "needle", CyFindReplaceUseType use = CyFindReplaceUseType.LITERAL,
+            CyFindReplaceResultOptions options = CyFindReplaceResultOptions.RESULT_WINDOW_1)
         {
             WellaTo fwk = m_shell.Framework;
             m_shell.Run(() =>
@@ -27,7 +28,7 @@ namespace NorleNo.Tests.Shell
                 results.Clear();
                 CyFindReplaceRequest request = CyFindReplaceRequest.CreateRequest(state, CyFindReplaceSearchOptions.MATCH_CASE,
                     use, operation, search, replacement, "*.txt",
-                    new CyDirectoryFindReplaceScope(fwk.DocumentManager, dir), CyFindReplaceResultOptions.RESULT_WINDOW_1);
+                    new CyDirectoryFindReplaceScope(fwk.DocumentManager, dir), options);
                 Assert.NotNull(request);
                 fwk.FindReplaceManager.ProcessRequest(request);
             });
@@ -80,6 +81,19 @@ namespace NorleNo.Tests.Shell
             string[] found = RunRequest(CyFindReplaceState.FIND_IN_FILES, CyFindReplaceOperation.FIND_ALL, Path.GetDirectoryName(a), null, "a:bb", CyFindReplaceUseType.REGEX);
             Assert.Contains("Matches found: 2", found);
             Assert.DoesNotContain(found, l => l.Contains("a|b"));
+        }
+
+        // Find All needle with Display file names only, over two files that start with it: both are
+        // listed (the second file's search began past the offset of the first file's match).
+        [Fact]
+        public void FindAllFileNamesOnlyListsEachFileWithAMatch()
+        {
+            string a = ShellFixture.TempFile("a.txt", "needle\n");
+            string dir = Path.GetDirectoryName(a);
+            File.WriteAllText(Path.Combine(dir, "b.txt"), "needle\n");
+            string[] found = RunRequest(CyFindReplaceState.FIND_IN_FILES, CyFindReplaceOperation.FIND_ALL, dir, null,
+                options: CyFindReplaceResultOptions.RESULT_WINDOW_1 | CyFindReplaceResultOptions.FILE_NAMES_ONLY);
+            Assert.Contains("Matching files found: 2", found);
         }
 
         // Find in Files > "..." > a folder picked in Browse For Folder > OK: Look in shows it

@@ -316,12 +316,12 @@ namespace NorleNo.Framework.FindReplace {
           while ((IsAborted == false) && ((block != null) || (MoveToNextBlock (request) == true))) {
             CyFindReplaceLocation location = FindNextMatchInBlock (request, searchRegex, searchInPreviousMatch);
             if (location != null) {
+              m_prevMatchInCurrentBlock = location;
               // Only one result per file is produced when only file names are shown or the file is
-              // binary.
+              // binary. The skip also drops the remembered match, so the next document starts fresh.
               if ((request.DisplayFilenamesOnly == true) || (location.Block.IsInBinaryFile == true)) {
                 SkipRestOfCurrentDocument (mgr, request);
               }
-              m_prevMatchInCurrentBlock = location;
               return location;
             }
 
