@@ -471,7 +471,7 @@ namespace NorleNo.Gde.Udb
             this.m_btnRowAdd.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
             this.m_btnRowAdd.AutoSize = true;
             this.m_btnRowAdd.FlatStyle = FlatStyle.System;
-            this.m_btnRowAdd.Image = ValleRixResource.DeleteImage;
+            this.m_btnRowAdd.Image = ValleRixResource.Add;
             this.m_btnRowAdd.Location = new Point(12, 354);
             this.m_btnRowAdd.Name = "m_btnRowAdd";
             this.m_btnRowAdd.Size = new Size(28, 28);
