@@ -115,13 +115,13 @@ namespace NorleNo.Common.ProjMgmt
         }
 
         /// <summary>
-        /// Only the M8C processor type gets the 8051 driver. Every other processor type gets the
+        /// Only the 8051 processor type gets the 8051 driver. Every other processor type gets the
         /// ARM driver.
         /// </summary>
         internal static string GetDriverPath(CyDcProcessorType processor)
         {
             string dest;
-            string driver = (processor == CyDcProcessorType.M8C) ? "cyuvdriver_8051.dll" : "cyuvdriver_arm.dll";
+            string driver = (processor == CyDcProcessorType.DP8051) ? "cyuvdriver_8051.dll" : "cyuvdriver_arm.dll";
             CyUVisionInfo.CalculateDriverPath(new CyPathUtil(), driver, CyUVisionInfo.DRIVER_DISPLAY_NAME, out dest);
 
             return dest;
