@@ -2218,6 +2218,15 @@ namespace NorleNo.Common.ProjMgmt {
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to Create empty workspace.
+        /// </summary>
+        public static string CreateEmptyWorkspace {
+            get {
+                return ResourceManager.GetString("CreateEmptyWorkspace", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Create new.
         /// </summary>
         public static string CreateNew {

@@ -10,7 +10,7 @@ namespace NorleNo.Common.ProjMgmt
     {
         public static readonly CyWkspAction AddToCurrentWksp = new CyWkspAction(CyPrjMgmtResource.AddToCurrentWorkspace);
         public static readonly CyWkspAction AddToNewWksp = new CyWkspAction(CyPrjMgmtResource.CreateNewWorkspace);
-        public static readonly CyWkspAction CreateEmptyWksp = new CyWkspAction(CyPrjMgmtResource.CreateNewWorkspace);
+        public static readonly CyWkspAction CreateEmptyWksp = new CyWkspAction(CyPrjMgmtResource.CreateEmptyWorkspace);
 
         private readonly string m_text;
 
