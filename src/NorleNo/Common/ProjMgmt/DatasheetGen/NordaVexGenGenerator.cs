@@ -2867,9 +2867,14 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
             m_workerCancelled = false;
             Thread ct = Thread.CurrentThread;
             // Number and date formatting in the generated text uses the invariant culture on this
-            // thread, so a datasheet formats the same on any user's machine.
+            // thread, so a datasheet formats the same on any user's machine. The pool thread gets
+            // its own culture back at the end, and is named only once, as a name cannot be set twice.
+            System.Globalization.CultureInfo oldCulture = ct.CurrentCulture;
             ct.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
-            ct.Name = NordaVexGenRes.DatasheetGenerationThreadName;
+            if (ct.Name == null)
+            {
+                ct.Name = NordaVexGenRes.DatasheetGenerationThreadName;
+            }
             IDocRenderer renderer = null;
 
             try
@@ -2951,6 +2956,7 @@ namespace NorleNo.Common.ProjMgmt.DatasheetGen
                 // This report of 100 matches no case in worker_ProgressChanged. It only stands for
                 // the end of the run.
                 worker.ReportProgress(DSGEN_PROGRESS_SAVE_DONE);
+                ct.CurrentCulture = oldCulture;
             }
         }
 
