@@ -734,7 +734,7 @@ namespace NorleNo.Common.ProjMgmt.DeviceSelector
                     // Flash is always reported as starting at address zero; only its size comes
                     // from the catalog.
                     _start = 0;
-                    _size_in_bytes = CyDcUtils.GetMemSizeInBytes(deviceResult.Value, CyDevCatRsc.VIRTUAL_MEMORY_SIZE);
+                    _size_in_bytes = CyDcUtils.GetMemSizeInBytes(deviceResult.Value, CyDevCatRsc.FLASH_KB);
                     return CyAutoErr.Ok;
                 });
             start = _start;
