@@ -109,9 +109,9 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 m_projectsComboBox.Items.Add(project);
             }
 
-            // The focused project is expected to be one of AllProjects; otherwise the ComboBox
-            // keeps no selection.
-            if (focusedProject != null)
+            // A focused project that is not one of AllProjects (an unloaded one) is passed over
+            // for the first project, as no focused project is.
+            if (focusedProject != null && m_projectsComboBox.Items.Contains(focusedProject))
             {
                 m_projectsComboBox.SelectedItem = focusedProject;
             }
@@ -268,12 +268,16 @@ namespace NorleNo.Common.ProjMgmt.GUI
                 UpdateStoredDependencyDataFromTables(m_prevSelectedPrj);
             }
 
-            this.InitSystemDepsTable(selectedProject);
-            this.InitUserDepsTable(selectedProject);
-            // The freshly loaded table contents are written straight back. This keeps the maps and
-            // the custom data in step with what the tables show, even if the user never edits
-            // anything.
-            this.UpdateStoredDependencyDataFromTables(selectedProject);
+            // With an empty workspace no project is selected, and the tables stay empty.
+            if (selectedProject != null)
+            {
+                this.InitSystemDepsTable(selectedProject);
+                this.InitUserDepsTable(selectedProject);
+                // The freshly loaded table contents are written straight back. This keeps the maps
+                // and the custom data in step with what the tables show, even if the user never
+                // edits anything.
+                this.UpdateStoredDependencyDataFromTables(selectedProject);
+            }
 
             // Handlers are reattached only after both tables hold the new project's data.
             m_userDepsTable.DependenciesChanged += m_userDepsTable_DependenciesChanged;
@@ -363,6 +367,12 @@ namespace NorleNo.Common.ProjMgmt.GUI
         /// </summary>
         void UpdateStoredDependencyDataFromTables(CyPrjMgmtProject selectedProject)
         {
+            // No project is selected in an empty workspace, so there is nothing to store.
+            if (selectedProject == null)
+            {
+                return;
+            }
+
             // Save unused dependencies
             List<string> unusedDepList = new List<string>();
             foreach (string unusedDepTag in m_userDepsTable.UnusedDependencies)
