@@ -72,6 +72,21 @@ namespace NorleNo.Tests.Devices
             Assert.Equal(CyDcSiliconRev.UNASSIGNED, device.Revision);
         }
 
+        // Automation's device catalog gives a part's flash as the catalog has it, from address 0.
+        [Fact]
+        public void AutomationGivesThePartsFlashSpace()
+        {
+            m_shell.Run(() =>
+            {
+                ICyDcDevice device = CyDcPlugin.GetAppPlugin().DeviceCatalog.GetDevice("NRL4014SXI-28");
+                uint start, size;
+                Assert.True(m_shell.Framework.AutomationApp.ProjectManager.DeviceCatalog.GetFlashSpace("NRL4014SXI-28", out start, out size).IsOk);
+                Assert.Equal(0u, start);
+                Assert.NotEqual(0u, size);
+                Assert.Equal(device.GetResource(CyDevCatRsc.FLASH_KB).UintValue * 1024, size);
+            });
+        }
+
         // Lets the selector's loop run until done (the steps below run inside it).
         private static void PumpUntil(System.Func<bool> done)
         {

@@ -456,6 +456,35 @@ namespace NorleNo.Tests.Projects
             }
         }
 
+        // A uVision project of an 8051 device is given the 8051 debug driver, an ARM device's
+        // the ARM one.
+        [Fact]
+        public void UVisionDriverFollowsTheProcessor()
+        {
+            Shell.Run(() =>
+            {
+                Assert.EndsWith("cyuvdriver_8051.dll(MiniProg Debugger)", CyUVisionUtils.GetDriverPath(NorleNo.Common.Db.DeviceDb.Catalog.CyDcProcessorType.DP8051));
+                Assert.EndsWith("cyuvdriver_arm.dll(MiniProg Debugger)", CyUVisionUtils.GetDriverPath(NorleNo.Common.Db.DeviceDb.Catalog.CyDcProcessorType.CortexM0));
+            });
+        }
+
+        // The workspace choices, listed in their drop-down with no workspace open, each show a
+        // label of their own.
+        [Fact]
+        public void WorkspaceChoicesShowDistinctLabels()
+        {
+            Shell.Run(() =>
+            {
+                using (var box = new NorleNo.Common.ProjMgmt.Templates.CyWkspActionComboBox())
+                {
+                    box.SelectedTemplateChangedUpdate(CyWkspAction.AddToNewWksp, null);
+                    string[] labels = box.Items.Cast<object>().Select(box.GetItemText).ToArray();
+                    Assert.Equal(2, labels.Length);
+                    Assert.Equal(labels.Length, labels.Distinct().Count());
+                }
+            });
+        }
+
         // Output's "Show output from" shows the build pane when Build is chosen.
         [Fact]
         public void OutputShowsTheBuildPane()

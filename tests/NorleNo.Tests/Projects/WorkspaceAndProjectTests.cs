@@ -590,6 +590,43 @@ namespace NorleNo.Tests.Projects
             }
         }
 
+        // Project Dependencies opens on the first project when the focused one is not in the
+        // workspace, and on an empty workspace with no project at all (its build order too).
+        [Fact]
+        public void DependenciesDialogOpensWithoutAProjectOfTheWorkspaceInFocus()
+        {
+            string dir = NewFolder("nofocus");
+            try
+            {
+                CyPrjMgmtProject other = NewDesignProject(dir, "Other");
+                CyPrjMgmtProject project = NewDesignProject(dir, "Shown");
+                Shell.Run(() =>
+                {
+                    Assert.DoesNotContain(other, PrjMgr.CurrentWrkspc.AllProjects);
+                    using (var dialog = new CyDependenciesDialog(PrjMgr.CurrentWrkspc, other))
+                        Assert.Same(project, AllControls(dialog).OfType<ComboBox>().Single().SelectedItem);
+                });
+                Shell.RunAcceptingQuestions(() =>
+                {
+                    NorleNo.JalneMex.ICyAutoPmWks wks;
+                    Assert.True(Fwk.AutomationApp.ProjectManager.CreateNewEmptyWks(new NorleNo.JalneMex.CyAutoPmNewWksInfo("Empty", NewFolder("emptywks")), out wks).IsOk);
+                });
+                Shell.Run(() =>
+                {
+                    Assert.Empty(PrjMgr.CurrentWrkspc.AllProjects);
+                    using (var dialog = new CyDependenciesDialog(PrjMgr.CurrentWrkspc, null))
+                    {
+                        dialog.SelectedPage = dialog.BuildOrderPage;
+                        Assert.Null(AllControls(dialog).OfType<ComboBox>().Single().SelectedItem);
+                    }
+                });
+            }
+            finally
+            {
+                CloseWorkspace();
+            }
+        }
+
         // Default dependencies set twice without the built-in libraries list each of them once
         // as unused.
         [Fact]
