@@ -531,7 +531,7 @@ namespace NorleNo.Common.ProjMgmt.IDE
         public override bool SupportsDevice( ICyDcDevice device )
         {
             // Only the first usable processor decides support.
-            return device.UsableProcessors[0].Type == CyDcProcessorType.M8C;
+            return device.UsableProcessors[0].Type == CyDcProcessorType.DP8051;
         }
 
         public override bool IsUpToDate( CyPrjMgmtProjectPrivoNoExe project, CyBuildContext context )
