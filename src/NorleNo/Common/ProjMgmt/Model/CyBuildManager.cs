@@ -198,12 +198,6 @@ namespace NorleNo.Common.ProjMgmt.Model
                 t.IsBackground = true;
                 t.Start();
             }
-            else
-            {
-                // This sets IsBusy to false only on the busy path, where the running action still
-                // holds the flag.
-                IsBusy = false;
-            }
 
             return err;
         }
