@@ -531,6 +531,52 @@ namespace NorleNo.Tests.Projects
             }
         }
 
+        // A build asked for while another runs is refused, and the running one keeps the
+        // manager busy, so a third request is refused too.
+        [Fact]
+        public void RefusedBuildLeavesTheRunningOneBusy()
+        {
+            var mgr = new CyBuildManager();
+            mgr.IsBusy = true;
+            var none = new System.Collections.Generic.List<CyPair<ICyBuildable, System.Collections.Generic.IEnumerable<CyBuildContext>>>();
+            Assert.False(mgr.Build<object>(none, (s, t) => { }, null).IsOk);
+            Assert.True(mgr.IsBusy);
+            Assert.False(mgr.Build<object>(none, (s, t) => { }, null).IsOk);
+        }
+
+        // A toolchain set through the build settings marks the project modified only when it
+        // changes; the memory sizes of the startup values are in KB under _KB and in bytes
+        // under _BYTES.
+        [Fact]
+        public void ProjectMarksAToolchainChangeAndGivesMemoryInKilobytes()
+        {
+            string dir = NewFolder("toolchain");
+            try
+            {
+                CyPrjMgmtProjectPrivoNoExe project = NewDesignProject(dir, "Tools", "NRL4025SXI-28");
+                Shell.Run(() =>
+                {
+                    var props = (ICyPrjMgmtItemProperties)project;
+                    project.pvt_SetModFlag = false;
+                    props.SetToolChainID(project.ToolchainID);
+                    Assert.False(project.IsModified);
+                    Assert.NotEqual(NorleNo.Common.ProjMgmt.Toolchains.CyToolchainMgr.TOOLCHAIN_GUID_ARM_IAR_GENERIC, project.ToolchainID);
+                    props.SetToolChainID(NorleNo.Common.ProjMgmt.Toolchains.CyToolchainMgr.TOOLCHAIN_GUID_ARM_IAR_GENERIC);
+                    Assert.True(project.IsModified);
+
+                    var values = project.GetStartupValues();
+                    Assert.Equal("16", values["FLASH_KB"]);
+                    Assert.Equal("16384", values["FLASH_BYTES"]);
+                    Assert.Equal("0.5", values["EEPROM_KB"]);
+                    Assert.Equal("512", values["EEPROM_BYTES"]);
+                });
+            }
+            finally
+            {
+                CloseWorkspace();
+            }
+        }
+
         // Project > Device Selector changes the device of an existing project.
         [Fact]
         public void DeviceSelectorChangesTheDeviceOfAProject()

@@ -3145,9 +3145,9 @@ namespace NorleNo.Common.ProjMgmt.Model
 
         void ICyPrjMgmtItemProperties.SetToolChainID(Guid id)
         {
-            var remained = id == ToolchainID;
+            var changed = id != ToolchainID;
             ToolchainID = id;
-            if (remained)
+            if (changed)
             {
                 OnModified();
             }

@@ -56,7 +56,8 @@ namespace NorleNo.Common.ProjMgmt.Model
                     case CyDevCatRsc.SRAM_KB:
                         {
                             // Memory sizes are published under both the _KB name and a _BYTES
-                            // name. Both hold the size in bytes.
+                            // name. The _KB entry keeps the device's size in kilobytes, and the
+                            // _BYTES entry holds the size in bytes.
                             string bytesKey = key.Replace("_KB", "_BYTES");
                             uint size = CyDcUtils.GetMemSizeInBytes(SelectedDevice, resource);
                             // In non-standard variations the flash size is reduced by the metadata
@@ -65,7 +66,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                             {
                                 size -= ACDMetaDataSize;
                             }
-                            startupValues.Add(key, size.ToString());
+                            startupValues.Add(key, value.StringValue);
                             startupValues.Add(bytesKey, size.ToString());
                             break;
                         }
