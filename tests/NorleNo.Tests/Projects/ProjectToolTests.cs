@@ -87,6 +87,35 @@ namespace NorleNo.Tests.Projects
             }
         }
 
+        // The default filters' [MPU] and [FPU] templates follow the device's own MPU and FPU
+        // settings, here a device with an MPU and no FPU.
+        [Fact]
+        public void PackFiltersFollowTheDevicesMpuAndFpu()
+        {
+            Shell.Run(() =>
+            {
+                var device = NorleNo.Common.Db.DeviceDb.Catalog.CyDcPlugin.GetAppPlugin().DeviceCatalog.GetDevice("NRL4014SXI-28");
+                var mpu = typeof(NorleNo.Common.Db.DeviceDb.Catalog.CyDcDeviceParams).GetProperty("MemoryProtection");
+                Assert.Equal("none", device.DeviceParams.FloatingPoint);
+                mpu.SetValue(device.DeviceParams, true);
+                try
+                {
+                    var filters = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>>
+                    {
+                        new System.Collections.Generic.KeyValuePair<string, string>("Dmpu", "[MPU]"),
+                        new System.Collections.Generic.KeyValuePair<string, string>("Dfpu", "[FPU]"),
+                    };
+                    var approved = new NorleNo.Common.ProjMgmt.PDL.CyPdscApprovedItems(filters, new System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, string>>(), device, null, null);
+                    Assert.Equal(new[] { "MPU" }, approved.ApprovedFilters["Dmpu"]);
+                    Assert.Equal(new[] { "NO_FPU" }, approved.ApprovedFilters["Dfpu"]);
+                }
+                finally
+                {
+                    mpu.SetValue(device.DeviceParams, false);
+                }
+            });
+        }
+
         // Add Component Item makes a component whose schematic places And2 from the
         // catalog; its context menu's Export Component > To New Archive writes a .cycomp;
         // Import Component from that archive puts the component, schematic and all, into the

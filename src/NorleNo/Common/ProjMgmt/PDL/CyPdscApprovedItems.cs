@@ -48,8 +48,6 @@ namespace NorleNo.Common.ProjMgmt.PDL
             {
                 ICollection<string> col;
                 var val = filter.Value;
-                // The MPU template below also keys off the floating-point setting, so a device
-                // with no FPU yields the no-MPU value as well.
                 var noFpu = string.Equals(device.DeviceParams.FloatingPoint, "none", StringComparison.InvariantCultureIgnoreCase);
                 switch (val)
                 {
@@ -57,7 +55,7 @@ namespace NorleNo.Common.ProjMgmt.PDL
                         col = new[] { noFpu ? ObnoVik.ConvertDfpuEnumToString(ObnoVik.DfpuEnum.NO_FPU) : ObnoVik.ConvertDfpuEnumToString(ObnoVik.DfpuEnum.FPU) };
                         break;
                     case TEMPLATE_MPU:
-                        col = new[] { noFpu ? ObnoVik.ConvertDmpuEnumToString(ObnoVik.DmpuEnum.NO_MPU) : ObnoVik.ConvertDmpuEnumToString(ObnoVik.DmpuEnum.MPU) };
+                        col = new[] { device.DeviceParams.MemoryProtection ? ObnoVik.ConvertDmpuEnumToString(ObnoVik.DmpuEnum.MPU) : ObnoVik.ConvertDmpuEnumToString(ObnoVik.DmpuEnum.NO_MPU) };
                         break;
                     case TEMPLATE_PROCESSORS:
                         col = new HashSet<string>();
