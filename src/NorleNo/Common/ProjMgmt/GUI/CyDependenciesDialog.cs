@@ -273,11 +273,11 @@ namespace NorleNo.Common.ProjMgmt.GUI
             {
                 this.InitSystemDepsTable(selectedProject);
                 this.InitUserDepsTable(selectedProject);
-                // The freshly loaded table contents are written straight back. This keeps the maps
-                // and the custom data in step with what the tables show, even if the user never
-                // edits anything.
-                this.UpdateStoredDependencyDataFromTables(selectedProject);
             }
+            // The freshly loaded table contents are written straight back. This keeps the maps and
+            // the custom data in step with what the tables show, even if the user never edits
+            // anything.
+            this.UpdateStoredDependencyDataFromTables(selectedProject);
 
             // Handlers are reattached only after both tables hold the new project's data.
             m_userDepsTable.DependenciesChanged += m_userDepsTable_DependenciesChanged;
