@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using NorleNo.Common.Base;
+using NorleNo.Common.Db.GarreTec;
 using Xunit;
 
 namespace NorleNo.Tests.Base
@@ -74,6 +75,18 @@ namespace NorleNo.Tests.Base
 
             Assert.Equal("x `=$NOPE` y", eval.Interpolate("x `=$NOPE` y", new Context(), out err));
             Assert.True(err.IsNotOk);
+        }
+
+        [Fact]
+        public void InstanceIsAssignableNameGivesABool()
+        {
+            CyExprTypeMgr mgr = new CyExprTypeMgr("test");
+            CyExprItem name = new CyExprItem(mgr.StringType, "name");
+            name.SetValue("1bad");
+
+            CyExprItem ok = new CyInstLink(new CyInst("Comp", string.Empty), new CyParamSet()).CallFunction("IsAssignableName", mgr, name);
+            Assert.True(ok.ValueType.IsBoolType);
+            Assert.False(ok.GetValueAsBool());
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using NorleNo.Common.Base;
 using NorleNo.Common.Db.GarreTec;
 using NorleNo.Common.GdeGfxlib;
 using NorleNo.Framework;
@@ -72,6 +73,13 @@ namespace NorleNo.Tests.Udb
                 var sym = m_shell.Run(() => fwk.DocumentManager.GetOpenDocuments().OfType<CySymbolDocument>().Single(d => d.CanonicalName == Path.Combine(comp, "Comp.cysym")));
                 Assert.Equal(m_shell.Run(() => sch.Model.Terminals.Single().CanonicalName),
                     m_shell.Run(() => sym.Model.Terminals.Single().CanonicalName));
+
+                // A design-wide clock of the symbol has no message for a name: an empty string.
+                var mgr = new CyExprTypeMgr("test");
+                var name = new CyExprItem(mgr.StringType, "name");
+                name.SetValue("Clock_2");
+                Assert.Equal(string.Empty, m_shell.Run(() => new DralaLixWideClockInstLink("Clock_1", new System.Collections.Generic.Dictionary<string, string>(), sym.Model)
+                    .CallFunction("UnAssignableNameErrorMsg", mgr, name).GetValueAsString()));
 
                 DesignUi.RunApproving(m_shell, () =>
                 {

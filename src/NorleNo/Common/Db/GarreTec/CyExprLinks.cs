@@ -337,8 +337,7 @@ namespace NorleNo.Common.Db.GarreTec
 
         protected override CyExprItem CallFunctionImpl(CyExprTypeMgr typeMgr, params CyExprItem[] args)
         {
-            // The item is declared as a string type but holds a bool value.
-            CyExprItem result = new CyExprItem(typeMgr.StringType, Option.Text);
+            CyExprItem result = new CyExprItem(typeMgr.BoolType, Option.Text);
             string name = args[0].GetValueAsString();
             GarreTecName assignedNameObject;
             CyErr err = m_inst.IsAssignableName(name, out assignedNameObject);
@@ -427,9 +426,8 @@ namespace NorleNo.Common.Db.GarreTec
 
         protected override CyExprItem CallFunctionImpl(CyExprTypeMgr typeMgr, params CyExprItem[] args)
         {
-            // Declared as a bool type but set to an empty string: there is never a message for a
-            // design-wide clock.
-            CyExprItem result = new CyExprItem(typeMgr.BoolType, Option.Text);
+            // Always an empty string: there is never a message for a design-wide clock.
+            CyExprItem result = new CyExprItem(typeMgr.StringType, Option.Text);
 
             result.SetValue(string.Empty);
 
