@@ -372,6 +372,15 @@ namespace NorleNo.Tests.Design
             }
         }
 
+        // An instance shape with a hidden child counts only its shown children as visible.
+        [Fact]
+        public void InstanceShapeCountsOnlyShownChildrenAsVisible()
+        {
+            var shape = new CyInstShape();
+            shape.Add(new CyRectangleShape(0, 0, 10, 10), new CyRectangleShape(0, 0, 5, 5) { Visible = false });
+            Assert.Equal(1, shape.VisibleShapeCount);
+        }
+
         private static PointF Centre(RectangleF r)
         {
             return new PointF(r.Left + r.Width / 2, r.Top + r.Height / 2);

@@ -28,10 +28,10 @@ namespace NorleNo.Common.Db.GarreTec
             using (Inst.Shape.EditorSupporter.CreateUndoSessionScope())
             {
                 Inst.Shape.EditorSupporter.StartingUndoableModify(Inst.Shape);
+                // The canonical form of the assigned name is stored, not the raw text the user typed.
+                Inst.SetUserGivenName(assignedName.CanonicalName);
                 Inst.Shape.EditorSupporter.FinishedUndoableModify();
             }
-            // The canonical form of the assigned name is stored, not the raw text the user typed.
-            Inst.SetUserGivenName(assignedName.CanonicalName);
             SetBaseValue(component, value);
         }
         public override bool ValidateValue(PropertyDescriptor pd, object value, out string msg)

@@ -312,9 +312,7 @@ namespace NorleNo.Common.Db.GarreTec
             {
                 if (m_composite == null) return 0;
 
-                // Counts every child, hidden ones included, so it gives the same value as
-                // ShapeCount.
-                return m_composite.ShapeCount;
+                return m_composite.VisibleShapeCount;
             }
         }
 
