@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Containers;
 using Xunit;
 
 namespace NorleNo.Tests.Base
 {
+    // The register map's parser reads its schema from the program's folder: the class runs with the
+    // program's tests.
+    [Collection("Shell")]
     public class ContainerTests
     {
         [Fact]
@@ -61,6 +65,35 @@ namespace NorleNo.Tests.Base
             Assert.Equal(4, s.Count);
             Assert.Equal(0x56781234u, s.ExtractUInt32());
             Assert.Equal(0, s.Count);
+        }
+
+        // A tree of six items read back (here by a deep copy) takes the removal of all its items
+        // (its rebuilt paths had unequal black heights, and a removal's repair ended in a
+        // NullReferenceException).
+        [Fact]
+        public void ATreeReadBackTakesTheRemovalOfAllItsItems()
+        {
+            var tree = new CyRBTree<string, string>();
+            foreach (string s in new[] { "a", "b", "c", "d", "e", "f" }) tree.Add(s);
+            var copy = (CyRBTree<string, string>)CyArchiver.DeepClone(tree);
+            foreach (string s in new[] { "a", "b", "d", "e", "f", "c" }) Assert.True(copy.RemoveByData(s));
+            Assert.Equal(0, copy.Count);
+        }
+
+        // A field declared from its low bit to its high one has its reset bits and its start bit
+        // counted from its low bit (from 0 to 3 with "0001" gave the reset word 8, and no start bit
+        // found it).
+        [Fact]
+        public void AFieldDeclaredLowToHighCountsFromItsLowBit()
+        {
+            CyErr err;
+            CyBlockRegMap map = CyBlockRegMap.Parse(new StringReader("<blockRegMap><block name='B' BASE='0' SIZE='4'>" +
+                "<register name='R' address='0' bitWidth='8'><field name='F' from='0' to='3' access='RW' resetVal='0001'/>" +
+                "</register></block></blockRegMap>"), out err);
+            Assert.True(err.IsOk, err.Message);
+            CyRegister reg = map.GetBlockByName("B").GetRegisterByName("R");
+            Assert.Equal(1u, reg.GetResetValue());
+            Assert.Equal("F", reg.GetFieldByStartBit(0).Name);
         }
     }
 }

@@ -483,6 +483,31 @@ namespace NorleNo.Tests.Udb
             }
         }
 
+        // A state's encoding given in its dialog stays when a later edit of the state is undone
+        // (the state put back took the next free encoding).
+        [Fact]
+        public void AnUndoneEditKeepsTheStatesEncoding()
+        {
+            CyUdbDocument doc = NewUdb("UndoEncoding");
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CyCanvas canvas = m_shell.Run(() => doc.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
+                CyUdbFsmState state = OneState(ui, canvas, doc.Model);
+                EditState(ui, canvas, state, d => d.EncodingExpr = "2'b11");
+                Assert.True(Eventually(() => state.EncodingExpr == "2'b11"));
+                EditState(ui, canvas, state, d => { });
+                ui.Click(ui.ScreenOfClient(canvas, new Point(600, 100)));
+                ui.Undo();
+
+                Assert.Equal("2'b11", m_shell.Run(() => doc.Model.GetFsmStates().Single().EncodingExpr));
+            }
+            finally
+            {
+                Close();
+            }
+        }
+
         // A start state's reset condition takes its machine to it whatever the state's
         // assignments say: the case statement stands in the reset's else (after it, it overrode the
         // reset).

@@ -580,15 +580,15 @@ namespace NorleNo.Common.Base
         }
 
         /// <summary>
-        /// Matches only fields whose From is the high bit and To the low bit, because the test is
-        /// To &lt;= startBit &lt;= From. Fields declared the other way round never match. The first
-        /// matching field in dictionary order is returned.
+        /// Matches a field whose bits, from its low bit (Offset) up through its width, hold
+        /// startBit, whichever way round From and To are declared. The first matching field in
+        /// dictionary order is returned.
         /// </summary>
         public CyRegField GetFieldByStartBit(int startBit)
         {
             foreach (CyRegField field in m_fields.Values)
             {
-                if (startBit >= field.To && startBit <= field.From)
+                if (startBit >= field.Offset && startBit < field.Offset + field.Width)
                     return field;
             }
 
@@ -608,16 +608,16 @@ namespace NorleNo.Common.Base
 
         /// <summary>
         /// Builds the register's reset word from each field's resetVal bit string. The string is
-        /// read with its last character as the lowest bit, placed at bit To. For example, To = 2
-        /// and "101" set bits 2 and 4, giving 0x14. Any character other than '1' leaves its bit
-        /// clear.
+        /// read with its last character as the lowest bit, placed at the field's low bit (Offset),
+        /// whichever of From and To that is. For example, an offset of 2 and "101" set bits 2 and
+        /// 4, giving 0x14. Any character other than '1' leaves its bit clear.
         /// </summary>
         public uint GetResetValue()
         {
             uint val = 0;
             foreach (CyRegField field in m_fields.Values)
             {
-                uint bitVal = 1u << (int)field.To;
+                uint bitVal = 1u << (int)field.Offset;
                 for (int i = field.ResetValue == null ? 0 : field.ResetValue.Length; i > 0; i--)
                 {
                     char c = field.ResetValue[i - 1];

@@ -799,7 +799,7 @@ namespace NorleNo.Common.Base
 		{ // create the tree:
 			CyRBNode<T, K>[] arr = (CyRBNode<T, K>[])id.GetCustomField(cd, "array");	// notranslate
 			m_serData = arr;
-			m_root = ReconstuctTree(0, m_serData.Length - 1);
+			m_root = ReconstuctTree(0, m_serData.Length - 1, 0);
 			m_itemCount = m_serData.Length;
 			m_serData = null;
 		}
@@ -809,12 +809,12 @@ namespace NorleNo.Common.Base
 		{ // create the tree:
 			ZalroVio.SuppressUnused(id);
 			ZalroVio.SuppressUnused(cd);
-			m_root = ReconstuctTree(0, m_serData.Length - 1);
+			m_root = ReconstuctTree(0, m_serData.Length - 1, 0);
 			m_itemCount = m_serData.Length;
 			m_serData = null;
 		}
 
-		private CyRBNode<T, K> ReconstuctTree(int start, int end)
+		private CyRBNode<T, K> ReconstuctTree(int start, int end, int depth)
 		{
 			if (start > end)
 				return Nil();
@@ -823,14 +823,15 @@ namespace NorleNo.Common.Base
 			// 0..4, item 2 is root, with 0..1 left and 3..4 right.
 			int mid = (start + end) >> 1;
 			CyRBNode<T, K> node = m_serData[mid];
-			// All nodes start black; a lone child is made red so both sides keep the same black
-			// height, e.g. for 2 items the root is black and its single right child red.
-			node.pvt_NodeColor = CyRBNodeColor.BLACK;
+			// Only the nodes of the last, partly filled level are red (any lone child is one of
+			// them), so every path has the same black height, e.g. for 2 items the root is black
+			// and its single right child red, and for 6 items the three leaves are red.
+			node.pvt_NodeColor = (m_serData.Length + 1 < (2 << depth)) ? CyRBNodeColor.RED : CyRBNodeColor.BLACK;
 			// Every node first gets the sentinel as parent; a parent call then overwrites it, and
 			// only the root keeps it.
 			node.pvt_Parent = Nil();
-			node.pvt_Left = ReconstuctTree(start, mid - 1);
-			node.pvt_Right = ReconstuctTree(mid + 1, end);
+			node.pvt_Left = ReconstuctTree(start, mid - 1, depth + 1);
+			node.pvt_Right = ReconstuctTree(mid + 1, end, depth + 1);
 
 			// Equal links mean both are the sentinel, a leaf whose children need no parent.
 			if (node.pvt_Left != node.pvt_Right)

@@ -911,6 +911,10 @@ namespace NorleNo.Common.Db.GarreTec.Udb
         public void AddFsmState(CyUdbFsmState state)
         {
             SetUndoObj(state);
+            // The encoding is picked before the state joins the dictionary, so its own old
+            // encoding is not counted as taken. Only a new or pasted state gets one here; undo/redo
+            // restores keep the encoding they had.
+            state.EncodingExpr = CreateNextAvailableStateEncoding().ToString(CyVerilogInt.CyFormat.Bin);
             AddFsmStateCommon(state);
         }
 
@@ -918,10 +922,6 @@ namespace NorleNo.Common.Db.GarreTec.Udb
         {
             state.UdbModel = this;
             PrepareNamedEntityBeforeAdd(state);
-            // The encoding is picked before the state joins the dictionary, so its own old
-            // encoding is not counted as taken. This runs on undo/redo restores too, so a restored
-            // state gets a freshly computed encoding.
-            state.EncodingExpr = CreateNextAvailableStateEncoding().ToString(CyVerilogInt.CyFormat.Bin);
             // Keyed by UniqueId. Adding a state whose id is already present replaces the earlier
             // entry.
             m_fsmStates[state.UniqueId] = state;
@@ -2325,8 +2325,7 @@ namespace NorleNo.Common.Db.GarreTec.Udb
         CyUdbFsmState ICyUndoHost<CyUdbFsmState>.UndoRemove(CyUdbFsmState newActive)
         {
             UndoRemovePrep(newActive);
-            // Re-adding a state picks a new encoding and recomputes connectivity, as a normal add
-            // does.
+            // Re-adding a state keeps its encoding; connectivity is recomputed as on a normal add.
             AddFsmStateCommon(newActive);
             UndoRemovePost(newActive);
             return newActive;
