@@ -121,5 +121,26 @@ namespace NorleNo.Tests.Base
             });
             Assert.Equal(new[] { "first.v", "x.c", "y.c", "last.v" }, translated.ConvertAll(l => l.FileName).ToArray());
         }
+
+        // After OrderNodesEdges has sorted the lists, ids still name their own node and edge.
+        [Fact]
+        public void HyperGraphFindsAndRemovesByIdAfterOrdering()
+        {
+            var graph = new CyHyperGraph<string, string>();
+            CyHGraphNode<string, string> b = graph.AddNode("b"), a = graph.AddNode("a"), c = graph.AddNode("c");
+            CyHGraphEdge<string, string> bc = graph.AddEdge("bc", b, c), ab = graph.AddEdge("ab", a, b);
+            graph.OrderNodesEdges((x, y) => string.CompareOrdinal(x.Data, y.Data), (x, y) => string.CompareOrdinal(x.Data, y.Data));
+
+            Assert.Same(b, graph.GetNodeById(b.Id));
+            Assert.Same(bc, graph.GetEdgeById(bc.Id));
+            CyBitSet ids = new CyBitSet(3);
+            ids[b.Id] = true;
+            Assert.Same(b, graph.AddEdge("b", ids).Nodes[0]);
+            graph.RemoveNodeById(a.Id);
+            Assert.Null(graph.GetNodeById(a.Id));
+            Assert.Null(graph.GetEdgeById(ab.Id));
+            Assert.Same(c, graph.GetNodeById(c.Id));
+            Assert.DoesNotContain(ab, b.Edges);
+        }
     }
 }

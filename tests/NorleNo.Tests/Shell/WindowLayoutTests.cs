@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using ActiproSoftware.UIStudio.Dock;
 using NorleNo.Common;
 using NorleNo.Common.Base;
+using NorleNo.Common.Base.Controls;
 using NorleNo.Common.ProjMgmt.GUI;
 using NorleNo.Framework;
 using NorleNo.Framework.Properties;
@@ -465,6 +466,56 @@ namespace NorleNo.Tests.Shell
             {
                 Editor.EditorDocumentTests.CloseAll(m_shell);
             }
+        }
+
+        // The tree view of the explorers in a window of its own: a label edit that its listener
+        // cancels completes, and the next edit ended without a name (Escape) still asks the
+        // listener; the top node of a tree not scrolled is its first node.
+        private void InTree(Action<CyTreeView, CyTableViewBase> test)
+        {
+            m_shell.Run(() =>
+            {
+                using (var form = new Form { ShowInTaskbar = false, Height = 120 })
+                {
+                    var tree = new CyTreeView { Dock = DockStyle.Fill };
+                    for (int i = 0; i < 20; i++) tree.Nodes.Add("n" + i).LabelEdit = true;
+                    form.Controls.Add(tree);
+                    form.Show();
+                    test(tree, tree.Controls.OfType<CyTableViewBase>().Single());
+                }
+            });
+        }
+
+        [Fact]
+        public void ATreeLabelEditCanceledByItsListenerCompletesAndTheNextEditEndIsAsked()
+        {
+            InTree((tree, rows) =>
+            {
+                var labels = new System.Collections.Generic.List<string>();
+                int completed = 0;
+                tree.AfterLabelEdit += (s, e) => { labels.Add(e.Label); e.LabelEditResult = CyNodeLabelEditResult.Cancel; };
+                tree.AfterLabelEditComplete += (s, e) => completed++;
+                CyTreeNode node = tree.Nodes.First();
+                node.BeginEdit();
+                rows.EditingPanel.Controls.OfType<TextBox>().Single().Text = "b";
+                rows.EndEdit();
+                Assert.Equal(1, completed);
+                node.BeginEdit();
+                rows.CancelEdit();
+                Assert.Equal(new[] { "b", null }, labels);
+                Assert.Equal(2, completed);
+            });
+        }
+
+        [Fact]
+        public void TopNodeOfATreeIsItsFirstShownNode()
+        {
+            InTree((tree, rows) =>
+            {
+                Assert.Same(tree.Nodes.First(), tree.TopNode);
+                tree.TopNode = tree.Nodes.ElementAt(5);
+                Assert.Same(tree.Nodes.ElementAt(5), tree.TopNode);
+            });
         }
     }
 }

@@ -18,7 +18,8 @@ namespace NorleNo.Common.Base
 	{
 		/// <summary>
 		/// Ids are handed out by these counters and never reused, so an id is also the element's
-		/// index in m_nodes or m_edges; the lookups and removals below depend on that.
+		/// index in m_nodes or m_edges until OrderNodesEdges sorts them; the lookups and removals
+		/// below go through IndexOfId, which also finds an element that the sort has moved.
 		/// </summary>
 		int m_nodeAllocId, m_edgeAllocId;
 		CyVector<CyHGraphNode<N, E>> m_nodes = new CyVector<CyHGraphNode<N, E>>();
@@ -122,11 +123,10 @@ namespace NorleNo.Common.Base
 			CyHGraphEdge<N, E> newEdge = new CyHGraphEdge<N, E>(edgeData, m_edgeAllocId++);
 			m_edges.Add(newEdge);
 
-			// Each set bit is used directly as an index into m_nodes, so every bit must name an
-			// existing node.
+			// Each set bit is a node id, so every bit must name an existing node.
 			foreach (int nodeId in nodeIds)
 			{
-				CyHGraphNode<N, E> node = m_nodes[nodeId];
+				CyHGraphNode<N, E> node = m_nodes[IndexOfId(m_nodes, nodeId)];
 				newEdge.Nodes.Add(node);
 				node.Edges.Add(newEdge);
 			}
@@ -141,7 +141,8 @@ namespace NorleNo.Common.Base
 		{
 			// The slot is set to null rather than removed, so later ids still match their indexes;
 			// a second call on the same id does nothing.
-			CyHGraphEdge<N, E> edge = m_edges[edgeId];
+			int index = IndexOfId(m_edges, edgeId);
+			CyHGraphEdge<N, E> edge = index < 0 ? null : m_edges[index];
 			if (edge != null)
 			{
 				// Only live nodes are walked; each one drops the edge so no node keeps a reference
@@ -150,7 +151,7 @@ namespace NorleNo.Common.Base
 				{
 					node.Edges.Remove(edge);
 				}
-				m_edges[edgeId] = null;
+				m_edges[index] = null;
 			}
 		}
 
@@ -160,8 +161,9 @@ namespace NorleNo.Common.Base
 		/// <param name="nodeId">id of node</param>
 		public void RemoveNodeById(int nodeId)
 		{
-			// A node already removed reads back as null and the call does nothing.
-			CyHGraphNode<N, E> node = m_nodes[nodeId];
+			// A node already removed is not found and the call does nothing.
+			int index = IndexOfId(m_nodes, nodeId);
+			CyHGraphNode<N, E> node = index < 0 ? null : m_nodes[index];
 			if (node != null)
 			{
 				// Edge ids are collected and removed after the loop, because RemoveEdgeById
@@ -196,7 +198,7 @@ namespace NorleNo.Common.Base
 
 				// Nulled rather than removed, so the ids of the other nodes still match their
 				// indexes.
-				m_nodes[nodeId] = null;
+				m_nodes[index] = null;
 			}
 		}
 
@@ -223,7 +225,8 @@ namespace NorleNo.Common.Base
 		public CyHGraphNode<N, E> GetNodeById(int nodeId)
 		{
 			// Returns null for a removed node, since its slot is kept.
-			return m_nodes[nodeId];
+			int index = IndexOfId(m_nodes, nodeId);
+			return index < 0 ? null : m_nodes[index];
 		}
 
 		/// <summary>
@@ -231,7 +234,17 @@ namespace NorleNo.Common.Base
 		/// </summary>
 		public CyHGraphEdge<N, E> GetEdgeById(int edgeId)
 		{
-			return m_edges[edgeId];
+			int index = IndexOfId(m_edges, edgeId);
+			return index < 0 ? null : m_edges[index];
+		}
+
+		/// <summary>
+		/// Index of the element with the given id, or -1 once it is removed. It is the id itself
+		/// unless OrderNodesEdges has moved the element.
+		/// </summary>
+		static int IndexOfId<T>(CyVector<T> list, int id) where T : CyGraphComponent
+		{
+			return list[id] != null && list[id].Id == id ? id : list.FindIndex(c => c != null && c.Id == id);
 		}
 
 		/// <summary>
@@ -305,7 +318,7 @@ namespace NorleNo.Common.Base
 			}
 
 			// After this sort an id no longer matches its index, so GetNodeById, GetEdgeById and
-			// the RemoveById methods no longer find the right element.
+			// the RemoveById methods find the element by its id through IndexOfId.
 			Nodes.Sort(nodeComparision);
 			Edges.Sort(edgeComparison);
 		}

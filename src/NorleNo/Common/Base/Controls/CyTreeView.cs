@@ -740,12 +740,12 @@ namespace NorleNo.Common.Base.Controls
 			get
 			{
 				// Walks displayed, visible rows, skipping rows under a collapsed parent and frozen
-				// rows. It returns the first row whose top lies above the table's top edge, or
-				// null if there is none.
+				// rows. It returns the first row whose top lies at or below the table's top edge,
+				// or null if there is none.
 				foreach (var row in m_tv.GetAllRows(CyTableViewStates.Displayed | CyTableViewStates.Visible, CyTableViewStates.AncestorCollapsed | CyTableViewStates.Frozen))
 				{
 					Rectangle bounds = row.ClientBounds();
-					if (bounds.Top < m_tv.Bounds.Top)
+					if (bounds.Top >= m_tv.Bounds.Top)
 					{
 						return GetNodeFrom(row);
 					}
@@ -1283,15 +1283,16 @@ namespace NorleNo.Common.Base.Controls
 				// ask form whether the name is valid
 				CyNodeLabelEditEventArgs eventArgs = new CyNodeLabelEditEventArgs(cell.Node, cell.Node._getEditedValue());
 				RaiseAfterLabelEdit(eventArgs);
-				// Cancel and Commit set m_editWasValidated, so the CellEndEdit that follows skips
-				// the second AfterLabelEdit. CancelAndResumeEditing leaves it false and cancels
-				// validation, so editing goes on.
+				// Commit sets m_editWasValidated, so the CellEndEdit that follows skips the second
+				// AfterLabelEdit. Cancel ends the edit here while the handler is detached, so it
+				// raises AfterLabelEditComplete itself. CancelAndResumeEditing cancels validation,
+				// so editing goes on.
 				switch (eventArgs.LabelEditResult)
 				{
 					case CyNodeLabelEditResult.Cancel:
 						e.Cancel = true;
 						m_tv.CancelEdit();
-						m_editWasValidated = true;
+						OnAfterLabelEditComplete(EventArgs.Empty);
 						break;
 					case CyNodeLabelEditResult.CancelAndResumeEditing:
 
