@@ -116,6 +116,19 @@ namespace NorleNo.Tests.Projects
             });
         }
 
+        // A pack project's target keeps its FPU, endian and MPU settings when it is written out.
+        [Fact]
+        public void PackTargetWritesItsFpuEndianAndMpu()
+        {
+            var target = new NorleNo.Common.ProjMgmt.PDL.ObnoVik.TargetType(null, null, null, null, null, "NRL4014SXI-28", null,
+                NorleNo.Common.ProjMgmt.PDL.ObnoVik.DfpuEnum.NO_FPU, NorleNo.Common.ProjMgmt.PDL.ObnoVik.DendianEnum.LITTLE, NorleNo.Common.ProjMgmt.PDL.ObnoVik.DmpuEnum.MPU);
+            var xml = new StringWriter();
+            using (var writer = System.Xml.XmlWriter.Create(xml))
+                target.GenerateXml("target", writer);
+            var element = System.Xml.Linq.XElement.Parse(xml.ToString());
+            Assert.Equal(new[] { "NO_FPU", "Little-endian", "MPU" }, new[] { "Dfpu", "Dendian", "Dmpu" }.Select(a => (string)element.Attribute(a)).ToArray());
+        }
+
         // Add Component Item makes a component whose schematic places And2 from the
         // catalog; its context menu's Export Component > To New Archive writes a .cycomp;
         // Import Component from that archive puts the component, schematic and all, into the

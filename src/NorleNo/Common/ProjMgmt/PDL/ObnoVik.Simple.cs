@@ -682,6 +682,18 @@ namespace NorleNo.Common.ProjMgmt.PDL
                 {
                     writer.WriteAttributeString(ATTRIBUTE_Pname, this.Pname);
                 }
+                if (this.Dfpu != null)
+                {
+                    writer.WriteAttributeString(ATTRIBUTE_Dfpu, ConvertDfpuEnumToString((DfpuEnum)this.Dfpu));
+                }
+                if (this.Dendian != null)
+                {
+                    writer.WriteAttributeString(ATTRIBUTE_Dendian, ConvertDendianEnumToString((DendianEnum)this.Dendian));
+                }
+                if (this.Dmpu != null)
+                {
+                    writer.WriteAttributeString(ATTRIBUTE_Dmpu, ConvertDmpuEnumToString((DmpuEnum)this.Dmpu));
+                }
                 // A target with no option child writes an empty start and end element pair.
                 if (this.Output != null)
                 {

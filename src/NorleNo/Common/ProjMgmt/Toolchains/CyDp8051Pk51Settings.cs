@@ -446,12 +446,9 @@ namespace NorleNo.Common.ProjMgmt.Toolchains {
                                                         CyPrjMgmtResource.KeilRecursionsName, CyPrjMgmtResource.KeilRecursionsDesc,
                                                         "10", CyToolChainEditStyle.PATH_LIST, FormatRecursionDeapth));
 
-            // The false key is the literal "False" rather than the localized false string, unlike
-            // every other on/off list here; the stored-value map c_onOffId translates "False" to
-            // the localized string, so this key only matches where both spellings agree.
             modes = new Dictionary<string, string> {
                 {CyPrjMgmtResource.BooleanValueTrue, "DW(16)"},
-                {"False", string.Empty}
+                {CyPrjMgmtResource.BooleanValueFalse, string.Empty}
             };
             settings.Add(new CyToolChainSettingComboList(ID_DisableUnref, CyToolChainSetting.Group.GENERAL,
                                                         CyPrjMgmtResource.KeilDisableUnrefSegWarningName, CyPrjMgmtResource.KeilDisableUnrefSegWarningDesc,
