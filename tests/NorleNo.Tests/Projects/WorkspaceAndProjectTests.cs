@@ -725,5 +725,18 @@ namespace NorleNo.Tests.Projects
                 CloseWorkspace();
             }
         }
+
+        // A project renamed to the name of another project in the dependency map is refused,
+        // and the other project keeps its dependencies.
+        [Fact]
+        public void RenameOntoAnotherProjectKeepsItsDependencies()
+        {
+            var map = new CyProjectDependencyMap(CyPrjMgmtDependencyType.Code);
+            Assert.True(map.AddProject("A", new[] { "Lib" }).IsOk);
+            Assert.True(map.AddProject("B", new[] { "Other" }).IsOk);
+            Assert.False(map.RenameProject("A", "B").IsOk);
+            Assert.True(map.IsDependentOn("B", "Other"));
+            Assert.True(map.IsDependentOn("A", "Lib"));
+        }
     }
 }

@@ -2172,6 +2172,7 @@ namespace NorleNo.Common.ProjMgmt.Model
                     if (!errors.IsOk)
                     {
                         prj.FailedToSaveWrkspcFile(CyApp.GetCurrentApp().MessageManager, VirtualName, errors.Message);
+                        return;
                     }
                 }
                 DateTime newDate;

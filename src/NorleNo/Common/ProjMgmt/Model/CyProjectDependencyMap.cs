@@ -388,9 +388,13 @@ namespace NorleNo.Common.ProjMgmt.Model
             {
                 return err;
             }
+            // A newProject that is already in the map is refused, so its list is not overwritten.
+            if (clone.m_projectToDependencyListMap.ContainsKey(newProject))
+            {
+                return new CyErr(CyPrjMgmtResource.AlreadyContainsProject, CyPrjMgmtResource.WorkspaceName, newProject);
+            }
 
-            // The moved list takes the new key, and an existing entry under newProject is
-            // overwritten.
+            // The moved list takes the new key.
             clone.m_projectToDependencyListMap[newProject] = deps;
             clone.m_projectToDependencyListMap.Remove(oldProject);
             // Every remaining list, the moved one included, has its references to oldProject
