@@ -5,6 +5,8 @@ using System.Windows.Forms;
 using System.Xml.Linq;
 using NorleNo.Common.Base;
 using NorleNo.Common.Debugger.Properties;
+using NorleNo.Common.Transport;
+using NorleNo.Common.Transport.GUI;
 using NorleNo.Common.Transport.PPDeviceIO;
 using NorleNo.Framework;
 using NorleNo.Tests.Shell;
@@ -15,6 +17,7 @@ namespace NorleNo.Tests.Debugger
     // Tools > Options holds the debugger's pages (General, Font) and the port configuration
     // page (with the probe's I2C bridge) under one node; OK on the General page stores a changed debugger setting,
     // and OK on the Bridge page writes the chosen I2C clock to ppdeviceio.xml, which the next start reads.
+    // The saved devices page keeps an edit out of the settings until OK.
     [Collection("Shell")]
     public class DebuggerOptionsTests
     {
@@ -76,6 +79,30 @@ namespace NorleNo.Tests.Debugger
             finally
             {
                 File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void CancelOnTheDeviceDialogKeepsTheSavedDevice()
+        {
+            CySavedDevicesSettings settings = CyApp.AquireSettings<CySavedDevicesSettings>();
+            List<CySavedDevice> before = settings.SavedDevices;
+            settings.SavedDevices = new List<CySavedDevice> { new CySavedDevice("Old", 0x1e, new CySavedDevice.CyJtagOptions(4)) };
+            try
+            {
+                m_shell.WithDialog<CyConfigureDeviceDialog>(() => { using (var d = new CyConfigureDeviceDialog(null)) d.ShowDialog(); }, dialog =>
+                {
+                    ShellFixture.Descendants(dialog).OfType<ListView>().Single().Items[0].Selected = true;
+                    ShellFixture.Descendants(dialog).OfType<Button>().Single(b => b.Name == "m_btnEdit").PerformClick();
+                    ShellFixture.Descendants(dialog).OfType<TextBox>().Single(t => t.Name == "m_txtName").Text = "New";
+                    ShellFixture.Descendants(dialog).OfType<Button>().Single(b => b.Name == "m_btnSave").PerformClick();
+                    dialog.CancelButton.PerformClick();
+                });
+                Assert.Equal("Old", settings.SavedDevices.Single().Name);
+            }
+            finally
+            {
+                settings.SavedDevices = before;
             }
         }
     }

@@ -632,13 +632,8 @@ namespace NorleNo.Common.Debugger.ARM
 
                     if (error.IsOk)
                     {
-                        // The PC bytes are reversed on little-endian targets before CreateNumber
-                        // builds the value. This reading is compared against breakpoint offsets.
-                        if (Endian == CyDataEncoding.Littleendian)
-                        {
-                            Array.Reverse(pcBuf);
-                        }
-
+                        // The PC is decoded as SetRunState decodes it. This reading is compared
+                        // against breakpoint offsets.
                         uint pcVal = ZalroVioUtil.CreateNumber(pcBuf);
 					
                         if (IsBreakpointOnAddress(pcVal))

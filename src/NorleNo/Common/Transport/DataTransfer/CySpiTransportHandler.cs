@@ -125,13 +125,18 @@ namespace NorleNo.Common.Transport.DataTransfer
             // The status byte is always written to result[0], even after a timeout, so result must
             // hold at least one byte.
             result[0] = packet.DataOut[0];
-            // On timeout only the status byte is returned, with the error from the last poll.
+            // On timeout only the status byte is returned, with the error from the last poll, or
+            // an error of its own when every poll succeeded.
             if(ready && size > 1)
             {
                 //get the rest of data
                 packet = new CySpiPacket(size - 1);
                 err = m_channel.SendPacket(packet, m_target);
                 System.Array.Copy(packet.DataOut, 0, result, 1, packet.DataOut.Length);
+            }
+            else if(!ready && err.IsOk)
+            {
+                err = new CyErr("The device did not report ready.");
             }
             return err;
         }

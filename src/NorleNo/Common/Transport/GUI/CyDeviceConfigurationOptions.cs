@@ -173,9 +173,9 @@ namespace NorleNo.Common.Transport.GUI
 
             if (allFieldsAreFilled)
             {
-                // An existing device is changed in place, so the item's Tag already holds the new
-                // values and only its text needs refreshing.
-                CySavedDevice savedDevice = m_item == null ? new CySavedDevice(string.Empty, 0, CySavedDevice.CyJtagOptions.NOT_AVAILABLE) : (CySavedDevice)m_item.Tag;
+                // An existing device gets a new object in the item's Tag, so the settings keep the
+                // old one until OnApplyOk.
+                CySavedDevice savedDevice = new CySavedDevice(string.Empty, 0, CySavedDevice.CyJtagOptions.NOT_AVAILABLE);
                 savedDevice.Name = m_txtName.Text.Trim();
                 uint value;
                 CyBasic.ParseUnsignedInteger(m_txtId.Text, out value);
@@ -201,6 +201,7 @@ namespace NorleNo.Common.Transport.GUI
                 else
                 {
                     m_item.Text = savedDevice.ToString();
+                    m_item.Tag = savedDevice;
                 }
 
                 // This clears m_item, so the next Save adds a new entry.

@@ -108,6 +108,10 @@ namespace NorleNo.Common.Debugger.Transport.DataTransfer
                     Array.Copy(packet.DataOut, 0, data, 1, packet.DataOut.Length);
                 }
             }
+            else if(!ready && err.IsOk)
+            {
+                err = new CyErr("The device did not report ready.");
+            }
 
             return err;
         }
