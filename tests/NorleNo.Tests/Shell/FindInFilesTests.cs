@@ -96,6 +96,17 @@ namespace NorleNo.Tests.Shell
             Assert.Contains("Matching files found: 2", found);
         }
 
+        // Find All in an empty Look in path fails; Find All needle afterwards still lists its match
+        // (the failure ended the search thread: no later search ran).
+        [Fact]
+        public void FindAllStillRunsAfterASearchThatFailed()
+        {
+            string a = ShellFixture.TempFile("after.txt", "a needle\n");
+            RunRequest(CyFindReplaceState.FIND_IN_FILES, CyFindReplaceOperation.FIND_ALL, "", null);
+            string[] found = RunRequest(CyFindReplaceState.FIND_IN_FILES, CyFindReplaceOperation.FIND_ALL, Path.GetDirectoryName(a), null);
+            Assert.Contains("Matches found: 1", found);
+        }
+
         // Find in Files > "..." > a folder picked in Browse For Folder > OK: Look in shows it
         // (the picker gave back an empty path) and Find All lists its hits.
         [Fact]

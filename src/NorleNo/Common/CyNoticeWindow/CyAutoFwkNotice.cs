@@ -70,17 +70,17 @@ namespace NorleNo.Common.CyNoticeWindow
         /// <returns></returns>
         private static CyAutoFwkNoticeType MapNoticeType(CyStsMsgType type)
         {
-            // Only NOTE and WARNING map to their own kinds; forced notes and warnings, summaries
-            // and unknown types all report as ERROR.
+            // Notes, forced notes and build summaries report as NOTE, warnings and forced warnings
+            // as WARNING; errors, failed summaries and unknown types all report as ERROR.
             switch (type)
             {
                 case CyStsMsgType.NOTE:
-                    return CyAutoFwkNoticeType.NOTE;
-                case CyStsMsgType.WARNING:
-                    return CyAutoFwkNoticeType.WARNING;
                 case CyStsMsgType.FORCE_NOTE:
                 case CyStsMsgType.REGULAR_BUILD_SUMMARY:
+                    return CyAutoFwkNoticeType.NOTE;
+                case CyStsMsgType.WARNING:
                 case CyStsMsgType.FORCE_WARNING:
+                    return CyAutoFwkNoticeType.WARNING;
                 case CyStsMsgType.ERROR:
                 case CyStsMsgType.FORCE_ERROR:
                 case CyStsMsgType.REGULAR_FAILED_SUMMARY:

@@ -179,9 +179,8 @@ namespace NorleNo.Framework.FindReplace
         }
 
         /// <summary>
-        /// Worker loop that runs queued requests one at a time on the background thread. Any
-        /// exception ends the loop silently, and requests queued after that are never run or called
-        /// back.
+        /// Worker loop that runs queued requests one at a time on the background thread. A request
+        /// that throws is reported back as aborted and the loop goes on with the next one.
         /// </summary>
         private void ProcessMessageQueue()
         {
@@ -229,7 +228,16 @@ namespace NorleNo.Framework.FindReplace
                         m_action.Reset();
                     }
 
-                    m_action.ProcessRequest(this, request);
+                    try
+                    {
+                        m_action.ProcessRequest(this, request);
+                    }
+                    catch (Exception)
+                    {
+                        // A request that fails ends as aborted, so the loop goes on with the next
+                        // one and that one starts a fresh pass.
+                        m_action.Abort();
+                    }
 
                     if (request.RequestProcessedCallback != null)
                     {
