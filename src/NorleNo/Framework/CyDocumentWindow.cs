@@ -684,7 +684,7 @@ namespace NorleNo.Framework
 
         /// <summary>
         /// The chosen name is made canonical relative to the install location before the rename and
-        /// save. A failed conversion skips the save, yet Ok is still returned.
+        /// save. A failed conversion skips the save and returns its error.
         /// </summary>
         public virtual CyAutoErr SaveAs(CyAutoFwkSaveAsInfo info)
         {
@@ -699,6 +699,8 @@ namespace NorleNo.Framework
                     CanonicalName = fullPath;
                     Save();
                 }
+                else
+                    return new CyAutoErr(err.Message);
             }
             return CyAutoErr.Ok;
         }

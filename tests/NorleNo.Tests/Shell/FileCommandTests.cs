@@ -135,6 +135,34 @@ namespace NorleNo.Tests.Shell
             }
         }
 
+        // Save As of a sheet template to a path too long to be made canonical writes nothing: it
+        // gives the error, and the document keeps its name (it gave Ok).
+        [Fact]
+        public void SaveAsToAPathThatCannotBeMadeCanonicalGivesTheError()
+        {
+            string sheet = ShellFixture.TempFile("s.cysheet", "");
+            File.Copy(Path.Combine(m_shell.App.InstallLocation, "templates", "sheets", "Default.cysheet"), sheet, true);
+            string target = Path.Combine(Path.GetDirectoryName(sheet), new string('d', 200), new string('n', 60) + ".cysheet");
+            Directory.CreateDirectory(Path.GetDirectoryName(target));
+            CyDocumentManager docs = m_shell.Framework.DocumentManager;
+            try
+            {
+                m_shell.Run(() =>
+                {
+                    CyErr openErr;
+                    Assert.True(docs.OpenFile(sheet, out openErr), openErr?.Message);
+                    ICyDocument doc = docs.GetOpenDocuments().Single(d => d.CanonicalName == sheet);
+                    Assert.True(doc.SaveAs(new NorleNo.JalneMex.CyAutoFwkSaveAsInfo { FileName = target }).IsNotOk);
+                    Assert.Equal(sheet, doc.CanonicalName);
+                    Assert.False(File.Exists(target));
+                });
+            }
+            finally
+            {
+                m_shell.Run(() => m_shell.Framework.RaiseCommand(CyCommandIDs.WindowCloseAllDocuments));
+            }
+        }
+
         /// <summary>Gives the main window the keyboard, then clicks the screen point the step gives.</summary>
         private void Click(Func<System.Drawing.Point> at)
         {
