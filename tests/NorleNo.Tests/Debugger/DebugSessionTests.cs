@@ -365,6 +365,31 @@ namespace NorleNo.Tests.Debugger
             }
         }
 
+        // Two byte cells selected in the Memory window, Add Watchpoint > Read watches both bytes
+        // from the lower one (it left out the last cell, or wrapped to a huge size selected upward).
+        [Fact]
+        public void AWatchpointOnTwoMemoryCellsCoversBoth()
+        {
+            using (var session = new Session(m_shell))
+            {
+                Assert.True(m_shell.Run(() => m_shell.Framework.RaiseCommand(CyCommandID.ObtainID("MemoryMenu", "1"))));
+                CyMemoryView view = session.Find<CyMemoryView>();
+                CyMemoryWatchpoint wpt = m_shell.Run(() =>
+                {
+                    DataGridView grid = view.Controls.Find("m_grid", true).OfType<DataGridView>().Single();
+                    grid.ClearSelection();
+                    grid.Rows[0].Cells[2].Selected = true;
+                    grid.Rows[0].Cells[1].Selected = true;
+                    ToolStripMenuItem add = grid.ContextMenuStrip.Items.OfType<ToolStripMenuItem>().Last();
+                    add.DropDownItems[0].PerformClick();
+                    return Session.Backend.Breakpoints.OfType<CyMemoryWatchpoint>().Single();
+                });
+                m_shell.Run(() => Session.Backend.RemoveBreakpoint(wpt));
+                Assert.Equal(0UL, wpt.HardwareAddress);
+                Assert.Equal(1, wpt.IgnoreBits);
+            }
+        }
+
         // A project on a device that the probe's target does not match: Attach to Target lists no
         // target and offers no OK (OK on the empty list ended the program).
         [Fact]

@@ -976,9 +976,9 @@ namespace NorleNo.Common.Debugger
         }
 
         /// <summary>
-        /// The watchpoint spans from the first to the last selected cell. The size is the
-        /// difference of their addresses, which excludes the last cell's own width. It is 0 for a
-        /// single cell.
+        /// The watchpoint spans from the lower to the higher address of the first and last selected
+        /// cells, whichever order they were selected in, including the higher cell's own width. It
+        /// is one element for a single cell.
         /// </summary>
         private void CreateWpt(CyAutoDbgWatchType type)
         {
@@ -987,9 +987,10 @@ namespace NorleNo.Common.Debugger
             {
                 DataGridViewCell selectedCell = m_grid.SelectedCells[0];
                 DataGridViewCell lastSelected = m_grid.SelectedCells[m_grid.SelectedCells.Count - 1];
-                ulong start = CellToAddress(selectedCell.ColumnIndex, selectedCell.RowIndex);
-                ulong end = CellToAddress(lastSelected.ColumnIndex, lastSelected.RowIndex);
-                ulong size = end - start;
+                ulong first = CellToAddress(selectedCell.ColumnIndex, selectedCell.RowIndex);
+                ulong last = CellToAddress(lastSelected.ColumnIndex, lastSelected.RowIndex);
+                ulong start = Math.Min(first, last);
+                ulong size = Math.Max(first, last) - start + (ulong)BytesPerElement;
                 byte ignored = CyMemoryWatchpoint.GetMaskedIgnoreBits(size);
                 CyMemoryWatchpoint wpt = new CyMemoryWatchpoint(start, ignored, type, false, 0, string.Empty);
                 m_backendWrapper.AddBreakpoint(wpt);
