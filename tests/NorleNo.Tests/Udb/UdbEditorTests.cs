@@ -104,6 +104,31 @@ namespace NorleNo.Tests.Udb
             }
         }
 
+        // A control register whose component the library lacks: the Verilog sheet's notice names
+        // the missing component (the generator read the terminals of no instance).
+        [Fact]
+        public void AMissingComponentIsNamedInTheVerilogNotice()
+        {
+            CyUdbDocument doc = NewUdb("Gone");
+            try
+            {
+                var ui = new DesignUi(m_shell);
+                CyCanvas canvas = m_shell.Run(() => doc.ActiveEditor.DisplayControl.Controls.OfType<CyCanvas>().First());
+                ui.Click(PaletteItem("Add control register"));
+                ui.Click(ui.ScreenOfClient(canvas, new Point(200, 150)));
+                Assert.True(Eventually(() => doc.Model.ControlRegisters.Count() == 1));
+                m_shell.Run(() => doc.Model.ControlRegisters.Single().ComponentName = "CyControlReg_v9_9");
+
+                VerilogOf(ui, doc);
+                string notices = m_shell.Run(() => string.Join("\n", doc.Model.NoticeSet.Msgs.Select(m => m.MsgSummary)));
+                Assert.Contains("CyControlReg_v9_9", notices);
+            }
+            finally
+            {
+                Close();
+            }
+        }
+
         // A saved UDB document opened again shows its items on its page (the page was
         // placed where a new document's is only for new documents).
         // A control register saved while the library lacked its component (no component name):

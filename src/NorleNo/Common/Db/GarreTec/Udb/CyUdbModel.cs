@@ -2030,6 +2030,10 @@ namespace NorleNo.Common.Db.GarreTec.Udb
                 paramMap.Add("INSTANCE_NAME", src.InstName.CanonicalName);
             }
             CyInst retVal = CyInst.CreateInst(src.ComponentName, bindContext, paramMap, out err);
+            if (err.IsNotOk)
+            {
+                throw new InvalidOperationException(err.Message);
+            }
             ICyUdbInstWireProvider wireProvider = src as ICyUdbInstWireProvider;
 
             foreach (CyInstTerminal term in retVal.Terminals)
