@@ -761,7 +761,7 @@ namespace CalreVia.Common.PrjMgmt
 
         /// <summary>
         /// Saves the project's documents first. Only if that succeeds does it rewrite the project
-        /// file from the serializer that was loaded with the project, using ASCII encoding and
+        /// file from the serializer that was loaded with the project, using UTF-8 encoding and
         /// FileMode.Create, which truncates the file.
         /// </summary>
         private void SerializeProject(out CyErr error)
@@ -792,7 +792,7 @@ namespace CalreVia.Common.PrjMgmt
                 CyXmlSerializer osink = serializer;
                 System.Xml.Serialization.XmlSerializer s = new System.Xml.Serialization.XmlSerializer(osink.GetType());
                 writer = new FileStream(m_currentprj.ProjectFile, FileMode.Create, FileAccess.Write);
-                swriter = new StreamWriter(writer, Encoding.ASCII);
+                swriter = new StreamWriter(writer, Encoding.UTF8);
                 s.Serialize(swriter, osink);
                 // Closing the FileStream directly does not flush the StreamWriter's buffer first,
                 // so the writer itself is left unflushed.

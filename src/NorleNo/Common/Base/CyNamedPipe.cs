@@ -475,8 +475,8 @@ namespace NorleNo.Common.Base
             {
                 safe_handle = new SafeFileHandle(m_handle, false);
                 // As in ConnectToNamedPipe, the stream does not own the handle. Its access follows
-                // m_dir, and its buffer is 64 bytes.
-                m_pipe_stream = new FileStream(safe_handle, GetFileAccessMode(), 64, false);
+                // m_dir, and its buffer is 64 bytes. It is asynchronous, as the handle is overlapped.
+                m_pipe_stream = new FileStream(safe_handle, GetFileAccessMode(), 64, true);
                 m_connected = true;
             }
             catch (Exception ex)
