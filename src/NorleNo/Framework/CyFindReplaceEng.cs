@@ -651,7 +651,8 @@ namespace NorleNo.Framework
         {
             // The lookbehind leaves wildcards preceded by a backslash as literals, but an even run
             // of backslashes still lets the wildcard through. Example: "a*" becomes "a.*", while
-            // "a\*" stays as written.
+            // "a\*" stays as written. Regex characters that are no wildcard are escaped first.
+            text = Regex.Replace(text, @"(?<=^|[^\\]|(\\\\)+)[.()+^$|{}]", @"\$0");
             Regex splatRegex = new Regex(@"(?<=^|[^\\]|(\\\\)+)\*");
             text = splatRegex.Replace(text, new MatchEvaluator(ReplaceSplatWildcard));
 

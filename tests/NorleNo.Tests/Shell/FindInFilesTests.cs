@@ -83,6 +83,17 @@ namespace NorleNo.Tests.Shell
             Assert.DoesNotContain(found, l => l.Contains("a|b"));
         }
 
+        // Find All f(#) with wildcards: the parentheses are plain characters, so f(1) is the match (f1 was:
+        // they were taken as a regex group).
+        [Fact]
+        public void FindAllWildcardsMatchParenthesesLiterally()
+        {
+            string a = ShellFixture.TempFile("wild.txt", "int x = f(1);\nint y = f1;\n");
+            string[] found = RunRequest(CyFindReplaceState.FIND_IN_FILES, CyFindReplaceOperation.FIND_ALL, Path.GetDirectoryName(a), null, "f(#)", CyFindReplaceUseType.WILDCARD);
+            Assert.Contains("Matches found: 1", found);
+            Assert.Contains(a + " - (Line 1): int x = f(1);", found);
+        }
+
         // Find All needle with Display file names only, over two files that start with it: both are
         // listed (the second file's search began past the offset of the first file's match).
         [Fact]

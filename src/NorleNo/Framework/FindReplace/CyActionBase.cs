@@ -95,10 +95,12 @@ namespace NorleNo.Framework.FindReplace {
     }
 
     /// <summary>
-    /// Order matters here. "\#" is unescaped only after bare "#" has become "[0-9]", so an escaped
-    /// pound stays literal. For example "f?#" becomes "f.[0-9]".
+    /// Order matters here. Regex characters that are no wildcard are escaped first, before "*" and
+    /// "?" bring in dots of their own. "\#" is unescaped only after bare "#" has become "[0-9]", so an
+    /// escaped pound stays literal. For example "f(?#)" becomes "f\(.[0-9]\)".
     /// </summary>
     private static string ReplaceWildCards (string text) {
+      text = Regex.Replace (text, @"(?<=^|[^\\]|(\\\\)+)[.()+^$|{}]", @"\$0");
       text = wildCardsRegexBackslashed.Replace (text, ".*");
       text = wildCardsRegexQPound.Replace (text, ".");
       text = wildCardsRegexPound.Replace (text, @"[0-9]");
