@@ -46,6 +46,23 @@ namespace NorleNo.Tests.Projects
             }
         }
 
+        // On a dual-core device the first core's main starts the CM4; the CM4's own main does not.
+        [Fact]
+        public void DualCoreMainOfTheFirstCoreEnablesTheCm4()
+        {
+            string dir = NewFolder("dualcore");
+            var arch = new CyDcArchitecture(CyDcUtils.ARCHITECTURE_NAME_MXS40);
+            var cm0p = new CyDcProcessor(CyDcProcessorType.CortexM0p, 0, true);
+            var cm4 = new CyDcProcessor(CyDcProcessorType.CortexM4, 1, true);
+            var die = new CyDcHardwareDie("Die", "Die", "Die", new[] { cm0p, cm4 }, arch, CyDcMiscArch.EMPTY);
+            var series = new CyDcMarketingSeries("Series", new CyDcMarketingFamily("Family", "Family"), "", null, false, null);
+            var device = new CyDcDevice("Dual", CyDcDeviceStatus.ACTIVE, new[] { cm0p, cm4 }, new System.Collections.Generic.Dictionary<CyDevCatRsc, CyDcResource>(), die, series);
+            Assert.True(NorleNo.Common.ProjMgmt.Templates.CyPrjTemplates.GenerateMainFile(cm0p, device, Path.Combine(dir, "main_cm0p.c")).IsOk);
+            Assert.True(NorleNo.Common.ProjMgmt.Templates.CyPrjTemplates.GenerateMainFile(cm4, device, Path.Combine(dir, "main_cm4.c")).IsOk);
+            Assert.Contains("Cy_SysEnableCM4(", File.ReadAllText(Path.Combine(dir, "main_cm0p.c")));
+            Assert.DoesNotContain("Cy_SysEnableCM4(", File.ReadAllText(Path.Combine(dir, "main_cm4.c")));
+        }
+
         // Project > Close Workspace, then File > Recent Projects opens it again, with the
         // empty folder the project was saved with.
         [Fact]

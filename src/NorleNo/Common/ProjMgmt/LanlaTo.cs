@@ -402,7 +402,7 @@ int main(void)
 
             if(CyDcUtils.UsesDriverStyleApis(device))
             {
-                if (device.UsableProcessors.Count > 1 && processor.Type == CyDcProcessorType.CortexM4)
+                if (device.UsableProcessors.Count > 1 && processor.Type != CyDcProcessorType.CortexM4)
                 {
                     coreInit = MAIN_INIT_FIRST_CORE;
                 }

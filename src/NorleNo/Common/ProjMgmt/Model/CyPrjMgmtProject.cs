@@ -778,7 +778,7 @@ namespace NorleNo.Common.ProjMgmt.Model
 
                             if (response.Second == CyAutoStsMsgResponse.YES)
                             {
-                                exeData.OverrideSelectedDevice(catalog.GetDevice(nbaPartNumber));
+                                exeData.OverrideSelectedDevice(response.First);
                                 deviceValid = true;
                             }
                         }
