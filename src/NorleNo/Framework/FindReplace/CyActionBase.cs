@@ -24,6 +24,7 @@ namespace NorleNo.Framework.FindReplace {
     static Regex wildCardsRegexQPound      = new Regex (@"(?<=^|[^\\]|(\\\\)+)\?");
     static Regex wildCardsRegexPound       = new Regex (@"(?<=^|[^\\]|(\\\\)+)#");
     static Regex wildCardsRegexNOT         = new Regex (@"(?<=^|[^\\]|\\\\(\\\\)*)\[!([^\]]+)\]");
+    static Regex wildCardsRegexSpecial     = new Regex (@"(?<=^|[^\\]|(\\\\)+)[.()+^$|{}]");
 
     static Regex regularExpressionRegexText      = new Regex ("\\{([^}]*)\\}");
     static Regex regularExpressionRegexIdent     = new Regex (":i");
@@ -100,7 +101,7 @@ namespace NorleNo.Framework.FindReplace {
     /// escaped pound stays literal. For example "f(?#)" becomes "f\(.[0-9]\)".
     /// </summary>
     private static string ReplaceWildCards (string text) {
-      text = Regex.Replace (text, @"(?<=^|[^\\]|(\\\\)+)[.()+^$|{}]", @"\$0");
+      text = wildCardsRegexSpecial.Replace (text, @"\$0");
       text = wildCardsRegexBackslashed.Replace (text, ".*");
       text = wildCardsRegexQPound.Replace (text, ".");
       text = wildCardsRegexPound.Replace (text, @"[0-9]");
